@@ -1,0 +1,5 @@
+namespace WelveVik;
+
+public partial class WebViewStaticCacheWin
+{
+}

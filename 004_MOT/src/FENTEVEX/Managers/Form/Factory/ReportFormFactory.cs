@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using FENTEVEX.Communication.Datatypes.Form;
+using FENTEVEX.Communication.Datatypes.Form.Template;
+using FENTEVEX.Managers.Form.PropertyField.Binder;
+using FENTEVEX.Model;
+
+namespace FENTEVEX.Managers.Form.Factory
+{
+    public class ReportFormFactory : FormFactory
+    {
+        public MForm GetForm(
+           string reportName,
+           long formTemplateId,
+           IEntity entity,
+           long etrtId)
+        {
+            // A null list of custom binders becomes an empty list, so the factory works with no
+            // binders.
+            var binderList = new List<AbstractBinder>(CreateCustomBinders() ?? []);
+
+            var ctx = GetFormFactoryContext(reportName, formTemplateId, binderList, entity, etrtId);
+            return ctx.form;
+        }
+
+        /// <summary>
+        /// Both map entries must be present. A missing key throws, and a value above int range
+        /// overflows when cast.
+        /// </summary>
+        public override MFormIns? GetMFormIns(MForm form)
+        {
+            return new MFormIns
+            {
+                FormType = "Report",
+                OwnerId = (int)form.FormContext.EntityMap["Entity"]!,
+                ConfigId = (int)form.FormContext.EntityMap["EntityTemplReportTempl"]!
+            };
+        }
+
+        protected virtual IEnumerable<AbstractBinder>? CreateCustomBinders()
+        {
+            return null;
+        }
+    }
+}

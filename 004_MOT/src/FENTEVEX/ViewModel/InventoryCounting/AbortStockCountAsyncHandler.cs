@@ -1,0 +1,38 @@
+using EvviRel.AppBase;
+using EvviRel.AppBase.Log;
+using EvviRel.AppBase.Utils.Extentions;
+using FENTEVEX.Communication;
+using FENTEVEX.Communication.Datatypes;
+using FENTEVEX.Communication.Datatypes.Warehousing;
+using FENTEVEX.Storage;
+using FENTEVEX.Storage.Utils;
+using System;
+using System.Linq;
+
+namespace FENTEVEX.ViewModel.InventoryCounting
+{
+  /// <summary>
+  /// Handles the server reply to an aborted count.
+  /// </summary>
+  public class AbortStockCountAsyncHandler : IAsyncResultHandler<object>
+  {
+    public void AsyncResultHandler(MRpcMessage msg, object result, Exception exception)
+    {
+      if (exception != null)
+      {
+        MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR);
+        Log.Logger.error(exception);
+        // On error the local task stays and a sync is forced to reconcile with the server.
+        MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.ForceNow();
+      }
+      else
+      {
+        InventoryCountStorage.Instance.AbortInventoryTask();
+        InventoryCountStorage.Instance.ActiveInventoryTask = null;
+        // The first RPC parameter is taken as the task id, as an int, of the task to remove from
+        // the calendar.
+        MLApplication.MLInstance.ResourceModel.CurrentResourceCalendar.InventoryTasks.RemoveAll((MInventoryTask x) => x.TaskId == (int) msg.ParamList.ElementAt<object>(0));
+      }
+    }
+  }
+}

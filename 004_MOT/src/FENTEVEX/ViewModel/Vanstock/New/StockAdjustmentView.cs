@@ -1,0 +1,86 @@
+using EvviRel.AppBase.UIXView;
+using EvviRel.AppBase.UIXView.Elements.Base;
+using EvviRel.AppBase.UIXView.Elements.Composed;
+using EvviRel.AppBase.UIXView.Elements.Svg;
+using EvviRel.AppBase.UIXView.KOBinding;
+using EvviRel.AppBase.UIXView.KOBinding.KOItems;
+using EvviRel.AppBase.UIXView.Panels;
+using EvviRel.AppBase.UIXView.Panels.FlexPanel;
+using EvviRel.AppBase.UIXView.Renderers.standard;
+
+namespace FENTEVEX.ViewModel.Vanstock.New
+{
+    /// <summary>
+    /// Page layout for a stock adjustment. Every binding reads from StockAdjustmentViewModel except
+    /// the quantity input, which is bound by name.
+    /// </summary>
+    public class StockAdjustmentView : BasePage
+  {
+    public const string HtmlViewConst = "/logistics/new/StockAdjustment.html";
+
+    public override void SetJSFilePath() => this.AddJSFilePath("FENTEVEX.ViewModel.Vanstock.New.StockAdjustmentView.js");
+
+    public override string SetPageTitle() => "InventoryAdjustmentView";
+
+    /// <summary>
+    /// "getTitle()" is handed to the header as a binding expression, not as display text.
+    /// </summary>
+    protected override void BuildHeader() => UIXViewUtility.BuildKonomaHeader(new Title("getTitle()", TypographyUtility.TypographyStyle.title2), this.Html.Body);
+
+    protected override void Build(MainPanel mainPanel)
+    {
+      MainPanel mainPanel1 = mainPanel;
+      EvviRel.AppBase.UIXView.Panels.List list1 = new EvviRel.AppBase.UIXView.Panels.List();
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_MaterialKey", "Material Key"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      {
+        Style = TypographyUtility.TypographyStyle.regular,
+        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.MaterialKey))
+      }, LabelTextLayout.Inline)));
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Description", "Description"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      {
+        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.Description))
+      }, LabelTextLayout.Inline)));
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentQuantity", "Current Quantity"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      {
+        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.Quantity))
+      }, LabelTextLayout.Inline))
+      {
+        // The current quantity row only shows when KOHelpers.Any holds for StockToAdjust.Quantity.
+        Condition = KOHelpers.Any<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.Quantity))
+      });
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentSerialNumber", "Current Serial Number"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      {
+        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.SerialNumber))
+      }, LabelTextLayout.Inline))
+      {
+        // The current serial number row only shows when StockToAdjust.SerialNumber passes
+        // IsValidValue. The serial number row further down has the same guard on the view model's
+        // own SerialNumber.
+        Condition = KOHelpers.IsValidValue<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.SerialNumber))
+      });
+      // The counted quantity is bound two-way by the literal name "AvailableQuantity", not by an
+      // expression, so renaming that member leaves this binding broken with no compile error. The
+      // badge shows the material's unit of measure.
+      list1.Children.Add(new ListItem((IElement) new LabelInput(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_AvailableQty", "Available Quantity"), TypographyUtility.TypographyStyle.regular), new AppBase.UIXView.Elements.Base.InputField(KOBuilder.Input("AvailableQuantity", KOBindmodeType.twoWay), false)
+      {
+        Badge = new Badge((ITextualElement) new TextField(KOHelpers.KoUnwrap<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.UnitOfMeasure)), TypographyUtility.TypographyStyle.light))
+      })));
+      // Difference is display-only here; this page does not compute it.
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Difference", "Difference"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      {
+        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.Difference))
+      }, LabelTextLayout.Inline)));
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_SerialNumber", "Serial Number"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      {
+        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SerialNumber))
+      }, LabelTextLayout.Inline))
+      {
+        Condition = KOHelpers.IsValidValue<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SerialNumber))
+      });
+      // The reason dropdown writes SelectedReasonCode and takes its options from ReasonsList.
+      list1.Children.Add(new ListItem((IElement) new AppBase.UIXView.Elements.Composed.LabelSelect(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Reason", "Reason"), TypographyUtility.TypographyStyle.regular), new EvviRel.AppBase.UIXView.Elements.Base.Select(KOBuilder.LOVSelect<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SelectedReasonCode), (System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.ReasonsList))))));
+      // All rows sit in a single list, shown in the order they were added.
+      mainPanel1.AddChild((IElement) list1);
+    }
+  }
+}

@@ -1,0 +1,22 @@
+using System.Collections.Concurrent;
+using System.Runtime;
+using Microsoft.Data.Sqlite;
+using System.Windows;
+using FENTEVEX;
+using System.Security.Cryptography;
+using System.Text.Json;
+using static System.Windows.Forms.VisualStyles.VisualStyleElement;
+
+namespace FENTEVEX
+{
+    public partial class WebViewStaticCache_uix
+    {
+
+        /// <summary>
+        /// Protected constructor: only derived classes can create instances; outside code cannot
+        /// construct this directly.
+        /// </summary>
+        protected WebViewStaticCache_uix() { }
+
+    }
+}

@@ -1,0 +1,8 @@
+namespace MOT.Communication.Datatypes.Networks
+{
+    public interface INodeParameter
+    {
+        string Name { get; set; }
+        string Value { get; set; }
+    }
+}

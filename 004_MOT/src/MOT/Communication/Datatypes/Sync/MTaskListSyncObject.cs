@@ -1,0 +1,28 @@
+using EvviRel.AppBase.Model;
+using EvviRel.AppBase.Xml;
+using MOT.Communication.Datatypes.Location;
+using MOT.Communication.Datatypes.Scheduling;
+using System;
+
+namespace MOT.Communication.Datatypes.Sync
+{
+    /// <summary>
+    /// Sync object for a task list, tagged with the list kind it belongs to.
+    /// </summary>
+    public class MTaskListSyncObject : MSyncObject
+    {
+        private int _TaskListSyncType;
+
+        public override String getJavaEntityClassName()
+        { return "ch.evvirel.mlogistics.monomot.comm.datatypes.sync.MTaskListSyncObject"; }
+
+        /// <summary>
+        /// Holds one of the task list type codes, such as those declared on MTaskSyncRequestObject.
+        /// </summary>
+        public int TaskListSyncType
+        {
+            get { return this._TaskListSyncType; }
+            set { SetProperty(ref this._TaskListSyncType, value); }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace MOT.DB
+{
+    /// <summary>
+    /// Database events; DBCleared lets listeners drop cached rows.
+    /// </summary>
+    public enum DatabaseEventType
+    {
+        DBCleared
+    }
+}

@@ -1,0 +1,20 @@
+using EvviRel.AppBase.Log;
+using EvviRel.AppBase.Model;
+using EvviRel.AppBase.Persistence;
+using EvviRel.AppBase.Rpc;
+using EvviRel.AppBase.Utils;
+using EvviRel.AppBase.Xml;
+using MOT.Communication;
+
+namespace MOT
+{
+    /// <summary>
+    /// Photo quality levels.
+    /// </summary>
+    public enum PhotoResolutionConst
+    {
+        Low,
+        Medium,
+        High
+    }
+}

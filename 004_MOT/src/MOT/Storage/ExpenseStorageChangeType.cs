@@ -1,0 +1,13 @@
+namespace MOT.Storage
+{
+    /// <summary>
+    /// Kinds of change to expense storage, including a completed sync.
+    /// </summary>
+    public enum ExpenseStorageChangeType
+    {
+        ModifiedFlag,
+        Added,
+        Removed,
+        Synchronized
+    }
+}

@@ -1,0 +1,38 @@
+namespace MOT.ViewModel.AvailabilityCheck
+{
+	using MOT.Datatypes;
+	using System.Collections.Generic;
+	using System.Linq;
+	using MOT.Communication.Datatypes.Warehousing.Materials;
+	using MOT.Communication.Datatypes.Query;
+	using ch.evvirel.mlogistics.core;
+	using MOT.Storage;
+	using MOT.Sql;
+	using MOT.Communication.Datatypes.Stamps;
+	using MOT.Sql.warehousing;
+	using MOT.Communication.Datatypes.Warehousing;
+	using MOT.Sql.warehousing.OMValueTable;
+	using EvviRel.AppBase.Gui;
+	using EvviRel.AppBase.X;
+	using EvviRel.AppBase.MEventHandler;
+
+	public class MLAvailabilityCheckViewModel : MaterialMasterSearchViewModel
+	{
+		/// <summary>
+		/// Only the first selected master is used; with an empty list mm is null and is passed on
+		/// as such.
+		/// </summary>
+		private void OnOnMaterialMasterSelected(List<IMaterialMaster> mms)
+		{
+			var mm = mms.FirstOrDefault();
+
+			// Unwinds the navigation to this screen's marker before the result screen is pushed,
+			// so the results do not stack up.
+			XApplication.Instance.BackToPreviousMarker(StackMark, true, null, true);
+			
+			XViewModel vm = MLApplication.MLInstance.MLViewModelFactory.CreateAvailabilityCheckResultViewModel(mm);
+			XScreen xcs = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(MlAvailabilityCheckResultViewModel.Html, vm);
+			XApplication.Instance.NavigateTo(xcs);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace MOT.ViewModel.Delivery
+{
+    /// <summary>
+    /// Severity of a delivery event.
+    /// </summary>
+    public enum DeliveryEventType
+    {
+        Info,
+        Error
+    }
+}

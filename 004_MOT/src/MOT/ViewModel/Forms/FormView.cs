@@ -1,0 +1,59 @@
+using SysException = System.Exception;
+
+using EvviRel.AppBase.UIXView;
+using EvviRel.AppBase.UIXView.Utilities.UIXHtmlHelpers;
+using EvviRel.AppBase.UIXView.Panels;
+using EvviRel.AppBase.UIXView.Elements.HTML;
+using EvviRel.AppBase.UIXView.Elements.JS;
+using EvviRel.AppBase.UIXView.Panels.FlexPanel;
+using EvviRel.AppBase.UIXView.KOBinding;
+using EvviRel.AppBase.UIXView.KOBinding.JS;
+using AppBase.UIXView.KOBinding.JS;
+using EvviRel.AppBase.UIXView.UIXElements.JS_EX;
+using EvviRel.AppBase.UIXView.UIXElements.Form;
+using MOT.Communication.Datatypes.Form;
+using EvviRel.AppBase.UIXView.UIXStyles;
+using EvviRel.AppBase.UIXView.UIXElements.Tabs;
+using EvviRel.AppBase.UIXView.KOBinding.Bindings;
+using EvviRel.AppBase.UIXView.Elements.Inputs;
+using MOT.ViewModel.Report.FormReport;
+using MOT.ViewModel.ImportExport;
+
+namespace MOT.ViewModel.Forms
+{
+    public class FormView : EvviRel.AppBase.UIXView.BasePage
+    {
+        public FormView() : base()
+        {
+            // The form template script has to be in the page head before the template markup built
+            // in Build can use it.
+            HeaderExt = @"<script src='http://this.is.fake/forms/js/uixFormTemplate.js'></script>";
+        }
+
+        public override void SetJSFilePath()
+        {
+            // This name is the page's embedded script; it has to match the resource name.
+            AddJSFilePath("MOT.ViewModel.Forms.FormView.js");
+        }
+
+        public override string SetPageTitle()
+        {
+            return "UIX.FormView";
+        }
+
+        protected override void Build(MainPanel mainPanel)
+        {
+            // The template is bound to FormModel.Form by name, so renaming that property changes
+            // the binding path.
+            mainPanel.AddChild(UIXFormTemplate.Build(KOHelpers.NameOf<FormModel>(x => x.Form), new PValue("false"),new PValue("false")));
+            
+        }
+
+        protected override void BuildHeader()
+        {
+            // The header text stays bound to FormModel.Title, so it updates when the title
+            // changes.
+            UIXViewUtility.BuildKonomaHeader(KOBuilder.Text<FormModel>(x => x.Title), Html.Body);
+        }
+    }
+}

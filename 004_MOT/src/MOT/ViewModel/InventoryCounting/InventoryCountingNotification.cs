@@ -1,0 +1,7 @@
+namespace MOT.ViewModel.InventoryCounting
+{
+    /// <summary>
+    /// Barcode events raised during inventory counting.
+    /// </summary>
+    public delegate void InventoryCountingNotification(object source, BarcodeEvent e);
+}

@@ -1,0 +1,12 @@
+using MOT.MLogistics.QrFakeResource;
+using MOT.MLogistics.QrFakeResource.ResourceEntryExit;
+
+namespace MOT.ViewModel.MainMenu
+{
+    /// <summary>
+    /// Empty subclass: everything it has comes from MOT.Sql.BaseClass.
+    /// </summary>
+    public class QrFakeResourceDetail : MOT.Sql.BaseClass
+    {       
+    }
+}

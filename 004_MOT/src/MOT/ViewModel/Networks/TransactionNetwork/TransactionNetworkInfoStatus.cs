@@ -1,0 +1,67 @@
+using EvviRel.AppBase;
+using MOT.Communication.Datatypes.MWS;
+using MOT.Communication.Wrappers.MWS;
+using MOT.Helpers;
+using MOT.Helpers.Exceptions;
+using MOT.Model;
+using MOT.Model.Services;
+using MOT.Shared.Ext.Localization;
+using MOT.Shared.Utils;
+using MOT.Shared.Wrappers;
+using MOT.ViewModel.Helpers;
+using MOT.ViewModel.Monitor;
+using MOT.Communication.Datatypes.Transactionnetwork;
+using MOT.ViewModel.Screen;
+using MOT.ViewModel.Networks.Sys;
+using MOT.ViewModel.Networks;
+using EvviRel.AppBase.X;
+using MOT.ViewModel.Task;
+using MOT.Communication.Datatypes.Task;
+using MOT.Helpers.Barcode;
+
+namespace MOT.ViewModel.Networks.TransactionNetwork
+{
+    /// <summary>
+    /// Status entry for a transaction network that adds a Done flag and rebinds Name with change
+    /// notification.
+    /// </summary>
+    public class TransactionNetworkInfoStatus : MOT.Communication.Datatypes.Transactionnetwork.MSatusTransactionNetworkInfo
+    {
+        #region members
+        private bool _Done;
+        public bool Done
+        {
+            get
+            {
+                return this._Done;
+            }
+            set
+            {
+
+                SetProperty(ref _Done, value);
+            }
+        }
+
+        private string _Name;
+        /// <summary>
+        /// Hides the base Name with its own storage and notifications; code holding a base-typed
+        /// reference reads and writes the base property.
+        /// </summary>
+        public new string Name
+        {
+            get
+            {
+                return this._Name;
+            }
+            set
+            {
+
+                SetProperty(ref _Name, value);
+
+            }
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,11 @@
+namespace MOT.ViewModel.Report
+{
+    /// <summary>
+    /// Whether the report is being created or edited.
+    /// </summary>
+    public enum Mode
+    {
+        Create,
+        Edit
+    }
+}

@@ -1,0 +1,77 @@
+using System.Linq.Expressions;
+using EvviRel.AppBase;
+using EvviRel.AppBase.Gui;
+using EvviRel.AppBase.UIXView;
+using EvviRel.AppBase.UIXView.Elements;
+using EvviRel.AppBase.UIXView.Elements.Base;
+using EvviRel.AppBase.UIXView.Elements.Composed;
+using EvviRel.AppBase.UIXView.KOBinding;
+using EvviRel.AppBase.UIXView.KOBinding.KOItems;
+using EvviRel.AppBase.UIXView.Panels;
+using EvviRel.AppBase.UIXView.Panels.FlexPanel;
+using EvviRel.AppBase.UIXView.Renderers.standard;
+using EvviRel.AppBase.X;
+
+namespace MOT.ViewModel.Task
+{
+    /// <summary>
+    /// Searchable list page for picking a material to report as missing; its bindings target
+    /// MLTaskMaterialsAddMissingViewModel.
+    /// </summary>
+    public class MLTaskMaterialsAddMissingView : BasePage
+    {
+        public const string HtmlPage = "/task/logistics/TaskMaterialsAddMissing.html";
+
+        #region HTML
+        public override void SetJSFilePath()
+        {
+            // Script embedded under this resource name supplies the page's client-side logic.
+            AddJSFilePath("MOT.ViewModel.Task.MLTaskMaterialsAddMissingView.js");
+        }
+
+        public override string SetPageTitle()
+        {
+            return "MOT.ViewModel.Task.MLTaskMaterialsAddMissingView";
+        }
+        /// <summary>
+        /// The search box sits in the fixed header so it stays visible while the list scrolls; it
+        /// binds to SearchFilter.
+        /// </summary>
+        protected override void BuildMainPanelFixedHeader(ref VerticalPanel fixedHeader)
+        {
+            fixedHeader.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("TaskMaterialsAddMissing.Search", "Search"), TypographyStyle.headline6),
+                new InputField(KOBuilder.Input<MLTaskMaterialsAddMissingViewModel>(x => x.SearchFilter, KOBindmodeType.KO_BINDINGS))
+                {
+                    FloatingLabel = true,
+                    IconPosition = PositionEnum.Left,
+                    Icon = new Icon(IconType.search)
+                }
+            ));
+        }
+
+        protected override void Build(MainPanel mainPanel)
+        {
+            var customerPanel = mainPanel;
+            // One list row per entry of Materials, showing its key and description.
+            customerPanel.AddChild
+            (
+                new List(ListStyle.TwoLineListsWithMetaText, false)
+                        {
+                    KOBind = KOBuilder.Foreach<MLTaskMaterialsAddMissingViewModel>(x => x.Materials)
+                    , Hoverable = true
+                }.AddChild
+                (
+                    new ListItem(new VerticalPanel().AddChild(new TextField(KOHelpers.KoUnwrap<MOT.Storage.OM.MaterialMaster>(x => x.MaterialKey), TypographyStyle.headline6))
+                               .AddChild(new TextField(KOHelpers.KoUnwrap<MOT.Storage.OM.MaterialMaster>(x => x.Description), TypographyStyle.headline5)))
+                    .WithKOBinding(KOBuilder.MarkingClick(KOHelpers.Root("SelectMaterial")))
+                )
+            );
+
+        }
+        protected override void BuildHeader()
+        {
+            UIXViewUtility.BuildKonomaHeader(NlsStringUIX.Translate("TaskMaterialsAddMissing_Title", "Add Missing Material"),Html.Body);
+        }
+        #endregion
+    }
+}

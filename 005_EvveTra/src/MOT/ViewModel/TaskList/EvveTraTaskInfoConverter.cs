@@ -1,0 +1,24 @@
+using EvveTra.Communication.Datatypes.Task;
+using Task= MOT.Communication.Datatypes.Task;
+
+namespace MOT.ViewModel.TaskList
+{
+    public class EvveTraTaskInfoConverter: TaskInfoConverter
+    {
+        public override ITaskInfo Convert(Task.MTask task)
+        {
+            ITaskInfo res = base.Convert(task);
+            MWCTaskSe subTask = task as MWCTaskSe;
+            // The cast result is used without a null check, so this converter expects every task
+            // it gets to be an MWCTaskSe.
+            res.FieldMap.Add("LabourOnly", subTask.LabourOnly);
+            var execLoc = task.ExecutionLocation;
+            if(execLoc != null && execLoc.CustomerInformation != null)
+            {
+                res.FieldMap.Add("ExecLocCustInfoPhone2", execLoc.CustomerInformation.Phone2);
+            }
+            
+            return res;
+        }
+    }
+}

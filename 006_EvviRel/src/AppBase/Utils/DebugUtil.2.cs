@@ -1,0 +1,14 @@
+namespace AppBase.Utils
+{
+	public class DebugUtil
+	{
+		public static void TryRun()
+		{
+			JsUtil.LogMessage($"DebugUtil.TryRun, Start");
+
+#if DEBUG
+			JsUtil.LogMessage($"DebugUtil.TryRun, No js");
+#endif
+		}
+	}
+}

@@ -1,0 +1,66 @@
+using System;
+
+namespace EvviRel.AppBase.Db;
+
+public class BaseCompiledStatement : IDisposable
+{
+    private IMCompiledStatement a;
+    private global::EvviRel.AppBase.Db.EntityTableMetadata b;
+
+    public IMCompiledStatement NativeCs
+    {
+        get{ return this.a; }
+        set{ this.a = value; }
+    }
+
+    public global::EvviRel.AppBase.Db.EntityTableMetadata TableMetadata
+    {
+        get{ return this.b; }
+        set{ this.b = value; }
+    }
+
+    /// <summary>
+    /// The finalizer closes the native statement too, because Dispose(bool) ignores its flag.
+    /// </summary>
+    ~BaseCompiledStatement()
+    {
+        Dispose(false);
+    }
+
+    public void Execute()
+    {
+        // Execute requires NativeCs; Close and ClearBindings just do nothing when it is null.
+        if (NativeCs == null)
+            throw new InvalidOperationException("No compiled statement");
+
+        NativeCs.ExecuteNonQuery();
+    }
+
+    public void Close()
+    {
+        if (NativeCs != null)
+        {
+            NativeCs.Close();
+        }
+    }
+
+    public void ClearBindings()
+    {
+        if (NativeCs != null)
+        {
+            NativeCs.ClearBindings();
+        }
+    }
+
+    protected virtual void Dispose(bool disposing)
+    {
+        Close();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        // Already closed, so the finalizer need not run.
+        GC.SuppressFinalize(this);
+    }
+}

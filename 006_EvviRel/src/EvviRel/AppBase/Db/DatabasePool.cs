@@ -1,0 +1,363 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace EvviRel.AppBase.Db
+{
+  /// <summary>
+  /// Hands out connections to one database file, per thread or shared, and keeps every connection
+  /// attached to the same extra files.
+  /// </summary>
+  public class DatabasePool
+  {
+    private string databaseName;
+    private DatabasePoolStategy poolStrategy;
+    private static readonly int InitialPoolSize = 1;
+    private readonly List<IDatabase> pooledDatabases = new List<IDatabase>();
+    private readonly Dictionary<System.Threading.Thread, IDatabase> threadDatabases =
+      new Dictionary<System.Threading.Thread, IDatabase>();
+    private readonly object syncRoot = new object();
+    private IDatabase sharedDatabase;
+    private readonly List<System.Tuple<string, string>> attachments = 
+      new List<System.Tuple<string, string>>();
+
+    public DatabasePool(string dbname, DatabasePoolStategy strategy)
+    {
+      this.databaseName = dbname;
+
+      // Any other strategy leaves the pool empty and poolStrategy at its default, so GetOne falls
+      // back to the shared connection.
+      if (strategy == DatabasePoolStategy.ThreadSafe)
+      {
+        this.poolStrategy = strategy;
+        this.FillPool();
+        // Background loop that frees connections of dead threads every ten seconds; it runs for
+        // the life of the process.
+        Task cleaner = new Task(this.RemoveFinishedThreads);
+        cleaner.Start();
+      }
+    }
+
+    private void FillPool()
+    {
+      lock (syncRoot)
+      {
+        for (var j = 0; j < InitialPoolSize; ++j)
+        {
+          var db = MApplication.Instance.Platform.CreateDatabase(this.databaseName);
+          pooledDatabases.Add(db);
+        }
+
+        AttachAllToPool();
+      }
+    }
+
+    private void RemoveFinishedThreads()
+    {
+      while (System.Threading.Thread.CurrentThread.IsAlive)
+      {
+        lock (syncRoot)
+        {
+          System.Threading.Thread[] finishedThreads = threadDatabases.Keys.ToArray();
+          for (int i = 0; i < finishedThreads.Length; ++i)
+          {
+            var thread = finishedThreads[i];
+            if (!thread.IsAlive)
+            {
+              // Clearing AssignedThread lets GetThreadDatabase hand this connection to another
+              // thread.
+              threadDatabases[thread].AssignedThread = null;
+              threadDatabases.Remove(thread);
+            }
+          }
+        }
+        Task.Delay(10000).Wait();
+      }
+    }
+
+    public void Replace(string dbAlias, string dbFile)
+    {
+      lock (syncRoot)
+      {
+        // Detach first so Attach below does not skip the alias as already recorded.
+        Detach(dbAlias);
+
+        string newSchemaFile = MApplication.Instance.Platform.CreateDatabase(
+          dbAlias + "_NewSchema",
+          dbFile);
+
+        AttachOrCleanup(dbAlias, newSchemaFile);
+      }
+    }
+
+    public void AttachOrCleanup(
+      string dbalias, 
+      string dbpath)
+    {
+      // Only the last error seen is rethrown; earlier ones are only logged.
+      System.Exception ex = null;
+      try
+      {
+        Attach(dbalias, dbpath);
+      }
+      catch (System.Exception e)
+      {
+        Log.Logger.error(e);
+        ex = e;
+
+        try
+        {
+          Detach(dbalias);
+        }
+        catch (System.Exception e1)
+        {
+          Log.Logger.error(e1);
+          ex = e1;
+        }
+
+        try
+        {
+          MApplication.Instance.Platform.FileSystemService.RemoveFile(dbpath);
+        }
+        catch (System.Exception e1)
+        {
+          Log.Logger.error(e1);
+          ex = e1;
+        }
+
+        // Second attempt after detaching and removing the file; if it fails, that exception
+        // escapes instead of ex.
+        Attach(dbalias, dbpath);
+      }
+
+      if (ex != null)
+      {
+        throw ex;
+      }
+    }
+
+    private void AttachAllToPool()
+    {
+      foreach (var db in this.pooledDatabases)
+      {
+        this.ApplyAttachments(db);
+      }
+    }
+
+    private void ApplyAttachments(IDatabase database)
+    {
+      foreach (var attachment in this.attachments)
+      {
+        this.AttachTo(database, attachment.Item1, attachment.Item2);
+      }
+    }
+
+    public void Attach(string dbalias, string dbpath)
+    {
+      lock (syncRoot)
+      {
+        // An alias already recorded is ignored even when the path differs.
+        var existing = this.attachments.FirstOrDefault(y => y.Item1 == dbalias);
+        if (existing == null)
+        {
+          foreach (var database in this.pooledDatabases)
+          {
+            this.AttachTo(database, dbalias, dbpath);
+          }
+
+          if (sharedDatabase != null)
+          {
+            this.AttachTo(sharedDatabase, dbalias, dbpath);
+          }
+
+          // Recorded after attaching so connections created later get the same attachments.
+          this.attachments.Add(new System.Tuple<string, string>(dbalias, dbpath));
+        }
+      }
+    }
+
+    private void AttachTo(IDatabase database, string dbalias, string dbpath)
+    {
+      // Skips the ATTACH when the alias is already present, since attaching a used name fails.
+      using (IMCursor cursor = database.ExecuteQuery(
+        "SELECT 1 FROM pragma_database_list WHERE name = '" + EscapeLiteral(dbalias) + "';"))
+      {
+        if (cursor.Next())
+        {
+          return;
+        }
+      }
+
+      database.ExecSql("ATTACH DATABASE '" + EscapeLiteral(dbpath) + "' AS " + QuoteIdentifier(dbalias) + ";");
+    }
+
+    private static string EscapeLiteral(string value)
+    {
+      // Doubling quotes keeps a path like O'Brien inside one string literal: 'O''Brien'.
+      return value == null ? null : value.Replace("'", "''");
+    }
+
+    private static string QuoteIdentifier(string name)
+    {
+      // Quotes the alias as an identifier, doubling embedded double quotes.
+      return "\"" + (name ?? string.Empty).Replace("\"", "\"\"") + "\"";
+    }
+
+    public void Detach(string dbalias)
+    {
+      Log.Logger.info("Detach database " + dbalias);
+
+      lock (syncRoot)
+      {
+        // With nothing recorded, no DETACH is run on any connection.
+        if (this.attachments.Count > 0)
+        {
+          foreach (var database in this.pooledDatabases)
+          {
+            try
+            {
+              database.ExecSql("DETACH DATABASE " + QuoteIdentifier(dbalias) + ";");
+            }
+            catch (System.Exception e)
+            {
+              Log.Logger.error(e);
+            }
+          }
+
+          if (sharedDatabase != null)
+          {
+            try
+            {
+              sharedDatabase.ExecSql("DETACH DATABASE " + QuoteIdentifier(dbalias));
+            }
+            catch
+            {
+            }
+          }
+
+          // Removes every entry with this alias, so a later Attach runs again.
+          this.attachments.RemoveAll(x => x.Item1 == dbalias);
+        }
+      }
+    }
+
+    public void ClearPool(bool shutDown = false)
+    {
+      lock (syncRoot)
+      {
+        foreach (var db in pooledDatabases)
+        {
+          db.Close();
+        }
+        pooledDatabases.Clear();
+        // Thread assignments are dropped, but AssignedThread on the closed connections is not
+        // reset.
+        threadDatabases.Clear();
+
+        if (sharedDatabase != null)
+        {
+          sharedDatabase.Close();
+          sharedDatabase = null;
+        }
+
+        if (!shutDown)
+        {
+          // A refill starts again with InitialPoolSize connections and reapplies the recorded
+          // attachments.
+          this.FillPool();
+        }
+      }
+    }
+
+    public IDatabase GetOne()
+    {
+      IDatabase result = null;
+
+      switch (this.poolStrategy)
+      {
+        case DatabasePoolStategy.NonThreadSafe:
+          result = this.GetSharedDatabase();
+          break;
+        case DatabasePoolStategy.ThreadSafe:
+          result = this.GetThreadDatabase();
+          break;
+      }
+
+      // Reached when the strategy matched neither case.
+      if (result == null)
+      {
+        Log.Logger.info("Basically an unnecessary operation has been done by " +
+                        "(new instead of shared) creating a database connection.");
+        
+        result = this.GetSharedDatabase();
+      }
+
+      return result;
+    }
+
+    private IDatabase GetThreadDatabase()
+    {
+      IDatabase ret;
+
+      lock (syncRoot)
+      {
+        if (threadDatabases.TryGetValue(System.Threading.Thread.CurrentThread, out var assigned))
+        {
+          return assigned;
+        }
+
+        ret = null;
+
+        // Reuses a connection left by a thread that has ended before the cleaner got to it.
+        var invalidThread = threadDatabases.Keys.FirstOrDefault(x => !x.IsAlive);
+        if (invalidThread != null)
+        {
+          ret = threadDatabases[invalidThread];
+          threadDatabases.Remove(invalidThread);
+        }
+
+        if (ret == null)
+        {
+          ret = pooledDatabases.FirstOrDefault(d => d.AssignedThread == null);
+        }
+
+        if (ret == null)
+        {
+          // New connections join the pool and get the current attachments before use.
+          ret = MApplication.Instance.Platform.CreateDatabase(this.databaseName);
+
+          this.pooledDatabases.Add(ret);
+
+          this.ApplyAttachments(ret);
+        }
+
+        ret.AssignedThread = System.Threading.Thread.CurrentThread;
+
+        // Key is the calling thread, so each thread keeps one connection until it ends or the pool
+        // is cleared.
+        threadDatabases.Add(System.Threading.Thread.CurrentThread, ret);
+      }
+
+      return ret;
+    }
+
+    private IDatabase GetSharedDatabase()
+    {
+      lock (syncRoot)
+      {
+        if (sharedDatabase == null)
+        {
+          this.sharedDatabase = MApplication.Instance.Platform.CreateDatabase(this.databaseName);
+
+          foreach (var attachment in this.attachments)
+          {
+            this.AttachTo(sharedDatabase, attachment.Item1, attachment.Item2);
+          }
+        }
+      }
+
+      // Read outside the lock; a concurrent ClearPool can make this null.
+      return sharedDatabase;
+    }
+  }
+}

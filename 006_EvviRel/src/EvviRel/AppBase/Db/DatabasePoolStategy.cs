@@ -1,0 +1,11 @@
+namespace EvviRel.AppBase.Db
+{
+    public enum DatabasePoolStategy
+    {
+        /// <summary>
+        /// Shared is the first member and so the default strategy.
+        /// </summary>
+        Shared,
+        ThreadSafe
+    }
+}

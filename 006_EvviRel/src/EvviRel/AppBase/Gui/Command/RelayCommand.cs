@@ -1,0 +1,131 @@
+using System;
+using System.Windows.Input;
+using AppBase.Gui.Command;
+using EvviRel.AppBase.Log;
+using EvviRel.AppBase.Model;
+using EvviRel.AppBase.Utils;
+
+namespace EvviRel.AppBase.Gui.Command;
+
+/// <summary>
+///     RelayCommand binds a <see cref="HandlerDelegate" /> to a command.<br />
+///     When Execute(object obj) is called, the handler supplied in the constructor is invoked.<br />
+///     When CanExecute(object obj) is called, the <see cref="IsEnabled" /> property value is returned.
+/// </summary>
+public class RelayCommand : BindableBase, ILoCommand, ICommand
+{
+    /// <summary>
+    /// Backing fields: co is IsActive, cp is UserData, ch is IsVisible, ci is IsEnabled, cn is
+    /// Handler, ab is Uid. New commands start visible and enabled.
+    /// </summary>
+    private bool co;
+    private object cp;
+    private bool ch = true;
+    private bool ci = true;
+    private HandlerDelegate cn;
+    private string ab;
+
+    protected internal HandlerDelegate Handler
+    {
+        get { return cn; }
+        set { cn = value; }
+    }
+
+    /// <summary>
+    ///     RelayCommand binds handler to a 'Command' that raises the CanExecuteChanged event.
+    /// </summary>
+    /// <param name="handler"></param>
+    public RelayCommand(HandlerDelegate handler)
+    {
+        Handler = handler;
+        ci = true;
+    }
+
+    /// <summary>
+    /// Leaves Handler null, so Execute only logs and returns until a handler is assigned.
+    /// </summary>
+    public RelayCommand()
+    {
+    }
+
+    public string Uid
+    {
+        get { return ab; }
+        set { ab = value; }
+    }
+
+    public bool IsActive
+    {
+        get { return co; }
+        set { SetProperty(ref co, value); }
+    }
+
+    public bool IsVisible
+    {
+        get { return ch; }
+        set { SetProperty(ref ch, value); }
+    }
+
+    /// <summary>
+    ///     property indicates if the element, when displayed a button or a menu item etc.. is enabled for gui interaction.
+    /// </summary>
+    public bool IsEnabled
+    {
+        get { return ci; }
+        set
+        {
+            SetProperty(ref ci, value);
+            // Raised on every assignment, even an unchanged value, so bound controls re-query
+            // CanExecute.
+            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    ///     user data to pass to HandlerDelegate delegate function invocation when no parameter is given.
+    /// </summary>
+    public object UserData
+    {
+        get { return cp; }
+        set { cp = value; }
+    }
+
+    /// <summary>
+    ///     Returns whether the command can currently be executed.
+    /// </summary>
+    /// <param name="parameter"></param>
+    /// <returns></returns>
+    public bool CanExecute(object parameter)
+    {
+        return IsEnabled;
+    }
+
+    public event EventHandler CanExecuteChanged;
+
+    /// <summary>
+    ///     Implements the Execute method of the ICommand interface.
+    /// </summary>
+    public void Execute(object parameter)
+    {
+        // The handler check comes before the enabled check, so a missing handler is logged even
+        // while the command is disabled.
+        if (Handler != null && Handler.Method() != null && !Handler.Method().Name.IsNullOrEmpty())
+        {
+            Logger.info($"{nameof(RelayCommand)}::Handler method {Handler.Method().Name}.");
+        }
+        else
+        {
+            Logger.info($"{nameof(RelayCommand)}::Handler is not set.");
+            return;
+        }
+
+        if (!IsEnabled)
+            return;
+
+        Logger.info(
+            $"{nameof(RelayCommand)}::execute handler. Handler:{Handler?.Method()?.DeclaringType}::.{Handler?.Method()} parameter:{parameter ?? UserData}.");
+
+        // UserData is used only when parameter is null.
+        Handler(parameter ?? UserData);
+    }
+}

@@ -1,0 +1,4 @@
+namespace EvviRel.AppBase.Proxy
+{
+	public delegate void ConfirmBack();
+}

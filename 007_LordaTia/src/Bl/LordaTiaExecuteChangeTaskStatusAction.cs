@@ -1,0 +1,64 @@
+using MOT.Bl.TaskFSM;
+using System;
+using EvveTra.Communication.Datatypes.Task;
+using MOT.Communication.Datatypes.Task;
+using MOT.Communication.Rpc;
+using MOT.Communication.Datatypes.Request;
+using MOT.Communication.Datatypes;
+using EvviRel.AppBase;
+using MOT;
+using EvviRel.AppBase.X;
+using EvveTra.Helpers;
+using LordaTia.Types;
+using MOT.ViewModel.Report;
+using MOT.Model;
+using MOT.Communication.Datatypes.Sync;
+using MOT.Null;
+using MOT.ViewModel;
+using MOT.Communication.Datatypes.Report;
+
+namespace LordaTia.Bl
+{
+    class LordaTiaExecuteChangeTaskStatusAction : ExecuteChangeTaskStatusAction
+    {
+
+        protected override void Execute(MTask task, int destinationStatus, TaskFsmContext context, TaskFsmEvent evt)
+        {
+            
+            var currentStatus = context.Task.Status;
+
+            // Non-LordaTia tasks skip the whole status change, including the base logic.
+            if (!(task is MWCTaskSe wcTask)) return;
+            // The report count is added before the base change, which may alter the task's
+            // reports.
+            wcTask.ReportsCount += wcTask.Reports.Count;
+            base.Execute(task, destinationStatus, context, evt);
+
+            // After InService to AcceptingB, the PEX and Sirias reports are reset to empty so they
+            // must be filled in again.
+            if (currentStatus == (int)TaskStatus.InService && destinationStatus == (int)TaskStatus.AcceptingB)
+            {
+                var reports = MLApplication.MLInstance.ReportManager.FindAll(task.Id, null, null, null, currentStatus,
+                    destinationStatus, task.TaskAllocId);
+
+                foreach (MTaskReport mTaskReport in reports)
+                {
+                    switch (mTaskReport.Type)
+                    {
+                        case (int)ReportType.Switzerland_AcceptPEX:
+                        case (int)ReportType.SiriasReport:
+                        case (int)ReportType.Belgium_AcceptPEX:
+                        case (int)ReportType.Holland_AcceptPEX:
+                        case (int)ReportType.Germany_AcceptPEX:
+                        case (int)ReportType.Austria_AcceptPEX:
+                        case (int)ReportType.France_AcceptPEX:
+                            mTaskReport.Status = (int)ReportInstanceStatus.Nothing;
+                            MLApplication.MLInstance.ReportManager.Store(mTaskReport, 0, currentStatus, destinationStatus);
+                            break;
+
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using MOT.Bl.TaskFSM;
+using System.Threading.Tasks;
+using EvveTra.Communication.Datatypes.Task;
+using EvviRel.AppBase;
+using MOT;
+using MOT.Model;
+
+namespace LordaTia.Bl
+{
+    public class LordaTiaForceResyncAction : TaskFsmAction
+    {
+        /// <summary>
+        /// Forces task-list and in-progress sync; child tasks are skipped.
+        /// </summary>
+        public override void Execute(TaskFsmContext context)
+        {
+            Log.Logger.info("TaskFSM force sync.");
+
+            if (context.Task.IsChild)
+            {
+                return;
+            }
+
+            MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNowAsync(null,
+                MOT.Synchronization.SynchSetParameter.FromKeyAndParam("WC-SE-TASKLIST", MOT.Model.TaskSyncType.TasksOnly),
+                MOT.Synchronization.SynchSetParameter.FromKeyAndParam("WC-SE-TASKLIST", MOT.Model.TaskSyncType.TaskInProgress));
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using EvviRel.AppBase.Model;
+
+
+namespace LordaTia.ViewModel.OfferP2C.Utility {
+    /// <summary>
+    /// One manual extra-cost row of an exchange proposal; its total counts as Price times Quantity.
+    /// </summary>
+    public class ExchangeAdditionalCostEntry : BindableBase {
+        bool _checked = false;
+        public bool Checked {
+            get { return _checked; }
+            set { SetProperty<bool>(ref this._checked, value, "Checked"); }
+        }
+
+        string _description = null;
+        public string Description {
+            get { return _description; }
+            set { SetProperty<string>(ref this._description, value, "Description"); }
+        }
+
+        decimal _price = 0;
+        public decimal Price {
+            get { return _price; }
+            set { SetProperty<decimal>(ref this._price, value, "Price"); }
+        }
+
+        int _qunatity = 0;
+        public int Quantity {
+            get { return _qunatity; }
+            set { SetProperty<int>(ref this._qunatity, value, "Quantity"); }
+        }
+    }
+}

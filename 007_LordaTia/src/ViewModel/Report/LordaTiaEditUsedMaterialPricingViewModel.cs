@@ -1,0 +1,161 @@
+using MOT;
+using MOT.Helpers.Warehouse;
+using MOT.Model;
+using MOT.Storage.OM;
+using MOT.ViewModel.Material;
+using MOT.ViewModel.Report;
+using System;
+using u = EvviRel.AppBase.X;
+
+namespace LordaTia.ViewModel.Report
+{
+    using EvviRel.AppBase;
+    using EvviRel.AppBase.Gui;
+    using EvviRel.AppBase.Gui.Command;
+    using EvviRel.AppBase.X;
+    using MOT.Events.Ui;
+    using System.Globalization;
+    using EvveTra.Communication.Datatypes.Internal;
+    using EvveTra.Communication.Datatypes.Material;
+    using EvveTra.Communication.Datatypes.Report;
+    using EvveTra.Communication.Datatypes.Task;
+    using EvveTra.Communication.Datatypes.Vas;
+    using EvveTra.Helpers;
+
+    /// <summary>
+    /// Dialog for editing one material line's price, discount and quantity. OK reports back through
+    /// UpdatePriceCallBack.
+    /// </summary>
+    public class LordaTiaEditUsedMaterialPricingViewModel : u.XViewModel
+    {
+        public decimal MaterialPrice { get; set; }
+        public string MaterialKey { get; set; }
+        public string Description { get; set; }
+
+        private decimal _price;
+        public string Price
+        {
+            // Shown and parsed with the invariant culture, so the decimal point is always ".".
+            // Example: 12.345 shows as "12.35".
+            get => Math.Round(_price, 2).ToString("F", CultureInfo.InvariantCulture);
+            set
+            {
+                // Throws on text that is not an invariant-culture number.
+                decimal inPrice = decimal.Parse(value, CultureInfo.InvariantCulture);
+
+                // A dummy material with an editable quantity takes any price. It also writes the
+                // unit price straight onto the line and leaves the discount unchanged.
+                if (IsDummy && QuantityEditable)
+                {
+                    _sarMaterial.UnitNetPrice = inPrice;
+                    _price = inPrice;
+                    OnPropertyChanged(nameof(Price));
+
+                    return;
+                }
+
+                // A price above the list price is refused with a warning and keeps the previous
+                // value.
+                if (inPrice > MaterialPrice)
+                {
+                    var warningTitle = MApplication.Translate("Warning", "Warning");
+                    var cannotExceedMsg =
+                        MApplication.Translate("LordaTiaEditUsedMaterialPricing_PriceExceeded",
+                            "Price exceed the material cost");
+                    MLApplication.MLInstance.ShowMessage(warningTitle, cannotExceedMsg, MessageType.Warning);
+                    return;
+                }
+
+                _price = inPrice;
+                // Example: list price 80 and price 60 give a discount of 0.25. A list price of 0
+                // gives a discount of 0 and avoids dividing by zero.
+                _discount = MaterialPrice == 0 ? 0 : 1 - (_price / MaterialPrice);
+                OnPropertyChanged(nameof(Price));
+                OnPropertyChanged(nameof(Discount));
+            }
+        }
+
+        private decimal _discount;
+        public string Discount
+        {
+            get => Math.Round(_discount * 100, 2).ToString("F", CultureInfo.InvariantCulture);
+            set
+            {
+                // The discount is kept as a fraction. Example: "25" gives 0.25, and on a list
+                // price of 80 the price becomes 60. No upper limit is applied here, so values over
+                // 100 give a negative price.
+                _discount = decimal.Parse(value, CultureInfo.InvariantCulture) / 100;
+                _price = MaterialPrice * (1 - _discount);
+                OnPropertyChanged(nameof(Price));
+                OnPropertyChanged(nameof(Discount));
+            }
+        }
+
+        private int _quantity;
+
+        public int Quantity
+        {
+            get => _quantity;
+            set => SetProperty(ref _quantity, value, nameof(Quantity));
+        }
+
+        public bool QuantityEditable { get; set; }
+        public bool IsDummy { get; set; }
+
+        private readonly MMenuCommand OkCommand = new MMenuCommand(MApplication.GuiTranslate("OK", "OK"));
+        private readonly MMenuCommand CancelCommand = new MMenuCommand(MApplication.GuiTranslate("Cancel", "Cancel"));
+
+        public event UpdatePriceHandler UpdatePriceCallBack;
+
+        private LordaTiaSARViewModel.SARMaterial _sarMaterial;
+
+        public LordaTiaEditUsedMaterialPricingViewModel(LordaTiaSARViewModel.SARMaterial sarMaterial, bool quantityEditable)
+        {
+            IsDummy = EvveTraMaterialHelper.IsDummyMaterial(sarMaterial.MaterialKey);
+            MaterialPrice = sarMaterial.UnitNetPrice;
+            MaterialKey = sarMaterial.MaterialKey;
+            Description = sarMaterial.Description;
+            // The line stores its discount as a percentage, so 25 becomes 0.25 here.
+            _discount = sarMaterial.UnitDiscountPercentage / 100;
+            _price = MaterialPrice * (1 - _discount);
+            _quantity = sarMaterial.Quantity;
+            QuantityEditable = quantityEditable;
+            _sarMaterial = sarMaterial;
+            OkCommand.OnEvent.OnEventPre = OnOkPre;
+            CancelCommand.OnEvent.OnEventPre = OnCancel;
+        }
+
+        protected virtual void OnOnUpdatePriceCallBack()
+        {
+            // The discount goes back as a percentage, for example 0.25 becomes 25.
+            UpdatePriceCallBack?.Invoke(_sarMaterial, _discount * 100, _quantity);
+        }
+
+        private EventResult OnOkPre(MEvent ev)
+        {
+            // Only the description is copied straight onto the line. The price and quantity reach
+            // it through the callback handler.
+            _sarMaterial.Description = Description;
+            OnOnUpdatePriceCallBack();
+
+            XApplication.Instance.BackToPreviousScreen();
+            // Returning Canceled after navigating back appears to stop further handling of the
+            // event.
+            return EventResult.Canceled();
+        }
+
+        private EventResult OnCancel(MEvent ev)
+        {
+            XApplication.Instance.BackToPreviousScreen();
+            return EventResult.Canceled();
+        }
+
+        public override void AssignMenuCommands(XScreen xcs)
+        {
+            xcs.AddMenuElement(OkCommand);
+            xcs.AddMenuElement(CancelCommand);
+        }
+
+        public delegate void UpdatePriceHandler(LordaTiaSARViewModel.SARMaterial material, decimal discount, int quantity);
+    }
+}

@@ -1,0 +1,94 @@
+namespace EvviRel.PlatformAndroid.Gui.Drawables
+{
+    /// <summary>
+    /// Fixes the border colour and passes background and width through to the wrapped provider.
+    /// </summary>
+    internal class BorderColorOverlay : IBorderDrawableColorProvider, IColorDrawableProvider
+    {
+        private uint bg;
+        private IBorderDrawableColorProvider _orig;
+
+        public uint BorderColor
+        {
+            get => bg;
+            set
+            {
+                // Setting the border colour changes only this overlay, never the wrapped provider.
+                bg = value;
+            }
+        }
+
+        public BorderColorOverlay(IBorderDrawableColorProvider orig, uint bg)
+        {
+            this.BorderColor = bg;
+            this._orig = orig;
+        }
+
+        public uint BackgroundColor
+        {
+            get => _orig.BackgroundColor;
+            set
+            {
+                // Writes to the background go through to the shared provider and so affect every
+                // drawable using it.
+                _orig.BackgroundColor = value;
+            }
+        }
+
+        public int BorderWidth
+        {
+            get => _orig.BorderWidth;
+            set
+            {
+                _orig.BorderWidth = value;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Fixes the background colour and passes border colour and width through to the wrapped
+    /// provider.
+    /// </summary>
+    internal class BackgroundColorOverlay : IBorderDrawableColorProvider, IColorDrawableProvider
+    {
+        private uint r;
+        private IBorderDrawableColorProvider _orig;
+
+        public uint BackgroundColor
+        {
+            get => r;
+            set
+            {
+                // Only the overlay keeps this colour; the wrapped provider's background is left
+                // unchanged.
+                r = value;
+            }
+        }
+
+        public BackgroundColorOverlay(IBorderDrawableColorProvider orig, uint r)
+        {
+            this.BackgroundColor = r;
+            this._orig = orig;
+        }
+
+        public uint BorderColor
+        {
+            get => _orig.BorderColor;
+            set
+            {
+                // Writes to the border colour go through to the shared provider and so affect
+                // every drawable using it.
+                _orig.BorderColor = value;
+            }
+        }
+
+        public int BorderWidth
+        {
+            get => _orig.BorderWidth;
+            set
+            {
+                _orig.BorderWidth = value;
+            }
+        }
+    }
+}

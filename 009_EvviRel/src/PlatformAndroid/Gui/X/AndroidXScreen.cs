@@ -1,0 +1,17 @@
+using Android.Views;
+using EvviRel.AppBase.Proxy;
+using EvviRel.PlatformAndroid.Gui.Proxy;
+
+namespace EvviRel.PlatformAndroid.Gui.X
+{
+    public class AndroidXScreen : AScreenProxy, IXScreenProxy
+    {
+        /// <summary>
+        /// Both base strings are empty, and the view becomes the screen content.
+        /// </summary>
+        public AndroidXScreen(View view) : base("","")
+        {
+            Content = view;
+        }
+    }
+}
