@@ -661,7 +661,7 @@ namespace EvviRel.AppBase.Db
 
         private void DoDelete(Type t, long id)
         {
-            var strSql = "delete from " + DBUtils.EntityTableName(t) + " where _id=" + id;
+            var strSql = "delete from " + DBUtils.EntityTableName(t) + " where id=" + id;
 
             IDatabase db = DatabasePool.GetOne();
             try
@@ -740,7 +740,7 @@ namespace EvviRel.AppBase.Db
         {
             var metaTable = EntityTableMetadataCache.Get(t);
 
-            var strSql = "select * from " + metaTable.TableName + " where _id=" + id;
+            var strSql = "select * from " + metaTable.TableName + " where id=" + id;
 
             IDatabase db = DatabasePool.GetOne();
 
@@ -780,7 +780,7 @@ namespace EvviRel.AppBase.Db
         public bool Exists(Type t, long id)
         {
             var metaTable = EntityTableMetadataCache.Get(t);
-            var strSql = "select " + metaTable.TableName + "._id from " + metaTable.TableName + " where _id=" + id;
+            var strSql = "select " + metaTable.TableName + ".id from " + metaTable.TableName + " where id=" + id;
 
             IDatabase db = DatabasePool.GetOne();
             // open cursor
@@ -873,7 +873,7 @@ namespace EvviRel.AppBase.Db
         }
 
         /// <summary>
-        /// retrieve all entities of type T having the object ids specified, ordered by _id ascending (lowest to highest _id value)
+        /// retrieve all entities of type T having the object ids specified, ordered by id ascending (lowest to highest id value)
         /// </summary>
         public List<T> ExecuteQuery<T>(int[] ids, int? maxResultsetSize = LIMIT_DEFAULT, int? offset = OFFSET_DEFAULT)
             where T : new()
@@ -882,8 +882,8 @@ namespace EvviRel.AppBase.Db
 
             // An empty ids array produces "IN ()".
             var sql = "SELECT * FROM " + metaTable.TableName
-                + " WHERE _id IN (" + string.Join(",", ids) + ") "
-                + "ORDER BY _id ASC";
+                + " WHERE id IN (" + string.Join(",", ids) + ") "
+                + "ORDER BY id ASC";
 
             return ExecuteQueryImpl<T>(sql, maxResultsetSize, offset);
         }
@@ -1024,6 +1024,16 @@ namespace EvviRel.AppBase.Db
             {
                 return dc.Next();
             }
+        }
+
+        /// <summary>
+        /// Create the table of a storage class from its TableName, Column and Indexed attributes
+        /// (see EntityTableMetadata.CreateTableSql); the version rules are those of the overload below.
+        /// </summary>
+        public bool CreateTable(Type type, int version)
+        {
+            var metaTable = EntityTableMetadataCache.Get(type);
+            return CreateTable(metaTable.TableName, metaTable.CreateTableSql(), version);
         }
 
         /// <summary>

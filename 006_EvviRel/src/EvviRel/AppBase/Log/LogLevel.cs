@@ -11,6 +11,9 @@ namespace EvviRel.AppBase.Log
         * to turn on all logging. */
 		All = 0,
 
+		/** <code>TRACE</code> writes everything, like <code>ALL</code>; set while trace files are sent. */
+		TRACE = All,
+
 		/** The <code>INFO</code> level designates informational messages. */
 		Info = 10,
 
