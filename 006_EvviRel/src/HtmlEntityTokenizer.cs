@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using AppBase.Named;
 
 /// <summary>
 /// Splits input into runs of plain text and "&amp;...;" entities; an '&amp;' with no closing ';'

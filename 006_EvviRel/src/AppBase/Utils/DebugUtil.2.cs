@@ -1,6 +1,6 @@
 namespace AppBase.Utils
 {
-	public class DebugUtil
+	public partial class DebugUtil
 	{
 		public static void TryRun()
 		{

@@ -10,7 +10,7 @@ namespace AppBase.Utils;
 /// Debug actions started from developer menus; each one works on the current navigation state of
 /// MApplication.Instance.
 /// </summary>
-public class DebugUtil
+public partial class DebugUtil
 {
     public static void ToggleNLSKey()
     {

@@ -1,7 +1,6 @@
 using LightInject;
 using Newtonsoft.Json;
 using System;
-using System.Runtime.InteropServices.JavaScript;
 using System.Dynamic;
 using System.Runtime;
 using System.Net.Http;

@@ -1,4 +1,3 @@
-using EvviRel.AppBase.Json;
 
 namespace EvviRel.AppBase.Communication
 {

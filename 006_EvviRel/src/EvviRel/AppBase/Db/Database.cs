@@ -11,15 +11,10 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using EvviRel.AppBase.HtmlBinding;
-using EvviRel.AppBase.Monads;
 using EvviRel.Utils;
 using AppBase.Utils;
-using EvviRel.AppBase.JSBindings;
-using EvviRel.AppBase.Constraints;
-using EvviRel.AppBase.Classes;
 using EvviRel.AppBase.Communication;
 using EvviRel.AppBase.Log;
-using EvviRel.IOS.FileIO;
 
 namespace EvviRel.AppBase.Db
 {

@@ -1,5 +1,5 @@
+using System;
 using EvviRel.AppBase.Serialization;
-using EvviRel.AppBase.UIXView.ViewModel;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;
 using System.Collections;

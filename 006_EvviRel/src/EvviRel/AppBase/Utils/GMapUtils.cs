@@ -1,4 +1,3 @@
-using EvviRel.AppBase.Utils.Mobile;
 
 namespace EvviRel.AppBase.Utils
 {

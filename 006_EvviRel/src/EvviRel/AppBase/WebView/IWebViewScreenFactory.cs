@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Runtime.InteropServices.JavaScript;
 using EvviRel.AppBase.X;
 
 namespace EvviRel.AppBase.WebView;

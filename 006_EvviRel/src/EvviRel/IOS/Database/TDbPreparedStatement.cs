@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using Foundation;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Log;
 using Microsoft.Data.Sqlite;
-using UIKit;
 
 namespace EvviRel.IOS.Database
 {
