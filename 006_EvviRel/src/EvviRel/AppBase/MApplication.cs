@@ -187,6 +187,12 @@ public abstract class MApplication : IDisposable {
         if (MApplication.Instance.Nls == null) { Log.Logger.warn("no Nls during Translate(" + key); return backup; }
         return MApplication.Instance.Nls.TranslateToLanguage(key, backup, language);
     }
+    /// <summary>
+    /// Translates a key that is its own backup text (e.g. TextID.OK).
+    /// </summary>
+    public static string Translate(string key) {
+        return Translate(key, key);
+    }
     public static string Translate(
         string key,
         string backup,

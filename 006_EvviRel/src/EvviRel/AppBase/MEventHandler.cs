@@ -65,6 +65,21 @@ namespace EvviRel.AppBase
 
         }
 
+        public MEventHandler(EventDelegateBack background)
+            : this(null, background, null)
+        {
+        }
+
+        public MEventHandler(EventDelegatePre pre, EventDelegateBack background)
+            : this(pre, background, null)
+        {
+        }
+
+        public MEventHandler(EventDelegateBack background, EventDelegatePost post)
+            : this(null, background, post)
+        {
+        }
+
         /// <summary>
         /// True only when none of the three steps is set.
         /// </summary>

@@ -6,6 +6,12 @@ namespace EvviRel.AppBase.Db
         /// Shared is the first member and so the default strategy.
         /// </summary>
         Shared,
-        ThreadSafe
+        ThreadSafe,
+
+        /// <summary>
+        /// Other names of Shared: one connection for every thread.
+        /// </summary>
+        NonThreadSafe = Shared,
+        Single = Shared
     }
 }

@@ -124,6 +124,6 @@ public static class PluginUtility
   {
     if (name.Length < 1)
       return string.Empty;
-    return $"{char.ToLower(name[0])}{(name.Length == 1 ? string.Empty : name[1..])}";
+    return $"{char.ToLower(name[0])}{(name.Length == 1 ? string.Empty : name.Substring(1))}";
   }
 }

@@ -10,6 +10,10 @@ namespace EvviRel.AppBase.Serialization
 	    /// Db is the first member and so the default destination.
 	    /// </summary>
 	    Db,
-	    Comm
+	    Comm,
+	    /// <summary>
+	    /// Written for a REST call or a local copy: no property is left out as transient.
+	    /// </summary>
+	    REST
     }
 }

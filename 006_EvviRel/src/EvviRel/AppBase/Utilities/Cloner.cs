@@ -3,6 +3,7 @@ using EvviRel.AppBase.Serialization;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 
 namespace EvviRel.AppBase.Utilities;

@@ -112,7 +112,7 @@ namespace EvviRel.AppBase.WeakEvents
             }
         }
 
-        public void Raise(object sender, EventArgs e, bool onlyInUi)
+        public void Raise(object sender, EventArgs e, bool onlyInUi = false)
         {
             // The count is read without the lock; this is only a fast exit for an empty list.
             if (_delegates.Count == 0)

@@ -14,6 +14,11 @@ namespace EvviRel.IOS.Database
 		LOSqliteConnection conn;
         int numTransactions = 0;
 
+        static LOSqliteDB()
+        {
+            SqlCipherProvider.Init();
+        }
+
         public LOSqliteDB(string identifier)
         {
             // "data/main.db" becomes "data/main.sqlite".
@@ -21,7 +26,7 @@ namespace EvviRel.IOS.Database
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 
             var encConnectionString = new SqliteConnectionStringBuilder {
-                DataSource = "file:" + path + "?mode=rw&_cryptoAPI=1",
+                DataSource = "file:" + path + "?mode=rwc&_cryptoAPI=1",
                 Password = "deadbeef",
                 Pooling = false //需要手工管理dispose
             }.ToString();

@@ -7,6 +7,10 @@ namespace EvviRel.AppBase.Utils.GPS
 		/// </summary>
 		PositionUpdated,
 		PositionNotRequired,
-		PositionNotUpdated
+		PositionNotUpdated,
+		/// <summary>
+		/// The user chose not to go on without a position.
+		/// </summary>
+		UserCanceled
 	}
 }
