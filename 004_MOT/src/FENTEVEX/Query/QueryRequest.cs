@@ -1,16 +1,16 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Log;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.Query.Types;
+using MOT.Communication;
+using MOT.Communication.Datatypes;
+using MOT.Query.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 
-namespace FENTEVEX.Query
+namespace MOT.Query
 {
 	/// <summary>
 	/// Builds one named query request, serializes it to XML with the current user's credentials,

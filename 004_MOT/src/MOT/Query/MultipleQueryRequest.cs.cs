@@ -1,7 +1,7 @@
 using System;
 using ch.evvirel.mlogistics.core;
 using System.Collections.Generic;
-using MOT.Extensions;
+using FENTEVEX.Extensions;
 using System.Xml.Linq;
 using System.Threading;
 using EvviRel.AppBase;
@@ -9,8 +9,6 @@ using MOT.Sql;
 using EvviRel.AppBase.Communication;
 using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.Crypto;
-using EvviRel.AppBase.Application;
 
 namespace MOT.Query
 {
@@ -374,12 +372,12 @@ namespace MOT.Query
             var result = new QueryResult(request, RootXElement);
             results.Add(nameElement.Value, result);
 
-            if ((result.ErrorCode & QueryErrorCode.ApplicationError) != 0)
+            if ((result.ErrorCode & QueryResult.ERROR_APPLICATION) != 0)
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Application Error", "Application Error"), result.ErrorMessage, MessageType.Error);
                 request.notifyError(result);
             }
-            else if ((result.ErrorCode & QueryErrorCode.Timeout) != 0)
+            else if ((result.ErrorCode & QueryResult.ERROR_TIMEOUT) != 0)
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Timeout Error", "Timeout Error"),
            MApplication.Translate("SetFilter", "Request timed out! \nPlease retry setting some filters."), MessageType.Error);

@@ -1,7 +1,6 @@
 using System;
 using ch.evvirel.mlogistics.core;
 using System.Collections.Generic;
-using MOT.Extensions;
 using EvviRel.AppBase;
 using MOT.Sql;
 using EvviRel.AppBase.Communication;

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Threading;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
-using FENTEVEX.Query;
+using MOT.Query;
 
-namespace FENTEVEX.Sql.gantt
+namespace MOT.Sql.gantt
 {
 	/// <summary>
 	/// One division row of the Gantt view with its resources.
@@ -89,7 +89,7 @@ namespace FENTEVEX.Sql.gantt
 	}
 }
 
-namespace FENTEVEX.Sql.gantt
+namespace MOT.Sql.gantt
 {
     /// <summary>
     /// QrGanttDivision SQL-Query.

@@ -1,15 +1,14 @@
-namespace FENTEVEX.Sql.logistics
+namespace MOT.Sql.logistics
 {
 	#region using
 	
 	using System;
 	using System.Collections.Generic;
 	using System.Linq.Expressions;
-	using FENTEVEX.Query;
+	using MOT.Query;
 	using System.Threading;
 
 	using EvviRel.AppBase;
-	using EvviRel.Base;
 	using ch.evvirel.mlogistics.core;
 	#endregion
 

@@ -1,4 +1,4 @@
-namespace FENTEVEX.Sql.logistics
+namespace MOT.Sql.logistics
 {
 	#region using
 	
@@ -6,11 +6,10 @@ namespace FENTEVEX.Sql.logistics
 	using System.Collections.Generic;
 	using System.Linq.Expressions;
 	using System.ComponentModel;
-	using FENTEVEX.Query;
+	using MOT.Query;
 	using System.Threading;
 
 	using EvviRel.AppBase;
-	using EvviRel.Base;
 	using ch.evvirel.mlogistics.core;
 	#endregion
 

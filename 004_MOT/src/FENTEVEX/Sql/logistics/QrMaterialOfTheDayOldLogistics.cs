@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using EvviRel.AppBase;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 
-namespace FENTEVEX.Sql.logistics
+namespace MOT.Sql.logistics
 {
-	// Query-based class: FENTEVEX.Sql.logistics.QrMaterialOfTheDayOldLogistics
+	// Query-based class: MOT.Sql.logistics.QrMaterialOfTheDayOldLogistics
 	public class QrMaterialOfTheDayOldLogistics : BaseClass
 	{
 		/// <summary>

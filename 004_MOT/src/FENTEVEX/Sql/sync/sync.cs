@@ -1,6 +1,6 @@
-namespace FENTEVEX.Sql.sync {
+namespace MOT.Sql.sync {
 	/**
-	 * Class for FENTEVEX.Sql.sync.QrUser
+	 * Class for MOT.Sql.sync.QrUser
 	 * @group Sql Query Data Models 
 	 * 
 	 */
@@ -18,7 +18,7 @@ namespace FENTEVEX.Sql.sync {
         /// </summary>
         public virtual bool ClearCacheRequest {
             get {
-                return FENTEVEX.Query.Deserializer.Boolean(GetField("ClearCacheRequest")); 
+                return MOT.Query.Deserializer.Boolean(GetField("ClearCacheRequest")); 
             }
             set {
                 SetField("ClearCacheRequest", value); 
@@ -30,23 +30,23 @@ namespace FENTEVEX.Sql.sync {
         /// </summary>
         public virtual int master_id {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("master_id")); 
+                return MOT.Query.Deserializer.Int(GetField("master_id")); 
             }
             set {
                 SetField("master_id", value); 
             }
         }
         /**
-         * execute a query for zero, one or multiple FENTEVEX.Sql.sync.QrUser records. When a callback on the handler object is provided this calls asynchronously. 
-         * @param FENTEVEX.Query.QueryExecutionCompletedEventHandler Query handler object. Specify either this or FENTEVEX.Query.QueryRequest.execute() / FENTEVEX.Query.QueryRequest.executeSync()
+         * execute a query for zero, one or multiple MOT.Sql.sync.QrUser records. When a callback on the handler object is provided this calls asynchronously. 
+         * @param MOT.Query.QueryExecutionCompletedEventHandler Query handler object. Specify either this or MOT.Query.QueryRequest.execute() / MOT.Query.QueryRequest.executeSync()
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          */
-        public static void Execute(FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null,System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, bool retrieveCount = false) {
+        public static void Execute(MOT.Query.QueryExecutionCompletedEventHandler handler = null,System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, bool retrieveCount = false) {
             // MaxRecord is not set here, so the request keeps the limit QueryRequest starts with
             // instead of NumRecordFetch. A null handler leaves onResult without a subscriber.
-            var qr = new FENTEVEX.Query.QueryRequest {
+            var qr = new MOT.Query.QueryRequest {
                 QueryID = Queryname, 
                 SqlVersion = QuerySqlVersion, 
                 RetrieveCount = retrieveCount
@@ -67,16 +67,16 @@ namespace FENTEVEX.Sql.sync {
         }
 
         /**
-         * Gets a single FENTEVEX.Sql.sync.QrUser record in synchronous mode. When no object is found, null is returned. 
+         * Gets a single MOT.Sql.sync.QrUser record in synchronous mode. When no object is found, null is returned. 
          * If multiple data objects are found, only the first one is returned and a warning is logged. 
          * This therefore assumes, that your query only retrieves one distinct record.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param retrieveCount Set to true to retrieve RowCount when true. 
         */
         public static T GetSingleSynchronous<T>(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, bool retrieveCount = false) where T: BaseClass, new () {
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -95,15 +95,15 @@ namespace FENTEVEX.Sql.sync {
             return ParseSingleResult<T>(qr.executeSync());
         }
         /**
-         * Gets mulitple FENTEVEX.Sql.sync.QrUser records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<FENTEVEX.Sql.sync.QrUser>.
+         * Gets mulitple MOT.Sql.sync.QrUser records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<MOT.Sql.sync.QrUser>.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) where T: BaseClass, new () {
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -121,16 +121,16 @@ namespace FENTEVEX.Sql.sync {
         }
 
         /**
-         * Gets mulitple FENTEVEX.Sql.sync.QrUser records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<FENTEVEX.Sql.sync.QrUser>.
+         * Gets mulitple MOT.Sql.sync.QrUser records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<MOT.Sql.sync.QrUser>.
          * @param ct Cancellation Token to stop query. must be provided from outside.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) where T: BaseClass, new () {
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -149,12 +149,12 @@ namespace FENTEVEX.Sql.sync {
 
 
         /**
-         * Gets mulitple FENTEVEX.Sql.sync.QrUser records in asynchrounous mode into an ch.evvirel.mlogistics.core.QueryObservableCollection<T>. 
-         * You can specify any application defined DataModel that inherits from FENTEVEX.Sql.sync.QrUser in the QueryObservableCollection.
-         * @param result ch.evvirel.mlogistics.core.QueryObservableCollection<FENTEVEX.Sql.sync.QrUser> as result
+         * Gets mulitple MOT.Sql.sync.QrUser records in asynchrounous mode into an ch.evvirel.mlogistics.core.QueryObservableCollection<T>. 
+         * You can specify any application defined DataModel that inherits from MOT.Sql.sync.QrUser in the QueryObservableCollection.
+         * @param result ch.evvirel.mlogistics.core.QueryObservableCollection<MOT.Sql.sync.QrUser> as result
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
@@ -165,7 +165,7 @@ namespace FENTEVEX.Sql.sync {
             if (result == null) {
                 throw new System.Exception(EvviRel.AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to.")); 
             }
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -200,12 +200,12 @@ namespace FENTEVEX.Sql.sync {
          * qr.execute() or qr.executeSync() manually. This function is used to avoid application side knowledge of the QueryID.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
-        public static FENTEVEX.Query.QueryRequest GetQueryRequest(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) {
-            var qr = new FENTEVEX.Query.QueryRequest();
+        public static MOT.Query.QueryRequest GetQueryRequest(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) {
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -225,7 +225,7 @@ namespace FENTEVEX.Sql.sync {
     }
 
 	/**
-	 * Class for FENTEVEX.Sql.sync.QrUserForcePasswordChange
+	 * Class for MOT.Sql.sync.QrUserForcePasswordChange
 	 * @group Sql Query Data Models 
 	 * 
 	 */
@@ -242,23 +242,23 @@ namespace FENTEVEX.Sql.sync {
         /// </summary>
         public virtual int ForcePasswordChange {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("ForcePasswordChange")); 
+                return MOT.Query.Deserializer.Int(GetField("ForcePasswordChange")); 
             }
             set {
                 SetField("ForcePasswordChange", value); 
             }
         }
         /**
-         * execute a query for zero, one or multiple FENTEVEX.Sql.sync.QrUserForcePasswordChange records. When a callback on the handler object is provided this calls asynchronously. 
-         * @param FENTEVEX.Query.QueryExecutionCompletedEventHandler Query handler object. Specify either this or FENTEVEX.Query.QueryRequest.execute() / FENTEVEX.Query.QueryRequest.executeSync()
+         * execute a query for zero, one or multiple MOT.Sql.sync.QrUserForcePasswordChange records. When a callback on the handler object is provided this calls asynchronously. 
+         * @param MOT.Query.QueryExecutionCompletedEventHandler Query handler object. Specify either this or MOT.Query.QueryRequest.execute() / MOT.Query.QueryRequest.executeSync()
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          */
-        public static void Execute(FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null,System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, bool retrieveCount = false) {
+        public static void Execute(MOT.Query.QueryExecutionCompletedEventHandler handler = null,System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, bool retrieveCount = false) {
             // MaxRecord is not set here, so the request keeps the limit QueryRequest starts with
             // instead of NumRecordFetch. A null handler leaves onResult without a subscriber.
-            var qr = new FENTEVEX.Query.QueryRequest {
+            var qr = new MOT.Query.QueryRequest {
                 QueryID = Queryname, 
                 SqlVersion = QuerySqlVersion, 
                 RetrieveCount = retrieveCount
@@ -277,16 +277,16 @@ namespace FENTEVEX.Sql.sync {
         }
 
         /**
-         * Gets a single FENTEVEX.Sql.sync.QrUserForcePasswordChange record in synchronous mode. When no object is found, null is returned. 
+         * Gets a single MOT.Sql.sync.QrUserForcePasswordChange record in synchronous mode. When no object is found, null is returned. 
          * If multiple data objects are found, only the first one is returned and a warning is logged. 
          * This therefore assumes, that your query only retrieves one distinct record.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param retrieveCount Set to true to retrieve RowCount when true. 
         */
         public static T GetSingleSynchronous<T>(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, bool retrieveCount = false) where T: BaseClass, new () {
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -305,15 +305,15 @@ namespace FENTEVEX.Sql.sync {
             return ParseSingleResult<T>(qr.executeSync());
         }
         /**
-         * Gets mulitple FENTEVEX.Sql.sync.QrUserForcePasswordChange records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<FENTEVEX.Sql.sync.QrUserForcePasswordChange>.
+         * Gets mulitple MOT.Sql.sync.QrUserForcePasswordChange records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<MOT.Sql.sync.QrUserForcePasswordChange>.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) where T: BaseClass, new () {
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -331,16 +331,16 @@ namespace FENTEVEX.Sql.sync {
         }
 
         /**
-         * Gets mulitple FENTEVEX.Sql.sync.QrUserForcePasswordChange records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<FENTEVEX.Sql.sync.QrUserForcePasswordChange>.
+         * Gets mulitple MOT.Sql.sync.QrUserForcePasswordChange records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<MOT.Sql.sync.QrUserForcePasswordChange>.
          * @param ct Cancellation Token to stop query. must be provided from outside.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) where T: BaseClass, new () {
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -359,12 +359,12 @@ namespace FENTEVEX.Sql.sync {
 
 
         /**
-         * Gets mulitple FENTEVEX.Sql.sync.QrUserForcePasswordChange records in asynchrounous mode into an ch.evvirel.mlogistics.core.QueryObservableCollection<T>. 
-         * You can specify any application defined DataModel that inherits from FENTEVEX.Sql.sync.QrUserForcePasswordChange in the QueryObservableCollection.
-         * @param result ch.evvirel.mlogistics.core.QueryObservableCollection<FENTEVEX.Sql.sync.QrUserForcePasswordChange> as result
+         * Gets mulitple MOT.Sql.sync.QrUserForcePasswordChange records in asynchrounous mode into an ch.evvirel.mlogistics.core.QueryObservableCollection<T>. 
+         * You can specify any application defined DataModel that inherits from MOT.Sql.sync.QrUserForcePasswordChange in the QueryObservableCollection.
+         * @param result ch.evvirel.mlogistics.core.QueryObservableCollection<MOT.Sql.sync.QrUserForcePasswordChange> as result
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
@@ -374,7 +374,7 @@ namespace FENTEVEX.Sql.sync {
             if (result == null) {
                 throw new System.Exception(EvviRel.AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to.")); 
             }
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -406,12 +406,12 @@ namespace FENTEVEX.Sql.sync {
          * qr.execute() or qr.executeSync() manually. This function is used to avoid application side knowledge of the QueryID.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
-        public static FENTEVEX.Query.QueryRequest GetQueryRequest(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) {
-            var qr = new FENTEVEX.Query.QueryRequest();
+        public static MOT.Query.QueryRequest GetQueryRequest(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) {
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -430,11 +430,11 @@ namespace FENTEVEX.Sql.sync {
     }
 
 	/**
-	 * Class for FENTEVEX.Sql.sync.QrVanstockCacheSync
+	 * Class for MOT.Sql.sync.QrVanstockCacheSync
 	 * @group Sql Query Data Models 
 	 * 
 	 */
-    public class QrVanstockCacheSync : BaseClass, FENTEVEX.Sql.warehousing.IVanstockCache, FENTEVEX.Sql.warehousing.IStorageLocation {
+    public class QrVanstockCacheSync : BaseClass, MOT.Sql.warehousing.IVanstockCache, MOT.Sql.warehousing.IStorageLocation {
         /// <summary>
         /// The query ID must match the query name known to the query layer. Every request built
         /// below carries it together with QuerySqlVersion.
@@ -449,7 +449,7 @@ namespace FENTEVEX.Sql.sync {
         private const int QuerySqlVersion = 5; 
         public virtual bool Active {
             get {
-                return FENTEVEX.Query.Deserializer.Boolean(GetField("Active")); 
+                return MOT.Query.Deserializer.Boolean(GetField("Active")); 
             }
             set {
                 SetField("Active", value); 
@@ -457,7 +457,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual string AddInfo1 {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("AddInfo1")); 
+                return MOT.Query.Deserializer.String(GetField("AddInfo1")); 
             }
             set {
                 SetField("AddInfo1", value); 
@@ -465,7 +465,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual string Address {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("Address")); 
+                return MOT.Query.Deserializer.String(GetField("Address")); 
             }
             set {
                 SetField("Address", value); 
@@ -477,7 +477,7 @@ namespace FENTEVEX.Sql.sync {
         /// </summary>
         public virtual int? AttachedResourceId {
             get {
-                return FENTEVEX.Query.Deserializer.NullableInt(GetField("AttachedResourceId")); 
+                return MOT.Query.Deserializer.NullableInt(GetField("AttachedResourceId")); 
             }
             set {
                 SetField("AttachedResourceId", value); 
@@ -485,7 +485,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual string AttachedResourceName {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("AttachedResourceName")); 
+                return MOT.Query.Deserializer.String(GetField("AttachedResourceName")); 
             }
             set {
                 SetField("AttachedResourceName", value); 
@@ -497,7 +497,7 @@ namespace FENTEVEX.Sql.sync {
         /// </summary>
         public virtual int BoId {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("BoId")); 
+                return MOT.Query.Deserializer.Int(GetField("BoId")); 
             }
             set {
                 SetField("BoId", value); 
@@ -508,7 +508,7 @@ namespace FENTEVEX.Sql.sync {
         /// </summary>
         public virtual int BoLogisticsProvider {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("BoLogisticsProvider")); 
+                return MOT.Query.Deserializer.Int(GetField("BoLogisticsProvider")); 
             }
             set {
                 SetField("BoLogisticsProvider", value); 
@@ -516,7 +516,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual int DeliveryTimeAvailable {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("DeliveryTimeAvailable")); 
+                return MOT.Query.Deserializer.Int(GetField("DeliveryTimeAvailable")); 
             }
             set {
                 SetField("DeliveryTimeAvailable", value); 
@@ -524,7 +524,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual string Description {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("Description")); 
+                return MOT.Query.Deserializer.String(GetField("Description")); 
             }
             set {
                 SetField("Description", value); 
@@ -535,7 +535,7 @@ namespace FENTEVEX.Sql.sync {
         /// </summary>
         public virtual string ExternalId {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("ExternalId")); 
+                return MOT.Query.Deserializer.String(GetField("ExternalId")); 
             }
             set {
                 SetField("ExternalId", value); 
@@ -543,7 +543,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual int Id {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("Id")); 
+                return MOT.Query.Deserializer.Int(GetField("Id")); 
             }
             set {
                 SetField("Id", value); 
@@ -555,7 +555,7 @@ namespace FENTEVEX.Sql.sync {
         /// </summary>
         public virtual int LastDetectedKm {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("LastDetectedKm")); 
+                return MOT.Query.Deserializer.Int(GetField("LastDetectedKm")); 
             }
             set {
                 SetField("LastDetectedKm", value); 
@@ -563,7 +563,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual string LicensePlateNr {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("LicensePlateNr")); 
+                return MOT.Query.Deserializer.String(GetField("LicensePlateNr")); 
             }
             set {
                 SetField("LicensePlateNr", value); 
@@ -571,7 +571,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual int LogisticsProvider {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("LogisticsProvider")); 
+                return MOT.Query.Deserializer.Int(GetField("LogisticsProvider")); 
             }
             set {
                 SetField("LogisticsProvider", value); 
@@ -579,7 +579,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual bool Managed {
             get {
-                return FENTEVEX.Query.Deserializer.Boolean(GetField("Managed")); 
+                return MOT.Query.Deserializer.Boolean(GetField("Managed")); 
             }
             set {
                 SetField("Managed", value); 
@@ -587,7 +587,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual int master_id {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("master_id")); 
+                return MOT.Query.Deserializer.Int(GetField("master_id")); 
             }
             set {
                 SetField("master_id", value); 
@@ -595,7 +595,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual string Name1 {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("Name1")); 
+                return MOT.Query.Deserializer.String(GetField("Name1")); 
             }
             set {
                 SetField("Name1", value); 
@@ -603,7 +603,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual string Name2 {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("Name2")); 
+                return MOT.Query.Deserializer.String(GetField("Name2")); 
             }
             set {
                 SetField("Name2", value); 
@@ -611,7 +611,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual string Name3 {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("Name3")); 
+                return MOT.Query.Deserializer.String(GetField("Name3")); 
             }
             set {
                 SetField("Name3", value); 
@@ -619,7 +619,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual string PvbNumber {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("PvbNumber")); 
+                return MOT.Query.Deserializer.String(GetField("PvbNumber")); 
             }
             set {
                 SetField("PvbNumber", value); 
@@ -627,7 +627,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual int SlDirection {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("SlDirection")); 
+                return MOT.Query.Deserializer.Int(GetField("SlDirection")); 
             }
             set {
                 SetField("SlDirection", value); 
@@ -635,7 +635,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual int StockRestriction {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("StockRestriction")); 
+                return MOT.Query.Deserializer.Int(GetField("StockRestriction")); 
             }
             set {
                 SetField("StockRestriction", value); 
@@ -658,7 +658,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual string Type {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("Type")); 
+                return MOT.Query.Deserializer.String(GetField("Type")); 
             }
             set {
                 SetField("Type", value); 
@@ -666,7 +666,7 @@ namespace FENTEVEX.Sql.sync {
         }
         public virtual int VehicleCategory {
             get {
-                return FENTEVEX.Query.Deserializer.Int(GetField("VehicleCategory")); 
+                return MOT.Query.Deserializer.Int(GetField("VehicleCategory")); 
             }
             set {
                 SetField("VehicleCategory", value); 
@@ -678,23 +678,23 @@ namespace FENTEVEX.Sql.sync {
         /// </summary>
         public virtual string BOEXTERNALID {
             get {
-                return FENTEVEX.Query.Deserializer.String(GetField("BOEXTERNALID")); 
+                return MOT.Query.Deserializer.String(GetField("BOEXTERNALID")); 
             }
             set {
                 SetField("BOEXTERNALID", value); 
             }
         }
         /**
-         * execute a query for zero, one or multiple FENTEVEX.Sql.sync.QrVanstockCacheSync records. When a callback on the handler object is provided this calls asynchronously. 
-         * @param FENTEVEX.Query.QueryExecutionCompletedEventHandler Query handler object. Specify either this or FENTEVEX.Query.QueryRequest.execute() / FENTEVEX.Query.QueryRequest.executeSync()
+         * execute a query for zero, one or multiple MOT.Sql.sync.QrVanstockCacheSync records. When a callback on the handler object is provided this calls asynchronously. 
+         * @param MOT.Query.QueryExecutionCompletedEventHandler Query handler object. Specify either this or MOT.Query.QueryRequest.execute() / MOT.Query.QueryRequest.executeSync()
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          */
-        public static void Execute(FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null,System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, bool retrieveCount = false) {
+        public static void Execute(MOT.Query.QueryExecutionCompletedEventHandler handler = null,System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, bool retrieveCount = false) {
             // This method never sets MaxRecord, so the request keeps whatever limit QueryRequest
             // starts with. It does not use NumRecordFetch the way the list methods do.
-            var qr = new FENTEVEX.Query.QueryRequest {
+            var qr = new MOT.Query.QueryRequest {
                 QueryID = Queryname, 
                 SqlVersion = QuerySqlVersion, 
                 RetrieveCount = retrieveCount
@@ -717,16 +717,16 @@ namespace FENTEVEX.Sql.sync {
         }
 
         /**
-         * Gets a single FENTEVEX.Sql.sync.QrVanstockCacheSync record in synchronous mode. When no object is found, null is returned. 
+         * Gets a single MOT.Sql.sync.QrVanstockCacheSync record in synchronous mode. When no object is found, null is returned. 
          * If multiple data objects are found, only the first one is returned and a warning is logged. 
          * This therefore assumes, that your query only retrieves one distinct record.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param retrieveCount Set to true to retrieve RowCount when true. 
         */
         public static T GetSingleSynchronous<T>(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, bool retrieveCount = false) where T: BaseClass, new () {
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -745,15 +745,15 @@ namespace FENTEVEX.Sql.sync {
             return ParseSingleResult<T>(qr.executeSync());
         }
         /**
-         * Gets mulitple FENTEVEX.Sql.sync.QrVanstockCacheSync records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<FENTEVEX.Sql.sync.QrVanstockCacheSync>.
+         * Gets mulitple MOT.Sql.sync.QrVanstockCacheSync records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<MOT.Sql.sync.QrVanstockCacheSync>.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) where T: BaseClass, new () {
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -772,16 +772,16 @@ namespace FENTEVEX.Sql.sync {
         }
 
         /**
-         * Gets mulitple FENTEVEX.Sql.sync.QrVanstockCacheSync records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<FENTEVEX.Sql.sync.QrVanstockCacheSync>.
+         * Gets mulitple MOT.Sql.sync.QrVanstockCacheSync records in synchronuous mode as ch.evvirel.mlogistics.core.QueryList<MOT.Sql.sync.QrVanstockCacheSync>.
          * @param ct Cancellation Token to stop query. must be provided from outside.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) where T: BaseClass, new () {
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -800,12 +800,12 @@ namespace FENTEVEX.Sql.sync {
 
 
         /**
-         * Gets mulitple FENTEVEX.Sql.sync.QrVanstockCacheSync records in asynchrounous mode into an ch.evvirel.mlogistics.core.QueryObservableCollection<T>. 
-         * You can specify any application defined DataModel that inherits from FENTEVEX.Sql.sync.QrVanstockCacheSync in the QueryObservableCollection.
-         * @param result ch.evvirel.mlogistics.core.QueryObservableCollection<FENTEVEX.Sql.sync.QrVanstockCacheSync> as result
+         * Gets mulitple MOT.Sql.sync.QrVanstockCacheSync records in asynchrounous mode into an ch.evvirel.mlogistics.core.QueryObservableCollection<T>. 
+         * You can specify any application defined DataModel that inherits from MOT.Sql.sync.QrVanstockCacheSync in the QueryObservableCollection.
+         * @param result ch.evvirel.mlogistics.core.QueryObservableCollection<MOT.Sql.sync.QrVanstockCacheSync> as result
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
@@ -815,7 +815,7 @@ namespace FENTEVEX.Sql.sync {
             if (result == null) {
                 throw new System.Exception(EvviRel.AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to.")); 
             }
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {
@@ -857,14 +857,14 @@ namespace FENTEVEX.Sql.sync {
          * qr.execute() or qr.executeSync() manually. This function is used to avoid application side knowledge of the QueryID.
          * @param TList<string> Specify a temporary where clause to only restrict the query in this call.
          * @param TList<string> Specify a temporary sort order to only apply in this query call.
-         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via FENTEVEX.Query.QueryRequest.AddParameter is used.
+         * @param TDictionary<string,object> Specify a dictionary with additional temporary parameters for this query. If a parameter is missing here, the parameter that has been added via MOT.Query.QueryRequest.AddParameter is used.
          * @param maxRec Specify maximum number of records to retrieve. 
          * @param retrieveCount Set to true to retrieve RowCount when true. 
          */
-        public static FENTEVEX.Query.QueryRequest GetQueryRequest(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) {
+        public static MOT.Query.QueryRequest GetQueryRequest(System.Collections.Generic.List<string> whereClause = null, System.Collections.Generic.List<string> orderByClause = null, System.Collections.Generic.Dictionary<string,object> additionalParameter=null, int? maxRec = null, bool retrieveCount = false) {
             // The request is built exactly as the list methods build it, but it is never executed
             // here. The caller owns it and may change it before running it.
-            var qr = new FENTEVEX.Query.QueryRequest();
+            var qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname; 
             qr.SqlVersion = QuerySqlVersion; 
             if (additionalParameter != null) {

@@ -1,8 +1,8 @@
 using System;
 using ch.evvirel.mlogistics.core;
-using FENTEVEX.Query;
+using MOT.Query;
 
-namespace FENTEVEX.Sql.task {
+namespace MOT.Sql.task {
 
     /// <summary xml:lang="en">
     /// 	Fetch all active service engineers

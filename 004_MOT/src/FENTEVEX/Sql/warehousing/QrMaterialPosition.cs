@@ -1,42 +1,9 @@
-namespace FENTEVEX.Sql.warehousing
+namespace MOT.Sql.warehousing
 {
     using System;
     using System.Collections.Generic;
-    using FENTEVEX.Communication.TaskBase;
-    using FENTEVEX.Communication.Json.QueryCollector;
-    using FENTEVEX.Communication.Datatypes;
-    using FENTEVEX.Communication.Datatypes.Indications;
-    using FENTEVEX.Communication.Datatypes.Statistics;
-    using FENTEVEX.Communication.Datatypes.Monitor;
-    using FENTEVEX.Communication.Datatypes.Monitor.Overview;
-    using FENTEVEX.Communication.Datatypes.Monitor.Detail;
-    using FENTEVEX.Communication.Datatypes.Management;
-    using FENTEVEX.Communication.Datatypes.Management.Documents;
-    using FENTEVEX.Communication.Datatypes.Management.Documents.Outbound;
-    using FENTEVEX.Communication.Datatypes.Management.Documents.Inbound;
-    using FENTEVEX.Communication.Datatypes.Management.Documents.Inventory;
-    using FENTEVEX.Communication.Datatypes.Management.Documents.Operations;
-    using FENTEVEX.Communication.Datatypes.Management.Documents.Information;
-    using FENTEVEX.Communication.Datatypes.Management.Documents.Transport;
-    using FENTEVEX.Communication.Datatypes.Management.Masterdata;
-    using FENTEVEX.Communication.Datatypes.Management.Masterdata.Management;
-    using FENTEVEX.Communication.Datatypes.Management.Masterdata.Articles;
-    using FENTEVEX.Communication.Datatypes.Management.Masterdata.Changeover;
-    using FENTEVEX.Communication.Datatypes.Management.Masterdata.System;
-    using FENTEVEX.Communication.Datatypes.Supervision;
-    using FENTEVEX.Communication.Datatypes.Supervision.Components;
-    using FENTEVEX.Communication.Datatypes.Supervision.Tasks;
-    using FENTEVEX.Communication.Datatypes.Supervision.Commands;
-    using FENTEVEX.Communication.Datatypes.Supervision.Media;
-    using FENTEVEX.Communication.Datatypes.Supervision.Masterdata;
-    using FENTEVEX.Communication.Datatypes.Supervision.Masterdata.Locations;
-    using FENTEVEX.Communication.Datatypes.Supervision.Masterdata.Locations.Coordinates;
-    using FENTEVEX.Communication.Datatypes.Supervision.Masterdata.Nodes;
-    using FENTEVEX.Communication.Datatypes.Supervision.Masterdata.Trailer;
-    using FENTEVEX.Communication.Datatypes.Supervision.Masterdata.Authorization;
-    using FENTEVEX.Communication.Datatypes.Supervision.Masterdata.Sequencing;
-    using FENTEVEX.Communication.Datatypes.Supervision.Masterdata.Sparepart;
-    using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+    using MOT.Communication.Datatypes;
+    using MOT.Communication.Datatypes.Warehousing.Materials;
     using core = ch.evvirel.mlogistics.core;
     using AppBase = EvviRel.AppBase;
 

@@ -4,12 +4,11 @@ using EvviRel.AppBase;
 using Newtonsoft.Json;
 using ch.evvirel.mlogistics.core;
 using FENTEVEX;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
-using FENTEVEX.Query;
-using FENTEVEX.Utilities;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Warehousing.Materials;
+using MOT.Query;
 
-namespace FENTEVEX.Sql.warehousing
+namespace MOT.Sql.warehousing
 {
     /// <summary>
     /// Typed row of the replenishment material master query; every property reads and writes a
@@ -418,7 +417,7 @@ namespace FENTEVEX.Sql.warehousing
             set { SetField("WarrantyTracking", value); }
         }
 
-        public static void Execute(System.Int32 synchAlsoThumb, FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null, List<System.String> whereClause = null, List<System.String> orderByClause = null, Dictionary<System.String, Object> additionalParameter = null, System.Boolean retrieveCount = false)
+        public static void Execute(System.Int32 synchAlsoThumb, MOT.Query.QueryExecutionCompletedEventHandler handler = null, List<System.String> whereClause = null, List<System.String> orderByClause = null, Dictionary<System.String, Object> additionalParameter = null, System.Boolean retrieveCount = false)
         {
             // Fire-and-forget form: MaxRecord is never set here, so the QueryRequest default
             // applies, and rows reach the caller only through handler.

@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
-using FENTEVEX.Query;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
-using FENTEVEX.Utilities;
+using MOT.Query;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 
-namespace FENTEVEX.Sql.warehousing
+namespace MOT.Sql.warehousing
 {
     public class QrStock : BaseClass, IStock
     {
@@ -69,7 +68,7 @@ namespace FENTEVEX.Sql.warehousing
         /// No MaxRecord is set here, so the QueryRequest default limit applies; a null handler
         /// means the result is not delivered anywhere.
         /// </summary>
-        public static void Execute(FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null, List<System.String> whereClause = null, List<System.String> orderByClause = null, Dictionary<System.String, Object> additionalParameter = null, System.Boolean retrieveCount = false)
+        public static void Execute(MOT.Query.QueryExecutionCompletedEventHandler handler = null, List<System.String> whereClause = null, List<System.String> orderByClause = null, Dictionary<System.String, Object> additionalParameter = null, System.Boolean retrieveCount = false)
         {
             QueryRequest qR = new QueryRequest();
             qR.QueryID = Queryname;

@@ -8,12 +8,11 @@ using EvviRel;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
 
-using FENTEVEX.Query;
-using FENTEVEX.Sql;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
-using FENTEVEX.Sql.warehousing;
+using MOT.Query;
+using MOT.Communication.Datatypes.Warehousing.Materials;
+using MOT.Sql.warehousing;
 
-namespace FENTEVEX.Sql.warehousing
+namespace MOT.Sql.warehousing
 {
     /// <summary>
     /// Material master record for the QR stock scanner. Every property reads and writes a named

@@ -8,10 +8,9 @@ using EvviRel;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
 
-using FENTEVEX.Query;
-using FENTEVEX.Sql;
+using MOT.Query;
 
-namespace FENTEVEX.Sql.warehousing
+namespace MOT.Sql.warehousing
 {
     /// <summary>
     /// Stock search by scanned code within one storage location. Only Id is read back from each

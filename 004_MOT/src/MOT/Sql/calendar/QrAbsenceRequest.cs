@@ -4,7 +4,6 @@ using EvviRel.AppBase;
 using System.Diagnostics;
 using MOT.Query;
 using ch.evvirel.mlogistics.core;
-using MOT.Presentation.Interface.Composite;
 
 namespace MOT.Sql.calendar {
 	/// <summary>

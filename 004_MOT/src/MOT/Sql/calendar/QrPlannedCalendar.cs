@@ -4,10 +4,7 @@ using MOT;
 using MOT.Query;
 using MOT.ViewModel;
 using ch.evvirel.mlogistics.core;
-using MOT.PanelControls;
-using MOT.Controls;
 using EvviRel.AppBase;
-using MOT.Settings;
 using MOT.Communication.Datatypes.Report;
 
 

@@ -1,7 +1,7 @@
 using System;
 using EvviRel.AppBase;
 using MOT.Query;
-using MOT.ViewModel.Forms.Components.Pickers.UIUserPicker;
+using static MOT.ViewModel.Forms.Components.Pickers.UIUserPicker;
 using ch.evvirel.mlogistics.core;
 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using EvviRel.AppBase;
 using MOT;
 using MOT.Query;
-using MOT.Query.Base;
 using MOT.Query.Types;
 using ch.evvirel.mlogistics.core;
 

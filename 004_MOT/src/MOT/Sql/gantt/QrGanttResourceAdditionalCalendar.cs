@@ -3,7 +3,6 @@ using EvviRel.AppBase;
 using MOT.Query;
 using MOT.Sql.calendar;
 using MOT.ViewModel.ResourceStatus;
-using ch.evvirel.cal;
 using ch.evvirel.mlogistics.core;
 
 

@@ -1,11 +1,7 @@
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
 using MOT.Communication.Datatypes.Warehousing.Materials;
-using MOT.Communication.Datatypes.Warehousing.VirtualStock;
-using MOT.Helper;
 using MOT.Query;
-using MOT.Query.PredefinedParameter;
-using MOT.Query.Setup;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ch.evvirel.mlogistics.Core.Base;
 using MOT.Query;
 using AppBase=EvviRel.AppBase;
 using ch.evvirel.mlogistics.core;
@@ -319,7 +318,7 @@ public class QrReportActivities:BaseClass
 		/// </summary>
 		public static void GetListAsychrounous<T>(QueryObservableCollection<T> result,List<string>whereClause=null,List<string>orderByClause=null,Dictionary<string,object>additionalParameter=null,int? maxRec = null,bool retrieveCount = false)where T :BaseClass, new() {			
 			if (result == null) {
-				throw new Exception (AppBase.MApplication.Translate("DefineResultList","Please define list to store result to."));
+				throw new Exception (EvviRel.AppBase.MApplication.Translate("DefineResultList","Please define list to store result to."));
 			}			
 		  QueryRequest qr = new QueryRequest ();
 		  qr.QueryID=Queryname;

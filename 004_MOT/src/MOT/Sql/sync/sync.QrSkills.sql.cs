@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ch.evvirel.mlogistics.core;
 using MOT.Query;
 using EvviRel.AppBase;
-using MOT.Command;
 
 namespace MOT.Sql.sync {
 	/// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using System.Threading;
 
-using ch.evvirel.sharedresource;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
 using MOT.Query;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using ch.evvirel.mlogistics.core;
 using System.Threading;
 using MOT.Query;
-using static MOT.Query.TaskExecution;
 
 namespace MOT.Sql.warehousing {
     /// <summary>

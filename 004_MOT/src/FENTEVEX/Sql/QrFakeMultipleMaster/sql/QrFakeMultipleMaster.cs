@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
 
-namespace FENTEVEX.Sql.QrFakeMultipleMaster.sql
+namespace MOT.Sql.QrFakeMultipleMaster.sql
 {
     /// <summary>
     /// Typed wrapper exposing only the ID field of its query. Like the attachment wrapper, it sends

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
 
-namespace FENTEVEX.Sql.QrMLogisticsAlertAttachment.sql
+namespace MOT.Sql.QrMLogisticsAlertAttachment.sql
 {
     /// <summary>
     /// Typed wrapper for the alert attachment query. Unlike QrPrintDevice, it sends no "filter"

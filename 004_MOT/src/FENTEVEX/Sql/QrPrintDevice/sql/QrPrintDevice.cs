@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
 
-namespace FENTEVEX.Sql.QrPrintDevice.sql
+namespace MOT.Sql.QrPrintDevice.sql
 {
     /// <summary>
     /// Typed wrapper over the stored query named in Queryname. Each property reads and writes the

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
-using EvviRel.Controls;
-using EvviRel.Data;
 #nullable disable
 
-namespace FENTEVEX.Sql.QrSwitchVanstockOwned.sql
+namespace MOT.Sql.QrSwitchVanstockOwned.sql
 {
 	/// <summary>
 	/// Typed row for the query listing vans whose stock can be switched for a given owner resource.
@@ -208,4 +206,4 @@ namespace FENTEVEX.Sql.QrSwitchVanstockOwned.sql
 
 	} //QrSwitchVanstockOwned
 
-} //FENTEVEX.Sql.QrSwitchVanstockOwned.sql
+} //MOT.Sql.QrSwitchVanstockOwned.sql

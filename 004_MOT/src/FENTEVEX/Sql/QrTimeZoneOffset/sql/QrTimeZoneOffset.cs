@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
-using EvviRel.Controls;
-using EvviRel.Data;
 #nullable disable
 
-namespace FENTEVEX.Sql.QrTimeZoneOffset.sql
+namespace MOT.Sql.QrTimeZoneOffset.sql
 {
 	/// <summary>
 	/// Typed row for the time-zone offset query, which takes a date and a zone and returns the
@@ -186,4 +184,4 @@ namespace FENTEVEX.Sql.QrTimeZoneOffset.sql
 
 	} //QrTimeZoneOffset
 
-} //FENTEVEX.Sql.QrTimeZoneOffset.sql
+} //MOT.Sql.QrTimeZoneOffset.sql

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
-using EvviRel.Controls;
-using EvviRel.Data;
 #nullable disable
 
-namespace FENTEVEX.Sql.QrUserNotifications.sql
+namespace MOT.Sql.QrUserNotifications.sql
 {
 	/// <summary>
 	/// Typed row for the versioned user-notifications query; each property reads and writes one
@@ -284,4 +282,4 @@ namespace FENTEVEX.Sql.QrUserNotifications.sql
 
 	} //QrUserNotifications
 
-} //FENTEVEX.Sql.QrUserNotifications.sql
+} //MOT.Sql.QrUserNotifications.sql

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using EvviRel.AppBase;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 
-namespace FENTEVEX.Sql.logistics.delivery
+namespace MOT.Sql.logistics.delivery
 {
-	// Query-based class: FENTEVEX.Sql.logistics.delivery.QrDeliveryNote
+	// Query-based class: MOT.Sql.logistics.delivery.QrDeliveryNote
 	public class QrDeliveryNote : BaseClass, IQrDeliveryNote
 	{
 		/// <summary>

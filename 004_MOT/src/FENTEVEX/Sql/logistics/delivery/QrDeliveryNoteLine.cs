@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using EvviRel.AppBase;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 
-namespace FENTEVEX.Sql.logistics.delivery
+namespace MOT.Sql.logistics.delivery
 {
-	// Query-based class: FENTEVEX.Sql.logistics.delivery.QrDeliveryNoteLine
+	// Query-based class: MOT.Sql.logistics.delivery.QrDeliveryNoteLine
 	public class QrDeliveryNoteLine : BaseClass, IQrDeliveryNoteLine
 	{
 		/// <summary>

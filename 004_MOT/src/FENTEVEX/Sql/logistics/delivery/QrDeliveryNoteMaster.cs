@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Threading;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
-using FENTEVEX.Query;
+using MOT.Query;
 
-namespace FENTEVEX.Sql.logistics.delivery
+namespace MOT.Sql.logistics.delivery
 {
     /// <summary>
     /// QrDeliveryNoteMaster SQL-Query.

@@ -1,4 +1,4 @@
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
 
     /// <summary>
@@ -26,19 +26,19 @@ namespace FENTEVEX.Sql.task.sync
         {
             // The field name string must match the column name exactly. The Deserializer call
             // turns the raw field value into an int.
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("ClientQueryStreamCid")); }
+            get { return MOT.Query.Deserializer.Int(GetField("ClientQueryStreamCid")); }
             set { SetField("ClientQueryStreamCid", value); }
         }
 
 		public virtual string Comments
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("Comments")); }
+            get { return MOT.Query.Deserializer.String(GetField("Comments")); }
             set { SetField("Comments", value); }
         }
 
 		public virtual string CreatedBy
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("CreatedBy")); }
+            get { return MOT.Query.Deserializer.String(GetField("CreatedBy")); }
             set { SetField("CreatedBy", value); }
         }
 
@@ -48,37 +48,37 @@ namespace FENTEVEX.Sql.task.sync
 		/// </summary>
 		public virtual int Id
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("Id")); }
+            get { return MOT.Query.Deserializer.Int(GetField("Id")); }
             set { SetField("Id", value); }
         }
 
 		public virtual int master_id
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("master_id")); }
+            get { return MOT.Query.Deserializer.Int(GetField("master_id")); }
             set { SetField("master_id", value); }
         }
 
 		public virtual string Name
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("Name")); }
+            get { return MOT.Query.Deserializer.String(GetField("Name")); }
             set { SetField("Name", value); }
         }
 
 		public virtual int OwnerCid
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("OwnerCid")); }
+            get { return MOT.Query.Deserializer.Int(GetField("OwnerCid")); }
             set { SetField("OwnerCid", value); }
         }
 
 		public virtual int OwnerId
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("OwnerId")); }
+            get { return MOT.Query.Deserializer.Int(GetField("OwnerId")); }
             set { SetField("OwnerId", value); }
         }
 
 		public virtual string PathURL
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("PathURL")); }
+            get { return MOT.Query.Deserializer.String(GetField("PathURL")); }
             set { SetField("PathURL", value); }
         }
 
@@ -88,31 +88,31 @@ namespace FENTEVEX.Sql.task.sync
 		/// </summary>
 		public virtual bool Printable
         {
-            get { return FENTEVEX.Query.Deserializer.Boolean(GetField("Printable")); }
+            get { return MOT.Query.Deserializer.Boolean(GetField("Printable")); }
             set { SetField("Printable", value); }
         }
 
 		public virtual int Size
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("Size")); }
+            get { return MOT.Query.Deserializer.Int(GetField("Size")); }
             set { SetField("Size", value); }
         }
 
 		public virtual int Type
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("Type")); }
+            get { return MOT.Query.Deserializer.Int(GetField("Type")); }
             set { SetField("Type", value); }
         }
 
 		public virtual string TypeName
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("TypeName")); }
+            get { return MOT.Query.Deserializer.String(GetField("TypeName")); }
             set { SetField("TypeName", value); }
         }
 
 		public virtual string HID
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("HID")); }
+            get { return MOT.Query.Deserializer.String(GetField("HID")); }
             set { SetField("HID", value); }
         }
 
@@ -123,7 +123,7 @@ namespace FENTEVEX.Sql.task.sync
         /// </summary>
         [System.Obsolete("Use the asynchronous method instead to prevent interruption of user-input.", false)]
         public static void Execute(
-            FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null,
+            MOT.Query.QueryExecutionCompletedEventHandler handler = null,
             System.Collections.Generic.List<string> whereClause = null,
             System.Collections.Generic.List<string> orderByClause = null,
             System.Collections.Generic.Dictionary<string, object> additionalParameter = null,
@@ -132,7 +132,7 @@ namespace FENTEVEX.Sql.task.sync
         {
             // No MaxRecord is set here, unlike the list methods. The row limit is whatever a new
             // QueryRequest carries by default.
-            FENTEVEX.Query.QueryRequest q = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest q = new MOT.Query.QueryRequest();
             q.QueryID = Queryname;
             q.SqlVersion = QuerySqlVersion;
             q.RetrieveCount = retrieveCount;
@@ -167,7 +167,7 @@ namespace FENTEVEX.Sql.task.sync
         ) where T : BaseClass, new()
         {
             // This blocks the calling thread until executeSync returns.
-            FENTEVEX.Query.QueryRequest q = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest q = new MOT.Query.QueryRequest();
             q.QueryID = Queryname;
             q.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -204,7 +204,7 @@ namespace FENTEVEX.Sql.task.sync
             bool retrieveCount = false
         ) where T : BaseClass, new()
         {
-            FENTEVEX.Query.QueryRequest q = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest q = new MOT.Query.QueryRequest();
             q.QueryID = Queryname;
             q.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -243,7 +243,7 @@ namespace FENTEVEX.Sql.task.sync
 			// This is the same as the overload above, except the optional token is passed to
 			// executeSync so a caller can abandon the blocking call. This overload carries no
 			// Obsolete attribute.
-			FENTEVEX.Query.QueryRequest q = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest q = new MOT.Query.QueryRequest();
 			q.QueryID = Queryname;
 			q.SqlVersion = QuerySqlVersion;
 			if (additionalParameter != null)
@@ -284,7 +284,7 @@ namespace FENTEVEX.Sql.task.sync
             if (result == null)
                 throw new System.Exception(EvviRel.AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to."));
                 
-            FENTEVEX.Query.QueryRequest q = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest q = new MOT.Query.QueryRequest();
             q.QueryID = Queryname;
             q.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -299,7 +299,7 @@ namespace FENTEVEX.Sql.task.sync
             q.AdditionalOrder = orderByClause;
             // The callback captures result. Rows are added to the list the caller passed in, not
             // to a new one.
-            q.onResult += delegate (FENTEVEX.Query.QueryResult qRes)
+            q.onResult += delegate (MOT.Query.QueryResult qRes)
             {
                 // Rows are added only when Init accepts the result. Otherwise the list is left
                 // untouched and LoadingComplete is not called.
@@ -331,7 +331,7 @@ namespace FENTEVEX.Sql.task.sync
         /// <param name="orderByClause">Used to sort result. Use exactly the same as LINQ query.</param>
         /// <param name="additionalParameter">Parameters not derived of query condition but used by client e.g. date for pivot table generation.</param>
         /// <param name="maxRec">Maximum record imported to client. Do not overload number with huge number to start with to prevent timeout.</param>
-        public static FENTEVEX.Query.QueryRequest GetQueryRequest
+        public static MOT.Query.QueryRequest GetQueryRequest
         (
             System.Collections.Generic.List<string> whereClause = null,
             System.Collections.Generic.List<string> orderByClause = null,
@@ -341,7 +341,7 @@ namespace FENTEVEX.Sql.task.sync
         ){
             // The request is returned unexecuted, and no onResult handler is attached. The caller
             // may add parameters or clauses and must run it itself.
-            FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname;
             qr.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)

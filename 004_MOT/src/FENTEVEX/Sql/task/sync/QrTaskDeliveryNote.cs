@@ -1,4 +1,4 @@
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
 
     /// <summary>
@@ -24,7 +24,7 @@ namespace FENTEVEX.Sql.task.sync
 
 		public virtual string Barcode
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("Barcode")); }
+            get { return MOT.Query.Deserializer.String(GetField("Barcode")); }
             set { SetField("Barcode", value); }
         }
 
@@ -32,13 +32,13 @@ namespace FENTEVEX.Sql.task.sync
         {
             // NullableInt keeps an absent value as null instead of forcing a number, so callers
             // must handle a missing source or destination.
-            get { return FENTEVEX.Query.Deserializer.NullableInt(GetField("DestinationSLId")); }
+            get { return MOT.Query.Deserializer.NullableInt(GetField("DestinationSLId")); }
             set { SetField("DestinationSLId", value); }
         }
 
 		public virtual string DestinationSLName
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("DestinationSLName")); }
+            get { return MOT.Query.Deserializer.String(GetField("DestinationSLName")); }
             set { SetField("DestinationSLName", value); }
         }
 
@@ -53,13 +53,13 @@ namespace FENTEVEX.Sql.task.sync
 
 		public virtual string ExternalId
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("ExternalId")); }
+            get { return MOT.Query.Deserializer.String(GetField("ExternalId")); }
             set { SetField("ExternalId", value); }
         }
 
 		public virtual string ExternalId2
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("ExternalId2")); }
+            get { return MOT.Query.Deserializer.String(GetField("ExternalId2")); }
             set { SetField("ExternalId2", value); }
         }
 
@@ -67,25 +67,25 @@ namespace FENTEVEX.Sql.task.sync
         {
             // The field name string must match the column name exactly. The getter and setter use
             // the same literal, so a value that is set can be read back.
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("Id")); }
+            get { return MOT.Query.Deserializer.Int(GetField("Id")); }
             set { SetField("Id", value); }
         }
 
 		public virtual int master_id
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("master_id")); }
+            get { return MOT.Query.Deserializer.Int(GetField("master_id")); }
             set { SetField("master_id", value); }
         }
 
 		public virtual int? SourceSLId
         {
-            get { return FENTEVEX.Query.Deserializer.NullableInt(GetField("SourceSLId")); }
+            get { return MOT.Query.Deserializer.NullableInt(GetField("SourceSLId")); }
             set { SetField("SourceSLId", value); }
         }
 
 		public virtual string SourceSLName
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("SourceSLName")); }
+            get { return MOT.Query.Deserializer.String(GetField("SourceSLName")); }
             set { SetField("SourceSLName", value); }
         }
 
@@ -93,7 +93,7 @@ namespace FENTEVEX.Sql.task.sync
         {
             // State is read as a plain int through Deserializer.Int, unlike the two nullable ids
             // above.
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("State")); }
+            get { return MOT.Query.Deserializer.Int(GetField("State")); }
             set { SetField("State", value); }
         }
 
@@ -104,7 +104,7 @@ namespace FENTEVEX.Sql.task.sync
         /// </summary>
         [System.Obsolete("Use the asynchronous method instead to prevent interruption of user-input.", false)]
         public static void Execute(
-            FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null,
+            MOT.Query.QueryExecutionCompletedEventHandler handler = null,
             System.Collections.Generic.List<string> whereClause = null,
             System.Collections.Generic.List<string> orderByClause = null,
             System.Collections.Generic.Dictionary<string, object> additionalParameter = null,
@@ -113,7 +113,7 @@ namespace FENTEVEX.Sql.task.sync
         {
             // No MaxRecord is set here, unlike the list methods. The row limit is whatever a new
             // QueryRequest carries by default.
-            FENTEVEX.Query.QueryRequest q = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest q = new MOT.Query.QueryRequest();
             q.QueryID = Queryname;
             q.SqlVersion = QuerySqlVersion;
             q.RetrieveCount = retrieveCount;
@@ -148,7 +148,7 @@ namespace FENTEVEX.Sql.task.sync
         ) where T : BaseClass, new()
         {
             // This blocks the calling thread until executeSync returns.
-            FENTEVEX.Query.QueryRequest q = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest q = new MOT.Query.QueryRequest();
             q.QueryID = Queryname;
             q.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -185,7 +185,7 @@ namespace FENTEVEX.Sql.task.sync
             bool retrieveCount = false
         ) where T : BaseClass, new()
         {
-            FENTEVEX.Query.QueryRequest q = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest q = new MOT.Query.QueryRequest();
             q.QueryID = Queryname;
             q.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -224,7 +224,7 @@ namespace FENTEVEX.Sql.task.sync
 			// This is the same as the overload above, except the optional token is passed to
 			// executeSync so a caller can abandon the blocking call. This overload carries no
 			// Obsolete attribute.
-			FENTEVEX.Query.QueryRequest q = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest q = new MOT.Query.QueryRequest();
 			q.QueryID = Queryname;
 			q.SqlVersion = QuerySqlVersion;
 			if (additionalParameter != null)
@@ -265,7 +265,7 @@ namespace FENTEVEX.Sql.task.sync
             if (result == null)
                 throw new System.Exception(EvviRel.AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to."));
                 
-            FENTEVEX.Query.QueryRequest q = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest q = new MOT.Query.QueryRequest();
             q.QueryID = Queryname;
             q.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -280,7 +280,7 @@ namespace FENTEVEX.Sql.task.sync
             q.AdditionalOrder = orderByClause;
             // The callback captures result. Rows are added to the list the caller passed in, not
             // to a new one.
-            q.onResult += delegate (FENTEVEX.Query.QueryResult qRes)
+            q.onResult += delegate (MOT.Query.QueryResult qRes)
             {
                 // Rows are added only when Init accepts the result. Otherwise the list is left
                 // untouched and LoadingComplete is not called.
@@ -312,7 +312,7 @@ namespace FENTEVEX.Sql.task.sync
         /// <param name="orderByClause">Used to sort result. Use exactly the same as LINQ query.</param>
         /// <param name="additionalParameter">Parameters not derived of query condition but used by client e.g. date for pivot table generation.</param>
         /// <param name="maxRec">Maximum record imported to client. Do not overload number with huge number to start with to prevent timeout.</param>
-        public static FENTEVEX.Query.QueryRequest GetQueryRequest
+        public static MOT.Query.QueryRequest GetQueryRequest
         (
             System.Collections.Generic.List<string> whereClause = null,
             System.Collections.Generic.List<string> orderByClause = null,
@@ -322,7 +322,7 @@ namespace FENTEVEX.Sql.task.sync
         ){
             // The request is returned unexecuted, and no onResult handler is attached. The caller
             // may add parameters or clauses and must run it itself.
-            FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
             qr.QueryID = Queryname;
             qr.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)

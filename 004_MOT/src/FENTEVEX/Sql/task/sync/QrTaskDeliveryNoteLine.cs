@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using EvviRel.AppBase;
 using ch.evvirel.mlogistics.core;
-using FENTEVEX.Query;
+using MOT.Query;
 using System.Threading;
 
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
 	/// <summary>
 	/// Typed row for the delivery-note-line query; every property reads and writes a named field on

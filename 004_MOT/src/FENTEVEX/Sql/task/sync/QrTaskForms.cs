@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using EvviRel.AppBase;
 using ch.evvirel.mlogistics.core;
-using FENTEVEX.Query;
+using MOT.Query;
 using System.Threading;
 
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
 	/// <summary>
 	/// Typed row for the forms attached to tasks; the property names are upper case because they

@@ -1,12 +1,12 @@
 using EvviRel.AppBase;
-using FENTEVEX.Query;
+using MOT.Query;
 using System;
 using System.Collections.Generic;
 using ch.evvirel.mlogistics.core;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
 	/// <summary>
 	/// Query class for task material demand lines. Each property reads or writes a named field held

@@ -1,11 +1,11 @@
 using EvviRel.AppBase;
-using FENTEVEX.Query;
+using MOT.Query;
 using System;
 using System.Collections.Generic;
 using ch.evvirel.mlogistics.core;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
 	/// <summary>
 	/// Query class for material master records. Every query method adds synchAlsoThumb as a

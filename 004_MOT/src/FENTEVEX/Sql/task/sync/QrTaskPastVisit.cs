@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
     /// <summary>
     /// Typed row for the stored query named in Queryname, with static helpers that build a request
     /// for that query and parse its rows into instances of this class or of a subclass.
     /// </summary>
-    public class QrTaskPastVisit : FENTEVEX.BaseClass
+    public class QrTaskPastVisit : MOT.Sql.BaseClass
     {
 	    private const string Queryname = "FENTEVEX.Sql.task.sync.QrTaskPastVisit";
 	    /// <summary>
@@ -37,7 +37,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Int(GetField("master_id"));
+			    return MOT.Query.Deserializer.Int(GetField("master_id"));
 		    }
 		    set
 		    {
@@ -48,7 +48,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Int(GetField("PreparationTime"));
+			    return MOT.Query.Deserializer.Int(GetField("PreparationTime"));
 		    }
 		    set
 		    {
@@ -59,7 +59,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("ResourceName"));
+			    return MOT.Query.Deserializer.String(GetField("ResourceName"));
 		    }
 		    set
 		    {
@@ -81,7 +81,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Int(GetField("TravelTime"));
+			    return MOT.Query.Deserializer.Int(GetField("TravelTime"));
 		    }
 		    set
 		    {
@@ -92,7 +92,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Int(GetField("WorkTime"));
+			    return MOT.Query.Deserializer.Int(GetField("WorkTime"));
 		    }
 		    set
 		    {
@@ -104,10 +104,10 @@ namespace FENTEVEX.Sql.task.sync
 		/// reach only the handler passed in. With a null handler the query still runs and its
 		/// result goes nowhere from here.
 		/// </summary>
-		public static void Execute( FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false)                      		                                       
+		public static void Execute( MOT.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false)                      		                                       
 		{
 		
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			qr.RetrieveCount = retrieveCount;
@@ -128,10 +128,10 @@ namespace FENTEVEX.Sql.task.sync
         /// Asks for at most two rows, not one, so that ParseSingleResult gets a second row whenever
         /// one exists and can tell an ambiguous match from a unique one.
         /// </summary>
-        public static T GetSingleSynchronous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false) where T : FENTEVEX.BaseClass, new()
+        public static T GetSingleSynchronous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()
         {
 		
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			if(additionalParameter !=null)
@@ -152,9 +152,9 @@ namespace FENTEVEX.Sql.task.sync
         /// When maxRec is null the row limit falls back to NumRecordFetch. The returned list holds
         /// at most that many rows, even when retrieveCount asks for a total count.
         /// </summary>
-        public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : FENTEVEX.BaseClass, new()
+        public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()
 		{
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			if(additionalParameter !=null)
@@ -175,9 +175,9 @@ namespace FENTEVEX.Sql.task.sync
         /// Same as the overload above, but the token goes to executeSync so the caller can abandon
         /// a long fetch.
         /// </summary>
-        public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : FENTEVEX.BaseClass, new()
+        public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()
 		{
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			if(additionalParameter !=null)
@@ -199,14 +199,14 @@ namespace FENTEVEX.Sql.task.sync
 		/// collection must exist before the call. A null one throws at once, before any request is
 		/// built.
 		/// </summary>
-		public static void GetListAsychrounous<T>(ch.evvirel.mlogistics.core.QueryObservableCollection<T> result,  List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null,  bool retrieveCount = false) where T : FENTEVEX.BaseClass, new()                      		                                       
+		public static void GetListAsychrounous<T>(ch.evvirel.mlogistics.core.QueryObservableCollection<T> result,  List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null,  bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()                      		                                       
 		{
 			if(result == null)
 			{
 				throw new Exception(EvviRel.AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to."));
 			}
 		
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			if(additionalParameter !=null)
@@ -220,7 +220,7 @@ namespace FENTEVEX.Sql.task.sync
 			qr.RetrieveCount = retrieveCount;
 			qr.AdditionalClause = whereClause;
 			qr.AdditionalOrder = orderByClause;
-			qr.onResult += delegate (FENTEVEX.Query.QueryResult qRes)
+			qr.onResult += delegate (MOT.Query.QueryResult qRes)
 			{
 				// Rows are added only when Init accepts this result. When it returns false,
 				// nothing is added, no change notice is raised and LoadingComplete is not called.
@@ -248,9 +248,9 @@ namespace FENTEVEX.Sql.task.sync
 		 /// Builds the same request as the list helpers but does not execute it, so the caller can
 		 /// attach handlers or run it later.
 		 /// </summary>
-		 public static FENTEVEX.Query.QueryRequest GetQueryRequest(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false)
+		 public static MOT.Query.QueryRequest GetQueryRequest(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false)
         {
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			if(additionalParameter !=null)

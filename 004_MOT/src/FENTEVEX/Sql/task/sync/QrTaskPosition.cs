@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
     /// <summary>
     /// Typed row for the position query named in Queryname. The static helpers match those of the
     /// past-visit row except for the SQL version.
     /// </summary>
-    public class QrTaskPosition : FENTEVEX.BaseClass
+    public class QrTaskPosition : MOT.Sql.BaseClass
     {
 	    private const string Queryname = "FENTEVEX.Sql.task.sync.QrTaskPosition";
 	    /// <summary>
@@ -21,7 +21,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("AccountingInfo"));
+			    return MOT.Query.Deserializer.String(GetField("AccountingInfo"));
 		    }
 		    set
 		    {
@@ -32,7 +32,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("AdditionalInfo"));
+			    return MOT.Query.Deserializer.String(GetField("AdditionalInfo"));
 		    }
 		    set
 		    {
@@ -43,7 +43,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Boolean(GetField("AutoMarkable"));
+			    return MOT.Query.Deserializer.Boolean(GetField("AutoMarkable"));
 		    }
 		    set
 		    {
@@ -54,7 +54,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("Description"));
+			    return MOT.Query.Deserializer.String(GetField("Description"));
 		    }
 		    set
 		    {
@@ -69,7 +69,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableInt(GetField("Duration"));
+			    return MOT.Query.Deserializer.NullableInt(GetField("Duration"));
 		    }
 		    set
 		    {
@@ -80,7 +80,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Int(GetField("Id"));
+			    return MOT.Query.Deserializer.Int(GetField("Id"));
 		    }
 		    set
 		    {
@@ -91,7 +91,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("Location"));
+			    return MOT.Query.Deserializer.String(GetField("Location"));
 		    }
 		    set
 		    {
@@ -102,7 +102,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Int(GetField("master_id"));
+			    return MOT.Query.Deserializer.Int(GetField("master_id"));
 		    }
 		    set
 		    {
@@ -117,7 +117,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("PosexEcutionCity"));
+			    return MOT.Query.Deserializer.String(GetField("PosexEcutionCity"));
 		    }
 		    set
 		    {
@@ -128,7 +128,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableInt(GetField("PosexEcutionId"));
+			    return MOT.Query.Deserializer.NullableInt(GetField("PosexEcutionId"));
 		    }
 		    set
 		    {
@@ -139,7 +139,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("PosexEcutionLocName"));
+			    return MOT.Query.Deserializer.String(GetField("PosexEcutionLocName"));
 		    }
 		    set
 		    {
@@ -150,7 +150,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("PosexEcutionLocNr"));
+			    return MOT.Query.Deserializer.String(GetField("PosexEcutionLocNr"));
 		    }
 		    set
 		    {
@@ -161,7 +161,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("PosexEcutionLocNr2"));
+			    return MOT.Query.Deserializer.String(GetField("PosexEcutionLocNr2"));
 		    }
 		    set
 		    {
@@ -172,7 +172,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("PosexEcutionStreet"));
+			    return MOT.Query.Deserializer.String(GetField("PosexEcutionStreet"));
 		    }
 		    set
 		    {
@@ -183,7 +183,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("PosexEcutionZipCode"));
+			    return MOT.Query.Deserializer.String(GetField("PosexEcutionZipCode"));
 		    }
 		    set
 		    {
@@ -194,7 +194,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Int(GetField("PosNr"));
+			    return MOT.Query.Deserializer.Int(GetField("PosNr"));
 		    }
 		    set
 		    {
@@ -205,7 +205,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Boolean(GetField("ReadOnly"));
+			    return MOT.Query.Deserializer.Boolean(GetField("ReadOnly"));
 		    }
 		    set
 		    {
@@ -216,7 +216,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Int(GetField("State"));
+			    return MOT.Query.Deserializer.Int(GetField("State"));
 		    }
 		    set
 		    {
@@ -227,7 +227,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("Text"));
+			    return MOT.Query.Deserializer.String(GetField("Text"));
 		    }
 		    set
 		    {
@@ -238,7 +238,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("TypeExternalKey"));
+			    return MOT.Query.Deserializer.String(GetField("TypeExternalKey"));
 		    }
 		    set
 		    {
@@ -249,7 +249,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("TypeName"));
+			    return MOT.Query.Deserializer.String(GetField("TypeName"));
 		    }
 		    set
 		    {
@@ -260,7 +260,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Boolean(GetField("UndoPosition"));
+			    return MOT.Query.Deserializer.Boolean(GetField("UndoPosition"));
 		    }
 		    set
 		    {
@@ -271,7 +271,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.Boolean(GetField("ADDONPOSITION"));
+			    return MOT.Query.Deserializer.Boolean(GetField("ADDONPOSITION"));
 		    }
 		    set
 		    {
@@ -282,7 +282,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableInt(GetField("DEFAULTQUANTITY"));
+			    return MOT.Query.Deserializer.NullableInt(GetField("DEFAULTQUANTITY"));
 		    }
 		    set
 		    {
@@ -293,7 +293,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableInt(GetField("FORMINS_CONFIG_ID"));
+			    return MOT.Query.Deserializer.NullableInt(GetField("FORMINS_CONFIG_ID"));
 		    }
 		    set
 		    {
@@ -304,7 +304,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableInt(GetField("FORMINS_FORM_ID"));
+			    return MOT.Query.Deserializer.NullableInt(GetField("FORMINS_FORM_ID"));
 		    }
 		    set
 		    {
@@ -315,7 +315,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableInt(GetField("FORMINS_OWNER_ID"));
+			    return MOT.Query.Deserializer.NullableInt(GetField("FORMINS_OWNER_ID"));
 		    }
 		    set
 		    {
@@ -326,7 +326,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("FORMINS_TYPE"));
+			    return MOT.Query.Deserializer.String(GetField("FORMINS_TYPE"));
 		    }
 		    set
 		    {
@@ -341,7 +341,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableDouble(GetField("LATITUDE"));
+			    return MOT.Query.Deserializer.NullableDouble(GetField("LATITUDE"));
 		    }
 		    set
 		    {
@@ -352,7 +352,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableDouble(GetField("LONGITUDE"));
+			    return MOT.Query.Deserializer.NullableDouble(GetField("LONGITUDE"));
 		    }
 		    set
 		    {
@@ -363,7 +363,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableInt(GetField("QUANTITY"));
+			    return MOT.Query.Deserializer.NullableInt(GetField("QUANTITY"));
 		    }
 		    set
 		    {
@@ -374,7 +374,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableInt(GetField("REPORTEDDURATION"));
+			    return MOT.Query.Deserializer.NullableInt(GetField("REPORTEDDURATION"));
 		    }
 		    set
 		    {
@@ -385,7 +385,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableInt(GetField("REPORTEDQUANTITY"));
+			    return MOT.Query.Deserializer.NullableInt(GetField("REPORTEDQUANTITY"));
 		    }
 		    set
 		    {
@@ -396,7 +396,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableInt(GetField("REQUIREDSERVICE_ID"));
+			    return MOT.Query.Deserializer.NullableInt(GetField("REQUIREDSERVICE_ID"));
 		    }
 		    set
 		    {
@@ -407,7 +407,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("SERVICEDESCRIPTION"));
+			    return MOT.Query.Deserializer.String(GetField("SERVICEDESCRIPTION"));
 		    }
 		    set
 		    {
@@ -418,7 +418,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("SERVICEEXTERNALID"));
+			    return MOT.Query.Deserializer.String(GetField("SERVICEEXTERNALID"));
 		    }
 		    set
 		    {
@@ -429,7 +429,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.NullableInt(GetField("SERVICEMASTER_ID"));
+			    return MOT.Query.Deserializer.NullableInt(GetField("SERVICEMASTER_ID"));
 		    }
 		    set
 		    {
@@ -440,7 +440,7 @@ namespace FENTEVEX.Sql.task.sync
 	    {
 		    get
 		    {
-			    return FENTEVEX.Query.Deserializer.String(GetField("SERVICEUOM"));
+			    return MOT.Query.Deserializer.String(GetField("SERVICEUOM"));
 		    }
 		    set
 		    {
@@ -452,10 +452,10 @@ namespace FENTEVEX.Sql.task.sync
 		/// results go only to the handler. Without a handler the query still runs and its result is
 		/// dropped here.
 		/// </summary>
-		public static void Execute( FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false)                      		                                       
+		public static void Execute( MOT.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false)                      		                                       
 		{
 		
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			qr.RetrieveCount = retrieveCount;
@@ -476,10 +476,10 @@ namespace FENTEVEX.Sql.task.sync
         /// The limit of two rows lets ParseSingleResult see whether a second row matched, which a
         /// limit of one would hide.
         /// </summary>
-        public static T GetSingleSynchronous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false) where T : FENTEVEX.BaseClass, new()
+        public static T GetSingleSynchronous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()
         {
 		
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			if(additionalParameter !=null)
@@ -500,9 +500,9 @@ namespace FENTEVEX.Sql.task.sync
         /// A null maxRec means NumRecordFetch rows at most, so a longer result is cut at that limit
         /// without any sign in the returned list apart from the count, when one is asked for.
         /// </summary>
-        public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : FENTEVEX.BaseClass, new()
+        public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()
 		{
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			if(additionalParameter !=null)
@@ -523,9 +523,9 @@ namespace FENTEVEX.Sql.task.sync
         /// Same as the overload above, with the token passed on to executeSync so a waiting caller
         /// can cancel the fetch.
         /// </summary>
-        public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : FENTEVEX.BaseClass, new()
+        public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()
 		{
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			if(additionalParameter !=null)
@@ -546,14 +546,14 @@ namespace FENTEVEX.Sql.task.sync
 		/// The result collection is filled later, from the result handler, so it has to be supplied
 		/// up front. Passing null throws before any query is sent.
 		/// </summary>
-		public static void GetListAsychrounous<T>(ch.evvirel.mlogistics.core.QueryObservableCollection<T> result,  List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null,  bool retrieveCount = false) where T : FENTEVEX.BaseClass, new()                      		                                       
+		public static void GetListAsychrounous<T>(ch.evvirel.mlogistics.core.QueryObservableCollection<T> result,  List<string> whereClause = null,  List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null,  bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()                      		                                       
 		{
 			if(result == null)
 			{
 				throw new Exception(EvviRel.AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to."));
 			}
 		
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			if(additionalParameter !=null)
@@ -567,7 +567,7 @@ namespace FENTEVEX.Sql.task.sync
 			qr.RetrieveCount = retrieveCount;
 			qr.AdditionalClause = whereClause;
 			qr.AdditionalOrder = orderByClause;
-			qr.onResult += delegate (FENTEVEX.Query.QueryResult qRes)
+			qr.onResult += delegate (MOT.Query.QueryResult qRes)
 			{
 				// Init decides whether this result is taken. If it is refused, the collection is
 				// left as it was and LoadingComplete is not called for this request.
@@ -593,9 +593,9 @@ namespace FENTEVEX.Sql.task.sync
 		 /// Returns the configured but unexecuted request, with the same row limit and clauses as
 		 /// the list helpers, for callers that run it themselves.
 		 /// </summary>
-		 public static FENTEVEX.Query.QueryRequest GetQueryRequest(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false)
+		 public static MOT.Query.QueryRequest GetQueryRequest(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false)
         {
-			FENTEVEX.Query.QueryRequest qr = new FENTEVEX.Query.QueryRequest();
+			MOT.Query.QueryRequest qr = new MOT.Query.QueryRequest();
 			qr.QueryID = Queryname;
 			qr.SqlVersion = QuerySqlVersion;
 			if(additionalParameter !=null)

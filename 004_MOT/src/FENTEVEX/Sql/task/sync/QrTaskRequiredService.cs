@@ -1,12 +1,12 @@
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
-using FENTEVEX.Query;
+using MOT.Query;
 using System;
 using System.Collections.Generic;
 using System.Threading;
-namespace FENTEVEX.Sql.task.sync{
+namespace MOT.Sql.task.sync{
 /// <summary>
-/// FENTEVEX.Sql.task.sync.QrTaskRequiredService
+/// MOT.Sql.task.sync.QrTaskRequiredService
 /// -- Retrieves tasks that need to be automatically created (Required services) 
 /// </summary>
 public class QrTaskRequiredService : BaseClass
@@ -21,42 +21,42 @@ public class QrTaskRequiredService : BaseClass
 	/// SetField, so renaming a property without changing its string breaks the link to the query
 	/// column.
 	/// </summary>
-	public virtual bool	Active { get { return(FENTEVEX.Query.Deserializer.Boolean(GetField("Active"))); } set {SetField("Active", value);} }
-	public virtual Int32	BaseTimeQuantity { get { return(FENTEVEX.Query.Deserializer.Int(GetField("BaseTimeQuantity"))); } set {SetField("BaseTimeQuantity", value);} }
+	public virtual bool	Active { get { return(MOT.Query.Deserializer.Boolean(GetField("Active"))); } set {SetField("Active", value);} }
+	public virtual Int32	BaseTimeQuantity { get { return(MOT.Query.Deserializer.Int(GetField("BaseTimeQuantity"))); } set {SetField("BaseTimeQuantity", value);} }
 	/// <summary>
 	/// BaseTimeQuantityN uses the nullable reader, so a missing value stays null instead of turning
 	/// into a number as in BaseTimeQuantity.
 	/// </summary>
-	public virtual Int32?	BaseTimeQuantityN { get { return(FENTEVEX.Query.Deserializer.NullableInt(GetField("BaseTimeQuantityN"))); } set {SetField("BaseTimeQuantityN", value);} }
-	public virtual String	CustomerGroup { get { return(FENTEVEX.Query.Deserializer.String(GetField("CustomerGroup"))); } set {SetField("CustomerGroup", value);} }
-	public virtual String	CustomerMainGroup { get { return(FENTEVEX.Query.Deserializer.String(GetField("CustomerMainGroup"))); } set {SetField("CustomerMainGroup", value);} }
-	public virtual String	CustomerSubGroup { get { return(FENTEVEX.Query.Deserializer.String(GetField("CustomerSubGroup"))); } set {SetField("CustomerSubGroup", value);} }
-	public virtual String	Description { get { return(FENTEVEX.Query.Deserializer.String(GetField("Description"))); } set {SetField("Description", value);} }
-	public virtual String	ExternalRef { get { return(FENTEVEX.Query.Deserializer.String(GetField("ExternalRef"))); } set {SetField("ExternalRef", value);} }
-	public virtual Int32	Id { get { return(FENTEVEX.Query.Deserializer.Int(GetField("Id"))); } set {SetField("Id", value);} }
-	public virtual String	Key { get { return(FENTEVEX.Query.Deserializer.String(GetField("Key"))); } set {SetField("Key", value);} }
-	public virtual Int32	master_id { get { return(FENTEVEX.Query.Deserializer.Int(GetField("master_id"))); } set {SetField("master_id", value);} }
-	public virtual String	PriceCurrency { get { return(FENTEVEX.Query.Deserializer.String(GetField("PriceCurrency"))); } set {SetField("PriceCurrency", value);} }
-	public virtual Int32	Quantity { get { return(FENTEVEX.Query.Deserializer.Int(GetField("Quantity"))); } set {SetField("Quantity", value);} }
-	public virtual String	ServiceMasterDescription { get { return(FENTEVEX.Query.Deserializer.String(GetField("ServiceMasterDescription"))); } set {SetField("ServiceMasterDescription", value);} }
-	public virtual Int32	ServiceMasterId { get { return(FENTEVEX.Query.Deserializer.Int(GetField("ServiceMasterId"))); } set {SetField("ServiceMasterId", value);} }
-	public virtual String	Type { get { return(FENTEVEX.Query.Deserializer.String(GetField("Type"))); } set {SetField("Type", value);} }
-	public virtual String	UnitOfMeasure { get { return(FENTEVEX.Query.Deserializer.String(GetField("UnitOfMeasure"))); } set {SetField("UnitOfMeasure", value);} }
+	public virtual Int32?	BaseTimeQuantityN { get { return(MOT.Query.Deserializer.NullableInt(GetField("BaseTimeQuantityN"))); } set {SetField("BaseTimeQuantityN", value);} }
+	public virtual String	CustomerGroup { get { return(MOT.Query.Deserializer.String(GetField("CustomerGroup"))); } set {SetField("CustomerGroup", value);} }
+	public virtual String	CustomerMainGroup { get { return(MOT.Query.Deserializer.String(GetField("CustomerMainGroup"))); } set {SetField("CustomerMainGroup", value);} }
+	public virtual String	CustomerSubGroup { get { return(MOT.Query.Deserializer.String(GetField("CustomerSubGroup"))); } set {SetField("CustomerSubGroup", value);} }
+	public virtual String	Description { get { return(MOT.Query.Deserializer.String(GetField("Description"))); } set {SetField("Description", value);} }
+	public virtual String	ExternalRef { get { return(MOT.Query.Deserializer.String(GetField("ExternalRef"))); } set {SetField("ExternalRef", value);} }
+	public virtual Int32	Id { get { return(MOT.Query.Deserializer.Int(GetField("Id"))); } set {SetField("Id", value);} }
+	public virtual String	Key { get { return(MOT.Query.Deserializer.String(GetField("Key"))); } set {SetField("Key", value);} }
+	public virtual Int32	master_id { get { return(MOT.Query.Deserializer.Int(GetField("master_id"))); } set {SetField("master_id", value);} }
+	public virtual String	PriceCurrency { get { return(MOT.Query.Deserializer.String(GetField("PriceCurrency"))); } set {SetField("PriceCurrency", value);} }
+	public virtual Int32	Quantity { get { return(MOT.Query.Deserializer.Int(GetField("Quantity"))); } set {SetField("Quantity", value);} }
+	public virtual String	ServiceMasterDescription { get { return(MOT.Query.Deserializer.String(GetField("ServiceMasterDescription"))); } set {SetField("ServiceMasterDescription", value);} }
+	public virtual Int32	ServiceMasterId { get { return(MOT.Query.Deserializer.Int(GetField("ServiceMasterId"))); } set {SetField("ServiceMasterId", value);} }
+	public virtual String	Type { get { return(MOT.Query.Deserializer.String(GetField("Type"))); } set {SetField("Type", value);} }
+	public virtual String	UnitOfMeasure { get { return(MOT.Query.Deserializer.String(GetField("UnitOfMeasure"))); } set {SetField("UnitOfMeasure", value);} }
 	/// <summary>
 	/// UnitPrice and UnitPrice2 are read as strings, so any numeric parsing or currency handling is
 	/// up to the caller.
 	/// </summary>
-	public virtual String	UnitPrice { get { return(FENTEVEX.Query.Deserializer.String(GetField("UnitPrice"))); } set {SetField("UnitPrice", value);} }
-	public virtual String	UnitPrice2 { get { return(FENTEVEX.Query.Deserializer.String(GetField("UnitPrice2"))); } set {SetField("UnitPrice2", value);} }
+	public virtual String	UnitPrice { get { return(MOT.Query.Deserializer.String(GetField("UnitPrice"))); } set {SetField("UnitPrice", value);} }
+	public virtual String	UnitPrice2 { get { return(MOT.Query.Deserializer.String(GetField("UnitPrice2"))); } set {SetField("UnitPrice2", value);} }
 	/// <summary>
 	/// REPORTEDQUANTITY is nullable, so callers must handle a null alongside the non-nullable
 	/// Quantity.
 	/// </summary>
-	public virtual Int32?	REPORTEDQUANTITY { get { return(FENTEVEX.Query.Deserializer.NullableInt(GetField("REPORTEDQUANTITY"))); } set {SetField("REPORTEDQUANTITY", value);} }
+	public virtual Int32?	REPORTEDQUANTITY { get { return(MOT.Query.Deserializer.NullableInt(GetField("REPORTEDQUANTITY"))); } set {SetField("REPORTEDQUANTITY", value);} }
 	/// <summary>
 	/// Execute this query. Signature
 	/// </summary>
-	/// <param name="handler">CallBack handler for Async exec. One parameter of type FENTEVEX.Query.QueryResult contains the result</param>
+	/// <param name="handler">CallBack handler for Async exec. One parameter of type MOT.Query.QueryResult contains the result</param>
 	/// <param name="whereClause">List of strings containing new WHERE clause, the clause should begin with a '&' as this are appended after the <c>dynamicWhere</c> statement</param>
 	/// <param name="orderByClause">List with ORDER BY clause elements</param>
 	/// <param name="additionalParameter">Dictionary<string,object> containing parameter used in a UpdateQuery</param>
@@ -67,7 +67,7 @@ public class QrTaskRequiredService : BaseClass
 	///		Execute();
 	///		</code>
 	/// </remarks>
-	public static void Execute(FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)
+	public static void Execute(MOT.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)
 	{	QueryRequest qr = new QueryRequest();
 		// Queryname selects which stored query the request runs; every method here sets it first.
 		qr.QueryID = Queryname;
@@ -100,7 +100,7 @@ public class QrTaskRequiredService : BaseClass
 	/// <returns>
 	/// The single result record
 	/// </returns>
-	public static T GetSingleSynchronous<T>(List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static T GetSingleSynchronous<T>(List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{	QueryRequest qr = new QueryRequest();
 		qr.QueryID = Queryname;
 		qr.SqlVersion = QuerySqlVersion;
@@ -132,7 +132,7 @@ public class QrTaskRequiredService : BaseClass
 	/// <param name="maxRec">Int, Number of records to fetch</param> 
 	/// <param name="retrieveCount">Boolean, if Query result count should be retrieved as well</param> 
 	/// <returns>QueryList</returns>
-	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{	QueryRequest qr = new QueryRequest();
 		qr.QueryID = Queryname;
 		qr.SqlVersion = QuerySqlVersion;
@@ -163,7 +163,7 @@ public class QrTaskRequiredService : BaseClass
 	/// <param name="maxRec">Int, Number of records to fetch</param> 
 	/// <param name="retrieveCount">Boolean, if Query result count should be retrieved as well</param> 
 	/// <returns>QueryList</returns> 
-	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(CancellationToken? ct, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(CancellationToken? ct, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{	QueryRequest qr = new QueryRequest();
 		qr.QueryID = Queryname;
 		qr.SqlVersion = QuerySqlVersion;
@@ -195,7 +195,7 @@ public class QrTaskRequiredService : BaseClass
 	/// <returns>
 	/// void
 	/// </returns> 
-	public static void GetListAsychrounous<T>(ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static void GetListAsychrounous<T>(ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{
 		// The callback fills the given collection, so it must exist before the query starts and is
 		// checked here, before any request is built.
@@ -219,7 +219,7 @@ public class QrTaskRequiredService : BaseClass
 		qr.AdditionalClause = whereClause;
 		qr.AdditionalOrder = orderByClause;
 
-		qr.onResult += (FENTEVEX.Query.QueryResult qRes) =>
+		qr.onResult += (MOT.Query.QueryResult qRes) =>
 		{
 			// Rows are added only when Init accepts the result; otherwise the collection is left
 			// as Init set it and LoadingComplete is not called.

@@ -1,12 +1,12 @@
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
-using FENTEVEX.Query;
+using MOT.Query;
 using System;
 using System.Collections.Generic;
 using System.Threading;
-namespace FENTEVEX.Sql.task.sync{
+namespace MOT.Sql.task.sync{
 /// <summary>
-/// FENTEVEX.Sql.task.sync.QrTaskStatusPropagation
+/// MOT.Sql.task.sync.QrTaskStatusPropagation
 /// -- Checks if a task has its relations updated status
 /// </summary>
 public class QrTaskStatusPropagation : BaseClass
@@ -15,19 +15,19 @@ public class QrTaskStatusPropagation : BaseClass
 	/// QuerySqlVersion is sent next to the query name in every request this class builds.
 	/// </summary>
 	private const Int32 	QuerySqlVersion = 0;
-	public virtual Int32	ActionType { get { return(FENTEVEX.Query.Deserializer.Int(GetField("ActionType"))); } set {SetField("ActionType", value);} }
+	public virtual Int32	ActionType { get { return(MOT.Query.Deserializer.Int(GetField("ActionType"))); } set {SetField("ActionType", value);} }
 	/// <summary>
 	/// ChildStatus and FatherStatus are plain integers read through the non-nullable reader, so
 	/// their meaning comes from the stored query.
 	/// </summary>
-	public virtual Int32	ChildStatus { get { return(FENTEVEX.Query.Deserializer.Int(GetField("ChildStatus"))); } set {SetField("ChildStatus", value);} }
-	public virtual Int32	FatherStatus { get { return(FENTEVEX.Query.Deserializer.Int(GetField("FatherStatus"))); } set {SetField("FatherStatus", value);} }
-	public virtual Int32	Sequence { get { return(FENTEVEX.Query.Deserializer.Int(GetField("Sequence"))); } set {SetField("Sequence", value);} }
+	public virtual Int32	ChildStatus { get { return(MOT.Query.Deserializer.Int(GetField("ChildStatus"))); } set {SetField("ChildStatus", value);} }
+	public virtual Int32	FatherStatus { get { return(MOT.Query.Deserializer.Int(GetField("FatherStatus"))); } set {SetField("FatherStatus", value);} }
+	public virtual Int32	Sequence { get { return(MOT.Query.Deserializer.Int(GetField("Sequence"))); } set {SetField("Sequence", value);} }
 	/// <summary>
 	/// Execute this query. Signature
 	/// </summary>
 	/// <param name="updateDt">DateTime</param>
-	/// <param name="handler">CallBack handler for Async exec. One parameter of type FENTEVEX.Query.QueryResult contains the result</param>
+	/// <param name="handler">CallBack handler for Async exec. One parameter of type MOT.Query.QueryResult contains the result</param>
 	/// <param name="whereClause">List of strings containing new WHERE clause, the clause should begin with a '&' as this are appended after the <c>dynamicWhere</c> statement</param>
 	/// <param name="orderByClause">List with ORDER BY clause elements</param>
 	/// <param name="additionalParameter">Dictionary<string,object> containing parameter used in a UpdateQuery</param>
@@ -38,7 +38,7 @@ public class QrTaskStatusPropagation : BaseClass
 	///		Execute(updateDt);
 	///		</code>
 	/// </remarks>
-	public static void Execute(DateTime updateDt, FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)
+	public static void Execute(DateTime updateDt, MOT.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)
 	{	QueryRequest qr = new QueryRequest();
 		qr.QueryID = Queryname;
 		qr.SqlVersion = QuerySqlVersion;
@@ -73,7 +73,7 @@ public class QrTaskStatusPropagation : BaseClass
 	/// <returns>
 	/// The single result record
 	/// </returns>
-	public static T GetSingleSynchronous<T>(DateTime updateDt, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static T GetSingleSynchronous<T>(DateTime updateDt, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{	QueryRequest qr = new QueryRequest();
 		qr.QueryID = Queryname;
 		qr.SqlVersion = QuerySqlVersion;
@@ -106,7 +106,7 @@ public class QrTaskStatusPropagation : BaseClass
 	/// <param name="maxRec">Int, Number of records to fetch</param> 
 	/// <param name="retrieveCount">Boolean, if Query result count should be retrieved as well</param> 
 	/// <returns>QueryList</returns>
-	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(DateTime updateDt, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(DateTime updateDt, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{	QueryRequest qr = new QueryRequest();
 		qr.QueryID = Queryname;
 		qr.SqlVersion = QuerySqlVersion;
@@ -138,7 +138,7 @@ public class QrTaskStatusPropagation : BaseClass
 	/// <param name="maxRec">Int, Number of records to fetch</param> 
 	/// <param name="retrieveCount">Boolean, if Query result count should be retrieved as well</param> 
 	/// <returns>QueryList</returns> 
-	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(DateTime updateDt, CancellationToken? ct, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(DateTime updateDt, CancellationToken? ct, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{	QueryRequest qr = new QueryRequest();
 		qr.QueryID = Queryname;
 		qr.SqlVersion = QuerySqlVersion;
@@ -173,7 +173,7 @@ public class QrTaskStatusPropagation : BaseClass
 	/// <returns>
 	/// void
 	/// </returns> 
-	public static void GetListAsychrounous<T>(DateTime updateDt, ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static void GetListAsychrounous<T>(DateTime updateDt, ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{
 		// The collection is checked before the request is built, because the callback writes into
 		// it.
@@ -198,7 +198,7 @@ public class QrTaskStatusPropagation : BaseClass
 		qr.AdditionalClause = whereClause;
 		qr.AdditionalOrder = orderByClause;
 
-		qr.onResult += (FENTEVEX.Query.QueryResult qRes) =>
+		qr.onResult += (MOT.Query.QueryResult qRes) =>
 		{
 			// If Init refuses the result, no rows are added and LoadingComplete is not called.
 			if (result.Init(qRes))

@@ -1,12 +1,12 @@
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
-using FENTEVEX.Query;
+using MOT.Query;
 using System;
 using System.Collections.Generic;
 using System.Threading;
-namespace FENTEVEX.Sql.task.sync{
+namespace MOT.Sql.task.sync{
 /// <summary>
-/// FENTEVEX.Sql.task.sync.QrTaskSubStatusFsm
+/// MOT.Sql.task.sync.QrTaskSubStatusFsm
 /// </summary>
 public class QrTaskSubStatusFsm : BaseClass
 {	private const String	Queryname = "FENTEVEX.Sql.task.sync.QrTaskSubStatusFsm";
@@ -18,20 +18,20 @@ public class QrTaskSubStatusFsm : BaseClass
 	/// SourceSubStateName and DestinationSubStateName are strings taken straight from the row, so
 	/// transitions are matched by name, not by id.
 	/// </summary>
-	public virtual String	DestinationSubStateName { get { return(FENTEVEX.Query.Deserializer.String(GetField("DestinationSubStateName"))); } set {SetField("DestinationSubStateName", value);} }
-	public virtual Int32	Id { get { return(FENTEVEX.Query.Deserializer.Int(GetField("Id"))); } set {SetField("Id", value);} }
-	public virtual Int32	master_id { get { return(FENTEVEX.Query.Deserializer.Int(GetField("master_id"))); } set {SetField("master_id", value);} }
-	public virtual String	Name { get { return(FENTEVEX.Query.Deserializer.String(GetField("Name"))); } set {SetField("Name", value);} }
-	public virtual String	SourceSubStateName { get { return(FENTEVEX.Query.Deserializer.String(GetField("SourceSubStateName"))); } set {SetField("SourceSubStateName", value);} }
+	public virtual String	DestinationSubStateName { get { return(MOT.Query.Deserializer.String(GetField("DestinationSubStateName"))); } set {SetField("DestinationSubStateName", value);} }
+	public virtual Int32	Id { get { return(MOT.Query.Deserializer.Int(GetField("Id"))); } set {SetField("Id", value);} }
+	public virtual Int32	master_id { get { return(MOT.Query.Deserializer.Int(GetField("master_id"))); } set {SetField("master_id", value);} }
+	public virtual String	Name { get { return(MOT.Query.Deserializer.String(GetField("Name"))); } set {SetField("Name", value);} }
+	public virtual String	SourceSubStateName { get { return(MOT.Query.Deserializer.String(GetField("SourceSubStateName"))); } set {SetField("SourceSubStateName", value);} }
 	/// <summary>
 	/// TaskStatus and TaskTypeId are read as non-nullable integers.
 	/// </summary>
-	public virtual Int32	TaskStatus { get { return(FENTEVEX.Query.Deserializer.Int(GetField("TaskStatus"))); } set {SetField("TaskStatus", value);} }
-	public virtual Int32	TaskTypeId { get { return(FENTEVEX.Query.Deserializer.Int(GetField("TaskTypeId"))); } set {SetField("TaskTypeId", value);} }
+	public virtual Int32	TaskStatus { get { return(MOT.Query.Deserializer.Int(GetField("TaskStatus"))); } set {SetField("TaskStatus", value);} }
+	public virtual Int32	TaskTypeId { get { return(MOT.Query.Deserializer.Int(GetField("TaskTypeId"))); } set {SetField("TaskTypeId", value);} }
 	/// <summary>
 	/// Execute this query. Signature
 	/// </summary>
-	/// <param name="handler">CallBack handler for Async exec. One parameter of type FENTEVEX.Query.QueryResult contains the result</param>
+	/// <param name="handler">CallBack handler for Async exec. One parameter of type MOT.Query.QueryResult contains the result</param>
 	/// <param name="whereClause">List of strings containing new WHERE clause, the clause should begin with a '&' as this are appended after the <c>dynamicWhere</c> statement</param>
 	/// <param name="orderByClause">List with ORDER BY clause elements</param>
 	/// <param name="additionalParameter">Dictionary<string,object> containing parameter used in a UpdateQuery</param>
@@ -42,7 +42,7 @@ public class QrTaskSubStatusFsm : BaseClass
 	///		Execute();
 	///		</code>
 	/// </remarks>
-	public static void Execute(FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)
+	public static void Execute(MOT.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)
 	{	QueryRequest qr = new QueryRequest();
 		qr.QueryID = Queryname;
 		qr.SqlVersion = QuerySqlVersion;
@@ -74,7 +74,7 @@ public class QrTaskSubStatusFsm : BaseClass
 	/// <returns>
 	/// The single result record
 	/// </returns>
-	public static T GetSingleSynchronous<T>(List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static T GetSingleSynchronous<T>(List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{	QueryRequest qr = new QueryRequest();
 		qr.QueryID = Queryname;
 		qr.SqlVersion = QuerySqlVersion;
@@ -105,7 +105,7 @@ public class QrTaskSubStatusFsm : BaseClass
 	/// <param name="maxRec">Int, Number of records to fetch</param> 
 	/// <param name="retrieveCount">Boolean, if Query result count should be retrieved as well</param> 
 	/// <returns>QueryList</returns>
-	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{	QueryRequest qr = new QueryRequest();
 		qr.QueryID = Queryname;
 		qr.SqlVersion = QuerySqlVersion;
@@ -135,7 +135,7 @@ public class QrTaskSubStatusFsm : BaseClass
 	/// <param name="maxRec">Int, Number of records to fetch</param> 
 	/// <param name="retrieveCount">Boolean, if Query result count should be retrieved as well</param> 
 	/// <returns>QueryList</returns> 
-	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(CancellationToken? ct, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(CancellationToken? ct, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{	QueryRequest qr = new QueryRequest();
 		qr.QueryID = Queryname;
 		qr.SqlVersion = QuerySqlVersion;
@@ -167,7 +167,7 @@ public class QrTaskSubStatusFsm : BaseClass
 	/// <returns>
 	/// void
 	/// </returns> 
-	public static void GetListAsychrounous<T>(ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : ch.evvirel.mlogistics.core.BaseClass, new()
+	public static void GetListAsychrounous<T>(ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, List<string> whereClause=null, List<string> orderByClause=null, Dictionary<string, object> additionalParameter=null, Int32? maxRec=null, bool retrieveCount=false)  where T : MOT.Sql.BaseClass, new()
 	{
 		// The collection is checked up front because it is the only place the asynchronous result
 		// is delivered.
@@ -191,7 +191,7 @@ public class QrTaskSubStatusFsm : BaseClass
 		qr.AdditionalClause = whereClause;
 		qr.AdditionalOrder = orderByClause;
 
-		qr.onResult += (FENTEVEX.Query.QueryResult qRes) =>
+		qr.onResult += (MOT.Query.QueryResult qRes) =>
 		{
 			if (result.Init(qRes))
 			{

@@ -1,11 +1,10 @@
-using FENTEVEX.BAS;
 using System;
 using System.Collections.Generic;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 using System.Dynamic;
 using System.Threading;
-namespace FENTEVEX.Sql.task.sync{
+namespace MOT.Sql.task.sync{
 /// <summary>
 /// Set selected task syncs offline.
 /// </summary>
@@ -30,7 +29,7 @@ public class QrTaskSyncSetOffline : BaseClass
     public virtual int Id {
         // Stored as a field by name, so the key "Id" must match the column name the query returns.
         get {
-            return FENTEVEX.Query.Deserializer.Int(GetField("Id"));
+            return MOT.Query.Deserializer.Int(GetField("Id"));
         }
         set {
             SetField("Id", value);

@@ -1,11 +1,10 @@
-using FENTEVEX.BAS;
 using System;
 using System.Collections.Generic;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 using System.Dynamic;
 using System.Threading;
-namespace FENTEVEX.Sql.task.sync{
+namespace MOT.Sql.task.sync{
 /// <summary>
 /// Set selected sync items into the pull table
 /// </summary>
@@ -30,7 +29,7 @@ public class QrTaskSyncSetPull : BaseClass
         get {
             // Field keys are the returned column names, so "Id" and "TType" must match the query's
             // columns exactly.
-            return FENTEVEX.Query.Deserializer.Int(GetField("Id"));
+            return MOT.Query.Deserializer.Int(GetField("Id"));
         }
         set {
             SetField("Id", value);
@@ -42,7 +41,7 @@ public class QrTaskSyncSetPull : BaseClass
     /// </summary>
     public virtual int TType {
         get {
-            return FENTEVEX.Query.Deserializer.Int(GetField("TType"));
+            return MOT.Query.Deserializer.Int(GetField("TType"));
         }
         set {
             SetField("TType", value);

@@ -1,12 +1,11 @@
-using FENTEVEX.BAS;
 using System;
 using System.Collections.Generic;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 using System.Dynamic;
 using System.Threading;
 
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
 	/// <summary>
 	/// Gets the task parameters for the given task type.
@@ -33,7 +32,7 @@ namespace FENTEVEX.Sql.task.sync
 			{
 				// Name, TaskTypeId and Value are read by column name, so each key must match a
 				// column the query returns.
-				return FENTEVEX.Query.Deserializer.String(this.GetField("Name"));
+				return MOT.Query.Deserializer.String(this.GetField("Name"));
 			}
 			set
 			{
@@ -47,7 +46,7 @@ namespace FENTEVEX.Sql.task.sync
 		{
 			get
 			{
-				return FENTEVEX.Query.Deserializer.Int(this.GetField("TaskTypeId"));
+				return MOT.Query.Deserializer.Int(this.GetField("TaskTypeId"));
 			}
 			set
 			{
@@ -61,7 +60,7 @@ namespace FENTEVEX.Sql.task.sync
 		{
 			get
 			{
-				return FENTEVEX.Query.Deserializer.String(this.GetField("Value"));
+				return MOT.Query.Deserializer.String(this.GetField("Value"));
 			}
 			set
 			{

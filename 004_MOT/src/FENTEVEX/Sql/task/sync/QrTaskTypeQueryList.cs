@@ -1,12 +1,11 @@
-using FENTEVEX.BAS;
 using System;
 using System.Collections.Generic;
-using FENTEVEX.Query;
+using MOT.Query;
 using ch.evvirel.mlogistics.core;
 using System.Dynamic;
 using System.Threading;
 
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
 	/// <summary>
 	/// Query list of task types
@@ -30,7 +29,7 @@ namespace FENTEVEX.Sql.task.sync
 		{
 			get
 			{
-				return FENTEVEX.Query.Deserializer.String(this.GetField("Description"));
+				return MOT.Query.Deserializer.String(this.GetField("Description"));
 			}
 			set
 			{
@@ -46,7 +45,7 @@ namespace FENTEVEX.Sql.task.sync
 			{
 				// Each property reads and writes the field by column name; master_id keeps the
 				// column's own spelling and must match it exactly.
-				return FENTEVEX.Query.Deserializer.Int(this.GetField("Id"));
+				return MOT.Query.Deserializer.Int(this.GetField("Id"));
 			}
 			set
 			{
@@ -60,7 +59,7 @@ namespace FENTEVEX.Sql.task.sync
 		{
 			get
 			{
-				return FENTEVEX.Query.Deserializer.Int(this.GetField("master_id"));
+				return MOT.Query.Deserializer.Int(this.GetField("master_id"));
 			}
 			set
 			{
@@ -74,7 +73,7 @@ namespace FENTEVEX.Sql.task.sync
 		{
 			get
 			{
-				return FENTEVEX.Query.Deserializer.String(this.GetField("Name"));
+				return MOT.Query.Deserializer.String(this.GetField("Name"));
 			}
 			set
 			{

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
     /// <summary>
     /// Typed row for the task visit query; every property reads and writes the shared field store
@@ -34,19 +34,19 @@ namespace FENTEVEX.Sql.task.sync
         }
         public virtual string FirstName
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("FirstName")); }
+            get { return MOT.Query.Deserializer.String(GetField("FirstName")); }
             set { SetField("FirstName", value); }
         }
         public virtual int Id
         {
             // Deserializer.Int returns a plain int, so a missing value cannot be told apart from
             // whatever Int maps it to.
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("Id")); }
+            get { return MOT.Query.Deserializer.Int(GetField("Id")); }
             set { SetField("Id", value); }
         }
         public virtual string LastName
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("LastName")); }
+            get { return MOT.Query.Deserializer.String(GetField("LastName")); }
             set { SetField("LastName", value); }
         }
         public virtual System.Nullable<DateTime> LeaveField
@@ -56,7 +56,7 @@ namespace FENTEVEX.Sql.task.sync
         }
         public virtual int master_id
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("master_id")); }
+            get { return MOT.Query.Deserializer.Int(GetField("master_id")); }
             set { SetField("master_id", value); }
         }
         public virtual System.Nullable<DateTime> StartWork
@@ -66,17 +66,17 @@ namespace FENTEVEX.Sql.task.sync
         }
         public virtual int WorkTime
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("WorkTime")); }
+            get { return MOT.Query.Deserializer.Int(GetField("WorkTime")); }
             set { SetField("WorkTime", value); }
         }
         public virtual int TACID
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("TACID")); }
+            get { return MOT.Query.Deserializer.Int(GetField("TACID")); }
             set { SetField("TACID", value); }
         }
         public virtual int TAID
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("TAID")); }
+            get { return MOT.Query.Deserializer.Int(GetField("TAID")); }
             set { SetField("TAID", value); }
         }
 
@@ -85,9 +85,9 @@ namespace FENTEVEX.Sql.task.sync
         /// the result. MaxRecord is never set, so the request keeps its own default limit instead
         /// of NumRecordFetch.
         /// </summary>
-        public static void Execute(FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false)
+        public static void Execute(MOT.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false)
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             req.RetrieveCount = retrieveCount;
@@ -112,7 +112,7 @@ namespace FENTEVEX.Sql.task.sync
 
         public static T GetSingleSynchronous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false) where T : BaseClass, new()
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -140,7 +140,7 @@ namespace FENTEVEX.Sql.task.sync
         /// </summary>
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : BaseClass, new()
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -165,7 +165,7 @@ namespace FENTEVEX.Sql.task.sync
         /// </summary>
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : BaseClass, new()
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -194,7 +194,7 @@ namespace FENTEVEX.Sql.task.sync
             {
                 throw new Exception(EvviRel.AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to."));
             }
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -240,9 +240,9 @@ namespace FENTEVEX.Sql.task.sync
         /// Builds the same request as the list methods without running it, for callers that attach
         /// handlers or execute it themselves.
         /// </summary>
-        public static FENTEVEX.Query.QueryRequest GetQueryRequest(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false)
+        public static MOT.Query.QueryRequest GetQueryRequest(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false)
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
     /// <summary>
     /// Typed row for the time limit query; property names are the column keys used with GetField
@@ -18,7 +18,7 @@ namespace FENTEVEX.Sql.task.sync
 
         public virtual int master_id
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("master_id")); }
+            get { return MOT.Query.Deserializer.Int(GetField("master_id")); }
             set { SetField("master_id", value); }
         }
         public virtual System.Nullable<DateTime> TimeLimit
@@ -32,7 +32,7 @@ namespace FENTEVEX.Sql.task.sync
         {
             // Returned as a plain int, so callers cannot tell an absent Type from one the
             // Deserializer maps to a default.
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("Type")); }
+            get { return MOT.Query.Deserializer.Int(GetField("Type")); }
             set { SetField("Type", value); }
         }
 
@@ -40,9 +40,9 @@ namespace FENTEVEX.Sql.task.sync
         /// Asynchronous run with the results delivered only to the handler; a null handler means
         /// the result is discarded. No MaxRecord is set here, unlike the list methods.
         /// </summary>
-        public static void Execute(FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false)
+        public static void Execute(MOT.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false)
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             req.RetrieveCount = retrieveCount;
@@ -64,7 +64,7 @@ namespace FENTEVEX.Sql.task.sync
 
         public static T GetSingleSynchronous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false) where T : BaseClass, new()
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -88,7 +88,7 @@ namespace FENTEVEX.Sql.task.sync
 
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : BaseClass, new()
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -111,7 +111,7 @@ namespace FENTEVEX.Sql.task.sync
 
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : BaseClass, new()
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -142,7 +142,7 @@ namespace FENTEVEX.Sql.task.sync
             {
                 throw new Exception(EvviRel.AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to."));
             }
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -183,9 +183,9 @@ namespace FENTEVEX.Sql.task.sync
         /// <summary>
         /// Returns the configured request unexecuted, with the same defaults as the list methods.
         /// </summary>
-        public static FENTEVEX.Query.QueryRequest GetQueryRequest(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false)
+        public static MOT.Query.QueryRequest GetQueryRequest(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false)
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace FENTEVEX.Sql.task.sync
+namespace MOT.Sql.task.sync
 {
     /// <summary>
     /// Typed row for the used material query; each property maps to the column of the same name
@@ -21,81 +21,81 @@ namespace FENTEVEX.Sql.task.sync
 
         public virtual string BatchNr
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("BatchNr")); }
+            get { return MOT.Query.Deserializer.String(GetField("BatchNr")); }
             set { SetField("BatchNr", value); }
         }
         public virtual string Cat1
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("Cat1")); }
+            get { return MOT.Query.Deserializer.String(GetField("Cat1")); }
             set { SetField("Cat1", value); }
         }
         public virtual string Cat2
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("Cat2")); }
+            get { return MOT.Query.Deserializer.String(GetField("Cat2")); }
             set { SetField("Cat2", value); }
         }
         public virtual string Cat3
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("Cat3")); }
+            get { return MOT.Query.Deserializer.String(GetField("Cat3")); }
             set { SetField("Cat3", value); }
         }
         public virtual string Cat6
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("Cat6")); }
+            get { return MOT.Query.Deserializer.String(GetField("Cat6")); }
             set { SetField("Cat6", value); }
         }
         public virtual string Cat7
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("Cat7")); }
+            get { return MOT.Query.Deserializer.String(GetField("Cat7")); }
             set { SetField("Cat7", value); }
         }
         public virtual string ConsumptionText
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("ConsumptionText")); }
+            get { return MOT.Query.Deserializer.String(GetField("ConsumptionText")); }
             set { SetField("ConsumptionText", value); }
         }
         public virtual int Id
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("Id")); }
+            get { return MOT.Query.Deserializer.Int(GetField("Id")); }
             set { SetField("Id", value); }
         }
         public virtual int master_id
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("master_id")); }
+            get { return MOT.Query.Deserializer.Int(GetField("master_id")); }
             set { SetField("master_id", value); }
         }
         public virtual int MaterialId
         {
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("MaterialId")); }
+            get { return MOT.Query.Deserializer.Int(GetField("MaterialId")); }
             set { SetField("MaterialId", value); }
         }
         public virtual string MaterialKey
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("MaterialKey")); }
+            get { return MOT.Query.Deserializer.String(GetField("MaterialKey")); }
             set { SetField("MaterialKey", value); }
         }
         public virtual System.Nullable<int> Ownership
         {
             // NullableInt keeps a missing Ownership as null, unlike the Int-backed properties such
             // as Quantity.
-            get { return FENTEVEX.Query.Deserializer.NullableInt(GetField("Ownership")); }
+            get { return MOT.Query.Deserializer.NullableInt(GetField("Ownership")); }
             set { SetField("Ownership", value); }
         }
         public virtual int Quantity
         {
             // Plain int: an absent quantity is whatever the Int deserializer maps it to, not null.
-            get { return FENTEVEX.Query.Deserializer.Int(GetField("Quantity")); }
+            get { return MOT.Query.Deserializer.Int(GetField("Quantity")); }
             set { SetField("Quantity", value); }
         }
         public virtual string SerialNr
         {
-            get { return FENTEVEX.Query.Deserializer.String(GetField("SerialNr")); }
+            get { return MOT.Query.Deserializer.String(GetField("SerialNr")); }
             set { SetField("SerialNr", value); }
         }
         public virtual System.Nullable<int> SplitValue
         {
             // Nullable so an unset SplitValue stays distinguishable from a stored value.
-            get { return FENTEVEX.Query.Deserializer.NullableInt(GetField("SplitValue")); }
+            get { return MOT.Query.Deserializer.NullableInt(GetField("SplitValue")); }
             set { SetField("SplitValue", value); }
         }
 
@@ -103,9 +103,9 @@ namespace FENTEVEX.Sql.task.sync
         /// Results go only to the handler; no MaxRecord is set, so the request's own default limit
         /// applies rather than NumRecordFetch.
         /// </summary>
-        public static void Execute(FENTEVEX.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false)
+        public static void Execute(MOT.Query.QueryExecutionCompletedEventHandler handler = null, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false)
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             // RetrieveCount is set before the parameters here, unlike the other methods; the order
@@ -129,7 +129,7 @@ namespace FENTEVEX.Sql.task.sync
 
         public static T GetSingleSynchronous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false) where T : BaseClass, new()
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -153,7 +153,7 @@ namespace FENTEVEX.Sql.task.sync
 
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : BaseClass, new()
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -180,7 +180,7 @@ namespace FENTEVEX.Sql.task.sync
         /// </summary>
         public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : BaseClass, new()
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -209,7 +209,7 @@ namespace FENTEVEX.Sql.task.sync
             {
                 throw new Exception(EvviRel.AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to."));
             }
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)
@@ -255,9 +255,9 @@ namespace FENTEVEX.Sql.task.sync
         /// Same configuration as the list methods but not executed; the caller owns execution and
         /// result handling.
         /// </summary>
-        public static FENTEVEX.Query.QueryRequest GetQueryRequest(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false)
+        public static MOT.Query.QueryRequest GetQueryRequest(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false)
         {
-            FENTEVEX.Query.QueryRequest req = new FENTEVEX.Query.QueryRequest();
+            MOT.Query.QueryRequest req = new MOT.Query.QueryRequest();
             req.QueryID = Queryname;
             req.SqlVersion = QuerySqlVersion;
             if (additionalParameter != null)

@@ -5,10 +5,10 @@ using Newtonsoft.Json;
 using EvviRel;
 using ch.evvirel.mlogistics.core;
 using System.Threading;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
-using FENTEVEX.Query;
+using MOT.Communication.Datatypes.Warehousing.Materials;
+using MOT.Query;
 
-namespace FENTEVEX.Sql.warehousing.delivery
+namespace MOT.Sql.warehousing.delivery
 
 {
     /**   \file
@@ -965,7 +965,7 @@ namespace FENTEVEX.Sql.warehousing.delivery
             {
                 // The second argument is the fallback text used when no translation exists for the
                 // key.
-                throw new Exception((AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to.")));
+                throw new Exception((EvviRel.AppBase.MApplication.Translate("DefineResultList", "Please define list to store result to.")));
             } 
             QueryRequest queryReq = new QueryRequest();
             queryReq.QueryID = QrDemandLineMaterialMaster.Queryname;

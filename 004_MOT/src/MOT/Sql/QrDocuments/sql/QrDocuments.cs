@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace MOT.Sql.QrDocuments.sql
 {
-    public class QrDocuments : global::MOT.Query.BaseClass
+    public class QrDocuments : global::MOT.Sql.BaseClass
     {
 		private const string Queryname = "MOT.Sql.QrDocuments.sql.QrDocuments";
 		/// <summary>
@@ -111,7 +111,7 @@ namespace MOT.Sql.QrDocuments.sql
 		/// Returns whatever ParseSingleResult makes of at most two rows; T may be any BaseClass
 		/// type, not only this record.
 		/// </summary>
-		public static T GetSingleSynchronous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false) where T : MOT.Query.BaseClass, new()
+		public static T GetSingleSynchronous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()
 		{
 			var request = new MOT.Query.QueryRequest();
 			request.QueryID = Queryname;
@@ -129,10 +129,10 @@ namespace MOT.Sql.QrDocuments.sql
 			request.RetrieveCount = retrieveCount;
 			request.AdditionalClause = whereClause;
 			request.AdditionalOrder = orderByClause;
-			return MOT.Query.BaseClass.ParseSingleResult<T>(request.executeSync());
+			return MOT.Sql.BaseClass.ParseSingleResult<T>(request.executeSync());
 		}	
 		
-		public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : MOT.Query.BaseClass, new()
+		public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()
 		{
 			var request = new MOT.Query.QueryRequest();
 			request.QueryID = Queryname;
@@ -150,10 +150,10 @@ namespace MOT.Sql.QrDocuments.sql
 			request.AdditionalClause = whereClause;
 			request.AdditionalOrder = orderByClause;
 			request.RetrieveCount = retrieveCount;
-			return MOT.Query.BaseClass.ParseResultList<T>(request.executeSync());
+			return MOT.Sql.BaseClass.ParseResultList<T>(request.executeSync());
 		}
 		
-		public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : MOT.Query.BaseClass, new()
+		public static ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(System.Threading.CancellationToken? ct, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()
 		{
 			var request = new MOT.Query.QueryRequest();
 			request.QueryID = Queryname;
@@ -170,10 +170,10 @@ namespace MOT.Sql.QrDocuments.sql
 			request.AdditionalOrder = orderByClause;
 			request.RetrieveCount = retrieveCount;
 			// The token is handed to executeSync; a null token is passed on as is.
-			return MOT.Query.BaseClass.ParseResultList<T>(request.executeSync(ct));
+			return MOT.Sql.BaseClass.ParseResultList<T>(request.executeSync(ct));
 		}		
 		
-		public static void GetListAsychrounous<T>(ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : MOT.Query.BaseClass, new()
+		public static void GetListAsychrounous<T>(ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, List<string> whereClause = null, List<string> orderByClause = null, Dictionary<string, object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : MOT.Sql.BaseClass, new()
 		{
 			// A result list is required because the rows are written into it from the result
 			// handler, not returned.
@@ -205,7 +205,7 @@ namespace MOT.Sql.QrDocuments.sql
 					result.CollectionChangedActive = false; //Turn of to avoinde Flooding of Collection Changed event.
 					while(qRes.getNext())
 					{
-						result.Add(MOT.Query.BaseClass.ParseResult<T>(qRes));					
+						result.Add(MOT.Sql.BaseClass.ParseResult<T>(qRes));					
 					}
 					// This must be re-enabled before NotifyCollectionChanged, or the single
 					// summary event would be suppressed as well.

@@ -1,6 +1,5 @@
 using EvviRel.AppBase;
 using MOT.Query;
-using MOT.Sql.Data.Contract.conversation;
 using ch.evvirel.mlogistics.core;
 using System;
 using System.Collections.Generic;

@@ -3,9 +3,6 @@ namespace MOT.Sql.sync.conversation
     //default imports for all
     using MOT.Query;
     using MOT.Messaging;
-    using MOT.Multithread;
-    using EvviRel.Core;
-    using EvviRel.Core.Extensions;
     using EvviRel.AppBase;
     using ch.evvirel.mlogistics.core;
 

@@ -1,4 +1,3 @@
-using EvviRel.AppBase.Util;
 using MOT.Query;
 using System.Threading;
 using System.Collections.Generic;

@@ -10,11 +10,8 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using EvviRel.AppBase.Utils;
 using MOT.Query;
-using MOT.Query.Schedule.Synchronization;
 using System.Linq;
 using System.Text.Json.Serialization;
-using MOT.Communication.Services;
-using Microsoft.Extensions.Logging;
 
 using EvviRel.AppBase;
 using EvviRel.AppBase.Xml;

@@ -3,12 +3,10 @@
     using System.Threading;
 
     using EvviRel.AppBase;
-    using EvviRel.AppBase.Logging;
     using Newtonsoft.Json;
 
     using MOT.Query;
     using MOT;
-    using MOT.UIElements.ModuleArticle;
 
     using MOT.Communication.Datatypes.Warehousing.Delivery;
 using ch.evvirel.mlogistics.core;

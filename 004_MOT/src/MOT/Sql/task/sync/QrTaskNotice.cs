@@ -1,14 +1,7 @@
 using EvviRel.AppBase;
-using EvviRel.AppBase.Comm;
 using EvviRel.AppBase.Db;
-using EvviRel.AppBase.ui.cmp;
-using EvviRel.AppBase.Util;
 using MOT.Communication.Datatypes.Task;
-using MOT.Model.Datatypes;
 using MOT.Query;
-using MOT.Sql.App;
-using MOT.Sql.General;
-using MOT.Sql.Services;
 using ch.evvirel.mlogistics.core;
 using System;
 using System.Collections.Generic;

@@ -1,12 +1,6 @@
 using EvviRel.AppBase;
-using EvviRel.AppBase.Comm;
 using EvviRel.AppBase.Db;
-using EvviRel.AppBase.ui.cmp;
-using EvviRel.AppBase.Util;
 using MOT.Query;
-using MOT.Sql.App;
-using MOT.Sql.General;
-using MOT.Sql.Services;
 using ch.evvirel.mlogistics.core;
 using System;
 using System.Collections.Generic;

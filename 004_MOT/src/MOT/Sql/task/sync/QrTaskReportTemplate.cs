@@ -4,7 +4,6 @@ using System.Threading;
 using EvviRel.AppBase;
 using ch.evvirel.mlogistics.core;
 using MOT.Query;
-using MOT.Extentions;
 
 namespace MOT.Sql.task.sync
 {

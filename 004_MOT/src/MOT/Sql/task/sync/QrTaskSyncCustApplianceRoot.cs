@@ -1,13 +1,9 @@
 using System;
 using EvviRel.AppBase;
-using EvviRel.Core;
 using ch.evvirel.mlogistics.core;
-using ch.mlogistics.server;
 using MOT.Query;
-using MOT.Util;
 using System.Collections.Generic;
 using System.Threading;
-using MOT.Diagnostics;
 
 namespace MOT.Sql.task.sync
 {

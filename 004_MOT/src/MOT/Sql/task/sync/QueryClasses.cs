@@ -3,7 +3,7 @@ namespace MOT.Sql.task.sync {
     /// Typed row wrapper for the stored query named in Queryname; every property reads and writes
     /// the underlying field by the same column name, so a renamed column must be renamed here too.
     /// </summary>
-    public class QrFulfilledEntries : global::EvviRel.AppBase.MPage.BaseClass {
+    public class QrFulfilledEntries : global::MOT.Sql.BaseClass {
         private const string Queryname = "MOT.Sql.task.sync.QrFulfilledEntries";
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace MOT.Sql.task.sync {
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledEntries] to initialize result as MOT.Query.QueryResult.</summary>
         /// <param name="taskWorkId"> (mandatory)</param>
         /// <returns>A single result of type T or null</returns>
-        public static T GetSingleSynchronous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public static T GetSingleSynchronous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             global::MOT.Query.QueryRequest queryRequest = new global::MOT.Query.QueryRequest();
             queryRequest.QueryID = QrFulfilledEntries.Queryname;
             queryRequest.SqlVersion = QrFulfilledEntries.QuerySqlVersion;
@@ -128,13 +128,13 @@ namespace MOT.Sql.task.sync {
             queryRequest.RetrieveCount = retrieveCount;
             queryRequest.AdditionalClause = whereClause;
             queryRequest.AdditionalOrder = orderByClause;
-            return global::EvviRel.AppBase.MPage.BaseClass.ParseSingleResult<T>(queryRequest.executeSync());
+            return global::MOT.Sql.BaseClass.ParseSingleResult<T>(queryRequest.executeSync());
         }
 
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledEntries] to initialize result as MOT.Query.QueryResult.</summary>
         /// <param name="taskWorkId"> (mandatory)</param>
         /// <returns>ch.evvirel.mlogistics.core.CoreCollection.QueryList with the result of type T</returns>
-        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             global::MOT.Query.QueryRequest queryRequest = new global::MOT.Query.QueryRequest();
             queryRequest.QueryID = QrFulfilledEntries.Queryname;
             queryRequest.SqlVersion = QrFulfilledEntries.QuerySqlVersion;
@@ -150,13 +150,13 @@ namespace MOT.Sql.task.sync {
             queryRequest.AdditionalClause = whereClause;
             queryRequest.AdditionalOrder = orderByClause;
             queryRequest.RetrieveCount = retrieveCount;
-            return global::EvviRel.AppBase.MPage.BaseClass.ParseResultList<T>(queryRequest.executeSync());
+            return global::MOT.Sql.BaseClass.ParseResultList<T>(queryRequest.executeSync());
         }
 
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledEntries] to initialize result as MOT.Query.QueryResult.</summary>
         /// <param name="taskWorkId"> (mandatory)</param>
         /// <returns>ch.evvirel.mlogistics.core.CoreCollection.QueryList with the result of type T</returns>
-        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Threading.CancellationToken? ct, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Threading.CancellationToken? ct, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             global::MOT.Query.QueryRequest queryRequest = new global::MOT.Query.QueryRequest();
             queryRequest.QueryID = QrFulfilledEntries.Queryname;
             queryRequest.SqlVersion = QrFulfilledEntries.QuerySqlVersion;
@@ -172,12 +172,12 @@ namespace MOT.Sql.task.sync {
             queryRequest.RetrieveCount = retrieveCount;
             // The same as the overload above, except that the token is passed to executeSync so
             // the wait can be cancelled.
-            return global::EvviRel.AppBase.MPage.BaseClass.ParseResultList<T>(queryRequest.executeSync(ct));
+            return global::MOT.Sql.BaseClass.ParseResultList<T>(queryRequest.executeSync(ct));
         }
 
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledEntries] to initialize result as MOT.Query.QueryResult.</summary>
         /// <param name="taskWorkId"> (mandatory)</param>
-        public static void GetListAsychrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public static void GetListAsychrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             // The result list is filled from the callback, so it has to exist before the query
             // starts; a null list fails here instead of inside the callback.
             if ((result == null)) {
@@ -204,7 +204,7 @@ namespace MOT.Sql.task.sync {
                     // refresh after the loop rather than one per row.
                     result.CollectionChangedActive = false;
                     while (qRes.getNext()) {
-                        result.Add(global::EvviRel.AppBase.MPage.BaseClass.ParseResult<T>(qRes));
+                        result.Add(global::MOT.Sql.BaseClass.ParseResult<T>(qRes));
                     }
                     // Notifications must be switched back on before NotifyCollectionChanged, or
                     // the single refresh would be suppressed as well.
@@ -243,7 +243,7 @@ namespace MOT.Sql.task.sync {
     /// Typed row wrapper for the report query; the three status properties are separate columns and
     /// are not derived from one another in this class.
     /// </summary>
-    public class QrFulfilledReport : global::EvviRel.AppBase.MPage.BaseClass {
+    public class QrFulfilledReport : global::MOT.Sql.BaseClass {
         private const string Queryname = "MOT.Sql.task.sync.QrFulfilledReport";
 
         /// <summary>
@@ -434,7 +434,7 @@ namespace MOT.Sql.task.sync {
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledReport] to initialize result as MOT.Query.QueryResult.</summary>
         /// <param name="taskWorkId"> (mandatory)</param>
         /// <returns>A single result of type T or null</returns>
-        public static T GetSingleSynchronous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public static T GetSingleSynchronous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             global::MOT.Query.QueryRequest queryRequest = new global::MOT.Query.QueryRequest();
             queryRequest.QueryID = QrFulfilledReport.Queryname;
             queryRequest.SqlVersion = QrFulfilledReport.QuerySqlVersion;
@@ -450,13 +450,13 @@ namespace MOT.Sql.task.sync {
             queryRequest.RetrieveCount = retrieveCount;
             queryRequest.AdditionalClause = whereClause;
             queryRequest.AdditionalOrder = orderByClause;
-            return global::EvviRel.AppBase.MPage.BaseClass.ParseSingleResult<T>(queryRequest.executeSync());
+            return global::MOT.Sql.BaseClass.ParseSingleResult<T>(queryRequest.executeSync());
         }
 
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledReport] to initialize result as MOT.Query.QueryResult.</summary>
         /// <param name="taskWorkId"> (mandatory)</param>
         /// <returns>ch.evvirel.mlogistics.core.CoreCollection.QueryList with the result of type T</returns>
-        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             global::MOT.Query.QueryRequest queryRequest = new global::MOT.Query.QueryRequest();
             queryRequest.QueryID = QrFulfilledReport.Queryname;
             queryRequest.SqlVersion = QrFulfilledReport.QuerySqlVersion;
@@ -472,13 +472,13 @@ namespace MOT.Sql.task.sync {
             queryRequest.AdditionalClause = whereClause;
             queryRequest.AdditionalOrder = orderByClause;
             queryRequest.RetrieveCount = retrieveCount;
-            return global::EvviRel.AppBase.MPage.BaseClass.ParseResultList<T>(queryRequest.executeSync());
+            return global::MOT.Sql.BaseClass.ParseResultList<T>(queryRequest.executeSync());
         }
 
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledReport] to initialize result as MOT.Query.QueryResult.</summary>
         /// <param name="taskWorkId"> (mandatory)</param>
         /// <returns>ch.evvirel.mlogistics.core.CoreCollection.QueryList with the result of type T</returns>
-        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Threading.CancellationToken? ct, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::System.Threading.CancellationToken? ct, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             global::MOT.Query.QueryRequest queryRequest = new global::MOT.Query.QueryRequest();
             queryRequest.QueryID = QrFulfilledReport.Queryname;
             queryRequest.SqlVersion = QrFulfilledReport.QuerySqlVersion;
@@ -494,12 +494,12 @@ namespace MOT.Sql.task.sync {
             queryRequest.RetrieveCount = retrieveCount;
             // The same as the overload above, except that the token is passed to executeSync so
             // the wait can be cancelled.
-            return global::EvviRel.AppBase.MPage.BaseClass.ParseResultList<T>(queryRequest.executeSync(ct));
+            return global::MOT.Sql.BaseClass.ParseResultList<T>(queryRequest.executeSync(ct));
         }
 
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledReport] to initialize result as MOT.Query.QueryResult.</summary>
         /// <param name="taskWorkId"> (mandatory)</param>
-        public static void GetListAsychrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public static void GetListAsychrounous<T>(global::System.Nullable<global::System.Int32> taskWorkId, global::ch.evvirel.mlogistics.core.QueryObservableCollection<T> result, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             // The result list is filled from the callback, so it has to exist before the query
             // starts; a null list fails here instead of inside the callback.
             if ((result == null)) {
@@ -526,7 +526,7 @@ namespace MOT.Sql.task.sync {
                     // refresh after the loop rather than one per row.
                     result.CollectionChangedActive = false;
                     while (qRes.getNext()) {
-                        result.Add(global::EvviRel.AppBase.MPage.BaseClass.ParseResult<T>(qRes));
+                        result.Add(global::MOT.Sql.BaseClass.ParseResult<T>(qRes));
                     }
                     // Notifications must be switched back on before NotifyCollectionChanged, or
                     // the single refresh would be suppressed as well.
@@ -565,7 +565,7 @@ namespace MOT.Sql.task.sync {
     /// Typed row wrapper for the joined report and entry query; unlike the other two, its methods
     /// take no taskWorkId.
     /// </summary>
-    public class QrFulfilledReportEntries : global::EvviRel.AppBase.MPage.BaseClass {
+    public class QrFulfilledReportEntries : global::MOT.Sql.BaseClass {
         private const string Queryname = "MOT.Sql.task.sync.QrFulfilledReportEntries";
 
         /// <summary>
@@ -716,7 +716,7 @@ namespace MOT.Sql.task.sync {
 
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledReportEntries] to initialize result as MOT.Query.QueryResult.</summary>
         /// <returns>A single result of type T or null</returns>
-        public static T GetSingleSynchronous<T>(global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public static T GetSingleSynchronous<T>(global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             global::MOT.Query.QueryRequest queryRequest = new global::MOT.Query.QueryRequest();
             queryRequest.QueryID = QrFulfilledReportEntries.Queryname;
             queryRequest.SqlVersion = QrFulfilledReportEntries.QuerySqlVersion;
@@ -731,12 +731,12 @@ namespace MOT.Sql.task.sync {
             queryRequest.RetrieveCount = retrieveCount;
             queryRequest.AdditionalClause = whereClause;
             queryRequest.AdditionalOrder = orderByClause;
-            return global::EvviRel.AppBase.MPage.BaseClass.ParseSingleResult<T>(queryRequest.executeSync());
+            return global::MOT.Sql.BaseClass.ParseSingleResult<T>(queryRequest.executeSync());
         }
 
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledReportEntries] to initialize result as MOT.Query.QueryResult.</summary>
         /// <returns>ch.evvirel.mlogistics.core.CoreCollection.QueryList with the result of type T</returns>
-        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             global::MOT.Query.QueryRequest queryRequest = new global::MOT.Query.QueryRequest();
             queryRequest.QueryID = QrFulfilledReportEntries.Queryname;
             queryRequest.SqlVersion = QrFulfilledReportEntries.QuerySqlVersion;
@@ -751,12 +751,12 @@ namespace MOT.Sql.task.sync {
             queryRequest.AdditionalClause = whereClause;
             queryRequest.AdditionalOrder = orderByClause;
             queryRequest.RetrieveCount = retrieveCount;
-            return global::EvviRel.AppBase.MPage.BaseClass.ParseResultList<T>(queryRequest.executeSync());
+            return global::MOT.Sql.BaseClass.ParseResultList<T>(queryRequest.executeSync());
         }
 
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledReportEntries] to initialize result as MOT.Query.QueryResult.</summary>
         /// <returns>ch.evvirel.mlogistics.core.CoreCollection.QueryList with the result of type T</returns>
-        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Threading.CancellationToken? ct, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public static global::ch.evvirel.mlogistics.core.QueryList<T> GetListSynchrounous<T>(global::System.Threading.CancellationToken? ct, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             global::MOT.Query.QueryRequest queryRequest = new global::MOT.Query.QueryRequest();
             queryRequest.QueryID = QrFulfilledReportEntries.Queryname;
             queryRequest.SqlVersion = QrFulfilledReportEntries.QuerySqlVersion;
@@ -771,11 +771,11 @@ namespace MOT.Sql.task.sync {
             queryRequest.RetrieveCount = retrieveCount;
             // The same as the overload above, except that the token is passed to executeSync so
             // the wait can be cancelled.
-            return global::EvviRel.AppBase.MPage.BaseClass.ParseResultList<T>(queryRequest.executeSync(ct));
+            return global::MOT.Sql.BaseClass.ParseResultList<T>(queryRequest.executeSync(ct));
         }
 
         /// <summary>Execute the query [MOT.Sql.task.sync.QrFulfilledReportEntries] to initialize result as MOT.Query.QueryResult.</summary>
-        public void GetListAsychrounous<T>(global::ch.evvirel.mlogistics.core.QueryObservableCollection<T> result = null, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::EvviRel.AppBase.MPage.BaseClass, new() {
+        public void GetListAsychrounous<T>(global::ch.evvirel.mlogistics.core.QueryObservableCollection<T> result = null, global::System.Collections.Generic.List<global::System.String> whereClause = null, global::System.Collections.Generic.List<global::System.String> orderByClause = null, global::System.Collections.Generic.Dictionary<global::System.String, global::System.Object> additionalParameter = null, global::System.Nullable<global::System.Int32> maxRec = null, global::System.Boolean retrieveCount = false) where T : global::MOT.Sql.BaseClass, new() {
             global::MOT.Query.QueryRequest queryRequest = new global::MOT.Query.QueryRequest();
             queryRequest.QueryID = QrFulfilledReportEntries.Queryname;
             queryRequest.SqlVersion = QrFulfilledReportEntries.QuerySqlVersion;
@@ -795,7 +795,7 @@ namespace MOT.Sql.task.sync {
                     // Unlike the other two asynchronous loaders, notifications are not paused
                     // here, so each added row raises its own change event.
                     while (qRes.getNext()) {
-                        result.Add(global::EvviRel.AppBase.MPage.BaseClass.ParseResult<T>(qRes));
+                        result.Add(global::MOT.Sql.BaseClass.ParseResult<T>(qRes));
                     }
                     // The total row count is passed on after the rows are added, so the collection
                     // can compare how many it holds with the full count.

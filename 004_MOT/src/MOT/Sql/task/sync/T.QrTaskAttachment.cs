@@ -1,6 +1,5 @@
 using ch.evvirel.mlogistics.core;
 using MOT.Query;
-using MOT.Sql.core;
 using System;
 using System.Collections.Generic;
 

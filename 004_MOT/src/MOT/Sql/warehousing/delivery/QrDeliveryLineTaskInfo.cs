@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using ch.evvirel.mlogistics.core;
 using System.Threading;
 using MOT.Query;
-using static MOT.Query.TaskExecution;
 
 namespace MOT.Sql.warehousing.delivery {
     /// <summary>

@@ -1,5 +1,4 @@
 using MOT.Query;
-using MOT.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -70,7 +69,7 @@ namespace ch.evvirel.mlogistics.core.Communication.Query
         {
             // Blocks until a result arrives. It returns null if the base class builds a result
             // that is not an ExportResult.
-            return (this.ExecuteIntern(waitForResult: true, ct: ct)) as ExportResult;
+            return (this.ExecuteIntern(sync: true, ct: ct)) as ExportResult;
         }
 
         public override string Serialize()

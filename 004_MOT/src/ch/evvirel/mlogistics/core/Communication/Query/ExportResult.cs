@@ -1,5 +1,4 @@
 using MOT.Query;
-using MOT.Utilities;
 using System;
 using ch.evvirel.mlogistics.core.Communication.Query;
 using MOT;
