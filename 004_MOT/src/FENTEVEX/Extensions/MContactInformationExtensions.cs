@@ -1,5 +1,5 @@
 using System;
-using FENTEVEX.Communication.Datatypes.Task;
+using MOT.Communication.Datatypes.Task;
 
 namespace FENTEVEX.Extensions
 {

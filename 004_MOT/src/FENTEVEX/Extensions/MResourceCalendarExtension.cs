@@ -1,5 +1,5 @@
 using EvviRel.AppBase.Utilities;
-using FENTEVEX.Communication.Datatypes.Resourcecalendar;
+using MOT.Communication.Datatypes.Resourcecalendar;
 using System;
 using System.Linq;
 

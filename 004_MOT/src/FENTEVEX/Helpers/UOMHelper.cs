@@ -5,7 +5,7 @@ using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
-using FENTEVEX.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Lov;
 
 namespace FENTEVEX.Helpers
 {

@@ -1,8 +1,8 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Log;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes;
+using MOT.Communication;
+using MOT.Communication.Datatypes;
 using FENTEVEX.Query.Types;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,8 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Utils;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes;
+using MOT.Communication;
+using MOT.Communication.Datatypes;
 using FENTEVEX.DB;
 using FENTEVEX.Query;
 using FENTEVEX.Storage.OM;

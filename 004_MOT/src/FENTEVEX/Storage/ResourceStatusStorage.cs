@@ -1,4 +1,4 @@
-using FENTEVEX.Communication.Datatypes;
+using MOT.Communication.Datatypes;
 using FENTEVEX.DB;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Serialization;

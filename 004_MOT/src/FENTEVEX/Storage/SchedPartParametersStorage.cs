@@ -1,5 +1,5 @@
 using EvviRel.AppBase;
-using FENTEVEX.Communication.Datatypes;
+using MOT.Communication.Datatypes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-using FENTEVEX.Communication;
+using MOT.Communication;
 using FENTEVEX.Query;
 using FENTEVEX.Storage.OM;
 using FENTEVEX.Sql.warehousing;
@@ -6,8 +6,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Datatypes.Sync;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Sync;
 using System.Text.RegularExpressions;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;

@@ -1,5 +1,5 @@
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form;
 using FENTEVEX.Model;
 using FENTEVEX.ViewModel.Forms.Components;
 using System.Collections.Generic;

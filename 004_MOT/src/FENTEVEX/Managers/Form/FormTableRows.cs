@@ -1,5 +1,5 @@
 using System.Linq;
-using FENTEVEX.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form;
 using FENTEVEX.Model;
 using FENTEVEX.Sql;
 using FENTEVEX.ViewModel.Forms.Components;

@@ -1,5 +1,5 @@
 using System;
-using FENTEVEX.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form;
 
 namespace FENTEVEX.Managers.Form
 {

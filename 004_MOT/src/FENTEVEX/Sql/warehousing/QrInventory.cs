@@ -4,7 +4,7 @@ namespace FENTEVEX.Sql.warehousing
     using System.Collections.Generic;
     using FENTEVEX.Communication.TaskBase;
     using FENTEVEX.Communication.Json.QueryCollector;
-    using FENTEVEX.Communication.Datatypes;
+    using MOT.Communication.Datatypes;
     using FENTEVEX.Communication.Datatypes.Indications;
     using FENTEVEX.Communication.Datatypes.Statistics;
     using FENTEVEX.Communication.Datatypes.Monitor;
@@ -36,7 +36,7 @@ namespace FENTEVEX.Sql.warehousing
     using FENTEVEX.Communication.Datatypes.Supervision.Masterdata.Authorization;
     using FENTEVEX.Communication.Datatypes.Supervision.Masterdata.Sequencing;
     using FENTEVEX.Communication.Datatypes.Supervision.Masterdata.Sparepart;
-    using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+    using MOT.Communication.Datatypes.Warehousing.Materials;
     using core = ch.evvirel.mlogistics.core;
     using AppBase = EvviRel.AppBase;
 

@@ -4,8 +4,8 @@ using EvviRel.AppBase;
 using Newtonsoft.Json;
 using ch.evvirel.mlogistics.core;
 using FENTEVEX;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 using FENTEVEX.Query;
 using FENTEVEX.Utilities;
 

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
 using FENTEVEX.Query;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 using FENTEVEX.Utilities;
 
 namespace FENTEVEX.Sql.warehousing

@@ -10,7 +10,7 @@ using EvviRel.AppBase;
 
 using FENTEVEX.Query;
 using FENTEVEX.Sql;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 using FENTEVEX.Sql.warehousing;
 
 namespace FENTEVEX.Sql.warehousing

@@ -4,7 +4,7 @@ using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Serialization;
 using EvviRel.mLogistics.Storage;
-using FENTEVEX.Communication.Datatypes.Report;
+using MOT.Communication.Datatypes.Report;
 using FENTEVEX.Sql;
 using FENTEVEX.Sql.calendar;
 

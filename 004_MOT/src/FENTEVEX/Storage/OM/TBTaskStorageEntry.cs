@@ -1,7 +1,7 @@
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Serialization;
 using EvviRel.mLogistics.Storage;
-using FENTEVEX.Communication.Datatypes.Task;
+using MOT.Communication.Datatypes.Task;
 
 namespace FENTEVEX.Storage.OM
 {

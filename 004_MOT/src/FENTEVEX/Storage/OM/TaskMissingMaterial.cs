@@ -1,7 +1,7 @@
 using System;
 using EvviRel.AppBase.Model;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Xml;
 using FENTEVEX.Communication.Datatypes.Warehousing.Types;

@@ -2,7 +2,7 @@ using EvviRel.AppBase.Db;
 using EvviRel.mLogistics.Storage;
 using System.IO;
 using EvviRel.AppBase.Serialization;
-using FENTEVEX.Communication.Datatypes.Networks;
+using MOT.Communication.Datatypes.Networks;
 using System.IO.Compression;
 
 namespace FENTEVEX.Storage.OM

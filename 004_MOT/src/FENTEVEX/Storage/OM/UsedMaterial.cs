@@ -1,11 +1,11 @@
 using System.Text;
 using EvviRel.AppBase.Model;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 using FENTEVEX.Communication.Datatypes.Warehousing.Types;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Xml;
-using FENTEVEX.Communication.Datatypes.Task;
+using MOT.Communication.Datatypes.Task;
 using FENTEVEX.Sql.warehousing;
 
 namespace FENTEVEX.Storage.OM

@@ -7,7 +7,7 @@ using EvviRel.AppBase.X;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 
-using FENTEVEX.Communication;
+using MOT.Communication;
 using FENTEVEX.Managers;
 
 namespace FENTEVEX.ViewModel.ChangePassword

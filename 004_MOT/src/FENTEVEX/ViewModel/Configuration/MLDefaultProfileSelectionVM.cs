@@ -3,7 +3,7 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication;
+using MOT.Communication;
 using FENTEVEX.Communication.RestDataObjects;
 
 

@@ -6,14 +6,14 @@ using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Log;
 using MLApp = FENTEVEX.MLApplication;
-using FENTEVEX.Communication;
+using MOT.Communication;
 using FENTEVEX.ViewModel.InventoryCounting;
 
 using Com = FENTEVEX.Communication;
 using Csv = EvviRel.AppBase.Utils.CSV;
 using FENTEVEX.Storage.OM;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using FENTEVEX.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing;
 
 namespace FENTEVEX.ViewModel.Delivery
 {

@@ -1,4 +1,4 @@
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
 using FENTEVEX.EvviRel.AppBase.Model;
 
 namespace FENTEVEX.ViewModel.Delivery

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
 using FENTEVEX.DB;
 using FENTEVEX.Storage;
 

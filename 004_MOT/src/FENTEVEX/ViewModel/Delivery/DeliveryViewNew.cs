@@ -7,7 +7,7 @@ using EvviRel.AppBase.UIXView.KOBinding.VM;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.UserControl.ItemSelect;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
 using EvviRel.AppBase.UIXView.Controls.Helper;
 using EvviRel.AppBase.UIXView.Elements.Complex;
 using AppBase.UIXView.KOBinding.JS;

@@ -10,7 +10,7 @@ using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using FENTEVEX.Communication.Datatypes;
+using MOT.Communication.Datatypes;
 
 namespace FENTEVEX.ViewModel.Expenses
 {

@@ -1,9 +1,9 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils.Extentions;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.Communication.Datatypes.Warehousing;
+using MOT.Communication;
+using MOT.Communication.Datatypes;
+using MOT.Communication.Datatypes.Warehousing;
 using FENTEVEX.Storage;
 using FENTEVEX.Storage.Utils;
 using System;

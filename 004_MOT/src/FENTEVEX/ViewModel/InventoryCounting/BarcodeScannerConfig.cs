@@ -4,7 +4,7 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Notifications;
 using EvviRel.AppBase.Utils.Extentions;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Lov;
 using System;
 using System.Collections.Generic;
 using System.Text;

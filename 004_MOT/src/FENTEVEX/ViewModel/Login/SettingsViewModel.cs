@@ -11,7 +11,7 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Notifications;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Lov;
 using FENTEVEX.Storage;
 using EvviRel.AppBase.otp;
 using EvviRel.AppBase.Xml;

@@ -5,7 +5,7 @@ using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Utils.Extentions;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.Datatypes;
+using MOT.Communication.Datatypes;
 using FENTEVEX.ViewModel;
 using FENTEVEX.ViewModel.AppUpdate;
 using System;

@@ -4,8 +4,8 @@ using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
 
-using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.Communication.Datatypes.Report;
+using MOT.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Report;
 
 namespace FENTEVEX.ViewModel.Report
 {

@@ -8,7 +8,7 @@ using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using FENTEVEX.Communication.Datatypes.Inventory.InventoryType;
-using FENTEVEX.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Lov;
 using FENTEVEX.ViewModel.InventoryCounting;
 
 namespace FENTEVEX.ViewModel.Report

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.Communication.Datatypes.Report;
+using MOT.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Report;
 using FENTEVEX.ViewModel.InventoryCounting.Reports;
 
 using EvviRel.AppBase.Model;

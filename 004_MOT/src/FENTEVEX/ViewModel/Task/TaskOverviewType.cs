@@ -1,6 +1,6 @@
 using System;
 using core.Loging;
-using FENTEVEX.Communication.Datatypes;
+using MOT.Communication.Datatypes;
 using FENTEVEX.Domain.Module;
 
 namespace FENTEVEX.ViewModel.Task

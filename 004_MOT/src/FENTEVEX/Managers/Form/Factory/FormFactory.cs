@@ -1,8 +1,8 @@
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
-using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Communication.Datatypes.Form.Ctx;
-using FENTEVEX.Communication.Datatypes.Form.Template;
+using MOT.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form.Ctx;
+using MOT.Communication.Datatypes.Form.Template;
 using FENTEVEX.Managers.Form.PropertyField.Binder;
 using FENTEVEX.Model;
 using System;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Communication.Datatypes.Form.Template;
+using MOT.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form.Template;
 using FENTEVEX.Managers.Form.PropertyField.Binder;
 using FENTEVEX.Model;
 

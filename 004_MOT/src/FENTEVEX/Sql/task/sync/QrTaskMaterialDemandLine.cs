@@ -3,8 +3,8 @@ using FENTEVEX.Query;
 using System;
 using System.Collections.Generic;
 using ch.evvirel.mlogistics.core;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 
 namespace FENTEVEX.Sql.task.sync
 {

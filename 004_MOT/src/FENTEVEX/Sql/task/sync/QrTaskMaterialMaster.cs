@@ -3,7 +3,7 @@ using FENTEVEX.Query;
 using System;
 using System.Collections.Generic;
 using ch.evvirel.mlogistics.core;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 
 namespace FENTEVEX.Sql.task.sync
 {

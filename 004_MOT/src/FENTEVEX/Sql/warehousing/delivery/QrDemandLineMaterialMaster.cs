@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 using EvviRel;
 using ch.evvirel.mlogistics.core;
 using System.Threading;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 using FENTEVEX.Query;
 
 namespace FENTEVEX.Sql.warehousing.delivery

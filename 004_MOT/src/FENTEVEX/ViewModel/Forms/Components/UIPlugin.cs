@@ -5,8 +5,8 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Log;
-using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Lov;
 using FENTEVEX.ViewModel.Networks;
 using Newtonsoft.Json.Linq;
 

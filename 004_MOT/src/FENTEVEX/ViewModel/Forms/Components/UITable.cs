@@ -5,7 +5,7 @@ using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form;
 using FENTEVEX.Managers.Form;
 using FENTEVEX.Model;
 using FENTEVEX.ViewModel.Forms;

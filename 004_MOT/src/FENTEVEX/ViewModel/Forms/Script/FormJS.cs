@@ -8,7 +8,7 @@ using Jint.Runtime.Debugger;
 using MapInfoIntegration;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
-using FENTEVEX.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form;
 using FENTEVEX.Communication.Datatypes.Interfaces.UserInterface;
 using FENTEVEX.Communication.Datatypes.Interfaces.UserInterface.Fields;
 using FENTEVEX.ViewModel.Forms.Components;

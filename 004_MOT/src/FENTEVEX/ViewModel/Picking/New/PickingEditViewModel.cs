@@ -48,10 +48,10 @@ public class PickingEditViewModel : XViewModel
 /// </summary>
 public class PickingLine : BindableBase
 {
-    private FENTEVEX.Communication.Datatypes.Warehousing.Delivery.IMaterialDemandLine _demandLine;
+    private MOT.Communication.Datatypes.Warehousing.Delivery.IMaterialDemandLine _demandLine;
     private int _pickedQuantity;
 
-    public FENTEVEX.Communication.Datatypes.Warehousing.Delivery.IMaterialDemandLine DemandLine
+    public MOT.Communication.Datatypes.Warehousing.Delivery.IMaterialDemandLine DemandLine
     {
         get => _demandLine;
         set => SetProperty(ref _demandLine, value);

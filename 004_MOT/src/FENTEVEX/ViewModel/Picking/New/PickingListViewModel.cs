@@ -8,16 +8,16 @@ using EvviRel.AppBase.Translation;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using FENTEVEX.Communication.ConstantValues;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
 using FENTEVEX.Managers;
 using FENTEVEX.Storage;
 using FENTEVEX.ViewModel.InventoryCounting;
 using System.Collections.Generic;
 using System.Linq;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 
 namespace FENTEVEX.ViewModel.Picking.New;
 

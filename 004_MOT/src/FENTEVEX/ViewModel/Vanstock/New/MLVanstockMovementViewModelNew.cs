@@ -1,6 +1,6 @@
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes;
+using MOT.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Warehousing;
 using FENTEVEX.Communication.Services.Asmx.Generated.MonoService;
 using FENTEVEX.Helpers;
 using FENTEVEX.Managers;

@@ -9,7 +9,7 @@ using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Panels.specific;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using FENTEVEX.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Lov;
 using FENTEVEX.Sql.warehousing;
 using FENTEVEX.Storage.OM;
 using FENTEVEX.ViewModel.Report;

@@ -1,5 +1,5 @@
 using EvviRel.AppBase.Log;
-using FENTEVEX.Communication.Datatypes.Form.Template;
+using MOT.Communication.Datatypes.Form.Template;
 using FENTEVEX.Managers.Form.Factory;
 using System;
 

@@ -1,4 +1,4 @@
-using FENTEVEX.Communication.Datatypes.Form.Template;
+using MOT.Communication.Datatypes.Form.Template;
 using FENTEVEX.Managers.Form.Factory;
 using System;
 
