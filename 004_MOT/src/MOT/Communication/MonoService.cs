@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using MOT.Communication.Datatypes;
+using MOT.Communication.Datatypes.Calendar;
 using MOT.Communication.Datatypes.Decision;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Form.Store;
+using MOT.Communication.Datatypes.Genericattachment;
+using MOT.Communication.Datatypes.Messaging;
 using MOT.Communication.Datatypes.Project;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Resourcecalendar;
@@ -15,6 +18,7 @@ using MOT.Communication.Datatypes.Taskduration;
 using MOT.Communication.Datatypes.Taskstatus;
 using MOT.Communication.Datatypes.Warehousing;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Communication.Datatypes.Warehousing.Purchaseorder;
 
 namespace MOT.Communication

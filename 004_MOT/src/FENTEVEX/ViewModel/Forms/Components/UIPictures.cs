@@ -12,7 +12,7 @@ using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Form.Value;
-using FENTEVEX.Communication.Datatypes.Genericattachment;
+using MOT.Communication.Datatypes.Genericattachment;
 using MOT.Communication.Datatypes.Lov;
 using FENTEVEX.Helpers;
 using FENTEVEX.ViewModel.Forms.Components.Utils;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using MOT.Communication.Datatypes.Form;
@@ -15,6 +16,8 @@ namespace MOT.Communication.Datatypes.Form.Store
 		/// Nullable int, so null means no object id came back.
 		/// </summary>
 		private int? _ObjectId;
+		private List<MStoreFormDataFieldResponse> _Fields;
+		private List<MStoreFormDataTableResponse> _Tables;
 		/// <summary>
 		/// Version string returned by the server for the stored data.
 		/// </summary>
@@ -51,6 +54,36 @@ namespace MOT.Communication.Datatypes.Form.Store
 			set
 			{
 				SetProperty(ref _ObjectId, value, "ObjectId");
+			}
+		}
+
+		/// <summary>
+		/// Stored values of the form's fields, matched to the fields by name.
+		/// </summary>
+		public List<MStoreFormDataFieldResponse> Fields
+		{
+			get
+			{
+				return _Fields;
+			}
+			set
+			{
+				SetProperty(ref _Fields, value, "Fields");
+			}
+		}
+
+		/// <summary>
+		/// Stored values of the form's tables, matched to the tables by name.
+		/// </summary>
+		public List<MStoreFormDataTableResponse> Tables
+		{
+			get
+			{
+				return _Tables;
+			}
+			set
+			{
+				SetProperty(ref _Tables, value, "Tables");
 			}
 		}
 
