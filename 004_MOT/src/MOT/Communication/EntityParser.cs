@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using EvviRel.AppBase.Xml;
-using MOT.Communication.jms;
 using MOT.Query;
 
 namespace MOT.Communication

@@ -3,7 +3,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.X.Helpers;
 using MOT.Managers;
-using MOT.Communication.Datatypes.Conversation;
 using MOT.Communication.Datatypes.Lov;
 using EvviRel.AppBase.Utils;
 

@@ -3,7 +3,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.WeakEvents;
 using MOT.Communication;
-using MOT.Communication.Datatypes.Common;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Communication.Datatypes.Messaging;
 using MOT.Managers;

@@ -3,7 +3,6 @@ using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
-using MOT.Messaging.Utils;
 using MOT.Sql;
 using MOT.Sql.sync.conversation;
 

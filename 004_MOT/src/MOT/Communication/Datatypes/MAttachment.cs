@@ -1,5 +1,6 @@
 using System;
 using EvviRel.AppBase.Utilities;
+using EvviRel.AppBase.Db;
 
 namespace MOT.Communication.Datatypes
 {
@@ -45,6 +46,7 @@ namespace MOT.Communication.Datatypes
         /// <summary>
         /// The hid of the client query stream that holds the body on the server.
         /// </summary>
+        [Transient]
         public string CLIENTQUERYSTREAMHID
         {
             get => ClientQueryStreamHID;
@@ -54,10 +56,13 @@ namespace MOT.Communication.Datatypes
         /// <summary>
         /// MIME type of the file extension, e.g. image/png for "png".
         /// </summary>
+        [Transient]
         public string MimeType => EvviRel.AppBase.Utilities.MimeType.FromFileName(FileExtension);
 
+        [Transient]
         public string BodyBase64 => BodyBase64Builder(Body, MimeType);
 
+        [Transient]
         public string ThumbBodyBase64 => BodyBase64Builder(ThumbBody, MimeType);
 
         /// <summary>

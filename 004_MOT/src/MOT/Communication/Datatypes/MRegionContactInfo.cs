@@ -10,7 +10,6 @@ using EvviRel.AppBase.Xml;
 
 using EvviRel.AppBase.Db;
 using MOT.Communication.Datatypes.Task;
-using MOT.Converters;
 
 namespace MOT.Communication.Datatypes
 {

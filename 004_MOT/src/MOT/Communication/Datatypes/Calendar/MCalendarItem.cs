@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
+using EvviRel.AppBase.Db;
 
 namespace MOT.Communication.Datatypes.Calendar
 {
@@ -27,6 +28,7 @@ namespace MOT.Communication.Datatypes.Calendar
         /// <summary>
         /// The kind of the entry, as stored in the calendar table's type column.
         /// </summary>
+        [Transient]
         public int Type => Cid;
 
         private int _Cid;

@@ -10,7 +10,6 @@ using MOT.Communication.Datatypes.Form.Store;
 using MOT.Communication.Datatypes.Form.Template;
 using MOT.Communication.Datatypes.Form.Value;
 using MOT.Managers.Form;
-using MOT.Managers.Form.Factory;
 using MOT.ViewModel.Forms.Components;
 using System;
 using System.Collections.Generic;

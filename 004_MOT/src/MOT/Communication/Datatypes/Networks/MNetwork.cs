@@ -4,11 +4,8 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
-using MOT.Communication.Datatypes.Node;
 using MOT.Model.Network;
-using MOT.Model.Node;
 using EvviRel.AppBase.Utils;
-using MOT.EvviRel;
 
 namespace MOT.Communication.Datatypes.Networks
 {

@@ -1,7 +1,6 @@
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using System.Collections.Generic;
-using MOT.EvviRel;
 
 namespace MOT.Communication.Datatypes.Networks
 {

@@ -7,8 +7,6 @@ using EvviRel.AppBase.Interfaces.Form;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;
-using MOT.Model._Model.Network;
-using MOT.Model.Form;
 
 namespace MOT.Communication.Datatypes.Networks
 {

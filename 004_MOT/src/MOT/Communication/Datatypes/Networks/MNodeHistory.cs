@@ -5,7 +5,6 @@ using EvviRel.AppBase.Interfaces;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;
-using MOT.Model._Model.Network;
 
 namespace MOT.Communication.Datatypes.Networks
 {

@@ -4,7 +4,6 @@ using EvviRel.AppBase.Interfaces;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;
-using MOT.Model._Model.Network;
 using MOT.Model.Network;
 
 namespace MOT.Communication.Datatypes.Networks

@@ -3,8 +3,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Xml;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.Metareport.Data;
-using MOT.EvviRel;
 using MOT.Storage;
 using MOT.Managers;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using MOT.Communication.Datatypes.Document;
 using System;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;

@@ -1,13 +1,8 @@
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
-using MOT.Communication.Datatypes.Communication;
-using MOT.Communication.Datatypes.Factory;
-using MOT.Communication.Datatypes.Location;
-using MOT.Communication.Datatypes.Organisation;
 using System;
 using System.Collections.Generic;
-using MOT.Communication.Datatypes.Category;
 
 namespace MOT.Communication.Datatypes.Resource
 {

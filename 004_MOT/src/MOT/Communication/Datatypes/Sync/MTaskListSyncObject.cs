@@ -1,6 +1,5 @@
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
-using MOT.Communication.Datatypes.Location;
 using MOT.Communication.Datatypes.Scheduling;
 using System;
 

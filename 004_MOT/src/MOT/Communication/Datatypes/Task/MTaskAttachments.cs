@@ -5,7 +5,6 @@ using EvviRel.AppBase.Rpc;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Xml;
-using MOT.Communication.Datatypes.Enums;
 using MOT.Managers;
 
 namespace MOT.Communication.Datatypes.Task

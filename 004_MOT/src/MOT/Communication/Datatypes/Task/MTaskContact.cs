@@ -4,7 +4,6 @@ using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;
-using MOT.Converters;
 using Newtonsoft.Json;
 
 namespace MOT.Communication.Datatypes.Task

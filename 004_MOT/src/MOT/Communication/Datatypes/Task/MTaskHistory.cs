@@ -4,8 +4,6 @@ using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Logger;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
-using MOT.Converters;
-using MOT.Views.EditControls.Materials;
 
 namespace MOT.Communication.Datatypes.Task
 {

@@ -2,7 +2,6 @@ using System.Xml.Serialization;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
-using MOT.Communication.ViewObjects;
 
 namespace MOT.Communication.Datatypes.Task
 {

@@ -2,7 +2,6 @@ using System;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using MOT.Communication.Datatypes.Sync;
-using MOT.Communication.Datatypes.Category;
 
 namespace MOT.Communication.Datatypes.Sync.Request {
 	/// <summary>

@@ -3,7 +3,6 @@ using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using MOT.Communication.Datatypes.Sync;
 using System.Collections.Generic;
-using MOT.Communication.Datatypes.Order;
 
 namespace MOT.Communication.Datatypes.Sync.Request {
 

@@ -2,7 +2,6 @@ using System;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using System.Collections.Generic;
-using MOT.Communication.Datatypes.Service;
 
 namespace MOT.Communication.Datatypes.Sync.Request {
 

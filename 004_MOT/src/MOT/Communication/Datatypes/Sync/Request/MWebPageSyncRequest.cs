@@ -1,6 +1,5 @@
 using EvviRel.AppBase.Xml;
 using MOT.Communication.Datatypes.Sync;
-using MOT.Communication.Datatypes.Category;
 
 namespace MOT.Communication.Datatypes.Sync.Request
 {

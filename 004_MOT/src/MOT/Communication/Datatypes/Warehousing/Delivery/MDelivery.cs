@@ -1,14 +1,10 @@
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;
-using MOT.Android.Xml;
-using MOT.Communication.Datatypes.Warehousing.Consumption;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Storage.OM;
 using System;
 using EvviRel.AppBase.Model;
 using MOT.Sql.logistics.delivery;
-using MOT.Storage.Warehouse;
-using MOT.Communication.Datatypes.Warehousing.Picking;
 
 namespace MOT.Communication.Datatypes.Warehousing.Delivery
 {

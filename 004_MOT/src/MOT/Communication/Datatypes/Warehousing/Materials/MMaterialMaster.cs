@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
+using EvviRel.AppBase.Db;
 
 namespace MOT.Communication.Datatypes.Warehousing.Materials
 {
@@ -19,6 +20,7 @@ namespace MOT.Communication.Datatypes.Warehousing.Materials
         /// The material key, with the prefix of non-purchaseable materials in front when the
         /// material can't be purchased.
         /// </summary>
+        [Transient]
         public string ExtendedMaterialKey =>
             Purchaseable ? MaterialKey : MOT.Storage.OM.MaterialMaster.NotPurchaseableMaterialPrefix + MaterialKey;
 

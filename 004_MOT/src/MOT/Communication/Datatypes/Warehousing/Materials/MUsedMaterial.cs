@@ -1,12 +1,7 @@
 using EvviRel.AppBase.Xml;
 using System;
 using EvviRel.AppBase.Model;
-using MOT.Android.Xml;
 using MOT.Storage.OM;
-using MOT.AppBase.Interfaces.Storage;
-using MOT.Sql.warehousing.manager;
-using MOT.Communication.Datatypes.Warehousing.Consumption;
-using MOT.Storage.Enumerators;
 
 namespace MOT.Communication.Datatypes.Warehousing.Materials
 {

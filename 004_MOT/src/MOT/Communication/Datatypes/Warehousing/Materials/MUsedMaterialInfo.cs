@@ -1,8 +1,6 @@
 using EvviRel.AppBase.Xml;
 using System;
 using EvviRel.AppBase.Model;
-using MOT.Communication.Datatypes.Warehousing.Consumption;
-using MOT.Android.Xml;
 using MOT.Storage.OM;
 
 namespace MOT.Communication.Datatypes.Warehousing.Materials

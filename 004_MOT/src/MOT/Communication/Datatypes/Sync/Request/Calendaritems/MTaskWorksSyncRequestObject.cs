@@ -2,7 +2,6 @@ using MOT.Communication.Datatypes.Sync.Request;
 using System;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
-using MOT.Communication.Datatypes.Location;
 using MOT.Communication.Datatypes.Scheduling;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Calendar;

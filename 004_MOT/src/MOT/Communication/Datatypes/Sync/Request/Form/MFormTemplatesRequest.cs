@@ -1,5 +1,4 @@
 using MOT.Communication.Datatypes.Form;
-using MOT.Communication.Datatypes.Organisation;
 using System;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;

@@ -5,7 +5,6 @@ using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using MOT.Communication.Datatypes.Sync;
 using System.Collections.Generic;
-using MOT.Communication.Datatypes.Category;
 
 namespace MOT.Communication.Datatypes.Sync.Request.Form
 {
