@@ -1,7 +1,6 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
-using EvviRel.Platform.Platform;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using EvviRel.AppBase.X;
 using MOT.ViewModel.Report;
-using MOT.ViewModel.NodeView;
 using MOT.ViewModel.Task;
 
 namespace MOT {

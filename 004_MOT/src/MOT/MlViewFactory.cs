@@ -11,7 +11,6 @@ using MOT.ViewModel;
 using MOT.ViewModel.AbsenceRequest;
 using MOT.ViewModel.AppUpdate;
 using MOT.ViewModel.Attachment;
-using MOT.ViewModel.ChangePassword;
 using MOT.ViewModel.Delivery;
 using MOT.ViewModel.Gantt;
 using MOT.ViewModel.InventoryCounting;

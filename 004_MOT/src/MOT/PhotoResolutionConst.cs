@@ -1,7 +1,5 @@
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
-using EvviRel.AppBase.Persistence;
-using EvviRel.AppBase.Rpc;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;
 using MOT.Communication;

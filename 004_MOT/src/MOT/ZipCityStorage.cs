@@ -80,7 +80,7 @@ namespace MOT
         /// </summary>
         private void OnDBEvent(object sender, DatabaseEvent e)
         {
-            if (e.EventType == DatabaseEventType.DatabaseCreated)
+            if (e.EventType == DatabaseEventType.DatabaseCreate)
             {
                 Initialize();
                 SynchronizationManager.ResetSynchronizationDate(GetKey());

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace FENTEVEX.Extensions
+namespace MOT.Extensions
 {
 
     public static class EnumerableHelper

@@ -5,7 +5,7 @@ using System.Text;
 using EvviRel.AppBase.Utils;
 using FENTEVEX.ViewModel.Report;
 
-namespace FENTEVEX.Extensions
+namespace MOT.Extensions
 {
     public static class Helper
     {

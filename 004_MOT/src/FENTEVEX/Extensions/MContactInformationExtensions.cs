@@ -1,7 +1,7 @@
 using System;
 using FENTEVEX.Communication.Datatypes.Task;
 
-namespace FENTEVEX.Extensions
+namespace MOT.Extensions
 {
     public static class MContactInformationExtensions
     {

@@ -2,7 +2,7 @@ using System.Linq;
 using EvviRel.AppBase.Utils;
 using FENTEVEX.Communication.Datatypes.Form;
 
-namespace FENTEVEX.Extensions
+namespace MOT.Extensions
 {
     public static class MFormExtension
     {

@@ -3,7 +3,7 @@ using FENTEVEX.Communication.Datatypes.Resourcecalendar;
 using System;
 using System.Linq;
 
-namespace FENTEVEX.Extensions
+namespace MOT.Extensions
 {
     public static class MResourceCalendarExtension
     {

@@ -6,15 +6,14 @@ using FENTEVEX.Communication;
 using FENTEVEX.Communication.Datatypes;
 using FENTEVEX.Communication.SocketsManager.NetworkManager.Client;
 using FENTEVEX.Communication.QueryStream;
-using FENTEVEX.Storage;
-using FENTEVEX.Swagger.Model;
+using MOT.Storage;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 
-namespace FENTEVEX.Helpers
+namespace MOT.Helpers
 {
     public class AttachmentHelper
     {

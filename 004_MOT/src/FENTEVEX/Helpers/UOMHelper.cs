@@ -7,7 +7,7 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using FENTEVEX.Communication.Datatypes.Lov;
 
-namespace FENTEVEX.Helpers
+namespace MOT.Helpers
 {
     /// <summary>
     /// Lazily created singleton holding units of measure and their sub-units, built once from the

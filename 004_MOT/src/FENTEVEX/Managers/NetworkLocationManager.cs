@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using FENTEVEX.Storage.OM;
+using MOT.Storage.OM;
 using System.Text.RegularExpressions;
-using FENTEVEX.Storage;
+using MOT.Storage;
 using EvviRel.AppBase.Utils;
 
-namespace FENTEVEX.Managers
+namespace MOT.Managers
 {
     /// <summary>
     /// provee los metodos para operaciones con NetworkLocation
@@ -16,7 +16,7 @@ namespace FENTEVEX.Managers
     {
         #region Fields
         private static NetworkLocationManager _Instance;
-        protected FENTEVEX.Storage.NetworkLocationStorage _Storage;
+        protected MOT.Storage.NetworkLocationStorage _Storage;
         public static readonly int MAX_NUM_VALUES = 100;
         #endregion
 
@@ -31,7 +31,7 @@ namespace FENTEVEX.Managers
                 // Created on first access, together with the storage it exposes.
                 if (_Instance == null)
                 {
-                    FENTEVEX.Storage.NetworkLocationStorage storage = new FENTEVEX.Storage.NetworkLocationStorage();
+                    MOT.Storage.NetworkLocationStorage storage = new MOT.Storage.NetworkLocationStorage();
                     _Instance = new NetworkLocationManager() { _Storage = storage };
                 }
 
@@ -42,7 +42,7 @@ namespace FENTEVEX.Managers
         /// <summary>
         /// NetworkLocations storage container
         /// </summary>
-        public FENTEVEX.Storage.NetworkLocationStorage Storage
+        public MOT.Storage.NetworkLocationStorage Storage
         {
             get { return _Storage; }
         }

@@ -5,18 +5,18 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.WeakEvents;
 using EvviRel.AppBase.Db;
-using FENTEVEX.Managers;
-using FENTEVEX.DB;
+using MOT.Managers;
+using MOT.DB;
 using FENTEVEX.Communication.Datatypes.Warehousing;
 using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
-using FENTEVEX.Extensions;
+using MOT.Extensions;
 using FENTEVEX.ViewModel;
-using FENTEVEX.Storage.OM;
-using FENTEVEX.Synchronization;
+using MOT.Storage.OM;
+using MOT.Synchronization;
 using FENTEVEX.Sql.sync;
 using FENTEVEX.Sql.warehousing;
 
-namespace FENTEVEX.Storage
+namespace MOT.Storage
 {
 	public class InventoryCountStorage
 	{

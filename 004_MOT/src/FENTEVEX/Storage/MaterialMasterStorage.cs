@@ -8,7 +8,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Communication;
 using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Db;
-using EvviRel.AppBase.DB;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Serialization;
 using Microsoft.Data.Sqlite;
@@ -17,13 +16,11 @@ using FENTEVEX.Communication.Datatypes.Sync;
 using FENTEVEX.Communication.Datatypes.Sync.Request;
 using FENTEVEX.Communication.Datatypes.Warehousing.Documents;
 using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
-using FENTEVEX.DB;
-using FENTEVEX.Interfaces;
-using FENTEVEX.Resources;
-using FENTEVEX.Storage.OM;
-using FENTEVEX.Synchronization;
+using MOT.DB;
+using MOT.Storage.OM;
+using MOT.Synchronization;
 
-namespace FENTEVEX.Storage {
+namespace MOT.Storage {
     public class MaterialMasterStorage : ISynchronizationHandler {
         internal const string SQLiteSyncKey = "MATERIAL_MASTER_SQLITE";
 
@@ -63,7 +60,7 @@ namespace FENTEVEX.Storage {
                 // CreateTable returns true when it had to create the table, so the store is empty.
                 // Treating that as an error resets the sync dates and forces a full download
                 // instead of incremental paging into an empty table.
-                if (MLApplication.MLInstance.DB.CreateTable(typeof(FENTEVEX.Storage.OM.MaterialMaster), 41)) {
+                if (MLApplication.MLInstance.DB.CreateTable(typeof(MOT.Storage.OM.MaterialMaster), 41)) {
                     error = new Exception("New table, reset sync date");
                 }
             } catch (Exception e) {
@@ -80,7 +77,7 @@ namespace FENTEVEX.Storage {
                 NeedFullResync = true;
             }
 
-            MLApplication.MLInstance.DB.CreateTable(typeof(FENTEVEX.Storage.OM.MaterialMasterLocalSearch), 3);
+            MLApplication.MLInstance.DB.CreateTable(typeof(MOT.Storage.OM.MaterialMasterLocalSearch), 3);
         }
         
         public string GetDisplayLabel() {

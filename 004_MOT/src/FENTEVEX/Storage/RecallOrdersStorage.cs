@@ -3,16 +3,16 @@ using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Utils;
 using FENTEVEX.Communication;
 using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.DB;
+using MOT.DB;
 using FENTEVEX.Query;
-using FENTEVEX.Storage.OM;
-using FENTEVEX.Synchronization;
+using MOT.Storage.OM;
+using MOT.Synchronization;
 using FENTEVEX.Sql.sync;
-using FENTEVEX.Storage;
+using MOT.Storage;
 using System;
 using System.Linq;
 
-namespace FENTEVEX.Storage
+namespace MOT.Storage
 {
     /// <summary>
     /// Synchronization for Recall orders (recall pickings)
@@ -73,7 +73,7 @@ namespace FENTEVEX.Storage
 
         private void OnDBEvent(object sender, DatabaseEvent e)
         {
-            if (e.EventType == FENTEVEX.DB.DatabaseEvent.Type.DatabaseClear)
+            if (e.EventType == MOT.DB.DatabaseEventType.DBCleared)
             {
                 RecallOrders.Clear();
                 _initialized = false;

@@ -1,5 +1,5 @@
 using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.DB;
+using MOT.DB;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Serialization;
 using EvviRel.AppBase.Xml;
@@ -11,7 +11,7 @@ using System.Dynamic;
 using System.IO;
 using System.Linq;
 using System.Text;
-namespace FENTEVEX.Storage
+namespace MOT.Storage
 {
     /// <summary>
     /// Stores the status of the ML user
@@ -178,7 +178,7 @@ namespace FENTEVEX.Storage
 
         private void OnDatabaseEvent(object sender, DatabaseEvent e)
         {
-            if (e.EventType == DatabaseEvent.Type.DatabaseClear)
+            if (e.EventType == DatabaseEventType.DBCleared)
             {
                 // After a clear, the fields go back to their defaults before the reload. If the
                 // table is empty, they stay that way.

@@ -3,9 +3,9 @@ using FENTEVEX.Communication.Datatypes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENTEVEX.Synchronization;
+using MOT.Synchronization;
 
-namespace FENTEVEX.Storage
+namespace MOT.Storage
 {
     /// <summary>
     /// Keeps scheduling part parameters in memory, loaded from SmallStuffStorage under

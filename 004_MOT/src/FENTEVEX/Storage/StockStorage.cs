@@ -1,6 +1,6 @@
 using FENTEVEX.Communication;
 using FENTEVEX.Query;
-using FENTEVEX.Storage.OM;
+using MOT.Storage.OM;
 using FENTEVEX.Sql.warehousing;
 using System;
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ using System.Text.RegularExpressions;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
 
-namespace FENTEVEX.Storage
+namespace MOT.Storage
 {
     public class StockStorage
     {

@@ -5,6 +5,13 @@ namespace MOT.DB
     /// </summary>
     public enum DatabaseEventType
     {
-        DBCleared
+        DBCleared,
+        /// <summary>Tables must be (re)created, e.g. in a replaced database file.</summary>
+        DatabaseCreate,
+        DBReplaced,
+        DbAttached,
+        ConfigReceived,
+        Login,
+        LongToken_Updated
     }
 }

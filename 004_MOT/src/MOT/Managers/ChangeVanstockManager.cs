@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using MOT.Communication.Datatypes.Task;
 using MOT.Model;
-using MOT.Sql.QrSwitchVanstockOwned.sql;
 using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.Synchronization;

@@ -2,14 +2,11 @@ using System.Collections.Generic;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Xml;
 using EvviRel.AppBase.Utils;
-using EvviRel.AppBase.Config;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Communication.Datatypes.Sync;
 using MOT.DB;
-using MOT.DB.Sql;
 using MOT.Query;
-using MOT.Sql.Lov;
 using MOT.Storage;
 using MOT.Synchronization;
 using System;
@@ -44,7 +41,7 @@ namespace MOT.Managers
         {
             // On login both per-key records are emptied, so lists are reloaded and misses are
             // logged again for the new session.
-            if (e.EventType == DatabaseEvent.ENENTTYPE.LOGIN)
+            if (e.EventType == DatabaseEventType.Login)
             {
                 cachedLovs?.Clear();
                 missedLovsLogged?.Clear();

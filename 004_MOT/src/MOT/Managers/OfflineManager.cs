@@ -14,7 +14,6 @@ using MOT.Synchronization;
 using MOT.ViewModel.Login;
 using Newtonsoft.Json;
 using EvviRel.AppBase;
-using PlatformRequestInterface;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Utilities;
 using MOT.Communication.Datatypes.Report;

@@ -18,7 +18,6 @@ using MOT.Sql;
 using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.Sql.calendar;
-using MOT.Sql.QrFakeMultipleMaster.sql;
 using MOT.Synchronization;
 
 namespace MOT.Managers

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Interfaces;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes;

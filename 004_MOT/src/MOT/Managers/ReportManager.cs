@@ -11,7 +11,6 @@ using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.WeakEvents;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.X.Views;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Task;

@@ -1,6 +1,5 @@
 using MOT.Communication;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.Response;
 using MOT.Storage;
 using MOT.Synchronization;
 using System;

@@ -1,4 +1,3 @@
-using MOT.Communication.Controllers;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Resource;
 using MOT.Communication.Datatypes.Task;

@@ -11,7 +11,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Model;
 using MOT.DB;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.Platform;
 using MOT.ViewModel;
 using EvviRel.AppBase.Notifications;
 using System.Net.NetworkInformation;

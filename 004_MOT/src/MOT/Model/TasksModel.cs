@@ -2,20 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Lang;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.WeakEvents;
 using MOT.Bl.TaskFSM;
 using MOT.Communication.Datatypes.Task;
 using MOT.DB;
-using MOT.Abstract;
 using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.Synchronization;
 using MOT.Sql.calendar;
 using MOT.ViewModel;
-using MOTService;
 
 namespace MOT.Model
 {
@@ -96,7 +93,7 @@ namespace MOT.Model
         {
             // After the database is truncated the shown lists are emptied so they do not hold
             // tasks that are no longer stored.
-            if (e.EventType == DatabaseEventType.Truncated)
+            if (e.EventType == DatabaseEventType.DBCleared)
             {
                 WorkBasketTasks.Clear();
                 ScheduledTasks.Clear();

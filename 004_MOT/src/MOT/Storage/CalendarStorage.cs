@@ -6,7 +6,6 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Calendar;
 using MOT.DB;
 using MOT.Extensions;
-using MOT.ViewModel.Location;
 using MOT.ViewModel.ResourceCalendar;
 
 namespace MOT.Storage

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
-using EvviRel.AppBase.Platform;
-using MOT.Communication.Datatypes.Http;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.DB;
-using MOT.Query.Model;
 using MOT.Synchronization;
 
 namespace MOT.Storage
@@ -40,7 +37,7 @@ namespace MOT.Storage
         /// </summary>
         private void OnDBEvent(object sender, DatabaseEvent e)
         {
-            if (e.EventType != DatabaseEventsType.Clean)
+            if (e.EventType != DatabaseEventType.DBCleared)
                 return;
             Initialize();
             SynchronizationManager.ResetSynchronizationDate(GetKey());

@@ -8,9 +8,7 @@ using EvviRel.AppBase.WeakEvents;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.DB;
 using MOT.Storage.OM;
-using MOT.Util.Protobuf;
 using EvviRel.AppBase.Utilities;
-using MOT.Communication.Datatypes.Warehousing.Master;
 
 namespace MOT.Storage
 {

@@ -1,5 +1,4 @@
 using MOT.DB;
-using MLApplication;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
@@ -33,7 +32,7 @@ namespace MOT.Storage
 
         void OnDBNotification(object sender, DatabaseEvent evt)
         {
-            if (evt.EventType == DatabaseEventType.CREATINGDB)
+            if (evt.EventType == DatabaseEventType.DatabaseCreate)
             {
                 this.Initialize();
             }

@@ -1,7 +1,6 @@
 using MOT.Communication.Datatypes.Lov;
 using MOT.DB;
 using MOT.Sql.lov;
-using MLApplication;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Log;

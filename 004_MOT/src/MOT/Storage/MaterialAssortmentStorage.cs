@@ -1,6 +1,5 @@
 using MOT.DB;
 using MOT.Sql.lov;
-using MLApplication;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Log;

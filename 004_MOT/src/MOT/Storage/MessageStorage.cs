@@ -4,7 +4,6 @@ using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
-using MOT.Communication.Datatypes.Incident;
 using MOT.Om.Incident;
 
 namespace MOT.Storage
@@ -30,7 +29,7 @@ namespace MOT.Storage
 
         private void OnDbNotification(object sender, DB.DatabaseEvent e)
         {
-            if (e.EventType != DB.DatabaseEventsType.Clean)
+            if (e.EventType != DB.DatabaseEventType.DBCleared)
                 return;
             Initialize();
             

@@ -1,7 +1,6 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Utils;
-using CH.EvviRel.MLogistics.Core;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.Synchronization;

@@ -2,10 +2,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Communication.Exceptions;
 
-using CH.EvviRel.MLogistics.Core;
-using CH.EvviRel.MLogistics.Core.Error;
-using CH.EvviRel.MLogistics.Core.Query;
-using CH.EvviRel.MLogistics.Core.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +14,6 @@ using MOT.DB;
 using MOT.Query;
 using MOT.Storage.OM;
 using MOT.Synchronization;
-using MOT.Utility;
 using MOT.Sql.sync;
 using MOT.Sql;
 
@@ -51,7 +46,7 @@ namespace MOT.Storage
 		private void OnDbNotification(object sender, DatabaseEvent e)
 		{
 			// After all tables are dropped, the table is recreated and the sync date reset.
-			if (e.EventType == DatabaseEvent.Type.DropAll)
+			if (e.EventType == DatabaseEventType.DBCleared)
 			{
 				Initialize();
 			}

@@ -4,18 +4,12 @@ using System.Linq;
 
 using EvviRel.AppBase.Communication.Exceptions;
 
-using CH.EvviRel.MLogistics.Core;
-using CH.EvviRel.MLogistics.Core.Error;
-using CH.EvviRel.MLogistics.Core.Query;
-using CH.EvviRel.MLogistics.Core.Serialization;
 
 using MOT.DB;
 using MOT.Query;
-using MOT.Utility;
 using MOT.Managers;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.Packaging;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Storage.OM;

@@ -43,7 +43,7 @@ namespace MOT.Storage
 
         private void OnDatabaseEvent(object sender, DatabaseEvent e)
         {
-            if (e.EventType == DatabaseEvent.Event.DB_CREATE)
+            if (e.EventType == DatabaseEventType.DatabaseCreate)
             {
                 Initialize();
             }

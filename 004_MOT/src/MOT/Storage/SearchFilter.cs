@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MOT.Query.Model;
 
 namespace MOT.Storage
 {

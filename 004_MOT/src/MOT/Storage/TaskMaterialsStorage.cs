@@ -15,7 +15,6 @@ using MOT.Sql;
 using MOT.Sql.warehousing;
 using MOT.DB;
 using MOT.Communication.Datatypes;
-using MOT.LogService;
 using EvviRel.AppBase.Utils;
 
 namespace MOT.Storage

@@ -72,7 +72,7 @@ namespace MOT.Storage
     void OnDBNotification (object sender, DatabaseEvent e)
     {
       //db changed, reset the intance.
-      if (e.EventType == DatabaseEvent.Type.DB_REPLACED)
+      if (e.EventType == DatabaseEventType.DBReplaced)
         ClearAll ();
     }
 

@@ -78,7 +78,7 @@ namespace MOT.Storage
 
     private void OnDBEvent(object sender, DatabaseEvent e)
     {
-      if (e.EventType == DatabaseEventType.DataBaseCreated)
+      if (e.EventType == DatabaseEventType.DatabaseCreate)
       {
         this._vanStock = null;
         this.Initialize();

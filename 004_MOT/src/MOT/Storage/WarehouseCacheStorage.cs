@@ -51,7 +51,7 @@ namespace MOT.Storage
         private void OnDBEvent(object sender, DatabaseEvent e)
         {
             // When the database is recreated, the warehouse table is created again in it.
-            if (e.EventType == DatabaseEvent.Type.Created) this.CreateTables();
+            if (e.EventType == DatabaseEventType.DatabaseCreate) this.CreateTables();
         }
         
         public string GetDisplayLabel()

@@ -57,7 +57,7 @@ namespace MOT.Storage
 
         private void OnDBNotification(object sender, DatabaseEvent e)
         {
-            if (e.EventType == DatabaseEvent.Type.Created)
+            if (e.EventType == DatabaseEventType.DatabaseCreate)
             {
                 InitializeDBTable();
             }

@@ -1,5 +1,4 @@
 using EvviRel.AppBase;
-using MOT.Communication.Datatypes.GeneralForm;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Storage;

@@ -1,9 +1,7 @@
 using EvviRel.AppBase;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.GeneralForm;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
-using MOT.Connectivity;
 using MOT.Storage;
 using MOT.Utils;
 using System;

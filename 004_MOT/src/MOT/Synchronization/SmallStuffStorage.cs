@@ -81,7 +81,7 @@ namespace MOT.Synchronization
         {
             // When the database is recreated, the table is rebuilt and the cache is cleared, so
             // the next read reloads it.
-            if (e.EventType == DatabaseEvent.EventTypeEnum.Created)
+            if (e.EventType == DatabaseEventType.DatabaseCreate)
             {
                 InitializeDBTable();
                 if (inMemCache != null)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Database;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using MOT;
@@ -16,7 +15,6 @@ using MOT.Sql.sync;
 using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.Utils;
-using Resx.Localization;
 
 namespace MOT.Synchronization
 {

@@ -42,7 +42,7 @@ namespace MOT.Synchronization
 
         private void OnDatabaseEvent(object sender, DatabaseEvent e)
         {
-            if (e.EventType == DatabaseEventType.Created)
+            if (e.EventType == DatabaseEventType.DatabaseCreate)
             {
                 InitializeDBTable();
                 Load();

@@ -1,15 +1,11 @@
-using EvviRel.AppBase.Exceptions;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.Booking;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Form.Sync;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Resource;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.Visit;
-using MOT.Sql.project.sync;
 using MOT.Sql.task.sync;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Linq;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.Const;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Task;

@@ -3,21 +3,15 @@ using System.Linq;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Utilities;
 
-using ch.evvirel.mlogistics.communication;
 using ch.evvirel.mlogistics.core;
 
 using MOT.Query;
 using MOT.Sql.task.sync;
 using MOT.Communication.Datatypes.Sync.Request;
-using MOT.Datatypes.Task;
 using MOT.Sql;
 using MOT.Communication;
-using MOT.Synchronization.traders;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.Task.Project;
 
-using MOT.Sql.task.template;
-using MOT.Datatypes.AssuranceServices;
 
 namespace MOT.Synchronization
 {

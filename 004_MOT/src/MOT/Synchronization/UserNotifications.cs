@@ -1,14 +1,9 @@
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Events;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.WeakEvents;
 using EvviRel.AppBase.X;
-using MOT.Client.ViewModel;
-using MOT.Sql.general;
 using MOT.Query;
-using MOT.Sql.QrUserNotifications.sql;
-using MOT.Sql.QrMLogisticsAlertAttachment.sql;
 using MOT.ViewModel.ResourceCalendar;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using MOT.Communication;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.Syrevex;
-using MOT.Communication.Datatypes.Server;
 using System;
 
 namespace MOT.Utils

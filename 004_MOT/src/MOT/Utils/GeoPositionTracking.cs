@@ -7,7 +7,6 @@ using MOT;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.ViewModel.Task;
-using ZENBEVIA.MobileClient;
 
 namespace MOT.Utils
 {

@@ -4,14 +4,10 @@ using System.Text;
 using System.Text.RegularExpressions;
 using EvviRel.AppBase;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.X.Screens;
-using MLogistics.Datatypes.Form;
 using MOT.Communication.Datatypes.Report;
 using MOT.Extensions;
 using MOT.Storage;
 using MOT.Synchronization;
-using MOT.ViewModel.ESignature;
-using MOT.ViewModel.ManualTask;
 using MOT.ViewModel.Report;
 
 namespace MOT.Utils

@@ -1,7 +1,7 @@
 using EvviRel.AppBase.Db;
 using System;
 
-namespace FENTEVEX.Managers.Form
+namespace MOT.Managers.Form
 {
     /// <summary>
     /// Each row holds the whole container as a serialized blob, plus key columns copied from its

@@ -1,10 +1,10 @@
 using EvviRel.AppBase.X;
 using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Model;
+using MOT.Model;
 using FENTEVEX.ViewModel.Forms.Components;
 using System.Collections.Generic;
 
-namespace FENTEVEX.Managers.Form
+namespace MOT.Managers.Form
 {
     /// <summary>
     /// Table-level handler. Submit delegates to each row's RowFormHandler, so Init must run first.

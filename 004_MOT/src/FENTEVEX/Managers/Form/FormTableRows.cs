@@ -1,10 +1,10 @@
 using System.Linq;
 using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Model;
+using MOT.Model;
 using FENTEVEX.Sql;
 using FENTEVEX.ViewModel.Forms.Components;
 
-namespace FENTEVEX.Managers.Form
+namespace MOT.Managers.Form
 {
     /// <summary>
     /// Per-row form handler. RowContext holds the row's backing object and Seq its number.

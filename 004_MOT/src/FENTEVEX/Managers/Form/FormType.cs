@@ -1,7 +1,7 @@
 using System;
 using FENTEVEX.Communication.Datatypes.Form;
 
-namespace FENTEVEX.Managers.Form
+namespace MOT.Managers.Form
 {
     /// <summary>
     /// Identifies a form by Type, SubType and ObjectType. Instances of a subclass never equal a

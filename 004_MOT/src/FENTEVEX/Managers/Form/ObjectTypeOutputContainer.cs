@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
-using FENTEVEX.Model;
-using FENTEVEX.DB;
+using MOT.Model;
+using MOT.DB;
 
-namespace FENTEVEX.Managers.Form
+namespace MOT.Managers.Form
 {
     /// <summary>
     /// Keeps the output containers currently in memory, keyed by object id. Every entry is dropped
@@ -30,7 +30,7 @@ namespace FENTEVEX.Managers.Form
         {
             switch (e.EventType)
             {
-                case DatabaseEvent.Type.EVENT_DB_RECEIVED_CONFIG:
+                case DatabaseEventType.ConfigReceived:
                     {
                         // Cached containers may not match the new configuration, so all of them
                         // are discarded.

@@ -1,10 +1,10 @@
-using FENTEVEX.Model;
+using MOT.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENTEVEX.DB;
+using MOT.DB;
 
-namespace FENTEVEX.Managers.Form
+namespace MOT.Managers.Form
 {
     /// <summary>
     /// Lazy singleton that persists output containers to the local database. It is not guarded for
@@ -44,7 +44,7 @@ namespace FENTEVEX.Managers.Form
         {
             switch (e.EventType)
             {
-                case DatabaseEvent.Type.EVENT_DB_RECEIVED_CONFIG:
+                case DatabaseEventType.ConfigReceived:
                     {
                         InitializeDbTable();
                         break;

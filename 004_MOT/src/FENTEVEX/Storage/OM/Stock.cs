@@ -6,7 +6,7 @@ using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using FENTEVEX.Sql;
 
-namespace FENTEVEX.Storage.OM
+namespace MOT.Storage.OM
 {
   /// <summary>
   /// Database row for one stock item. Material master and stock type fields are copied flat so they

@@ -4,7 +4,7 @@ using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using Newtonsoft.Json;
 
-namespace FENTEVEX.Storage.OM
+namespace MOT.Storage.OM
 {
   /// <summary>
   /// Base for storage location rows. Ids are assigned by the caller, not the database, so Id must

@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Serialization;
-using EvviRel.mLogistics.Storage;
 using FENTEVEX.Communication.Datatypes.Report;
 using FENTEVEX.Sql;
-using FENTEVEX.Sql.calendar;
+using MOT.Sql.calendar;
 
-namespace FENTEVEX.Storage.OM
+namespace MOT.Storage.OM
 {
   #region TBPlannedCalendarEntry
 

@@ -1,9 +1,8 @@
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Serialization;
-using EvviRel.mLogistics.Storage;
 using FENTEVEX.Communication.Datatypes.Task;
 
-namespace FENTEVEX.Storage.OM
+namespace MOT.Storage.OM
 {
   #region TBTaskStorageEntry
   /// <summary>
@@ -14,6 +13,15 @@ namespace FENTEVEX.Storage.OM
   public class TBTaskStorageEntry
   {
     public const string TableName = "tbtaskstorage";
+
+    // List codes of Type, as the task sync sends them (see TaskStorageType).
+    public const int TT_ACTIVE = 10;
+    public const int TT_WORK_BASKET_TASK = 20;
+    public const int TT_SCHEDULED_TASK = 30;
+    public const int TT_FULL_SYNC_LOCKED = 35;
+    public const int TT_P_CLOSED_TASK = 40;
+    public const int TT_P_PROJECT_TASK = 50;
+    public const int TT_PROCESSED_OFFLINE_TASK = 60;
 
     public int Id { get;  set; }
     public int Type { get; set; }

@@ -7,7 +7,7 @@ using EvviRel.AppBase.Xml;
 using FENTEVEX.Communication.Datatypes.Warehousing.Types;
 using FENTEVEX.Sql.warehousing;
 
-namespace FENTEVEX.Storage.OM
+namespace MOT.Storage.OM
 {
   /// <summary>
   /// A material a task is short of. The database assigns Id on insert.

@@ -1,11 +1,10 @@
 using EvviRel.AppBase.Db;
-using EvviRel.mLogistics.Storage;
 using System.IO;
 using EvviRel.AppBase.Serialization;
 using FENTEVEX.Communication.Datatypes.Networks;
 using System.IO.Compression;
 
-namespace FENTEVEX.Storage.OM
+namespace MOT.Storage.OM
 {
   #region TaskNetworkStorageEntry
   /// <summary>

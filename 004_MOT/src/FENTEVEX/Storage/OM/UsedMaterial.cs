@@ -8,7 +8,7 @@ using EvviRel.AppBase.Xml;
 using FENTEVEX.Communication.Datatypes.Task;
 using FENTEVEX.Sql.warehousing;
 
-namespace FENTEVEX.Storage.OM
+namespace MOT.Storage.OM
 {
   /// <summary>
   /// Material used on a task. The database assigns Id on insert.

@@ -1,7 +1,7 @@
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 
-namespace FENTEVEX.Storage.OM
+namespace MOT.Storage.OM
 {
   /// <summary>
   /// Holds the final gross and net prices as decimals and raises change notification when either is

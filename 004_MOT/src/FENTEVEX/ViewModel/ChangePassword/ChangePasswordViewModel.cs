@@ -8,7 +8,7 @@ using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 
 using FENTEVEX.Communication;
-using FENTEVEX.Managers;
+using MOT.Managers;
 
 namespace FENTEVEX.ViewModel.ChangePassword
 {

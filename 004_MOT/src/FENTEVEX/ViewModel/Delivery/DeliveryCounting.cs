@@ -11,7 +11,7 @@ using FENTEVEX.ViewModel.InventoryCounting;
 
 using Com = FENTEVEX.Communication;
 using Csv = EvviRel.AppBase.Utils.CSV;
-using FENTEVEX.Storage.OM;
+using MOT.Storage.OM;
 using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
 using FENTEVEX.Communication.Datatypes.Warehousing;
 

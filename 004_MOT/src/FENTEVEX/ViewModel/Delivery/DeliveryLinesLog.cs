@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
 using FENTEVEX.DB;
-using FENTEVEX.Storage;
+using MOT.Storage;
 
 namespace FENTEVEX.ViewModel.Delivery
 {

@@ -4,8 +4,8 @@ using EvviRel.AppBase.Utils.Extentions;
 using FENTEVEX.Communication;
 using FENTEVEX.Communication.Datatypes;
 using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Storage;
-using FENTEVEX.Storage.Utils;
+using MOT.Storage;
+using MOT.Storage.Utils;
 using System;
 using System.Linq;
 

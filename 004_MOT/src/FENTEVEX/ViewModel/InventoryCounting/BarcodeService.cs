@@ -1,6 +1,6 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Notifications;
-using FENTEVEX.Storage;
+using MOT.Storage;
 using System;
 
 namespace FENTEVEX.ViewModel.InventoryCounting

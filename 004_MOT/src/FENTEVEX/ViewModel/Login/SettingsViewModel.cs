@@ -12,7 +12,7 @@ using EvviRel.AppBase.Notifications;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.Storage;
+using MOT.Storage;
 using EvviRel.AppBase.otp;
 using EvviRel.AppBase.Xml;
 using EvviRel.AppBase.WebView;

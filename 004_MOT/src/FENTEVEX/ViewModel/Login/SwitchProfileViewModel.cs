@@ -10,7 +10,7 @@ using FENTEVEX.Communication.Datatypes;
 using FENTEVEX.Messaging;
 using FENTEVEX.Model;
 using FENTEVEX.Saving;
-using FENTEVEX.Storage;
+using MOT.Storage;
 using FENTEVEX.Synchronization;
 using System.Linq;
 using EvviRel.AppBase.Communication.Exceptions;

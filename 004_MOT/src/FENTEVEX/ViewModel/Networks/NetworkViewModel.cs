@@ -12,8 +12,8 @@ using EvviRel.AppBase.X;
 using FENTEVEX.Model.Network;
 using FENTEVEX.Communication.Datatypes.Task;
 using FENTEVEX.Communication.Datatypes.Transactionnetwork;
-using FENTEVEX.Storage;
-using FENTEVEX.Managers;
+using MOT.Storage;
+using MOT.Managers;
 
 namespace FENTEVEX.ViewModel.Networks
 {

@@ -1,10 +1,8 @@
 using System.Linq;
-using MOT.Bl.Workflow;
 using MOT.Communication.Datatypes.Decision;
 using MOT.Communication.Datatypes.Task;
 using MOT.Model;
 using MOT.ViewModel;
-using MOT.Model.Nodes;
 using MOT.Bl.TaskFSM;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;

@@ -18,13 +18,7 @@ using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Sql.warehousing;
 using MOT.Managers;
 using EvviRel.AppBase.Utilities;
-using MOT.Communication.DBJsonCache.MObjects;
 using MOT.Bl.TaskFSM;
-using MOT.Storage.OM.DBRead;
-using MOT.Communication.Datatypes.Corrective;
-using MOT.Tasks.Core.System.MApp;
-using MOT.Tasks.Core.System.Http;
-using MOT.Tasks.Core.System.Events;
 using MOT.ViewModel;
 using static MOT.Managers.TBReportStorageEntry;
 

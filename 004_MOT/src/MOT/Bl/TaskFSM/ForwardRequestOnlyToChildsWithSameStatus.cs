@@ -1,5 +1,4 @@
 using EvviRel.AppBase;
-using EvviRel.AppBase.Data;
 using MOT.Communication.Datatypes.Task;
 
 namespace MOT.Bl.TaskFSM

@@ -1,5 +1,4 @@
 using EvviRel.AppBase;
-using EvviRel.AppBase.Data;
 using EvviRel.AppBase.X;
 using MOT.Bl.TaskFSM.Exceptions;
 

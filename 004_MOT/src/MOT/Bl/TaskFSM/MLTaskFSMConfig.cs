@@ -1,13 +1,8 @@
 using EvviRel.AppBase;
-using EvviRel.AppBase.Data;
-using EvviRel.AppBase.Provider;
 using MOT.Bl.TaskFSM.Exceptions;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.LocalStorage;
 using MOT.Communication.Datatypes.Task;
-using MOT.Misc;
 using MOT.Model;
-using MOT.Model.AutoCloseTaskSender;
 using MOT.Storage;
 using MOT.Synchronization;
 using MOT.ViewModel;

@@ -1,5 +1,4 @@
 using EvviRel.AppBase;
-using EvviRel.AppBase.Data;
 using MOT.Bl.TaskFSM.Exceptions;
 
 namespace MOT.Bl.TaskFSM

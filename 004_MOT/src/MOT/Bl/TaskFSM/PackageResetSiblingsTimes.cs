@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Data;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using MOT.Bl.TaskFSM.Exceptions;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.LocalStorage;
 using MOT.Communication.Datatypes.Task;
 using MOT.ViewModel;
 using TaskStatus = MOT.ViewModel.TaskStatus;

@@ -1,10 +1,8 @@
 using System;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Data;
 using MOT.Bl.TaskFSM.Exceptions;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
-using MOT.Misc;
 using MOT.ViewModel;
 using TaskStatus = MOT.ViewModel.TaskStatus;
 

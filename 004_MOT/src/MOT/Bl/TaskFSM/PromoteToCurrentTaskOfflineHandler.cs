@@ -1,25 +1,15 @@
 using EvviRel.AppBase;
-using Syreza.MonoLith.Service;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Taskstatus;
 using MOT.Model.Network;
-using MOT.Model.Resourcecalendar;
 using MOT.Storage;
-using MOT.Util;
 using MOT.ViewModel;
-using MOT.ViewModel.Resourcecalendar;
 using System;
-using Syreza.Plattform;
 using MOT.ContextMap;
-using MOT.Util.Searching;
-using MOT.Communication.Datatypes.Task.ForkTask;
-using MOT.Communication.Datatypes.ResourceComponent;
 using MOT.Communication.Datatypes.Resourcecalendar;
 using MOT.Bl.TaskFSM;
-using MOT.ViewModel.ContextMap;
-using MOT.MonoLith.Privileged;
 
 namespace MOT.Bl.TaskFSM
 {

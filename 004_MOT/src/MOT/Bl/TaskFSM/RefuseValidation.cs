@@ -2,7 +2,6 @@ using EvviRel.AppBase;
 using MOT.Communication.Datatypes.Task;
 using MOT.ContextMap;
 using MOT.Model;
-using MOT.Util.Searching;
 using MOT.ViewModel.Task;
 
 namespace MOT.Bl.TaskFSM

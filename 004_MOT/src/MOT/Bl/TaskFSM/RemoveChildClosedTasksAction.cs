@@ -1,14 +1,10 @@
 using EvviRel.AppBase;
-using Syreza.Plattform;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Taskstatus;
 using MOT.ContextMap;
 using MOT.Model;
-using MOT.Util;
-using MOT.Util.Searching;
 using MOT.ViewModel;
-using MOT.ViewModel.Resourcecalendar;
 using MOT.Bl.TaskFSM;
 using MOT.Communication.Datatypes.Resourcecalendar;
 using static MOT.ViewModel.Constants;

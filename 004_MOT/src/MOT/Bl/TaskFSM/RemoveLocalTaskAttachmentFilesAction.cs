@@ -1,12 +1,9 @@
 using EvviRel.AppBase;
-using Syreza.Plattform;
-using Syreza.Service.Platform;
 using MOT.Communication.Datatypes.Task;
 using MOT.Bl.TaskFSM;
 using MOT.ContextMap;
 using MOT.Managers;
 using MOT.Storage;
-using MOT.Util;
 using MOT.ViewModel;
 using System.Threading.Tasks;
 

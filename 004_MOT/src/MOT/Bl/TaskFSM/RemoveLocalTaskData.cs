@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using MOT.Bl.TaskFSM;
 using MOT.ContextMap;
-using Syreza.Plattform;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -1,4 +1,3 @@
-using Syreza.Plattform;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.Storage;

@@ -6,23 +6,13 @@ using System.Collections.Generic;
 using System.Linq;
 using MOT.Communication.Datatypes.Taskstatus;
 using MOT.ViewModel;
-using MOT.Communication.Datatypes.ResourceComponent;
 using MOT.Communication.Datatypes.Report;
-using MOT.Model.Report;
-using Syreza.Plattform;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.Storage;
-using MOT.Util.Task;
 using MOT.ViewModel.Task;
 using MOT.Bl;
 using MOT.Bl.TaskFSM;
-using MOT.Communication.Datatypes.Conditions;
 using MOT.ContextMap;
 using MOT.Managers;
-using MOT.Communication.Datatypes.Forms;
-using MOT.Util.ResourceRoundingDecision;
-using MOT.ViewModel.Resourcecalendar;
-using MOT.Communication.Datatypes.Judgement;
 
 namespace MOT.Bl.TaskFSM
 {

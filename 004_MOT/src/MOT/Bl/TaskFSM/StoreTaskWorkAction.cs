@@ -4,17 +4,11 @@ using MOT.Communication.Datatypes;
 using MOT.Storage;
 using MOT.ViewModel;
 using Configs = MOT.Util.Configs;
-using MOT.Communication.Datatypes.Conditions;
 using EvviRel.AppBase;
 using MOT.Communication.Datatypes.Task;
 using MOT.Model;
-using MOT.Communication.Datatypes.ResourceComponent;
-using MOT.Util;
-using MOT.Util.Searching;
 using MOT.ContextMap;
 using MOT.Managers;
-using MOT.Util.ResourceRoundingDecision;
-using MOT.ViewModel.Resourcecalendar;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -8,27 +8,13 @@ using EvviRel.AppBase;
 using MOT.Storage;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Api.TaskStatus;
-using EvviRel.Utilities.Exceptions;
-using MOT.Communication.Datatypes.Master;
-using EvviRel.AppBase.Settings;
 using MOT.Managers;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Utilities;
-using MOT.Bl.TaskFSM.Extensions;
 using System.Text;
-using MOT.Tasks.Core.System.Events;
-using MOT.Tasks.Core.System.Events.Message;
 using MOT.Communication.Datatypes.Report;
-using MOT.Tasks.Core.System.Synchronization;
-using EvviRel.AppBase.Comm.Pa;
-using EvviRel.AppBase.Localization;
 using EvviRel.AppBase.Utils;
-using MOT.Tasks.Core.System.MApp;
 using MOT.Storage.OM;
-using MOT.Tasks.LogisticIntegrator;
-using MOT.Tasks.CommWebserso.PasServices;
-using MOT.Exceptions;
 using MOT.ViewModel;
 
 namespace MOT.Bl.TaskFSM

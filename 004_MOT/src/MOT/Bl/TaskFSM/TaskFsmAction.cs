@@ -1,6 +1,4 @@
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.Verify;
-using EvviRel.AppBase.Localization;
 using MOT.Storage;
 using EvviRel.AppBase;
 

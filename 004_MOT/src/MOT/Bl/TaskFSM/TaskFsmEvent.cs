@@ -1,4 +1,3 @@
-using MOT.Setting;
 using MOT.Communication.Datatypes;
 using System;
 

@@ -6,9 +6,7 @@ using MOT.ViewModel.Forms.Components;
 
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.Gui.Binding;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.Forms;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.WebView;
 using EvviRel.AppBase.HtmlBinding;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using EvviRel.AppBase.Xml;
-using EvviRel.AppBase.Mapper;
-using EvviRel.AppBase.Forms;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.WebView;
 
@@ -11,14 +9,9 @@ using MOT.Sql;
 
 
 using MOT.Communication.Datatypes.Form;
-using MOT.Communication.Datatypes.Orders;
-using MOT.Communication.Datatypes.CDProcess;
 
 using MOT.ContextMap;
-using MOT.Mapper;
 using MOT.Storage;
-using MOT.Networks;
-using MOT.Controller;
 using MOT.ViewModel.Networks;
 using MOT.ViewModel.Networks.Adapter;
 

@@ -5,7 +5,6 @@ using System.Reflection;
 using EvviRel.AppBase.Utils;
 using MOT.Sql;
 using Newtonsoft.Json;
-using MOT.ViewModel.Orders;
 
 namespace MOT.Managers.Form
 {

@@ -7,7 +7,6 @@ using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Transactionnetwork;
 using MOT.DB;
 using MOT.Storage;
-using MOT.Storage.DTs;
 using MOT.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -138,7 +137,7 @@ namespace MOT.Model.Network
     {
       switch (e.EventType)
       {
-        case DbEventType.DatabaseResetCompleted:
+        case DatabaseEventType.DBCleared:
           ClearAll();
           break;
       }

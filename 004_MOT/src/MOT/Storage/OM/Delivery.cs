@@ -1,7 +1,6 @@
 using System;
 using EvviRel.AppBase.Xml;
 using EvviRel.AppBase.Db;
-using EvviRel.AppBase.Db.attributes;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
 using System.Xml.Serialization;
 using EvviRel.AppBase.Model;

@@ -1,7 +1,6 @@
 using System;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
-using EvviRel.AppBase.Switches;
 using EvviRel.AppBase.Xml;
 using MOT.Communication;
 using MOT.Communication.Datatypes.Warehousing;

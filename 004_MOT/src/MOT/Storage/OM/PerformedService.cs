@@ -1,7 +1,6 @@
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
-using MOT.Tasksys.Task;
 
 namespace MOT.Storage.OM
 {

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.UIXView;
-using EvviRel.AppBase.UIXView.Base;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using EvviRel.AppBase.X;
-using MOT.View.ResourceCalendar;
 using MOT.ViewModel.Report;
 
 namespace MOT.View.Report

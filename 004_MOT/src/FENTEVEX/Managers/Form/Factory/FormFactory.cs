@@ -3,14 +3,14 @@ using EvviRel.AppBase.Utilities;
 using FENTEVEX.Communication.Datatypes.Form;
 using FENTEVEX.Communication.Datatypes.Form.Ctx;
 using FENTEVEX.Communication.Datatypes.Form.Template;
-using FENTEVEX.Managers.Form.PropertyField.Binder;
-using FENTEVEX.Model;
+using MOT.Managers.Form.PropertyField.Binder;
+using MOT.Model;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
-namespace FENTEVEX.Managers.Form.Factory
+namespace MOT.Managers.Form.Factory
 {
     public abstract class FormFactory
     {

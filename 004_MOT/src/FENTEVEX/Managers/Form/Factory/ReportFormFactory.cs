@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using FENTEVEX.Communication.Datatypes.Form;
 using FENTEVEX.Communication.Datatypes.Form.Template;
-using FENTEVEX.Managers.Form.PropertyField.Binder;
-using FENTEVEX.Model;
+using MOT.Managers.Form.PropertyField.Binder;
+using MOT.Model;
 
-namespace FENTEVEX.Managers.Form.Factory
+namespace MOT.Managers.Form.Factory
 {
     public class ReportFormFactory : FormFactory
     {

@@ -14,7 +14,7 @@ using FENTEVEX.Communication.Datatypes.Form;
 using FENTEVEX.Communication.Datatypes.Form.Value;
 using FENTEVEX.Communication.Datatypes.Genericattachment;
 using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.Helpers;
+using MOT.Helpers;
 using FENTEVEX.ViewModel.Forms.Components.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -6,7 +6,7 @@ using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Managers.Form;
+using MOT.Managers.Form;
 using FENTEVEX.Model;
 using FENTEVEX.ViewModel.Forms;
 using FENTEVEX.ViewModel.Forms.Script;

@@ -6,7 +6,7 @@ using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Translation;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Storage;
+using MOT.Storage;
 
 namespace FENTEVEX.ViewModel.Picking.New;
 

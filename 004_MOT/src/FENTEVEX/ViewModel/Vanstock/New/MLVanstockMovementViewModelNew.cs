@@ -2,14 +2,14 @@ using FENTEVEX.Communication.Datatypes;
 using FENTEVEX.Communication.Datatypes.Lov;
 using FENTEVEX.Communication.Datatypes.Warehousing;
 using FENTEVEX.Communication.Services.Asmx.Generated.MonoService;
-using FENTEVEX.Helpers;
-using FENTEVEX.Managers;
+using MOT.Helpers;
+using MOT.Managers;
 using FENTEVEX.Model;
 using FENTEVEX.Sql.Managers;
 using FENTEVEX.Sql.warehousing;
-using FENTEVEX.Storage;
-using FENTEVEX.Storage.OM;
-using FENTEVEX.Storage.Platform;
+using MOT.Storage;
+using MOT.Storage.OM;
+using MOT.Storage.Platform;
 using FENTEVEX.ViewModel.Vanstock.Old;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
@@ -180,7 +180,7 @@ namespace FENTEVEX.ViewModel.Vanstock.New
           {
             // Clears the list when the lookup returns nothing or a non-matching result, so earlier
             // choices do not remain.
-            if (!(((EventResult) result).ResultValue is IEnumerable<FENTEVEX.Storage.OM.Vanstock> resultValue) || !resultValue.Any<FENTEVEX.Storage.OM.Vanstock>())
+            if (!(((EventResult) result).ResultValue is IEnumerable<MOT.Storage.OM.Vanstock> resultValue) || !resultValue.Any<MOT.Storage.OM.Vanstock>())
             {
               this.AvailableStorageLocations.Clear();
             }
@@ -211,7 +211,7 @@ namespace FENTEVEX.ViewModel.Vanstock.New
 
     protected virtual ObservableRangeCollection<StorageLocation> GetStorageLocation() => MLApplication.MLInstance.LogisticsManager.GetStorageLocations(this._filter, false);
 
-    protected virtual IEnumerable<FENTEVEX.Storage.OM.Vanstock> GetVanStocks() => VanstockCacheStorage.Vanstocks(this._filter).Select<VanstockCache, FENTEVEX.Storage.OM.Vanstock>((Func<VanstockCache, FENTEVEX.Storage.OM.Vanstock>) (vs => new FENTEVEX.Storage.OM.Vanstock()
+    protected virtual IEnumerable<MOT.Storage.OM.Vanstock> GetVanStocks() => VanstockCacheStorage.Vanstocks(this._filter).Select<VanstockCache, MOT.Storage.OM.Vanstock>((Func<VanstockCache, MOT.Storage.OM.Vanstock>) (vs => new MOT.Storage.OM.Vanstock()
     {
       Id = vs.Id,
       ExternalId = vs.ExternalId,

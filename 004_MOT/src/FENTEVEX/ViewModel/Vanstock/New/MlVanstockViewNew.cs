@@ -11,7 +11,7 @@ using EvviRel.AppBase.UIXView.Panels.specific;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using FENTEVEX.Communication.Datatypes.Lov;
 using FENTEVEX.Sql.warehousing;
-using FENTEVEX.Storage.OM;
+using MOT.Storage.OM;
 using FENTEVEX.ViewModel.Report;
 
 namespace FENTEVEX.ViewModel.Vanstock.New;
@@ -51,9 +51,9 @@ public class MlVanstockViewNew : BasePage
         // a licence plate value; the null check guards against the helper returning nothing.
         var subTextField = new TextField
         {
-            KOBind = KOBuilder.Text<FENTEVEX.Storage.OM.Vanstock>(x => x.LicensePlateNr, null, default(KOBindmodeType)),
+            KOBind = KOBuilder.Text<MOT.Storage.OM.Vanstock>(x => x.LicensePlateNr, null, default(KOBindmodeType)),
 
-            Condition = And.from("!" + KOHelpers.KoUnwrap<MlVanstockViewModelNew>(x => x.ShowStorageLocations), KOHelpers.IsValidValue<FENTEVEX.Storage.OM.Vanstock>(x => x.LicensePlateNr) ?? "").Evaluate()
+            Condition = And.from("!" + KOHelpers.KoUnwrap<MlVanstockViewModelNew>(x => x.ShowStorageLocations), KOHelpers.IsValidValue<MOT.Storage.OM.Vanstock>(x => x.LicensePlateNr) ?? "").Evaluate()
         };
         // Only the subtitle is replaced; the title built above stays as it is.
         header.SetSubTitle(subTextField);

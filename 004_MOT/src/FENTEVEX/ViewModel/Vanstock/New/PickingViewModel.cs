@@ -12,7 +12,7 @@ using EvviRel.AppBase.Communication.Exceptions;
 using FENTEVEX.ViewModel;
 using EvviRel.AppBase.MEventHandler;
 using FENTEVEX.ViewModel.Logistic;
-using FENTEVEX.Storage.OM;
+using MOT.Storage.OM;
 
 
 namespace FENTEVEX.ViewModel.Vanstock.New

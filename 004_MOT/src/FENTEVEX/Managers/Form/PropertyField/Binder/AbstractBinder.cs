@@ -1,9 +1,9 @@
 using EvviRel.AppBase.Log;
 using FENTEVEX.Communication.Datatypes.Form.Template;
-using FENTEVEX.Managers.Form.Factory;
+using MOT.Managers.Form.Factory;
 using System;
 
-namespace FENTEVEX.Managers.Form.PropertyField.Binder
+namespace MOT.Managers.Form.PropertyField.Binder
 {
     public abstract class AbstractBinder
     {

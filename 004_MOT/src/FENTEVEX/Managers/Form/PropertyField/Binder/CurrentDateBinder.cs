@@ -1,8 +1,8 @@
 using FENTEVEX.Communication.Datatypes.Form.Template;
-using FENTEVEX.Managers.Form.Factory;
+using MOT.Managers.Form.Factory;
 using System;
 
-namespace FENTEVEX.Managers.Form.PropertyField.Binder
+namespace MOT.Managers.Form.PropertyField.Binder
 {
     /// <summary>
     /// Binder with the name "CurrentDate". It returns local time at form creation and ignores the
