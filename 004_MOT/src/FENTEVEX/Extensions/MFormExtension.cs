@@ -2,7 +2,7 @@ using System.Linq;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Form;
 
-namespace FENTEVEX.Extensions
+namespace MOT.Extensions
 {
     public static class MFormExtension
     {

@@ -11,9 +11,9 @@ using FENTEVEX.ViewModel.InventoryCounting;
 
 using Com = FENTEVEX.Communication;
 using Csv = EvviRel.AppBase.Utils.CSV;
-using FENTEVEX.Storage.OM;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.Communication.Datatypes.Warehousing;
+using MOT.Storage.OM;
 
 namespace FENTEVEX.ViewModel.Delivery
 {

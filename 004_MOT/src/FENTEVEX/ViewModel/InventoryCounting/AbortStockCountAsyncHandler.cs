@@ -4,8 +4,7 @@ using EvviRel.AppBase.Utils.Extentions;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Warehousing;
-using FENTEVEX.Storage;
-using FENTEVEX.Storage.Utils;
+using MOT.Storage;
 using System;
 using System.Linq;
 

@@ -12,8 +12,8 @@ using EvviRel.AppBase.X;
 using FENTEVEX.Model.Network;
 using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Transactionnetwork;
-using FENTEVEX.Storage;
-using FENTEVEX.Managers;
+using MOT.Storage;
+using MOT.Managers;
 
 namespace FENTEVEX.ViewModel.Networks
 {

@@ -14,7 +14,7 @@ using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Form.Value;
 using MOT.Communication.Datatypes.Genericattachment;
 using MOT.Communication.Datatypes.Lov;
-using FENTEVEX.Helpers;
+using MOT.Helpers;
 using FENTEVEX.ViewModel.Forms.Components.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
