@@ -5,7 +5,6 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using MOT.Managers;
-using MOT.Managers.ZipCityStorage;
 using System;
 using System.Linq;
 

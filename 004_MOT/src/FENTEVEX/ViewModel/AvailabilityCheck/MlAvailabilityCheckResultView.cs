@@ -2,12 +2,12 @@ using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.KOBinding;
-using EvviRel.AppBase.UIXView.KOBinding.JS;
+using AppBase.UIXView.KOBinding.JS;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 
-namespace FENTEVEX.ViewModel.AvailabilityCheck
+namespace MOT.ViewModel.AvailabilityCheck
 {
     /// <summary>
     /// Shows per storage location availability of one material: location name, place layout, phone,

@@ -6,7 +6,7 @@ using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 
-namespace FENTEVEX.ViewModel.ChangePassword
+namespace MOT.ViewModel.ChangePassword
 {
 
 

@@ -7,10 +7,10 @@ using EvviRel.AppBase.X;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 
-using FENTEVEX.Communication;
-using FENTEVEX.Managers;
+using MOT.Communication;
+using MOT.Managers;
 
-namespace FENTEVEX.ViewModel.ChangePassword
+namespace MOT.ViewModel.ChangePassword
 {
     /// <summary>
     /// Changes the user's password either from settings or as a mandatory dialog; IsMandatory

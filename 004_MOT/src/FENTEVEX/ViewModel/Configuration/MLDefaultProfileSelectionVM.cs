@@ -3,11 +3,10 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.RestDataObjects;
+using MOT.Communication;
 
 
-namespace FENTEVEX.ViewModel.Configuration
+namespace MOT.ViewModel.Configuration
 {
     /// <summary>
     /// Lets the user pick which profile is the default when several are available, and persists the

@@ -7,18 +7,18 @@ using System.Collections.Specialized;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.X;
-using MLApp = FENTEVEX.MLApplication;
-using FENTEVEX.ViewModel.InventoryCounting;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
-using FENTEVEX.Storage;
-using FENTEVEX.Storage.OM;
-using FENTEVEX.Communication.Datatypes.Warehousing;
+using MLApp = MOT.MLApplication;
+using MOT.ViewModel.InventoryCounting;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing.Materials;
+using MOT.Storage;
+using MOT.Storage.OM;
+using MOT.Communication.Datatypes.Warehousing;
 using EvviRel.AppBase.Gui;
 using ch.evvirel.mlogistics.core;
 using Utils = EvviRel.AppBase.Utils;
 
-namespace FENTEVEX.ViewModel.Delivery
+namespace MOT.ViewModel.Delivery
 {
     /// <summary>
     /// View model for the deliveries list: keeps Deliveries in sync with the delivery manager's

@@ -5,17 +5,17 @@ using System.Linq.Expressions;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Log;
-using MLApp = FENTEVEX.MLApplication;
-using FENTEVEX.Communication;
-using FENTEVEX.ViewModel.InventoryCounting;
+using MLApp = MOT.MLApplication;
+using MOT.Communication;
+using MOT.ViewModel.InventoryCounting;
 
-using Com = FENTEVEX.Communication;
+using Com = MOT.Communication;
 using Csv = EvviRel.AppBase.Utils.CSV;
-using FENTEVEX.Storage.OM;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using FENTEVEX.Communication.Datatypes.Warehousing;
+using MOT.Storage.OM;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing;
 
-namespace FENTEVEX.ViewModel.Delivery
+namespace MOT.ViewModel.Delivery
 {
     public class DeliveryCountingEvent : EventArgs
     {

@@ -1,7 +1,6 @@
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using FENTEVEX.EvviRel.AppBase.Model;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
 
-namespace FENTEVEX.ViewModel.Delivery
+namespace MOT.ViewModel.Delivery
 {
     /// <summary>
     /// Bindable view wrapper pairing a delivery line with its expanded state for list display.

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using FENTEVEX.DB;
-using FENTEVEX.Storage;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
+using MOT.DB;
+using MOT.Storage;
 
-namespace FENTEVEX.ViewModel.Delivery
+namespace MOT.ViewModel.Delivery
 {
     /// <summary>
     /// Local log of per-bin quantity adjustments for delivery lines, keyed by delivery, line and

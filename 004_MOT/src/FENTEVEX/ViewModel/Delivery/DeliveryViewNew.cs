@@ -3,17 +3,13 @@ using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
-using EvviRel.AppBase.UIXView.KOBinding.VM;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
-using EvviRel.AppBase.UIXView.UserControl.ItemSelect;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using EvviRel.AppBase.UIXView.Controls.Helper;
-using EvviRel.AppBase.UIXView.Elements.Complex;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
 using AppBase.UIXView.KOBinding.JS;
 using AppBase.UIXView.Elements.Base;
 
-namespace FENTEVEX.ViewModel.Delivery
+namespace MOT.ViewModel.Delivery
 {
 	public class DeliveryViewNew : EvviRel.AppBase.UIXView.BasePage
 	{

@@ -10,9 +10,9 @@ using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using FENTEVEX.Communication.Datatypes;
+using MOT.Communication.Datatypes;
 
-namespace FENTEVEX.ViewModel.Expenses
+namespace MOT.ViewModel.Expenses
 {
     public class ExpenseView : EvviRel.AppBase.UIXView.BasePage
     {

@@ -1,15 +1,14 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.Utils.Extentions;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Storage;
-using FENTEVEX.Storage.Utils;
+using static EvviRel.AppBase.Utils.Extentions;
+using MOT.Communication;
+using MOT.Communication.Datatypes;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Storage;
 using System;
 using System.Linq;
 
-namespace FENTEVEX.ViewModel.InventoryCounting
+namespace MOT.ViewModel.InventoryCounting
 {
   /// <summary>
   /// Handles the server reply to an aborted count.
@@ -23,7 +22,7 @@ namespace FENTEVEX.ViewModel.InventoryCounting
         MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR);
         Log.Logger.error(exception);
         // On error the local task stays and a sync is forced to reconcile with the server.
-        MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.ForceNow();
+        MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
       }
       else
       {

@@ -1,6 +1,6 @@
 using System;
 
-namespace FENTEVEX.ViewModel.InventoryCounting
+namespace MOT.ViewModel.InventoryCounting
 {
     /// <summary>
     /// Event data raised by BarcodeService for a scan or an error.

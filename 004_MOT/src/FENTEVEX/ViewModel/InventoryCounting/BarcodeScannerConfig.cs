@@ -2,14 +2,14 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Notifications;
-using EvviRel.AppBase.Utils.Extentions;
+using static EvviRel.AppBase.Utils.Extentions;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Lov;
 using System;
 using System.Collections.Generic;
 using System.Text;
 
-namespace FENTEVEX.ViewModel.InventoryCounting
+namespace MOT.ViewModel.InventoryCounting
 {
   /// <summary>
   /// Settings screen for scanner prefix and suffix; each change is written to preferences at once.

@@ -1,9 +1,9 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Notifications;
-using FENTEVEX.Storage;
+using MOT.Storage;
 using System;
 
-namespace FENTEVEX.ViewModel.InventoryCounting
+namespace MOT.ViewModel.InventoryCounting
 {
     /// <summary>
     /// Strips the configured prefix and suffix from scans and reports the result through

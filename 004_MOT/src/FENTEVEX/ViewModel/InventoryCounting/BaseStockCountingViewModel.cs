@@ -2,20 +2,20 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Sql.sync;
-using FENTEVEX.Storage;
-using FENTEVEX.Storage.OM;
-using FENTEVEX.ViewModel.Report;
-using FENTEVEX.ViewModel.Vanstock.New;
+using MOT.Communication;
+using MOT.Communication.Datatypes;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Sql.sync;
+using MOT.Storage;
+using MOT.Storage.OM;
+using MOT.ViewModel.Report;
+using MOT.ViewModel.Vanstock.New;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 
-namespace FENTEVEX.ViewModel.InventoryCounting
+namespace MOT.ViewModel.InventoryCounting
 {
   /// <summary>
   /// Inventory count list: items are sorted in _rawInventories and shown through

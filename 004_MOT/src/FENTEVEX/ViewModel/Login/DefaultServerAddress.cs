@@ -1,7 +1,7 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Xml;
-namespace FENTEVEX.ViewModel.Login
+namespace MOT.ViewModel.Login
 {
     /// <summary>
     /// Sets both name and address to the translated placeholder, so it can stand as the first,

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Attributes;
 using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
@@ -11,15 +10,15 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Notifications;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.Storage;
+using MOT.Communication.Datatypes.Lov;
+using MOT.Storage;
 using EvviRel.AppBase.otp;
 using EvviRel.AppBase.Xml;
 using EvviRel.AppBase.WebView;
-using FENTEVEX.Model;
-using FENTEVEX.ViewModel.InventoryCounting;
+using MOT.Model;
+using MOT.ViewModel.InventoryCounting;
 
-namespace FENTEVEX.ViewModel.Login
+namespace MOT.ViewModel.Login
 {
     public class SettingsViewModel : XViewModel
     {

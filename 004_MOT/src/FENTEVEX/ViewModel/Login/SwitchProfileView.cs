@@ -6,7 +6,7 @@ using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 
-namespace FENTEVEX.ViewModel.Login
+namespace MOT.ViewModel.Login
 {
 	/// <summary>
 	/// Page for choosing another profile; fields are Knockout-bound to SwitchProfileViewModel, and

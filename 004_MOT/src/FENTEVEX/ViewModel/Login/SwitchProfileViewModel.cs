@@ -5,18 +5,17 @@ using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.Messaging;
-using FENTEVEX.Model;
-using FENTEVEX.Saving;
-using FENTEVEX.Storage;
-using FENTEVEX.Synchronization;
+using MOT.Communication;
+using MOT.Communication.Datatypes;
+using MOT.Messaging;
+using MOT.Model;
+using MOT.Storage;
+using MOT.Synchronization;
 using System.Linq;
 using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Notifications;
 
-namespace FENTEVEX.ViewModel.Login
+namespace MOT.ViewModel.Login
 {
     public class SwitchProfileViewModel : XViewModel
     {
@@ -104,7 +103,7 @@ namespace FENTEVEX.ViewModel.Login
         {
             // Resets the recall orders sync date to MinValue before switching, so that data syncs
             // in full again afterwards, even if the switch is later cancelled.
-            MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.RefreshSynchronizationDate(RecallOrdersStorage.Instance.GetKey(), DateTime.MinValue);
+            MLApplication.MLInstance.MOTModel.SynchronizationManager.RefreshSynchronizationDate(RecallOrdersStorage.Instance.GetKey(), DateTime.MinValue);
             MApplication.Instance.Platform.ExecuteEvent( new MEventHandler( OnSwitchPre, OnSwitchBack, OnSwitchPost ), null );
         }
 
@@ -186,7 +185,7 @@ namespace FENTEVEX.ViewModel.Login
 
         protected virtual void OnSwitchSuccessfull( MLoginInfo switchResult )
         {
-            MLApplication.MLInstance.FENTEVEXModel.DropSyncManager();
+            MLApplication.MLInstance.MOTModel.DropSyncManager();
             ParametersStorage.Instance.Set( switchResult.Parameters );
             // Resets the stored checksum to 0 with an empty map, so the small stuff data is
             // fetched again for the new profile.

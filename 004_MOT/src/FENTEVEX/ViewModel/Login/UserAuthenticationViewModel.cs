@@ -3,14 +3,14 @@ using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Utils;
-using EvviRel.AppBase.Utils.Extentions;
+using static EvviRel.AppBase.Utils.Extentions;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.ViewModel;
-using FENTEVEX.ViewModel.AppUpdate;
+using MOT.Communication.Datatypes;
+using MOT.ViewModel;
+using MOT.ViewModel.AppUpdate;
 using System;
 
-namespace FENTEVEX.ViewModel.Login
+namespace MOT.ViewModel.Login
 {
   /// <summary>
   /// Login dialog shown when a session must be renewed; it offers login, logout or postponing, and
@@ -132,7 +132,7 @@ namespace FENTEVEX.ViewModel.Login
           MDeviceInfo platformInfos = MLApplication.MLInstance.GetPlatformInfos();
           try
           {
-            FENTEVEX.Synchronization.NlsSynchronizationHandler.Enabled = true;
+            MOT.Synchronization.NlsSynchronizationHandler.Enabled = true;
             MLoginInfo mloginInfo = MLApplication.MLInstance.MonoService.DoLogin(applicationInfo, platformInfos);
             MSessionInfo session = this.CreateSessionInfo(mloginInfo);
             // After a successful login the password is dropped and only the session token is kept

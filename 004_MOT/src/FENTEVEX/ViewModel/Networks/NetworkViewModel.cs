@@ -2,20 +2,20 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
-using FENTEVEX.Communication.Datatypes.Networks;
+using MOT.Communication.Datatypes.Networks;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using FENTEVEX.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form;
 using EvviRel.AppBase.X;
-using FENTEVEX.Model.Network;
-using FENTEVEX.Communication.Datatypes.Task;
-using FENTEVEX.Communication.Datatypes.Transactionnetwork;
-using FENTEVEX.Storage;
-using FENTEVEX.Managers;
+using MOT.Model.Network;
+using MOT.Communication.Datatypes.Task;
+using MOT.Communication.Datatypes.Transactionnetwork;
+using MOT.Storage;
+using MOT.Managers;
 
-namespace FENTEVEX.ViewModel.Networks
+namespace MOT.ViewModel.Networks
 {
     public class NetworkViewModel: XViewModel
     {
@@ -334,7 +334,7 @@ namespace FENTEVEX.ViewModel.Networks
             }
         }
 
-        public static Dictionary<string, object> GetCurrentNetworkReportEntries(MTask task, FENTEVEX.ViewModel.Report.IReportFieldCollection report, int destinationStatus)
+        public static Dictionary<string, object> GetCurrentNetworkReportEntries(MTask task, MOT.ViewModel.Report.IReportFieldCollection report, int destinationStatus)
         {
             Log.Logger.info("NetworkViewModel : Get Metareport " + report.ReportTemplate.ReportName + " entries : " +
                         (task == null ? " Task is null" : " Task id : " + task.Id + " current state :" + task.Status.ToString()) + " DestinationStatus:" + destinationStatus);
@@ -394,7 +394,7 @@ namespace FENTEVEX.ViewModel.Networks
             return PostProcess(fieldMaps);
         }
 
-        private static void Evaluate(DateTime? timeStamp, string nodeName, Dictionary<string, List<FormResult>> fieldMaps, IFormField field, string mark, FENTEVEX.ViewModel.Report.IReportFieldCollection report)
+        private static void Evaluate(DateTime? timeStamp, string nodeName, Dictionary<string, List<FormResult>> fieldMaps, IFormField field, string mark, MOT.ViewModel.Report.IReportFieldCollection report)
         {
             try
             {
@@ -415,7 +415,7 @@ namespace FENTEVEX.ViewModel.Networks
             }
         }
 
-        private static void EvaluateMark(DateTime? timeStamp, string nodeName, Dictionary<string, List<FormResult>> fieldMaps, IFormField field, string mark, FENTEVEX.ViewModel.Report.IReportFieldCollection report)
+        private static void EvaluateMark(DateTime? timeStamp, string nodeName, Dictionary<string, List<FormResult>> fieldMaps, IFormField field, string mark, MOT.ViewModel.Report.IReportFieldCollection report)
         {
             mark = ReplaceInternalNameCategory(mark, report);
 
@@ -484,7 +484,7 @@ namespace FENTEVEX.ViewModel.Networks
             }
             return v;
         }
-        public static void EvaluateJavaScript(DateTime? timeStamp, string nodeName, Dictionary<string, List<FormResult>> fieldMaps, IFormField field, string script, FENTEVEX.ViewModel.Report.IReportFieldCollection report)
+        public static void EvaluateJavaScript(DateTime? timeStamp, string nodeName, Dictionary<string, List<FormResult>> fieldMaps, IFormField field, string script, MOT.ViewModel.Report.IReportFieldCollection report)
         {
 
             if (field == null) return;
@@ -734,7 +734,7 @@ namespace FENTEVEX.ViewModel.Networks
             }
         }
 
-        private static string ReplaceInternalNameCategory(string marker, FENTEVEX.ViewModel.Report.IReportFieldCollection report)
+        private static string ReplaceInternalNameCategory(string marker, MOT.ViewModel.Report.IReportFieldCollection report)
         {
             // "@-name-@" placeholders are swapped for the report's field names. Text without '@'
             // is returned as it is.
@@ -765,7 +765,7 @@ namespace FENTEVEX.ViewModel.Networks
             return marker;
         }
 
-        private static string TraslateToInternal(string internalIdentifier, FENTEVEX.ViewModel.Report.IReportFieldCollection report)
+        private static string TraslateToInternal(string internalIdentifier, MOT.ViewModel.Report.IReportFieldCollection report)
         {
 
             if (report == null)

@@ -4,10 +4,10 @@ using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
 
-using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.Communication.Datatypes.Report;
+using MOT.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Report;
 
-namespace FENTEVEX.ViewModel.Report
+namespace MOT.ViewModel.Report
 {
     /// <summary>
     /// Report view model for picking several entries from one value list; the picks are stored as

@@ -3,9 +3,9 @@ using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.ViewModel.Report;
+using MOT.ViewModel.Report;
 
-namespace FENTEVEX.ViewModel.Report
+namespace MOT.ViewModel.Report
 {
     /// <summary>
     /// Add/edit page for one item of a list shared with the list page; edits are made on the item

@@ -7,11 +7,10 @@ using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.Datatypes.Inventory.InventoryType;
-using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.ViewModel.InventoryCounting;
+using MOT.Communication.Datatypes.Lov;
+using MOT.ViewModel.InventoryCounting;
 
-namespace FENTEVEX.ViewModel.Report
+namespace MOT.ViewModel.Report
 {
     /// <summary>
     /// One sort option; Key is what SelectedOrdering matches, OrderExp is handed to the filter

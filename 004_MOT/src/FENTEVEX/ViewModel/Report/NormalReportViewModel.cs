@@ -2,16 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.Communication.Datatypes.Report;
-using FENTEVEX.ViewModel.InventoryCounting.Reports;
+using MOT.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Report;
 
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
-using FENTEVEX.Communication.Datatypes.ProductOrder;
 
-namespace FENTEVEX.ViewModel.Report
+namespace MOT.ViewModel.Report
 {
     /// <summary>
     /// Report view model with one reason code from a value list plus a free-text notice.

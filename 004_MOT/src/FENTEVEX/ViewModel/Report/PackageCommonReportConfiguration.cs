@@ -1,6 +1,6 @@
 using EvviRel.AppBase.Utilities;
 
-namespace FENTEVEX.ViewModel.Report
+namespace MOT.ViewModel.Report
 {
     /// <summary>
     /// Process-wide set of report type numbers; adding one already there leaves the set unchanged.

@@ -1,12 +1,9 @@
 using EvviRel.AppBase.UIXView;
-using EvviRel.AppBase.UIXView.DI;
 using EvviRel.AppBase.UIXView.Panels;
-using EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
+using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
-using EvviRel.AppBase.UIXView.KOBinding.KOBindingObserve;
-using EvviRel.AppBase.UIXView.Styles;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using AppBase.UIXView.Elements.Base;
 using System.Collections.Generic;
@@ -14,7 +11,7 @@ using AppBase.UIXView.KOBinding.JS;
 using System.Linq;
 
 
-namespace FENTEVEX.ViewModel.Report
+namespace MOT.ViewModel.Report
 {
     public class ReportListView : BasePage
     {

@@ -1,28 +1,18 @@
-using FENTEVEX.Sql.task.sync;
-using FENTEVEX.VInfoApi;
-using FENTEVEX.VInfoApi.GenericSyncManager;
+using MOT.Sql.task.sync;
 using EvviRel.AppBase.UIXView;
-using EvviRel.AppBase.UIXView.Elements.AppElements.Buttons;
-using EvviRel.AppBase.UIXView.Elements.AppElements.Dialogs;
-using EvviRel.AppBase.UIXView.Elements.AppElements.Panels;
 using EvviRel.AppBase.UIXView.Elements.Base;
-using EvviRel.AppBase.UIXView.Elements.Base.InteractiveElements.Popup;
 using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
-using EvviRel.AppBase.UIXView.KOBinding.KOItems.Lists;
-using EvviRel.AppBase.UIXView.KOBinding.ViewModel;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
-using EvviRel.AppBase.UIXView.Renderers.standard.Buttons;
-using EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
+using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using FENTEVEX.VInfoApi.VAApi.Task;
 using System.Collections.Generic;
 using System.Web;
 
 
-namespace FENTEVEX.ViewModel.Task
+namespace MOT.ViewModel.Task
 {
     /// <summary>
     /// Read-only page listing the service contracts of the customer appliance of a task, one block

@@ -1,9 +1,7 @@
 using System;
-using core.Loging;
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.Domain.Module;
+using MOT.Communication.Datatypes;
 
-namespace FENTEVEX.ViewModel.Task
+namespace MOT.ViewModel.Task
 {
     /// <summary>
     /// Category of a task overview plus an optional subcategory; the numeric constants are the

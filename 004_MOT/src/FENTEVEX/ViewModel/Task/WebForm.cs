@@ -1,7 +1,7 @@
 using System;
-using FENTEVEX.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form;
 
-namespace FENTEVEX.ViewModel.Task
+namespace MOT.ViewModel.Task
 {
     /// <summary>
     /// Describes one web form shown on a task screen, with its filled-in instance.

@@ -4,7 +4,7 @@ using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 
-namespace FENTEVEX.ViewModel.TaskAppointment
+namespace MOT.ViewModel.TaskAppointment
 {
     /// <summary>
     /// Page where a task appointment is confirmed: a date from today on, a begin and end time in

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EvviRel.AppBase.UIXView.Attributes;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Styles;
 using EvviRel.AppBase.Utils;
@@ -9,14 +8,10 @@ using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using AppBase.UIXView.KOBinding.JS;
 using static AppBase.UIXView.KOBinding.JS.JSBuilder.GlobalScope;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using MOT.Utils.KOBinding;
 using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Panels;
-using EvviRel.AppBase.UIX;
 using MOT.Sql.QrUserNotifications.sql;
-using EvviRel.AppBase.UIXView.Elements.Styles.ElementLength;
-using MOT.Resources;
-using MOT.ViewModel.Notifications;
+using static EvviRel.AppBase.UIXView.Elements.Styles.ElementLength;
 
 namespace MOT.ViewModel.AbsenceRequest
 {   

@@ -4,9 +4,7 @@ using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Lov;
-using MOT.Sql.Comparer;
 using MOT.Sql.reportactivities;
-using MOT.ViewModel.Location;
 using MOT.ViewModel.Report;
 using System.Collections.Generic;
 

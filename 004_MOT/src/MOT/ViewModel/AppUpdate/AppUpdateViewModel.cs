@@ -8,7 +8,6 @@ using EvviRel.AppBase.Gui.Command;
 using static MOT.ViewModel.Task.DetailsViewModel;
 using System.Threading.Tasks;
 using EvviRel.AppBase.UIXView.Elements.Base;
-using MOT.ViewModel._DebugOnly.API;
 
 namespace MOT.ViewModel.AppUpdate
 {

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Commands;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.X;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.Helpers;
-using MOT.ViewModel.Adapters;
 using Cloner = EvviRel.AppBase.Utilities.Cloner;
 
 namespace MOT.ViewModel.Attachment

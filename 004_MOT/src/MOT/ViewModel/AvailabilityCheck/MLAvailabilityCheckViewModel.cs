@@ -1,20 +1,16 @@
 namespace MOT.ViewModel.AvailabilityCheck
 {
-	using MOT.Datatypes;
 	using System.Collections.Generic;
 	using System.Linq;
 	using MOT.Communication.Datatypes.Warehousing.Materials;
-	using MOT.Communication.Datatypes.Query;
 	using ch.evvirel.mlogistics.core;
 	using MOT.Storage;
 	using MOT.Sql;
-	using MOT.Communication.Datatypes.Stamps;
 	using MOT.Sql.warehousing;
 	using MOT.Communication.Datatypes.Warehousing;
-	using MOT.Sql.warehousing.OMValueTable;
 	using EvviRel.AppBase.Gui;
 	using EvviRel.AppBase.X;
-	using EvviRel.AppBase.MEventHandler;
+	using static EvviRel.AppBase.MEventHandler;
 
 	public class MLAvailabilityCheckViewModel : MaterialMasterSearchViewModel
 	{

@@ -12,7 +12,6 @@ using MOT.Helpers;
 using MOT.Sql.warehousing;
 using MOT.Storage;
 using MOT.Storage.OM;
-using MOT.Common.Datatypes.Warehousing;
 using MOT.ViewModel.InventoryCounting;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Vanstock.New;

@@ -7,7 +7,6 @@ using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using EvviRel.AppBase.UIXView.Utility.JQuery;
 
 namespace MOT.ViewModel.AvailabilityCheck
 {

@@ -8,7 +8,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.X.NLS;
 using MOT.Managers;
 using MOT.ViewModel.Task;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using EvviRel.AppBase.Model;
-using MOT.Sql.warehousing.OMValueTable;
 using MOT.Storage;
 
 namespace MOT.ViewModel.AvailabilityCheck

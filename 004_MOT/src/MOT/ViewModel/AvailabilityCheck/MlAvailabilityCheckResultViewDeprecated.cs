@@ -6,8 +6,6 @@ using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
-using ch.evvirel.mlogistics.web.ui;
-using ch.evvirel.mlogistics.web.ui.model;
 using Jint.Native;
 using EvviRel.AppBase.UIXView.KOBinding;
 using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;

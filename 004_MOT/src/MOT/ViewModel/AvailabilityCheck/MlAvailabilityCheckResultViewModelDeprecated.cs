@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ch.evvirel.mlogistics.web.ui;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.MEventHandler;
+using static EvviRel.AppBase.MEventHandler;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.UIXView.KOBinding;
 using MOT.Communication.Datatypes.Warehousing;

@@ -1,6 +1,5 @@
 using EvviRel.AppBase.Model;
 using MOT.Communication.Datatypes.Warehousing;
-using MOT.Configurations;
 using MOT.Storage;
 
 namespace MOT.ViewModel.AvailabilityCheck

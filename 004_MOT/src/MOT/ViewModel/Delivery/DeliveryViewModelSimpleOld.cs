@@ -12,7 +12,6 @@ using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
-using MOT.Communication.MonoService;
 using MOT.Managers;
 using MOT.Storage;
 using MOT.ViewModel.InventoryCounting;

@@ -2,18 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Commands;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using EvviRel.Persistence.Stm.SQLite;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.Communication.Datatypes.Warehousing.Materials;
-using MOT.Communication.SqlParser;
 using MOT.Storage.OM;
 using MOT.ViewModel.Vanstock.New;
 

@@ -1,4 +1,3 @@
-using ch.evvirel.mlogistics.sys.sql;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Gui;

@@ -1,23 +1,13 @@
 using SysException = System.Exception;
 
 using EvviRel.AppBase.UIXView;
-using EvviRel.AppBase.UIXView.Utilities.UIXHtmlHelpers;
 using EvviRel.AppBase.UIXView.Panels;
-using EvviRel.AppBase.UIXView.Elements.HTML;
-using EvviRel.AppBase.UIXView.Elements.JS;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.KOBinding;
-using EvviRel.AppBase.UIXView.KOBinding.JS;
 using AppBase.UIXView.KOBinding.JS;
-using EvviRel.AppBase.UIXView.UIXElements.JS_EX;
-using EvviRel.AppBase.UIXView.UIXElements.Form;
+using AppBase.UIXView.KOBinding.JS;
 using MOT.Communication.Datatypes.Form;
-using EvviRel.AppBase.UIXView.UIXStyles;
-using EvviRel.AppBase.UIXView.UIXElements.Tabs;
-using EvviRel.AppBase.UIXView.KOBinding.Bindings;
-using EvviRel.AppBase.UIXView.Elements.Inputs;
 using MOT.ViewModel.Report.FormReport;
-using MOT.ViewModel.ImportExport;
 
 namespace MOT.ViewModel.Forms
 {

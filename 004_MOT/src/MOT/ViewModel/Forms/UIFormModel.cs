@@ -1,6 +1,5 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.Gui.LView.List;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
@@ -9,7 +8,6 @@ using MOT.Communication.Datatypes.Form.Store;
 using MOT.Communication.Datatypes.Task;
 using MOT.Managers.Form;
 using MOT.Model;
-using MOT.ViewModel.Adapter.Form;
 using MOT.ViewModel.Forms.Components;
 using System;
 using System.Collections.Generic;

@@ -1,12 +1,9 @@
 using MOT.Communication;
 using MOT.Communication.Datatypes.Warehousing;
 using MOT.Storage.OM;
-using MOT.ViewModel.Reservation;
-using MOT.ViewModel.Warehouse;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.X.Report;
 using EvviRel.AppBase.Utils;
 using System.Linq;
 

@@ -3,7 +3,6 @@ using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using EvviRel.ScanTrek.Sled;
 using MOT.Communication;
 using MOT.Communication.Datatypes.Warehousing;
 using MOT.Communication.Datatypes.Warehousing.Materials;

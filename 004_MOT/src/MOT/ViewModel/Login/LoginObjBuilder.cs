@@ -5,7 +5,6 @@ using EvviRel.AppBase.UIXView.Elements;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.Elements.Styles;
-using EvviRel.AppBase.UIXView.Elements.Util;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Renderers.standard;

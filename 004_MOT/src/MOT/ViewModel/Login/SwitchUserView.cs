@@ -19,7 +19,6 @@ using System.Linq;
 using AppBase.UIXView.KOBinding;
 using AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.Panels;
-using MOT.Model.Work.AccessRights;
 
 namespace MOT.ViewModel.Login
 {

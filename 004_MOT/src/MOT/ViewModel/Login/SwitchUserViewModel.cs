@@ -13,7 +13,6 @@ using MOT.Storage;
 using MOT.Messaging;
 using EvviRel.AppBase.Notifications;
 using MOT.Model;
-using EvviRel.AppBase.Platform;
 
 namespace MOT.ViewModel.Login
 {

@@ -1,45 +1,18 @@
 using System.Collections.Generic;
 using System.Reflection.Emit;
 using System.Threading.Tasks;
-using EvviRel.AppBase.UIXView.ViewModel;
 using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using EvviRel.AppBase.UIXView.Renderers.standard.Jint;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase;
-using EvviRel.AppBase.UIXView.Elements.Layout;
-using EvviRel.AppBase.UIXView.ViewModel.TravelList;
 using EvviRel.AppBase.UIXView.Elements.Styles;
-using EvviRel.AppBase.UIXView.MVVM;
 using System.Timers;
-using EvviRel.AppBase.TravelList;
 using System.Linq.Expressions;
-using MOT.MLogisticsView;
 using static System.Net.Mime.MediaTypeNames;
-using MOT.ResourceCalendar;
-using MOT.PackagingMaterial;
-using MOT.InventoryCount;
-using MOT.Vanstock;
-using MOT.NotificationMessage;
-using MOT.PersonalText;
-using MOT.Configuration;
-using MOT.TaskList.UIX.Task;
-using MOT.AvailabilityCheck;
-using MOT.Expenses;
-using MOT.DownDaysRequest;
-using MOT.ActiveTask;
-using MOT.QRDaysList;
-using MOT.TimeTracking;
-using MOT.DispatchPickList;
-using MOT.MLogistics.QrFakeResource;
-using MOT.ViewModel.QRDaysList;
-using MOT.MLogistics.QrFakeResource.ResourceEntryExit;
-using EvviRel.AppBase.UIXView.Persistance;
-using MOT.ResourceDispatchList;
 
 
 #pragma warning disable IDE1006

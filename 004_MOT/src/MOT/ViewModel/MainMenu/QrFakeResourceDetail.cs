@@ -1,5 +1,3 @@
-using MOT.MLogistics.QrFakeResource;
-using MOT.MLogistics.QrFakeResource.ResourceEntryExit;
 
 namespace MOT.ViewModel.MainMenu
 {

@@ -7,7 +7,6 @@ using MOT.ViewModel.Delivery;
 namespace MOT.ViewModel.MaterialsDayList
 {
     using EvviRel.AppBase.UIXView.Elements.Base;
-    using EvviRel.AppBase.UIXView.Elements.Inputs;
     using EvviRel.AppBase.UIXView.KOBinding;
     using EvviRel.AppBase.UIXView.Panels;
     using EvviRel.AppBase.UIXView.Panels.FlexPanel;
@@ -16,7 +15,6 @@ namespace MOT.ViewModel.MaterialsDayList
     using MOT.Communication.Datatypes.Warehousing;
     using MOT.Communication.Datatypes.Warehousing.Delivery;
     using MOT.Sql.logistics;
-    using MOT.ViewModel.Sortiment;
 
     using System.Collections.Generic;
 

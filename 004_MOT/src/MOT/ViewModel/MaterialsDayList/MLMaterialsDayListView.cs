@@ -6,7 +6,6 @@ using MOT.Sql.logistics;
 namespace MOT.ViewModel.MaterialsDayList
 {
     using EvviRel.AppBase.UIXView.Elements.Base;
-    using EvviRel.AppBase.UIXView.Elements.Inputs;
     using EvviRel.AppBase.UIXView.KOBinding;
     using EvviRel.AppBase.UIXView.Panels;
     using EvviRel.AppBase.UIXView.Panels.FlexPanel;

@@ -11,8 +11,6 @@ using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Managers;
 using MOT.Messaging;
-using MOT.Strings;
-using MOT.Ui;
 
 namespace MOT.ViewModel.Messaging
 {

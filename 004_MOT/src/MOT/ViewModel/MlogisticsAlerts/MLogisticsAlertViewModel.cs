@@ -10,7 +10,6 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Managers;
 using MOT.Storage;
-using MOT.Strings;
 using MOT.Model;
 
 namespace MOT.ViewModel.MlogisticsAlerts

@@ -9,7 +9,6 @@ using System;
 using MOT.Helpers;
 using MOT.Synchronization;
 using MOT.Managers;
-using MOT.Constants;
 using MOT.Storage;
 
 namespace MOT.ViewModel.PackagingMaterial

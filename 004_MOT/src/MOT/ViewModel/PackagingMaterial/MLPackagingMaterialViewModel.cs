@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.MEventHandler;
+using static EvviRel.AppBase.MEventHandler;
 using MOT.Managers;
 
 namespace MOT.ViewModel.PackagingMaterial

@@ -4,7 +4,6 @@ using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.Managers;
-using MOT.P2000.Datatypes.MainIF;
 
 namespace MOT.ViewModel.Print
 {

@@ -1,22 +1,15 @@
 using System.Linq.Expressions;
-using ch.evvirel.mlogistics.entity.task;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Attributes;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.UIXView.Base;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.KOBinding;
-using EvviRel.AppBase.UIXView.KOBinding.Binding;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Task;
-using MOT.Data.Event;
-using MOT.Localization.nls.ch.evvirel.app.mlogistics.localization.viewmodel.report;
 using MOT.ViewModel.Task;
-using MOT.ViewModel.Util;
 
 namespace MOT.ViewModel.Report
 {

@@ -9,7 +9,6 @@ using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.X;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.Calendarentry;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Form.Sync;
 using MOT.Communication.Datatypes.Report;
@@ -19,7 +18,6 @@ using MOT.Managers;
 using MOT.Sql.calendar;
 using MOT.Storage;
 using MOT.ViewModel.ResourceCalendar;
-using MOT.ViewModel.Sync;
 
 namespace MOT.ViewModel.Report
 {

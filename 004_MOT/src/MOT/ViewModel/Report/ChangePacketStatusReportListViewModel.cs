@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.MEventHandler;
+using static EvviRel.AppBase.MEventHandler;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.WebView;
 using MOT.Communication.Datatypes.Task;

@@ -6,8 +6,6 @@ using EvviRel.AppBase.Utils;
 using System.Collections.Generic;
 using System;
 using Jint.Native.RegExp;
-using EvviRel.AppBase.UIXView.UIXViewModel.VMAttributes;
-using EvviRel.AppBase.UIXView.UIXViewModel.KOAttributes;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Model;
 

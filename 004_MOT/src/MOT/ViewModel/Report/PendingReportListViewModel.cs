@@ -8,7 +8,7 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Model;
-using EvviRel.AppBase.MEventHandler;
+using static EvviRel.AppBase.MEventHandler;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using EvviRel.AppBase.Utils;
-using EvviRel.ML.Communication;
 
 using MOT.Communication.Datatypes.Report;
 

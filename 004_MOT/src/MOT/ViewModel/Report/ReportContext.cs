@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 
-using EvviRel.ML.Communication.Reports;
 
 using MOT.Communication.Datatypes.Report;
 

@@ -6,8 +6,6 @@ using EvviRel.AppBase.X;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.X.Utils;
-using EvviRel.AppBase.Gui.Dialog;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Lov;
 

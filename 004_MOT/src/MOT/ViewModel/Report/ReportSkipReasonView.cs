@@ -10,7 +10,6 @@ using AppBase.UIXView.KOBinding.JS;
 using static AppBase.UIXView.KOBinding.JS.And;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using EvviRel.AppBase.MPool;
 using AppBase.UIXView.Elements.Composed;
 
 namespace MOT.ViewModel.Report

@@ -4,22 +4,15 @@ using EvviRel.AppBase.UIXView.Renderers;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using EvviRel.AppBase.Utils;
-using EvviRel.AppBase.Mesg.UISerializers.HTML;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.Utils.Extentions;
-using MOT.Communication.Datatypes.Basic;
-using MOT.Communication.Datatypes.Header;
+using static EvviRel.AppBase.Utils.Extentions;
 using MOT.Communication.Datatypes.Lov;
-using MOT.Communication.Datatypes.Orgstruct;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.Warehouse;
-using MOT.Communication.Datatypes.Wfe;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.X.Meta;
 using MOT.Communication.Datatypes.Report;
 
 

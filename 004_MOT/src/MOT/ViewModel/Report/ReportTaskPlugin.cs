@@ -1,19 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
-using EvviRel.AppBase.Utils.Extentions;
-using EvviRel.AppBase.PlugIn;
-using EvviRel.AppBase.IBoss;
+using static EvviRel.AppBase.Utils.Extentions;
 using SubSystem = EvviRel.AppBase.SubSystem;
 using MOT.Communication.Datatypes.Report;
 
 using MOT.Communication.Datatypes.Task;
 using MOT.ViewModel.Report.FormReport;
 using MOT.Bl.TaskFSM;
-using MOT.Communication.Datatypes.Security;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
-using MOT.Communication.Datatypes.Orgstruct;
-using MOT.Communication.Datatypes.Wfe;
 using Server = EvviRel.AppBase.Server;
 
 

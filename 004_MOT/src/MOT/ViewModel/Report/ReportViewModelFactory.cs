@@ -2,7 +2,6 @@ using MOT.Bl.TaskFSM;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Task;
 using MOT.ViewModel.Report.FormReport;
-using MOT.ViewModel.Report.TaskReports;
 
 namespace MOT.ViewModel.Report
 {

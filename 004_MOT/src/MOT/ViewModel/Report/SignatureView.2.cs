@@ -10,7 +10,6 @@ using EvviRel.AppBase.WebView;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Log;
 using MOT.Communication.Datatypes.Lov;
-using MOT.ResourceManager;
 using MOT.ViewModel.Forms.Components;
 using Newtonsoft.Json;
 using MOT.Communication.Datatypes.Report;

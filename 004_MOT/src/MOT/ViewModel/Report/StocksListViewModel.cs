@@ -3,8 +3,6 @@ using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
-using EvviRel.AppBase.UIXView.UIXViewModel.KOAttributes;
-using EvviRel.AppBase.UIXView.UIXViewModel.VMAttributes;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Helpers;

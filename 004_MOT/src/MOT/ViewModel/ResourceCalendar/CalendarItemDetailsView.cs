@@ -12,7 +12,6 @@ using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using KOH = EvviRel.AppBase.UIXView.KOBinding.KOHelpers;
 using TypographyStyle = EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle;
-using MOT.Sql.ActCenCockpit;
 using MOT.Sql.calendar;
 
 #endregion Using Directives

@@ -2,7 +2,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.WebView;
 using EvviRel.AppBase.X;
-using ch.evvirel.mlogistics.rtc;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Event;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.X;

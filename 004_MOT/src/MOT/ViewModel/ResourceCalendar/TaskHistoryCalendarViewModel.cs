@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Event;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.X;

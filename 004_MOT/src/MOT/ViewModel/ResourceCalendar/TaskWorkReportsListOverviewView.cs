@@ -9,7 +9,6 @@ using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using EvviRel.UIX;
 using MOT.Communication.Datatypes.Report;
 
 namespace MOT.ViewModel.ResourceCalendar

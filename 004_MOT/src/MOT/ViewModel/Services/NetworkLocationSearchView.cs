@@ -1,6 +1,5 @@
 using MOT.ViewModel.Services;
 using EvviRel.AppBase.Utils;
-using EvviRel.AppBase.View.Navigation;
 using EvviRel.AppBase.X;
 using System.Linq.Expressions;
 using AppBase.UIXView.Elements.Base;
@@ -18,7 +17,6 @@ using MOT.Storage.OM;
 using MOT.ViewModel.Report;
 using System.Collections.Generic;
 using System.Linq;
-using MOT.ViewModel.Training.Session;
 
 namespace MOT.ViewModel.Services
 {

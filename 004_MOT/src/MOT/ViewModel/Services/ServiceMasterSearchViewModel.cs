@@ -1,17 +1,11 @@
 using EvviRel;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
-using EvviRel.Models.Lom.Table;
-using MOT.Communication.Datatypes.Callback;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.Task.Response;
 using MOT.Managers;
-using MOT.Sql.Base.Response;
 using MOT.Storage.OM;
-using MOT.Utility;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task;
-using MOT.ViewModel.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Fm;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using MOT.Communication.Datatypes.Datarequest;
-using MOT.Communication.Datatypes.Employee;
 using MOT.Communication.Datatypes.Task;
 using MOT.Sql.task;
 using MOT.Storage;

@@ -1,14 +1,10 @@
 using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Elements.Base;
-using EvviRel.AppBase.UIXView.Elements.HTML;
 using EvviRel.AppBase.UIXView.KOBinding;
-using EvviRel.AppBase.UIXView.KOBinding.JS;
+using AppBase.UIXView.KOBinding.JS;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using ch.evvirel.mlogistics.core.Bindings;
-using ch.evvirel.mlogistics.core.Platform;
-using ch.evvirel.mlogistics.core.Service;
 using EvviRel.AppBase.UIXView.Elements.Composed;
 
 namespace MOT.ViewModel.Task

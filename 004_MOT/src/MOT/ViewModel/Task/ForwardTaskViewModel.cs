@@ -1,10 +1,7 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.X;
-using EvviRel.Native.MonoService;
-using ch.evvirel.mlogistics.core.Bindings;
 using MOT.Communication.Datatypes.Task;
-using MOT.ViewModel.activity;
 
 
 namespace MOT.ViewModel.Task

@@ -1,28 +1,19 @@
 using System;
-using ch.evvirel.mlogistics.core.Controller;
-using ch.evvirel.mlogistics.core.Service;
-using ch.evvirel.mlogistics.core.X;
-using ch.evvirel.mlogistics.ui;
 using MOT.Communication.Datatypes.Task;
 using MOT.Storage.OM;
 using EvviRel.AppBase.Gui;
 using MOT.Sql.task;
-using ch.evvirel.logos.x;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase;
 using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
-using EvviRel.Native.TableService.Query;
 using EvviRel.AppBase.UIXView.Elements.Base;
-using EvviRel.AppBase.Psl;
-using ch.evvirel.mlogistics.evvirel;
-using EvviRel.AppBase.UIXView.KOBinding.JS;
+using AppBase.UIXView.KOBinding.JS;
 using MOT.Communication.Datatypes;
-using ch.evvirel.mlogistics.comm;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.UIXView.Panels.Footer;
+using static EvviRel.AppBase.UIXView.Panels.Footer;
 using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Task

@@ -1,12 +1,7 @@
-using ch.evvirel.mlogistics.core.Controller.Control;
-using ch.evvirel.mlogistics.core.Service;
-using ch.evvirel.mlogistics.core.X;
 using MOT.Communication.Datatypes.Task;
 using MOT.Sql.task;
 using EvviRel.AppBase;
-using EvviRel.Native.TableService.Query;
 using EvviRel.AppBase.UIXView;
-using EvviRel.AppBase.UIXView.Elements.HTML.Field;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;

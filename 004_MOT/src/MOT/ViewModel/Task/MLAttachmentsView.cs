@@ -1,6 +1,5 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.X.NLS;
 using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Styles;

@@ -1,7 +1,4 @@
-using ch.evvirel.mlogistics.core.X;
-using ch.evvirel.mlogistics.core.Platform;
 using System;
-using ch.evvirel.mlogistics.core.Service;
 using MOT.Communication.Datatypes.Task;
 using EvviRel.AppBase;
 using EvviRel.AppBase.UIXView;
@@ -11,7 +8,6 @@ using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.UIXView.Elements.Styles;
-using EvviRel.Native.JSON;
 using Newtonsoft.Json;
 
 namespace MOT.ViewModel.Task

@@ -1,12 +1,8 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Communication.Exceptions;
-using EvviRel.AppBase.Data;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.Storage;
 using EvviRel.AppBase.X;
 using MOT.Communication;
-using MOT.Communication.Command.GetPrintDevices;
-using MOT.Communication.Command.GetPrintProfile;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.Storage;

@@ -28,7 +28,6 @@ using MOT.ViewModel.Forms.Components;
 using MOT.ViewModel.Networks.TransactionNetwork;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task.Common;
-using MOT.ViewModel.Task.Constants;
 using MOT.ViewModel.Task.Package;
 
 namespace MOT.ViewModel.Task

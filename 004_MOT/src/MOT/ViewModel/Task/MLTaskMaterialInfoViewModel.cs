@@ -5,7 +5,7 @@ using MOT.Communication.Datatypes.Task;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.MEventHandler;
+using static EvviRel.AppBase.MEventHandler;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;

@@ -6,7 +6,6 @@ using MOT.Communication;
 using MOT.Communication.Datatypes.Task;
 using MOT.Storage;
 using MOT.Communication.Datatypes.Warehousing;
-using MOT.Sync;
 using MOT.Storage.OM;
 using MOT.Managers;
 using EvviRel.AppBase.X;

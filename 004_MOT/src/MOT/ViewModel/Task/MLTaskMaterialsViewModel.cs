@@ -7,22 +7,14 @@ using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
-using MOT.Sql.MaterialInventoryPosition.sql;
-using MOT.Sql.MaterialMaster.sql;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.Sync.Object;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.Warehousing.Vanstock;
-using MOT.Communication.Exceptions;
 using MOT.Storage;
-using MOT.Storage.Exceptions;
 using MOT.Storage.OM;
-using MOT.Storage.OM.Extension;
 using MOT.ViewModel.Task.Materials;
 using MOT.ViewModel.Vanstock.New;
 using MOT.ViewModel.InventoryCounting;
-using MOT.Communication.Datatypes.Task.Enumerations;
 
 namespace MOT.ViewModel.Task
 {

@@ -5,15 +5,11 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.Net;
 using EvviRel.AppBase.Log;
 
 using MOT.ViewModel.Forms;
-using MOT.ViewModel.Forms.ListEdit;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
-using MOT.Sql.Form.sql;
-using MOT.Sql.Media.sql;
 
 namespace MOT.ViewModel.Task
 {

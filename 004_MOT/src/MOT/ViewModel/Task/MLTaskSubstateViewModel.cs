@@ -5,7 +5,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.Net;
 using EvviRel.AppBase.Log;
 using MOT.Communication;
 using MOT.Communication.Datatypes;

@@ -4,13 +4,11 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.Net;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Exceptions;
 using MOT.Synchronization;
 
 namespace MOT.ViewModel.Task

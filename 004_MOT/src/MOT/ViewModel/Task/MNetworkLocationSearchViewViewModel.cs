@@ -5,7 +5,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.Gui.Screens;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Communication.Exceptions;
 
@@ -14,8 +13,6 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.Sql;
 using MOT.Storage;
-using MOT.Sql.Collist.sql;
-using MOT.Sql.User.sql;
 
 using Newtonsoft.Json.Linq;
 

@@ -6,7 +6,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.Gui.Screens;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Communication.Exceptions;
 
@@ -17,11 +16,7 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.Sql;
 using MOT.Storage;
-using MOT.Sql.Collist.sql;
-using MOT.Sql.Devices.Storage.Datatypes;
 using MOT.Sql.QrPrintDevice.sql;
-using MOT.Sql.User.sql;
-using MOT.Utility;
 using MOT.ViewModel.Vanstock.New;
 
 using Newtonsoft.Json.Linq;

@@ -5,8 +5,7 @@ using EvviRel.AppBase.UIXView.Elements.Styles;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
-using EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
-using MOT.Html.Node;
+using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 using MOT.ViewModel.TaskList;
 using System;
 

@@ -6,7 +6,6 @@ using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Communication.Datatypes.Sync;
-using MOT.Communication.Datatypes.Configuration;
 using MOT.Communication.Datatypes.Form.Sync;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
@@ -19,7 +18,6 @@ using MOT.Managers.Form.Factory;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Communication.Datatypes.Task;
 using MOT.Managers;
-using MOT.Storage.Form;
 
 namespace MOT.ViewModel.Test
 {

@@ -11,7 +11,6 @@ using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using MOT.Communication.Datatypes.Lov;
-using MOT.ViewModel.ScanningPage.BaseElements;
 using Newtonsoft.Json;
 
 namespace MOT.ViewModel.Test;

@@ -1,6 +1,5 @@
 using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Panels;
-using EvviRel.AppBase.UIXView.Panels.HeadePanel;
 
 namespace MOT.ViewModel.Vanstock
 {

@@ -9,17 +9,16 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Communication.Datatypes.Form.Value;
-using FENTEVEX.Communication.Datatypes.Genericattachment;
-using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.Helpers;
-using FENTEVEX.ViewModel.Forms.Components.Utils;
+using MOT.Communication.Datatypes;
+using MOT.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form.Value;
+using MOT.Communication.Datatypes.Lov;
+using MOT.Helpers;
+using MOT.ViewModel.Forms.Components.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace FENTEVEX.ViewModel.Forms.Components
+namespace MOT.ViewModel.Forms.Components
 {
     public class UIPictures : UIFieldBase
     {

@@ -5,12 +5,12 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Log;
-using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.ViewModel.Networks;
+using MOT.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Lov;
+using MOT.ViewModel.Networks;
 using Newtonsoft.Json.Linq;
 
-namespace FENTEVEX.ViewModel.Forms.Components
+namespace MOT.ViewModel.Forms.Components
 {
     internal class UIPlugin : UIFieldBase
     {

@@ -1,22 +1,21 @@
 using EvviRel.AppBase;
-using EvviRel.AppBase.Interfaces;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Managers.Form;
-using FENTEVEX.Model;
-using FENTEVEX.ViewModel.Forms;
-using FENTEVEX.ViewModel.Forms.Script;
-using FENTEVEX.ViewModel.Report.FormReport;
+using MOT.Communication.Datatypes.Form;
+using MOT.Managers.Form;
+using MOT.Model;
+using MOT.ViewModel.Forms;
+using MOT.ViewModel.Forms.Script;
+using MOT.ViewModel.Report.FormReport;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 
-namespace FENTEVEX.ViewModel.Forms.Components
+namespace MOT.ViewModel.Forms.Components
 {
     public class UITable : UIFieldBase
     {

@@ -5,18 +5,13 @@ using System.Threading.Tasks;
 using Jint;
 using Jint.Native;
 using Jint.Runtime.Debugger;
-using MapInfoIntegration;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
-using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Communication.Datatypes.Interfaces.UserInterface;
-using FENTEVEX.Communication.Datatypes.Interfaces.UserInterface.Fields;
-using FENTEVEX.ViewModel.Forms.Components;
+using MOT.Communication.Datatypes.Form;
+using MOT.ViewModel.Forms.Components;
 using Newtonsoft.Json.Linq;
-using FENTEVEX.Communication.Datatypes.UserInterface.Fields;
-using FENTEVEX.ViewModel.ActionsLogic;
 
-namespace FENTEVEX.ViewModel.Forms.Script
+namespace MOT.ViewModel.Forms.Script
 {
     /// <summary>
     /// Hosts one Jint engine per form; every script of the form shares its globals, so values set

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Jint.Native;
-using FENTEVEX.ViewModel.Forms.Components;
+using MOT.ViewModel.Forms.Components;
 
-namespace FENTEVEX.ViewModel.Forms.Script
+namespace MOT.ViewModel.Forms.Script
 {
     /// <summary>
     /// Exposed to scripts as "Form"; names are matched against screens, plain fields and tables.

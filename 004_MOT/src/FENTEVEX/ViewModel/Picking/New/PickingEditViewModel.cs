@@ -1,14 +1,13 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.MEventHandler;
+using static EvviRel.AppBase.MEventHandler;
 using EvviRel.AppBase.Model;
-using EvviRel.AppBase.Translation;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Storage;
+using MOT.Storage;
 
-namespace FENTEVEX.ViewModel.Picking.New;
+namespace MOT.ViewModel.Picking.New;
 
 public class PickingEditViewModel : XViewModel
 {
@@ -48,10 +47,10 @@ public class PickingEditViewModel : XViewModel
 /// </summary>
 public class PickingLine : BindableBase
 {
-    private FENTEVEX.Communication.Datatypes.Warehousing.Delivery.IMaterialDemandLine _demandLine;
+    private MOT.Communication.Datatypes.Warehousing.Delivery.IMaterialDemandLine _demandLine;
     private int _pickedQuantity;
 
-    public FENTEVEX.Communication.Datatypes.Warehousing.Delivery.IMaterialDemandLine DemandLine
+    public MOT.Communication.Datatypes.Warehousing.Delivery.IMaterialDemandLine DemandLine
     {
         get => _demandLine;
         set => SetProperty(ref _demandLine, value);

@@ -3,23 +3,21 @@ using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.MEventHandler;
-using EvviRel.AppBase.Translation;
+using static EvviRel.AppBase.MEventHandler;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication.ConstantValues;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using FENTEVEX.Managers;
-using FENTEVEX.Storage;
-using FENTEVEX.ViewModel.InventoryCounting;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Managers;
+using MOT.Storage;
+using MOT.ViewModel.InventoryCounting;
 using System.Collections.Generic;
 using System.Linq;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 
-namespace FENTEVEX.ViewModel.Picking.New;
+namespace MOT.ViewModel.Picking.New;
 
 public class PickingListViewModel : XViewModel
 {
@@ -225,7 +223,7 @@ public class PickingListViewModel : XViewModel
                 CallMonoServicePicked();
                 // After a move, the van stock is synchronised at once so the moved material
                 // appears in it.
-                MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.ForceNow(new[]
+                MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(new[]
                     { VanstockManager.Instance.GetKey() });
             }
             else

@@ -1,21 +1,17 @@
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Services.Asmx.Generated.MonoService;
-using FENTEVEX.Helpers;
-using FENTEVEX.Managers;
-using FENTEVEX.Model;
-using FENTEVEX.Sql.Managers;
-using FENTEVEX.Sql.warehousing;
-using FENTEVEX.Storage;
-using FENTEVEX.Storage.OM;
-using FENTEVEX.Storage.Platform;
-using FENTEVEX.ViewModel.Vanstock.Old;
+using MOT.Communication.Datatypes;
+using MOT.Communication.Datatypes.Lov;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Helpers;
+using MOT.Managers;
+using MOT.Model;
+using MOT.Sql.warehousing;
+using MOT.Storage;
+using MOT.Storage.OM;
+using MOT.ViewModel.Vanstock.Old;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.Gui.ObjectGui;
-using EvviRel.AppBase.MEventHandler;
+using static EvviRel.AppBase.MEventHandler;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using System;
@@ -23,7 +19,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace FENTEVEX.ViewModel.Vanstock.New
+namespace MOT.ViewModel.Vanstock.New
 {
   public class MLVanstockMovementViewModelNew : XViewModel
   {
@@ -180,7 +176,7 @@ namespace FENTEVEX.ViewModel.Vanstock.New
           {
             // Clears the list when the lookup returns nothing or a non-matching result, so earlier
             // choices do not remain.
-            if (!(((EventResult) result).ResultValue is IEnumerable<FENTEVEX.Storage.OM.Vanstock> resultValue) || !resultValue.Any<FENTEVEX.Storage.OM.Vanstock>())
+            if (!(((EventResult) result).ResultValue is IEnumerable<MOT.Storage.OM.Vanstock> resultValue) || !resultValue.Any<MOT.Storage.OM.Vanstock>())
             {
               this.AvailableStorageLocations.Clear();
             }
@@ -211,7 +207,7 @@ namespace FENTEVEX.ViewModel.Vanstock.New
 
     protected virtual ObservableRangeCollection<StorageLocation> GetStorageLocation() => MLApplication.MLInstance.LogisticsManager.GetStorageLocations(this._filter, false);
 
-    protected virtual IEnumerable<FENTEVEX.Storage.OM.Vanstock> GetVanStocks() => VanstockCacheStorage.Vanstocks(this._filter).Select<VanstockCache, FENTEVEX.Storage.OM.Vanstock>((Func<VanstockCache, FENTEVEX.Storage.OM.Vanstock>) (vs => new FENTEVEX.Storage.OM.Vanstock()
+    protected virtual IEnumerable<MOT.Storage.OM.Vanstock> GetVanStocks() => VanstockCacheStorage.Vanstocks(this._filter).Select<VanstockCache, MOT.Storage.OM.Vanstock>((Func<VanstockCache, MOT.Storage.OM.Vanstock>) (vs => new MOT.Storage.OM.Vanstock()
     {
       Id = vs.Id,
       ExternalId = vs.ExternalId,

@@ -1,20 +1,18 @@
 using EvviRel.AppBase.UIXView;
-using EvviRel.AppBase.UIXView.Attributes.Form;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.KOBinding;
-using EvviRel.AppBase.UIXView.KOBinding.JS;
+using AppBase.UIXView.KOBinding.JS;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
-using EvviRel.AppBase.UIXView.Panels.specific;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using FENTEVEX.Communication.Datatypes.Lov;
-using FENTEVEX.Sql.warehousing;
-using FENTEVEX.Storage.OM;
-using FENTEVEX.ViewModel.Report;
+using MOT.Communication.Datatypes.Lov;
+using MOT.Sql.warehousing;
+using MOT.Storage.OM;
+using MOT.ViewModel.Report;
 
-namespace FENTEVEX.ViewModel.Vanstock.New;
+namespace MOT.ViewModel.Vanstock.New;
 
 /// <summary>
 /// The Main View Logic Class (actual View) only contains the definition of the visual UI elements
@@ -51,9 +49,9 @@ public class MlVanstockViewNew : BasePage
         // a licence plate value; the null check guards against the helper returning nothing.
         var subTextField = new TextField
         {
-            KOBind = KOBuilder.Text<FENTEVEX.Storage.OM.Vanstock>(x => x.LicensePlateNr, null, default(KOBindmodeType)),
+            KOBind = KOBuilder.Text<MOT.Storage.OM.Vanstock>(x => x.LicensePlateNr, null, default(KOBindmodeType)),
 
-            Condition = And.from("!" + KOHelpers.KoUnwrap<MlVanstockViewModelNew>(x => x.ShowStorageLocations), KOHelpers.IsValidValue<FENTEVEX.Storage.OM.Vanstock>(x => x.LicensePlateNr) ?? "").Evaluate()
+            Condition = And.from("!" + KOHelpers.KoUnwrap<MlVanstockViewModelNew>(x => x.ShowStorageLocations), KOHelpers.IsValidValue<MOT.Storage.OM.Vanstock>(x => x.LicensePlateNr) ?? "").Evaluate()
         };
         // Only the subtitle is replaced; the title built above stays as it is.
         header.SetSubTitle(subTextField);

@@ -5,17 +5,17 @@ using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
+using MOT.Communication;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Communication.Exceptions;
-using FENTEVEX.ViewModel;
-using EvviRel.AppBase.MEventHandler;
-using FENTEVEX.ViewModel.Logistic;
-using FENTEVEX.Storage.OM;
+using MOT.ViewModel;
+using static EvviRel.AppBase.MEventHandler;
+using MOT.ViewModel.Logistic;
+using MOT.Storage.OM;
 
 
-namespace FENTEVEX.ViewModel.Vanstock.New
+namespace MOT.ViewModel.Vanstock.New
 {
     /// <summary>
     /// Lists the open material demands of one managed storage location and opens a picking list or

@@ -1,14 +1,13 @@
 using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Composed;
-using EvviRel.AppBase.UIXView.Elements.Svg;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 
-namespace FENTEVEX.ViewModel.Vanstock.New
+namespace MOT.ViewModel.Vanstock.New
 {
     /// <summary>
     /// Page layout for a stock adjustment. Every binding reads from StockAdjustmentViewModel except

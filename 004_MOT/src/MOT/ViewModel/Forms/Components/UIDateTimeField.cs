@@ -2,7 +2,6 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Form;
-using MOT.Helpers.Validation;
 using MOT.Sql;
 using System;
 using System.Collections.Generic;

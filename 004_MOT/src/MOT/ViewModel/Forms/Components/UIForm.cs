@@ -5,10 +5,8 @@ using System.Linq;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
-using EvviRel.AppBase.UIXView.Panels.TabPanel;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Form;
-using MOT.Communication.Datatypes.Form.Json;
 using MOT.Communication.Datatypes.Form.Store;
 using MOT.Managers.Form;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
-using EvviRel.AppBase.Net;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.WeakEvents;
 using EvviRel.AppBase.X;
@@ -14,10 +13,8 @@ using MOT.Communication.Datatypes.Form;
 using MOT.Extensions;
 using MOT.ViewModel.Forms.Script;
 using Jint;
-using MOT.Communication.Datatypes.Forms;
 using System.Collections.Specialized;
 using Newtonsoft.Json;
-using EvviRel.AppBase.iOS;
 
 namespace MOT.ViewModel.Forms.Components
 {

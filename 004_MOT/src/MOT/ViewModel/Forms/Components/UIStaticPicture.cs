@@ -9,7 +9,6 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using MOT.ViewModel.Forms.Script;
 using Jint.Native.Json;
-using EvviRel.AppBase.iOS;
 
 namespace MOT.ViewModel.Forms.Components
 {

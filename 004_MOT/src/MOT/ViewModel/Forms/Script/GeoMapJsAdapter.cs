@@ -3,7 +3,6 @@ using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Utils.GPS;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.X.Context;
 using MOT.Storage;
 using MOT.ViewModel.Task;
 using Newtonsoft.Json;

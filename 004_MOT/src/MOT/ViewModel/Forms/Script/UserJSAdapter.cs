@@ -1,7 +1,6 @@
 namespace MOT.ViewModel.Forms.Script
 {
     using MOT.Communication.Datatypes.Task;
-    using MOT.Forms.Script;
     using MOT.Helpers;
     using System;
     using System.Collections.Generic;

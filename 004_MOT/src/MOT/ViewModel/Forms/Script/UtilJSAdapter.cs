@@ -1,7 +1,6 @@
 namespace MOT.ViewModel.Forms.Script
 {
     using EvviRel.AppBase.Utils;
-    using MOT.Forms.Script;
     using MOT.Helpers;
     using MOT.Model;
     using MOT.Utils;

@@ -1,13 +1,7 @@
-using EvviRel.AppBase.Activity03;
-using EvviRel.AppBase.Gui.Navigation;
-using EvviRel.AppBase.View.Navigation;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Network;
 using MOT.ContextMap;
 using MOT.Model.Network;
-using MOT.Networks.Runtime;
-using MOT.ViewModel.Networks.SpecialTask;
 
 namespace MOT.ViewModel.Networks.Adapter
 {

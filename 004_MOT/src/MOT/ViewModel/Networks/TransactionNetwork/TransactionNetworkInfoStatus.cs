@@ -1,23 +1,11 @@
 using EvviRel.AppBase;
-using MOT.Communication.Datatypes.MWS;
-using MOT.Communication.Wrappers.MWS;
 using MOT.Helpers;
-using MOT.Helpers.Exceptions;
 using MOT.Model;
-using MOT.Model.Services;
-using MOT.Shared.Ext.Localization;
-using MOT.Shared.Utils;
-using MOT.Shared.Wrappers;
-using MOT.ViewModel.Helpers;
-using MOT.ViewModel.Monitor;
 using MOT.Communication.Datatypes.Transactionnetwork;
-using MOT.ViewModel.Screen;
-using MOT.ViewModel.Networks.Sys;
 using MOT.ViewModel.Networks;
 using EvviRel.AppBase.X;
 using MOT.ViewModel.Task;
 using MOT.Communication.Datatypes.Task;
-using MOT.Helpers.Barcode;
 
 namespace MOT.ViewModel.Networks.TransactionNetwork
 {

@@ -11,7 +11,6 @@ using MOT.ContextMap;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Report;
 using MOT.Extensions;
-using MOT.Gui.Control;
 using MOT.Managers.Form;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,35 +1,17 @@
-using EvviRel.AppBase.UIXView.UIX;
 using MOT.ViewModel.Forms.Components;
-using MOT.ViewModel.Forms.Components.Base;
-using MOT.ViewModel.Forms.Components.Fields;
-using MOT.ViewModel.Forms.Shell.States;
 using MOT.ViewModel.Forms.UIX.Templates.Form;
-using MOT.ViewModel.Forms.UIX.Templates.Form.Fields;
-using MOT.ViewModel.Forms.UIX.Templates.Shell;
-using MOT.ViewModel.Forms.VM;
-using MOT.ViewModel.Forms.VM.Actions.Base;
-using MOT.ViewModel.Forms.VM.Actions.Components.Base;
-using MOT.ViewModel.Forms.VM.ExpressionsContexts;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using AppBase.UIXView.KOBinding.JS;
 using AppBase.UIXView.Elements.Base;
-using AppBase.UIXView.UIX.VM;
-using EvviRel.AppBase.UIXView.Base;
-using EvviRel.AppBase.UIXView.Binding;
-using EvviRel.AppBase.UIXView.Binding.JS;
 using EvviRel.AppBase.UIXView.Elements.Base;
-using EvviRel.AppBase.UIXView.Elements.Events;
-using EvviRel.AppBase.UIXView.Elements.Interfaces;
 using EvviRel.AppBase.UIXView.Elements.Styles;
-using EvviRel.AppBase.UIXView.Enums;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using AppBase.UIXView.UIX;
 
 namespace MOT.ViewModel.Report.FormReport
 {

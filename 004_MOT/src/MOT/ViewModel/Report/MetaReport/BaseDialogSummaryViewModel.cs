@@ -1,18 +1,11 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.X.Model;
-using EvviRel.AppBase.X.ViewModel;
-using EvviRel.AppBase.X.ViewModel.Issues;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.SystemConfig;
 using MOT.Helpers;
-using MOT.MLResources;
 using MOT.Model;
-using MOT.ViewModel.GuiCreator;
-using MOT.ViewModel.InputEvents;
 
 namespace MOT.ViewModel.Report.MetaReport
 {

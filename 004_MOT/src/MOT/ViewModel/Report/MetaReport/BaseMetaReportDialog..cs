@@ -9,26 +9,14 @@ using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.X.Exceptions;
-using EvviRel.AppBase.X.Gui;
-using EvviRel.AppBase.X.Model;
-using EvviRel.AppBase.X.ViewModel;
-using EvviRel.AppBase.X.ViewModel.Issues;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Communication.Datatypes.Metareport.Configuration;
 using MOT.Communication.Datatypes.Report;
-using MOT.Communication.Datatypes.SecurityManagement;
-using MOT.Communication.Datatypes.State;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.SystemConfig;
-using MOT.Communication.Datatypes.Unit;
 using MOT.Helpers;
 using MOT.Model;
-using MOT.Screens;
 using MOT.View;
-using MOT.ViewModel.GuiCreator;
 using MOT.ViewModel.Report.MetaReport;
-using MOT.ViewModel.Settings;
 
 namespace MOT.ViewModel.Report.MetaReport
 {

@@ -9,7 +9,6 @@ using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Communication.Datatypes.Report;
-using MOT.Communication.Datatypes.SecurityManagement;
 using MOT.Helpers;
 using MOT.ViewModel.PersonalText;
 

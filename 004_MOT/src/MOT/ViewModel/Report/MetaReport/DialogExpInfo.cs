@@ -1,4 +1,3 @@
-using MOT.MLResources;
 
 namespace MOT.ViewModel.Report.MetaReport
 {

@@ -9,7 +9,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Report;
-using EvviRel.AppBase.Localization;
 using System.ComponentModel;
 using Newtonsoft.Json;
 

@@ -6,16 +6,10 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Model;
-using MOT.Communication.Datatypes.Metareport.Dialog;
-using EvviRel.Utils.Persistence.Sqlite;
-using EvviRel.AppBase.Config;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes;
 using EvviRel.AppBase.WebView;
-using EvviRel.AppBase.Text;
-using MetaReportDialog;
 using MMetaReportScreen = MOT.Communication.Datatypes.Metareport.Configuration.MMetaReportScreen;
-using MOT.Communication.Datatypes.Metareport.Dialog.MView;
 using Newtonsoft.Json;
 
 namespace MOT.ViewModel.Report.MetaReport

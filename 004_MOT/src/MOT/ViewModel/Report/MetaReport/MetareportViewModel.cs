@@ -3,31 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Communication.Exceptions;
-using EvviRel.AppBase.Communication.Menu;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.X;
 using MOT.ViewModel.Task.Report.Metareport.Dialog;
-using MOT.Communication.Datatypes.Dialogs;
 using MOT.Communication.Datatypes.Metareport.Configuration;
 using EvviRel.AppBase.WebView;
-using WebViewFramework.Communication.Datatypes.File;
-using MOT.Communication.Datatypes.Miscellaneous;
 using MOT.Communication.Datatypes.Report;
 using MOT.ViewModel.Task.Report;
 using MOT.Communication.Datatypes.Task;
-using MOT.ViewModel.UserManager.User;
 using EvviRel.AppBase.Utils;
-using EvviRel.AppLogic;
 using System.ComponentModel;
-using EvviRel.AppBase.Storage;
-using EvviRel.AppBase.Manager;
 using Newtonsoft.Json;
-using EvviRel.AppBase.Translation.Tool;
-using MOT.ViewModel.MarketProduct;
 using MOT.ViewModel.Networks;
 using DbPath = EvviRel.AppBase.Network.DatabaseNetworkConnector.DbPath;
-using MOT.ViewModel.TimeRegistration;
-using MOT.Communication.Datatypes.Pasi;
 
 namespace MOT.ViewModel.Report.MetaReport
 {

@@ -1,7 +1,6 @@
 using System;
 using EvviRel.AppBase;
 using System.Collections.Generic;
-using EvviRel.AppBase.Collections;
 using System.Linq;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Log;
@@ -14,7 +13,6 @@ using MOT.Communication.Datatypes.Task;
 using MOT.Sql.warehousing;
 using MOT.Storage;
 using MOT.ViewModel.Vanstock.New;
-using MOT.ViewModel.Logistics.Return;
 
 namespace MOT.ViewModel.Task.Common
 {

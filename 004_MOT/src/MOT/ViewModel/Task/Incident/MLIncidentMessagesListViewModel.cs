@@ -1,5 +1,4 @@
 using System.Linq;
-using EvviRel.AppBase.Collections;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.X;
 using MOT.Model;

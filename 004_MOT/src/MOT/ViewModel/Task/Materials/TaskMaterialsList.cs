@@ -5,7 +5,6 @@ using MOT.Storage.OM;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using MOT.ViewModel.Basetypes;
 using System.Collections.Generic;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;

@@ -2,7 +2,6 @@ using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Task;
 using MOT.Storage;
-using MOT.Storage.Model;
 using MOT.Storage.OM;
 using System;
 using System.Collections.Generic;

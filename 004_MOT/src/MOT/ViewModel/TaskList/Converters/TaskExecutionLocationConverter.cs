@@ -3,7 +3,6 @@ using System.Globalization;
 using MOT.Communication.Datatypes.Task;
 using Jint.Native;
 using EvviRel.AppBase.Utils;
-using EvviRel.AppBase.Json;
 using System.Text;
 
 namespace MOT.ViewModel.TaskList.Converters

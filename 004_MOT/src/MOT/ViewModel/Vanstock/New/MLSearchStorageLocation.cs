@@ -12,7 +12,6 @@ using MOT.Managers;
 using MOT.Sql.warehousing;
 using MOT.Storage;
 using MOT.Communication.Datatypes;
-using MOT.Managers.Lov;
 using MOT.Model;
 
 namespace MOT.ViewModel.Vanstock.New

@@ -1,6 +1,5 @@
 using System.Linq;
 using EvviRel.AppBase.Utils;
-using MOT.Communication.Datatypes.Findings;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Task;
 using MOT.Sql.task.sync.incident;

@@ -5,7 +5,6 @@ using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Task;
 using MOT.Storage;
-using MOT.ViewModel.Forms.Components.Adapters;
 
 namespace MOT.ViewModel.Forms.Components.Pickers {
     /// <summary>

@@ -9,7 +9,6 @@ using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Lov;
-using MOT.Managers.Lov;
 
 namespace MOT.ViewModel.Forms.Components.Utils {
 	/// <summary>

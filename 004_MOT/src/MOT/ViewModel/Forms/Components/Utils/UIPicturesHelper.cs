@@ -7,9 +7,7 @@ using EvviRel.AppBase.WebView;
 using EvviRel.AppBase.X;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.Genericattachment;
 using MOT.Helpers;
-using MOT.ViewModel.Sketch;
 
 namespace MOT.ViewModel.Forms.Components.Utils
 {

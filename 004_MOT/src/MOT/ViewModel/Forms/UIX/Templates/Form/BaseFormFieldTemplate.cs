@@ -2,7 +2,6 @@ using System.Linq;
 using AppBase.UIXView.Elements.Base;
 using AppBase.UIXView.KOBinding.JS;
 using EvviRel.AppBase.UIXView.Elements.Base;
-using EvviRel.AppBase.UIXView.Elements.Base.Styles;
 using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;

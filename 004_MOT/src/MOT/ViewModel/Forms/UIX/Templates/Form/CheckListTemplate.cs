@@ -6,7 +6,7 @@ using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
-using EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
+using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 using MOT.ViewModel.Forms.Components;
 
 namespace MOT.ViewModel.Forms.UIX.Templates.Form

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase.UIXView.Elements.Base;
-using MOT.ViewModel.Forms.UIX.Template;
 
 namespace MOT.ViewModel.Forms.UIX.Templates.Form
 {

@@ -5,7 +5,6 @@ using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using EvviRel.AppBase.UIXView.Renderers.standard.Utility;
 
 namespace MOT.ViewModel.Forms.UIX.Templates.Form;
 

@@ -1,5 +1,5 @@
-using EvviRel.AppBase.UIXView.DependecyProperty;
-using EvviRel.AppBase.UIXView.DependecyProperty.Transform;
+using AppBase.UIXView.DependecyProperty;
+using AppBase.UIXView.DependecyProperty.Transform;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.KOBinding;
