@@ -11,6 +11,7 @@ using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
+using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 
 namespace MOT.ViewModel
 {

@@ -7,6 +7,7 @@ using EvviRel.AppBase.X;
 using MOT.Managers;
 using System;
 using System.Linq;
+using static MOT.ZipCityStorage;
 
 namespace MOT.ViewModel
 {

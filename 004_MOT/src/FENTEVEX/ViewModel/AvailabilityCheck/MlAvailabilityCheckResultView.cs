@@ -6,6 +6,7 @@ using AppBase.UIXView.KOBinding.JS;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Renderers.standard;
+using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 
 namespace MOT.ViewModel.AvailabilityCheck
 {

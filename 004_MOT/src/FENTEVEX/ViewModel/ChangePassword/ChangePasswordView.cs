@@ -5,6 +5,8 @@ using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Renderers.standard;
+using AppBase.UIXView.Elements.Base;
+using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 
 namespace MOT.ViewModel.ChangePassword
 {

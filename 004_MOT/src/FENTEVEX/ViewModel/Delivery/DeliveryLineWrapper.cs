@@ -1,4 +1,5 @@
 using MOT.Communication.Datatypes.Warehousing.Delivery;
+using EvviRel.AppBase.Model;
 
 namespace MOT.ViewModel.Delivery
 {

@@ -90,7 +90,7 @@ namespace MOT.ViewModel.InventoryCounting
    {
       MApplication.Instance.Platform.ContinuousBarcodeScan(new Action<string, IBarCodeFeedback>((Action<string, IBarCodeFeedback>) ((scan, feedback) => MApplication.Instance.PostponeExecuteInUI((Action) (() =>
       {
-        Log.Logger.info("SCANNER:" + (scan.IndexOf(this.ScanSuffix) < 0 ? scan + this.ScanSuffix : scan));
+        Logger.info("SCANNER:" + (scan.IndexOf(this.ScanSuffix) < 0 ? scan + this.ScanSuffix : scan));
         feedback.PlayFound();
         feedback.ShowMessage("Read: " + scan);
       }), (string) null))), 2000, this.ScanPrefix, this.ScanSuffix);

@@ -9,6 +9,8 @@ using MOT.Communication.Datatypes;
 using MOT.ViewModel;
 using MOT.ViewModel.AppUpdate;
 using System;
+using AppBase.Gui.Command;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Login
 {
@@ -200,7 +202,7 @@ namespace MOT.ViewModel.Login
 
     protected virtual void ExecuteLogout()
     {
-      Log.Logger.info("UserUatenticationViewModel.OnLogout");
+      Logger.info("UserUatenticationViewModel.OnLogout");
       MLApplication.MLInstance.Logout();
       XApplication.Instance.CloseDialog((XViewModel) this, false);
     }

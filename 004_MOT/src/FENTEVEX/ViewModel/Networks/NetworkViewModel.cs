@@ -82,7 +82,7 @@ namespace MOT.ViewModel.Networks
         }
         public void Next()
         {
-            Log.Logger.info($"{this}.SaveNetwork -------");
+            Logger.info($"{this}.SaveNetwork -------");
             
             // A new network must be activated before its active nodes are read; otherwise no node
             // would be active.
@@ -109,7 +109,7 @@ namespace MOT.ViewModel.Networks
                     }
                     if (IsEnd())
                     {
-                        Log.Logger.info("Network is finish: Removing all metareports in order to prefill!");
+                        Logger.info("Network is finish: Removing all metareports in order to prefill!");
                         // Report entries of the task are removed before saving, presumably so the
                         // next prefill pass starts from the finished network.
                         MLApplication.MLInstance.ReportManager.Remove(_task.Id,
@@ -163,11 +163,11 @@ namespace MOT.ViewModel.Networks
             {
                 if (e.Source == "START")
                 {
-                    Log.Logger.error(e.Message);
+                    Logger.error(e.Message);
                 }
                 else
                 {
-                    Log.Logger.error(e);
+                    Logger.error(e);
                 }
             }
         }
@@ -185,7 +185,7 @@ namespace MOT.ViewModel.Networks
         }
         public void IgnoreNetwork(string abortCode)
         {
-            Log.Logger.info("Aborting network : " + Network.NetworkDt.NetworkProcessName + " code:" + abortCode);
+            Logger.info("Aborting network : " + Network.NetworkDt.NetworkProcessName + " code:" + abortCode);
             NetworkManager.IgnoreNetwork(Network, abortCode);
             SaveNetwork();
             if (OnIgnore != null)
@@ -201,7 +201,7 @@ namespace MOT.ViewModel.Networks
 
         public void SaveNetwork()
         {
-            Log.Logger.info($"{this}.SaveNetwork x-------x");
+            Logger.info($"{this}.SaveNetwork x-------x");
             NetworkPersistency.Instance.SaveCurrentNetwork(_task, Network.NetworkDt, TransactionNetworkInfo);
         }
         public void NodeSelected(int nodeId)
@@ -336,7 +336,7 @@ namespace MOT.ViewModel.Networks
 
         public static Dictionary<string, object> GetCurrentNetworkReportEntries(MTask task, MOT.ViewModel.Report.IReportFieldCollection report, int destinationStatus)
         {
-            Log.Logger.info("NetworkViewModel : Get Metareport " + report.ReportTemplate.ReportName + " entries : " +
+            Logger.info("NetworkViewModel : Get Metareport " + report.ReportTemplate.ReportName + " entries : " +
                         (task == null ? " Task is null" : " Task id : " + task.Id + " current state :" + task.Status.ToString()) + " DestinationStatus:" + destinationStatus);
 
             Dictionary<string, List<FormResult>> fieldMaps = new Dictionary<string, List<FormResult>>();
@@ -441,7 +441,7 @@ namespace MOT.ViewModel.Networks
             // Empty results, including dates that did not parse, never create a map entry.
             if (value.IsNullOrEmptyTrimmed())
             {
-                Log.Logger.info("Skip prefill of Field: " + markField + " value is " + value);
+                Logger.info("Skip prefill of Field: " + markField + " value is " + value);
                 return;
             }
             List<FormResult> result = null;
@@ -453,7 +453,7 @@ namespace MOT.ViewModel.Networks
 
             FormResult formResult = new FormResult(markField, value, nodeName, markFormat, timeStamp, field.FieldName);
             result.Add(formResult);
-            Log.Logger.info("Evaluate field " + field.FieldName + " (" + field.Label + ") from node " + nodeName + ". Metareport field:" + markField + " adding result entry " + formResult.GetFormat());
+            Logger.info("Evaluate field " + field.FieldName + " (" + field.Label + ") from node " + nodeName + ". Metareport field:" + markField + " adding result entry " + formResult.GetFormat());
 
         }
         private static string convertUsingFieldTypeFormat(IFormField Field, string v)
@@ -491,7 +491,7 @@ namespace MOT.ViewModel.Networks
             if (script.IsNullOrEmpty()) return;
             script = ReplaceInternalNameCategory(script, report).Trim();
 
-            Log.Logger.info($"Executing Javascript for Node: {nodeName} Field:{field?.FieldName}\n" + script);
+            Logger.info($"Executing Javascript for Node: {nodeName} Field:{field?.FieldName}\n" + script);
             // A new engine per field keeps the variables and helpers of one marker script from
             // leaking into the next.
             var engine = new Jint.Engine();
@@ -595,7 +595,7 @@ namespace MOT.ViewModel.Networks
 
                 if (value.IsNullOrEmptyTrimmed())
                 {
-                    Log.Logger.info($"Skip prefill of Field: {markField} value is {value}  (RM#15204)");
+                    Logger.info($"Skip prefill of Field: {markField} value is {value}  (RM#15204)");
                     continue;
                 }
                 // Unescaping happens after the LOV lookup and the empty check, so escaped brackets
@@ -612,7 +612,7 @@ namespace MOT.ViewModel.Networks
 
                 FormResult formResult = new FormResult(markField, value, nodeName, markFormat, timeStamp, field.FieldName);
                 result.Add(formResult);
-                Log.Logger.info($"Evaluate field: {field.FieldName} ({field.Label}) from node: {nodeName}. Metareport field:{markField} adding result entry: {formResult.GetFormat()}");
+                Logger.info($"Evaluate field: {field.FieldName} ({field.Label}) from node: {nodeName}. Metareport field:{markField} adding result entry: {formResult.GetFormat()}");
 
                 index++;
 
@@ -664,11 +664,11 @@ namespace MOT.ViewModel.Networks
                 orderedList = orderedList.OrderBy(x => x.DateTime).ThenBy(x => x.Sequence).ToList();
                 object returnValue = null;
 
-                Log.Logger.info("Evaluate metareport Field: " + fieldName);
+                Logger.info("Evaluate metareport Field: " + fieldName);
 
                 foreach (FormResult fr in orderedList)
                 {
-                    Log.Logger.info("Adding result of filed " + fr.OriginField + " node: " + fr.NodeName);
+                    Logger.info("Adding result of filed " + fr.OriginField + " node: " + fr.NodeName);
 
                     string s = returnValue as string;
                     // Append formats join onto the text built so far. The first entry starts the
@@ -705,7 +705,7 @@ namespace MOT.ViewModel.Networks
                 {
                     returnMap.Add(fieldName, returnValue);
                 }
-                Log.Logger.info("Mark:" + fieldName + " Processed value:" + (returnValue != null ? returnValue.ToString() : null));
+                Logger.info("Mark:" + fieldName + " Processed value:" + (returnValue != null ? returnValue.ToString() : null));
             }
 
             return returnMap;
@@ -721,15 +721,15 @@ namespace MOT.ViewModel.Networks
                 var paramValues = value.Split('.');
                 if (paramValues.Length != 3)
                 {
-                    Log.Logger.error("NetworkExecutor LOV NOT VALID:" + value);
+                    Logger.error("NetworkExecutor LOV NOT VALID:" + value);
                     return null;
                 }
                 return MLApplication.MLInstance.LOVManager.GetTextFromCode(MLApplication.MLInstance.LOVManager.GetLov(paramValues[0], paramValues[1]), paramValues[2]);
             }
             catch (Exception ex)
             {
-                Log.Logger.error("NetworkExecutor LOV NOT FOUND:" + value);
-                Log.Logger.error(ex);
+                Logger.error("NetworkExecutor LOV NOT FOUND:" + value);
+                Logger.error(ex);
                 return null;
             }
         }
@@ -752,7 +752,7 @@ namespace MOT.ViewModel.Networks
                 if (finalCat == -1)
                 {
                     //Error just ignore
-                    Log.Logger.error("ReplaceInternalNameCategory : Error final @ not found");                    
+                    Logger.error("ReplaceInternalNameCategory : Error final @ not found");                    
                 }
                 else
                 {
@@ -770,7 +770,7 @@ namespace MOT.ViewModel.Networks
 
             if (report == null)
             {
-                Log.Logger.info("Can't traslate internal name: No Metareport!");
+                Logger.info("Can't traslate internal name: No Metareport!");
                 return internalIdentifier;
             }
             var mr = report.ReportFields.FirstOrDefault(e => e.DictionaryKey.Equals(internalIdentifier));

@@ -3,6 +3,7 @@ using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
+using AppBase.UIXView.Elements.Base;
 
 namespace MOT.ViewModel.TaskAppointment
 {

@@ -14,6 +14,7 @@ using MOT.Communication.Datatypes.Calendar;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Managers;
 using MOT.Sql.calendar;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.AbsenceRequest
 {
@@ -644,7 +645,7 @@ namespace MOT.ViewModel.AbsenceRequest
             {
                 if (exception != null)
                 {
-                    Log.Logger.error(exception);
+                    Logger.error(exception);
                     MApplication.Instance.ShowMessage(
                         MApplication.Translate("Error", "Error"),
                         exception.Message, MessageType.Error);

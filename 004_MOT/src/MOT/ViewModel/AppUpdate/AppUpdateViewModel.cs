@@ -8,6 +8,7 @@ using EvviRel.AppBase.Gui.Command;
 using static MOT.ViewModel.Task.DetailsViewModel;
 using System.Threading.Tasks;
 using EvviRel.AppBase.UIXView.Elements.Base;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.AppUpdate
 {
@@ -65,12 +66,12 @@ namespace MOT.ViewModel.AppUpdate
                 _downloadStarted = value;
                 if (!value)
                 {
-                    Log.Logger.info("AppUpdateViewModel.DownloadStarted: Finished!");
+                    Logger.info("AppUpdateViewModel.DownloadStarted: Finished!");
                     _downloadStartedTimestamp = DateTime.MinValue;
                 }
                 else
                 {
-                    Log.Logger.info("AppUpdateViewModel.DownloadStarted..");
+                    Logger.info("AppUpdateViewModel.DownloadStarted..");
                     _downloadStartedTimestamp = DateTime.Now;
                 }
             }
@@ -108,7 +109,7 @@ namespace MOT.ViewModel.AppUpdate
 
             // A relative download URL is resolved against the selected server address.
             DownloadUrl = FixUrl(motDownloadUrl);
-            Log.Logger.info("New version " + motVersion + " available at url " + DownloadUrl);
+            Logger.info("New version " + motVersion + " available at url " + DownloadUrl);
 
             _cancelCommand.OnEvent.OnEventPre = OnClose;
             _downloadCommand.OnEvent.OnEventPre = OnDownload;
@@ -180,7 +181,7 @@ namespace MOT.ViewModel.AppUpdate
 
         private void OnActionDone(bool value)
         {
-            Log.Logger.info($"{this}.OnActionDone: '{value}'");
+            Logger.info($"{this}.OnActionDone: '{value}'");
             DownloadStarted = value;
         }
 
@@ -214,7 +215,7 @@ namespace MOT.ViewModel.AppUpdate
 
         protected override void Dispose(bool disposing)
         {
-            Log.Logger.info("AppUpdateViewModel.Dispose called");
+            Logger.info("AppUpdateViewModel.Dispose called");
             base.Dispose(disposing);
         }
 
@@ -227,7 +228,7 @@ namespace MOT.ViewModel.AppUpdate
             // MinValue means no download is in progress, so no timeout is reported.
             if (_downloadStartedTimestamp == DateTime.MinValue)
             {
-                Log.Logger.info($"AppUpdateViewModel.IsDownloadedStartFromMoreThan: _downloadStartedTimestamp == DateTime.MinValue");
+                Logger.info($"AppUpdateViewModel.IsDownloadedStartFromMoreThan: _downloadStartedTimestamp == DateTime.MinValue");
                 return false;
             }
 
@@ -238,7 +239,7 @@ namespace MOT.ViewModel.AppUpdate
             
             if (elapsedMin > maxMin)
             {
-                Log.Logger.warn($"AppUpdateViewModel.IsDownloadedStartFromMoreThan: Downloaded started at: '{_downloadStartedTimestamp}' " +
+                Logger.warn($"AppUpdateViewModel.IsDownloadedStartFromMoreThan: Downloaded started at: '{_downloadStartedTimestamp}' " +
                     $"and not yet finished. elapsedMin: {elapsedMin} - MaxAllowed: {maxMin}");
             }
             return retVal;

@@ -17,6 +17,7 @@ using MOT.Helpers;
 using MOT.Model;
 using MOT.Sql.Attachment;
 using MOT.Communication;
+using static EvviRel.AppBase.MEventHandler;
 
 namespace MOT.ViewModel.Attachment
 {
@@ -365,7 +366,7 @@ namespace MOT.ViewModel.Attachment
                 catch (Exception ex)
                 {
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLAttachmentViewModel_CannotOpenDocument", "Cannot save the attachment, please check the name of the attachment"), MessageType.Error);
-                    Log.Logger.error(ex);
+                    Logger.error(ex);
 
                     // After a failed save, a forced sync brings the local task back in line with
                     // the server before the event is cancelled.
@@ -534,7 +535,7 @@ namespace MOT.ViewModel.Attachment
                 {
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLAttachmentViewModel_CannotDeleteDocument", "Cannot delete the attachment"), MessageType.Error);
 
-                    Log.Logger.error(ex);
+                    Logger.error(ex);
                     return EventResult.Canceled();
                 }
             });
@@ -573,7 +574,7 @@ namespace MOT.ViewModel.Attachment
                 catch (Exception ex)
                 {
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLAttachmentViewModel_CannotDeleteDocument", "Cannot delete the attachment"), MessageType.Error);
-                    Log.Logger.error(ex);
+                    Logger.error(ex);
                     return EventResult.Canceled();
                 }
             }

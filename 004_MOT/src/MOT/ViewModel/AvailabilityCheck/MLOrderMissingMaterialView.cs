@@ -8,6 +8,7 @@ using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using MOT.Communication.Datatypes.Lov;
+using AppBase.UIXView.Elements.Base;
 
 namespace MOT.ViewModel.AvailabilityCheck
 {

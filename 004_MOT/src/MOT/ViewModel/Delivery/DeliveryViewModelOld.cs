@@ -15,6 +15,7 @@ using MOT.Storage.OM;
 using MOT.ViewModel.InventoryCounting;
 using MOT.ViewModel.Vanstock.New;
 using EvviRel.AppBase.Gui.Command;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Delivery
 {
@@ -412,7 +413,7 @@ namespace MOT.ViewModel.Delivery
 
         MLApplication.MLInstance.DeliveryManager.Update(MOT.Storage.OM.Delivery.fromMDelivery(Delivery));
 
-        Log.Logger.info("DeliveryViewModel.OnMaterialMasterSelected Add new delivery line: mat: {0}, qty: {1}", mdl.MaterialMaster.Id, mdl.ReceivedQuantity);
+        Logger.info("DeliveryViewModel.OnMaterialMasterSelected Add new delivery line: mat: {0}, qty: {1}", mdl.MaterialMaster.Id, mdl.ReceivedQuantity);
       }
       XApplication.Instance.BackToPreviousMarker(StackMark, true);
     }

@@ -16,6 +16,7 @@ using MOT.Managers;
 using MOT.Storage;
 using MOT.ViewModel.InventoryCounting;
 using MOT.ViewModel.Vanstock.New;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Delivery
 {
@@ -308,7 +309,7 @@ namespace MOT.ViewModel.Delivery
           // Each added line is saved straight away, so it is kept even if the screen is left
           // without finishing.
           MLApplication.MLInstance.DeliveryManager.Update(Storage.OM.Delivery.fromMDelivery(this.Delivery));
-          Log.Logger.info("DeliveryViewModel.OnMaterialMasterSelected Add new delivery line: mat: {0}, qty: {1}", (object) mdeliveryLine2.MaterialMaster.Id, (object) mdeliveryLine2.ReceivedQuantity);
+          Logger.info("DeliveryViewModel.OnMaterialMasterSelected Add new delivery line: mat: {0}, qty: {1}", (object) mdeliveryLine2.MaterialMaster.Id, (object) mdeliveryLine2.ReceivedQuantity);
         }
       }
       XApplication.Instance.BackToPreviousMarker("logistics/old/DeliveryView.html");
@@ -485,7 +486,7 @@ namespace MOT.ViewModel.Delivery
           }
           catch (Exception ex)
           {
-            Log.Logger.error(ex);
+            Logger.error(ex);
             MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Error);
           }
         }
@@ -493,7 +494,7 @@ namespace MOT.ViewModel.Delivery
       }
       catch (Exception ex)
       {
-        Log.Logger.error(ex);
+        Logger.error(ex);
         db.RollbackTransaction();
       }
     }

@@ -112,7 +112,7 @@ namespace MOT.ViewModel.Forms
 
                 if (!editableForm.FormCtx.js.ExecuteSaveScript())
                 {
-                    Log.Logger.error($"{this}.UIForm {editableForm.Form.FormName}, {editableForm.Form.SaveScript} avoid Save!");
+                    Logger.error($"{this}.UIForm {editableForm.Form.FormName}, {editableForm.Form.SaveScript} avoid Save!");
                     return EventResult.Canceled();
                 }
             }

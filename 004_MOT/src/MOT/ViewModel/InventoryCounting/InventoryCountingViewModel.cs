@@ -16,6 +16,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.InventoryCounting
 {
@@ -482,7 +483,7 @@ namespace MOT.ViewModel.InventoryCounting
                 // Logs the bytes joined with dots, so that suffix and control characters can be
                 // seen.
                 var kk = string.Join(".", msg.GetBytes());
-                Log.Logger.info("> " + kk);
+                Logger.info("> " + kk);
             }
         }
 
@@ -496,13 +497,13 @@ namespace MOT.ViewModel.InventoryCounting
                     break;
                 case BarcodeEventType.Info:
                     ScannedBarcodeMessage = e.Message;
-                    Log.Logger.info(e.Message);
+                    Logger.info(e.Message);
                     ScannedBarcodeMessageColor = InventoryCountingViewModel.HtmlGreen;
                     break;
                 case BarcodeEventType.Error:
                     ScannedBarcodeMessage = e.Message;
                     ScannedBarcodeMessageColor = InventoryCountingViewModel.HtmlRed;
-                    Log.Logger.error(e.Message);
+                    Logger.error(e.Message);
                     break;
             }
         }
@@ -526,7 +527,7 @@ namespace MOT.ViewModel.InventoryCounting
                     ScannedBarcodeMessage = ex.Message;
                     ScannedBarcodeMessageColor = InventoryCountingViewModel.HtmlRed;
 
-                    Log.Logger.error(ex.Message);
+                    Logger.error(ex.Message);
                     // Same toggle pattern as the OK sound, here for a rejected material.
                     ScanErrorSoundTrigger = !ScanErrorSoundTrigger;
                 }
@@ -555,7 +556,7 @@ namespace MOT.ViewModel.InventoryCounting
                     ScannedBarcodeMessage = ex.Message;
                     ScannedBarcodeMessageColor = InventoryCountingViewModel.HtmlRed;
 
-                    Log.Logger.error(ex.Message);
+                    Logger.error(ex.Message);
                     ScanErrorSoundTrigger = !ScanErrorSoundTrigger;
                 }
                 // Remembered so the sort puts this material first. This is done only in bin
@@ -681,7 +682,7 @@ namespace MOT.ViewModel.InventoryCounting
                 // cleared.
                 VanstockStorage.Instance.Vanstock.InventoryTaskId = 0;
                 InventoryCountStorage.Instance.ActiveInventoryTask = null;
-                Log.Logger.error(e);
+                Logger.error(e);
                 return false;
             }
         }
@@ -710,7 +711,7 @@ namespace MOT.ViewModel.InventoryCounting
             catch (Exception e)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), e.Message, MessageType.ERROR);
-                Log.Logger.error(e);
+                Logger.error(e);
                 MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
                 return false;
             }

@@ -454,7 +454,7 @@ namespace MOT.ViewModel.InventoryCounting
                     break;
                 case BarcodeEventType.Info:
                     ScannedBarcodeMessage = e.Message;
-                    Log.Logger.info(e.Message);
+                    Logger.info(e.Message);
                     ScannedBarcodeMessageColor = HtmlGreen;
                     break;
                 case BarcodeEventType.Error:
@@ -485,7 +485,7 @@ namespace MOT.ViewModel.InventoryCounting
             {
                 ScannedBarcodeMessage = e.Message;
                 ScannedBarcodeMessageColor = HtmlRed;
-                Log.Logger.error(e.Message);
+                Logger.error(e.Message);
 
                 BarcodeService?.FeedBack?.PlayNotFound();
             }
@@ -509,7 +509,7 @@ namespace MOT.ViewModel.InventoryCounting
             {
                 ScannedBarcodeMessage = e.Message;
                 ScannedBarcodeMessageColor = HtmlRed;
-                Log.Logger.error(e.Message);
+                Logger.error(e.Message);
 
                 BarcodeService?.FeedBack?.PlayNotFound();
             }
@@ -590,7 +590,7 @@ namespace MOT.ViewModel.InventoryCounting
             catch (Exception ex)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Error);
-                Log.Logger.error(ex);
+                Logger.error(ex);
                 InventoryCountStorage.Instance.ActiveInventoryTask = null;
                 MLApplication.MLInstance.PostponeExecuteInUI(() =>
                 {
@@ -625,7 +625,7 @@ namespace MOT.ViewModel.InventoryCounting
                     catch (Exception ex)
                     {
                         MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Error);
-                        Log.Logger.error(ex);
+                        Logger.error(ex);
                         // On failure, a sync is still forced to bring local task state back in
                         // line with the server.
                         MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();

@@ -285,7 +285,7 @@ namespace MOT.ViewModel.Login
             XApplication.Instance.BackToFirstScreenModel(this, true, null, true);
             if (error != null)
             {
-                Log.Logger.error(error);
+                Logger.error(error);
                 return;
             }
 
@@ -392,7 +392,7 @@ namespace MOT.ViewModel.Login
 
             if (LongSessionTokenStorage.Instance.GetLongToken().IsNullOrEmpty())
             {
-                Log.Logger.info("Trying to login with long token but it isn't presents!");
+                Logger.info("Trying to login with long token but it isn't presents!");
                 MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("Login_NoLongTokenAvailable", "Not possible to login with long token. Please login with username and password."));
                 return null;
             }
@@ -465,7 +465,7 @@ namespace MOT.ViewModel.Login
                     // A stored profile is reused only when it still appears in the server's list.
                     if (profiles.FirstOrDefault(x => x == lastUsedProfile) != null)
                     {
-                        Log.Logger.info($"{this} - Last user profile : {lastUsedProfile}");
+                        Logger.info($"{this} - Last user profile : {lastUsedProfile}");
                         user.Profile = lastUsedProfile;
                         Profile = lastUsedProfile;
                     }
@@ -493,8 +493,8 @@ namespace MOT.ViewModel.Login
         protected virtual void HandleLongTokenLoginException(CommunicationException ex)
         {
            
-            Log.Logger.error($"{this}.HandleLongTokenLoginException: Code:'{ex?.Code}' - {ex?.Message}");
-            Log.Logger.error(ex);
+            Logger.error($"{this}.HandleLongTokenLoginException: Code:'{ex?.Code}' - {ex?.Message}");
+            Logger.error(ex);
 
             string title = MApplication.Translate("Error", "Error");
             string message = "";
@@ -574,7 +574,7 @@ namespace MOT.ViewModel.Login
             // Without a stored long token no server call is made.
             if (String.IsNullOrEmpty(LongSessionTokenStorage.Instance.GetLongToken()))
             {
-                Log.Logger.error("Long token missing!!");
+                Logger.error("Long token missing!!");
                 return null;
             }
             MLoginRequest request = CreateLoginRequest(true);
@@ -834,7 +834,7 @@ namespace MOT.ViewModel.Login
                 }
                 catch (Exception ex)
                 {
-                    Log.Logger.error(ex);
+                    Logger.error(ex);
                 }
                 finally
                 {
@@ -988,12 +988,12 @@ namespace MOT.ViewModel.Login
                         return;
                 }
 
-                Log.Logger.info("LoginViewModel.DoCorporateLogin");
+                Logger.info("LoginViewModel.DoCorporateLogin");
                 // _busy is checked and set on a background thread with no lock; it is reset two
                 // seconds later by the timer, not when SSO finishes.
                 if (_busy)
                 {
-                    Log.Logger.warn($"LoginViewModel.DoOidcLogin: another 'DoOidcLogin' process already started");
+                    Logger.warn($"LoginViewModel.DoOidcLogin: another 'DoOidcLogin' process already started");
                     return;
                 }
 

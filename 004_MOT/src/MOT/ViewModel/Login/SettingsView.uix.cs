@@ -8,6 +8,8 @@ using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using System.Collections.Generic;
+using AppBase.UIXView.Elements.Base;
+using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 
 namespace MOT.ViewModel.Login
 {

@@ -13,6 +13,7 @@ using EvviRel.AppBase.UIXView.Elements.Styles;
 using System.Timers;
 using System.Linq.Expressions;
 using static System.Net.Mime.MediaTypeNames;
+using AppBase.UIXView.Elements.Base;
 
 
 #pragma warning disable IDE1006

@@ -12,6 +12,7 @@ using MOT.Messaging;
 using MOT.Messaging.Storage;
 using MOT.Managers;
 using EvviRel.AppBase.WebView;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Messaging
 {
@@ -161,7 +162,7 @@ namespace MOT.ViewModel.Messaging
 			{
 				// List holds only filtered conversations, so a hidden closed one is not found
 				// here.
-				Log.Logger.error($"{this}.OnSelected: conversation Id: {id} not found!");
+				Logger.error($"{this}.OnSelected: conversation Id: {id} not found!");
 				return;
 			}
 

@@ -11,6 +11,7 @@ using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Managers;
 using MOT.Messaging;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Messaging
 {
@@ -214,7 +215,7 @@ namespace MOT.ViewModel.Messaging
 
 		public void OnSelected(int id)
 		{
-			Log.Logger.info($"{this}OnSelected: Id: {id}");
+			Logger.info($"{this}OnSelected: Id: {id}");
 			// Only unread items from others are marked read; own items and read items are skipped.
 			if (Items.Exists(it => (it.ID == id && !ConversationHelper.IsMyConvItem(it) && it.FEEDBACK == (int)FeedbackCodeEnum.UNREAD)))
 			{

@@ -11,6 +11,7 @@ using MOT.Communication.Datatypes.Lov;
 using MOT.Managers;
 using MOT.Storage;
 using MOT.Model;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.MlogisticsAlerts
 {
@@ -136,7 +137,7 @@ namespace MOT.ViewModel.MlogisticsAlerts
 				{
 					// A failed download is only logged; alertAttachBody stays null and nothing is
 					// opened.
-					Log.Logger.error(e);
+					Logger.error(e);
 				}
 				finally
 				{

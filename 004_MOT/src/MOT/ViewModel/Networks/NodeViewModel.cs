@@ -98,8 +98,8 @@ namespace MOT.ViewModel.Networks
             _currentNode = node;
             _networkModel = networkViewModel;
             Task = networkViewModel.Task;
-            Log.Logger.info($"@@@@@ Network: { _networkModel.Network.NetworkDt.Id}  TaskId: { TaskId?.ToString() ?? "-" } @@@@@");
-            Log.Logger.info($"Node : {node.LocalizedText}  - {node.Name} - Id {node.NodeId}");
+            Logger.info($"@@@@@ Network: { _networkModel.Network.NetworkDt.Id}  TaskId: { TaskId?.ToString() ?? "-" } @@@@@");
+            Logger.info($"Node : {node.LocalizedText}  - {node.Name} - Id {node.NodeId}");
             
             //============         ALL FORMS IN LIST         ==============================
             if (node.Form != null)
@@ -110,7 +110,7 @@ namespace MOT.ViewModel.Networks
                 // adapter can reach the node.
                 formViewModel.Form.FormCtx.SetAttribute(NodeFromCtxAttributeKey, this);
 
-                Log.Logger.info($"Forms: ");
+                Logger.info($"Forms: ");
 
                 foreach (var screen in formViewModel.Form.Screens)
                 {
@@ -123,7 +123,7 @@ namespace MOT.ViewModel.Networks
 
                     foreach (var fieldBase in screen.Fields)
                     {
-                        Log.Logger.info($"\t\t\t\t : {fieldBase.Field.SortSeq}  - {fieldBase.Field.FieldName} ] {fieldBase.Field.Label}");
+                        Logger.info($"\t\t\t\t : {fieldBase.Field.SortSeq}  - {fieldBase.Field.FieldName} ] {fieldBase.Field.Label}");
                     }
                 }
 
@@ -147,7 +147,7 @@ namespace MOT.ViewModel.Networks
                     formViewModel.SetForm(form as MForm, MLApplication.MLInstance.FormManager.AddNetworkAdditionalJSAdapter(this, null));
                     formViewModel.Form.FormCtx.SetAttribute(NodeFromCtxAttributeKey, this);
 
-                    Log.Logger.info($"Forms: ");
+                    Logger.info($"Forms: ");
 
                     foreach (var screen in formViewModel.Form.Screens)
                     {
@@ -158,7 +158,7 @@ namespace MOT.ViewModel.Networks
 
                         foreach (var fieldBase in screen.Fields)
                         {
-                            Log.Logger.info($"\t\t\t\t : {fieldBase.Field.SortSeq}  - {fieldBase.Field.FieldName} ] {fieldBase.Field.Label}");
+                            Logger.info($"\t\t\t\t : {fieldBase.Field.SortSeq}  - {fieldBase.Field.FieldName} ] {fieldBase.Field.Label}");
                         }
                     }
 
@@ -189,7 +189,7 @@ namespace MOT.ViewModel.Networks
             if (_currentNode.IsForkNode)
             {
                 string suggestedDecision = null;
-                Log.Logger.info($"Decisions: ");
+                Logger.info($"Decisions: ");
                 foreach (var nodeLink in _currentNode.OutgoingLinks)
                 {
                     // Only the first outgoing link whose end node matches AutomaticChosenNodeId
@@ -218,7 +218,7 @@ namespace MOT.ViewModel.Networks
                 _links = _links.OrderBy(x => x.ShowSequence).ThenBy(x => x.Name).ToList();
                 foreach (var link in _links)
                 {
-                    Log.Logger.info($"\t\t{link.ShowSequence}) { link.Name } - { link.LocalizedText }");
+                    Logger.info($"\t\t{link.ShowSequence}) { link.Name } - { link.LocalizedText }");
                 }
                 
                 if (suggestedDecision != null) 
@@ -237,7 +237,7 @@ namespace MOT.ViewModel.Networks
                 MLApplication.MLInstance.PostponeExecuteInUI(() => { this.OpenPlugIn();});
             }
             
-            Log.Logger.info("@@@@@ Network: " + _networkModel.Network.NetworkDt.NetworkProcessName + " @@@@@");
+            Logger.info("@@@@@ Network: " + _networkModel.Network.NetworkDt.NetworkProcessName + " @@@@@");
         }
 
         private EventResult BackScreen(MEvent ev)
@@ -287,7 +287,7 @@ namespace MOT.ViewModel.Networks
 
         public EventResult ConfirmNode(MEvent ev)
         {
-            Log.Logger.info($"Confirm Node Name : {_currentNode.Name}");
+            Logger.info($"Confirm Node Name : {_currentNode.Name}");
             // Every form must pass validation and its save script before anything is submitted.
             // The first failure aborts the whole confirm, and no form is submitted.
             foreach (var uiFormModel in UiFormModels)
@@ -296,7 +296,7 @@ namespace MOT.ViewModel.Networks
                 {
                     if (!uiFormModel.Form.CheckIsValid())
                     {
-                        Log.Logger.info($"Confirm Node : Form not valid! - Confirm aborted.");
+                        Logger.info($"Confirm Node : Form not valid! - Confirm aborted.");
                         return EventResult.Canceled();
                     }
 
@@ -304,7 +304,7 @@ namespace MOT.ViewModel.Networks
                     // valid.
                     if (!uiFormModel.Form.FormCtx.js.ExecuteSaveScript())
                     {
-                        Log.Logger.error($"{this}.UIForm {uiFormModel.Form.Form.FormName}, {uiFormModel.Form.Form.SaveScript} avoid Save!");
+                        Logger.error($"{this}.UIForm {uiFormModel.Form.Form.FormName}, {uiFormModel.Form.Form.SaveScript} avoid Save!");
                         return EventResult.Canceled();
                     }
                 }
@@ -315,7 +315,7 @@ namespace MOT.ViewModel.Networks
                     {
                         if (!formModel.IsValid(true))
                         {
-                            Log.Logger.info($"Confirm Node : Form {formModel.Form.FormLabel} not valid! - Confirm aborted.");
+                            Logger.info($"Confirm Node : Form {formModel.Form.FormLabel} not valid! - Confirm aborted.");
                             return EventResult.Canceled();
                         }
                     }
@@ -341,7 +341,7 @@ namespace MOT.ViewModel.Networks
                     // been submitted at this point, so an abort here keeps the submitted data.
                     if (SelectedLink == null)
                     {
-                        Log.Logger.info($"Confirm Node : Decision not taken - Confirm aborted.");
+                        Logger.info($"Confirm Node : Decision not taken - Confirm aborted.");
                         MApplication.Instance.ShowMessage(
                             MApplication.Translate("Error", "Error"),
                             $"{MApplication.Translate("NodeViewModel.PleaseTakeADecision", "Please, select a decision!")}",
@@ -353,7 +353,7 @@ namespace MOT.ViewModel.Networks
                     // against End.Id rendered as text. First throws when no outgoing link ends at
                     // that id.
                     var decisionNode = _currentNode.OutgoingLinks.First(n => (n.End.Id.ToString() ?? "") == SelectedLink);
-                    Log.Logger.info($"Confirm Node : Decision: {decisionNode.Name} Text: {decisionNode.LocalizedText}");
+                    Logger.info($"Confirm Node : Decision: {decisionNode.Name} Text: {decisionNode.LocalizedText}");
                     // The decision passed to the handler is the end node of the chosen link.
                     Confirmed(_currentNode, decisionNode.End);
                 }
@@ -413,7 +413,7 @@ namespace MOT.ViewModel.Networks
 
         public void OpenUrl(string url)
         {
-            Log.Logger.info($"Opening Url :{url}");
+            Logger.info($"Opening Url :{url}");
             // URLs prefixed with "I:" open in an in-app web view pushed on the navigation stack.
             // All others go to the platform browser.
             if (url.StartsWith("I:"))
@@ -429,7 +429,7 @@ namespace MOT.ViewModel.Networks
 
         public void OpenPlugIn()
         {
-            Log.Logger.info($"Opening plugin :{Node.PlugIn}");
+            Logger.info($"Opening plugin :{Node.PlugIn}");
             try            
             {
                 OpenPlugIn(Node.PlugIn);
@@ -439,12 +439,12 @@ namespace MOT.ViewModel.Networks
                 // A failed plugin start must not leave Confirm disabled, or the node could not be
                 // finished.
                 MiConfirm.IsEnabled = true;
-                Log.Logger.error(e);
+                Logger.error(e);
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                     $"{e.InnerException?.Message ?? e.Message}",
                     MessageType.Error);
-                Log.Logger.error(e);
+                Logger.error(e);
             }
         }
 

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MOT.Synchronization;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.PersonalText
 {
@@ -151,7 +152,7 @@ namespace MOT.ViewModel.PersonalText
                                         MApplication.Translate("Error", "Error msg", new object[] { }),
                                         MessageType.Error);
 
-                Log.Logger.error(e);
+                Logger.error(e);
 
                 return EventResult.Canceled();
             }

@@ -13,6 +13,7 @@ using MOT.Managers;
 using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.ViewModel.PurchaseOrder;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.PurchaseOrder
 {
@@ -161,7 +162,7 @@ namespace MOT.ViewModel.PurchaseOrder
             string validationMessageError = null;
             if (quantity <= 0)
             {
-                Log.Logger.error("Invalid Quantity: {0}", quantity);
+                Logger.error("Invalid Quantity: {0}", quantity);
                 validationMessageError = MApplication.Translate("MLPurchaseOrderViewModel_InvalidQuantity", "The selected quantity is not valid");
             }
             else 
@@ -178,7 +179,7 @@ namespace MOT.ViewModel.PurchaseOrder
                 if (_maxQuantity > 0 && quantity > _maxQuantity)
                 {
                     validationMessageError = MApplication.Translate("MLPurchaseOrderViewModel_TooLargeQuantity", "The selected quantity is greater then the max value allow");
-                    Log.Logger.error("Quantity: {0} is greater then the max allow {1}", quantity, _maxQuantity);
+                    Logger.error("Quantity: {0} is greater then the max allow {1}", quantity, _maxQuantity);
                 }
             }
 
@@ -288,7 +289,7 @@ namespace MOT.ViewModel.PurchaseOrder
 
             if (splitValueErrors.Any())
             {
-                Log.Logger.error($"{this}.OnFinishPre: {string.Join(" / ", splitValueErrors)}");
+                Logger.error($"{this}.OnFinishPre: {string.Join(" / ", splitValueErrors)}");
 
                 string title = MApplication.Translate("Error", "Error");
                 string message1 = MApplication.Translate("PurchaseOrderView_InvalidSpliValue", "Some split values added are not allowed for the materials");

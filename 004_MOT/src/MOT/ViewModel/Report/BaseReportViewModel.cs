@@ -17,6 +17,7 @@ using MOT.ViewModel.ResourceCalendar;
 using MOT.Communication.Datatypes.Lov;
 using MOT.ViewModel.Report.FormReport;
 using MOT.ViewModel.TaskList;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Report
 {
@@ -207,7 +208,7 @@ namespace MOT.ViewModel.Report
                     return;
 
                 if (Context.Report != null)
-                    Log.Logger.info("Report configuration changed : " + Context.Report.Name);
+                    Logger.info("Report configuration changed : " + Context.Report.Name);
 
                 MApplication.Instance.PostponeExecuteInUI(() =>
                 {
@@ -232,7 +233,7 @@ namespace MOT.ViewModel.Report
         protected virtual EventResult OnCancel(MEvent ev)
         {
             if (Context.Report != null)
-                Log.Logger.info("User caneled Report: " + Context.Report.Name);
+                Logger.info("User caneled Report: " + Context.Report.Name);
             MLApplication.MLInstance.ReportManager.Remove(Context);
             Context.Clear();
             NotifyReportDone();
@@ -390,11 +391,11 @@ namespace MOT.ViewModel.Report
             {
                 var language = GetDefaultLanguage();
                 var usedLanguage = MLApplication.MLInstance.ResourceModel.User?.ContactInformation?.Language ?? MLApplication.MLInstance.Preferences?.Language;
-                Log.Logger.info("User info" + usedLanguage + " - Customer Language " + language);
+                Logger.info("User info" + usedLanguage + " - Customer Language " + language);
 
                 if (usedLanguage != language)
                 {
-                    Log.Logger.info("Summary language is " + language + " Loading translation for Materials");
+                    Logger.info("Summary language is " + language + " Loading translation for Materials");
                     if (language != null)
                     {
                         setLanguage(language);
@@ -413,7 +414,7 @@ namespace MOT.ViewModel.Report
             if (Context == null || Context.Report == null)
                 return EventResult.Canceled();
 
-            Log.Logger.info("Report PARTIALLY confirmed");
+            Logger.info("Report PARTIALLY confirmed");
             Context.Report.Partial = true;
 
             Context.Confirm();
@@ -612,8 +613,8 @@ namespace MOT.ViewModel.Report
             }
             catch (Exception e)
             {
-                Log.Logger.error("Problem saving taskReport: " + (Context != null ? Context.Report.Name : "???"));
-                Log.Logger.error(e);
+                Logger.error("Problem saving taskReport: " + (Context != null ? Context.Report.Name : "???"));
+                Logger.error(e);
             }
             finally
             {
@@ -626,20 +627,20 @@ namespace MOT.ViewModel.Report
             if (initialized)
             {
                 if (Report != null)
-                    Log.Logger.info("SuspendAppEvent: Save report {0}", Report.Name);
+                    Logger.info("SuspendAppEvent: Save report {0}", Report.Name);
                 SaveAndStoreReport();
             }
             else
             {
                 if (Report != null)
-                    Log.Logger.info("SuspendAppEvent: Report {0} was not initialized.", Report.Name);
+                    Logger.info("SuspendAppEvent: Report {0} was not initialized.", Report.Name);
             }
                 
         }
 
         public virtual void Initialize()
         {
-            Log.Logger.info($"{this} Initialize report: {Context.Report.Name}");
+            Logger.info($"{this} Initialize report: {Context.Report.Name}");
 
             if (Context.Report.Entries == null)
                 Context.Report.Entries = new List<MReportEntry>();
@@ -717,7 +718,7 @@ namespace MOT.ViewModel.Report
 
             if (Context.Report.Status == ReportStatusConfirmed)
             {
-                Log.Logger.info("Report " + Context.Report.Name + " already Filled. Store Skipped");
+                Logger.info("Report " + Context.Report.Name + " already Filled. Store Skipped");
                 return;
             }
 
@@ -748,7 +749,7 @@ namespace MOT.ViewModel.Report
 
             reportFlow?.Store();
 
-            Log.Logger.info("Report " + Context.ReportTemplate.ReportName + " confirmed and view closed.");
+            Logger.info("Report " + Context.ReportTemplate.ReportName + " confirmed and view closed.");
             MLApplication.MLInstance.ReportManager.ReportFullFilled(Context);
 
             NotifyReportDone();
@@ -908,7 +909,7 @@ namespace MOT.ViewModel.Report
             }
             else
             {
-                Log.Logger.error("attachment {0} not found", attId);
+                Logger.error("attachment {0} not found", attId);
             }
         }
 

@@ -149,7 +149,7 @@ namespace MOT.ViewModel.Report
             var calEntry = Entity as MResourceCalendar;
             if (calEntry == null || calEntry.Reports == null)
             {
-                Log.Logger.warn("No reports found");
+                Logger.warn("No reports found");
                 return EventResult.Canceled();
             }
 
@@ -173,7 +173,7 @@ namespace MOT.ViewModel.Report
                     }
                 }
             }
-            Log.Logger.warn("Filled report with idx {0} not found", idx);
+            Logger.warn("Filled report with idx {0} not found", idx);
 
             return EventResult.Canceled();
         }
@@ -262,7 +262,7 @@ namespace MOT.ViewModel.Report
             var calEntry = Entity as MResourceCalendar;
             if (calEntry == null || calEntry.Reports == null)
             {
-                Log.Logger.warn("No reports found");
+                Logger.warn("No reports found");
                 return;
             }
 
@@ -278,7 +278,7 @@ namespace MOT.ViewModel.Report
             MReport filledReport = fullFilledReports.FirstOrDefault(x => x.Id == fr.Id);
             if (filledReport == null)
             {
-                Log.Logger.error($"Report with index {idx} not found");
+                Logger.error($"Report with index {idx} not found");
                 return;
             }
             // download the report
@@ -327,7 +327,7 @@ namespace MOT.ViewModel.Report
             // manager returning null; an empty set still sends.
             if (reports == null)
             {
-                Log.Logger.error($"{this}.CalendarItemDetailsViewModel.OnFillReportBackround: no report to send!");
+                Logger.error($"{this}.CalendarItemDetailsViewModel.OnFillReportBackround: no report to send!");
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("No report to send!", "No report to send!"), MessageType.Error);
                 return EventResult.Canceled();
             }

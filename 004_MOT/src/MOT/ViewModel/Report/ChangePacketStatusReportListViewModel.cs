@@ -13,6 +13,7 @@ using MOT.Managers;
 using MOT.ViewModel.Task;
 using System.ComponentModel;
 using EvviRel.AppBase.Utils;
+using static MOT.Communication.Datatypes.Report.MReport;
 
 namespace MOT.ViewModel.Report
 {

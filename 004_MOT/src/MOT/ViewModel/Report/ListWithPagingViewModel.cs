@@ -33,7 +33,7 @@ namespace MOT.ViewModel.Report {
         SetProperty(ref _searchFilter, value);
         // Setting the page raises the paging notifications before RefreshList is called.
         CurrentPage = 0;
-        Log.Logger.info($"ListWithPagingViewModel: Filter Changed: {_searchFilter} Page: {CurrentPage}");
+        Logger.info($"ListWithPagingViewModel: Filter Changed: {_searchFilter} Page: {CurrentPage}");
         RefreshList(SearchFilter, orderingExp);
       }
     }
@@ -125,7 +125,7 @@ namespace MOT.ViewModel.Report {
 
       CurrentPage++;
       OnPropertyChanged(nameof(CurrentPage));
-      Log.Logger.info($"ListWithPagingViewModel: NextPage: {CurrentPage}");
+      Logger.info($"ListWithPagingViewModel: NextPage: {CurrentPage}");
       RefreshList(SearchFilter, orderingExp, CurrentPage);
 
     }
@@ -136,7 +136,7 @@ namespace MOT.ViewModel.Report {
       }
 
       CurrentPage--;
-      Log.Logger.info($"ListWithPagingViewModel: PrevPage: {CurrentPage}");
+      Logger.info($"ListWithPagingViewModel: PrevPage: {CurrentPage}");
       RefreshList(SearchFilter, orderingExp, CurrentPage);
 
     }

@@ -1,3 +1,4 @@
+using EvviRel.AppBase.Log;
 namespace MOT.ViewModel.Report
 {
     using System;
@@ -97,7 +98,7 @@ namespace MOT.ViewModel.Report
                         {
                             if (reportRow.Context.Report != null)
                             {
-                                Log.Logger.info("Report configuration changed : " + reportRow.Context.Report.Name);
+                                Logger.info("Report configuration changed : " + reportRow.Context.Report.Name);
                             }
 
                             // Posted to the UI thread and guarded by the stack marker, so nothing
@@ -148,7 +149,7 @@ namespace MOT.ViewModel.Report
 
         void OnTasksNotification(object sender, TaskStorageEvent e)
         {           
-            Log.Logger.info("Updating report task list.");
+            Logger.info("Updating report task list.");
 
             // e.TaskId is a collection of ids. The event is ignored unless it contains this
             // entity.
@@ -158,7 +159,7 @@ namespace MOT.ViewModel.Report
 
                 if (task == null)
                 {
-                    Log.Logger.info("Task is null: Ignore!");
+                    Logger.info("Task is null: Ignore!");
                     return;
                 }
 
@@ -246,7 +247,7 @@ namespace MOT.ViewModel.Report
             }
             else
             {
-                Log.Logger.warn("Unknown entity type for reports.");
+                Logger.warn("Unknown entity type for reports.");
                 return;
             }
 

@@ -64,7 +64,7 @@ namespace MOT.ViewModel.Report {
       }
       _selectedMaterialQualification = new MaterialQualification(selectedMaterialQualification);
       if(VanstockManager.Instance.Vanstock == null) {
-        Log.Logger.info("No vanstock, remove qualification with van");
+        Logger.info("No vanstock, remove qualification with van");
         // With no vanstock, qualifications whose code starts with "V" are dropped so the user
         // cannot pick a van location that does not exist.
         MaterialQualificationsList.RemoveAll(x => x.Code.StartsWith("V"));

@@ -5,6 +5,7 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Report;
 using MOT.Sql.warehousing;
 using Newtonsoft.Json;
+using MOT.ViewModel.TaskList;
 
 namespace MOT.ViewModel.Report {
   /// <summary>

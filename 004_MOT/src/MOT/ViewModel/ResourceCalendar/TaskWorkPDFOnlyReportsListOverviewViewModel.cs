@@ -66,7 +66,7 @@ namespace MOT.ViewModel.ResourceCalendar
             QrFulfilledPDFReport report = Reports.FirstOrDefault(x => x.ReportId == reportId);
             if (report == null)
             {
-                Log.Logger.error($"Report {reportId} not found");
+                Logger.error($"Report {reportId} not found");
                 return;
             }
             MLApplication.MLInstance.Platform.ExecuteEvent(new EvviRel.AppBase.MEventHandler(null, (ev, param) =>

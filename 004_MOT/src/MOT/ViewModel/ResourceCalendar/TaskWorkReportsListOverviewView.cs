@@ -10,6 +10,7 @@ using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using MOT.Communication.Datatypes.Report;
+using static EvviRel.AppBase.UIXView.Elements.Styles.ElementLength;
 
 namespace MOT.ViewModel.ResourceCalendar
 {

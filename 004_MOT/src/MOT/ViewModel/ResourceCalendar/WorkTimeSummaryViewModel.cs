@@ -8,6 +8,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Log = EvviRel.AppBase.Log;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.ResourceCalendar
 {
@@ -90,7 +91,7 @@ namespace MOT.ViewModel.ResourceCalendar
                     to = to.ToEndOfMonth();
                     break;
                 default:
-                    Log.Logger.error("Unknown type");
+                    Logger.error("Unknown type");
                     break;
             }
 

@@ -1,3 +1,4 @@
+using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 namespace MOT.ViewModel.ResourceStatus
 {
     using AppBase.UIXView.KOBinding.JS;

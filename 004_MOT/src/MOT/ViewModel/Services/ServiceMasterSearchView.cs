@@ -9,6 +9,7 @@ using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.Elements.Styles;
 using MOT.Storage.OM;
 using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
+using AppBase.UIXView.Elements.Base;
 
 namespace MOT.ViewModel.Services
 {

@@ -9,6 +9,7 @@ using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.ViewModel.Delivery;
 using AppBase.UIXView.KOBinding.JS;
+using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 
 
 namespace MOT.ViewModel.Task

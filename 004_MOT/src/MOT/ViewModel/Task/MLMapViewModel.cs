@@ -107,12 +107,12 @@ namespace MOT.ViewModel.Task
                     this.Markers.AddRange(GetMarkerForTask(t));                
             }
 
-            Log.Logger.info("MLMapViewModel: Marker's coords: ------------");
+            Logger.info("MLMapViewModel: Marker's coords: ------------");
             foreach (var item in Markers)
             {
-                Log.Logger.info("Task: {0} \t Lat: {1} \t Lon: {2} \t Text: '{3}'", item.TaskId, item.Latitude, item.Longitude, item.Text);
+                Logger.info("Task: {0} \t Lat: {1} \t Lon: {2} \t Text: '{3}'", item.TaskId, item.Latitude, item.Longitude, item.Text);
             }
-            Log.Logger.info("-------------------------------------------");
+            Logger.info("-------------------------------------------");
 
             CalculateCenterPosition();
         }
@@ -256,7 +256,7 @@ namespace MOT.ViewModel.Task
             if (gmap_url.IsNullOrEmpty())
             {
                 MApplication.Instance.ShowMessage("Warning", "Not possible to open gmaps", MessageType.Alarm);
-                Log.Logger.error("Parameter GMAP_URL not set");
+                Logger.error("Parameter GMAP_URL not set");
                 return;
             }
             // Coordinates use the invariant culture so the decimal separator is always a dot;

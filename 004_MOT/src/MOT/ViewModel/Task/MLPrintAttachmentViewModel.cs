@@ -332,7 +332,7 @@ namespace MOT.ViewModel.Task
             }
             else
             {
-                Log.Logger.error("Cannot open printable attachment list value => {0} , cannot be null", value);
+                Logger.error("Cannot open printable attachment list value => {0} , cannot be null", value);
             }
         }
 

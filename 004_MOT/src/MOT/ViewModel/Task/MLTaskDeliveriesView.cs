@@ -5,6 +5,7 @@ using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using EvviRel.AppBase.UIXView.KOBinding;
+using AppBase.UIXView.Elements.Base;
 
 namespace MOT.ViewModel.Task
 {

@@ -29,6 +29,7 @@ using MOT.ViewModel.Networks.TransactionNetwork;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task.Common;
 using MOT.ViewModel.Task.Package;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Task
 {
@@ -201,7 +202,7 @@ namespace MOT.ViewModel.Task
         {
             if (LocationsAndPacketDetailsVM == null)
             {
-                Log.Logger.error($"MLTaskDetailsViewModel.OnOpenPackageTask: LocationsAndPacketDetailsVM is null! taskId: {taskId}");
+                Logger.error($"MLTaskDetailsViewModel.OnOpenPackageTask: LocationsAndPacketDetailsVM is null! taskId: {taskId}");
                 return;
             }
             // stackmark: if packaged inside a task, where it was opened from the details screen, it is: STACKMARK_PACKAGE_DETAILS
@@ -311,7 +312,7 @@ namespace MOT.ViewModel.Task
         protected virtual EventResult OnNetworkResetBackground(MEvent ev, EventResult param)
         {
 
-            Log.Logger.info("!!!!!!!!!!!!!!!!  NETWORK RESET BY USER  !!!!!!!!!!!!!!!");
+            Logger.info("!!!!!!!!!!!!!!!!  NETWORK RESET BY USER  !!!!!!!!!!!!!!!");
 
 
             // GetCurrentNetwork returns a pair whose second item is the network; with no current
@@ -389,11 +390,11 @@ namespace MOT.ViewModel.Task
 
             //locally update positions of this task:
 
-            Log.Logger.info("Set task position status. PosId=" + positionId + ", Status=" + status);
+            Logger.info("Set task position status. PosId=" + positionId + ", Status=" + status);
 
             if (MTask.Positions == null)
             {
-                Log.Logger.info("Visible positions is null!!");
+                Logger.info("Visible positions is null!!");
                 return;
             }
 
@@ -401,7 +402,7 @@ namespace MOT.ViewModel.Task
 
             if (pos == null)
             {
-                Log.Logger.info("Position not found!!");
+                Logger.info("Position not found!!");
                 return;
             }
             // Status 10 (Untouched) resets the position's form before the state is stored; other
@@ -427,11 +428,11 @@ namespace MOT.ViewModel.Task
         public virtual void OpenTaskPositionForm(int positionId)
         {
 
-            Log.Logger.info($"Open position form. PosId={positionId}");
+            Logger.info($"Open position form. PosId={positionId}");
 
             if (MTask.Positions == null)
             {
-                Log.Logger.info("Visible positions is null!!");
+                Logger.info("Visible positions is null!!");
                 return;
             }
 
@@ -439,7 +440,7 @@ namespace MOT.ViewModel.Task
 
             if (pos == null)
             {
-                Log.Logger.info("Position not found!!");
+                Logger.info("Position not found!!");
                 return;
             }
             // A position with no form, or a form id not found on the task, opens nothing.
@@ -491,7 +492,7 @@ namespace MOT.ViewModel.Task
             // Ids that are null or not integers become null in the form key.
             var formId = new MFormIns(MTask.Id, Convert(iFormId), Convert(configId), Convert(ownerId), formType);
 
-            Log.Logger.info($"OpenForm formId={formId}");
+            Logger.info($"OpenForm formId={formId}");
             MForm form = MTask.Forms.Find(formId);
 
             var vm = new UIFormModel(MTask);

@@ -19,6 +19,7 @@ using EvviRel.AppBase.WebView;
 using System.Threading.Tasks;
 using MOT.Communication.Datatypes.Resource;
 using MOT.Model;
+using MOT.Communication.Datatypes;
 
 namespace MOT.ViewModel.Task
 {

@@ -4,6 +4,7 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.X;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Task
 {
@@ -74,7 +75,7 @@ namespace MOT.ViewModel.Task
                     MLApplication.MLInstance.MOTModel.SynchronizationManager?.ForceNow();
                 }, true
                 );
-                Log.Logger.error("Task has not started trip to home!");
+                Logger.error("Task has not started trip to home!");
                 throw new MOT.Model.IllegalStateException(MApplication.Translate("MLTaskEditTripToHome.TripToHomeNotStarted", "Task has not started trip to home!"));
             }
 
@@ -87,7 +88,7 @@ namespace MOT.ViewModel.Task
             // diagnose for #2220
             var diff = DateTime.Now - t.TimeInfo.HomeTripStarted.Value;
             ComputedDuration = (int)diff.TotalMinutes;
-            Log.Logger.info($"Old calculated duration: {diff}");
+            Logger.info($"Old calculated duration: {diff}");
             return null;
         }
 

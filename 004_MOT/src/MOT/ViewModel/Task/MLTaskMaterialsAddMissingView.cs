@@ -11,6 +11,8 @@ using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using EvviRel.AppBase.X;
+using AppBase.UIXView.Elements.Base;
+using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 
 namespace MOT.ViewModel.Task
 {

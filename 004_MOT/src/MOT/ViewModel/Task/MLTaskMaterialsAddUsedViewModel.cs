@@ -14,6 +14,7 @@ using EvviRel.AppBase.Utils;
 using System.Threading.Tasks;
 using Task = System.Threading.Tasks.Task;
 using EvviRel.AppBase;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Task
 {
@@ -518,7 +519,7 @@ namespace MOT.ViewModel.Task
             }
             catch (TaskCanceledException e)
             {
-                Log.Logger.error(e);
+                Logger.error(e);
                 MApplication.Instance.Platform.HideActivityScreen();
             }          
         }

@@ -17,6 +17,7 @@ using MOT.Helpers;
 using MOT.ViewModel.Forms.Components.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using EvviRel.AppBase.UIXView.Elements.Base;
 
 namespace MOT.ViewModel.Forms.Components
 {

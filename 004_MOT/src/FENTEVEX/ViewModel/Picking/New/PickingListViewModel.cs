@@ -16,6 +16,7 @@ using MOT.Communication;
 using MOT.Communication.Datatypes.Warehousing;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.Communication.Datatypes.Warehousing.Materials;
+using MOT.ViewModel.Vanstock.New;
 
 namespace MOT.ViewModel.Picking.New;
 

@@ -15,6 +15,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using EvviRel.AppBase.UIXView.Elements.Base;
 
 namespace MOT.ViewModel.Forms.Components
 {

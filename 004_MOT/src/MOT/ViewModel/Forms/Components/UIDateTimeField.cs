@@ -5,6 +5,7 @@ using MOT.Communication.Datatypes.Form;
 using MOT.Sql;
 using System;
 using System.Collections.Generic;
+using MOT.Managers.Form;
 
 namespace MOT.ViewModel.Forms.Components
 {

@@ -7,6 +7,8 @@ using MOT.ViewModel.Forms.Components.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EvviRel.AppBase.Proxy;
+using EvviRel.AppBase.UIXView.Elements.Base;
 
 namespace MOT.ViewModel.Forms.Components
 {

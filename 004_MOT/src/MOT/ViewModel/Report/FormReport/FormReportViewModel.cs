@@ -17,6 +17,7 @@ using Newtonsoft.Json.Linq;
 using MOT.ViewModel.Forms;
 using MOT.ViewModel.Forms.Components;
 using System;
+using static MOT.Communication.Datatypes.Report.MReport;
 
 namespace MOT.ViewModel.Report.FormReport
 {

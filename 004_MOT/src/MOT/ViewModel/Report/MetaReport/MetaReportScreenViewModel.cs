@@ -11,6 +11,7 @@ using MOT.Communication.Datatypes;
 using EvviRel.AppBase.WebView;
 using MMetaReportScreen = MOT.Communication.Datatypes.Metareport.Configuration.MMetaReportScreen;
 using Newtonsoft.Json;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Report.MetaReport
 {
@@ -118,7 +119,7 @@ namespace MOT.ViewModel.Report.MetaReport
 
         internal void SaveReport(MReport report)
         {
-            Log.Logger.info("Save Metareport entries for screen: "+this.MMetaReportScreen.Name+" "+this.MMetaReportScreen.Caption);
+            Logger.info("Save Metareport entries for screen: "+this.MMetaReportScreen.Name+" "+this.MMetaReportScreen.Caption);
             foreach (MetaReportFieldBase field in Fields)
             {
                 field.SaveReportEntries(report);

@@ -16,6 +16,7 @@ using System.ComponentModel;
 using Newtonsoft.Json;
 using MOT.ViewModel.Networks;
 using DbPath = EvviRel.AppBase.Network.DatabaseNetworkConnector.DbPath;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Report.MetaReport
 {
@@ -186,15 +187,15 @@ namespace MOT.ViewModel.Report.MetaReport
         /// </summary>
         private void InitializeMetareportData()
         {
-            Log.Logger.info("MR: Create Metareport: [ " + (MetareportConfiguration == null ? "Null definition.Wrong role configuration?" : MetareportConfiguration.MetareportName) + "] " + TaskReport.Name);
+            Logger.info("MR: Create Metareport: [ " + (MetareportConfiguration == null ? "Null definition.Wrong role configuration?" : MetareportConfiguration.MetareportName) + "] " + TaskReport.Name);
 
             if (MetareportConfiguration == null || MetareportConfiguration.ScreenList == null)
                 return;
 
-            Log.Logger.info("MR: " + MetareportConfiguration.MetareportDescription + " : " + (MetareportConfiguration.ScreenList == null ? "Null screen list.Wrong role configuration?" : MetareportConfiguration.ScreenList.Count + " Screens"));
+            Logger.info("MR: " + MetareportConfiguration.MetareportDescription + " : " + (MetareportConfiguration.ScreenList == null ? "Null screen list.Wrong role configuration?" : MetareportConfiguration.ScreenList.Count + " Screens"));
             foreach (var metaReportScreen in MetareportConfiguration.ScreenList)
             {
-                Log.Logger.info("\tMR: Create Screen: [" + (metaReportScreen == null ? "Null definition for screen " : metaReportScreen.Name + "( Hidden : " + metaReportScreen.Hidden + ")] "));
+                Logger.info("\tMR: Create Screen: [" + (metaReportScreen == null ? "Null definition for screen " : metaReportScreen.Name + "( Hidden : " + metaReportScreen.Hidden + ")] "));
                 var screenViewModel = new MetaReportScreenViewModel(this) { MMetaReportScreen = metaReportScreen };
                 if (metaReportScreen != null)
                 {
@@ -232,7 +233,7 @@ namespace MOT.ViewModel.Report.MetaReport
                             // Gets the dialog parameters if any
                             DialogExpInfo info = MetaReportDialogExpParser.GetDialogInfo(metaReportField.DialogExpression, fieldModel);
                             string uniqueName = info.DialogUniqueName;
-                            Log.Logger.info("\t\t\t\t\t\t Dialog Unique Name: " + uniqueName);
+                            Logger.info("\t\t\t\t\t\t Dialog Unique Name: " + uniqueName);
                             // A dialog is created once per unique name. Later fields sharing the
                             // name reuse the first field's dialog through the dictionary.
                             if (!string.IsNullOrEmpty(uniqueName) && !DialogDictionary.ContainsKey(uniqueName))
@@ -249,12 +250,12 @@ namespace MOT.ViewModel.Report.MetaReport
                                 {
                                     if (metaReportDialog.InlineView)
                                     {
-                                        Log.Logger.info("\t\t\t\t\t\t Dialog Found: " + metaReportDialog.Name + " Inline");
+                                        Logger.info("\t\t\t\t\t\t Dialog Found: " + metaReportDialog.Name + " Inline");
                                         fieldModel.RenderModel = metaReportDialog.SummaryVm;
                                     }
                                     else 
                                     {
-                                        Log.Logger.info("\t\t\t\t\t\t Dialog Found: " + metaReportDialog.Name);
+                                        Logger.info("\t\t\t\t\t\t Dialog Found: " + metaReportDialog.Name);
                                     }
                                     DialogDictionary.Add(uniqueName, metaReportDialog);
                                 }
@@ -274,21 +275,21 @@ namespace MOT.ViewModel.Report.MetaReport
         /// </summary>
         public static MetaReportFieldBase BuildMetaReportFieldBase(MMetaReportField fld, MTask Task, string reportName)
         {
-            Log.Logger.info("\t\tMR: Field: [" + fld.Name + "] " + fld.Type + " : " + fld.DefaultValue + " " + (fld.DefaultSqlValue != fld.DefaultValue ? fld.DefaultSqlValue : "") + " " + (fld.ReferenceValue != fld.DefaultSqlValue || fld.ReferenceValue != fld.DefaultValue ? fld.ReferenceValue : "") + "< " + fld.MandatoryExpression + " >");
+            Logger.info("\t\tMR: Field: [" + fld.Name + "] " + fld.Type + " : " + fld.DefaultValue + " " + (fld.DefaultSqlValue != fld.DefaultValue ? fld.DefaultSqlValue : "") + " " + (fld.ReferenceValue != fld.DefaultSqlValue || fld.ReferenceValue != fld.DefaultValue ? fld.ReferenceValue : "") + "< " + fld.MandatoryExpression + " >");
 
             if (!fld.RegularExpression.IsNullOrEmpty())
             {
-                Log.Logger.info("\t\t\t\t\t\t Regular Expression: " + fld.RegularExpression);
+                Logger.info("\t\t\t\t\t\t Regular Expression: " + fld.RegularExpression);
             }
 
             if (!fld.DialogExpression.IsNullOrEmpty())
             {
-                Log.Logger.info("\t\t\t\t\t\t Dialog Expression: " + fld.DialogExpression);
+                Logger.info("\t\t\t\t\t\t Dialog Expression: " + fld.DialogExpression);
             }
 
             if (!fld.Range.IsNullOrEmpty())
             {
-                Log.Logger.info("\t\t\t\t\t\t Range: " + fld.Range);
+                Logger.info("\t\t\t\t\t\t Range: " + fld.Range);
             }
 
             MetaReportFieldBase fieldModel;
@@ -410,7 +411,7 @@ namespace MOT.ViewModel.Report.MetaReport
                 {
                     MetaReportFieldBase f = null;
                     if (metaReportFieldDictionary.TryGetValue(field.MMetaReportField.Name, out f)) {
-                        Log.Logger.error("Field " + field.MMetaReportField.Name + " " + field.MMetaReportField.ScreenName + " already present in screen " + f.Screen.MMetaReportScreen.Name);
+                        Logger.error("Field " + field.MMetaReportField.Name + " " + field.MMetaReportField.ScreenName + " already present in screen " + f.Screen.MMetaReportScreen.Name);
                         continue;
                     }
                     var link = field as LinkMetaReportField;
@@ -646,7 +647,7 @@ namespace MOT.ViewModel.Report.MetaReport
             MetaReportScreenViewModel screen = null;
             if (!HiddenScreensDictionary.TryGetValue(link.MMetaReportField.DefaultValue, out screen))
             {
-                Log.Logger.error("Metareport screen " + link.MMetaReportField.DefaultValue + " not found in metareport screens definition");
+                Logger.error("Metareport screen " + link.MMetaReportField.DefaultValue + " not found in metareport screens definition");
                 return true;
             }
             // On the outer call first is null, so this can only match on a nested call that loops
@@ -914,7 +915,7 @@ namespace MOT.ViewModel.Report.MetaReport
         {
             BaseMetaReportDialog dialog = null;
             if (DialogDictionary.TryGetValue(name, out dialog)) {
-                Log.Logger.info("Metareport: Opening dialog " + name);
+                Logger.info("Metareport: Opening dialog " + name);
                 // Removing the handler before adding it keeps it from being attached twice when
                 // the same dialog is opened again.
                 dialog.OnReportDone -= onDialogDoneHandler;

@@ -12,6 +12,7 @@ using EvviRel.AppBase.WebView;
 using System.ComponentModel;
 using Newtonsoft.Json.Linq;
 using System.Collections;
+using EvviRel.AppBase.Proxy;
 
 namespace MOT.ViewModel.Task.Package
 {

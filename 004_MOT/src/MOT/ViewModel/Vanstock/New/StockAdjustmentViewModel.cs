@@ -12,6 +12,7 @@ using System.Linq;
 using System.Collections.Generic;
 using MOT.Synchronization;
 using MOT.Managers;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Vanstock.New
 {
@@ -271,7 +272,7 @@ namespace MOT.ViewModel.Vanstock.New
 
         private MStockAdjustmentRequest SendStockAdjustmentRequest()
         {
-            Log.Logger.info("send stock adjustment: difference: {0}, reason: {1}", Difference, SelectedReasonText);
+            Logger.info("send stock adjustment: difference: {0}, reason: {1}", Difference, SelectedReasonText);
             MStockAdjustmentRequest request = new MStockAdjustmentRequest
             {
                 StorageLocationId = _stockToAdjust.StorageLocationId,

@@ -5,6 +5,7 @@ using MOT.Communication.Datatypes.Task;
 using MOT.Sql.task.sync.incident;
 using MOT.ViewModel.Forms;
 using Newtonsoft.Json;
+using EvviRel.AppBase.UIXView.Elements.Base;
 
 namespace MOT.ViewModel.Forms.Components.Pickers {
 	/// <summary>

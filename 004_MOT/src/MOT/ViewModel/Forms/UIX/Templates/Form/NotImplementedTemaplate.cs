@@ -5,6 +5,8 @@ using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
+using AppBase.UIXView.Elements.Base;
+using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 
 namespace MOT.ViewModel.Forms.UIX.Templates.Form;
 
