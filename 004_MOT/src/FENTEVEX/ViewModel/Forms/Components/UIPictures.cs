@@ -181,7 +181,7 @@ namespace MOT.ViewModel.Forms.Components
                 _reset();
                 return;
             }
-            base.SetValue(value);
+            base.SetValue((object)value);
         }
 
         /// <summary>
