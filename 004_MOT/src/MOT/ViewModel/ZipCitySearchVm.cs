@@ -5,9 +5,9 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using MOT.Managers;
-using MOT.Managers.ZipCityStorage;
 using System;
 using System.Linq;
+using static MOT.ZipCityStorage;
 
 namespace MOT.ViewModel
 {

@@ -4,10 +4,9 @@ using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.X;
 using MOT.Communication;
-using FENTEVEX.Communication.RestDataObjects;
 
 
-namespace FENTEVEX.ViewModel.Configuration
+namespace MOT.ViewModel.Configuration
 {
     /// <summary>
     /// Lets the user pick which profile is the default when several are available, and persists the

@@ -5,17 +5,16 @@ using System.Linq.Expressions;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Log;
-using MLApp = FENTEVEX.MLApplication;
 using MOT.Communication;
-using FENTEVEX.ViewModel.InventoryCounting;
+using MOT.ViewModel.InventoryCounting;
 
-using Com = FENTEVEX.Communication;
+using Com = MOT.Communication;
 using Csv = EvviRel.AppBase.Utils.CSV;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.Communication.Datatypes.Warehousing;
 using MOT.Storage.OM;
 
-namespace FENTEVEX.ViewModel.Delivery
+namespace MOT.ViewModel.Delivery
 {
     public class DeliveryCountingEvent : EventArgs
     {

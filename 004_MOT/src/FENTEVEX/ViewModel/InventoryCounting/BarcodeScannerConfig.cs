@@ -2,14 +2,14 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Notifications;
-using EvviRel.AppBase.Utils.Extentions;
+using static EvviRel.AppBase.Utils.Extentions;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Lov;
 using System;
 using System.Collections.Generic;
 using System.Text;
 
-namespace FENTEVEX.ViewModel.InventoryCounting
+namespace MOT.ViewModel.InventoryCounting
 {
   /// <summary>
   /// Settings screen for scanner prefix and suffix; each change is written to preferences at once.
@@ -90,7 +90,7 @@ namespace FENTEVEX.ViewModel.InventoryCounting
    {
       MApplication.Instance.Platform.ContinuousBarcodeScan(new Action<string, IBarCodeFeedback>((Action<string, IBarCodeFeedback>) ((scan, feedback) => MApplication.Instance.PostponeExecuteInUI((Action) (() =>
       {
-        Log.Logger.info("SCANNER:" + (scan.IndexOf(this.ScanSuffix) < 0 ? scan + this.ScanSuffix : scan));
+        Logger.info("SCANNER:" + (scan.IndexOf(this.ScanSuffix) < 0 ? scan + this.ScanSuffix : scan));
         feedback.PlayFound();
         feedback.ShowMessage("Read: " + scan);
       }), (string) null))), 2000, this.ScanPrefix, this.ScanSuffix);

@@ -4,14 +4,12 @@ using System.Linq;
 
 using MOT.Communication.Datatypes.Lov;
 using MOT.Communication.Datatypes.Report;
-using FENTEVEX.ViewModel.InventoryCounting.Reports;
 
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
-using FENTEVEX.Communication.Datatypes.ProductOrder;
 
-namespace FENTEVEX.ViewModel.Report
+namespace MOT.ViewModel.Report
 {
     /// <summary>
     /// Report view model with one reason code from a value list plus a free-text notice.

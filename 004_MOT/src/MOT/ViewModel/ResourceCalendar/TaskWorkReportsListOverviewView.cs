@@ -9,8 +9,8 @@ using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using EvviRel.UIX;
 using MOT.Communication.Datatypes.Report;
+using static EvviRel.AppBase.UIXView.Elements.Styles.ElementLength;
 
 namespace MOT.ViewModel.ResourceCalendar
 {

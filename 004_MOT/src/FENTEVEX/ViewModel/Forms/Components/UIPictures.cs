@@ -15,11 +15,12 @@ using MOT.Communication.Datatypes.Form.Value;
 using MOT.Communication.Datatypes.Genericattachment;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Helpers;
-using FENTEVEX.ViewModel.Forms.Components.Utils;
+using MOT.ViewModel.Forms.Components.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using EvviRel.AppBase.UIXView.Elements.Base;
 
-namespace FENTEVEX.ViewModel.Forms.Components
+namespace MOT.ViewModel.Forms.Components
 {
     public class UIPictures : UIFieldBase
     {
@@ -181,7 +182,7 @@ namespace FENTEVEX.ViewModel.Forms.Components
                 _reset();
                 return;
             }
-            base.SetValue(value);
+            base.SetValue((object)value);
         }
 
         /// <summary>

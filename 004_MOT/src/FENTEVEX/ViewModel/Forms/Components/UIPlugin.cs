@@ -7,10 +7,10 @@ using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Log;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Lov;
-using FENTEVEX.ViewModel.Networks;
+using MOT.ViewModel.Networks;
 using Newtonsoft.Json.Linq;
 
-namespace FENTEVEX.ViewModel.Forms.Components
+namespace MOT.ViewModel.Forms.Components
 {
     internal class UIPlugin : UIFieldBase
     {

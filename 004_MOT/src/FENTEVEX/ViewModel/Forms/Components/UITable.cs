@@ -1,5 +1,4 @@
 using EvviRel.AppBase;
-using EvviRel.AppBase.Interfaces;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utilities;
@@ -7,16 +6,16 @@ using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Form;
 using MOT.Managers.Form;
-using FENTEVEX.Model;
-using FENTEVEX.ViewModel.Forms;
-using FENTEVEX.ViewModel.Forms.Script;
-using FENTEVEX.ViewModel.Report.FormReport;
+using MOT.Model;
+using MOT.ViewModel.Forms;
+using MOT.ViewModel.Forms.Script;
+using MOT.ViewModel.Report.FormReport;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 
-namespace FENTEVEX.ViewModel.Forms.Components
+namespace MOT.ViewModel.Forms.Components
 {
     public class UITable : UIFieldBase
     {

@@ -1,21 +1,17 @@
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Services.Asmx.Generated.MonoService;
 using MOT.Helpers;
 using MOT.Managers;
-using FENTEVEX.Model;
-using FENTEVEX.Sql.Managers;
-using FENTEVEX.Sql.warehousing;
 using MOT.Storage;
 using MOT.Storage.OM;
-using MOT.Storage.Platform;
-using FENTEVEX.ViewModel.Vanstock.Old;
+using MOT.Model;
+using MOT.Sql.warehousing;
+using MOT.ViewModel.Vanstock.Old;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.Gui.ObjectGui;
-using EvviRel.AppBase.MEventHandler;
+using static EvviRel.AppBase.MEventHandler;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using System;
@@ -23,7 +19,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace FENTEVEX.ViewModel.Vanstock.New
+namespace MOT.ViewModel.Vanstock.New
 {
   public class MLVanstockMovementViewModelNew : XViewModel
   {

@@ -1,20 +1,18 @@
 using EvviRel.AppBase.UIXView;
-using EvviRel.AppBase.UIXView.Attributes.Form;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.KOBinding;
-using EvviRel.AppBase.UIXView.KOBinding.JS;
+using AppBase.UIXView.KOBinding.JS;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
-using EvviRel.AppBase.UIXView.Panels.specific;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using MOT.Communication.Datatypes.Lov;
-using FENTEVEX.Sql.warehousing;
 using MOT.Storage.OM;
-using FENTEVEX.ViewModel.Report;
+using MOT.Sql.warehousing;
+using MOT.ViewModel.Report;
 
-namespace FENTEVEX.ViewModel.Vanstock.New;
+namespace MOT.ViewModel.Vanstock.New;
 
 /// <summary>
 /// The Main View Logic Class (actual View) only contains the definition of the visual UI elements

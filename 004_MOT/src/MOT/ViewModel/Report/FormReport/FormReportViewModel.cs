@@ -11,13 +11,13 @@ using MOT.ContextMap;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Report;
 using MOT.Extensions;
-using MOT.Gui.Control;
 using MOT.Managers.Form;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using MOT.ViewModel.Forms;
 using MOT.ViewModel.Forms.Components;
 using System;
+using static MOT.Communication.Datatypes.Report.MReport;
 
 namespace MOT.ViewModel.Report.FormReport
 {

@@ -6,17 +6,12 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Model;
-using MOT.Communication.Datatypes.Metareport.Dialog;
-using EvviRel.Utils.Persistence.Sqlite;
-using EvviRel.AppBase.Config;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes;
 using EvviRel.AppBase.WebView;
-using EvviRel.AppBase.Text;
-using MetaReportDialog;
 using MMetaReportScreen = MOT.Communication.Datatypes.Metareport.Configuration.MMetaReportScreen;
-using MOT.Communication.Datatypes.Metareport.Dialog.MView;
 using Newtonsoft.Json;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Report.MetaReport
 {
@@ -124,7 +119,7 @@ namespace MOT.ViewModel.Report.MetaReport
 
         internal void SaveReport(MReport report)
         {
-            Log.Logger.info("Save Metareport entries for screen: "+this.MMetaReportScreen.Name+" "+this.MMetaReportScreen.Caption);
+            Logger.info("Save Metareport entries for screen: "+this.MMetaReportScreen.Name+" "+this.MMetaReportScreen.Caption);
             foreach (MetaReportFieldBase field in Fields)
             {
                 field.SaveReportEntries(report);
