@@ -79,6 +79,7 @@ namespace Android.Graphics
 		public bool IsEmpty => Left >= Right || Top >= Bottom;
 		public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
 		public void Set(Rect r) => Set(r.Left, r.Top, r.Right, r.Bottom);
+		public void SetEmpty() => Set(0, 0, 0, 0);
 		public void Inset(int dx, int dy) { Left += dx; Top += dy; Right -= dx; Bottom -= dy; }
 		public void Offset(int dx, int dy) { Left += dx; Top += dy; Right += dx; Bottom += dy; }
 		public bool Contains(int x, int y) => x >= Left && x < Right && y >= Top && y < Bottom;
@@ -210,6 +211,7 @@ namespace Android.Graphics
 		public float MeasureText(string text) => (text?.Length ?? 0) * TextSize * 0.5f;
 		public float MeasureText(string text, int start, int end) => (end - start) * TextSize * 0.5f;
 		public void GetTextBounds(string text, int start, int end, Rect bounds) => bounds.Set(0, (int)-TextSize, (int)MeasureText(text, start, end), 0);
+		public int GetFontMetricsInt(FontMetricsInt fmi) { var m = GetFontMetricsInt(); if (fmi != null) { fmi.Ascent = m.Ascent; fmi.Descent = m.Descent; fmi.Top = m.Top; fmi.Bottom = m.Bottom; } return m.Descent - m.Ascent; }
 		public FontMetricsInt GetFontMetricsInt() => new FontMetricsInt { Ascent = (int)(-TextSize * 0.8f), Descent = (int)(TextSize * 0.2f), Top = (int)-TextSize, Bottom = (int)(TextSize * 0.25f) };
 		public FontMetrics GetFontMetrics() => new FontMetrics { Ascent = -TextSize * 0.8f, Descent = TextSize * 0.2f, Top = -TextSize, Bottom = TextSize * 0.25f };
 		public float Ascent() => -TextSize * 0.8f;
@@ -421,6 +423,8 @@ namespace Android.Graphics.Drawables
 		public abstract void SetColorFilter(ColorFilter colorFilter);
 		public virtual void SetColorFilter(Color color, PorterDuff.Mode mode) { }
 		public virtual void ClearColorFilter() { }
+		public virtual void SetDither(bool dither) { }
+		public virtual void SetFilterBitmap(bool filter) { }
 		public virtual void SetBounds(int left, int top, int right, int bottom) { Bounds = new Rect(left, top, right, bottom); OnBoundsChange(Bounds); }
 		public void SetBounds(Rect bounds) => SetBounds(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
 		protected virtual void OnBoundsChange(Rect bounds) { }

@@ -42,11 +42,12 @@ namespace Java.Lang
 
 	public sealed class Integer : Object
 	{
-		public Integer(int value) { IntValue = value; }
-		public int IntValue { get; }
+		readonly int value;
+		public Integer(int value) { this.value = value; }
+		public int IntValue() => value;
 		public static int ParseInt(string s) => int.Parse(s);
 		public static string ToHexString(int i) => i.ToString("x");
-		public override string ToString() => IntValue.ToString();
+		public override string ToString() => value.ToString();
 	}
 
 	public sealed class Long : Object
@@ -145,8 +146,11 @@ namespace Java.Lang
 
 	public class Process : Object
 	{
-		public virtual Java.IO.InputStream InputStream => new Java.IO.InputStream(new System.IO.MemoryStream());
+		public virtual System.IO.Stream InputStream => new System.IO.MemoryStream();
+		public virtual System.IO.Stream OutputStream => new System.IO.MemoryStream();
+		public virtual System.IO.Stream ErrorStream => new System.IO.MemoryStream();
 		public virtual int WaitFor() => 0;
+		public virtual int ExitValue() => 0;
 		public virtual void Destroy() { }
 	}
 
@@ -274,6 +278,12 @@ namespace Java.IO
 		public static implicit operator Stream(OutputStream s) => s?.stream;
 	}
 
+	public class DataOutputStream : OutputStream
+	{
+		public DataOutputStream(Stream @out) : base(@out) { }
+		public void WriteBytes(string s) { foreach (var c in s) stream.WriteByte((byte)c); }
+	}
+
 	public class FileOutputStream : OutputStream
 	{
 		public FileOutputStream(string path) : base(System.IO.File.Create(path)) { }
@@ -301,6 +311,8 @@ namespace Java.Net
 		public int Port { get; }
 		public string Protocol { get; }
 		public string Path { get; }
+		public string Authority => new System.Uri(Spec).Authority;
+		public string Query => new System.Uri(Spec).Query.TrimStart('?');
 		public override string ToString() => Spec;
 	}
 }

@@ -54,10 +54,13 @@ namespace Java.Security
 		public static KeyStore GetInstance(string type) => new KeyStore(type);
 		public void Load(LoadStoreParameter param) { }
 		public void Load(System.IO.Stream stream, char[] password) { }
+		public Java.Util.IEnumeration Aliases() { lock (entries) return new Java.Util.Enumeration(new List<string>(entries.Keys)); }
 		public bool ContainsAlias(string alias) { lock (entries) return entries.ContainsKey(alias); }
 		public IKey GetKey(string alias, char[] password) { lock (entries) return entries.TryGetValue(alias, out var k) ? k : null; }
 		public void DeleteEntry(string alias) { lock (entries) entries.Remove(alias); }
-		public void SetCertificateEntry(string alias, Cert.Certificate cert) { }
+		readonly Dictionary<string, Cert.Certificate> certificates = new Dictionary<string, Cert.Certificate>();
+		public void SetCertificateEntry(string alias, Cert.Certificate cert) { lock (certificates) certificates[alias] = cert; }
+		public Cert.Certificate GetCertificate(string alias) { lock (certificates) return certificates.TryGetValue(alias, out var c) ? c : null; }
 		public int Size() { lock (entries) return entries.Count; }
 		internal static void Put(string type, string alias, IKey key)
 		{
@@ -134,6 +137,21 @@ namespace Java.Security.Cert
 
 namespace Java.Util
 {
+	public interface IEnumeration : Android.Runtime.IJavaObject
+	{
+		bool HasMoreElements { get; }
+		Java.Lang.Object NextElement();
+	}
+
+	public sealed class Enumeration : Java.Lang.Object, IEnumeration
+	{
+		readonly System.Collections.Generic.IList<string> items;
+		int index;
+		public Enumeration(System.Collections.Generic.IList<string> items) { this.items = items; }
+		public bool HasMoreElements => index < items.Count;
+		public Java.Lang.Object NextElement() => new Java.Lang.String(items[index++]);
+	}
+
 	public class Date : Java.Lang.Object
 	{
 		public Date() : this(System.DateTime.Now) { }

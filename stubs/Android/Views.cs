@@ -62,13 +62,14 @@ namespace Android.Views
 
 	public class MotionEvent : Java.Lang.Object
 	{
-		readonly float x, y;
+		float x, y;
 		MotionEvent(MotionEventActions action, float x, float y, long time) { Action = action; this.x = x; this.y = y; EventTime = time; }
 		public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) => new MotionEvent(action, x, y, eventTime);
 		public MotionEventActions Action { get; }
 		public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
 		public long EventTime { get; }
 		public long DownTime => EventTime;
+		public void SetLocation(float x, float y) { this.x = x; this.y = y; }
 		public float GetX() => x;
 		public float GetY() => y;
 		public float GetX(int pointerIndex) => x;

@@ -6,6 +6,11 @@ namespace EvviRel.PlatformAndroid.Utilities
 {
     public partial class AndroidCryptoStream : CryptoStream
     {
+        private AndroidCryptoStream(Stream stream, ICryptoTransform transform, CryptoStreamMode mode)
+            : base(stream, transform, mode)
+        {
+        }
+
         public static AndroidCryptoStream CreateWrite(Stream source)
         {
             DES provider = DES.Create();

@@ -29,7 +29,7 @@ namespace EvviRel.PlatformAndroid.Utilities
                     return true;
                 }
             }
-            string[] pathsArray = JavaSystem.Getenv("PATH")?.Split(":");
+            string[] pathsArray = JavaSystem.Getenv("PATH")?.Split(':');
             if (pathsArray != null)
             {
                 // The loop variable is not used, so every PATH entry repeats the same two
