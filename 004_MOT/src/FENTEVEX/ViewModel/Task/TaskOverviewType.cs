@@ -1,5 +1,4 @@
 using System;
-using core.Loging;
 using MOT.Communication.Datatypes;
 
 namespace MOT.ViewModel.Task
