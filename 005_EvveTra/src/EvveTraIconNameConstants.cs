@@ -1,13 +1,9 @@
 using EvviRel.AppBase;
-using EvviRel.AppBase.Configuration;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.X;
 using MOT.Storage.OM;
 using MOT.Communication.Datatypes;
 using MOT.ViewModel.Attachment;
-using MOT.ViewModel.Task.ServiceDocument;
-using MOT.ViewModel.Task.TaskPicture;
-using StepObject = EvviRel.AppBase.Configuration.Steps.Step;
 using XApplication = EvviRel.AppBase.X.XApplication;
 using MOT.Storage;
 using MOT.ViewModel.Task;

@@ -1,9 +1,6 @@
 using MOT.Bl.TaskFSM;
 using MOT.Communication.Datatypes.Task;
 using Task = MOT.Communication.Datatypes.Task.MTask;
-using TaskStatus = MOT.Communication.Datatypes.Task.MTaskStatus;
-using MOT.Communication.Datatypes.Util;
-using EvviRel.AppBase.UIThread;
 using EvviRel.AppBase.X;
 using XApplication = EvviRel.AppBase.X.XApplication;
 using EvveTra.Model;

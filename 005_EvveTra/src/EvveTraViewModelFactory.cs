@@ -1,36 +1,19 @@
 using MOT;
 using MOT.ViewModel.Attachment;
-using MOT.ViewModel.Overview;
-using MOT.ViewModel.Profile;
 using MOT.ViewModel.Task;
-using MOT.ViewModel.Task.TaskPicture;
 using MOT.ViewModel.Vanstock.Old;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.Customer;
-using MOT.Communication.Datatypes.Service;
 using MOT.Communication.Datatypes.Task;
 using MOT.Storage.OM;
-using MOT.Storage.OM.Warehousing;
-using MOT.ViewModel.Preferences;
-using MOT.ViewModel.Task.ServiceDocument;
-using MOT.ViewModel.Settings;
 using MOT.ViewModel.TaskList;
 using EvviRel.AppBase;
 using AppbaseX = EvviRel.AppBase.X;
 using XApplication = EvviRel.AppBase.X.XApplication;
-using MOT.ViewFluent.Task;
-using TaskPMO = MOT.Communication.Datatypes.Task.Pmo.MPmoTask;
-using MOT.ViewModel.Task.Pmo;
 using Task = MOT.Communication.Datatypes.Task.MTask;
 using MOT.ViewModel.Utility;
-using MOT.Communication.Datatypes.Overview;
 using EvveTra.ViewModel.Vanstock;
 using EvveTra.ViewModel.Task;
 using EvveTra.ViewModel;
-using EvviRel.AppBase.Section.Screen;
-using MOT.ViewFluent.Vanstock.Inventory;
-using MOT.ViewModel.TaskOption;
-using MOT.ViewModel.Confirmation;
 using EvveTra.ViewModel.Utility;
 
 namespace EvveTra

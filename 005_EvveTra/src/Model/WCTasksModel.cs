@@ -15,7 +15,6 @@ using EvveTra.Communication.Datatypes.Task;
 using EvviRel.AppBase.Utils.GeoLocalization;
 using System.Collections.Generic;
 using MOT.Communication.Datatypes.Sync;
-using MOT.Communication.Datatypes.Task.ServiceProductGroup;
 using MOT.ViewModel;
 using EvveTra.Communication.Datatypes.Sync.Request;
 using EvveTra.Communication;

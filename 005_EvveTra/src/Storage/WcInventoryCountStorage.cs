@@ -1,4 +1,3 @@
-using MOT.Communication.Datatypes.Inventory;
 using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.ViewModel;

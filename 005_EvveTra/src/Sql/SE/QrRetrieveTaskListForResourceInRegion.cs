@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using MOT.Query;
+using Types = MOT.Query.Types;
 using MOT.Sql;
 using EvviRel.AppBase;
 using ch.evvirel.mlogistics.core;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MOT.Gui.Common.Attachment;
 using MOT.Storage.OM;
 using MOT.Communication.Datatypes;
 using EvviRel.AppBase;

@@ -1,12 +1,9 @@
-using MOT.Communication.Datatypes.Place;
 using MOT.Communication.Datatypes;
 using System;
 using MOT.Communication;
-using MOT.Communication.Datatypes.Customer;
 using MOT.Communication.Datatypes.Task;
 using MOT.ViewModel.Task;
 using Task = MOT.Communication.Datatypes.Task.MTask;
-using MOT.Communication.Datatypes.Extenssions;
 
 namespace EvveTra.ViewModel.Task
 {

@@ -1,19 +1,14 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui.Command;
 using MOT;
-using MOT.BL;
-using MOT.BL.GPS;
 using MOT.Bl.TaskFSM;
 using MOT.Communication.Datatypes.Task;
-using MOT.DB.Log;
 using MOT.Model;
 using MOT.Storage;
 using MOT.Utils;
 using MOT.ViewModel;
 using MOT.ViewModel.Task;
 using MOT.ViewModel.TaskList;
-using MOT.ViewModel.World;
-using MOT.Workflow.Task;
 
 namespace EvveTra.ViewModel.TaskList
 {

@@ -1,7 +1,5 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui.Command;
-using MOT.BL;
-using MOT.BL.GPS;
 using MOT.Bl.TaskFSM;
 using MOT.Communication.Datatypes.Task;
 using MOT.Model;
@@ -9,8 +7,6 @@ using MOT.Storage;
 using MOT.ViewModel;
 using MOT.ViewModel.Task;
 using MOT.ViewModel.TaskList;
-using MOT.ViewModel.World;
-using MOT.Workflow.Task;
 
 namespace EvveTra.ViewModel.TaskList
 {

@@ -1,11 +1,9 @@
-using EvviRel.AppBase.Configuration;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Lov;
 using AppbaseX = EvviRel.AppBase.X;
-using MOT.ViewModel.Task.Document;
 using MOT.ViewModel.Utility;
 
 namespace EvveTra.ViewModel.Utility

@@ -2,7 +2,6 @@ using MOT;
 using MOT.ViewModel.Vanstock.Old;
 using System;
 using MOT.Storage.OM;
-using MOT.Sql.warehousing.objects;
 using MOT.Sql.warehousing;
 
 namespace EvveTra.ViewModel.Vanstock

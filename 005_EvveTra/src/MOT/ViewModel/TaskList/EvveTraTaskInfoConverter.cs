@@ -5,7 +5,7 @@ namespace MOT.ViewModel.TaskList
 {
     public class EvveTraTaskInfoConverter: TaskInfoConverter
     {
-        public override ITaskInfo Convert(Task.MTask task)
+        public override ITaskInfo Convert(Communication.Datatypes.Task.MTask task)
         {
             ITaskInfo res = base.Convert(task);
             MWCTaskSe subTask = task as MWCTaskSe;

@@ -3,7 +3,6 @@ using EvviRel.AppBase.X;
 using MOT.Storage.OM;
 using MOT.ViewModel.Task;
 using System.Threading.Tasks;
-using MOT.BL;
 
 namespace EvveTra.ViewModel.Task.Materials
 {

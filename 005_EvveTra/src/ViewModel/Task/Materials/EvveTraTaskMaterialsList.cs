@@ -3,7 +3,6 @@ using EvviRel.AppBase.X;
 using MOT.ViewModel.Task.Materials;
 using System.Threading.Tasks;
 using MOT.Communication.Datatypes.Task;
-using MOT.BL;
 using MOT.Storage.OM;
 
 namespace EvveTra.ViewModel.Task.Materials
