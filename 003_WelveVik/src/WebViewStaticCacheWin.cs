@@ -6,10 +6,6 @@ using static CommonLib.Library.CommonUtilWec;
 using static MOTCommonLib.CommonUtils;
 using static MOTCommonLib.CommonUtilWin;
 using static System.Environment;
-using LordaTia.Base;
-using Platform.SE;
-using Platform.Win;
-using LordaTia.Page;
 
 namespace WelveVik
 {

@@ -3,7 +3,6 @@ using MOT.Communication.Datatypes.Task;
 using MOT.Model;
 using MOT.Storage;
 using MOT.Synchronization;
-using MOT.Synchronization.Task;
 using MOT.ViewModel;
 using MOT.ViewModel.Task;
 using MOT.ViewModel.TaskList;

@@ -5,17 +5,13 @@ using MOT.Bl.TaskFSM.Exceptions;
 using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Report;
-using MOT.Exceptions;
 using MOT.Storage;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task;
 using MOT.ViewModel;
 using System.Collections.Generic;
 using EvveTra.Communication.Datatypes;
-using EvveTra.Communication.Datatypes.Forms;
 using EvveTra.Communication.Datatypes.Task;
-using EvveTra.Communication.Resources;
-using LordaTia.Types;
 using LordaTia.ViewModel.CustomFeatures;
 using LordaTia.ViewModel.Task;
 

@@ -2,18 +2,14 @@ using MOT.Bl.TaskFSM;
 using System;
 using EvveTra.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Rpc;
-using MOT.Communication.Datatypes.Request;
 using MOT.Communication.Datatypes;
 using EvviRel.AppBase;
 using MOT;
 using EvviRel.AppBase.X;
 using EvveTra.Helpers;
-using LordaTia.Types;
 using MOT.ViewModel.Report;
 using MOT.Model;
 using MOT.Communication.Datatypes.Sync;
-using MOT.Null;
 using MOT.ViewModel;
 using MOT.Communication.Datatypes.Report;
 

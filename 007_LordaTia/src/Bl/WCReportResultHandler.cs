@@ -5,15 +5,10 @@ using EvviRel.AppBase.X;
 using MOT;
 using MOT.Bl.TaskFSM;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.Request;
 using MOT.Communication.Datatypes.Task;
 using MOT.ViewModel.Report;
 using System;
 using System.Threading.Tasks;
-using EvveTra.Communication.Datatypes.Forms;
-using EvveTra.Communication.Datatypes.Forms.Fields;
-using EvveTra.Communication.Datatypes.Offer;
-using EvveTra.Communication.Datatypes.Offer.SignatureFields;
 using LordaTia.ViewModel.CustomFeatures;
 using LordaTia.ViewModel.Task;
 

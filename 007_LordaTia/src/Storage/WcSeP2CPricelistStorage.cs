@@ -1,5 +1,4 @@
 using EvviRel.AppBase.Db;
-using MOT.MLApplication;
 using System;
 using System.Collections.Generic;
 using EvveTra.Communication.Datatypes.Sync;

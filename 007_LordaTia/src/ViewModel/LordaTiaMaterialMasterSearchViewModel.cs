@@ -8,14 +8,11 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.X;
 using MOT;
-using MOT.Communication.Datatypes.Process;
 using MOT.Communication.Datatypes.Warehousing;
 using MOT.ViewModel;
 using EvveTra.Sql.SE;
 using EvveTra.Communication;
 using EvveTra.Communication.Datatypes.Warehousing;
-using EvveTra.Communication.Datatypes.Workflow;
-using EvveTra.DialogHost;
 using LordaTia.ViewModel.CustomFeatures.Substitutions;
 
 namespace LordaTia.ViewModel

@@ -1,6 +1,5 @@
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase.Log;
-using MOT.MLApplication;
 using MOT.Query;
 using MOT.Sql.task.sync;
 using MOT.Synchronization;

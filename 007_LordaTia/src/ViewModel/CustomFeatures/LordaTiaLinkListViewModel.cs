@@ -1,7 +1,5 @@
 using EvviRel.AppBase.X;
-using MOT.MLApplicationComponents;
 using MOT.Storage;
-using MOT.Sync;
 using MOT.Storage.OM;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;

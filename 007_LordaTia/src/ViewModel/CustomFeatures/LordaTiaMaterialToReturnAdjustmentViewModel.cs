@@ -5,7 +5,6 @@ using MOT;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Warehousing;
-using MOT.MLApplicationComponents;
 using EvveTra.Sql.SE;
 using System;
 

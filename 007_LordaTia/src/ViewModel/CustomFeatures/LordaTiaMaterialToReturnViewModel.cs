@@ -1,6 +1,5 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.MEventHandler;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using EvveTra;

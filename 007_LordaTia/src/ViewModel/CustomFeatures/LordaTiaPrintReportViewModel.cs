@@ -13,7 +13,6 @@ using EvveTra.Communication;
 using EvveTra.Communication.Datatypes.Task;
 using MOT.Model;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.MEventHandler;
 using EvveTra.Communication.Datatypes.Report;
 using EvveTra;
 

@@ -4,24 +4,17 @@ using System.Linq;
 using System.Threading.Tasks;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.Settings;
 using EvviRel.AppBase.X;
 using MOT.Communication;
-using MOT.Communication.Conversation;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.InfoLink;
 using MOT.Communication.Datatypes.Resourcecalendar;
-using MOT.Communication.Datatypes.SpareItem;
 using MOT.Communication.Datatypes.Task;
 using MOT.Extensions;
-using MOT.Logic;
 using MOT.Model;
 using MOT.ViewModel.MainMenu;
-using MOT.ViewModel.Service.Outerplanning;
 using MOT.ViewModel.TaskList;
 using LordaTia.ViewModel.CustomFeatures;
 using LordaTia.ViewModel.CustomFeatures.CashBook;
-using LordaTia.ViewModel.WorkActivity;
 #if NETFX_CORE
 using Windows.UI;
 using Windows.UI.Popups;
@@ -32,7 +25,6 @@ using LordaTia.ViewModel.CustomFeatures.Substitutions;
 using LordaTia.ViewModel.Report;
 using MOT.Synchronization;
 using MOT.Communication.Datatypes.Report;
-using MOT.Communication.Datatypes.Order;
 
 namespace LordaTia.ViewModel.MainMenu
 {

@@ -2,7 +2,6 @@ using EvviRel.AppBase.X;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using EvveTra.Communication.DataProvider;
 using EvveTra.Communication.Datatypes.Task;
 using LordaTia;
 using MLMobile = EvviRel.AppBase.MApplication;

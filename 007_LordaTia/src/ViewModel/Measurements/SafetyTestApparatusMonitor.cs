@@ -185,7 +185,7 @@ internal class SafetyTestApparatusMonitor {
         return Encoding.UTF8.GetString(resBuf!, 0, resBuf!.Length);
     }
 
-    public static async Task RemoveLastMeasurement(SerialPortDriver driver) {
+    public static async System.Threading.Tasks.Task RemoveLastMeasurement(SerialPortDriver driver) {
         Log.info("RemoveLastMeasurement");
         if (driver != null) {
             await driver.Send(DeleteMeasurementReq);

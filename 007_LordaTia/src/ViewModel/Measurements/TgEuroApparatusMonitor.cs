@@ -96,7 +96,7 @@ namespace LordaTia.ViewModel.Measurements
             }, cancel ?? CancellationToken.None);
         }
 
-        public async Task SetLanguage(SerialPortDriver driver, string language, CancellationToken? cancel = default)
+        public async System.Threading.Tasks.Task SetLanguage(SerialPortDriver driver, string language, CancellationToken? cancel = default)
         {
             var buf = PackMessage(string.Format(SetLanguageReqFormat, language));
             await driver.Send(buf);

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using EvviRel.AppBase;
-using EvviRel.AppBase.Debug;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.Managers;
 using EvviRel.AppBase.Gui.Command;
 
 using MOT.Managers;
@@ -16,8 +14,6 @@ using EvviRel.AppBase.Communication;
 using EvviRel.AppBase.Communication.Datatypes;
 using MOT.ViewModel.Utility;
 using System.Threading;
-using MOT.Communication.Datatypes.Manager;
-using MOT.Communication.Datatypes.Common;
 using MOT.Storage;
 using MOT;
 using MOT.Communication.Datatypes.Lov;

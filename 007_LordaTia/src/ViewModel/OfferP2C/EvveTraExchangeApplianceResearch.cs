@@ -6,16 +6,10 @@ using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Lov;
 using MOT.ViewModel.Utility;
-using MOT.ViewModel.Warehousing;
-using MOT.ViewModel.Warehousing.MaterialMaster;
-using MOT.ViewModel.Warehousing.Stock;
-using MOT.ViewModel.Warehousing.Storage;
-using MOT.ViewModel.Warehousing.Storage.Report.viewmodels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using LordaTia.Storage;
-using LordaTia.ViewModel.Materialmaster;
 
 namespace LordaTia.ViewModel.OfferP2C
 {

@@ -1,4 +1,3 @@
-using EvviRel.AppBase.Exceptions;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Lov;
@@ -8,10 +7,8 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using EvveTra;
-using EvveTra.Storage.OM;
 using LordaTia.Storage;
 using LordaTia.ViewModel.OfferP2C.Utility;
-using static EvviRel.AppBase.SC.MLog;
 
 namespace LordaTia.ViewModel.OfferP2C
 {

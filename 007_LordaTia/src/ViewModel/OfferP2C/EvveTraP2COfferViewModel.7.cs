@@ -1,13 +1,11 @@
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.Gui.Items.Blocks;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase;
 using MOT;
 using MOT.ViewModel.Forms.Components;
 using MOT.ViewModel.Report;
-using MOT.Communication.Datatypes.Commands.Task;
 using MOT.Communication.Datatypes.Task;
 
 using EvveTra;

@@ -12,15 +12,11 @@ using EvveTra.Communication.Datatypes.OfferP2C;
 using System.Linq;
 using LordaTia.ViewModel.OfferP2C.Utility;
 using EvviRel.AppBase.Utils;
-using EvviRel.AppBase.Gui.Grid;
 using System.Globalization;
 using EvveTra;
 using MOT.Communication.Datatypes;
 using LordaTia.Storage;
 using System.Windows.Markup;
-using EvviRel.OGT.OGTClient;
-using MOT.Communication.Datatypes.Printer;
-using LordaTia.Gui;
 
 namespace LordaTia.ViewModel.OfferP2C {
     public partial class EvveTraP2COfferViewModel : XViewModel {

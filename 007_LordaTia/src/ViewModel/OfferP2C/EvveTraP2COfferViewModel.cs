@@ -6,20 +6,13 @@ using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Gui;
 using EvveTra.Communication.Datatypes.Task;
-using MOT.ViewModel.Customer;
 using LordaTia.ViewModel.Task;
-using EvveTra.Communication.Datatypes.Generic;
 using LordaTia.ViewModel.Report;
 using EvveTra.Storage;
 using LordaTia.Storage;
 using LordaTia.ViewModel.OfferP2C.Utility;
-using MOT.Communication.Datatypes.LOV;
 using MOT.ViewModel.Utility;
-using EvveTra.Communication.Utility.Types;
-using MOT.Utility.Crypt;
 using EvveTra.Communication;
-using EvveTra.Communication.Datatypes.Generic.Entry;
-using EvveTra.Communication.Datatypes.Generic.Remark;
 
 namespace LordaTia.ViewModel.OfferP2C
 {

@@ -10,7 +10,6 @@ using EvveTra;
 using EvveTra.Communication.Datatypes.Task;
 using MOT.ViewModel;
 using EvviRel.AppBase.X;
-using EvveTra.Communication.Datatypes.Warehousing.Purchaseorder;
 using Newtonsoft.Json;
 using System.Web;
 using EvveTra.Sql.SE;

@@ -13,7 +13,6 @@ namespace LordaTia.ViewModel.Report
 {
     using EvveTra.Communication.Datatypes.Report;
     using EvveTra.Helpers;
-    using EvveTra.Communication.Datatypes.Vas;
     using MOT.Communication.Datatypes.Report;
 
     /// <summary>

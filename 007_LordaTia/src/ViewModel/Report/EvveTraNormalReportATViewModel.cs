@@ -5,7 +5,6 @@ using MOT.Communication.Datatypes.Lov;
 using MOT.Model;
 using MOT.Storage;
 using MOT.Storage.OM;
-using MOT.ViewModel.Gui.Command;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task;
 using System.Collections.Generic;
@@ -17,7 +16,6 @@ namespace LordaTia.ViewModel.Report
     using MOT.Communication.Datatypes.Task;
     using EvveTra.Communication.Datatypes.Report;
     using EvveTra.Communication.Datatypes.Task;
-    using EvveTra.Communication.Datatypes.Vas;
 
     /// <summary>
     /// Austrian report. It differs from the German one only in its summary page and its notice

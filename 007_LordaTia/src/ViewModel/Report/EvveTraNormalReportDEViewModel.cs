@@ -8,7 +8,6 @@ using MOT.Communication.Datatypes.Task;
 using MOT.Model;
 using MOT.Storage;
 using MOT.Storage.OM;
-using MOT.ViewModel.Gui.Command;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task;
 using System;
@@ -22,11 +21,8 @@ namespace LordaTia.ViewModel.Report
     using MOT.Communication.Datatypes.Lov;
     using MOT.Communication.Datatypes.Report;
     using MOT.Communication.Datatypes.Task;
-    using EvveTra.Communication.Datatypes.Material;
     using EvveTra.Communication.Datatypes.Report;
     using EvveTra.Communication.Datatypes.Task;
-    using EvveTra.Communication.Datatypes.Vas;
-    using EvveTra.ViewModel.Gui.Command;
     using LordaTia.Model;
 
     /// <summary>

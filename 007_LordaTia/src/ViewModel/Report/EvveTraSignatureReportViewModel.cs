@@ -1,7 +1,6 @@
 using EvviRel.AppBase;
 using MOT;
 using MOT.Communication.Datatypes.Report;
-using MOT.Model.Data;
 using MOT.ViewModel.Report;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,8 +1,6 @@
 using MOT;
-using MOT.Helpers.Warehouse;
 using MOT.Model;
 using MOT.Storage.OM;
-using MOT.ViewModel.Material;
 using MOT.ViewModel.Report;
 using System;
 using u = EvviRel.AppBase.X;
@@ -13,13 +11,9 @@ namespace LordaTia.ViewModel.Report
     using EvviRel.AppBase.Gui;
     using EvviRel.AppBase.Gui.Command;
     using EvviRel.AppBase.X;
-    using MOT.Events.Ui;
     using System.Globalization;
-    using EvveTra.Communication.Datatypes.Internal;
-    using EvveTra.Communication.Datatypes.Material;
     using EvveTra.Communication.Datatypes.Report;
     using EvveTra.Communication.Datatypes.Task;
-    using EvveTra.Communication.Datatypes.Vas;
     using EvveTra.Helpers;
 
     /// <summary>

@@ -13,7 +13,6 @@ using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Task;
 using MOT.Managers;
 using MOT.Model;
-using MOT.Resources.Text;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Utility;
 using EvveTra;
@@ -21,7 +20,6 @@ using EvveTra.Communication;
 using EvveTra.Communication.Datatypes.Task;
 using LordaTia.Model;
 using LordaTia.Manager;
-using LordaTia.ViewModel.SAR_CH;
 using LordaTia.ViewModel.Task;
 
 namespace LordaTia.ViewModel.Report

@@ -11,10 +11,7 @@ using MOT.ViewModel.Utility;
 using EvveTra;
 using EvveTra.Communication;
 using EvveTra.Communication.Datatypes.Task;
-using EvveTra.Communication.Datatypes.TimeToPrognose;
-using EvveTra.Communication.Datatypes.XPriceEstimation;
 using LordaTia.Manager;
-using LordaTia.ViewModel.Obs;
 
 namespace LordaTia.ViewModel.Report
 {

@@ -1,6 +1,5 @@
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Interface.EventArgs;
 using MOT.ViewModel;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Utility;

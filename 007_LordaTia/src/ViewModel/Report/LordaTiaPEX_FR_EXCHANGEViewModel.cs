@@ -2,7 +2,6 @@ using MOT.ViewModel.Report;
 using Newtonsoft.Json;
 using MOT.Communication.Datatypes.Lov;
 using LordaTia.Model;
-using EvviRel.Core;
 
 namespace LordaTia.ViewModel.Report
 {

@@ -5,26 +5,18 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Utilities;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Lov;
-using MOT.Communication.Datatypes.Req;
 using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Report;
-using MOT.Communication.Datatypes.Result;
 using MOT.Managers;
 using MOT.Model;
-using MOT.Model.Req;
-using MOT.MonoService;
 using MOT.Storage;
-using MOT.Utility;
 using MOT.ViewModel;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task;
 using MOT.ViewModel.Utility;
-using MOT.ViewModel.Wrap;
-using EvveTra.Communication.Datatypes.Req;
 using LordaTia.Manager;
 using static MOT.MLApplication;
 
-using LordaTia.UI.Usercontrols;
 
 namespace LordaTia.ViewModel.Report
 {

@@ -7,7 +7,6 @@ namespace LordaTia.ViewModel.Report
     using System.Text.RegularExpressions;
     using EvviRel.AppBase;
     using EvviRel.AppBase.Gui.Command;
-    using EvviRel.AppBase.MVVM.Model;
     using EvviRel.AppBase.Utilities;
     using EvviRel.AppBase.Utils;
     using EvviRel.AppBase.WebView;
@@ -16,7 +15,6 @@ namespace LordaTia.ViewModel.Report
     using MOT.Communication.Datatypes.Report;
     using MOT.Communication.Datatypes.Task;
     using MOT.Managers;
-    using MOT.MLApplication;
     using MOT.Model;
     using MOT.Storage;
     using MOT.ViewModel;

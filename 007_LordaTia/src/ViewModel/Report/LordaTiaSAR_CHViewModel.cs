@@ -10,7 +10,6 @@ using MOT.Managers;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task;
 using MOT.ViewModel.Utility;
-using MOT.ViewModel.Workflow;
 using MOT.Storage;
 using MOT.Storage.OM;
 using System;

@@ -21,8 +21,6 @@ using MOT.ViewModel.Utility;
 using EvveTra;
 using EvveTra.Helpers;
 using EvveTra.ViewModel.Utility;
-using EvveTra.Webservice;
-using LordaTia.ViewModel.Generic;
 using LordaTia.ViewModel.Task;
 
 namespace LordaTia.ViewModel.Report

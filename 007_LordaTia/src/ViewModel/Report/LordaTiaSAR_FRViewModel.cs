@@ -2,7 +2,6 @@ using MOT.ViewModel.Report;
 using System;
 using System.ComponentModel.DataAnnotations;
 using Newtonsoft.Json;
-using MOT.ViewModel.Base;
 using MOT.Storage;
 
 namespace LordaTia.ViewModel.Report

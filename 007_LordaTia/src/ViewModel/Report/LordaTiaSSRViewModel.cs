@@ -6,11 +6,9 @@ using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.MEventHandler;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.WebView;
 using EvviRel.AppBase.X;
-using EvviRel.Communication.CommUtils;
 
 using MOT;
 using MOT.Communication.Datatypes.Lov;
@@ -27,9 +25,7 @@ using MOT.ViewModel.TaskList;
 
 using EvveTra.Communication.Datatypes.Report;
 using EvveTra.Communication.Datatypes.Task;
-using EvveTra.Communication.MonoServiceEvveTra;
 using EvveTra.ViewModel;
-using EvveTra.ViewModel.MaterialViewModel;
 using System.Text.RegularExpressions;
 using System.ComponentModel;
 

@@ -4,7 +4,6 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using MOT.Query;
-using MOT.Query.ResourceCalendar;
 using MOT.Query.Types;
 using MOT.Sql.calendar;
 using MOT.ViewModel.ResourceCalendar;

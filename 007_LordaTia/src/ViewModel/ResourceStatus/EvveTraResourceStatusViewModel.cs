@@ -5,11 +5,9 @@ using EvviRel.AppBase.X;
 using MOT;
 using MOT.Communication.Datatypes.Task;
 using MOT.Model;
-using MOT.Query.ResourceState;
 using MOT.ViewModel;
 using MOT.ViewModel.ResourceStatus;
 using MOT.ViewModel.Task;
-using EvveTra.Sql.SE.ResourceState;
 
 
 namespace LordaTia.ViewModel.ResourceStatus

@@ -6,7 +6,6 @@ using EvviRel.AppBase.X;
 using MOT;
 using MOT.Bl.TaskFSM;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.Process;
 using MOT.Communication.Datatypes.Task;
 using System;
 using System.Collections.Generic;

@@ -5,11 +5,9 @@ using EvviRel.AppBase.X;
 using MOT;
 using EvveTra.Communication;
 using EvveTra.Communication.Datatypes.Task;
-using EvveTra.DialogHost;
 using EvveTra.Sql;
 using LordaTia.Model;
 using EvveTra.Sql.SE;
-using MOT.Communication.Datatypes.Work;
 
 namespace LordaTia.ViewModel.Task
 {

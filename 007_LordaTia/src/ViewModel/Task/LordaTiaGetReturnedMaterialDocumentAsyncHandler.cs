@@ -1,3 +1,4 @@
+using System;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Model;
 using MOT.Communication;

@@ -10,13 +10,9 @@ using MOT.ViewModel;
 using MOT.ViewModel.Task;
 using MOT.ViewModel.Task.Materials;
 using MOT.ViewModel.Task.Materials.Revisited;
-using MOT.ViewModel.Task.Revisited;
-using MOT.ViewModel.Task.VisitedObjects;
 using EvveTra.Communication;
 using EvveTra.Communication.Datatypes.Warehousing;
 using EvveTra.Helpers;
-using EvveTra.Persistence;
-using EvveTra.TaskLayering;
 using LordaTia.Model;
 using LordaTia.ViewModel.Task.Materials;
 

@@ -10,8 +10,6 @@ using MOT.Communication.Datatypes.Report;
 using MOT.ViewModel;
 using MOT.ViewModel.Task;
 using MOT.ViewModel.Task.Materials.Revisited;
-using MOT.ViewModel.Task.Revisited;
-using MOT.ViewModel.Task.VisitedObjects;
 using ch.evvirel.mlogistics.core;
 using EvveTra.Communication;
 using LordaTia.Model;
@@ -23,7 +21,6 @@ using MOT.Communication.Datatypes.Warehousing;
 using System.Threading;
 using EvveTra;
 using MOT.Communication.Datatypes.Task;
-using EvveTra.Persistence;
 using EvveTra.ViewModel.Task;
 using TaskStatus = MOT.ViewModel.TaskStatus;
 

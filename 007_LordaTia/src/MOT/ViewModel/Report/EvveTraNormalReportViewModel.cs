@@ -1,5 +1,4 @@
 using EvviRel.AppBase;
-using MOT.Model.ViewModel.Report;
 using MOT.ViewModel.Report;
 using System;
 

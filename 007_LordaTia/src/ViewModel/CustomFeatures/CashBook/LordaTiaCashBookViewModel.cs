@@ -7,10 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using EvveTra;
 using EvveTra.Communication;
-using EvveTra.Communication.Datatypes.AccessRights;
 using EvveTra.Communication.Datatypes.Cashbook;
-using EvveTra.Communication.Datatypes.Cert;
-using EvveTra.Utils;
 
 namespace LordaTia.ViewModel.CustomFeatures.CashBook
 {

@@ -1,6 +1,5 @@
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
-using EvviRel.DBI;
 using MOT.Communication.Datatypes;
 using MOT;
 using LordaTia.Storage;

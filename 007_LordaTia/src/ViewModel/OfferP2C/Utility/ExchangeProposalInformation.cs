@@ -2,7 +2,6 @@ using System.Linq;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Db;
-using EvviRel.DBI;
 using MOT.Communication.Datatypes;
 using MOT;
 using EvviRel.AppBase;

@@ -4,19 +4,10 @@ using System.Data;
 using System.Linq;
 using System.Net;
 using MOT;
-using MOT.Communication.Datatypes.OfflineDB.Interfaces;
-using MOT.Communication.Datatypes.Settings;
 using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Report;
-using EvveTra.Communication.Datatypes.DbConfig;
-using EvveTra.Communication.Datatypes.Import;
 using EvveTra.Communication.Datatypes.Task;
-using EvveTra.Communication.Datatypes.Product;
 using MOT.Communication.Datatypes.Lov;
-using MOT.Communication.Datatypes.Address;
-using MOT.Communication.Datatypes.Contact;
-using EvveTra.Communication.Datatypes.Customer;
-using EvveTra.Communication.Datatypes.ProductMaster;
 using System.Globalization;
 
 

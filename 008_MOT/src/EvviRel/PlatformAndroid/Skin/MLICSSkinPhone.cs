@@ -1,5 +1,4 @@
 using System.Linq;
-using EvviRel.PlatformCustom.MainSkin;
 
 namespace EvviRel.PlatformAndroid.Skin
 {
