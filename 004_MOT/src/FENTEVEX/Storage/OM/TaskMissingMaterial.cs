@@ -1,13 +1,13 @@
 using System;
 using EvviRel.AppBase.Model;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Xml;
 using FENTEVEX.Communication.Datatypes.Warehousing.Types;
 using FENTEVEX.Sql.warehousing;
 
-namespace FENTEVEX.Storage.OM
+namespace MOT.Storage.OM
 {
   /// <summary>
   /// A material a task is short of. The database assigns Id on insert.

@@ -10,8 +10,8 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Managers;
 using MOT.Storage;
-using MOT.Strings;
 using MOT.Model;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.MlogisticsAlerts
 {
@@ -137,7 +137,7 @@ namespace MOT.ViewModel.MlogisticsAlerts
 				{
 					// A failed download is only logged; alertAttachBody stays null and nothing is
 					// opened.
-					Log.Logger.error(e);
+					Logger.error(e);
 				}
 				finally
 				{
