@@ -4,7 +4,6 @@ using AppBase.Gui.Command;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Communication;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.Gui.i18n;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.WebView;
 using EvviRel.AppBase.X;

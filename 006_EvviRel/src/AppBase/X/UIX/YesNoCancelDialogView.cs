@@ -1,3 +1,4 @@
+using KOItems = EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase;
 using EvviRel.AppBase.HtmlBinding;
 using EvviRel.AppBase.UIXView;

@@ -8,7 +8,6 @@ using AppBase.Utils;
 using EvviRel.AppBase.Log;
 using System.Reflection;
 using System.Collections;
-using EvviRel.AppBase.Converters;
 using System.Collections.Specialized;
 using EvviRel.AppBase.HtmlBinding;
 using EvviRel.AppBase.Communication;

@@ -70,7 +70,7 @@ namespace EvviRel.AppBase.UIXView
 
         protected virtual void BuildFooter()
         {
-            UIXViewUtility.BuildTortadorStandardStatusActionBar(this.FooterConfig, this.Html.Body);
+            UIXViewUtility.BuildKonomaStandardStatusActionBar(this.FooterConfig, this.Html.Body);
         }
 
         private VerticalPanel _fixedHeader;

@@ -1,10 +1,9 @@
-using AppBase.Settings;
+using KOItems = EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Panels;
 using static EvviRel.AppBase.UIXView.Panels.FlexPanel.FlexPanel;
 using static EvviRel.AppBase.UIXView.Panels.ActionBar;
-using static EvviRel.AppBase.UIXView.Panels.ActionBarB;
 using EvviRel.AppBase.UIXView.Elements.Styles;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;

@@ -1,7 +1,6 @@
 namespace EvviRel.AppBase.X;
 
 using System;
-using EvviRel.Entities;
 
 public class ModelDialogWrapper
 {

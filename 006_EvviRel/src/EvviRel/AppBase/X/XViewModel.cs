@@ -5,7 +5,6 @@ using EvviRel.AppBase.Communication;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.Gui.MenuExtend;
 using EvviRel.AppBase.HtmlBinding;
 using EvviRel.AppBase.HtmlBinding.Converters;
 using EvviRel.AppBase.Log;

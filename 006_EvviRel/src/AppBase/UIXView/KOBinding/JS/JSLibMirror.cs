@@ -1,5 +1,5 @@
+using System.Text;
 using EvviRel.AppBase.UIXView.KOBinding;
-using EvviRel.AppBase.UIXView.KOBinding.JS;
 using System;
 using System.Linq.Expressions;
 

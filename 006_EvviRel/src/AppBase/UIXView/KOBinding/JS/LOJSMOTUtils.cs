@@ -1,5 +1,5 @@
-using AppBase.Converters;
 using AppBase.Utils;
+using EvviRel.AppBase.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -42,8 +42,8 @@ namespace AppBase.UIXView.Renderers.uix
             sb.AppendLine($"<select {AddCustomElementBinding(uSelect)}></select>");
             sb.AppendLine("</div>");
 
-            KOOptions options = uSelect.KOBind.GetKOItem(KOOptions.jJsKey) as KOOptions;
-            KOValue value = uSelect.KOBind.GetKOItem(KOValue.jJsKey) as KOValue;
+            KOOptions options = uSelect.KOBind.GetKOItem(KOOptions.KOOptionsKey) as KOOptions;
+            KOValue value = uSelect.KOBind.GetKOItem(KOValue.KOInputKey) as KOValue;
             // Without an options value or text key, each option falls back to its text field, so
             // value and label are both $data.text.
             string selectedOption = (options.OptionsValue.IsNullOrEmpty() ? "$data.text" : "$data." + options.OptionsValue);

@@ -76,7 +76,7 @@ namespace EvviRel.AppBase.HtmlBinding.Converters
                 success = DateTime.TryParse(source, out result);
                 try
                 {
-                    result = Convert.ToDateTime(source, DateTimeFormatInfo.InvariantInfo);
+                    result = System.Convert.ToDateTime(source, DateTimeFormatInfo.InvariantInfo);
                     success = true;
                 }
                 catch (Exception e)

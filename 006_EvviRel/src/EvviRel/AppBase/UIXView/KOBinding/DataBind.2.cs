@@ -1,5 +1,4 @@
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
-using EvviRel.AppBase.UIXView.Renderers.bootstrap3;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using EvviRel.AppBase.Utils;
 using System;

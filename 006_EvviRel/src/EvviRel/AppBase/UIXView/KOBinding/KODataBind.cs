@@ -25,15 +25,20 @@ public class KODataBind
 		return this.Renderer();
 	}
 
-	public virtual void AddKoItem(KOItem item)
+	public virtual KODataBind AddKoItem(KOItem item)
 	{
 		// Items are keyed by KOItem.Key, so a second item with the same key replaces the first
 		// rather than adding a duplicate binding; the last call for a key wins.
-		bool flag = !this.Items.TryAdd(item.Key, item);
+		bool flag = this.Items.ContainsKey(item.Key);
 		if (flag)
 		{
 			this.Items[item.Key] = item;
 		}
+		else
+		{
+			this.Items.Add(item.Key, item);
+		}
+		return this;
 	}
 
 	public virtual KOItem GetKOItem(string key)

@@ -292,7 +292,7 @@ public static class KOHelpers
 
     public static string Observable<TRoot>(Expression<Func<TRoot, object>> pathExpression) => $"{NameOf(pathExpression)}";
 
-    public static string KoUnwrap(string property) => $"ko.unwrap({property})";
+    public static string KoUnwrap(this string property) => $"ko.unwrap({property})";
 
     public static string KoUnwrap<TRoot>(Expression<Func<TRoot, object>> pathExpression) => KoUnwrap(NameOf(pathExpression));
 

@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices.JavaScript;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 
@@ -18,7 +17,7 @@ namespace EvviRel.AppBase.UIXView.Panels
         {
             // The builder fills both out fields. The cast on the next line relies on the infos
             // panel being a VerticalPanel.
-            AddChild(UIXBuilder.InfosAndActionPanelBuilder(out _infosPanel, out _actionPanel));
+            AddChild(UIXBuilder.InfosAndActionPanelBuilder(ref _infosPanel, ref _actionPanel));
             ((InfosPanel as VerticalPanel)!).Gap = Gap.None;
         }
 

@@ -50,11 +50,11 @@ namespace EvviRel.AppBase.UIXView.Renderers
 
             // A Knockout disable binding also toggles the disable CSS class through the same
             // binding. Elements that are not a BaseElement fail here with a null reference.
-            KODisable disabled = _element.KOBind?.GetKOItem(KODisable.KeyWord) as KODisable;
+            KODisable disabled = _element.KOBind?.GetKOItem(KODisable.KODisableKey) as KODisable;
             if (disabled != null) _element.KOBind.AddCSS(KODisable.DisableClass, disabled.Value.ToString());
             // A null state or null state CSS still calls Add; how that is treated depends on the
             // CSS collection.
-            element.CSS.Add(element.State?.ElementStateCSS);
+            element.CSS.Add(element.State?.ToCSS());
         }
         protected virtual void AddAttributes(BaseElement element) { }
 
@@ -78,12 +78,12 @@ namespace EvviRel.AppBase.UIXView.Renderers
             AddCSS(element);
             // With empty css this still joins to a trailing space, e.g. "a b" gives "a b ", so the
             // class attribute is written even when no class was set.
-            css = string.Join(' ', element.CSSToString, css);
+            css = string.Join(" ", element.CSSToString, css);
             return css;
         }
         protected string AdditionalElementStyleConditions(IGraphicElement element, string style)
         {
-            style = string.Join(' ', element.StylesToString, style);
+            style = string.Join(" ", element.StylesToString, style);
             // Only the case of both parts empty, which joins to exactly one space, gives no style
             // attribute.
             if (style == " ") { return string.Empty; }

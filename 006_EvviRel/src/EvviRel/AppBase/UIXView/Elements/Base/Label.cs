@@ -7,7 +7,7 @@ namespace EvviRel.AppBase.UIXView.Elements.Base {
 	/// <summary>
 	/// Represents a Label with an icon and a string as text on a page
 	/// </summary>
-	public class Label : BaseElement, ITypographyStyle, IText {
+	public class Label : BaseElement, ITypographyStyle, IText, ITextualElement {
 		private Icon icon;
 		public Icon Icon { get => icon; set => icon = value; }
 

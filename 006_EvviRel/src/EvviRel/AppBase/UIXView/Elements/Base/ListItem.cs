@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using FlexPanel = EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Panels;
 
 namespace EvviRel.AppBase.UIXView.Elements.Base {

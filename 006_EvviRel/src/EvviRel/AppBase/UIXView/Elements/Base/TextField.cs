@@ -7,7 +7,7 @@ namespace EvviRel.AppBase.UIXView.Elements.Base
     /// Text element with a typography style, wrap and ellipsis flags, and text from a localized
     /// string, a property name or a binding.
     /// </summary>
-    public class TextField : BaseElement, Styles.ITypographyStyle, Styles.IText
+    public class TextField : BaseElement, Styles.ITypographyStyle, Styles.IText, ITextualElement
     {
         /// <summary>
         /// Defaults to Paragraph, and only the constructors set another style.
@@ -24,7 +24,7 @@ namespace EvviRel.AppBase.UIXView.Elements.Base
         /// The new keyword hides any TextProperty inherited from BaseElement.
         /// </summary>
         public new static readonly global::AppBase.UIXView.DependecyProperty.LOUIXDependencyProperty TextProperty =
-          global::AppBase.UIXView.DependecyProperty.LOUIXDependencyProperty.Register(nameof(Text), typeof(TextField));
+          global::AppBase.UIXView.DependecyProperty.LOUIXDependencyProperty.Register("Text", typeof(TextField));
 
 
         public TypographyUtility.TypographyStyle Style { get { return _style; } set { _style = value; } }

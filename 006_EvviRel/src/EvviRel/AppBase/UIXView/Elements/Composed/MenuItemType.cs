@@ -7,6 +7,10 @@ namespace EvviRel.AppBase.UIXView.Elements.Composed
 		/// </summary>
 		standardBtn,
 		bigFigureBtn,
-		standardFigureBtn
+		standardFigureBtn,
+		/// <summary>
+		/// Rendered as a plain button with the label and meta info (UIXMenuItemRenderer).
+		/// </summary>
+		custom
 	}
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Collections.Generic;
 using EvviRel.AppBase.Utils;
 
 namespace EvviRel.AppBase.UIXView.KOBinding.KOItems;

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Collections.Generic;
 using EvviRel.AppBase.Utils;
 
 namespace EvviRel.AppBase.UIXView.KOBinding.KOItems;
@@ -46,7 +48,7 @@ public class KOBindmode : KOItem
     {
         KOBindmodeType type = Bindings.First().Mode;
 
-        if(type == KOBindmodeType.None) return string.Empty;
+        if(type == KOBindmodeType.none) return string.Empty;
 
         return $"\"{type}\"";
     }
@@ -64,7 +66,7 @@ public class KOBindmode : KOItem
         protected const string _modeConst = "mode";
         protected const string _deferredConst = "deferred";
 
-        public KOBindmodeType Mode { get; set; } = KOBindmodeType.None;
+        public KOBindmodeType Mode { get; set; } = KOBindmodeType.none;
         public string Property { get; set; }
         public bool Deferred { get; set; }
 
@@ -79,7 +81,7 @@ public class KOBindmode : KOItem
 
         public override string ToString()
         {
-            if(Mode == KOBindmodeType.None) return string.Empty;
+            if(Mode == KOBindmodeType.none) return string.Empty;
 
             // Deferred is the default, so only false is written out; null adds nothing to the
             // interpolation.
@@ -97,7 +99,7 @@ public class KOBindmode : KOItem
         }
         public override string ToString()
         {
-            if(Mode == KOBindmodeType.None) return string.Empty;
+            if(Mode == KOBindmodeType.none) return string.Empty;
 
             return $"\"{Mode}\"";
         }

@@ -1,3 +1,4 @@
+using KOItems = EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.HtmlBinding;
 using EvviRel.AppBase.UIXView.Elements.Base;
@@ -48,7 +49,7 @@ public class ActionBarRenderer : ContainerRenderer
                 // Secondary or Ghost give the matching renderer classes, anything else gives an
                 // empty string. The success, warning and critical state classes are toggled
                 // separately when the style equals that state name.
-                KOBind = KOBuilder.MenuCommand("lo-btn", null, null).AddAttr("data-btnr", $"{KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ButtonStyle.Primary}' ? '{(string.Join(' ',br.ButtonStylePrimaryCss))}' : {KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ButtonStyle.Secondary}' ? '{(string.Join(' ',br.ButtonStyleSecondaryCss))}' : {KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ButtonStyle.Ghost}' ? '{(string.Join(' ', br.ButtonStyleGhostCss))}' : ''").AddCSS (ElementStatesEnum.success.ToString(), $"{KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ElementStatesEnum.success}'").AddCSS (ElementStatesEnum.warning.ToString(), $"{KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ElementStatesEnum.warning}'").AddCSS (ElementStatesEnum.critical.ToString(), $"{KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ElementStatesEnum.critical}'"), 
+                KOBind = KOBuilder.MenuCommand("lo-btn", null, null).AddAttr("data-btnr", $"{KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ButtonStyle.Primary}' ? '{(string.Join(" ",br.ButtonStylePrimaryCss))}' : {KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ButtonStyle.Secondary}' ? '{(string.Join(" ",br.ButtonStyleSecondaryCss))}' : {KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ButtonStyle.Ghost}' ? '{(string.Join(" ", br.ButtonStyleGhostCss))}' : ''").AddCSS (ElementStatesEnum.success.ToString(), $"{KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ElementStatesEnum.success}'").AddCSS (ElementStatesEnum.warning.ToString(), $"{KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ElementStatesEnum.warning}'").AddCSS (ElementStatesEnum.critical.ToString(), $"{KOHelpers.KoUnwrap("$data.menuItemStyle()")}=='{ElementStatesEnum.critical}'"), 
                 Label = new () { 
                     LabelKOBind =  KOBuilder.Text(ButtonTextKoBind, KOItems.KOBindmodeType.twoway)   
                 }  

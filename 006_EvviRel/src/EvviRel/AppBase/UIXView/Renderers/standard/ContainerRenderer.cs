@@ -1,3 +1,4 @@
+using System.Text;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Panels;
 

@@ -1,10 +1,9 @@
+using System.Text;
 using AppBase.UIXView.DependecyProperty;
 using AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.HtmlBinding.Converters;
-using EvviRel.AppBase.UIXView.DependecyProperty;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Composed;
-using EvviRel.AppBase.UIXView.Elements.Globals;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.Utils;
 

@@ -1,5 +1,5 @@
+using System.Text;
 using EvviRel.AppBase.UIXView.Elements.Base;
-using EvviRel.AppBase.UIXView.Model;
 
 namespace EvviRel.AppBase.UIXView.Renderers.standard;
 public class EmbeddedFrameRenderer : ElementRenderer

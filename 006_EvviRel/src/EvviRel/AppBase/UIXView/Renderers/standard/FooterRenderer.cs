@@ -1,4 +1,3 @@
-using EvviRel.AppBase.UIXView.Model;
 
 namespace EvviRel.AppBase.UIXView.Renderers.standard;
 

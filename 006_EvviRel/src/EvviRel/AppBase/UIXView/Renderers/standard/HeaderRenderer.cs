@@ -1,5 +1,4 @@
 using EvviRel.AppBase.UIXView.Elements.Base;
-using EvviRel.AppBase.UIXView.Model;
 using EvviRel.AppBase.UIXView.Renderers.uix;
 
 namespace EvviRel.AppBase.UIXView.Renderers.standard;

@@ -1,5 +1,4 @@
 using EvviRel.AppBase.UIXView.Elements.Base;
-using EvviRel.AppBase.UIXView.Model;
 
 namespace EvviRel.AppBase.UIXView.Renderers.standard;
 public class IconRenderer : ElementRenderer

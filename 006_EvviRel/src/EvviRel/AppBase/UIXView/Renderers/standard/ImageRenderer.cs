@@ -1,6 +1,6 @@
+using System.Text;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
-using EvviRel.AppBase.UIXView.Model;
 
 namespace EvviRel.AppBase.UIXView.Renderers.standard;
 

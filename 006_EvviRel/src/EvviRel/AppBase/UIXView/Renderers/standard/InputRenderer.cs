@@ -21,7 +21,7 @@ namespace EvviRel.AppBase.UIXView.Renderers.standard
             // early.
             if (element.PlaceHolder != null)
             {
-                placeholder = $"placeholder=\"{WebUtility.HtmlEncode(element.PlaceHolder)}\"";
+                placeholder = $"placeholder=\"{WebUtility.HtmlEncode(element.PlaceHolder.ToString())}\"";
             }
 
             string oninput = "";

@@ -25,7 +25,7 @@ namespace EvviRel.AppBase.UIXView.Renderers.standard
             var body = sb;
             // The image source is HTML-encoded so a quote in the path cannot break out of the src
             // attribute.
-            body.AppendLine($"<img src=\"{WebUtility.HtmlEncode(menuItem.Image)}\">");
+            body.AppendLine($"<img src=\"{WebUtility.HtmlEncode(menuItem.Image?.Src)}\">");
 
             sb.AppendLine("</paper-item>");
 

@@ -1,6 +1,5 @@
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Composed;
-using EvviRel.AppBase.UIXView.Managers;
 using EvviRel.AppBase.UIXView.Panels;
 using System.Collections.Generic;
 using EvviRel.AppBase.HtmlBinding;

@@ -1,5 +1,4 @@
 using AppBase.UIXView.Elements.Base;
-using AppBase.UIXView.Elements.FormElements;
 
 using System.Net;
 using System.Text;

@@ -2,10 +2,10 @@ using System.Text;
 
 using AppBase.UIXView;
 
-using EvviRel.AppBase.BasicControl;
 using EvviRel.AppBase.UIXView.Elements.Base;
+using EvviRel.AppBase.UIXView.Renderers.uix;
 
-using Body = EvviRel.AppBase.UIXView.Elements.Base.Body;
+using Body = EvviRel.AppBase.UIXView.Body;
 
 namespace EvviRel.AppBase.UIXView.Renderers.standard
 {
@@ -77,7 +77,7 @@ namespace EvviRel.AppBase.UIXView.Renderers.standard
         {
             sb.AppendLine("<head>");
             // All body CSS entries go into one style block, joined with single spaces.
-            sb.AppendLine($"<style>{string.Join(' ', body.CSS)}</style>");
+            sb.AppendLine($"<style>{string.Join(" ", body.CSS)}</style>");
             sb.AppendLine("</head>");
             sb.AppendLine("<body>");
             foreach (var elem in body.Elements)

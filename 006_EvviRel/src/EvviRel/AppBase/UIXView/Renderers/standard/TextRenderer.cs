@@ -1,6 +1,5 @@
 using System.Text;
 
-using EvviRel.AppBase.BasicControl;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Styles;
 

@@ -1,5 +1,4 @@
 using System.Text;
-using EvviRel.AppBase.BasicControl;
 using EvviRel.AppBase.UIXView.Elements.Base;
 
 namespace EvviRel.AppBase.UIXView.Renderers.standard

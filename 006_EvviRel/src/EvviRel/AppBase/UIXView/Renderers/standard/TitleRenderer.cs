@@ -1,4 +1,3 @@
-using EvviRel.AppBase.BasicControl;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Styles;
 

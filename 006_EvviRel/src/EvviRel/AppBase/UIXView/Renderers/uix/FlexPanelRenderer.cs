@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using EvviRel.AppBase.UIXView.Elements.Base;
 using AppBase.Utils;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;

@@ -1,5 +1,4 @@
 using System.Text;
-using EvviRel.AppBase.Thirdparty;
 
 namespace EvviRel.AppBase.UIXView.Renderers.uix;
 

@@ -37,13 +37,13 @@ namespace EvviRel.AppBase.UIXView.Renderers.uix
 
 			// Table head and body cells share one renderer type, but each registration gets its
 			// own instance.
-			RegisterElementRenderer(typeof(LabelSelect), new LabelSelectRenderer());
+			RegisterElementRenderer(typeof(LabelSelect), new UIXLabelSelect());
 			RegisterElementRenderer(typeof(Checkbox), new UIXCheckboxRenderer());
 			RegisterElementRenderer(typeof(RadioInput), new UIXRadioInputRenderer());
 			RegisterElementRenderer(typeof(InputField), new UIXInputFieldRenderer());
 			RegisterElementRenderer(typeof(Table), new UIXTableRenderer());
-			RegisterElementRenderer(typeof(TableBodyCell), new TableCellRenderer());
-			RegisterElementRenderer(typeof(TableHeadCell), new TableCellRenderer());
+			RegisterElementRenderer(typeof(TableBodyCell), new UIXTableCellRenderer());
+			RegisterElementRenderer(typeof(TableHeadCell), new UIXTableCellRenderer());
 			RegisterElementRenderer(typeof(TableRow), new UIXTableRowRenderer());
 			RegisterElementRenderer(typeof(TableHead), new UIXTableItemRenderer());
 			RegisterElementRenderer(typeof(TableBody), new UIXTableItemRenderer());
@@ -59,13 +59,13 @@ namespace EvviRel.AppBase.UIXView.Renderers.uix
 			RegisterElementRenderer(typeof(LeftAndRightText), new UIXLabelTextRenderer());
 			RegisterElementRenderer(typeof(Button), new UIXButtonRenderer());
 			RegisterElementRenderer(typeof(Tooltip), new TooltipRenderer());
-			RegisterElementRenderer(typeof(ModalPanel), new ModalPanelRenderer());
+			RegisterElementRenderer(typeof(ModalPanel), new UIXModalRenderer());
 			RegisterElementRenderer(typeof(CollapsablePanel), new UIXCollapsablePanelRenderer());
 			RegisterElementRenderer(typeof(CardPanel), new UIXCardPanelRenderer());
 			RegisterElementRenderer(typeof(LabelRadios), new UIXLabelRadiosRenderer());
 			RegisterElementRenderer(typeof(MainMenuItem), new UIXMenuItemRenderer());
 			RegisterElementRenderer(typeof(MainPanel), new UIXVMainPanelRenderer());
-			RegisterElementRenderer(typeof(FAB), new FABRenderer());
+			RegisterElementRenderer(typeof(FAB), new UIXFABRenderer());
 			// BarcodeLabelInput uses the same renderer as LabelInput, so it also gets placeholder
 			// or floating-label handling.
 			RegisterElementRenderer(typeof(BarcodeLabelInput), new UIXLabelInputRenderer());
