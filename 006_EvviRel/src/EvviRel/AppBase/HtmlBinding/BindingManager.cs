@@ -199,8 +199,16 @@ namespace EvviRel.AppBase.HtmlBinding
 		/// </summary>
 		/// <param name="vh"></param>
 		/// <param name="keys"></param>
-		public void DisposeBindingKeys(WebViewHandler vh, IEnumerable<string> keys)
+		public void DisposeBindingKeys(WebViewHandler vh, IEnumerable<string> keys = null)
 		{
+			// Without keys, every binding key registered for the view is disposed.
+			if (keys == null)
+			{
+				lock (htmlChangeHandlers)
+				{
+					keys = GetHandlers(vh).Keys.OfType<string>().ToList();
+				}
+			}
 			foreach (var item in keys)
 			{
 				DisposeBindingKey(vh, item);

@@ -15,13 +15,13 @@ namespace EvviRel.AppBase.HtmlBinding
 		protected override void NotifyPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			var json = SerializeObject();
-			ExecuteScript($"js2cs.sd.syncBySetTimeout({{id: \"{WebView.domElement.RenderId}\", dataSource: {json}}}, {JSObservablePath}, true)");
+			ExecuteScript($"js2cs.sd.syncBySetTimeout({{id: \"{WebViewHnd.PageId}\", dataSource: {json}}}, {JSObservablePath}, true)");
 		}
 
 		protected override void NotifyCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
 		{
 			var json = SerializeObject();
-			ExecuteScript($"js2cs.sd.syncBySetTimeout({{id: \"{WebView.domElement.RenderId}\", datasource: {json}}}, {JSObservablePath}, false)");
+			ExecuteScript($"js2cs.sd.syncBySetTimeout({{id: \"{WebViewHnd.PageId}\", datasource: {json}}}, {JSObservablePath}, false)");
 		}
 	}
 }

@@ -69,6 +69,21 @@ namespace EvviRel.AppBase.HtmlBinding
                 }
             }
             /// <summary>
+            /// bindStructure holds entries separated by ';', each read by init. "$" as the type
+            /// name stands for the type of the bound root object.
+            /// </summary>
+            void Init(object root, string bindStructure)
+            {
+                foreach (var item in bindStructure.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    var entry = item.Trim();
+                    if (entry.StartsWith("$:") && root != null)
+                        entry = root.GetType().FullName + entry.Substring(1);
+                    if (entry.Length > 0)
+                        init(entry);
+                }
+            }
+            /// <summary>
             /// An entry reads "TypeName:Prop1,Prop2" or "TypeName:*". It must contain ':' because
             /// items[1] is always read. An unresolvable type skips the whole entry.
             /// </summary>

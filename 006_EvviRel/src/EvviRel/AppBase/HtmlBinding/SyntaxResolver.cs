@@ -76,7 +76,7 @@ namespace EvviRel.AppBase.HtmlBinding
             return i;
         }
 
-        public static Bind ResolveBindings(string fieldPath, object root, WebViewHandler vh, bool ignoreCase = false)
+        public static Bind ResolveBindings(string fieldPath, object root, WebViewHandler vh = null, bool ignoreCase = false)
         {
             // Dots outside square brackets are rewritten by WordScrambler before parsing; the
             // lookahead leaves dots inside an index such as "[a.b]" untouched. The timeout bounds

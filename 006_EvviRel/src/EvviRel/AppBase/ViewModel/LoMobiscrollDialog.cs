@@ -6,6 +6,7 @@ namespace EvviRel.AppBase.ViewModel
     using EvviRel.AppBase.Gui.Command;
     using EvviRel.AppBase.HtmlBinding;
     using EvviRel.AppBase.X;
+    using EvviRel.AppBase.Log;
     using Newtonsoft.Json;
     using EvviRel.AppBase.Utilities;
 
@@ -47,7 +48,7 @@ namespace EvviRel.AppBase.ViewModel
             }
             catch (Exception e)
             {
-                Log.Logger.error(e);
+                Logger.error(e);
                 try
                 {
                     // If a "D.HH:mm" value made the callback fail, it is retried as a
@@ -57,7 +58,7 @@ namespace EvviRel.AppBase.ViewModel
                 }
                 catch (Exception e2)
                 {
-                    Log.Logger.error(e2);
+                    Logger.error(e2);
                 }
             }
             finally
@@ -77,7 +78,7 @@ namespace EvviRel.AppBase.ViewModel
             }
             catch (Exception e)
             {
-                Log.Logger.error(e);
+                Logger.error(e);
             }
             finally
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.WebView;
-using AlvaDex.LightMVVM;
 
 namespace EvviRel.AppBase.X
 {

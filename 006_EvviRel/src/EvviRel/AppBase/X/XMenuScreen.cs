@@ -1,7 +1,6 @@
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Proxy;
 using EvviRel.AppBase.WebView;
-using AlvaDex.LightMVVM;
 
 namespace EvviRel.AppBase.X
 {

@@ -109,7 +109,7 @@ namespace EvviRel.AppBase.X
                 Model.Activated(this, direction);
             // The lock applies only on phones and only when an orientation other than the default
             // is set; Deactivated releases it under the same condition.
-            if (Orientation != default(ScreenOrientation))
+            if (Orientation != default(LoOrientation))
             {
                 if (MApplication.Instance.Platform.IsPhone())
                 {
@@ -130,7 +130,7 @@ namespace EvviRel.AppBase.X
         {
             if (Model != null)
                 Model.Deactivated(this);
-            if (Orientation != default(ScreenOrientation))
+            if (Orientation != default(LoOrientation))
             {
                 if (MApplication.Instance.Platform.IsPhone())
                 {

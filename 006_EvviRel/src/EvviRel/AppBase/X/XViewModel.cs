@@ -16,14 +16,8 @@ using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.ViewModel;
 using EvviRel.AppBase.WebView;
 using Newtonsoft.Json;
-using EvviRel.MobiXView;
 using AppBase.Gui.Command;
 using AppBase.Utils;
-using EvviRel.MobiXView.Platform;
-using EvviRel.MobiXView.View;
-using EvviRel.MobiXView.Viewmodel;
-using MobiXView;
-using MobiXViewModel.Navigation;
 using Newtonsoft.Json.Linq;
 
 namespace EvviRel.AppBase.X
@@ -179,7 +173,7 @@ namespace EvviRel.AppBase.X
 
             // On desktop, the dialog to return to is captured here, before
             // HideDialogWithoutDispose below takes it off screen.
-            if (MApplication.Instance.Platform.ApplicationType == ApplicationType.Desktop && this is IXDialogMenuCommandProvider)
+            if (MApplication.Instance.Platform.ApplicationType == ApplicationType.AppTypeWin && this is IXDialogMenuCommandProvider)
             {
                 modelDialogWrapper = XApplication.Instance.GetLastDialogWrapper();
             }
@@ -189,7 +183,7 @@ namespace EvviRel.AppBase.X
                 OnEventCallBack = a => propertyBind.SetValue(a != null ? a.ToString() : null), 
                 OnDismissDialogCallBack = () =>
                 {
-                    if (MApplication.Instance.Platform.ApplicationType == ApplicationType.Desktop && modelDialogWrapper != null)
+                    if (MApplication.Instance.Platform.ApplicationType == ApplicationType.AppTypeWin && modelDialogWrapper != null)
                     {
                         // Reopening is posted to the UI queue so it runs after the picker dialog
                         // has finished closing.
@@ -203,7 +197,7 @@ namespace EvviRel.AppBase.X
                 Type = DialogType.Mobiscroll
             };
 
-            if (MApplication.Instance.Platform.ApplicationType == ApplicationType.Desktop && this is IXDialogMenuCommandProvider)
+            if (MApplication.Instance.Platform.ApplicationType == ApplicationType.AppTypeWin && this is IXDialogMenuCommandProvider)
             {
                 XApplication.Instance.HideDialogWithoutDispose(this);
             }

@@ -15,6 +15,11 @@ namespace EvviRel.AppBase.UIXView.Renderers.standard;
 /// </summary>
 public class ActionBarRenderer : ContainerRenderer
 {
+    /// <summary>
+    /// Text property of a menu item in the page's menu list (beside menuItemStyle).
+    /// </summary>
+    public const string ButtonTextKoBind = "menuItemText";
+
     #region Constructors
     public ActionBarRenderer() : base()
     {
