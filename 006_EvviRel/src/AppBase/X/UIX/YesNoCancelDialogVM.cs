@@ -71,9 +71,9 @@ namespace AppBase.X.UIX
 
 			// The translated defaults are set first so that a caller's null or empty button text
 			// keeps the default.
-			PositiveButtonText = MApplication.Translate(MappingTranslate.MDialog_DEFAULT_OK, MappingTranslate.MDialog_DEFAULT_OK);
-			NegativeButtonText = MApplication.Translate(MappingTranslate.MDialog_DEFAULT_NO, MappingTranslate.MDialog_DEFAULT_NO);
-			CancelButtonText = MApplication.Translate(MappingTranslate.MDialog_DEFAULT_CANCEL, MappingTranslate.MDialog_DEFAULT_CANCEL);
+			PositiveButtonText = MApplication.Translate(TextID.OK, TextID.OK);
+			NegativeButtonText = MApplication.Translate(TextID.NO, TextID.NO);
+			CancelButtonText = MApplication.Translate(TextID.CANCEL, TextID.CANCEL);
 
 			PositiveButtonVisible = infos.PositiveButtonVisible;
 			NegativeButtonVisible = infos.NegativeButtonVisible;

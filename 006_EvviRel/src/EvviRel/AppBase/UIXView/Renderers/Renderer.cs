@@ -33,13 +33,14 @@ namespace EvviRel.AppBase.UIXView.Renderers
             // Without a Knockout binding no attribute is written, so the leading space is left out
             // too.
             if (e?.KOBind == null) return "";
-            return $@" data-bind=""{e.KOBind}""";
+            // KODataBind renders the whole data-bind="..." attribute itself.
+            return " " + e.KOBind;
         }
 
         protected virtual string AddCustomElementBinding(IBindableElement e)
         {
             if (e?.KOBind == null) return "";
-            return $@" customData-bind=""{e.KOBind}""";
+            return $@" customData-bind=""{string.Join(", ", e.KOBind.Items.Values)}""";
         }
 
         protected virtual void AddCSS(IGraphicElement element)
