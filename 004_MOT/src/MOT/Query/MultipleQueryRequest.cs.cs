@@ -1,7 +1,7 @@
 using System;
 using ch.evvirel.mlogistics.core;
 using System.Collections.Generic;
-using FENTEVEX.Extensions;
+using MOT.Extensions;
 using System.Xml.Linq;
 using System.Threading;
 using EvviRel.AppBase;
