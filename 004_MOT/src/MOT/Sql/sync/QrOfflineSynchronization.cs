@@ -20,6 +20,14 @@ namespace MOT.Sql.sync{
 		/// </summary>
 		private const int QuerySqlVersion=0;
 
+		/// <summary>
+		/// ProcessState values of the server's offline switch that end it: finished or stopped.
+		/// </summary>
+		public static class OfflineProcessState {
+			public const int COMPLETE = 2;
+			public const int STOPPED = 3;
+		}
+
 		public virtual int ErrorCode {
 			get {
 				return Deserializer.Int(GetField("ErrorCode"));
