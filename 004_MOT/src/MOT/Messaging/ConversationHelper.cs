@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using EvviRel.AppBase;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.X.Helpers;
 using MOT.Managers;
 using MOT.Communication.Datatypes.Lov;
 using EvviRel.AppBase.Utils;

@@ -3,9 +3,7 @@ using System.ComponentModel;
 using MOT.Managers;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Utils;
-using EvviRel.AppBase.Rpc;
 using EvviRel.AppBase.Xml;
-using EvviRel.AppBase.Persistence;
 
 namespace MOT.Communication.Datatypes
 {

@@ -1,6 +1,5 @@
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
-using static EvviRel.AppBase.Db.DatabaseObject;
 
 namespace MOT.Communication.Datatypes.Calendar
 {

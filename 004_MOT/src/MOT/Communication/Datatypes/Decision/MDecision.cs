@@ -2,7 +2,6 @@ using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using System.Collections.Generic;
-using static EvviRel.AppBase.Db.DatabaseObject;
 using static EvviRel.AppBase.MApplication;
 using EvviRel.AppBase.Utils;
 

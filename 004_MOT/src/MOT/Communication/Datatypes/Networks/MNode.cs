@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 using EvviRel.AppBase.Db;
-using EvviRel.AppBase.Enums;
-using EvviRel.AppBase.Exceptions;
-using EvviRel.AppBase.Extentions;
-using EvviRel.AppBase.Interfaces.Form;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;

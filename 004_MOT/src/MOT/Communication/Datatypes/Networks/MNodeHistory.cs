@@ -1,7 +1,4 @@
 using System;
-using EvviRel.AppBase.Enums;
-using EvviRel.AppBase.Exceptions;
-using EvviRel.AppBase.Interfaces;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;

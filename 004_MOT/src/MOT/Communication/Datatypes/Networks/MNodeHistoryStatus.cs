@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EvviRel.AppBase.Db;
-using EvviRel.AppBase.Enums;
-using EvviRel.AppBase.Exceptions;
-using EvviRel.AppBase.Interfaces;
-using EvviRel.AppBase.Interfaces.Form;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;

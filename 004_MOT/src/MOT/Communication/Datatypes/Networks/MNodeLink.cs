@@ -1,5 +1,3 @@
-using EvviRel.AppBase.Exceptions;
-using EvviRel.AppBase.Interfaces;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;

@@ -1,7 +1,5 @@
 using MOT.Managers;
-using EvviRel.AppBase.Rpc;
 using EvviRel.AppBase.Xml;
-using EvviRel.AppBase.Persistence;
 
 namespace MOT.Communication.Datatypes.Project
 {

@@ -7,7 +7,6 @@ using System.Collections;
 using System.Data;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
-using EvviRel.AppBase.DAO;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.Persistence;
-using EvviRel.AppBase.Rpc;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Xml;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EvviRel.AppBase.Db;
-using EvviRel.AppBase.Logger;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 

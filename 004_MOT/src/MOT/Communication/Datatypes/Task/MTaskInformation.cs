@@ -1,5 +1,4 @@
 using EvviRel.AppBase.Db;
-using EvviRel.AppBase.Logger;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 
