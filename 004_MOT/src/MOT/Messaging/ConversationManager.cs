@@ -326,7 +326,7 @@ namespace MOT.Messaging
                 };
 
                 newItems = SyncHandler.ExecConversationItemQueryLoopF(lastSyncInfo, new List<long> { c.ID },
-                    sw, out loadFromLocalCache);
+                    sw, ref loadFromLocalCache);
 
 
                 // Runs even when newItems is empty or null; if an exception is thrown, the message
