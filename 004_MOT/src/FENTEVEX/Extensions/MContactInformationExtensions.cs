@@ -1,7 +1,7 @@
 using System;
 using MOT.Communication.Datatypes.Task;
 
-namespace FENTEVEX.Extensions
+namespace MOT.Extensions
 {
     public static class MContactInformationExtensions
     {

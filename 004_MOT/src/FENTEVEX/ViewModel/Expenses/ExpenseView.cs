@@ -12,7 +12,7 @@ using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using MOT.Communication.Datatypes;
 
-namespace FENTEVEX.ViewModel.Expenses
+namespace MOT.ViewModel.Expenses
 {
     public class ExpenseView : EvviRel.AppBase.UIXView.BasePage
     {

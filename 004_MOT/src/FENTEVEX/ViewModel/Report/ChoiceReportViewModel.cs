@@ -7,7 +7,7 @@ using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Communication.Datatypes.Report;
 
-namespace FENTEVEX.ViewModel.Report
+namespace MOT.ViewModel.Report
 {
     /// <summary>
     /// Report view model for picking several entries from one value list; the picks are stored as

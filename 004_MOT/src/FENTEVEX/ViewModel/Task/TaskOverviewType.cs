@@ -1,9 +1,7 @@
 using System;
-using core.Loging;
 using MOT.Communication.Datatypes;
-using FENTEVEX.Domain.Module;
 
-namespace FENTEVEX.ViewModel.Task
+namespace MOT.ViewModel.Task
 {
     /// <summary>
     /// Category of a task overview plus an optional subcategory; the numeric constants are the

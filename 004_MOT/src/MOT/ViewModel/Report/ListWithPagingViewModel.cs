@@ -6,8 +6,6 @@ using EvviRel.AppBase.Utils;
 using System.Collections.Generic;
 using System;
 using Jint.Native.RegExp;
-using EvviRel.AppBase.UIXView.UIXViewModel.VMAttributes;
-using EvviRel.AppBase.UIXView.UIXViewModel.KOAttributes;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Model;
 
@@ -35,7 +33,7 @@ namespace MOT.ViewModel.Report {
         SetProperty(ref _searchFilter, value);
         // Setting the page raises the paging notifications before RefreshList is called.
         CurrentPage = 0;
-        Log.Logger.info($"ListWithPagingViewModel: Filter Changed: {_searchFilter} Page: {CurrentPage}");
+        Logger.info($"ListWithPagingViewModel: Filter Changed: {_searchFilter} Page: {CurrentPage}");
         RefreshList(SearchFilter, orderingExp);
       }
     }
@@ -127,7 +125,7 @@ namespace MOT.ViewModel.Report {
 
       CurrentPage++;
       OnPropertyChanged(nameof(CurrentPage));
-      Log.Logger.info($"ListWithPagingViewModel: NextPage: {CurrentPage}");
+      Logger.info($"ListWithPagingViewModel: NextPage: {CurrentPage}");
       RefreshList(SearchFilter, orderingExp, CurrentPage);
 
     }
@@ -138,7 +136,7 @@ namespace MOT.ViewModel.Report {
       }
 
       CurrentPage--;
-      Log.Logger.info($"ListWithPagingViewModel: PrevPage: {CurrentPage}");
+      Logger.info($"ListWithPagingViewModel: PrevPage: {CurrentPage}");
       RefreshList(SearchFilter, orderingExp, CurrentPage);
 
     }

@@ -3,8 +3,6 @@ using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Model;
-using EvviRel.AppBase.UIXView.UIXViewModel.KOAttributes;
-using EvviRel.AppBase.UIXView.UIXViewModel.VMAttributes;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Helpers;
@@ -66,7 +64,7 @@ namespace MOT.ViewModel.Report {
       }
       _selectedMaterialQualification = new MaterialQualification(selectedMaterialQualification);
       if(VanstockManager.Instance.Vanstock == null) {
-        Log.Logger.info("No vanstock, remove qualification with van");
+        Logger.info("No vanstock, remove qualification with van");
         // With no vanstock, qualifications whose code starts with "V" are dropped so the user
         // cannot pick a van location that does not exist.
         MaterialQualificationsList.RemoveAll(x => x.Code.StartsWith("V"));

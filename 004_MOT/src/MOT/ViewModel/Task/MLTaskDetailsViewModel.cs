@@ -6,36 +6,20 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
 using MOT.Storage;
 using MOT.Communication.Datatypes.Form;
-using MOT.ViewModel.Message;
 using EvviRel.AppBase.Gui;
-using MOT.Communication.Datatypes.Boss;
-using EvviRel.AppBase.MCommand;
-using EvviRel.AppBase.WebView.MLMessages;
 using EvviRel.AppBase.Gui.Command;
-using MOT.Communication.Datatypes.Collaboration;
-using MOT.Communication.Datatypes.Partner;
-using MOT.Communication.Datatypes.Indicators;
 using MOT.Communication.Datatypes.Networks;
 using MOT.Communication.Datatypes.Transactionnetwork;
-using MOT.ViewModel.Sync;
 using MOT.ViewModel.Task.Package;
 using MOT.Storage.OM;
-using MOT.Storage.OM.ToCommunication;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Utilities;
-using MOT.Communication.Datatypes.DummyModel;
 using MOT.Communication;
-using MOT.ViewModel.Wizard.Objects;
-using MOT.WidgetSystem;
-using MOT.ViewModel.Camera.Vision.GenericCameraVisionUI;
 using EvviRel.AppBase.WebView;
-using MOT.ViewModel.MTask;
-using MOT.Communication.Datatypes.Command;
 using System.Threading.Tasks;
-using MOT.Communication.Datatypes.MDataTypes;
-using MOT.ViewModel.Task.Transactions;
 using MOT.Communication.Datatypes.Resource;
 using MOT.Model;
+using MOT.Communication.Datatypes;
 
 namespace MOT.ViewModel.Task
 {
