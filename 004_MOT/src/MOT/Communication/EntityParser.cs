@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using EvviRel.AppBase.Xml;
+using MOT.Communication.jms;
 using MOT.Query;
 
 namespace MOT.Communication

@@ -10,6 +10,7 @@ using EvviRel.AppBase.Xml;
 
 using EvviRel.AppBase.Db;
 using MOT.Communication.Datatypes.Task;
+using MOT.Converters;
 
 namespace MOT.Communication.Datatypes
 {

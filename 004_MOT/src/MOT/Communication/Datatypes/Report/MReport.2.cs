@@ -507,7 +507,7 @@ namespace MOT.Communication.Datatypes.Report
 
 		public MTaskReport()
 		{
-			EntityType = TBReportStorageEntry.EntityType.Task;
+			EntityType = (int)TBReportStorageEntry.EntityType.Task;
 		}
 
 		public override string getJavaEntityClassName()

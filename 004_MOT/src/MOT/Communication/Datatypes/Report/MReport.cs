@@ -49,6 +49,11 @@ namespace MOT.Communication.Datatypes.Report
             Pending = -1,
             Sent = 10,
             Changed = 20,
+            /// <summary>
+            /// Reset to be filled again; counts as a new report.
+            /// </summary>
+            NotFullfiled = New,
+            Deleted = 30,
         }
 
         private List<MAttachment> _Attachments;
@@ -264,8 +269,8 @@ namespace MOT.Communication.Datatypes.Report
         /// </summary>
         public MReportEntry GetEntryValue(string category, string fieldName, int? sequence, int? subSequence)
         {
-            return Entries.FirstOrDefault(re => re.Category.ValuesAreEqual(category) &&
-                                                re.Fieldname.ValuesAreEqual(fieldName) &&
+            return Entries.FirstOrDefault(re => StringUtils.ValuesAreEqual(re.Category, category) &&
+                                                StringUtils.ValuesAreEqual(re.Fieldname, fieldName) &&
                                                 re.Sequence == sequence &&
                                                 re.Subsequence == subSequence);
         }

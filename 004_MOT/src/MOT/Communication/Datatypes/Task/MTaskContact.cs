@@ -4,6 +4,7 @@ using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;
+using MOT.Converters;
 using Newtonsoft.Json;
 
 namespace MOT.Communication.Datatypes.Task
@@ -81,6 +82,14 @@ namespace MOT.Communication.Datatypes.Task
             ContactInformation.Location = newContact.ContactInformation.Location;
             ContactInformation.Building = newContact.ContactInformation.Building;
             ContactInformation.Company = newContact.ContactInformation.Company;  
+        }
+
+        /// <summary>
+        /// A deep copy, so a picker can mark and change it without touching the task's contact.
+        /// </summary>
+        public MTaskContact Clone()
+        {
+            return EvviRel.AppBase.Utilities.Cloner.Clone(this);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace MOT.Communication.Datatypes.Form.Value
 			{
 				// Splits with StringSplitOptions.None, so empty parts stay; an empty string gives
 				// a list with one empty entry.
-				return ((string)o).Split(FormUtils.SEPARATOR_PATTERN, StringSplitOptions.None).ToList();
+				return ((string)o).Split(new[] { FormUtils.SEPARATOR_PATTERN }, StringSplitOptions.None).ToList();
 			}
 			return null;
 		}
