@@ -230,7 +230,7 @@ namespace MOT.Communication
             return CommMgr.ExecRpcSynch<AcknowledgeTaskResult>("acknowledgeTask", Timeout, false, false, taskId, motTime);
         }
 
-        public virtual AcknowledgeTaskResult AcknowledgeTaskInWorkbasket(int taskId, object plannedDuration, object computeTripTime, DateTime motTime)
+        public virtual AcknowledgeTaskResult AcknowledgeTaskInWorkbasket(int taskId, int plannedDuration, bool computeTripTime, DateTime? motTime)
         {
             return CommMgr.ExecRpcSynch<AcknowledgeTaskResult>("acknowledgeTaskInWorkbasket", Timeout, false, false, taskId, plannedDuration, computeTripTime, motTime);
         }
