@@ -40,7 +40,15 @@ namespace MOT.Communication
         {
             None = 0x00,
             Graceful,
-            Forced
+            Forced,
+            /// <summary>
+            /// Graceful, then the pending messages are dropped.
+            /// </summary>
+            SoftDestroyQueue,
+            /// <summary>
+            /// Forced, then the pending messages are dropped.
+            /// </summary>
+            ForcedDestroyQueue
         }
 
         /// <summary>
@@ -590,7 +598,7 @@ namespace MOT.Communication
             _shutDownType = type;
             if (_commThread != null && _commThread.Status == TaskStatus.Running)
             {
-                if (type == ShutdownType.Forced)
+                if (type == ShutdownType.Forced || type == ShutdownType.ForcedDestroyQueue)
                 {
                     _cancelCommunicationToken.Cancel();
                 }
@@ -615,8 +623,8 @@ namespace MOT.Communication
                     CleanSychronousMessages();
                     // A throw with ThreadShutDownCode is how the loop exits. The catch below logs
                     // it as a normal termination.
-                    if (_shutDownType == ShutdownType.Forced ||
-                        (_queue.Count == 0 && _shutDownType == ShutdownType.Graceful))
+                    if (_shutDownType == ShutdownType.Forced || _shutDownType == ShutdownType.ForcedDestroyQueue ||
+                        (_queue.Count == 0 && (_shutDownType == ShutdownType.Graceful || _shutDownType == ShutdownType.SoftDestroyQueue)))
                     {
                         // if shut down is in place then throw an exception to handle the graceful closure of the thread.
                         throw new CommunicationException(ThreadShutDownCode, "Shutdown");
@@ -793,11 +801,21 @@ namespace MOT.Communication
             }
 
             Status = ConnectionStatus.Stopped;
+            bool destroyQueue = _shutDownType == ShutdownType.SoftDestroyQueue || _shutDownType == ShutdownType.ForcedDestroyQueue;
             _shutDownType = ShutdownType.None;
 
             if (_queue.Count > 0)
             {
                 RemoveSychronousMessages("Abnormal communication thread termination");
+            }
+
+            if (destroyQueue)
+            {
+                lock (_queue)
+                {
+                    _queue.Clear();
+                    _commDb.ExecSql("delete from tbpendingmessages");
+                }
             }
         }
 
