@@ -34,6 +34,9 @@ using MOT.ViewModel.Vanstock.Old;
 using MOT.ViewModel.Instruments;
 using Newtonsoft.Json.Linq;
 using MOT.ViewModel.PersonalText;
+using FENTEVEX.ViewModel.Vanstock.New;
+using FENTEVEX.ViewModel.Login;
+using FENTEVEX.ViewModel.ChangePassword;
 
 namespace MOT
 {

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Text;
 using EvviRel.AppBase.Utils;
 using FENTEVEX.ViewModel.Report;
+using MOT.ViewModel.Report;
 
 namespace MOT.Extensions
 {

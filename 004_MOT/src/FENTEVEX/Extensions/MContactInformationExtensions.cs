@@ -1,5 +1,6 @@
 using System;
 using FENTEVEX.Communication.Datatypes.Task;
+using MOT.Communication.Datatypes.Task;
 
 namespace MOT.Extensions
 {

@@ -1,6 +1,7 @@
 using System.Linq;
 using EvviRel.AppBase.Utils;
 using FENTEVEX.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form;
 
 namespace MOT.Extensions
 {

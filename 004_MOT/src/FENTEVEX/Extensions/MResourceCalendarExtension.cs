@@ -2,6 +2,7 @@ using EvviRel.AppBase.Utilities;
 using FENTEVEX.Communication.Datatypes.Resourcecalendar;
 using System;
 using System.Linq;
+using MOT.Communication.Datatypes.Resourcecalendar;
 
 namespace MOT.Extensions
 {

@@ -12,6 +12,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using MOT.Communication;
+using EvviRel.AppBase;
 
 namespace MOT.Helpers
 {

@@ -13,8 +13,12 @@ using MOT.Extensions;
 using FENTEVEX.ViewModel;
 using MOT.Storage.OM;
 using MOT.Synchronization;
-using FENTEVEX.Sql.sync;
-using FENTEVEX.Sql.warehousing;
+using MOT.Sql.sync;
+using MOT.Sql.warehousing;
+using MOT.Sql.warehousing;
+using MOT.Sql.sync;
+using MOT.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing;
 
 namespace MOT.Storage
 {
@@ -113,7 +117,7 @@ namespace MOT.Storage
 		/// </summary>
 		public virtual bool InventoryTaskEnabled()
 		{
-			if(MLApplication.MLInstance.FENTEVEXModel != null && MLApplication.MLInstance.FENTEVEXModel.TaskModel != null && MLApplication.MLInstance.FENTEVEXModel.TaskModel.ActiveTask != null && MLApplication.MLInstance.FENTEVEXModel.TaskModel.ActiveTask.Status != TaskStatus.Acknowledged.ToInt()) {
+			if(MLApplication.MLInstance.MOTModel != null && MLApplication.MLInstance.MOTModel.TaskModel != null && MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask != null && MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask.Status != TaskStatus.Acknowledged.ToInt()) {
 				return false;
 			}
 

@@ -19,6 +19,9 @@ using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
 using MOT.DB;
 using MOT.Storage.OM;
 using MOT.Synchronization;
+using MOT.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Sync.Request;
+using MOT.Communication.Datatypes.Sync;
 
 namespace MOT.Storage {
     public class MaterialMasterStorage : ISynchronizationHandler {
@@ -103,7 +106,7 @@ namespace MOT.Storage {
         /// </summary>
         private MSyncRequest CreateSyncRequest(int lastId, DateTime? lastDate = null) {
             if (!lastDate.HasValue)
-                lastDate = MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.GetSynchronizationDate(GetKey());
+                lastDate = MLApplication.MLInstance.MOTModel.SynchronizationManager.GetSynchronizationDate(GetKey());
 
             return new() {
                 Key = GetKey(),
@@ -163,7 +166,7 @@ namespace MOT.Storage {
                         // reset, so the next sync starts over.
                         mldb.Replace("matmastdb", tmpFile.Path);
                         if (syncResult.LastSyncDate != null) {
-                            MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.RefreshSynchronizationDate(this.GetKey(), syncResult.LastSyncDate.Value);
+                            MLApplication.MLInstance.MOTModel.SynchronizationManager.RefreshSynchronizationDate(this.GetKey(), syncResult.LastSyncDate.Value);
                         }
                         Log.Logger.info("MaterialMasters local database created in " + (DateTime.Now - ms3).TotalSeconds + " seconds");
                     } catch (Exception ex) {
@@ -463,7 +466,7 @@ namespace MOT.Storage {
                 // The sync date is advanced only after the whole file has been read. An exception
                 // while deserializing skips this, so the next sync downloads again.
                 if (lastSyncDate != null) {
-                    MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.RefreshSynchronizationDate(SQLiteSyncKey, lastSyncDate.Value);
+                    MLApplication.MLInstance.MOTModel.SynchronizationManager.RefreshSynchronizationDate(SQLiteSyncKey, lastSyncDate.Value);
                 }
                 Log.Logger.info("TIME NEEDED TO STORE " + progress + " MaterialMasters: " + (DateTime.Now - ms2).TotalMilliseconds);
             } finally {
@@ -593,7 +596,7 @@ namespace MOT.Storage {
 
                 // All handlers are scheduled to sync again right away. The error is then rethrown
                 // as SilentException, so the caller gets no ordinary error for it.
-                MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.ForceNowAsyncAll();
+                MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNowAsyncAll();
 
                 throw new SilentException(dbe.Message);
             } catch (Exception ex) {
@@ -607,7 +610,7 @@ namespace MOT.Storage {
             // mid-paging resumes from the old date.
             if (nextRequest == null) {
                 if (materialSyncResult.LastSyncDate != null) {
-                    MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.RefreshSynchronizationDate(this.GetKey(), materialSyncResult.LastSyncDate.Value);
+                    MLApplication.MLInstance.MOTModel.SynchronizationManager.RefreshSynchronizationDate(this.GetKey(), materialSyncResult.LastSyncDate.Value);
                 }
                 NeedFullResync = false;
             }
@@ -648,7 +651,7 @@ namespace MOT.Storage {
                     SynchronizationManager.ResetSynchronizationDate(this.GetKey());
                     NeedFullResync = true;
                 }
-                MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.ForceNowAsyncAll();
+                MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNowAsyncAll();
                 throw new SilentException(dbe.Message);
             } catch (SqliteException sqliteException) {
                 mldb.RollbackTransaction();
@@ -657,7 +660,7 @@ namespace MOT.Storage {
                 NeedFullResync = true;
                 // The forced sync of this key is postponed so it starts only after this call has
                 // unwound and the transaction has been rolled back.
-                MLApplication.MLInstance.PostponeExecuteBack(() => MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.ForceNow(GetKey()));
+                MLApplication.MLInstance.PostponeExecuteBack(() => MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(GetKey()));
                 throw new SilentException(sqliteException.Message);
             } catch (Exception ex) {
                 mldb.RollbackTransaction();

@@ -4,13 +4,15 @@ using EvviRel.AppBase.Utils;
 using FENTEVEX.Communication;
 using FENTEVEX.Communication.Datatypes;
 using MOT.DB;
-using FENTEVEX.Query;
+using MOT.Query;
 using MOT.Storage.OM;
 using MOT.Synchronization;
-using FENTEVEX.Sql.sync;
+using MOT.Sql.sync;
 using MOT.Storage;
 using System;
 using System.Linq;
+using MOT.Communication.Datatypes;
+using MOT.Communication;
 
 namespace MOT.Storage
 {
@@ -88,7 +90,7 @@ namespace MOT.Storage
             // everything.
             if (db.CreateTable(typeof(RecallOrder), 3) | db.CreateTable(typeof(RecallOrderLine), 4))
             {
-                MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.RefreshSynchronizationDate(GetKey(), DateTime.MinValue);
+                MLApplication.MLInstance.MOTModel.SynchronizationManager.RefreshSynchronizationDate(GetKey(), DateTime.MinValue);
             }
         }
 
@@ -147,9 +149,9 @@ namespace MOT.Storage
 
 
             MLDatabase db = MLApplication.MLInstance.DB;
-            DateTime sinceDate = MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.GetSynchronizationDate(GetKey());
+            DateTime sinceDate = MLApplication.MLInstance.MOTModel.SynchronizationManager.GetSynchronizationDate(GetKey());
             MultipleQueryRequest mqr = new MultipleQueryRequest();
-            mqr.MasterRequest = global::FENTEVEX.Sql.QrFakeMultipleMaster.sql.QrFakeMultipleMaster.GetQueryRequest();
+            mqr.MasterRequest = global::MOT.Sql.QrFakeMultipleMaster.sql.QrFakeMultipleMaster.GetQueryRequest();
             var recalls = RecallOrders.Select(x => x.Id).ToList();
             // An empty id list is replaced by -1, so the request never carries an empty array.
             if (!recalls.Any()) recalls.Add(-1);
@@ -232,7 +234,7 @@ namespace MOT.Storage
             }
             // The sync date only moves forward after a commit. On an exception it is skipped, so
             // the next sync starts again from the old date.
-            MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.RefreshSynchronizationDate(GetKey(), DateTime.Now);
+            MLApplication.MLInstance.MOTModel.SynchronizationManager.RefreshSynchronizationDate(GetKey(), DateTime.Now);
         }
 
 
@@ -279,8 +281,8 @@ namespace MOT.Storage
             {
                 if (exception != null)
                 {
-                    MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.RefreshSynchronizationDate(Instance.GetKey(), DateTime.MinValue);
-                    MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.ForceNow(SynchSetParameter.FromKey(Instance.GetKey()));
+                    MLApplication.MLInstance.MOTModel.SynchronizationManager.RefreshSynchronizationDate(Instance.GetKey(), DateTime.MinValue);
+                    MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(SynchSetParameter.FromKey(Instance.GetKey()));
                     EvviRel.AppBase.Log.Logger.error(exception);
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Error);
                 }

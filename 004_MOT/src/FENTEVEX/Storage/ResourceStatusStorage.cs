@@ -11,6 +11,7 @@ using System.Dynamic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using MOT.Communication.Datatypes;
 namespace MOT.Storage
 {
     /// <summary>

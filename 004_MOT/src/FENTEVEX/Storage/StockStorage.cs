@@ -1,7 +1,7 @@
 using FENTEVEX.Communication;
-using FENTEVEX.Query;
+using MOT.Query;
 using MOT.Storage.OM;
-using FENTEVEX.Sql.warehousing;
+using MOT.Sql.warehousing;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +11,10 @@ using FENTEVEX.Communication.Datatypes.Sync;
 using System.Text.RegularExpressions;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
+using MOT.Sql.warehousing;
+using MOT.Query;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Sync;
 
 namespace MOT.Storage
 {

@@ -7,6 +7,7 @@ using MOT.Storage.OM;
 using MOT.Synchronization;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
+using MOT.Sql.QrSwitchVanstockOwned.sql;
 
 namespace MOT.Managers
 {

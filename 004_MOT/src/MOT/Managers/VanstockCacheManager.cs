@@ -5,6 +5,7 @@ using MOT.Sql.sync;
 using MOT.Query;
 using MOT.Synchronization;
 using EvviRel.AppBase;
+using MOT.Query;
 
 namespace MOT.Managers
 {

@@ -17,6 +17,8 @@ using MOT.Synchronization;
 using MOT.ViewModel;
 using Newtonsoft.Json;
 using System.Collections;
+using MOT.Query;
+using EvviRel.AppBase.UIXView.Panels;
 
 namespace MOT.Model
 {

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using MOT.Sql.lov;
 
 namespace MOT.Storage {
     /// <summary>

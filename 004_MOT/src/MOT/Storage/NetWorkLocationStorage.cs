@@ -16,6 +16,7 @@ using MOT.Storage.OM;
 using MOT.Synchronization;
 using MOT.Sql.sync;
 using MOT.Sql;
+using MOT.Query;
 
 namespace MOT.Storage
 {

@@ -11,6 +11,7 @@ using MOT.Query;
 using MOT.Sql;
 using MOT.Sql.servicemaster;
 using MOT.Storage.OM;
+using MOT.Query;
 
 namespace MOT.Storage
 {

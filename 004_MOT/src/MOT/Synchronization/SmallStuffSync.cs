@@ -15,6 +15,7 @@ using MOT.Sql.sync;
 using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.Utils;
+using MOT.Query;
 
 namespace MOT.Synchronization
 {

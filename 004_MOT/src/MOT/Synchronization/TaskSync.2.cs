@@ -15,6 +15,7 @@ using MOT.Managers;
 using MOT.Query;
 using MOT.Sql.task.sync;
 using MOT.Storage;
+using MOT.Query;
 
 namespace MOT.Synchronization
 {

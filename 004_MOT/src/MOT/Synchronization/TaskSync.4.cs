@@ -10,6 +10,7 @@ using MOT.Sql.task.sync;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MOT.Sql.task.sync;
 using static MOT.Communication.Datatypes.Sync.Request.MSyncRequestList;
 using static MOT.Communication.Datatypes.Task.MTaskPosition;
 

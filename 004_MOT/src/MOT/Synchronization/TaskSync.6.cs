@@ -15,6 +15,7 @@ using MOT.Storage.OM;
 using ch.evvirel.mlogistics.core;
 using MOT.Communication.Datatypes.Metareport.Configuration;
 using System.IO;
+using MOT.Sql.task.sync;
 
 namespace MOT.Synchronization
 {

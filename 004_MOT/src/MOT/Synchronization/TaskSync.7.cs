@@ -17,6 +17,7 @@ using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.Helpers;
 using MOT.Sql.task.sync;
 using Newtonsoft.Json;
+using MOT.Sql.task.sync;
 
 namespace MOT.Synchronization
 {

@@ -11,6 +11,8 @@ using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Sql;
 using MOT.Communication;
 using MOT.Communication.Datatypes.Task;
+using MOT.Sql.task.sync;
+using MOT.Query;
 
 
 namespace MOT.Synchronization

@@ -9,6 +9,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase.Log;
+using MOT.Sql.QrUserNotifications.sql;
+using MOT.Sql.QrMLogisticsAlertAttachment.sql;
 
 namespace MOT.Synchronization
 {

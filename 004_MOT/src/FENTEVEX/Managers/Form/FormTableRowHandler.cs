@@ -3,6 +3,8 @@ using FENTEVEX.Communication.Datatypes.Form;
 using MOT.Model;
 using FENTEVEX.ViewModel.Forms.Components;
 using System.Collections.Generic;
+using MOT.ViewModel.Forms.Components;
+using MOT.Communication.Datatypes.Form;
 
 namespace MOT.Managers.Form
 {

@@ -1,8 +1,11 @@
 using System.Linq;
 using FENTEVEX.Communication.Datatypes.Form;
 using MOT.Model;
-using FENTEVEX.Sql;
+using MOT.Sql;
 using FENTEVEX.ViewModel.Forms.Components;
+using MOT.ViewModel.Forms.Components;
+using MOT.Sql;
+using MOT.Communication.Datatypes.Form;
 
 namespace MOT.Managers.Form
 {

@@ -1,5 +1,6 @@
 using System;
 using FENTEVEX.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form;
 
 namespace MOT.Managers.Form
 {

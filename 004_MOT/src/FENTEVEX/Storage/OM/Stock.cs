@@ -1,10 +1,11 @@
 using System;
-using FENTEVEX.Sql.warehousing;
+using MOT.Sql.warehousing;
 using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
-using FENTEVEX.Sql;
+using MOT.Sql;
+using MOT.Sql.warehousing;
 
 namespace MOT.Storage.OM
 {

@@ -1,8 +1,9 @@
-using FENTEVEX.Sql.warehousing;
+using MOT.Sql.warehousing;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using Newtonsoft.Json;
+using MOT.Sql.warehousing;
 
 namespace MOT.Storage.OM
 {

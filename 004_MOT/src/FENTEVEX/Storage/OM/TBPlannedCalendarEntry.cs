@@ -4,8 +4,10 @@ using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Serialization;
 using FENTEVEX.Communication.Datatypes.Report;
-using FENTEVEX.Sql;
+using MOT.Sql;
 using MOT.Sql.calendar;
+using MOT.Sql;
+using MOT.Communication.Datatypes.Report;
 
 namespace MOT.Storage.OM
 {

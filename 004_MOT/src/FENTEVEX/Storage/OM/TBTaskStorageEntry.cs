@@ -1,6 +1,7 @@
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Serialization;
 using FENTEVEX.Communication.Datatypes.Task;
+using MOT.Communication.Datatypes.Task;
 
 namespace MOT.Storage.OM
 {

@@ -5,7 +5,8 @@ using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Xml;
 using FENTEVEX.Communication.Datatypes.Warehousing.Types;
-using FENTEVEX.Sql.warehousing;
+using MOT.Sql.warehousing;
+using MOT.Communication.Datatypes.Warehousing;
 
 namespace MOT.Storage.OM
 {

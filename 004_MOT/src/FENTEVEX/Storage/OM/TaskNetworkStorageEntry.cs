@@ -3,6 +3,7 @@ using System.IO;
 using EvviRel.AppBase.Serialization;
 using FENTEVEX.Communication.Datatypes.Networks;
 using System.IO.Compression;
+using MOT.Communication.Datatypes.Networks;
 
 namespace MOT.Storage.OM
 {

@@ -6,7 +6,11 @@ using FENTEVEX.Communication.Datatypes.Warehousing.Types;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Xml;
 using FENTEVEX.Communication.Datatypes.Task;
-using FENTEVEX.Sql.warehousing;
+using MOT.Sql.warehousing;
+using MOT.Sql.warehousing;
+using MOT.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Task;
 
 namespace MOT.Storage.OM
 {

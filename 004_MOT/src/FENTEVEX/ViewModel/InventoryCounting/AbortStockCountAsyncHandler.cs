@@ -23,7 +23,7 @@ namespace FENTEVEX.ViewModel.InventoryCounting
         MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR);
         Log.Logger.error(exception);
         // On error the local task stays and a sync is forced to reconcile with the server.
-        MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.ForceNow();
+        MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
       }
       else
       {

@@ -104,7 +104,7 @@ namespace FENTEVEX.ViewModel.Login
         {
             // Resets the recall orders sync date to MinValue before switching, so that data syncs
             // in full again afterwards, even if the switch is later cancelled.
-            MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.RefreshSynchronizationDate(RecallOrdersStorage.Instance.GetKey(), DateTime.MinValue);
+            MLApplication.MLInstance.MOTModel.SynchronizationManager.RefreshSynchronizationDate(RecallOrdersStorage.Instance.GetKey(), DateTime.MinValue);
             MApplication.Instance.Platform.ExecuteEvent( new MEventHandler( OnSwitchPre, OnSwitchBack, OnSwitchPost ), null );
         }
 
@@ -186,7 +186,7 @@ namespace FENTEVEX.ViewModel.Login
 
         protected virtual void OnSwitchSuccessfull( MLoginInfo switchResult )
         {
-            MLApplication.MLInstance.FENTEVEXModel.DropSyncManager();
+            MLApplication.MLInstance.MOTModel.DropSyncManager();
             ParametersStorage.Instance.Set( switchResult.Parameters );
             // Resets the stored checksum to 0 with an empty map, so the small stuff data is
             // fetched again for the new profile.

@@ -18,6 +18,7 @@ using MOT.Storage;
 using MOT.ViewModel.Forms;
 
 using Newtonsoft.Json;
+using FENTEVEX.ViewModel.Forms.Components;
 
 
 namespace MOT.Managers.Form

@@ -17,6 +17,7 @@ using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Warehousing;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Communication.Datatypes.Scheduling;
+using MOT;
 using static MLApplication;
 
 namespace MOT.Storage.OM

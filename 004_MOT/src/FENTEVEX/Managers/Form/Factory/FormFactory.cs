@@ -9,6 +9,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using MOT.Communication.Datatypes.Form.Template;
+using MOT.Communication.Datatypes.Form;
 
 namespace MOT.Managers.Form.Factory
 {

@@ -3,6 +3,7 @@ using FENTEVEX.Communication.Datatypes.Form;
 using FENTEVEX.Communication.Datatypes.Form.Template;
 using MOT.Managers.Form.PropertyField.Binder;
 using MOT.Model;
+using MOT.Communication.Datatypes.Form;
 
 namespace MOT.Managers.Form.Factory
 {

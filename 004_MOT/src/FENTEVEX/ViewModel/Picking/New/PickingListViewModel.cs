@@ -225,7 +225,7 @@ public class PickingListViewModel : XViewModel
                 CallMonoServicePicked();
                 // After a move, the van stock is synchronised at once so the moved material
                 // appears in it.
-                MLApplication.MLInstance.FENTEVEXModel.SynchronizationManager.ForceNow(new[]
+                MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(new[]
                     { VanstockManager.Instance.GetKey() });
             }
             else

@@ -1,6 +1,7 @@
 using FENTEVEX.Communication.Datatypes.Form.Template;
 using MOT.Managers.Form.Factory;
 using System;
+using MOT.Communication.Datatypes.Form.Template;
 
 namespace MOT.Managers.Form.PropertyField.Binder
 {
