@@ -1,5 +1,4 @@
 using System;
-using FENTEVEX.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Task;
 
 namespace MOT.Extensions

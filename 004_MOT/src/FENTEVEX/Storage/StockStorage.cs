@@ -1,4 +1,4 @@
-using FENTEVEX.Communication;
+using MOT.Communication;
 using MOT.Query;
 using MOT.Storage.OM;
 using MOT.Sql.warehousing;
@@ -6,15 +6,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using FENTEVEX.Communication.Datatypes.Warehousing;
-using FENTEVEX.Communication.Datatypes.Sync;
+using MOT.Communication.Datatypes.Warehousing;
+using MOT.Communication.Datatypes.Sync;
 using System.Text.RegularExpressions;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
-using MOT.Sql.warehousing;
-using MOT.Query;
-using MOT.Communication.Datatypes.Warehousing;
-using MOT.Communication.Datatypes.Sync;
 
 namespace MOT.Storage
 {

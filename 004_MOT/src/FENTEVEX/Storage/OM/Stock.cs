@@ -1,11 +1,10 @@
 using System;
 using MOT.Sql.warehousing;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using MOT.Sql;
-using MOT.Sql.warehousing;
 
 namespace MOT.Storage.OM
 {

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Serialization;
-using FENTEVEX.Communication.Datatypes.Report;
+using MOT.Communication.Datatypes.Report;
 using MOT.Sql;
 using MOT.Sql.calendar;
-using MOT.Sql;
-using MOT.Communication.Datatypes.Report;
 
 namespace MOT.Storage.OM
 {

@@ -1,7 +1,7 @@
 using EvviRel.AppBase.Db;
 using System.IO;
 using EvviRel.AppBase.Serialization;
-using FENTEVEX.Communication.Datatypes.Networks;
+using MOT.Communication.Datatypes.Networks;
 using System.IO.Compression;
 using MOT.Communication.Datatypes.Networks;
 

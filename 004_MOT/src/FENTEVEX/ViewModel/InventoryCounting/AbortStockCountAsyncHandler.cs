@@ -1,15 +1,14 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.Utils.Extentions;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.Communication.Datatypes.Warehousing;
+using static EvviRel.AppBase.Utils.Extentions;
+using MOT.Communication;
+using MOT.Communication.Datatypes;
+using MOT.Communication.Datatypes.Warehousing;
 using MOT.Storage;
-using MOT.Storage.Utils;
 using System;
 using System.Linq;
 
-namespace FENTEVEX.ViewModel.InventoryCounting
+namespace MOT.ViewModel.InventoryCounting
 {
   /// <summary>
   /// Handles the server reply to an aborted count.

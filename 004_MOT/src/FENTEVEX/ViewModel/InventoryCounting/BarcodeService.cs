@@ -3,7 +3,7 @@ using EvviRel.AppBase.Notifications;
 using MOT.Storage;
 using System;
 
-namespace FENTEVEX.ViewModel.InventoryCounting
+namespace MOT.ViewModel.InventoryCounting
 {
     /// <summary>
     /// Strips the configured prefix and suffix from scans and reports the result through

@@ -5,18 +5,17 @@ using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using FENTEVEX.Communication;
-using FENTEVEX.Communication.Datatypes;
-using FENTEVEX.Messaging;
-using FENTEVEX.Model;
-using FENTEVEX.Saving;
+using MOT.Communication;
+using MOT.Communication.Datatypes;
 using MOT.Storage;
-using FENTEVEX.Synchronization;
+using MOT.Messaging;
+using MOT.Model;
+using MOT.Synchronization;
 using System.Linq;
 using EvviRel.AppBase.Communication.Exceptions;
 using EvviRel.AppBase.Notifications;
 
-namespace FENTEVEX.ViewModel.Login
+namespace MOT.ViewModel.Login
 {
     public class SwitchProfileViewModel : XViewModel
     {

@@ -6,7 +6,6 @@ using MOT.Communication;
 using MOT.Communication.Datatypes.Task;
 using MOT.Storage;
 using MOT.Communication.Datatypes.Warehousing;
-using MOT.Sync;
 using MOT.Storage.OM;
 using MOT.Managers;
 using EvviRel.AppBase.X;
@@ -15,6 +14,7 @@ using EvviRel.AppBase.Utils;
 using System.Threading.Tasks;
 using Task = System.Threading.Tasks.Task;
 using EvviRel.AppBase;
+using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Task
 {
@@ -519,7 +519,7 @@ namespace MOT.ViewModel.Task
             }
             catch (TaskCanceledException e)
             {
-                Log.Logger.error(e);
+                Logger.error(e);
                 MApplication.Instance.Platform.HideActivityScreen();
             }          
         }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Communication.Datatypes.Form.Template;
+using MOT.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form.Template;
 using MOT.Managers.Form.PropertyField.Binder;
 using MOT.Model;
 using MOT.Communication.Datatypes.Form;

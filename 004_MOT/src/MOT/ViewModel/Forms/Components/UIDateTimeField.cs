@@ -2,10 +2,10 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Form;
-using MOT.Helpers.Validation;
 using MOT.Sql;
 using System;
 using System.Collections.Generic;
+using MOT.Managers.Form;
 
 namespace MOT.ViewModel.Forms.Components
 {
