@@ -34,9 +34,9 @@ using MOT.ViewModel.Vanstock.Old;
 using MOT.ViewModel.Instruments;
 using Newtonsoft.Json.Linq;
 using MOT.ViewModel.PersonalText;
-using FENTEVEX.ViewModel.Vanstock.New;
-using FENTEVEX.ViewModel.Login;
-using FENTEVEX.ViewModel.ChangePassword;
+using MOT.ViewModel.Vanstock.New;
+using MOT.ViewModel.Login;
+using MOT.ViewModel.ChangePassword;
 
 namespace MOT
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using EvviRel.AppBase.Utils;
-using FENTEVEX.ViewModel.Report;
+using MOT.ViewModel.Report;
 using MOT.ViewModel.Report;
 
 namespace MOT.Extensions

@@ -10,7 +10,7 @@ using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Managers;
 using MOT.DB;
 using MOT.Extensions;
-using FENTEVEX.ViewModel;
+using MOT.ViewModel;
 using MOT.Storage.OM;
 using MOT.Synchronization;
 using MOT.Sql.sync;

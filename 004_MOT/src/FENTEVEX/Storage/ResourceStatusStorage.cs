@@ -168,7 +168,7 @@ namespace MOT.Storage
             // A hash of -1 and unknown statuses mean that nothing has been loaded or set yet.
             _Status = (int)ResourceStatus.unknown;
             _SubStatus = (int)ResourceSubStatus.unknown;
-            _TripStatus = (int)FENTEVEX.Communication.Datatypes.TripStatus.unknown;
+            _TripStatus = (int)MOT.Communication.Datatypes.TripStatus.unknown;
             _CurrentCalendarId = null;
             _FullName = null;
             _Credits = null;

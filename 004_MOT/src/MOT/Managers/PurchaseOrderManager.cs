@@ -11,6 +11,7 @@ using MOT.Communication.Datatypes.Warehousing.Purchaseorder;
 using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.Synchronization;
+using WeakEvents = EvviRel.AppBase.WeakEvents;
 
 namespace MOT.Managers
 {

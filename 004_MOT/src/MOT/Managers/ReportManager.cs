@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using TaskStatus = MOT.ViewModel.TaskStatus;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Gui;

@@ -6,6 +6,7 @@ using EvviRel.AppBase.Communication;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.WeakEvents;
 using EvviRel.AppBase.X;
+using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Resourcecalendar;
 using MOT.Communication.Datatypes.Sync;

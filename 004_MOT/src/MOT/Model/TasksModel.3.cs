@@ -28,8 +28,6 @@ using MOT.Synchronization;
 using MOT.ViewModel;
 using MOT.ViewModel.Task;
 
-using MessageBox = EvviRel.AppBase.Gui.MessageBox;
-using QuerySyncType = MOT.WS.QuerySyncType;
 using TaskStatus = MOT.ViewModel.TaskStatus;
 
 namespace MOT.Model

@@ -6,7 +6,6 @@ using MOT.Communication.Datatypes.Resource;
 using MOT.Communication.Datatypes.Task;
 using MOT.Storage.OM;
 using MOT.Synchronization;
-using DA = MOT.Data.DataAccessManager.DataAccessManager;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Notifications;

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MOT.Sql.task.sync;
-using static MOT.Communication.Datatypes.Sync.Request.MSyncRequestList;
 using static MOT.Communication.Datatypes.Task.MTaskPosition;
 
 namespace MOT.Synchronization

@@ -23,19 +23,6 @@ namespace MOT.Synchronization
 {
     public partial class TaskSync
     {
-        protected QueryList <QrTaskAttachment> qrTaskAttachment;
-        protected QueryList <QrTaskCustomerApplianceAttachment> qrTaskCustApplianceAttachment;
-        protected QueryList <QrTaskCustomerLocationAttachment> qrTaskCustLocAttachment;
-        protected QueryList <QrTaskCustomerAttachment> qrTaskCustAttachment;
-        protected QueryList <QrTaskMaterialDemand> qrTaskMaterialDemands;
-        protected QueryList <QrTaskMaterialDemandLine> qrTaskMaterialDemandLines;
-        protected QueryList <QrTaskRequiredMaterial> qrTaskRequiredMaterials;
-        protected QueryList <QrTaskRequiredMaterialAttachment> qrTaskRequiredMaterialsAttachment;
-        protected QueryList <QrTaskRequiredService> qrTaskRequiredServices;
-        protected QueryList <QrTaskRequiredInstrument> qrTaskRequiredInstruments;
-        protected List <ITaskNotice> qrTaskNotices;
-        protected QueryList <QrTaskNoticeAttachs> qrTaskNoticeAttachs;
-        protected QueryList <QrTaskSubStatusFsm> qrTaskSubStatusFsm;
 
         /// <summary>
         /// The demand list is appended to and never cleared, so calling this twice for the same

@@ -1,7 +1,7 @@
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Form;
 using MOT.Model;
-using FENTEVEX.ViewModel.Forms.Components;
+using MOT.ViewModel.Forms.Components;
 using System.Collections.Generic;
 using MOT.ViewModel.Forms.Components;
 using MOT.Communication.Datatypes.Form;

@@ -2,7 +2,7 @@ using System.Linq;
 using MOT.Communication.Datatypes.Form;
 using MOT.Model;
 using MOT.Sql;
-using FENTEVEX.ViewModel.Forms.Components;
+using MOT.ViewModel.Forms.Components;
 using MOT.ViewModel.Forms.Components;
 using MOT.Sql;
 using MOT.Communication.Datatypes.Form;

@@ -11,7 +11,6 @@ using MOT.Communication.Datatypes.Taskstatus;
 using MOT.Communication.Datatypes.Report;
 using MOT.Synchronization;
 using MOT.Storage.OM;
-using static MOT.Bl.TaskStateManager;
 using MOT.Communication.Datatypes.Task;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Warehousing.Materials;

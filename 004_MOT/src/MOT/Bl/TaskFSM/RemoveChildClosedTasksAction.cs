@@ -7,7 +7,6 @@ using MOT.Model;
 using MOT.ViewModel;
 using MOT.Bl.TaskFSM;
 using MOT.Communication.Datatypes.Resourcecalendar;
-using static MOT.ViewModel.Constants;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using MOT.Communication.Datatypes;
 using MOT.Storage;
 using MOT.ViewModel;
-using Configs = MOT.Util.Configs;
 using EvviRel.AppBase;
 using MOT.Communication.Datatypes.Task;
 using MOT.Model;

@@ -18,7 +18,7 @@ using MOT.Storage;
 using MOT.ViewModel.Forms;
 
 using Newtonsoft.Json;
-using FENTEVEX.ViewModel.Forms.Components;
+using MOT.ViewModel.Forms.Components;
 
 
 namespace MOT.Managers.Form

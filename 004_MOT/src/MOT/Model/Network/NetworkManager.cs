@@ -10,27 +10,27 @@ namespace MOT.Model.Network
   /// </summary>
   public class NetworkManager
   {
-    static INetworkProgressEngine GetEngine(Communication.Datatypes.Networks.Network network)
+    static INetworkProgressEngine GetEngine(Network network)
     {
       return NetworkProgressEngineFactory.GetInstance(network);
     }
 
-    static INetworkProgressEngine GetEngine(Communication.Datatypes.Networks.Node node)
+    static INetworkProgressEngine GetEngine(Node node)
     {
       return NetworkProgressEngineFactory.GetInstance(node);
     }
 
-    public static Communication.Datatypes.Networks.Node[] NextNodes(Communication.Datatypes.Networks.Node node)
+    public static Node[] NextNodes(Node node)
     {
       return GetEngine(node).GetNextNodes(node);          
     }
 
-    public static NodeLink[] OutLinks(Communication.Datatypes.Networks.Node node)
+    public static NodeLink[] OutLinks(Node node)
     {
       return GetEngine(node).GetOutLinks(node);    
     }
 
-    public static bool IsActivable(Communication.Datatypes.Networks.Node node)
+    public static bool IsActivable(Node node)
     {
       return GetEngine(node).IsActivable(node);
     }
@@ -40,42 +40,42 @@ namespace MOT.Model.Network
       return GetEngine(start).Active(start,target);    
     }
 
-    public static void computeRechables(Communication.Datatypes.Networks.Network network)
+    public static void computeRechables(Network network)
     {
       GetEngine(network).ComputeRechables(network);
     }
 
-    public static void DisableAndEnable(Communication.Datatypes.Networks.Network network)
+    public static void DisableAndEnable(Network network)
     {
       GetEngine(network).DisableAndEnable(network);
     }
 
 
-    public static void SetDecision(Communication.Datatypes.Networks.Node decisionNode, Communication.Datatypes.Networks.Node choose)
+    public static void SetDecision(Node decisionNode, Node choose)
     {
       GetEngine(decisionNode).SetDecision(decisionNode,choose);
     }
 
 
-    public static void Activate(Communication.Datatypes.Networks.Network netwrok)
+    public static void Activate(Network netwrok)
     {
       GetEngine(netwrok).Activate(netwrok);
       
     }
 
-    public static void ReActivateNetwork(Communication.Datatypes.Networks.Network network)
+    public static void ReActivateNetwork(Network network)
     {
       GetEngine(network).ReActivateNetwork(network);
     }
 
-    public static void Activate(Communication.Datatypes.Networks.Node node)
+    public static void Activate(Node node)
     {
       // The context lookup result is not used; only the Get call itself runs before activation.
       var t = (ContextMap.ContextData)node.Network.Context.GetData().Get(node.PlugIn + "_" + node.Name, new ContextMap.ContextData());
       GetEngine(node).Activate(node);
     }
 
-    public static void Complete(Communication.Datatypes.Networks.Node node)
+    public static void Complete(Node node)
     {
       GetEngine(node).Complete(node);
     }
@@ -85,14 +85,14 @@ namespace MOT.Model.Network
     /// One step back
     /// </summary>
     /// <param name="network"></param>
-    public static BackResult Back(Communication.Datatypes.Networks.Network network,bool stopOnStartNode)
+    public static BackResult Back(Network network,bool stopOnStartNode)
     {
       // Goes back exactly one step; stopOnStartNode is passed through so the engine can stop at
       // the start node.
       return GetEngine(network).Back(network,1,stopOnStartNode);   
     }
     
-    public static BackResult Back(Communication.Datatypes.Networks.Network network, int steps)
+    public static BackResult Back(Network network, int steps)
     {
       // Multi-step back never stops on the start node, since false is always passed.
       return GetEngine(network).Back(network, steps,false);      
@@ -100,7 +100,7 @@ namespace MOT.Model.Network
 
    
 
-    public static void IgnoreNetwork(Communication.Datatypes.Networks.Network network, string abortCode)
+    public static void IgnoreNetwork(Network network, string abortCode)
     {
       GetEngine(network).IgnoreNetwork(network, abortCode);
     }

@@ -10,7 +10,7 @@ using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using EvviRel.AppBase.X;
 using MOT.ViewModel.Report;
-using FENTEVEX.ViewModel.Report;
+using MOT.ViewModel.Report;
 
 namespace MOT.View.Report
 {
