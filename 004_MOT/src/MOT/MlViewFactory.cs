@@ -34,6 +34,9 @@ using MOT.ViewModel.Vanstock.Old;
 using MOT.ViewModel.Instruments;
 using Newtonsoft.Json.Linq;
 using MOT.ViewModel.PersonalText;
+using MOT.ViewModel.Vanstock.New;
+using MOT.ViewModel.Login;
+using MOT.ViewModel.ChangePassword;
 
 namespace MOT
 {

@@ -1,7 +1,7 @@
 using MOT.Communication;
-using FENTEVEX.Query;
+using MOT.Query;
 using MOT.Storage.OM;
-using FENTEVEX.Sql.warehousing;
+using MOT.Sql.warehousing;
 using System;
 using System.Collections.Generic;
 using System.Linq;

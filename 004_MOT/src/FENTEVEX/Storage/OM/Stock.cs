@@ -1,10 +1,10 @@
 using System;
-using FENTEVEX.Sql.warehousing;
+using MOT.Sql.warehousing;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
-using FENTEVEX.Sql;
+using MOT.Sql;
 
 namespace MOT.Storage.OM
 {
