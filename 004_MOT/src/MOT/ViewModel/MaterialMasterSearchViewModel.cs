@@ -21,10 +21,6 @@ using MOT.Communication.Datatypes.Warehousing;
 namespace MOT.ViewModel
 {
 
-    public delegate void MaterialMasterSelectedDelegate(List<IMaterialMaster> mats);
-
-    public delegate void MaterialMasterWithQuantitySelectedHandler(IMaterialMaster mat, int quantity);
-
     public class MaterialMasterSearchViewModel : XViewModel, IMaterialMasterSearchViewModel
     {
         protected MMenuCommand ScanCommand;
@@ -334,7 +330,7 @@ namespace MOT.ViewModel
                 
                  ct = MApplication.Instance.Platform.ShowActivityScreen();
                 
-                Task.Run(() =>
+                System.Threading.Tasks.Task.Run(() =>
                 {
 
                     var vm = CreateSubstitutionsResultViewModel(matId, ct);

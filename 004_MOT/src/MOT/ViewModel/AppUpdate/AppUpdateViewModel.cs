@@ -5,7 +5,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Gui.Command;
-using static MOT.ViewModel.Task.DetailsViewModel;
 using System.Threading.Tasks;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.Log;

@@ -64,7 +64,7 @@ namespace MOT.ViewModel.Attachment
         /// </summary>
         public void LoadNextImage(int idx)
         {
-            Task.Run(() =>
+            System.Threading.Tasks.Task.Run(() =>
             {
                 if (_images[idx].Body != null)
                 {

@@ -30,7 +30,7 @@ namespace MOT.ViewModel.InventoryCounting
 
                 // Tracked so the view and the pre-check know whether a full count is allowed for
                 // the chosen location.
-                SelectedSlIsVan = StorageLocationsList.FirstOrDefault((x) => x.Id == value) is Vanstock;
+                SelectedSlIsVan = StorageLocationsList.FirstOrDefault((x) => x.Id == value) is MOT.Storage.OM.Vanstock;
             } }
         public bool PartialCount { get { return _partialCount; } set { SetProperty(ref _partialCount, value); } }
         public bool SelectedSlIsVan { get { return _selectedSlIsVan; } set { SetProperty(ref _selectedSlIsVan, value); } }

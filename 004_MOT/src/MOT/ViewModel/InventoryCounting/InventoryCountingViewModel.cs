@@ -732,7 +732,7 @@ namespace MOT.ViewModel.InventoryCounting
             var bls = VanstockStorage.Instance.Vanstock.BinLocations.ToArray();
             Random rand = new Random((int)DateTime.Now.Ticks);
 
-            Task.Run(() =>
+            System.Threading.Tasks.Task.Run(() =>
             {
                 testOnAir = true;
                 for (int i = 0; i < 4; i++)

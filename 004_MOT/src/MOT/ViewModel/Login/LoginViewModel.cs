@@ -1023,7 +1023,7 @@ namespace MOT.ViewModel.Login
             Profiles.Set(profiles);
             // add delay to give collection a chance to be validated in UI (code behind uses delayed validation)
             // this fixes following flow issues: received Profiles, UI not validated, profile.set => wrong selection (first item was selected)
-            await Task.Delay(100);
+            await System.Threading.Tasks.Task.Delay(100);
             // The stored default profile, if it is in the list, is selected and moved to the front
             // of the list. If it is not found, nothing is selected.
             int pos = profiles.IndexOf(MLApplication.MLInstance.Preferences.GetStoredValue(MLDefaultProfileSelectionVM.DEFAULT_PROFILE, null));

@@ -114,7 +114,7 @@ namespace MOT.ViewModel.Messaging
 		{
 			// Runs off the notifying thread; the wrapper list is read and extended here and in
 			// InitImpl without a lock.
-			Task.Run(() =>
+			System.Threading.Tasks.Task.Run(() =>
 			{
 				List<ConversationWrapper> newWrs = new List<ConversationWrapper>();
 				// ToDictionary throws if two wrappers share an Id.

@@ -129,7 +129,7 @@ namespace MOT.ViewModel.ResourceCalendar
                     }
                     cancelationToken = new CancellationTokenSource();
 
-                    Task.Run(() =>
+                    System.Threading.Tasks.Task.Run(() =>
 			        {
                         
                         if(currentCalendarsIds.IsNullOrEmpty()){

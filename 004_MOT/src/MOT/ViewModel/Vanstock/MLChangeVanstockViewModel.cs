@@ -210,7 +210,7 @@ namespace MOT.ViewModel.Vanstock
         /// </summary>
         protected virtual void RefreshAvailableVanstocks(int? page)
         {
-            Task.Run(() =>
+            System.Threading.Tasks.Task.Run(() =>
             {
                 var whereQuery = new System.Text.StringBuilder();
                 // Single quotes are doubled because the filter is pasted into SQL string literals,

@@ -273,7 +273,7 @@ namespace MOT.ViewModel.Forms.Components
             else
             {
                 // Defer LOV update because updating LOV for multiple parent items need just one final LOV update
-                Task.Run(() =>
+                System.Threading.Tasks.Task.Run(() =>
                 {
                     // Waiting for the last change before LOV update
                     try

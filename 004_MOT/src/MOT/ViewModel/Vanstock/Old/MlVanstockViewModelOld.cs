@@ -26,7 +26,7 @@ namespace MOT.ViewModel.Vanstock.Old
         protected Inventory _selectedInventory;
         protected int _selectedBinLocationId = -1;
         protected string _filter = "";
-        private Vanstock _vanstock;
+        private MOT.Storage.OM.Vanstock _vanstock;
         private List<IBinLocation> _binlocations;
         public IEnumerable<IBinLocation> Binlocations => _binlocations;
 
@@ -199,7 +199,7 @@ namespace MOT.ViewModel.Vanstock.Old
             }
         }
 
-        public Vanstock Vanstock
+        public MOT.Storage.OM.Vanstock Vanstock
         {
             get { return _vanstock; }
             protected set
