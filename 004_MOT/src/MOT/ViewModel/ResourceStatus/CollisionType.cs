@@ -11,6 +11,11 @@ namespace MOT.ViewModel.ResourceStatus
         DELETE_EXISTING = 2,
         ADAPT_NEW = 4,
         ADAPT_EXISTING = 3,
-        KEEP_COLLISION = 7
+        KEEP_COLLISION = 7,
+        NotFail = FAIL,
+        NotCreate = NOT_CREATE,
+        DeleteExisting = DELETE_EXISTING,
+        AdaptNew = ADAPT_NEW,
+        AdaptExisting = ADAPT_EXISTING
     }
 }

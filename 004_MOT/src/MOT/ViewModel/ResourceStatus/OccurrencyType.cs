@@ -8,6 +8,7 @@ namespace MOT.ViewModel.ResourceStatus
         /// </summary>
         Once,
         Daily = 10,
-        Weekly = 20
+        Weekly = 20,
+        Unique = Once
     }
 }

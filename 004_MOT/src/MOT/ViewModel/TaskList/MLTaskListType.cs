@@ -18,6 +18,7 @@ namespace MOT.ViewModel.TaskList
         public const int Pulled = 5;
         public const int PendingReportTask = 6;
         public const int Works = 7;
+        public const int TaskWorks = Works;
         /// <summary>
         /// A SubType of -1 means no subtype was given, as set by the one-argument constructor.
         /// </summary>
