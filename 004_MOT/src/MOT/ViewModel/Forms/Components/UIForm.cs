@@ -16,7 +16,7 @@ namespace MOT.ViewModel.Forms.Components
     /// Screens, fields and tables of one form together with its script context. Building one runs
     /// the form's init scripts.
     /// </summary>
-    public class UIForm : ElementViewModel
+    public partial class UIForm : ElementViewModel
     {
 
 

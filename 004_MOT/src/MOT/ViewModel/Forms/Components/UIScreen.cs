@@ -22,7 +22,7 @@ namespace MOT.ViewModel.Forms.Components
 	/// Screen view model. Holds the screen's fields and tables, builds the sorted FieldRows list,
 	/// and submits, aborts or resets edits.
 	/// </summary>
-	public class UIScreen : BindableBase
+	public partial class UIScreen : BindableBase
 	{
 		private ObservableRangeCollection<UIFieldBase> _Fields;
 		private readonly ObservableRangeCollection<UITable> _Tables;
