@@ -1,12 +1,12 @@
 using System;
 using FENTEVEX.Sql.warehousing;
-using FENTEVEX.Communication.Datatypes.Warehousing.Materials;
+using MOT.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
 using FENTEVEX.Sql;
 
-namespace FENTEVEX.Storage.OM
+namespace MOT.Storage.OM
 {
   /// <summary>
   /// Database row for one stock item. Material master and stock type fields are copied flat so they

@@ -5,15 +5,14 @@ using System.Linq.Expressions;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Log;
-using MLApp = MOT.MLApplication;
 using MOT.Communication;
 using MOT.ViewModel.InventoryCounting;
 
 using Com = MOT.Communication;
 using Csv = EvviRel.AppBase.Utils.CSV;
-using MOT.Storage.OM;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.Communication.Datatypes.Warehousing;
+using MOT.Storage.OM;
 
 namespace MOT.ViewModel.Delivery
 {

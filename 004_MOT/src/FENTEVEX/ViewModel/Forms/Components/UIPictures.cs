@@ -12,6 +12,7 @@ using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Form.Value;
+using MOT.Communication.Datatypes.Genericattachment;
 using MOT.Communication.Datatypes.Lov;
 using MOT.Helpers;
 using MOT.ViewModel.Forms.Components.Utils;

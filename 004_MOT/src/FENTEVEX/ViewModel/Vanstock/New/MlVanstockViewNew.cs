@@ -8,8 +8,8 @@ using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using MOT.Communication.Datatypes.Lov;
-using MOT.Sql.warehousing;
 using MOT.Storage.OM;
+using MOT.Sql.warehousing;
 using MOT.ViewModel.Report;
 
 namespace MOT.ViewModel.Vanstock.New;
