@@ -7,6 +7,7 @@ using MOT.Communication.Datatypes.Warehousing;
 using MOT.Storage;
 using System;
 using System.Linq;
+using Android.Util;
 
 namespace MOT.ViewModel.InventoryCounting
 {

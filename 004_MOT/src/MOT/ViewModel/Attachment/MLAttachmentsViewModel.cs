@@ -18,6 +18,7 @@ using MOT.Model;
 using MOT.Sql.Attachment;
 using MOT.Communication;
 using static EvviRel.AppBase.MEventHandler;
+using Android.Util;
 
 namespace MOT.ViewModel.Attachment
 {

@@ -6,6 +6,7 @@ using MOT.Communication.Datatypes.Task;
 using MOT.Helpers;
 using System;
 using System.Linq;
+using Android.Util;
 
 
 namespace MOT.ViewModel.Attachment

@@ -17,6 +17,7 @@ using MOT.Storage;
 using MOT.ViewModel.InventoryCounting;
 using MOT.ViewModel.Vanstock.New;
 using EvviRel.AppBase.Log;
+using MOT.Communication;
 
 namespace MOT.ViewModel.Delivery
 {

@@ -17,6 +17,7 @@ using MOT.Communication;
 using MOT.Sql.entitypickers;
 using MOT.Storage;
 using MOT.ViewModel.Forms;
+using Android.Util;
 
 
 namespace MOT.ViewModel.Forms

@@ -5,6 +5,7 @@ using MOT.Communication.Datatypes.Warehousing;
 using MOT.Storage;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
+using Android.Util;
 
 namespace MOT.ViewModel.InventoryCounting
 {

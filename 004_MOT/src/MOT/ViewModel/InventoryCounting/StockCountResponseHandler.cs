@@ -4,6 +4,7 @@ using MOT.Communication.Datatypes;
 using MOT.Storage;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
+using Android.Util;
 
 namespace MOT.ViewModel.InventoryCounting
 {

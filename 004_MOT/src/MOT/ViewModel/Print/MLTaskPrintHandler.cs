@@ -4,6 +4,7 @@ using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.Managers;
+using Android.Util;
 
 namespace MOT.ViewModel.Print
 {

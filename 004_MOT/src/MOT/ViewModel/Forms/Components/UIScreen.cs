@@ -15,6 +15,7 @@ using MOT.ViewModel.Forms.Script;
 using Jint;
 using System.Collections.Specialized;
 using Newtonsoft.Json;
+using Android.Util;
 
 namespace MOT.ViewModel.Forms.Components
 {

@@ -9,6 +9,7 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using MOT.ViewModel.Forms.Script;
 using Jint.Native.Json;
+using Android.Util;
 
 namespace MOT.ViewModel.Forms.Components
 {

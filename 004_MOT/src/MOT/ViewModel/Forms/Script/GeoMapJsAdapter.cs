@@ -10,6 +10,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Android.Util;
 
 namespace MOT.ViewModel.Forms.Script
 {

@@ -5,6 +5,7 @@ using MOT.Managers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Android.Util;
 
 namespace MOT.ViewModel.Forms.Script
 {

@@ -2,6 +2,7 @@ using EvviRel.AppBase;
 using MOT.ViewModel.Forms.Components;
 using System.Drawing;
 using System.Linq;
+using Android.Util;
 
 namespace MOT.ViewModel.Forms.Script
 {

@@ -10,6 +10,7 @@ using MOT.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase;
 using MOT.ViewModel.Task.Materials.Revisited;
+using Android.Util;
 
 namespace MOT.ViewModel.Task.Materials
 {

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
 using MOT.ViewModel.Task.Materials.Revisited;
+using Android.Util;
 
 namespace MOT.ViewModel.Task.Materials;
 

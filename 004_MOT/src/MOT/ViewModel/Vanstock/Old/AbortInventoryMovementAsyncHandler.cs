@@ -1,6 +1,7 @@
 using EvviRel.AppBase;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
+using Android.Util;
 
 namespace MOT.ViewModel.Vanstock.Old
 {

@@ -8,6 +8,7 @@ using EvviRel.AppBase.X;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.Helpers;
+using MOT.Communication.Datatypes.Genericattachment;
 
 namespace MOT.ViewModel.Forms.Components.Utils
 {
