@@ -7,6 +7,7 @@ using System.Collections.Specialized;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.X;
+using MLApp = MOT.MLApplication;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Communication.Datatypes.Warehousing;
