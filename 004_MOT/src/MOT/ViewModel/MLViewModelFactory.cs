@@ -51,6 +51,7 @@ using MOT.Sql.sync;
 using MOT.Sql.warehousing;
 using MOT.ViewModel;
 using static MOT.ViewModel.Report.StocksListViewModel;
+using MOT.ViewModel.Forms.Components;
 
 namespace MOT
 {
@@ -226,6 +227,16 @@ namespace MOT
         public virtual MLPrintAttachmentListViewModel CreatePrintAttachmentListViewModel(MTask task, int code, string value)
         {
             return new MLPrintAttachmentListViewModel(task, code, value);
+        }
+
+        public virtual ChangeLocationDialogViewModel CreateChangeLocationDialogViewModel(IEnumerable<LocationInfo> locations, string selectedLocationName)
+        {
+            return new ChangeLocationDialogViewModel(locations, selectedLocationName);
+        }
+
+        public virtual SketchViewModel CreateSketchViewModel(Action<string, long> onSave)
+        {
+            return new SketchViewModel(onSave);
         }
 
         public virtual MLAddAttachmentViewModel CreateAddAttachmentViewModel(List<IAttachmentOwner> attachmentOwners)
@@ -477,6 +488,33 @@ namespace MOT
         public virtual ReportSkipReasonViewModel CreateReportSkipReasonViewModel(SignatureViewModel signatureViewModel)
         {
             return new ReportSkipReasonViewModel(signatureViewModel);
+        }
+
+        public virtual ChangePacketStatusCommonReportListViewModel CreateChangePacketStatusCommonReportListVm(MTask father, int destinationStatus, string triggerEvent)
+        {
+            return new ChangePacketStatusCommonReportListViewModel(father, destinationStatus, triggerEvent);
+        }
+
+        /// <summary>
+        /// The form of a report's signature: the second signature (subject 10) has its own form
+        /// template, the main one (20) the first; without a form instance there is no form.
+        /// </summary>
+        public virtual UIForm CreateSignatureForm(int signatureSubject, ReportContext ctx, MSignature signature)
+        {
+            var template = ctx.ReportTemplate;
+            var instance = signatureSubject == 10 ? template?.Signature2FormInstance : template?.SignatureFormInstance;
+            var task = ctx.Entity as MTask;
+            var form = instance == null ? null : task?.GetFormById(instance);
+            return form == null ? null : new UIForm(FormContext.New(task), form);
+        }
+
+        /// <summary>
+        /// The dialogs of meta report fields come from the customer layers; the core has none,
+        /// and the meta report then opens no dialog.
+        /// </summary>
+        public virtual BaseMetaReportDialog CreateDialogViewModel(ReportContext context, MetaReportFieldBase field, string dialogName, string dialogParameter)
+        {
+            return null;
         }
 
         public virtual ReportFlow CreateReportFlow()
