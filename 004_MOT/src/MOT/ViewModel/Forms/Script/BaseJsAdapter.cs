@@ -1,0 +1,16 @@
+namespace MOT.ViewModel.Forms.Script
+{
+    /// <summary>
+    /// Base of the objects a form's scripts call (Form, Util, TaskUtil ...): each knows the
+    /// context of the form it serves (null outside a form, e.g. in a network's script).
+    /// </summary>
+    public abstract class BaseJsAdapter
+    {
+        protected FormContext Context { get; }
+
+        protected BaseJsAdapter(FormContext ctx)
+        {
+            Context = ctx;
+        }
+    }
+}
