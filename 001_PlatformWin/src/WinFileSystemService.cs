@@ -2,6 +2,7 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
 using Platform_Win.Log;
+using Logger = EvviRel.AppBase.Log.Logger;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -33,16 +33,11 @@ using EvviRel.AppBase.Biometric;
 using EvviRel.AppBase.Communication;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.InstanceLock;
 using EvviRel.AppBase.IO;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.MEquipments;
-using EvviRel.AppBase.MEquipments.Device.Printer;
-using EvviRel.AppBase.MEquipments.Device.Scanner;
 using EvviRel.AppBase.Nfc;
 using EvviRel.AppBase.Notifications;
 using EvviRel.AppBase.Proxy;
-using EvviRel.AppBase.Services;
 using EvviRel.AppBase.Statistics;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Utils.GPS;
@@ -55,20 +50,16 @@ using EvviRel.IOS.Database;
 using EvviRel.Push;
 using EvviRel.Push.Message;
 
-using EvviRel.Report;
-using EvviRel.SSE;
 
 using Platform_Win.Log;
-using Platform_Win.Core;
+using Logger = EvviRel.AppBase.Log.Logger;
 using Platform_Win.Utils;
 using Platform_Win.Notifications;
 using Platform_Win.Communication;
 using Platform_Win.Controls;
 using Platform_Win.Controls.WebView;
 
-using EvviRel.AppBase.Utils.Device;
 
-using EvviRel.AppBase.Utils.Zxing;
 
 namespace Platform_Win
 {
@@ -279,7 +270,7 @@ namespace Platform_Win
 			var path = args.FirstOrDefault( x => x.Contains( "base_dir" ) );
 			if (path != null)
 			{
-				var newPath = path.Split( "=" )[1].Trim();
+				var newPath = path.Split( '=' )[1].Trim();
 				if( !Directory.Exists( newPath ) )
 				{
 					Directory.CreateDirectory( newPath );
@@ -1832,9 +1823,9 @@ namespace Platform_Win
         }
 
         public ISerialPort CreateBluetoothSerialPort(string address, int baudRate = -1, 
-													SerialPortParity parity = SerialPortParity.none,
+													SerialPortParity parity = SerialPortParity.None,
 														int dataBits = -1, 
-															SerialPortStop stopBits = SerialPortStop.one)
+															SerialPortStop stopBits = SerialPortStop.One)
         {
 			return CreateSerialPort(address, baudRate, parity, dataBits, stopBits);
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using System.Windows.Forms.Layout;
 using EvviRel.AppBase.Gui;
 
 using Platform_Win.X;

@@ -1,5 +1,4 @@
 using System.Text.Json;
-using CefSharp.Handler;
 using CefSharp.WinForms;
 using EvviRel.AppBase;
 using EvviRel.AppBase.HtmlBinding;
@@ -11,8 +10,6 @@ using System.Windows.Forms;
 using CefSharp;
 using CefSharp.Event;
 using CefSharp.Internals;
-using CefSharp.WinForms.Host;
-using CefSharp.WinForms.Internals;
 using EvviRel.AppBase.X;
 using MetroFramework.Forms;
 using Container = System.ComponentModel.Container;

@@ -1,5 +1,4 @@
 using CefSharp;
-using CefSharp.Structs;
 using System.Linq;
 
 using EvviRel.AppBase;

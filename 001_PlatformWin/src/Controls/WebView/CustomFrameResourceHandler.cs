@@ -5,7 +5,6 @@ using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase;
 using System.Threading;
-using Platform_Win.Controls.WebView.Debug;
 
 using EvviRel.AppBase.WebView;
 using CefSharp.Callback;

@@ -71,7 +71,7 @@ namespace Platform_Win.Controls.WebView
             StatusText = "OK";
             // The length must be set before Continue so the response size is known.
             ResponseLength = stream.Length; //This is mandatory for the first caching
-            MimeType = MimeType.FromFileName(_fileName);
+            MimeType = EvviRel.AppBase.Utilities.MimeType.FromFileName(_fileName);
             callback.Continue();
         }
 

@@ -119,12 +119,12 @@ namespace Platform_Win.Controls.WebView {
             return false;
         }
 
-        public bool Skip(long bytesToSkip, out long bytesSkipped, Callback.IResourceSkipCallback callback) {
+        public bool Skip(long bytesToSkip, out long bytesSkipped, CefSharp.Callback.IResourceSkipCallback callback) {
             bytesSkipped = 0;
             return false;
         }
 
-        public bool Read(Stream dataOut, out int bytesRead, Callback.IResourceReadCallback callback) {
+        public bool Read(Stream dataOut, out int bytesRead, CefSharp.Callback.IResourceReadCallback callback) {
             bytesRead = -1;
             return false;
         }

@@ -1,10 +1,10 @@
 using System;
+using System.Web;
 using CefSharp;
 using EvviRel.AppBase.Utils.GPS;
 using EvviRel.AppBase.WebView;
 using EvviRel.AppBase.WebView.ResourceHandler;
 using EvviRel.AppBase;
-using CallBackObject;
 
 namespace Platform_Win.Controls.WebView {
     public sealed class CustomSchemeHandlerFactory : ISchemeHandlerFactory {

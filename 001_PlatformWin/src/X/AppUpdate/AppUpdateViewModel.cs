@@ -71,7 +71,7 @@ namespace Platform_Win.X.AppUpdate
 				}
 				else
 				{
-					Log.Logger.info("Installing new version...");
+					Logger.info("Installing new version...");
 					try
 					{
 						MainForm.Instance.Invoke( new Action( () =>
@@ -82,7 +82,7 @@ namespace Platform_Win.X.AppUpdate
 					}
 					catch ( Exception x )
 					{
-						Log.Logger.error( x );
+						Logger.error( x );
 						UpdateDowloadStarted();
 					}
 					
@@ -210,7 +210,7 @@ namespace Platform_Win.X.AppUpdate
 			} ) );
 			
 			Trace.WriteLine( p.Value.ToString() );
-			Log.Logger.info( Downloader.CurrentFilePercentage().ToString() );
+			Logger.info( Downloader.CurrentFilePercentage().ToString() );
 		}
 
 		private void downloader_Completed( object sender, EventArgs e )
@@ -218,7 +218,7 @@ namespace Platform_Win.X.AppUpdate
 			lock ( Downloader )
 				Monitor.PulseAll( Downloader );
 			
-			Log.Logger.info( "Download completed!" );
+			Logger.info( "Download completed!" );
 		}
 
 		private void downloader_Canceled( object sender, EventArgs e )
@@ -231,7 +231,7 @@ namespace Platform_Win.X.AppUpdate
 			lock ( Downloader )
 				Monitor.PulseAll( Downloader ); //signal anyway
 			
-			Log.Logger.info( "Download canceled!" );
+			Logger.info( "Download canceled!" );
 			_onFailAction?.Invoke();
 		}
 
