@@ -1,8 +1,8 @@
 using System.Linq;
 using EvviRel.AppBase.Utils;
-using FENTEVEX.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form;
 
-namespace FENTEVEX.Extensions
+namespace MOT.Extensions
 {
     public static class MFormExtension
     {

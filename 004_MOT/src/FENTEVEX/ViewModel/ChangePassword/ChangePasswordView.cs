@@ -5,8 +5,10 @@ using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Renderers.standard;
+using AppBase.UIXView.Elements.Base;
+using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 
-namespace FENTEVEX.ViewModel.ChangePassword
+namespace MOT.ViewModel.ChangePassword
 {
 
 

@@ -2,36 +2,22 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using MOT.Communication.Messages;
-using MOT.Communication.Messages.Data;
 using MOT.Communication.Datatypes;
-using MOT.Communication.Datatypes.Entities;
 using MOT.Communication.Datatypes.Task;
-using MOT.Communication.Datatypes.Gui;
-using MOT.Communication.Datatypes.Grant;
-using MOT.Communication.Datatypes.Service.Actions;
 using MOT.Communication.Datatypes.Lov;
-using MOT.Communication.IConnectivity.Services;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Ui;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.Gui.Task;
-using EvviRel.AppBase.Gui.Mockup;
-using EvviRel.AppBase.Gui.Structure;
 using EvviRel.AppBase.Gui.Command;
-using EvviRel.AppBase.Converter;
 using EvviRel.AppBase.ViewModel;
-using EvviRel.AppBase.General;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.Platform;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.MM;
 using MOT.Helpers;
 using MOT.Model;
 using MOT.Sql.Attachment;
 using MOT.Communication;
+using static EvviRel.AppBase.MEventHandler;
 
 namespace MOT.ViewModel.Attachment
 {
@@ -380,7 +366,7 @@ namespace MOT.ViewModel.Attachment
                 catch (Exception ex)
                 {
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLAttachmentViewModel_CannotOpenDocument", "Cannot save the attachment, please check the name of the attachment"), MessageType.Error);
-                    Log.Logger.error(ex);
+                    Logger.error(ex);
 
                     // After a failed save, a forced sync brings the local task back in line with
                     // the server before the event is cancelled.
@@ -549,7 +535,7 @@ namespace MOT.ViewModel.Attachment
                 {
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLAttachmentViewModel_CannotDeleteDocument", "Cannot delete the attachment"), MessageType.Error);
 
-                    Log.Logger.error(ex);
+                    Logger.error(ex);
                     return EventResult.Canceled();
                 }
             });
@@ -588,7 +574,7 @@ namespace MOT.ViewModel.Attachment
                 catch (Exception ex)
                 {
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLAttachmentViewModel_CannotDeleteDocument", "Cannot delete the attachment"), MessageType.Error);
-                    Log.Logger.error(ex);
+                    Logger.error(ex);
                     return EventResult.Canceled();
                 }
             }

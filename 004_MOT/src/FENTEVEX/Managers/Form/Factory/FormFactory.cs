@@ -1,16 +1,16 @@
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
-using FENTEVEX.Communication.Datatypes.Form;
-using FENTEVEX.Communication.Datatypes.Form.Ctx;
-using FENTEVEX.Communication.Datatypes.Form.Template;
-using FENTEVEX.Managers.Form.PropertyField.Binder;
-using FENTEVEX.Model;
+using MOT.Communication.Datatypes.Form;
+using MOT.Communication.Datatypes.Form.Ctx;
+using MOT.Communication.Datatypes.Form.Template;
+using MOT.Managers.Form.PropertyField.Binder;
+using MOT.Model;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
-namespace FENTEVEX.Managers.Form.Factory
+namespace MOT.Managers.Form.Factory
 {
     public abstract class FormFactory
     {

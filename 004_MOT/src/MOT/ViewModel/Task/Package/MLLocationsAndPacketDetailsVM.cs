@@ -4,27 +4,15 @@ using System.Linq;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
-using Microsoft.Maui.Controls;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
-using Microsoft.Maui.Devices;
-using Microsoft.Maui;
-using Microsoft.Maui.ApplicationModel;
 using System.Diagnostics.CodeAnalysis;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.WebView;
-using EvviRel.AppBase.WebView.JavaScriptInterop;
-using EvviRel.AppBase.Gui.Table;
-using EvviRel.AppBase.Gui.Table.Components;
-using EvviRel.AppBase.Gui.Table.Compose;
-using EvviRel.AppBase.Web.Comm;
-using EvviRel.AppBase.X.Service;
-using EvviRel.AppBase.WebView.UIActions;
-using EvviRel.AppBase.Web;
 using System.ComponentModel;
-using SecondCommon;
 using Newtonsoft.Json.Linq;
 using System.Collections;
+using EvviRel.AppBase.Proxy;
 
 namespace MOT.ViewModel.Task.Package
 {
