@@ -7,8 +7,9 @@ namespace Platform_Win.Controls.WebView
     /// <summary>
     /// The object bound into every page as "CsJsInterop". A page names itself by the page id
     /// written into it when it was served, and calls
-    /// <c>CsJsInterop.invoke(pageId, "bindKoObservable", JSON.stringify([obsPath, propPath]))</c>;
-    /// the call goes to the [JsMethod] of that page's registered handler.
+    /// <c>CsJsInterop.call(pageId, "bindKoObservable", JSON.stringify([obsPath, propPath]))</c>;
+    /// the call goes to the [JsMethod] of that page's registered handler. The Android platform's
+    /// CsJsInterop takes the same call.
     /// </summary>
     public class JsInterop
     {
@@ -16,7 +17,7 @@ namespace Platform_Win.Controls.WebView
         /// jsonArgs is a JSON array; string items are passed as they are, null as null, and any
         /// other item as its JSON text.
         /// </summary>
-        public string Invoke(string pageId, string methodName, string jsonArgs)
+        public string Call(string pageId, string methodName, string jsonArgs)
         {
             object[] args = string.IsNullOrEmpty(jsonArgs)
                 ? new object[0]
