@@ -277,9 +277,29 @@ namespace ZXing.Net.Mobile.Android
 
 namespace ZXing.Mobile
 {
+	using System;
+	using System.Threading.Tasks;
+
+	/// <summary>Scans with the camera; there is none here, so a scan ends without a result.</summary>
 	public class MobileBarcodeScanner
 	{
 		public const string TAG = "ZXing.Net.Mobile";
+		public string TopText { get; set; }
+		public string BottomText { get; set; }
+		public Task<ZXing.Result> Scan() => Task.FromResult<ZXing.Result>(null);
+		public Task<ZXing.Result> Scan(MobileBarcodeScanningOptions options) => Scan();
+		public void ScanContinuously(Action<ZXing.Result> scanHandler) { }
+		public void ScanContinuously(MobileBarcodeScanningOptions options, Action<ZXing.Result> scanHandler) { }
+		public void Cancel() { }
+		public void Torch(bool on) { }
+	}
+
+	public class MobileBarcodeScanningOptions
+	{
+		public bool? TryHarder { get; set; }
+		public bool AutoRotate { get; set; }
+		public int DelayBetweenContinuousScans { get; set; }
+		public System.Collections.Generic.List<ZXing.BarcodeFormat> PossibleFormats { get; set; }
 	}
 }
 

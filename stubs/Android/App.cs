@@ -558,6 +558,8 @@ namespace Android.App
 		public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
 		public virtual void OnAttachedToWindow() { }
 		public virtual void OnDetachedFromWindow() { }
+		public virtual void OnActionModeStarted(ActionMode mode) { }
+		public virtual void OnActionModeFinished(ActionMode mode) { }
 		bool created;
 		public virtual void Show()
 		{
@@ -622,7 +624,8 @@ namespace Android.App
 		public void SetMessage(string message) => this.message = message;
 		public void SetMessage(Java.Lang.ICharSequence message) => this.message = message?.ToString();
 		public void SetIcon(int resId) { }
-		public void SetView(View view) => SetContentView(view);
+		public virtual void SetView(View view) => SetContentView(view);
+		public void SetButton(int whichButton, string text, IDialogInterfaceOnClickListener listener) => AddButton(whichButton, text, (s, e) => listener?.OnClick(this, e.Which));
 		public Android.Widget.ListView ListView { get; internal set; }
 		public Android.Widget.Button GetButton(int whichButton) => buttons.TryGetValue(whichButton, out var b) ? b : null;
 		public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => AddButton(whichButton, text, handler);

@@ -243,10 +243,6 @@ namespace Android.OS
 		public static VibrationEffect CreateOneShot(long milliseconds, int amplitude) => new VibrationEffect();
 	}
 
-	public enum BatteryHealth { Unknown = 1, Good = 2, Overheat = 3, Dead = 4, OverVoltage = 5, UnspecifiedFailure = 6, Cold = 7 }
-	public enum BatteryStatus { Unknown = 1, Charging = 2, Discharging = 3, NotCharging = 4, Full = 5 }
-	[Flags] public enum BatteryPlugged { Ac = 1, Usb = 2, Wireless = 4 }
-
 	public class BatteryManager : Java.Lang.Object
 	{
 		public const string ExtraLevel = "level";
@@ -416,6 +412,17 @@ namespace Android.Content
 		public string GetAction(int index) => actions[index];
 	}
 
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class BroadcastReceiverAttribute : Attribute
+	{
+		public bool Enabled { get; set; }
+		public bool Exported { get; set; }
+		public string Name { get; set; }
+		public string Label { get; set; }
+		public string Permission { get; set; }
+		public string Process { get; set; }
+	}
+
 	public abstract class BroadcastReceiver : Java.Lang.Object
 	{
 		protected BroadcastReceiver() { }
@@ -440,6 +447,8 @@ namespace Android.Content
 	public interface IDialogInterfaceOnShowListener : IJavaObject { void OnShow(IDialogInterface dialog); }
 	public interface IDialogInterfaceOnKeyListener : IJavaObject { bool OnKey(IDialogInterface dialog, Android.Views.Keycode keyCode, Android.Views.KeyEvent e); }
 	public interface IDialogInterfaceOnMultiChoiceClickListener : IJavaObject { void OnClick(IDialogInterface dialog, int which, bool isChecked); }
+
+	public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
 
 	public static class DialogInterface
 	{
@@ -793,11 +802,25 @@ namespace Android.Content
 			svc.OnUnbind(null);
 		}
 
+		/// <summary>Sticky broadcasts, by action: the machine's battery is full and on mains power.</summary>
+		public static readonly Dictionary<string, Intent> StickyIntents = new Dictionary<string, Intent>
+		{
+			[Intent.ActionBatteryChanged] = new Intent(Intent.ActionBatteryChanged)
+				.PutExtra(BatteryManager.ExtraLevel, 100).PutExtra(BatteryManager.ExtraScale, 100)
+				.PutExtra(BatteryManager.ExtraStatus, 5).PutExtra(BatteryManager.ExtraPlugged, 1)
+				.PutExtra(BatteryManager.ExtraPresent, true)
+		};
+
 		internal static Intent RegisterReceiver(Context context, BroadcastReceiver receiver, IntentFilter filter)
 		{
 			if (receiver != null)
 				lock (receivers) receivers.Add(new KeyValuePair<BroadcastReceiver, IntentFilter>(receiver, filter));
-			return null;
+			Intent sticky = null;
+			lock (StickyIntents)
+				for (int i = 0; i < filter.CountActions(); i++)
+					if (StickyIntents.TryGetValue(filter.GetAction(i), out var s)) sticky = s;
+			if (sticky != null) receiver?.OnReceive(context, sticky);
+			return sticky;
 		}
 
 		internal static void UnregisterReceiver(BroadcastReceiver receiver)

@@ -86,6 +86,11 @@ namespace Android.Text
 	public enum InputTypes { Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, ClassDatetime = 4, TextVariationPassword = 128, TextVariationEmailAddress = 32, TextFlagMultiLine = 131072, TextFlagNoSuggestions = 524288, NumberFlagDecimal = 8192, NumberFlagSigned = 4096, TextVariationVisiblePassword = 144 }
 
 	public interface ISpanned : Java.Lang.ICharSequence { }
+
+	public interface IInputFilter : IJavaObject
+	{
+		Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend);
+	}
 	public interface IEditable : Java.Lang.ICharSequence { }
 	public interface ITextWatcher : IJavaObject { }
 

@@ -753,6 +753,25 @@ namespace Android.Views
 	}
 
 	public interface ISurfaceHolder : IJavaObject { }
+
+	/// <summary>Shows a content stream; there is no display here, so no surface becomes available.</summary>
+	public class TextureView : View
+	{
+		public TextureView(Context context) : base(context) { }
+		public TextureView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
+		public TextureView(Context context, Android.Util.IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+		public ISurfaceTextureListener SurfaceTextureListener { get; set; }
+		public bool IsAvailable => false;
+		public SurfaceTexture SurfaceTexture => null;
+		public void SetTransform(Matrix transform) { }
+		public interface ISurfaceTextureListener : IJavaObject
+		{
+			void OnSurfaceTextureAvailable(SurfaceTexture surface, int width, int height);
+			bool OnSurfaceTextureDestroyed(SurfaceTexture surface);
+			void OnSurfaceTextureSizeChanged(SurfaceTexture surface, int width, int height);
+			void OnSurfaceTextureUpdated(SurfaceTexture surface);
+		}
+	}
 }
 
 namespace Android.Views.Animations

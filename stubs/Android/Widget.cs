@@ -103,10 +103,6 @@ namespace Android.Widget
 
 	public class HorizontalScrollView : FrameLayout { public HorizontalScrollView(Context context) : base(context) { } }
 
-	public interface IInputFilter : IJavaObject
-	{
-		Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, Android.Text.ISpanned dest, int dstart, int dend);
-	}
 
 	public enum TextViewBufferType { Normal = 0, Spannable = 1, Editable = 2 }
 
@@ -155,9 +151,9 @@ namespace Android.Widget
 		public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
 		public Android.Text.Util.MatchOptions AutoLinkMask { get; set; }
 		public bool LinksClickable { get; set; }
-		public IInputFilter[] GetFilters() => filters;
-		public void SetFilters(IInputFilter[] filters) => this.filters = filters;
-		IInputFilter[] filters = new IInputFilter[0];
+		public Android.Text.IInputFilter[] GetFilters() => filters;
+		public void SetFilters(Android.Text.IInputFilter[] filters) => this.filters = filters;
+		Android.Text.IInputFilter[] filters = new Android.Text.IInputFilter[0];
 		public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
 		public event EventHandler<Android.Text.TextChangedEventArgs> BeforeTextChanged;
 		public event EventHandler<Android.Text.AfterTextChangedEventArgs> AfterTextChanged;

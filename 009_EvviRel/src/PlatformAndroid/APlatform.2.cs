@@ -16,25 +16,16 @@ using Android.Views;
 using ZXing.Mobile.CameraAccess;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using EvviRel.PlatformAndroid.Authentication;
 using EvviRel.PlatformAndroid.Connection;
 using EvviRel.PlatformAndroid.Skin;
 using EvviRel.PlatformAndroid.Utilities;
 using EvviRel.PlatformAndroid.Media.Camera;
-using EvviRel.PlatformAndroid.Contacts;
 using EvviRel.PlatformAndroid.Gui;
 using NLog;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Device;
 using EvviRel.AppBase.IO;
 using EvviRel.AppBase.Notifications;
-using EvviRel.AppBase.Scan;
-using EvviRel.AppBase.Skin;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.Authentication;
-using EvviRel.AppBase.Connection;
-using EvviRel.AppBase.Contacts;
-using EvviRel.AppBase.Properties;
 using Notification = EvviRel.AppBase.Notifications.Notification;
 
 namespace EvviRel.PlatformAndroid {

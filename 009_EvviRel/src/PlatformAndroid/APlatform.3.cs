@@ -11,7 +11,6 @@ using EvviRel.AppBase.Communication;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.IO;
 using EvviRel.PlatformAndroid.Barcode;
-using EvviRel.PlatformAndroid.Barcode.Xing;
 using EvviRel.PlatformAndroid.Controls;
 using EvviRel.PlatformAndroid.Utilities;
 using EvviRel.PlatformAndroid.Connection;

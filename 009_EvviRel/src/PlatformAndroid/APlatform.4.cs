@@ -12,7 +12,6 @@ using Java.Net;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Communication;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.Gui.Proxy;
 using EvviRel.AppBase.Proxy;
 using EvviRel.AppBase.Notifications;
 using EvviRel.AppBase.WebView;

@@ -1,17 +1,12 @@
 using System;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Biometric;
-using EvviRel.AppBase.CardReader;
-using EvviRel.AppBase.DAQ;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Nfc;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Utils.GPS;
-using EvviRel.PlatformAndroid.Connection.Bluetooth;
-using EvviRel.PlatformAndroid.Connection.BluetoothSerial;
 using EvviRel.PlatformAndroid.Gui;
 using EvviRel.PlatformAndroid.Nfc;
-using EvviRel.PlatformAndroid.Resources;
 using Android.App;
 using Android.Bluetooth;
 using Android.Content;
@@ -22,7 +17,6 @@ using Android.OS;
 using Android.Widget;
 using Java.Interop;
 using Java.Lang;
-using Org.Json;
 using System.Net.Sockets;
 using EvviRel.PlatformAndroid.Utilities;
 using EvviRel.AppBase.X;
@@ -30,8 +24,6 @@ using EvviRel.AppBase.Gui;
 using EvviRel.PlatformAndroid.Utilities.GPS;
 using Android.Media;
 using System.Linq;
-using EvviRel.PlatformAndroid.Activity;
-using EvviRel.PlatformAndroid.Interface;
 using EvviRel.PlatformAndroid.Skin;
 
 namespace EvviRel.PlatformAndroid

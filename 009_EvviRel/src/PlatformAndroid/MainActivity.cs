@@ -33,7 +33,6 @@ using EvviRel.PlatformAndroid.Connection;
 using EvviRel.PlatformAndroid.Controls;
 using EvviRel.PlatformAndroid.Gui;
 using EvviRel.PlatformAndroid.Gui.Proxy;
-using EvviRel.PlatformAndroid.ServiceManager;
 using EvviRel.PlatformAndroid.Skin;
 using EvviRel.PlatformAndroid.Utilities;
 using EvviRel.PlatformAndroid.Utilities.GPS;

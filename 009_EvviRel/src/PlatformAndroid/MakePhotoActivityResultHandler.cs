@@ -25,16 +25,7 @@ using Newtonsoft.Json.Linq;
 using AndroidX.Core.Content;
 
 using EvviRel.AppBase;
-using EvviRel.AppBase.Collection;
-using EvviRel.AppBase.Config;
-using EvviRel.AppBase.Encryption;
-using EvviRel.AppBase.Http;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.options;
-using EvviRel.AppBase.Remote;
-using EvviRel.AppBase.Resources.Language;
-using EvviRel.AppBase.Service.Interface;
-using EvviRel.AppBase.StreamUtilities;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Utils.GPS;
 

@@ -2,9 +2,7 @@ using Android.App;
 using Android.Content;
 using System;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Connection;
 using EvviRel.PlatformAndroid;
-using EvviRel.AppBase.Media.Camera;
 
 namespace AlarmTest.Services
 {

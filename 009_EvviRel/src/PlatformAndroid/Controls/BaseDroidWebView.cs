@@ -12,12 +12,12 @@ namespace EvviRel.PlatformAndroid.Controls
     {
 
         #region Properties
-        protected WebView webView;
+        protected Android.Webkit.WebView webView;
 
         /// <summary>
         /// Exposed by class to allow acces to the internal WebView.
         /// </summary>
-        public WebView WebView { get => webView;}
+        public Android.Webkit.WebView WebView { get => webView;}
 
         #endregion
 

@@ -5,7 +5,6 @@ using Android.Runtime;
 using Android.Webkit;
 using EvviRel.AppBase;
 using EvviRel.AppBase.InteropManager;
-using EvviRel.AppBase.Plugin;
 using EvviRel.AppBase.ServiceManager;
 using EvviRel.PlatformAndroid.Controls.WebView;
 using System;

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Webkit;
 using AppBase.Utils;
 using EvviRel.AppBase;
-using EvviRel.AppBase.DownTask;
 using EvviRel.AppBase.HtmlBinding;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.WebView;

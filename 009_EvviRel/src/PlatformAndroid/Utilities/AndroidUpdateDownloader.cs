@@ -7,7 +7,6 @@ using Android.OS;
 using Java.IO;
 using Java.Nio.Channels;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Core;
 using EvviRel.AppBase.Utils;
 
 namespace EvviRel.PlatformAndroid.Utilities

@@ -4,6 +4,7 @@ using Android.Runtime;
 using Android.Views;
 using Java.Lang;
 using System.Drawing;
+using Bitmap = Android.Graphics.Bitmap;
 using Android.Util;
 
 

@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Webkit;
-using EvviRel.AppBase.Communication.Web;
 using EvviRel.AppBase.InteropManager;
-using EvviRel.AppBase.Jobs;
 using Exception = System.Exception;
 
 namespace EvviRel.PlatformAndroid.Controls.WebView

@@ -7,7 +7,6 @@ using Android.Runtime;
 using Java.Lang;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
-using EvviRel.AppBase.Utils.BackgroundService;
 using System.Threading;
 using Android.App;
 using System.Threading.Tasks;
