@@ -210,6 +210,7 @@ namespace Android.App
 		public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
 		public void StartActivityForResult(Intent intent, int requestCode) { intent.PutExtra(ActivityHost.RequestCodeExtra, requestCode); StartActivity(intent); }
 		public void StartActivityForResult(Intent intent, int requestCode, Bundle options) => StartActivityForResult(intent, requestCode);
+		public PendingIntent CreatePendingResult(int requestCode, Intent data, PendingIntentFlags flags) => PendingIntent.GetActivity(this, requestCode, data.PutExtra(ActivityHost.RequestCodeExtra, requestCode), flags);
 		public void RunOnUiThread(Action action) => ActivityHost.RunOnUiThread(action);
 		public void RunOnUiThread(Java.Lang.IRunnable action) => ActivityHost.RunOnUiThread(action.Run);
 		public void InvalidateOptionsMenu() { }
@@ -366,6 +367,7 @@ namespace Android.App
 			public Builder SetVibrate(long[] pattern) => this;
 			public Builder SetCategory(string category) => this;
 			public Builder SetTicker(string ticker) => this;
+			public Builder SetContentInfo(string info) => this;
 			public Notification Build() => n;
 		}
 
@@ -384,6 +386,7 @@ namespace Android.App
 		public NotificationVisibility LockscreenVisibility { get; set; }
 		public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { }
 		public void EnableVibration(bool vibration) { }
+		public void SetBypassDnd(bool bypassDnd) { }
 		public void EnableLights(bool lights) { }
 		public void SetShowBadge(bool showBadge) { }
 		public void SetVibrationPattern(long[] pattern) { }

@@ -368,9 +368,16 @@ namespace Android.Content
 		public ComponentName ResolveActivity(PM.PackageManager pm, int flags) => null;
 	}
 
+	public class ActivityNotFoundException : Java.Lang.RuntimeException
+	{
+		public ActivityNotFoundException() { }
+		public ActivityNotFoundException(string message) : base(message) { }
+	}
+
 	[Flags]
 	public enum ActivityFlags
 	{
+		ReceiverForeground = 0x10000000, ReceiverReplacePending = 0x20000000,
 		NewTask = 0x10000000, ClearTop = 0x4000000, SingleTop = 0x20000000, NoHistory = 0x40000000, ClearTask = 0x8000,
 		GrantReadUriPermission = 1, GrantWriteUriPermission = 2, ReorderToFront = 0x20000, NoAnimation = 0x10000,
 		ExcludeFromRecents = 0x800000, BroughtToFront = 0x400000, MultipleTask = 0x8000000, ResetTaskIfNeeded = 0x200000
@@ -399,12 +406,17 @@ namespace Android.Content
 
 	public class IntentFilter : Java.Lang.Object
 	{
+		public class MalformedMimeTypeException : Java.Lang.Exception
+		{
+			public MalformedMimeTypeException(string message) : base(message) { }
+		}
+
 		readonly List<string> actions = new List<string>();
 		public IntentFilter() { }
 		public IntentFilter(string action) { actions.Add(action); }
 		public void AddAction(string action) => actions.Add(action);
 		public void AddCategory(string category) { }
-		public void AddDataType(string type) { }
+		public void AddDataType(string type) { if (type == null || !type.Contains("/")) throw new MalformedMimeTypeException(type); }
 		public void AddDataScheme(string scheme) { }
 		public int Priority { get; set; }
 		public bool HasAction(string action) => actions.Contains(action);
@@ -883,6 +895,8 @@ namespace Android.Content.PM
 		public string DataDir => Services.DataFolder;
 		public int TargetSdkVersion { get; set; } = 34;
 		public Android.OS.Bundle MetaData { get; set; } = new Android.OS.Bundle();
+		public int LabelRes { get; set; }
+		public Java.Lang.ICharSequence NonLocalizedLabel { get; set; } = new Java.Lang.String("App");
 	}
 
 	public class PackageInfo : Java.Lang.Object
@@ -894,6 +908,7 @@ namespace Android.Content.PM
 		public long FirstInstallTime { get; set; }
 		public long LastUpdateTime { get; set; }
 		public ApplicationInfo ApplicationInfo { get; set; } = Services.ApplicationInfo;
+		public IList<string> RequestedPermissions { get; set; } = new List<string>();
 	}
 
 	public class ResolveInfo : Java.Lang.Object { }

@@ -15,6 +15,7 @@ namespace Java.Lang
 		public virtual string ToString(string format) => ToString();
 		public static implicit operator Object(string value) => value == null ? null : new String(value);
 		public static explicit operator string(Object value) => value?.ToString();
+		public Class Class => new Class(GetType());
 		public static implicit operator Object(int value) => new Integer(value);
 		public static implicit operator Object(bool value) => new Boolean(value);
 		public static implicit operator Object(long value) => new Long(value);
@@ -117,6 +118,11 @@ namespace Java.Lang
 
 	public class InterruptedException : Exception { }
 
+	public class NoSuchFieldException : Exception
+	{
+		public NoSuchFieldException(string name) : base(name) { }
+	}
+
 	public class SecurityException : RuntimeException
 	{
 		public SecurityException() { }
@@ -173,12 +179,27 @@ namespace Java.Lang
 		public string Name => Type.FullName;
 		public string SimpleName => Type.Name;
 		public static Class FromType(Type type) => new Class(type);
+		public Java.Lang.Reflect.Field GetDeclaredField(string name)
+		{
+			var f = Type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+			if (f == null) throw new NoSuchFieldException(name);
+			return new Java.Lang.Reflect.Field(f);
+		}
 	}
 }
 
 namespace Java.Lang.Reflect
 {
 	public class Method : Java.Lang.Object { }
+
+	public class Field : Java.Lang.Object
+	{
+		readonly System.Reflection.FieldInfo field;
+		internal Field(System.Reflection.FieldInfo field) { this.field = field; }
+		public bool Accessible { get; set; }
+		public void SetBoolean(Java.Lang.Object obj, bool value) => field.SetValue(field.IsStatic ? null : obj, value);
+		public bool GetBoolean(Java.Lang.Object obj) => (bool)field.GetValue(field.IsStatic ? null : obj);
+	}
 }
 
 namespace Java.IO
@@ -263,6 +284,7 @@ namespace Java.IO
 	{
 		public FileInputStream(string path) : base(System.IO.File.OpenRead(path)) { }
 		public FileInputStream(File file) : this(file.Path) { }
+		public Java.Nio.Channels.FileChannel Channel => new Java.Nio.Channels.FileChannel(stream);
 	}
 
 	public class OutputStream : Java.Lang.Object, ICloseable
@@ -288,6 +310,7 @@ namespace Java.IO
 	{
 		public FileOutputStream(string path) : base(System.IO.File.Create(path)) { }
 		public FileOutputStream(File file) : this(file.Path) { }
+		public Java.Nio.Channels.FileChannel Channel => new Java.Nio.Channels.FileChannel(stream);
 	}
 
 	public class ByteArrayOutputStream : OutputStream
@@ -359,5 +382,27 @@ namespace Java.Nio
 
 namespace Java.Nio.Channels
 {
-	public class FileChannel : Java.Lang.Object { }
+	public class FileChannel : Java.Lang.Object
+	{
+		readonly System.IO.Stream stream;
+		internal FileChannel(System.IO.Stream stream) { this.stream = stream; }
+		public long Size() => stream.Length;
+		public long Position() => stream.Position;
+		public long TransferTo(long position, long count, FileChannel target)
+		{
+			stream.Position = position;
+			var buffer = new byte[81920];
+			long done = 0;
+			while (done < count)
+			{
+				var n = stream.Read(buffer, 0, (int)System.Math.Min(buffer.Length, count - done));
+				if (n <= 0) break;
+				target.stream.Write(buffer, 0, n);
+				done += n;
+			}
+			target.stream.Flush();
+			return done;
+		}
+		public void Close() => stream.Dispose();
+	}
 }

@@ -499,6 +499,14 @@ namespace Android.Media
 
 	public enum Tone { PropBeep = 24, PropAck = 25, PropNack = 26, CdmaAlertCallGuard = 93 }
 
+	public enum ThumbnailKind { MiniKind = 1, FullScreenKind = 2, MicroKind = 3 }
+
+	/// <summary>No video decoder here: no thumbnail can be made from a video.</summary>
+	public static class ThumbnailUtils
+	{
+		public static Android.Graphics.Bitmap CreateVideoThumbnail(string filePath, ThumbnailKind kind) => null;
+	}
+
 	public class MediaRecorder : Java.Lang.Object
 	{
 		public void Release() { }
@@ -535,6 +543,7 @@ namespace Android.Media
 namespace Android.Telephony
 {
 	using System;
+	using System.Collections.Generic;
 
 	public enum CallState { Idle = 0, Ringing = 1, Offhook = 2 }
 	public enum DataConnectionStatus { Disconnected = 0, Connecting = 1, Connected = 2, Suspended = 3 }
@@ -551,6 +560,17 @@ namespace Android.Telephony
 		public int CdmaDbm => -120;
 		public int EvdoDbm => -120;
 		public int GsmBitErrorRate => 99;
+		public int CdmaEcio => -160;
+		public int EvdoEcio => -160;
+		public int EvdoSnr => -1;
+		public IList<CellSignalStrength> CellSignalStrengths => new List<CellSignalStrength>();
+	}
+
+	public abstract class CellSignalStrength : Java.Lang.Object
+	{
+		public abstract int Level { get; }
+		public abstract int Dbm { get; }
+		public abstract int AsuLevel { get; }
 	}
 
 	public class ServiceState : Java.Lang.Object
@@ -599,6 +619,8 @@ namespace Android.Bluetooth
 {
 	using System.Collections.Generic;
 
+	public enum Bond { None = 10, Bonding = 11, Bonded = 12 }
+
 	/// <summary>No Bluetooth adapter here.</summary>
 	public class BluetoothAdapter : Java.Lang.Object
 	{
@@ -616,6 +638,7 @@ namespace Android.Bluetooth
 		internal BluetoothDevice(string address) { Address = address; }
 		public string Address { get; }
 		public string Name => null;
+		public Bond BondState => Bond.None;
 		public BluetoothSocket CreateRfcommSocketToServiceRecord(Java.Util.UUID uuid) => new BluetoothSocket();
 		public BluetoothSocket CreateInsecureRfcommSocketToServiceRecord(Java.Util.UUID uuid) => new BluetoothSocket();
 		public const string ActionFound = "android.bluetooth.device.action.FOUND";
@@ -718,6 +741,16 @@ namespace Android.Nfc.Tech
 	public class MifareClassic : Java.Lang.Object { public static MifareClassic Get(Android.Nfc.Tag tag) => null; }
 	public class MifareUltralight : Java.Lang.Object { public static MifareUltralight Get(Android.Nfc.Tag tag) => null; }
 	public class NfcA : Java.Lang.Object { public static NfcA Get(Android.Nfc.Tag tag) => null; }
+
+	public class NfcV : Java.Lang.Object
+	{
+		public static NfcV Get(Android.Nfc.Tag tag) => null;
+		public bool IsConnected => false;
+		public void Connect() => throw new Java.IO.IOException("No NFC tag");
+		public void Close() { }
+		public byte[] Transceive(byte[] data) => throw new Java.IO.IOException("No NFC tag");
+		public int MaxTransceiveLength => 0;
+	}
 }
 
 namespace Android.Nfc.CardEmulators
@@ -817,7 +850,7 @@ namespace Android.Speech.Tts
 	/// <summary>No speech engine: initialisation reports an error, and nothing is spoken.</summary>
 	public class TextToSpeech : Java.Lang.Object
 	{
-		public TextToSpeech(Context context, IOnInitListener listener) { listener?.OnInit(OperationResult.Error); }
+		public TextToSpeech(Context context, IOnInitListener listener) { new Android.OS.Handler().Post(() => listener?.OnInit(OperationResult.Error)); }
 		public interface IOnInitListener : Android.Runtime.IJavaObject { void OnInit(OperationResult status); }
 		public bool IsSpeaking => false;
 		public Java.Util.Locale Language { get; private set; }
@@ -898,6 +931,12 @@ namespace Android.Provider
 			{
 				public static Android.Net.Uri ExternalContentUri => Android.Net.Uri.Parse("content://media/external/audio/media");
 				public const string RecordSoundAction = "android.provider.MediaStore.RECORD_SOUND";
+				public static class InterfaceConsts
+				{
+					public const string Data = "_data";
+					public const string Title = "title";
+					public const string RecordSound = "android.provider.MediaStore.RECORD_SOUND";
+				}
 			}
 		}
 

@@ -174,10 +174,10 @@ namespace Android.Views
 		public int PaddingTop { get; private set; }
 		public int PaddingRight { get; private set; }
 		public int PaddingBottom { get; private set; }
-		public int Left => left;
-		public int Top => top;
-		public int Right => right;
-		public int Bottom => bottom;
+		public int Left { get => left; set => left = value; }
+		public int Top { get => top; set => top = value; }
+		public int Right { get => right; set => right = value; }
+		public int Bottom { get => bottom; set => bottom = value; }
 		public int Width => right - left;
 		public int Height => bottom - top;
 		public int MeasuredWidth { get; private set; }
@@ -421,6 +421,7 @@ namespace Android.Views
 		public void RemoveAllViewsInLayout() => RemoveAllViews();
 		public void RemoveViews(int start, int count) { for (int i = 0; i < count; i++) RemoveViewAt(start); }
 		public void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
+		public virtual void RequestChildFocus(View child, View focused) { }
 		public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
 		public override bool DispatchTouchEvent(MotionEvent ev)
 		{
@@ -562,6 +563,8 @@ namespace Android.Views
 		IMenuItem SetActionView(View view);
 		IMenuItem SetActionView(int resId);
 		IMenuItem SetOnMenuItemClickListener(IMenuItemOnMenuItemClickListener menuItemClickListener);
+		bool ExpandActionView();
+		bool CollapseActionView();
 		void SetShowAsAction([GeneratedEnum] ShowAsAction actionEnum);
 		IMenuItem SetShowAsActionFlags([GeneratedEnum] ShowAsAction actionEnum);
 	}
@@ -640,6 +643,9 @@ namespace Android.Views
 		public IMenuItem SetActionView(View view) { ActionView = view; return this; }
 		public IMenuItem SetActionView(int resId) => this;
 		public IMenuItem SetOnMenuItemClickListener(IMenuItemOnMenuItemClickListener l) { listener = l; return this; }
+		public bool IsActionViewExpanded { get; private set; }
+		public bool ExpandActionView() { IsActionViewExpanded = ActionView != null; return IsActionViewExpanded; }
+		public bool CollapseActionView() { var was = IsActionViewExpanded; IsActionViewExpanded = false; return was; }
 		public void SetShowAsAction(ShowAsAction actionEnum) => ShowAsAction = actionEnum;
 		public IMenuItem SetShowAsActionFlags(ShowAsAction actionEnum) { ShowAsAction = actionEnum; return this; }
 		/// <summary>Clicks the item as the user would.</summary>

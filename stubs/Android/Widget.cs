@@ -104,8 +104,6 @@ namespace Android.Widget
 	public class HorizontalScrollView : FrameLayout { public HorizontalScrollView(Context context) : base(context) { } }
 
 
-	public enum TextViewBufferType { Normal = 0, Spannable = 1, Editable = 2 }
-
 	public class TextView : View
 	{
 		string text = "";
@@ -158,9 +156,9 @@ namespace Android.Widget
 		public event EventHandler<Android.Text.TextChangedEventArgs> BeforeTextChanged;
 		public event EventHandler<Android.Text.AfterTextChangedEventArgs> AfterTextChanged;
 		public event EventHandler<EditorActionEventArgs> EditorAction;
-		public void SetText(string text, TextViewBufferType type) => Text = text;
+		public void SetText(string text, BufferType type) => Text = text;
 		public void SetText(int resid) => Text = Context.GetString(resid);
-		public void SetText(Java.Lang.ICharSequence text, TextViewBufferType type) => Text = text?.ToString();
+		public void SetText(Java.Lang.ICharSequence text, BufferType type) => Text = text?.ToString();
 		public void Append(string text) => Text += text;
 		public void SetTextColor(Color color) => CurrentTextColor = color;
 		public void SetTextColor(Android.Content.Res.ColorStateList colors) => TextColors = colors;
@@ -188,6 +186,7 @@ namespace Android.Widget
 		public void SetRawInputType(Android.Text.InputTypes type) => InputType = type;
 		public void SetLineSpacing(float add, float mult) { }
 		public Paint Paint { get; } = new Paint();
+		public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
 		public class EditorActionEventArgs : EventArgs
 		{
 			public EditorActionEventArgs(bool handled, Android.Views.InputMethods.ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }

@@ -21,6 +21,9 @@ namespace EvviRel.PlatformAndroid
 		/// Set Minimum device volume.
 		/// </summary>
 	    public static int MinVolume;
+
+        /// <summary>Recordings of the system sound recorder are 3GPP files.</summary>
+        public override string RecordingFileExtension => "3gp";
         #region Properties
 
         /// <summary>
