@@ -1,9 +1,9 @@
 using EvviRel.AppBase.Utilities;
-using FENTEVEX.Communication.Datatypes.Resourcecalendar;
+using MOT.Communication.Datatypes.Resourcecalendar;
 using System;
 using System.Linq;
 
-namespace FENTEVEX.Extensions
+namespace MOT.Extensions
 {
     public static class MResourceCalendarExtension
     {

@@ -1,11 +1,11 @@
 using EvviRel.AppBase;
-using FENTEVEX.Communication.Datatypes;
+using MOT.Communication.Datatypes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FENTEVEX.Synchronization;
+using MOT.Synchronization;
 
-namespace FENTEVEX.Storage
+namespace MOT.Storage
 {
     /// <summary>
     /// Keeps scheduling part parameters in memory, loaded from SmallStuffStorage under

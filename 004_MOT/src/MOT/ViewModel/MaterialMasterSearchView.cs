@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppBase.UIXView.Elements.Base;
-using AppBase.UIXView.Elements.Styles;
+using EvviRel.AppBase.UIXView.Elements.Styles;
 using AppBase.UIXView.KOBinding.JS;
-using AppBase.UIXView.UIXModel;
-using AppBase.UIXView.UIXModel.ViewModel.UIXElements;
-using AppBase.UIXView.UIXModel.ViewModel.UIXSubElements;
 using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Styles;
@@ -14,6 +11,7 @@ using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
+using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 
 namespace MOT.ViewModel
 {

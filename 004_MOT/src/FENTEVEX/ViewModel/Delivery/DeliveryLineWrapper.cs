@@ -1,7 +1,7 @@
-using FENTEVEX.Communication.Datatypes.Warehousing.Delivery;
-using FENTEVEX.EvviRel.AppBase.Model;
+using MOT.Communication.Datatypes.Warehousing.Delivery;
+using EvviRel.AppBase.Model;
 
-namespace FENTEVEX.ViewModel.Delivery
+namespace MOT.ViewModel.Delivery
 {
     /// <summary>
     /// Bindable view wrapper pairing a delivery line with its expanded state for list display.

@@ -3,8 +3,9 @@ using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
+using AppBase.UIXView.Elements.Base;
 
-namespace FENTEVEX.ViewModel.TaskAppointment
+namespace MOT.ViewModel.TaskAppointment
 {
     /// <summary>
     /// Page where a task appointment is confirmed: a date from today on, a begin and end time in

@@ -7,8 +7,8 @@ using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
-using EvviRel.AppBase.UIXView.Utility.JQuery;
 using MOT.Communication.Datatypes.Lov;
+using AppBase.UIXView.Elements.Base;
 
 namespace MOT.ViewModel.AvailabilityCheck
 {

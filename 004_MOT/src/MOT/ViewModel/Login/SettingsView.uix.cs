@@ -3,11 +3,13 @@ using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.Elements.Styles;
 using EvviRel.AppBase.UIXView.KOBinding;
-using EvviRel.AppBase.UIXView.KOBinding.JS;
+using AppBase.UIXView.KOBinding.JS;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using System.Collections.Generic;
+using AppBase.UIXView.Elements.Base;
+using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 
 namespace MOT.ViewModel.Login
 {

@@ -1,11 +1,11 @@
 using System.Linq;
 using EvviRel.AppBase.Utils;
-using MOT.Communication.Datatypes.Findings;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Task;
 using MOT.Sql.task.sync.incident;
 using MOT.ViewModel.Forms;
 using Newtonsoft.Json;
+using EvviRel.AppBase.UIXView.Elements.Base;
 
 namespace MOT.ViewModel.Forms.Components.Pickers {
 	/// <summary>
