@@ -43,7 +43,7 @@ namespace EvviRel.PlatformAndroid {
 
     public void ContinuousBarcodeScan(Action<string, IBarCodeFeedback> callback, int delayScanToScanInMillis,
         string prefix, string suffix) {
-      Log.Logger.info("Barcode Instances:" + (prefix == null ? "null" : prefix)
+      AppBase.Log.Logger.info("Barcode Instances:" + (prefix == null ? "null" : prefix)
           + "," + (suffix == null ? "null" : suffix)
           + ", delay:" + delayScanToScanInMillis);
 

@@ -82,9 +82,9 @@ namespace EvviRel.PlatformAndroid
 							// normally after a slow preparation step.
 							if (elapsed > 2000)
 							{
-								Log.Logger.error("Event Performance error--> Please don't use OnEventPre for long tasks except for showing popup, use for this OnEventBackground" +
+								AppBase.Log.Logger.error("Event Performance error--> Please don't use OnEventPre for long tasks except for showing popup, use for this OnEventBackground" +
 												 "");
-								Log.Logger.error($"OnEventPre took {elapsed} ms");
+								AppBase.Log.Logger.error($"OnEventPre took {elapsed} ms");
 								// Walks the delegate chain when the callback has
 								// compiler-generated attributes checked; the branch is entered
 								// whenever GetCustomAttributes returns an array, so the Target is
@@ -92,21 +92,21 @@ namespace EvviRel.PlatformAndroid
 								if (Handler.OnEventPre.Method.GetCustomAttributes(typeof(CompilerGeneratedAttribute), false) != null)
 								{
 									Delegate pre = Handler.OnEventPre;
-									Log.Logger.error($"--> {pre.Target}");
-									Log.Logger.error("--> " + pre.Method.Name);
+									AppBase.Log.Logger.error($"--> {pre.Target}");
+									AppBase.Log.Logger.error("--> " + pre.Method.Name);
 									pre = pre.Target as Delegate;
 									if (pre != null)
 									{
-										Log.Logger.error($"--> {pre.Target}");
-										Log.Logger.error("--> " + pre.Method.Name);
+										AppBase.Log.Logger.error($"--> {pre.Target}");
+										AppBase.Log.Logger.error("--> " + pre.Method.Name);
 									}
 								}
 								else
 								{
-									Log.Logger.error($"--> {Handler.OnEventPre.Target}");
-									Log.Logger.error($"--> {Handler.OnEventPre.Method}");
+									AppBase.Log.Logger.error($"--> {Handler.OnEventPre.Target}");
+									AppBase.Log.Logger.error($"--> {Handler.OnEventPre.Method}");
 								}
-								Log.Logger.error("Event Performance error--> Please don't use OnEventPre for long tasks except for showing popup, use for this OnEventBackground");
+								AppBase.Log.Logger.error("Event Performance error--> Please don't use OnEventPre for long tasks except for showing popup, use for this OnEventBackground");
 							}
 
 							// Failure is judged only when a preparation callback exists; without
@@ -124,11 +124,11 @@ namespace EvviRel.PlatformAndroid
 						{
 							if (e is SilentException)
 							{
-								Log.Logger.info(e.Message);
+								AppBase.Log.Logger.info(e.Message);
 							}
 							else
 							{
-								Log.Logger.error(e);
+								AppBase.Log.Logger.error(e);
 								var title = MApplication.Translate("Unexpected error", "Unexpected error");
 								if (e.Data != null && e.Data.Contains(typeof(MessageType)))
 								{
@@ -177,11 +177,11 @@ namespace EvviRel.PlatformAndroid
 				{
 					if (ex is SilentException)
 					{
-						Log.Logger.info(ex.Message);
+						AppBase.Log.Logger.info(ex.Message);
 					}
 					else
 					{
-						Log.Logger.error(ex);
+						AppBase.Log.Logger.error(ex);
 						MApplication.Instance.ShowMessage(MApplication.Translate("Unexpected error", "Unexpected error"), ex.Message, MessageType.Error);
 					}
 					MarkFailed();
@@ -211,12 +211,12 @@ namespace EvviRel.PlatformAndroid
 					{
 						if (visibility == WaitVisibility.Hide)
 						{
-							Log.Logger.info("Hide progress");
+							AppBase.Log.Logger.info("Hide progress");
 							AApplication.Instance.Skin.SetWaitVisible(false, false);
 						}
 						else if (visibility == WaitVisibility.Show)
 						{
-							Log.Logger.info("Show progress");
+							AppBase.Log.Logger.info("Show progress");
 							// The spinner returns the token the background step can observe;
 							// cancellation is offered only when the handler allows it.
 							EventData.CancellationToken = AApplication.Instance.Skin.SetWaitVisible(true, Handler.Cancellable);
@@ -283,7 +283,7 @@ namespace EvviRel.PlatformAndroid
 					{
 						if (_eventQueue.FirstOrDefault(i => i.Handler.GUISource == ev.Handler.GUISource) is not null)
 						{
-							Log.Logger.info($"Queueing: thread for class:{ev.Handler.GUISource.Text} skipped due existing queued thread");
+							AppBase.Log.Logger.info($"Queueing: thread for class:{ev.Handler.GUISource.Text} skipped due existing queued thread");
 							return;
 						}
 					}
@@ -295,13 +295,13 @@ namespace EvviRel.PlatformAndroid
 						var existing = _eventQueue.FirstOrDefault(i => ev.Handler.IsEqual(i.Handler));
 						if (existing is not null && existing.Handler is not null)
 						{
-							Log.Logger.info($"Queueing: thread for class:{ev.Handler.EventType} args:{ev.Handler.EventTypeArgs} skipped due 'ident' existing queued thread");
+							AppBase.Log.Logger.info($"Queueing: thread for class:{ev.Handler.EventType} args:{ev.Handler.EventTypeArgs} skipped due 'ident' existing queued thread");
 							return;
 						}
 					}
 
 					_eventQueue.Enqueue(ev);
-					Log.Logger.info($"Queued thread, threads count {_eventQueue.Count}");
+					AppBase.Log.Logger.info($"Queued thread, threads count {_eventQueue.Count}");
 					// Signals the worker; it stays signalled until the queue is drained.
 					_manualResetEvent.Set();
 				}
@@ -315,7 +315,7 @@ namespace EvviRel.PlatformAndroid
 					lock (_eventQueue)
 					{
 						_currentEvent = _eventQueue.Dequeue();
-						Log.Logger.info("Dequeue query from threads count " + _eventQueue.Count);
+						AppBase.Log.Logger.info("Dequeue query from threads count " + _eventQueue.Count);
 						if (_eventQueue.Count == 0)
 						{
 							// Reset under the same lock as Enqueue, so a concurrent enqueue cannot

@@ -124,7 +124,7 @@ namespace EvviRel.PlatformAndroid
         }
         public void Execute( Android.Content.Intent data)
         {
-            Log.Logger.info( "Executing Handler x Activityresult" );
+            AppBase.Log.Logger.info( "Executing Handler x Activityresult" );
             // msFilePath is set by StartCapturePhoto or StartCaptureVideo; if the camera wrote no
             // file, neither callback is invoked.
             if  (System.IO.File.Exists(msFilePath)==false)  
@@ -193,7 +193,7 @@ namespace EvviRel.PlatformAndroid
             // product overflows for images above about 536 million pixels.
             int sizeInBytes = (origWidth * origHeight) * 4;
 
-            Log.Logger.info( "Photo: " + origWidth.ToString() + "x" + origHeight.ToString() + "@" + originalFileType + "( " + sizeInBytes.ToString() );
+            AppBase.Log.Logger.info( "Photo: " + origWidth.ToString() + "x" + origHeight.ToString() + "@" + originalFileType + "( " + sizeInBytes.ToString() );
             options.InSampleSize = 1;
             // Each halving of InSampleSize quarters the decoded pixel count, so the estimate is
             // divided by 4; e.g. 4000x3000 at 4 bytes is 48,000,000 bytes, then 12,000,000 at
@@ -201,7 +201,7 @@ namespace EvviRel.PlatformAndroid
             // loop ends only when the estimate drops below that one reading.
             while ( sizeInBytes>memoryInfo.AvailMem )
             {
-                Log.Logger.warn( $"Bitmap has {sizeInBytes} bytes, available memory {memoryInfo.AvailMem}, increasing reduction factor..." );
+                AppBase.Log.Logger.warn( $"Bitmap has {sizeInBytes} bytes, available memory {memoryInfo.AvailMem}, increasing reduction factor..." );
                 options.InSampleSize *= 2;
                 sizeInBytes = sizeInBytes / 4;
             }
@@ -229,7 +229,7 @@ namespace EvviRel.PlatformAndroid
             {
                 img.Compress( Bitmap.CompressFormat.Jpeg, 60, orig );
                 previewData = orig.ToArray();
-                Log.Logger.info( "st2 " + previewData.Length );
+                AppBase.Log.Logger.info( "st2 " + previewData.Length );
             }
             double hint_qua = 100d;
             using ( MemoryStream temp = new MemoryStream() )
@@ -245,7 +245,7 @@ namespace EvviRel.PlatformAndroid
                     temp.SetLength( 0 );
                     imgorig.Compress( Bitmap.CompressFormat.Jpeg, Convert.ToInt32(hint_qua), temp );
                     this.mbyContent = temp.ToArray();
-                    Log.Logger.info( $"{mbyContent.Length} (aim:{miMaxSize*1024})" );
+                    AppBase.Log.Logger.info( $"{mbyContent.Length} (aim:{miMaxSize*1024})" );
                     if (mbyContent.Length> miMaxSize*1024)
                         hint_qua *= 0.8;
                 } while ( mbyContent.Length > miMaxSize * 1024 && hint_qua >= 1 );
@@ -323,7 +323,7 @@ namespace EvviRel.PlatformAndroid
             }
             catch ( Exception ex )
             {
-                Log.Logger.error( ex.Message );
+                AppBase.Log.Logger.error( ex.Message );
             }
         }
         string getApplicationName( Context context )
@@ -405,7 +405,7 @@ namespace EvviRel.PlatformAndroid
             }
             catch ( Exception )
             {
-                Log.Logger.info( "Camera failed to take picture" );
+                AppBase.Log.Logger.info( "Camera failed to take picture" );
                 return;
             }
 
@@ -454,7 +454,7 @@ namespace EvviRel.PlatformAndroid
             }
             catch ( Exception )
             {
-                Log.Logger.info( "Camera failed to take picture" );
+                AppBase.Log.Logger.info( "Camera failed to take picture" );
                 return;
             }
 

@@ -16,7 +16,7 @@ namespace EvviRel.PlatformAndroid
 
         public void UncaughtException(Java.Lang.Thread thread, Throwable ex)
         {
-            Log.Logger.error(ex);
+            AppBase.Log.Logger.error(ex);
         }
 
         #endregion

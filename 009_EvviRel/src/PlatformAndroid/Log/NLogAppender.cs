@@ -9,6 +9,7 @@ using NLog.Config;
 using NLog.Targets;
 using NLog.Targets.Wrappers;
 using LogLevel = NLog.LogLevel;
+using Logger = NLog.Logger;
 
 namespace EvviRel.PlatformAndroid.Log
 {

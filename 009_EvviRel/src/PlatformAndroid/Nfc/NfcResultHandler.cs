@@ -117,7 +117,7 @@ namespace EvviRel.PlatformAndroid.Nfc
 
                         // The warning is logged for each unrecognised technology that comes before
                         // the recognised one.
-                        Log.Logger.warn("Not handled type", tech);
+                        AppBase.Log.Logger.warn("Not handled type", tech);
                     }
                 }
                 #endregion
@@ -127,10 +127,10 @@ namespace EvviRel.PlatformAndroid.Nfc
             catch (Exception exc)
             {
                 //NLog: catch any exception and log it.
-                Log.Logger.error("An exception occured while processing the NFC result ");
+                AppBase.Log.Logger.error("An exception occured while processing the NFC result ");
                 // An exception here is logged, and the callbacks still run with whatever content
                 // was gathered before it.
-                Log.Logger.error(exc);
+                AppBase.Log.Logger.error(exc);
             }
             finally
             {
@@ -157,7 +157,7 @@ namespace EvviRel.PlatformAndroid.Nfc
             }
             else
             {
-                Log.Logger.warn($"{nameof(NfcResultHandler)}.{nameof(ExecuteBack)}(...) {nameof(data)}={data}");
+                AppBase.Log.Logger.warn($"{nameof(NfcResultHandler)}.{nameof(ExecuteBack)}(...) {nameof(data)}={data}");
             }
         }
 
@@ -169,7 +169,7 @@ namespace EvviRel.PlatformAndroid.Nfc
             string text = "";
             NdefRecord[] records = msg.GetRecords();
             // This message is logged every time, whether or not the message has records.
-            Log.Logger.info("The NdefMessage has no records");
+            AppBase.Log.Logger.info("The NdefMessage has no records");
 
             if (records != null && records.Length > 0)
             {
@@ -199,8 +199,8 @@ namespace EvviRel.PlatformAndroid.Nfc
                     catch (Exception exc)
                     {
                         //NLog: catch any exception and log it.
-                        Log.Logger.error("Failed in '" + nameof(this.ReadNdefMessage) + "'");
-                        Log.Logger.error(exc);
+                        AppBase.Log.Logger.error("Failed in '" + nameof(this.ReadNdefMessage) + "'");
+                        AppBase.Log.Logger.error(exc);
                     }
                 }
             }
@@ -210,7 +210,7 @@ namespace EvviRel.PlatformAndroid.Nfc
 
         protected string ReadNfcVMessage(Android.Nfc.Tag tag)
         {
-            Log.Logger.info("ReadNfcVMessage");
+            AppBase.Log.Logger.info("ReadNfcVMessage");
             NfcV nfcVTag = NfcV.Get(tag);
 
             // Check if the tag is an NFC-V tag
@@ -256,18 +256,18 @@ namespace EvviRel.PlatformAndroid.Nfc
                         }
                         else
                         {
-                            Log.Logger.warn("ReadNfcVMessage: receivedData.Length=0");
+                            AppBase.Log.Logger.warn("ReadNfcVMessage: receivedData.Length=0");
                             if (receivedData == null)
                             {
-                                Log.Logger.warn("ReadNfcVMessage: receivedData=null");
+                                AppBase.Log.Logger.warn("ReadNfcVMessage: receivedData=null");
                             }
                             else if (receivedData.Length < 2)
                             {
-                                Log.Logger.warn("ReadNfcVMessage: receivedData.Length<2");
+                                AppBase.Log.Logger.warn("ReadNfcVMessage: receivedData.Length<2");
                             }
                             else
                             {
-                                Log.Logger.warn("ReadNfcVMessage: receivedData[0]='{0}', receivedData[1]='{1}'", receivedData[0], receivedData[1]);
+                                AppBase.Log.Logger.warn("ReadNfcVMessage: receivedData[0]='{0}', receivedData[1]='{1}'", receivedData[0], receivedData[1]);
                             }
                             break;
                         }
@@ -287,7 +287,7 @@ namespace EvviRel.PlatformAndroid.Nfc
                             return retour1;
                         }
                         lstResult.Add(re);
-                        Log.Logger.info("read result :" + receivedData[i].ToString());
+                        AppBase.Log.Logger.info("read result :" + receivedData[i].ToString());
                     }
                     blockNumber++;
                 }

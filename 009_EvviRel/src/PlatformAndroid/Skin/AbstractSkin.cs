@@ -87,7 +87,7 @@ namespace EvviRel.PlatformAndroid.Skin
         }
         catch (System.Exception Ex)
         {
-          Log.Logger.error("Ошибка отображения диалогового окна ожидания: " + Ex);
+          AppBase.Log.Logger.error("Ошибка отображения диалогового окна ожидания: " + Ex);
         }
         dialog = progressDialog;
         result = progressDialog.CancellationTokenSource.Token;
@@ -114,7 +114,7 @@ namespace EvviRel.PlatformAndroid.Skin
         }
         catch (System.Exception e)
         {
-          Log.Logger.error(e.ToString());
+          AppBase.Log.Logger.error(e.ToString());
         }
         finally
         {
@@ -394,7 +394,7 @@ namespace EvviRel.PlatformAndroid.Skin
 
       catch (System.Exception e)
       {
-        Log.Logger.error(e);
+        AppBase.Log.Logger.error(e);
       }
     }
 

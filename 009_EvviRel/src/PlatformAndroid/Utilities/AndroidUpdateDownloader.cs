@@ -77,7 +77,7 @@ namespace EvviRel.PlatformAndroid.Utilities
 
 		private void InstallFile()
 		{
-			Log.Logger.info($"Try to Install new version Silent");
+			AppBase.Log.Logger.info($"Try to Install new version Silent");
 			try {
 				var packageInstaller = MainActivity.Instance.PackageManager.PackageInstaller;
 				var sessionParams = new PackageInstaller.SessionParams(PackageInstallMode.FullInstall);
@@ -108,7 +108,7 @@ namespace EvviRel.PlatformAndroid.Utilities
 				session.Commit(statusReceiver.IntentSender);
 			}
 			catch (Exception e) {
-				Log.Logger.error(e);
+				AppBase.Log.Logger.error(e);
 			}
 		}
 
@@ -126,7 +126,7 @@ namespace EvviRel.PlatformAndroid.Utilities
 					InstallFile();
 			}
 			catch (Exception e) {
-				Log.Logger.error(e);
+				AppBase.Log.Logger.error(e);
 				throw;
 			}
 			finally {

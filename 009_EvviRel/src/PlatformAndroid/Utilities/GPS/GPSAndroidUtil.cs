@@ -96,11 +96,11 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
             {
                 if (IsGeolocationAvailable == false)
                 {
-                    Log.Logger.info(StringLookup.a(32106));
+                    AppBase.Log.Logger.info(StringLookup.a(32106));
                     ShowGpsOnAlert(force);
                     return;
                 }
-                Log.Logger.info(StringLookup.a(32012));
+                AppBase.Log.Logger.info(StringLookup.a(32012));
             }, null);
         }
 
@@ -125,7 +125,7 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
         {
             if (IsGeolocationAvailable)
             {
-                Log.Logger.info("Geolocation not available.");
+                AppBase.Log.Logger.info("Geolocation not available.");
                 if (onPermissionGranted == null)
                     return;
                 onPermissionGranted();
@@ -273,7 +273,7 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
         private void ShowNotify(object sender, DialogClickEventArgs e)
         {
             DismissSwitchGpsOnAlertDialog();
-            Log.Logger.info(StringLookup.a(25139));
+            AppBase.Log.Logger.info(StringLookup.a(25139));
             var intent = new Intent(Android.Provider.Settings.ActionLocationSourceSettings);
             // NewTask is set because the activity is started from a Context rather than directly
             // from an Activity.
@@ -284,7 +284,7 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
         private void DismissSwitchGpsOnAlert(object sender, DialogClickEventArgs e)
         {
             DismissSwitchGpsOnAlertDialog();
-            Log.Logger.info("GpsOn dismissed");
+            AppBase.Log.Logger.info("GpsOn dismissed");
         }
         public void DismissSwitchGpsOnAlertDialog()
         {

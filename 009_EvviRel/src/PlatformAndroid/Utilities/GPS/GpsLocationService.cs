@@ -71,7 +71,7 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
 
             if( this.locationManager == null)
             {
-                Log.Logger.error( "locationManager == null");
+                AppBase.Log.Logger.error( "locationManager == null");
             }
 
             CreateNotificationChannel();
@@ -115,7 +115,7 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
         /// </summary>
         public override IBinder? OnBind(Intent? intent)
         {
-            Log.Logger.info( "service.OnBind");
+            AppBase.Log.Logger.info( "service.OnBind");
 
             // A bound client means the app is visible again, so the foreground notification is
             // dropped; true also removes the notification.
@@ -128,7 +128,7 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
 
         public override void OnRebind(Intent? intent)
         {
-            Log.Logger.info( "service.OnRebind");
+            AppBase.Log.Logger.info( "service.OnRebind");
 
             StopForeground( true);
         }
@@ -154,12 +154,12 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
                 }
                 catch (System.Exception)
                 {
-                    Log.Logger.warn( "StartForeground failed");
-                    Log.Logger.warn( "missing location permissions");
+                    AppBase.Log.Logger.warn( "StartForeground failed");
+                    AppBase.Log.Logger.warn( "missing location permissions");
                 }
             }
 
-            Log.Logger.info( "service.OnUnbind");
+            AppBase.Log.Logger.info( "service.OnUnbind");
 
             return true;
         }
@@ -168,7 +168,7 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
 
         public override StartCommandResult OnStartCommand( Intent? intent, StartCommandFlags flags, int startId)
         {
-            Log.Logger.info( "OnStartCommand");
+            AppBase.Log.Logger.info( "OnStartCommand");
 
             // Sticky asks the system to recreate the service after it is killed; in that case
             // m_IsLocationListening starts false again and updates have to be requested again.
@@ -352,23 +352,23 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
 
         void ILocationListener.OnProviderDisabled(string provider)
         {
-            Log.Logger.error( "GPS provider disabled");
-            Log.Logger.warn( "provider = {0}", provider);
+            AppBase.Log.Logger.error( "GPS provider disabled");
+            AppBase.Log.Logger.warn( "provider = {0}", provider);
         }
 
         
 
         void ILocationListener.OnProviderEnabled(string provider)
         {
-            Log.Logger.error( "GPS provider enabled");
-            Log.Logger.warn( "provider = {0}", provider);
+            AppBase.Log.Logger.error( "GPS provider enabled");
+            AppBase.Log.Logger.warn( "provider = {0}", provider);
         }
 
 
         void ILocationListener.OnStatusChanged(string provider, Availability status, Bundle extras)
         {
-            Log.Logger.error( "provider status changed");
-            Log.Logger.error( "provider = {0}, status = {1}", provider, status.ToString( "G"));
+            AppBase.Log.Logger.error( "provider status changed");
+            AppBase.Log.Logger.error( "provider = {0}, status = {1}", provider, status.ToString( "G"));
         }
 
 
@@ -390,19 +390,19 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
                     if( this.m_IsLocationListening)
                     {
                         if (!Utils.IsNotificationChannelEnabled(this, channelIdString))
-                            Log.Logger.info( "IsNotificationChannelEnabled: GpsLocationNotificationChannel");
+                            AppBase.Log.Logger.info( "IsNotificationChannelEnabled: GpsLocationNotificationChannel");
 
                         if( !MainActivity.Instance.PermissionGranted( "android.permission.ACCESS_BACKGROUND_LOCATION"))
-                            Log.Logger.info( "Android.Manifest.Permission.AccessBackgroundLocation");
+                            AppBase.Log.Logger.info( "Android.Manifest.Permission.AccessBackgroundLocation");
 
                         if (!IsGPSEnabled)
-                            Log.Logger.info( "IsGPSEnabled");
+                            AppBase.Log.Logger.info( "IsGPSEnabled");
                     }
                     
                 }
                 catch (System.Exception x)
                 {
-                    Log.Logger.error(x);
+                    AppBase.Log.Logger.error(x);
                 }
             }
         }
