@@ -12,7 +12,6 @@ using Java.Net;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Communication;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.Gui.Proxy;
 using EvviRel.AppBase.Proxy;
 using EvviRel.AppBase.Notifications;
 using EvviRel.AppBase.WebView;
@@ -44,7 +43,7 @@ namespace EvviRel.PlatformAndroid {
 
     public void ContinuousBarcodeScan(Action<string, IBarCodeFeedback> callback, int delayScanToScanInMillis,
         string prefix, string suffix) {
-      Log.Logger.info("Barcode Instances:" + (prefix == null ? "null" : prefix)
+      AppBase.Log.Logger.info("Barcode Instances:" + (prefix == null ? "null" : prefix)
           + "," + (suffix == null ? "null" : suffix)
           + ", delay:" + delayScanToScanInMillis);
 

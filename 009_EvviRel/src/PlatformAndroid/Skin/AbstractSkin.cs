@@ -4,11 +4,8 @@ using System.Linq;
 using Android.App;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.Gui.Classification;
 using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.X;
-using EvviRel.AppBase.UML.Flow;
-using EvviRel.AppBase.UML.Process;
 using ZXing.Mobile;
 using System.Threading;
 using EvviRel.PlatformAndroid.Gui.Proxy;
@@ -90,7 +87,7 @@ namespace EvviRel.PlatformAndroid.Skin
         }
         catch (System.Exception Ex)
         {
-          Log.Logger.error("Ошибка отображения диалогового окна ожидания: " + Ex);
+          AppBase.Log.Logger.error("Ошибка отображения диалогового окна ожидания: " + Ex);
         }
         dialog = progressDialog;
         result = progressDialog.CancellationTokenSource.Token;
@@ -117,7 +114,7 @@ namespace EvviRel.PlatformAndroid.Skin
         }
         catch (System.Exception e)
         {
-          Log.Logger.error(e.ToString());
+          AppBase.Log.Logger.error(e.ToString());
         }
         finally
         {
@@ -397,7 +394,7 @@ namespace EvviRel.PlatformAndroid.Skin
 
       catch (System.Exception e)
       {
-        Log.Logger.error(e);
+        AppBase.Log.Logger.error(e);
       }
     }
 
