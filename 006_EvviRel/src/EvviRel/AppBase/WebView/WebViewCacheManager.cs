@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Net;
 using System.Text.RegularExpressions;
 using System;
 using System.Collections.Concurrent;

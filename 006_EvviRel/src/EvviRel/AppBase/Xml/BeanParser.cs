@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -497,7 +498,7 @@ namespace EvviRel.AppBase.Xml
                     else
                         intList = new List<int>();
 
-                    string[] parts = element.Value.Split(',', StringSplitOptions.None);
+                    string[] parts = element.Value.Split(new[] { ',' }, StringSplitOptions.None);
 
                     foreach (var item in parts)
                     {
