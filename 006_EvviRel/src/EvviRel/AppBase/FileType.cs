@@ -6,5 +6,10 @@ namespace EvviRel.AppBase;
 public enum FileType
 {
 	Image,
-	Document
+	Document,
+	/// <summary>
+	/// Any kind of file; ALL is the same value.
+	/// </summary>
+	Any,
+	ALL = Any
 }

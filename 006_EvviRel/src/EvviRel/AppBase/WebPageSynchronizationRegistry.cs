@@ -13,6 +13,14 @@ namespace EvviRel.AppBase;
 /// </summary>
 public static class WebPageSynchronizationRegistry
 {
+    /// <summary>
+    /// Page routes start with RoutePrefix, e.g. "/resource/AbsenceRequest.html".
+    /// </summary>
+    private static class Preferences
+    {
+        public const string RoutePrefix = "/";
+    }
+
     private static readonly Dictionary<string, List<string>> _webpage_dependencies;
     private static readonly Dictionary<string, List<IWebPageSynchronized>> _WebPages;
 

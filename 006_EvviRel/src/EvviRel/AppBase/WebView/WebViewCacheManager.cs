@@ -18,6 +18,15 @@ namespace EvviRel.AppBase.WebView
     /// </summary>
     public class WebViewCacheManager
     {
+        /// <summary>
+        /// A page whose name ends with MAIN_PAGE_EXTENSION is a main page, rendered through the
+        /// dashboard page when the UIX style is on.
+        /// </summary>
+        private static class Window
+        {
+            public const string MAIN_PAGE_EXTENSION = ".main.html";
+        }
+
         private static WebViewCacheManager instance;
         /// <summary>
         /// Takes the first double-quoted part of a name, so "\"x.css\"" becomes x.css.
