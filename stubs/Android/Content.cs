@@ -243,10 +243,6 @@ namespace Android.OS
 		public static VibrationEffect CreateOneShot(long milliseconds, int amplitude) => new VibrationEffect();
 	}
 
-	public enum BatteryHealth { Unknown = 1, Good = 2, Overheat = 3, Dead = 4, OverVoltage = 5, UnspecifiedFailure = 6, Cold = 7 }
-	public enum BatteryStatus { Unknown = 1, Charging = 2, Discharging = 3, NotCharging = 4, Full = 5 }
-	[Flags] public enum BatteryPlugged { Ac = 1, Usb = 2, Wireless = 4 }
-
 	public class BatteryManager : Java.Lang.Object
 	{
 		public const string ExtraLevel = "level";
@@ -372,9 +368,16 @@ namespace Android.Content
 		public ComponentName ResolveActivity(PM.PackageManager pm, int flags) => null;
 	}
 
+	public class ActivityNotFoundException : Java.Lang.RuntimeException
+	{
+		public ActivityNotFoundException() { }
+		public ActivityNotFoundException(string message) : base(message) { }
+	}
+
 	[Flags]
 	public enum ActivityFlags
 	{
+		ReceiverForeground = 0x10000000, ReceiverReplacePending = 0x20000000,
 		NewTask = 0x10000000, ClearTop = 0x4000000, SingleTop = 0x20000000, NoHistory = 0x40000000, ClearTask = 0x8000,
 		GrantReadUriPermission = 1, GrantWriteUriPermission = 2, ReorderToFront = 0x20000, NoAnimation = 0x10000,
 		ExcludeFromRecents = 0x800000, BroughtToFront = 0x400000, MultipleTask = 0x8000000, ResetTaskIfNeeded = 0x200000
@@ -403,17 +406,33 @@ namespace Android.Content
 
 	public class IntentFilter : Java.Lang.Object
 	{
+		public class MalformedMimeTypeException : Java.Lang.Exception
+		{
+			public MalformedMimeTypeException(string message) : base(message) { }
+		}
+
 		readonly List<string> actions = new List<string>();
 		public IntentFilter() { }
 		public IntentFilter(string action) { actions.Add(action); }
 		public void AddAction(string action) => actions.Add(action);
 		public void AddCategory(string category) { }
-		public void AddDataType(string type) { }
+		public void AddDataType(string type) { if (type == null || !type.Contains("/")) throw new MalformedMimeTypeException(type); }
 		public void AddDataScheme(string scheme) { }
 		public int Priority { get; set; }
 		public bool HasAction(string action) => actions.Contains(action);
 		public int CountActions() => actions.Count;
 		public string GetAction(int index) => actions[index];
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class BroadcastReceiverAttribute : Attribute
+	{
+		public bool Enabled { get; set; }
+		public bool Exported { get; set; }
+		public string Name { get; set; }
+		public string Label { get; set; }
+		public string Permission { get; set; }
+		public string Process { get; set; }
 	}
 
 	public abstract class BroadcastReceiver : Java.Lang.Object
@@ -440,6 +459,8 @@ namespace Android.Content
 	public interface IDialogInterfaceOnShowListener : IJavaObject { void OnShow(IDialogInterface dialog); }
 	public interface IDialogInterfaceOnKeyListener : IJavaObject { bool OnKey(IDialogInterface dialog, Android.Views.Keycode keyCode, Android.Views.KeyEvent e); }
 	public interface IDialogInterfaceOnMultiChoiceClickListener : IJavaObject { void OnClick(IDialogInterface dialog, int which, bool isChecked); }
+
+	public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
 
 	public static class DialogInterface
 	{
@@ -793,11 +814,25 @@ namespace Android.Content
 			svc.OnUnbind(null);
 		}
 
+		/// <summary>Sticky broadcasts, by action: the machine's battery is full and on mains power.</summary>
+		public static readonly Dictionary<string, Intent> StickyIntents = new Dictionary<string, Intent>
+		{
+			[Intent.ActionBatteryChanged] = new Intent(Intent.ActionBatteryChanged)
+				.PutExtra(BatteryManager.ExtraLevel, 100).PutExtra(BatteryManager.ExtraScale, 100)
+				.PutExtra(BatteryManager.ExtraStatus, 5).PutExtra(BatteryManager.ExtraPlugged, 1)
+				.PutExtra(BatteryManager.ExtraPresent, true)
+		};
+
 		internal static Intent RegisterReceiver(Context context, BroadcastReceiver receiver, IntentFilter filter)
 		{
 			if (receiver != null)
 				lock (receivers) receivers.Add(new KeyValuePair<BroadcastReceiver, IntentFilter>(receiver, filter));
-			return null;
+			Intent sticky = null;
+			lock (StickyIntents)
+				for (int i = 0; i < filter.CountActions(); i++)
+					if (StickyIntents.TryGetValue(filter.GetAction(i), out var s)) sticky = s;
+			if (sticky != null) receiver?.OnReceive(context, sticky);
+			return sticky;
 		}
 
 		internal static void UnregisterReceiver(BroadcastReceiver receiver)
@@ -860,6 +895,8 @@ namespace Android.Content.PM
 		public string DataDir => Services.DataFolder;
 		public int TargetSdkVersion { get; set; } = 34;
 		public Android.OS.Bundle MetaData { get; set; } = new Android.OS.Bundle();
+		public int LabelRes { get; set; }
+		public Java.Lang.ICharSequence NonLocalizedLabel { get; set; } = new Java.Lang.String("App");
 	}
 
 	public class PackageInfo : Java.Lang.Object
@@ -871,6 +908,7 @@ namespace Android.Content.PM
 		public long FirstInstallTime { get; set; }
 		public long LastUpdateTime { get; set; }
 		public ApplicationInfo ApplicationInfo { get; set; } = Services.ApplicationInfo;
+		public IList<string> RequestedPermissions { get; set; } = new List<string>();
 	}
 
 	public class ResolveInfo : Java.Lang.Object { }

@@ -4,14 +4,16 @@ using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
-using FENTEVEX.Communication.SocketsManager.NetworkManager.Client;
-using FENTEVEX.Communication.QueryStream;
+using MOT.Communication.SocketsManager.NetworkManager.Client;
+using MOT.Communication.QueryStream;
 using MOT.Storage;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using MOT.Communication;
+using EvviRel.AppBase;
 
 namespace MOT.Helpers
 {

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
@@ -17,6 +20,8 @@ using MOT.Synchronization;
 using MOT.ViewModel;
 using Newtonsoft.Json;
 using System.Collections;
+using MOT.Query;
+using EvviRel.AppBase.UIXView.Panels;
 
 namespace MOT.Model
 {
