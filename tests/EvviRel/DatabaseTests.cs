@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using EvviRel.AppBase.Db;
+using EvviRel.IOS.Database;
+using Xunit;
+
+namespace Tests.EvviRel
+{
+    public class DatabaseTests
+    {
+        [TableName("tbtestpart")]
+        [AutoIncrementalId(true)]
+        public class Part
+        {
+            public int Id { get; set; }
+
+            [Column("part_name"), Indexed(Name = "TestPart_Name")]
+            public string Name { get; set; }
+
+            public double Price { get; set; }
+
+            public DateTime Added { get; set; }
+
+            public int? Count { get; set; }
+
+            [Transient]
+            public string Note { get; set; }
+        }
+
+        // LOSqliteDB opens an encrypted (SQLCipher) file with its key, the table comes from the
+        // TableName/Column/Indexed attributes, an insert gets its id from the database, and the row
+        // reads back into the class; the file on disk carries no plain SQLite header.
+        [Fact]
+        public void EncryptedDatabaseCreatesTableFromAttributesAndReadsBackWhatItWrote()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "evvirel-dbtest-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var db = new LOSqliteDB(Path.Combine(dir, "app.database"));
+                var meta = EntityTableMetadataCache.Get(typeof(Part));
+                Assert.True(db.ExecSql(meta.CreateTableSql()));
+
+                long id;
+                using (var insert = new CompiledInsertStatement(db, typeof(Part)))
+                {
+                    insert.BindValues(new Part { Name = "Bolt M6", Price = 1.25, Added = new DateTime(2026, 3, 4, 5, 6, 7), Note = "not stored" });
+                    id = insert.ExecuteInsert();
+                }
+                Assert.Equal(1, id);
+
+                using (var cursor = db.ExecuteQuery("select * from tbtestpart"))
+                {
+                    Assert.True(cursor.Next());
+                    var part = DBUtils.InstantiateFromCursor<Part>(cursor);
+                    Assert.Equal(1, part.Id);
+                    Assert.Equal("Bolt M6", part.Name);
+                    Assert.Equal(1.25, part.Price);
+                    Assert.Equal(new DateTime(2026, 3, 4, 5, 6, 7), part.Added);
+                    Assert.Null(part.Count);
+                    Assert.Null(part.Note);
+                    Assert.False(cursor.Next());
+                }
+                db.Close();
+
+                var header = new byte[16];
+                using (var file = File.OpenRead(Path.Combine(dir, "app.sqlite")))
+                    file.Read(header, 0, header.Length);
+                Assert.NotEqual("SQLite format 3\0", System.Text.Encoding.ASCII.GetString(header));
+            }
+            finally
+            {
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            }
+        }
+    }
+}
