@@ -4,8 +4,6 @@ using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
-using MOT.Communication.SocketsManager.NetworkManager.Client;
-using MOT.Communication.QueryStream;
 using MOT.Storage;
 using System;
 using System.Collections.Generic;

@@ -14,7 +14,6 @@ using Microsoft.Data.Sqlite;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
-using MOT.Communication.Datatypes.Warehousing.Documents;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.DB;
 using MOT.Storage.OM;

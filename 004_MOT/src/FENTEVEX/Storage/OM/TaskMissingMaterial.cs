@@ -4,7 +4,6 @@ using MOT.Communication.Datatypes.Warehousing;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Xml;
-using MOT.Communication.Datatypes.Warehousing.Types;
 using MOT.Sql.warehousing;
 using MOT.Communication.Datatypes.Warehousing;
 

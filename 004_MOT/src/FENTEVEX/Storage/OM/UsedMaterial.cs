@@ -2,7 +2,6 @@ using System.Text;
 using EvviRel.AppBase.Model;
 using MOT.Communication.Datatypes.Warehousing;
 using MOT.Communication.Datatypes.Warehousing.Materials;
-using MOT.Communication.Datatypes.Warehousing.Types;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Xml;
 using MOT.Communication.Datatypes.Task;

@@ -1,6 +1,7 @@
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
+using MOT.Communication.Datatypes.Alarming;
 
 namespace MOT.Storage.OM
 {

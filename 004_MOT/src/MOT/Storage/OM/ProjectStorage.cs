@@ -18,7 +18,7 @@ using MOT.Communication.Datatypes.Warehousing;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Communication.Datatypes.Scheduling;
 using MOT;
-using static MLApplication;
+using static MOT.MLApplication;
 
 namespace MOT.Storage.OM
 {
