@@ -1,8 +1,9 @@
+using System;
 using EvviRel.AppBase.Serialization;
-using EvviRel.AppBase.UIXView.ViewModel;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Xml;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 
 namespace EvviRel.AppBase.Utilities;
