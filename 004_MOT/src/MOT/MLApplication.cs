@@ -33,6 +33,7 @@ using MOT.ViewModel.Login;
 using MOT.ViewModel.Task;
 using MOT.ViewModel.TaskList;
 using MOT.ViewModel.AppUpdate;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT
 {

@@ -19,6 +19,7 @@ using MOT.Sql.warehousing;
 using MOT.Sql.sync;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Communication.Datatypes.Warehousing;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

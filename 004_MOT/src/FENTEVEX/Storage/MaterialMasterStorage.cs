@@ -21,6 +21,7 @@ using MOT.Synchronization;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Communication.Datatypes.Sync;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage {
     public class MaterialMasterStorage : ISynchronizationHandler {
@@ -216,7 +217,7 @@ namespace MOT.Storage {
             }
         }
 
-        private IMCompiledStatement insertFromFileToCache(MLDatabase mldb, DateTime? lastSyncDate, FENTEVEXFileInfo fileInfo) {
+        private IMCompiledStatement insertFromFileToCache(MLDatabase mldb, DateTime? lastSyncDate, MOTFileInfo fileInfo) {
             var useFilteredCache = "1".Equals(ParametersStorage.Instance.Get("SYNC_FILTERED_CACHE"));
             IMCompiledStatement NativeCs = null;
             IDatabase sqliteDB = mldb.StartTransaction();

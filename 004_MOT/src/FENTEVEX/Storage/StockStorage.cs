@@ -11,6 +11,7 @@ using MOT.Communication.Datatypes.Sync;
 using System.Text.RegularExpressions;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

@@ -3,6 +3,7 @@ using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.Sql.Attachment;
 using System;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Helpers
 {

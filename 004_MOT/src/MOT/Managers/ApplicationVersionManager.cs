@@ -5,6 +5,7 @@ using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Storage;
 using MOT.ViewModel.AppUpdate;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Managers
 {

@@ -8,6 +8,7 @@ using MOT.Synchronization;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
 using MOT.Sql.QrSwitchVanstockOwned.sql;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Managers
 {

@@ -10,6 +10,7 @@ using MOT.Storage;
 using EvviRel.AppBase.Log;
 using MOT.Communication.Datatypes.Lov;
 using EvviRel.AppBase.Utils;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Managers
 {

@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Managers
 {

@@ -12,6 +12,7 @@ using MOT.Synchronization;
 using System;
 using System.Linq;
 using MOT.Communication.Datatypes.Task;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Managers
 {

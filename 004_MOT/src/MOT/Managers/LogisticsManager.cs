@@ -20,6 +20,8 @@ using MOT.ViewModel.AvailabilityCheck;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Log = EvviRel.AppBase.Log;
+using MOT.Synchronization;
 
 namespace MOT.Managers
 {

@@ -17,6 +17,7 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.X;
 using EvviRel.AppBase.Utilities;
 using MOT.Communication.Datatypes.Report;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Managers
 {

@@ -19,6 +19,7 @@ using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.Sql.calendar;
 using MOT.Synchronization;
+using MOT.Sql.QrFakeMultipleMaster.sql;
 
 namespace MOT.Managers
 {

@@ -21,6 +21,7 @@ using MOT.ViewModel;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task;
 using System.Text.Json.Serialization;
+using MOT.ViewModel.TaskList;
 
 
 namespace MOT.Managers

@@ -7,6 +7,7 @@ using MOT.Communication.Datatypes.Lov;
 using MOT.Managers;
 using MOT.Synchronization;
 using TimeSpan = System.TimeSpan;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Mangers
 {

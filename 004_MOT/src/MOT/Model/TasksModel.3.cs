@@ -29,6 +29,7 @@ using MOT.ViewModel;
 using MOT.ViewModel.Task;
 
 using TaskStatus = MOT.ViewModel.TaskStatus;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Model
 {

@@ -22,6 +22,7 @@ using Newtonsoft.Json;
 using System.Collections;
 using MOT.Query;
 using EvviRel.AppBase.UIXView.Panels;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Model
 {

@@ -17,6 +17,7 @@ using System.Net.NetworkInformation;
 using MOT.Bl.TaskFSM;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Utilities;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Model
 {

@@ -19,6 +19,7 @@ using MOT.Synchronization;
 using MOT.ViewModel;
 using MOT.ViewModel.Task;
 using Task = System.Threading.Tasks.Task;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Model
 {

@@ -8,6 +8,7 @@ using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.DB;
 using MOT.Synchronization;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

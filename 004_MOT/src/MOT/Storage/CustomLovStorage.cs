@@ -5,6 +5,7 @@ using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using MOT.Communication.Datatypes.Lov;
 using MOT.DB;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

@@ -9,6 +9,7 @@ using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.DB;
 using MOT.Storage.OM;
 using EvviRel.AppBase.Utilities;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

@@ -8,6 +8,7 @@ using EvviRel.AppBase.Utils;
 using Microsoft.Data.Sqlite;
 using MOT.DB;
 using MOT.Storage.OM;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

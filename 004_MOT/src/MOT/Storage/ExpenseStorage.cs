@@ -10,6 +10,7 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.DB;
+using MOT.Model;
 
 namespace MOT.Storage
 {

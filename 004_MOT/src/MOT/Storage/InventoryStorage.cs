@@ -8,6 +8,7 @@ using EvviRel.AppBase.Db;
 using MOT.Storage.OM;
 using MOT.DB;
 using MOT.Managers;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

@@ -5,6 +5,7 @@ using EvviRel.AppBase.Utilities;
 using System.Linq;
 using EvviRel.AppBase.Utils;
 using System;
+using static MOT.MLApplication;
 
 namespace MOT.Storage
 {

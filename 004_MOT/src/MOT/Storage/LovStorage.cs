@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using MOT.Sql.lov;
+using static MOT.MLApplication;
 
 namespace MOT.Storage {
     /// <summary>

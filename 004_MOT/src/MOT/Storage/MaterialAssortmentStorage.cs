@@ -5,6 +5,7 @@ using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Log;
 using System;
 using MOT.Communication.Datatypes.Lov;
+using static MOT.MLApplication;
 
 namespace MOT.Storage
 {

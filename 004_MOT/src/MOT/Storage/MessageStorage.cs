@@ -5,6 +5,7 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Model;
 using MOT.Om.Incident;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

@@ -7,6 +7,7 @@ using MOT.Synchronization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

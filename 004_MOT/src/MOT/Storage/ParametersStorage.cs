@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase;
+using Log = EvviRel.AppBase.Log;
 namespace MOT.Storage
 {
 	/// <summary>

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using MOT.Communication.Datatypes.Sync;
 using System.Linq;
 using EvviRel.AppBase.WeakEvents;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

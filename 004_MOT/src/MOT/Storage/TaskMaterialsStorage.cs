@@ -16,6 +16,7 @@ using MOT.Sql.warehousing;
 using MOT.DB;
 using MOT.Communication.Datatypes;
 using EvviRel.AppBase.Utils;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

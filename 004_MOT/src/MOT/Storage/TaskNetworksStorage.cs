@@ -12,6 +12,7 @@ using MOT.DB;
 using MOT.Model.Network.Progress;
 using MOT.ViewModel;
 using System.Linq;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

@@ -10,6 +10,7 @@ using EvviRel.AppBase.Db;
 using MOT.DB;
 using MOT.Storage.OM;
 using MOT.ViewModel.Task.Services;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

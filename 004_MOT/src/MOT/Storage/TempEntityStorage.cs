@@ -4,6 +4,7 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Log;
 using MOT.DB;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

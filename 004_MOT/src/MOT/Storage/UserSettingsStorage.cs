@@ -3,6 +3,8 @@ using System.Linq;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
+using Log = EvviRel.AppBase.Log;
+using MOT.DB;
 
 namespace MOT.Storage
 {

@@ -9,6 +9,7 @@ using MOT.DB;
 using MOT.Managers;
 using MOT.Sql.warehousing;
 using MOT.Storage.OM;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

@@ -13,6 +13,7 @@ using MOT.DB;
 using MOT.Sql.sync;
 using MOT.Sql.warehousing;
 using MOT.Storage.OM;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

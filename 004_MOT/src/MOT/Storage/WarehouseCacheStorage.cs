@@ -12,6 +12,7 @@ using MOT.DB;
 using MOT.Sql.warehousing;
 using MOT.Storage.OM;
 using MOT.Synchronization;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

@@ -11,6 +11,7 @@ using MOT.Storage.OM;
 using EvviRel.AppBase.WebView;
 using System.IO;
 using MOT.DB;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {

@@ -5,6 +5,7 @@ using MOT.Storage;
 using MOT.Utils;
 using System.Collections.Generic;
 using System.Linq;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Synchronization
 {

@@ -5,6 +5,7 @@ using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Storage;
 using MOT.Utils;
 using System;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Synchronization
 {

@@ -16,6 +16,7 @@ using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.Utils;
 using MOT.Query;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Synchronization
 {

@@ -6,6 +6,7 @@ using MOT.Communication.Datatypes.Task;
 using MOT.Model;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Decision;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -6,6 +6,7 @@ using MOT.ViewModel;
 using MOT.Bl.TaskFSM;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -20,6 +20,7 @@ using EvviRel.AppBase.Utilities;
 using MOT.Bl.TaskFSM;
 using MOT.ViewModel;
 using static MOT.Managers.TBReportStorageEntry;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -3,6 +3,7 @@ using EvviRel.AppBase;
 using MOT.Communication.Datatypes.Task;
 using MOT.Model;
 using MOT.Storage;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

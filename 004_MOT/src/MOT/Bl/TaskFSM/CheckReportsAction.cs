@@ -10,6 +10,7 @@ using MOT.Managers;
 using MOT.Model;
 using MOT.ViewModel;
 using MOT.ViewModel.Report;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

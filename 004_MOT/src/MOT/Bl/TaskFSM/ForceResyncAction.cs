@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading;
 using EvviRel.AppBase;
 using MOT.Synchronization;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -4,6 +4,7 @@ using EvviRel.AppBase;
 using MOT.Communication.Datatypes.Task;
 using MOT.ViewModel;
 using TaskStatus = MOT.ViewModel.TaskStatus;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -1,5 +1,6 @@
 using EvviRel.AppBase;
 using MOT.Communication.Datatypes.Task;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -4,6 +4,7 @@ using EvviRel.AppBase;
 using MOT.Bl.TaskFSM.Exceptions;
 using MOT.Communication.Datatypes.Task;
 using MOT.Model;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

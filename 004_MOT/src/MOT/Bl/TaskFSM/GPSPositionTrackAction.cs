@@ -4,6 +4,7 @@ using EvviRel.AppBase.Utils.GPS;
 using MOT.Bl.TaskFSM.Exceptions;
 using MOT.Communication.Datatypes;
 using MOT.Storage;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

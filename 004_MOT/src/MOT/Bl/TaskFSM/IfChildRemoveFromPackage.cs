@@ -1,6 +1,7 @@
 using EvviRel.AppBase;
 using EvviRel.AppBase.X;
 using MOT.Bl.TaskFSM.Exceptions;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -8,6 +8,7 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.ViewModel;
 using TaskStatus = MOT.ViewModel.TaskStatus;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

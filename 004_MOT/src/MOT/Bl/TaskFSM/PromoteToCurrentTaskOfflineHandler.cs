@@ -10,6 +10,7 @@ using System;
 using MOT.ContextMap;
 using MOT.Communication.Datatypes.Resourcecalendar;
 using MOT.Bl.TaskFSM;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using MOT.Bl.TaskFSM;
 using MOT.ContextMap;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -13,6 +13,7 @@ using MOT.Bl;
 using MOT.Bl.TaskFSM;
 using MOT.ContextMap;
 using MOT.Managers;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

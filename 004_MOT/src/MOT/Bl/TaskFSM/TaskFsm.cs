@@ -16,6 +16,7 @@ using MOT.Communication.Datatypes.Report;
 using EvviRel.AppBase.Utils;
 using MOT.Storage.OM;
 using MOT.ViewModel;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

@@ -6,6 +6,7 @@ using EvviRel.AppBase.Log;
 using System;
 using System.Collections.Generic;
 using EvviRel.AppBase.Utilities;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

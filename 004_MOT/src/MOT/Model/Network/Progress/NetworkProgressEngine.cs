@@ -17,6 +17,7 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
 
 using EvviRel.AppBase.Utils;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Model.Network.Progress
 {
