@@ -79,7 +79,7 @@ namespace MOT.Storage
 			}
 			set {
 				_activeInventoryTask = value;
-				SmallStuffStorage.Instance.Store<IInventoryTask>(ACTICE_INVENTORY_TASK, 0, value, false);
+				SmallStuffStorage.Instance.Store(ACTICE_INVENTORY_TASK, 0, value, false);
 				if (value != null && !value.FixedPlaceLayoutDictionary.Any()) {
 					UpdateInventoryTaskFixedPlaceLayout();
 				}

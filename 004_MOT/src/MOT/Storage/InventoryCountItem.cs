@@ -20,6 +20,19 @@ namespace MOT.Storage
     public class InventoryCountItem : BindableBase
     {
         public const String TableName = "tbinventorycountitem";
+
+        /// <summary>
+        /// Names of the counted values; a column is named like its property.
+        /// </summary>
+        public static class ColumnNames
+        {
+            public const string ID = "Id";
+            public const string QUANTITY = "Quantity";
+            public const string USED = "Used";
+            public const string DEFECTIVE = "Defective";
+            public const string RETURNED = "Returned";
+            public const string SERIALNUMBER = "SerialNumber";
+        }
         
         private int _id;
 

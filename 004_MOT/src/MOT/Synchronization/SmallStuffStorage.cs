@@ -22,6 +22,11 @@ namespace MOT.Synchronization
 
         public const string SyncKey = "SmallStuff";
 
+        /// <summary>
+        /// Hash stored with values whose changes are not tracked by hash.
+        /// </summary>
+        public const long DEFAULT_PARTITION = 0;
+
         private readonly object lockObj = new object();
 
         public const string SMALL_STUFF_CRC = "SMALL_STUFF_CRC";

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
+using Log = EvviRel.AppBase.Log;
 using ch.evvirel.mlogistics.core;
 using MOT.Communication;
 using MOT.Communication.Datatypes.Decision;
