@@ -348,7 +348,7 @@ namespace MOT.ViewModel
             {
                 sendMessage = MApplication.Translate("MLPrintAttachmentList_Fax_Sent", "The fax has been sent");
             }
-            if (param.Result == EventResult.ResultFlag.OK)
+            if (param.Result == EventResult.ResultFlag.Ok)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Ok"), sendMessage, MessageType.Info);
                 XApplication.Instance.BackToPreviousScreen();

@@ -123,9 +123,9 @@ namespace MOT
             return new ResourceAgendaViewModel(suppressDataLoading);
         }
 
-        public virtual CalendarItemDetailsViewModel CreateCalendarItemDetailsViewModel(ICalendarItem ci)
+        public virtual CalendarItemDetailsViewModel CreateCalendarItemDetailsViewModel(ICalendarItem ci, bool onlineRequestsDisabled = false)
         {
-            return new CalendarItemDetailsViewModel(ci);
+            return new CalendarItemDetailsViewModel(ci, onlineRequestsDisabled);
         }
 
         public virtual CalendarReportListViewModel CreateCalendarReportListViewModel(IReportableEntity entity, List<MReportTemplate> templates, int sourceStatus, int destinationStatus)

@@ -111,7 +111,7 @@ namespace MOT.ViewModel.PersonalText
         /// </summary>
         private void OnPost(MEvent ev, EventResult param)
         {
-            if (param.Result == EventResult.ResultFlag.OK)
+            if (param.Result == EventResult.ResultFlag.Ok)
             {
                 
                 int toRemoveId = (int)param.ResultValue;

@@ -106,13 +106,13 @@ namespace MOT.ViewModel.ResourceCalendar
             {
                 from = storedRange.Start;
                 to = storedRange.End;
-                Log.Logger.info("SynchronizedResourceAgendaViewModel.LoadDataInit: " +
+                Logger.info("SynchronizedResourceAgendaViewModel.LoadDataInit: " +
                     "At {0} the calendar range is set from 'SmallStuffStorage.CALENDAR_RANGE': " +
                     "START {1}, END {2}", DateTime.Now, from, to);
             }
             else
             {
-                Log.Logger.info("SynchronizedResourceAgendaViewModel.LoadDataInit: " +
+                Logger.info("SynchronizedResourceAgendaViewModel.LoadDataInit: " +
                     "At {0} the calendar range is set from hardcoded values: " +
                     "START {1}, END {2}", DateTime.Now, from, to);
             }
@@ -161,7 +161,7 @@ namespace MOT.ViewModel.ResourceCalendar
             }
             else
             {
-                Log.Logger.info("SynchronizedResourceAgendaViewModel.LoadDataBack: no synchronized calendar found");
+                Logger.info("SynchronizedResourceAgendaViewModel.LoadDataBack: no synchronized calendar found");
             }
 
             // A missing result yields an empty list rather than a failure, so the agenda shows no
