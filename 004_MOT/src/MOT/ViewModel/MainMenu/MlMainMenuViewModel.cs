@@ -44,9 +44,9 @@ namespace MOT.ViewModel.MainMenu
 
         [MainMenuCommand(Type = typeof(ResourceStatusViewModel))]
         public RelayCommand OpenTimeClockCommand { get; private set; }
-        [MainMenuCommand(Type = typeof(ResourceCalendarViewModel))]
+        [MainMenuCommand(Type = typeof(ResourceAgendaViewModel), SubType = CalendarViewModel.VIEWMODE_WEEK)]
         public RelayCommand OpenResourceCalendarCommand { get; private set; }
-        [MainMenuCommand(Type = typeof(ResourceAgendaViewModel))]
+        [MainMenuCommand(Type = typeof(ResourceAgendaViewModel), SubType = CalendarViewModel.VIEWMODE_AGENDA)]
         public RelayCommand OpenResourceAgendaCommand { get; private set; }
         [MainMenuCommand(Type = typeof(TaskHistoryCalendarViewModel))]
         public RelayCommand OpenResourceWorkHistoryOverviewCommand { get; private set; }
@@ -265,9 +265,20 @@ namespace MOT.ViewModel.MainMenu
                 var attributes = property.GetCustomAttributes<MainMenuCommandAttribute>(true).ToList();
                 if (attributes.Count == 0)
                     continue;
-                command.IsActive = current != null && attributes.Any(a => a.Type != null && a.Type.IsInstanceOfType(current)
-                    && (a.SubType == null || !(current is MLTasksListViewModel list) || Equals(a.SubType, (int)list.TaskListType)));
+                command.IsActive = current != null && attributes.Any(a => a.Type != null && a.Type.IsInstanceOfType(current) && IsSubType(a.SubType, current));
             }
+        }
+
+        /// <summary>The list type of a task list, the view mode of a calendar.</summary>
+        private static bool IsSubType(object subType, XViewModel current)
+        {
+            if (subType == null)
+                return true;
+            if (current is MLTasksListViewModel list)
+                return Equals(subType, (int)list.TaskListType);
+            if (current is CalendarViewModel calendar)
+                return Equals(subType, calendar.ViewMode);
+            return true;
         }
 
         #endregion
@@ -299,19 +310,27 @@ namespace MOT.ViewModel.MainMenu
             MLInstance.OpenResourceStatusView();
         }
 
+        /// <summary>The resource's calendar, a week at a time.</summary>
         public virtual void OpenResourceCalendar(object userData)
         {
-            Navigate(MLInstance.XViewFatory.CreateResourceCalendarView(new ResourceCalendarViewModel()));
+            var vm = MLInstance.MLViewModelFactory.CreateResourceAgendaViewModel();
+            vm.ViewMode = CalendarViewModel.VIEWMODE_WEEK;
+            Navigate(MLInstance.XViewFatory.ResourceAgendaScreen(vm));
         }
 
+        /// <summary>The resource's calendar as an agenda (a list by day).</summary>
         public virtual void OpenResourceAgenda(object userData)
         {
-            Navigate(MLInstance.XViewFatory.ResourceAgendaScreen(MLInstance.MLViewModelFactory.CreateResourceAgendaViewModel()));
+            var vm = MLInstance.MLViewModelFactory.CreateResourceAgendaViewModel();
+            vm.ViewMode = CalendarViewModel.VIEWMODE_AGENDA;
+            Navigate(MLInstance.XViewFatory.ResourceAgendaScreen(vm));
         }
 
+        /// <summary>The planned calendars synchronised from the server, as an agenda.</summary>
         public virtual void OpenSynchronizedResourceAgenda(object userData)
         {
-            Navigate(MLInstance.XViewFatory.ResourceAgendaScreen(new SynchronizedResourceAgendaViewModel()));
+            var vm = new SynchronizedResourceAgendaViewModel { ViewMode = CalendarViewModel.VIEWMODE_SYNCHRONIZED_AGENDA };
+            Navigate(MLInstance.XViewFatory.ResourceAgendaScreen(vm));
         }
 
         public virtual void OpenResourceWorkHistoryOverview(object userData)

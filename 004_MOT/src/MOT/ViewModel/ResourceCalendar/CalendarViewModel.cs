@@ -18,7 +18,7 @@ namespace MOT.ViewModel.ResourceCalendar
     /// </summary>
     public class CalendarViewModel : XViewModel
     {
-        public const string WebViewName = "/resource/ResourceCalendar.html";
+        public const string WebViewName = "/resource/Calendar.html";
         public const string ViewAgenda = "/resource/ResourceAgenda.html";
         public const string ViewSynchronizedAgenda = "/resource/SynchronizedResourceAgenda.html";
 
