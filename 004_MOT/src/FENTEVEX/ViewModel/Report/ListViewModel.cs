@@ -61,6 +61,9 @@ namespace MOT.ViewModel.Report
         private ObservableRangeCollection<T> _list;
         public BarcodeService BarcodeService { get; private set; }
 
+        /// <summary>The scanner's suffix, which tells a scanned search text from a typed one.</summary>
+        public string ScanSuffix => BarcodeService?.ScanSuffix;
+
         public ObservableRangeCollection<T> List
         {
             get { return _list; }

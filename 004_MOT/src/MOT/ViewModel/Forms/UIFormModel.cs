@@ -38,7 +38,7 @@ namespace MOT.ViewModel.Forms
         MMenuCommand mcReset = new MMenuCommand(MApplication.GuiTranslate("Reset", "Reset"), null);
         private FormHandler FormHandler;
 
-        public UIFormModel(MTask t, FormHandler fh)
+        public UIFormModel(MTask t, FormHandler fh = null)
         {
             FormHandler = fh;
             MTask = t;

@@ -38,6 +38,13 @@ namespace MOT.ViewModel.ResourceCalendar
 
         protected readonly SmartWeakEvent<EventArgs> LoadDataCompletedEvt = new SmartWeakEvent<EventArgs>();
 
+        /// <summary>Raised when the items of a period are shown.</summary>
+        public event EventHandler<EventArgs> LoadDataCompleted
+        {
+            add { LoadDataCompletedEvt.Add(value); }
+            remove { LoadDataCompletedEvt.Remove(value); }
+        }
+
         public string ViewMode { get; set; } = VIEWMODE_WEEK;
         public DateTime ViewDate { get; set; } = DateTime.Today;
 
@@ -145,6 +152,7 @@ namespace MOT.ViewModel.ResourceCalendar
                 OnPropertyChanged(nameof(CalendarItems));
                 OnPropertyChanged(nameof(GroupedCalendarItems));
                 OnPropertyChanged(nameof(UpdateTime));
+                LoadDataCompletedEvt.Raise(this, EventArgs.Empty, false);
             }
         }
 

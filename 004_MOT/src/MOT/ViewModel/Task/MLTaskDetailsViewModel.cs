@@ -721,7 +721,7 @@ namespace MOT.ViewModel.Task
 
         public bool IsTaskWork { get; set; }
 
-        public void SetIsTaskWorkAndListType(bool taskWork, MOT.ViewModel.ResourceCalendar.ReportListType reportListType)
+        public void SetIsTaskWorkAndListType(bool taskWork, MOT.ViewModel.ResourceCalendar.ReportListType reportListType = MOT.ViewModel.ResourceCalendar.ReportListType.Default)
         {
             IsTaskWork = taskWork;
             ReportListType = reportListType;
