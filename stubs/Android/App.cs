@@ -210,6 +210,7 @@ namespace Android.App
 		public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
 		public void StartActivityForResult(Intent intent, int requestCode) { intent.PutExtra(ActivityHost.RequestCodeExtra, requestCode); StartActivity(intent); }
 		public void StartActivityForResult(Intent intent, int requestCode, Bundle options) => StartActivityForResult(intent, requestCode);
+		public PendingIntent CreatePendingResult(int requestCode, Intent data, PendingIntentFlags flags) => PendingIntent.GetActivity(this, requestCode, data.PutExtra(ActivityHost.RequestCodeExtra, requestCode), flags);
 		public void RunOnUiThread(Action action) => ActivityHost.RunOnUiThread(action);
 		public void RunOnUiThread(Java.Lang.IRunnable action) => ActivityHost.RunOnUiThread(action.Run);
 		public void InvalidateOptionsMenu() { }
@@ -366,6 +367,7 @@ namespace Android.App
 			public Builder SetVibrate(long[] pattern) => this;
 			public Builder SetCategory(string category) => this;
 			public Builder SetTicker(string ticker) => this;
+			public Builder SetContentInfo(string info) => this;
 			public Notification Build() => n;
 		}
 
@@ -384,6 +386,7 @@ namespace Android.App
 		public NotificationVisibility LockscreenVisibility { get; set; }
 		public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { }
 		public void EnableVibration(bool vibration) { }
+		public void SetBypassDnd(bool bypassDnd) { }
 		public void EnableLights(bool lights) { }
 		public void SetShowBadge(bool showBadge) { }
 		public void SetVibrationPattern(long[] pattern) { }
@@ -558,6 +561,8 @@ namespace Android.App
 		public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e) => false;
 		public virtual void OnAttachedToWindow() { }
 		public virtual void OnDetachedFromWindow() { }
+		public virtual void OnActionModeStarted(ActionMode mode) { }
+		public virtual void OnActionModeFinished(ActionMode mode) { }
 		bool created;
 		public virtual void Show()
 		{
@@ -622,7 +627,8 @@ namespace Android.App
 		public void SetMessage(string message) => this.message = message;
 		public void SetMessage(Java.Lang.ICharSequence message) => this.message = message?.ToString();
 		public void SetIcon(int resId) { }
-		public void SetView(View view) => SetContentView(view);
+		public virtual void SetView(View view) => SetContentView(view);
+		public void SetButton(int whichButton, string text, IDialogInterfaceOnClickListener listener) => AddButton(whichButton, text, (s, e) => listener?.OnClick(this, e.Which));
 		public Android.Widget.ListView ListView { get; internal set; }
 		public Android.Widget.Button GetButton(int whichButton) => buttons.TryGetValue(whichButton, out var b) ? b : null;
 		public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => AddButton(whichButton, text, handler);

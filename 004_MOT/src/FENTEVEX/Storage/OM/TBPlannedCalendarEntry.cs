@@ -4,7 +4,7 @@ using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Serialization;
 using MOT.Communication.Datatypes.Report;
-using FENTEVEX.Sql;
+using MOT.Sql;
 using MOT.Sql.calendar;
 
 namespace MOT.Storage.OM
