@@ -7,7 +7,7 @@ using MOT.Communication.Datatypes.Warehousing;
 using MOT.Storage;
 using System;
 using System.Linq;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.InventoryCounting
 {

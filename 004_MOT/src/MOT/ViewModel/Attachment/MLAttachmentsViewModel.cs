@@ -18,7 +18,7 @@ using MOT.Model;
 using MOT.Sql.Attachment;
 using MOT.Communication;
 using static EvviRel.AppBase.MEventHandler;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Attachment
 {

@@ -6,7 +6,7 @@ using MOT.Communication.Datatypes.Task;
 using MOT.Helpers;
 using System;
 using System.Linq;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 
 namespace MOT.ViewModel.Attachment

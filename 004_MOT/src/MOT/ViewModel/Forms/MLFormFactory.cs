@@ -17,7 +17,7 @@ using MOT.Communication;
 using MOT.Sql.entitypickers;
 using MOT.Storage;
 using MOT.ViewModel.Forms;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 
 namespace MOT.ViewModel.Forms

@@ -12,7 +12,7 @@ using MOT.ViewModel.Vanstock.New;
 using MOT.Storage;
 using EvviRel.AppBase.WebView;
 using EvviRel.AppBase.Utils;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.InventoryCounting
 {

@@ -4,7 +4,7 @@ using MOT.Communication.Datatypes;
 using MOT.Storage;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.InventoryCounting
 {

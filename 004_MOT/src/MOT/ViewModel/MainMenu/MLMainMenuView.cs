@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection.Emit;
 using System.Threading.Tasks;
 using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Elements.Composed;
@@ -12,7 +11,6 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.UIXView.Elements.Styles;
 using System.Timers;
 using System.Linq.Expressions;
-using static System.Net.Mime.MediaTypeNames;
 using AppBase.UIXView.Elements.Base;
 
 

@@ -4,7 +4,7 @@ using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.Managers;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Print
 {

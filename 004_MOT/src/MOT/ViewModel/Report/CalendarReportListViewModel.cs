@@ -18,6 +18,7 @@ using MOT.Managers;
 using MOT.Sql.calendar;
 using MOT.Storage;
 using MOT.ViewModel.ResourceCalendar;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Report
 {

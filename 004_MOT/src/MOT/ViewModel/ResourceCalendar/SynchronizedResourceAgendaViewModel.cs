@@ -8,7 +8,6 @@ using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes;
 using MOT.Sql.calendar;
 using MOT.Sql.sync;
-using Android.Util;
 
 namespace MOT.ViewModel.ResourceCalendar
 {

@@ -9,6 +9,7 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.ViewModel.Task;
 using MOT.Sql.calendar;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.ResourceCalendar
 {

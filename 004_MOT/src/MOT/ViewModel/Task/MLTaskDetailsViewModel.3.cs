@@ -30,7 +30,7 @@ using MOT.ViewModel.Report;
 using MOT.ViewModel.Task.Common;
 using MOT.ViewModel.Task.Package;
 using EvviRel.AppBase.Log;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Task
 {

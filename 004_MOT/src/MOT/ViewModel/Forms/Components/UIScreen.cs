@@ -15,7 +15,7 @@ using MOT.ViewModel.Forms.Script;
 using Jint;
 using System.Collections.Specialized;
 using Newtonsoft.Json;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Forms.Components
 {

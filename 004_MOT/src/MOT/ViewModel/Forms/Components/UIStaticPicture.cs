@@ -9,7 +9,7 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using MOT.ViewModel.Forms.Script;
 using Jint.Native.Json;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Forms.Components
 {

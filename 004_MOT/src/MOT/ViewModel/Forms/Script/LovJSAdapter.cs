@@ -5,7 +5,7 @@ using MOT.Managers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Forms.Script
 {

@@ -2,7 +2,7 @@ using EvviRel.AppBase;
 using MOT.ViewModel.Forms.Components;
 using System.Drawing;
 using System.Linq;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Forms.Script
 {

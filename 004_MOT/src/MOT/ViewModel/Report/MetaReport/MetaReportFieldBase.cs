@@ -11,7 +11,7 @@ using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes.Report;
 using System.ComponentModel;
 using Newtonsoft.Json;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Report.MetaReport
 {

@@ -10,7 +10,7 @@ using MOT.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase;
 using MOT.ViewModel.Task.Materials.Revisited;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Task.Materials
 {

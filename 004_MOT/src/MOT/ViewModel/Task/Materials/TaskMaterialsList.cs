@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
 using MOT.ViewModel.Task.Materials.Revisited;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Task.Materials;
 

@@ -1,7 +1,7 @@
 using EvviRel.AppBase;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Vanstock.Old
 {
