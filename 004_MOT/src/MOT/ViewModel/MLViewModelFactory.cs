@@ -536,7 +536,7 @@ namespace MOT
             return new WorkflowEngine();
         }
 
-        public virtual XViewModel CreateNetworkNodeViewModel(Node node, NetworkViewModel networkViewModel)
+        public virtual NodeViewModel CreateNetworkNodeViewModel(Node node, NetworkViewModel networkViewModel)
         {
             return new NodeViewModel(node, networkViewModel);
         }

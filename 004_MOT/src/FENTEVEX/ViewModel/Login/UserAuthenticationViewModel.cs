@@ -234,9 +234,9 @@ namespace MOT.ViewModel.Login
     {
       if (!MLApplication.MLInstance.UIXStyleEnabled)
         return;
-      xcs.AddMenuElement((IMenuElement) this.LoginCommand, (MenuCategory) null);
-      xcs.AddMenuElement((IMenuElement) this.LogoutCommand, (MenuCategory) null);
-      xcs.AddMenuElement((IMenuElement) this.PostponeCommand, (MenuCategory) null);
+      xcs.AddMenuElement(this.LoginCommand);
+      xcs.AddMenuElement(this.LogoutCommand);
+      xcs.AddMenuElement(this.PostponeCommand);
     }
   }
 }

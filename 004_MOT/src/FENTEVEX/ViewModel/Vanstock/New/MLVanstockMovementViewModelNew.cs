@@ -354,8 +354,8 @@ namespace MOT.ViewModel.Vanstock.New
 
     public override void AssignMenuCommands(XScreen xcs)
     {
-      xcs.AddMenuElement((MMenuElement) this.miOk);
-      xcs.AddMenuElement((MMenuElement) this.miCancel);
+      xcs.AddMenuElement(this.miOk);
+      xcs.AddMenuElement(this.miCancel);
     }
   }
 }

@@ -56,6 +56,10 @@ namespace MOT.ViewModel.Forms.Components
         [JsonIgnore]
         public UITable Table { get; set; }
 
+        /// <summary>The row of the table whose cell this field is.</summary>
+        [JsonIgnore]
+        public UITableRow UiRow { get; set; }
+
         [JsonIgnore]
         public UIForm Form
         {
