@@ -15,6 +15,14 @@ namespace MOT.ViewModel.AvailabilityCheck
 	public class MLAvailabilityCheckViewModel : MaterialMasterSearchViewModel
 	{
 		/// <summary>
+		/// Searches any material; the one chosen is checked for availability.
+		/// </summary>
+		public MLAvailabilityCheckViewModel() : base(new FieldSearchMaterialMaster())
+		{
+			OnMaterialMasterSelected += OnOnMaterialMasterSelected;
+		}
+
+		/// <summary>
 		/// Only the first selected master is used; with an empty list mm is null and is passed on
 		/// as such.
 		/// </summary>

@@ -300,7 +300,7 @@ namespace MOT.ViewModel.Report
         public virtual bool SignatureMandatory { get { return Context.ReportTemplate.SignatureMandatory; } }
         public virtual bool CanSkipWithReason { get { return true; } }
 
-        public void OpenInternalSummaryView(bool reportConfirmed)
+        public void OpenInternalSummaryView(bool reportConfirmed = false)
         {
             if (string.IsNullOrEmpty(InternalSummaryView))
                 return;

@@ -30,7 +30,7 @@ namespace MOT.ViewModel.Report
         }
 
         public ReportContext(IReportableEntity entity, MReportTemplate reportTemplate, MReport report, int sequence,
-                             int srcStatus, int dstStatus, int taskAllocId)
+                             int srcStatus, int dstStatus, int taskAllocId = 0)
         {
             Entity = entity;
             ReportTemplate = reportTemplate;

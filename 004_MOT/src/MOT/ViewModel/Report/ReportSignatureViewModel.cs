@@ -51,7 +51,7 @@ namespace MOT.ViewModel.Report
         /// The mandatory flag and the signature form are computed before the constructor body runs,
         /// so they cannot depend on fields set below.
         /// </summary>
-        public ReportSignatureViewModel(int signatureSubject, ReportContext ctx, MSignature signature, MReportTemplate reportTemplate, int? signatureFormTemplateId, bool? signatureMandatory = null, bool canSkipWithReason = true) : base(GetSignatureMandatoryFlag(reportTemplate, signatureSubject, signatureMandatory), MLApplication.MLInstance.MLViewModelFactory.CreateSignatureForm(signatureSubject, ctx, signature))
+        public ReportSignatureViewModel(int signatureSubject, ReportContext ctx, MSignature signature, MReportTemplate reportTemplate, int? signatureFormTemplateId = null, bool? signatureMandatory = null, bool canSkipWithReason = true) : base(GetSignatureMandatoryFlag(reportTemplate, signatureSubject, signatureMandatory), MLApplication.MLInstance.MLViewModelFactory.CreateSignatureForm(signatureSubject, ctx, signature))
         {
             signatureSubjectType = signatureSubject;
             SignatureTypes = MLApplication.MLInstance.LOVManager.GetLov(reportTemplate.ReportName, "SIGNATURE_TYPE", true);
