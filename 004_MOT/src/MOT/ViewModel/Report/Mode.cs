@@ -6,6 +6,7 @@ namespace MOT.ViewModel.Report
     public enum Mode
     {
         Create,
-        Edit
+        Edit,
+        EDIT = Edit
     }
 }
