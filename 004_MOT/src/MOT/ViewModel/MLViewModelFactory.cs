@@ -52,6 +52,7 @@ using MOT.Sql.warehousing;
 using MOT.ViewModel;
 using static MOT.ViewModel.Report.StocksListViewModel;
 using MOT.ViewModel.Forms.Components;
+using MOT.ViewModel.Forms;
 
 namespace MOT
 {
