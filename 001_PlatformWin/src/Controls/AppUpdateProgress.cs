@@ -50,7 +50,7 @@ namespace Platform_Win.Controls
 
         public XScreen Render()
         {
-            return new XScreen(Platform_Win.X.WinFrmXScreen.NewXScreen(this))
+            return new XScreen(Platform_Win.X.WinFrmXScreen.NewXScreen(this), null)
             {
                 HorizontalAlign = HorizontalAlignMode.Center
             };

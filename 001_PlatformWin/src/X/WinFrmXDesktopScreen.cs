@@ -8,7 +8,7 @@ using EvviRel.AppBase.WebView;
 
 namespace Platform_Win.X
 {
-	public class WinFrmXDesktopScreen : IScreenProxy
+	public class WinFrmXDesktopScreen : IBaseScreenProxy
 	{
 		public string Identifier { get; set; }
 		public string StackMarker { get; set; }
