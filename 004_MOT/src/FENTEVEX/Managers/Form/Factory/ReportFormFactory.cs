@@ -3,6 +3,7 @@ using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Form.Template;
 using MOT.Managers.Form.PropertyField.Binder;
 using MOT.Model;
+using MOT.Communication.Datatypes.Form;
 
 namespace MOT.Managers.Form.Factory
 {
