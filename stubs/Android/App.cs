@@ -10,6 +10,7 @@ namespace Android.App
 	using Android.Views;
 
 	public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+	public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
 	public enum StartCommandResult { StickyCompatibility = 0, Sticky = 1, NotSticky = 2, RedeliverIntent = 3 }
 	[Flags] public enum StartCommandFlags { Redelivery = 1, Retry = 2 }
 	public enum NotificationImportance { Unspecified = -1000, None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
@@ -401,6 +402,7 @@ namespace Android.App
 		public void Notify(int id, Notification notification) { lock (shown) shown[id] = notification; }
 		public void Notify(string tag, int id, Notification notification) => Notify(id, notification);
 		public void Cancel(int id) { lock (shown) shown.Remove(id); }
+		public void Cancel(string tag, int id) => Cancel(id);
 		public void CancelAll() { lock (shown) shown.Clear(); }
 		public void CreateNotificationChannel(NotificationChannel channel) { lock (channels) channels[channel.Id] = channel; }
 		public void DeleteNotificationChannel(string channelId) { lock (channels) channels.Remove(channelId); }
@@ -622,8 +624,13 @@ namespace Android.App
 		internal string message;
 		internal string[] items;
 		internal EventHandler<DialogClickEventArgs> itemsHandler;
-		protected AlertDialog(Context context) : base(context) { }
-		protected AlertDialog(Context context, int themeResId) : base(context, themeResId) { }
+		protected AlertDialog(Context context) : base(context) { AddSlots(); }
+		protected AlertDialog(Context context, int themeResId) : base(context, themeResId) { AddSlots(); }
+		void AddSlots()
+		{
+			foreach (var which in new[] { DialogInterface.ButtonPositive, DialogInterface.ButtonNegative, DialogInterface.ButtonNeutral })
+				buttons[which] = new Android.Widget.Button(Context) { Visibility = ViewStates.Gone };
+		}
 		public void SetMessage(string message) => this.message = message;
 		public void SetMessage(Java.Lang.ICharSequence message) => this.message = message?.ToString();
 		public void SetIcon(int resId) { }
@@ -634,12 +641,14 @@ namespace Android.App
 		public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => AddButton(whichButton, text, handler);
 		internal void AddButton(int which, string text, EventHandler<DialogClickEventArgs> handler)
 		{
-			var b = new Android.Widget.Button(Context) { Text = text };
+			var b = buttons[which];
+			b.Text = text;
+			b.Visibility = ViewStates.Visible;
 			b.Click += (s, e) => { handler?.Invoke(this, new DialogClickEventArgs(which)); Dismiss(); };
 			buttons[which] = b;
 		}
 		/// <summary>Clicks the button as the user would; the host uses it to answer a dialog.</summary>
-		public void Click(int whichButton) => GetButton(whichButton)?.PerformClick();
+		public void Click(int whichButton) { var b = GetButton(whichButton); if (b != null && b.Visibility == ViewStates.Visible) b.PerformClick(); }
 
 		public class Builder : Java.Lang.Object
 		{
@@ -770,6 +779,10 @@ namespace Android
 			public const string ReadPhoneState = "android.permission.READ_PHONE_STATE";
 			public const string RecordAudio = "android.permission.RECORD_AUDIO";
 			public const string UseBiometric = "android.permission.USE_BIOMETRIC";
+			public const string ReadPhoneNumbers = "android.permission.READ_PHONE_NUMBERS";
+			public const string ForegroundService = "android.permission.FOREGROUND_SERVICE";
+			public const string ForegroundServiceDataSync = "android.permission.FOREGROUND_SERVICE_DATA_SYNC";
+			public const string RequestIgnoreBatteryOptimizations = "android.permission.REQUEST_IGNORE_BATTERY_OPTIMIZATIONS";
 			public const string Vibrate = "android.permission.VIBRATE";
 			public const string WakeLock = "android.permission.WAKE_LOCK";
 			public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";

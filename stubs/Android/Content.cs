@@ -311,6 +311,7 @@ namespace Android.Content
 		public Intent(string action) { Action = action; }
 		public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
 		public Intent(Context packageContext, Type type) { Component = new ComponentName(packageContext, type); }
+		public Intent(Context packageContext, Java.Lang.Class type) : this(packageContext, type.Type) { }
 		public Intent(Intent o) { Action = o.Action; Data = o.Data; Type = o.Type; Flags = o.Flags; Component = o.Component; extras.PutAll(o.extras); }
 
 		public string Action { get; set; }
@@ -377,7 +378,7 @@ namespace Android.Content
 	[Flags]
 	public enum ActivityFlags
 	{
-		ReceiverForeground = 0x10000000, ReceiverReplacePending = 0x20000000,
+		ReceiverForeground = 0x10000000, ReceiverReplacePending = 0x20000000, FromBackground = 4,
 		NewTask = 0x10000000, ClearTop = 0x4000000, SingleTop = 0x20000000, NoHistory = 0x40000000, ClearTask = 0x8000,
 		GrantReadUriPermission = 1, GrantWriteUriPermission = 2, ReorderToFront = 0x20000, NoAnimation = 0x10000,
 		ExcludeFromRecents = 0x800000, BroughtToFront = 0x400000, MultipleTask = 0x8000000, ResetTaskIfNeeded = 0x200000
@@ -459,8 +460,6 @@ namespace Android.Content
 	public interface IDialogInterfaceOnShowListener : IJavaObject { void OnShow(IDialogInterface dialog); }
 	public interface IDialogInterfaceOnKeyListener : IJavaObject { bool OnKey(IDialogInterface dialog, Android.Views.Keycode keyCode, Android.Views.KeyEvent e); }
 	public interface IDialogInterfaceOnMultiChoiceClickListener : IJavaObject { void OnClick(IDialogInterface dialog, int which, bool isChecked); }
-
-	public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
 
 	public static class DialogInterface
 	{
@@ -885,7 +884,7 @@ namespace Android.Content.PM
 	public enum PackageInstallStatus
 	{
 		PendingUserAction = -1, Success = 0, Failure = 1, FailureBlocked = 2, FailureAborted = 3, FailureInvalid = 4,
-		FailureConflict = 5, FailureStorage = 6, FailureIncompatible = 7
+		FailureConflict = 5, FailureStorage = 6, FailureIncompatible = 7, FailureTimeout = 8
 	}
 
 	public class ApplicationInfo : Java.Lang.Object
@@ -896,6 +895,7 @@ namespace Android.Content.PM
 		public int TargetSdkVersion { get; set; } = 34;
 		public Android.OS.Bundle MetaData { get; set; } = new Android.OS.Bundle();
 		public int LabelRes { get; set; }
+		public int Icon { get; set; }
 		public Java.Lang.ICharSequence NonLocalizedLabel { get; set; } = new Java.Lang.String("App");
 	}
 

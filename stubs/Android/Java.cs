@@ -310,6 +310,8 @@ namespace Java.IO
 	{
 		public FileOutputStream(string path) : base(System.IO.File.Create(path)) { }
 		public FileOutputStream(File file) : this(file.Path) { }
+		public FileOutputStream(string path, bool append) : base(append ? System.IO.File.Open(path, FileMode.Append) : System.IO.File.Create(path)) { }
+		public FileOutputStream(File file, bool append) : this(file.Path, append) { }
 		public Java.Nio.Channels.FileChannel Channel => new Java.Nio.Channels.FileChannel(stream);
 	}
 

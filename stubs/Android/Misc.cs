@@ -447,6 +447,7 @@ namespace Android.Media
 		{
 			public Builder SetUsage(AudioUsageKind usage) => this;
 			public Builder SetContentType(AudioContentType contentType) => this;
+			public Builder SetLegacyStreamType(Stream streamType) => this;
 			public AudioAttributes Build() => new AudioAttributes();
 		}
 	}

@@ -422,6 +422,7 @@ namespace Android.Views
 		public void RemoveViews(int start, int count) { for (int i = 0; i < count; i++) RemoveViewAt(start); }
 		public void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
 		public virtual void RequestChildFocus(View child, View focused) { }
+		public virtual void BringChildToFront(View child) { if (children.Remove(child)) children.Add(child); }
 		public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
 		public override bool DispatchTouchEvent(MotionEvent ev)
 		{

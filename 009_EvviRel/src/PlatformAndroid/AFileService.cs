@@ -348,7 +348,7 @@ namespace EvviRel.PlatformAndroid
             {
                 // A leading dot is stripped so the result has exactly one dot, e.g. (5, 3, 9,
                 // "Report", ".pdf") gives "5-3-9-Report.pdf".
-                return string.Format(@"{0}-{1}-{2}-{3}.{4}", ownerId, ownerCid, id, attachmentName, (attachmentExtension.StartsWith('.') ? attachmentExtension.Remove(0, 1) : attachmentExtension));
+                return string.Format(@"{0}-{1}-{2}-{3}.{4}", ownerId, ownerCid, id, attachmentName, (attachmentExtension.StartsWith(".") ? attachmentExtension.Remove(0, 1) : attachmentExtension));
             }
 
             return string.Format(@"{0}-{1}-{2}-{3}", ownerId, ownerCid, id, attachmentName);

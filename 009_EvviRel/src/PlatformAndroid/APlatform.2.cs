@@ -94,7 +94,7 @@ namespace EvviRel.PlatformAndroid {
                     }));
                     // Every dismissal, by any button, also dismisses the shared progress dialog.
                     dlgAlert.DismissEvent += (sender, e) => {
-                        AbstractSkin.ProgressDialog.Dismiss();
+                        AbstractSkin.ProgressDialog?.Dismiss();
                     };
                     dlgAlert.Show();
                     // Button texts are overwritten after Show because GetButton only returns
@@ -154,7 +154,7 @@ namespace EvviRel.PlatformAndroid {
             // SingleTop delivers the tap to a running top instance of the main activity instead of
             // stacking a new one.
             intent.AddFlags(ActivityFlags.SingleTop);
-            intent.PutExtras(Utils.ToBundle(notification.Extra));
+            intent.PutExtras(Utilities.Utils.ToBundle(notification.Extra));
             // Request code 0 with UpdateCurrent means every notification shares one pending
             // intent, so the extras of the newest notification replace those of earlier ones still
             // shown.

@@ -282,7 +282,7 @@ namespace EvviRel.PlatformAndroid {
     public ISerialPort CreateBluetoothSerialPort(string address, int baudRate = -1, SerialPortParity parity = SerialPortParity.None,
         int dataBits = -1, SerialPortStop stopBits = SerialPortStop.None) {
       // Only the address is used; baud rate, parity, data bits and stop bits are ignored here.
-      return new XamarinAndroidBluetoothClientSerialport(address);
+      return new BluetoothSerialPort(address);
     }
   }
 }

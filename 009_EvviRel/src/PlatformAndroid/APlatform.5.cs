@@ -36,7 +36,7 @@ namespace EvviRel.PlatformAndroid {
                 LinearLayout mLayout = new LinearLayout(MainActivity.Context);
                 // The layout weight of 1 lets the title block fill the width of the dialog header.
                 mLayout.LayoutParameters = new TableLayout.LayoutParams(TableLayout.LayoutParams.WrapContent, TableLayout.LayoutParams.WrapContent, 1);
-                mLayout.Orientation = Orientation.Vertical;
+                mLayout.Orientation = Android.Widget.Orientation.Vertical;
                 mLayout.SetPadding(40, 40, 40, 40);
                 #endregion
                 #region 2.new textView 1

@@ -558,7 +558,7 @@ namespace EvviRel.PlatformAndroid
 		/// Returns true only if the permission is declared in this package's manifest. Lookup
 		/// errors are logged and treated as not declared.
 		/// </summary>
-		public bool CheckPermissionInManifest(string manifestPermission, string message)
+		public bool CheckPermissionInManifest(string manifestPermission, string message = null)
 		{
 			try
 			{

@@ -45,7 +45,7 @@ namespace EvviRel.PlatformAndroid
 				try
 				{
 					Stream os = MainActivity.Context.ContentResolver.OpenOutputStream(uri);
-					os.Write(this.data);
+					os.Write(this.data, 0, this.data.Length);
 					os.Flush();
 					os.Close();
 				}

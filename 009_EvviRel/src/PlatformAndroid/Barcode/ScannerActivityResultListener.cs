@@ -27,7 +27,7 @@ namespace EvviRel.PlatformAndroid.Barcode
         private DroidWebView WebView;
         private ActionMode Mode;
 
-        public ScannerActivityResultListener(Action<string> callback, string prefix, string suffix, DroidWebView webView,
+        public ScannerActivityResultListener(Action<string> callback, string prefix, string suffix, DroidWebView webView = null,
             ActionMode mode = null) : base(callback, prefix, suffix)
         {
             this.Callback = callback;

@@ -42,7 +42,7 @@ namespace EvviRel.PlatformAndroid.Connection
         }
 
 
-        public void Setup(URL targeturl, string defaultAlias)
+        public void Setup(URL targeturl, string defaultAlias = null)
         {
             var preferences =
                 MainActivity.Instance.GetSharedPreferences(KeyChainScheme, FileCreationMode.Private);

@@ -41,6 +41,9 @@ namespace EvviRel.PlatformAndroid.Skin
     /// replaces the reference without dismissing the earlier one.
     /// </summary>
     private static IProgressDialog dialog;
+
+    /// <summary>The wait dialog shown now, or null.</summary>
+    public static IProgressDialog ProgressDialog => dialog;
     protected internal ViewGroup titleBar;
     protected internal ViewGroup subTitleBar;
     protected internal TextView titleTV;

@@ -172,6 +172,12 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
             return result;
         }
 
+        /// <summary>A location's time is in milliseconds since 1970 (UTC).</summary>
+        private static System.DateTimeOffset ConvertTime(Location a_location)
+        {
+            return System.DateTimeOffset.FromUnixTimeMilliseconds(a_location.Time);
+        }
+
         protected override async Task<GpsPermission> RequestPermissionAsync()
         {
             // Returns immediately when fine location is already granted, so no prompt is shown.
