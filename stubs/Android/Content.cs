@@ -1065,7 +1065,8 @@ namespace Android.Content.Res
 	public class AssetManager : Java.Lang.Object
 	{
 		/// <summary>Folder of the app's assets.</summary>
-		public static string AssetsFolder { get; set; } = global::System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets");
+		public static string AssetsFolder { get; set; } = global::System.IO.Path.Combine(
+			global::System.IO.Path.GetDirectoryName(new Uri(typeof(AssetManager).Assembly.CodeBase).LocalPath), "Assets");
 		public global::System.IO.Stream Open(string fileName)
 		{
 			var path = global::System.IO.Path.Combine(AssetsFolder, fileName);

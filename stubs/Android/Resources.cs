@@ -27,20 +27,20 @@ namespace Android.Content.Res
 		static Dictionary<string, int> ids;
 		static Dictionary<string, string> strings;
 
+		/// <summary>Folder of the program: where the app's assemblies and this stand-in lie (not shadow copies).</summary>
+		static string ProgramFolder => Path.GetDirectoryName(new Uri(typeof(ResourceFiles).Assembly.CodeBase).LocalPath);
+
 		/// <summary>Folder of the app's resources (layout/, values/, drawable/, raw/).</summary>
-		public static string Folder { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
+		public static string Folder { get; set; } = Path.Combine(ProgramFolder, "Resources");
 
 		static void Load()
 		{
 			if (names != null) return;
 			var n = new Dictionary<int, string>();
 			var i = new Dictionary<string, int>();
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+			foreach (var designer in Designers())
 			{
-				Type designer;
-				try { designer = asm.GetType("_Microsoft.Android.Resource.Designer.ResourceConstant") ?? asm.GetType("_Microsoft.Android.Resource.Designer.Resource"); }
-				catch { continue; }
-				if (designer == null) continue;
+
 				foreach (var kind in designer.GetNestedTypes())
 					foreach (var f in kind.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(int)))
 					{
@@ -58,6 +58,28 @@ namespace Android.Content.Res
 			strings = s;
 			ids = i;
 			names = n;
+		}
+
+		static IEnumerable<Type> Designers()
+		{
+			var found = new List<Type>();
+			void Look(Assembly asm)
+			{
+				try
+				{
+					var t = asm.GetType("_Microsoft.Android.Resource.Designer.ResourceConstant") ?? asm.GetType("_Microsoft.Android.Resource.Designer.Resource");
+					if (t != null && !found.Contains(t)) found.Add(t);
+				}
+				catch { }
+			}
+			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies()) Look(asm);
+			// The designer's ids are constants, so the app's assembly may not be loaded yet: look beside the program.
+			if (found.Count == 0)
+				foreach (var dll in Directory.GetFiles(ProgramFolder, "*.dll"))
+				{
+					try { Look(Assembly.LoadFrom(dll)); } catch { }
+				}
+			return found;
 		}
 
 		public static string Name(int id) { Load(); return names.TryGetValue(id, out var v) ? v : null; }
