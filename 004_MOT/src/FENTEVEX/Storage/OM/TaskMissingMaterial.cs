@@ -4,8 +4,9 @@ using MOT.Communication.Datatypes.Warehousing;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Xml;
-using FENTEVEX.Communication.Datatypes.Warehousing.Types;
-using FENTEVEX.Sql.warehousing;
+using MOT.Communication.Datatypes.Warehousing.Types;
+using MOT.Sql.warehousing;
+using MOT.Communication.Datatypes.Warehousing;
 
 namespace MOT.Storage.OM
 {

@@ -8,7 +8,6 @@ using AppBase.Utils;
 using EvviRel.AppBase.Log;
 using System.Reflection;
 using System.Collections;
-using EvviRel.AppBase.Converters;
 using System.Collections.Specialized;
 using EvviRel.AppBase.HtmlBinding;
 using EvviRel.AppBase.Communication;
@@ -67,6 +66,21 @@ namespace EvviRel.AppBase.HtmlBinding
                     TimeSpan delay = DateTime.Now - start;
                     double ms = delay.TotalMilliseconds;
                     Logger.info("create for ms " + ms.ToString());
+                }
+            }
+            /// <summary>
+            /// bindStructure holds entries separated by ';', each read by init. "$" as the type
+            /// name stands for the type of the bound root object.
+            /// </summary>
+            void Init(object root, string bindStructure)
+            {
+                foreach (var item in bindStructure.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    var entry = item.Trim();
+                    if (entry.StartsWith("$:") && root != null)
+                        entry = root.GetType().FullName + entry.Substring(1);
+                    if (entry.Length > 0)
+                        init(entry);
                 }
             }
             /// <summary>
