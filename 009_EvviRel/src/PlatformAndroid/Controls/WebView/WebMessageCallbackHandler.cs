@@ -39,7 +39,7 @@ namespace EvviRel.PlatformAndroid.Controls.WebView
             {
                 // The message names the service, the method and the runtime type of each argument,
                 // so the caller can see which call could not be invoked.
-                SendFailed(replyPort, request.Id, $"Cannot invoke plugin method {request.ServiceName}.{request.MethodName} with arguments {string.Join(',', request.Arguments.Select(a=>a.GetType().Name))}, cause: {e.Message}");
+                SendFailed(replyPort, request.Id, $"Cannot invoke plugin method {request.ServiceName}.{request.MethodName} with arguments {string.Join(",", request.Arguments.Select(a=>a.GetType().Name))}, cause: {e.Message}");
             }
             catch (Exception e)
             {
