@@ -89,6 +89,11 @@ public abstract class MApplication : IDisposable {
     }
     #endregion
 
+    /// <summary>
+    /// Name of the running application: the assembly of the application class.
+    /// </summary>
+    public static string AppName => Instance?.GetType().Assembly.GetName().Name;
+
     public static MApplication Instance {
         get { return _instance; }
     }

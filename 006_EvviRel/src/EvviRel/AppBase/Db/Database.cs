@@ -60,6 +60,14 @@ namespace EvviRel.AppBase.Db
             DatabasePool.Attach(dbalias, dbpath);
         }
 
+        /// <summary>
+        /// Closes every connection of the pool (at shutdown); the pool is not refilled.
+        /// </summary>
+        public void Close()
+        {
+            DatabasePool.ClearPool(true);
+        }
+
         public void RegisterCurrentThread(string threadIdentifier)
         {
         }
