@@ -16,25 +16,16 @@ using Android.Views;
 using ZXing.Mobile.CameraAccess;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using EvviRel.PlatformAndroid.Authentication;
 using EvviRel.PlatformAndroid.Connection;
 using EvviRel.PlatformAndroid.Skin;
 using EvviRel.PlatformAndroid.Utilities;
 using EvviRel.PlatformAndroid.Media.Camera;
-using EvviRel.PlatformAndroid.Contacts;
 using EvviRel.PlatformAndroid.Gui;
 using NLog;
 using EvviRel.AppBase;
-using EvviRel.AppBase.Device;
 using EvviRel.AppBase.IO;
 using EvviRel.AppBase.Notifications;
-using EvviRel.AppBase.Scan;
-using EvviRel.AppBase.Skin;
 using EvviRel.AppBase.Gui;
-using EvviRel.AppBase.Authentication;
-using EvviRel.AppBase.Connection;
-using EvviRel.AppBase.Contacts;
-using EvviRel.AppBase.Properties;
 using Notification = EvviRel.AppBase.Notifications.Notification;
 
 namespace EvviRel.PlatformAndroid {
@@ -103,7 +94,7 @@ namespace EvviRel.PlatformAndroid {
                     }));
                     // Every dismissal, by any button, also dismisses the shared progress dialog.
                     dlgAlert.DismissEvent += (sender, e) => {
-                        AbstractSkin.ProgressDialog.Dismiss();
+                        AbstractSkin.ProgressDialog?.Dismiss();
                     };
                     dlgAlert.Show();
                     // Button texts are overwritten after Show because GetButton only returns
@@ -163,7 +154,7 @@ namespace EvviRel.PlatformAndroid {
             // SingleTop delivers the tap to a running top instance of the main activity instead of
             // stacking a new one.
             intent.AddFlags(ActivityFlags.SingleTop);
-            intent.PutExtras(Utils.ToBundle(notification.Extra));
+            intent.PutExtras(Utilities.Utils.ToBundle(notification.Extra));
             // Request code 0 with UpdateCurrent means every notification shares one pending
             // intent, so the extras of the newest notification replace those of earlier ones still
             // shown.

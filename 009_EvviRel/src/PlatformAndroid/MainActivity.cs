@@ -33,7 +33,6 @@ using EvviRel.PlatformAndroid.Connection;
 using EvviRel.PlatformAndroid.Controls;
 using EvviRel.PlatformAndroid.Gui;
 using EvviRel.PlatformAndroid.Gui.Proxy;
-using EvviRel.PlatformAndroid.ServiceManager;
 using EvviRel.PlatformAndroid.Skin;
 using EvviRel.PlatformAndroid.Utilities;
 using EvviRel.PlatformAndroid.Utilities.GPS;
@@ -559,7 +558,7 @@ namespace EvviRel.PlatformAndroid
 		/// Returns true only if the permission is declared in this package's manifest. Lookup
 		/// errors are logged and treated as not declared.
 		/// </summary>
-		public bool CheckPermissionInManifest(string manifestPermission, string message)
+		public bool CheckPermissionInManifest(string manifestPermission, string message = null)
 		{
 			try
 			{

@@ -7,6 +7,8 @@ using MOT.Storage.OM;
 using MOT.Synchronization;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
+using MOT.Sql.QrSwitchVanstockOwned.sql;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Managers
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using TaskStatus = MOT.ViewModel.TaskStatus;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Gui;
@@ -20,6 +21,7 @@ using MOT.ViewModel;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task;
 using System.Text.Json.Serialization;
+using MOT.ViewModel.TaskList;
 
 
 namespace MOT.Managers

@@ -28,9 +28,8 @@ using MOT.Synchronization;
 using MOT.ViewModel;
 using MOT.ViewModel.Task;
 
-using MessageBox = EvviRel.AppBase.Gui.MessageBox;
-using QuerySyncType = MOT.WS.QuerySyncType;
 using TaskStatus = MOT.ViewModel.TaskStatus;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Model
 {

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
@@ -17,6 +20,9 @@ using MOT.Synchronization;
 using MOT.ViewModel;
 using Newtonsoft.Json;
 using System.Collections;
+using MOT.Query;
+using EvviRel.AppBase.UIXView.Panels;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Model
 {

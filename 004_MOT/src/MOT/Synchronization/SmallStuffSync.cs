@@ -15,6 +15,8 @@ using MOT.Sql.sync;
 using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.Utils;
+using MOT.Query;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Synchronization
 {

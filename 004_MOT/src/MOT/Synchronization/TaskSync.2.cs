@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
+using Log = EvviRel.AppBase.Log;
 using ch.evvirel.mlogistics.core;
 using MOT.Communication;
 using MOT.Communication.Datatypes.Decision;
@@ -15,6 +16,7 @@ using MOT.Managers;
 using MOT.Query;
 using MOT.Sql.task.sync;
 using MOT.Storage;
+using MOT.Query;
 
 namespace MOT.Synchronization
 {

@@ -1,8 +1,11 @@
 using System.Linq;
 using MOT.Communication.Datatypes.Form;
 using MOT.Model;
-using FENTEVEX.Sql;
-using FENTEVEX.ViewModel.Forms.Components;
+using MOT.Sql;
+using MOT.ViewModel.Forms.Components;
+using MOT.ViewModel.Forms.Components;
+using MOT.Sql;
+using MOT.Communication.Datatypes.Form;
 
 namespace MOT.Managers.Form
 {

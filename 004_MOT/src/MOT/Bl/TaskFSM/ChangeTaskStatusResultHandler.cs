@@ -11,7 +11,6 @@ using MOT.Communication.Datatypes.Taskstatus;
 using MOT.Communication.Datatypes.Report;
 using MOT.Synchronization;
 using MOT.Storage.OM;
-using static MOT.Bl.TaskStateManager;
 using MOT.Communication.Datatypes.Task;
 using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Warehousing.Materials;
@@ -21,6 +20,7 @@ using EvviRel.AppBase.Utilities;
 using MOT.Bl.TaskFSM;
 using MOT.ViewModel;
 using static MOT.Managers.TBReportStorageEntry;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
 {

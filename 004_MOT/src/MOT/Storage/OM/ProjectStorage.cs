@@ -17,7 +17,8 @@ using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Warehousing;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Communication.Datatypes.Scheduling;
-using static MLApplication;
+using MOT;
+using static MOT.MLApplication;
 
 namespace MOT.Storage.OM
 {

@@ -5,6 +5,7 @@ using MOT.Communication.Datatypes.Warehousing;
 using MOT.Storage;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.InventoryCounting
 {

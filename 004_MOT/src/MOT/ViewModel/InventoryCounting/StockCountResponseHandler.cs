@@ -4,6 +4,7 @@ using MOT.Communication.Datatypes;
 using MOT.Storage;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Log;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.InventoryCounting
 {

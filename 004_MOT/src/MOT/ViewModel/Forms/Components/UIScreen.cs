@@ -15,6 +15,7 @@ using MOT.ViewModel.Forms.Script;
 using Jint;
 using System.Collections.Specialized;
 using Newtonsoft.Json;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Forms.Components
 {
@@ -22,7 +23,7 @@ namespace MOT.ViewModel.Forms.Components
 	/// Screen view model. Holds the screen's fields and tables, builds the sorted FieldRows list,
 	/// and submits, aborts or resets edits.
 	/// </summary>
-	public class UIScreen : BindableBase
+	public partial class UIScreen : BindableBase
 	{
 		private ObservableRangeCollection<UIFieldBase> _Fields;
 		private readonly ObservableRangeCollection<UITable> _Tables;
