@@ -28,8 +28,9 @@ namespace Tests.EvviRel
         }
 
         // LOSqliteDB opens an encrypted (SQLCipher) file with its key, the table comes from the
-        // TableName/Column/Indexed attributes, an insert gets its id from the database, and the row
-        // reads back into the class; the file on disk carries no plain SQLite header.
+        // TableName/Column/Indexed attributes, inserts (in and after a transaction) get their ids
+        // from the database, and the rows read back into the class; the file on disk carries no
+        // plain SQLite header.
         [Fact]
         public void EncryptedDatabaseCreatesTableFromAttributesAndReadsBackWhatItWrote()
         {
@@ -40,13 +41,16 @@ namespace Tests.EvviRel
                 var meta = EntityTableMetadataCache.Get(typeof(Part));
                 Assert.True(db.ExecSql(meta.CreateTableSql()));
 
-                long id;
+                // The statement is compiled inside a transaction and used again after the commit.
                 using (var insert = new CompiledInsertStatement(db, typeof(Part)))
                 {
+                    db.StartTransaction();
                     insert.BindValues(new Part { Name = "Bolt M6", Price = 1.25, Added = new DateTime(2026, 3, 4, 5, 6, 7), Note = "not stored" });
-                    id = insert.ExecuteInsert();
+                    Assert.Equal(1, insert.ExecuteInsert());
+                    db.CommitTransaction();
+                    insert.BindValues(new Part { Name = "Nut M6", Price = 0.5, Count = 3 });
+                    Assert.Equal(2, insert.ExecuteInsert());
                 }
-                Assert.Equal(1, id);
 
                 using (var cursor = db.ExecuteQuery("select * from tbtestpart"))
                 {
@@ -58,6 +62,8 @@ namespace Tests.EvviRel
                     Assert.Equal(new DateTime(2026, 3, 4, 5, 6, 7), part.Added);
                     Assert.Null(part.Count);
                     Assert.Null(part.Note);
+                    Assert.True(cursor.Next());
+                    Assert.Equal(3, DBUtils.InstantiateFromCursor<Part>(cursor).Count);
                     Assert.False(cursor.Next());
                 }
                 db.Close();

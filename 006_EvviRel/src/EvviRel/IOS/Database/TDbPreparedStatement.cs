@@ -247,14 +247,10 @@ namespace EvviRel.IOS.Database
         /// </summary>
         public void ExecuteNonQuery()
         {
-            // set transaction context if available
-            if (Connection.GetActiveTransaction() != null)
-            {
-                // Microsoft.Data.Sqlite rejects a command on a connection with a pending
-                // transaction unless the command's Transaction is set to that transaction.
-                this.Command.Transaction = Connection.GetActiveTransaction();
-
-            }
+            // set transaction context: Microsoft.Data.Sqlite rejects a command whose Transaction
+            // is not the connection's current one, both while a transaction is pending and after
+            // the one the command was created in has ended (then it must be null).
+            this.Command.Transaction = Connection.GetActiveTransaction();
             this.Command.ExecuteNonQuery();
         }
 
@@ -266,12 +262,8 @@ namespace EvviRel.IOS.Database
         {
             long rowId = 0;
 
-            // set transaction context if available
-            if (Connection.GetActiveTransaction() != null)
-            {
-                this.Command.Transaction = Connection.GetActiveTransaction();
-
-            }
+            // set transaction context (the current one, or none)
+            this.Command.Transaction = Connection.GetActiveTransaction();
             // last_insert_rowid is tracked per connection, so it is read on the same Connection
             // right after the insert. Any other insert in between changes it. If no row was
             // inserted, it keeps its earlier value, or 0 if none.
