@@ -53,7 +53,7 @@ namespace EvviRel.AppBase.X
 
         ManualBackAction _manualBack;
         
-        public XScreen(IBaseScreenProxy pxy, XViewModel model)
+        public XScreen(IBaseScreenProxy pxy, XViewModel model = null)
             : base(pxy)    
         { 
             // Construction registers the view and rebuilds the model's menu from scratch: clear
