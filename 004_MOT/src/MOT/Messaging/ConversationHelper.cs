@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using EvviRel.AppBase;
 using EvviRel.AppBase.X;
+using Gui = EvviRel.AppBase.Gui;
 using MOT.Managers;
 using MOT.Communication.Datatypes.Lov;
 using EvviRel.AppBase.Utils;

@@ -157,7 +157,7 @@ namespace MOT.Messaging
 
                         // Syncs right after the server creates the conversation, so the new
                         // conversation reaches local storage through the sync.
-                        SyncHandler.Sync();
+                        SyncHandler.Sync(false);
 
                         return EventResult.OK(conversationResponse);
                     },
@@ -345,7 +345,7 @@ namespace MOT.Messaging
         public virtual List<MLOVEntry> GetConversationStatusLov()
         {
             return MLApplication.MLInstance.LOVManager.GetLov("ENTITYCONVERSATION_STATUS", "STATUS",
-                         new LovParameters(sorted: false)) ?? new List<MLOVEntry>();
+                         new LovParameters()) ?? new List<MLOVEntry>();
         }
 
         internal void SaveSyncResult(List<IConversation> conversations, List<IConversationItem> items, QueryList<QrClosedConversation> closed)
