@@ -81,6 +81,17 @@ namespace MOT.Communication.Datatypes
             set => SetProperty(ref _ApprovalStatus, value);
         }
 
+        private bool _Editable;
+
+        /// <summary>
+        /// The server still accepts changes of the expense.
+        /// </summary>
+        public bool Editable
+        {
+            get => _Editable;
+            set => SetProperty(ref _Editable, value);
+        }
+
         private bool _AttachmentPresent;
 
         public bool AttachmentPresent

@@ -10,6 +10,17 @@ namespace MOT.Communication.Datatypes.Sync
     /// </summary>
     public class MTaskListSyncObject : MSyncObject
     {
+        /// <summary>
+        /// Task list type codes beside those of MTaskSyncRequestObject.
+        /// </summary>
+        public static class MTaskListSyncEnum
+        {
+            /// <summary>
+            /// The WMS elements grouped in a task.
+            /// </summary>
+            public const int WMSElementsGroupedInTask = 70;
+        }
+
         private int _TaskListSyncType;
 
         public override String getJavaEntityClassName()

@@ -17,12 +17,18 @@ namespace MOT.Communication.Datatypes.Warehousing.Materials
         }
 
         /// <summary>
+        /// Put in front of the key of materials that can't be purchased (the parameter
+        /// NOT_PURCHASEABLE_MAT_PREFIX).
+        /// </summary>
+        public static string NotPurchaseableMaterialPrefix = "";
+
+        /// <summary>
         /// The material key, with the prefix of non-purchaseable materials in front when the
         /// material can't be purchased.
         /// </summary>
         [Transient]
         public string ExtendedMaterialKey =>
-            Purchaseable ? MaterialKey : MOT.Storage.OM.MaterialMaster.NotPurchaseableMaterialPrefix + MaterialKey;
+            Purchaseable ? MaterialKey : NotPurchaseableMaterialPrefix + MaterialKey;
 
         private bool _VanstockAvailable;
 

@@ -39,9 +39,9 @@ namespace MOT.Communication.Datatypes.Warehousing.Materials
             set => SetProperty(ref _MaterialMasterId, value);
         }
 
-        private MMaterialMaster _MaterialMaster;
+        private IMaterialMaster _MaterialMaster;
 
-        public MMaterialMaster MaterialMaster
+        public IMaterialMaster MaterialMaster
         {
             get => _MaterialMaster;
             set => SetProperty(ref _MaterialMaster, value);

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using EvviRel.AppBase.Model;
 using EvviRel.AppBase.Xml;
+using EvviRel.AppBase.Db;
 using MOT.Communication.Datatypes.Warehousing.Materials;
+using MOT.Storage.OM;
 
 namespace MOT.Communication.Datatypes.Warehousing.Purchaseorder
 {
@@ -47,6 +49,12 @@ namespace MOT.Communication.Datatypes.Warehousing.Purchaseorder
             get => _MMaterialMaster;
             set => SetProperty(ref _MMaterialMaster, value);
         }
+
+        /// <summary>
+        /// The material master for the screens, built from MMaterialMaster.
+        /// </summary>
+        [Transient]
+        public MaterialMaster MaterialMaster => MMaterialMaster == null ? null : new MaterialMaster(MMaterialMaster);
 
         private int _Quantity;
 
