@@ -52,6 +52,7 @@ using MOT.Sql.warehousing;
 using MOT.ViewModel;
 using static MOT.ViewModel.Report.StocksListViewModel;
 using MOT.ViewModel.Forms.Components;
+using MOT.ViewModel.Forms;
 
 namespace MOT
 {
@@ -123,9 +124,9 @@ namespace MOT
             return new ResourceAgendaViewModel(suppressDataLoading);
         }
 
-        public virtual CalendarItemDetailsViewModel CreateCalendarItemDetailsViewModel(ICalendarItem ci)
+        public virtual CalendarItemDetailsViewModel CreateCalendarItemDetailsViewModel(ICalendarItem ci, bool onlineRequestsDisabled = false)
         {
-            return new CalendarItemDetailsViewModel(ci);
+            return new CalendarItemDetailsViewModel(ci, onlineRequestsDisabled);
         }
 
         public virtual CalendarReportListViewModel CreateCalendarReportListViewModel(IReportableEntity entity, List<MReportTemplate> templates, int sourceStatus, int destinationStatus)
@@ -536,7 +537,7 @@ namespace MOT
             return new WorkflowEngine();
         }
 
-        public virtual XViewModel CreateNetworkNodeViewModel(Node node, NetworkViewModel networkViewModel)
+        public virtual NodeViewModel CreateNetworkNodeViewModel(Node node, NetworkViewModel networkViewModel)
         {
             return new NodeViewModel(node, networkViewModel);
         }
