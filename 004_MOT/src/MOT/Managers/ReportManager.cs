@@ -86,9 +86,9 @@ namespace MOT.Managers
                         .ToList();
         }
 
-        public List<MTaskReport> FindAll(int? taskId, int? reportType,
-            int? EntityTemplReportTemplId, int? sequence,
-            int? sourceState, int? destinationState, int? taskAllocId, int? status = null)
+        public List<MTaskReport> FindAll(int? taskId, int? reportType = null,
+            int? EntityTemplReportTemplId = null, int? sequence = null,
+            int? sourceState = null, int? destinationState = null, int? taskAllocId = null, int? status = null)
         {
             return FindAllGeneric(taskId, TBReportStorageEntry.EntityType.Task, reportType,
                 EntityTemplReportTemplId, sequence,

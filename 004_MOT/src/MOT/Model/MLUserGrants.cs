@@ -454,7 +454,7 @@ namespace MOT.Model {
         /// call, or the Initialize call on it throws a NullReferenceException; on the asynchronous
         /// path that happens inside the platform event rather than here.
         /// </summary>
-        public void Initialize(bool bAsync)
+        public void Initialize(bool bAsync = false)
         {
             if (SynchronizationManager == null)
             {

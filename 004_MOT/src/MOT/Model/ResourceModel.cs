@@ -215,9 +215,17 @@ namespace MOT.Model
             Storage.Store();
         }
 
-        public SmartWeakEvent<EventArgs> StorageResourceStausEventNotification => Storage.StorageResourceStausEventNotification;
+        public event EventHandler<EventArgs> StorageResourceStausEventNotification
+        {
+            add { Storage.StorageResourceStausEvent += value; }
+            remove { Storage.StorageResourceStausEvent -= value; }
+        }
 
-        public SmartWeakEvent<EventArgs> StorageResourceCalendarEventNotification => Calendars.StorageResourceCalendarEventNotification;
+        public event EventHandler<EventArgs> StorageResourceCalendarEventNotification
+        {
+            add { Calendars.StorageResourceCalendarEvent += value; }
+            remove { Calendars.StorageResourceCalendarEvent -= value; }
+        }
 
         /// <summary>
         /// Tells the server that the resource drives home; the status is set at once.

@@ -118,7 +118,7 @@ namespace MOT.Model
             {
                 if (templ.Mandatory)
                 {
-                    System.Collections.Generic.List<MTaskReport> reports = MLApplication.MLInstance.ReportManager.FindAll(taskId: t.Id, templateTypeId: templ.ReportType, entityTemplReportTemplId: templ.EntityTemplReportTemplId, oldStatus: t.Status, newStatus: dst.ToInt(), task_alocation_id: t.TaskAllocId);
+                    System.Collections.Generic.List<MTaskReport> reports = MLApplication.MLInstance.ReportManager.FindAll(taskId: t.Id, reportType: templ.ReportType, EntityTemplReportTemplId: templ.EntityTemplReportTemplId, sourceState: t.Status, destinationState: dst.ToInt(), taskAllocId: t.TaskAllocId);
                     if (reports == null || !reports.Any())
                     {
                         return false;

@@ -18,7 +18,7 @@ namespace MOT.Model
 {
     public partial class TasksModel : Synchronization.ISynchronizationHandler, Synchronization.IQuerySyncHandler
     {
-        protected virtual void RefilterScheduledTasks(int[] ids)
+        protected virtual void RefilterScheduledTasks(int[] ids = null)
         {
             lock (TaskListHash)
             {
@@ -51,7 +51,7 @@ namespace MOT.Model
             }
         }
 
-        protected virtual void RefilterClosedTasks(int[] ids)
+        protected virtual void RefilterClosedTasks(int[] ids = null)
         {
             // Without the grant the closed list is left exactly as it was, not cleared.
             if (MLApplication.MLInstance.UserGrants.CanMANAGE_CLOSE_TASK_LIST_ENABLED())
@@ -101,7 +101,7 @@ namespace MOT.Model
         /// Re-filter the worklist based on the hash list (which contains the "new/changed" possibly filtered tasks)
         /// </summary>
         /// <param name="ids">set by the extended class GetUpdateInfo, backlist check to AssignClassification</param>
-        protected virtual void RefilterWorkBasketTasks(int[] ids)
+        protected virtual void RefilterWorkBasketTasks(int[] ids = null)
         {
             if (MLApplication.MLInstance.UserGrants.CanWORKBASKET_ENABLED())
             {

@@ -17,7 +17,7 @@ namespace MOT.Model
 {
     public partial class TasksModel : ISynchronizationHandler, IQuerySyncHandler
     {
-        public void UpdateTask(MTask t, long? newHash, bool onlyCurrent = false)
+        public void UpdateTask(MTask t, long? newHash = null, bool onlyCurrent = false)
         {
             var db = MLApplication.MLInstance.DB;
 

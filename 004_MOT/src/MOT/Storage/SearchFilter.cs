@@ -65,7 +65,7 @@ namespace MOT.Storage
             _distinct = distinct;
         }
 
-        public void AddFilter(string name, string value, bool matchOnNull)
+        public void AddFilter(string name, string value, bool matchOnNull = false)
         {
             if (!filters.TryGetValue(name, out _))
                 filters.Add(name, new FilterItem(name, value, matchOnNull));

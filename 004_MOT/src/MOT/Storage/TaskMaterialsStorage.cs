@@ -707,7 +707,7 @@ namespace MOT.Storage
         #endregion
 
         #region Used Material 
-        public IEnumerable<UsedMaterial> GetUsedMaterials(int? taskId)
+        public IEnumerable<UsedMaterial> GetUsedMaterials(int? taskId = null)
         {
             MLDatabase mldb = MLApplication.MLInstance.DB;
             // The join select is extended with " and", so it must already end in a WHERE clause.

@@ -78,7 +78,7 @@ namespace MOT.Storage
       }
     }
 
-    public static IEnumerable<VanstockCache> Vanstocks(string filter, bool ignoreOwnVan = false,
+    public static IEnumerable<VanstockCache> Vanstocks(string filter = null, bool ignoreOwnVan = false,
       bool licensePlateNotNull = true, bool order = true, string slDirection = null, string stockRestriction = null)
     {
       StringBuilder sb = new StringBuilder();

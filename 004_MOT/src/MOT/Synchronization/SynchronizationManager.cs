@@ -58,6 +58,16 @@ namespace MOT.Synchronization
 
         public ThreadStatus Status => _status;
 
+        /// <summary>
+        /// True while the background thread runs.
+        /// </summary>
+        public bool Alive => _thread != null && _thread.IsAlive;
+
+        /// <summary>
+        /// True while the background thread is meant to run, i.e. started and not stopped.
+        /// </summary>
+        public bool Active => _status != ThreadStatus.Stopped;
+
         public event EventHandler SynchronizationNotification;
 
         public SmartWeakEvent<EventArgs> SynchronizationNotificationEvt { get; } = new SmartWeakEvent<EventArgs>();

@@ -97,7 +97,7 @@ namespace MOT.Bl.TaskFSM
             TaskFsmEvent evt,  MTask task, int destinationStatus)
         {
             var reports = MLApplication.MLInstance.ReportManager.FindAll(
-                taskId:task.Id, taskStatus:task.Status, destinationStatus: destinationStatus, taskAllocId: task.TaskAllocId);
+                taskId:task.Id, sourceState:task.Status, destinationState: destinationStatus, taskAllocId: task.TaskAllocId);
 
             FinalizeReports(reports);
             request.Reports = reports;
@@ -129,7 +129,7 @@ namespace MOT.Bl.TaskFSM
                         // the reports are filtered where the current status of the task that is changing their status
                         // is equal to the TaskStatus of the report
                         var childReports = MLApplication.MLInstance.ReportManager.FindAll(
-                            taskId:child.Id, taskStatus:task.Status, destinationStatus:destinationStatus, taskAllocId: child.TaskAllocId);
+                            taskId:child.Id, sourceState:task.Status, destinationState:destinationStatus, taskAllocId: child.TaskAllocId);
 
                         FinalizeReports(childReports);
                         // Child reports are appended to the list set by AddTaskReports, so

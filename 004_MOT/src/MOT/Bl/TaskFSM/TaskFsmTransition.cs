@@ -100,7 +100,7 @@ namespace MOT.Bl.TaskFSM
         /// <summary>
         /// Leaves StopTransactionIfFailed false.
         /// </summary>
-        public TaskFsmTransitionState(bool active, bool enabled, string errorMsg = null ) 
+        public TaskFsmTransitionState(bool active, bool enabled = true, string errorMsg = null ) 
         {
             Active = active;
             Enabled = enabled;

@@ -13,7 +13,7 @@ namespace MOT.Bl.TaskFSM
         /// <param name="msg">The MSG.</param>
         /// <param name="fatal">if set to <c>true</c> [fatal].</param>
         /// <param name="abortSequenceExecution">if set to <c>true</c> [abort sequence execution].</param>
-        public TransitionNotAllowedForChildException(string msg, bool fatal, bool abortSequenceExecution) : base(msg, fatal, abortSequenceExecution)
+        public TransitionNotAllowedForChildException(string msg, bool fatal = true, bool abortSequenceExecution = true) : base(msg, fatal, abortSequenceExecution)
         {
         }
     }

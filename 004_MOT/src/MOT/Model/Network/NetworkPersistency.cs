@@ -292,7 +292,7 @@ namespace MOT.Model.Network
       return sql;
     }
 
-    public bool HasNetworkToSend(MTask task, int srcStatus, int dstStatus, bool includeChilds)
+    public bool HasNetworkToSend(MTask task, int srcStatus, int dstStatus, bool includeChilds = true)
     {
       // DestinationStatus -1 matches networks valid for any target status, besides those staying
       // on the source status or going to the destination.
@@ -310,7 +310,7 @@ namespace MOT.Model.Network
       }
     }
 
-    public List<INetwork> GetNetworksToSend(MTask task, int srcStatus, int dstStatus, bool aincludeChilds)
+    public List<INetwork> GetNetworksToSend(MTask task, int srcStatus, int dstStatus, bool aincludeChilds = true)
     {
       List<INetwork> ret = new List<INetwork>();
       var db = MLApplication.MLInstance.DB;
