@@ -1,3 +1,4 @@
+using Log = EvviRel.AppBase.Log;
 using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;

@@ -32,7 +32,7 @@ namespace MOT.Managers
 
             // With no lines, only the delivery header fields go into the hash.
             if (d.DeliveryLines == null)
-                return crc32.Value;
+                return (long)crc32.Value;
             // Lines with negative ids are skipped. The rest are sorted by id, so the same lines
             // give the same hash whatever their list order.
             foreach (var dl in d.DeliveryLines.Where(dl => dl.Id >= 0).OrderBy(dl => dl.Id))
@@ -46,7 +46,7 @@ namespace MOT.Managers
                 if (dl.ExpectedSplitValue != null)
                     crc32.Update(dl.ExpectedSplitValue);
             }
-            return crc32.Value;
+            return (long)crc32.Value;
         }
     }
 }

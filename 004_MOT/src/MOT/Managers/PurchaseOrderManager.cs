@@ -97,7 +97,7 @@ namespace MOT.Managers
 		{
 			return new MSyncRequestObject {
 				Id = po.Id,
-				Hash = _hasher.CalculateHash(po)
+				Hash = (long)_hasher.CalculateHash(po)
 			};
 		}
 

@@ -717,10 +717,10 @@ namespace MOT.Managers
             if (logFull)
                 LogFull(r);
             else
-                Log(r);
+                LogReport(r);
         }
         
-        private void Log(MReport r)
+        private void LogReport(MReport r)
         {
             // This should not mean to affect app behaviour in any way, 
             try

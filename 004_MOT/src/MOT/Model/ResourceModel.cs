@@ -174,6 +174,8 @@ namespace MOT.Model
 
         public int Status => Storage.Status;
 
+        public int SubStatus => Storage.SubStatus;
+
         public int TripStatus => Storage.TripStatus;
 
         public int? Credits => Storage.Credits;
@@ -207,7 +209,7 @@ namespace MOT.Model
         public void ChangeResSubStatus(int subStatus)
         {
             Storage.SetSubStatus(subStatus, true);
-            OnPropertyChanged("SubStatus");
+            OnPropertyChanged(nameof(SubStatus));
         }
 
         public void Store()

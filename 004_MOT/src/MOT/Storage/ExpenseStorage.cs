@@ -349,7 +349,7 @@ namespace MOT.Storage
                 hasher.Update(item.PathURL);
             }
 
-            return hasher.Value;
+            return (long)hasher.Value;
         }
 
         internal void SetModified(int id, bool modified)

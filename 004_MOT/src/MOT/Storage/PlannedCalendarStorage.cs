@@ -131,7 +131,7 @@ namespace MOT.Storage
 			hasher.Update(pc.Title);
 			hasher.Update(pc.Begin.Value);
 			hasher.Update(pc.End.Value);
-			return hasher.Value;
+			return (long)hasher.Value;
 		}
 
 		public void Initialize()
