@@ -283,7 +283,7 @@ namespace MOT.Model
 						RemoveTaskById(oldat.Id);
 					else if (oldat.Value!.Status == TaskStatus.Parked.ToInt())
 					{
-						oldat.Type = (int)TaskSyncType.TaskListHash;
+						oldat.Type = TBTaskStorageEntry.TT_SCHEDULED_TASK;
 						UpdateTask(oldat);
 
 						RefilterScheduledTasks(new[] { oldat.Id });
@@ -471,7 +471,7 @@ namespace MOT.Model
 		{
 			// The task must already be in memory as the active task so the recorded work attaches
 			// to it before the status moves on.
-			MLApplication.MLInstance.MOTModel.TaskModel.RecordTaskWorkInternal(newTask, time, true, true); //the task was saved in memory before calling this function, and then the current task must be updated (recorded tw) before moving to inwork or accepted
+			MLApplication.MLInstance.MOTModel.TaskModel.RecordTaskWorkInternal(newTask, time, null, true, null, true, null, null, false); //the task was saved in memory before calling this function, and then the current task must be updated (recorded tw) before moving to inwork or accepted
 		}
 
 		virtual public void ActivateTask(MTask task)

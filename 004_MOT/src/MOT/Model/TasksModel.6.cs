@@ -576,7 +576,7 @@ namespace MOT.Model
         {
             // Matches top-level entries for the task and packages that contain it as a child. In
             // both cases the package or entry itself gets the alloc id, which is narrowed to int.
-            foreach (var task in TaskListHash.Where(x => x.Value.TaskId == taskId || x.Value.Children.Any(x => x.TaskId == taskId)))
+            foreach (var task in TaskListHash.Where(x => x.Value.Id == taskId || x.Value.Children.Any(x => x.Id == taskId)))
             {
                 task.Value.TaskAllocId = (int)taskAllocId;
                 UpdateTask(task.Value);

@@ -56,9 +56,9 @@ namespace MOT.Model
                     }
                     // Type is 30 for rejected tasks, 10 for closed ones and 20 for the rest.
                     int type = 20;
-                    if (t2.Status == TaskStatus.Rejected)
+                    if (t2.Status == TaskStatus.Rejected.ToInt())
                         type = 30;
-                    else if (t2.Status == TaskStatus.Closed)
+                    else if (t2.Status == TaskStatus.Closed.ToInt())
                         type = 10;
                     UpdateTask(new TBTaskStorageEntry { Value = t2, Id = t2.Id, Hash = 0, Type = type });
                 }

@@ -230,7 +230,7 @@ namespace MOT.Synchronization
                 {
                     return default(T);
                 }
-                return MOTypeConvert.ConvertToValidResult<T>(smallStuff.Value);
+                return (T)MOTypeConvert.ConvertToValidResult<T>(smallStuff.Value);
             }
         }
 

@@ -16,6 +16,7 @@ namespace MOT.Storage.OM
   public class TaskNetworkStorageEntry
   {
     public const string TableName = "tbtasknetworksstorage";
+    public const string TaskIdColumn = "taskid";
     private const string SerializationKey = "<serialization-key>";
     private MNetwork _Network;
 
