@@ -63,7 +63,7 @@ namespace MOT.Managers
         public NetworkLocation FindById(int id)
         {
             // The id is an int, so the text interpolated into the query is always a number.
-            return MLApplication.MLInstance.DB.ExecuteQuerySingle<NetworkLocation>($"select * from {NetworkLocation.TABLE_NAME} where id={id}");
+            return MLApplication.MLInstance.DB.ExecuteQuerySingle<NetworkLocation>($"select * from {NetworkLocation.TableName} where id={id}");
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace MOT.Managers
         {
             var db = MLApplication.MLInstance.DB;
 
-            filter = filter.EscapeSqliteSearchString();
+            filter = StringUtils.EscapeSqliteSearchString(filter);
             // Strips everything but digits, commas, whitespace and minus signs, so only an id list
             // reaches the SQL. A null or empty value gives "Id IN ()", which SQLite treats as
             // false: Favourite is then 0 and onlyFavourite matches nothing.
@@ -83,7 +83,7 @@ namespace MOT.Managers
 
             // Favourite is computed per row so results can be flagged or ordered by it even when
             // onlyFavourite is false.
-            var sql = "SELECT *, ( Id IN (" + favouriteIds + "))  as Favourite FROM " + NetworkLocation.TABLE_NAME;
+            var sql = "SELECT *, ( Id IN (" + favouriteIds + "))  as Favourite FROM " + NetworkLocation.TableName;
             // Lets every optional clause below start with "and" whatever combination is present.
             sql += "\n WHERE 1=1 ";
 
@@ -143,7 +143,7 @@ namespace MOT.Managers
             var db = MLApplication.MLInstance.DB;
 
             string sql = string.Format("SELECT * FROM {0} WHERE (UPPER(description) LIKE UPPER('{1}'))",
-                                        NetworkLocation.TABLE_NAME,
+                                        NetworkLocation.TableName,
                                         "%" + filter.Replace("'", "''") + "%");
 
             // Caps results at MAX_NUM_VALUES (100) rows.
@@ -176,7 +176,7 @@ namespace MOT.Managers
             var db = MLApplication.MLInstance.DB;
 
             string sql = string.Format("SELECT * FROM {0}",
-                                        NetworkLocation.TABLE_NAME);
+                                        NetworkLocation.TableName);
 
             var dbcursor = db.ExecuteQuery(sql);
             try
@@ -205,7 +205,7 @@ namespace MOT.Managers
         public IEnumerable<NetworkLocation> FindStation(string station)
         {
             string sql = string.Format("SELECT * FROM {0} WHERE upper(station) = upper('{1}')",
-                                        NetworkLocation.TABLE_NAME, (station ?? string.Empty).Replace("'", "''"));
+                                        NetworkLocation.TableName, (station ?? string.Empty).Replace("'", "''"));
 
             return MLApplication.MLInstance.DB.ExecuteQuery<NetworkLocation>(sql, MAX_NUM_VALUES, 0);
         }

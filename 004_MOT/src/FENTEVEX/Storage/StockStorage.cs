@@ -450,7 +450,7 @@ namespace MOT.Storage
                     // Every space-separated word must appear in the description, while key,
                     // external id and serial number are matched against the whole filter. Repeated
                     // spaces give empty words, which match everything.
-                    foreach (var key in filter.Split(' ', StringSplitOptions.None))
+                    foreach (var key in filter.Split(new[] { ' ' }, StringSplitOptions.None))
                     {
                         if (!firstItem)
                             sb.Append(" and ");

@@ -324,7 +324,7 @@ namespace MOT.Storage
 
       // Undoes GetGroupName: "A / B / C" gives ["A", "B", "C"]. A part that itself contains '/'
       // splits into extra entries.
-      var s = groupsName.Split ('/', StringSplitOptions.None);
+      var s = groupsName.Split (new[] { '/' }, StringSplitOptions.None);
       for (int i = 0; i < s.Length; i++) {
         s [i] = s [i].Trim ();
       }

@@ -112,7 +112,7 @@ namespace MOT.Storage
 		}
 
 
-		public static T Get<T>(string name, T defValue)
+		public static T Get<T>(string name, T defValue = default)
 		{
 			var tav = MLApplication.MLInstance.DB.ExecuteQuerySingle<TempEntityStorageEntry>("select * from TbTempEntityStorage where name='" + Escape(name) + "' and category is null");
 

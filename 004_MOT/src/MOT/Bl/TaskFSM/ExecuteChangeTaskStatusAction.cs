@@ -347,7 +347,7 @@ namespace MOT.Bl.TaskFSM
 
            if (SendUsedMaterial)
             {
-                List<OM.UsedMaterial> usedMaterials = new List<OM.UsedMaterial>();
+                List<Storage.OM.UsedMaterial> usedMaterials = new List<Storage.OM.UsedMaterial>();
                 usedMaterials.AddRange(TaskMaterialsStorage.Instance.GetUsedMaterialsForTask(task.Id));
                 if (task.IsFather)
                 {
@@ -406,7 +406,7 @@ namespace MOT.Bl.TaskFSM
 
                 // A missing-materials result of null becomes an empty list, so the request always
                 // gets a list when this option is on.
-                List<OM.TaskMissingMaterial> missingMaterials = TaskMaterialsStorage.Instance.GetMissingMaterials(task.Id).OrEmptyIfNull().ToList();
+                List<Storage.OM.TaskMissingMaterial> missingMaterials = TaskMaterialsStorage.Instance.GetMissingMaterials(task.Id).OrEmptyIfNull().ToList();
                 if (task.IsFather)
                 {
                     foreach (MTask childTask in task.Children)
