@@ -67,6 +67,14 @@ namespace MOT.DB
             OnDatabaseEvent(DatabaseEventType.DbAttached);
         }
 
+        /// <summary>
+        /// Creates the table with the statement unless it exists (version 1 of the table).
+        /// </summary>
+        public bool CreateTable(string tableName, string createSql)
+        {
+            return CreateTable(tableName, createSql, 1);
+        }
+
         public void Close()
         {
             DatabasePool.ClearPool(true);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EvviRel.AppBase.Utils;
 using MOT.Communication.Datatypes.Networks;
 using MOT.Model.Network.Events;
 
