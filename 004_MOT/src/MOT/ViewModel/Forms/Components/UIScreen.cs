@@ -91,7 +91,7 @@ namespace MOT.ViewModel.Forms.Components
 					// in the constructor is used.
 					if (UIForm?.FormCtx?.FormNLSLanguage != null && UIForm.FormCtx.Form.Localizations != null)
 					{
-						if (UIForm.FormCtx.Form.Localizations.TryGetValue(string.Join('_',UIForm.FormCtx.FormNLSLanguage, MApplication.Instance.Nls.Country, this.Screen.Name), out MFormLocalization loc))
+						if (UIForm.FormCtx.Form.Localizations.TryGetValue(string.Join("_",UIForm.FormCtx.FormNLSLanguage, MApplication.Instance.Nls.Country, this.Screen.Name), out MFormLocalization loc))
 						{
 							return loc.Translation;
 						}

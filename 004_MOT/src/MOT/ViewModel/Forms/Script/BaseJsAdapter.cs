@@ -6,11 +6,17 @@ namespace MOT.ViewModel.Forms.Script
     /// </summary>
     public abstract class BaseJsAdapter
     {
-        protected FormContext Context { get; }
+        protected readonly FormContext ctx;
 
         protected BaseJsAdapter(FormContext ctx)
         {
-            Context = ctx;
+            this.ctx = ctx;
+        }
+
+        /// <summary>A script value as text; null stays null.</summary>
+        protected static string ToString(object value)
+        {
+            return value?.ToString();
         }
     }
 }
