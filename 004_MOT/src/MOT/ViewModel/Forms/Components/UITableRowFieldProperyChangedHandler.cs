@@ -11,16 +11,16 @@ namespace MOT.ViewModel.Forms.Components
     /// </summary>
     public class UITableRowFieldProperyChangedHandler
     {
-        private readonly Engine _engine;
-        private readonly TableRowJSAdapter _tableAdapter;
         private readonly UITable _table;
 
         public int RowIndex { get; set; }
 
+        /// <summary>
+        /// The script runs through the form's script context (FormJS), which holds the engine and
+        /// the table's adapter that are handed in here.
+        /// </summary>
         public UITableRowFieldProperyChangedHandler(Engine engine, TableRowJSAdapter tableAdapter, UITable table, int rowIndex)
         {
-            _engine = engine;
-            _tableAdapter = tableAdapter;
             _table = table;
             RowIndex = rowIndex;
         }
