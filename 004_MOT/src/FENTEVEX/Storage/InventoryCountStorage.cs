@@ -19,6 +19,7 @@ using MOT.Sql.warehousing;
 using MOT.Sql.sync;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Communication.Datatypes.Warehousing;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {
@@ -78,7 +79,7 @@ namespace MOT.Storage
 			}
 			set {
 				_activeInventoryTask = value;
-				SmallStuffStorage.Instance.Store<IInventoryTask>(ACTICE_INVENTORY_TASK, 0, value, false);
+				SmallStuffStorage.Instance.Store(ACTICE_INVENTORY_TASK, 0, value, false);
 				if (value != null && !value.FixedPlaceLayoutDictionary.Any()) {
 					UpdateInventoryTaskFixedPlaceLayout();
 				}
