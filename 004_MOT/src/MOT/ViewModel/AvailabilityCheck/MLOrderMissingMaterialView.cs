@@ -9,6 +9,7 @@ using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using MOT.Communication.Datatypes.Lov;
 using AppBase.UIXView.Elements.Base;
+using AppBase.UIXView.KOBinding.JS;
 
 namespace MOT.ViewModel.AvailabilityCheck
 {
@@ -53,7 +54,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 			// The instruction label is marked critical only while the view model flags the
 			// instruction as mandatory and the text is still null or empty. The expression is
 			// built once here, as a JS string.
-			var jsExpr = JS.And.@from(KOHelpers.KoUnwrap<MLOrderMissingMaterialViewModel>(x => x.MandatoryDeliveryInstuction), KOHelpers.StringNullOrEmpty<MLOrderMissingMaterialViewModel>(x => x.MissingMaterial.CustomInfo.DeliveryInstruction)).Evaluate();
+			var jsExpr = And.@from(KOHelpers.KoUnwrap<MLOrderMissingMaterialViewModel>(x => x.MandatoryDeliveryInstuction), KOHelpers.StringNullOrEmpty<MLOrderMissingMaterialViewModel>(x => x.MissingMaterial.CustomInfo.DeliveryInstruction)).Evaluate();
 
 			mainPanel
 				.AddChild(new List(ListStyle.Grid)
@@ -121,7 +122,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 							new LabelInput(
 								new Label(NlsStringUIX.Translate("StockOrder_DeliveryDate", "Delivery Date"))
 								{
-									LabelKOBind = KOBuilder.CssCritical(new JS.PValue(KOHelpers.KoUnwrap<MLOrderMissingMaterialViewModel>(x => x.MissingMaterial.CustomInfo.DeliveryDate)).EqualTo(new JS.PValue("null")).Evaluate()),
+									LabelKOBind = KOBuilder.CssCritical(new PValue(KOHelpers.KoUnwrap<MLOrderMissingMaterialViewModel>(x => x.MissingMaterial.CustomInfo.DeliveryDate)).EqualTo(new PValue("null")).Evaluate()),
 								},
 								KOBuilder.LoMobiscroll<MLOrderMissingMaterialViewModel>(x => x.MissingMaterial.CustomInfo.DeliveryDate, new MobiscollConfig { Types = { MobiscrollTypes.Calendar } }),
 								false,

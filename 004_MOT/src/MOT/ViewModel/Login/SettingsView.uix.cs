@@ -128,7 +128,7 @@ namespace MOT.ViewModel.Login
             verticalPanel.Children.Add(
                new Button(NlsStringUIX.Translate("Settings_ClearCertificatesButton", "Clear Certificates"), TypographyUtility.TypographyStyle.Caption2)
                {
-                   Condition = JS.And.@from(KOHelpers.IsValidValue("ShowClearCertificate"), KOHelpers.KoUnwrap("ShowClearCertificate")).Evaluate().ToString(),
+                   Condition = And.@from(KOHelpers.IsValidValue("ShowClearCertificate"), KOHelpers.KoUnwrap("ShowClearCertificate")).Evaluate().ToString(),
                    Style = EvviRel.AppBase.UIXView.Elements.Base.ButtonStyle.Primary,
                    KOBind = KOBuilder.Command("ClearClientCertificatesCommand")
                });

@@ -19,6 +19,7 @@ using System.Linq;
 using AppBase.UIXView.KOBinding;
 using AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.Panels;
+using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 
 namespace MOT.ViewModel.Login
 {
@@ -61,7 +62,7 @@ namespace MOT.ViewModel.Login
             // silently.
             mainPanel.AddChildren(
                 new LabelInput(new Label(NlsStringUIX.Translate("SwitchUser_Username", "Username")),
-                    KOBuilder.Input<SwitchUserViewModel>(x => x.Username).AddEvent(KOItems.KOEventType.Enter, "$root.onPressEnter")),
+                    KOBuilder.Input<SwitchUserViewModel>(x => x.Username).AddEvent(KOEventType.Enter, "$root.onPressEnter")),
                 new LabelSelect(
                     new Label(NlsStringUIX.Translate("SwitchUser_Profile", "Profile")),
                     new Select { KOBind = KOBuilder.Select<SwitchUserViewModel>(x => x.Profile, x => x.Profiles) })

@@ -16,6 +16,7 @@ using AppBase.UIXView.KOBinding;
 using AppBase.UIXView.KOBinding.JS;
 using EvviRel.AppBase.UIXView.Panels;
 using AppBase.UIXView.Elements.Base;
+using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 
 namespace MOT.ViewModel.Login
 {
@@ -69,7 +70,7 @@ namespace MOT.ViewModel.Login
                     }));
 
             LabelInput passwordInput = new LabelInput(new Label(NlsStringUIX.Translate("UserAuthentication_Password", "Password")),
-                KOBuilder.Input("Password").AddEvent(KOItems.KOEventType.Enter, "$root.onPressEnter"));
+                KOBuilder.Input("Password").AddEvent(KOEventType.Enter, "$root.onPressEnter"));
             // The id "password" is fixed so the page script and login attributes can find this
             // field.
             passwordInput.InputField.Input.Id = "password";

@@ -11,6 +11,7 @@ using static AppBase.UIXView.KOBinding.JS.And;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using AppBase.UIXView.Elements.Composed;
+using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 
 namespace MOT.ViewModel.Report
 {
@@ -69,7 +70,7 @@ namespace MOT.ViewModel.Report
                                     LabelKOBind = KOBuilder.CssCritical(@from(new PValue(KOHelpers.KoUnwrap<ReportSkipReasonViewModel>(x => x.SelectedCode)).EqualTo(new PValue("50"))
                                         , new PValue(KOHelpers.StringNullOrEmpty<ReportSkipReasonViewModel>(x => x.Comments))).Evaluate())
                                 },
-                                new InputField(KOBuilder.Input<ReportSkipReasonViewModel>(x => x.Comments, KOItems.KOBindmodeType.twoWay, KOItems.KOValueUpdateType.input))
+                                new InputField(KOBuilder.Input<ReportSkipReasonViewModel>(x => x.Comments, KOBindmodeType.twoWay, KOValueUpdateType.input))
                             )
                         )
                     }

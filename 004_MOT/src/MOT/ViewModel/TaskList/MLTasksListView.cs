@@ -8,6 +8,7 @@ using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 using MOT.ViewModel.TaskList;
 using System;
+using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 
 namespace MOT.ViewModel.TaskList
 {
@@ -58,7 +59,7 @@ namespace MOT.ViewModel.TaskList
         protected virtual List TaskListBuilder(MainPanel mainPanel)
         {
             var list = new List(ListStyle.TaskList);
-            list.KOBind = KOBuilder.Foreach<MLTasksListViewModel>(x => x.ItemsSource, KOItems.KOBindmodeType.Default);
+            list.KOBind = KOBuilder.Foreach<MLTasksListViewModel>(x => x.ItemsSource, KOBindmodeType.Default);
             list.FlexPanel.Gap = Gap.MEDIUM;
 
             // Each group starts collapsed; its header falls back to "--" when the key text is
@@ -71,7 +72,7 @@ namespace MOT.ViewModel.TaskList
 
             // This inner foreach runs inside each group, so its binding context is a
             // TaskListGrouping and each row's $data is one of its TaskInfos.
-            var taskList = new List(ListStyle.TaskContainerList) { KOBind = KOBuilder.Foreach<TaskListGrouping>(x => x.TaskInfos, KOItems.KOBindmodeType.Default) };
+            var taskList = new List(ListStyle.TaskContainerList) { KOBind = KOBuilder.Foreach<TaskListGrouping>(x => x.TaskInfos, KOBindmodeType.Default) };
             taskList.Children.Add(TaskListItemBuilder());
             groupPanel.Children.Add(taskList);
 
@@ -96,7 +97,7 @@ namespace MOT.ViewModel.TaskList
             // The click calls SelectTask on the root view model, because inside nested foreach
             // loops $data is the task row, not the page model.
             item.KOBind = KOBuilder.MarkingClick(KOHelpers.Root("SelectTask"))
-                .AddStyle(KOItems.KOStyleProperty.BackgroundColor, $"getStatusCol($data)");
+                .AddStyle(KOStyleProperty.BackgroundColor, $"getStatusCol($data)");
 
             item.Children.Add(UIXBuilder.LeftRightInfoPanel(new IElement[] { TaskRowsBuilder() }, TaskRowIconBuilder()));
 
@@ -108,7 +109,7 @@ namespace MOT.ViewModel.TaskList
             var layout = new VerticalPanel();
             layout.Width = ElementLength.FitContent();
 
-            layout.Children.Add(new TextField() { Style = TypographyStyle.BODY, KOBind = KOBuilder.Text<ITaskInfo>(t => t.Id, null, KOItems.KOBindmodeType.Default), });
+            layout.Children.Add(new TextField() { Style = TypographyStyle.BODY, KOBind = KOBuilder.Text<ITaskInfo>(t => t.Id, null, KOBindmodeType.Default), });
             layout.Children.Add(new TextField() { Style = TypographyStyle.H5, KOBind = KOBuilder.Text($"getRow0($data)") });
             layout.Children.Add(new TextField() { Style = TypographyStyle.H5, KOBind = KOBuilder.Text($"getRow1($data)") });
 
@@ -141,12 +142,12 @@ namespace MOT.ViewModel.TaskList
         {
             // The icon shows only when the priority colour differs from '#FFF', so '#FFF' means no
             // priority marking and must match what getPriorityCol returns.
-            return new Icon(IconType.FIRE) { Condition = KOHelpers.KoUnwrap(@"getPriorityCol($data) !== '#FFF'"), KOBind = KOBuilder.Style(KOItems.KOStyleProperty.Color, $"getPriorityCol($data)") };
+            return new Icon(IconType.FIRE) { Condition = KOHelpers.KoUnwrap(@"getPriorityCol($data) !== '#FFF'"), KOBind = KOBuilder.Style(KOStyleProperty.Color, $"getPriorityCol($data)") };
         }
 
         protected override void BuildHeader()
         {
-            UIXViewUtility.BuildKonomaHeader(KOBuilder.Text<MLTasksListViewModel>(x => x.ViewListTitle, null, KOItems.KOBindmodeType.Default), Html.Body);
+            UIXViewUtility.BuildKonomaHeader(KOBuilder.Text<MLTasksListViewModel>(x => x.ViewListTitle, null, KOBindmodeType.Default), Html.Body);
         }
     }
 }

@@ -12,6 +12,7 @@ using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Renderers.standard;
+using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 
 namespace MOT.ViewModel.Report.FormReport
 {
@@ -98,15 +99,15 @@ namespace MOT.ViewModel.Report.FormReport
                                         // true; the same flag is also bound with UNWRAP so the
                                         // label reacts when the observable changes.
                                         Condition = new PValue(KOHelpers.KoUnwrap<UITable>(x => x.MinRowsExceeded)).Evaluate(),
-                                        KOBind = KOBuilder.Bindmode<UITable>(x => x.MinRowsExceeded ,KOItems.KOBindmodeType.UNWRAP),
+                                        KOBind = KOBuilder.Bindmode<UITable>(x => x.MinRowsExceeded ,KOBindmodeType.UNWRAP),
                                         State = new ElementState(ElementStatesEnum.ERROR)
                                     },
                                     new TextField(NlsStringUIX.Translate("Form.AddRow.TooManyRows","Too Many Rows")) {
                                         Condition = new PValue(KOHelpers.KoUnwrap<UITable>(x => x.MaxRowsExceeded)).Evaluate(),
-                                        KOBind = KOBuilder.Bindmode<UITable>(x => x.MaxRowsExceeded ,KOItems.KOBindmodeType.UNWRAP),
+                                        KOBind = KOBuilder.Bindmode<UITable>(x => x.MaxRowsExceeded ,KOBindmodeType.UNWRAP),
                                         State = new ElementState(ElementStatesEnum.ERROR)
                                     },
-                                    new TextField(KOBuilder.Text<UITable>(x=> x.VisibleRowsCountText).AddBindmode<UITable>(x=> x.VisibleRowsCountText ,KOItems.KOBindmodeType.TWO_WAY) )
+                                    new TextField(KOBuilder.Text<UITable>(x=> x.VisibleRowsCountText).AddBindmode<UITable>(x=> x.VisibleRowsCountText ,KOBindmodeType.TWO_WAY) )
                                 }
                             },
                         }
@@ -115,7 +116,7 @@ namespace MOT.ViewModel.Report.FormReport
                     { Condition = new PValue(KOHelpers.IsEmptyArray<UITable>(x => x.Rows)).Evaluate() },
                     new HorizontalPanel()
                     {
-                        KOBind = KOBuilder.Bindmode<UITable>(x=>x.Rows ,KOItems.KOBindmodeType.UNWRAP),
+                        KOBind = KOBuilder.Bindmode<UITable>(x=>x.Rows ,KOBindmodeType.UNWRAP),
                         Children = {
                             new List(ListStyle.PLAIN, false)
                             {
@@ -124,7 +125,7 @@ namespace MOT.ViewModel.Report.FormReport
                                 // show together.
                                 Fit = true,
                                 Condition = new PValue(KOHelpers.Any<UITable>(x => x.Rows)).Evaluate(),
-                                KOBind = KOBuilder.Foreach<UITable>(x => x.Rows ,KOItems.KOBindmodeType.WRITE),
+                                KOBind = KOBuilder.Foreach<UITable>(x => x.Rows ,KOBindmodeType.WRITE),
                                 Children = {
                                     new ListItem() {
                                         Fit = true,
@@ -147,7 +148,7 @@ namespace MOT.ViewModel.Report.FormReport
                                                                 // in-place editing show their values locked and rely
                                                                 // on the edit icon instead.
                                                                 Fit = true,
-                                                                KOBind = KOBuilder.Foreach<UITableRow>(x => x.ColumnValues,KOItems.KOBindmodeType.WRITE).AddReadOnly($"!{KOHelpers.KoUnwrap<UITableRow>(x=>x.CanEditInplace)}"),
+                                                                KOBind = KOBuilder.Foreach<UITableRow>(x => x.ColumnValues,KOBindmodeType.WRITE).AddReadOnly($"!{KOHelpers.KoUnwrap<UITableRow>(x=>x.CanEditInplace)}"),
                                                                 Children = [.. new FormFieldTemplateFactory().BuildFormField(false)]
                                                             },
                                                         }
@@ -191,7 +192,7 @@ namespace MOT.ViewModel.Report.FormReport
                 Fit = true,
                 Children =
                 {
-                    new TextField(KOBuilder.Text("'#' + ($index()+1)", KOItems.KOBindmodeType.WRITE) ,TypographyUtility.TypographyStyle.paragraph_s),
+                    new TextField(KOBuilder.Text("'#' + ($index()+1)", KOBindmodeType.WRITE) ,TypographyUtility.TypographyStyle.paragraph_s),
                     new HorizontalPanel()
                     {
                         AlignSelf = LayoutAlignment.CENTER  ,

@@ -1,3 +1,4 @@
+using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 namespace MOT.ViewModel.Vanstock.New
 {
     using System.Collections.Generic;
@@ -46,7 +47,7 @@ namespace MOT.ViewModel.Vanstock.New
                     .Evaluate(),
                 KOBind = KOBuilder.Foreach<MLVanstockMovementViewModelNew>(
                     x => x.AvailableStorageLocations,
-                    KOItems.KOBindmodeType.PlainOneWay),
+                    KOBindmodeType.PlainOneWay),
             };
 
             // This single item is the template repeated by the foreach binding; its click calls
