@@ -33,17 +33,17 @@ namespace MOT.ViewModel.Forms
 
         protected override void Build(MainPanel mainPanel)
         {
-            // The template is bound to FormModel.Form by name, so renaming that property changes
+            // The template is bound to UIFormModel.Form by name, so renaming that property changes
             // the binding path.
-            mainPanel.AddChild(UIXFormTemplate.Build(KOHelpers.NameOf<FormModel>(x => x.Form), new PValue("false"),new PValue("false")));
+            mainPanel.AddChild(UIXFormTemplate.Build(KOHelpers.NameOf<UIFormModel>(x => x.Form), new PValue("false"),new PValue("false")));
             
         }
 
         protected override void BuildHeader()
         {
-            // The header text stays bound to FormModel.Title, so it updates when the title
+            // The header text stays bound to UIFormModel.Title, so it updates when the title
             // changes.
-            UIXViewUtility.BuildKonomaHeader(KOBuilder.Text<FormModel>(x => x.Title), Html.Body);
+            UIXViewUtility.BuildKonomaHeader(KOBuilder.Text<UIFormModel>(x => x.Title), Html.Body);
         }
     }
 }
