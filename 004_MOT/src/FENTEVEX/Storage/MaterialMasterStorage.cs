@@ -14,7 +14,6 @@ using Microsoft.Data.Sqlite;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
-using MOT.Communication.Datatypes.Warehousing.Documents;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.DB;
 using MOT.Storage.OM;
@@ -22,6 +21,7 @@ using MOT.Synchronization;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Communication.Datatypes.Sync;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage {
     public class MaterialMasterStorage : ISynchronizationHandler {
@@ -217,7 +217,7 @@ namespace MOT.Storage {
             }
         }
 
-        private IMCompiledStatement insertFromFileToCache(MLDatabase mldb, DateTime? lastSyncDate, FENTEVEXFileInfo fileInfo) {
+        private IMCompiledStatement insertFromFileToCache(MLDatabase mldb, DateTime? lastSyncDate, MOTFileInfo fileInfo) {
             var useFilteredCache = "1".Equals(ParametersStorage.Instance.Get("SYNC_FILTERED_CACHE"));
             IMCompiledStatement NativeCs = null;
             IDatabase sqliteDB = mldb.StartTransaction();
