@@ -39,7 +39,7 @@ namespace Platform_Win
                         Logger.info("!!!!! recording time " + lpPos.ToString());
                         break;
                     case AudioManagerStatus.Playing:
-                    case AudioManagerStatus.PlayingPause:
+                    case AudioManagerStatus.Paused:
                         mciSendString("status MediaFile position", lpPos, lpPos.Capacity, IntPtr.Zero);
 
                         StringBuilder lpLength = new StringBuilder(128);

@@ -91,10 +91,10 @@ namespace Platform_Win
             switch (status.PowerLineStatus)
             {
                 case PowerLineStatus.Offline:
-                    _PowerSource = PowerSource.BATTERY;
+                    _PowerSource = PowerSource.Battery;
                     break;
                 case PowerLineStatus.Online:
-                    _PowerSource = PowerSource.AC;
+                    _PowerSource = PowerSource.Ac;
                     break;
                 case PowerLineStatus.Unknown:
                     _PowerSource = PowerSource.Unknown;

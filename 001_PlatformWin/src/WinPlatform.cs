@@ -602,26 +602,26 @@ namespace Platform_Win
 					switch (button)
 					{
 						// Ok and Yes share the positive button. If both are passed, the later one
-						// wins, and both report MessageResult.Yes.
-						case MessageButton.Ok:
+						// wins, and both report MessageResult.cmrPositive.
+						case MessageButton.mbOk:
 							d.PositiveButtonText = MApplication.Translate("Ok", "Ok");
 							d.PositiveButtonVisible = true;
-							d.YesCallback = () => { tcs.SetResult(MessageResult.Yes); };
+							d.YesCallback = () => { tcs.SetResult(MessageResult.cmrPositive); };
 							break;
-						case MessageButton.Yes:
+						case MessageButton.mbYes:
 							d.PositiveButtonText = MApplication.Translate("Yes", "Yes");
 							d.PositiveButtonVisible = true;
-							d.YesCallback = () => { tcs.SetResult(MessageResult.Yes); };
+							d.YesCallback = () => { tcs.SetResult(MessageResult.cmrPositive); };
 							break;
-						case MessageButton.No:
+						case MessageButton.mbNo:
 							d.NegativeButtonText = MApplication.Translate("No", "No");
 							d.NegativeButtonVisible = true;
-							d.NoCallback = () => { tcs.SetResult(MessageResult.No); };
+							d.NoCallback = () => { tcs.SetResult(MessageResult.cmrNegative); };
 							break;
-						case MessageButton.Cancel:
+						case MessageButton.mbCancel:
 							d.CancelButtonText = MApplication.Translate("Cancel", "Cancel");
 							d.CancelButtonVisible = true;
-							d.CancelCallback = () => { tcs.SetResult(MessageResult.Cancel); };
+							d.CancelCallback = () => { tcs.SetResult(MessageResult.cmrCanceled); };
 							break;
 					}
 				}
@@ -717,7 +717,7 @@ namespace Platform_Win
 		}
 
 
-		public void SetScreen(XScreen screen, NavigationType type = NavigationType.None)
+		public void SetScreen(XScreen screen, NavigationType type = NavigationType.Back)
 		{
 			ExecuteInUiThread(() =>
 			{
@@ -1295,7 +1295,7 @@ namespace Platform_Win
 			}
 			else
 			{
-				XApplication.Instance.NavigateTo(new Controls.AppUpdateProgress(url, onDoneAction, onFailsAction).Render(), NavigationType.ClearAll);
+				XApplication.Instance.NavigateTo(new Controls.AppUpdateProgress(url, onDoneAction, onFailsAction).Render(), NavigationType.Set);
 			}
 		}
 

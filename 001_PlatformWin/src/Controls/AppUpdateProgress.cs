@@ -73,7 +73,7 @@ namespace Platform_Win.Controls
                 {
                     var msg = Downloader.DownloadException.Message;
 
-                    MApplication.Instance.ShowMessage("", msg, MessageType.ERROR);
+                    MApplication.Instance.ShowMessage("", msg, MessageType.Error);
                     UpdateDowloadStarted();
 
                     return;

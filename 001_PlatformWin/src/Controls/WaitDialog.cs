@@ -90,10 +90,15 @@ namespace Platform_Win.Controls
             RunInUi(() => _message.Text = message);
         }
 
+        /// <summary>
+        /// Runs on the UI thread: through this dialog once it has a window, else through the main
+        /// form.
+        /// </summary>
         private void RunInUi(Action action)
         {
-            if (IsHandleCreated && InvokeRequired)
-                BeginInvoke(action);
+            Control ui = IsHandleCreated ? this : MainForm.MainInstance;
+            if (ui != null && ui.IsHandleCreated && ui.InvokeRequired)
+                ui.BeginInvoke(action);
             else
                 action();
         }

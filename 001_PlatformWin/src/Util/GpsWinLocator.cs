@@ -24,11 +24,11 @@ namespace Platform_Win.Util
             switch ( requestResult )
             {
                 case GeolocationAccessStatus.Allowed:
-                    gpsPermission = GpsPermission.UserAutorized;
+                    gpsPermission = GpsPermission.Granted;
                     break;
 				case GeolocationAccessStatus.Denied:
 				case GeolocationAccessStatus.Unspecified:
-					gpsPermission = GpsPermission.UserDenied;
+					gpsPermission = GpsPermission.Denied;
                     break;
                 default:
                     throw new SwitchExpressionException( requestResult );
