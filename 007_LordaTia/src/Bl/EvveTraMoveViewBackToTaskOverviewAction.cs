@@ -9,7 +9,6 @@ using MOT.Communication.Datatypes;
 using EvviRel.AppBase;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.ViewModel.Report;
-using Item = MOT.Communication.Datatypes.Warehousing.Materials.Item;
 using MOT.ViewModel.Task;
 
 namespace LordaTia.Bl

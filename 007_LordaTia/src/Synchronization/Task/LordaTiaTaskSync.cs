@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using EvveTra.Communication.Datatypes.Task;
 using EvveTra.Sql.SE.task.sync;
+using QrTaskContact = EvveTra.Sql.SE.task.sync.QrTaskContact;
 
 namespace LordaTia.Synchronization.Task
 {

@@ -15,7 +15,6 @@ using EvviRel.AppBase.X;
 using LordaTia.ViewModel.OfferP2C.Utility;
 using LordaTia.ViewModel.Task;
 using System.Security.AccessControl;
-using String = EvviRel.AppBase.Compatibility.String;
 using EvviRel.AppBase.ViewModel;
 using System.Globalization;
 using LordaTia.Storage;

@@ -6,7 +6,6 @@ using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.ViewModel.Utility;
 using EvveTra;
-using static EvveTra.MEvveTraCompass;
 
 namespace LordaTia.ViewModel.OfferP2C.Utility
 {
