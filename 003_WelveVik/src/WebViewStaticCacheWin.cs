@@ -2,9 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.Versioning;
 using System.Security.Cryptography;
-using static CommonLib.Library.CommonUtilWec;
-using static MOTCommonLib.CommonUtils;
-using static MOTCommonLib.CommonUtilWin;
 using static System.Environment;
 
 namespace WelveVik

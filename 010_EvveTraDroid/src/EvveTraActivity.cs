@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Android.App;
-using Android.Callbacks;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -24,12 +23,9 @@ using MOT.Droid.Droid;
 using AndroidX.Core.App;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using Firebase.Analytics;
 using Newtonsoft.Json.Linq;
 using LordaTia;
-using Com.Vonage.Clientcore.Core.Api;
 using Android.Runtime;
-using Kotlin.Jvm.Functions;
 using Newtonsoft.Json;
 
 namespace EvveTra_Droid

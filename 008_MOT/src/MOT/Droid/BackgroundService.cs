@@ -27,7 +27,7 @@ namespace MOT.Droid
        ForegroundServiceType =
           global::Android.Content.PM.ForegroundService.TypeDataSync
     )]
-    public class BackgroundService : Service
+    public class BackgroundService : Android.App.Service
     {
         public const string ServiceName = "ch.evvirel.BackgroundService";
         public const string ActionBroadcast = ServiceName + ".broadcast";
@@ -57,7 +57,7 @@ namespace MOT.Droid
             return false;
         }
 
-        public class BackgroundServiceBinder : Binder
+        public class BackgroundServiceBinder : Android.OS.Binder
         {
             public BackgroundService Service { get; }
 
