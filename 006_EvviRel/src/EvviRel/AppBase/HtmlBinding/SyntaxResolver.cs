@@ -78,8 +78,9 @@ namespace EvviRel.AppBase.HtmlBinding
 
         public static Bind ResolveBindings(string fieldPath, object root, WebViewHandler vh = null, bool ignoreCase = false)
         {
-            // Dots outside square brackets are rewritten by WordScrambler before parsing; the
-            // lookahead leaves dots inside an index such as "[a.b]" untouched. The timeout bounds
+            // Dots outside square brackets go through WordScrambler before parsing, which keeps
+            // them since this pattern captures no member name; the lookahead leaves dots inside an
+            // index such as "[a.b]" untouched. The timeout bounds
             // the regex on long paths.
             fieldPath = Regex.Replace(fieldPath, @"\.(?![^\[]*\])", new WordScrambler(fieldPath).OnDotToSquareBracketsMatch, RegexOptions.IgnorePatternWhitespace, TimeSpan.FromMilliseconds(250));
 

@@ -36,6 +36,10 @@ namespace EvviRel.AppBase.HtmlBinding
 		{
 			if ( !this.isOutsideSubscripts( m.Index ) )
 				return m.Groups[ 0 ].Value;
+			// A match that captured no member name (SyntaxResolver's plain dot pattern) keeps its
+			// dot, which ResolveBindingsCore splits on itself.
+			if ( !m.Groups[ 1 ].Success )
+				return m.Groups[ 0 ].Value;
 			String s = "[\"" + ( m.Groups[ 1 ] ) + "\"";
 			// With four groups the second group is kept after the quoted name.
 			if ( m.Groups.Count == 4)

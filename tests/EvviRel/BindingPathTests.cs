@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using EvviRel.AppBase.HtmlBinding;
+using Xunit;
+
+namespace Tests.EvviRel
+{
+    public class BindingPathTests
+    {
+        public class Line { public decimal Qty { get; set; } }
+        public class Order { public List<Line> Lines { get; } = new List<Line> { new Line(), new Line() }; }
+        public class Vm { public Order Order { get; set; } = new Order(); }
+
+        // The page writes a value back through a property path of the view model: the path is
+        // resolved member by member (index included) and the text is converted to the property type.
+        [Fact]
+        public void PageValueIsWrittenThroughPropertyPath()
+        {
+            var vm = new Vm();
+            Bind bind = SyntaxResolver.ResolveBindings("Order.Lines[1].Qty", vm);
+            Assert.NotNull(bind);
+            bind.SetValue("12.5");
+            Assert.Equal(12.5m, vm.Order.Lines[1].Qty);
+            Assert.Equal(0m, vm.Order.Lines[0].Qty);
+            Assert.Equal(12.5m, bind.Value);
+        }
+    }
+}
