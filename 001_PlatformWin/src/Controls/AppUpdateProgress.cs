@@ -50,7 +50,7 @@ namespace Platform_Win.Controls
 
         public XScreen Render()
         {
-            return new XScreen(Platform_Win.X.WinFrmXScreen.NewXScreen(this))
+            return new XScreen(Platform_Win.X.WinFrmXScreen.NewXScreen(this), null)
             {
                 HorizontalAlign = HorizontalAlignMode.Center
             };
@@ -73,7 +73,7 @@ namespace Platform_Win.Controls
                 {
                     var msg = Downloader.DownloadException.Message;
 
-                    MApplication.Instance.ShowMessage("", msg, MessageType.ERROR);
+                    MApplication.Instance.ShowMessage("", msg, MessageType.Error);
                     UpdateDowloadStarted();
 
                     return;

@@ -11,6 +11,7 @@ using MOT.Communication.Datatypes.Sync;
 using System.Text.RegularExpressions;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Utils;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {
@@ -449,7 +450,7 @@ namespace MOT.Storage
                     // Every space-separated word must appear in the description, while key,
                     // external id and serial number are matched against the whole filter. Repeated
                     // spaces give empty words, which match everything.
-                    foreach (var key in filter.Split(' ', StringSplitOptions.None))
+                    foreach (var key in filter.Split(new[] { ' ' }, StringSplitOptions.None))
                     {
                         if (!firstItem)
                             sb.Append(" and ");

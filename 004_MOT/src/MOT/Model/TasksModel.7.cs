@@ -19,6 +19,7 @@ using MOT.Synchronization;
 using MOT.ViewModel;
 using MOT.ViewModel.Task;
 using Task = System.Threading.Tasks.Task;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Model
 {
@@ -55,9 +56,9 @@ namespace MOT.Model
                     }
                     // Type is 30 for rejected tasks, 10 for closed ones and 20 for the rest.
                     int type = 20;
-                    if (t2.Status == TaskStatus.Rejected)
+                    if (t2.Status == TaskStatus.Rejected.ToInt())
                         type = 30;
-                    else if (t2.Status == TaskStatus.Closed)
+                    else if (t2.Status == TaskStatus.Closed.ToInt())
                         type = 10;
                     UpdateTask(new TBTaskStorageEntry { Value = t2, Id = t2.Id, Hash = 0, Type = type });
                 }

@@ -10,6 +10,7 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.DB;
+using MOT.Model;
 
 namespace MOT.Storage
 {
@@ -348,7 +349,7 @@ namespace MOT.Storage
                 hasher.Update(item.PathURL);
             }
 
-            return hasher.Value;
+            return (long)hasher.Value;
         }
 
         internal void SetModified(int id, bool modified)

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using MOT.Communication.Datatypes.Sync;
 using System.Linq;
 using EvviRel.AppBase.WeakEvents;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {
@@ -130,7 +131,7 @@ namespace MOT.Storage
 			hasher.Update(pc.Title);
 			hasher.Update(pc.Begin.Value);
 			hasher.Update(pc.End.Value);
-			return hasher.Value;
+			return (long)hasher.Value;
 		}
 
 		public void Initialize()

@@ -16,6 +16,7 @@ using MOT.Sql.warehousing;
 using MOT.DB;
 using MOT.Communication.Datatypes;
 using EvviRel.AppBase.Utils;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {
@@ -706,7 +707,7 @@ namespace MOT.Storage
         #endregion
 
         #region Used Material 
-        public IEnumerable<UsedMaterial> GetUsedMaterials(int? taskId)
+        public IEnumerable<UsedMaterial> GetUsedMaterials(int? taskId = null)
         {
             MLDatabase mldb = MLApplication.MLInstance.DB;
             // The join select is extended with " and", so it must already end in a WHERE clause.

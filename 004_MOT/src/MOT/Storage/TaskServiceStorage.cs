@@ -10,6 +10,7 @@ using EvviRel.AppBase.Db;
 using MOT.DB;
 using MOT.Storage.OM;
 using MOT.ViewModel.Task.Services;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {
@@ -323,7 +324,7 @@ namespace MOT.Storage
 
       // Undoes GetGroupName: "A / B / C" gives ["A", "B", "C"]. A part that itself contains '/'
       // splits into extra entries.
-      var s = groupsName.Split ('/', StringSplitOptions.None);
+      var s = groupsName.Split (new[] { '/' }, StringSplitOptions.None);
       for (int i = 0; i < s.Length; i++) {
         s [i] = s [i].Trim ();
       }

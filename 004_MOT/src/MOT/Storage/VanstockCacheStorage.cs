@@ -9,6 +9,7 @@ using MOT.DB;
 using MOT.Managers;
 using MOT.Sql.warehousing;
 using MOT.Storage.OM;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Storage
 {
@@ -77,7 +78,7 @@ namespace MOT.Storage
       }
     }
 
-    public static IEnumerable<VanstockCache> Vanstocks(string filter, bool ignoreOwnVan = false,
+    public static IEnumerable<VanstockCache> Vanstocks(string filter = null, bool ignoreOwnVan = false,
       bool licensePlateNotNull = true, bool order = true, string slDirection = null, string stockRestriction = null)
     {
       StringBuilder sb = new StringBuilder();

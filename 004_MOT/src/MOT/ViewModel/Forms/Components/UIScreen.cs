@@ -15,7 +15,7 @@ using MOT.ViewModel.Forms.Script;
 using Jint;
 using System.Collections.Specialized;
 using Newtonsoft.Json;
-using Android.Util;
+using Log = EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Forms.Components
 {
@@ -91,7 +91,7 @@ namespace MOT.ViewModel.Forms.Components
 					// in the constructor is used.
 					if (UIForm?.FormCtx?.FormNLSLanguage != null && UIForm.FormCtx.Form.Localizations != null)
 					{
-						if (UIForm.FormCtx.Form.Localizations.TryGetValue(string.Join('_',UIForm.FormCtx.FormNLSLanguage, MApplication.Instance.Nls.Country, this.Screen.Name), out MFormLocalization loc))
+						if (UIForm.FormCtx.Form.Localizations.TryGetValue(string.Join("_",UIForm.FormCtx.FormNLSLanguage, MApplication.Instance.Nls.Country, this.Screen.Name), out MFormLocalization loc))
 						{
 							return loc.Translation;
 						}
