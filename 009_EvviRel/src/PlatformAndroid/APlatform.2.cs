@@ -117,7 +117,7 @@ namespace EvviRel.PlatformAndroid {
             if (cancelHnd == null) {
                 cancelHnd = new MEventHandler();
             }
-            MainActivity.Instance.RunOnUiThread(new AlertDialogRunnable(title, message, okHnd, cancelHnd, additional, MessageType.INFO));
+            MainActivity.Instance.RunOnUiThread(new AlertDialogRunnable(title, message, okHnd, cancelHnd, additional, MessageType.Info));
         }
 
         public void ShowYesNoCancelMessage(string title, string message, MEventHandler yesHnd, MEventHandler noHnd, MEventHandler cancelHnd, object additional) {
@@ -315,7 +315,7 @@ namespace EvviRel.PlatformAndroid {
                 // installed, shows an info message instead of throwing; the listener is then not
                 // registered.
                 MApplication.Instance.ShowMessage(MApplication.Translate(StringLookup.a(23691), StringLookup.a(23691)),
-                    MApplication.Translate(StringLookup.a(24428), StringLookup.a(24384)), MessageType.INFO);
+                    MApplication.Translate(StringLookup.a(24428), StringLookup.a(24384)), MessageType.Info);
             }
         }
 

@@ -47,7 +47,7 @@ namespace EvviRel.PlatformAndroid
                     job.Translate("$Core.App.Camera.Request.Permission",
                         "Please grant the permission to use the camera to take a photo."),
                     startCapture,
-                    () => { job.Instance.ShowMessage("$Core.App.Camera.Denied.Title", "$Core.App.Camera.Denied.Photo", MessageType.information);
+                    () => { job.Instance.ShowMessage("$Core.App.Camera.Denied.Title", "$Core.App.Camera.Denied.Photo", MessageType.Info);
                     },
                     null);
             }
@@ -151,7 +151,7 @@ namespace EvviRel.PlatformAndroid
                 infos.Type));
         }
 
-        public void ShowMessage(string title, string message, MessageType msgType = MessageType.information)
+        public void ShowMessage(string title, string message, MessageType msgType = MessageType.Info)
         {
             MainActivity.Instance.RunOnUiThread(new AlertDialogRunnable(
                 title,
@@ -162,7 +162,7 @@ namespace EvviRel.PlatformAndroid
                 msgType));
         }
 
-        public void ShowMessage(string title, string message, MEventHandler okHnd, MessageType msgType = MessageType.information)
+        public void ShowMessage(string title, string message, MEventHandler okHnd, MessageType msgType = MessageType.Info)
         {
             MainActivity.Instance.RunOnUiThread(new AlertDialogRunnable(
                 title,

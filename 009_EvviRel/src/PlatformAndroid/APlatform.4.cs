@@ -168,7 +168,7 @@ namespace EvviRel.PlatformAndroid {
              WebViewHandler = handler,
              Page = name
            }, vm) {
-             HorizontalAlign = HorizontalAlignMode.Stretch,
+             HorizontalAlign = HorizontalAlignMode.Stretched,
              StackMarker = name
            };
       } else {

@@ -12,6 +12,7 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Notifications;
 using EvviRel.AppBase.Statistics;
+using EvviRel.AppBase.ViewModel;
 using EvviRel.AppBase.X;
 using EvviRel.PlatformAndroid.Communication;
 using EvviRel.PlatformAndroid.Tts;

@@ -28,7 +28,7 @@ namespace EvviRel.PlatformAndroid
 
 			public MEventHandler Handler;
 			public MEvent EventData;
-			private EventResult _eventResult = EventResult.OK();
+			private EventResult _eventResult = EventResult.OK(null);
 			private bool _resultOnUiThread;
 
 			public QueuedEvent(MEventHandler eventHander, MEvent event_)
@@ -198,7 +198,7 @@ namespace EvviRel.PlatformAndroid
 
 			bool _Success()
 			{
-				return _eventResult != null && _eventResult.Result == EventResult.ResultFlag.OK;
+				return _eventResult != null && _eventResult.Result == EventResult.ResultFlag.Ok;
 			}
 
 			void _ShowProgress(WaitVisibility visibility)

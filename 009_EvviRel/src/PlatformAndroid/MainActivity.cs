@@ -338,7 +338,7 @@ namespace EvviRel.PlatformAndroid
 							MApplication.Instance.ShowMessage(
 								MApplication.Translate("Update error", "Update error"),
 								MApplication.Translate("Unable to install {0}", "Unable to install {0}", message),
-								MessageType.warning);
+								MessageType.Warn);
 							break;
 						default:
 							// Any status not listed here throws on the receiver callback.

@@ -183,7 +183,7 @@ namespace EvviRel.PlatformAndroid.Nfc {
                 new EvviRel.AppBase.MEventHandler(_ => {
                     // Opens the system NFC settings screen, where the user switches NFC on.
                     MainActivity.Instance.StartActivity(new Intent("android.settings.NFC_SETTINGS"));
-                    return EvviRel.AppBase.EventResult.OK();
+                    return EvviRel.AppBase.EventResult.OK(null);
                 }),
                 new EvviRel.AppBase.MEventHandler(_ => EvviRel.AppBase.EventResult.Canceled()));
         }

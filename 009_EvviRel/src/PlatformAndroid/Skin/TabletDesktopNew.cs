@@ -69,7 +69,7 @@ namespace EvviRel.PlatformAndroid.Skin
 					{
 						if (screen.HorizontalAlign == HorizontalAlignMode.Right)
 							width = display.Width - x;
-						else if (screen.HorizontalAlign == HorizontalAlignMode.Fill)
+						else if (screen.HorizontalAlign == HorizontalAlignMode.Full)
 							width = display.Width - x;
 						else if (screen.HorizontalAlign == HorizontalAlignMode.Small)
 						{
@@ -124,7 +124,7 @@ namespace EvviRel.PlatformAndroid.Skin
 					// chosen in OnMeasure.
 					if (i == ChildCount - 1)
 					{
-						if (screen.HorizontalAlign == HorizontalAlignMode.Center)
+						if (screen.HorizontalAlign == HorizontalAlignMode.Centered)
 							cx = (int)Math.Round(display.Width() / 2.0 - child.MeasuredWidth / 2.0);
 						else if (screen.HorizontalAlign == HorizontalAlignMode.Small)
 							cx = childSmallWidth;
@@ -212,7 +212,7 @@ namespace EvviRel.PlatformAndroid.Skin
 			// the menu is inserted at index 0.
 			View lastChild = ChildCount > 0 ? GetChildAt(ChildCount - 1) : null;
 			var lastScrsc = lastChild?.Tag as AScreenProxy;
-			bool isSelectedFill = lastScrsc != null && lastScrsc.HorizontalAlign == HorizontalAlignMode.Fill;
+			bool isSelectedFill = lastScrsc != null && lastScrsc.HorizontalAlign == HorizontalAlignMode.Full;
 
 			for (int i = ChildCount - 1; i >= 0; i--)
 			{

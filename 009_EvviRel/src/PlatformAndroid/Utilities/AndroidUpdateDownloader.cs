@@ -194,7 +194,7 @@ namespace EvviRel.PlatformAndroid.Utilities
 					case PackageInstallStatus.FailureTimeout:
 						var application = MApplication.Instance;
 						application.ShowMessage(MApplication.Translate("InstallMessageTitle", "InstallMessageTitle"),
-							MApplication.Translate("InstallMessageText", "InstallMessageText", message), MessageType.Information);
+							MApplication.Translate("InstallMessageText", "InstallMessageText", message), MessageType.Info);
 						break;
 				}
 			}
