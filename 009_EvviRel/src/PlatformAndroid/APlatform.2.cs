@@ -74,13 +74,13 @@ namespace EvviRel.PlatformAndroid {
                     builder.SetTitle(title);
                     builder.SetMessage(message);
                     foreach (var b in buttons) {
-                        switch (b.Type) {
-                            case MessageButtonType.CANCEL: builder.SetNegativeButton(b.Text, (s, e) => result = 1); break;
+                        switch (b) {
+                            case MessageButton.mbCancel: builder.SetNegativeButton(b.ToString(), (s, e) => result = 1); break;
                             // YES and OK both use the positive slot, so if both are given the one
                             // added later replaces the other's text and handler.
-                            case MessageButtonType.YES: builder.SetPositiveButton(b.Text, (s, e) => result = 0); break;
-                            case MessageButtonType.NO: builder.SetNeutralButton(b.Text, (s, e) => result = 2); break;
-                            case MessageButtonType.OK: builder.SetPositiveButton(b.Text, (s, e) => result = 0); break;
+                            case MessageButton.mbYes: builder.SetPositiveButton(b.ToString(), (s, e) => result = 0); break;
+                            case MessageButton.mbNo: builder.SetNeutralButton(b.ToString(), (s, e) => result = 2); break;
+                            case MessageButton.mbOk: builder.SetPositiveButton(b.ToString(), (s, e) => result = 0); break;
                         }
                     }
                     AlertDialog dlgAlert = builder.Create();
@@ -108,7 +108,7 @@ namespace EvviRel.PlatformAndroid {
             // Blocks the calling thread until a button or cancel callback sets the result; the
             // dialog runs on the UI thread, so calling this from the UI thread never returns.
             while (result == -1) {Thread.Sleep(250);}
-            return new MessageResult(result);
+            return result == 0 ? MessageResult.cmrPositive : result == 2 ? MessageResult.cmrNegative : MessageResult.cmrCanceled;
         }
 
         public void ShowConfirmMessage(string title, string message, MEventHandler okHnd, MEventHandler cancelHnd, object additional = null) {

@@ -63,16 +63,16 @@ namespace EvviRel.PlatformAndroid
                 MessageButton button = buttons[i];
                 switch (button)
                 {
-                    case MessageButton.YES:
+                    case MessageButton.mbYes:
                         helper.builder = helper.builder.SetPositiveButton(MApplication.Translate("Mine.YES2", "Mine.YES2"), (Android.Content.IDialogInterfaceOnClickListener) new DialogClickListener(helper.CompleteNeutral, MApplication.Translate("Mine.YES2", "Mine.YES2")));
                         break;
-                    case MessageButton.RETRY:
+                    case MessageButton.mbOk:
                         helper.builder = helper.builder.SetPositiveButton(MApplication.Translate("Mine.RETRY2", "Mine.RETRY2"), (Android.Content.IDialogInterfaceOnClickListener) new DialogClickListener(helper.CompleteDismissed, MApplication.Translate("Mine.RETRY2", "Mine.RETRY2")));
                         break;
-                    case MessageButton.CANCEL:
+                    case MessageButton.mbCancel:
                         helper.builder = helper.builder.SetNegativeButton(MApplication.Translate("Mine.CANCEL2", "Mine.CANCEL2"), (Android.Content.IDialogInterfaceOnClickListener) new DialogClickListener(helper.CompleteYes, MApplication.Translate("Mine.CANCEL2", "Mine.CANCEL2")));
                         break;
-                    case MessageButton.NO:
+                    case MessageButton.mbNo:
                         helper.builder = helper.builder.SetNegativeButton(MApplication.Translate("Mine.NO2", "Mine.NO2"), (Android.Content.IDialogInterfaceOnClickListener) new DialogClickListener(helper.CompleteNo, MApplication.Translate("Mine.NO2", "Mine.NO2")));
                         break;
                 }
@@ -83,7 +83,7 @@ namespace EvviRel.PlatformAndroid
             {
                 MEventHandler.EventDelegatePre action = delegate
                 {
-                    return true;
+                    return EventResult.OK(true);
                 };
                 MEventHandler handler = new MEventHandler(action, null, null);
                 helper.builder = helper.builder.SetNeutralButton(MApplication.Translate("Mine.YES2", "Mine.YES2"), (Android.Content.IDialogInterfaceOnClickListener) new DialogClickListener(handler, null, MApplication.Translate("Mine.YES2", "Mine.YES2")));

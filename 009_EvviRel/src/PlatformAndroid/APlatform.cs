@@ -195,10 +195,10 @@ namespace EvviRel.PlatformAndroid
             // which is the same as unlocking.
             ScreenOrientation screenOrientation = ScreenOrientation.Unspecified;
 
-            if (orientation == LoOrientation.LANDSCAPE)
+            if (orientation == LoOrientation.Landscape)
                 screenOrientation = ScreenOrientation.Landscape;
 
-            if (orientation == LoOrientation.PORTRAIT)
+            if (orientation == LoOrientation.Portrait)
                 screenOrientation = ScreenOrientation.Portrait;
 
             MainActivity.Instance.RequestedOrientation = screenOrientation;
@@ -440,7 +440,7 @@ namespace EvviRel.PlatformAndroid
             }
         }
 
-        public void SetScreen(XScreen screen, NavigationType type = NavigationType.FORWARD)
+        public void SetScreen(XScreen screen, NavigationType type = NavigationType.Back)
         {
             NavigationHandler.SetScreen(screen, type);
 
@@ -459,9 +459,9 @@ namespace EvviRel.PlatformAndroid
             if (NavigationHandler.ScreenStack.Count == 1)
             {
                 //Please don't use platform ShowYesNoCancelMessage here, find the called of this method if you need .
-                MEventHandler yesHnd = new MEventHandler(delegate { Exit(); });
+                MEventHandler yesHnd = new MEventHandler(ev => { Exit(); return null; });
                 // An empty handler keeps the app open when the user declines.
-                MEventHandler noHnd = new MEventHandler(delegate { });
+                MEventHandler noHnd = new MEventHandler(ev => null);
                 MApplication.Instance.ShowConfirmMessage(MApplication.Translate("H193_dlg_exit_question", "H193_dlg_exit_question"), MApplication.Translate("H074_bt_exit", "H074_bt_back"), yesHnd, noHnd);
             }
             else

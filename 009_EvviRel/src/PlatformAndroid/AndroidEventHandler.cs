@@ -138,7 +138,7 @@ namespace EvviRel.PlatformAndroid
 										title = LogUtils.getMsgTitleByType((MessageType)msgType);
 									}
 								}
-								MApplication.Instance.ShowMessage(title, e.Message, MessageType.None);
+								MApplication.Instance.ShowMessage(title, e.Message, MessageType.Info);
 							}
 							MarkFailed();
 						}

@@ -229,17 +229,17 @@ namespace EvviRel.PlatformAndroid
 
 			if (FileUtils.IsRooted())
 			{
-				MApplication.Instance.ShowMessage("SECURITY", "Device Rooted", preEvt, MessageType.systemModal);
+				MApplication.Instance.ShowMessage("SECURITY", "Device Rooted", preEvt, MessageType.Info);
 			}
 
 			if (FileUtils.IsDebuggable(this))
 			{
-				MApplication.Instance.ShowMessage("SECURITY", "Application is debuggable", preEvt, MessageType.systemModal);
+				MApplication.Instance.ShowMessage("SECURITY", "Application is debuggable", preEvt, MessageType.Info);
 			}
 
 			if (FileUtils.IsEmulator())
 			{
-				MApplication.Instance.ShowMessage("SECURITY", "Running on emulator", preEvt, MessageType.systemModal);
+				MApplication.Instance.ShowMessage("SECURITY", "Running on emulator", preEvt, MessageType.Info);
 			}
 
 			WebViewCacheManager.Instance.Install(this.CreateWebViewStaticCache());
@@ -252,7 +252,7 @@ namespace EvviRel.PlatformAndroid
 			var startupScreen = this.CreateStartupScreen();
 			if (startupScreen != null)
 			{
-				this.APlatform.SetScreen(startupScreen, NavigationType.none);
+				this.APlatform.SetScreen(startupScreen, NavigationType.Set);
 			}
 
 			if (this.APlatform.CurrentScreen != null)
@@ -324,7 +324,7 @@ namespace EvviRel.PlatformAndroid
 							break;
 						case PackageInstallStatus.Success:
 							MApplication.Instance.ShowMessage("Update", "Installation of latest Payload successful",
-								MessageType.systemModal);
+								MessageType.Info);
 							break;
 						case PackageInstallStatus.Failure:
 						case PackageInstallStatus.FailureAborted:
@@ -534,7 +534,7 @@ namespace EvviRel.PlatformAndroid
 									Logger.info("Open application settings");
 									MApplication.Instance.ShowMessage(
 										MApplication.Translate("PermissionRequired", "Permission required"),
-										descriptions, MessageType.systemModal);
+										descriptions, MessageType.Info);
 									var settingsIntent =
 										new Intent(global::Android.Provider.Settings.ActionApplicationDetailsSettings);
 									// NewTask is needed because the settings screen is started
