@@ -916,7 +916,7 @@ namespace EvviRel.PlatformAndroid
 		public override void OnConfigurationChanged(Configuration newConfig)
 		{
 			base.OnConfigurationChanged(newConfig);
-			this._WEConfigurationChanged.Raise(this, EventArgs.Empty, fromMain: false);
+			this._WEConfigurationChanged.Raise(this, EventArgs.Empty, onlyInUi: false);
 			// The property is read only for its side effect, and the value is discarded.
 			_ = MApplication.Instance.Nls;
 		}

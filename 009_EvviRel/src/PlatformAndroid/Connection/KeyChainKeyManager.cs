@@ -37,12 +37,12 @@ namespace EvviRel.PlatformAndroid.Connection
             catch (KeyChainException e)
             {
                 Logger.error(e);
-                throw new CommunicationException(e);
+                throw new CommunicationException(e.Message, e);
             }
             catch (InterruptedException e)
             {
                 Logger.error(e);
-                throw new CommunicationException(e);
+                throw new CommunicationException(e.Message, e);
             }
 
             IPrivateKey privateKey;
@@ -53,12 +53,12 @@ namespace EvviRel.PlatformAndroid.Connection
             catch (KeyChainException e)
             {
                 Logger.error(e);
-                throw new CommunicationException(e);
+                throw new CommunicationException(e.Message, e);
             }
             catch (InterruptedException e)
             {
                 Logger.error(e);
-                throw new CommunicationException(e);
+                throw new CommunicationException(e.Message, e);
             }
 
             if (certs == null || privateKey == null)

@@ -45,7 +45,7 @@ namespace EvviRel.PlatformAndroid.Utilities
 				tmpFile = MApplication.Instance.Platform.FileSystemService.CreateTmpFile(OutPath);
 				OutPath = tmpFile.Path;
 
-				new HttpFileDownloader(tmpFile.Stream).Download(url, onProgress: OnProgressUpdate);
+				new HttpFileDownloader(tmpFile.Stream).Download(url, progress: OnProgressUpdate);
 
 				return null;
 			}

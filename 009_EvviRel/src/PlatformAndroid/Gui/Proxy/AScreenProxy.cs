@@ -12,7 +12,7 @@ namespace EvviRel.PlatformAndroid.Gui.Proxy
     /// <summary>
     /// Holds a screen's settings and content view for the platform layer.
     /// </summary>
-    public class AScreenProxy : Java.Lang.Object, IScreenProxy
+    public class AScreenProxy : Java.Lang.Object, IBaseScreenProxy
     {
         private bool footerMenuBarVisible;
 

@@ -4,7 +4,7 @@ using EvviRel.PlatformAndroid.Gui.Proxy;
 
 namespace EvviRel.PlatformAndroid.Gui.X
 {
-    public class AndroidXScreen : AScreenProxy, IXScreenProxy
+    public class AndroidXScreen : AScreenProxy, IBaseScreenProxy
     {
         /// <summary>
         /// Both base strings are empty, and the view becomes the screen content.
