@@ -338,7 +338,7 @@ namespace EvviRel.PlatformAndroid {
 
             internal void OpenCameraScreen() {
                 var screen = new CameraScreen(DefaultCameraMode, CreateVideoReference, CancelVideoCapture);
-                XApplication.Instance.NavigateTo(screen, NavigationType.Fix);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Sub);
             }
 
             internal void CancelVideoCapture() {

@@ -67,11 +67,11 @@ namespace EvviRel.PlatformAndroid.Skin
 					// to the remaining width.
 					if (i == ChildCount - 1)
 					{
-						if (screen.HorizontalAlign == HorizontalAlignMode.Right)
+						if (screen.HorizontalAlign == HorizontalAlignMode.Full)
 							width = display.Width - x;
 						else if (screen.HorizontalAlign == HorizontalAlignMode.Full)
 							width = display.Width - x;
-						else if (screen.HorizontalAlign == HorizontalAlignMode.Small)
+						else if (screen.HorizontalAlign == HorizontalAlignMode.Overlap)
 						{
 							// A Small top screen takes the full width less the small offset and
 							// starts at that offset, whatever x had reached.
@@ -126,7 +126,7 @@ namespace EvviRel.PlatformAndroid.Skin
 					{
 						if (screen.HorizontalAlign == HorizontalAlignMode.Centered)
 							cx = (int)Math.Round(display.Width() / 2.0 - child.MeasuredWidth / 2.0);
-						else if (screen.HorizontalAlign == HorizontalAlignMode.Small)
+						else if (screen.HorizontalAlign == HorizontalAlignMode.Overlap)
 							cx = childSmallWidth;
 					}
 
@@ -222,7 +222,7 @@ namespace EvviRel.PlatformAndroid.Skin
 				// only Left-aligned screens remain visible below the top.
 				bool visible = ChildCount - i <= columns || child == overlay;
 				var scrsc = child.Tag as AScreenProxy;
-				visible &= scrsc == null || scrsc.HorizontalAlign == HorizontalAlignMode.Left || i == ChildCount - 1;
+				visible &= scrsc == null || scrsc.HorizontalAlign == HorizontalAlignMode.Normal || i == ChildCount - 1;
 				// A Fill top screen hides every other screen but keeps the menu.
 				if (isSelectedFill && child != overlay)
 				{
