@@ -78,5 +78,45 @@ namespace Tests.EvviRel
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
             }
         }
+
+        // Transactions nest: an inner commit leaves the transaction open, only the outermost one
+        // writes; a rollback at any depth discards the whole transaction.
+        [Fact]
+        public void NestedTransactionsCommitAtTheOutermostLevelAndRollbackDiscardsAll()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "evvirel-dbtest-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var db = new LOSqliteDB(Path.Combine(dir, "tx.database"));
+                Assert.True(db.ExecSql("create table t (id integer primary key, v text)"));
+
+                db.StartTransaction();
+                db.StartTransaction();
+                Assert.True(db.ExecSql("insert into t (v) values ('kept')"));
+                db.CommitTransaction();
+                Assert.True(db.InTransaction());
+                db.CommitTransaction();
+                Assert.False(db.InTransaction());
+
+                db.StartTransaction();
+                db.StartTransaction();
+                Assert.True(db.ExecSql("insert into t (v) values ('dropped')"));
+                db.RollbackTransaction();
+                Assert.False(db.InTransaction());
+                db.CommitTransaction();
+
+                using (var cursor = db.ExecuteQuery("select v from t"))
+                {
+                    Assert.True(cursor.Next());
+                    Assert.Equal("kept", cursor.GetString("v"));
+                    Assert.False(cursor.Next());
+                }
+                db.Close();
+            }
+            finally
+            {
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            }
+        }
     }
 }
