@@ -12,5 +12,13 @@ namespace EvveTra_Droid
             // If Load throws, the type becomes unusable afterwards.
             Load();
         }
+
+        /// <summary>
+        /// This program's web view cache entries, embedded with it.
+        /// </summary>
+        public static System.Collections.Generic.Dictionary<string, EvviRel.AppBase.WebView.IWebViewCacheEntry> Load()
+        {
+            return EvviRel.AppBase.WebView.WebViewCacheEntry.FromResources(typeof(WebViewStaticCacheAndroid).Assembly);
+        }
     }
 }

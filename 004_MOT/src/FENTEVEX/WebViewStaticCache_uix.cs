@@ -18,5 +18,13 @@ namespace FENTEVEX
         /// </summary>
         protected WebViewStaticCache_uix() { }
 
+        /// <summary>
+        /// The shared UIX web view cache entries, embedded with this assembly.
+        /// </summary>
+        public static System.Collections.Generic.Dictionary<string, EvviRel.AppBase.WebView.IWebViewCacheEntry> Load()
+        {
+            return EvviRel.AppBase.WebView.WebViewCacheEntry.FromResources(typeof(WebViewStaticCache_uix).Assembly);
+        }
+
     }
 }

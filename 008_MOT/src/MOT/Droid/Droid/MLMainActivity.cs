@@ -8,6 +8,7 @@ using AndroidX.LocalBroadcastManager.Content;
 using EvviRel.AppBase;
 using EvviRel.AppBase.WebView;
 using EvviRel.AppBase.X;
+using FENTEVEX;
 using EvviRel.PlatformAndroid;
 using MOT.Communication.Datatypes.Task;
 using MOT.Model;
