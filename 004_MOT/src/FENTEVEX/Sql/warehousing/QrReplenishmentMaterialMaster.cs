@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using EvviRel.AppBase;
 using Newtonsoft.Json;
 using ch.evvirel.mlogistics.core;
-using FENTEVEX;
 using MOT.Communication.Datatypes.Warehousing;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Query;
