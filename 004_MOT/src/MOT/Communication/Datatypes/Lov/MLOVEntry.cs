@@ -38,9 +38,32 @@ namespace MOT.Communication.Datatypes.Lov
 			set { base.SetProperty(ref this._Code, value, "Code"); }
 		}
 
+		/// <summary>
+		/// Language of the report being written ("it", "en", "fr" or "de"); while it is set, Text
+		/// gives the entry's text in that language when there is one. Null gives Text as received.
+		/// </summary>
+		public static string NLSLanguage { get; set; }
+
 		public string Text {
-			get { return this._Text; }
+			get {
+				string text = null;
+				switch (NLSLanguage)
+				{
+					case "it": text = this._Text_it; break;
+					case "en": text = this._Text_en; break;
+					case "fr": text = this._Text_fr; break;
+					case "de": text = this._Text_de; break;
+				}
+				return string.IsNullOrEmpty(text) ? this._Text : text;
+			}
 			set { base.SetProperty(ref this._Text, value, "Text"); }
+		}
+
+		/// <summary>
+		/// The text of the code, as a report stores it under its "_CODETEXT" entry.
+		/// </summary>
+		public string CodeText {
+			get { return Text; }
 		}
 
 		public string Text_it {

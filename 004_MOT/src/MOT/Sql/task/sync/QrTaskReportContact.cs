@@ -61,6 +61,26 @@ namespace MOT.Sql.task.sync{
                 }
              } 
         
+             // The contact as the report shows it.
+             public  virtual String  FullName { get { return MOT.Query.Deserializer.String( GetField("FullName")); } set { SetField("FullName",value); } }
+             public  virtual String  FirstName { get { return MOT.Query.Deserializer.String( GetField("FirstName")); } set { SetField("FirstName",value); } }
+             public  virtual String  LastName { get { return MOT.Query.Deserializer.String( GetField("LastName")); } set { SetField("LastName",value); } }
+             public  virtual String  JuristicName1 { get { return MOT.Query.Deserializer.String( GetField("JuristicName1")); } set { SetField("JuristicName1",value); } }
+             public  virtual String  JuristicName2 { get { return MOT.Query.Deserializer.String( GetField("JuristicName2")); } set { SetField("JuristicName2",value); } }
+             public  virtual String  Street { get { return MOT.Query.Deserializer.String( GetField("Street")); } set { SetField("Street",value); } }
+             public  virtual String  StreetNr { get { return MOT.Query.Deserializer.String( GetField("StreetNr")); } set { SetField("StreetNr",value); } }
+             public  virtual String  Zipcode { get { return MOT.Query.Deserializer.String( GetField("Zipcode")); } set { SetField("Zipcode",value); } }
+             public  virtual String  City { get { return MOT.Query.Deserializer.String( GetField("City")); } set { SetField("City",value); } }
+             public  virtual String  Country { get { return MOT.Query.Deserializer.String( GetField("Country")); } set { SetField("Country",value); } }
+             public  virtual String  Region { get { return MOT.Query.Deserializer.String( GetField("Region")); } set { SetField("Region",value); } }
+             public  virtual String  Phone1 { get { return MOT.Query.Deserializer.String( GetField("Phone1")); } set { SetField("Phone1",value); } }
+             public  virtual String  Phone2 { get { return MOT.Query.Deserializer.String( GetField("Phone2")); } set { SetField("Phone2",value); } }
+             public  virtual String  Fax { get { return MOT.Query.Deserializer.String( GetField("Fax")); } set { SetField("Fax",value); } }
+             public  virtual String  Email { get { return MOT.Query.Deserializer.String( GetField("Email")); } set { SetField("Email",value); } }
+             public  virtual String  Mobile { get { return MOT.Query.Deserializer.String( GetField("Mobile")); } set { SetField("Mobile",value); } }
+             public  virtual String  Mobile2 { get { return MOT.Query.Deserializer.String( GetField("Mobile2")); } set { SetField("Mobile2",value); } }
+             public  virtual String  Salutatory { get { return MOT.Query.Deserializer.String( GetField("Salutatory")); } set { SetField("Salutatory",value); } }
+
              public  virtual int  master_id { 
             
                 get { 

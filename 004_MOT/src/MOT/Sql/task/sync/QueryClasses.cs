@@ -290,6 +290,18 @@ namespace MOT.Sql.task.sync {
             }
         }
 
+        /// <summary>
+        /// Links the fulfilled report to its report template on the task.
+        /// </summary>
+        public virtual global::System.Int32 EntityTemplReportTemplId {
+            get {
+                return global::MOT.Query.Deserializer.Int(this.GetField("EntityTemplReportTemplId"));
+            }
+            set {
+                this.SetField("EntityTemplReportTemplId", value);
+            }
+        }
+
         public virtual global::System.String FirstName {
             get {
                 return global::MOT.Query.Deserializer.String(this.GetField("FirstName"));
