@@ -4,6 +4,7 @@ using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
+using MOT.Communication.QueryStream;
 using MOT.Storage;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using EvviRel.AppBase.Log;
 using MOT.Communication;
 using MOT.Communication.Datatypes;
+using MOT.Communication.QueryStream;
 using System;
 
 namespace EvviRel.AppBase.Utils
