@@ -411,10 +411,23 @@ namespace MOT.Communication
             return CommMgr.ExecRpcSynch<MJmsResponse>("executeJms", Timeout, false, false, request);
         }
 
-        public virtual void StoreAttachment<THandler>(THandler handler, int taskId, MAttachment attachment, bool? syncWithEis = null)
+        public virtual void StoreAttachment<THandler>(THandler handler, int taskId, MAttachment attachment)
             where THandler : IAsyncResultHandler<MAttachment>
         {
-            CommMgr.ExecRpcAsynch<MAttachment>("storeAttachment", true, handler, Timeout, false, taskId, attachment, syncWithEis);
+            CommMgr.ExecRpcAsynch<MAttachment>("storeAttachment", true, handler, Timeout, false, taskId, attachment);
+        }
+
+        /// <summary>
+        /// Stores the attachment and tells whether the server syncs it with the EIS; without that
+        /// choice it is stored as the overload without it does.
+        /// </summary>
+        public virtual void StoreAttachment<THandler>(THandler handler, int taskId, MAttachment attachment, bool? syncWithEis)
+            where THandler : IAsyncResultHandler<MAttachment>
+        {
+            if (syncWithEis == null)
+                StoreAttachment(handler, taskId, attachment);
+            else
+                CommMgr.ExecRpcAsynch<MAttachment>("storeAttachment", true, handler, Timeout, false, taskId, attachment, syncWithEis);
         }
 
         public virtual void DeleteAttachment<THandler>(THandler handler, MAttachment attachment)
