@@ -62,7 +62,7 @@ namespace MOT.Model.Logistics
             var warehouseId = MLApplication.MLInstance.LogisticsManager.GetDefaultStorageLocationId();
             if (warehouseId.HasValue)
             {
-                var wh = WarehouseCacheStorage.Instance.Find(warehouseId.Value);
+                var wh = WarehouseCacheStorage.Instance.Find(new[] { warehouseId.Value });
                 if (wh != null && wh.Any())
                 {
                     return wh[0];
