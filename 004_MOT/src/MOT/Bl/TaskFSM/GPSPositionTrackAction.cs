@@ -90,7 +90,7 @@ namespace MOT.Bl.TaskFSM
                 MApplication.Translate("GPNNeededButPositionNotAvailable",
                     "No valid position available... retriving it. Please try again in a few seconds"), MessageType.Information);
             
-            throw new FSMActionException("waiting for location update", reportError: false, abortEvent: true);
+            throw new FSMActionException("waiting for location update", false, true);
         }
 
         protected void SetPosition(Position pos, TaskFsmContext context)

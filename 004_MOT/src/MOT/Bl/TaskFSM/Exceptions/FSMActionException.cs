@@ -16,7 +16,7 @@ namespace MOT.Bl.TaskFSM.Exceptions
 	    {
 	    }
 
-        public FSMActionException(string message, bool fatal, bool abortSequenceExecution)
+        public FSMActionException(string message, bool fatal, bool abortSequenceExecution = true)
             : base(message)
         {
             Fatal = fatal; 
