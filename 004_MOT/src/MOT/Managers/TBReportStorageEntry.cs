@@ -14,6 +14,7 @@ namespace MOT.Managers
         {
             Task        = 1,
             Calendar,
+            Location,
         }
 
         private Int32 _Id;

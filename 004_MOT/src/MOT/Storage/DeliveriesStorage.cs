@@ -102,7 +102,7 @@ namespace MOT.Storage
                     // The generated select already has a condition, which is why the delivery
                     // filter is appended with "and".
                     var selectQuery = db.BuildJoinSelect(typeof(DeliveryLine), typeof(MaterialMaster));
-                    d.DeliveryLines = new ObservableRangeCollection<DeliveryLine>(db.ExecuteQuery<DeliveryLine>($"{selectQuery} and tbdeliveryline.deliveryid = {d.Id} order by tbdeliveryline.linenumber", maxChunk: null, offset: 0));
+                    d.DeliveryLines = new ObservableRangeCollection<DeliveryLine>(db.ExecuteQuery<DeliveryLine>($"{selectQuery} and tbdeliveryline.deliveryid = {d.Id} order by tbdeliveryline.linenumber", MaxResultsetSize: null, offset: 0));
                 }
 
                 Deliveries.CollectionChangedActive = true;

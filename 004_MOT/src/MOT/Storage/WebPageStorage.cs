@@ -376,7 +376,7 @@ namespace MOT.Storage
         public void NotifyAllPagesChanged()
         {
             // A null key list is raised to mean all pages.
-            _SyncEventNotification.Raise(this, new WebViewSynchronizedEvent(null));
+            _SyncEventNotification.Raise(this, new WebViewSynchronizedEvent((IEnumerable<string>)null));
         }
 
         #endregion
