@@ -23,6 +23,54 @@ namespace MOT.ViewModel.Report.FormReport
         /// Visible is true on the element; showing it depends on code outside this layout changing
         /// the binding or style.
         /// </summary>
+        /// <summary>
+        /// The whole form, bound to the view model's property formProperty (a UIForm): the form's
+        /// title while titleVisible holds, the loading indicator while loading holds, then each
+        /// screen as a collapsible panel titled by the screen with its field rows, each built by
+        /// _screenBuilder (a field, or a table).
+        /// </summary>
+        public static VerticalPanel Build(string formProperty, PValue titleVisible, PValue loading)
+        {
+            var spin = BuildLoadingSpin();
+            spin.Condition = loading.Evaluate();
+            return new VerticalPanel()
+            {
+                Fit = true,
+                Children = new List<IElement>()
+                {
+                    new TextField(KOBuilder.Text($"{formProperty}.Form.FormLabel"), TypographyUtility.TypographyStyle.Heading2)
+                    {
+                        Condition = titleVisible.Evaluate()
+                    },
+                    spin,
+                    new List(ListStyle.PLAIN, false)
+                    {
+                        Fit = true,
+                        KOBind = KOBuilder.Foreach($"{formProperty}.Screens"),
+                        Children = {
+                            new ListItem() {
+                                Fit = true,
+                                Children = {
+                                    new CollapsablePanel(new TextField(KOBuilder.Text<UIScreen>(x => x.Title), TypographyUtility.TypographyStyle.Heading3))
+                                    {
+                                        Fit = true,
+                                        Children = {
+                                            new List(ListStyle.PLAIN, false)
+                                            {
+                                                Fit = true,
+                                                KOBind = KOBuilder.Foreach<UIScreen>(x => x.FieldRows),
+                                                Children = { _screenBuilder() }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            };
+        }
+
         public static HorizontalPanel BuildLoadingSpin()
         {
             return new HorizontalPanel()
