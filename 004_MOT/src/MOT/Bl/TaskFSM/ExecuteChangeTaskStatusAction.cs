@@ -97,7 +97,7 @@ namespace MOT.Bl.TaskFSM
             TaskFsmEvent evt,  MTask task, int destinationStatus)
         {
             var reports = MLApplication.MLInstance.ReportManager.FindAll(
-                taskId:task.Id, taskStatus:task.Status, destinationStatus: destinationStatus, taskAllocId: task.TaskAllocId);
+                taskId:task.Id, sourceState:task.Status, destinationState: destinationStatus, taskAllocId: task.TaskAllocId);
 
             FinalizeReports(reports);
             request.Reports = reports;
@@ -129,7 +129,7 @@ namespace MOT.Bl.TaskFSM
                         // the reports are filtered where the current status of the task that is changing their status
                         // is equal to the TaskStatus of the report
                         var childReports = MLApplication.MLInstance.ReportManager.FindAll(
-                            taskId:child.Id, taskStatus:task.Status, destinationStatus:destinationStatus, taskAllocId: child.TaskAllocId);
+                            taskId:child.Id, sourceState:task.Status, destinationState:destinationStatus, taskAllocId: child.TaskAllocId);
 
                         FinalizeReports(childReports);
                         // Child reports are appended to the list set by AddTaskReports, so
@@ -347,7 +347,7 @@ namespace MOT.Bl.TaskFSM
 
            if (SendUsedMaterial)
             {
-                List<OM.UsedMaterial> usedMaterials = new List<OM.UsedMaterial>();
+                List<Storage.OM.UsedMaterial> usedMaterials = new List<Storage.OM.UsedMaterial>();
                 usedMaterials.AddRange(TaskMaterialsStorage.Instance.GetUsedMaterialsForTask(task.Id));
                 if (task.IsFather)
                 {
@@ -406,7 +406,7 @@ namespace MOT.Bl.TaskFSM
 
                 // A missing-materials result of null becomes an empty list, so the request always
                 // gets a list when this option is on.
-                List<OM.TaskMissingMaterial> missingMaterials = TaskMaterialsStorage.Instance.GetMissingMaterials(task.Id).OrEmptyIfNull().ToList();
+                List<Storage.OM.TaskMissingMaterial> missingMaterials = TaskMaterialsStorage.Instance.GetMissingMaterials(task.Id).OrEmptyIfNull().ToList();
                 if (task.IsFather)
                 {
                     foreach (MTask childTask in task.Children)
