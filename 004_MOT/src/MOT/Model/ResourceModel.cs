@@ -174,6 +174,8 @@ namespace MOT.Model
 
         public int Status => Storage.Status;
 
+        public int SubStatus => Storage.SubStatus;
+
         public int TripStatus => Storage.TripStatus;
 
         public int? Credits => Storage.Credits;
@@ -207,7 +209,7 @@ namespace MOT.Model
         public void ChangeResSubStatus(int subStatus)
         {
             Storage.SetSubStatus(subStatus, true);
-            OnPropertyChanged("SubStatus");
+            OnPropertyChanged(nameof(SubStatus));
         }
 
         public void Store()
@@ -215,9 +217,17 @@ namespace MOT.Model
             Storage.Store();
         }
 
-        public SmartWeakEvent<EventArgs> StorageResourceStausEventNotification => Storage.StorageResourceStausEventNotification;
+        public event EventHandler<EventArgs> StorageResourceStausEventNotification
+        {
+            add { Storage.StorageResourceStausEvent += value; }
+            remove { Storage.StorageResourceStausEvent -= value; }
+        }
 
-        public SmartWeakEvent<EventArgs> StorageResourceCalendarEventNotification => Calendars.StorageResourceCalendarEventNotification;
+        public event EventHandler<EventArgs> StorageResourceCalendarEventNotification
+        {
+            add { Calendars.StorageResourceCalendarEvent += value; }
+            remove { Calendars.StorageResourceCalendarEvent -= value; }
+        }
 
         /// <summary>
         /// Tells the server that the resource drives home; the status is set at once.
