@@ -87,7 +87,7 @@ namespace LordaTia
                 case ReportType.OCRAT:
                     return new LordaTiaOCRViewModel(context);
                 case ReportType.SARDE:
-                    return new LordaTiaSAR_DE2022ViewModel(context);                    
+                    return new LordaTiaSAR_DEViewModel(context);                    
                 case ReportType.SARAT:
                     return new LordaTiaSAR_AT2022ViewModel(context);
                 case ReportType.SARFR:

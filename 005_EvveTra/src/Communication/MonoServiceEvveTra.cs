@@ -490,7 +490,7 @@ namespace EvveTra.Communication
         /// <summary>
         /// Executes the remote command storeAttachment().
         /// </summary>
-        public override void StoreAttachment<THandler>(THandler handler , int taskId, MAttachment attachment)
+        public override void StoreAttachment<THandler>(THandler handler , int taskId, MAttachment attachment, bool? syncWithEis = null)
         {
             // Overrides the base implementation, so this command name and argument order take
             // effect wherever the base class stores attachments.

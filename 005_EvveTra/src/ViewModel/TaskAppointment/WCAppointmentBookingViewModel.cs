@@ -11,7 +11,6 @@ using MOT.ViewModel;
 using MOT.ViewModel.TaskAppointment;
 using System.Collections.Generic;
 using System.Linq;
-using static MOT.Utils.CommonFields;
 
 namespace EvveTra.ViewModel.TaskAppointment
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Utils;
+using MOT.ViewModel;
 using MOT.ViewModel.PurchaseOrder;
 using EvveTra.Sql.SE;
 using ch.evvirel.mlogistics.core;

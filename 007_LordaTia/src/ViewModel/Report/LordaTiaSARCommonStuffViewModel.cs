@@ -233,6 +233,11 @@ namespace LordaTia.ViewModel.Report
             get => throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Country appended to the report's configuration parameters; the country screens name their own.
+        /// </summary>
+        public virtual string Country => global::MOT.MLApplication.MLInstance.Preferences.WorkingCountry;
+
 
         protected abstract void ComputePrices(Boolean resetDiscount = false);
         protected abstract void ComputePrices(int specificChangeField, string value);

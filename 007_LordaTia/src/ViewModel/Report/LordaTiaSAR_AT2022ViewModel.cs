@@ -6,7 +6,7 @@ namespace LordaTia.ViewModel.Report
     /// Austrian 2022 variant: keeps the German 2022 behaviour but reads its code lists from the
     /// Austrian master type.
     /// </summary>
-    public class LordaTiaSAR_AT2022ViewModel : LordaTiaSAR_DE2022ViewModel
+    public class LordaTiaSAR_AT2022ViewModel : LordaTiaSAR_DEViewModel
     {
         public const string Stackmark = "LordaTiaSAR_AT2022ViewModel";
 

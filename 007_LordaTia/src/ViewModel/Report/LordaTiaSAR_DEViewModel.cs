@@ -17,6 +17,7 @@ using MOT.Model;
 using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.ViewModel;
+using MOT.ViewModel.Report;
 using MOT.ViewModel.Utility;
 using EvveTra;
 using EvveTra.Helpers;
