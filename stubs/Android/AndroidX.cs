@@ -69,6 +69,7 @@ namespace AndroidX.Core.App
 			public Builder SetVibrate(long[] pattern) => this;
 			public Builder SetDefaults(int defaults) => this;
 			public Builder SetTicker(string tickerText) => this;
+			public Builder SetContentInfo(string info) => this;
 			public Builder SetForegroundServiceBehavior(int behavior) => this;
 			public Notification Build() => b.Build();
 		}
