@@ -81,7 +81,7 @@ namespace LordaTia
                 // Belgium and the Netherlands share one Benelux page and stack mark.
                 case ReportType.SARBE:
                 case ReportType.SARNL:
-                    return CreateWebViewScreen("/task/report/SorBeneluxReport.html", vm, null, typeof(LordaTiaSAR_NLViewModel).Name);
+                    return CreateWebViewScreen("/task/report/SorBeneluxReport.html", vm, null, LordaTiaSAR_BeneluxViewModel.Stackmark);
                 // The French exchange view model is also shown on this page, stacked under the
                 // general exchange name.
                 case ReportType.PEXEXCHANGE:

@@ -355,10 +355,10 @@ namespace EvveTra.Communication
         /// <summary>
         /// Executes the remote command retriveAccountContact().
         /// </summary>
-        public virtual List<MWCTaskContact> RetriveAccountContact(CancellationToken? ct, DateTime? motTime)
+        public virtual List<MWCTaskContact> RetriveAccountContact(CancellationToken? cancellationToken = null, DateTime? motTime = null)
         {
             // "retrive" is the server's command spelling and has to stay exactly as written.
-            return CommMgr.ExecCancellableRpcSynch<List<MWCTaskContact>>( "retriveAccountContact", ct, 60, false, false, motTime );
+            return CommMgr.ExecCancellableRpcSynch<List<MWCTaskContact>>( "retriveAccountContact", cancellationToken, 60, false, false, motTime );
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ public static class EvveTraMaterialHelper
 
         // Empty entries are dropped, so ",A,,B" gives {A, B}. The match is exact and
         // case-sensitive.
-        HashSet<string> dummyList = new HashSet<string>(value.Split(',', StringSplitOptions.RemoveEmptyEntries));
+        HashSet<string> dummyList = new HashSet<string>(value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
 
         return dummyList.Contains(materialMasterKey);
     }

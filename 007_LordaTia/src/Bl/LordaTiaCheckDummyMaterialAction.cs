@@ -31,7 +31,7 @@ namespace LordaTia.Bl
                 {
                     if (material.Quantity > 0 && string.IsNullOrWhiteSpace(material.Cat1))
                     {
-                        Log.Logger.warn($"LordaTiaCheckDummyMaterialAction.Execute: Cannot save a dummy material without a valid description");
+                        EvviRel.AppBase.Log.Logger.warn($"LordaTiaCheckDummyMaterialAction.Execute: Cannot save a dummy material without a valid description");
                         MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"),
                             MApplication.Translate("LordaTiaCheckDummyMaterialAction_CannotAddDummyWithoutDescription", "You have added a dummy material without a valid description, please check materials."));
                         // Throwing stops the transition; the user has already been shown the

@@ -14,7 +14,7 @@ namespace LordaTia.Bl
         /// </summary>
         public override void Execute(TaskFsmContext context)
         {
-            Log.Logger.info("TaskFSM force sync.");
+            EvviRel.AppBase.Log.Logger.info("TaskFSM force sync.");
 
             if (context.Task.IsChild)
             {

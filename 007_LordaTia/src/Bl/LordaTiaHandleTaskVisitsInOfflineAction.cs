@@ -26,13 +26,13 @@ namespace LordaTia.Bl
             const int fakeTaskVisitId = -1;
             var task = context.Task as EvveTra.Communication.Datatypes.Task.MWCTaskSe;
 
-            Log.Logger.info($"Set TaskVisits in the task as MONOMOT can compute them. Later the Server will synch it if necessary: Task: {task.Id} TaskVisit count: {task.TaskVisits.Count}");
+            EvviRel.AppBase.Log.Logger.info($"Set TaskVisits in the task as MONOMOT can compute them. Later the Server will synch it if necessary: Task: {task.Id} TaskVisit count: {task.TaskVisits.Count}");
 
             var destinationStatus = context.CurrentTransition.NextState.Code;
 
             if (task.TaskVisits.Any(tv => tv.TaskWorkId == fakeTaskVisitId))
             {
-                Log.Logger.info("Do not add fake TaskVisit because already exists");
+                EvviRel.AppBase.Log.Logger.info("Do not add fake TaskVisit because already exists");
 
                 // On re-entering InService, the existing local visit's enter and start times are
                 // reset to now.
@@ -52,7 +52,7 @@ namespace LordaTia.Bl
                 // LeaveField set.
                 if (!task.TaskVisits.Any(t => t.LeaveField == null))
                 {
-                    Log.Logger.info("Add fake TaskVisit before sending change task status to the server for task: " + task.Id);
+                    EvviRel.AppBase.Log.Logger.info("Add fake TaskVisit before sending change task status to the server for task: " + task.Id);
                     task.TaskVisits.Add(new MOT.Communication.Datatypes.Task.MTaskVisit
                     {
                         TaskWorkId = fakeTaskVisitId,

@@ -18,7 +18,7 @@ internal class ApplianceMasterUtility
     {
         // The parameter is a comma-separated list of brand codes; entries are trimmed, so "A, B"
         // matches "B".
-        var list = ((ParametersStorage.Instance.Get(BekoApplianceListParamName) ?? "").Split(","))
+        var list = ((ParametersStorage.Instance.Get(BekoApplianceListParamName) ?? "").Split(','))
             .Select(s => s.Trim()).ToList();
         return list.Contains(task.ApplianceBrandCode);
     }

@@ -2,6 +2,7 @@ using EvviRel.AppBase.Db;
 using System;
 using System.Collections.Generic;
 using EvveTra.Communication.Datatypes.OfferP2C;
+using static MOT.MLApplication;
 
 
 namespace LordaTia.Storage

@@ -2,6 +2,7 @@ using EvviRel.AppBase.Db;
 using System;
 using System.Collections.Generic;
 using EvveTra.Communication.Datatypes.Sync;
+using static MOT.MLApplication;
 
 namespace LordaTia.Storage
 {

@@ -72,7 +72,7 @@ namespace EvveTra.ViewModel.Task {
                         MApplication.Translate("MLAttachmentViewModel_CannotOpenDocument",
                             "Cannot save the attachment, please check the name of the attachment"),
                         MessageType.Error);
-                    Log.Logger.error(e);
+                    EvviRel.AppBase.Log.Logger.error(e);
                     return (EventResult.Canceled());
                 }
             }

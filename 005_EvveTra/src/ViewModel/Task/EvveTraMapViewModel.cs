@@ -33,7 +33,7 @@ namespace EvveTra.ViewModel.Task {
                 var planedStart = string.IsNullOrEmpty(wCTask.MainContact.ContactInformation.FullName)
                     ? string.Empty
                     : wCTask.MainContact.ContactInformation.FullName;
-                var info = DateTimeUtils.ToDateTime((long) wCTask.PlanDt);
+                var info = wCTask.PlanDt;
                 var marker = new Marker() {
                     TaskId = wCTask.Id,
                     Latitude = wCTask.ExecutionLocation.Location.Latitude,

@@ -9,6 +9,7 @@ using System.Linq;
 using EvveTra.Communication.Datatypes.Task;
 using EvveTra.Sql.SE.task.sync;
 using QrTaskContact = EvveTra.Sql.SE.task.sync.QrTaskContact;
+using static MOT.MLApplication;
 
 namespace LordaTia.Synchronization.Task
 {

@@ -7,6 +7,7 @@ using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Warehousing;
 using EvveTra.Sql.SE;
 using System;
+using static EvviRel.AppBase.MApplication;
 
 namespace LordaTia.ViewModel.CustomFeatures
 {

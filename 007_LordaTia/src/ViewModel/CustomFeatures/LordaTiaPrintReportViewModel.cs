@@ -391,7 +391,7 @@ namespace LordaTia.ViewModel.CustomFeatures
 			}
 			catch (TaskCanceledException taske)
 			{
-				Log.Logger.error(taske);
+				EvviRel.AppBase.Log.Logger.error(taske);
 			}
 			catch (Exception)
 			{

@@ -71,7 +71,7 @@ namespace LordaTia.ViewModel.InventoryCounting
             var activeInventoryTask = SmallStuffStorage.Instance.Get<QrInventoryTask>("ACTICE_INVENTORY_TASK");
             // An ongoing count restores the bins saved for the partial count; with none saved,
             // every bin of the current van stock is used, sorted by name.
-            if (activeInventoryTask != null && activeInventoryTask.Status == QrInventoryTask.InventoryTaskStatus.Countering)
+            if (activeInventoryTask != null && activeInventoryTask.Status == QrInventoryTask.STATUS_EXECUTING)
             {
                 var binlocWordsAux = TempEntityStorage.Get<BinLocation[]>("PARTIAL_INVENTORY_BINLOCS", null);
                 BinLocationsList = (binlocWordsAux ?? VanstockStorage.Instance.Vanstock.BinLocations.ToArray()).OrderBy(bl => bl.Name).ToList();
@@ -203,7 +203,7 @@ namespace LordaTia.ViewModel.InventoryCounting
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.ERROR_CONTINUE);
                 InventoryCountStorage.Instance.ActiveInventoryTask = null;
-                Log.Logger.error(ex);
+                EvviRel.AppBase.Log.Logger.error(ex);
                 return false;
             }
 
@@ -261,7 +261,7 @@ namespace LordaTia.ViewModel.InventoryCounting
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR_CONTINUE);
                 InventoryCountStorage.Instance.ActiveInventoryTask = null;
-                Log.Logger.error(exception);
+                EvviRel.AppBase.Log.Logger.error(exception);
                 return;
             }
 

@@ -106,7 +106,7 @@ namespace LordaTia.ViewModel.MainMenu
                 {
                     MResourceCalendar calendar = MLInstance.ResourceModel.PlannedResourceCalendar;
 
-                    if (MLInstance.ResourceModel.Status == MResourceStatus.Stopped)
+                    if (MLInstance.ResourceModel.Status == (int)ResourceStatusEnum.Idle)
                     {
                         if ((calendar != null) && calendar.IsActivable())
                         {
@@ -127,7 +127,7 @@ namespace LordaTia.ViewModel.MainMenu
                 }
                 catch (Exception exc)
                 {
-                    Log.Logger.error(exc);
+                    EvviRel.AppBase.Log.Logger.error(exc);
                     return "";
                 }
             } // get
@@ -196,7 +196,7 @@ namespace LordaTia.ViewModel.MainMenu
             MResourceCalendar currentCalendar = MLInstance.ResourceModel.CurrentResourceCalendar;
             MResourceCalendar PlannedCalendar = MLInstance.ResourceModel.PlannedResourceCalendar;
 
-            if (MLInstance.ResourceModel.Status == MResourceStatus.Stopped)
+            if (MLInstance.ResourceModel.Status == (int)ResourceStatusEnum.Idle)
             {
                 if ((PlannedCalendar != null) && (PlannedCalendar.IsActivable()))
                 {

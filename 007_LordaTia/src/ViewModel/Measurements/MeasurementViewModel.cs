@@ -295,7 +295,7 @@ namespace LordaTia.ViewModel.Measurements
             // The selected reason code goes into the payload field. The reason text becomes the
             // reason code, and the success text is shown as an info message.
             RegisterMeasurementToTask(ResNoMeasure, SarText4, reasonCode, true, SavingMeasureSuccess, NoMeasureReason.GetSelectedEntryText());
-            Log.Logger.info("SaveNoMeasure");
+            EvviRel.AppBase.Log.Logger.info("SaveNoMeasure");
             XApplication.Instance.BackToPreviousMarker("TaskOverview", true, null, true);
         }
 
@@ -305,7 +305,7 @@ namespace LordaTia.ViewModel.Measurements
             (
                 ev =>
                 {
-                    Log.Logger.info("SaveMeasure Pre");
+                    EvviRel.AppBase.Log.Logger.info("SaveMeasure Pre");
                     return EventResult.OK();
                 },
                 (ev, res) =>
@@ -323,7 +323,7 @@ namespace LordaTia.ViewModel.Measurements
                 },
                 (ev, res) =>
                 {
-                    Log.Logger.info("SaveMeasure Post");
+                    EvviRel.AppBase.Log.Logger.info("SaveMeasure Post");
                     XApplication.Instance.BackToPreviousMarker("TaskOverview", true, null, true);
                 }
             );
@@ -346,7 +346,7 @@ namespace LordaTia.ViewModel.Measurements
             (
                 ev =>
                 {
-                    Log.Logger.info("ConfirmDiscardAction Pre");
+                    EvviRel.AppBase.Log.Logger.info("ConfirmDiscardAction Pre");
                     return EventResult.OK();
                 },
                 (ev, res) =>
@@ -393,7 +393,7 @@ namespace LordaTia.ViewModel.Measurements
                 },
                 (ev, res) =>
                 {
-                    Log.Logger.info("ConfirmDiscardAction Post");
+                    EvviRel.AppBase.Log.Logger.info("ConfirmDiscardAction Post");
                     XApplication.Instance.BackToPreviousMarker("TaskOverview", true, null, true);
                 }
             );

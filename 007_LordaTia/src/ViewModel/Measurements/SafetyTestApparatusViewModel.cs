@@ -148,7 +148,7 @@ class SafetyTestApparatusViewModel : XViewModel, IXDialogMenuCommandProvider {
             _driver = null;
         }
         catch {
-            Log.Logger.error("Failed to parse the apparatus response:\n\t" + cleanedMeasure);
+            EvviRel.AppBase.Log.Logger.error("Failed to parse the apparatus response:\n\t" + cleanedMeasure);
             StatusError = true;
             StatusMessage = MApplication.Translate("SafetyTestApparatus_WrongMeasurement", "The measurement seems to be not well-formed");
         }

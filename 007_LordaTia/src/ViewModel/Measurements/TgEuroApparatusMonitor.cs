@@ -179,7 +179,7 @@ namespace LordaTia.ViewModel.Measurements
         /// </summary>
         private SerialPortDriver Connect(string portName, int baudRates, SerialPortParity serialPortParity, int stopBits, SerialPortStop serialPortStop)
         {
-            Log.Logger.info("Trying with port: {0}@{1} ({2}, {3}, {4})", portName, baudRates, serialPortParity, stopBits, serialPortStop);
+            EvviRel.AppBase.Log.Logger.info("Trying with port: {0}@{1} ({2}, {3}, {4})", portName, baudRates, serialPortParity, stopBits, serialPortStop);
             // Blocks on the platform permission check. Refusal shows an error on the UI thread and
             // skips this port.
             if (!MApplication.Instance.Platform.EnsureSerialPortPermission(portName).GetAwaiter().GetResult())
@@ -199,7 +199,7 @@ namespace LordaTia.ViewModel.Measurements
             }
             catch (Exception e)
             {
-                Log.Logger.error(e);
+                EvviRel.AppBase.Log.Logger.error(e);
                 return null;
             }
             try
@@ -215,7 +215,7 @@ namespace LordaTia.ViewModel.Measurements
             }
             catch (Exception e)
             {
-                Log.Logger.error(e);
+                EvviRel.AppBase.Log.Logger.error(e);
                 port.Close();
             }
             return null;
@@ -225,7 +225,7 @@ namespace LordaTia.ViewModel.Measurements
         {
             byte[] resBuf = null;
 
-            Log.Logger.info("Handshake: ");
+            EvviRel.AppBase.Log.Logger.info("Handshake: ");
             Dump(HandshakeReq);
 
             var driver = new SerialPortDriver(port);
@@ -341,8 +341,8 @@ namespace LordaTia.ViewModel.Measurements
                 }
                 catch (Exception ex)
                 {
-                    Log.Logger.error("Failed to WaitResult");
-                    Log.Logger.error(ex);
+                    EvviRel.AppBase.Log.Logger.error("Failed to WaitResult");
+                    EvviRel.AppBase.Log.Logger.error(ex);
                 }
                 if (res)
                 {
@@ -354,7 +354,7 @@ namespace LordaTia.ViewModel.Measurements
                     {
                         if (string.CompareOrdinal(resStr, WatchdogMsg) == 0)
                         {
-                            Log.Logger.error("Measurement: Watchdog trigger");
+                            EvviRel.AppBase.Log.Logger.error("Measurement: Watchdog trigger");
                             watchdog.Reset();
                             continue;
                         }
@@ -362,23 +362,23 @@ namespace LordaTia.ViewModel.Measurements
                         {
                             isControlled = true;
                             resString = MApplication.Translate("Measurement_DeviceNotReady", "Measurement: Device was not ready");
-                            Log.Logger.error(resString);                            
+                            EvviRel.AppBase.Log.Logger.error(resString);                            
                         }
                         else if (string.CompareOrdinal(resStr, MeasureFinishedMsg) == 0)
                         {
-                            Log.Logger.error("Measurement: Measure finished");
+                            EvviRel.AppBase.Log.Logger.error("Measurement: Measure finished");
                         }
                         else if (string.CompareOrdinal(resStr, MeasureFailedMsg) == 0)
                         {
                             isControlled = true;
                             resString = MApplication.Translate("Measurement_MeasureFailed", "Measurement: Measure failed");
-                            Log.Logger.error("Measurement: Measure failed");
+                            EvviRel.AppBase.Log.Logger.error("Measurement: Measure failed");
                         }
                         else if (string.CompareOrdinal(resStr, MeasurementAbortedMsg) == 0)
                         {
                             isControlled = true;
                             resString = MApplication.Translate("Measurement_MeasureAborted", "Measurement: Measurement aborted");
-                            Log.Logger.error("Measurement: Measurement aborted");
+                            EvviRel.AppBase.Log.Logger.error("Measurement: Measurement aborted");
                         }
                         else
                         {
@@ -387,7 +387,7 @@ namespace LordaTia.ViewModel.Measurements
                             // finish code that follows. The value is kept unless a later status
                             // code replaces it.
                             resString = resStr;
-                            Log.Logger.error("Measurement: Received a measurement: {0}", resStr);
+                            EvviRel.AppBase.Log.Logger.error("Measurement: Received a measurement: {0}", resStr);
                             watchdog.Stop();
                             continue;
                         }
@@ -411,7 +411,7 @@ namespace LordaTia.ViewModel.Measurements
         {
             // Logs bytes as space-separated hex, e.g. { 0x02, 0x41 } gives "02 41".
             var list = string.Join(" ", buff.Skip(offset).Take(length).Select(b => b.ToString("X2")));
-            Log.Logger.info("{0}", list);
+            EvviRel.AppBase.Log.Logger.info("{0}", list);
         }
 
         private static void Dump(byte[] buff)

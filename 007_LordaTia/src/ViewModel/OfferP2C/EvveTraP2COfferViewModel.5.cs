@@ -235,7 +235,7 @@ public partial class EvveTraP2COfferViewModel : XViewModel
     /// Always appends and never replaces, so the same category, field and sequence can appear more
     /// than once. A null sequence marks an entry that occurs only once.
     /// </summary>
-    protected void PushEntryValue( MOfferP2C o, string category, string fieldname, string fieldvalue, int? sequence )
+    protected void PushEntryValue( MOfferP2C o, string category, string fieldname, string fieldvalue, int? sequence = null )
     {
         o.Entries.Add( new MOfferP2CEntry()
         {
@@ -245,7 +245,7 @@ public partial class EvveTraP2COfferViewModel : XViewModel
             Sequence   = sequence
         } );
     }
-    protected string PullEntryValue( MOfferP2C offer, string category, string fieldname, int? sequence, string defaultValueIfMissing = "" )
+    protected string PullEntryValue( MOfferP2C offer, string category, string fieldname, int? sequence = null, string defaultValueIfMissing = "" )
     {
         // The first matching entry wins, so a duplicate added later is never returned. A null
         // sequence matches only entries saved with a null sequence.

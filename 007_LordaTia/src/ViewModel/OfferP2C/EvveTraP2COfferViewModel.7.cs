@@ -212,7 +212,7 @@ namespace LordaTia.ViewModel.OfferP2C
                 MApplication.Instance.Platform.FileSystemService.OpenFile(tempname, OfferDocument.Body, null);
                 result =EventResult.OK(OfferDocument);
             } catch(Exception exc){
-                Log.Logger.error(exc);
+                EvviRel.AppBase.Log.Logger.error(exc);
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("EvveTraP2COffer_ErrorSavingOffer", "An error is occurred trying to save the offer on the server. Probable issue creating PDF. Please check the 12NC"), MessageType.Info);
                 result = EventResult.Canceled();
             }
@@ -247,7 +247,7 @@ namespace LordaTia.ViewModel.OfferP2C
                 }
                 catch (Exception e1)
                 {
-                    Log.Logger.error(e1);
+                    EvviRel.AppBase.Log.Logger.error(e1);
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),MApplication.Translate("EvveTraP2COffer_ErrorRejectingOffer", "An error is occurred trying reject the offer on the server"), MessageType.Info);
 
                     
@@ -284,7 +284,7 @@ namespace LordaTia.ViewModel.OfferP2C
                 }
                 catch (Exception e1)
                 {
-                    Log.Logger.error(e1);
+                    EvviRel.AppBase.Log.Logger.error(e1);
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),MApplication.Translate("EvveTraP2COffer_ErrorRetrivingPDF", "An error occur retriving the PDF of this offer."), MessageType.Info);
 
                     
@@ -356,7 +356,7 @@ namespace LordaTia.ViewModel.OfferP2C
                 this.offer.OfferData.Signature = args.Signature;
                 this.offer.OfferData.Signer = args.Signer;
                 this.ConfirmSignature(INSTALL_AND_DELIVERY_ACTION_ADD , null);
-                XApplication.Instance.BackToPreviousMarker(this.Stackmark, true, null, true);
+                XApplication.Instance.BackToPreviousMarker(Stackmark, true, null, true);
                 return;
             };
 
@@ -399,7 +399,7 @@ namespace LordaTia.ViewModel.OfferP2C
                 {
                     // On failure the status and buttons stay unchanged, so the technician can try
                     // the acceptance again.
-                    Log.Logger.error(e1);
+                    EvviRel.AppBase.Log.Logger.error(e1);
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("EvveTraP2COffer_ErrorAcceptingOffer", "An error occur accepting the Offer on server side."), MessageType.Info);
                 }
 

@@ -180,7 +180,7 @@ namespace LordaTia.ViewModel.PurchaseOrder
             String errorMessage = null;
             if (quantity <= 0)
             {
-                Log.Logger.error("Invalid Quantity: {0}", quantity);
+                EvviRel.AppBase.Log.Logger.error("Invalid Quantity: {0}", quantity);
                 errorMessage = MApplication.Translate("EvveTraMaterialPreorderViewModel_InvalidQuantity", "The selected quantity is not valid");
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), errorMessage, MessageType.Error);
                 return false;

@@ -83,7 +83,7 @@ namespace LordaTia.ViewModel.Report
 
         protected EvveTraBaseTaskReportViewModel(ReportContext context) : base(context) { }
 
-        protected string PullEntryValue(MReport r, string category, string fieldname, int? sequence, string defaultValueIfMissing = "")
+        protected string PullEntryValue(MReport r, string category, string fieldname, int? sequence = null, string defaultValueIfMissing = "")
         {
             // Matches category, field name and sequence exactly. A null sequence matches only
             // entries whose sequence is also null, and the first match wins.
@@ -100,7 +100,7 @@ namespace LordaTia.ViewModel.Report
         /// <summary>
         /// Always appends, so pushing the same field twice leaves two entries.
         /// </summary>
-        protected void PushEntryValue(MTaskReport r, string category, string fieldname, string fieldvalue, int? sequence, bool hidden = false)
+        protected void PushEntryValue(MTaskReport r, string category, string fieldname, string fieldvalue, int? sequence = null, bool hidden = false)
         {
             r.Entries.Add(new MReportEntry { Category = category, Fieldname = fieldname, Fieldvalue = fieldvalue, Sequence = sequence, Hidden = hidden });
         }

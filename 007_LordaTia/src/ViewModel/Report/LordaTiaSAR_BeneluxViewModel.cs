@@ -11,6 +11,7 @@ namespace LordaTia.ViewModel.Report
     using EvviRel.AppBase.Utils;
     using EvviRel.AppBase.WebView;
     using EvviRel.AppBase.X;
+    using MOT;
     using MOT.Communication.Datatypes.Lov;
     using MOT.Communication.Datatypes.Report;
     using MOT.Communication.Datatypes.Task;
@@ -1413,7 +1414,7 @@ namespace LordaTia.ViewModel.Report
             // above.
             this.ReportPrices.TotalMaterialsPriceNoDiscount = FIX_PRICE.Equals(this.IsFixPriceLogic) ? 0 : totalMaterialsPrice + totalMaterialsPriceWithDiscoount;
 
-            Log.Logger.info("- Materials DONE");
+            EvviRel.AppBase.Log.Logger.info("- Materials DONE");
 
             // reset
             if (resetDiscount)
@@ -1471,7 +1472,7 @@ namespace LordaTia.ViewModel.Report
             // Example: net 100.00, material discount 10.00, net after discount 85.00 gives 5.00.
             this.ReportPrices.TotalAdditionalDiscount = ComputingUtility.DoApproximation((this.ReportPrices.TotalNetPrice - (this.ReportPrices.TotalMaterialDiscountNetto + this.ReportPrices.TotalWithDiscountAndNetto)));
 
-            Log.Logger.info("- Summary costs DONE");
+            EvviRel.AppBase.Log.Logger.info("- Summary costs DONE");
 
             // Notify UI about changes
             this.IsPropertyChangedDisabled = false;
@@ -2104,7 +2105,7 @@ namespace LordaTia.ViewModel.Report
                     catch (Exception ex)
                     {
                         // Means we received right and not left and logic is not computable
-                        Log.Logger.error(ex.Message);
+                        EvviRel.AppBase.Log.Logger.error(ex.Message);
                     }
                 }
             }

@@ -283,7 +283,7 @@ namespace LordaTia.ViewModel.Report
                 var valueUnit = _repairUnits.ListLOV.Find(le => le.Code == RepairUnits.SelectedEntry);
                 if (valueUnit == null)
                 {
-                    Log.Logger.error("unexpected null searchin in RepairUnits LOV");
+                    EvviRel.AppBase.Log.Logger.error("unexpected null searchin in RepairUnits LOV");
                     WorkUnits = 0;
                 }
                 else
@@ -1195,7 +1195,7 @@ namespace LordaTia.ViewModel.Report
                 ? decimal.Zero
                 : totalMaterialNoDiscounted + totalMaterialDiscounted;
 
-            Log.Logger.info("- Materials DONE");
+            EvviRel.AppBase.Log.Logger.info("- Materials DONE");
 
             if (resetDiscount)
             {
@@ -1230,7 +1230,7 @@ namespace LordaTia.ViewModel.Report
                 ComputingUtility.DoApproximation(ReportPrices.TotalNetPrice -
                  (ReportPrices.TotalMaterialDiscountNetto + ReportPrices.TotalWithDiscountAndNetto));
 
-            Log.Logger.info("- Summary costs DONE");
+            EvviRel.AppBase.Log.Logger.info("- Summary costs DONE");
             IsPropertyChangedDisabled = false;
             OnPropertyChanged("ReportPrices");
             OnPropertyChanged("AdditionalDiscount");

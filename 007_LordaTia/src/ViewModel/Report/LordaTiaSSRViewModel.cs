@@ -152,7 +152,7 @@ namespace LordaTia.ViewModel.Report
 		{
 			SaleMaterial mm = SoldMaterials.ListMaterials[args.indexInList];
 			if(mm == null) {
-				Log.Logger.error("You shond never be here!!!!!");
+				EvviRel.AppBase.Log.Logger.error("You shond never be here!!!!!");
 			}
 			// A quantity of 0 from the editor removes the line instead of storing it.
 			if(args.quantity == 0) {

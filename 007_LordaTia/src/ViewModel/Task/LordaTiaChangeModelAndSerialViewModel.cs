@@ -121,7 +121,7 @@ internal class LordaTiaChangeModelAndSerialViewModel : XViewModel, IXDialogMenuC
         var match = _qrURLdata.Match(scan);
         if (!match.Success) {
             MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("QRCodeScan_Error", "Value read from QRCode is not valid"));
-            Log.Logger.error("QRCode invalid. Read the following: " + scan);
+            EvviRel.AppBase.Log.Logger.error("QRCode invalid. Read the following: " + scan);
             return;
         }
         ModelNr = match.Groups["_12nc"].Value;
@@ -132,7 +132,7 @@ internal class LordaTiaChangeModelAndSerialViewModel : XViewModel, IXDialogMenuC
         OnPropertyChanged(nameof(ModelNr));
         OnPropertyChanged(nameof(SerialNr));
         OnPropertyChanged(nameof(IndustrialCode));
-        Log.Logger.info($"QRCode paring have found Model12NC: {ModelNr} SerialNr: {SerialNr} IndustrialCode:{IndustrialCode}");
+        EvviRel.AppBase.Log.Logger.info($"QRCode paring have found Model12NC: {ModelNr} SerialNr: {SerialNr} IndustrialCode:{IndustrialCode}");
     }
 
     private EventResult OnOkPre(MEvent ev)

@@ -27,7 +27,7 @@ public class LordaTiaGetReturnedMaterialDocumentAsyncHandler: BindableBase, IAsy
     {
         // On failure the error is logged and shown, and the entry is left unprinted.
         if (exception != null) { //error
-            Log.Logger.error(exception);
+            EvviRel.AppBase.Log.Logger.error(exception);
             MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
                 exception.Message, EvviRel.AppBase.MessageType.Error);
             return;

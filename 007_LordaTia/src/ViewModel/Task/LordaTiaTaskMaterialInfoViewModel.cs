@@ -81,7 +81,7 @@ namespace LordaTia.ViewModel.Task
                     // Cat1 holds the dummy description; empty or whitespace blocks the whole save.
                     if (string.IsNullOrWhiteSpace(um.Cat1))
                     {
-                        Log.Logger.warn("LordaTiaTaskMaterialInfoViewModel.PersistChanges: Cannot save a dummy material without a valid description");
+                        EvviRel.AppBase.Log.Logger.warn("LordaTiaTaskMaterialInfoViewModel.PersistChanges: Cannot save a dummy material without a valid description");
 
                         /*The following messagebox is fixed for possible MOT externalization*/
                         MLApplication.MLInstance.ShowMessage(MLApplication.Translate("Error", "Error"), MLApplication.Translate("TaskMaterialsAdd_CannotAddDummyWithoutDescription", "Cannot save a dummy material without a valid description"), MessageType.Error);
@@ -98,17 +98,17 @@ namespace LordaTia.ViewModel.Task
                     // A negative or unparsable price is rejected; the MaxValue check can never be
                     // true for a parsed decimal.
                     if (string.IsNullOrWhiteSpace(um.Cat2) ||
-                        !decimal.TryParse(um.Cat2, CultureInfo.InvariantCulture, out priceForDummyMaterial) ||
+                        !decimal.TryParse(um.Cat2, NumberStyles.Number, CultureInfo.InvariantCulture, out priceForDummyMaterial) ||
                         priceForDummyMaterial < 0 ||
                         priceForDummyMaterial > decimal.MaxValue)
                     {
-                        Log.Logger.warn("LordaTiaTaskMaterialInfoViewModel.PersistChanges: Cannot save a dummy material without a valid price");
+                        EvviRel.AppBase.Log.Logger.warn("LordaTiaTaskMaterialInfoViewModel.PersistChanges: Cannot save a dummy material without a valid price");
 
                         /*The following messagebox is fixed for possible MOT externalization*/
                         MLApplication.MLInstance.ShowMessage(MLApplication.Translate("Error", "Error"), MLApplication.Translate("TaskMaterialsAdd_CannotAddDummyWithoutValidPrice", "Cannot save a dummy material without a valid price"), MessageType.Error);
                         return false;
                     }
-                    else if (decimal.TryParse(um.Cat2, CultureInfo.InvariantCulture, out priceForDummyMaterial)) {
+                    else if (decimal.TryParse(um.Cat2, NumberStyles.Number, CultureInfo.InvariantCulture, out priceForDummyMaterial)) {
                         // Normalises the stored price to two decimals, for example "12.5" becomes
                         // "12.50" and "3.456" becomes "3.46".
                         um.Cat2 = priceForDummyMaterial.ToString("0.00", CultureInfo.InvariantCulture);

@@ -79,7 +79,7 @@ namespace LordaTia.ViewModel.Task
             }
             catch (TaskCanceledException ex)
             {
-                Log.Logger.error(ex);
+                EvviRel.AppBase.Log.Logger.error(ex);
                 EvviRel.AppBase.MApplication.Instance.Platform.HideActivityScreen();
             }
         }

@@ -20,6 +20,7 @@ using EvveTra.Communication.Datatypes.Task;
 using LordaTia.ViewModel.CustomFeatures.DailyNeederMaterials;
 using static EvveTra.Communication.MonoServiceEvveTra;
 using static LordaTia.LordaTiaApplication;
+using static MOT.MLApplication;
 
 namespace LordaTia.ViewModel.CustomFeatures.CashBook
 {
@@ -106,7 +107,7 @@ namespace LordaTia.ViewModel.CustomFeatures.CashBook
             }
             catch (Exception ex)
             {
-                Log.Logger.error(ex);
+                EvviRel.AppBase.Log.Logger.error(ex);
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("LordaTiaDailyNeededMaterialsViewModel_ErrorRetrivingSNA", "Error in comminucation to server."));
             }
             finally
