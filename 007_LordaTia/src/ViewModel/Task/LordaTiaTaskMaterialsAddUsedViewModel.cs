@@ -39,7 +39,7 @@ namespace LordaTia.ViewModel.Task
             set { this.SetProperty(ref this._enableSearchOnOtherVans, value); }
         }
 
-        public LordaTiaTaskMaterialsAddUsedViewModel(MTask task, MaterialSearchEntity[] filters) : base(task, filters)
+        public LordaTiaTaskMaterialsAddUsedViewModel(MTask task, MaterialSearchEntity[] filters = null) : base(task, filters)
         {
             // The other-van search is available only with this user grant; the default is off.
             EnableSearchOnOtherVans = WCUserGrantsSE.hasGrant("MonoMOT.WC_ENABLE_SEARCHINVONOTHERVAN", false);
