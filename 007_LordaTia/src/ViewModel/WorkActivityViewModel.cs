@@ -66,7 +66,7 @@ namespace LordaTia.ViewModel
                         // is hidden only once loading is done.
                         if (t.Result != null)
                         {
-                            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), t.Result, MessageType.Warning);
+                            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), t.Result, MessageType.Warn);
                         }
                         MApplication.Instance.Platform.HideActivityScreen();   //Stop activity screen
                     });

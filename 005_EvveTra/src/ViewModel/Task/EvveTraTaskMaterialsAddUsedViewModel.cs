@@ -385,7 +385,7 @@ public bool RemoteSearchAllowed { get;  private set; }
                     var message =
                         MApplication.Translate("TaskMaterialsAdd_SelectMatMessage",
                             "Confirm a material after selected it");
-                    MApplication.Instance.ShowMessage(title, message, MessageType.ERROR);
+                    MApplication.Instance.ShowMessage(title, message, MessageType.Error);
                     // Returns null here, unlike the Canceled result used in the non-van branch.
                     return null;
                 }
@@ -418,7 +418,7 @@ public bool RemoteSearchAllowed { get;  private set; }
                     var message =
                         MApplication.Translate("TaskMaterialsAdd_SelectMatMessage",
                             "Confirm a material after selected it");
-                    MApplication.Instance.ShowMessage(title, message, MessageType.ERROR);
+                    MApplication.Instance.ShowMessage(title, message, MessageType.Error);
                     return EventResult.Canceled();
                 }
 
@@ -429,7 +429,7 @@ public bool RemoteSearchAllowed { get;  private set; }
                         "Invalid Selection");
                     var message = MApplication.Translate("TaskMaterialsAdd_SelectedUnusableMat",
                         "Selecting materials that are not in the vanstock is allowed only for UnmanagedMaterials or during offers");
-                    MApplication.Instance.ShowMessage(title, message, MessageType.ERROR);
+                    MApplication.Instance.ShowMessage(title, message, MessageType.Error);
                     return EventResult.Canceled();
                 }
 
@@ -475,7 +475,7 @@ public bool RemoteSearchAllowed { get;  private set; }
                     var message =
                         MApplication.Translate("TaskMaterialsAdd_SelectMatMessage",
                             "Confirm a material after selected it");
-                    MApplication.Instance.ShowMessage(title, message, MessageType.ERROR);
+                    MApplication.Instance.ShowMessage(title, message, MessageType.Error);
                     return EventResult.Canceled();
                 }
 

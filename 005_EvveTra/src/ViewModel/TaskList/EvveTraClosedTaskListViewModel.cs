@@ -53,7 +53,7 @@ namespace EvveTra.ViewModel.TaskList
                     "Warning"),
                 MApplication.Translate("Resend report",
                     "Resume sent again. If problem is not solved you need to contact the support"),
-                MessageType.ERROR
+                MessageType.Error
             );
         }
 

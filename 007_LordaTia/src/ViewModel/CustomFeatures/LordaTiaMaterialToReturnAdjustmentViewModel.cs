@@ -26,7 +26,7 @@ namespace LordaTia.ViewModel.CustomFeatures
             {
                 if(exception != null)
                 {
-                    MLApplication.MLInstance.ShowMessage(Translate("Error", "Error"), exception.Message, MessageType.ERROR_CONTINUE);
+                    MLApplication.MLInstance.ShowMessage(Translate("Error", "Error"), exception.Message, MessageType.Error);
                 }
             }
         }
@@ -102,7 +102,7 @@ namespace LordaTia.ViewModel.CustomFeatures
             if (Quantity < 0 || Quantity > _entryToManage.Quantity)
             {
                 MLApplication.MLInstance.ShowMessage(Translate("MaterialToReturnAdjustmentViewModel.Quantity", "Wrong Quantity"),
-                                                       Translate("MaterialToReturnAdjustmentViewModel.QuantityMessage", "A valid quantity is positive and lower than {0}", _entryToManage.Quantity), MessageType.ERROR_CONTINUE);
+                                                       Translate("MaterialToReturnAdjustmentViewModel.QuantityMessage", "A valid quantity is positive and lower than {0}", _entryToManage.Quantity), MessageType.Error);
                 return null;
             }
 

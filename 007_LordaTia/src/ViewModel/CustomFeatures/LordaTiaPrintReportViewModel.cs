@@ -355,7 +355,7 @@ namespace LordaTia.ViewModel.CustomFeatures
 			// The warning does not stop the request; the PDF is still fetched.
 			if (!reportInfo.PrintReady)
 			{
-				MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("LordaTiaPrintReportViewModel_ReportNotReady", "The PDF for report you asked for, is not yet ready."), MessageType.Information);
+				MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("LordaTiaPrintReportViewModel_ReportNotReady", "The PDF for report you asked for, is not yet ready."), MessageType.Info);
 			}
 			try
 			{

@@ -155,7 +155,7 @@ namespace LordaTia.ViewModel.InventoryCounting
             if (err.Length > 0)
             {
                 err.AppendLine("\nPlease contact EvviRel");
-                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"),err.ToString(), MessageType.WARNING);
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"),err.ToString(), MessageType.Warn);
             }
         }
 
@@ -201,7 +201,7 @@ namespace LordaTia.ViewModel.InventoryCounting
             }
             catch (Exception ex)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.ERROR_CONTINUE);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Error);
                 InventoryCountStorage.Instance.ActiveInventoryTask = null;
                 EvviRel.AppBase.Log.Logger.error(ex);
                 return false;
@@ -259,7 +259,7 @@ namespace LordaTia.ViewModel.InventoryCounting
             // On error the active task is cleared and the task id is left unchanged.
             if (exception != null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR_CONTINUE);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Error);
                 InventoryCountStorage.Instance.ActiveInventoryTask = null;
                 EvviRel.AppBase.Log.Logger.error(exception);
                 return;

@@ -415,7 +415,7 @@ namespace LordaTia.ViewModel.Measurements
                 new SaveMeasurementTaskAttachmentAsyncHandler(attachment, updateTask), _task.Id, attachment, DateTime.Now);
 
             if (messageNotification != null)
-                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"), messageNotification, MessageType.INFO);
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"), messageNotification, MessageType.Info);
 
             // Task flags are set here right away and again in the async handler once the server
             // replies, so both places must compute the charge the same way.

@@ -95,7 +95,7 @@ internal class SafetyTestApparatusMonitor {
         // gets no driver.
         if (MApplication.Instance.Platform.EnsureBluetoothPermission().GetAwaiter().GetResult() == false) {
             MLApplication.MLInstance.PostponeExecuteInUI(() => {
-                MLApplication.MLInstance.ShowMessage("Error", "You must grant permissions", MessageType.MESSAGE_ERROR);
+                MLApplication.MLInstance.ShowMessage("Error", "You must grant permissions", MessageType.Error);
             });
             return null;
         }

@@ -360,7 +360,7 @@ namespace LordaTia.ViewModel.OfferP2C
                 // The two-man warning appears once, when the first special case enters an empty
                 // list, and not for later ones.
                 if (!exchangeProp.ExchangeSpecialCaseEntries.Any())
-                    MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("P2C_TWOMENCASES_ALERT", "2 men delivery needed!"), MessageType.Warning);
+                    MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("P2C_TWOMENCASES_ALERT", "2 men delivery needed!"), MessageType.Warn);
                 ExchangeSpecialCaseEntry e = new ExchangeSpecialCaseEntry
                 {
                     Checked = false,

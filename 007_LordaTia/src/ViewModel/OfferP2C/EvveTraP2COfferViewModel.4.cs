@@ -84,7 +84,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                      MApplication.Translate("Error", "Error"),
                      MApplication.Translate("P2C_CHECKREPORT_ApplianceMissing", "The ApplianceModel is missing. Please enter it before you create a offer"),
-                     MessageType.Ok);
+                     MessageType.Info);
                 return false;
             }
 
@@ -123,7 +123,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                      MApplication.Translate("Error", "Error"),
                      MApplication.Translate("P2C_CHECKREPORT_TwoMenCases", "Check the TwoMen information in exchange proposal {0}", propNr + 1),
-                     MessageType.Ok);
+                     MessageType.Info);
                 return false;
 
             }
@@ -134,7 +134,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                     MApplication.Translate("P2C_CHECKREPORT_SEPriceDescription", "FinalPrice do not match the RoundedPrice and but no description is present for exchange proposal {0}", propNr + 1),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
 
@@ -144,7 +144,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                    MApplication.Translate("Error", "Error"),
                    MApplication.Translate("P2C_CHECKREPORT_SEPriceTooBig", "FinalPrice is bigger than RoundedPrice for exchange proposal {0}", propNr + 1),
-                   MessageType.Ok);
+                   MessageType.Info);
                 return false;
             }
 
@@ -163,7 +163,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                     MApplication.Translate("P2C_CHECKREPORT_ExtraCostDescription", "Missing mandatory field: ExtraCostDescription"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
 
@@ -181,7 +181,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                     MApplication.Translate("P2C_CHECKREPORT_Owner_Contact", "Missing mandatory field: Owner Contact"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
 
@@ -189,7 +189,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                      MApplication.Translate("P2C_CHECKREPORT_Invoice_Contact", "Missing mandatory field: Invoice Contact"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
 
@@ -197,7 +197,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                      MApplication.Translate("P2C_CHECKREPORT_Customer_Contact", "Missing mandatory field: Customer Contact"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
 
@@ -205,7 +205,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                      MApplication.Translate("P2C_CHECKREPORT_Caretaker_Contact", "Missing mandatory field: Caretaker Contact"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
 
@@ -213,7 +213,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                      MApplication.Translate("P2C_CHECKREPORT_Deviated_Contact", "Missing mandatory field: Deviated Contact"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
 
@@ -223,7 +223,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                      MApplication.Translate("P2C_CHECKREPORT_Deviated_Problem", "Deviated contact not selected but it is set as Ownership"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
 
@@ -258,7 +258,7 @@ namespace LordaTia.ViewModel.OfferP2C {
                     MApplication.Instance.ShowMessage(
                          MApplication.Translate("Error", "Error"),
                          MApplication.Translate("P2C_CHECKREPORT_NoProposals", "No repair and exchange proposal"),
-                        MessageType.Ok);
+                        MessageType.Info);
                     return false;
                 }
             }
@@ -269,28 +269,28 @@ namespace LordaTia.ViewModel.OfferP2C {
                 MApplication.Instance.ShowMessage(
                      MApplication.Translate("Error", "Error"),
                      MApplication.Translate("P2C_CHECKREPORT_ApplianceColor", "Missing mandatory field: ApplianceColor"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
             if (ElectricConnection.GetSelectedEntryCode() == null) {
                 MApplication.Instance.ShowMessage(
                      MApplication.Translate("Error", "Error"),
                      MApplication.Translate("P2C_CHECKREPORT_ElectricConnection", "Missing mandatory field: ElectricConnection"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
             if (ElectricVoltage.GetSelectedEntryCode() == null) {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                      MApplication.Translate("P2C_CHECKREPORT_ElectricVoltage", "Missing mandatory field: ElectricVoltage"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
             if (ElectricNorm.GetSelectedEntryCode() == null) {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                      MApplication.Translate("P2C_CHECKREPORT_ElectricNorm", "Missing mandatory field: ElectricNorm"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
 

@@ -56,7 +56,7 @@ namespace LordaTia.ViewModel.Report
                 // Each axis having 15 or fewer points and fewer than 20 in total counts as empty.
                 // For example, 9 X and 10 Y points (19) are rejected, while 10 and 10 (20) pass.
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("EmptySignature", "Please enter the signature"),
-                    EvviRel.AppBase.MessageType.OK);
+                    EvviRel.AppBase.MessageType.Info);
                 return false;
             }
             return true;

@@ -56,7 +56,7 @@ namespace LordaTia.ViewModel.Report
                     var cannotExceedMsg =
                         MApplication.Translate("LordaTiaEditUsedMaterialPricing_PriceExceeded",
                             "Price exceed the material cost");
-                    MLApplication.MLInstance.ShowMessage(warningTitle, cannotExceedMsg, MessageType.Warning);
+                    MLApplication.MLInstance.ShowMessage(warningTitle, cannotExceedMsg, MessageType.Warn);
                     return;
                 }
 

@@ -216,7 +216,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
                     MApplication.Translate("SAR_PurchasedateNotInPast", "The purchasedate msut be in the past"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
             // The date is stored locally first, then the full appliance info is sent to the server

@@ -77,7 +77,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
                                                   MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: {0}", "Purchase date"),
-                                                  EvviRel.AppBase.MessageType.Ok);
+                                                  EvviRel.AppBase.MessageType.Info);
                 return false;
             }
 
@@ -85,7 +85,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.Platform.ShowMessage(MApplication.Translate("Error", "Error"),
                                                            MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: {0}", "ApplianceSerialNumber"),
-                                                           EvviRel.AppBase.MessageType.Ok);
+                                                           EvviRel.AppBase.MessageType.Info);
                 return false;
             }
 
@@ -93,7 +93,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.Platform.ShowMessage(MApplication.Translate("Error", "Error"),
                                                            MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: {0}", "ApplianceModelNumber"),
-                                                           EvviRel.AppBase.MessageType.Ok);
+                                                           EvviRel.AppBase.MessageType.Info);
                 return false;
             }
             return true;

@@ -1016,7 +1016,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_APPL_MODEL_NUMBER", "Missing/Invalid mandatory field: Appliance Model Number (PAGE1)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_APPL_MODEL_NUMBER", "Missing/Invalid mandatory field: Appliance Model Number (PAGE1)"), MessageType.Info);
                 return false;
             }
 
@@ -1025,7 +1025,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_APPL_SERIAL_NUMBER", "Missing/Invalid mandatory field: Appliance Serial Number (PAGE1)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_APPL_SERIAL_NUMBER", "Missing/Invalid mandatory field: Appliance Serial Number (PAGE1)"), MessageType.Info);
                 return false;
             }
 
@@ -1034,7 +1034,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_APPL_PURCHASEDATE", "Missing/Invalid mandatory field: Appliance PurchaseDate (PAGE1)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_APPL_PURCHASEDATE", "Missing/Invalid mandatory field: Appliance PurchaseDate (PAGE1)"), MessageType.Info);
                 return false;
             }
 
@@ -1046,7 +1046,7 @@ namespace LordaTia.ViewModel.Report
                 {
                     MApplication.Instance.ShowMessage(
                       MApplication.Translate("Error", "Error"),
-                      MApplication.Translate("SOR_CHECKREPORT_APPL_PURCHASEDATE", "Missing/Invalid mandatory field: Appliance PurchaseDate (PAGE1)"), MessageType.OKOption);
+                      MApplication.Translate("SOR_CHECKREPORT_APPL_PURCHASEDATE", "Missing/Invalid mandatory field: Appliance PurchaseDate (PAGE1)"), MessageType.Info);
                     return false;
                 }
             }
@@ -1055,7 +1055,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_APPL_MODEL_NUMBER", "Missing/Invalid mandatory field: Appliance Model Number (PAGE1)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_APPL_MODEL_NUMBER", "Missing/Invalid mandatory field: Appliance Model Number (PAGE1)"), MessageType.Info);
                 return false;
             }
 
@@ -1063,7 +1063,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_APPL_SERIAL_NUMBER", "Missing/Invalid mandatory field: Appliance Serial Number (PAGE1)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_APPL_SERIAL_NUMBER", "Missing/Invalid mandatory field: Appliance Serial Number (PAGE1)"), MessageType.Info);
                 return false;
             }
 
@@ -1072,7 +1072,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_APPL_MODEL_NUMBER", "Missing/Invalid mandatory field: Appliance Model Number (PAGE1)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_APPL_MODEL_NUMBER", "Missing/Invalid mandatory field: Appliance Model Number (PAGE1)"), MessageType.Info);
                 return false;
             }
 
@@ -1081,7 +1081,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_APP_INFO_NOT_CHECKED", "Appliance info must be verified and confirmed (PAGE1)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_APP_INFO_NOT_CHECKED", "Appliance info must be verified and confirmed (PAGE1)"), MessageType.Info);
                 return false;
             }
 
@@ -1090,7 +1090,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_CUSTOMER_EMAIL", "Missing/Invalid mandatory field: Customer email (PAGE1)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_CUSTOMER_EMAIL", "Missing/Invalid mandatory field: Customer email (PAGE1)"), MessageType.Info);
                 return false;
             }
 
@@ -1102,19 +1102,19 @@ namespace LordaTia.ViewModel.Report
             // Check mandatory fields for address panels
             if (this.IsShowOwner && (!this.CheckContactValid(this.OwnerContactPanel.Contact)))
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SOR_CHECKREPORT_OWNERCONTACT", "Missing mandatory field: Owner Contact (PAGE2)"), MessageType.OKOption);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SOR_CHECKREPORT_OWNERCONTACT", "Missing mandatory field: Owner Contact (PAGE2)"), MessageType.Info);
                 return false;
             }
 
             if (this.IsShowInvoice && (!this.CheckContactValid(this.InvoiceContactPanel.Contact)))
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SOR_CHECKREPORT_INVOICE_CONTACT", "Missing mandatory field: Invoice Contact (PAGE2)"), MessageType.OKOption);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SOR_CHECKREPORT_INVOICE_CONTACT", "Missing mandatory field: Invoice Contact (PAGE2)"), MessageType.Info);
                 return false;
             }
 
             if (this.IsShowCustomer && (!this.CheckContactValid(this.CustomerContactPanel.Contact)))
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SOR_CHECKREPORT_WORKUNIT_WRONG", "Missing mandatory field: Customer Contact (PAGE2)"), MessageType.OKOption);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SOR_CHECKREPORT_WORKUNIT_WRONG", "Missing mandatory field: Customer Contact (PAGE2)"), MessageType.Info);
                 return false;
             }
 
@@ -1136,7 +1136,7 @@ namespace LordaTia.ViewModel.Report
                 {
                     MApplication.Instance.ShowMessage(
                       MApplication.Translate("Error", "Error"),
-                      MApplication.Translate("SOR_CHECKREPORT_MATPRICE_CONSISTENCY", "There is a consistency error in the price or discount for materials"), MessageType.OKOption);
+                      MApplication.Translate("SOR_CHECKREPORT_MATPRICE_CONSISTENCY", "There is a consistency error in the price or discount for materials"), MessageType.Info);
                     return false;
                 }
             }
@@ -1150,7 +1150,7 @@ namespace LordaTia.ViewModel.Report
                     {
                         MApplication.Instance.ShowMessage(
                           MApplication.Translate("Error", "Error"),
-                          MApplication.Translate("SOR_CHECKREPORT_DUMMY_MISSING_DESCRIPTION_OR_UNIPRICE", "Missing description or price for the material dummy"), MessageType.OKOption);
+                          MApplication.Translate("SOR_CHECKREPORT_DUMMY_MISSING_DESCRIPTION_OR_UNIPRICE", "Missing description or price for the material dummy"), MessageType.Info);
                         return false;
                     }
                 }
@@ -1160,7 +1160,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_MATLIST_CONFIIRM", "Missing confirmation check for the material list consumption"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_MATLIST_CONFIIRM", "Missing confirmation check for the material list consumption"), MessageType.Info);
                 return false;
             }
 
@@ -1178,7 +1178,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT_BILLINGCODE", "Missing mandatory field: Billing code (PAGE5)"), MessageType.OKOption);
+                    MApplication.Translate("SOR_CHECKREPORT_BILLINGCODE", "Missing mandatory field: Billing code (PAGE5)"), MessageType.Info);
                 return false;
             }
 
@@ -1203,7 +1203,7 @@ namespace LordaTia.ViewModel.Report
                 {
                     MApplication.Instance.ShowMessage(
                         MApplication.Translate("Error", "Error"),
-                        MApplication.Translate("SOR_CHECKREPORT_MISSING_PARAM", "System is not provided on mandatory paramter MIN_SAR_VALUE_NL or MIN_SAR_VALUE_BE"), MessageType.OKOption);
+                        MApplication.Translate("SOR_CHECKREPORT_MISSING_PARAM", "System is not provided on mandatory paramter MIN_SAR_VALUE_NL or MIN_SAR_VALUE_BE"), MessageType.Info);
                     return false;
                 }
 
@@ -1212,7 +1212,7 @@ namespace LordaTia.ViewModel.Report
                 {
                     MApplication.Instance.ShowMessage(
                       MApplication.Translate("Error", "Error"),
-                      MApplication.Translate("SOR_CHECKREPORT_MINIMAL_SAR_VALUE", "Minimal SAR cost is violated"), MessageType.OKOption);
+                      MApplication.Translate("SOR_CHECKREPORT_MINIMAL_SAR_VALUE", "Minimal SAR cost is violated"), MessageType.Info);
                     return false;
                 }
             }
@@ -1222,7 +1222,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_CUSTOMERDESCRIPTION", "Missing mandatory field: Customer Description (PAGE5)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_CUSTOMERDESCRIPTION", "Missing mandatory field: Customer Description (PAGE5)"), MessageType.Info);
                 return false;
             }
 
@@ -1230,7 +1230,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_PROBABLECAUSE", "Missing mandatory field: Probable Cause (PAGE5)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_PROBABLECAUSE", "Missing mandatory field: Probable Cause (PAGE5)"), MessageType.Info);
                 return false;
             }
 
@@ -1238,7 +1238,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_SOLUTION", "Missing mandatory field: Solution (PAGE5)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_SOLUTION", "Missing mandatory field: Solution (PAGE5)"), MessageType.Info);
                 return false;
             }
 
@@ -1246,7 +1246,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_COMPLIANT", "Missing mandatory field: Compliant (PAGE6)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_COMPLIANT", "Missing mandatory field: Compliant (PAGE6)"), MessageType.Info);
                 return false;
             }
 
@@ -1255,7 +1255,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_SIRIASCOMPONENT", "Missing mandatory field: SIRIAS Component (PAGE5)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_SIRIASCOMPONENT", "Missing mandatory field: SIRIAS Component (PAGE5)"), MessageType.Info);
                 return false;
             }
 
@@ -1263,7 +1263,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_SIRIAS_DEFECT", "Missing mandatory field: SIRIAS Defect (PAGE5)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_SIRIAS_DEFECT", "Missing mandatory field: SIRIAS Defect (PAGE5)"), MessageType.Info);
                 return false;
             }
 
@@ -1271,7 +1271,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_SIRIAS_RECLAMATION", "Missing mandatory field: SIRIAS Reclamation (PAGE5)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_SIRIAS_RECLAMATION", "Missing mandatory field: SIRIAS Reclamation (PAGE5)"), MessageType.Info);
                 return false;
             }
 
@@ -1284,7 +1284,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_REASON", "Missing mandatory field: Reason (PAGE6)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_REASON", "Missing mandatory field: Reason (PAGE6)"), MessageType.Info);
                 return false;
             }
 
@@ -1292,7 +1292,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_MAX_AMOUNT", "Missing mandatory field: Max Amount (PAGE5)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_MAX_AMOUNT", "Missing mandatory field: Max Amount (PAGE5)"), MessageType.Info);
                 return false;
             }
 
@@ -1300,7 +1300,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                   MApplication.Translate("Error", "Error"),
-                  MApplication.Translate("SOR_CHECKREPORT_PAYMENT_METHOD", "Missing mandatory field: Payment method (PAGE5)"), MessageType.OKOption);
+                  MApplication.Translate("SOR_CHECKREPORT_PAYMENT_METHOD", "Missing mandatory field: Payment method (PAGE5)"), MessageType.Info);
                 return false;
             }
 
@@ -1310,7 +1310,7 @@ namespace LordaTia.ViewModel.Report
                 {
                     MApplication.Instance.ShowMessage(
                       MApplication.Translate("Error", "Error"),
-                      MApplication.Translate("SOR_CHECKREPORT_ACCOUNT_FLATRATE", "Missing mandatory field: Account flatrate (PAGE5)"), MessageType.OKOption);
+                      MApplication.Translate("SOR_CHECKREPORT_ACCOUNT_FLATRATE", "Missing mandatory field: Account flatrate (PAGE5)"), MessageType.Info);
                     return false;
                 }
 
@@ -1318,7 +1318,7 @@ namespace LordaTia.ViewModel.Report
                 {
                     MApplication.Instance.ShowMessage(
                       MApplication.Translate("Error", "Error"),
-                      MApplication.Translate("SOR_CHECKREPORT_CONTACTNUMBER", "Missing mandatory field: Contract Number (PAGE6)"), MessageType.OKOption);
+                      MApplication.Translate("SOR_CHECKREPORT_CONTACTNUMBER", "Missing mandatory field: Contract Number (PAGE6)"), MessageType.Info);
                     return false;
                 }
             }
@@ -1327,7 +1327,7 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(
                       MApplication.Translate("Error", "Error"),
-                      MApplication.Translate("SOR_CHECKREPORT_CONTACTNUMBER", "Missing mandatory field: Contract Number (PAGE6)"), MessageType.OKOption);
+                      MApplication.Translate("SOR_CHECKREPORT_CONTACTNUMBER", "Missing mandatory field: Contract Number (PAGE6)"), MessageType.Info);
                 return false;
             }
 
@@ -1682,7 +1682,7 @@ namespace LordaTia.ViewModel.Report
             this.OnPropertyChanged(nameof(this.IsMandatoryContractNumberByBLogic));
             if (this.IsFixPriceLogic == FIX_PRICE && this.BillingCodes.GetSelectedEntryCode() != null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("SOR_BX_BILLINGCODE_SELECTED", "This is a fix price document. PLease check if necessary to enter a final price (for example 179€) "), MessageType.OKOption);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("SOR_BX_BILLINGCODE_SELECTED", "This is a fix price document. PLease check if necessary to enter a final price (for example 179€) "), MessageType.Info);
             }
         }
 
@@ -1789,7 +1789,7 @@ namespace LordaTia.ViewModel.Report
                 // is dropped and nothing else changes.
                 if (taskContact == null)
                 {
-                    ((MApplication)MLApplication.MLInstance).ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SorNLReport_MissingMandatoryData", "Cannot retrieve Account Data (probably you are offline or the server is unreachable."), MessageType.OKOption);
+                    ((MApplication)MLApplication.MLInstance).ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SorNLReport_MissingMandatoryData", "Cannot retrieve Account Data (probably you are offline or the server is unreachable."), MessageType.Info);
                     this.ChooseAccount = false;
                     return;
                 }
@@ -1812,7 +1812,7 @@ namespace LordaTia.ViewModel.Report
                         recalculatePrices = true;
                         break;
                     case ACCOUNT_2222222:
-                        ((MApplication)MLApplication.MLInstance).ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SorNLReport_Account2222222CheckDate", "Account selected need to check Date"), MessageType.OKOption);
+                        ((MApplication)MLApplication.MLInstance).ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SorNLReport_Account2222222CheckDate", "Account selected need to check Date"), MessageType.Info);
                         break;
                     case ACCOUNT_BELGIUM_602825:
 

@@ -808,35 +808,35 @@ namespace LordaTia.ViewModel.Report
             if (ApplianceModelNumberStatus.Equals("nok"))
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing/Invalid mandatory field: ") + "Appliance Model Number", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing/Invalid mandatory field: ") + "Appliance Model Number", MessageType.Info);
                 return false;
             }
 
             if (ApplianceSerialNumberStatus.Equals("nok"))
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing/Invalid mandatory field: ") + "Appliance Serial Number", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing/Invalid mandatory field: ") + "Appliance Serial Number", MessageType.Info);
                 return false;
             }
 
             if (AppliancePurchaseDateStatus.Equals("nok"))
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing/Invalid mandatory field: ") + "Appliance PurchaseDate", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing/Invalid mandatory field: ") + "Appliance PurchaseDate", MessageType.Info);
                 return false;
             }
 
             if (ReportType.GetSelectedEntryCode() == null)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "ReportType", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "ReportType", MessageType.Info);
                 return false;
             }
 
             if (IsContractNrMandatory && !IsContractNrValid())
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "ContractNr", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "ContractNr", MessageType.Info);
                 return false;
             }
 
@@ -847,7 +847,7 @@ namespace LordaTia.ViewModel.Report
                 if (WCSeTask.AppliancePurchaseDate == null && !IsContract)
                 {
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                        MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "PurchaseDate", MessageType.Ok);
+                        MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "PurchaseDate", MessageType.Info);
                     return false;
                 }
             }
@@ -855,14 +855,14 @@ namespace LordaTia.ViewModel.Report
             if (IsModel12NCMandatory && string.IsNullOrEmpty(WCSeTask.ApplianceModelNumber))
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Model12NC", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Model12NC", MessageType.Info);
                 return false;
             }
 
             if (IsSerialNumberMandatory && string.IsNullOrEmpty(WCSeTask.ApplianceSerialNumber))
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing/Invalid mandatory field: ") + "SerialNumber", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing/Invalid mandatory field: ") + "SerialNumber", MessageType.Info);
                 return false;
             }
 
@@ -870,21 +870,21 @@ namespace LordaTia.ViewModel.Report
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
                     MApplication.Translate("SOR_APP_INFO_NOT_CHECKED", "Appliance info must be verified and confirmed"),
-                    MessageType.Ok);
+                    MessageType.Info);
                 return false;
             }
 
             if (BACode.GetSelectedEntryCode() == null)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "BA Code", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "BA Code", MessageType.Info);
                 return false;
             }
 
             if (SendPdfViaEmail && string.IsNullOrEmpty(CustomerContactPanel.Contact.ContactInformation.Email))
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing/Invalid mandatory field: ") + "Customer email", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing/Invalid mandatory field: ") + "Customer email", MessageType.Info);
                 return false;
             }
 
@@ -896,21 +896,21 @@ namespace LordaTia.ViewModel.Report
             if (IsShowOwner && !CheckContactValid(OwnerContactPanel.Contact))
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Owner Contact", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Owner Contact", MessageType.Info);
                 return false;
             }
 
             if (IsShowInvoice && !CheckContactValid(InvoiceContactPanel.Contact))
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Invoice Contact", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Invoice Contact", MessageType.Info);
                 return false;
             }
 
             if (IsShowCustomer && !CheckContactValid(CustomerContactPanel.Contact))
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Customer Contact", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Customer Contact", MessageType.Info);
                 return false;
             }
 
@@ -922,14 +922,14 @@ namespace LordaTia.ViewModel.Report
             if (!FIX_PRICE.Equals(IsFixPriceLogic) && RepairUnits.ListLOV.Count > 0 && RepairUnits.GetSelectedEntryCode() == null)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Repair Units", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Repair Units", MessageType.Info);
                 return false;
             }
 
             if (WorkUnits == null)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Work units", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Work units", MessageType.Info);
                 return false;
             }
 
@@ -938,7 +938,7 @@ namespace LordaTia.ViewModel.Report
                 || WorkUnits > 999)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT_WORKUNIT_WRONG", "WorkUnits should be between 0 and 999: "), MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT_WORKUNIT_WRONG", "WorkUnits should be between 0 and 999: "), MessageType.Info);
                 return false;
             }
 
@@ -955,7 +955,7 @@ namespace LordaTia.ViewModel.Report
                 {
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
                         MApplication.Translate("SOR_CHECKREPORT_MATPRICE_CONSISTENCY", "There is a consistency error in the price or discount for materials"),
-                        MessageType.Ok);
+                        MessageType.Info);
                     return false;
                 }
             }
@@ -974,7 +974,7 @@ namespace LordaTia.ViewModel.Report
                 {
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
                         MApplication.Translate("SOR_CHECKREPORT_DUMMY_MISSING_DESCRIPTION_OR_UNIPRICE",
-                            "Missing description or price for the material dummy"), MessageType.Ok);
+                            "Missing description or price for the material dummy"), MessageType.Info);
                     return false;
                 }
             }
@@ -988,28 +988,28 @@ namespace LordaTia.ViewModel.Report
             if (SiriasComponentCode.GetSelectedEntryCode() == null)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "SIRIAS Component", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "SIRIAS Component", MessageType.Info);
                 return false;
             }
 
             if (SiriasDefectCode.GetSelectedEntryCode() == null)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "SIRIAS Defect", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "SIRIAS Defect", MessageType.Info);
                 return false;
             }
 
             if (SiriasReclamationCode.GetSelectedEntryCode() == null)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "SIRIAS Reclamation", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "SIRIAS Reclamation", MessageType.Info);
                 return false;
             }
 
             if (RepairText.Length == 0)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Repair text", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Repair text", MessageType.Info);
                 return false;
             }
 
@@ -1021,14 +1021,14 @@ namespace LordaTia.ViewModel.Report
             if (IsAuthorizationNrMandatory && string.IsNullOrEmpty(AuthorizationNr))
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "AuthorisationNr", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "AuthorisationNr", MessageType.Info);
                 return false;
             }
 
             if (PaymentMethod.GetSelectedEntryCode() == null)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Payment method", MessageType.Ok);
+                    MApplication.Translate("SOR_CHECKREPORT", "Missing mandatory field: ") + "Payment method", MessageType.Info);
                 return false;
             }
 

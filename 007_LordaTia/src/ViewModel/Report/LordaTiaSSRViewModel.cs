@@ -166,7 +166,7 @@ namespace LordaTia.ViewModel.Report
 				// report from being confirmed while any line has a zero final price.
 				if(mm.FinalPrice == 0.0M) {
 					if(MOT.MLApplication.MLInstance.Preferences.WorkingCountry == "NL" || MOT.MLApplication.MLInstance.Preferences.WorkingCountry == "BE") {
-						MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("SSR_InvalidMaterialDiscount", "You cannot add a material for free."), MessageType.OK);
+						MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("SSR_InvalidMaterialDiscount", "You cannot add a material for free."), MessageType.Info);
 					}
 				}
 			}
@@ -572,7 +572,7 @@ namespace LordaTia.ViewModel.Report
 			}
 			if(SoldMaterials.ListMaterials.Any(m => m.FinalPrice == 0.0M)) {
 				if(MOT.MLApplication.MLInstance.Preferences.WorkingCountry == "NL" || MOT.MLApplication.MLInstance.Preferences.WorkingCountry == "BE") {
-					MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SSR_InvalidMaterialDiscount", "You cannot add a material for free."), MessageType.OK);
+					MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SSR_InvalidMaterialDiscount", "You cannot add a material for free."), MessageType.Info);
 					return false;
 				}
 			}

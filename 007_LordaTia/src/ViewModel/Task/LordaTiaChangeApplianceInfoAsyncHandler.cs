@@ -74,7 +74,7 @@ namespace LordaTia.ViewModel.Task
                 MApplication.Instance.ShowMessage(
                     "Warning".Translate(),
                     "ChangeApplianceNotPossible".Translate("The entered Model is not present or enabled from CRM. Data are reverted: if necessary, please reffer to the Dummy List "),
-                    EvviRel.AppBase.MessageType.Warning);
+                    EvviRel.AppBase.MessageType.Warn);
             }
             // Both callbacks run on success whatever the master state was, and never after an
             // exception.

@@ -476,7 +476,7 @@ namespace LordaTia.ViewModel.Task
                 String title = MApplication.Translate("Error", "Error");
                 String excMsg = MApplication.Translate("LordaTiaTaskDetailsViewModel_MeasurementMandatory", "The order requires a measurement for the appliance before completing it.");
 
-                MLApplication.MLInstance.ShowMessage(title, excMsg, MessageType.Warning);
+                MLApplication.MLInstance.ShowMessage(title, excMsg, MessageType.Warn);
 
                 return EventResult.Canceled();
             }

@@ -445,7 +445,7 @@ namespace LordaTia.ViewModel.TaskList
                     MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"),
                         MApplication.Translate("LordaTiaTaskListViewModel_TaskListPDF_Empty",
                             "The PDF is not avaliable because the list required is empty."),
-                        MessageType.INFORMATION);
+                        MessageType.Info);
                 }
             }
         }
@@ -489,7 +489,7 @@ namespace LordaTia.ViewModel.TaskList
                     MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"),
                         MApplication.Translate("LordaTiaTaskListViewModel_TaskListPDF_Empty",
                             "The PDF is not avaliable because the list required is empty."),
-                        MessageType.INFORMATION);
+                        MessageType.Info);
                 }
             }
         }

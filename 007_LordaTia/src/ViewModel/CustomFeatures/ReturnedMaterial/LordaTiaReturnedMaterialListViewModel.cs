@@ -126,7 +126,7 @@ namespace LordaTia.ViewModel.CustomFeatures.ReturnedMaterial
             MWCRerutnMaterialEntry ent = ListOfEntries.FirstOrDefault(e => e.ReturnEntryId == returnEntryId);
 
             if (await MApplication.Instance.ShowMessageAsync(new MessageButton[2]
-                {MessageButton.Ok, MessageButton.Cancel }, MApplication.Translate("Confirm", "Confirm", Array.Empty<object>()), MApplication.Translate("LordaTiaReturnedMaterialListViewModel_ProceedWithPrint", "Do you really want to proceed printing?", Array.Empty<object>())) == MessageResult.Ok)
+                {MessageButton.mbOk, MessageButton.mbCancel }, MApplication.Translate("Confirm", "Confirm", Array.Empty<object>()), MApplication.Translate("LordaTiaReturnedMaterialListViewModel_ProceedWithPrint", "Do you really want to proceed printing?", Array.Empty<object>())) == MessageResult.cmrPositive)
             {
                 try
                 {
