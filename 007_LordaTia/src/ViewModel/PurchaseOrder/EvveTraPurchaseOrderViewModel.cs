@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase;
+using EvviRel.AppBase.X;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Utils;
 using MOT.ViewModel;

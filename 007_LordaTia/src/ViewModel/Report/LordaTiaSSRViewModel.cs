@@ -28,6 +28,7 @@ using EvveTra.Communication.Datatypes.Task;
 using EvveTra.ViewModel;
 using System.Text.RegularExpressions;
 using System.ComponentModel;
+using static EvveTra.Communication.MonoServiceEvveTra;
 
 namespace LordaTia.ViewModel.Report
 {
