@@ -60,7 +60,7 @@ namespace LordaTia.ViewModel.Task
                 ct = EvviRel.AppBase.MApplication.Instance.Platform.ShowActivityScreen(true);
                 System.Threading.Tasks.Task.Run(() =>
                 {
-                    var results = MonoServiceEvveTra.EvveTraInstance.GetInvetoryOnOtherVan(ct, matId: matId);
+                    var results = MonoServiceEvveTra.EvveTraInstance.GetInvetoryOnOtherVan(ct, materialId: matId);
                     // With null results the method returns without hiding the activity screen.
                     if (results == null)
                         return;
