@@ -224,7 +224,7 @@ namespace MOT
             WebViewCacheManager.Instance.AddPage("/Configuration.html", new MOT.ViewModel.MainMenu.MLConfigView());
             WebViewCacheManager.Instance.AddPage("/logistics/MaterialsDayList.html", new MOT.ViewModel.MaterialsDayList.MLMaterialsDayListView());
             WebViewCacheManager.Instance.AddPage("/task/report/ChangeTaskStatusReportList.html", new MOT.ViewModel.Report.ChangeTaskStatusReportListView());
-            WebViewCacheManager.Instance.AddPage("/resource/ChangeResourceStatusReportList.html", new MOT.ViewModel.Report.CalendarReportListView());
+            WebViewCacheManager.Instance.AddPage("/resource/ChangeResourceStatusReportList.html", new MOT.View.Report.CalendarReportListView());
             WebViewCacheManager.Instance.AddPage("/task/report/ReportSkipReason.html", new MOT.ViewModel.Report.ReportSkipReasonView());
             WebViewCacheManager.Instance.AddPage("/task/report/Signature.html", new MOT.ViewModel.Report.SignatureView());
             WebViewCacheManager.Instance.AddPage("/logistics/StocksList.html", new MOT.ViewModel.Report.StocksListView.StocksListView());
@@ -1364,7 +1364,7 @@ namespace MOT
             AppUpdateDeferred = false;
             var loginViewModel = this.MLViewModelFactory.CreateLoginViewModel(fromLogout);
             var screen = MLInstance.XViewFatory.CreateStartupScreen(loginViewModel);
-            XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.AddDetail);
+            XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.Back);
             TelemetryManager.Instance.FinishMetricTime(TelemetryManager.StartupTime);
         }
 
@@ -1553,7 +1553,7 @@ namespace MOT
                 // The main menu is removed while the notification screen is shown, and restored in
                 // OnContinue.
                 XApplication.Instance.SetMainMenu(null, null);
-                XApplication.Instance.NavigateTo(MLInstance.XViewFatory.CreateWebViewScreen("/notification/NotificationMessage.html", viewModel), EvviRel.AppBase.Gui.NavigationType.AddDetail);
+                XApplication.Instance.NavigateTo(MLInstance.XViewFatory.CreateWebViewScreen("/notification/NotificationMessage.html", viewModel), EvviRel.AppBase.Gui.NavigationType.Back);
             });
 
             return tcs.Task;
@@ -1585,8 +1585,8 @@ namespace MOT
                     XApplication.Instance.ClearNavigation();
                     Log.Logger.info($"{this}.CheckForceSelectVanstock SetMainMenu(null, null)");
                     XApplication.Instance.SetMainMenu(null, null);
-                    screen.HorizontalAlign = EvviRel.AppBase.Gui.HorizontalAlignMode.Left;
-                    XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.AddDetail);
+                    screen.HorizontalAlign = EvviRel.AppBase.Gui.HorizontalAlignMode.Normal;
+                    XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.Back);
                 });
             }
             else
@@ -1696,7 +1696,7 @@ namespace MOT
         {
             var viewModel = MLInstance.MLViewModelFactory.CreateResourceStatusViewModel();
             var screen = this.XViewFatory.CreateResourceStatusView(viewModel);
-            XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.AddDetail);
+            XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.Back);
         }
 
         public virtual void ShowMainMenu()
@@ -2065,11 +2065,11 @@ namespace MOT
             var tds = MLInstance.XViewFatory.CreateResourceStatusView(viewModel);
             if (MApplication.Instance.Platform.IsUIThread())
             {
-                XApplication.Instance.NavigateTo(tds, EvviRel.AppBase.Gui.NavigationType.AddDetail);
+                XApplication.Instance.NavigateTo(tds, EvviRel.AppBase.Gui.NavigationType.Back);
             }
             else
             {
-                MApplication.Instance.PostponeExecuteInUI(() => { XApplication.Instance.NavigateTo(tds, EvviRel.AppBase.Gui.NavigationType.AddDetail); });
+                MApplication.Instance.PostponeExecuteInUI(() => { XApplication.Instance.NavigateTo(tds, EvviRel.AppBase.Gui.NavigationType.Back); });
             }
         }
 
@@ -2079,12 +2079,12 @@ namespace MOT
             if (!activeTask.IsFather)
             {
                 XScreen ts = MLInstance.XViewFatory.CreateTaskOverviewView(viewModel);
-                XApplication.Instance.NavigateTo(ts, EvviRel.AppBase.Gui.NavigationType.AddDetail);
+                XApplication.Instance.NavigateTo(ts, EvviRel.AppBase.Gui.NavigationType.Back);
             }
             else
             {
                 XScreen ts = MLInstance.XViewFatory.CreatePackageOverviewView(viewModel);
-                XApplication.Instance.NavigateTo(ts, EvviRel.AppBase.Gui.NavigationType.AddDetail);
+                XApplication.Instance.NavigateTo(ts, EvviRel.AppBase.Gui.NavigationType.Back);
             }
         }
 
@@ -2102,7 +2102,7 @@ namespace MOT
             {
                 MLTasksListViewModel tplvm = (MLTasksListViewModel)param.ResultValue;
                 XScreen ts = MLInstance.XViewFatory.CrateTaskListView(tplvm);
-                XApplication.Instance.NavigateTo(ts, EvviRel.AppBase.Gui.NavigationType.AddDetail);
+                XApplication.Instance.NavigateTo(ts, EvviRel.AppBase.Gui.NavigationType.Back);
             }));
         }
 
@@ -2128,7 +2128,7 @@ namespace MOT
                 }
 
                 CommunicationManager cm = MainCommunicationManager;
-                if (cm == null || cm.Status != CommunicationManager.CommunicationStatus.Running)
+                if (cm == null || cm.Status == CommunicationManager.ConnectionStatus.Stopped)
                 {
                     this.InitializeCommunicationManager();
                 }
@@ -2601,13 +2601,13 @@ namespace MOT
                         if (!tid.IsFather)
                         {
                             XScreen ts = MLInstance.XViewFatory.CreateTaskOverviewView(viewModel);
-                            // RootReplace replaces the whole navigation stack.
-                            XApplication.Instance.NavigateTo(ts, EvviRel.AppBase.Gui.NavigationType.RootReplace);
+                            // Set replaces the whole navigation stack.
+                            XApplication.Instance.NavigateTo(ts, EvviRel.AppBase.Gui.NavigationType.Set);
                         }
                         else
                         {
                             XScreen ts = MLInstance.XViewFatory.CreatePackageOverviewView(viewModel);
-                            XApplication.Instance.NavigateTo(ts, EvviRel.AppBase.Gui.NavigationType.RootReplace);
+                            XApplication.Instance.NavigateTo(ts, EvviRel.AppBase.Gui.NavigationType.Set);
                         }
                     }
                 }

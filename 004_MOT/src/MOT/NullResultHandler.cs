@@ -22,7 +22,7 @@ namespace MOT
 
                 // The error is always logged; the user sees it only while this stays true.
                 if (ShowMessageError)
-                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR);
+                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Error);
             }
         }
     }

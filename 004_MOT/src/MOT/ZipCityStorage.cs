@@ -182,7 +182,7 @@ namespace MOT
 						    Logger.info($"{this}.Search: more results than handled ({range.Count} / {maxRes})");
 							MLApplication.MLInstance.ShowMessage(MLApplication.Translate("Warn", "Warn"),
 								MLApplication.Translate($"{nameof(ZipCityManager)}.{nameof(Search)}.TooManyResultToBeShownAdjustSearchFilterToSeeAllRightly", "Too Many Result To Be Shown! Adjust Search Filter To See All Rightly"),
-								MessageType.INFO);
+								MessageType.Info);
 						    break;
 					    }
 				    }

@@ -123,12 +123,12 @@ namespace MOT.Helpers
                 }
                 if (!found)
                 {
-                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("Attachment_ExtensionNotAllowed", "Zulässige Dateitypen sind {0}", String.Join(", ", allowExtension.ToArray())), MessageType.Warning);
+                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("Attachment_ExtensionNotAllowed", "Zulässige Dateitypen sind {0}", String.Join(", ", allowExtension.ToArray())), MessageType.Warn);
                     return EventResult.Canceled();
                 }
                 if (invvalidFileName)
                 {
-                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("Attachment_FilenameNotAllowed", "File name not allowed"), MessageType.Warning);
+                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("Attachment_FilenameNotAllowed", "File name not allowed"), MessageType.Warn);
                     return EventResult.Canceled();
                 }
             }
@@ -161,7 +161,7 @@ namespace MOT.Helpers
             }
             if (file != null && !allowExtension.IsNullOrEmpty() && allowExtension.Find(e => file.Name.ToLower().EndsWith(e)) == null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("Attachment_ExtensionNotAllowed", "Zulässige Dateitypen sind {0}", String.Join(", ", allowExtension.ToArray())), MessageType.Warning);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("Attachment_ExtensionNotAllowed", "Zulässige Dateitypen sind {0}", String.Join(", ", allowExtension.ToArray())), MessageType.Warn);
                 return EventResult.Canceled();
             }
 
@@ -169,7 +169,7 @@ namespace MOT.Helpers
             {
                 if (!FileHelper.CheckFileName(file.Name))
                 {
-                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("Attachment_FilenameNotAllowed", "File name not allowed"), MessageType.Warning);
+                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("Attachment_FilenameNotAllowed", "File name not allowed"), MessageType.Warn);
                     return EventResult.Canceled();
                 }
                 var att = CreateAttByMemoryStream(file, createThumb, geoLocate);
@@ -190,7 +190,7 @@ namespace MOT.Helpers
                 // callback.
                 MLApplication.MLInstance.PostponeExecuteInUI(() =>
                           MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                          MApplication.Translate("Attachment_ErrorFindingSelectedFile", "Could not load selected file"), MessageType.Warning));
+                          MApplication.Translate("Attachment_ErrorFindingSelectedFile", "Could not load selected file"), MessageType.Warn));
                 return null;
             }
             var stm = file.Stream;
@@ -211,7 +211,7 @@ namespace MOT.Helpers
                 {
                     MLApplication.MLInstance.PostponeExecuteInUI(() =>
                         MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                        MApplication.Translate("Attachment_FileSizeError", "File size exceeds {0}MB", mbLimit), MessageType.Warning));
+                        MApplication.Translate("Attachment_FileSizeError", "File size exceeds {0}MB", mbLimit), MessageType.Warn));
                     return null;
                 }
 
@@ -647,7 +647,7 @@ namespace MOT.Helpers
             {
                 Logger.info("attachment body locally not found, do not search remote.");
                 MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"),
-                   MApplication.Translate("AttachmentNotFound", "Attachment not found!"), MessageType.Information);
+                   MApplication.Translate("AttachmentNotFound", "Attachment not found!"), MessageType.Info);
                 return;
             }
             DownloadAttachment(a, remoteLoad, onLoadAttachRemoteDone, true, path);
@@ -697,7 +697,7 @@ namespace MOT.Helpers
                     {
                         Logger.info("attachment not found on server.");
                         MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"),
-                           MApplication.Translate("AttachmentNotFound", "Attachment not found!"), MessageType.Information);
+                           MApplication.Translate("AttachmentNotFound", "Attachment not found!"), MessageType.Info);
                     }
                 }
             })
@@ -706,7 +706,7 @@ namespace MOT.Helpers
             // offline.
             if (MLApplication.MLInstance.MainCommunicationManager.Status != ConnectionState.Connected)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("AttachmentDownload_NoConnection", "No connection, download not possible at the moment"), MessageType.Warning);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("AttachmentDownload_NoConnection", "No connection, download not possible at the moment"), MessageType.Warn);
                 return;
             }
             // An explicit true skips the confirmation dialog. null and false ask first.

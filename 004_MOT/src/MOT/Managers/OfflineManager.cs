@@ -384,7 +384,7 @@ namespace MOT.Managers
       // once the new session is established.
       MLApplication.MLInstance.ResourceModel.UserInfo.SessionToken = null;
       // create new session for the user
-      UserAuthenticationViewModel vm = MLApplication.MLInstance.MLViewModelFactory.CreateUserAuthenticationViewModel(DialogType.Dialog, null, afterRestart);
+      UserAuthenticationViewModel vm = MLApplication.MLInstance.MLViewModelFactory.CreateUserAuthenticationViewModel(DialogType.Normal, null, afterRestart);
 
       MApplication.Instance.PostponeExecuteInUI(() =>
       {

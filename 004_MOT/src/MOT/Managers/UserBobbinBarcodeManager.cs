@@ -151,19 +151,19 @@ namespace MOT.Managers
 
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
                         MApplication.Translate("BarcodeError.WrongBarCode", "Invalid barcode length"),
-                        MessageType.ERROR);
+                        MessageType.Error);
                     break;
                 case INVALID_NUMBER:
                     MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-                        MApplication.Translate("BarcodeError.WrongBarCodeFormat", "Invalid barcode format"), MessageType.WARNING);
+                        MApplication.Translate("BarcodeError.WrongBarCodeFormat", "Invalid barcode format"), MessageType.Warn);
                     break;
                 case LOWER:
                 case GREATER:
                     var res = await MApplication.Instance.ShowMessageAsync(
-                        new MessageButton[] { MessageButton.OK, MessageButton.CANCEL },
+                        new MessageButton[] { MessageButton.mbOk, MessageButton.mbCancel },
                         MApplication.Translate("Warn", "Warn"),
                         MApplication.Translate("BarcodeError.UnexpectedBarCode", "Unexpected barcode. Use as current value?"));
-                    if (res == MessageResult.OK)
+                    if (res == MessageResult.cmrPositive)
                         SetMaxBarCode(barcode, true);
 
                     break;

@@ -101,7 +101,7 @@ namespace MOT.Storage
 					MApplication.Instance.ShowMessage(
 						MApplication.Translate("Error", "Error"),
 						ex.Message,
-						MessageType.ERROR);
+						MessageType.Error);
 
 					return EventResult.Canceled();
 				}

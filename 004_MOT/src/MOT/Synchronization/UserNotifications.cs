@@ -212,7 +212,7 @@ namespace MOT.Synchronization
 
             XScreen screen = MLApplication.MLInstance.XViewFatory.ResourceAgendaScreen(calendarViewModel);
 
-            XApplication.Instance.NavigateTo(screen, NavigationType.Push);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
 
 
             // subscribe once for LoadData

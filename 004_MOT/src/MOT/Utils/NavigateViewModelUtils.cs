@@ -26,14 +26,14 @@ namespace MOT.Utils
 			{
 				MLTasksListViewModel mTasksListViewModel = MLApplication.MLInstance.MLViewModelFactory.CreateTasksListViewModel(MLTaskListType.PushedTask);
 				XScreen screen = MLApplication.MLInstance.XViewFatory.CrateTaskListView(mTasksListViewModel);
-				// PushAndRemoveScreens clears the back stack, so this is used as a start screen.
-				XApplication.Instance.NavigateTo(screen, NavigationType.PushAndRemoveScreens);
+				// Set clears the back stack, so this is used as a start screen.
+				XApplication.Instance.NavigateTo(screen, NavigationType.Set);
 			}
 			else
 			{
 				ResourceStatusViewModel viewModel = MLApplication.MLInstance.MLViewModelFactory.CreateResourceStatusViewModel();
 				XScreen screen2 = MLApplication.MLInstance.XViewFatory.CreateResourceStatusView(viewModel);
-				XApplication.Instance.NavigateTo(screen2, NavigationType.PushAndRemoveScreens);
+				XApplication.Instance.NavigateTo(screen2, NavigationType.Set);
 			}
 		}
 	}

@@ -66,7 +66,7 @@ namespace MOT.Bl.TaskFSM
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("CheckPositionCloseAction", "Waring"),
                     MApplication.Translate("CheckPositionCloseAction_message", "One or more positionss were not closed"),
-                       EvviRel.AppBase.MessageType.Warning);
+                       EvviRel.AppBase.MessageType.Warn);
 
                 // The user has already been warned by the message above. The exception is built
                 // with false as its second argument, while the other checks pass true.

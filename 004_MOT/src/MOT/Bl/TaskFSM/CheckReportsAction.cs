@@ -403,7 +403,7 @@ namespace MOT.Bl.TaskFSM
 
             // Goes back to TaskOverview first so the chooser is pushed onto a known stack.
             XApplication.Instance.BackToPreviousMarker("TaskOverview", true);
-            XApplication.Instance.NavigateTo(psetTaskStatus, NavigationType.Push);
+            XApplication.Instance.NavigateTo(psetTaskStatus, NavigationType.Back);
 
             TaskFsmEvent fsmEv = context.CurrentEvent;
             changeTaskStatusReportListVM.OnReportListDone += () =>
@@ -447,7 +447,7 @@ namespace MOT.Bl.TaskFSM
             var psetTaskStatus = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/report/ChangePacketStatusReportList.html", viewPackageCommitChange, null, "/task/report/ChangePacketStatusReportList.html");
 
             XApplication.Instance.BackToPreviousMarker("TaskOverview", true);
-            XApplication.Instance.NavigateTo(psetTaskStatus, NavigationType.Push);
+            XApplication.Instance.NavigateTo(psetTaskStatus, NavigationType.Back);
 
             // Copied so the captured event and context stay bound to this chooser even if the
             // original context changes.

@@ -105,7 +105,7 @@ namespace MOT.Bl.TaskFSM
             };
 
             MLApplication.MLInstance.PostponeExecuteInUI(() => new TransactionNetworkVM(task, destinationStatus, onDone, null, false, true, false), null);
-            throw new Exceptions.FSMActionException(MApplication.Translate("CheckTransactionNetworkAction.NetworksPresent", "Networks are present!"), true, true, MessageType.Warning);
+            throw new Exceptions.FSMActionException(MApplication.Translate("CheckTransactionNetworkAction.NetworksPresent", "Networks are present!"), true, true, MessageType.Warn);
 
 
         }

@@ -88,7 +88,7 @@ namespace MOT.Bl.TaskFSM
 
             MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"),
                 MApplication.Translate("GPNNeededButPositionNotAvailable",
-                    "No valid position available... retriving it. Please try again in a few seconds"), MessageType.Information);
+                    "No valid position available... retriving it. Please try again in a few seconds"), MessageType.Info);
             
             throw new FSMActionException("waiting for location update", false, true);
         }

@@ -25,7 +25,7 @@ namespace MOT.Bl.TaskFSM
         {
             if (exception != null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Error);
                 Log.Logger.error(exception);
                 // An immediate sync is forced after the error is shown and logged, so the local
                 // task list does not stay on a promotion the server refused.
