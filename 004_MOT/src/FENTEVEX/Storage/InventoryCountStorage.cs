@@ -123,7 +123,7 @@ namespace MOT.Storage
 			}
 
 			var activeTask = ActiveInventoryTask;
-			var inventoryStarted = activeTask != null && activeTask.Status == InventoryTaskStatus.InProgess.ToInt();
+			var inventoryStarted = activeTask != null && activeTask.Status == QrInventoryTask.STATUS_EXECUTING;
 
 			if(MLApplication.MLInstance.DeliveryManager?.Deliveries.Count > 0 && !inventoryStarted && (activeTask == null || activeTask.SlId != VanstockStorage.Instance.Vanstock?.Id)) {
 				return false;
@@ -147,7 +147,7 @@ namespace MOT.Storage
 				db.RollbackTransaction ();
 			}
 			Inventories.RemoveAll (i => i.MaterialMasterId == masterId);
-			_storageChanged.Raise (this);
+			_storageChanged.Raise (this, EventArgs.Empty);
 		}
 
 		public void DeleteInventoryById(int id)
@@ -161,7 +161,7 @@ namespace MOT.Storage
 				db.RollbackTransaction ();
 			}
 			Inventories.RemoveAll (i => i.Id == id);
-			_storageChanged.Raise (this);
+			_storageChanged.Raise (this, EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -186,7 +186,7 @@ namespace MOT.Storage
 					inv.PropertyChanged += OnInvPropertyChanged;
 				}
 				db.CommitTransaction();
-				_storageChanged.Raise (this);
+				_storageChanged.Raise (this, EventArgs.Empty);
 			} catch (Exception e) {
 				Log.Logger.error (e);
 				db.RollbackTransaction ();
@@ -228,7 +228,7 @@ namespace MOT.Storage
 				}
 				Inventories.Clear();
 				db.CommitTransaction();
-				_storageChanged.Raise(this);
+				_storageChanged.Raise(this, EventArgs.Empty);
 			} catch (Exception ex) {
 				db.RollbackTransaction();
 				Log.Logger.error (ex);
@@ -244,7 +244,7 @@ namespace MOT.Storage
 				inv.PropertyChanged -= OnInvPropertyChanged;
 			}
 			Inventories.Clear ();
-			_storageChanged.Raise (this);
+			_storageChanged.Raise (this, EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -326,7 +326,7 @@ namespace MOT.Storage
 				}
 				AddNewInventoryCount (mm.First(), binLocation, quantity);
 			}
-			_storageChanged.Raise (this);
+			_storageChanged.Raise (this, EventArgs.Empty);
 		}
 
 		public void Add(IMaterialMaster mm, BinLocation binLocation = null, int quantity = 1)
@@ -342,7 +342,7 @@ namespace MOT.Storage
 			} else {
 				AddNewInventoryCount(new MaterialMaster (mm), binLocation, quantity);
 			}
-			_storageChanged.Raise (this);
+			_storageChanged.Raise (this, EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -528,7 +528,7 @@ namespace MOT.Storage
 					Load ();
 				}
 				db.CommitTransaction ();
-				_storageChanged.Raise (this);
+				_storageChanged.Raise (this, EventArgs.Empty);
 			} catch (Exception ex) {
 				db.RollbackTransaction ();
 				Log.Logger.error (ex);

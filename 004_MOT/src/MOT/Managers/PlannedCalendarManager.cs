@@ -117,9 +117,9 @@ namespace MOT.Managers
 			}
 			finally
 			{
-				// The argument is the list of calendar items, passed where the event declares
-				// EventArgs.
-				PlannedCalendarListUpdateEvt?.Raise(result);
+				// The sender is the list of calendar items; the event args are
+				// empty.
+				PlannedCalendarListUpdateEvt?.Raise(result, EventArgs.Empty);
 			}
 
 			// Reached only when no exception escaped, so a failed run leaves the last sync date

@@ -99,7 +99,7 @@ namespace MOT.Model
             // The travel time checks repeat those in TripToHomeAllowed, so a task with recorded
             // home travel time can never start a trip again.
             return allowed && trip_condition
-                && MLApplication.MLInstance.ResourceModel.TripStatus == (int)ResourceTripStatus.OutOfTrip 
+                && MLApplication.MLInstance.ResourceModel.TripStatus == (int)ResourceTripStatusEnum.None 
                 && (t.TimeInfo.HomeTravelTime == 0 && t.TimeInfo.EditedHomeTravelTime == 0);
         }
 
@@ -155,7 +155,7 @@ namespace MOT.Model
                     || MLApplication.MLInstance.ResourceModel.Status == (int)ResourceStatus.Transited;
             }
 
-            return trip_condition && MLApplication.MLInstance.ResourceModel.TripStatus == (int)ResourceTripStatus.TripToHome;
+            return trip_condition && MLApplication.MLInstance.ResourceModel.TripStatus == (int)ResourceTripStatusEnum.Back;
         }
     }
 }

@@ -414,7 +414,7 @@ namespace MOT.Model
 
                     // Whether this leg is a home trip is fixed at the start of the trip, from the
                     // resource's current trip status. The stop branch reads it back.
-                    task.TimeInfo.HomeTrip = (MLApplication.MLInstance.ResourceModel.TripStatus == (int)ResourceTripStatusEnum.Home);
+                    task.TimeInfo.HomeTrip = (MLApplication.MLInstance.ResourceModel.TripStatus == (int)ResourceTripStatusEnum.Back);
 
                 }
                 else

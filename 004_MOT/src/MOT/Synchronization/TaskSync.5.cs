@@ -471,7 +471,7 @@ namespace MOT.Synchronization
             // ServiceContracts is replaced on every call and holds the contract rows themselves.
             // It is empty when there are none.
             app.ServiceContracts = new System.Collections.Generic.List<ICustomerApplianceContract>();
-            foreach (var qrContr in qrTaskApplianceContracts.Where(x => x.ApplianceId == app.Id))
+            foreach (var qrContr in qrTaskApplianceContracts.Where(x => x.CustApplianceId == app.Id))
             {
                 app.ServiceContracts.Add(qrContr);
 
@@ -484,7 +484,7 @@ namespace MOT.Synchronization
                     maintenanceVariant.Items = new System.Collections.Generic.List<MMaintenanceItem>();
 
                     foreach (var qrMaintItem in qrTaskApplianceContractMaintItems.Where(x =>
-                        x.TaskApplianceContractId == qrContr.Id))
+                        x.MaintenanceVariantId == qrContr.MaintenanceVariantId))
                         maintenanceVariant.Items.Add(new MMaintenanceItem()
                         {
                             Included = qrMaintItem.Included,
@@ -505,7 +505,7 @@ namespace MOT.Synchronization
             // The children are copied to a list before recursing. Parent links must form a tree,
             // because each child is loaded recursively and nothing tracks which appliances were
             // already visited. ChildAppliances stays null for leaf appliances.
-            foreach (QrTaskCustomerAppliance child in qrTaskCustomerAppliances.Where(x => x.ParentApplianceId == app.Id).ToList())
+            foreach (QrTaskCustomerAppliance child in qrTaskCustomerAppliances.Where(x => x.ParentId == app.Id).ToList())
             {
                 if (app.ChildAppliances == null)
                     app.ChildAppliances = new System.Collections.Generic.List<ICustomerAppliance>();

@@ -210,13 +210,13 @@ namespace MOT.Synchronization
         {
             // The notice list is replaced. Attachments, however, are appended to whatever list
             // each notice object already holds.
-            t.TaskNotices = qrTaskNotices.Where(l => l.TaskId == t.Id).ToList();
+            t.TaskNotices = qrTaskNotices.Where(l => l.master_id == t.Id).ToList();
 
             foreach (ITaskNotice qr in t.TaskNotices)
             {
                 if (qrTaskNoticeAttachs != null)
                 {
-                    foreach (QrTaskNoticeAttachs att in qrTaskNoticeAttachs.Where(it => it.ReportLineId == qr.Id))
+                    foreach (QrTaskNoticeAttachs att in qrTaskNoticeAttachs.Where(it => it.TaskNoticeId == qr.Id))
                     {
                         var aTMP = new MNoticeAttachment
                                    {
