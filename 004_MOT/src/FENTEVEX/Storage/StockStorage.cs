@@ -261,7 +261,7 @@ namespace MOT.Storage
         protected virtual QueryRequest GetRemoteMasterQuery(int locationId, string filter, IStockType stockType, int maxRec)
         {
             return QrStockSearch.GetQueryRequest(locationId, filter, stockType.Used, stockType.Defective, stockType.Returned,
-                stockType.Discriminator, stockType.Qualifier, maxResultSize: maxRec);
+                stockType.Discriminator, stockType.Qualifier, maxRec: maxRec);
         }
 
         public (List<IStock>, bool maxRowExceeded) LoadStocksRemote(QueryRequest masterRequest)

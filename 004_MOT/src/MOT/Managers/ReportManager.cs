@@ -232,7 +232,7 @@ namespace MOT.Managers
 
             // A report counts only if its stored status is FullFilled; a row in any other status,
             // including SignedApproved, is ignored here.
-            query += " and status= " + (int)MTaskReport.ReportStatus.FullFilled;
+            query += " and status= " + (int)MTaskReport.ReportStatus.Fullfilled;
 
 
             using (IMCursor cursor = DB.ExecuteQuery(query))
@@ -406,7 +406,7 @@ namespace MOT.Managers
                 {
                     // A template is satisfied only if reports exist and every one of them is
                     // FullFilled; one unfinished sequence fails the whole check.
-                    var reportNotFilled = reports.FirstOrDefault(mReport => mReport.Status != (int)MTaskReport.ReportStatus.FullFilled);
+                    var reportNotFilled = reports.FirstOrDefault(mReport => mReport.Status != (int)MTaskReport.ReportStatus.Fullfilled);
                     if(reportNotFilled == null) 
                         continue;
                 }
@@ -599,11 +599,11 @@ namespace MOT.Managers
                     if (onReportDone!=null)
                         trvm.OnReportDone += onReportDone;
                         
-                    if (trvm.IsSummaryVisible() && trvm.Context.Report.Status == (int)MTaskReport.ReportStatus.FullFilled)
+                    if (trvm.IsSummaryVisible() && trvm.Context.Report.Status == (int)MTaskReport.ReportStatus.Fullfilled)
                     {
                         trvm.OpenSummaryView();
                     }
-                    else if (trvm.IsInternalSummaryVisible() && trvm.Context.Report.Status == (int)MTaskReport.ReportStatus.FullFilled)
+                    else if (trvm.IsInternalSummaryVisible() && trvm.Context.Report.Status == (int)MTaskReport.ReportStatus.Fullfilled)
                     {
                         trvm.OpenInternalSummaryView();
                     }
@@ -613,7 +613,7 @@ namespace MOT.Managers
                         // A fulfilled report opens in the editor but is made read-only once
                         // knockout is ready; the handler is cleared when the screen is
                         // deactivated.
-                        if (trvm.Context.Report.Status == (int)MTaskReport.ReportStatus.FullFilled)
+                        if (trvm.Context.Report.Status == (int)MTaskReport.ReportStatus.Fullfilled)
                         {
                             trvm.OnKnockoutReady = () =>
                             {
@@ -699,7 +699,7 @@ namespace MOT.Managers
         {
             // SignedApproved is kept as is; any other status becomes FullFilled before saving.
             if (r.Status != (int)MTaskReport.ReportStatus.SignedApproved)
-                r.Status = (int)MTaskReport.ReportStatus.FullFilled;
+                r.Status = (int)MTaskReport.ReportStatus.Fullfilled;
             
             Store(r, sequence, sourceStatus, dstStatus);
             var logFull = false;
@@ -850,7 +850,7 @@ namespace MOT.Managers
             {
                 if (r.Value is MReport report)
                 {
-                    report.Status = (int)MTaskReport.ReportStatus.NotFilled;
+                    report.Status = (int)MTaskReport.ReportStatus.NotFullfiled;
                     // Store finds the existing row through its unique key and updates it, so
                     // CreateDt is kept.
                     Store(report, r.Sequence, r.SourceState, r.DestinationState);

@@ -209,7 +209,7 @@ namespace MOT.Managers
                 if ((MLApplication.MLInstance == null) || (MLApplication.MLInstance.MonoService == null))
                     return;
 
-                if (MLApplication.MLInstance.MainCommunicationManager?.Status != ManagerStatus.OK)
+                if (MLApplication.MLInstance.MainCommunicationManager?.Status != CommunicationManager.ConnectionStatus.Online)
                     return;
 
                 MLApplication.MLInstance.MonoService.LogTelemetry(new NullResultHandler(), list);

@@ -126,7 +126,7 @@ namespace MOT.Model
 
                     foreach (MTaskReport report in reports)
                     {
-                        if (report.Status != (int)ReportStatus.Valid)
+                        if (report.Status != (int)MTaskReport.ReportStatus.Fullfilled)
                         {
                             return false;
                         }

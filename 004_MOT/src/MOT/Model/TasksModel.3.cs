@@ -617,7 +617,7 @@ namespace MOT.Model
 				// Failures are rethrown only while logged in and connected; otherwise they are
 				// swallowed and the next sync is expected to restore the data.
 				if ((MLApplication.MLInstance.ResourceModel.UserInfo != null) && //user logged, proceed with exception
-						(MLApplication.MLInstance.MainCommunicationManager.Status == CommunicationStatus.Connected))
+						(MLApplication.MLInstance.MainCommunicationManager.Status == MOT.Communication.CommunicationManager.ConnectionStatus.Online))
 					throw;
 				else//if not connected and logged, just ignore, because should be updated on next syncronization
 					Log.Logger.info("Exception " + e.Message + " SKIPPED!");

@@ -191,7 +191,7 @@ namespace MOT.Storage
 				.FindTaskById(taskId);
 
             // The warehouse with Sequence 0 is the default. Without one, WareHouseId is LocalId.
-            Warehouse warehouse = WarehouseCacheStorage.GetWarehouses().FirstOrDefault(w => w.Sequence == 0);
+            Warehouse warehouse = WarehouseCacheStorage.GetWarehouses(null).FirstOrDefault(w => w.Sequence == 0);
             MLDatabase db = MLApplication.MLInstance.DB;
 
 			PurchaseOrder po = new PurchaseOrder()

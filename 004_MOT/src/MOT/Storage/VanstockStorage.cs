@@ -387,7 +387,7 @@ namespace MOT.Storage
           if (_vanStock.InventoryTaskId == null)
             return false;
           else if (activVanInventoryTask.TaskId == _vanStock.InventoryTaskId)
-            return activVanInventoryTask.Status == (int)ESiTaskStatus.InProcess;
+            return activVanInventoryTask.Status == QrInventoryTask.STATUS_EXECUTING;
 
           Log.Logger.error(
             $"{this}.VanInventoryCountStarted: SmallStuffStorage.ACTICE_INVENTORY_TASK: " +

@@ -47,7 +47,7 @@ namespace MOT.Synchronization
                     // the connection status is Ok.
                     if (DateTime.Now - sessionInfo.CreateDT > TimeSpan.FromMinutes(SESSION_REFRESH_MINUTES))
                     {
-                        if (MLApplication.MLInstance.MainCommunicationManager.Status == ComStatus.Ok)
+                        if (MLApplication.MLInstance.MainCommunicationManager.Status == MOT.Communication.CommunicationManager.ConnectionStatus.Online)
                         {
                             Log.Logger.info($"Refresh Session. Token Expires: {sessionInfo.Expires} RefreshToken is new: {sessionInfo.RefreshToken != sessionInfo.SessionToken}");
                             var sessionInfoRefresh = MLApplication.MLInstance.MonoService.RefreshSession(token);

@@ -68,7 +68,7 @@ namespace MOT.Synchronization
 
                     // No poll is done unless communication is ready.
                     if (MLApplication.MLInstance?.MainCommunicationManager == null ||
-                        MLApplication.MLInstance?.MainCommunicationManager.Status != CommunicationState.READY)
+                        MLApplication.MLInstance?.MainCommunicationManager.Status != MOT.Communication.CommunicationManager.ConnectionStatus.Online)
                         continue;
 
                     var ActiveTask = MLApplication.MLInstance?.MOTModel?.TaskModel?.ActiveTask;

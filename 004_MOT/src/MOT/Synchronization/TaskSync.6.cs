@@ -417,7 +417,7 @@ namespace MOT.Synchronization
                             FormIns = qr.FormId.HasValue ? new MFormIns(qr.FormId.Value) : null,
                             Hid = qr.HID,
                             DocumentAvailable = qr.DocumentAvailable,
-                            Pending = qr.Status == (int)ReportStatus.Pending
+                            Pending = qr.Status == (int)MReport.ReportStatus.Pending
                         });
                     }
                 }

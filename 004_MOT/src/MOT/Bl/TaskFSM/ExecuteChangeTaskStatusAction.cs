@@ -266,7 +266,7 @@ namespace MOT.Bl.TaskFSM
 
         protected virtual List<MTaskReport> AddFullFilledReport(ref ChangeTaskStatusRequest request)
         {
-            return request.Reports.Where(mReport => mReport.Status == (int)ReportStatus.COMPLETED).ToList();
+            return request.Reports.Where(mReport => mReport.Status == (int)MTaskReport.ReportStatus.Fullfilled).ToList();
         }
 
         protected virtual void ManageStartTripEvent(ChangeTaskStatusRequest request,

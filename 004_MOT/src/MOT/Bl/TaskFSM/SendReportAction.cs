@@ -37,7 +37,7 @@ namespace MOT.Bl.TaskFSM
             Log.Logger.info("Reports filled:" + String.Join(", ", request.Reports.Select(x => x.Name)));
             // Reports that are not Filled are dropped here, after the log line that lists all
             // reports found.
-            request.Reports = request.Reports.Where(mReport => mReport.Status == TaskFulfilledState.Filled).ToList();
+            request.Reports = request.Reports.Where(mReport => mReport.Status == (int)MReport.ReportStatus.Fullfilled).ToList();
             Log.Logger.info("Reports fullfilled:" + String.Join(", ", request.Reports.Select(x => x.Name)));
 
             // only moves reports from the temporarily list in task to the report-list of the task
