@@ -66,7 +66,7 @@ namespace MOT.Managers
             vsRequest.CrcRequest = VanstockCacheStorage.GetCrc();
             var vsChangedReq = QrVanstockCacheSync.GetQueryRequest();
             vsChangedReq.MaxRecord = null;
-            vsRequest.AddSubRequest(vsChangedReq);
+            vsRequest.AddSubRequest<QrVanstockCacheSync>(vsChangedReq);
             vsRequest.ExecuteSync();
             VanstockCacheStorage.Synchronize(vsRequest.GetQueryList<QrVanstockCacheSync>(), vsRequest.CrcResponse, vsRequest.Deleted);
         }

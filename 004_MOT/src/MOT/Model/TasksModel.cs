@@ -279,7 +279,7 @@ namespace MOT.Model
             // by the offline queue.
             if(!MLApplication.MLInstance.OfflineManager.IsOffline())
             {
-                MApplication.Instance.Platform.FileSystemService.RemoveTaskAttachmentTempFiles(id);
+                MApplication.Instance.Platform.FileSystemService.RemoveTaskAttachmentTempFiles(id, 10007);
             }
 
             var hasChangedActive = task != null && task.Id == id;

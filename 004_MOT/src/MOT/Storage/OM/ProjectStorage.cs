@@ -276,7 +276,7 @@ namespace MOT.Storage.OM
                 SplitValue = this.SplitValue,
                 SerialNr = this.SerialNr,
                 MaterialMasterId = this.MaterialMasterId,
-                MMaterialMaster = this.MaterialMaster.Value,
+                MMaterialMaster = (MMaterialMaster)this.MaterialMaster.Value,
                 TagNr = this.TagNr,
                 BatchNr = this.BatchNr,
                 Quantity = this.Quantity,
