@@ -55,9 +55,8 @@ namespace MOT.Model
         private IEnumerable<MSyncObject>? SyncOtherFull(List<MTaskSyncRequestObject>? list, Set<int> syncSet)
         {
             var qryParams = new SyncSetQryParams(syncSet,
-                                                 onlyJumpedTaskIds: false,
-                                                 getOnlySkeleton: false,
-                                                 jumpedTaskIds: null);
+                                                 taskIdsPolicyEnabled: false,
+                                                 taskIDs: null);
 
             var payload = TaskSync.SyncOther(TaskSync.SyncMode.fullMode, qryParams, list);
             return payload?.SyncList.OrEmptyIfNull();
@@ -70,9 +69,8 @@ namespace MOT.Model
             if (jumpedTaskIds.IsNullOrEmpty()) return Array.Empty<MSyncObject>();
 
             var qryParams = new SyncSetQryParams(syncSet,
-                                                 onlyJumpedTaskIds: true,
-                                                 getOnlySkeleton: false,
-                                                 jumpedTaskIds: jumpedTaskIds.ToArray());
+                                                 taskIdsPolicyEnabled: true,
+                                                 taskIDs: jumpedTaskIds.ToArray());
 
             var payload = TaskSync.SyncOther(TaskSync.SyncMode.fullMode, qryParams, list);
             return payload?.SyncList.OrEmptyIfNull();
@@ -81,9 +79,8 @@ namespace MOT.Model
         private IEnumerable<MSyncObject>? SyncOtherPartial(List<MTaskSyncRequestObject>? list, List<int> jumpedTaskIds, Set<int> syncSet)
         {
             var qryParams = new SyncSetQryParams(syncSet,
-                                                 onlyJumpedTaskIds: true,
-                                                 getOnlySkeleton: true,
-                                                 jumpedTaskIds: jumpedTaskIds.ToArray());
+                                                 taskIdsPolicyEnabled: true,
+                                                 taskIDs: jumpedTaskIds.ToArray());
 
             var payload = TaskSync.SyncOther(TaskSync.SyncMode.partialMode, qryParams, list);
             return payload?.SyncList.OrEmptyIfNull();
