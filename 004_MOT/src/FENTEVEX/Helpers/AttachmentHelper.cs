@@ -704,7 +704,7 @@ namespace MOT.Helpers
             { Cancellable = true };
             // The connection is checked before asking the user, so no confirmation is shown when
             // offline.
-            if (MLApplication.MLInstance.MainCommunicationManager.Status != ConnectionState.Connected)
+            if (MLApplication.MLInstance.MainCommunicationManager.Status != MOT.Communication.CommunicationManager.ConnectionStatus.Online)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("AttachmentDownload_NoConnection", "No connection, download not possible at the moment"), MessageType.Warn);
                 return;
