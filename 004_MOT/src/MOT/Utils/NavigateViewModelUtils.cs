@@ -24,7 +24,7 @@ namespace MOT.Utils
 			}
 			else if (MLApplication.MLInstance.MOTModel.TaskModel.ScheduledTasks != null && MLApplication.MLInstance.MOTModel.TaskModel.ScheduledTasks.Count > 0)
 			{
-				MLTasksListViewModel mTasksListViewModel = MLApplication.MLInstance.MLViewModelFactory.CreateTasksListViewModel(MLTaskListType.PushedTask);
+				MLTasksListViewModel mTasksListViewModel = MLApplication.MLInstance.MLViewModelFactory.CreateTasksListViewModel(new MLTaskListType(MLTaskListType.Scheduled));
 				XScreen screen = MLApplication.MLInstance.XViewFatory.CrateTaskListView(mTasksListViewModel);
 				// Set clears the back stack, so this is used as a start screen.
 				XApplication.Instance.NavigateTo(screen, NavigationType.Set);

@@ -272,7 +272,7 @@ namespace MOT.Bl.TaskFSM
 
             // Opens the decision choice only once; after DecisionNodeTaken is set on the close
             // event the check is passed over.
-            if (destinationStatus == (int) TaskStatus.ClosedWithDecision && CheckDecision && closeEv != null && !closeEv.DecisionNodeTaken && task.DecisionNode != null && !task.DecisionNode.Decisions.IsNullOrEmpty())
+            if (destinationStatus == (int) TaskStatus.Closed && CheckDecision && closeEv != null && !closeEv.DecisionNodeTaken && task.DecisionNode != null && !task.DecisionNode.Decisions.IsNullOrEmpty())
             {
                 MLApplication.MLInstance.MOTModel.TaskModel.OpenDecisionNodeChoice(task);
 
