@@ -64,7 +64,7 @@ namespace MOT.Managers
                 if (VanstockStorage.Instance.Vanstock != null)
                     locations.Add(VanstockStorage.Instance.Vanstock);
             }
-            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, boId: boId).ToList();
+            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, boid: boId).ToList();
             warehouses.Sort((w1, w2) => string.Compare(w1.Name1, w2.Name1));
             locations.AddRange(warehouses);
 
@@ -75,7 +75,7 @@ namespace MOT.Managers
         {
             ObservableRangeCollection<StorageLocation> locations = new ObservableRangeCollection<StorageLocation>();
 
-            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, active: true, boId: boId, slDirection: slDirection, slRestriction: slRestriction).ToList();
+            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, active: true, boid: boId, slDirection: slDirection, slRestriction: slRestriction).ToList();
             warehouses.Sort((w1, w2) => string.Compare(w1.Name1, w2.Name1));
             locations.AddRange(warehouses);
 
@@ -96,7 +96,7 @@ namespace MOT.Managers
                 if (VanstockStorage.Instance.Vanstock != null)
                     locations.Add(new WarehouseSummary(VanstockStorage.Instance.Vanstock));
             }
-            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, boId: boId, maxResult: maxResult, offset: offset, orderByField: orderByField).ToList();
+            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, boid: boId, maxResult: maxResult, offset: offset, orderByField: orderByField).ToList();
             warehouses.Sort((w1, w2) => string.Compare(w1.Name1, w2.Name1));
             locations.AddRange(warehouses.Select(x => new WarehouseSummary(x)));
 
@@ -116,7 +116,7 @@ namespace MOT.Managers
             }
             // The large maxResult lifts the page limit so that every matching warehouse is
             // counted.
-            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, boId: boId, maxResult: 9999999, offset: 0).ToList();
+            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, boid: boId, maxResult: 9999999, offset: 0).ToList();
             total += warehouses.Count;
             return total;
         }
