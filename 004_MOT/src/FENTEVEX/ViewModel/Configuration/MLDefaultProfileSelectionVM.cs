@@ -55,7 +55,7 @@ namespace MOT.ViewModel.Configuration
             // stores the value as loaded unless the view changes it through binding.
             MLApplication.MLInstance.Preferences.StoreValue(DEFAULT_PROFILE, DefaultProfile);
             XApplication.Instance.BackToPreviousScreen();
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         public override void AssignMenuCommands(XScreen xcs)

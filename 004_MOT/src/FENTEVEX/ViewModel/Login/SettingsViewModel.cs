@@ -69,7 +69,7 @@ namespace MOT.ViewModel.Login
         {
             get { return totpuri; }
             set { this.SetProperty(ref totpuri, value);
-                var result = TOTPHandler.Instance.SetTOTPData(value);
+                var result = TOTPHandler.Instance.SetTOTPData(value, false);
                 MLApplication.MLInstance.Preferences.StoreValue("totpuri", result); 
             }
         }
@@ -215,7 +215,7 @@ namespace MOT.ViewModel.Login
                 return EventResult.Canceled();
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private EventResult OnForgotPasswordBack(MEvent ev, EventResult param)
@@ -355,7 +355,7 @@ namespace MOT.ViewModel.Login
             var barcodeScannerConfigPage = MLApplication.MLInstance.MLViewModelFactory.CreateBarcodeScannerConfig();
             var webView = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/settings/BarcodeScannerConfigView.html", barcodeScannerConfigPage);
             webView.HorizontalAlign = HorizontalAlignMode.Normal;
-            XApplication.Instance.NavigateTo(webView);
+            XApplication.Instance.NavigateTo(webView, NavigationType.Back);
         }
         
         public virtual void OnSaveSettings(object userDate)

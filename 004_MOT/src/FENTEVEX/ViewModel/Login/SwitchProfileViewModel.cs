@@ -118,7 +118,7 @@ namespace MOT.ViewModel.Login
                 MApplication.Instance.ShowMessage( headerMessage, textMessage );
                 return EventResult.Canceled();
             }
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         public virtual EventResult OnSwitchBack( MEvent ev, EventResult param )
@@ -134,7 +134,7 @@ namespace MOT.ViewModel.Login
                 SessionToken = MLApplication.MLInstance.ResourceModel.UserInfo.SessionToken,
                 StartupLogRequest = MLApplication.MLInstance.ResourceModel.UserInfo.StartupLogRequest,
                 Profile = NewProfile,
-            });
+            }, false);
 
             MLoginInfo result;
             try

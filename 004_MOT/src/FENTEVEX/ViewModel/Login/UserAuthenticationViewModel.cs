@@ -86,7 +86,7 @@ namespace MOT.ViewModel.Login
           this.OnLogin((object) null);
           return EventResult.Canceled();
         }),
-        Style = CommandStyle.NORMAL
+        Style = CommandStyle.Primary
       };
       this.LogoutCommand = new MMenuCommand(MApplication.GuiTranslate("UserAuthentication_Logout", "Logout"), (object) null)
       {
@@ -118,7 +118,7 @@ namespace MOT.ViewModel.Login
       {
         if (string.IsNullOrEmpty(this.Password))
         {
-          MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SessionExpired.EmptyPassword", "Password is empty"), MessageType.ERROR);
+          MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SessionExpired.EmptyPassword", "Password is empty"), MessageType.Error);
         }
         else
         {

@@ -19,10 +19,10 @@ public class LoginObjBuilder
     /// </summary>
     public static List<HtmlAttribute> LoginInputAttr = new List<HtmlAttribute>()
     {
-        new(HtmlAttribute.HtmlAttributeType.DataAutoCapitalize, "off"),
-        new(HtmlAttribute.HtmlAttributeType.DataAutoCompletion, "off"),
-        new(HtmlAttribute.HtmlAttributeType.DataAutoCorrect, "off"),
-        new(HtmlAttribute.HtmlAttributeType.DataGrammarCheck, "off"),
+        new(HtmlAttribute.HtmlAttributeType.autocapitalize, "off"),
+        new(HtmlAttribute.HtmlAttributeType.autocomplete, "off"),
+        new(HtmlAttribute.HtmlAttributeType.autocorrect, "off"),
+        new(HtmlAttribute.HtmlAttributeType.spellcheck, "off"),
     };
         
     /// <summary>
@@ -67,7 +67,7 @@ public class LoginObjBuilder
     internal IElement getCopyright()
     {
         var lblCopyright = new TextField(NlsStringUIX.Translate("Copyright", "Copyright © 2012-2024 EvviRel AG."),
-            TypographyUtility.TypographyStyle.caption);
+            TypographyUtility.TypographyStyle.Meta);
         return lblCopyright;
     }
 
@@ -75,7 +75,7 @@ public class LoginObjBuilder
     {
         Button btn = new Button(NlsStringUIX.Translate("Login_ExecuteButton", "Login"))
         {
-            Style = ButtonStyle.BrandPrimary0
+            Style = ButtonStyle.Primary
         };
         // Regular login shows only while the corporate view is off.
         btn.Condition = ShowCorporateLogin.Negate().Evaluate();
@@ -96,7 +96,7 @@ public class LoginObjBuilder
             new PValue("ChangeOIDCPasswordCommand.IsVisible()").Negate()
         }).Evaluate();
         btn.KOBind = KOBuilder.Click(KOHelpers.Root("DoCorporateLogin"));
-        btn.Style = ButtonStyle.BrandPrimary0;
+        btn.Style = ButtonStyle.Primary;
         return btn;
     }
       
@@ -104,7 +104,7 @@ public class LoginObjBuilder
     {
         Button btn = new Button(NlsStringUIX.Translate("Login_OidcChangePwd", "Change Password"))
         {
-            Style = ButtonStyle.Negative2
+            Style = ButtonStyle.Secondary
         };
         // Mirrors the corporate button: it appears exactly when the change-password command is
         // visible in the corporate view.
@@ -124,7 +124,7 @@ public class LoginObjBuilder
         // visible check on that same flag.
         btn.Condition = And.from(ShowCorporateLogin.Negate(),new PValue(KOHelpers.KoUnwrap("BiometricLoginActive"))).Evaluate();;
         btn.KOBind = KOBuilder.Command("BiometricLoginCommand").AddVisible("BiometricLoginActive");
-        btn.Style = ButtonStyle.BrandPrimary0;
+        btn.Style = ButtonStyle.Primary;
         return btn;
     }
 
@@ -134,8 +134,8 @@ public class LoginObjBuilder
         // The toggle is offered only when corporate login is enabled at all.
         btn.Condition = CorporateLoginEnabled.Evaluate();
         btn.KOBind = KOBuilder.Click(KOHelpers.Root("ToggleCorporateLogin"));
-        btn.Style = ButtonStyle.Negative2;
-        btn.Icon = new Icon(IconType.VpnKey);
+        btn.Style = ButtonStyle.Secondary;
+        btn.Icon = new Icon(IconType.Login);
         return btn;
     }
         
@@ -143,7 +143,7 @@ public class LoginObjBuilder
     {
         Button btn = new Button(NlsStringUIX.Translate("Login_SettingsButton", "Settings"));
         btn.KOBind = KOBuilder.Command("SettingsCommand");
-        btn.Style = ButtonStyle.Negative2;
+        btn.Style = ButtonStyle.Secondary;
         btn.Icon = new Icon(IconType.Settings);
         return btn;
     }
@@ -162,7 +162,7 @@ public class LoginObjBuilder
     {
         // Enter in the field calls the root onPressEnter handler, as in the username and password
         // fields.
-        var bindSecondFactor = KOBuilder.Input("SecondFactor").AddEvent(KOEventType.Enter, "$root.onPressEnter");
+        var bindSecondFactor = KOBuilder.Input("SecondFactor").AddEvent(KOEventType.keypress, "$root.onPressEnter");
         var packUsername = new LabelInput(new Label(NlsStringUIX.Translate("Login_OTP", "OTP")) , bindSecondFactor);
         packUsername.InputField.Input.Attributes.AddRange(LoginInputAttr);
         packUsername.Condition = And.from(ShowCorporateLogin.Negate(),new PValue(KOHelpers.KoUnwrap("SecondFactorEnabled"))).Evaluate();
@@ -171,19 +171,19 @@ public class LoginObjBuilder
         
     public IBindableElement getPasswordInput()
     {
-        var bindPassword = KOBuilder.Input("Password").AddEvent(KOEventType.Enter, "$root.onPressEnter");
+        var bindPassword = KOBuilder.Input("Password").AddEvent(KOEventType.keypress, "$root.onPressEnter");
         var packPassword = new LabelInput(new Label(NlsStringUIX.Translate("Login_Password", "Password")) , bindPassword);
         packPassword.Condition = ShowCorporateLogin.Negate().Evaluate();
         // The password field gets the fixed id "password".
         packPassword.InputField.Input.Id = "password";
         packPassword.InputField.Input.SetInputType(InputType.Password);
         packPassword.InputField.Input.Attributes.AddRange(LoginInputAttr);
-        packPassword.IconPosition = PositionEnum.End;
+        packPassword.IconPosition = PositionEnum.trailing;
         // The eye icon calls onPWDClick, and its icon class is applied while IsPasswordHidden() is
         // false.
-        packPassword.Icon = new Icon()
+        packPassword.Icon = new Icon(IconType.VisibleOff)
         {
-            KOBind = KOBuilder.Click("$root.onPWDClick").AddCSS(Icon.GetFontIconName(IconType.VisibilityToggleOn),
+            KOBind = KOBuilder.Click("$root.onPWDClick").AddCSS(Icon.GetFontIconName(IconType.Visible),
                 "!" + KOHelpers.Root("IsPasswordHidden") + "()") 
         };
         return packPassword;
@@ -191,7 +191,7 @@ public class LoginObjBuilder
 
     public IBindableElement getUsernameInput()
     {
-        var bindUsername = KOBuilder.Input("Username").AddEvent(KOEventType.Enter, "$root.onPressEnter");
+        var bindUsername = KOBuilder.Input("Username").AddEvent(KOEventType.keypress, "$root.onPressEnter");
         var packUsername = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username")) ,
             bindUsername);
         packUsername.InputField.Input.Attributes.AddRange(LoginInputAttr);

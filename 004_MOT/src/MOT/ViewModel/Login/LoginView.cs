@@ -47,8 +47,8 @@ namespace MOT.ViewModel.Login
             mainPanel.CSS.Add("login");
             mainPanel.CSS.Add("lo-login");
             mainPanel.ScrollableOffsettedShadow = false;
-            mainPanel.Padding = StylesBuilder.PaddingXY(20, 5);
-            mainPanel.Gap = Gap.Medium;
+            mainPanel.Padding = StylesBuilder.PaddingXY(ElementLength.SpacingUnit.larger, ElementLength.SpacingUnit.normal);
+            mainPanel.Gap = Gap.Normal;
             mainPanel.Children.AddRange(new IElement[] { getLogoPanel(), getLoginPanel(), getCopyrightPanel() });
 
             // Dark mode is switched on during every build, so this page always renders dark.
@@ -69,7 +69,7 @@ namespace MOT.ViewModel.Login
         {
             // The width fits its content but is capped by the builder's MaxPanelWidth, the same
             // cap the logo panel uses, so both blocks line up.
-            var res = new VerticalPanel() { Gap = Gap.Medium, Width = ElementLength.Fit(), MaxWidth = builder.MaxPanelWidth };
+            var res = new VerticalPanel() { Gap = Gap.Normal, Width = ElementLength.Fit(), MaxWidth = builder.MaxPanelWidth };
 
             res.Children.Add(builder.getUsernameInput());
             res.Children.Add(builder.getPasswordInput());
@@ -88,7 +88,7 @@ namespace MOT.ViewModel.Login
         {
             // Wrap lets the four buttons move onto further rows instead of overflowing when the
             // capped width is too narrow.
-            var res = new HorizontalPanel() { XAlignment = LayoutAlignment.Right, YAlignment = LayoutAlignment.Center, Wrap = true };
+            var res = new HorizontalPanel() { XAlignment = LayoutAlignment.End, YAlignment = LayoutAlignment.Center, Wrap = true };
 
             res.Children.Add(builder.getLoginButton());
             res.Children.Add(builder.getChangeOIDCPwdButton());

@@ -275,7 +275,7 @@ namespace MOT.ViewModel.Login
         EventResult testOcr(MEvent ev)
         {
             MApplication.Instance.Platform.StartOCRFromCamera(x => { Username = x; });
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private void OnSSOAuthenticationResult(string username, string profile, string sessionToken, string error)
@@ -336,7 +336,7 @@ namespace MOT.ViewModel.Login
             // The navigation stack is unwound to the login marker before the settings screen is
             // pushed, so settings always sits directly above the login screen.
             XApplication.Instance.BackToPreviousMarker(STACKMARK, true, null, true);
-            XApplication.Instance.NavigateTo(Settingsscreen, NavigationType.WithWillChange);
+            XApplication.Instance.NavigateTo(Settingsscreen, NavigationType.Back);
         }
         #endregion command methods
 
@@ -397,7 +397,7 @@ namespace MOT.ViewModel.Login
                 return null;
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         /// <summary>
@@ -509,7 +509,7 @@ namespace MOT.ViewModel.Login
                         //Internet is working.                      
                         MApplication.Instance.PostponeExecuteInUI(() =>
                         {
-                            MApplication.Instance.ShowMessage(title, message, MessageType.ERROR);
+                            MApplication.Instance.ShowMessage(title, message, MessageType.Error);
                         });
                         break;
                     }
@@ -522,7 +522,7 @@ namespace MOT.ViewModel.Login
                         //Internet is working.                      
                         MApplication.Instance.PostponeExecuteInUI(() =>
                         {
-                            MApplication.Instance.ShowMessage(title, message, MessageType.ERROR);
+                            MApplication.Instance.ShowMessage(title, message, MessageType.Error);
                         });
                         break;
                     }
@@ -533,7 +533,7 @@ namespace MOT.ViewModel.Login
                         MApplication.Instance.PostponeExecuteInUI(() =>
                         {
                             //for all other exceptions                        
-                            MApplication.Instance.ShowMessage(title, ex.Message, MessageType.ERROR);
+                            MApplication.Instance.ShowMessage(title, ex.Message, MessageType.Error);
                         });
                         break;
                     }
@@ -678,7 +678,7 @@ namespace MOT.ViewModel.Login
             Username = Username.Trim();
 
             UserLoggedIn = false;
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
         /// <summary>
         /// Calls the MainService. In case of success, navigation to main screen
@@ -747,7 +747,7 @@ namespace MOT.ViewModel.Login
                 {
                     string title = MApplication.Translate("Error", "Error");
                     string message = MApplication.Translate("AccessDenied", "Access denied");
-                    MApplication.Instance.ShowMessage(title, message, MessageType.ERROR);
+                    MApplication.Instance.ShowMessage(title, message, MessageType.Error);
 
                     //stop communication
                     MLApplication.MLInstance.StopCommunicationManager();
@@ -766,7 +766,7 @@ namespace MOT.ViewModel.Login
                 {
                     string title = MApplication.Translate("Error", "Error");
                     string message = ex.Message;
-                    MApplication.Instance.ShowMessage(title, message, MessageType.ERROR);
+                    MApplication.Instance.ShowMessage(title, message, MessageType.Error);
                     //stop communication
                     MLApplication.MLInstance.StopCommunicationManager();
                     return EventResult.Canceled();
@@ -918,7 +918,7 @@ namespace MOT.ViewModel.Login
             {
                 string title = MApplication.Translate("Error", "Error");
                 string message = MApplication.Translate("NoMonoMOT_Profiles", "The user has not any MonoMOT profile");
-                MApplication.Instance.ShowMessage(title, message, MessageType.ERROR);
+                MApplication.Instance.ShowMessage(title, message, MessageType.Error);
 
                 MLApplication.MLInstance.StopCommunicationManager();
                 return false;

@@ -60,7 +60,7 @@ namespace MOT.ViewModel.Login
                                                         
                     // Name and address are stacked with no gap between them.
                     VerticalPanel p = new VerticalPanel();
-                    p.Gap = Gap.NoValue;
+                    p.Gap = Gap.None;
                     p.Children.Add(new Label() { LabelKOBind = KOBuilder.Text("Name") });
                     p.Children.Add(new TextField() { KOBind = KOBuilder.Text("Address") });
                     

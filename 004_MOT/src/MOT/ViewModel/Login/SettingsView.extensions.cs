@@ -38,7 +38,7 @@ namespace MOT.ViewModel.Login
         {
             Html.Body.Elements.Add(new Footer(FooterConfig)
             {
-                Padding = StylesBuilder.Padding(ElementLength.SpacingUnit.Unit5),
+                Padding = StylesBuilder.Padding(ElementLength.SpacingUnit.normal),
                 Children =
                 {
                     new HorizontalPanel()
@@ -48,7 +48,7 @@ namespace MOT.ViewModel.Login
                         {
                             new TextField()
                             {
-                                Style = TypographyUtility.TypographyStyle.Caption3,
+                                Style = TypographyUtility.TypographyStyle.Meta,
                             }.SetKOBind(KOBuilder.Text($"'{NlsStringUIX.Translate("Settings_ApplicationVersion", "Application Version")}' + ' ' + {KOHelpers.KoUnwrap("ApplicationVersion")}"))
                         }
                     }
@@ -65,7 +65,7 @@ namespace MOT.ViewModel.Login
             mainPanel.AddChild(new VerticalPanel()
             {
                 Fit = true,
-                Gap = Gap.Medium
+                Gap = Gap.Normal
             }.AddChild(CreateServerAddressesSection())
                 .AddChild(CreateServerAddressEditSection())
                 .AddChild(CreateOTPSection())

@@ -51,7 +51,7 @@ namespace MOT.ViewModel.Login
         protected override void BuildHeader()
         {
             UIXViewUtility.BuildKonomaHeader(
-                new Title(NlsStringUIX.Translate("SwitchUser_Title", "Switch User"), TypographyUtility.TypographyStyle.H3),
+                new Title(NlsStringUIX.Translate("SwitchUser_Title", "Switch User"), TypographyUtility.TypographyStyle.Heading3),
                 Html.Body);
         }
 
@@ -62,7 +62,7 @@ namespace MOT.ViewModel.Login
             // silently.
             mainPanel.AddChildren(
                 new LabelInput(new Label(NlsStringUIX.Translate("SwitchUser_Username", "Username")),
-                    KOBuilder.Input<SwitchUserViewModel>(x => x.Username).AddEvent(KOEventType.Enter, "$root.onPressEnter")),
+                    KOBuilder.Input<SwitchUserViewModel>(x => x.Username).AddEvent(KOEventType.keypress, "$root.onPressEnter")),
                 new LabelSelect(
                     new Label(NlsStringUIX.Translate("SwitchUser_Profile", "Profile")),
                     new Select { KOBind = KOBuilder.Select<SwitchUserViewModel>(x => x.Profile, x => x.Profiles) })

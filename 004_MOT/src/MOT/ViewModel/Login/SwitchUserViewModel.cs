@@ -139,7 +139,7 @@ namespace MOT.ViewModel.Login
                 Username = Username,
                 SessionToken = switchResult.SessionToken,
                 Profile = Profile
-            });
+            }, false);
 
             if (string.IsNullOrEmpty(Profile))
             {

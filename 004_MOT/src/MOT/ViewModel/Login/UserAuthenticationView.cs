@@ -41,7 +41,7 @@ namespace MOT.ViewModel.Login
         protected override void BuildHeader()
         {
             UIXViewUtility.BuildKonomaHeader(
-                new Title(NlsStringUIX.Translate("UserAuthentication", "Authentication"), TypographyUtility.TypographyStyle.H3),
+                new Title(NlsStringUIX.Translate("UserAuthentication", "Authentication"), TypographyUtility.TypographyStyle.Heading3),
                 Html.Body);
         }
 
@@ -49,9 +49,9 @@ namespace MOT.ViewModel.Login
         {
             mainPanel.AddChild(
                 new LabelText(null,
-                              new TextField(KOHelpers.KoUnwrap<UserAuthenticationViewModel>(x => x.ErrorMsg), TypographyUtility.TypographyStyle.Body)
+                              new TextField(KOHelpers.KoUnwrap<UserAuthenticationViewModel>(x => x.ErrorMsg), TypographyUtility.TypographyStyle.Paragraph)
                               {
-                                  State = new ElementState(ElementStatesEnum.Error)
+                                  State = new ElementState(ElementStatesEnum.critical)
                               })
                 {
                     // The error line shows only when ErrorMsg has a value, so an empty message
@@ -70,32 +70,32 @@ namespace MOT.ViewModel.Login
                     }));
 
             LabelInput passwordInput = new LabelInput(new Label(NlsStringUIX.Translate("UserAuthentication_Password", "Password")),
-                KOBuilder.Input("Password").AddEvent(KOEventType.Enter, "$root.onPressEnter"));
+                KOBuilder.Input("Password").AddEvent(KOEventType.keypress, "$root.onPressEnter"));
             // The id "password" is fixed so the page script and login attributes can find this
             // field.
             passwordInput.InputField.Input.Id = "password";
             passwordInput.InputField.InputType = InputType.Password;
             passwordInput.InputField.Input.Attributes.AddRange(LoginObjBuilder.LoginInputAttr);
-            passwordInput.InputField.IconPosition = PositionEnum.Right;
+            passwordInput.InputField.IconPosition = PositionEnum.trailing;
             // The eye icon toggles visibility through $root.onPWDClick; the crossed-out icon class
             // is added while IsPasswordHidden is false, that is while the password is visible.
-            passwordInput.InputField.Icon = new Icon(IconType.Md_Visibility)
+            passwordInput.InputField.Icon = new Icon(IconType.Visible)
             {
                 KOBind = KOBuilder.Click("$root.onPWDClick")
-                                  .AddCSS(Icon.GetFontIconName(IconType.Md_VisibilityOff), "!" + KOHelpers.Root("IsPasswordHidden") + "()")
+                                  .AddCSS(Icon.GetFontIconName(IconType.VisibleOff), "!" + KOHelpers.Root("IsPasswordHidden") + "()")
             };
             mainPanel.AddChild(passwordInput);
 
             mainPanel.AddChild(new VerticalPanel
             {
-                YAlignment = LayoutAlignment.Bottom,
+                YAlignment = LayoutAlignment.End,
                 Fit = true,
                 Children =
                 {
                     new LabelText(null,
-                                    new TextField(NlsStringUIX.Translate("UserAuthentication_UnsentMessagesWarning", "There are unsent messages. If you logout now, data might be lost."), TypographyUtility.TypographyStyle.Caption)
+                                    new TextField(NlsStringUIX.Translate("UserAuthentication_UnsentMessagesWarning", "There are unsent messages. If you logout now, data might be lost."), TypographyUtility.TypographyStyle.Meta)
                                     {
-                                        State = new ElementState(ElementStatesEnum.Warning)
+                                        State = new ElementState(ElementStatesEnum.warning)
                                     })
                                     {
                                         // The unsent-messages warning appears when either
