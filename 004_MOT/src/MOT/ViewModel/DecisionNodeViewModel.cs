@@ -118,7 +118,7 @@ namespace MOT.ViewModel
             // The start node id is passed for both of the first two arguments.
             MLApplication.MLInstance.MonoService.CompleteActivityReport(new VoidResultHandler(), startNodeId, startNodeId, decisionList);
             MOT.ViewModel.MainMenu.MlMainMenuViewModel.OpenActivityReportView();
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         /// <summary>

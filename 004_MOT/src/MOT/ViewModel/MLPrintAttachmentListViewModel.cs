@@ -281,7 +281,7 @@ namespace MOT.ViewModel
                     }
                 }
             }
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         /// <summary>
@@ -294,7 +294,7 @@ namespace MOT.ViewModel
                 // A CommunicationException shows an error and cancels; any other exception
                 // propagates.
                 ExecutePrintToServer();
-                return EventResult.OK();
+                return EventResult.OK(null);
             }
             catch (CommunicationException commEx)
             {

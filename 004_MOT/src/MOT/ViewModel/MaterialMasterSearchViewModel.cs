@@ -621,7 +621,7 @@ namespace MOT.ViewModel
             }
 
             MaterialMasterSelected(materials);
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         protected virtual void MaterialMasterSelected(List<IMaterialMaster> list)

@@ -128,7 +128,7 @@ namespace MOT.ViewModel.ChangePassword
                 ErrorMsg = exc.Message;
                 return EventResult.Canceled();
             }
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private void OnOkPost(MEvent ev, EventResult param)

@@ -20,7 +20,7 @@ namespace MOT.ViewModel.InventoryCounting
     {
       if (exception != null)
       {
-        MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR);
+        MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Error);
         Log.Logger.error(exception);
         // On error the local task stays and a sync is forced to reconcile with the server.
         MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();

@@ -97,7 +97,7 @@ namespace MOT.ViewModel.Networks
                     // The active node list is recomputed on the background part of the event, and
                     // navigation is left to the UI part that follows.
                     ActiveNodes.Set(Network.GetActiveNodes().ToList());
-                    return EventResult.OK();
+                    return EventResult.OK(null);
                 },
                 OnEventPost = (ev, result) =>
                 {
@@ -120,7 +120,7 @@ namespace MOT.ViewModel.Networks
 
                         MApplication.Instance.ShowMessage(MApplication.Translate("Info", "Information"),
                             MApplication.Translate("NodeViewModel.NetworkIsFinished", "Network is finished"),
-                            MessageType.INFO);
+                            MessageType.Info);
                         if (OnEnd != null)
                         {
                             OnEnd(Network.NetworkDt.NetworkStateId, GetAllowedDestinationStatus());
@@ -250,7 +250,7 @@ namespace MOT.ViewModel.Networks
             MApplication.Instance.Platform.ExecuteEvent(new MEventHandler(null, (ev, param) =>
             {
                 SaveNetwork();
-                return EventResult.OK();
+                return EventResult.OK(null);
             },
             (ev, param) =>
             {
@@ -411,7 +411,7 @@ namespace MOT.ViewModel.Networks
             {
                 // Any failure in one marker only drops that field's prefill and informs the user;
                 // the other fields keep being evaluated.
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), "Problem on evaluate Field " + field?.FieldName + " in node:" + nodeName + " Mark: " + mark + " Value: " + field?.SubmitValue + ". Field Prefill is ignored!", MessageType.INFO);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), "Problem on evaluate Field " + field?.FieldName + " in node:" + nodeName + " Mark: " + mark + " Value: " + field?.SubmitValue + ". Field Prefill is ignored!", MessageType.Info);
             }
         }
 

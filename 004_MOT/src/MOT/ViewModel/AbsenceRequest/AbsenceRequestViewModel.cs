@@ -205,7 +205,7 @@ namespace MOT.ViewModel.AbsenceRequest
 
             FilterTypeList.AddRange(GetAbsenceLov());
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         protected virtual QueryList<QrAcceptedAbsenceRequest> ExecuteQrAcceptedAbsenceRequest()
@@ -478,7 +478,7 @@ namespace MOT.ViewModel.AbsenceRequest
                 }
                 XApplication.Instance.BackToPreviousMarker(StackMark);
 
-                return EventResult.OK();
+                return EventResult.OK(null);
             }, (MEvent ev, EventResult result) => 
             {
                 // Only QrAbsenceRequest entries with the selected MotId are dropped locally.

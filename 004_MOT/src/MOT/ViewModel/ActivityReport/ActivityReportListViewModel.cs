@@ -88,7 +88,7 @@ namespace MOT.ViewModel.ActivityReport
             // We navigate backgbar first
             XApplication.Instance.BackToPreviousMarker(StackMark, true);
 
-            XApplication.Instance.NavigateTo(screen, NavigationType.Forward);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         private List<MLOVEntry> GetColumns()

@@ -497,7 +497,7 @@ namespace MOT.ViewModel.Attachment
             // still applies.
             if (!forced && !MLApplication.MLInstance.UserGrants.CanCAN_REMOVE_ATTACHMENTS())
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("MLAttachmentViewModel_CannotDeleteDocumentWithoutGrant", "Cannot delete the attachment, you don't have the right."), MessageType.Warning);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("MLAttachmentViewModel_CannotDeleteDocumentWithoutGrant", "Cannot delete the attachment, you don't have the right."), MessageType.Warn);
                
                 return;
             }

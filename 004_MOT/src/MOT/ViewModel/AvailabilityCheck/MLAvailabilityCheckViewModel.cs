@@ -36,7 +36,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 			
 			XViewModel vm = MLApplication.MLInstance.MLViewModelFactory.CreateAvailabilityCheckResultViewModel(mm);
 			XScreen xcs = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(MlAvailabilityCheckResultViewModel.Html, vm);
-			XApplication.Instance.NavigateTo(xcs);
+			XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
 		}
 	}
 }

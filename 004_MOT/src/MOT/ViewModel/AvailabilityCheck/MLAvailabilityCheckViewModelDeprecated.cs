@@ -317,7 +317,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 
 	    protected virtual EventResult OnBack(MEvent ev, EventResult param)
 	    {
-		    return EventResult.OK();
+		    return EventResult.OK(null);
 	    }
 
 	    protected virtual void OnPost(MEvent ev, EventResult param)
@@ -496,7 +496,7 @@ namespace MOT.ViewModel.AvailabilityCheck
             // Delayed so the stack is trimmed back to this screen before the details screen is
             // pushed.
             XApplication.Instance.BackToPreviousMarker(StackMark, delayedExecution: true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Push);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         public virtual void SetSelectedMaterialId(int id)
@@ -626,7 +626,7 @@ namespace MOT.ViewModel.AvailabilityCheck
             // Trims the stack back to this screen first, so repeated checks do not pile up result
             // screens.
             XApplication.Instance.BackToPreviousMarker(StackMark, delayedExecution: true);
-            XApplication.Instance.NavigateTo(resultView, NavigationType.Push);
+            XApplication.Instance.NavigateTo(resultView, NavigationType.Back);
         }
 
         private EventResult OnOrderPre(MEvent ev)
@@ -666,7 +666,7 @@ namespace MOT.ViewModel.AvailabilityCheck
         {
             var res = param.ResultValue as MLOrderMissingMaterialViewModel;
             var itemSelectionPage = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/StockOrder.html", res);
-            XApplication.Instance.NavigateTo(itemSelectionPage, NavigationType.Push);
+            XApplication.Instance.NavigateTo(itemSelectionPage, NavigationType.Back);
         }
 
         public virtual  void RefreshMaterials(object o)

@@ -101,7 +101,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 			if (MissingMaterial.Quantity <= 0)
 			{
 				MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"),
-					MApplication.Translate("VanstockMovement_QuantityInvalid", "Quantity must be at least 1"), MessageType.Warning);
+					MApplication.Translate("VanstockMovement_QuantityInvalid", "Quantity must be at least 1"), MessageType.Warn);
 
 				return EventResult.Canceled();
 			}
@@ -114,7 +114,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 				if (SelectedDeliveryTimingMode.IsNullOrEmpty())
 				{
 					MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"),
-						MApplication.Translate("MLOrderMissingMaterialViewModel_InvalidDeliveryTiming", "Please select Delivery Timing!"), MessageType.Warning);
+						MApplication.Translate("MLOrderMissingMaterialViewModel_InvalidDeliveryTiming", "Please select Delivery Timing!"), MessageType.Warn);
 
 					return EventResult.Canceled();
 				}
@@ -123,7 +123,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 					MissingMaterial.CustomInfo?.DeliveryInstruction?.IsNullOrEmpty() != false)
 				{
 					MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"),
-						MApplication.Translate("MLOrderMissingMaterialViewModel_InvalidDeliveryInstruction", "Please fill Delivery Instruction!"), MessageType.Warning);
+						MApplication.Translate("MLOrderMissingMaterialViewModel_InvalidDeliveryInstruction", "Please fill Delivery Instruction!"), MessageType.Warn);
 
 					return EventResult.Canceled();
 				}
@@ -133,7 +133,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 				if (ShowDate && (MissingMaterial.CustomInfo?.DeliveryDate == null || MissingMaterial.CustomInfo.DeliveryDate.Value.Before(DateTime.Now.RoundToBeginOfDay())))
 				{
 					MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"),
-						MApplication.Translate("MLOrderMissingMaterialViewModel_InvalidDate", "Please check Delivery Date!"), MessageType.Warning);
+						MApplication.Translate("MLOrderMissingMaterialViewModel_InvalidDate", "Please check Delivery Date!"), MessageType.Warn);
 
 					return EventResult.Canceled();
 				}

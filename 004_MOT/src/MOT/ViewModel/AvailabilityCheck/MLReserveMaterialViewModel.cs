@@ -53,7 +53,7 @@ namespace MOT.ViewModel.AvailabilityCheck
                     MApplication.Translate("ReserveMaterial_QuantityLimit", "You cannot reserve more than {0}.", AvailableMaterial.Quantity), MessageType.Info);
                 return EventResult.Canceled();
             }
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         protected virtual EventResult OnReserveBack(MEvent ev, EventResult param)
@@ -117,7 +117,7 @@ namespace MOT.ViewModel.AvailabilityCheck
             }
             demand.DemandLines.Add(new MDemandLine { MaterialMasterId = MaterialMaster.Id, MaterialMaster = MaterialMaster, Quantity = Quantity, SerialNumber = AvailableMaterial.Serial });
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         protected virtual void OnReservePost(MEvent ev, EventResult param)

@@ -73,9 +73,9 @@ namespace MOT.ViewModel.AvailabilityCheck
 			MLReserveMaterialViewModel vm = MLApplication.MLInstance.MLViewModelFactory.CreateReserveMaterialViewModel(MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask, mm.Value, this.SelectedEntry, 1);
 
 			XScreen xcs = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/StockReservation.html", vm);
-			XApplication.Instance.NavigateTo(xcs);
+			XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
 
-			return EventResult.OK();
+			return EventResult.OK(null);
 		}
 
 		public virtual void SelectEntry(int idx)

@@ -294,7 +294,7 @@ namespace MOT.ViewModel.Delivery
     {
       SaveDelivery();
       XApplication.Instance.BackToPreviousMarker("DELIVERIES", true);
-      return EventResult.OK();
+      return EventResult.OK(null);
     }
 
     private void SaveDelivery()
@@ -332,7 +332,7 @@ namespace MOT.ViewModel.Delivery
         }
       }
 
-      return EventResult.OK();
+      return EventResult.OK(null);
     }
 
     protected virtual EventResult OnFinishDeliveryBack(MEvent ev, EventResult preresult)
@@ -347,7 +347,7 @@ namespace MOT.ViewModel.Delivery
         // on the UI thread; any other exception is not caught here.
         return EventResult.OK(ex);
       }
-      return EventResult.OK();
+      return EventResult.OK(null);
     }
 
     private void OnFinishDeliveryPost(MEvent ev, EventResult backresult)
@@ -424,7 +424,7 @@ namespace MOT.ViewModel.Delivery
       vm.OnMaterialMasterSelected += OnMaterialMasterSelected;
       XScreen xScreen = MLApplication.MLInstance.XViewFatory.CreateMaterialMasterSearch(vm);
       XApplication.Instance.BackToPreviousMarker(StackMark, true);
-      XApplication.Instance.NavigateTo(xScreen);
+      XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
     }
 
     public override void AssignMenuCommands(XScreen xcs)
@@ -455,7 +455,7 @@ namespace MOT.ViewModel.Delivery
         ChooseDeliveryLineViewModel vm = new ChooseDeliveryLineViewModel(lines, ReceiveDeliveryLine);
         XScreen chooseFreeMaterial = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/ChooseDeliveryLineView.html", vm);
         XApplication.Instance.BackToPreviousMarker(StackMark, true);
-        XApplication.Instance.NavigateTo(chooseFreeMaterial);
+        XApplication.Instance.NavigateTo(chooseFreeMaterial, NavigationType.Back);
       }
       else
       {
@@ -516,7 +516,7 @@ namespace MOT.ViewModel.Delivery
       XScreen additionalMaterialInfo = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/AdditionalMaterialInfo.html", vm);
 
       XApplication.Instance.BackToPreviousMarker(StackMark, true);
-      XApplication.Instance.NavigateTo(additionalMaterialInfo);
+      XApplication.Instance.NavigateTo(additionalMaterialInfo, NavigationType.Back);
     }
 
     public void RemoveDeliveryLine(int dlId)

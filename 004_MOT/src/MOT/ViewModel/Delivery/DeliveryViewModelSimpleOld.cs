@@ -280,7 +280,7 @@ namespace MOT.ViewModel.Delivery
       // Returns to this screen's marker before navigating forward, so the search screen sits
       // directly on top of it.
       XApplication.Instance.BackToPreviousMarker("logistics/old/DeliveryView.html");
-      XApplication.Instance.NavigateTo(xscr, NavigationType.Forward);
+      XApplication.Instance.NavigateTo(xscr, NavigationType.Back);
     }
 
     private void OnMaterialMasterSelected(List<MOT.Communication.Datatypes.Warehousing.Materials.IMaterialMaster> list)
@@ -339,7 +339,7 @@ namespace MOT.ViewModel.Delivery
         {
           XScreen xscreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/ChooseDeliveryLineView.html", (XViewModel) new ChooseDeliveryLineViewModel(list, new Action<MDeliveryLine>(this.ReceiveDeliveryLine)));
           XApplication.Instance.BackToPreviousMarker("logistics/old/DeliveryView.html");
-          XApplication.Instance.NavigateTo(xscreen, NavigationType.Forward);
+          XApplication.Instance.NavigateTo(xscreen, NavigationType.Back);
         }
         else
           this.ReceiveDeliveryLine(list[0]);
@@ -368,7 +368,7 @@ namespace MOT.ViewModel.Delivery
       AdditionalMaterialInfosViewModel xmodel = MLApplication.MLInstance.MLViewModelFactory.CreateAdditionalMaterialInfosViewModel(mdeliveryLine.MaterialMaster);
       XScreen xscreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/AdditionalMaterialInfo.html", (XViewModel) xmodel);
       XApplication.Instance.BackToPreviousMarker("logistics/old/DeliveryView.html");
-      XApplication.Instance.NavigateTo(xscreen, NavigationType.Forward);
+      XApplication.Instance.NavigateTo(xscreen, NavigationType.Back);
     }
 
     public void RemoveDeliveryLine(int dlId)

@@ -128,7 +128,7 @@ namespace MOT.ViewModel.Documents
                 // still holds.
                 filter();
                 Loading = false;
-                return EventResult.OK();
+                return EventResult.OK(null);
             }));
 
         }
@@ -181,7 +181,7 @@ namespace MOT.ViewModel.Documents
                 }
                 catch (CommunicationException e)
                 {
-                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), e.Message, MessageType.Warning);
+                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), e.Message, MessageType.Warn);
                 }
             }
             else

@@ -56,7 +56,7 @@ namespace MOT.ViewModel.Forms
 
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(HTMLPage, this);
             // Edit mode replaces the current screen, while view mode pushes a new one.
-            XApplication.Instance.NavigateTo(screen, editMode ? NavigationType.REPLACE : NavigationType.NEW);
+            XApplication.Instance.NavigateTo(screen, editMode ? NavigationType.Substitute : NavigationType.NEW);
             screen.ManualBack = BackScreen;
             this.PostAction = postAction;
             MiModifyForms.OnEvent.OnEventPre = OnModifyPre;
@@ -86,7 +86,7 @@ namespace MOT.ViewModel.Forms
             EditMode = true;
             this.OnPropertyChanged("EditableForms");
             setMenuVisibility();
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private void setMenuVisibility()

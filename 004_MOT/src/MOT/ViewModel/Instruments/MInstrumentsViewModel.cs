@@ -114,7 +114,7 @@ using MOT.ViewModel.AvailabilityCheck;
       var viewModel = MLApplication.MLInstance.MLViewModelFactory.CreateInstrumentsReturnViewModel(list);
       viewModel.OnCallBackReturn = OnCallBackReturn;
       var page = MLApplication.MLInstance.XViewFatory.CreateInstrumentReturnView(viewModel);
-      XApplication.Instance.NavigateTo(page, NavigationType.Forward);
+      XApplication.Instance.NavigateTo(page, NavigationType.Back);
     }
 
     /// <summary>
@@ -365,7 +365,7 @@ using MOT.ViewModel.AvailabilityCheck;
       viewModel.OnCallBackReserve = ManageCallBackResult;
       viewModel.OnCallBackFromReturn = ManageCallBackResult;
       var child2 = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/InstrumentManagement.html", viewModel, null, MInstrumentManagementViewModel.STACKMARK);
-      XApplication.Instance.NavigateTo(child2, NavigationType.Forward);
+      XApplication.Instance.NavigateTo(child2, NavigationType.Back);
     }
 
     /// <summary>

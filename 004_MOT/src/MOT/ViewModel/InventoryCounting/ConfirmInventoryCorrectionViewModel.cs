@@ -87,7 +87,7 @@ namespace MOT.ViewModel.InventoryCounting
         {
             SendCorrections();
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace MOT.ViewModel.InventoryCounting
 
             FinishCounting();
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         protected void OnConfirmPost(MEvent ev, EventResult result)
@@ -181,7 +181,7 @@ namespace MOT.ViewModel.InventoryCounting
             }
             catch(Exception e)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), e.Message, MessageType.ERROR);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), e.Message, MessageType.Error);
                 EvviRel.AppBase.Log.Logger.error(e);
                 // A sync is still forced on failure so local state can match the server's view of
                 // the task.

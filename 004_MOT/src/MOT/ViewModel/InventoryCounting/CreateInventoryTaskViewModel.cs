@@ -57,10 +57,10 @@ namespace MOT.ViewModel.InventoryCounting
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("Error", "Error"), 
                     MApplication.Translate("WarehouseFullInventory", "For Warehouse only partial inventory allowed"), 
-                    MessageType.WARNING);
+                    MessageType.Warn);
                 return EventResult.Canceled();
             }
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private EventResult OnCreateTaskBack(MEvent ev, EventResult param)

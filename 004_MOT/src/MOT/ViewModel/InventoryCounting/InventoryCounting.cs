@@ -25,7 +25,7 @@ namespace MOT.ViewModel.InventoryCounting
         {
             if (exception != null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Error);
                 Log.Logger.error(exception);
                 // On a failed abort, ShowMessage and the log come first, then a sync is forced at
                 // once rather than waiting for the next scheduled run.
@@ -40,7 +40,7 @@ namespace MOT.ViewModel.InventoryCounting
         {
             if (exception != null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Error);
                 // A failed start clears the active task, so the count does not stay attached to a
                 // task the server never started.
                 InventoryCountStorage.Instance.ActiveInventoryTask = null;
@@ -69,7 +69,7 @@ namespace MOT.ViewModel.InventoryCounting
         {
             if (exception != null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Error);
                 Log.Logger.error(exception);
             }
         }

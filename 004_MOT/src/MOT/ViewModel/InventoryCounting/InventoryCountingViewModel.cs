@@ -291,7 +291,7 @@ namespace MOT.ViewModel.InventoryCounting
         {
             if (value && BinLocationsList.Count == 0)
             {
-                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("InventoryCountingViewModel_ErroOnBinLocationUsage", "Binlocation modeenabled but no BinLocation available. Sure to continue?"), MessageType.ERROR);
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("InventoryCountingViewModel_ErroOnBinLocationUsage", "Binlocation modeenabled but no BinLocation available. Sure to continue?"), MessageType.Error);
                 return;
             }
             // Assigns the field directly, so the property setter does not run again.
@@ -388,7 +388,7 @@ namespace MOT.ViewModel.InventoryCounting
             // Returns to this screen as the first model before opening the search, so selecting a
             // material comes back here.
             XApplication.Instance.BackToFirstScreenModel(this);
-            XApplication.Instance.NavigateTo(xcs);
+            XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
             return null;
         }
 
@@ -405,7 +405,7 @@ namespace MOT.ViewModel.InventoryCounting
 
         protected virtual EventResult OnConfirmPre(MEvent ev)
         {
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         protected virtual EventResult OnConfirmBack(MEvent ev, EventResult eventResult)
@@ -432,7 +432,7 @@ namespace MOT.ViewModel.InventoryCounting
                 return EventResult.Canceled();
             InventoryCountStorage.Instance.AbortInventoryTask();
             MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         protected virtual void OnStartPost(MEvent ev, object r)
@@ -454,7 +454,7 @@ namespace MOT.ViewModel.InventoryCounting
                 if (!StartBlindInventoryCount(invTask))
                     return EventResult.Canceled();
             }
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         public void OnScan(object param)
@@ -540,7 +540,7 @@ namespace MOT.ViewModel.InventoryCounting
                 // is added and the barcode is kept.
                 if (!SelectedBinLocationId.HasValue)
                 {
-                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("InventoryCountingView_MissingBinLocationSelection", "No Binlocation is selected"), MessageType.ERROR);
+                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("InventoryCountingView_MissingBinLocationSelection", "No Binlocation is selected"), MessageType.Error);
                     return;
                 }
                 try
@@ -617,7 +617,7 @@ namespace MOT.ViewModel.InventoryCounting
             // Negative counts stop the finish before anything is sent to the back office.
             if (inventoryCounts.Any(x => x.Quantity < 0))
             {
-                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("InventoryCountingView_IllegalQuantity", "Illegal Quantity"), MessageType.ERROR);
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("InventoryCountingView_IllegalQuantity", "Illegal Quantity"), MessageType.Error);
                 return EventResult.Canceled();
             }
             // With new logistics the active task and the van stock task id stay in place after
@@ -637,7 +637,7 @@ namespace MOT.ViewModel.InventoryCounting
             // Pushes the stored counts and task changes to the back office right away instead of
             // waiting for the next sync cycle.
             MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         // Can be also called to retrieve the expected inventory count
@@ -677,7 +677,7 @@ namespace MOT.ViewModel.InventoryCounting
             }
             catch (Exception e)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), e.Message, MessageType.ERROR);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), e.Message, MessageType.Error);
                 // On failure the van stock task id is set to 0, not null, and the active task is
                 // cleared.
                 VanstockStorage.Instance.Vanstock.InventoryTaskId = 0;
@@ -710,7 +710,7 @@ namespace MOT.ViewModel.InventoryCounting
             }
             catch (Exception e)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), e.Message, MessageType.ERROR);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), e.Message, MessageType.Error);
                 Logger.error(e);
                 MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
                 return false;

@@ -370,7 +370,7 @@ namespace MOT.ViewModel.InventoryCounting
             // Returns to this screen's marker first, so repeated searches do not pile up extra
             // screens in the history.
             XApplication.Instance.BackToPreviousMarker(STACKMARK);
-            XApplication.Instance.NavigateTo(materialSearchView);
+            XApplication.Instance.NavigateTo(materialSearchView, NavigationType.Back);
 
         }
 
@@ -569,7 +569,7 @@ namespace MOT.ViewModel.InventoryCounting
                     confirmViewModel);
                 XApplication.Instance.BackToPreviousMarker(STACKMARK);
                 // History is cleared so the user cannot go back into a finished count.
-                XApplication.Instance.NavigateTo(screen, NavigationType.ClearHistory);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Set);
             }
             else
             {

@@ -176,7 +176,7 @@ namespace MOT.ViewModel.Logistic
             if (!string.IsNullOrEmpty(error))
             {
                 string translation = MApplication.Translate("Error", "Error");
-                MLApplication.MLInstance.ShowMessage(translation, error, EvviRel.AppBase.MessageType.Warning);
+                MLApplication.MLInstance.ShowMessage(translation, error, EvviRel.AppBase.MessageType.Warn);
                 return false;
             }
 

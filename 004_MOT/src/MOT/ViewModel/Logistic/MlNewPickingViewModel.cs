@@ -68,7 +68,7 @@ namespace MOT.ViewModel.Logistic
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                     MApplication.Translate("MlNewPicking_NoMaterial", "Kein Material ausgewählt."),
-                    MessageType.Warning);
+                    MessageType.Warn);
 
                 return EventResult.Canceled();
             }
@@ -79,7 +79,7 @@ namespace MOT.ViewModel.Logistic
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                     MApplication.Translate("MlNewPicking_NotEnoughStock", "Zuwenig Bestand von {0}", missingEntries.MaterialMaster.MaterialKey),
-                    MessageType.Warning);
+                    MessageType.Warn);
 
                 return EventResult.Canceled();
             }
@@ -97,7 +97,7 @@ namespace MOT.ViewModel.Logistic
                 return EventResult.Canceled();
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         public virtual void ConfirmPost(MEvent e, EvviRel.AppBase.EventResult r)
@@ -202,7 +202,7 @@ namespace MOT.ViewModel.Logistic
             var scan = ev.Additional as string;
             BarcodeService.ProcessBarcode(scan);
 
-            return EvviRel.AppBase.EventResult.OK();
+            return EvviRel.AppBase.EventResult.OK(null);
         }
 
         public virtual void OnSearchMaterial(object param)

@@ -187,7 +187,7 @@ namespace MOT.ViewModel.Logistic
                 InventoryRelevant = true,
                 SerialNr = mm.SerialNumberManaged ? "" : null
             }));
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         #endregion

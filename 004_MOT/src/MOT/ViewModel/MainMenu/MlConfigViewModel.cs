@@ -100,7 +100,7 @@ namespace MOT.ViewModel.MainMenu
             // Unwinds the navigation stack back to this screen's marker before pushing the
             // password view, so repeated opens don't stack screens.
             XApplication.Instance.BackToPreviousMarker(MlConfigViewModel.StackMark, true, null);
-            XApplication.Instance.NavigateTo(view);
+            XApplication.Instance.NavigateTo(view, EvviRel.AppBase.Gui.NavigationType.Back);
         }
 
         protected virtual void EnableNewUIX(Object userData = null)

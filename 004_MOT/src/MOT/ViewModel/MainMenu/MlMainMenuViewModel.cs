@@ -302,7 +302,7 @@ namespace MOT.ViewModel.MainMenu
 
         protected void Navigate(XScreen screen)
         {
-            XApplication.Instance.NavigateTo(screen, NavigationType.Root);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Set);
         }
 
         public virtual void OpenTimeClock(object userData)
@@ -453,7 +453,7 @@ namespace MOT.ViewModel.MainMenu
                 var list = new ObservableRangeCollection<QrReportActivities>(QrReportActivities.GetListSynchrounous<QrReportActivities>());
                 var vm = new ActivityReportListViewModel(list);
                 var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(ActivityReportListViewModel.StackMark, vm, null, ActivityReportListViewModel.StackMark);
-                XApplication.Instance.NavigateTo(screen, NavigationType.Root);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Set);
             });
         }
 

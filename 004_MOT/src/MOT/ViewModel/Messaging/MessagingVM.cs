@@ -170,7 +170,7 @@ namespace MOT.ViewModel.Messaging
 					}
 					else
 					{
-						return EventResult.OK();
+						return EventResult.OK(null);
 					}
 				},
 				(e, r) =>
@@ -184,7 +184,7 @@ namespace MOT.ViewModel.Messaging
 					// Store item locally
 					ConversationWrapperManager.Instance.CreateAndStoreConversationItem(Conversation, NewMsgTxt, timestamp, 0, msgIdToReplay);
 
-					return EventResult.OK();
+					return EventResult.OK(null);
 
 				},
 				(e, r) =>

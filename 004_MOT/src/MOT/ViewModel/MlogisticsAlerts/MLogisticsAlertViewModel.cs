@@ -45,7 +45,7 @@ namespace MOT.ViewModel.MlogisticsAlerts
 						// Setting Read on an item does not raise a change by itself, so the
 						// collection is notified explicitly.
 						MlogisticsAlerts.NotifyCollectionChanged();
-						return EventResult.OK();
+						return EventResult.OK(null);
 					});
 
 				MEventHandler eventCancel = new MEventHandler(
@@ -81,7 +81,7 @@ namespace MOT.ViewModel.MlogisticsAlerts
 					delegate (MEvent ev)
 					{
 						MApplication.Instance.Platform.OpenUrlInBrowser(attach.PathUrl);
-						return EventResult.OK();
+						return EventResult.OK(null);
 					});
 
 				// A handler with no delegate, so cancelling just closes the dialog.

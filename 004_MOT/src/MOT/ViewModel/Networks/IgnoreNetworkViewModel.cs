@@ -101,7 +101,7 @@ namespace MOT.ViewModel.Networks
                 return EventResult.Canceled();
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         public override void AssignMenuCommands(XScreen screen)

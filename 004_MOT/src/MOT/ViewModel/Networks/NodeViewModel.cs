@@ -253,7 +253,7 @@ namespace MOT.ViewModel.Networks
             var taskDetailsVM = MLApplication.MLInstance.MLViewModelFactory.CreateTaskDetailsViewModel(_networkModel.Task);
             taskDetailsVM.TaskOverviewType = TaskOverviewType.Readonly;
             var view = MLApplication.MLInstance.XViewFatory.CreateTaskOverviewView(taskDetailsVM);
-            XApplication.Instance.NavigateTo(view, NavigationType.Push);
+            XApplication.Instance.NavigateTo(view, NavigationType.Back);
 
             return EventResult.Canceled();
         }
@@ -419,7 +419,7 @@ namespace MOT.ViewModel.Networks
             if (url.StartsWith("I:"))
             {
                 var view = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(url, this);
-                XApplication.Instance.NavigateTo(view, NavigationType.Push);
+                XApplication.Instance.NavigateTo(view, NavigationType.Back);
             }
             else
             {

@@ -195,7 +195,7 @@ namespace MOT.ViewModel.Networks
             // Opened read-only so the task cannot be edited from within a workflow step.
             taskDetailVM.TaskOverviewType = TaskOverviewType.Readonly;
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateTaskOverviewView(taskDetailVM);
-            XApplication.Instance.NavigateTo(screen);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
 
             return EventResult.Canceled();
         }
@@ -302,7 +302,7 @@ namespace MOT.ViewModel.Networks
             if (url.StartsWith("I:"))
             {
                 var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(url, this);
-                XApplication.Instance.NavigateTo(screen);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Back);
                 return;
             }
             MApplication.Instance.Platform.OpenUrlInBrowser(url);

@@ -170,7 +170,7 @@ namespace MOT.ViewModel.PackagingMaterial
             // The van stock id is stamped on the box just before sending; when no van stock is
             // loaded, the box keeps its current value.
             SetStorageLocationToPckBox(pm.PackageBox.Val);
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private EventResult OnSendBoxToServerBack(MEvent ev, EventResult param)
@@ -179,7 +179,7 @@ namespace MOT.ViewModel.PackagingMaterial
             MLApplication.MLInstance.MonoService.SendPackageBox(pm.PackageBox.Val);
             pm.Reset();
             MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(SynchSetParameter.FromKey("SmallStuff"));
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         public static void OnSendBoxToServerPost(MEvent ev, EventResult param)

@@ -91,10 +91,10 @@ namespace MOT.ViewModel.PackagingMaterial
             {
                 MApplication.Instance.ShowMessage( MApplication.Translate( "Error", "Error" ),
                     MApplication.Translate( "SelectMaterial_ErrorNoMaterialSelected",
-                        "Please choose a material in the list" ), MessageType.ERROR );
+                        "Please choose a material in the list" ), MessageType.Error );
                 return EventResult.Canceled();
             }
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         protected virtual void OnAddToPackageBoxPost( MEvent ev, EventResult param )

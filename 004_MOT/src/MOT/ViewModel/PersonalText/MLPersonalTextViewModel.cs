@@ -100,7 +100,7 @@ namespace MOT.ViewModel.PersonalText
                 return EventResult.Canceled();
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
 
         }
                
@@ -140,7 +140,7 @@ namespace MOT.ViewModel.PersonalText
 
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
 
         }
 

@@ -43,7 +43,7 @@ namespace MOT.ViewModel.Print
             if (Task.DefaultPrintDevice == null || (Task.DefaultPrintDevice != null && Task.DefaultPrintDevice.Id == -1))
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning", new object[] { }),
-                                           MApplication.Translate("MLPrintAttachment_No_Default_Printer_Set", "No Default Printer is set for this task", new object[] { }), MessageType.Warning);
+                                           MApplication.Translate("MLPrintAttachment_No_Default_Printer_Set", "No Default Printer is set for this task", new object[] { }), MessageType.Warn);
                 return;
             }
             string value = (Task.DefaultPrintDevice.Id.ToString()) ?? "";

@@ -208,7 +208,7 @@ namespace MOT.ViewModel.PurchaseOrder
             };
 
             XScreen mms = CreateMaterialMasterSearch(resultVm);
-            XApplication.Instance.NavigateTo(mms, NavigationType.Forward);
+            XApplication.Instance.NavigateTo(mms, NavigationType.Back);
         }
 
         protected virtual XScreen CreateMaterialMasterSearch(IMaterialMasterSearchViewModel vm)
@@ -226,7 +226,7 @@ namespace MOT.ViewModel.PurchaseOrder
               {
                   // Returning Canceled when the discard fails stops the post step, so the user
                   // stays on the screen.
-                  return DoDiscard() ? EventResult.OK() : EventResult.Canceled();
+                  return DoDiscard() ? EventResult.OK(null) : EventResult.Canceled();
               },
               (MEvent evnt, EventResult result) =>
               {
@@ -308,7 +308,7 @@ namespace MOT.ViewModel.PurchaseOrder
                 OnEventBackground = (MEvent evnt, EventResult result) =>
                 {
                     DoFinish();
-                    return EventResult.OK();
+                    return EventResult.OK(null);
                 },
                 OnEventPost = (MEvent evnt, EventResult result) =>
                 {

@@ -288,7 +288,7 @@ namespace MOT.ViewModel.RecallOrder
             {
                 return new ValidationResult
                 {
-                    FeedbackType = MessageType.Warning,
+                    FeedbackType = MessageType.Warn,
                     ValidationAction = ValidationActionType.ShowFeedback,
                     FeedbackTitle = MApplication.Translate("Error", "Error"),
                     FeedbackMessage = MApplication.Translate("RecallOrderLine.PositionNotSavedWarn", "Current position is not confirmed!")

@@ -47,7 +47,7 @@ namespace MOT.ViewModel.RecallOrder
 			RecallOrderLine roline = RecallOrder.Lines.FirstOrDefault(l => l.TotalReturnedQuantity == null || l.TotalReturnedQuantity < 0 || l.MaterialMaster != null && l.MaterialMaster.Value.BackflowTracing && l.ReturnedQuantity > 0 && string.IsNullOrEmpty(l.Barcode));
 			if (roline == null)
 			{
-				return EventResult.OK();
+				return EventResult.OK(null);
 			}
 			MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("RecallOrder_Line.ReturnedQuantityErrorAlert", "{0} Rückschubmenge wurde nicht ausgefüllt.", roline.MaterialMaster.MaterialKey), MessageType.Error);
 			// Returning null instead of an OK result stops the finish sequence after the message.
@@ -89,7 +89,7 @@ namespace MOT.ViewModel.RecallOrder
 			// The request is built and sent before the order is marked finished locally.
 			MLApplication.MLInstance.MonoService.SetRecallOrderLinesReturnedQuantity(new RecallOrdersStorage.FinishRecallOrderResultHandler(), request, "");
 			RecallOrdersStorage.Instance.FinishRecallOrder(RecallOrder);
-			return EventResult.OK();
+			return EventResult.OK(null);
 		}
 
 		protected virtual void OnFinishPost(MEvent ev, EventResult param)

@@ -103,7 +103,7 @@ namespace MOT.ViewModel.Report
                     else
                     {
                         Log.Logger.info("CalendarReportListViewModel.CheckCalendar: the caldendar doesn't exists anymore");
-                        MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("CalendarReportListViewModel.CalendarNotAvailableAnymore", "This calendar (id:{0}) is not available anymore, please go back and make a sync before to continue", calendarId), MessageType.Warning);
+                        MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("CalendarReportListViewModel.CalendarNotAvailableAnymore", "This calendar (id:{0}) is not available anymore, please go back and make a sync before to continue", calendarId), MessageType.Warn);
                     }
                 }
             );
@@ -245,7 +245,7 @@ namespace MOT.ViewModel.Report
                 vm.OpenSummaryView();
             }
             else
-                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("ReportSummaryViewNotDefined", "calendarReport Summary View is not defined"), MessageType.Information);
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("ReportSummaryViewNotDefined", "calendarReport Summary View is not defined"), MessageType.Info);
         }
 
         public override void AssignMenuCommands(XScreen xcs)

@@ -170,7 +170,7 @@ namespace MOT.ViewModel.Report
 
 		protected virtual EventResult OnPurchaseMaterialPre(MEvent ev)
 		{
-			return EventResult.OK();
+			return EventResult.OK(null);
 		}
 
 		protected virtual bool IsPurchaseMaterialCmdVisible(int dstStatus)
@@ -227,7 +227,7 @@ namespace MOT.ViewModel.Report
 			XApplication.Instance.BackToPreviousMarker(STACKMARK);
 			MLPurchaseOrderViewModel purchaseOrderViewModel = MLApplication.MLInstance.MLViewModelFactory.CreatePurchaseOrderViewModel(po, true);
 			XScreen xScreen = MLApplication.MLInstance.XViewFatory.CreatePurchaseOrderView(purchaseOrderViewModel);
-			XApplication.Instance.NavigateTo(xScreen);
+			XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
 		}
 
 		protected virtual void UpdateTripStatusValues()
@@ -310,7 +310,7 @@ namespace MOT.ViewModel.Report
 			MPurchaseOrder purchaseOrder = PurchaseOrderManager.GetCurrentTaskRelated();
 			if (purchaseOrder != null)
 			{
-				MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error", Array.Empty<object>()), MApplication.Translate("ChangeTaskStatus_PurchaseOrderNotFinished", "Purchase order not finished: please close it!", Array.Empty<object>()), MessageType.ERROR);
+				MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error", Array.Empty<object>()), MApplication.Translate("ChangeTaskStatus_PurchaseOrderNotFinished", "Purchase order not finished: please close it!", Array.Empty<object>()), MessageType.Error);
 				return EventResult.Canceled();
 			}
 			return base.OnProceedPre(ev);
@@ -362,7 +362,7 @@ namespace MOT.ViewModel.Report
 			};
 			XScreen xScreen = MLApplication.MLInstance.XViewFatory.ResourceAgendaScreen(obj);
 			XApplication.Instance.BackToPreviousMarker(STACKMARK);
-            XApplication.Instance.NavigateTo(xScreen);
+            XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
 		}
 
 		protected override void Dispose(bool disposing)
@@ -387,7 +387,7 @@ namespace MOT.ViewModel.Report
             });
             XApplication.Instance.BackToPreviousMarker(STACKMARK);
             XScreen xScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/AppointmentBooking.html", obj);
-			XApplication.Instance.NavigateTo(xScreen);
+			XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
 		}
 
         protected virtual void OnTaskAppointmentDateSelected(DateTime? date, List<ICalendarItem> calendarItems)
@@ -400,7 +400,7 @@ namespace MOT.ViewModel.Report
             };
             XScreen xScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/TaskAppointment.html", SetAppAndOnHoldConfVm);
             XApplication.Instance.BackToPreviousMarker(STACKMARK);
-			XApplication.Instance.NavigateTo(xScreen);
+			XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
 		}
 
 		protected void OnTaskAppointmentConfirmed(AppointmentConfirmed ac)
@@ -447,7 +447,7 @@ namespace MOT.ViewModel.Report
 						}
 						else
 						{
-							MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning", Array.Empty<object>()), MApplication.Translate("ReportSummaryViewNotDefined", "taskReport Summary View is not defined", Array.Empty<object>()), MessageType.WARNING);
+							MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning", Array.Empty<object>()), MApplication.Translate("ReportSummaryViewNotDefined", "taskReport Summary View is not defined", Array.Empty<object>()), MessageType.Warn);
 						}
 						return;
 					}
@@ -478,14 +478,14 @@ namespace MOT.ViewModel.Report
                 mEventHandler.OnEventPre = delegate(MEvent e)
 				{
                     Logger.error("Exception TripToHomeAsyncHandler: " + exception.Message);
-                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error", Array.Empty<object>()), exception.Message, MessageType.ERROR);
-					return EventResult.OK();
+                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error", Array.Empty<object>()), exception.Message, MessageType.Error);
+					return EventResult.OK(null);
 				};
 				mEventHandler.OnEventBackground = delegate(MEvent e, EventResult r)
 				{
 					// Synchronization is skipped when no manager is present.
 					MLApplication.MLInstance.MOTModel.SynchronizationManager?.ForceNow();
-					return EventResult.OK();
+					return EventResult.OK(null);
 				};
 				MLApplication.MLInstance.ExecuteEvent(mEventHandler);
 			}
@@ -518,9 +518,9 @@ namespace MOT.ViewModel.Report
 			// 09:30 to 09:30, the span is 0 and the check fails.
 			if (Convert.ToInt32(timeSpan.Value.TotalMinutes) > 0)
 			{
-				return EventResult.OK();
+				return EventResult.OK(null);
 			}
-			MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error", Array.Empty<object>()), MApplication.Translate("TaskAppointment_EndConstraintError", "End must be after start", Array.Empty<object>()), MessageType.ERROR);
+			MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error", Array.Empty<object>()), MApplication.Translate("TaskAppointment_EndConstraintError", "End must be after start", Array.Empty<object>()), MessageType.Error);
 			return EventResult.Canceled();
 		}
 

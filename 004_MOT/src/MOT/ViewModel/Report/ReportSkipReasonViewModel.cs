@@ -92,18 +92,18 @@ namespace MOT.ViewModel.Report
             if (SelectedReasonLov == null)
             {
                 MLApplication.MLInstance.ShowMessage(EvviRel.AppBase.MApplication.Translate("ReportSkipReason_Info", "Info"),
-                    EvviRel.AppBase.MApplication.Translate("ReportSkipReason_PleaseSelectaReason", "Please select a reason"), EvviRel.AppBase.MessageType.Warning);
+                    EvviRel.AppBase.MApplication.Translate("ReportSkipReason_PleaseSelectaReason", "Please select a reason"), EvviRel.AppBase.MessageType.Warn);
                 return EvviRel.AppBase.EventResult.Canceled();
             }
             // Reason code "50" cannot be confirmed without a comment.
             if (SelectedReasonLov.Code == "50" && Comments.IsNullOrEmpty())
             {
                 MLApplication.MLInstance.ShowMessage(EvviRel.AppBase.MApplication.Translate("ReportSkipReason_Info", "Info"),
-                    EvviRel.AppBase.MApplication.Translate("ReportSkipReason_PleaseInsertAComment", "Please insert a comment"), EvviRel.AppBase.MessageType.Warning);
+                    EvviRel.AppBase.MApplication.Translate("ReportSkipReason_PleaseInsertAComment", "Please insert a comment"), EvviRel.AppBase.MessageType.Warn);
                 return EvviRel.AppBase.EventResult.Canceled();
             }
 
-            return EvviRel.AppBase.EventResult.OK();
+            return EvviRel.AppBase.EventResult.OK(null);
         }
 
         void OnOkPost(EvviRel.AppBase.MEvent ev, EvviRel.AppBase.EventResult backresult)

@@ -160,7 +160,7 @@ namespace MOT.ViewModel.ResourceCalendar
             // Going back to this screen's marker first keeps the task view stacked directly on the
             // calendar item details, not on any screen opened in between.
             XApplication.Instance.BackToPreviousMarker(ViewModel.ResourceCalendar.CalendarItemDetailsViewModel.WebViewName, saveBackForward: true);
-            XApplication.Instance.NavigateTo(view, NavigationType.Forward);
+            XApplication.Instance.NavigateTo(view, NavigationType.Back);
         }
         #endregion
         /// <summary>
@@ -439,7 +439,7 @@ namespace MOT.ViewModel.ResourceCalendar
             CalendarReportListViewModel vm = MLApplication.MLInstance.MLViewModelFactory.CreateCalendarReportListViewModel(ResourceCalendar, templates, sourceStatus, destinationStatus);
             XScreen view = MLApplication.MLInstance.XViewFatory.CreateChangeResourceStatusReportListView(vm);
             XApplication.Instance.BackToPreviousMarker(ViewModel.ResourceCalendar.CalendarItemDetailsViewModel.WebViewName, saveBackForward: true);
-            XApplication.Instance.NavigateTo(view, NavigationType.Forward);
+            XApplication.Instance.NavigateTo(view, NavigationType.Back);
             // When the list is done, this returns to the details screen, marks reports filled and
             // re-runs the original handler, which re-enters ValidateAndCheckReports for the
             // mandatory check.

@@ -233,7 +233,7 @@ namespace MOT.ViewModel.ResourceCalendar
             ViewMode = VIEWMODE_AGENDA;
             if (this is ResourceAgendaViewModel agenda)
             {
-                XApplication.Instance.NavigateTo(MLApplication.MLInstance.XViewFatory.ResourceAgendaScreen(agenda), NavigationType.Forward);
+                XApplication.Instance.NavigateTo(MLApplication.MLInstance.XViewFatory.ResourceAgendaScreen(agenda), NavigationType.Back);
             }
             return null;
         }

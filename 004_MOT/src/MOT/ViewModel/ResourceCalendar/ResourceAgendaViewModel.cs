@@ -425,7 +425,7 @@ namespace MOT.ViewModel.ResourceCalendar
             viewModel.OnAbsenceRequestDone = OnAbsenceRequestDone;
 
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/resource/NewAbsenceRequest.html", viewModel);
-            XApplication.Instance.NavigateTo(screen);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         protected virtual void OnPlannedCalendarSelected(QrPlannedCalendar pc)
@@ -453,7 +453,7 @@ namespace MOT.ViewModel.ResourceCalendar
             CalendarItemDetailsViewModel viewModel = MLApplication.MLInstance.MLViewModelFactory.CreateCalendarItemDetailsViewModel(ci);
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(CalendarItemDetailsViewModel.WebViewName, viewModel);
             XApplication.Instance.BackToPreviousMarker(WebViewName);
-            XApplication.Instance.NavigateTo(screen);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         protected virtual void UpdateMenuVisibilities()
@@ -474,7 +474,7 @@ namespace MOT.ViewModel.ResourceCalendar
 
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(WorkTimeSummaryViewModel.WebViewName, this.WorkTimeSummaryViewModel, WorkTimeSummaryViewModel.WebViewName);
             XApplication.Instance.BackToPreviousMarker(this.OnResourceAgendaView ? CalendarViewModel.ViewAgenda : CalendarViewModel.WebViewName);
-            XApplication.Instance.NavigateTo(screen);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
 
             return EventResult.Canceled();
         }
@@ -498,9 +498,9 @@ namespace MOT.ViewModel.ResourceCalendar
             newVm.EndTime = startDt.AddHours(1);
 
             XScreen newScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/resource/NewAbsenceRequest.html", newVm);
-            XApplication.Instance.NavigateTo(newScreen);
+            XApplication.Instance.NavigateTo(newScreen, NavigationType.Back);
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private List<ICalendarItem> GetAbsenceRequestList()

@@ -187,7 +187,7 @@ namespace MOT.ViewModel.ResourceCalendar
             // Unwinds back to the synchronized agenda marker first so repeated selections don't
             // stack detail screens.
             XApplication.Instance.BackToPreviousMarker(CalendarViewModel.ViewSynchronizedAgenda, true);
-            XApplication.Instance.NavigateTo(cisXScreen, EvviRel.AppBase.Gui.NavigationType.Forward);
+            XApplication.Instance.NavigateTo(cisXScreen, EvviRel.AppBase.Gui.NavigationType.Back);
         }
 
         public override void AssignMenuCommands(XScreen xcs)

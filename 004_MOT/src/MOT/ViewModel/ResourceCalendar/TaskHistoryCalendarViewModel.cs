@@ -109,7 +109,7 @@ namespace MOT.ViewModel.ResourceCalendar
                      if (vm == null)
                      { return; }
                      XScreen xcs = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/TaskOverview.html", vm, "TaskOverview");
-                     XApplication.Instance.NavigateTo(xcs, EvviRel.AppBase.Gui.NavigationType.Forward);
+                     XApplication.Instance.NavigateTo(xcs, EvviRel.AppBase.Gui.NavigationType.Back);
                  }),
                 null);
         }

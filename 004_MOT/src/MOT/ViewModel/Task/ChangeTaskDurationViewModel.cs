@@ -59,7 +59,7 @@ namespace MOT.ViewModel.Task
             // changed after the button state was set.
             if (NewDuration == MTask.Duration || NewDuration == 0)
             {
-                return EventResult.OK();
+                return EventResult.OK(null);
             }
 
             // The local task is updated before the server answers; the handler reconciles the
@@ -70,7 +70,7 @@ namespace MOT.ViewModel.Task
             MonoService.Instance.ChangeTaskDuration(hndlr, MTask.Id, NewDuration);
 
             MLApplication.MLInstance.MOTModel.TaskModel.UpdateTask(MTask);
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private void OnOkPost(MEvent ev, EventResult result)

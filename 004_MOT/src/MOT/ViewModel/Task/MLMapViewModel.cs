@@ -279,7 +279,7 @@ namespace MOT.ViewModel.Task
 
             MLTaskDetailsViewModel taskDetailsViewModel = MLApplication.MLInstance.MLViewModelFactory.CreateTaskDetailsViewModel(selectedMTask);
             XScreen taskDetialsScreen = MLApplication.MLInstance.XViewFatory.CreateTaskOverviewView(taskDetailsViewModel);
-            XApplication.Instance.NavigateTo(taskDetialsScreen);
+            XApplication.Instance.NavigateTo(taskDetialsScreen, EvviRel.AppBase.Gui.NavigationType.Back);
         }
     }
 }

@@ -122,7 +122,7 @@ namespace MOT.ViewModel.Task
             // is not checked here.
             if (string.IsNullOrEmpty(Location) || string.IsNullOrWhiteSpace(Location))
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachment_LocSearchCriteriaNotValid", "Search criteria are not valid(at least 2 characters)"), MessageType.Warning);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachment_LocSearchCriteriaNotValid", "Search criteria are not valid(at least 2 characters)"), MessageType.Warn);
                 return;
             }
 
@@ -159,7 +159,7 @@ namespace MOT.ViewModel.Task
                                     // incomplete.
                                     if(resDevice.DiffCount < 0)
                                     {
-                                        MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachmentViewModel_PaginationWarning", "Result contains more then {0} entries", MLPrintAttachmentConstants.MAXSEARCHRESULT), MessageType.Warning);
+                                        MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachmentViewModel_PaginationWarning", "Result contains more then {0} entries", MLPrintAttachmentConstants.MAXSEARCHRESULT), MessageType.Warn);
                                     }
                                 }
 
@@ -171,7 +171,7 @@ namespace MOT.ViewModel.Task
                                 // cancelled, so no device gets picked.
                                 return EventResult.Canceled();
                             }
-                            return EventResult.OK();
+                            return EventResult.OK(null);
                         }
                         ,
                         delegate (MEvent a, EventResult b)
@@ -198,7 +198,7 @@ namespace MOT.ViewModel.Task
             // Going back to this screen's marker first keeps only one search screen above the
             // print screen.
             XApplication.Instance.BackToPreviousMarker(STACKMARK);
-            XApplication.Instance.NavigateTo(xScrn);
+            XApplication.Instance.NavigateTo(xScrn, EvviRel.AppBase.Gui.NavigationType.Back);
         }
 
         public void OnSearchDeviceCommand()
@@ -214,14 +214,14 @@ namespace MOT.ViewModel.Task
 
             XScreen xScrn = MLApplication.MLInstance.XViewFatory.CreatePrintDeviceSearchView(deviceSearchViewViewModel);
             XApplication.Instance.BackToPreviousMarker(STACKMARK);
-            XApplication.Instance.NavigateTo(xScrn);
+            XApplication.Instance.NavigateTo(xScrn, EvviRel.AppBase.Gui.NavigationType.Back);
         }
         public void OnPrintCommandResource()
         {
             // An Id of -1 means no default printer, the same as null.
             if (MTask.DefaultPrintDevice == null || (MTask.DefaultPrintDevice != null && MTask.DefaultPrintDevice.Id == -1))
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachment_No_Default_Printer_Setted", "No Default Printer is setted for this task"), MessageType.Warning);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachment_No_Default_Printer_Setted", "No Default Printer is setted for this task"), MessageType.Warn);
                 return;
             }
             else
@@ -234,7 +234,7 @@ namespace MOT.ViewModel.Task
         {
             if (SelDevice == null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachment_NoDeviceSelected", "No Device Selected"), MessageType.Warning);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachment_NoDeviceSelected", "No Device Selected"), MessageType.Warn);
                 return;
             }
             else
@@ -246,7 +246,7 @@ namespace MOT.ViewModel.Task
         {
             if (string.IsNullOrEmpty(FaxEmail) || string.IsNullOrWhiteSpace(FaxEmail))
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachment_FaxFormatError", "Please insert a valid value"), MessageType.Warning);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachment_FaxFormatError", "Please insert a valid value"), MessageType.Warn);
                 return;
             }
             else
@@ -259,7 +259,7 @@ namespace MOT.ViewModel.Task
             // The address must match the pattern below before the list opens.
             if (string.IsNullOrEmpty(EmailTo) || string.IsNullOrWhiteSpace(EmailTo) || !isValidEmail(EmailTo))
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachment_EmailFormatError", "Please insert a valid value"), MessageType.Warning);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Warning"), MApplication.Translate("MLPrintAttachment_EmailFormatError", "Please insert a valid value"), MessageType.Warn);
                 return;
             }
             else
@@ -328,7 +328,7 @@ namespace MOT.ViewModel.Task
                 XScreen xScrn = MLApplication.MLInstance.XViewFatory.CreatePrintAttachmentListView(viewModel);
 
                 XApplication.Instance.BackToPreviousMarker(STACKMARK);
-                XApplication.Instance.NavigateTo(xScrn);
+                XApplication.Instance.NavigateTo(xScrn, EvviRel.AppBase.Gui.NavigationType.Back);
             }
             else
             {

@@ -30,7 +30,7 @@ namespace MOT.ViewModel.Task
             // The close event goes through the task state machine, which decides whether the
             // transition is allowed and then calls OnTransitionDone.
             MLApplication.MLInstance.MOTModel.TaskModel.TaskFSM.DispatchTaskEvent(new CloseEvent(), MTask, OnTransitionDone);
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private void OnTaskClosePost(MEvent ev, EventResult param)
@@ -49,7 +49,7 @@ namespace MOT.ViewModel.Task
             // The stack is unwound to the overview marker first so the report list opens on top of
             // the overview, not on top of other screens.
             X.XApplication.Instance.BackToPreviousMarker(STACKMARK_OVERVIEW, true, null, true);
-            X.XApplication.Instance.NavigateTo(pendingReportScreen, NavigationType.Forward);
+            X.XApplication.Instance.NavigateTo(pendingReportScreen, NavigationType.Back);
             // When the list is closed, we proceed with the synchronization
             model.OnReportListDone += delegate() {
                 SendPendingReports();
@@ -417,7 +417,7 @@ namespace MOT.ViewModel.Task
                     (MEvent evv, EventResult preResult) =>
                     {
                         MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
-                        return EventResult.OK();
+                        return EventResult.OK(null);
                     },
                     (MEvent evv, EventResult backResult) =>
                     {
@@ -541,12 +541,12 @@ namespace MOT.ViewModel.Task
                 }
                 catch (EvviRel.AppBase.Communication.Exceptions.CommunicationException ce)
                 {
-                    MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), ce.Message, MessageType.Fatal);
+                    MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), ce.Message, MessageType.Error);
                 }
             };
 
 			XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/AppointmentBooking.html", model);
-			X.XApplication.Instance.NavigateTo(screen, NavigationType.Forward);
+			X.XApplication.Instance.NavigateTo(screen, NavigationType.Back);
 
 			return EventResult.Canceled();
 		}
@@ -556,7 +556,7 @@ namespace MOT.ViewModel.Task
             SetTaskAppointmentDateSearchViewModel model = MLApplication.MLInstance.MLViewModelFactory.CreateTaskAppointmentDateSearchViewModel(MTask, false);
             model.OnDateSelected = OnTaskAppointmentDateSelected;
             XScreen screen = MLApplication.MLInstance.XViewFatory.ResourceAgendaScreen(model);
-            X.XApplication.Instance.NavigateTo(screen, NavigationType.Forward);
+            X.XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             return null;
         }
 
@@ -568,7 +568,7 @@ namespace MOT.ViewModel.Task
             // Returning to the calendar marker first removes the date search screens so back from
             // confirmation skips them.
             X.XApplication.Instance.BackToPreviousMarker(CalendarViewModel.WebViewName, true, null, true);
-            X.XApplication.Instance.NavigateTo(screen, NavigationType.Forward);
+            X.XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         protected virtual void OnTaskAppointmentConfirmed(AppointmentConfirmed ac)
@@ -588,7 +588,7 @@ namespace MOT.ViewModel.Task
             SetTaskAppointmentDateSearchViewModel model = MLApplication.MLInstance.MLViewModelFactory.CreateTaskAppointmentDateSearchViewModel(MTask, true);
             model.OnDateSelected = OnTaskAppointmentAndAssignDateSelected;
             XScreen screen = MLApplication.MLInstance.XViewFatory.ResourceAgendaScreen(model);
-            X.XApplication.Instance.NavigateTo(screen, NavigationType.Forward);
+            X.XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             return null;
         }
 
@@ -598,7 +598,7 @@ namespace MOT.ViewModel.Task
             model.Init(OnTaskAppointmentAndAssignConfirmed, date);
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/TaskAppointment.html", model);
             X.XApplication.Instance.BackToPreviousMarker(CalendarViewModel.WebViewName, true, null, true);
-            X.XApplication.Instance.NavigateTo(screen, NavigationType.Forward);
+            X.XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         protected virtual void OnTaskAppointmentAndAssignConfirmed(AppointmentConfirmed ac)
@@ -630,12 +630,12 @@ namespace MOT.ViewModel.Task
             }
             catch (EvviRel.AppBase.Communication.Exceptions.CommunicationException ce)
             {
-                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), ce.Message, MessageType.Fatal);
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), ce.Message, MessageType.Error);
                 // On a communication error the post step is skipped, so the user stays on the
                 // details screen.
                 return EventResult.Canceled();
             }
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         protected virtual int BuildSubType {
@@ -675,7 +675,7 @@ namespace MOT.ViewModel.Task
             }
             catch (EvviRel.AppBase.Communication.Exceptions.CommunicationException ce)
             {
-                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), ce.Message, MessageType.Fatal);
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), ce.Message, MessageType.Error);
             }
             // Canceled is returned in every case because the confirmation handler already did the
             // work or showed the error.

@@ -51,7 +51,7 @@ namespace MOT.ViewModel.Task
                 , StackMark: ForwardTaskViewModel.StackMarker
                 );
             XApplication.Instance.BackToPreviousMarker(STACKMARK_OVERVIEW, backRootIfNotFound: true);
-            XApplication.Instance.NavigateTo(s, NavigationType.Push);
+            XApplication.Instance.NavigateTo(s, NavigationType.Back);
         }
 
 
@@ -74,7 +74,7 @@ namespace MOT.ViewModel.Task
                 , StackMark: SplitTaskViewModel.StackMarker
                 );
             XApplication.Instance.BackToPreviousMarker(STACKMARK_OVERVIEW, backRootIfNotFound: true);
-            XApplication.Instance.NavigateTo(s, NavigationType.Push);
+            XApplication.Instance.NavigateTo(s, NavigationType.Back);
         }
 
    
@@ -149,7 +149,7 @@ namespace MOT.ViewModel.Task
             webViewHanlder.StackMark = STACKMARK_OVERVIEW;
             var targetScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(@"/task/TaskSubstate.html", taskSubstateViewModel, webViewHanlder);
 
-            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Push);
+            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Back);
         }
 
         public void OnOpenPackageDetails()
@@ -159,7 +159,7 @@ namespace MOT.ViewModel.Task
             // Pops everything above this view model's first screen, keeping that screen, before
             // pushing the overview.
             XApplication.Instance.BackToFirstScreenModel(this, skipCurrent: true);
-            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Push);
+            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Back);
         }
 
         public void OnOpenPackageDetailsScreen()
@@ -172,7 +172,7 @@ namespace MOT.ViewModel.Task
             );
 
             XApplication.Instance.BackToFirstScreenModel(this, skipCurrent: true);
-            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Push);
+            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Back);
         }
 
         public void OnOpenPackageInfoMotDetails()
@@ -184,7 +184,7 @@ namespace MOT.ViewModel.Task
             // Unwinds to the package-details marker, keeping that screen, so the info screen sits
             // directly above package details.
             XApplication.Instance.BackToPreviousMarker(MLLocationsAndPacketDetailsVM.STACKMARK_PACKAGE_DETAILS, skipCurrent: true);
-            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Push);
+            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Back);
         }
 
         public void OnOpenPackageTask(int taskId)
@@ -478,7 +478,7 @@ namespace MOT.ViewModel.Task
 
                 var targetScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(@"/forms/Form.html", vm);
                 XApplication.Instance.BackToFirstScreenModel(this);
-                XApplication.Instance.NavigateTo(targetScreen, NavigationType.Push);
+                XApplication.Instance.NavigateTo(targetScreen, NavigationType.Back);
             }
         }
 
@@ -520,7 +520,7 @@ namespace MOT.ViewModel.Task
 
             var targetScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(@"/forms/Form.html", vm);
             XApplication.Instance.BackToFirstScreenModel(this);
-            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Push);
+            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Back);
         }
 
         static private int? Convert(string s)
@@ -546,7 +546,7 @@ namespace MOT.ViewModel.Task
                                                                                         , null, "/task/common/TaskTemplateHistory_QueryResult.html"
                                                                                         );
             XApplication.Instance.BackToLastScreenModel(this);
-            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Push);
+            XApplication.Instance.NavigateTo(targetScreen, NavigationType.Back);
         }
 
         /// <summary>

@@ -593,12 +593,12 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
                 return EventResult.Canceled();
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }, delegate (MEvent e, EventResult r)
         {
             MLApplication.MLInstance.MOTModel.TaskModel.TaskFSM.DispatchTaskEvent(new ParkEvent(), MTask,
                 OnTransitionDone);
-            return EventResult.OK();
+            return EventResult.OK(null);
         }, delegate (MEvent e, EventResult r)
         {
         }));
@@ -682,7 +682,7 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
     protected virtual EventResult OnTaskCompletePre(MEvent ev)
     {
         // Completing has no pre-check here; the event is dispatched in the back step.
-        return EventResult.OK();
+        return EventResult.OK(null);
     }
 
     protected virtual EventResult OnTaskCompleteBack(MEvent ev, EventResult result)

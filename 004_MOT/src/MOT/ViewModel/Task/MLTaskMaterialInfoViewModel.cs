@@ -90,11 +90,11 @@ namespace MOT.ViewModel.Task
             AddMissingCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddMissing", "Add missing"), OnAddMissing);
 
             _okCommand = new MMenuCommand(MApplication.GuiTranslate("Ok", "Ok"),
-                (ev) => OkCommandValidation() ? EventResult.OK() : EventResult.Canceled(),
+                (ev) => OkCommandValidation() ? EventResult.OK(null) : EventResult.Canceled(),
                 (ev, result) =>
                 {
                     OnOkLogic();
-                    return EventResult.OK();
+                    return EventResult.OK(null);
                 },
                 (ev, result) =>
                    {
@@ -257,7 +257,7 @@ namespace MOT.ViewModel.Task
 
             // Clears screens above this one's stack marker before opening the detail screen.
             XApplication.Instance.BackToPreviousMarker(StackMark,true,null,true);
-            XApplication.Instance.NavigateTo(addMatInfos);
+            XApplication.Instance.NavigateTo(addMatInfos, NavigationType.Back);
         }
 
         public virtual void OnTaskMaterialInfoPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -285,7 +285,7 @@ namespace MOT.ViewModel.Task
 
             var returnOtherView = MLApplication.MLInstance.XViewFatory.CreateTaskMaterialsAddReturnedScreen(returnOtherVM);
 
-            XApplication.Instance.NavigateTo(returnOtherView);
+            XApplication.Instance.NavigateTo(returnOtherView, NavigationType.Back);
 
             // Canceled keeps the menu from running any further OK-style steps; the same result is
             // returned by the add handlers below.

@@ -169,7 +169,7 @@ namespace MOT.ViewModel.Task
 
             if (atr == null)
             {
-                return EventResult.OK();
+                return EventResult.OK(null);
             }
 
             if (MLApplication.MLInstance.MOTModel.SynchronizationManager.SyncQuery)

@@ -73,7 +73,7 @@ namespace MOT.ViewModel.TaskAppointment
                         MApplication.Instance.ShowMessage(
                                         MApplication.Translate("Error", "Error"),
                                         MApplication.Translate("NoCalendarInSlotSelected", "In the selected slot no calendar is present, please choose another one and try again."),
-                                        MessageType.Information);                        
+                                        MessageType.Info);                        
                     }, null);
 
                     return;

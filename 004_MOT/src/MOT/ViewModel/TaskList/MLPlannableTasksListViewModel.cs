@@ -294,7 +294,7 @@ namespace MOT.ViewModel.TaskList
 
             XScreen ms = MLApplication.MLInstance.XViewFatory.CreateTaskOverviewView(vm);
 
-            XApplication.Instance.NavigateTo(ms);
+            XApplication.Instance.NavigateTo(ms, NavigationType.Back);
         }
 
         public override void AssignMenuCommands(XScreen xcs)

@@ -415,7 +415,7 @@ namespace MOT.ViewModel.TaskList
 
         protected virtual EventResult LoadPlannableTaskPre(MEvent ev)
         {
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         /// <summary>
@@ -589,7 +589,7 @@ namespace MOT.ViewModel.TaskList
 
         private EventResult LoadTaskPre(MEvent ev)
         {
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         protected virtual EventResult LoadTaskBack(MEvent ev, EventResult param)
@@ -935,13 +935,13 @@ namespace MOT.ViewModel.TaskList
                     if (!this.CurrentSelectedTask.IsFather)
                     {
                         XScreen taskView = MLApplication.MLInstance.XViewFatory.CreateTaskOverviewView(viewModel);
-                        XApplication.Instance.NavigateTo(taskView, NavigationType.Forward);
+                        XApplication.Instance.NavigateTo(taskView, NavigationType.Back);
                     }
                     else
                     {
                         XScreen packageView =
                             MLApplication.MLInstance.XViewFatory.CreatePackageOverviewView(viewModel);
-                        XApplication.Instance.NavigateTo(packageView, NavigationType.Forward);
+                        XApplication.Instance.NavigateTo(packageView, NavigationType.Back);
                     }
                 });
             });

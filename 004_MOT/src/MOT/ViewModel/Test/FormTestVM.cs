@@ -122,7 +122,7 @@ namespace MOT.ViewModel.Test
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/forms/Form.html", uiFormModel);
             // Goes back to this screen first and then opens the form as the navigation root.
             XApplication.Instance.BackToFirstScreenModel(this, true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.ROOT);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Set);
 
             UpdateInfo();
         }
@@ -139,7 +139,7 @@ namespace MOT.ViewModel.Test
             // If the form's save script fails, nothing is sent to the server.
             if (!uiFormModel.ExecJsSaveScript())
             {
-                MLApplication.MLInstance.ShowMessage(this.Form.Form.FormLabel, "Cannot save the form", MessageType.Warning);
+                MLApplication.MLInstance.ShowMessage(this.Form.Form.FormLabel, "Cannot save the form", MessageType.Warn);
                 return;
             }
 

@@ -105,7 +105,7 @@ namespace MOT.ViewModel.Test
             var item = new UIXStyleTestViewModel();
             WebViewHandler wvh = new WebViewHandler(item);
             XScreen s = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/test/UIXStyleTest.html", item, wvh);
-            XApplication.Instance.NavigateTo(s);
+            XApplication.Instance.NavigateTo(s, NavigationType.Back);
         }
 
         public void OpenUIXStyleScreenReadOnly(object userData)
@@ -115,7 +115,7 @@ namespace MOT.ViewModel.Test
             // Uses the subclass constant, which hides the base HtmlViewConst and selects the
             // read-only page.
             XScreen s = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(UIXStyleTestViewReadOnly.HtmlViewConst, item, wvh);
-            XApplication.Instance.NavigateTo(s);
+            XApplication.Instance.NavigateTo(s, NavigationType.Back);
         }
     }
 

@@ -46,7 +46,7 @@ namespace MOT.ViewModel.Utility
                         (ev, res) =>
                         {
                             onOk();
-                            return EventResult.OK();
+                            return EventResult.OK(null);
                         },
                         (ev, res) => XApplication.Instance.CloseDialog(this, false)),
                     null);
@@ -58,7 +58,7 @@ namespace MOT.ViewModel.Utility
                         (ev, res) =>
                         {
                             onCancel();
-                            return EventResult.OK();
+                            return EventResult.OK(null);
                         },
                         (ev, res) => XApplication.Instance.CloseDialog(this, false)),
                     null);

@@ -396,7 +396,7 @@ namespace MOT.ViewModel.Forms.Script
                 // Every error is shown to the user, logged, and turned into a null result; callers
                 // never see the exception.
                 string message = ex.Message; 
-                MApplication.Instance.ShowMessage(MApplication.Translate("JavascriptError", "Javascript error"), $"{Form.FormName} {scriptId} {message}", MessageType.Critical);                
+                MApplication.Instance.ShowMessage(MApplication.Translate("JavascriptError", "Javascript error"), $"{Form.FormName} {scriptId} {message}", MessageType.Error);                
                     EvviRel.AppBase.Log.Logger.error(ex);
                     EvviRel.AppBase.Log.Logger.info($"{this}.JS: {js}");
                 return null;

@@ -167,7 +167,7 @@ public class PickingListViewModel : XViewModel
 
         XScreen screen =
             MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/PickingEdit.html", pickingEditviewModel);
-        XApplication.Instance.NavigateTo(screen);
+        XApplication.Instance.NavigateTo(screen, NavigationType.Back);
     }
 
     public void Save(object ignore)
@@ -191,11 +191,11 @@ public class PickingListViewModel : XViewModel
         if (!Lines.Any(x => x.PickedQuantity > 0))
         {
             MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"),
-                MApplication.Translate("PickingListViewModel_PickSomeMaterial", "Pick some material"), MessageType.Warning);
+                MApplication.Translate("PickingListViewModel_PickSomeMaterial", "Pick some material"), MessageType.Warn);
             return EventResult.Canceled();
         }
 
-        return EventResult.OK();
+        return EventResult.OK(null);
     }
 
     public EventResult MoveBack(MEvent ev, EventResult r)
@@ -232,7 +232,7 @@ public class PickingListViewModel : XViewModel
                 CallMonoServiceReadyToPickUp();
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
         catch (CommunicationException ce)
         {

@@ -258,7 +258,7 @@ namespace MOT.ViewModel.Vanstock.New
       // A destination id of 0 means none was chosen; RefreshStorageLocations resets it to 0 on
       // every change of movement type or filter.
       if (this._destinationStorageLocationId != 0)
-        return EventResult.OK();
+        return EventResult.OK(null);
       MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("VanstockMovement_SelectDestinationLocation", "Please select a destination storage loaction."));
       return EventResult.Canceled();
     }
@@ -345,7 +345,7 @@ namespace MOT.ViewModel.Vanstock.New
         }
         StockStorage.Instance.UpdateStock(stock);
       }
-      return EventResult.OK();
+      return EventResult.OK(null);
     }
 
     protected virtual VanstockMovementResultHandler<MMovementRes> createResultHandler() => new VanstockMovementResultHandler<MMovementRes>();

@@ -180,7 +180,7 @@ namespace MOT.ViewModel.Vanstock.New
                 XViewModel vm = CreatePickingListViewModel(value);
                 XScreen pickingScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/PickingList.html", vm);
                 XApplication.Instance.BackToPreviousMarker(STACK_MARK);
-                XApplication.Instance.NavigateTo(pickingScreen, NavigationType.Forward);
+                XApplication.Instance.NavigateTo(pickingScreen, NavigationType.Back);
             }
         }
 

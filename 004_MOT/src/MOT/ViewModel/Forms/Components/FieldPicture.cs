@@ -172,7 +172,7 @@ namespace MOT.ViewModel.Forms.Components
             // warning is shown.
             if (FileHelper.AttachFileName(attachment?.Name))
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLAttachmentViewModel_BadNameEntered", "Cannot save the attachment if the Name is not correct"), MessageType.WARNING);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLAttachmentViewModel_BadNameEntered", "Cannot save the attachment if the Name is not correct"), MessageType.Warn);
                 return;
             }
             // Storing runs as a platform event: SendAttachmentBack does the work and
@@ -197,7 +197,7 @@ namespace MOT.ViewModel.Forms.Components
                 }
                 catch (Exception ex)
                 {
-                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLAttachmentViewModel_CannotOpenDocument", "Cannot save the attachment, please check the name of the attachment"), MessageType.WARNING);
+                    MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLAttachmentViewModel_CannotOpenDocument", "Cannot save the attachment, please check the name of the attachment"), MessageType.Warn);
                     Logger.error(ex);
                     // Any failure in the temporary or file-system store cancels the event after
                     // warning the user.

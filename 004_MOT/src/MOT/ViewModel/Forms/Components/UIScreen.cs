@@ -458,7 +458,7 @@ namespace MOT.ViewModel.Forms.Components
 			if (url.StartsWith("I:"))
 			{
 				XScreen wwwWebBrowser = MApplication.Instance.Platform.CreatePureWebViewScreen(url);
-				XApplication.Instance.NavigateTo(wwwWebBrowser);
+				XApplication.Instance.NavigateTo(wwwWebBrowser, EvviRel.AppBase.Gui.NavigationType.Back);
 			}
 			else
 			{

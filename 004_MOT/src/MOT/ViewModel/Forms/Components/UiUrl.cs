@@ -63,7 +63,7 @@ namespace MOT.ViewModel.Forms.Components {
 					EvviRel.AppBase.X.XApplication.Instance.BackToPreviousScreen();
 				}
 				var xcs = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(actUrl, vm);
-				EvviRel.AppBase.X.XApplication.Instance.NavigateTo(xcs);
+				EvviRel.AppBase.X.XApplication.Instance.NavigateTo(xcs, EvviRel.AppBase.Gui.NavigationType.Back);
 				
 				return;
 			}

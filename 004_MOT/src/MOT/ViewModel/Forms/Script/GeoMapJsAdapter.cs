@@ -122,7 +122,7 @@ namespace MOT.ViewModel.Forms.Script
                     string gmap_url = ParametersStorage.Instance.Get("GMAP_URL");
                     if(gmap_url.IsNullOrEmpty())
                     {
-                         MApplication.Instance.ShowMessage("Warning", "Not possible to open gmaps", MessageType.Warning);
+                         MApplication.Instance.ShowMessage("Warning", "Not possible to open gmaps", MessageType.Warn);
                          Log.Logger.error("Parameter GMAP_URL not set");
                          return;
                     }

@@ -49,18 +49,18 @@ namespace MOT.ViewModel.Forms.Script
         }
         public void showMessage(string msg)
         {
-            EvviRel.AppBase.MApplication.Instance.ShowMessage(EvviRel.AppBase.MApplication.Translate("Message", "Message"), msg, EvviRel.AppBase.MessageType.info);
+            EvviRel.AppBase.MApplication.Instance.ShowMessage(EvviRel.AppBase.MApplication.Translate("Message", "Message"), msg, EvviRel.AppBase.MessageType.Info);
         }
 
         public void showError(string msg)
         {
             // Uses the info message type despite the error title.
-            EvviRel.AppBase.MApplication.Instance.ShowMessage(EvviRel.AppBase.MApplication.Translate("Error", "Error"), msg, EvviRel.AppBase.MessageType.info);
+            EvviRel.AppBase.MApplication.Instance.ShowMessage(EvviRel.AppBase.MApplication.Translate("Error", "Error"), msg, EvviRel.AppBase.MessageType.Info);
         }
 
         public void showWarning(string msg)
         {
-            EvviRel.AppBase.MApplication.Instance.ShowMessage(EvviRel.AppBase.MApplication.Translate("Warning", "Warning"), msg, EvviRel.AppBase.MessageType.warning);
+            EvviRel.AppBase.MApplication.Instance.ShowMessage(EvviRel.AppBase.MApplication.Translate("Warning", "Warning"), msg, EvviRel.AppBase.MessageType.Warn);
         }
 
         public void showNotify(String msg)
@@ -75,7 +75,7 @@ namespace MOT.ViewModel.Forms.Script
             {
                 titleText = title;
             }
-            EvviRel.AppBase.MApplication.Instance.ShowMessage(titleText, msg, EvviRel.AppBase.MessageType.warning);
+            EvviRel.AppBase.MApplication.Instance.ShowMessage(titleText, msg, EvviRel.AppBase.MessageType.Warn);
         }
 
         public string getLanguage()

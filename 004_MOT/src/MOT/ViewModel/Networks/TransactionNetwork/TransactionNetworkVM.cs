@@ -94,7 +94,7 @@ namespace MOT.ViewModel.Networks.TransactionNetwork
                 // stacking it.
                 MApplication.Instance.Platform.BackToPreviousMarker(StackMarker, true, null, true);
                 XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/networks/NetworkList.html", this, null, StackMarker);
-                XApplication.Instance.NavigateTo(screen, NavigationType.Forward);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             }
             if (openPartial)
             {

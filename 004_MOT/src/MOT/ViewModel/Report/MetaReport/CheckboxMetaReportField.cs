@@ -22,7 +22,7 @@ namespace MOT.ViewModel.Report.MetaReport
 			if (DialogActive && this.Dialog.FulFilled)
 			{
 				MApplication.Instance.ShowMessage((MApplication.Translate("Warning", "Warning")),
-					MApplication.Translate("MetaReportLink_DialogMustBeAborted", "Please, first abort the dialog!"), MessageType.Warning);
+					MApplication.Translate("MetaReportLink_DialogMustBeAborted", "Please, first abort the dialog!"), MessageType.Warn);
 				return;
 			}
 				

@@ -46,7 +46,7 @@ namespace MOT.ViewModel.Report.MetaReport
             if(warn)
             {
                 MApplication.Instance.ShowMessage((MApplication.Translate("Warning", "Warning")),
-                    MApplication.Translate("MetaReportLink_HiddenScreenFieldsWarning", "Hidden Screen fileds will be not sent to server"), MessageType.Warning);
+                    MApplication.Translate("MetaReportLink_HiddenScreenFieldsWarning", "Hidden Screen fileds will be not sent to server"), MessageType.Warn);
                 XApplication.Instance.BackToPreviousMarker(Screen.MMetaReportScreen.Name, true);
             }
             

@@ -156,7 +156,7 @@ namespace MOT.ViewModel.Report.MetaReport
 
                 XScreen reportDialog = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(dlg.ViewName, _screen, stackMarker: marker);
 
-                XApplication.Instance.NavigateTo(reportDialog);
+                XApplication.Instance.NavigateTo(reportDialog, NavigationType.Back);
             }
             else
             {
@@ -173,7 +173,7 @@ namespace MOT.ViewModel.Report.MetaReport
                     // returning to that marker also removes the hidden screen.
                     _newscreen.StackMarker = this.Screen.MMetaReportScreen.Name;
 
-                    XApplication.Instance.NavigateTo(_newscreen);
+                    XApplication.Instance.NavigateTo(_newscreen, NavigationType.Back);
                 }
                 else
                 {

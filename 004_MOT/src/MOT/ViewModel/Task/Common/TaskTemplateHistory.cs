@@ -85,7 +85,7 @@ namespace MOT.ViewModel.Task.Common
 
             // Unwinds to the query result screen so only one details screen sits on top of it.
             XApplication.Instance.BackToPreviousMarker(STACKMARK, true);
-            XApplication.Instance.NavigateTo(xcs, NavigationType.Push);
+            XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
         }
 
         public override void AssignMenuCommands(XScreen screen)

@@ -72,7 +72,7 @@ namespace MOT.ViewModel.Task.Common
             vm.TaskOverviewType = TaskOverviewType.Readonly;
             vm.SetTask(task);
             var screen = MLApplication.MLInstance.XViewFatory.CreateTaskOverviewView(vm);
-            XApplication.Instance.NavigateTo(screen);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         public override void AssignMenuCommands(XScreen xcs)

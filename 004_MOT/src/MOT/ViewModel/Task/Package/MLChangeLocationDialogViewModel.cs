@@ -60,7 +60,7 @@ namespace MOT.ViewModel.Task.Package
                 return EventResult.Canceled();
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace MOT.ViewModel.Task.Package
         private EventResult OnOkBack(MEvent ev, EventResult param)
         {
             OnCallBackEntrySelected?.Invoke(SelectedEntry);
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private void OnOkPost(MEvent ev, EventResult param)

@@ -82,7 +82,7 @@ namespace MOT.ViewModel.Task.Services
 
         protected virtual EventResult OnOkCommandPre(MEvent ev)
         {
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         public string SearchFilter

@@ -132,7 +132,7 @@ namespace MOT.ViewModel.Vanstock.New
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"),
                            MApplication.Translate("NewInventoryItem_QuantityForSerialManagedMustBeOne", "Quantity for serial managed material must be 1."),
-                           MessageType.ERROR);
+                           MessageType.Error);
                 return EventResult.Canceled();
             }
 
@@ -140,7 +140,7 @@ namespace MOT.ViewModel.Vanstock.New
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"),
                     MApplication.Translate("NewInventoryItem_QuantityNotSetMsg", "Invalid value for quantity"),
-                    MessageType.ERROR);
+                    MessageType.Error);
                 return null;
             }
 
@@ -148,7 +148,7 @@ namespace MOT.ViewModel.Vanstock.New
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("NewInventoryItem_MissingReasonTitle", "Missing Reason"),
                     MApplication.Translate("NewInventoryItem_MissingReasonMsg", "A reason must be selected"),
-                    MessageType.ERROR);
+                    MessageType.Error);
                 return null;
             }
 
@@ -157,7 +157,7 @@ namespace MOT.ViewModel.Vanstock.New
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("NewInventoryItem_InvalidDifferenceRestrictionTitle", "Invalid Restriction"),
                     MApplication.Translate("NewInventoryItem_InvalidDifferenceRestrictionMsg", "The difference is not conformant with the reason"),
-                    MessageType.ERROR);
+                    MessageType.Error);
                 return null;
             }
 
@@ -170,7 +170,7 @@ namespace MOT.ViewModel.Vanstock.New
                     MLApplication.MLInstance.ShowMessage(
                              MApplication.Translate("NewStockItem_StockAlreadyExistsTitle", "Stock Already Exists"),
                              MApplication.Translate("NewStockItem_StockAlreadyExistsMsg", "A stock with the selected material, serialnumber and stocktype already exists.\nUse Stock Adjustment to make changes."), 
-                            MessageType.ERROR);
+                            MessageType.Error);
                     return null;
                 }
             }
@@ -250,7 +250,7 @@ namespace MOT.ViewModel.Vanstock.New
             {
                 if (exception != null)
                 {
-                    MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR);
+                    MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Error);
                     MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
 
                 }

@@ -263,7 +263,7 @@ public class MLSearchStorageLocation : XViewModel
         {
             MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
                 MApplication.Translate("VanstockMovement_QuantityNotAvailable",
-                    "Quantity to be moved is greater than available quantity"), MessageType.Warning);
+                    "Quantity to be moved is greater than available quantity"), MessageType.Warn);
             return;
         }
 

@@ -170,7 +170,7 @@ namespace MOT.ViewModel.Vanstock.New
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(
                 "/logistics/new/StorageLocationChooser.html", vm, null,
                 MLSearchStorageLocation.StackMark);
-            XApplication.Instance.NavigateTo(screen);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         MMenuCommand miOk = new MMenuCommand(MApplication.GuiTranslate("MLStockList.Confirm", "Confirm"));

@@ -177,7 +177,7 @@ namespace MOT.ViewModel.Vanstock.New
         {
             var vm = MLApplication.MLInstance.MLViewModelFactory.CreateAdditionalMaterialInfosViewModel(stock);
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(AdditionalMaterialInfosView.HtmlConst, vm);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Forward);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace MOT.ViewModel.Vanstock.New
             var source = StorageLocations.FirstOrDefault(s => s.Id == _selectedLocationId);
             var vm = new MLVanstockMovementViewModelNew(source, SelectedStock, _selectedMaterialQualification);
             XApplication.Instance.BackToPreviousMarker(StackMark);
-            XApplication.Instance.NavigateTo(MLApplication.MLInstance.XViewFatory.CreateVanstockMovementView(vm), NavigationType.Forward);
+            XApplication.Instance.NavigateTo(MLApplication.MLInstance.XViewFatory.CreateVanstockMovementView(vm), NavigationType.Back);
             return null;
         }
 
@@ -257,7 +257,7 @@ namespace MOT.ViewModel.Vanstock.New
         {
             var vm = new StockAdjustmentViewModel(SelectedStock);
             XApplication.Instance.BackToPreviousMarker(StackMark);
-            XApplication.Instance.NavigateTo(MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(StockAdjustmentView.HtmlViewConst, vm), NavigationType.Forward);
+            XApplication.Instance.NavigateTo(MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(StockAdjustmentView.HtmlViewConst, vm), NavigationType.Back);
             return null;
         }
 

@@ -123,7 +123,7 @@ namespace MOT.ViewModel.Vanstock.New
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("NewInventoryItem_MissingMaterialTitle", "Missing Material"),
                     MApplication.Translate("NewInventoryItem_MissingMaterialMsg", "A material must be selected"),
-                    MessageType.ERROR);
+                    MessageType.Error);
                 return null;
             }
             // Rejects a change that would leave a negative quantity (e.g. quantity 3, difference
@@ -133,7 +133,7 @@ namespace MOT.ViewModel.Vanstock.New
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                     MApplication.Translate("NewInventoryItem_QuantityNotSetMsg", "Invalid value for quantity"),
-                    MessageType.ERROR);
+                    MessageType.Error);
                 return null;
             }
             if(SelectedReasonCode == null)
@@ -141,7 +141,7 @@ namespace MOT.ViewModel.Vanstock.New
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("NewInventoryItem_MissingReasonTitle", "Missing Reason"),
                     MApplication.Translate("NewInventoryItem_MissingReasonMsg", "A reason must be selected"),
-                    MessageType.ERROR);
+                    MessageType.Error);
                 return null;
             }
             // The selected code must be in ReasonsList for this lookup to find an entry to check.
@@ -150,10 +150,10 @@ namespace MOT.ViewModel.Vanstock.New
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("NewInventoryItem_QuantityReasonMissmatchTitle", "Quantity Reason Missmatch"),
                     MApplication.Translate("NewInventoryItem_QuantityReasonMissmatchMsg", "When reason {0} is selected, available quantity must be smaller than current quantity", ReasonsList.FirstOrDefault(x => SelectedReasonCode.Equals(x.Code)).Text),
-                    MessageType.ERROR);
+                    MessageType.Error);
                 return null;
             }
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace MOT.ViewModel.Vanstock.New
                 UpdateStockLocally();
             }
             VanstockStorage.Instance.NotifyStorageChange();
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private void OnOkPost(MEvent ev, EventResult param)
@@ -263,7 +263,7 @@ namespace MOT.ViewModel.Vanstock.New
                     MLApplication.MLInstance.ShowMessage(
                         MApplication.Translate("Error", "Error"),
                         exception.Message,
-                        MessageType.ERROR
+                        MessageType.Error
                     );
                     MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(new string[] { VanstockManager.Instance.GetKey()});
                 }

@@ -15,7 +15,7 @@ namespace MOT.ViewModel.Vanstock.Old
         {
             if (exception != null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Information);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Info);
                 Log.Logger.error(exception);
                 MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
             }

@@ -62,7 +62,7 @@ namespace MOT.ViewModel.Vanstock.Old
 
                         var caption = MApplication.Translate("EditReplenishmentView_InvalidFormTitle", "Invalid data");
                         var message = MApplication.Translate("EditReplenishmentView_InvalidFormMessage", "Entries are not correct");
-                        MLApplication.MLInstance.ShowMessage(caption, message, MessageType.Warning);
+                        MLApplication.MLInstance.ShowMessage(caption, message, MessageType.Warn);
                         return EventResult.Canceled();
                     }
 

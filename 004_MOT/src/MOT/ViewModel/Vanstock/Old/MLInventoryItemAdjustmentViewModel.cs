@@ -109,7 +109,7 @@ namespace MOT.ViewModel.Vanstock.Old
                     MApplication.Translate("NewInventoryItem_MissingReasonTitle",
                         "Missing Reason"),
                     MApplication.Translate("NewInventoryItem_MissingReasonMsg",
-                        "A reason must be selected"), MessageType.Information);
+                        "A reason must be selected"), MessageType.Info);
                 return null;
             }
 
@@ -142,7 +142,7 @@ namespace MOT.ViewModel.Vanstock.Old
                 
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("NewInventoryItem_WrongQuantity",
-                        "Wrong quantity"), errorMessage, MessageType.Information);
+                        "Wrong quantity"), errorMessage, MessageType.Info);
                 return null;
             }
 
@@ -154,7 +154,7 @@ namespace MOT.ViewModel.Vanstock.Old
                     MApplication.Translate("NewInventoryItem_MissingMaterialTitle",
                         "Missing Material"),
                     MApplication.Translate("NewInventoryItem_MissingMaterialMsg",
-                        "A material must be selected"), MessageType.Information);
+                        "A material must be selected"), MessageType.Info);
                 return null;
             }
 
@@ -166,11 +166,11 @@ namespace MOT.ViewModel.Vanstock.Old
                     MApplication.Translate("Error",
                         "Error"),
                     MApplication.Translate("NewInventoryItem_QuantityNotSetMsg",
-                        "Invalid value for quantity"), MessageType.Information);
+                        "Invalid value for quantity"), MessageType.Info);
                 return null;
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         /// <summary>
@@ -224,11 +224,11 @@ namespace MOT.ViewModel.Vanstock.Old
                     MApplication.Translate("NewInventoryItem_MissingReasonTitle",
                         "Missing Reason"),
                     MApplication.Translate("NewInventoryItem_MissingReasonMsg",
-                        "A reason must be selected"), MessageType.Information);
+                        "A reason must be selected"), MessageType.Info);
                 return null;
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private EventResult OnRemoveBack(MEvent ev, EventResult param)
@@ -350,7 +350,7 @@ namespace MOT.ViewModel.Vanstock.Old
 
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("Error",
-                        "Error"), exception.Message, MessageType.Information);
+                        "Error"), exception.Message, MessageType.Info);
                 MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
             }
         }

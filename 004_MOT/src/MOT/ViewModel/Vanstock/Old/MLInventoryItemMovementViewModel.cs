@@ -65,7 +65,7 @@ namespace MOT.ViewModel.Vanstock.Old
                     MApplication.Translate("NewInventoryItem_MissingMaterialTitle",
                         "Missing Material"),
                     MApplication.Translate("NewInventoryItem_MissingMaterialMsg",
-                        "A material must be selected"), MessageType.Information);
+                        "A material must be selected"), MessageType.Info);
                 return null;
             }
 
@@ -75,11 +75,11 @@ namespace MOT.ViewModel.Vanstock.Old
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), 
                     MApplication.Translate("NewInventoryItem_QuantityNotSetMsg", "Invalid value for quantity"), 
-                    MessageType.Information);
+                    MessageType.Info);
                 return null;
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private EventResult OnOkBack(MEvent ev, EventResult param)
@@ -93,7 +93,7 @@ namespace MOT.ViewModel.Vanstock.Old
 
             // This returns OK without waiting for the server, so local stock changes even if the
             // move later fails; the handler then forces a resync.
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private void OnOkPost(MEvent ev, EventResult param)
@@ -159,7 +159,7 @@ namespace MOT.ViewModel.Vanstock.Old
 
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("Error",
-                        "Error"), exception.Message, MessageType.Information);
+                        "Error"), exception.Message, MessageType.Info);
                 MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
             }
         }

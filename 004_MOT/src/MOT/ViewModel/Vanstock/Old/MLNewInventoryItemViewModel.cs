@@ -379,7 +379,7 @@ namespace MOT.ViewModel.Vanstock.Old
                 return null;
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private EventResult OnOkBack(MEvent ev, EventResult param)

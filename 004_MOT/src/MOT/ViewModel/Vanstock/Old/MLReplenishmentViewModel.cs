@@ -113,7 +113,7 @@ namespace MOT.ViewModel.Vanstock.Old
                       };
                     var screen = MLApplication.MLInstance.XViewFatory.CreateMaterialMasterSearch(vm);
                     XApplication.Instance.BackToPreviousMarker(StackMark, true, null, true);
-                    XApplication.Instance.NavigateTo(screen);
+                    XApplication.Instance.NavigateTo(screen, NavigationType.Back);
                     return;
                 }
             };
@@ -211,7 +211,7 @@ namespace MOT.ViewModel.Vanstock.Old
                         // Forces an immediate vanstock sync so the new rule comes back from the
                         // server into local storage.
                         MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(VanstockManager.Instance.GetKey());
-                        return EventResult.OK();
+                        return EventResult.OK(null);
                     }
                     catch (Exception e)
                     {
@@ -258,7 +258,7 @@ namespace MOT.ViewModel.Vanstock.Old
                     // If the constructor threw, t.Result rethrows it inside the UI callback.
                     var vm = t.Result;
                     var screen = MLApplication.MLInstance.XViewFatory.CreateEditReplenishmentView(vm);
-                    XApplication.Instance.NavigateTo(screen);
+                    XApplication.Instance.NavigateTo(screen, NavigationType.Back);
                 });
             }, TaskScheduler.Default);
         }
@@ -285,7 +285,7 @@ namespace MOT.ViewModel.Vanstock.Old
                     // Passes the sync key wrapped by SynchSetParameter.FromKey, whereas the create
                     // path passes the key directly.
                     MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(SynchSetParameter.FromKey(VanstockManager.Instance.GetKey()));
-                    return EventResult.OK();
+                    return EventResult.OK(null);
                 },
                 OnEventPost = (ev, result) =>
                 {

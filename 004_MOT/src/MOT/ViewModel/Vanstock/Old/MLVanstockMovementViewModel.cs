@@ -129,7 +129,7 @@ namespace MOT.ViewModel.Vanstock.Old
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Warning"),
                                                   MApplication.Translate("VanstockMovement_QuantityNotAvailable", "Quantity to be moved is greater than available quantity"),
-                                                  MessageType.Warning);
+                                                  MessageType.Warn);
                 return EventResult.Canceled();
             }
 
@@ -137,7 +137,7 @@ namespace MOT.ViewModel.Vanstock.Old
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Warning"),
                                                   MApplication.Translate("VanstockMovement_QuantityNull", "Please select quantity to be moved"),
-                                                  MessageType.Warning);
+                                                  MessageType.Warn);
                 return EventResult.Canceled();
             }
 
@@ -145,11 +145,11 @@ namespace MOT.ViewModel.Vanstock.Old
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Warning"),
                                                   MApplication.Translate("VanstockMovement_SelectVanstock", "Please select one vanstock"),
-                                                  MessageType.Warning);
+                                                  MessageType.Warn);
                 return EventResult.Canceled();
             }
 
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private EventResult OnOkBackground(MEvent ev, EventResult param)
@@ -158,7 +158,7 @@ namespace MOT.ViewModel.Vanstock.Old
             // event result.
             MLApplication.MLInstance.MonoService.MoveMaterial(new VanstockMovementResultHandler<object>(),
                 SelectedMaterial.Id, _serialNumber, QuantityToMove, this.Vanstock.Id, _srcBinLocationId, _selectedVanstockId, null, null);
-            return EventResult.OK();
+            return EventResult.OK(null);
         }
 
         private void OnOkPost(MEvent ev, EventResult param)
@@ -189,7 +189,7 @@ namespace MOT.ViewModel.Vanstock.Old
             {
                 if (!string.IsNullOrEmpty(res.Message))
                 {
-                    MApplication.Instance.ShowMessage(MApplication.Translate("Info"), res.Message, MessageType.Warning);
+                    MApplication.Instance.ShowMessage(MApplication.Translate("Info"), res.Message, MessageType.Warn);
                 }
                 // Response code 10 triggers a sync to refresh the local vanstock.
                 if (res.Code == 10)

@@ -72,7 +72,7 @@ namespace MOT.ViewModel.Vanstock.Old
                     // It goes on only with OK, when an item is selected, and returns Canceled when
                     // none is.
                     XApplication.Instance.BackToPreviousMarker(StackMark);
-                    if (_selectedInventory != null) return EventResult.OK();
+                    if (_selectedInventory != null) return EventResult.OK(null);
                     return EventResult.Canceled();
                 },
                 OnEventBackground = (MEvent ev, EventResult result) =>
@@ -97,7 +97,7 @@ namespace MOT.ViewModel.Vanstock.Old
                 OnEventPre = (MEvent ev) =>
                 {
                     XApplication.Instance.BackToPreviousMarker(StackMark);
-                    if (_selectedInventory != null) return EventResult.OK();
+                    if (_selectedInventory != null) return EventResult.OK(null);
                     return EventResult.Canceled();
                 },                
                 OnEventBackground = (MEvent ev, EventResult result) =>
@@ -123,7 +123,7 @@ namespace MOT.ViewModel.Vanstock.Old
                 {
                     XApplication.Instance.BackToPreviousMarker(StackMark);
                     if (_selectedInventory == null) return EventResult.Canceled();
-                    return EventResult.OK();
+                    return EventResult.OK(null);
                 },
                 OnEventBackground = (MEvent ev, EventResult result) =>
                 {

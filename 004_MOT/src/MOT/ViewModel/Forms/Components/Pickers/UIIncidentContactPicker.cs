@@ -109,7 +109,7 @@ namespace MOT.ViewModel.Forms.Components.Pickers {
 			if (Form.FormHandler != null && Form.FormHandler.ViewModel != null) {
 				EvviRel.AppBase.X.XApplication.Instance.BackToFirstScreenModel(Form.FormHandler.ViewModel);
 			}
-			EvviRel.AppBase.X.XApplication.Instance.NavigateTo(stepXCS);
+			EvviRel.AppBase.X.XApplication.Instance.NavigateTo(stepXCS, EvviRel.AppBase.Gui.NavigationType.Back);
 		}
 
 		/// <summary>

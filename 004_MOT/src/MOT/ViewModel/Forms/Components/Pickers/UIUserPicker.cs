@@ -50,7 +50,7 @@ namespace MOT.ViewModel.Forms.Components.Pickers {
 						EvviRel.AppBase.X.XApplication.Instance.BackToPreviousScreen();
 					}
 					var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(context.Html, context, context.Html);
-					EvviRel.AppBase.X.XApplication.Instance.NavigateTo(screen);
+					EvviRel.AppBase.X.XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.Back);
 				}
 			};
 			EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(evHnd);

@@ -59,7 +59,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
          }
          catch (Exception ex)
          {
-            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Warning);
+            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Warn);
             return false;
          }
          return true;
@@ -137,7 +137,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
          
          XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/AdditionalMaterialInfo.html", viewModel);
          XApplication.Instance.BackToPreviousMarker(StackMark);
-         XApplication.Instance.NavigateTo(screen);
+         XApplication.Instance.NavigateTo(screen, NavigationType.Back);
       }
 
       private void OnTaskMaterialInfoPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -166,7 +166,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
          
          XApplication.Instance.BackToPreviousMarker(MLAbstractTaskMaterialsViewModel.StackMark);
          var xcs = MLApplication.MLInstance.XViewFatory.CreateTaskMaterialsAddReturnedScreen(viewModel);
-         XApplication.Instance.NavigateTo(xcs);
+         XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
          return EventResult.Canceled();
       }
 
@@ -176,7 +176,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
          // refused. It returns null here rather than Canceled.
          if (VanstockStorage.Instance.Vanstock == null)
          {
-            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLTaskMaterials_VanstockNotSelected", "Operation not allowed because missing stock"), MessageType.Warning);
+            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLTaskMaterials_VanstockNotSelected", "Operation not allowed because missing stock"), MessageType.Warn);
             return null;
          }
 
@@ -215,7 +215,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
             
             XScreen xs = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/logistics/ChooseInventoryItem.html", viewModel);
             XApplication.Instance.BackToPreviousMarker(StackMark);
-            XApplication.Instance.NavigateTo(xs);
+            XApplication.Instance.NavigateTo(xs, NavigationType.Back);
             return EventResult.Canceled();
          }
          
@@ -245,7 +245,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
          }
          catch (Exception ex)
          {
-            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Warning);
+            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Warn);
             return;
          }
 
@@ -280,7 +280,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
          // stored.
          if (VanstockStorage.Instance.Vanstock == null)
          {
-            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLTaskMaterials_VanstockNotSelected", "Operation not allowed because missing vanstock"), MessageType.Warning);
+            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MLTaskMaterials_VanstockNotSelected", "Operation not allowed because missing vanstock"), MessageType.Warn);
             return null;
          }
          
@@ -290,7 +290,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
          }
          catch (Exception ex)
          {
-            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Warning);
+            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Warn);
             return EventResult.Canceled();
          }
 

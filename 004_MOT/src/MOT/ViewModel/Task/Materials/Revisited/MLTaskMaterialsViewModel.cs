@@ -218,7 +218,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
                 addUsedViewModel.NewMaterialAdded += OnNewMaterialAdded;
                 xcs = MLApplication.MLInstance.XViewFatory.CreateTaskMaterialsAddUsedScreen(addUsedViewModel);
             }
-            XApplication.Instance.NavigateTo(xcs, NavigationType.Push);
+            XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
         }
 
         private void OnUsedStockSelected(IStock stock, int storageLocationId )
@@ -254,7 +254,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
             addMissingViewModel.NewMaterialAdded += OnNewMissingMaterialAdded;
             XApplication.Instance.BackToPreviousMarker(StackMark, true);
             var xcs = MLApplication.MLInstance.XViewFatory.CreateTaskMaterialsAddMissingScreen(addMissingViewModel);
-            XApplication.Instance.NavigateTo(xcs, NavigationType.Push);
+            XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
         }
 
         private void OnAddReturnedMaterial(object userdata)
@@ -263,7 +263,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
             addReturnedViewModel.NewMaterialAdded += OnNewReturnedMaterialAdded;
             XApplication.Instance.BackToPreviousMarker(StackMark, true);
             var xcs = MLApplication.MLInstance.XViewFatory.CreateTaskMaterialsAddReturnedScreen(addReturnedViewModel);
-            XApplication.Instance.NavigateTo(xcs, NavigationType.Push);
+            XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
         }
 
 
@@ -299,7 +299,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
             var xcs = MLApplication.MLInstance.XViewFatory.CreateTaskMaterialInfoView(taskMaterialInfoModel);
 
             XApplication.Instance.BackToPreviousMarker(StackMark, true);
-            XApplication.Instance.NavigateTo(xcs, NavigationType.Push);
+            XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
         }
 
         public virtual void OpenAdditionalMaterialInfos(int index)
@@ -311,7 +311,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
             var xcs = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/AdditionalMaterialInfo.html", addMaterialModel);
 
             XApplication.Instance.BackToPreviousMarker(StackMark, true);
-            XApplication.Instance.NavigateTo(xcs, NavigationType.Push);
+            XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
         }
 
         protected virtual void OnNewMaterialAdded (object sender, MaterialAddArgs args)
@@ -323,7 +323,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
             var xcs = MLApplication.MLInstance.XViewFatory.CreateTaskMaterialsScreen(this);
             XApplication.Instance.BackToFirstScreenModel(this, true);
             XApplication.Instance.BackToPreviousScreen();
-            XApplication.Instance.NavigateTo(xcs, NavigationType.Push);
+            XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
         }
 
         protected virtual void OnNewMissingMaterialAdded(object sender, MaterialAddMissingArgs args)
