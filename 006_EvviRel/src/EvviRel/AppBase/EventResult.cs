@@ -15,7 +15,7 @@ namespace EvviRel.AppBase
         /// <summary>
         /// The value is whatever the step produced and may be null.
         /// </summary>
-        public static EventResult OK(object res)
+        public static EventResult OK(object res = null)
         {
             return new EventResult() { Result = ResultFlag.Ok, ResultValue = res };
         }

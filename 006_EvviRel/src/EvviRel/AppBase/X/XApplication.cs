@@ -45,7 +45,7 @@ namespace EvviRel.AppBase.X
         /// </summary>
         /// <param name="screen">the screen to be shown with view model in the subjacent call</param>
         /// <param name="type">the navigation type of this new screen</param>
-        public virtual void NavigateTo(XScreen screen, NavigationType type)
+        public virtual void NavigateTo(XScreen screen, NavigationType type = NavigationType.Back)
         {
             MApplication.Instance.Platform.SetScreen(screen, type);
         }
