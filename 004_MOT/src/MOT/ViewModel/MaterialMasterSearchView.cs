@@ -117,7 +117,7 @@ namespace MOT.ViewModel
         {
             return new TextField
             {
-                Style = TypographyStyle.Caption,
+                Style = TypographyStyle.Meta,
                 KOBind = KOBuilder.Text(KOHelpers.TryJoin<MOT.Storage.OM.MaterialMaster>(" / ", x => x.ExtendedMaterialKey, x => x.ExternalId2))
             };
         }

@@ -109,7 +109,7 @@ namespace MOT.ViewModel
             XScreen viewScreen = MLApplication.MLInstance.XViewFatory.CreateAdditionalMaterialInfoView(vm);
 
             XApplication.Instance.BackToPreviousMarker(StackMark);
-            XApplication.Instance.NavigateTo(viewScreen, NavigationType.PushOnEmptyStack);
+            XApplication.Instance.NavigateTo(viewScreen, NavigationType.Back);
         }
 
         [Obsolete("In base class MaterialMasterSearchViewModel add a list of search sources that cab be set from callers")]
@@ -352,7 +352,7 @@ namespace MOT.ViewModel
                         XScreen v = MLApplication.MLInstance.XViewFatory.CreateSubstitutionsResultView(vm);
 
                         XApplication.Instance.BackToPreviousMarker(StackMark);
-                        XApplication.Instance.NavigateTo(v, NavigationType.PushOnEmptyStack);
+                        XApplication.Instance.NavigateTo(v, NavigationType.Back);
                         MApplication.Instance.Platform.HideActivityScreen();
                     });
                 });

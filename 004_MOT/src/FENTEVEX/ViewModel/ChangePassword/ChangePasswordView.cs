@@ -64,7 +64,7 @@ namespace MOT.ViewModel.ChangePassword
                         // The warning block appears only while ErrorMsg is non-empty, so clearing
                         // ErrorMsg hides it.
                         Condition = KOHelpers.StringNotEmpty<ChangePasswordViewModel>((x => x.ErrorMsg)),
-                        State = new ElementState(ElementStatesEnum.Error)
+                        State = new ElementState(ElementStatesEnum.critical)
                     },
                 }
             };

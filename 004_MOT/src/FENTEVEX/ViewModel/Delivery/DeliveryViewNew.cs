@@ -124,7 +124,7 @@ namespace MOT.ViewModel.Delivery
 		{
 			MainPanel mainPanel2 = mainPanel;
 			VerticalPanel verticalPanel = new VerticalPanel();
-			verticalPanel.Gap = Gap.medium;
+			verticalPanel.Gap = Gap.Normal;
 			verticalPanel.Children.Add(getDeliveryInfosPanel());
 			verticalPanel.Children.Add(new CollapsablePanel(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_MaterialList", "Material List"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS))
 			{

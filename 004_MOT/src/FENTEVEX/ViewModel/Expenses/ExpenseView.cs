@@ -28,8 +28,8 @@ namespace MOT.ViewModel.Expenses
         public override FooterConfig SetFooterConfig() {
             return new FooterConfig() {
                 StatusPanel = new HorizontalPanel {
-                    Padding = new ElementPadding(ElementLength.SpacingUnit.Five),
-                    Gap = Gap.medium,
+                    Padding = new ElementPadding(ElementLength.SpacingUnit.normal),
+                    Gap = Gap.Normal,
                     Fit = true,
                     Children = {
                         new HorizontalPanel() {
@@ -94,7 +94,7 @@ namespace MOT.ViewModel.Expenses
             // The left border is built first and the white background is appended to the same
             // list, so each entry shows as a white card with a left edge against the grey page
             // background.
-            List<HtmlStyle> listItemStyle = StylesBuilder.BorderLeft(ElementLength.SpacingUnit.Five);
+            List<HtmlStyle> listItemStyle = StylesBuilder.BorderLeft(ElementLength.SpacingUnit.normal);
             listItemStyle.Add(new HtmlStyle(HtmlStyle.HtmlStyleType.BackgroundColor, "#FFFFFF"));
 
             // Each list item is a template repeated once per element of FilteredExpenses, so $data
@@ -104,7 +104,7 @@ namespace MOT.ViewModel.Expenses
                 new List(ListStyle.None, false)
                 {
                     KOBind = KOBuilder.Foreach("FilteredExpenses"),
-                    Gap = Gap.medium,
+                    Gap = Gap.Normal,
                     Children = {
                         new ListItem(
                             new FAB(FABPosition.top_right)
@@ -150,7 +150,7 @@ namespace MOT.ViewModel.Expenses
                             // All items share one style list; adding to listItemStyle after this
                             // point changes every entry, not just one.
                             Styles = listItemStyle,
-                            Padding = new ElementPadding(ElementLength.SpacingUnit.Five),
+                            Padding = new ElementPadding(ElementLength.SpacingUnit.normal),
                             KOBind = KOBuilder.MarkingClick(KOHelpers.Root("SelectExpense"))
                                 .AddStyle(KOStyleProperty.Background, "getStatusCol($data)"),
                             Condition = And.@from(new PValue(KOHelpers.KoUnwrap<MExpense>(x => x.Editable)).Evaluate(), new PValue("isExpenseApproved($data)").Negate().Evaluate()).Evaluate()

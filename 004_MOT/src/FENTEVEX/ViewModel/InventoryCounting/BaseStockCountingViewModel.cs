@@ -173,7 +173,7 @@ namespace MOT.ViewModel.InventoryCounting
         XApplication.Instance.BackToPreviousMarker(this.Stackmark, true, (Action) null, true);
         StockCountingEditViewModel itemViewModel = MLApplication.MLInstance.MLViewModelFactory.CreateStockCountingEditViewModel(this.InventoryTask, this.SelectedItem);
         XScreen toScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/EditInventory.html", (XViewModel) itemViewModel);
-        XApplication.Instance.NavigateTo(toScreen, NavigationType.TO_FORWARD);
+        XApplication.Instance.NavigateTo(toScreen, NavigationType.Back);
       }), (string) null);
     }
 
@@ -278,7 +278,7 @@ namespace MOT.ViewModel.InventoryCounting
       AdditionalMaterialInfosViewModel dataContext = MLApplication.MLInstance.MLViewModelFactory.CreateAdditionalMaterialInfosViewModel(materialMaster.Value);
       XScreen toScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/AdditionalMaterialInfo.html", (XViewModel) dataContext);
       XApplication.Instance.BackToPreviousMarker(this.Stackmark, true, (Action) null, true);
-      XApplication.Instance.NavigateTo(toScreen, NavigationType.TO_FORWARD);
+      XApplication.Instance.NavigateTo(toScreen, NavigationType.Back);
     }
 
     public override void AssignMenuCommands(XScreen xcs)

@@ -43,7 +43,7 @@ namespace MOT.ViewModel.Login
         protected override void BuildHeader()
         {
             // Header
-            var title = new Title("SwitchProfile_Title".UIXTranslate("Switch Profile"), TypographyUtility.TypographyStyle.Header_H1);
+            var title = new Title("SwitchProfile_Title".UIXTranslate("Switch Profile"), TypographyUtility.TypographyStyle.Heading1);
 
             var header = UIXViewUtility.BuildKonomaHeader(title, this.Html.Body);
         }
@@ -52,7 +52,7 @@ namespace MOT.ViewModel.Login
         {	
             var container = new VerticalPanel();
 
-            var currentProfile = new TextField("SwitchProfile_CurrentProfile".UIXTranslate("Current profile"), TypographyUtility.TypographyStyle.Paragraph_20);
+            var currentProfile = new TextField("SwitchProfile_CurrentProfile".UIXTranslate("Current profile"), TypographyUtility.TypographyStyle.Paragraph);
             currentProfile.KOBind = KOBuilder.Input<SwitchProfileViewModel>(x => x.CurrentProfile);
             container.Children.Add(currentProfile);
 
@@ -63,14 +63,14 @@ namespace MOT.ViewModel.Login
             (
                 new LabelSelect
                 (
-                    new Label( "SwitchProfile_Profile".UIXTranslate( "Profile" ), TypographyUtility.TypographyStyle.Paragraph_15 ),
+                    new Label( "SwitchProfile_Profile".UIXTranslate( "Profile" ), TypographyUtility.TypographyStyle.Smallest ),
                     profileSelect
                 )
             );
 
-            var switchButton = new Button( "SwitchProfile_ExecuteButton".UIXTranslate( "Switch Profile" ), TypographyUtility.TypographyStyle.Paragraph_15 ) 
+            var switchButton = new Button( "SwitchProfile_ExecuteButton".UIXTranslate( "Switch Profile" ), TypographyUtility.TypographyStyle.Smallest ) 
             { 
-                Style = EvviRel.AppBase.UIXView.Elements.Base.ButtonStyle.Normal
+                Style = EvviRel.AppBase.UIXView.Elements.Base.ButtonStyle.Primary
             };
             // The command is resolved by name, so it must stay in step with the SwitchCommand
             // property.

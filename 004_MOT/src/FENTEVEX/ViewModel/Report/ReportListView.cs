@@ -44,7 +44,7 @@ namespace MOT.ViewModel.Report
         /// </summary>
         protected IPanel ReportListPanelBuilder(string propertyName, NlsStringUIX title, string condition = null)
         {
-            var reportColumn = new CollapsablePanel(new Label(title, TypographyStyle.H3) { })
+            var reportColumn = new CollapsablePanel(new Label(title, TypographyStyle.Heading3) { })
             {
                 Condition = condition,
                 Children =
@@ -69,17 +69,17 @@ namespace MOT.ViewModel.Report
                                         }, 
                                         new List<IElement>()
                                         {
-                                            new Badge(new TextField(NlsStringUIX.Translate("ReportView_Report_Edited", "Edited"), TypographyStyle.Caption), null)
+                                            new Badge(new TextField(NlsStringUIX.Translate("ReportView_Report_Edited", "Edited"), TypographyStyle.Meta), null)
                                             {
                                                 Variant = BadgeVariant.secondary,
                                                 Condition = And.from(new PValue(KOHelpers.KoUnwrap<ReportListViewModel.ReportInstanceRow>(x => x.IsReportModified)), new PValue(KOHelpers.KoUnwrap<ReportListViewModel.ReportInstanceRow>(x => x.StatusBadge)).NotEqualTo(new PValue(KOHelpers.AddQuotes(ReportListViewModel.StatusBadgeType.Fulfilled.ToString())))).Evaluate()
                                             },
-                                            new Badge(new TextField(NlsStringUIX.Translate("ReportView_Report_Required", "Required"), TypographyStyle.Caption), null)
+                                            new Badge(new TextField(NlsStringUIX.Translate("ReportView_Report_Required", "Required"), TypographyStyle.Meta), null)
                                             {
                                                 Variant = BadgeVariant.danger,
                                                 Condition = new PValue(KOHelpers.KoUnwrap<ReportListViewModel.ReportInstanceRow>(x => x.StatusBadge)).EqualTo(new PValue(KOHelpers.AddQuotes(ReportListViewModel.StatusBadgeType.Required.ToString()))).Evaluate()
                                             },
-                                            new Badge(new TextField(NlsStringUIX.Translate("ReportView_Report_Fulfilled", "Fulfilled"), TypographyStyle.Caption), null)
+                                            new Badge(new TextField(NlsStringUIX.Translate("ReportView_Report_Fulfilled", "Fulfilled"), TypographyStyle.Meta), null)
                                             {
                                                 // Required and Fulfilled test the same StatusBadge
                                                 // value, so at most one of them shows per row.
@@ -113,12 +113,12 @@ namespace MOT.ViewModel.Report
         /// </summary>
         protected virtual IElement _buildInfoPanel()
         {
-            return new Label(KOHelpers.KoUnwrap<ReportListViewModel.ReportInstanceRow>(x => x.Title),TypographyStyle.H3);
+            return new Label(KOHelpers.KoUnwrap<ReportListViewModel.ReportInstanceRow>(x => x.Title),TypographyStyle.Heading3);
         }
 
         protected IPanel FilledReportsPanelBuilder()
         {
-            var filledReportsColumn = new CollapsablePanel(new Label(NlsStringUIX.Translate("ReportView_FilledTitle", "Filled reports"), TypographyStyle.H3) { })
+            var filledReportsColumn = new CollapsablePanel(new Label(NlsStringUIX.Translate("ReportView_FilledTitle", "Filled reports"), TypographyStyle.Heading3) { })
             {
                 // FilledReports is checked for a valid value before Any, so a missing collection
                 // hides the panel instead of being enumerated.
@@ -141,7 +141,7 @@ namespace MOT.ViewModel.Report
                                     (
                                         new List<IElement>()
                                         {
-                                            new Label(KOHelpers.TryJoin(" - ", KOHelpers.KoUnwrap<FilledReport>(x=>x.Name), KOHelpers.ToDateTimeString<FilledReport>(x=>x.CreationTimeStamp)),TypographyStyle.H3),
+                                            new Label(KOHelpers.TryJoin(" - ", KOHelpers.KoUnwrap<FilledReport>(x=>x.Name), KOHelpers.ToDateTimeString<FilledReport>(x=>x.CreationTimeStamp)),TypographyStyle.Heading3),
                                         },
                                         _buildFilledReportRightInfoPanel()
                                     )
@@ -180,12 +180,12 @@ namespace MOT.ViewModel.Report
             // truthy, Sending otherwise.
             return new IElement[2]
             {
-                new Badge(new TextField(NlsStringUIX.Translate("ReportView_StoredOnServer", "Sent"), TypographyStyle.Caption), null)
+                new Badge(new TextField(NlsStringUIX.Translate("ReportView_StoredOnServer", "Sent"), TypographyStyle.Meta), null)
                 {
                      Variant = BadgeVariant.primary,
                      Condition = new PValue(KOHelpers.KoUnwrap<FilledReport>(x => x.StoredOnServer)).Evaluate()
                 },
-                new Badge(new TextField(NlsStringUIX.Translate("ReportView_InTransit", "Sending"), TypographyStyle.Caption), null)
+                new Badge(new TextField(NlsStringUIX.Translate("ReportView_InTransit", "Sending"), TypographyStyle.Meta), null)
                 {
                      Variant = BadgeVariant.primary,
                      Condition = new PValue(KOHelpers.KoUnwrap<FilledReport>(x => x.StoredOnServer)).Negate().Evaluate()
@@ -195,11 +195,11 @@ namespace MOT.ViewModel.Report
 
         protected override void Build(MainPanel mainPanel)
         {
-            mainPanel.Gap = Gap.medium;
+            mainPanel.Gap = Gap.Normal;
             // Shown only when neither the mandatory nor the optional list is visible and there is
             // no non-empty FilledReports collection, so it never appears next to the filled
             // reports panel.
-            mainPanel.AddChild(new TextField(NlsStringUIX.Translate("ReportView_No_Reports_configured", "No reports configured"), TypographyStyle.Caption)
+            mainPanel.AddChild(new TextField(NlsStringUIX.Translate("ReportView_No_Reports_configured", "No reports configured"), TypographyStyle.Meta)
             {
                 Condition = And.from(Or.from("MandatoryVisible","OptionalVisible").Negate().Evaluate(), And.from(KOHelpers.IsValidValue<ReportListViewModel>(x => x.FilledReports), KOHelpers.Any<ReportListViewModel>(x => x.FilledReports)).Negate().Evaluate()).Evaluate()
             });

@@ -81,9 +81,9 @@ namespace MOT.ViewModel.AbsenceRequest
                                                     {
                                                         KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString<QrUserNotifications>(x => x.DATETIME)),
                                                         Flex   = new FlexLength(false, false, new ElementLength(90, ElementLength.LengthUnit.Percent)),
-                                                        Style = TypographyUtility.TypographyStyle.HEADER_2,
+                                                        Style = TypographyUtility.TypographyStyle.Heading2,
                                                     },
-                                                    new TextField(KOHelpers.KoUnwrap<QrUserNotifications>(x => x.FROMNAME), TypographyUtility.TypographyStyle.HEADER_3)
+                                                    new TextField(KOHelpers.KoUnwrap<QrUserNotifications>(x => x.FROMNAME), TypographyUtility.TypographyStyle.Heading3)
                                                     {
                                                         Style = TypographyUtility.TypographyStyle.HEADER_4
                                                     },
@@ -94,14 +94,14 @@ namespace MOT.ViewModel.AbsenceRequest
                                                 Wrap = true,
                                                 Children = {
                                                     BuildEntityDates(),
-                                                    new TextField(KOHelpers.KoUnwrap<QrUserNotifications>(x => x.MESSAGE), TypographyUtility.TypographyStyle.HEADER_3)
+                                                    new TextField(KOHelpers.KoUnwrap<QrUserNotifications>(x => x.MESSAGE), TypographyUtility.TypographyStyle.Heading3)
                                                 }
                                             }
                                         }
                                     },
                                     new HorizontalPanel()
                                     {
-                                        Gap = Gap.SMALL,
+                                        Gap = Gap.Small,
                                         Children = {
                                             new Icon(IconType.approve)
                                             {
@@ -131,7 +131,7 @@ namespace MOT.ViewModel.AbsenceRequest
         /// </summary>
         protected virtual IElement BuildEntityDates()
         {
-            return new TextField(KOHelpers.ToDateTimeStringWithCollapsedDateIfEquals<QrUserNotifications>(x => x.ENTITYSTARTDT, x => x.ENTITYENDDT), TypographyUtility.TypographyStyle.HEADER_3)
+            return new TextField(KOHelpers.ToDateTimeStringWithCollapsedDateIfEquals<QrUserNotifications>(x => x.ENTITYSTARTDT, x => x.ENTITYENDDT), TypographyUtility.TypographyStyle.Heading3)
             {
                 Flex = new FlexLength(flexGrow: false, flexShrink: true)
                 {

@@ -42,13 +42,13 @@ namespace MOT.ViewModel.AppUpdate
                     Children =
                     {
                         new LabelText(
-                            new Label(NlsStringUIX.Translate("Appupdate_CurrentVersion", "Current version"), TypographyStyle.Body1),
+                            new Label(NlsStringUIX.Translate("Appupdate_CurrentVersion", "Current version"), TypographyStyle.Paragraph),
                             new TextField
                             {
                                 KOBind = KOBuilder.Text(nameof(AppUpdateViewModel.CurrentVersion))
                             }),
                         new LabelText(
-                            new Label(NlsStringUIX.Translate("Appupdate_NewVersion", "New version"), TypographyStyle.Body1),
+                            new Label(NlsStringUIX.Translate("Appupdate_NewVersion", "New version"), TypographyStyle.Paragraph),
                             new TextField
                             {
                                 KOBind = KOBuilder.Text(nameof(AppUpdateViewModel.NewVersion))

@@ -560,7 +560,7 @@ namespace MOT.ViewModel.AvailabilityCheck
             {
                 if (!allWarehousesSelected)
                 {
-                    MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("Enter_Warehouse", "Please choose one or all warehouses"), MessageType.OK);
+                    MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("Enter_Warehouse", "Please choose one or all warehouses"), MessageType.Info);
                     return EventResult.Canceled();
                 }
             }
@@ -570,7 +570,7 @@ namespace MOT.ViewModel.AvailabilityCheck
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Warning", "Warning"),
                     MApplication.Translate("Enter_Material", "Please choose Material"),
-                    MessageType.OK);
+                    MessageType.Info);
                 return EventResult.Canceled();
             }
             return EventResult.OK(null);
@@ -633,7 +633,7 @@ namespace MOT.ViewModel.AvailabilityCheck
         {
             if (SelectedMaterial == null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("Enter_Material", "Please choose Material"), MessageType.OK);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("Enter_Material", "Please choose Material"), MessageType.Info);
                 return EventResult.Canceled();
             }
             if (ShowLocationSelection)

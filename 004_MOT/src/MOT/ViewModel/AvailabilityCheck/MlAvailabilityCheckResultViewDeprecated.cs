@@ -74,20 +74,20 @@ namespace MOT.ViewModel.AvailabilityCheck
 		/// </summary>
 		protected virtual List<ListItem> getExtraMaterialInfo() {
 			return new() {
-					new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_Warehouse", "Warehouse"), TypographyStyle.Body1),
+					new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_Warehouse", "Warehouse"), TypographyStyle.Paragraph),
 												new TextField(NlsStringUIX.Translate("AvailabilityCheckResponseView_AllWarehouses", "All Warehouses"), TypographyStyle.Body2), 
 												LabelTextLayout.Fixed, null)) {
 							// A negative warehouse id stands for the search across all warehouses,
 							// shown as the "All Warehouses" text.
 							Condition = "(SelectedWarehouse.Id() < 0)"
 						},
-					new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_Warehouse", "Warehouse"), TypographyStyle.Body1),
+					new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_Warehouse", "Warehouse"), TypographyStyle.Paragraph),
 													new TextField("SearchInVanstock()", TypographyStyle.Body2), LabelTextLayout.Fixed, null)) {
 							// Exact negation of the condition above, so only one warehouse row is
 							// visible at a time.
 							Condition = "!(SelectedWarehouse.Id() < 0)"
 						},
-						new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_SearchInVanstock", "Search in Vanstock"), TypographyStyle.Body1),
+						new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_SearchInVanstock", "Search in Vanstock"), TypographyStyle.Paragraph),
 														new TextField("SearchInVanstock()", TypographyStyle.Body2), LabelTextLayout.Fixed, null)) };
 		}
 
@@ -119,7 +119,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 				extraMaterialInfos.AddRange(this.getExtraMaterialInfo());
 			}
 
-			extraMaterialInfos.Add(new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialDescription", "Description"), TypographyStyle.Body1),
+			extraMaterialInfos.Add(new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialDescription", "Description"), TypographyStyle.Paragraph),
 													new TextField("SelectedMaterial.Description()", TypographyStyle.Body2), LabelTextLayout.Fixed, null)));
 
 			mainPanel.AddChild(new List(ListStyle.Default) { Children = extraMaterialInfos });
@@ -134,7 +134,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 				Children = new() {
 				new ListItem(UIXBuilder.InfosAndActionPanel(new VerticalPanel(){ Children = 
 					{
-						new Label(KOHelpers.TryJoin(" - ", KOHelpers.KoUnwrap<MOT.Communication.Datatypes.Warehousing.MAvailableMaterial>((x)=> x.StorageLocationName), KOHelpers.Root("AdditionalStockInfos($data)")), TypographyStyle.Body1),
+						new Label(KOHelpers.TryJoin(" - ", KOHelpers.KoUnwrap<MOT.Communication.Datatypes.Warehousing.MAvailableMaterial>((x)=> x.StorageLocationName), KOHelpers.Root("AdditionalStockInfos($data)")), TypographyStyle.Paragraph),
 						new TextField(KOHelpers.ToDateTimeString((MOT.Communication.Datatypes.Warehousing.MAvailableMaterial x) => x.ExpectedDeliveryDate).FillIfEmptyTxt("--"), TypographyStyle.Body2),
 						this.getExtraLocationInfo()
 					}}, 
@@ -145,7 +145,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 					Condition=notMyPosition, KOBind=KOBuilder.MarkingClick(KOHelpers.Root(selectEntryFName))
 				}}},
 				this.getMapButton(),
-				new TextField(NlsStringUIX.Translate("AvailabilityCheckResponseView_NoMaterialAvailable", "No Material Available"), TypographyStyle.Caption)
+				new TextField(NlsStringUIX.Translate("AvailabilityCheckResponseView_NoMaterialAvailable", "No Material Available"), TypographyStyle.Meta)
 				{ Condition = new AppBase.UIXView.KOBinding.JS.PValue(anyResultList).Negate().Evaluate() }
 				}});
 		}

@@ -58,7 +58,7 @@ namespace MOT.ViewModel.Expenses
                 // The unit is shown as a badge on the right instead of being typed into the
                 // amount.
                 Badge = new Badge(new TextField { KOBind = Text("Expense.Unit") }),
-                BadgePosition = PositionEnum.Right,
+                BadgePosition = PositionEnum.trailing,
             };
             return amountInputLabel;
         }

@@ -70,7 +70,7 @@ using MOT.ViewModel.AvailabilityCheck;
       if (resultList == null || resultList.Count == 0)
       {
         MApplication.Instance.ShowMessage(MApplication.Translate("MInstrumentManagementViewModel_MInstrumentManagementTitle", "Warning"), MApplication.Translate("MInstrumentManagementViewModel_MInstrumentManagementMessage", "Server cannot reserve"),
-                                          MessageType.OK);
+                                          MessageType.Info);
         return EventResult.Canceled();
       }
       return EventResult.OK(resultList);
@@ -92,7 +92,7 @@ using MOT.ViewModel.AvailabilityCheck;
         InstrumentToManage = res[0];
         SetMenuVisibilities();
         MApplication.Instance.ShowMessage(MApplication.Translate("MInstrumentManagementViewModel_MInstrumentManagementReservedTitle", "Info"), MApplication.Translate("MInstrumentManagementViewModel_MInstrumentManagementReservedMessage", "Instrument reserved"),
-                                          MessageType.OK);
+                                          MessageType.Info);
       }
     }
 
@@ -238,7 +238,7 @@ using MOT.ViewModel.AvailabilityCheck;
     {
       if (SelectedWarehouse == null)
       {
-        MApplication.Instance.ShowMessage(MApplication.Translate("MInstrumentReturnViewModel_MInstrumentReturnTitle", "Error"), MApplication.Translate("MInstrumentReturnViewModel_MInstrumentReturnMessage", "Please select a warehouse"), MessageType.OK);
+        MApplication.Instance.ShowMessage(MApplication.Translate("MInstrumentReturnViewModel_MInstrumentReturnTitle", "Error"), MApplication.Translate("MInstrumentReturnViewModel_MInstrumentReturnMessage", "Please select a warehouse"), MessageType.Info);
         return EventResult.Canceled();
       }
       return EventResult.OK(null);
@@ -253,7 +253,7 @@ using MOT.ViewModel.AvailabilityCheck;
       var resultList = MonoService.Instance.ReturnInstrument(idList, SelectedWarehouse.Id);
       if (resultList == null || resultList.Count == 0)
       {
-        MApplication.Instance.ShowMessage(MApplication.Translate("MInstrumentReturnViewModel_MInstrumentManagementTitle", "Warning"), MApplication.Translate("MInstrumentReturnViewModel_MInstrumentManagementMessage", "Server cannot return"), MessageType.OK);
+        MApplication.Instance.ShowMessage(MApplication.Translate("MInstrumentReturnViewModel_MInstrumentManagementTitle", "Warning"), MApplication.Translate("MInstrumentReturnViewModel_MInstrumentManagementMessage", "Server cannot return"), MessageType.Info);
         return EventResult.Canceled();
       }
       return EventResult.OK(resultList);
@@ -270,7 +270,7 @@ using MOT.ViewModel.AvailabilityCheck;
         // The server's result replaces the shown list in a single update.
         InstrumentsToManage.Set(res);
         MApplication.Instance.ShowMessage(MApplication.Translate("MInstrumentReturnViewModel_MInstrumentManagementReturnedTitle", "Info"), MApplication.Translate("MInstrumentReturnViewModel_MInstrumentManagementReturnedMessage", "Instrument returned"),
-                                          MessageType.OK);
+                                          MessageType.Info);
       }
     }
 

@@ -131,7 +131,7 @@ namespace MOT.ViewModel.InventoryCounting
             var vm = MLApplication.MLInstance.MLViewModelFactory.CreateInventoryTaskViewModel();
             new WebViewHandler(vm);
             var v = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/CreateInventoryTask.html", vm);
-            XApplication.Instance.NavigateTo(v, NavigationType.GO_FORWARD);
+            XApplication.Instance.NavigateTo(v, NavigationType.Back);
             // Returns Canceled once the create screen has been pushed, so the menu event is not
             // handled any further.
             return EventResult.Canceled();
@@ -189,7 +189,7 @@ namespace MOT.ViewModel.InventoryCounting
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/AdditionalMaterialInfo.html", viewModel);
             // Unwinding to the edit screen first keeps only one material info screen above it.
             XApplication.Instance.BackToPreviousMarker(StockCountingEditViewModel.STACKMARK);
-            XApplication.Instance.NavigateTo(screen, NavigationType.GO_FORWARD);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         public override void AssignMenuCommands(XScreen xcs)

@@ -25,7 +25,7 @@ namespace MOT.ViewModel.Login
             table.AddChildren(
                 new ConditionalElement($"ServerAddresses().length > {Splash.JSFunctions.MaxElemAsList()}")
                 {
-                    new Button(NlsStringUIX.Translate("Settings_ChangeServer", "Select a server address"), TypographyUtility.TypographyStyle.Caption2)
+                    new Button(NlsStringUIX.Translate("Settings_ChangeServer", "Select a server address"), TypographyUtility.TypographyStyle.Meta)
                     {
                         Id = "ChgSvrAddrBtn",
                         KOBind = KOBuilder.Click("OnChangeLocation")
@@ -74,7 +74,7 @@ namespace MOT.ViewModel.Login
                  new ConditionalElement("ServerAddressEditable")
                  {
 
-                     new LabelInput(new Label(NlsStringUIX.Translate("Settings_ServerAddress", "Address"), TypographyUtility.TypographyStyle.Caption2), KOBuilder.Input("ServerAddress"))
+                     new LabelInput(new Label(NlsStringUIX.Translate("Settings_ServerAddress", "Address"), TypographyUtility.TypographyStyle.Meta), KOBuilder.Input("ServerAddress"))
                      {
                          Id = "addressInput",
                          FloatingLabel = true
@@ -83,7 +83,7 @@ namespace MOT.ViewModel.Login
             panel.AddChild(
                     new ConditionalElement("ServerAddressEditable") { Negate = true }
                     .AddChild(
-                    new Title(NlsStringUIX.Translate("Settings_ServerAddress", "Address"), TypographyUtility.TypographyStyle.Bold)
+                    new Title(NlsStringUIX.Translate("Settings_ServerAddress", "Address"), TypographyUtility.TypographyStyle.ParagraphBold)
                     {
                         LabelKOBind = KOBuilder.Click("onAddressClick")
                     })
@@ -103,7 +103,7 @@ namespace MOT.ViewModel.Login
             // nor the TOTPUri input is rendered.
             var td = new ConditionalElement("TOTPEnabled");
             var panel = new Panel();
-            panel.AddChild(new Title(NlsStringUIX.Translate("Settings_TOTPURI", "Time based OTP"), TypographyUtility.TypographyStyle.Bold));
+            panel.AddChild(new Title(NlsStringUIX.Translate("Settings_TOTPURI", "Time based OTP"), TypographyUtility.TypographyStyle.ParagraphBold));
             panel.AddChild(new InputField()
             {
                 Id = "totpuri",
@@ -126,14 +126,14 @@ namespace MOT.ViewModel.Login
             // The Condition first checks that ShowClearCertificate is a valid value and only then
             // unwraps it, so an unset observable hides the button instead of being read.
             verticalPanel.Children.Add(
-               new Button(NlsStringUIX.Translate("Settings_ClearCertificatesButton", "Clear Certificates"), TypographyUtility.TypographyStyle.Caption2)
+               new Button(NlsStringUIX.Translate("Settings_ClearCertificatesButton", "Clear Certificates"), TypographyUtility.TypographyStyle.Meta)
                {
                    Condition = And.@from(KOHelpers.IsValidValue("ShowClearCertificate"), KOHelpers.KoUnwrap("ShowClearCertificate")).Evaluate().ToString(),
                    Style = EvviRel.AppBase.UIXView.Elements.Base.ButtonStyle.Primary,
                    KOBind = KOBuilder.Command("ClearClientCertificatesCommand")
                });
             verticalPanel.Children.Add(
-                        new Button(NlsStringUIX.Translate("Settings_ClearAttachmentsButton", "Clear Attachments"), TypographyUtility.TypographyStyle.Caption2)
+                        new Button(NlsStringUIX.Translate("Settings_ClearAttachmentsButton", "Clear Attachments"), TypographyUtility.TypographyStyle.Meta)
                         {
                             Style = EvviRel.AppBase.UIXView.Elements.Base.ButtonStyle.Primary,
                             KOBind = KOBuilder.Command("ClearAttachmentsCommand")
@@ -142,7 +142,7 @@ namespace MOT.ViewModel.Login
             // This button only triggers onButtonClick; the actual send goes through
             // SendLogToServerCommand inside the hidden sendLogSection below.
             verticalPanel.Children.Add(
-                        new Button(NlsStringUIX.Translate("Settings_LogsLabel", "Send Log files"), TypographyUtility.TypographyStyle.Caption2)
+                        new Button(NlsStringUIX.Translate("Settings_LogsLabel", "Send Log files"), TypographyUtility.TypographyStyle.Meta)
                         {
                             Style = EvviRel.AppBase.UIXView.Elements.Base.ButtonStyle.Primary,
                             KOBind = KOBuilder.Click("onButtonClick")
@@ -150,7 +150,7 @@ namespace MOT.ViewModel.Login
             );
 
             var sendLogPanel = new Panel();
-            sendLogPanel.AddChild(new Button(NlsStringUIX.Translate("SendLogUsernameAndPasswordTitle", "Credentials are needed for this operation"), TypographyUtility.TypographyStyle.Caption2));
+            sendLogPanel.AddChild(new Button(NlsStringUIX.Translate("SendLogUsernameAndPasswordTitle", "Credentials are needed for this operation"), TypographyUtility.TypographyStyle.Meta));
             sendLogPanel.AddChild(
                 new BaseInputField()
                 {
@@ -169,7 +169,7 @@ namespace MOT.ViewModel.Login
                 new EvviRel.AppBase.UIXView.Elements.Base.Button
                 {
                     KOBind = KOBuilder.Command("SendLogToServerCommand"),
-                    Label = new Label(NlsStringUIX.Translate("Settings_SendLogButton", "Send"), TypographyUtility.TypographyStyle.Caption2)
+                    Label = new Label(NlsStringUIX.Translate("Settings_SendLogButton", "Send"), TypographyUtility.TypographyStyle.Meta)
                 });
 
             // The section starts with Visible false and is shown by script, so the credential
@@ -189,7 +189,7 @@ namespace MOT.ViewModel.Login
 
             // Scanner Config
             verticalPanel.AddChild(
-                    new Button(NlsStringUIX.Translate("MainMenu_BarcodeScannerConfig", "Barcode Scanner Config"), TypographyUtility.TypographyStyle.Caption2)
+                    new Button(NlsStringUIX.Translate("MainMenu_BarcodeScannerConfig", "Barcode Scanner Config"), TypographyUtility.TypographyStyle.Meta)
                     {
                         Style = EvviRel.AppBase.UIXView.Elements.Base.ButtonStyle.Primary,
                         KOBind = KOBuilder.Command("BarcodeScannerConfigCommand")
@@ -221,11 +221,11 @@ namespace MOT.ViewModel.Login
         /// </summary>
         protected Button _clearCacheBtnBuilder()
         {
-            return new Button(NlsStringUIX.Translate("Settings_ClearCacheButton", "Clear Cache"), TypographyUtility.TypographyStyle.Caption2)
+            return new Button(NlsStringUIX.Translate("Settings_ClearCacheButton", "Clear Cache"), TypographyUtility.TypographyStyle.Meta)
             {
                 Id = "ClearCacheBtn",
                 Style = EvviRel.AppBase.UIXView.Elements.Base.ButtonStyle.Primary,
-                Icon = new Icon(IconType.delete),
+                Icon = new Icon(IconType.Trash),
                 KOBind = KOBuilder.Command("ClearCacheCommand")
             };
         }

@@ -158,7 +158,7 @@ namespace MOT.ViewModel.MainMenu
                 KOBind = KOBuilder.MarkingMenu("LogoutCommand"),
                 Icon = new Icon(IconType.Logout),
                 Style = ButtonStyle.Regular,
-                Label = new Label(NlsStringUIX.Translate("MainMenu_Logout", "Logout"), TypographyUtility.TypographyStyle.BodyStrong),
+                Label = new Label(NlsStringUIX.Translate("MainMenu_Logout", "Logout"), TypographyUtility.TypographyStyle.ParagraphBold),
                 Width = ElementLength.Fit()
             });
 
@@ -187,7 +187,7 @@ namespace MOT.ViewModel.MainMenu
 
             // Active Task uses bold text so it stands out as the current work item. It has no
             // counter.
-            orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenActiveTaskCommand"), NlsStringUIX.Translate("MainMenu_ActiveTask", "Active Task")) { Label = { TextField = { Style = TypographyUtility.TypographyStyle.BodyStrong } } });
+            orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenActiveTaskCommand"), NlsStringUIX.Translate("MainMenu_ActiveTask", "Active Task")) { Label = { TextField = { Style = TypographyUtility.TypographyStyle.ParagraphBold } } });
             // AddMetaInfo shows the live value of the named observable next to the entry, so the
             // name must match a view model property.
             orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenScheduledTaskListCommand"), NlsStringUIX.Translate("MainMenu_PlannedTasks", "Planned Tasks")).AddMetaInfo("ScheduledTasksCount"));

@@ -60,7 +60,7 @@ namespace MOT.ViewModel.MaterialsDayList
         protected virtual IElement getMaterialDemandInfo()
         {
             var infoPanel = new VerticalPanel();
-            infoPanel.Children.Add(new EvviRel.AppBase.UIXView.Elements.Base.Label(KOHelpers.KoUnwrap<IMaterialDemandLine>(x => x.MaterialMaster.MaterialKey),TypographyStyle.Bold_1));
+            infoPanel.Children.Add(new EvviRel.AppBase.UIXView.Elements.Base.Label(KOHelpers.KoUnwrap<IMaterialDemandLine>(x => x.MaterialMaster.MaterialKey),TypographyStyle.ParagraphBold));
             infoPanel.Children.Add(new TextField(KOHelpers.KoUnwrap<IMaterialDemandLine>(x => x.MaterialMaster.Description), TypographyStyle.Regular_2));
             return infoPanel;
 
@@ -79,7 +79,7 @@ namespace MOT.ViewModel.MaterialsDayList
             group1.Gap = EvviRel.AppBase.UIXView.Panels.FlexPanel.Gap.Variant_1;
             
             var collPanel = new CollapsablePanel(
-                infoElement: new Label(KOHelpers.KoUnwrap<IMaterialDemand>(x => x.DestinationName), TypographyStyle.Bold_1),
+                infoElement: new Label(KOHelpers.KoUnwrap<IMaterialDemand>(x => x.DestinationName), TypographyStyle.ParagraphBold),
              false,false);
             collPanel.Fit = true;
             var list1 = new List();

@@ -47,7 +47,7 @@ namespace MOT.ViewModel.MaterialsDayList
 
             var infoPanel = new VerticalPanel();
             // Row text comes from printRow on the root view model, given the current item.
-            infoPanel.Children.Add(new TextField("$root.printRow($data)", TypographyStyle.Bold_1));
+            infoPanel.Children.Add(new TextField("$root.printRow($data)", TypographyStyle.ParagraphBold));
             infoPanel.Children.Add(new TextField(KOHelpers.KoUnwrap<QrMaterialOfTheDay>(x => x.Description), TypographyStyle.Regular_2));
 
             // Detail passes the material id, which OpenAdditionalMaterialInfos resolves through

@@ -45,8 +45,8 @@ namespace MOT.ViewModel.MlogisticsAlerts
                             Fit = true,
                             Children =
                             {
-                                new LabelText(new Label(NlsStringUIX.Translate("MlogisticsAlert_AlertTitle", "Title"), TypographyStyle.KONOMA_STANDARD1), new TextField(KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.AlertName), TypographyStyle.KONOMA_CAPTION1)),
-                                new LabelText(new Label(NlsStringUIX.Translate("MlogisticsAlert_Message", "Message"), TypographyStyle.KONOMA_STANDARD1), new TextField(KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.AlertMessage), TypographyStyle.KONOMA_CAPTION1)),
+                                new LabelText(new Label(NlsStringUIX.Translate("MlogisticsAlert_AlertTitle", "Title"), TypographyStyle.KONOMA_STANDARD1), new TextField(KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.AlertName), TypographyStyle.Meta)),
+                                new LabelText(new Label(NlsStringUIX.Translate("MlogisticsAlert_Message", "Message"), TypographyStyle.KONOMA_STANDARD1), new TextField(KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.AlertMessage), TypographyStyle.Meta)),
                                 new CollapsablePanel(new Label(NlsStringUIX.Translate("MlogisticsAlert_Documents", "Documents"), TypographyStyle.KONOMA_STANDARD1))
                                 {
                                     // The Documents panel is rendered only when the alert has at

@@ -308,7 +308,7 @@ namespace MOT.ViewModel.Report
             CurrentViewMode = ReportViewMode.InternalSummary;
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(InternalSummaryView, this);
             RegisterView(screen);
-            var navType = NavigationType.AnimatedForward;
+            var navType = NavigationType.Back;
 
             if (reportConfirmed)
             {
@@ -349,7 +349,7 @@ namespace MOT.ViewModel.Report
             CurrentViewMode = ReportViewMode.ExternalSummary;
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(SummaryView, this, new WebViewHandler(this));
             RegisterView(screen);
-            NavigationType navType = NavigationType.AnimatedForward;
+            NavigationType navType = NavigationType.Back;
 
             if (MLApplication.MLInstance.Platform.HasScreenByStackMarker(ReportListViewModel.STACKMARK))
             {
@@ -489,7 +489,7 @@ namespace MOT.ViewModel.Report
         {
             CreateSignatureView();
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateSignatureView(SignatureVm);
-            XApplication.Instance.NavigateTo(screen, NavigationType.AnimatedForward);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         //[MOT10-8327]
@@ -538,7 +538,7 @@ namespace MOT.ViewModel.Report
             //Torno indietro fino alla pagina di SummaryReport o ReportView ma con MasterDetail are alive
             XApplication.Instance.BackToLastScreenModel(this, true);
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateSignatureView(vm);
-            XApplication.Instance.NavigateTo(screen, NavigationType.AnimatedForward);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         protected virtual string SetSeSignatorName()

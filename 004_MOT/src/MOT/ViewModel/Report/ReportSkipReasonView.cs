@@ -52,7 +52,7 @@ namespace MOT.ViewModel.Report
                     {
                         new ListItem((
                             new LabelSelect(
-                                new Label(NlsStringUIX.Translate("ReportSkipReason_SkipReason", "Skip Reason"), TypographyUtility.TypographyStyle.Caption)
+                                new Label(NlsStringUIX.Translate("ReportSkipReason_SkipReason", "Skip Reason"), TypographyUtility.TypographyStyle.Meta)
                                 {
                                      LabelKOBind = KOBuilder.CssCritical(
                                         KOHelpers.StringNullOrEmpty<ViewModel.Report.ReportSkipReasonViewModel>(x => x.SelectedCode)
@@ -65,7 +65,7 @@ namespace MOT.ViewModel.Report
                         )),
                         new ListItem(
                             new LabelInput(
-                                new Label(NlsStringUIX.Translate("MaterialOrderReport_Comments", "Comments"), TypographyUtility.TypographyStyle.Caption)
+                                new Label(NlsStringUIX.Translate("MaterialOrderReport_Comments", "Comments"), TypographyUtility.TypographyStyle.Meta)
                                 {
                                     LabelKOBind = KOBuilder.CssCritical(@from(new PValue(KOHelpers.KoUnwrap<ReportSkipReasonViewModel>(x => x.SelectedCode)).EqualTo(new PValue("50"))
                                         , new PValue(KOHelpers.StringNullOrEmpty<ReportSkipReasonViewModel>(x => x.Comments))).Evaluate())

@@ -56,7 +56,7 @@ namespace MOT.ViewModel.Report
             // The advice text
             mainPanel
                 .AddChild(new LabelText(new Label(NlsStringUIX.Translate("Signature_Advice", "Advice"),
-                            TypographyUtility.TypographyStyle.__paragraphText),
+                            TypographyUtility.TypographyStyle.Paragraph),
                         new TextField(KOHelpers.NameOf<SignatureViewModel>(x => x.SignAdvice),
                             TypographyUtility.TypographyStyle.__paragraphTextFont))
                     { Condition = KOHelpers.KoUnwrap<SignatureViewModel>(x => x.SignAdviceVisible) });
@@ -91,14 +91,14 @@ namespace MOT.ViewModel.Report
                         Children =
                         {
                             new ListItem(new LabelText(new Label(NlsStringUIX.Translate("Signature_Name", "Signer Name"),
-                                    TypographyUtility.TypographyStyle.__paragraphText),
+                                    TypographyUtility.TypographyStyle.Paragraph),
                                 new TextField(KOHelpers.NameOf<SignatureViewModel>(x => x.SignatorName),
                                     TypographyUtility.TypographyStyle.__paragraphTextFont))
                             ) { Condition = And.from(signatorNameVisible, signatorReadOnly).Evaluate()},
 
                             // When SignatorNameVisible = true (= defined in configuration) and SignatorReadOnly = false ===> show input field for signer name
                             new ListItem(new LabelInput(
-                                    new Label(NlsStringUIX.Translate("Signature_Name", "Signer Name"), TypographyUtility.TypographyStyle.__paragraphText),
+                                    new Label(NlsStringUIX.Translate("Signature_Name", "Signer Name"), TypographyUtility.TypographyStyle.Paragraph),
                                     new InputField(KOBuilder.Input<SignatureViewModel>(x => x.SignatorName), false, InputType.Text)))
                             {
                                 // This row is the editable counterpart of the read-only row above:
@@ -106,16 +106,16 @@ namespace MOT.ViewModel.Report
                                 Condition = And.from(new PValue(signatorNameVisible), new PValue(signatorReadOnly).Negate()).Evaluate()
                             },
                             new ListItem(new LabelSelect(
-                                    new Label(NlsStringUIX.Translate("Signature_Type", "Signer Type"), TypographyUtility.TypographyStyle.__paragraphText) { LabelKOBind = KOBuilder.CssCritical(KOHelpers.StringNullOrEmpty<SignatureViewModel>(x => x.SignatureType)) }, 
+                                    new Label(NlsStringUIX.Translate("Signature_Type", "Signer Type"), TypographyUtility.TypographyStyle.Paragraph) { LabelKOBind = KOBuilder.CssCritical(KOHelpers.StringNullOrEmpty<SignatureViewModel>(x => x.SignatureType)) }, 
                                     new Select(KOBuilder.LOVSelect<SignatureViewModel>(x => x.SignatureType, x => x.SignatureTypes)))
 
                             ) { Condition = new PValue(KOHelpers.KoUnwrap<SignatureViewModel>(x => x.SignatureTypes)).GreatThan(new PValue("1")).Evaluate() },
                             new ListItem(new Checkbox(
-                                new Label(NlsStringUIX.Translate("Signature_Email", "Email"), TypographyUtility.TypographyStyle.__paragraphText),
+                                new Label(NlsStringUIX.Translate("Signature_Email", "Email"), TypographyUtility.TypographyStyle.Paragraph),
                                 KOHelpers.NameOf<SignatureViewModel>(x => x.SendEmail)))
                             { Condition = KOHelpers.KoUnwrap<SignatureViewModel>(x => x.EnableSendEmail) },
                             new ListItem(new LabelInput(
-                                    new Label(NlsStringUIX.Translate("Signature_Email", "Email Address"), TypographyUtility.TypographyStyle.__paragraphText) { LabelKOBind = KOBuilder.CssCritical(KOHelpers.StringNullOrEmpty<SignatureViewModel>(x => x.SendEmailValid)) },
+                                    new Label(NlsStringUIX.Translate("Signature_Email", "Email Address"), TypographyUtility.TypographyStyle.Paragraph) { LabelKOBind = KOBuilder.CssCritical(KOHelpers.StringNullOrEmpty<SignatureViewModel>(x => x.SendEmailValid)) },
                                     new InputField(KOBuilder.Input<SignatureViewModel>(x => x.SendEmailAddress), false, InputType.Text)))
                             {
                                 // The address row follows the SendEmail checkbox, so it appears

@@ -218,7 +218,7 @@ namespace MOT.ViewModel.ResourceCalendar
                     {
                         new HorizontalPanel
                         {
-                            XAlignment = LayoutAlignment.Left,
+                            XAlignment = LayoutAlignment.Start,
                             Children =
                             {
                                 new Button(NlsStringUIX.Translate("CalendarItemDetails_TaskDetails", "Details"))

@@ -108,7 +108,7 @@ namespace MOT.ViewModel.ResourceCalendar
                                                 new Icon(EvviRel.AppBase.UIXView.Elements.Base.IconType.Error)
                                                 {
                                                     // Marks reports still pending.
-                                                    State = new global::AppBase.UIXView.Elements.Base.ElementState(global::AppBase.UIXView.Elements.Base.ElementStatesEnum.Error),
+                                                    State = new global::AppBase.UIXView.Elements.Base.ElementState(global::AppBase.UIXView.Elements.Base.ElementStatesEnum.critical),
                                                     Condition = KOHelpers.KoUnwrap<MReport>(x => x.Pending)
                                                 },
                                                 new Icon(EvviRel.AppBase.UIXView.Elements.Base.IconType.ChevronRight)

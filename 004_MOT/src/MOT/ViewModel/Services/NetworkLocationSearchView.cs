@@ -82,7 +82,7 @@ namespace MOT.ViewModel.Services
             fixedHeader.AddChildren(new IElement[] {
                 new LabelInput(new Label(NlsStringUIX.Translate("NetworkLocationSearchView_Search","Search")),new InputField(KOBuilder.Input<NetworkLocationSearchViewModel>(x=>x.SearchFilter))) {
                     FloatingLabel=true,
-                    IconPosition=PositionEnum.Right,
+                    IconPosition=PositionEnum.trailing,
                     Icon=new Icon(IconType.icon_search){
                         KOBind=KOBuilder.Click("search")
                     }

@@ -102,7 +102,7 @@ namespace MOT.ViewModel.Task
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
                     exception.Message,
-                    MessageType.Ok);
+                    MessageType.Info);
 
                 // Relies on the task id being the first parameter of the sent request.
                 var taskId = (int)msg.ParamList[0];

@@ -76,7 +76,7 @@ namespace MOT.ViewModel.Task
                 Condition = KOHelpers.IsNotEmptyArray<DeliveriesViewModel>(x => x.Deliveries),
                 KOBind = KOBuilder.Foreach<DeliveriesViewModel>(x => x.Deliveries),           
                 Hoverable = true,
-                Gap = Gap.SMALL,
+                Gap = Gap.Small,
                 Children =
                 {
                     new ListItem()
@@ -89,19 +89,19 @@ namespace MOT.ViewModel.Task
                             UIXBuilder.TextualElementsRow(new ITextualElement[]
                             {
                                 new LabelText(new Label(NlsStringUIX.Translate("Delivery_StoragaLocation", "Storage Location"), TypographyStyle.Subheading2),
-                                              new TextField(KOHelpers.CanBeEmptyTxt<MDelivery>(x => x.DestStorageLocName), TypographyStyle.Body1)),
+                                              new TextField(KOHelpers.CanBeEmptyTxt<MDelivery>(x => x.DestStorageLocName), TypographyStyle.Paragraph)),
 
                                 new LabelText(new Label(NlsStringUIX.Translate("Delivery_ExternalId", "External Id"), TypographyStyle.Subheading2),
-                                              new TextField(KOHelpers.KoUnwrap<MDelivery>(x => x.ExternalId), TypographyStyle.Body1)),
+                                              new TextField(KOHelpers.KoUnwrap<MDelivery>(x => x.ExternalId), TypographyStyle.Paragraph)),
 
                                 new LabelText(new Label(NlsStringUIX.Translate("Delivery_DeliveryDate", "Delivery Date"), TypographyStyle.Subheading2),
-                                              new TextField(KOHelpers.ToDateString<MDelivery>(x => x.ExpectedDeliveryDate, true), TypographyStyle.Body1)),
+                                              new TextField(KOHelpers.ToDateString<MDelivery>(x => x.ExpectedDeliveryDate, true), TypographyStyle.Paragraph)),
 
                                 new LabelText(new Label(NlsStringUIX.Translate("Delivery_State", "State"), TypographyStyle.Subheading2),
-                                              new TextField(KOHelpers.KoUnwrap<MDelivery>(x => x.State), TypographyStyle.Body1)),
+                                              new TextField(KOHelpers.KoUnwrap<MDelivery>(x => x.State), TypographyStyle.Paragraph)),
 
                                 new LabelText(new Label(NlsStringUIX.Translate("Delivery_ExternalTask", "External Task Id"), TypographyStyle.Subheading2),
-                                              new TextField(KOHelpers.KoUnwrap<MDelivery>(x => x.DeliveryLines) + "[0].TaskInfo.TaskExtId1", TypographyStyle.Body1)
+                                              new TextField(KOHelpers.KoUnwrap<MDelivery>(x => x.DeliveryLines) + "[0].TaskInfo.TaskExtId1", TypographyStyle.Paragraph)
                                               {
                                                   Condition = And.from(new System.Collections.Generic.List<IPredicate>
                                                   {

@@ -48,10 +48,10 @@ namespace MOT.ViewModel.Task
             var labelInput =
                 new LabelInput(
                     new Label(NlsStringUIX.Translate("ForwardTask_Search", "Name"),
-                        TypographyUtility.TypographyStyle.NORMALBOLD),
+                        TypographyUtility.TypographyStyle.ParagraphBold),
                     new AppBase.UIXView.Elements.Base.InputField(KOBuilder.Input<ForwardSplitTaskBaseViewModel>(x => x.Filter))
                     {
-                        IconPosition = PositionEnum.Right,
+                        IconPosition = PositionEnum.trailing,
                         FloatingLabel = true
                     })
                 {
@@ -89,7 +89,7 @@ namespace MOT.ViewModel.Task
                                     {
                                         new Label(KOHelpers
                                                 .TryJoin<MOT.Sql.task.IActiveServiceEngineer>(" ", x => x.LastName, x => x.FirstName),
-                                            TypographyUtility.TypographyStyle.NORMALBOLD),
+                                            TypographyUtility.TypographyStyle.ParagraphBold),
                                         new TextField(KOHelpers.KoUnwrap<MOT.Sql.task.IActiveServiceEngineer>(x => x.WorkingRegion),
                                             TypographyUtility.TypographyStyle.SMALL)
                                     }

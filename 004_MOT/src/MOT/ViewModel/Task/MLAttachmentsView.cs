@@ -90,7 +90,7 @@ namespace MOT.ViewModel.Task
 
         protected override void Build(MainPanel mainPanel)
         {
-            mainPanel.Gap = Gap.Medium;
+            mainPanel.Gap = Gap.Normal;
 
             Panel attachmentsPanel;
             // The outer list repeats once per attachment owner; inside it the Knockout binding

@@ -191,7 +191,7 @@ namespace MOT.ViewModel.Task
         /// </summary>
         protected override void Build(MainPanel mainPanel)
         {
-            mainPanel.Gap = Gap.Medium;
+            mainPanel.Gap = Gap.Normal;
             // This binding name sets the context for the Foreach below; the MTask lambda there and
             // the MTaskContact lambdas in the builders depend on it.
             mainPanel.KOBind = KOBuilder.With("MTask");
@@ -199,7 +199,7 @@ namespace MOT.ViewModel.Task
             IPanel contactsGroup = new VerticalPanel()
             {
                 KOBind = KOBuilder.Foreach<MTask>(x => x.Contacts),
-                Gap = Gap.Medium,
+                Gap = Gap.Normal,
                 Children =
                 {
                    new CollapsablePanel(new Label(KoUnwrap<MTaskContact>(x => x.ContactTypeString), TypographyUtility.TypographyStyle.Smaller),

@@ -86,7 +86,7 @@ namespace MOT.ViewModel.Task
             var page = mainPanel;
 
             var list = new List(ListStyle.clear_list);
-            list.Gap = Gap.SMALL;
+            list.Gap = Gap.Small;
 
             // Each child added to this list acts as the template repeated per MDelivery in
             // TaskDeliveriesList.

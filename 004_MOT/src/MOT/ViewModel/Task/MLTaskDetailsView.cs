@@ -342,7 +342,7 @@ public class MLTaskDetailsView : BasePage
         // place below the details panel regardless of whether that panel is collapsed.
         mainPanel.AddChild(new VerticalPanel
                                    {
-                                           YAlignment = LayoutAlignment.Bottom,
+                                           YAlignment = LayoutAlignment.End,
                                             Children = { taskInfoPanel }
                                    }
         );

@@ -618,7 +618,7 @@ namespace MOT.ViewModel.Task
         {
             if (exception != null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.OK);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Info);
                 Log.Logger.error(exception);
 
                 MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
@@ -633,7 +633,7 @@ namespace MOT.ViewModel.Task
         {
             if (exception != null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("TaldavexTaskDetailViewModel_ProblemSendingComment", "The notice has not been stored on the server. Please try again.") + "\n" + exception.Message, MessageType.OK);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("TaldavexTaskDetailViewModel_ProblemSendingComment", "The notice has not been stored on the server. Please try again.") + "\n" + exception.Message, MessageType.Info);
             }
         }
     }

@@ -430,38 +430,38 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
             case 110:
                 if (MiAccept.IsEnabled && MiAccept.IsVisible)
                 { 
-                    MiAccept.Style = CommandStyle.PrimaryAction;
+                    MiAccept.Style = CommandStyle.Primary;
                 }
                 else if (MiStartTrip.IsEnabled && MiStartTrip.IsVisible)
                 {
-                    MiStartTrip.Style = CommandStyle.PrimaryAction;
+                    MiStartTrip.Style = CommandStyle.Primary;
                 }
                 else if (MiStartWork.IsEnabled && MiStartWork.IsVisible)
                 {
-                    MiStartWork.Style = CommandStyle.PrimaryAction;
+                    MiStartWork.Style = CommandStyle.Primary;
                 }
                 break;
             case 130:
                 if (MiStartTrip.IsEnabled && MiStartTrip.IsVisible)
                 {
-                    MiStartTrip.Style = CommandStyle.PrimaryAction;
+                    MiStartTrip.Style = CommandStyle.Primary;
                 }
                 else if (MiStartWork.IsEnabled && MiStartWork.IsVisible)
                 {
-                    MiStartWork.Style = CommandStyle.PrimaryAction;
+                    MiStartWork.Style = CommandStyle.Primary;
                 }
                 break;
             case 140:
                 if (MiStartWork.IsEnabled && MiStartWork.IsVisible)
                 {
-                    MiStartWork.Style = CommandStyle.PrimaryAction;
+                    MiStartWork.Style = CommandStyle.Primary;
                 }
                 break;
             case 150:
-                MiComplete.Style = CommandStyle.PrimaryAction;
+                MiComplete.Style = CommandStyle.Primary;
                 break;
             case 180:
-                MiClose.Style = CommandStyle.PrimaryAction;
+                MiClose.Style = CommandStyle.Primary;
                 break;
             default:
                 break;

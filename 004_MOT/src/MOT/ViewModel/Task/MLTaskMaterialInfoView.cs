@@ -124,7 +124,7 @@ namespace MOT.ViewModel.Task
                                         new InputField(
                                             KOBuilder.Value<TaskMissingMaterial>(
                                                 x => x.Quantity,
-                                                KOBindmodeType.TwoWays
+                                                KOBindmodeType.twoway
                                             ),
                                             false,
                                             InputType.Number
@@ -165,7 +165,7 @@ namespace MOT.ViewModel.Task
                                         new InputField(
                                             KOBuilder.Value<ReturnedMaterial>(
                                                 x => x.Quantity,
-                                                KOBindmodeType.TwoWays
+                                                KOBindmodeType.twoway
                                             ),
                                             false,
                                             InputType.Number
@@ -176,7 +176,7 @@ namespace MOT.ViewModel.Task
                                         new InputField(
                                             KOBuilder.Value<ReturnedMaterial>(
                                                 x => x.BarCode,
-                                                KOBindmodeType.TwoWays
+                                                KOBindmodeType.twoway
                                             ),
                                             false,
                                             InputType.Number
@@ -239,7 +239,7 @@ namespace MOT.ViewModel.Task
                                         new InputField(
                                             KOBuilder.Value<UsedMaterial>(
                                                 x => x.Quantity,
-                                                KOBindmodeType.TwoWays
+                                                KOBindmodeType.twoway
                                             ),
                                             false,
                                             InputType.Number
@@ -256,7 +256,7 @@ namespace MOT.ViewModel.Task
                                         {
                                             KOBind = KOBuilder.Value<UsedMaterial>(
                                                 x => x.Quantity,
-                                                KOBindmodeType.TwoWays
+                                                KOBindmodeType.twoway
                                             ),
                                         }
                                     )
@@ -271,7 +271,7 @@ namespace MOT.ViewModel.Task
                                         {
                                             KOBind = KOBuilder.Value<UsedMaterial>(
                                                 x => x.Quantity,
-                                                KOBindmodeType.TwoWays
+                                                KOBindmodeType.twoway
                                             ),
                                         }
                                     )
@@ -286,7 +286,7 @@ namespace MOT.ViewModel.Task
                                         {
                                             KOBind = KOBuilder.Value<UsedMaterial>(
                                                 x => x.BinLocationKey,
-                                                KOBindmodeType.TwoWays
+                                                KOBindmodeType.twoway
                                             ),
                                         }
                                     )

@@ -45,7 +45,7 @@ namespace MOT.ViewModel.Task
                 new InputField(KOBuilder.Input<MLTaskMaterialsAddMissingViewModel>(x => x.SearchFilter, KOBindmodeType.KO_BINDINGS))
                 {
                     FloatingLabel = true,
-                    IconPosition = PositionEnum.Left,
+                    IconPosition = PositionEnum.leading,
                     Icon = new Icon(IconType.search)
                 }
             ));

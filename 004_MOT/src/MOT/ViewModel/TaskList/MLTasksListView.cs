@@ -109,7 +109,7 @@ namespace MOT.ViewModel.TaskList
             var layout = new VerticalPanel();
             layout.Width = ElementLength.FitContent();
 
-            layout.Children.Add(new TextField() { Style = TypographyStyle.BODY, KOBind = KOBuilder.Text<ITaskInfo>(t => t.Id, null, KOBindmodeType.Default), });
+            layout.Children.Add(new TextField() { Style = TypographyStyle.Paragraph, KOBind = KOBuilder.Text<ITaskInfo>(t => t.Id, null, KOBindmodeType.Default), });
             layout.Children.Add(new TextField() { Style = TypographyStyle.H5, KOBind = KOBuilder.Text($"getRow0($data)") });
             layout.Children.Add(new TextField() { Style = TypographyStyle.H5, KOBind = KOBuilder.Text($"getRow1($data)") });
 

@@ -152,7 +152,7 @@ namespace MOT.ViewModel.Test
 
             UpdateInfo();
             EvviRel.AppBase.Log.Logger.error(this.Form.Form.FormInstance.ToString() + " Saved");
-            MLApplication.MLInstance.ShowMessage(this.Form.Form.FormLabel, "Form saved", MessageType.OK);
+            MLApplication.MLInstance.ShowMessage(this.Form.Form.FormLabel, "Form saved", MessageType.Info);
         }
 
         private void UpdateInfo()

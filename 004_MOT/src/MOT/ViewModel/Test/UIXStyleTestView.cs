@@ -60,7 +60,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         
         // This input writes to FafaFilter in both directions, the same member the barcode input
         // above uses, so a scan and typed text share one filter value.
-        fixedHeader.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("UIXStyleTest.Search", "Search"), TypographyStyle.label), KOBuilder.Input<UIXStyleTestViewModel>(x => x.FafaFilter, KOBindmodeType.Both)) { FloatingLabel = true });
+        fixedHeader.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("UIXStyleTest.Search", "Search"), TypographyStyle.Label), KOBuilder.Input<UIXStyleTestViewModel>(x => x.FafaFilter, KOBindmodeType.Both)) { FloatingLabel = true });
     }   
     
     protected override void Build(MainPanel mainPanel)
@@ -95,13 +95,13 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
     {        
         // The collapsed flag is passed straight through, so callers can open this section by
         // default.
-        var readOnlyCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("NavigationPlusReadOnly", "Navigation + Read Only"), TypographyStyle.label),collapsed );
+        var readOnlyCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("NavigationPlusReadOnly", "Navigation + Read Only"), TypographyStyle.Label),collapsed );
 
         var list = new List(ListStyle.Menu);
         // MarkingCommand binds the list item to a command on the view model rather than a plain
         // click handler; the second item opens the same screen through the read-only command.
-        list.Children.Add(new ListItem(new Label(NlsStringUIX.Translate("UIXStyleTest", "UIX Style Test"), TypographyStyle.label)){KOBind = KOBuilder.MarkingCommand<UIXStyleTestViewModel>(x => x.OpenUIXStyleScreenCommand)});
-        list.Children.Add(new ListItem(new Label(NlsStringUIX.Translate("UIXStyleTestReadOnly", "UIX Style Test READ ONLY"), TypographyStyle.label)){KOBind = KOBuilder.MarkingCommand<UIXStyleTestViewModel>(x => x.OpenUIXStyleScreenCommandReadOnly)});
+        list.Children.Add(new ListItem(new Label(NlsStringUIX.Translate("UIXStyleTest", "UIX Style Test"), TypographyStyle.Label)){KOBind = KOBuilder.MarkingCommand<UIXStyleTestViewModel>(x => x.OpenUIXStyleScreenCommand)});
+        list.Children.Add(new ListItem(new Label(NlsStringUIX.Translate("UIXStyleTestReadOnly", "UIX Style Test READ ONLY"), TypographyStyle.Label)){KOBind = KOBuilder.MarkingCommand<UIXStyleTestViewModel>(x => x.OpenUIXStyleScreenCommandReadOnly)});
         readOnlyCollapsablePanel.AddChild(list);
         
         mainPanel.AddChild(readOnlyCollapsablePanel);
@@ -109,7 +109,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
 
     private void _tooltipBuilder(MainPanel mainPanel, bool collapsed = true)
     {
-        var tooltipCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("Tooltip", "Tooltip"), TypographyStyle.label),collapsed );
+        var tooltipCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("Tooltip", "Tooltip"), TypographyStyle.Label),collapsed );
         tooltipCollapsablePanel.AddChild(new VerticalPanel()
         {
             Children =
@@ -118,12 +118,12 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
                 {
                     Children =
                     {
-                        new Label(NlsStringUIX.Translate("Label", "Label"), TypographyStyle.label)
+                        new Label(NlsStringUIX.Translate("Label", "Label"), TypographyStyle.Label)
                         {
                             // With IconPosition Right the icon comes after the label text; the
                             // tooltip belongs to the icon, so it shows when the icon is hovered,
                             // not the label.
-                            IconPosition = PositionEnum.Right,
+                            IconPosition = PositionEnum.trailing,
                             Icon = new Icon(IconType.Refresh)
                             {
                                 Tooltip = new Tooltip(NlsStringUIX.Translate("fafa32", "super fafa 32"))
@@ -138,7 +138,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
 
     private void _listBuilder(MainPanel mainPanel, bool collapsed = true)
     {
-        var listCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("List", "List"), TypographyStyle.label),collapsed );
+        var listCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("List", "List"), TypographyStyle.Label),collapsed );
 
         listCollapsablePanel.AddChild(new List(ListStyle.Ordered)
         {
@@ -148,11 +148,11 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
                 {
                     Children =
                     {
-                        new LabelInput(new Label(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.label), KOBuilder.Input("Text", KOBindmodeType.Both))
+                        new LabelInput(new Label(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.Label), KOBuilder.Input("Text", KOBindmodeType.Both))
                     }
                 },
-                new ListItem(new Label(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.label)),
-                new ListItem(new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5)))
+                new ListItem(new Label(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.Label)),
+                new ListItem(new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5)))
             }
         });
 
@@ -189,7 +189,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         // The parameter is overwritten, so this panel always starts expanded whatever the caller
         // passes.
         collapsed = false;
-        var badgeCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("Badge", "Badge"), TypographyStyle.label),collapsed );
+        var badgeCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("Badge", "Badge"), TypographyStyle.Label),collapsed );
 
         var badgePanel = new HorizontalPanel()
         {
@@ -221,7 +221,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
     
     private void _elementStateBuilder(MainPanel mainPanel,bool collapsed = true)
     {
-        var elementStateCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("ElementState", "Element State"), TypographyStyle.label),collapsed );
+        var elementStateCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("ElementState", "Element State"), TypographyStyle.Label),collapsed );
         // The panel is added to the main panel before its children; since it is passed by
         // reference, the children added below still appear in it.
         mainPanel.AddChild(elementStateCollapsablePanel);
@@ -231,18 +231,18 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         {
             Children =
             {
-                new Label(NlsStringUIX.Translate("ElementState.Critical", "Critical"), TypographyStyle.label)
+                new Label(NlsStringUIX.Translate("ElementState.Critical", "Critical"), TypographyStyle.Label)
                 {
                     // The three labels show critical, warning and success states set three
                     // different ways: a KO CSS binding, an ElementState object, and a static CSS
                     // class.
                     LabelKOBind = KOBuilder.CssCritical("true")
                 },
-                new Label(NlsStringUIX.Translate("ElementState.Warning", "Warning"), TypographyStyle.label)
+                new Label(NlsStringUIX.Translate("ElementState.Warning", "Warning"), TypographyStyle.Label)
                 {
-                    State = new ElementState(ElementStatesEnum.Warning)
+                    State = new ElementState(ElementStatesEnum.warning)
                 },
-                new Label(NlsStringUIX.Translate("ElementState.Success", "Success"), TypographyStyle.label)
+                new Label(NlsStringUIX.Translate("ElementState.Success", "Success"), TypographyStyle.Label)
                 {
                     CSS = { ElementState.CSS(ElementStatesEnum.Success) }
                 }
@@ -251,12 +251,12 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
             
         // KoUnwrap produces the JavaScript that reads Text, and the leading "!" makes the label
         // critical while Text is empty or falsy, updating as the user types.
-        elementStateCollapsablePanel.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("CriticalIfEmpty", "Critical If Empty"), TypographyStyle.label)
+        elementStateCollapsablePanel.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("CriticalIfEmpty", "Critical If Empty"), TypographyStyle.Label)
         {
             LabelKOBind = KOBuilder.CssCritical("!" + KOHelpers.KoUnwrap<UIXStyleTestViewModel>(x => x.Text))
         }, KOBuilder.Input<UIXStyleTestViewModel>(x => x.Text)));
         
-        elementStateCollapsablePanel.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("WarningIfEmptyWithBorder", "Warning If Empty With Border"), TypographyStyle.label), KOBuilder.Input<UIXStyleTestViewModel>(x => x.Text))
+        elementStateCollapsablePanel.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("WarningIfEmptyWithBorder", "Warning If Empty With Border"), TypographyStyle.Label), KOBuilder.Input<UIXStyleTestViewModel>(x => x.Text))
         {
             // Here the warning binding sits on the whole LabelInput and not just its label, so the
             // border is styled too.
@@ -266,7 +266,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
 
     private static void _toggleHyperlinkBuilder(MainPanel mainPanel)
     {        
-        var hyperLinkPanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("HyperlinkPanel", "Hyperlink Panel"), TypographyStyle.label), true);
+        var hyperLinkPanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("HyperlinkPanel", "Hyperlink Panel"), TypographyStyle.Label), true);
         
         // The Call links below test a literal number, a number taken from FafaPhone, a separate
         // display text from FafaPhoneStr, an icon, and the extra boolean flag.
@@ -291,20 +291,20 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         {
             AlignSelf = LayoutAlignment.center,
             Children = { 
-                new Button(NlsStringUIX.Translate("CloseAll", "Close All"), TypographyStyle.label){KOBind = KOBuilder.Click("toggleCollapsablePanels(false)"), Icon = new Icon(IconType.FoldCell)}, 
-                new Button(NlsStringUIX.Translate("OpenAll", "Open All"), TypographyStyle.label){KOBind = KOBuilder.Click("toggleCollapsablePanels(true)"), Icon = new Icon(IconType.UnfoldCell)}
+                new Button(NlsStringUIX.Translate("CloseAll", "Close All"), TypographyStyle.Label){KOBind = KOBuilder.Click("toggleCollapsablePanels(false)"), Icon = new Icon(IconType.FoldCell)}, 
+                new Button(NlsStringUIX.Translate("OpenAll", "Open All"), TypographyStyle.Label){KOBind = KOBuilder.Click("toggleCollapsablePanels(true)"), Icon = new Icon(IconType.UnfoldCell)}
             }
         });
         
         // simple
-        var panelText = new Label(NlsStringUIX.Translate("CollapsablePanel", "Collapsable Panel"), TypographyStyle.label);
+        var panelText = new Label(NlsStringUIX.Translate("CollapsablePanel", "Collapsable Panel"), TypographyStyle.Label);
         // The second and third constructor arguments give the collapsed state and the
         // not-collapsable flag: this outer panel starts collapsed, while the panel nested inside
         // starts open.
         var simpleCollapsablePanel = new CollapsablePanel(panelText, true, false);
-        var simpleNestedCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("CollapsablePanelNested", "Collapsable Panel Nested"), TypographyStyle.label), false);
+        var simpleNestedCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("CollapsablePanelNested", "Collapsable Panel Nested"), TypographyStyle.Label), false);
         simpleCollapsablePanel.AddChild(simpleNestedCollapsablePanel);
-        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
+        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
         mainPanel.AddChild(simpleCollapsablePanel);
     }
     
@@ -312,32 +312,32 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
     {
         // Both panels are passed true as the third argument and so cannot be collapsed; nesting
         // them shows how that looks at two levels.
-        var notExpandebaleCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("NotCollapsablePanel", "Not Collapsable Panel"), TypographyStyle.label), false, true);
-        var notExpandebaleDieperCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("NotCollapsablePanelNested", "Not Collapsable Panel Nested"), TypographyStyle.label), false, true);
+        var notExpandebaleCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("NotCollapsablePanel", "Not Collapsable Panel"), TypographyStyle.Label), false, true);
+        var notExpandebaleDieperCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("NotCollapsablePanelNested", "Not Collapsable Panel Nested"), TypographyStyle.Label), false, true);
         notExpandebaleCollapsablePanel.AddChild(notExpandebaleDieperCollapsablePanel);
-        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
+        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
         mainPanel.AddChild(notExpandebaleCollapsablePanel);
     }
 
     private static void _toggleCardPanelsBuilder(MainPanel mainPanel)
     {
         // simple
-        var simpleCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("CardPanel", "Card Panel"), TypographyStyle.label), true, false);
+        var simpleCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("CardPanel", "Card Panel"), TypographyStyle.Label), true, false);
         // CardPanel takes the same arguments as CollapsablePanel, so these card sections repeat
         // the collapsable and non-collapsable cases in card style.
-        var simpleNestedCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("CardPanelNested", "Card Panel Nested"), TypographyStyle.label), false, false);
+        var simpleNestedCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("CardPanelNested", "Card Panel Nested"), TypographyStyle.Label), false, false);
         simpleCollapsablePanel.AddChild(simpleNestedCollapsablePanel);
-        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
+        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
         
         mainPanel.AddChild(simpleCollapsablePanel);
     }
     
     private static void _toggleNotCollapsableCardPanelsBuilder(MainPanel mainPanel)
     {
-        var notExpandebaleCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("NotCollapsableCardPanel", "Not Collapsable Card Panel"), TypographyStyle.label), false, true);
-        var notExpandebaleDieperCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("NotCollapsablePanelCardNested", "Not Collapsable Card Panel Nested"), TypographyStyle.label), false, true);
+        var notExpandebaleCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("NotCollapsableCardPanel", "Not Collapsable Card Panel"), TypographyStyle.Label), false, true);
+        var notExpandebaleDieperCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("NotCollapsablePanelCardNested", "Not Collapsable Card Panel Nested"), TypographyStyle.Label), false, true);
         notExpandebaleCollapsablePanel.AddChild(notExpandebaleDieperCollapsablePanel);
-        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
+        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
         mainPanel.AddChild(notExpandebaleCollapsablePanel);
     }
     
@@ -356,7 +356,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
             KOBind = KOBuilder.Click(KOHelpers.Root("openDialogFromFab"))
         };
          
-        var fabAndDialogTestCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("FabAndDialogTest", "Fab&Dialog"), TypographyStyle.label), true, false);
+        var fabAndDialogTestCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("FabAndDialogTest", "Fab&Dialog"), TypographyStyle.Label), true, false);
         mainPanel.AddChild(fabAndDialogTestCollapsablePanel);
         fabAndDialogTestCollapsablePanel.AddChild(new HorizontalPanel()
         {
@@ -370,7 +370,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
                     Fit = true,
                     Children =
                     {
-                        new Label(NlsStringUIX.Translate("OpenDialog", "Open Dialog"), TypographyStyle.label),
+                        new Label(NlsStringUIX.Translate("OpenDialog", "Open Dialog"), TypographyStyle.Label),
                         fab
                     }
                 }
@@ -380,31 +380,31 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
     
     private void _textLabelBuilder(MainPanel mainPanel,bool collapsed = true)
     {
-        var textLabelCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("TextLabel", "Text Label"), TypographyStyle.label), collapsed );
+        var textLabelCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("TextLabel", "Text Label"), TypographyStyle.Label), collapsed );
 
         mainPanel.AddChild(textLabelCollapsablePanel);
         
         // single line 
-        var longRow = new LabelText(new Label(NlsStringUIX.Translate("longlabelfafaCol", "long fafa label text test"), TypographyStyle.label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow);
+        var longRow = new LabelText(new Label(NlsStringUIX.Translate("longlabelfafaCol", "long fafa label text test"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow);
         textLabelCollapsablePanel.AddChild(longRow);
         
         // single line 
-        var shortCol = new LabelText(new Label(NlsStringUIX.Translate("shortlabelfafaCol", "short fafa lbl"), TypographyStyle.label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow);
+        var shortCol = new LabelText(new Label(NlsStringUIX.Translate("shortlabelfafaCol", "short fafa lbl"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow);
         textLabelCollapsablePanel.AddChild(shortCol);
         
         // stacked input row
-        var stackedInputRow = new LabelText(new Label(NlsStringUIX.Translate("labelfafarow", "label fafa Row"), TypographyStyle.label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5));
+        var stackedInputRow = new LabelText(new Label(NlsStringUIX.Translate("labelfafarow", "label fafa Row"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5));
         textLabelCollapsablePanel.AddChild(stackedInputRow);
     }
     
     private static void _labelInputBuilder(MainPanel mainPanel,bool collapsed = true)
     {
-        var labelInputCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("LabelInput", "Label Input"), TypographyStyle.label), collapsed );
+        var labelInputCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("LabelInput", "Label Input"), TypographyStyle.Label), collapsed );
 
         mainPanel.AddChild(labelInputCollapsablePanel);
         
         // stacked floating label
-        var stackedFloatingLabel = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.label), KOBuilder.Input("Text")) { FloatingLabel = true };
+        var stackedFloatingLabel = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.Label), KOBuilder.Input("Text")) { FloatingLabel = true };
         labelInputCollapsablePanel.AddChild(stackedFloatingLabel);
         
         
@@ -417,59 +417,59 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         labelInputCollapsablePanel.AddChild(stackedFloatingLabelOneWay);
         
         // stacked floating label icon trailing
-        var stackedFloatingLabelIconTrailing = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.label), KOBuilder.Input("Text"))
+        var stackedFloatingLabelIconTrailing = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.Label), KOBuilder.Input("Text"))
         {
             FloatingLabel = true,
-            IconPosition = PositionEnum.Right,
+            IconPosition = PositionEnum.trailing,
             Icon = new Icon(IconType.User)
         };
         labelInputCollapsablePanel.AddChild(stackedFloatingLabelIconTrailing);
         
         // stacked floating label stalking
-        var stackedFloatingStalking = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.label), KOBuilder.Input("Text"), true) { FloatingLabel = true};
+        var stackedFloatingStalking = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.Label), KOBuilder.Input("Text"), true) { FloatingLabel = true};
         labelInputCollapsablePanel.AddChild(stackedFloatingStalking);
         
          // stacked label
-         var stacked = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.label), KOBuilder.Input("Text"));
+         var stacked = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.Label), KOBuilder.Input("Text"));
          labelInputCollapsablePanel.AddChild(stacked);
          
          // stacked label stalking
-         var stackedStalking = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.label), KOBuilder.Input("Text")){Icon = new Icon(IconType.User)};
+         var stackedStalking = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.Label), KOBuilder.Input("Text")){Icon = new Icon(IconType.User)};
          labelInputCollapsablePanel.AddChild(stackedStalking);
         
         // stacked label stalking
-        var stackedStalkingText = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.label), KOBuilder.Text("Text"), true);
+        var stackedStalkingText = new LabelInput(new Label(NlsStringUIX.Translate("Login_Username", "Username"), TypographyStyle.Label), KOBuilder.Text("Text"), true);
         labelInputCollapsablePanel.AddChild(stackedStalkingText);
 
         var labelInputwithBadge = new LabelInput(
-            new Label(NlsStringUIX.Translate("Login_Quantity", "Quantity"), TypographyStyle.label),
+            new Label(NlsStringUIX.Translate("Login_Quantity", "Quantity"), TypographyStyle.Label),
             KOBuilder.Text("Text"))
         {
             // The "€" badge is placed to the right of the value.
             Badge = new Badge(new TextField(NlsStringUIX.Translate("€", "€"), TypographyStyle.h5), null),
-            BadgePosition = PositionEnum.Right
+            BadgePosition = PositionEnum.trailing
         };
         labelInputCollapsablePanel.AddChild(labelInputwithBadge);
     }
 
     private static void _buttonBuilder(MainPanel mainPanel,bool collapsed = true)
     {
-        var relayCommandCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("RelayCommand", "Relay Command"), TypographyStyle.label), collapsed);
+        var relayCommandCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("RelayCommand", "Relay Command"), TypographyStyle.Label), collapsed);
         mainPanel.AddChild(relayCommandCollapsablePanel);
         
         // primary action
-        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("PrimaryCmd", "Primary Cmd"), TypographyStyle.label){KOBind = KOBuilder.Command("PrimaryCmd"), Style = ButtonStyle.primary, Icon = new Icon(IconType.Buttons)});
+        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("PrimaryCmd", "Primary Cmd"), TypographyStyle.Label){KOBind = KOBuilder.Command("PrimaryCmd"), Style = ButtonStyle.primary, Icon = new Icon(IconType.Buttons)});
         
         // secondary action
-        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("SecondaryCmd", "Secondary Cmd"), TypographyStyle.label){KOBind = KOBuilder.Command("SecondaryCmd"), Style = ButtonStyle.secondary, Icon = new Icon(IconType.Cancel)});
+        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("SecondaryCmd", "Secondary Cmd"), TypographyStyle.Label){KOBind = KOBuilder.Command("SecondaryCmd"), Style = ButtonStyle.secondary, Icon = new Icon(IconType.Cancel)});
         
         // ghost action
-        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("GhostCmd", "Ghost Cmd"), TypographyStyle.label){KOBind = KOBuilder.Command("GhostCmd"), Style = ButtonStyle.ghost, Icon = new Icon(IconType.Cancel)});
+        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("GhostCmd", "Ghost Cmd"), TypographyStyle.Label){KOBind = KOBuilder.Command("GhostCmd"), Style = ButtonStyle.ghost, Icon = new Icon(IconType.Cancel)});
     }  
     
     private static void _checkboxBuilder(MainPanel mainPanel,bool collapsed = true)
     {
-        var checkboxStateCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("Checkbox", "Checkbox"), TypographyStyle.label), collapsed );
+        var checkboxStateCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("Checkbox", "Checkbox"), TypographyStyle.Label), collapsed );
         mainPanel.AddChild(checkboxStateCollapsablePanel);
         // Each checkbox label gives its starting value and whether it can be edited; the false and
         // true starting values have to come from Cbx1 through Cbx4 on the view model, since
@@ -478,29 +478,29 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         {
             Disabled = true,
             KOBind = KOBuilder.Checked<UIXStyleTestViewModel>(x => x.Cbx1),
-            Label =  new Label(NlsStringUIX.Translate("CB1-F_NotEdit", "CB1 - false,noteditable"), TypographyStyle.label)
+            Label =  new Label(NlsStringUIX.Translate("CB1-F_NotEdit", "CB1 - false,noteditable"), TypographyStyle.Label)
         });
         checkboxStateCollapsablePanel.AddChild(new Checkbox()
         {
             KOBind = KOBuilder.Checked<UIXStyleTestViewModel>(x => x.Cbx2),
-            Label = new Label(NlsStringUIX.Translate("CB2-F_NotEdit", "CB2 - false,editable"), TypographyStyle.label)
+            Label = new Label(NlsStringUIX.Translate("CB2-F_NotEdit", "CB2 - false,editable"), TypographyStyle.Label)
         });
         checkboxStateCollapsablePanel.AddChild(new Checkbox()
         {
             Disabled = true,
             KOBind = KOBuilder.Checked<UIXStyleTestViewModel>(x => x.Cbx3),
-            Label =  new Label(NlsStringUIX.Translate("CB3-T_NotEdit", "CB3 - true,noteditable"), TypographyStyle.label)
+            Label =  new Label(NlsStringUIX.Translate("CB3-T_NotEdit", "CB3 - true,noteditable"), TypographyStyle.Label)
         });
         checkboxStateCollapsablePanel.AddChild(new Checkbox()
         {
             KOBind =  KOBuilder.Checked<UIXStyleTestViewModel>(x => x.Cbx4),
-            Label =  new Label(NlsStringUIX.Translate("CB4-T_Edit", "CB4 - true,editable"), TypographyStyle.label)
+            Label =  new Label(NlsStringUIX.Translate("CB4-T_Edit", "CB4 - true,editable"), TypographyStyle.Label)
         });
     }  
     
     private static void _radioinputBuilder(MainPanel mainPanel, bool collapsed = true)
     {
-        var radioInputStateCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("RadioInput", "Radio Input"), TypographyStyle.label), collapsed );
+        var radioInputStateCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("RadioInput", "Radio Input"), TypographyStyle.Label), collapsed );
         mainPanel.AddChild(radioInputStateCollapsablePanel);
         // Inside the foreach over LOV1 each radio input is bound to one MLOVEntry, so $data.Code
         // is that entry's code.
@@ -508,14 +508,14 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         {
             Children =
             {
-                new LabelText(new Label(NlsStringUIX.Translate("FafaType", "Fafa Type"), TypographyStyle.label), null),
+                new LabelText(new Label(NlsStringUIX.Translate("FafaType", "Fafa Type"), TypographyStyle.Label), null),
                 new HorizontalPanel()
                 {
                     Wrap = true,
                     KOBind = KOBuilder.Foreach<UIXStyleTestViewModel>(x => x.LOV1),
                     Children =
                     {
-                        new RadioInput(new Label(KOHelpers.KoUnwrap<MLOVEntry>(x => x.Text), TypographyStyle.label),
+                        new RadioInput(new Label(KOHelpers.KoUnwrap<MLOVEntry>(x => x.Text), TypographyStyle.Label),
                             new InputField(null)
                             {
                                 KOBind = KOBuilder.CheckedValue("$data.Code").AddChecked(KOHelpers.Root<UIXStyleTestViewModel>(x => x.SelectedRadioInput), KOBindmodeType.Out)
@@ -529,7 +529,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
     private static void _selectBuilder(MainPanel mainPanel, bool collapsed = true)
     {
         // select options
-        var selectCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("Select", "Select"), TypographyStyle.label), collapsed );
+        var selectCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("Select", "Select"), TypographyStyle.Label), collapsed );
         mainPanel.AddChild(selectCollapsablePanel);
         
         var select = new Select()
@@ -542,7 +542,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
     private static void _inputFieldBuilder(MainPanel mainPanel, bool collapsed = true)
     {
         // input field options
-        var inputFieldCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("InputField", "Input Field"), TypographyStyle.label), collapsed );
+        var inputFieldCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("InputField", "Input Field"), TypographyStyle.Label), collapsed );
         mainPanel.AddChild(inputFieldCollapsablePanel);
 
         // Every input in this section binds to the same Text member, so typing in one of them
@@ -550,11 +550,11 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         inputFieldCollapsablePanel.AddChild(new InputField(KOBuilder.Input("Text")));
         inputFieldCollapsablePanel.AddChild(new InputField(KOBuilder.Input("Text")){Icon = new Icon(IconType.User)});
         inputFieldCollapsablePanel.AddChild(new InputField(KOBuilder.Input("Text")){Icon = new Icon(IconType.User), Input={PlaceHolder = NlsStringUIX.Translate("fafa", "fafa")}});
-        inputFieldCollapsablePanel.AddChild(new InputField(KOBuilder.Input("Text")){Icon = new Icon(IconType.User), IconPosition = PositionEnum.Right});
+        inputFieldCollapsablePanel.AddChild(new InputField(KOBuilder.Input("Text")){Icon = new Icon(IconType.User), IconPosition = PositionEnum.trailing});
         // The true argument changes this input's layout; it is compared against the plain input
         // above.
         inputFieldCollapsablePanel.AddChild(new InputField(KOBuilder.Input("Text"), true));
         // Search input type with a unit badge on the right.
-        inputFieldCollapsablePanel.AddChild(new InputField(KOBuilder.Input("Text")){ InputType = InputType.Search, Badge = new Badge(new TextField(NlsStringUIX.Translate("Stk", "Stk"), TypographyStyle.h5), null), BadgePosition = PositionEnum.Right});
+        inputFieldCollapsablePanel.AddChild(new InputField(KOBuilder.Input("Text")){ InputType = InputType.Search, Badge = new Badge(new TextField(NlsStringUIX.Translate("Stk", "Stk"), TypographyStyle.h5), null), BadgePosition = PositionEnum.trailing});
     }
 }

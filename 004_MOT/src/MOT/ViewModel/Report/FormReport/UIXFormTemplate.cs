@@ -155,12 +155,12 @@ namespace MOT.ViewModel.Report.FormReport
                                         KOBind = KOBuilder.Bindmode<UITable>(x => x.MaxRowsExceeded ,KOBindmodeType.UNWRAP),
                                         State = new ElementState(ElementStatesEnum.ERROR)
                                     },
-                                    new TextField(KOBuilder.Text<UITable>(x=> x.VisibleRowsCountText).AddBindmode<UITable>(x=> x.VisibleRowsCountText ,KOBindmodeType.TWO_WAY) )
+                                    new TextField(KOBuilder.Text<UITable>(x=> x.VisibleRowsCountText).AddBindmode<UITable>(x=> x.VisibleRowsCountText ,KOBindmodeType.twoway) )
                                 }
                             },
                         }
                     },
-                    new TextField(NlsStringUIX.Translate("UIX.EmptyTable.NoDataToShown","No data to shown"),TypographyUtility.TypographyStyle.paragraph)
+                    new TextField(NlsStringUIX.Translate("UIX.EmptyTable.NoDataToShown","No data to shown"),TypographyUtility.TypographyStyle.Paragraph)
                     { Condition = new PValue(KOHelpers.IsEmptyArray<UITable>(x => x.Rows)).Evaluate() },
                     new HorizontalPanel()
                     {
@@ -244,7 +244,7 @@ namespace MOT.ViewModel.Report.FormReport
                     new HorizontalPanel()
                     {
                         AlignSelf = LayoutAlignment.CENTER  ,
-                        Gap = Gap.SMALL,
+                        Gap = Gap.Small,
                         Condition = new PValue(KOHelpers.KoUnwrap<UITableRow>(x=>x.IsReadOnly)).Negate().Evaluate(),
                         Children = {
                             new Icon(IconType.ICON_14X14_EDITDELETEHEADER){

@@ -55,7 +55,7 @@ namespace MOT.ViewModel.Task.Package
                 MLApplication.MLInstance.ShowMessage(
                     MApplication.Translate("Info"),
                     MApplication.Translate("MLChangeLocationDialogViewModel", "Please select a Location"),
-                    MessageType.OK);
+                    MessageType.Info);
 
                 return EventResult.Canceled();
             }

@@ -155,7 +155,7 @@ namespace MOT.ViewModel.Task.Services
                 {
                     string titel = MApplication.Translate("TaskServicesAdd_SelectMatTitle", "Invalid Selection");
                     var text = MApplication.Translate("TaskServicesAdd_SelectMatMessage", "Confirm a service after selected it");
-                    MApplication.Instance.ShowMessage(titel, text, MessageType.OK);
+                    MApplication.Instance.ShowMessage(titel, text, MessageType.Info);
                     // Returning null rather than a result stops the command chain, so the post
                     // step that reports the result is not expected to run.
                     return null;
@@ -178,7 +178,7 @@ namespace MOT.ViewModel.Task.Services
                 {
                     string titel = MApplication.Translate("TaskServicesAdd_SelectMatTitle", "Invalid Selection");
                     var text = MApplication.Translate("TaskServicesAdd_SelectMatMessage", "Confirm a service after selected it");
-                    MApplication.Instance.ShowMessage(titel, text, MessageType.OK);
+                    MApplication.Instance.ShowMessage(titel, text, MessageType.Info);
                     return null;
                 }
 

@@ -52,7 +52,7 @@ namespace MOT.ViewModel.Task.Services
 
             XScreen scrn = MLApplication.MLInstance.XViewFatory.CreateTaskServicesAddPerformedScreen(svVm);
 
-            XApplication.Instance.NavigateTo(scrn, NavigationType.Add);
+            XApplication.Instance.NavigateTo(scrn, NavigationType.Back);
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace MOT.ViewModel.Task.Services
             XScreen scrn = MLApplication.MLInstance.XViewFatory.CreateTaskServiceInfoView(vm);
 
             XApplication.Instance.BackToPreviousMarker(StackMark, animated: true);
-            XApplication.Instance.NavigateTo(scrn, NavigationType.Add);
+            XApplication.Instance.NavigateTo(scrn, NavigationType.Back);
         }
 
         public virtual void OpenAdditionalServiceInfos(int index)

@@ -47,7 +47,7 @@ namespace MOT.ViewModel.Vanstock.New
                             Children =
                             {
                                 new ListItem(new LabelText(new Label("$data[0]", TypographyUtility.TypographyStyle.Headline), 
-                                    new TextField(KOHelpers.FillIfEmptyTxt("$data[1]", "--"), TypographyUtility.TypographyStyle.Body)))
+                                    new TextField(KOHelpers.FillIfEmptyTxt("$data[1]", "--"), TypographyUtility.TypographyStyle.Paragraph)))
                             }
                         }
                     }
@@ -76,19 +76,19 @@ namespace MOT.ViewModel.Vanstock.New
             return new List()
                 .AddChild(new LabelText(
                     new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_MaterialKey", "Material Key"), TypographyUtility.TypographyStyle.Headline), 
-                    new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.MaterialKey, "--"), TypographyUtility.TypographyStyle.Body)
+                    new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.MaterialKey, "--"), TypographyUtility.TypographyStyle.Paragraph)
                     ))
                 .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_Description", "Description"), TypographyUtility.TypographyStyle.Headline), 
-                    new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.Description, "--"), TypographyUtility.TypographyStyle.Body)
+                    new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.Description, "--"), TypographyUtility.TypographyStyle.Paragraph)
                     ))
                 .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_UnitOfMeasure", "Unit of Measure"), TypographyUtility.TypographyStyle.Headline), 
-                    new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.UnitOfMeasure, "--"), TypographyUtility.TypographyStyle.Body)
+                    new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.UnitOfMeasure, "--"), TypographyUtility.TypographyStyle.Paragraph)
                     ))
                 .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_ExternalId2", "ExternalId2"), TypographyUtility.TypographyStyle.Headline), 
-                    new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.ExternalId2, "--"), TypographyUtility.TypographyStyle.Body)
+                    new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.ExternalId2, "--"), TypographyUtility.TypographyStyle.Paragraph)
                     ))
                 .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_StockOnly", "Stock only"), TypographyUtility.TypographyStyle.Headline), 
-                    new TextField(KOHelpers.ToYesOrNot<IMaterialMaster>(x => x.StockOnly), TypographyUtility.TypographyStyle.Body)
+                    new TextField(KOHelpers.ToYesOrNot<IMaterialMaster>(x => x.StockOnly), TypographyUtility.TypographyStyle.Paragraph)
                     ))
                 .AddChild(_buildUnitPrice());
         }
@@ -107,7 +107,7 @@ namespace MOT.ViewModel.Vanstock.New
                         KOHelpers.ToFixed<IMaterialMaster>(2, x => x.Unitprice),
                         KOHelpers.KoUnwrap<IMaterialMaster>(x => x.PriceCurrency)
                     }),
-                    TypographyUtility.TypographyStyle.Body)
+                    TypographyUtility.TypographyStyle.Paragraph)
                 );
         }
 

@@ -83,17 +83,17 @@ namespace MOT.ViewModel.Vanstock.New
                     Children =
                     {
                         new TextField(KOHelpers.KoUnwrap<QrVanStock>(x => x.LicensePlateNr),
-                            TypographyUtility.TypographyStyle.p_Body1)
+                            TypographyUtility.TypographyStyle.Paragraph)
                         {
                             Condition = c.Evaluate(),
                         },
                         new TextField(KOHelpers.KoUnwrap<QrVanStock>(x => x.Name1),
-                            TypographyUtility.TypographyStyle.p_Body1)
+                            TypographyUtility.TypographyStyle.Paragraph)
                         {
                             Condition = c.Negate().Evaluate(),
                         },
                         new TextField(KOHelpers.KoUnwrap<QrVanStock>(x => x.AttachedResourceName),
-                            TypographyUtility.TypographyStyle.p_Body1),
+                            TypographyUtility.TypographyStyle.Paragraph),
                     },
                 },
             };
@@ -137,7 +137,7 @@ namespace MOT.ViewModel.Vanstock.New
                             BadgeVariant.warning,
                             new TextField(
                                 NlsStringUIX.Translate("StockMovement_ActualQuantity", "Actual Quantity"),
-                                TypographyUtility.TypographyStyle.p_Body1),
+                                TypographyUtility.TypographyStyle.Paragraph),
                             new TextField()
                             {
                                 KOBind = KOBuilder.Text<MLVanstockMovementViewModelNew>(x => x.SelectedStock.Quantity)

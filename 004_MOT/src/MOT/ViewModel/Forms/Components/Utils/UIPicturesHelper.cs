@@ -35,7 +35,7 @@ namespace MOT.ViewModel.Forms.Components.Utils
             if (warnMessage != null)
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warn", "Warn"), warnMessage,
-                    MessageType.Ok);
+                    MessageType.Info);
                 return;
             }
 
@@ -104,7 +104,7 @@ namespace MOT.ViewModel.Forms.Components.Utils
             if (warnMessage != null)
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warn", "Warn"), warnMessage,
-                    MessageType.Ok);
+                    MessageType.Info);
                 return;
             }
 
@@ -145,7 +145,7 @@ namespace MOT.ViewModel.Forms.Components.Utils
             if (warnMessage != null)
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warn", "Warn"), warnMessage,
-                    MessageType.Ok);
+                    MessageType.Info);
                 return;
             }
 
@@ -232,7 +232,7 @@ namespace MOT.ViewModel.Forms.Components.Utils
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
                     MApplication.Translate("Form.UIPictures.Error.CannotSaveAttachment",
-                        "Cannot save the attachment"), MessageType.Ok);
+                        "Cannot save the attachment"), MessageType.Info);
                 Logger.error(e);
             }
         }

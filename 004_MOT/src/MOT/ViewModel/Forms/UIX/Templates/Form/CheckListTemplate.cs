@@ -73,10 +73,10 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                                             new Checkbox
                                                             {
                                                                KOBind = KOBuilder
-                                                                        .Checked<UICheckListField>(x => x.CheckedAll, KOBindmodeType.TWO_WAY)
-                                                                        .AddBindmode<UICheckListField>(x => x.CheckedAll, KOBindmodeType.TWO_WAY, valueAsUI: true)
+                                                                        .Checked<UICheckListField>(x => x.CheckedAll, KOBindmodeType.twoway)
+                                                                        .AddBindmode<UICheckListField>(x => x.CheckedAll, KOBindmodeType.twoway, valueAsUI: true)
                                                                         .AddDisable<UIFieldBase>(x => x.ReadOnly)
-                                                                        .AddBindmode<UIFieldBase>(x => x.ReadOnly, KOBindmodeType.ONE_WAY, valueAsUI: true)
+                                                                        .AddBindmode<UIFieldBase>(x => x.ReadOnly, KOBindmodeType.oneway, valueAsUI: true)
                                                             }
                                                         ]
                                                     }
@@ -135,10 +135,10 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                                                                         TextFieldKOBind = KOBuilder.Text("Text")
                                                                                     },
                                                                                     KOBind = KOBuilder
-                                                                                            .Checked<CheckboxItem>(x => x.Checked, KOBindmodeType.TWO_WAY)
-                                                                                            .AddBindmode<CheckboxItem>(x => x.Checked, KOBindmodeType.TWO_WAY, valueAsUI: true)
+                                                                                            .Checked<CheckboxItem>(x => x.Checked, KOBindmodeType.twoway)
+                                                                                            .AddBindmode<CheckboxItem>(x => x.Checked, KOBindmodeType.twoway, valueAsUI: true)
                                                                                             .AddDisable(KOHelpers.Parent<UIFieldBase>(x => x.ReadOnly))
-                                                                                            .AddBindmode(KOHelpers.Parent<UIFieldBase>(x => x.ReadOnly), KOBindmodeType.ONE_WAY, valueAsUI: true)
+                                                                                            .AddBindmode(KOHelpers.Parent<UIFieldBase>(x => x.ReadOnly), KOBindmodeType.oneway, valueAsUI: true)
                                                                                 }
                                                                             ]
                                                                         }

@@ -47,7 +47,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                                // The value label gets the critical style whenever
                                                // Validated unwraps to false, so an unvalidated pick
                                                // is highlighted until validation passes.
-                                               LabelKOBind = KOBuilder.CssCritical(PValue.from(KOHelpers.KoUnwrap("Validated")).Negate().Evaluate()).AddBindmode("Validated", KOBindmodeType.ONE_WAY, true),
+                                               LabelKOBind = KOBuilder.CssCritical(PValue.from(KOHelpers.KoUnwrap("Validated")).Negate().Evaluate()).AddBindmode("Validated", KOBindmodeType.oneway, true),
                                                TextFieldKOBind = KOBuilder.Text("ReadablePickedValue")
                                            },
                                            new Button

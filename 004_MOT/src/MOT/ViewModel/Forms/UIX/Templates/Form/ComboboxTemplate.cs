@@ -44,9 +44,9 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                             new Select
                             {
                                 KOBind = KOBuilder.Select("Value", "Values")
-                                        .AddBindmode("Value", KOBindmodeType.TWO_WAY, valueAsUI: true)
-                                        .AddBindmode("Values", KOBindmodeType.ONE_WAY, valueAsUI: true)
-                                        .AddBindmode("ReadOnly", KOBindmodeType.ONE_WAY, valueAsUI: true)
+                                        .AddBindmode("Value", KOBindmodeType.twoway, valueAsUI: true)
+                                        .AddBindmode("Values", KOBindmodeType.oneway, valueAsUI: true)
+                                        .AddBindmode("ReadOnly", KOBindmodeType.oneway, valueAsUI: true)
                                         .AddDisable("ReadOnly")
                             }
                         ),
@@ -60,9 +60,9 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                     BuildFormLabel(uiwithDebugIfos),
                                     new InputField
                                     (
-                                        KOBuilder.Value(KOHelpers.ToLOVText<UIComboBox>(x => x.Value, x => x.Values), KOBindmodeType.TWO_WAY)
-                                                .AddBindmode("Value", KOBindmodeType.TWO_WAY, valueAsUI: true)
-                                                .AddBindmode("Values", KOBindmodeType.ONE_WAY, valueAsUI: true),
+                                        KOBuilder.Value(KOHelpers.ToLOVText<UIComboBox>(x => x.Value, x => x.Values), KOBindmodeType.twoway)
+                                                .AddBindmode("Value", KOBindmodeType.twoway, valueAsUI: true)
+                                                .AddBindmode("Values", KOBindmodeType.oneway, valueAsUI: true),
                                         false,
                                         InputType.TEXT
                                     )

@@ -51,14 +51,14 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                     nameof(UIComboBoxWithText.Values),
                                     "Code",
                                     "Text")
-                                .AddBindmode(nameof(UIComboBoxWithText.SelectedCode), KOBindmodeType.TwoWays)
-                                .AddBindmode(nameof(UIComboBoxWithText.Values), KOBindmodeType.OneWay)
-                                .AddBindmode(nameof(UIComboBoxWithText.ReadOnly), KOBindmodeType.OneWay)
+                                .AddBindmode(nameof(UIComboBoxWithText.SelectedCode), KOBindmodeType.twoway)
+                                .AddBindmode(nameof(UIComboBoxWithText.Values), KOBindmodeType.oneway)
+                                .AddBindmode(nameof(UIComboBoxWithText.ReadOnly), KOBindmodeType.oneway)
                                 .AddDisable(nameof(UIComboBoxWithText.ReadOnly))
                             }),
                         new InputField(
-                            KOBuilder.Value<UIComboBoxWithText>( x => x.Value, KOBindmodeType.TwoWays)
-                                .AddBindmode<UIComboBoxWithText>( x => x.Value, KOBindmodeType.TwoWays)
+                            KOBuilder.Value<UIComboBoxWithText>( x => x.Value, KOBindmodeType.twoway)
+                                .AddBindmode<UIComboBoxWithText>( x => x.Value, KOBindmodeType.twoway)
                                 .AddDisable(KOHelpers.KoUnwrap<UIFieldBase>(x => x.ReadOnly)),
                             true)
                     },

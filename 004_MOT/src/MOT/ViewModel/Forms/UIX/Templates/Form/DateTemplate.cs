@@ -30,8 +30,8 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                     BuildFormLabel(uiwithDebugIfos),
                     KOBuilder.LoMobiscroll<UIDateField>(x => x.DateValue,
                         new MobiscollConfig { Types = { MobiscrollTypes.Calendar } }).AddDisable("ReadOnly")
-                    .AddBindmode<UIFieldBase>(x => x.ReadOnly, KOBindmodeType.OneWay)
-                    .AddBindmode<UIFieldBase>(x => x.Value, KOBindmodeType.TwoWays)
+                    .AddBindmode<UIFieldBase>(x => x.ReadOnly, KOBindmodeType.oneway)
+                    .AddBindmode<UIFieldBase>(x => x.Value, KOBindmodeType.twoway)
                     .AddStyle(KOStyleProperty.Color, "TextColor")
                     )
                 {

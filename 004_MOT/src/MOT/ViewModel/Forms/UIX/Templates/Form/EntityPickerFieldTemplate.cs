@@ -44,7 +44,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                             // The text is styled as critical whenever Validated is
                                             // false.
                                             LabelKOBind = KOBuilder.CssCritical(PValue.from(KOHelpers.KoUnwrap("Validated")).Negate().Evaluate())
-                                            .AddBindmode("Validated", KOBindmodeType.OneWay), 
+                                            .AddBindmode("Validated", KOBindmodeType.oneway), 
                                             TextFieldKOBind = KOBuilder.Text("ReadablePickedValue"), 
                                         },
                                         new Button() // Delete entity

@@ -29,9 +29,9 @@ public class MoneyFormFieldTemplate : BaseFormFieldTemplate
 
         infoPanel.AddChild(new LabelInput(BuildFormLabel(uiwithDebugIfos),
                                           KOBuilder
-                                              .LoMobiscroll("Value", new MobiscollConfig() { Types = { MobiscrollTypes.Currency } }, KOBindmodeType.TwoWay, KOValueUpdateType.Attribute)
+                                              .LoMobiscroll("Value", new MobiscollConfig() { Types = { MobiscrollTypes.Currency } }, KOBindmodeType.twoway, KOValueUpdateType.Attribute)
                                               .AddDisable(KOHelpers.KoUnwrap<UIFieldBase>(x => x.ReadOnly))
-                                              .AddBindmode("ReadOnly", KOBindmodeType.OneWay, true)
+                                              .AddBindmode("ReadOnly", KOBindmodeType.oneway, true)
                                               .AddStyle(KOStyleProperty.Color, "TextColor"),
                                           false,
                                           InputType.Numeric
@@ -47,7 +47,7 @@ public class MoneyFormFieldTemplate : BaseFormFieldTemplate
         {
             Style = ButtonStyle.AppButton,
             KOBind = KOBuilder.Text<UIMoneyField>(x => x.CurrencyText)
-                              .AddBindmode<UIMoneyField>(x => x.CurrencyText, KOBindmodeType.OneWay, true)
+                              .AddBindmode<UIMoneyField>(x => x.CurrencyText, KOBindmodeType.oneway, true)
                               .AddCommand<UIMoneyField>(x => x.ClickCmd)
         });
 

@@ -46,7 +46,7 @@ public class NotImplementedTemaplate(string[] controlKey) : BaseFormFieldTemplat
                         {
                             Style = TypographyStyle.Paragraph,
                             TextFieldKOBind = KOBuilder.Text("FieldType"),
-                            State = new ElementState(ElementStatesEnum.Error)
+                            State = new ElementState(ElementStatesEnum.critical)
                         },
                         new TextField(NlsStringUIX.Translate("TODO", "TODO"), TypographyStyle.Html)
                     )

@@ -21,9 +21,9 @@ public class NumericTemplate : BaseFormFieldTemplate
         // never writes it back.
         var item = new LabelInput(BuildFormLabel(uiwithDebugIfos),
                                   KOBuilder
-                                      .Input("Value", KOBindmodeType.TwoWay, KOValueUpdateType.Attribute)
+                                      .Input("Value", KOBindmodeType.twoway, KOValueUpdateType.Attribute)
                                       .AddDisable("ReadOnly")
-                                      .AddBindmode("ReadOnly", KOBindmodeType.OneWay, true)
+                                      .AddBindmode("ReadOnly", KOBindmodeType.oneway, true)
                                       .AddStyle(KOStyleProperty.Color, "TextColor"))
         {
             KOBind = KOBuilder.Style(KOStyleProperty.Color, "TextColor")

@@ -38,7 +38,7 @@ public class StaticPictureTemplate : BaseFormFieldTemplate
                                 // already be something a browser can use as src, such as a data
                                 // URI.
                                 KOBind = KOBuilder.Attr("src",KOHelpers.NameOf<UIStaticPicture>(x=>x.BodyBase64))
-                                                  .AddBindmode<UIStaticPicture>(x=>x.BodyBase64,KOBindmodeType.OneWay,true),
+                                                  .AddBindmode<UIStaticPicture>(x=>x.BodyBase64,KOBindmodeType.oneway,true),
                                 MaxWidth=ElementLength.Fit(),
                                 Height=ElementLength.FitContent()
                             }

@@ -29,7 +29,7 @@ public class TextBoxTemplate : BaseFormFieldTemplate
                                KOBuilder
                                         .Input(nameof(UIFieldBase.Value))
                                         .AddDisable(KOHelpers.KoUnwrap<UIFieldBase>(x => x.ReadOnly))
-                                        .AddBindmode(nameof(UIFieldBase.ReadOnly), KOBindmodeType.OneWay, true)
+                                        .AddBindmode(nameof(UIFieldBase.ReadOnly), KOBindmodeType.oneway, true)
                                         .AddStyle(KOStyleProperty.Color,"TextColor"),//Style
                                true)
                 {

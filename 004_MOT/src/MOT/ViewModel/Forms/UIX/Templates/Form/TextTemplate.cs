@@ -27,7 +27,7 @@ public class TextTemplate : BaseFormFieldTemplate
                                KOBuilder
                                         .Input(nameof(UIFieldBase.Value))
                                         .AddDisable(KOHelpers.KoUnwrap<UIFieldBase>(x => x.ReadOnly))
-                                        .AddBindmode(nameof(UIFieldBase.ReadOnly), KOBindmodeType.OneWay, true)
+                                        .AddBindmode(nameof(UIFieldBase.ReadOnly), KOBindmodeType.oneway, true)
                                         .AddStyle(KOStyleProperty.Color,"TextColor"),//Style
                                false)
                 {
