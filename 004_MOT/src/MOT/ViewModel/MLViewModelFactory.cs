@@ -230,9 +230,9 @@ namespace MOT
             return new MLPrintAttachmentListViewModel(task, code, value);
         }
 
-        public virtual ChangeLocationDialogViewModel CreateChangeLocationDialogViewModel(IEnumerable<LocationInfo> locations, string selectedLocationName)
+        public virtual MLChangeLocationDialogViewModel CreateChangeLocationDialogViewModel(IEnumerable<LocationInfo> locations, string selectedLocationName)
         {
-            return new ChangeLocationDialogViewModel(locations, selectedLocationName);
+            return new MLChangeLocationDialogViewModel(locations, selectedLocationName);
         }
 
         public virtual SketchViewModel CreateSketchViewModel(Action<string, long> onSave)
