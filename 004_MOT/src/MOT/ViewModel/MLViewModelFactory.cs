@@ -240,7 +240,7 @@ namespace MOT
             return new SketchViewModel(onSave);
         }
 
-        public virtual MLAddAttachmentViewModel CreateAddAttachmentViewModel(List<IAttachmentOwner> attachmentOwners)
+        public virtual MLAddAttachmentViewModel CreateAddAttachmentViewModel(List<IMAttachmentOwner> attachmentOwners)
         {
             return new MLAddAttachmentViewModel(attachmentOwners);
         }

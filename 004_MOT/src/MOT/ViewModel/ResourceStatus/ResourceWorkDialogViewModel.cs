@@ -1,0 +1,80 @@
+using System;
+using EvviRel.AppBase;
+using EvviRel.AppBase.Gui;
+using EvviRel.AppBase.X;
+using MOT.Model;
+
+namespace MOT.ViewModel.ResourceStatus
+{
+    /// <summary>
+    /// Base of the suspend, restart and end work dialogs: a comment and a confirm command that sets
+    /// the resource's new status and goes back to the resource status screen.
+    /// </summary>
+    public abstract class ResourceWorkDialogViewModel : XViewModel
+    {
+        private string _comment;
+
+        public string Comment { get => _comment; set => SetProperty(ref _comment, value); }
+
+        public MMenuCommand ConfirmCommand { get; }
+        public MMenuCommand CancelCommand { get; }
+
+        protected ResourceWorkDialogViewModel(Tuple<string, string> confirmText)
+        {
+            ConfirmCommand = new MMenuCommand(confirmText, null, (ev, pre) =>
+            {
+                Apply(MLApplication.MLInstance.ResourceModel);
+                return EventResult.OK(null);
+            }, (ev, back) => XApplication.Instance.BackToPreviousScreen());
+            CancelCommand = new MMenuCommand(MApplication.GuiTranslate("Cancel", "Cancel"), ev =>
+            {
+                XApplication.Instance.BackToPreviousScreen();
+                return EventResult.Canceled();
+            }, null, null);
+        }
+
+        /// <summary>Changes the resource's state; runs in the background.</summary>
+        protected abstract void Apply(ResourceModel resourceModel);
+
+        public override void AssignMenuCommands(XScreen screen)
+        {
+            screen.AddMenuElement(ConfirmCommand);
+            screen.AddMenuElement(CancelCommand);
+        }
+    }
+
+    public class ResourceSuspendWorkViewModel : ResourceWorkDialogViewModel
+    {
+        public ResourceSuspendWorkViewModel() : base(MApplication.GuiTranslate("ResourceStatus_SuspendWork", "Suspend work")) { }
+
+        protected override void Apply(ResourceModel resourceModel)
+        {
+            resourceModel.UpdateCurrentResourceCalendar(resourceModel.CurrentResourceCalendar, (int)ResourceStatusEnum.Suspended);
+        }
+    }
+
+    public class ResourceRestartWorkViewModel : ResourceWorkDialogViewModel
+    {
+        public ResourceRestartWorkViewModel() : base(MApplication.GuiTranslate("ResourceStatus_RestartWork", "Restart work")) { }
+
+        protected override void Apply(ResourceModel resourceModel)
+        {
+            resourceModel.UpdateCurrentResourceCalendar(resourceModel.CurrentResourceCalendar, (int)ResourceStatusEnum.Working);
+        }
+    }
+
+    /// <summary>Ending the day closes the current calendar and leaves the resource idle.</summary>
+    public class ResourceEndWorkViewModel : ResourceWorkDialogViewModel
+    {
+        public ResourceEndWorkViewModel() : base(MApplication.GuiTranslate("ResourceStatus_EndWork", "End work")) { }
+
+        protected override void Apply(ResourceModel resourceModel)
+        {
+            var current = resourceModel.CurrentResourceCalendar;
+            if (current != null)
+                current.LastWorkEnd = DateTime.Now;
+            resourceModel.RemoveCurrentResourceCalendar();
+            resourceModel.UpdateCurrentResourceCalendar(null, (int)ResourceStatusEnum.Idle);
+        }
+    }
+}
