@@ -629,6 +629,15 @@ namespace MOT
 
 
 
+        /// <summary>
+        /// The core has no substitutions page; the layer that creates SubstitutionsResultViewModel
+        /// registers "/SubstitutionResult.html" (and may override this).
+        /// </summary>
+        public virtual XScreen CreateSubstitutionsResultView(SubstitutionsResultViewModel vm)
+        {
+            return CreateWebViewScreen("/SubstitutionResult.html", vm);
+        }
+
         public virtual XScreen CreateTaskAttachmentView(MLAddAttachmentViewModel vm)
         {
             return CreateWebViewScreen("/task/AddAttachmentDetails.html", vm);
