@@ -144,7 +144,7 @@ namespace MOT
             return new NewAbsenceRequestViewModel(absenceRequest, filterTypeList, showTimeZone, calendarItems);
         }
 
-        public virtual XViewModel CreateNotificationViewModel(bool atLogin)
+        public virtual MlNotificationMessageViewModel CreateNotificationViewModel(bool atLogin)
         {
             return new MlNotificationMessageViewModel(atLogin);
         }

@@ -5,12 +5,11 @@ using EvviRel.AppBase.UIXView.Elements.Composed;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Panels;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
-using MOT.Sql.QrUserNotifications.sql;
 
 namespace MOT.ViewModel.AbsenceRequest
 {
     /// <summary>
-    /// Page of one notification (a QrUserNotifications row): date, sender, the entity's dates and
+    /// Page of the notification chosen in MlNotificationMessageViewModel (SelectedMessage): date, sender, the entity's dates and
     /// the message.
     /// </summary>
     public class MLNotificationMessageDetailView : BasePage
@@ -30,11 +29,11 @@ namespace MOT.ViewModel.AbsenceRequest
             {
                 Children =
                 {
-                    new LabelText(new Label(NlsStringUIX.Translate("NotificationMessage_Date", "Date")), new TextField() { KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString(KOHelpers.NameOf<QrUserNotifications>(x => x.DATETIME))) }),
-                    new LabelText(new Label(NlsStringUIX.Translate("NotificationMessage_From", "From")), new TextField() { KOBind = KOBuilder.Text<QrUserNotifications>(x => x.FROMNAME) }),
-                    new LabelText(new Label(NlsStringUIX.Translate("NotificationMessage_Start", "Start")), new TextField() { KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString(KOHelpers.NameOf<QrUserNotifications>(x => x.ENTITYSTARTDT))) }),
-                    new LabelText(new Label(NlsStringUIX.Translate("NotificationMessage_End", "End")), new TextField() { KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString(KOHelpers.NameOf<QrUserNotifications>(x => x.ENTITYENDDT))) }),
-                    new TextField() { KOBind = KOBuilder.Text<QrUserNotifications>(x => x.MESSAGE) }
+                    new LabelText(new Label(NlsStringUIX.Translate("NotificationMessage_Date", "Date")), new TextField() { KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString(KOHelpers.NameOf<MlNotificationMessageViewModel>(x => x.SelectedMessage.DATETIME))) }),
+                    new LabelText(new Label(NlsStringUIX.Translate("NotificationMessage_From", "From")), new TextField() { KOBind = KOBuilder.Text<MlNotificationMessageViewModel>(x => x.SelectedMessage.FROMNAME) }),
+                    new LabelText(new Label(NlsStringUIX.Translate("NotificationMessage_Start", "Start")), new TextField() { KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString(KOHelpers.NameOf<MlNotificationMessageViewModel>(x => x.SelectedMessage.ENTITYSTARTDT))) }),
+                    new LabelText(new Label(NlsStringUIX.Translate("NotificationMessage_End", "End")), new TextField() { KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString(KOHelpers.NameOf<MlNotificationMessageViewModel>(x => x.SelectedMessage.ENTITYENDDT))) }),
+                    new TextField() { KOBind = KOBuilder.Text<MlNotificationMessageViewModel>(x => x.SelectedMessage.MESSAGE) }
                 }
             });
         }
