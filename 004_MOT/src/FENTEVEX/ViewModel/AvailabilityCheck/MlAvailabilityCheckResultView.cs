@@ -66,7 +66,7 @@ namespace MOT.ViewModel.AvailabilityCheck
                                                 { Condition = new PValue(KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.Distance)).Evaluate() },
                                                 new Badge(BadgeVariant.RedLight, new TextField( KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x=>x.ReservedQuantity), TypographyUtility.TypographyStyle.UiA), new TextField( NlsStringUIX.Translate("VanStockNew_Reserved", "RES"), TypographyUtility.TypographyStyle.UiA) ) 
                                                 { Condition = new PValue(KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.ReservedQuantity)).Evaluate() },
-                                                new Badge(BadgeVariant.Success, new TextField( KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x=>x.Quantity) , TypographyUtility.TypographyStyle.UiA), new TextField(KOHelpers.KoUnwrappedRoot<MlAvailabilityCheckResultViewModel>(x => x.MaterialMaster!.UnitOfMeasure), TypographyUtility.TypographyStyle.UiA) )
+                                                new Badge(BadgeVariant.success, new TextField( KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x=>x.Quantity) , TypographyUtility.TypographyStyle.UiA), new TextField(KOHelpers.KoUnwrappedRoot<MlAvailabilityCheckResultViewModel>(x => x.MaterialMaster!.UnitOfMeasure), TypographyUtility.TypographyStyle.UiA) )
                                             }
                                         }
                                     )

@@ -126,7 +126,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 								},
 								KOBuilder.LoMobiscroll<MLOrderMissingMaterialViewModel>(x => x.MissingMaterial.CustomInfo.DeliveryDate, new MobiscollConfig { Types = { MobiscrollTypes.Calendar } }),
 								false,
-								InputType.Date
+								InputType.LoDate
 							)
 							{
 								// Hidden until the view model sets ShowDate, which starts out

@@ -122,7 +122,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 			extraMaterialInfos.Add(new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialDescription", "Description"), TypographyStyle.Paragraph),
 													new TextField("SelectedMaterial.Description()", TypographyStyle.Body2), LabelTextLayout.Fixed, null)));
 
-			mainPanel.AddChild(new List(ListStyle.Default) { Children = extraMaterialInfos });
+			mainPanel.AddChild(new List(ListStyle.None) { Children = extraMaterialInfos });
 
 			mainPanel.AddChild(
 				new CollapsablePanel(NlsStringUIX.Translate("AvailabilityCheckResponseView_Materials", "Materials"), null, false, false) {
@@ -130,7 +130,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 				new List(ListStyle.Compact) {
 				// Foreach over ResultList with no bind mode; the list is hidden entirely when
 				// ResultList is empty.
-				Hoverable = true, KOBind=KOBuilder.Foreach<MlAvailabilityCheckResultViewModelDeprecated>((x) => x.ResultList, KOBindmodeType.None), Condition=anyResultList,
+				Hoverable = true, KOBind=KOBuilder.Foreach<MlAvailabilityCheckResultViewModelDeprecated>((x) => x.ResultList, KOBindmodeType.none), Condition=anyResultList,
 				Children = new() {
 				new ListItem(UIXBuilder.InfosAndActionPanel(new VerticalPanel(){ Children = 
 					{
@@ -139,7 +139,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 						this.getExtraLocationInfo()
 					}}, 
 					new HorizontalPanel(){ Wrap=true, Children={this.getExtraLocationAction(),
-															 new Badge(BadgeVariant.Info, 
+															 new Badge(BadgeVariant.informational, 
 														new TextField(KOHelpers.TryJoin<MOT.Communication.Datatypes.Warehousing.MAvailableMaterial>(" / ", (x) => x.Quantity, (x) => x.TotalQuantity), TypographyStyle.Body2), null)}}, null)) {
 					// A click marks the entry and calls the root SelectEntry with it.
 					Condition=notMyPosition, KOBind=KOBuilder.MarkingClick(KOHelpers.Root(selectEntryFName))

@@ -81,7 +81,7 @@ namespace MOT.ViewModel.Expenses
                         LoMobiscroll("Expense.Begin",
                                 new MobiscollConfig { Types = { MobiscrollTypes.Calendar }, MinDate = "now" })
                             .AddDisable(isEditable.Negate().Evaluate()),
-                        mandatory: false, type: InputType.Date),
+                        mandatory: false, type: InputType.LoDate),
                     new LabelInput(new Label(Translate("ExpenseEdit_Comment", "Comment")),
                         Input("Expense.Comment")
                             .AddDisable(isEditable.Negate().Evaluate()),

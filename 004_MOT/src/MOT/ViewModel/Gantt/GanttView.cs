@@ -76,7 +76,7 @@ namespace MOT.ViewModel.Gantt
                                         Types = { MobiscrollTypes.Date }
                                     }),
                                     false,
-                                    EvviRel.AppBase.UIXView.Elements.Base.InputType.Date
+                                    EvviRel.AppBase.UIXView.Elements.Base.InputType.LoDate
                                 ),
                                 new LabelInput(new Label(NlsStringUIX.Translate("Gantt_To", "To")),
                                     KOBuilder.LoMobiscroll<GanttViewModel>( x => x.FilterTo, new MobiscollConfig
@@ -84,7 +84,7 @@ namespace MOT.ViewModel.Gantt
                                         Types = { MobiscrollTypes.Date }
                                     }),
                                     false,
-                                    EvviRel.AppBase.UIXView.Elements.Base.InputType.Date)
+                                    EvviRel.AppBase.UIXView.Elements.Base.InputType.LoDate)
                                 {
                                      // The To date is shown but cannot be edited, so the user sets
                                      // only FilterFrom and FilterTo must come from the view model.

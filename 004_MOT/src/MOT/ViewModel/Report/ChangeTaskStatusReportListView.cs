@@ -57,7 +57,7 @@ namespace MOT.ViewModel.Report
             panel.Condition = KOHelpers.KoUnwrap<MOT.ViewModel.Report.ChangeTaskStatusReportListViewModel>(x => x.IsSetAppointmentVisible);
             var innerPanel = panel.Children;
 
-            var componentsList = new List(ListStyle.Regular);
+            var componentsList = new List(ListStyle.None);
             var componentsListChildren = componentsList.Children;
 
             var horizontalPanel = new HorizontalPanel();
@@ -66,7 +66,7 @@ namespace MOT.ViewModel.Report
                 new LabelText(
                     new Label(NlsStringUIX.Translate("ReportView_NewAppointment", "New Appointment"), TypographyUtility.TypographyStyle.Title),
                     new TextField(KOHelpers.Root("readeableAppointment")),
-                    LabelTextLayout.Vertical
+                    LabelTextLayout.column
                 ).Outstretch()
             );
             componentsListChildren.Add(new ListItem(horizontalPanel));
@@ -87,7 +87,7 @@ namespace MOT.ViewModel.Report
             panel.Condition = KOHelpers.KoUnwrap<MOT.ViewModel.Report.ChangeTaskStatusReportListViewModel>(x => x.IsSetAppointmentSlotVisible);
             var innerPanel = panel.Children;
 
-            var componentsList = new List(ListStyle.Regular);
+            var componentsList = new List(ListStyle.None);
             var componentsListChildren = componentsList.Children;
 
             var horizontalPanel = new HorizontalPanel();
@@ -96,7 +96,7 @@ namespace MOT.ViewModel.Report
                 new LabelText(
                     new Label(NlsStringUIX.Translate("ReportView_BookingAppointment", "Booking"), TypographyUtility.TypographyStyle.Title),
                     new TextField(KOHelpers.Root("readeableAppointment")),
-                    LabelTextLayout.Vertical
+                    LabelTextLayout.column
                 ).Outstretch()
             );
             componentsListChildren.Add(new ListItem(horizontalPanel));

@@ -47,7 +47,7 @@ namespace MOT.ViewModel.ResourceCalendar
             PValue hasReports = new PValue(KOHelpers.Any<TaskWorkReportsListOverviewViewModel>(x => x.Reports));
 
             mainPanel.Gap = Gap.Large;
-            mainPanel.AddChild(new List(ListStyle.Default, false)
+            mainPanel.AddChild(new List(ListStyle.None, false)
             {
                 Children =
                 {
@@ -56,14 +56,14 @@ namespace MOT.ViewModel.ResourceCalendar
                             TypographyUtility.TypographyStyle.BodyMedium),
                         new TextField(KOHelpers.ToDateTimeString<TaskWorkReportsListOverviewViewModel>(x => x.CalendarItem.Begin),
                             TypographyUtility.TypographyStyle.BodySmall),
-                        LabelTextLayout.Horizontal,
+                        LabelTextLayout.row,
                         null)),
                     new ListItem(new LabelText(
                         new Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentQuantity", "Leave Field"),
                             TypographyUtility.TypographyStyle.BodyMedium),
                         new TextField(KOHelpers.ToDateTimeString<TaskWorkReportsListOverviewViewModel>(x => x.CalendarItem.End),
                             TypographyUtility.TypographyStyle.BodySmall),
-                        LabelTextLayout.Horizontal,
+                        LabelTextLayout.row,
                         null))
                 },
                 Condition = And.from(new List<IPredicate>
@@ -129,7 +129,7 @@ namespace MOT.ViewModel.ResourceCalendar
                             {
                                 // The inner list carries its own spacing, so the outer item adds
                                 // no padding.
-                                Padding = StylesBuilder.Padding(SpacingUnit.None)
+                                Padding = StylesBuilder.Padding(SpacingUnit.none)
                             }
                         }
                     }

@@ -79,7 +79,7 @@ namespace MOT.ViewModel.ResourceStatus
 
             // Only the current section's list gets bottom padding, which separates it from the
             // planned section that follows.
-            var list = new List(ListStyle.UNDEFINED)
+            var list = new List(ListStyle.None)
             {
                 Padding = StylesBuilder.PaddingBottom(ElementLength.SpacingUnit.SPACING_10)
             };
@@ -217,7 +217,7 @@ namespace MOT.ViewModel.ResourceStatus
             )
             { Condition = conditionPlannedCalendar.Evaluate() };
 
-            var list = new List(ListStyle.UNDEFINED);
+            var list = new List(ListStyle.None);
             PlannedCalendarCollapsablePanel.Children.Add(list);
 
             list.AddChild(new LabelText(

@@ -42,7 +42,7 @@ namespace MOT.ViewModel.Services
         protected override void Build(MainPanel mainPanel)
         {
             mainPanel.AddChildren(new IElement[] {
-                new List(ListStyle.Default) {
+                new List(ListStyle.None) {
                     Hoverable=true,
                     KOBind=KOBuilder.Foreach<NetworkLocationSearchViewModel>(x => x.List),
                     Children= {

@@ -95,7 +95,7 @@ namespace MOT.ViewModel.Task
             Panel attachmentsPanel;
             // The outer list repeats once per attachment owner; inside it the Knockout binding
             // context is an IMAttachmentOwner.
-            List attachmentsList = new List(ListStyle.Default)
+            List attachmentsList = new List(ListStyle.None)
             {
                 KOBind = KOBuilder.Foreach<MLAttachmentsViewModel>(x => x.AttachmentOwners)
             };

@@ -46,7 +46,7 @@ namespace MOT.ViewModel.Task
                 {
                     FloatingLabel = true,
                     IconPosition = PositionEnum.leading,
-                    Icon = new Icon(IconType.search)
+                    Icon = new Icon(IconType.Search)
                 }
             ));
         }

@@ -59,7 +59,7 @@ namespace MOT.ViewModel.TaskList
         protected virtual List TaskListBuilder(MainPanel mainPanel)
         {
             var list = new List(ListStyle.TaskList);
-            list.KOBind = KOBuilder.Foreach<MLTasksListViewModel>(x => x.ItemsSource, KOBindmodeType.Default);
+            list.KOBind = KOBuilder.Foreach<MLTasksListViewModel>(x => x.ItemsSource, KOBindmodeType.none);
             list.FlexPanel.Gap = Gap.MEDIUM;
 
             // Each group starts collapsed; its header falls back to "--" when the key text is
@@ -72,7 +72,7 @@ namespace MOT.ViewModel.TaskList
 
             // This inner foreach runs inside each group, so its binding context is a
             // TaskListGrouping and each row's $data is one of its TaskInfos.
-            var taskList = new List(ListStyle.TaskContainerList) { KOBind = KOBuilder.Foreach<TaskListGrouping>(x => x.TaskInfos, KOBindmodeType.Default) };
+            var taskList = new List(ListStyle.TaskContainerList) { KOBind = KOBuilder.Foreach<TaskListGrouping>(x => x.TaskInfos, KOBindmodeType.none) };
             taskList.Children.Add(TaskListItemBuilder());
             groupPanel.Children.Add(taskList);
 
@@ -109,7 +109,7 @@ namespace MOT.ViewModel.TaskList
             var layout = new VerticalPanel();
             layout.Width = ElementLength.FitContent();
 
-            layout.Children.Add(new TextField() { Style = TypographyStyle.Paragraph, KOBind = KOBuilder.Text<ITaskInfo>(t => t.Id, null, KOBindmodeType.Default), });
+            layout.Children.Add(new TextField() { Style = TypographyStyle.Paragraph, KOBind = KOBuilder.Text<ITaskInfo>(t => t.Id, null, KOBindmodeType.none), });
             layout.Children.Add(new TextField() { Style = TypographyStyle.H5, KOBind = KOBuilder.Text($"getRow0($data)") });
             layout.Children.Add(new TextField() { Style = TypographyStyle.H5, KOBind = KOBuilder.Text($"getRow1($data)") });
 
@@ -147,7 +147,7 @@ namespace MOT.ViewModel.TaskList
 
         protected override void BuildHeader()
         {
-            UIXViewUtility.BuildKonomaHeader(KOBuilder.Text<MLTasksListViewModel>(x => x.ViewListTitle, null, KOBindmodeType.Default), Html.Body);
+            UIXViewUtility.BuildKonomaHeader(KOBuilder.Text<MLTasksListViewModel>(x => x.ViewListTitle, null, KOBindmodeType.none), Html.Body);
         }
     }
 }

@@ -201,7 +201,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
                     // This badge gets its success colour from a CSS binding whose condition is the
                     // constant "true", unlike the later badges that take a BadgeVariant directly;
                     // both routes are shown to compare them.
-                    KOBind = KOBuilder.Css(Badge.Convert2CSS(BadgeVariant.Success), "true" ,KOBindmodeType.Out)
+                    KOBind = KOBuilder.Css(Badge.Convert2CSS(BadgeVariant.success), "true" ,KOBindmodeType.Out)
                 },
                 new Badge(BadgeVariant.Warning, new TextField()
                 {
@@ -304,7 +304,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         var simpleCollapsablePanel = new CollapsablePanel(panelText, true, false);
         var simpleNestedCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("CollapsablePanelNested", "Collapsable Panel Nested"), TypographyStyle.Label), false);
         simpleCollapsablePanel.AddChild(simpleNestedCollapsablePanel);
-        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
+        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row));
         mainPanel.AddChild(simpleCollapsablePanel);
     }
     
@@ -315,7 +315,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         var notExpandebaleCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("NotCollapsablePanel", "Not Collapsable Panel"), TypographyStyle.Label), false, true);
         var notExpandebaleDieperCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("NotCollapsablePanelNested", "Not Collapsable Panel Nested"), TypographyStyle.Label), false, true);
         notExpandebaleCollapsablePanel.AddChild(notExpandebaleDieperCollapsablePanel);
-        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
+        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row));
         mainPanel.AddChild(notExpandebaleCollapsablePanel);
     }
 
@@ -327,7 +327,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         // the collapsable and non-collapsable cases in card style.
         var simpleNestedCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("CardPanelNested", "Card Panel Nested"), TypographyStyle.Label), false, false);
         simpleCollapsablePanel.AddChild(simpleNestedCollapsablePanel);
-        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
+        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row));
         
         mainPanel.AddChild(simpleCollapsablePanel);
     }
@@ -337,7 +337,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         var notExpandebaleCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("NotCollapsableCardPanel", "Not Collapsable Card Panel"), TypographyStyle.Label), false, true);
         var notExpandebaleDieperCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("NotCollapsablePanelCardNested", "Not Collapsable Card Panel Nested"), TypographyStyle.Label), false, true);
         notExpandebaleCollapsablePanel.AddChild(notExpandebaleDieperCollapsablePanel);
-        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow));
+        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row));
         mainPanel.AddChild(notExpandebaleCollapsablePanel);
     }
     
@@ -385,11 +385,11 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         mainPanel.AddChild(textLabelCollapsablePanel);
         
         // single line 
-        var longRow = new LabelText(new Label(NlsStringUIX.Translate("longlabelfafaCol", "long fafa label text test"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow);
+        var longRow = new LabelText(new Label(NlsStringUIX.Translate("longlabelfafaCol", "long fafa label text test"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row);
         textLabelCollapsablePanel.AddChild(longRow);
         
         // single line 
-        var shortCol = new LabelText(new Label(NlsStringUIX.Translate("shortlabelfafaCol", "short fafa lbl"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.InputRow);
+        var shortCol = new LabelText(new Label(NlsStringUIX.Translate("shortlabelfafaCol", "short fafa lbl"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row);
         textLabelCollapsablePanel.AddChild(shortCol);
         
         // stacked input row

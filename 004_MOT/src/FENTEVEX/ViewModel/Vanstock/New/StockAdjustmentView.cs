@@ -34,15 +34,15 @@ namespace MOT.ViewModel.Vanstock.New
       {
         Style = TypographyUtility.TypographyStyle.regular,
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.MaterialKey))
-      }, LabelTextLayout.Inline)));
+      }, LabelTextLayout.row)));
       list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Description", "Description"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
       {
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.Description))
-      }, LabelTextLayout.Inline)));
+      }, LabelTextLayout.row)));
       list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentQuantity", "Current Quantity"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
       {
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.Quantity))
-      }, LabelTextLayout.Inline))
+      }, LabelTextLayout.row))
       {
         // The current quantity row only shows when KOHelpers.Any holds for StockToAdjust.Quantity.
         Condition = KOHelpers.Any<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.Quantity))
@@ -50,7 +50,7 @@ namespace MOT.ViewModel.Vanstock.New
       list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentSerialNumber", "Current Serial Number"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
       {
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.SerialNumber))
-      }, LabelTextLayout.Inline))
+      }, LabelTextLayout.row))
       {
         // The current serial number row only shows when StockToAdjust.SerialNumber passes
         // IsValidValue. The serial number row further down has the same guard on the view model's
@@ -68,11 +68,11 @@ namespace MOT.ViewModel.Vanstock.New
       list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Difference", "Difference"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
       {
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.Difference))
-      }, LabelTextLayout.Inline)));
+      }, LabelTextLayout.row)));
       list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_SerialNumber", "Serial Number"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
       {
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SerialNumber))
-      }, LabelTextLayout.Inline))
+      }, LabelTextLayout.row))
       {
         Condition = KOHelpers.IsValidValue<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SerialNumber))
       });

@@ -43,7 +43,7 @@ namespace MOT.ViewModel.Report.FormReport
                         Condition = titleVisible.Evaluate()
                     },
                     spin,
-                    new List(ListStyle.PLAIN, false)
+                    new List(ListStyle.None, false)
                     {
                         Fit = true,
                         KOBind = KOBuilder.Foreach($"{formProperty}.Screens"),
@@ -55,7 +55,7 @@ namespace MOT.ViewModel.Report.FormReport
                                     {
                                         Fit = true,
                                         Children = {
-                                            new List(ListStyle.PLAIN, false)
+                                            new List(ListStyle.None, false)
                                             {
                                                 Fit = true,
                                                 KOBind = KOBuilder.Foreach<UIScreen>(x => x.FieldRows),
@@ -166,7 +166,7 @@ namespace MOT.ViewModel.Report.FormReport
                     {
                         KOBind = KOBuilder.Bindmode<UITable>(x=>x.Rows ,KOBindmodeType.UNWRAP),
                         Children = {
-                            new List(ListStyle.PLAIN, false)
+                            new List(ListStyle.None, false)
                             {
                                 // The list is shown only when Rows has any item; when Rows is
                                 // empty the "No data" text above takes its place, so the two never

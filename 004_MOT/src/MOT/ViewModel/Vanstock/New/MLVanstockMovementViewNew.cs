@@ -158,7 +158,7 @@ namespace MOT.ViewModel.Vanstock.New
             panel.AddChild(
                 new InputField(KOBuilder.Input("Filter"), false)
                 {
-                    Icon = new Icon(IconType.search)
+                    Icon = new Icon(IconType.Search)
                         {
                             KOBind = KOBuilder.Click("Search"),
                         },

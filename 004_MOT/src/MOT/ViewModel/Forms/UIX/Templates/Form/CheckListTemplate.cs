@@ -92,7 +92,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                             Fit = true,
                                             Children =
                                             [
-                                                new List(ListStyle.DEFAULT)
+                                                new List(ListStyle.None)
                                                 {
                                                     Fit = true,
                                                     Children =
@@ -113,7 +113,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                                                     // removed and only the foreach list below shows.
                                                                     Condition = new PValue(KOHelpers.IsEmptyArray<UICheckListField>(x => x.Entries)).Evaluate()
                                                                 },
-                                                                new List(ListStyle.DEFAULT)
+                                                                new List(ListStyle.None)
                                                                 {
                                                                     KOBind = KOBuilder.Foreach<UICheckListField>(x => x.Entries),
                                                                     Children =

@@ -34,7 +34,7 @@ public class MoneyFormFieldTemplate : BaseFormFieldTemplate
                                               .AddBindmode("ReadOnly", KOBindmodeType.oneway, true)
                                               .AddStyle(KOStyleProperty.Color, "TextColor"),
                                           false,
-                                          InputType.Numeric
+                                          InputType.Number
         )
         {
             // The label wrapper gets the same TextColor as the input, so label and value keep the

@@ -30,7 +30,7 @@ public class NumericTemplate : BaseFormFieldTemplate
         };
         // The numeric input type is set after construction on the inner InputField, because this
         // LabelInput constructor takes no input type.
-        item.InputField.InputType = InputType.Numeric;
+        item.InputField.InputType = InputType.Number;
 
         return [item,];
     }
