@@ -128,7 +128,7 @@ namespace MOT.ViewModel.Login
           {
             Username = this.Username,
             Password = this.Password,
-            Profile = userInfo == null ? (MUserProfile) null : userInfo.Profile
+            Profile = userInfo == null ? (string) null : userInfo.Profile
           }, false);
           MApplicationInfo applicationInfo = MLApplication.MLInstance.GetApplicationInfo();
           MDeviceInfo platformInfos = MLApplication.MLInstance.GetPlatformInfos();
@@ -143,7 +143,7 @@ namespace MOT.ViewModel.Login
             {
               Username = this.Username,
               SessionToken = mloginInfo.SessionToken,
-              Profile = userInfo == null ? (MUserProfile) null : userInfo.Profile
+              Profile = userInfo == null ? (string) null : userInfo.Profile
             }, true, session);
             MLApplication.MLInstance.ResourceModel.User = mloginInfo.User;
             if (mloginInfo.NewPasswordRequired)
