@@ -71,7 +71,7 @@ namespace LordaTia.ViewModel.InventoryCounting
             var activeInventoryTask = SmallStuffStorage.Instance.Get<QrInventoryTask>("ACTICE_INVENTORY_TASK");
             // An ongoing count restores the bins saved for the partial count; with none saved,
             // every bin of the current van stock is used, sorted by name.
-            if (activeInventoryTask != null && activeInventoryTask.Status == QrInventoryTask.InventoryTaskStatus.Countering)
+            if (activeInventoryTask != null && activeInventoryTask.Status == QrInventoryTask.STATUS_EXECUTING)
             {
                 var binlocWordsAux = TempEntityStorage.Get<BinLocation[]>("PARTIAL_INVENTORY_BINLOCS", null);
                 BinLocationsList = (binlocWordsAux ?? VanstockStorage.Instance.Vanstock.BinLocations.ToArray()).OrderBy(bl => bl.Name).ToList();
@@ -155,7 +155,7 @@ namespace LordaTia.ViewModel.InventoryCounting
             if (err.Length > 0)
             {
                 err.AppendLine("\nPlease contact EvviRel");
-                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"),err.ToString(), MessageType.WARNING);
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"),err.ToString(), MessageType.Warn);
             }
         }
 
@@ -201,9 +201,9 @@ namespace LordaTia.ViewModel.InventoryCounting
             }
             catch (Exception ex)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.ERROR_CONTINUE);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Error);
                 InventoryCountStorage.Instance.ActiveInventoryTask = null;
-                Log.Logger.error(ex);
+                EvviRel.AppBase.Log.Logger.error(ex);
                 return false;
             }
 
@@ -259,9 +259,9 @@ namespace LordaTia.ViewModel.InventoryCounting
             // On error the active task is cleared and the task id is left unchanged.
             if (exception != null)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.ERROR_CONTINUE);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), exception.Message, MessageType.Error);
                 InventoryCountStorage.Instance.ActiveInventoryTask = null;
-                Log.Logger.error(exception);
+                EvviRel.AppBase.Log.Logger.error(exception);
                 return;
             }
 

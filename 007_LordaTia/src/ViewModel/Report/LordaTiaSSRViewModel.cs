@@ -28,6 +28,7 @@ using EvveTra.Communication.Datatypes.Task;
 using EvveTra.ViewModel;
 using System.Text.RegularExpressions;
 using System.ComponentModel;
+using static EvveTra.Communication.MonoServiceEvveTra;
 
 namespace LordaTia.ViewModel.Report
 {
@@ -152,7 +153,7 @@ namespace LordaTia.ViewModel.Report
 		{
 			SaleMaterial mm = SoldMaterials.ListMaterials[args.indexInList];
 			if(mm == null) {
-				Log.Logger.error("You shond never be here!!!!!");
+				EvviRel.AppBase.Log.Logger.error("You shond never be here!!!!!");
 			}
 			// A quantity of 0 from the editor removes the line instead of storing it.
 			if(args.quantity == 0) {
@@ -166,7 +167,7 @@ namespace LordaTia.ViewModel.Report
 				// report from being confirmed while any line has a zero final price.
 				if(mm.FinalPrice == 0.0M) {
 					if(MOT.MLApplication.MLInstance.Preferences.WorkingCountry == "NL" || MOT.MLApplication.MLInstance.Preferences.WorkingCountry == "BE") {
-						MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("SSR_InvalidMaterialDiscount", "You cannot add a material for free."), MessageType.OK);
+						MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("SSR_InvalidMaterialDiscount", "You cannot add a material for free."), MessageType.Info);
 					}
 				}
 			}
@@ -572,7 +573,7 @@ namespace LordaTia.ViewModel.Report
 			}
 			if(SoldMaterials.ListMaterials.Any(m => m.FinalPrice == 0.0M)) {
 				if(MOT.MLApplication.MLInstance.Preferences.WorkingCountry == "NL" || MOT.MLApplication.MLInstance.Preferences.WorkingCountry == "BE") {
-					MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SSR_InvalidMaterialDiscount", "You cannot add a material for free."), MessageType.OK);
+					MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SSR_InvalidMaterialDiscount", "You cannot add a material for free."), MessageType.Info);
 					return false;
 				}
 			}

@@ -39,7 +39,7 @@ namespace LordaTia.ViewModel.Task
             set { this.SetProperty(ref this._enableSearchOnOtherVans, value); }
         }
 
-        public LordaTiaTaskMaterialsAddUsedViewModel(MTask task, MaterialSearchEntity[] filters) : base(task, filters)
+        public LordaTiaTaskMaterialsAddUsedViewModel(MTask task, MaterialSearchEntity[] filters = null) : base(task, filters)
         {
             // The other-van search is available only with this user grant; the default is off.
             EnableSearchOnOtherVans = WCUserGrantsSE.hasGrant("MonoMOT.WC_ENABLE_SEARCHINVONOTHERVAN", false);
@@ -60,7 +60,7 @@ namespace LordaTia.ViewModel.Task
                 ct = EvviRel.AppBase.MApplication.Instance.Platform.ShowActivityScreen(true);
                 System.Threading.Tasks.Task.Run(() =>
                 {
-                    var results = MonoServiceEvveTra.EvveTraInstance.GetInvetoryOnOtherVan(ct, matId: matId);
+                    var results = MonoServiceEvveTra.EvveTraInstance.GetInvetoryOnOtherVan(ct, materialId: matId);
                     // With null results the method returns without hiding the activity screen.
                     if (results == null)
                         return;
@@ -79,7 +79,7 @@ namespace LordaTia.ViewModel.Task
             }
             catch (TaskCanceledException ex)
             {
-                Log.Logger.error(ex);
+                EvviRel.AppBase.Log.Logger.error(ex);
                 EvviRel.AppBase.MApplication.Instance.Platform.HideActivityScreen();
             }
         }
