@@ -57,7 +57,7 @@ namespace MOT.ViewModel
         /// <summary>
         /// Menu command to close the view
         /// </summary>
-        private MMenuCommand closeMi = new MMenuCommand(XApplication.GuiTranslate("ActivityReportDetails.Close", "Close"), null);
+        private MMenuCommand closeMi = new MMenuCommand(MApplication.GuiTranslate("ActivityReportDetails.Close", "Close"), null);
 
         #endregion
 

@@ -28,8 +28,8 @@ namespace MOT.ViewModel
 
         #region MENU
 
-        protected MMenuCommand MiSave = new MMenuCommand(XApplication.GuiTranslate("ServiceMasterFavouriteManagement.Save", "Save"), null);
-        protected MMenuCommand MiFinish = new MMenuCommand(XApplication.GuiTranslate("ServiceMasterFavouriteManagement.Finish", "Finish"), null);
+        protected MMenuCommand MiSave = new MMenuCommand(MApplication.GuiTranslate("ServiceMasterFavouriteManagement.Save", "Save"), null);
+        protected MMenuCommand MiFinish = new MMenuCommand(MApplication.GuiTranslate("ServiceMasterFavouriteManagement.Finish", "Finish"), null);
 
         #endregion
 
@@ -66,11 +66,11 @@ namespace MOT.ViewModel
                     OnEventPre = Finish
                 };
                 MLApplication.MLInstance.ShowYesNoCancelMessage(
-                    XApplication.Translate("ServiceMasterFavouriteManagement.Save", "Save"),
-                    XApplication.Translate("ServiceMasterFavouriteManagement.SaveBeforeProceed", "Save before proceed?"),
-                    XApplication.Translate("ServiceMasterFavouriteManagement.Yes", "Yes"),
-                    XApplication.Translate("ServiceMasterFavouriteManagement.No", "No"),
-                    XApplication.Translate("ServiceMasterFavouriteManagement.Cancel", "Cancel"),
+                    MApplication.Translate("ServiceMasterFavouriteManagement.Save", "Save"),
+                    MApplication.Translate("ServiceMasterFavouriteManagement.SaveBeforeProceed", "Save before proceed?"),
+                    MApplication.Translate("ServiceMasterFavouriteManagement.Yes", "Yes"),
+                    MApplication.Translate("ServiceMasterFavouriteManagement.No", "No"),
+                    MApplication.Translate("ServiceMasterFavouriteManagement.Cancel", "Cancel"),
                     meh0, meh1);
             }
             else
@@ -209,8 +209,8 @@ namespace MOT.ViewModel
                 // The prompt offers save-then-search or search-without-saving; the reload happens
                 // in those handlers.
                 MLApplication.MLInstance.ShowConfirmMessage(
-                    XApplication.Translate("ServiceMasterFavouriteManagement.Save", "Save"),
-                    XApplication.Translate("ServiceMasterFavouriteManagement.SaveBeforeProceed", "Save before proceed?"),
+                    MApplication.Translate("ServiceMasterFavouriteManagement.Save", "Save"),
+                    MApplication.Translate("ServiceMasterFavouriteManagement.SaveBeforeProceed", "Save before proceed?"),
                     meh0, meh1
                     );
             }

@@ -138,14 +138,14 @@ namespace MOT.ViewModel.Delivery
 						// use that type while root calls use DeliveryViewModelNew.
 						KOBind = KOBuilder.Foreach((DeliveryViewModelNew x) => x.DeliveryLines),
 						Hoverable = true,
-						Gap = Gap.small,
+						Gap = Gap.Small,
 						Children =
 						{
 							new ListItem
 							{
 								Children =
 								{
-									new VerticalPanel(Gap.small)
+									new VerticalPanel(Gap.Small)
 									{
 										Fit = true,
 										Children =

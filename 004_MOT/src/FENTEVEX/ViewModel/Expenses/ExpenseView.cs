@@ -59,7 +59,7 @@ namespace MOT.ViewModel.Expenses
                         // Month navigation and the jump back to the current month are all handled
                         // by root view model functions; this page only binds the clicks.
                         KOBind = KOBuilder.Click(KOHelpers.Root("CurrentMonthExpense()")),
-                        Style = ButtonStyle.outlineSecondary
+                        Style = ButtonStyle.Secondary
                     },
                     new HorizontalPanel {
                         Flex = FlexLength.FlexFit(),
@@ -68,7 +68,7 @@ namespace MOT.ViewModel.Expenses
                             new Button() {
                                 KOBind = KOBuilder.Click(KOHelpers.Root("PreviousExpense()")),
                                 Icon = new Icon(IconType.chevron_left),
-                                Style = ButtonStyle.outlineSecondary
+                                Style = ButtonStyle.Secondary
                             },
                             new HorizontalPanel {
                                 Width = new ElementLength(5, ElementLength.LengthUnit.Percentage),
@@ -80,7 +80,7 @@ namespace MOT.ViewModel.Expenses
                             new Button() {
                                 KOBind = KOBuilder.Click(KOHelpers.Root("NextExpense()")),
                                 Icon = new Icon(IconType.chevron_right),
-                                Style = ButtonStyle.outlineSecondary
+                                Style = ButtonStyle.Secondary
                             },
                         }
                     }
@@ -90,12 +90,12 @@ namespace MOT.ViewModel.Expenses
 
         protected override void Build(MainPanel mainPanel)
         {
-            mainPanel.Styles.Add(new HtmlStyle(HtmlStyle.HtmlStyleType.BackgroundColor, "#DAE1E7"));
+            mainPanel.Styles.Add(new HtmlStyle(HtmlStyle.HtmlStyleType.background, "#DAE1E7"));
             // The left border is built first and the white background is appended to the same
             // list, so each entry shows as a white card with a left edge against the grey page
             // background.
             List<HtmlStyle> listItemStyle = StylesBuilder.BorderLeft(ElementLength.SpacingUnit.normal);
-            listItemStyle.Add(new HtmlStyle(HtmlStyle.HtmlStyleType.BackgroundColor, "#FFFFFF"));
+            listItemStyle.Add(new HtmlStyle(HtmlStyle.HtmlStyleType.background, "#FFFFFF"));
 
             // Each list item is a template repeated once per element of FilteredExpenses, so $data
             // in the bindings below refers to that element, and Root calls go to the page view
@@ -109,7 +109,7 @@ namespace MOT.ViewModel.Expenses
                         new ListItem(
                             new FAB(FABPosition.top_right)
                             {
-                                Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.FontSize, "1.1rem") },
+                                Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.fontSize, "1.1rem") },
                                 Icon = new Icon(IconType.delete_forever),
                                 KOBind = KOBuilder.Click(KOHelpers.Root("DeleteExpense")).AddStopBubble(true),
                                 Condition = new PValue(KOHelpers.KoUnwrap(KOHelpers.Root<ExpenseViewModel>(x => x.ReadOnly))).Negate().Evaluate(),

@@ -51,7 +51,7 @@ namespace MOT.ViewModel.Report
                 {
                     new List()
                     {
-                        KOBind = KOBuilder.Foreach(propertyName, KOBindmodeType.Sync),
+                        KOBind = KOBuilder.Foreach(propertyName, KOBindmodeType.twoway),
                         Children =
                         {
                             new ListItem()
@@ -94,7 +94,7 @@ namespace MOT.ViewModel.Report
                                         State = new ElementState(ElementStatesEnum.allStatesAffect),
                                         Styles =
                                         {
-                                            new HtmlStyle(HtmlStyle.HtmlStyleType.fontsize, "1.1rem")
+                                            new HtmlStyle(HtmlStyle.HtmlStyleType.fontSize, "1.1rem")
                                         },
                                         KOBind = KOBuilder.Click(KOHelpers.Root("AddReport")).AddStopBubble(true)
                                     }
@@ -127,7 +127,7 @@ namespace MOT.ViewModel.Report
                 {
                     new List()
                     {
-                        KOBind = KOBuilder.Foreach<ReportListViewModel>(x=>x.FilledReports,KOBindmodeType.Sync),
+                        KOBind = KOBuilder.Foreach<ReportListViewModel>(x=>x.FilledReports,KOBindmodeType.twoway),
                         Children =
                         {
                             new ListItem()
@@ -167,7 +167,7 @@ namespace MOT.ViewModel.Report
             rightInfoPanel.Add(new Icon(IconType.cloud_download)
             {
                 Condition = KOHelpers.IsValidValue<FilledReport>(x=>x.DocumentAvailable),
-                Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.fontsize, "1.5rem") },
+                Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.fontSize, "1.5rem") },
                 KOBind = KOBuilder.Click(KOHelpers.Root("OpenDocument($index)")).AddStopBubble(true)
             });
             rightInfoPanel.AddRange(_buildFilledReportStatusBadge());

@@ -58,7 +58,7 @@ namespace MOT.ViewModel.Task
 
         protected override void Build(MainPanel mainPanel)
         {
-            mainPanel.Gap = Gap.NormalGap;
+            mainPanel.Gap = Gap.Normal;
             // The Foreach binding repeats the single ListItem below once per entry of the
             // ServiceContracts array in the JS view model, so an empty array shows no rows. Inside
             // the template each KoUnwrap lambda is resolved against one
@@ -70,7 +70,7 @@ namespace MOT.ViewModel.Task
             var innerPanel = new List
             {
                 KOBind = KOBuilder.Foreach("ServiceContracts"),
-                Gap = Gap.NormalGap,
+                Gap = Gap.Normal,
                 Children =
                 {
                     new ListItem(child:

@@ -60,7 +60,7 @@ namespace MOT.ViewModel.AbsenceRequest
                     KOBind = KOBuilder.Text<NewAbsenceRequestViewModel>(x => x.Status)
                 })
                 {
-                    KOBind = KOBuilder.Style<NewAbsenceRequestViewModel>(KOStyleProperty.BackgroundColor, x => x.StatusColor)
+                    KOBind = KOBuilder.Style<NewAbsenceRequestViewModel>(KOStyleProperty.backgroundColor, x => x.StatusColor)
                 })
             //Creating the panel is a condition
             { Condition = (new PValue(KoUnwrap<NewAbsenceRequestViewModel>(x => x.Status)).And(isNewAbs)).Evaluate() });
@@ -126,7 +126,7 @@ namespace MOT.ViewModel.AbsenceRequest
 
 
             ElementsBuilder.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("NewAbsenceRequest_Description", "Description")),
-                KOBuilder.Input<NewAbsenceRequestViewModel>(x => x.Description, KOBindmodeType.readWrite, KOValueUpdateType.afterkeydown), true)
+                KOBuilder.Input<NewAbsenceRequestViewModel>(x => x.Description, KOBindmodeType.twoway, KOValueUpdateType.afterkeydown), true)
                 { Condition = allowChanges.Evaluate() });
             ElementsBuilder.AddChild(new LabelText(new Label(NlsStringUIX.Translate("NewAbsenceRequest_Description", "Description")),
                     new TextField() { KOBind = KOBuilder.Text(FillIfEmptyTxt<NewAbsenceRequestViewModel>(x => x.Description)) })
@@ -145,7 +145,7 @@ namespace MOT.ViewModel.AbsenceRequest
             // The deleting-notice select and input share the ShowNoticeForDeletingAccepted
             // condition, independent of editability.
             ElementsBuilder.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("NewAbsenceRequest_DeletingNotice", "Deleting Notice")),
-                KOBuilder.Input<NewAbsenceRequestViewModel>(x => x.DeletingNotice, KOBindmodeType.readWrite, KOValueUpdateType.afterkeydown), true)
+                KOBuilder.Input<NewAbsenceRequestViewModel>(x => x.DeletingNotice, KOBindmodeType.twoway, KOValueUpdateType.afterkeydown), true)
                 { Condition = ShowNoticeForDeletingAccepted.Evaluate() });
         }
 

@@ -70,7 +70,7 @@ namespace MOT.ViewModel.Report
                                     LabelKOBind = KOBuilder.CssCritical(@from(new PValue(KOHelpers.KoUnwrap<ReportSkipReasonViewModel>(x => x.SelectedCode)).EqualTo(new PValue("50"))
                                         , new PValue(KOHelpers.StringNullOrEmpty<ReportSkipReasonViewModel>(x => x.Comments))).Evaluate())
                                 },
-                                new InputField(KOBuilder.Input<ReportSkipReasonViewModel>(x => x.Comments, KOBindmodeType.twoWay, KOValueUpdateType.input))
+                                new InputField(KOBuilder.Input<ReportSkipReasonViewModel>(x => x.Comments, KOBindmodeType.twoway, KOValueUpdateType.input))
                             )
                         )
                     }

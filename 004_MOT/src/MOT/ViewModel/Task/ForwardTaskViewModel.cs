@@ -35,7 +35,7 @@ namespace MOT.ViewModel.Task
             catch (CommunicationException ex)
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"),
-                                                     ex.Message, MessageType.FailureAcknowledgeable);
+                                                     ex.Message, MessageType.Error);
             }
 
             // Returned in both the success and the failure case.

@@ -132,11 +132,11 @@ namespace MOT.ViewModel.Task
                                                 // script, so the File icon given here only applies
                                                 // until that binding runs.
                                                 KOBind = KOBuilder.Attr("class", "getIcon($data)"),
-                                                Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.FontSize, "1.5rem") }
+                                                Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.fontSize, "1.5rem") }
                                             },
                                             new VerticalPanel
                                             {
-                                                Gap = Gap.ExtraSmall,
+                                                Gap = Gap.Smallest,
                                                 Children =
                                                 {
                                                     new TextField
@@ -165,7 +165,7 @@ namespace MOT.ViewModel.Task
                                     },
                                     new HorizontalPanel
                                     {
-                                        Gap = Gap.ExtraSmall,
+                                        Gap = Gap.Smallest,
                                         Wrap = true,
                                         Flex = new FlexLength{FlexGrow = false, FlexShrink = true, Auto = true},
                                         XAlignment = LayoutAlignment.End,

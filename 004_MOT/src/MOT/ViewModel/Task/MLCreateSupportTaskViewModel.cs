@@ -104,7 +104,7 @@ namespace MOT.ViewModel.Task
 				MApplication.Instance.ShowMessage(
 					MApplication.Translate("Error", "Error"),
 					MApplication.Translate("MLCreateSupportTaskViewModel_SendReadyForServiceFailed", "Send Support Task Request.") + "\n" + exception.Message,
-					MessageType.FailureAcknowledgeable);
+					MessageType.Error);
 				return;
 			}
 			
@@ -137,7 +137,7 @@ namespace MOT.ViewModel.Task
 				MApplication.Instance.ShowMessage(
 					MApplication.Translate("Error", "Error"),
 					e.Message,
-					MessageType.FailureAcknowledgeable);
+					MessageType.Error);
 			}
 		}
 	}

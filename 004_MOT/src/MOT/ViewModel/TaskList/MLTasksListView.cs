@@ -97,7 +97,7 @@ namespace MOT.ViewModel.TaskList
             // The click calls SelectTask on the root view model, because inside nested foreach
             // loops $data is the task row, not the page model.
             item.KOBind = KOBuilder.MarkingClick(KOHelpers.Root("SelectTask"))
-                .AddStyle(KOStyleProperty.BackgroundColor, $"getStatusCol($data)");
+                .AddStyle(KOStyleProperty.backgroundColor, $"getStatusCol($data)");
 
             item.Children.Add(UIXBuilder.LeftRightInfoPanel(new IElement[] { TaskRowsBuilder() }, TaskRowIconBuilder()));
 
@@ -142,7 +142,7 @@ namespace MOT.ViewModel.TaskList
         {
             // The icon shows only when the priority colour differs from '#FFF', so '#FFF' means no
             // priority marking and must match what getPriorityCol returns.
-            return new Icon(IconType.FIRE) { Condition = KOHelpers.KoUnwrap(@"getPriorityCol($data) !== '#FFF'"), KOBind = KOBuilder.Style(KOStyleProperty.Color, $"getPriorityCol($data)") };
+            return new Icon(IconType.FIRE) { Condition = KOHelpers.KoUnwrap(@"getPriorityCol($data) !== '#FFF'"), KOBind = KOBuilder.Style(KOStyleProperty.color, $"getPriorityCol($data)") };
         }
 
         protected override void BuildHeader()

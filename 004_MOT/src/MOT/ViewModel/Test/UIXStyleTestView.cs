@@ -60,7 +60,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         
         // This input writes to FafaFilter in both directions, the same member the barcode input
         // above uses, so a scan and typed text share one filter value.
-        fixedHeader.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("UIXStyleTest.Search", "Search"), TypographyStyle.Label), KOBuilder.Input<UIXStyleTestViewModel>(x => x.FafaFilter, KOBindmodeType.Both)) { FloatingLabel = true });
+        fixedHeader.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("UIXStyleTest.Search", "Search"), TypographyStyle.Label), KOBuilder.Input<UIXStyleTestViewModel>(x => x.FafaFilter, KOBindmodeType.twoway)) { FloatingLabel = true });
     }   
     
     protected override void Build(MainPanel mainPanel)
@@ -148,7 +148,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
                 {
                     Children =
                     {
-                        new LabelInput(new Label(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.Label), KOBuilder.Input("Text", KOBindmodeType.Both))
+                        new LabelInput(new Label(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.Label), KOBuilder.Input("Text", KOBindmodeType.twoway))
                     }
                 },
                 new ListItem(new Label(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.Label)),
@@ -244,7 +244,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
                 },
                 new Label(NlsStringUIX.Translate("ElementState.Success", "Success"), TypographyStyle.Label)
                 {
-                    CSS = { ElementState.CSS(ElementStatesEnum.Success) }
+                    CSS = { ElementState.CSS(ElementStatesEnum.success) }
                 }
             }
         });
@@ -348,7 +348,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         var fab = new FAB(FABPosition.TopRight)
         {
             Icon = new Icon(IconType.Inspect),
-            State = new ElementState(ElementStatesEnum.Success),
+            State = new ElementState(ElementStatesEnum.success),
             Styles =
             {
                 new HtmlStyle(HtmlStyle.HtmlStyleType.Top, "1.5rem")

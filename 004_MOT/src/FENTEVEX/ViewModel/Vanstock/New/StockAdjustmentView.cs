@@ -60,7 +60,7 @@ namespace MOT.ViewModel.Vanstock.New
       // The counted quantity is bound two-way by the literal name "AvailableQuantity", not by an
       // expression, so renaming that member leaves this binding broken with no compile error. The
       // badge shows the material's unit of measure.
-      list1.Children.Add(new ListItem((IElement) new LabelInput(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_AvailableQty", "Available Quantity"), TypographyUtility.TypographyStyle.regular), new AppBase.UIXView.Elements.Base.InputField(KOBuilder.Input("AvailableQuantity", KOBindmodeType.twoWay), false)
+      list1.Children.Add(new ListItem((IElement) new LabelInput(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_AvailableQty", "Available Quantity"), TypographyUtility.TypographyStyle.regular), new AppBase.UIXView.Elements.Base.InputField(KOBuilder.Input("AvailableQuantity", KOBindmodeType.twoway), false)
       {
         Badge = new Badge((ITextualElement) new TextField(KOHelpers.KoUnwrap<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.UnitOfMeasure)), TypographyUtility.TypographyStyle.light))
       })));

@@ -136,7 +136,7 @@ namespace MOT.ViewModel.Report.FormReport
                     {
                         // SPACE_BETWEEN pushes the title to the left edge and the warnings and row
                         // count to the right.
-                        XAlignment = LayoutAlignment.SPACE_BETWEEN  ,
+                        XAlignment = LayoutAlignment.SpaceBetween  ,
                         Children = {
                             new Label(KOHelpers.FillIfEmptyTxt<UIFieldBase>(x => x.Label, "--"), TypographyUtility.TypographyStyle.header_s)
                             ,new HorizontalPanel(){
@@ -173,7 +173,7 @@ namespace MOT.ViewModel.Report.FormReport
                                 // show together.
                                 Fit = true,
                                 Condition = new PValue(KOHelpers.Any<UITable>(x => x.Rows)).Evaluate(),
-                                KOBind = KOBuilder.Foreach<UITable>(x => x.Rows ,KOBindmodeType.WRITE),
+                                KOBind = KOBuilder.Foreach<UITable>(x => x.Rows ,KOBindmodeType.writeonly),
                                 Children = {
                                     new ListItem() {
                                         Fit = true,
@@ -196,7 +196,7 @@ namespace MOT.ViewModel.Report.FormReport
                                                                 // in-place editing show their values locked and rely
                                                                 // on the edit icon instead.
                                                                 Fit = true,
-                                                                KOBind = KOBuilder.Foreach<UITableRow>(x => x.ColumnValues,KOBindmodeType.WRITE).AddReadOnly($"!{KOHelpers.KoUnwrap<UITableRow>(x=>x.CanEditInplace)}"),
+                                                                KOBind = KOBuilder.Foreach<UITableRow>(x => x.ColumnValues,KOBindmodeType.writeonly).AddReadOnly($"!{KOHelpers.KoUnwrap<UITableRow>(x=>x.CanEditInplace)}"),
                                                                 Children = [.. new FormFieldTemplateFactory().BuildFormField(false)]
                                                             },
                                                         }
@@ -212,7 +212,7 @@ namespace MOT.ViewModel.Report.FormReport
                     },
                     new HorizontalPanel()
                     {
-                        XAlignment = LayoutAlignment.END,
+                        XAlignment = LayoutAlignment.End,
                         Children =
                         {
                             new Button( NlsStringUIX.Translate("Add","Add")) {
@@ -236,11 +236,11 @@ namespace MOT.ViewModel.Report.FormReport
         {
             return new HorizontalPanel()
             {
-                XAlignment = LayoutAlignment.SPACE_BETWEEN,
+                XAlignment = LayoutAlignment.SpaceBetween,
                 Fit = true,
                 Children =
                 {
-                    new TextField(KOBuilder.Text("'#' + ($index()+1)", KOBindmodeType.WRITE) ,TypographyUtility.TypographyStyle.paragraph_s),
+                    new TextField(KOBuilder.Text("'#' + ($index()+1)", KOBindmodeType.writeonly) ,TypographyUtility.TypographyStyle.paragraph_s),
                     new HorizontalPanel()
                     {
                         AlignSelf = LayoutAlignment.CENTER  ,

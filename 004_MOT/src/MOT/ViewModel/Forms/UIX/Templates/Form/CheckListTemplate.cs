@@ -57,7 +57,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                             new HorizontalPanel
                                             {
                                                 Fit = true,
-                                                XAlignment = LayoutAlignment.END,
+                                                XAlignment = LayoutAlignment.End,
                                                 Children =
                                                 [
                                                     BuildFormLabel(uiwithDebugIfos),

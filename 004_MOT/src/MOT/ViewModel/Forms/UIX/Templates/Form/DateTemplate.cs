@@ -32,7 +32,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                         new MobiscollConfig { Types = { MobiscrollTypes.Calendar } }).AddDisable("ReadOnly")
                     .AddBindmode<UIFieldBase>(x => x.ReadOnly, KOBindmodeType.oneway)
                     .AddBindmode<UIFieldBase>(x => x.Value, KOBindmodeType.twoway)
-                    .AddStyle(KOStyleProperty.Color, "TextColor")
+                    .AddStyle(KOStyleProperty.color, "TextColor")
                     )
                 {
                     // The picker shows only when the form is editable; the field-level ReadOnly

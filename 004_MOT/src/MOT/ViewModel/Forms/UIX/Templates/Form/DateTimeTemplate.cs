@@ -29,7 +29,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                         new MobiscollConfig { Types = { MobiscrollTypes.Datetime } }).AddDisable("ReadOnly")
                     .AddBindmode<UIFieldBase>(x => x.ReadOnly, KOBindmodeType.oneway)
                     .AddBindmode<UIFieldBase>(x => x.Value, KOBindmodeType.twoway)
-                    .AddStyle(KOStyleProperty.Color, "TextColor")
+                    .AddStyle(KOStyleProperty.color, "TextColor")
                     )
             };
         }

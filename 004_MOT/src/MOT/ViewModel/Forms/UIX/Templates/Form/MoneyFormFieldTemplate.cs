@@ -32,14 +32,14 @@ public class MoneyFormFieldTemplate : BaseFormFieldTemplate
                                               .LoMobiscroll("Value", new MobiscollConfig() { Types = { MobiscrollTypes.Currency } }, KOBindmodeType.twoway, KOValueUpdateType.Attribute)
                                               .AddDisable(KOHelpers.KoUnwrap<UIFieldBase>(x => x.ReadOnly))
                                               .AddBindmode("ReadOnly", KOBindmodeType.oneway, true)
-                                              .AddStyle(KOStyleProperty.Color, "TextColor"),
+                                              .AddStyle(KOStyleProperty.color, "TextColor"),
                                           false,
                                           InputType.Number
         )
         {
             // The label wrapper gets the same TextColor as the input, so label and value keep the
             // same colour.
-            KOBind = KOBuilder.Style(KOStyleProperty.Color, KOHelpers.KoUnwrap<UIFieldBase>(x => x.TextColor)),
+            KOBind = KOBuilder.Style(KOStyleProperty.color, KOHelpers.KoUnwrap<UIFieldBase>(x => x.TextColor)),
         });
 
         // The button text binds one way to CurrencyText, and ClickCmd runs on click.

@@ -24,9 +24,9 @@ public class NumericTemplate : BaseFormFieldTemplate
                                       .Input("Value", KOBindmodeType.twoway, KOValueUpdateType.Attribute)
                                       .AddDisable("ReadOnly")
                                       .AddBindmode("ReadOnly", KOBindmodeType.oneway, true)
-                                      .AddStyle(KOStyleProperty.Color, "TextColor"))
+                                      .AddStyle(KOStyleProperty.color, "TextColor"))
         {
-            KOBind = KOBuilder.Style(KOStyleProperty.Color, "TextColor")
+            KOBind = KOBuilder.Style(KOStyleProperty.color, "TextColor")
         };
         // The numeric input type is set after construction on the inner InputField, because this
         // LabelInput constructor takes no input type.

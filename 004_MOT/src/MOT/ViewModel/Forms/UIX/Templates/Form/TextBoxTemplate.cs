@@ -30,7 +30,7 @@ public class TextBoxTemplate : BaseFormFieldTemplate
                                         .Input(nameof(UIFieldBase.Value))
                                         .AddDisable(KOHelpers.KoUnwrap<UIFieldBase>(x => x.ReadOnly))
                                         .AddBindmode(nameof(UIFieldBase.ReadOnly), KOBindmodeType.oneway, true)
-                                        .AddStyle(KOStyleProperty.Color,"TextColor"),//Style
+                                        .AddStyle(KOStyleProperty.color,"TextColor"),//Style
                                true)
                 {
                    // NegateTransform makes the input show only while FormReadOnly is false.

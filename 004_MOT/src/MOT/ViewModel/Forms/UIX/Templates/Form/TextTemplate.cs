@@ -28,7 +28,7 @@ public class TextTemplate : BaseFormFieldTemplate
                                         .Input(nameof(UIFieldBase.Value))
                                         .AddDisable(KOHelpers.KoUnwrap<UIFieldBase>(x => x.ReadOnly))
                                         .AddBindmode(nameof(UIFieldBase.ReadOnly), KOBindmodeType.oneway, true)
-                                        .AddStyle(KOStyleProperty.Color,"TextColor"),//Style
+                                        .AddStyle(KOStyleProperty.color,"TextColor"),//Style
                                false)
                 {
                    // This element is shown when FormReadOnly is false, and its text colour follows
