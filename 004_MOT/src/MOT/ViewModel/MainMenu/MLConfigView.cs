@@ -40,14 +40,14 @@ namespace MOT.ViewModel.MainMenu
 			// command changes the binding.
 			mainPanel.Children = new List<IElement>
 			{
-				new Button(NlsStringUIX.Translate("Configuration_ChangePassword", "Change Password"), TypographyUtility.TypographyStyle.TextButton){KOBind = (KOBuilder.MarkingCommand<MlConfigViewModel>(x=> x.ChangePasswordCommand))},
+				new Button(NlsStringUIX.Translate("Configuration_ChangePassword", "Change Password"), TypographyUtility.TypographyStyle.Button){KOBind = (KOBuilder.MarkingCommand<MlConfigViewModel>(x=> x.ChangePasswordCommand))},
 
-				new Button(NlsStringUIX.Translate("Configuration__LogsLabel", "Send Log files"), TypographyUtility.TypographyStyle.TextButton){KOBind = (KOBuilder.MarkingCommand<MlConfigViewModel>(x=> x.SendLogToServerCommand))},
+				new Button(NlsStringUIX.Translate("Configuration__LogsLabel", "Send Log files"), TypographyUtility.TypographyStyle.Button){KOBind = (KOBuilder.MarkingCommand<MlConfigViewModel>(x=> x.SendLogToServerCommand))},
 
 				new Button
 				{
 					KOBind = (KOBuilder.MarkingCommand<MlConfigViewModel>(x=> x.EnableNewUIXCommand)),
-                    Label = new Label( KOHelpers.KoUnwrap<MlConfigViewModel>(x => x.EnableNewUIXCommandTitle), TypographyUtility.TypographyStyle.TextButton)
+                    Label = new Label( KOHelpers.KoUnwrap<MlConfigViewModel>(x => x.EnableNewUIXCommandTitle), TypographyUtility.TypographyStyle.Button)
 				}
 			};
 		}

@@ -82,7 +82,7 @@ namespace MOT.ViewModel.MainMenu
             var menu = new Menu()
             {
                 Hoverable = false,
-                Gap = Gap.S
+                Gap = Gap.Small
             };
             mainPanel.AddChild(menu);
             // Sections appear in the order they are added, so reordering these calls reorders the
@@ -107,12 +107,12 @@ namespace MOT.ViewModel.MainMenu
         {
             // Only this section passes a visibility condition, so the whole logistics block hides
             // when LogisticsEnabled is false. The name must match an observable on the view model.
-            mainMenu.AddChild(MenuSectionBuilder(NlsStringUIX.Translate("MainMenu_Logistics", "Logistics"), IconType.Logistics, AddLogisticsCommands(), KOHelpers.KoUnwrap("LogisticsEnabled")));
+            mainMenu.AddChild(MenuSectionBuilder(NlsStringUIX.Translate("MainMenu_Logistics", "Logistics"), IconType.Truck, AddLogisticsCommands(), KOHelpers.KoUnwrap("LogisticsEnabled")));
         }
 
         protected virtual void AddOrdersCommandsSection(Menu mainMenu)
         {
-            mainMenu.AddChild(MenuSectionBuilder(NlsStringUIX.Translate("MainMenu_Orders", "Orders"), IconType.Paper, AddOrdersCommands()));
+            mainMenu.AddChild(MenuSectionBuilder(NlsStringUIX.Translate("MainMenu_Orders", "Orders"), IconType.Document, AddOrdersCommands()));
         }
 
         protected virtual void AddCalendarCommandsSection(Menu mainMenu)
@@ -142,9 +142,9 @@ namespace MOT.ViewModel.MainMenu
         {
             var footer = new VerticalPanel
             {
-                Padding = StylesBuilder.PaddingTop(ElementLength.SpacingUnit.XL),
-                Styles = StylesBuilder.BorderTop(ElementLength.SpacingUnit.XXS),
-                XAlignment = LayoutAlignment.Stretch,
+                Padding = StylesBuilder.PaddingTop(ElementLength.SpacingUnit.larger),
+                Styles = StylesBuilder.BorderTop(ElementLength.SpacingUnit.smaller),
+                XAlignment = LayoutAlignment.None,
                 Width = ElementLength.Fit()
             };
 
@@ -157,7 +157,7 @@ namespace MOT.ViewModel.MainMenu
             {
                 KOBind = KOBuilder.MarkingMenu("LogoutCommand"),
                 Icon = new Icon(IconType.Logout),
-                Style = ButtonStyle.Regular,
+                Style = ButtonStyle.Primary,
                 Label = new Label(NlsStringUIX.Translate("MainMenu_Logout", "Logout"), TypographyUtility.TypographyStyle.ParagraphBold),
                 Width = ElementLength.Fit()
             });
@@ -171,12 +171,12 @@ namespace MOT.ViewModel.MainMenu
             // model.
             return new List<MainMenuItem>
             {
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenTimeClockCommand"),NlsStringUIX.Translate("MainMenu_TimeManagement", "Time Management")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenResourceCalendarCommand"),NlsStringUIX.Translate("MainMenu_ResourceCalendar", "Resource Calendar")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenResourceAgendaCommand"),NlsStringUIX.Translate("MainMenu_ResourceAgenda", "Work Time")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenResourceWorkHistoryOverviewCommand"),NlsStringUIX.Translate("MainMenu_ResourceWorkHistoryOverview", "Work History")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenGanttCommand"),NlsStringUIX.Translate("MainMenu_ResourcePlanning", "Resource Planning")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenSynchronizedResourceAgendaCommand"),NlsStringUIX.Translate("MainMenu_SynchronizedResourceAgenda", "Agenda"))
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenTimeClockCommand"),NlsStringUIX.Translate("MainMenu_TimeManagement", "Time Management")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenResourceCalendarCommand"),NlsStringUIX.Translate("MainMenu_ResourceCalendar", "Resource Calendar")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenResourceAgendaCommand"),NlsStringUIX.Translate("MainMenu_ResourceAgenda", "Work Time")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenResourceWorkHistoryOverviewCommand"),NlsStringUIX.Translate("MainMenu_ResourceWorkHistoryOverview", "Work History")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenGanttCommand"),NlsStringUIX.Translate("MainMenu_ResourcePlanning", "Resource Planning")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenSynchronizedResourceAgendaCommand"),NlsStringUIX.Translate("MainMenu_SynchronizedResourceAgenda", "Agenda"))
             };
         }
 
@@ -187,17 +187,17 @@ namespace MOT.ViewModel.MainMenu
 
             // Active Task uses bold text so it stands out as the current work item. It has no
             // counter.
-            orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenActiveTaskCommand"), NlsStringUIX.Translate("MainMenu_ActiveTask", "Active Task")) { Label = { TextField = { Style = TypographyUtility.TypographyStyle.ParagraphBold } } });
+            orders.Add(new MainMenuItem(MenuItemType.standardBtn, KOBuilder.MarkingMenu("OpenActiveTaskCommand"), NlsStringUIX.Translate("MainMenu_ActiveTask", "Active Task")) { Label = { TextField = { Style = TypographyUtility.TypographyStyle.ParagraphBold } } });
             // AddMetaInfo shows the live value of the named observable next to the entry, so the
             // name must match a view model property.
-            orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenScheduledTaskListCommand"), NlsStringUIX.Translate("MainMenu_PlannedTasks", "Planned Tasks")).AddMetaInfo("ScheduledTasksCount"));
-            orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenWorkbasketTaskListCommand"), NlsStringUIX.Translate("MainMenu_WorkbasketTasks", "Workbasket")).AddMetaInfo("WorkbasketOrdersCount"));
-            orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenPlannableTaskListCommand"), NlsStringUIX.Translate("MainMenu_PlanningTasks", "Planning Tasks")));
-            orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenPulledTaskListCommand"), NlsStringUIX.Translate("MainMenu_PulledTasks", "Pulled Tasks")));
-            orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenClosedTaskListCommand"), NlsStringUIX.Translate("MainMenu_ClosedTasks", "Closed Tasks")).AddMetaInfo("ClosedOrdersCount"));
-            orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenTaskWorkListCommand"), NlsStringUIX.Translate("MainMenu_WorkTasks", "Work Tasks")));
-            orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenProjectTaskListCommand"), NlsStringUIX.Translate("MainMenu_ProjectTasks", "Project Tasks")).AddMetaInfo("ProjectOrdersCount"));
-            orders.Add(new MainMenuItem(MenuItemType.Text, KOBuilder.MarkingMenu("OpenRequiredInstrumentsCommand"), NlsStringUIX.Translate("MainMenu_RequiredInstruments", "Required Instruments")).AddMetaInfo("NumRequiredInstruments"));
+            orders.Add(new MainMenuItem(MenuItemType.standardBtn, KOBuilder.MarkingMenu("OpenScheduledTaskListCommand"), NlsStringUIX.Translate("MainMenu_PlannedTasks", "Planned Tasks")).AddMetaInfo("ScheduledTasksCount"));
+            orders.Add(new MainMenuItem(MenuItemType.standardBtn, KOBuilder.MarkingMenu("OpenWorkbasketTaskListCommand"), NlsStringUIX.Translate("MainMenu_WorkbasketTasks", "Workbasket")).AddMetaInfo("WorkbasketOrdersCount"));
+            orders.Add(new MainMenuItem(MenuItemType.standardBtn, KOBuilder.MarkingMenu("OpenPlannableTaskListCommand"), NlsStringUIX.Translate("MainMenu_PlanningTasks", "Planning Tasks")));
+            orders.Add(new MainMenuItem(MenuItemType.standardBtn, KOBuilder.MarkingMenu("OpenPulledTaskListCommand"), NlsStringUIX.Translate("MainMenu_PulledTasks", "Pulled Tasks")));
+            orders.Add(new MainMenuItem(MenuItemType.standardBtn, KOBuilder.MarkingMenu("OpenClosedTaskListCommand"), NlsStringUIX.Translate("MainMenu_ClosedTasks", "Closed Tasks")).AddMetaInfo("ClosedOrdersCount"));
+            orders.Add(new MainMenuItem(MenuItemType.standardBtn, KOBuilder.MarkingMenu("OpenTaskWorkListCommand"), NlsStringUIX.Translate("MainMenu_WorkTasks", "Work Tasks")));
+            orders.Add(new MainMenuItem(MenuItemType.standardBtn, KOBuilder.MarkingMenu("OpenProjectTaskListCommand"), NlsStringUIX.Translate("MainMenu_ProjectTasks", "Project Tasks")).AddMetaInfo("ProjectOrdersCount"));
+            orders.Add(new MainMenuItem(MenuItemType.standardBtn, KOBuilder.MarkingMenu("OpenRequiredInstrumentsCommand"), NlsStringUIX.Translate("MainMenu_RequiredInstruments", "Required Instruments")).AddMetaInfo("NumRequiredInstruments"));
 
             return orders;
 
@@ -207,14 +207,14 @@ namespace MOT.ViewModel.MainMenu
         protected virtual List<MainMenuItem> AddLogisticsCommands()
         {
             return new List<MainMenuItem> {
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenVanstockCommand"),NlsStringUIX.Translate("MainMenu_Vanstock", "Vanstock")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("ChangeVanstockCommand"),NlsStringUIX.Translate("MainMenu_ChangeVanstock", "Change Vanstock")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenDeliveriesCommand"),NlsStringUIX.Translate("MainMenu_Deliveries", "Deliveries")).AddMetaInfo("DeliveriesCount"),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenAvailabilityCheckCommand"),NlsStringUIX.Translate("MainMenu_AvailabilityCheck", "Availability Check")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenPackagingMaterialCommand"),NlsStringUIX.Translate("MainMenu_PackagingMaterial", "Return Materials")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenInventoryCountCommand"),NlsStringUIX.Translate("MainMenu_Inventory", "Inventory")).AddMetaInfo("InventoryTaskCount"),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenMaterialsDayListCommand"),NlsStringUIX.Translate("MainMenu_MaterialsDayList", "Materials Day List")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenPurchaseOrderListCommand"),NlsStringUIX.Translate("MainMenu_PurchaseOrderList", "Purchase Orders")).AddMetaInfo("PurchaseOrdersCount") };
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenVanstockCommand"),NlsStringUIX.Translate("MainMenu_Vanstock", "Vanstock")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("ChangeVanstockCommand"),NlsStringUIX.Translate("MainMenu_ChangeVanstock", "Change Vanstock")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenDeliveriesCommand"),NlsStringUIX.Translate("MainMenu_Deliveries", "Deliveries")).AddMetaInfo("DeliveriesCount"),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenAvailabilityCheckCommand"),NlsStringUIX.Translate("MainMenu_AvailabilityCheck", "Availability Check")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenPackagingMaterialCommand"),NlsStringUIX.Translate("MainMenu_PackagingMaterial", "Return Materials")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenInventoryCountCommand"),NlsStringUIX.Translate("MainMenu_Inventory", "Inventory")).AddMetaInfo("InventoryTaskCount"),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenMaterialsDayListCommand"),NlsStringUIX.Translate("MainMenu_MaterialsDayList", "Materials Day List")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenPurchaseOrderListCommand"),NlsStringUIX.Translate("MainMenu_PurchaseOrderList", "Purchase Orders")).AddMetaInfo("PurchaseOrdersCount") };
         }
 
 
@@ -223,17 +223,17 @@ namespace MOT.ViewModel.MainMenu
             return new List<MainMenuItem>
             {
 
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("ExpensesCommand"),NlsStringUIX.Translate("MainMenu_Expenses", "Expenses")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenAbsenceRequestCommand"),NlsStringUIX.Translate("MainMenu_AbsenceRequest", "Absence Request")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("SwitchUserCommand"),NlsStringUIX.Translate("MainMenu_SwitchUserCommand", "Switch User")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("SwitchProfileCommand"),NlsStringUIX.Translate("MainMenu_SwitchProfileCommand", "Switch Profile")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenMlogisticsAlertsCommand"),NlsStringUIX.Translate("MainMenu_MlogisticsAlerts", "Info")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("ForceSynchronizeActiveTaskCommand"),NlsStringUIX.Translate("MainMenu_SynchronizeActiveTask", "Syncronize Order")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("OpenPersonalTextCommand"),NlsStringUIX.Translate("MainMenu_PersonalText", "Personal Text")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("MessagesCommand"),NlsStringUIX.Translate("MainMenu_NewNotification", "Notifications")).AddMetaInfo("NotificationMessageCount"),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("ConfigurationCommand"),NlsStringUIX.Translate("MainMenu_Configuration", "Configuration")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("EnableOfflineModeCommand"),NlsStringUIX.Translate("MainMenu_EnableOfflineMode", "Go Offline")),
-                new MainMenuItem(MenuItemType.Text,KOBuilder.MarkingMenu("DisableOfflineModeCommand"),NlsStringUIX.Translate("MainMenu_DisableOfflineMode", "Go Online"))
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("ExpensesCommand"),NlsStringUIX.Translate("MainMenu_Expenses", "Expenses")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenAbsenceRequestCommand"),NlsStringUIX.Translate("MainMenu_AbsenceRequest", "Absence Request")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("SwitchUserCommand"),NlsStringUIX.Translate("MainMenu_SwitchUserCommand", "Switch User")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("SwitchProfileCommand"),NlsStringUIX.Translate("MainMenu_SwitchProfileCommand", "Switch Profile")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenMlogisticsAlertsCommand"),NlsStringUIX.Translate("MainMenu_MlogisticsAlerts", "Info")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("ForceSynchronizeActiveTaskCommand"),NlsStringUIX.Translate("MainMenu_SynchronizeActiveTask", "Syncronize Order")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("OpenPersonalTextCommand"),NlsStringUIX.Translate("MainMenu_PersonalText", "Personal Text")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("MessagesCommand"),NlsStringUIX.Translate("MainMenu_NewNotification", "Notifications")).AddMetaInfo("NotificationMessageCount"),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("ConfigurationCommand"),NlsStringUIX.Translate("MainMenu_Configuration", "Configuration")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("EnableOfflineModeCommand"),NlsStringUIX.Translate("MainMenu_EnableOfflineMode", "Go Offline")),
+                new MainMenuItem(MenuItemType.standardBtn,KOBuilder.MarkingMenu("DisableOfflineModeCommand"),NlsStringUIX.Translate("MainMenu_DisableOfflineMode", "Go Online"))
             };
         }
 
