@@ -759,5 +759,356 @@ namespace MOT.ViewModel.Task
         protected bool NetworkInProgress;
         
         protected Tuple<MSatusTransactionNetworkInfo, INetwork> TaskStatusNetwork = null;
+
+        /// <summary>
+        /// Id of the package task last opened while this is the active task; kept in
+        /// TempEntityStorage under TASK_EXECUTION/ACTUAL_TASK as well.
+        /// </summary>
+        public int ActualTask { get; set; }
+
+        /// <summary>
+        /// Builds the menu commands and wires each to its Pre/Back/Post handlers; which of them
+        /// show is decided by SetMenusVisibilities once a task is set.
+        /// </summary>
+        public MLTaskDetailsViewModel()
+        {
+            UIForms = new ObservableRangeCollection<MOT.ViewModel.Forms.Components.UIForm>();
+            WebForms = new ObservableRangeCollection<WebForm>();
+            _formDict = new Dictionary<int, List<MOT.ViewModel.Forms.Components.UIForm>>();
+            _formCacheDict = new Dictionary<string, MOT.ViewModel.Forms.Components.UIForm>();
+            _formListCacheDict = new Dictionary<string, List<MOT.ViewModel.Forms.Components.UIForm>>();
+            FuncCallPropertyNotifications = new Set<String>();
+            taskOverviewType = TaskOverviewType.Undefined;
+            TaskMaterialsList = new MOT.ViewModel.Task.Materials.TaskMaterialsList();
+            TaskServicesList = new MOT.ViewModel.Task.Services.MLTaskServicesList();
+
+            MiExecuteNetwork = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_ExecuteNetwork", "Execute network"), null, OnExecuteNetwork, null);
+            MiRestartNetwork = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_RestartNetwork", "Restart network"));
+            MiRestartNetwork.Set(MApplication.Translate("Sure", "Are you sure?"), null, OnNetworkResetBackground, OnNetworkReset);
+            MiAccept = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_Accept", "Accept"), OnTaskAcceptPre, null, null);
+            MiReject = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_Reject", "Reject"), OnTaskRejectPre, null, null);
+            MiStartTrip = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_StartTrip", "Start trip"), OnTaskStartTripPre, null, null);
+            MiStartWork = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_StartWork", "Start work"), OnTaskStartWorkPre, null, null);
+            MiStartRemoteWork = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_StartRemoteWork", "Start remote work"), OnTaskStartRemoteWorkPre, null, null);
+            MiInWorkReport = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_InWorkReport", "In work report"), OnInWorkPre, null, null);
+            MiComplete = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_Complete", "Complete"), OnTaskCompletePre, OnTaskCompleteBack, null);
+            MiCompleteActualLocation = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_CompleteActualLocation", "Complete location"), OnTaskCompleteActialLocationPre, null, null);
+            MiClose = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_Close", "Close"), OnTaskClosePre, null, OnTaskClosePost);
+            MiAddReport = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_AddReport", "Add report"), OnAddReportPre, null, null);
+            StartTripToHomeCommand = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_StartTripToHome", "Start trip to home"), OnStartTripToHomePre, null, null);
+            EndTripToHomeCommand = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_EndTripToHome", "End trip to home"), OnEndTripToHomePre, null, null);
+            MiSelfDispatchScheduledTask = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_SelfDispatch", "Start task"), OnSelfDispatchScheduledTaskPre, null, null);
+            MiSelfDispatchWBTask = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_SelfDispatch", "Start task"), OnSelfDispatchWorkBasketTaskPre, null, null);
+            MiSelfDispatchPullTask = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_SelfDispatch", "Start task"), OnSelfDispatchPullTaskPre, null, null);
+            MiSelfDispatchSharedTask = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_SelfDispatch", "Start task"), OnSelfDispatchSharedTaskPre, null, null);
+            MiSelfDispatchFirstPlannedTask = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_SelfDispatchFirstPlanned", "Start first planned task"), OnSelfDispatchFirstPlannedTaskPre, null, null);
+            MiSetAppointment = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_SetAppointment", "Set appointment"), OnSetTaskAppointmentPre, null, null);
+            MiSetAppointmentAndAssign = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_SetAppointmentAndAssign", "Set appointment and assign"), OnSetTaskAppointmentAndAssignPre, null, null);
+            MiAppointmentBooking = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_AppointmentBooking", "Appointment booking"), OnAppointmentBooking, null, null);
+            MiForwardSe = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_Forward", "Forward"), null, OnForwardSeBack, OnForwardSePost);
+            MiSplitTask = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_Split", "Split"), null, OnSplitTaskBack, OnSplitTaskPost);
+            MiPutInWb = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_PutInWb", "Put in workbasket"));
+            MiPutInWb.Set(MApplication.Translate("Sure", "Are you sure?"), null, OnPutInWbBack, OnPutInWbPost);
+            MiRestored = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_Restored", "Restored"), OnTaskRestored, null, null);
+            MiHold = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_OnHold", "On hold"), OnTaskHoldPre, null, null);
+            MiHoldInWorkbasket = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_OnHoldInWorkbasket", "On hold in workbasket"), OnTaskHoldInWorkbasketPre, null, null);
+            MiHoldAndSetAppointment = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_OnHoldAndSetAppointment", "On hold and set appointment"), OnTaskHoldAndSetAppointmentPre, null, null);
+            MiHoldAndSetAppointmentSlot = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_OnHoldAndSetAppointmentSlot", "On hold and set appointment slot"), OnTaskHoldAndSetAppointmentSlotPre, null, null);
+            MiSetCustomerPending = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_CustomerPending", "Customer pending"), OnSetCustomerPendingPre, null, null);
+            MiPark = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_Park", "Park"), OnParkPre, null, null);
+            MiUnpark = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_Unpark", "Unpark"), OnUnparkPre, OnUnparkBack, null);
+            MiRemoveFromWb = new MMenuCommand(MApplication.GuiTranslate("RemoveFromWb", "Return Task"), OnRemoveFromWb, null, null);
+            MiAcceptProjectTask = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_AcceptProjectTask", "Accept project task"));
+            MiStartProjectTask = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_StartProjectTask", "Start project task"));
+            MiSupportTask = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_SupportTask", "Support task"));
+            MiAddOnPosition = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_AddOnPosition", "Add position"));
+            MiEditPendingReport = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_EditPendingReport", "Edit pending report"), OnEditPendingReportPre, null, null);
+            MiRefuse = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_Refuse", "Refuse"));
+            MiEditDetails = new MMenuCommand(MApplication.GuiTranslate("TaskDetails_EditDetails", "Edit details"));
+
+            CompleteActualLocationCommand = new RelayCommand(OnLocationCompletedPressed);
+            OpenTaskDetailsCommand = new RelayCommand(OnOpenTaskDetails);
+            OpenAttachmentsCommand = new RelayCommand(OnOpenAttachments);
+            OpenTaskMaterialsCommand = new RelayCommand(OnOpenTaskMaterials);
+            OpenTaskServicesCommand = new RelayCommand(OnOpenTaskServices);
+            OpenTaskVisitsCommand = new RelayCommand(OnOpenTaskVisits);
+            OpenTaskDeliveriesCommand = new RelayCommand(OnOpenTaskDeliveries);
+            OpenReportHistory = new RelayCommand(OnOpenReportHistory);
+            OpenTaskSubState = new RelayCommand(OnOpenTaskSubState);
+        }
+
+        /// <summary>
+        /// Shows the given task: the form caches are dropped, the material and service lists are
+        /// rebuilt from it, and menus and bound properties are refreshed. A null task leaves an
+        /// empty screen with every menu hidden.
+        /// </summary>
+        public virtual void SetTask(MTask t)
+        {
+            lock (UIForms)
+            {
+                UIForms.Clear();
+                WebForms.Clear();
+                _formDict.Clear();
+                _formCacheDict.Clear();
+                _formListCacheDict.Clear();
+            }
+            TaskStatusNetwork = null;
+            MTask = t;
+            if (t != null)
+            {
+                TaskMaterialsList?.Update(t);
+                TaskServicesList?.Update(t);
+                if (MLApplication.MLInstance.UserGrants.CanREQUIRED_INSTRUMENTS_ENABLED(false))
+                {
+                    RequiredInstrumentsViewModel = new MOT.ViewModel.RequiredInstruments.MLRequiredInstrumentsViewModel(t);
+                }
+                if (t.IsFather)
+                {
+                    if (LocationsAndPacketDetailsVM == null)
+                    {
+                        LocationsAndPacketDetailsVM = new MLLocationsAndPacketDetailsVM(t, this);
+                    }
+                    else
+                    {
+                        LocationsAndPacketDetailsVM.Update(t);
+                    }
+                }
+            }
+            SetMenusVisibilities();
+            NotifyPropertiesChanged();
+        }
+
+        /// <summary>
+        /// Marks the task with this id as the one being executed, as opening a package task does.
+        /// </summary>
+        public virtual void SetTaskId(int taskId)
+        {
+            TempEntityStorage.Set(TASK_EXECUTION, ACTUAL_TASK, taskId);
+            ActualTask = taskId;
+            OnPropertyChanged(nameof(ActualTask));
+        }
+
+        /// <summary>
+        /// Raises the change of every property the page shows, and of each form getter it has
+        /// called (the keys recorded in FuncCallPropertyNotifications), whose caches are dropped
+        /// first so the page reads them anew.
+        /// </summary>
+        protected virtual void NotifyPropertiesChanged()
+        {
+            List<string> calls;
+            lock (UIForms)
+            {
+                _formCacheDict.Clear();
+                _formListCacheDict.Clear();
+                calls = FuncCallPropertyNotifications.ToList();
+            }
+            OnPropertyChanged(nameof(MTask));
+            OnPropertyChanged(nameof(StatusAndTime));
+            OnPropertyChanged(nameof(RemainingScheduledTime));
+            OnPropertyChanged(nameof(RemainingWorkTime));
+            OnPropertyChanged(nameof(ResourceTripStatus));
+            OnPropertyChanged(nameof(IsActiveInWorkTask));
+            OnPropertyChanged(nameof(TaskContactsIndicator));
+            OnPropertyChanged(nameof(CustomerApplianceIndicator));
+            OnPropertyChanged(nameof(AttachmentsIndicator));
+            OnPropertyChanged(nameof(OnDemandDocumentsIndicator));
+            OnPropertyChanged(nameof(TaskMaterialsIndicator));
+            OnPropertyChanged(nameof(TaskServicesIndicator));
+            OnPropertyChanged(nameof(TaskNoticesIndicator));
+            OnPropertyChanged(nameof(TaskVisitsIndicator));
+            OnPropertyChanged(nameof(MaterialDemandsIndicator));
+            OnPropertyChanged(nameof(MaterialDeliveriesIndicator));
+            OnPropertyChanged(nameof(RequiredInstrumentsViewModel));
+            OnPropertyChanged(nameof(LocationsAndPacketDetailsVM));
+            foreach (string call in calls)
+            {
+                OnPropertyChanged(call);
+            }
+        }
+
+        /// <summary>
+        /// True when the task's network for its current status no longer holds the task: there is
+        /// none, it is ignored or not mandatory, or it is completed.
+        /// </summary>
+        protected virtual bool IsNetworkProcessed()
+        {
+            if (MTask == null || !MTask.HasActiveNetwork)
+            {
+                return true;
+            }
+            if (TaskStatusNetwork == null)
+            {
+                TaskStatusNetwork = MOT.Model.Network.NetworkPersistency.Instance.GetCurrentNetwork(MTask);
+            }
+            if (TaskStatusNetwork == null || !TaskStatusNetwork.Item1.Mandatory)
+            {
+                return true;
+            }
+            return TaskStatusNetwork.Item2 != null && MOT.Model.Network.NetworkPersistency.Instance.IsCompletedNetwork(TaskStatusNetwork.Item2.NetworkStateId);
+        }
+
+        protected bool ContainsTransition(int destination)
+        {
+            return MLApplication.MLInstance.MOTModel.TaskModel.TaskFSM.ContainsTransition(MTask.Status, destination);
+        }
+
+        /// <summary>
+        /// On hold is offered where the workflow allows the task to go on hold and its network is
+        /// processed.
+        /// </summary>
+        protected virtual bool IsOnHoldVisible()
+        {
+            return ContainsTransition(TaskStatus.OnHold.ToInt()) && IsNetworkProcessed();
+        }
+
+        /// <summary>
+        /// Shows each menu command by the task's status (the workflow's transitions from it), the
+        /// overview it was opened from and the user's grants; a read-only overview or no task
+        /// shows none.
+        /// </summary>
+        protected virtual void SetMenusVisibilities()
+        {
+            MMenuCommand[] all = { MiExecuteNetwork, MiRestartNetwork, MiAccept, MiReject, MiStartTrip, MiStartWork, MiStartRemoteWork,
+                MiInWorkReport, MiComplete, MiCompleteActualLocation, MiClose, MiAddReport, StartTripToHomeCommand, EndTripToHomeCommand,
+                MiSelfDispatchScheduledTask, MiSelfDispatchWBTask, MiSelfDispatchPullTask, MiSelfDispatchSharedTask, MiSelfDispatchFirstPlannedTask,
+                MiSetAppointment, MiSetAppointmentAndAssign, MiAppointmentBooking, MiForwardSe, MiSplitTask, MiPutInWb, MiRestored, MiHold,
+                MiHoldInWorkbasket, MiHoldAndSetAppointment, MiHoldAndSetAppointmentSlot, MiSetCustomerPending, MiPark, MiUnpark, MiRemoveFromWb,
+                MiAcceptProjectTask, MiStartProjectTask, MiSupportTask, MiAddOnPosition, MiEditPendingReport, MiRefuse, MiEditDetails };
+            foreach (MMenuCommand mi in all)
+            {
+                mi.Visible = false;
+                mi.IsEnabled = true;
+            }
+            if (MTask == null || TaskOverviewType == TaskOverviewType.Readonly)
+            {
+                return;
+            }
+
+            MLUserGrants grants = MLApplication.MLInstance.UserGrants;
+            bool networkProcessed = IsNetworkProcessed();
+            MiEditPendingReport.Visible = IsEditPendingReportVisiblity();
+            if (TaskOverviewType == TaskOverviewType.Pending)
+            {
+                return;
+            }
+
+            bool isActiveTask = TaskOverviewType == TaskOverviewType.ActiveTask;
+            if (isActiveTask && MTask.HasActiveNetwork)
+            {
+                MiExecuteNetwork.Visible = !networkProcessed;
+                MiRestartNetwork.Visible = true;
+            }
+
+            if (isActiveTask)
+            {
+                // Status changes wait for a mandatory network of the current status to be done.
+                MiAccept.Visible = networkProcessed && ContainsTransition(TaskStatus.Accepted.ToInt());
+                MiReject.Visible = networkProcessed && ContainsTransition(TaskStatus.Rejected.ToInt());
+                MiStartTrip.Visible = networkProcessed && IsStartTripVisible();
+                MiStartWork.Visible = networkProcessed && IsStartWorkVisible();
+                MiStartWork.IsEnabled = IsResourceInWork();
+                MiStartRemoteWork.Visible = networkProcessed && IsStartRemoteWorkVisible();
+                MiStartRemoteWork.IsEnabled = IsResourceInWork();
+                MiInWorkReport.Visible = networkProcessed && MTask.Status == TaskStatus.InWork.ToInt() && ContainsTransition(TaskStatus.InWork.ToInt());
+                MiComplete.Visible = networkProcessed && ContainsTransition(TaskStatus.Completed.ToInt());
+                MiComplete.IsEnabled = IsCompleteEnabled();
+                MiCompleteActualLocation.Visible = networkProcessed && IsCompleteActualLocationVisible();
+                MiClose.Visible = networkProcessed && IsCloseVisible();
+                MiRestored.Visible = networkProcessed && ContainsTransition(TaskStatus.Restored.ToInt());
+                bool onHold = IsOnHoldVisible();
+                MiHold.Visible = onHold;
+                MiHoldInWorkbasket.Visible = onHold && grants.CanWORKBASKET_ENABLED(false);
+                MiHoldAndSetAppointment.Visible = onHold && grants.CanTASKAPPOINTMENT_AND_ONHOLD(false);
+                MiHoldAndSetAppointmentSlot.Visible = onHold && grants.CanAPPOINTMENT_BOOKING(false);
+                MiSetCustomerPending.Visible = networkProcessed && ContainsTransition(TaskStatus.CustomerPending.ToInt());
+                MiPark.Visible = IsParkTaskAllowed(MTask);
+                MiUnpark.Visible = IsUnparkTaskAllowed(MTask);
+                MiAddReport.Visible = IsAddReportAllowed(MTask);
+                MiSplitTask.Visible = grants.CanWB_FORWARD(false) && MTask.Status == TaskStatus.InWork.ToInt();
+                MiPutInWb.Visible = grants.CanWB_RETURN_DISPO(false) && ContainsTransition(TaskStatus.OnHold.ToInt());
+                bool tripToHome = grants.CanTRIP_TO_HOME_ENABLED(false);
+                int tripStatus = MLApplication.MLInstance.ResourceModel.TripStatus;
+                StartTripToHomeCommand.Visible = tripToHome && tripStatus == 0;
+                EndTripToHomeCommand.Visible = tripToHome && tripStatus == BackTripToHomeTripStatus;
+            }
+
+            MiSelfDispatchScheduledTask.Visible = TaskOverviewType == TaskOverviewType.Scheduled && grants.CanENABLE_START_FUTURE_TASK(false)
+                && MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask == null;
+            MiSelfDispatchFirstPlannedTask.Visible = TaskOverviewType == TaskOverviewType.Scheduled && grants.CanSTART_FIRST_PLANNED_TASK(false)
+                && MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask == null;
+            MiSelfDispatchWBTask.Visible = TaskOverviewType == TaskOverviewType.Workbasket && IsSelfDispatchWorkaBasketAllowed();
+            MiRemoveFromWb.Visible = TaskOverviewType == TaskOverviewType.Workbasket && grants.CanWB_RETURN_DISPO(false);
+            MiForwardSe.Visible = TaskOverviewType == TaskOverviewType.Workbasket && grants.CanWB_FORWARD(false);
+            MiSelfDispatchPullTask.Visible = TaskOverviewType == TaskOverviewType.Pulled && IsSelfDispatchForPullTaskAllowed();
+            MiSelfDispatchSharedTask.Visible = IsSelfDispatchForSharedTaskAllowed();
+            MiSelfDispatchSharedTask.IsEnabled = IsSelfDispatchForSharedTaskEnable();
+            MiSetAppointment.Visible = grants.CanCAN_SET_TASKAPPOINTMENT(false) && IsSetTaskAppointmentAllowed(MTask);
+            MiSetAppointmentAndAssign.Visible = grants.CanCAN_SET_TASKAPPOINTMENT_ASSIGN(false) && IsSetTaskAppointmentAssignAllowed(MTask);
+            MiAppointmentBooking.Visible = grants.CanAPPOINTMENT_BOOKING(false) && IsSetTaskAppointmentAllowed(MTask);
+            if (OpenChangeTaskDurationCommand != null)
+            {
+                OpenChangeTaskDurationCommand.IsVisible = IsChangeTaskDurationVisible();
+            }
+            SetMenuStyle();
+        }
+
+        /// <summary>
+        /// Opens the list of the optional reports of the task's current status (from and to the
+        /// same status), as IsAddReportAllowed finds them.
+        /// </summary>
+        protected virtual EventResult OnAddReportPre(MEvent ev)
+        {
+            List<MOT.Communication.Datatypes.Report.MReportTemplate> reports = MOT.Managers.ReportManager.GetReportsFromToCurrentStatus(MTask);
+            var model = MLApplication.MLInstance.MLViewModelFactory.CreateChangeTaskStatusReportListViewModel(MTask, reports, MTask.Status, MTask.Status);
+            XScreen screen = MLApplication.MLInstance.XViewFatory.CreateChangeTaskStatusReportListView(model);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
+            return EventResult.Canceled();
+        }
+
+        protected virtual void OnOpenTaskDetails(object userData)
+        {
+            XScreen screen = MLApplication.MLInstance.XViewFatory.CreateTaskDetailsView(this);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
+        }
+
+        protected virtual void OnOpenAttachments(object userData)
+        {
+            var model = new MOT.ViewModel.Attachment.MLAttachmentsViewModel(MTask);
+            XScreen screen = MLApplication.MLInstance.XViewFatory.CreateTaskAttachmentsScreen(model);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
+        }
+
+        protected virtual void OnOpenTaskMaterials(object userData)
+        {
+            var model = MLApplication.MLInstance.MLViewModelFactory.CreateTaskMaterialsViewModel(MTask, TaskMaterialsList);
+            XScreen screen = MLApplication.MLInstance.XViewFatory.CreateTaskMaterialsScreen(model);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
+        }
+
+        protected virtual void OnOpenTaskServices(object userData)
+        {
+            var model = new MOT.ViewModel.Task.Services.MLTaskServicesViewModel(MTask, TaskServicesList);
+            XScreen screen = MLApplication.MLInstance.XViewFatory.CreateTaskServicesScreen(model);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
+        }
+
+        protected virtual void OnOpenTaskVisits(object userData)
+        {
+            XScreen screen = MLApplication.MLInstance.XViewFatory.CreateTaskVisitsScreen(new MLTaskVisitsViewModel(MTask));
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
+        }
+
+        protected virtual void OnOpenTaskDeliveries(object userData)
+        {
+            XScreen screen = MLApplication.MLInstance.XViewFatory.CreateTaskDeliveriesScreen(new MLTaskDeliveriesViewModel(MTask));
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
+        }
+
+        protected virtual void OnOpenReportHistory(object userData)
+        {
+            var model = new MOT.ViewModel.ResourceCalendar.TaskWorkReportsListOverviewViewModel(MTask);
+            XScreen screen = MLApplication.MLInstance.XViewFatory.CreateTaskWorkReportsListView(model, ReportListType);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
+        }
     }
 }
