@@ -271,7 +271,7 @@ namespace MOT.ViewModel.Task
                 // This sets the status on MTask, not on the task argument; the two are the same
                 // object only when called with MTask.
                 MTask.Status = 130;
-                MLApplication.MLInstance.MOTModel.TaskModel.RecordTaskWorkInternal(task, DateTime.Now,true, true);
+                MLApplication.MLInstance.MOTModel.TaskModel.RecordTaskWorkInternal(task, DateTime.Now,true, true, null, null, null, null, false);
                 return new AcknowledgeTaskResult()
                 {
                     NewTaskLocal = MTask,
