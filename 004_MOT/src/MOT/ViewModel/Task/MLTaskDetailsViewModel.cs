@@ -839,8 +839,8 @@ namespace MOT.ViewModel.Task
 
         /// <summary>
         /// Shows the given task: the form caches are dropped, the material and service lists are
-        /// rebuilt from it, and menus and bound properties are refreshed. A null task leaves an
-        /// empty screen with every menu hidden.
+        /// rebuilt from it, and menus and bound properties are refreshed. A null task (a view model
+        /// whose task is given later) leaves the menus as they are.
         /// </summary>
         public virtual void SetTask(MTask t)
         {
@@ -874,7 +874,10 @@ namespace MOT.ViewModel.Task
                     }
                 }
             }
-            SetMenusVisibilities();
+            if (t != null)
+            {
+                SetMenusVisibilities();
+            }
             NotifyPropertiesChanged();
         }
 
@@ -992,7 +995,13 @@ namespace MOT.ViewModel.Task
                 return;
             }
 
-            bool isActiveTask = TaskOverviewType == TaskOverviewType.ActiveTask;
+            // Status changes are offered on the active task's overview; one opened without an
+            // overview type (as after acknowledging) counts when it is the model's active task or
+            // one of its children.
+            MTask active = MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask;
+            bool isActiveTask = TaskOverviewType == TaskOverviewType.ActiveTask
+                || (TaskOverviewType == TaskOverviewType.Undefined && active != null
+                    && (active.Id == MTask.Id || (active.IsFather && active.Children.OrEmptyIfNull().Any(x => x.Id == MTask.Id))));
             if (isActiveTask && MTask.HasActiveNetwork)
             {
                 MiExecuteNetwork.Visible = !networkProcessed;
