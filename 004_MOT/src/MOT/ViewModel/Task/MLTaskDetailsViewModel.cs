@@ -873,9 +873,6 @@ namespace MOT.ViewModel.Task
                         LocationsAndPacketDetailsVM.Update(t);
                     }
                 }
-            }
-            if (t != null)
-            {
                 SetMenusVisibilities();
             }
             NotifyPropertiesChanged();
