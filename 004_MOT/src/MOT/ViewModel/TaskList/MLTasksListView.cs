@@ -59,7 +59,7 @@ namespace MOT.ViewModel.TaskList
         protected virtual List TaskListBuilder(MainPanel mainPanel)
         {
             var list = new List(ListStyle.TaskList);
-            list.KOBind = KOBuilder.Foreach<MLTasksListViewModel>(x => x.ItemsSource, KOBindmodeType.Default);
+            list.KOBind = KOBuilder.Foreach<MLTasksListViewModel>(x => x.ItemsSource, KOBindmodeType.none);
             list.FlexPanel.Gap = Gap.MEDIUM;
 
             // Each group starts collapsed; its header falls back to "--" when the key text is
@@ -72,7 +72,7 @@ namespace MOT.ViewModel.TaskList
 
             // This inner foreach runs inside each group, so its binding context is a
             // TaskListGrouping and each row's $data is one of its TaskInfos.
-            var taskList = new List(ListStyle.TaskContainerList) { KOBind = KOBuilder.Foreach<TaskListGrouping>(x => x.TaskInfos, KOBindmodeType.Default) };
+            var taskList = new List(ListStyle.TaskContainerList) { KOBind = KOBuilder.Foreach<TaskListGrouping>(x => x.TaskInfos, KOBindmodeType.none) };
             taskList.Children.Add(TaskListItemBuilder());
             groupPanel.Children.Add(taskList);
 
@@ -97,7 +97,7 @@ namespace MOT.ViewModel.TaskList
             // The click calls SelectTask on the root view model, because inside nested foreach
             // loops $data is the task row, not the page model.
             item.KOBind = KOBuilder.MarkingClick(KOHelpers.Root("SelectTask"))
-                .AddStyle(KOStyleProperty.BackgroundColor, $"getStatusCol($data)");
+                .AddStyle(KOStyleProperty.backgroundColor, $"getStatusCol($data)");
 
             item.Children.Add(UIXBuilder.LeftRightInfoPanel(new IElement[] { TaskRowsBuilder() }, TaskRowIconBuilder()));
 
@@ -109,7 +109,7 @@ namespace MOT.ViewModel.TaskList
             var layout = new VerticalPanel();
             layout.Width = ElementLength.FitContent();
 
-            layout.Children.Add(new TextField() { Style = TypographyStyle.Paragraph, KOBind = KOBuilder.Text<ITaskInfo>(t => t.Id, null, KOBindmodeType.Default), });
+            layout.Children.Add(new TextField() { Style = TypographyStyle.Paragraph, KOBind = KOBuilder.Text<ITaskInfo>(t => t.Id, null, KOBindmodeType.none), });
             layout.Children.Add(new TextField() { Style = TypographyStyle.H5, KOBind = KOBuilder.Text($"getRow0($data)") });
             layout.Children.Add(new TextField() { Style = TypographyStyle.H5, KOBind = KOBuilder.Text($"getRow1($data)") });
 
@@ -142,12 +142,12 @@ namespace MOT.ViewModel.TaskList
         {
             // The icon shows only when the priority colour differs from '#FFF', so '#FFF' means no
             // priority marking and must match what getPriorityCol returns.
-            return new Icon(IconType.FIRE) { Condition = KOHelpers.KoUnwrap(@"getPriorityCol($data) !== '#FFF'"), KOBind = KOBuilder.Style(KOStyleProperty.Color, $"getPriorityCol($data)") };
+            return new Icon(IconType.FIRE) { Condition = KOHelpers.KoUnwrap(@"getPriorityCol($data) !== '#FFF'"), KOBind = KOBuilder.Style(KOStyleProperty.color, $"getPriorityCol($data)") };
         }
 
         protected override void BuildHeader()
         {
-            UIXViewUtility.BuildKonomaHeader(KOBuilder.Text<MLTasksListViewModel>(x => x.ViewListTitle, null, KOBindmodeType.Default), Html.Body);
+            UIXViewUtility.BuildKonomaHeader(KOBuilder.Text<MLTasksListViewModel>(x => x.ViewListTitle, null, KOBindmodeType.none), Html.Body);
         }
     }
 }

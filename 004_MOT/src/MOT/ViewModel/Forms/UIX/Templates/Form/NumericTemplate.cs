@@ -24,13 +24,13 @@ public class NumericTemplate : BaseFormFieldTemplate
                                       .Input("Value", KOBindmodeType.twoway, KOValueUpdateType.Attribute)
                                       .AddDisable("ReadOnly")
                                       .AddBindmode("ReadOnly", KOBindmodeType.oneway, true)
-                                      .AddStyle(KOStyleProperty.Color, "TextColor"))
+                                      .AddStyle(KOStyleProperty.color, "TextColor"))
         {
-            KOBind = KOBuilder.Style(KOStyleProperty.Color, "TextColor")
+            KOBind = KOBuilder.Style(KOStyleProperty.color, "TextColor")
         };
         // The numeric input type is set after construction on the inner InputField, because this
         // LabelInput constructor takes no input type.
-        item.InputField.InputType = InputType.Numeric;
+        item.InputField.InputType = InputType.Number;
 
         return [item,];
     }
