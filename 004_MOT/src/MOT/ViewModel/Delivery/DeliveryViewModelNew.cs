@@ -40,7 +40,7 @@ namespace MOT.ViewModel.Delivery
             Delivery = delivery;
             OnlyVanstock = onlyVanstock;
             _cleanDataOnSaveToServer = cleanDataOnSaveToServer;
-            DeliveryLines = (delivery.DeliveryLines ?? new List<MDeliveryLine>()).Select(x => new DeliveryLineWrapper(x)).ToList();
+            DeliveryLines = (delivery.DeliveryLines ?? Enumerable.Empty<MDeliveryLine>()).Select(x => new DeliveryLineWrapper(x)).ToList();
 
             ReasonsList = MLApplication.MLInstance.LOVManager.GetLov("RECEIVING_GOOD", "REASON_CODE").OrderBy(l => l.Code).ToList();
             ReasonsList.Insert(0, new DefaultMLOVEntry());
