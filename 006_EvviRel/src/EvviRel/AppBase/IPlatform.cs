@@ -359,7 +359,7 @@ namespace EvviRel.AppBase
 		/// <summary>
 		/// The returned token is nullable; check HasValue before reading Value, or the read throws.
 		/// </summary>
-		CancellationToken? ShowActivityScreen( bool cancellable );
+		CancellationToken? ShowActivityScreen( bool cancellable = true );
 
 		void HideActivityScreen();
 

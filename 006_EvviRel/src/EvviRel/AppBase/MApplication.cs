@@ -209,6 +209,13 @@ public abstract class MApplication : IDisposable {
     }
 
     /// <summary>
+    /// GuiTranslate of a key that is its own backup text (e.g. "OK").
+    /// </summary>
+    public static Tuple<string, string> GuiTranslate(string key) {
+        return GuiTranslate(key, key);
+    }
+
+    /// <summary>
     /// Translates key via current Nls
     /// </summary>
     /// <param name="key"></param>

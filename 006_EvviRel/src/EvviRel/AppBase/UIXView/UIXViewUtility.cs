@@ -16,6 +16,8 @@ using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.Panels;
 namespace EvviRel.AppBase.UIXView {
     public static class UIXViewUtility {
+        /// <summary>The key as an NlsStringUIX, as NlsStringUIX.Translate gives it.</summary>
+        public static NlsStringUIX UIXTranslate(this string nlsKey, string nlsDefault) => NlsStringUIX.Translate(nlsKey, nlsDefault);
         /// <summary>
         /// Dialog headers never get an expand or close icon, so a dialog can only be dismissed by
         /// controls the caller adds elsewhere.

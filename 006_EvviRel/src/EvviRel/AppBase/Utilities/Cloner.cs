@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace EvviRel.AppBase.Utilities;
 
-public class Cloner
+public static class Cloner
 {
     #region Создание полной копии объекта (Deep Copy)
 
@@ -16,7 +16,7 @@ public class Cloner
     /// This is the public entry point. Null gives back null and primitives are returned as they
     /// are. Every other type is rebuilt recursively by reflection.
     /// </summary>
-    public static T Clone<T>(T ser)
+    public static T Clone<T>(this T ser)
     {
         return (T)Clone((object?)ser);
     }

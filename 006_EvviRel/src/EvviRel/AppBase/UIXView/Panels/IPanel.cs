@@ -11,10 +11,10 @@ namespace EvviRel.AppBase.UIXView.Panels
 
 		Boolean ScrollableOffsettedShadow { get; set; }
 		/// <summary>
-		/// Children can be set as a whole or grown through AddChild, which returns an IElement.
+		/// Children can be set as a whole or grown through AddChild, which returns the panel so calls chain.
 		/// </summary>
 		List<IElement> Children { get; set; }
-		IElement AddChild(IElement element);
+		IPanel AddChild(IElement element);
 		bool PanelReadOnly { get; set; }
 	}
 }

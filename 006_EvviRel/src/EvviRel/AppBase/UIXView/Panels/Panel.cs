@@ -13,11 +13,11 @@ namespace EvviRel.AppBase.UIXView.Panels
         public bool ScrollableOffsettedShadow { get; set; } = false;
         public virtual List<IElement> Children { get; set; } = new();
 
-        public IElement AddChild(IElement element)
+        public IPanel AddChild(IElement element)
         {
-            // Null elements are skipped but still returned, so callers can chain without checking.
+            // Null elements are skipped; the panel is returned so callers can chain.
             if (element != null) Children.Add(element);
-            return element;
+            return this;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 
 namespace EvviRel.AppBase.UIXView.Elements.Base
@@ -5,7 +6,7 @@ namespace EvviRel.AppBase.UIXView.Elements.Base
     /// <summary>
     /// Groups children under Condition and Negate.
     /// </summary>
-    public class ConditionalElement : BaseElement
+    public class ConditionalElement : BaseElement, IEnumerable<IElement>
     {
         private List<IElement> _children = new List<IElement>();
         public List<IElement> Children { get => _children; set => _children = value; }
@@ -40,5 +41,9 @@ namespace EvviRel.AppBase.UIXView.Elements.Base
             this.Children.Add(element);
             return this;
         }
+        /// <summary>Lets a collection initializer list the children.</summary>
+        public void Add(IElement element) => AddChild(element);
+        public IEnumerator<IElement> GetEnumerator() => Children.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -51,5 +51,10 @@ namespace EvviRel.AppBase.UIXView.Elements.Base
             KOBind = bind;
             Style = style;
         }
+        /// <summary>Sets KOBind and returns this field, for use inside an initializer list.</summary>
+        public TextField SetKOBind(KODataBind bind) {
+            KOBind = bind;
+            return this;
+        }
     }
 }
