@@ -61,9 +61,10 @@ namespace EvviRel.AppBase
             ScreenStack.DisposePendingScreens();
         }
 
-        public void BackToPreviousMarker(string marker, bool notifyActivation = true, System.Action onBackCompleted = null, bool doValidation = true)
+        public void BackToPreviousMarker(string marker, bool notifyActivation = true, System.Action onBackCompleted = null, bool doValidation = true,
+            bool skipCurrent = false, bool backRootIfNotFound = false)
         {
-            ScreenStack.BackToMarker(marker, true, onBackCompleted, doValidation);
+            ScreenStack.BackToMarker(marker, true, onBackCompleted, doValidation, skipCurrent, backRootIfNotFound);
             ScreenStack.DisposePendingScreens();
         }
 
@@ -73,9 +74,10 @@ namespace EvviRel.AppBase
             ScreenStack.DisposePendingScreens();
         }
 
-        public void BackToPreviousScreenModel(EvviRel.AppBase.X.XViewModel model, bool notifyActivation = true, System.Action onBackCompleted = null, bool doValidation = true, bool lastInstack = false)
+        public void BackToPreviousScreenModel(EvviRel.AppBase.X.XViewModel model, bool notifyActivation = true, System.Action onBackCompleted = null, bool doValidation = true, bool lastInstack = false,
+            bool skipCurrent = false)
         {
-            ScreenStack.BackToScreenModel(model, true, onBackCompleted, doValidation, lastInstack);
+            ScreenStack.BackToScreenModel(model, true, onBackCompleted, doValidation, lastInstack, skipCurrent);
             ScreenStack.DisposePendingScreens();
         }
 

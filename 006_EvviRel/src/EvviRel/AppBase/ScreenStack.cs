@@ -235,14 +235,19 @@ namespace EvviRel.AppBase {
             });
         }
 
-        public void BackToMarker(string marker, bool notifyActivation = true, Action onBackCompleted = null, bool doValidation = true) {
+        public void BackToMarker(string marker, bool notifyActivation = true, Action onBackCompleted = null, bool doValidation = true,
+            bool skipCurrent = false, bool backRootIfNotFound = false) {
             int i;
-            // The search runs from the top, so the nearest screen with this marker wins. If there
-            // is no match, i ends at -1 and nothing happens.
-            for (i = _backStack.Count - 1; i >= 0; i--) {
+            // The search runs from the top (below the current screen with skipCurrent), so the
+            // nearest screen with this marker wins. If there is no match, i ends at -1 and nothing
+            // happens, or the stack goes back to its root with backRootIfNotFound.
+            for (i = _backStack.Count - (skipCurrent ? 2 : 1); i >= 0; i--) {
                 if (_backStack[i].StackMarker == marker) {
                     break;
                 }
+            }
+            if (i < 0 && backRootIfNotFound) {
+                i = 0;
             }
             if (i >= 0) {
                 try {
@@ -258,13 +263,15 @@ namespace EvviRel.AppBase {
 
 
         public void BackToScreenModel(XViewModel model, bool notifyActivation = true, Action onBackCompleted = null,
-            bool doValidation = true, bool lastInstack = false) {
+            bool doValidation = true, bool lastInstack = false, bool skipCurrent = false) {
             int i = 0;
+            // With skipCurrent the current (top) screen is left out of the search.
+            int count = _backStack.Count - (skipCurrent ? 1 : 0);
             if (!lastInstack) {
                 // If the forward search finds no match, i equals Count. BackToIndexAsync then
                 // returns without change, because the index is not below Count. For example, with
                 // Count 3, i becomes 3.
-                while (i < _backStack.Count && _backStack[i].Model != model) {
+                while (i < count && _backStack[i].Model != model) {
                     i++;
                 }
 
@@ -272,7 +279,7 @@ namespace EvviRel.AppBase {
             else {
                 // With lastInstack set, the match nearest the top wins. If there is none, i is -1
                 // and the call is skipped.
-                i = _backStack.Count - 1;
+                i = count - 1;
                 while (i >= 0) {
                     if (_backStack[i].Model == model) {
                         break;

@@ -269,16 +269,29 @@ namespace EvviRel.AppBase.X
             MApplication.Instance.Platform.BackToPreviousScreen(ScreenID);
         }
 
-        public virtual void BackToPreviousMarker(string marker, bool notifyActivation = true, Action onBackCompleted = null, bool doValidation = true)
+        /// <summary>
+        /// skipCurrent leaves the current screen out of the search; backRootIfNotFound goes back to
+        /// the root screen when no screen carries the marker. The platform's IPlatform method has
+        /// neither, so these go to its NavigationHandler, as ManualBackPressed does.
+        /// </summary>
+        public virtual void BackToPreviousMarker(string marker, bool notifyActivation = true, Action onBackCompleted = null, bool doValidation = true,
+            bool skipCurrent = false, bool backRootIfNotFound = false)
         {
-            MApplication.Instance.Platform.BackToPreviousMarker(marker, notifyActivation, onBackCompleted, doValidation);
+            if (skipCurrent || backRootIfNotFound)
+                MApplication.Instance.Platform.NavigationHandler.BackToPreviousMarker(marker, notifyActivation, onBackCompleted, doValidation, skipCurrent, backRootIfNotFound);
+            else
+                MApplication.Instance.Platform.BackToPreviousMarker(marker, notifyActivation, onBackCompleted, doValidation);
         }
 
-        public virtual void BackToFirstScreenModel(XViewModel model, bool notifyActivation = true, Action onBackCompleted = null, bool doValidation = true)
+        public virtual void BackToFirstScreenModel(XViewModel model, bool notifyActivation = true, Action onBackCompleted = null, bool doValidation = true,
+            bool skipCurrent = false)
         {
             // Passes false as the extra flag to select the first matching screen; the overload
             // below leaves it at its default for the last one.
-            MApplication.Instance.Platform.BackToPreviousScreenModel(model, notifyActivation, onBackCompleted, doValidation, false);
+            if (skipCurrent)
+                MApplication.Instance.Platform.NavigationHandler.BackToPreviousScreenModel(model, notifyActivation, onBackCompleted, doValidation, false, true);
+            else
+                MApplication.Instance.Platform.BackToPreviousScreenModel(model, notifyActivation, onBackCompleted, doValidation, false);
         }
 
         public virtual void BackToLastScreenModel(XViewModel model, bool notifyActivation = true, Action onBackCompleted = null, bool doValidation = true)
