@@ -1429,7 +1429,7 @@ namespace Platform_Win
 				proxy.Page = name;
 				return new XScreen(proxy, vm)
 				{
-					HorizontalAlign = HorizontalAlignMode.Fill,
+					HorizontalAlign = HorizontalAlignMode.Full,
 					StackMarker = name
 				};
 			}
@@ -1439,7 +1439,7 @@ namespace Platform_Win
 
 			return new XScreen(xProxy, vm)
 			{
-				HorizontalAlign = HorizontalAlignMode.Fill,
+				HorizontalAlign = HorizontalAlignMode.Full,
 				StackMarker = name
 			};
 		}
@@ -1779,7 +1779,7 @@ namespace Platform_Win
 		{
 			return new XScreen(X.WinFrmXScreen.NewXScreen(new PureCefWebView(url, pageReceived)), null)
 			{
-				HorizontalAlign = HorizontalAlignMode.Fill,
+				HorizontalAlign = HorizontalAlignMode.Full,
 				StackMarker = url
 			};
 		}

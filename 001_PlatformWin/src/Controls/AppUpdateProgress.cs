@@ -52,7 +52,7 @@ namespace Platform_Win.Controls
         {
             return new XScreen(Platform_Win.X.WinFrmXScreen.NewXScreen(this), null)
             {
-                HorizontalAlign = HorizontalAlignMode.Center
+                HorizontalAlign = HorizontalAlignMode.Centered
             };
         }
 

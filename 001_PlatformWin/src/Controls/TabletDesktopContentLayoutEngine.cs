@@ -113,7 +113,7 @@ namespace Platform_Win.Controls
                                 ctrl.SetBounds(x, 0, w, h);
                                 break;
 
-                            case HorizontalAlignMode.Center:
+                            case HorizontalAlignMode.Centered:
                                 // A centred screen ignores x and is placed in the middle of the
                                 // panel; x still advances afterwards.
                                 int xCentered = TabletDesktopContent.Width / 2 - (w / 2);
@@ -209,7 +209,7 @@ namespace Platform_Win.Controls
 
                     if (screen != null)
                     {
-                        if (screen.HorizontalAlign == HorizontalAlignMode.Tablet || screen.HorizontalAlign == HorizontalAlignMode.Full || screen.HorizontalAlign == HorizontalAlignMode.Center)
+                        if (screen.HorizontalAlign == HorizontalAlignMode.Tablet || screen.HorizontalAlign == HorizontalAlignMode.Full || screen.HorizontalAlign == HorizontalAlignMode.Centered)
                         {
                             isTabletScreenSet = true;
                         }

@@ -9,6 +9,7 @@ namespace EvviRel.AppBase
         Cellular,
         Wifi,
         Ethernet,
-        Vpn
+        Vpn,
+        Unknown
     }
 }

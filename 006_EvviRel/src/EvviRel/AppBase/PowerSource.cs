@@ -9,6 +9,7 @@ namespace EvviRel.AppBase
         Ac,
         Usb,
         Wireless,
-        Other
+        Other,
+        Unknown
     }
 }

@@ -13,6 +13,9 @@ namespace EvviRel.AppBase.Gui
 		Normal = 1,
 		Stretched = 2,
 		Full = 3,
-		Overlap = 4
+		Overlap = 4,
+		Left = 5,
+		Right = 6,
+		Tablet = 7
 	}
 }
