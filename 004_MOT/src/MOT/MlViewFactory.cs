@@ -132,7 +132,7 @@ namespace MOT
             lvm.SetLoginImageByteArray(GetLoginImageByteArray());
 
             var screen = CreateWebViewScreen("/settings/LoginView.html", lvm);
-            screen.HorizontalAlign = HorizontalAlignMode.HORIZONTAL_ALIGN_TOP;
+            screen.HorizontalAlign = HorizontalAlignMode.Normal;
             screen.StackMarker = LoginViewModel.STACKMARK;
 
             return screen;
@@ -396,7 +396,7 @@ namespace MOT
         public virtual XScreen CreateSettingsScreen(SettingsViewModel vm)
         {
             var screen = CreateWebViewScreen("/settings/SettingsView.html", vm);
-            screen.HorizontalAlign = HorizontalAlignMode.HORIZONTAL_ALIGN_TOP;
+            screen.HorizontalAlign = HorizontalAlignMode.Normal;
 
             return screen;
         }

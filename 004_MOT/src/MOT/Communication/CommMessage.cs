@@ -11,7 +11,7 @@ namespace MOT.Communication
     /// response or the exception. Persisted messages are stored as a blob; the wait event, the
     /// result handler and the outcome live only in memory.
     /// </summary>
-    public class CommMessage
+    public class CommMessage : IDisposable
     {
         public MRpcMessage Request { get; set; }
 
@@ -65,6 +65,14 @@ namespace MOT.Communication
         public bool IsPersistentAsynchronous()
         {
             return MotPersit && !Synchronous;
+        }
+
+        /// <summary>
+        /// Releases the wait event of a message that leaves the queue unsent.
+        /// </summary>
+        public void Dispose()
+        {
+            ResponseEvent?.Dispose();
         }
     }
 }
