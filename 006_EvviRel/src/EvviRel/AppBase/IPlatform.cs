@@ -309,7 +309,7 @@ namespace EvviRel.AppBase
 
 		bool IsPhone();
 
-		void ScanBarcode(Action<string> callback, string prefix, string suffix);
+		void ScanBarcode(Action<string> callback, string prefix = null, string suffix = null);
 
 		event EventHandler OnSuspendAppEvents;
 
@@ -348,7 +348,7 @@ namespace EvviRel.AppBase
 		
 
 		XScreen CreatePureWebViewScreen(string url,
-							Action<string,string> pageReceived);
+							Action<string,string> pageReceived = null);
 
 
 		#endregion

@@ -361,9 +361,9 @@ public abstract class MApplication : IDisposable {
         string title,
         string message,
         MEventHandler yesHnd,
-        MEventHandler noHnd,
-        MEventHandler cancelHnd,
-        object additional) {
+        MEventHandler noHnd = null,
+        MEventHandler cancelHnd = null,
+        object additional = null) {
         Log.Logger.info("ShowYesNoCancelMessage with title: " + title + " message: " + message);
         // A missing yes handler is replaced by an empty one, so the positive button is always
         // visible.
@@ -475,8 +475,8 @@ public abstract class MApplication : IDisposable {
         string cancelCaption,
         MEventHandler yesHnd,
         MEventHandler noHnd,
-        MEventHandler cancelHnd,
-        object additional) {
+        MEventHandler cancelHnd = null,
+        object additional = null) {
         Log.Logger.info("ShowYesNoCancelMessage with title: " + title + " message: " + message);
         if (yesHnd == null)
             yesHnd = new MEventHandler(null, null, null);

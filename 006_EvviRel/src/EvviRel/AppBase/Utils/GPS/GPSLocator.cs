@@ -260,7 +260,7 @@ namespace EvviRel.AppBase.Utils.GPS {
         /// Returns true and shows a confirmation prompt when there is no fix or it is older than
         /// the freshness window, otherwise returns false without prompting.
         /// </summary>
-        public bool UpdateGeoPosition(Action<Dictionary<string, object>> onSuccessfulCompleted) {
+        public bool UpdateGeoPosition(Action<Dictionary<string, object>> onSuccessfulCompleted = null) {
             Position position = MApplication.Instance.Platform.GPSLocator.LastPosition;
             // If DateTimeOffset is still -1, any existing fix counts as stale because its age is
             // never below -1 minutes.
