@@ -82,10 +82,10 @@ namespace EvviRel.AppBase.UIXView.Elements.Base {
 		/// <summary>
 		/// Sets key- and default_value for multi language support
 		/// </summary>
-		public Label(NlsStringUIX nlsString, TypographyUtility.TypographyStyle style = TypographyUtility.TypographyStyle.ParagraphBold) {
+		public Label(NlsStringUIX title, TypographyUtility.TypographyStyle typographyStyle = TypographyUtility.TypographyStyle.ParagraphBold) {
 			// This constructor and the one below replace TextField and never call SetBaseStyle.
 			// The label's own Style keeps its enum default, and NoWrap is left unset.
-			TextField = new TextField(nlsString, style) {
+			TextField = new TextField(title, typographyStyle) {
 				Ellipses = true
 			};
 		}

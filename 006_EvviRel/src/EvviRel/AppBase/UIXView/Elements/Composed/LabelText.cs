@@ -17,11 +17,11 @@ namespace EvviRel.AppBase.UIXView.Elements.Composed
             protected set => _panel = value;
         }
 
-        public LabelText(ITextualElement label, ITextualElement text, LabelTextLayout layout = LabelTextLayout.column, string condition = null)
+        public LabelText(ITextualElement label, ITextualElement textfield, LabelTextLayout layout = LabelTextLayout.column, string condition = null)
         {
             // Condition is set before Init, so overrides of Init can already read it.
             Condition = condition;
-            Init(label, text, layout);
+            Init(label, textfield, layout);
         }
         
         /// <summary>
