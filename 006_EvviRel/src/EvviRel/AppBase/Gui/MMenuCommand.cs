@@ -169,8 +169,8 @@ namespace EvviRel.AppBase.Gui
 
         public void Set(
             MEventHandler.EventDelegatePre? onEventPre,
-            MEventHandler.EventDelegateBack? onEventBackground,
-            MEventHandler.EventDelegatePost? OnEventPost)
+            MEventHandler.EventDelegateBack? onEventBackground = null,
+            MEventHandler.EventDelegatePost? OnEventPost = null)
         {
             // Passes null as the message, so no confirm step is added.
             this.Set(null, onEventPre, onEventBackground, OnEventPost);
@@ -179,8 +179,8 @@ namespace EvviRel.AppBase.Gui
         public void Set(
             string confirmMessage,
             MEventHandler.EventDelegatePre? onEventPre,
-            MEventHandler.EventDelegateBack? onEventBackground,
-            MEventHandler.EventDelegatePost? onEventPost)
+            MEventHandler.EventDelegateBack? onEventBackground = null,
+            MEventHandler.EventDelegatePost? onEventPost = null)
         {
             this.OnEvent.OnEventPre = onEventPre;
             this.OnEvent.OnEventPost = onEventPost;
