@@ -93,7 +93,7 @@ namespace LordaTia
 			{
 				MLTaskDetailsViewModel details = MOT.MLApplication.MLInstance.MLViewModelFactory.CreateTaskDetailsViewModel(MOT.MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask);
 				EvviRel.AppBase.X.XScreen screen = MOT.MLApplication.MLInstance.XViewFatory.CreateTaskOverviewView(details);
-				EvviRel.AppBase.X.XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.Flat);
+				EvviRel.AppBase.X.XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.Set);
 			}
 
 			else
@@ -104,7 +104,7 @@ namespace LordaTia
 				LordaTiaTaskListViewModel taskList = new LordaTiaTaskListViewModel(taskListType);
 				taskList.RebuildData();
 				EvviRel.AppBase.X.XScreen screen = MOT.MLApplication.MLInstance.XViewFatory.CrateTaskListView(taskList);
-				EvviRel.AppBase.X.XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.Flat);
+				EvviRel.AppBase.X.XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.Set);
 			}
 		}
 

@@ -44,7 +44,7 @@ namespace LordaTia.Bl
             var page =   MOT.MLApplication.MLInstance.XViewFatory.CreateChangeTaskStatusReportListView((ReportListViewModel)reportChooserViewModel);
 
             XApplication.Instance.BackToPreviousMarker("TaskOverview", true);
-            XApplication.Instance.NavigateTo(page, NavigationType.Modal);
+            XApplication.Instance.NavigateTo(page, NavigationType.Back);
             // A copy of the context is kept because the callback runs later, after this call has
             // returned.
             var fsmCtx = new TaskFsmContext(context);

@@ -118,7 +118,7 @@ namespace LordaTia.Bl {
             EvveTraMaterialPreorderViewModel vm = new EvveTraMaterialPreorderViewModel();
             XScreen xcs = (EvveTraApplication.EvveTraInstance.XViewFatory as LordaTiaViewFactory).CreateMaterialPreorderView(vm);
             // The backstack is cleared, so the report list cannot be reached with Back.
-            XApplication.Instance.NavigateTo(xcs, NavigationType.ClearBackstack);
+            XApplication.Instance.NavigateTo(xcs, NavigationType.Set);
             // Canceled, because this command does its whole job by navigating.
             return EventResult.Canceled();
         }

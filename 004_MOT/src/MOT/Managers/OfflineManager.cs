@@ -100,7 +100,7 @@ namespace MOT.Managers
         Log.Logger.error("failed to enable offline mode");
         Log.Logger.error(ex);
         MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-          MApplication.Translate("OfflineModeFailed", "There was a problem switching to offline mode"), MessageType.OK);
+          MApplication.Translate("OfflineModeFailed", "There was a problem switching to offline mode"), MessageType.Info);
         RecoverFromError();
       }
       finally
@@ -368,7 +368,7 @@ namespace MOT.Managers
         Log.Logger.error("failed to disable offline mode");
         Log.Logger.error(ex);
         MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
-          MApplication.Translate("OnlineModeFailed", "There was a problem switching to online mode"), MessageType.OK);
+          MApplication.Translate("OnlineModeFailed", "There was a problem switching to online mode"), MessageType.Info);
         RecoverFromError();
       }
       finally

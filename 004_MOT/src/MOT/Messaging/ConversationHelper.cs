@@ -78,7 +78,7 @@ namespace MOT.Messaging
         {
             var vm = MLApplication.MLInstance.MLViewModelFactory.CreateMessageViewModel();
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(vm.Html, vm, null, "MOT.ViewModel.Messaging.MessagesOverviewVM");
-            XApplication.Instance.NavigateTo(screen, Gui.NavigationType.SubView);
+            XApplication.Instance.NavigateTo(screen, Gui.NavigationType.Back);
         }
 
         /// <summary>

@@ -119,7 +119,7 @@ namespace MOT.Model
             {
                 DecisionsNodeChoiceViewModel vm = new DecisionsNodeChoiceViewModel(task, evtToDispatch);
                 var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/DecisionsNodeChoice.html", vm);
-                XApplication.Instance.NavigateTo(screen, NavigationType.ModalPopup);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             });
         }
 

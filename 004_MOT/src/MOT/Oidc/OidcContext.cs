@@ -83,7 +83,7 @@ namespace MOT.Oidc
                         MApplication.Translate("Error", "Error"),
                         MApplication.Translate("OidcLogin_BadProtocol",
                             "The server address to whom you are linked doesn't support this type of functionality, only https url are allowed"),
-                        MessageType.ERROR);
+                        MessageType.Error);
                     return;
                 });
                 // The caller receives null, and the error message is shown later on the UI thread.
@@ -117,7 +117,7 @@ namespace MOT.Oidc
                         MApplication.Translate("Error", "Error"),
                         MApplication.Translate("OidcLogin_BadProtocol",
                             "The server address to whom you are linked doesn't support this type of functionality, only https url are allowed"),
-                        MessageType.ERROR);
+                        MessageType.Error);
                     return;
                 });
                 return null;

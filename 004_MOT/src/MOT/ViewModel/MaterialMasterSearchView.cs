@@ -90,7 +90,7 @@ namespace MOT.ViewModel
                                         {
                                             Children =
                                             {
-                                                new Icon(IconType.Checkmark)
+                                                new Icon(IconType.CircleOK)
                                                 {
                                                     Condition = new PValue(KOHelpers.KoUnwrap<MOT.Storage.OM.MaterialMaster>(x => x.VanstockAvailable)).Evaluate()
                                                 },
@@ -141,7 +141,7 @@ namespace MOT.ViewModel
                         KOBind = KOBuilder.Click(KOHelpers.Root("onRemoteSearch")),
                         Label = new Label(NlsStringUIX.Translate("RemoteSearch", "Remote Search"))
                         {
-                            Icon = new Icon(IconType.Globe)
+                            Icon = new Icon(IconType.LinkExternal)
                         }
                     },
                     new Checkbox(new Label(NlsStringUIX.Translate("MaterialMasterSearchView_OnlyVan", "Only Vanstock")))

@@ -54,7 +54,7 @@ public class SSOKerberos : SSOAbstract
         // The page opens modally, and its result arrives later in OnHtmlResult.
         XScreen webScreen = MApplication.Instance.Platform.CreatePureWebViewScreen(kerberosQueryUrl, OnHtmlResult);
 
-        XApplication.Instance.NavigateTo(webScreen, EvviRel.AppBase.Gui.NavigationType.Modal);
+        XApplication.Instance.NavigateTo(webScreen, EvviRel.AppBase.Gui.NavigationType.Back);
     }
 
     /// <summary>

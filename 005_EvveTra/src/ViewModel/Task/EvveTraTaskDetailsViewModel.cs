@@ -31,7 +31,7 @@ namespace EvveTra.ViewModel.Task {
 
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/AppointmentBooking.html", appointmentBookingViewModel);
             // The booking screen becomes the navigation root, and the event is cancelled.
-            XApplication.Instance.NavigateTo(screen, NavigationType.Root);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Set);
 
             return EventResult.Canceled();
         }

@@ -190,7 +190,7 @@ public bool RemoteSearchAllowed { get;  private set; }
             }
             var viewModel = new MLNewInventoryItemViewModel(matMaster);
             var screen = MLApplication.MLInstance.XViewFatory.CreateNewInventoryItemView(viewModel);
-            XApplication.Instance.NavigateTo(screen, NavigationType.MODAL_NAVIGATION);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         /// <summary>

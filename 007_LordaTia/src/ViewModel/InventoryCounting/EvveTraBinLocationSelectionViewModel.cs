@@ -71,7 +71,7 @@ namespace LordaTia.ViewModel.InventoryCounting
             MOT.ViewModel.InventoryCounting.InventoryCountingViewModel viewModel =
                 (MOT.ViewModel.InventoryCounting.InventoryCountingViewModel)param.ResultValue!;
             XScreen xcs = MLApplication.MLInstance.XViewFatory.CreateInventoryCountingView(viewModel);
-            XApplication.Instance.NavigateTo(xcs, NavigationType.ServiceBack);
+            XApplication.Instance.NavigateTo(xcs, NavigationType.Back);
         }
 
         public override void AssignMenuCommands(XScreen xcs)

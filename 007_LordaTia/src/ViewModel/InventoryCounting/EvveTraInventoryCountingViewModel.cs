@@ -94,7 +94,7 @@ namespace LordaTia.ViewModel.InventoryCounting
 
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("task/logistics/BinLocationSelection.html", vm);
 
-            XApplication.Instance.NavigateTo(screen, NavigationType.Forward);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             
         }
         #endregion

@@ -282,7 +282,7 @@ namespace LordaTia.ViewModel.MainMenu
                     {
                         MLTasksListViewModel model = (MLTasksListViewModel)param.ResultValue;
                         XScreen xView = MLInstance.XViewFatory.CrateTaskListView(model);
-                        XApplication.Instance.NavigateTo(xView, NavigationType.Root);
+                        XApplication.Instance.NavigateTo(xView, NavigationType.Set);
                     }), null);
         } // OpenTasksList
 
@@ -291,7 +291,7 @@ namespace LordaTia.ViewModel.MainMenu
             var caskbookModel = new LordaTiaCashBookViewModel();
             var screen = (LordaTiaViewFactory)EvveTra.EvveTraApplication.EvveTraInstance.XViewFatory;
             XScreen view = screen.CreateCashbookView(caskbookModel);
-            XApplication.Instance.NavigateTo(view, NavigationType.Root);
+            XApplication.Instance.NavigateTo(view, NavigationType.Set);
         }
 
         private void OpenReturnedMaterial(object userdata)
@@ -299,7 +299,7 @@ namespace LordaTia.ViewModel.MainMenu
             var returnedMaterialModel = new LordaTiaReturnedMaterialListViewModel();
             var screen = (LordaTiaViewFactory)EvveTra.EvveTraApplication.EvveTraInstance.XViewFatory;
             XScreen view = screen.CreateReturnMaterialListView(returnedMaterialModel);
-            XApplication.Instance.NavigateTo(view, NavigationType.Root);
+            XApplication.Instance.NavigateTo(view, NavigationType.Set);
         }
 
 
@@ -308,7 +308,7 @@ namespace LordaTia.ViewModel.MainMenu
             var substitutionsModel = new LordaTiaSubstitutionsViewModel();
             var screen = (LordaTiaViewFactory)EvveTra.EvveTraApplication.EvveTraInstance.XViewFatory;
             XScreen view = screen.CreateSubstitutionsView(substitutionsModel);
-            XApplication.Instance.NavigateTo(view, NavigationType.Root);
+            XApplication.Instance.NavigateTo(view, NavigationType.Set);
         }
 
         private void OpenDailyRequiredMaterial(object userdata)
@@ -316,7 +316,7 @@ namespace LordaTia.ViewModel.MainMenu
             var requiredMaterialsModel = new LordaTiaDailyNeededMaterialsViewModel();
             var screen = (LordaTiaViewFactory)EvveTra.EvveTraApplication.EvveTraInstance.XViewFatory;
             XScreen view = screen.CreateDailyRequiredMaterialsView(requiredMaterialsModel);
-            XApplication.Instance.NavigateTo(view, NavigationType.Root);
+            XApplication.Instance.NavigateTo(view, NavigationType.Set);
         }
 
         private void OpenWorkActivities(object userdata)
@@ -324,7 +324,7 @@ namespace LordaTia.ViewModel.MainMenu
             var workActivities = new WorkActivityViewModel();
             var screen = (LordaTiaViewFactory)EvveTra.EvveTraApplication.EvveTraInstance.XViewFatory;
             XScreen view = screen.CreateWorkActivitiesView(workActivities);
-            XApplication.Instance.NavigateTo(view, NavigationType.Root);
+            XApplication.Instance.NavigateTo(view, NavigationType.Set);
         }
         
         private async void OpenSSRreport(object userdata)
@@ -357,7 +357,7 @@ namespace LordaTia.ViewModel.MainMenu
             }
             var vm = new LordaTiaSSRViewModel(LinkedTask as EvveTra.Communication.Datatypes.Task.MWCTaskSe, editable);
             XScreen xScreen = MLInstance.XViewFatory.CreateWebViewScreen("/task/report/SsrReport.html", vm);
-            XApplication.Instance.NavigateTo(xScreen, NavigationType.Root);
+            XApplication.Instance.NavigateTo(xScreen, NavigationType.Set);
         } // OpenSSRreport
 
         private void OpenPrintReport(object userdata)
@@ -367,7 +367,7 @@ namespace LordaTia.ViewModel.MainMenu
 
             var newViewModel = new LordaTiaPrintReportViewModel(activeTaskIds.Concat(MLInstance.MOTModel.TaskModel.ClosedTasks.Select(t => t.Id)));
             XScreen xView = ((LordaTiaViewFactory)EvveTra.EvveTraApplication.EvveTraInstance.XViewFatory).CreatePrintReportView(newViewModel);
-            XApplication.Instance.NavigateTo(xView, NavigationType.Root);
+            XApplication.Instance.NavigateTo(xView, NavigationType.Set);
 
             return;
         }
@@ -377,7 +377,7 @@ namespace LordaTia.ViewModel.MainMenu
             var linkListViewModel = new LordaTiaLinkListViewModel();
             var screen = (LordaTiaViewFactory)EvveTra.EvveTraApplication.EvveTraInstance.XViewFatory;
             XScreen view = screen.CreateLinksListView(linkListViewModel);
-            XApplication.Instance.NavigateTo(view, NavigationType.Root);
+            XApplication.Instance.NavigateTo(view, NavigationType.Set);
         }
 
         private void MaterialToReturnUpdated(object sender, SmallStuffStorageChangeArgs e)
@@ -405,7 +405,7 @@ namespace LordaTia.ViewModel.MainMenu
                 var model = new LordaTiaMaterialToReturnViewModel();
                 var screen = (LordaTiaViewFactory)EvveTra.EvveTraApplication.EvveTraInstance.XViewFatory;
                 XScreen view = screen.CreateMaterialToReturnView(model);
-                XApplication.Instance.NavigateTo(view, NavigationType.Root);
+                XApplication.Instance.NavigateTo(view, NavigationType.Set);
         } 
     } // LordaTiaMainMenuViewModel
 } //LordaTia.ViewModel.MainMenu

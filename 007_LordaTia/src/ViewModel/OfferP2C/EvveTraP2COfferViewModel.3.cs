@@ -217,7 +217,7 @@ public partial class EvveTraP2COfferViewModel : XViewModel
 		// Return to the exchange proposal marker first, then replace it, so the picker sits
 		// directly above the proposal screen.
 		XApplication.Instance.BackToPreviousMarker(Stackmark_ExchangeProposal, navigateToIfNotFound: true, isModal: true);
-		XApplication.Instance.NavigateTo(scr, NavigationType.Replace);
+		XApplication.Instance.NavigateTo(scr, NavigationType.Substitute);
     }
 
 	void OnAddApplianceExchange(int pricelistId)
@@ -303,7 +303,7 @@ public partial class EvveTraP2COfferViewModel : XViewModel
         vm.NewMaterialForPreventiveCallBack += OnNewMaterialAddedToRepairProposal;
         var scr = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/logistics/TaskMaterialsAddUsed.html", vm);
         XApplication.Instance.BackToPreviousMarker(Stackmark_RepairProposal, navigateToIfNotFound: true, isModal: true);
-        XApplication.Instance.NavigateTo(scr, NavigationType.Replace);
+        XApplication.Instance.NavigateTo(scr, NavigationType.Substitute);
     }
 
     void OnNewMaterialAddedToRepairProposal(UsedMaterial um)
@@ -344,7 +344,7 @@ public partial class EvveTraP2COfferViewModel : XViewModel
         var whvh = new WebViewHandler(viewModel);
         var scr = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/MaterialsEdit.html", viewModel, whvh, "EvveTraMaterialEditViewModel");
         XApplication.Instance.BackToPreviousMarker(Stackmark_RepairProposal, navigateToIfNotFound: true, isModal: true);
-        XApplication.Instance.NavigateTo(scr, NavigationType.Replace);
+        XApplication.Instance.NavigateTo(scr, NavigationType.Substitute);
     }
 
     void OnUpdateMaterialAdded(object sender, EvveTra.ViewModel.MaterialAddUpdateArgs args)
@@ -445,7 +445,7 @@ public partial class EvveTraP2COfferViewModel : XViewModel
         // Unwind to this offer's marker before replacing, so switching proposals does not stack
         // screens.
         XApplication.Instance.BackToPreviousMarker(Stackmark, navigateToIfNotFound: true, isModal: true);
-		XApplication.Instance.NavigateTo(scr, NavigationType.Replace);
+		XApplication.Instance.NavigateTo(scr, NavigationType.Substitute);
 	}
 
 }

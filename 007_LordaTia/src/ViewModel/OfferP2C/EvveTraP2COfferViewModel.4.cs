@@ -32,7 +32,7 @@ namespace LordaTia.ViewModel.OfferP2C {
             // Going back to the offer's stack marker first stops repeated switching between
             // screens from stacking them deeper. The new screen is then pushed on top.
             XApplication.Instance.BackToPreviousMarker(EvveTraP2COfferViewModel.Stackmark, true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Stack);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace LordaTia.ViewModel.OfferP2C {
             // Returns to the offer's marker before pushing, the same as the general info screen
             // does.
             XApplication.Instance.BackToPreviousMarker(EvveTraP2COfferViewModel.Stackmark, true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Stack);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace LordaTia.ViewModel.OfferP2C {
             // Returns to the offer's marker before pushing, the same as the general info screen
             // does.
             XApplication.Instance.BackToPreviousMarker(EvveTraP2COfferViewModel.Stackmark, true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Stack);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         /// <summary>

@@ -336,7 +336,7 @@ namespace LordaTia.ViewModel.OfferP2C
             };
 
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateSignatureView(signatureModel);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Dialog);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             // The command is canceled on purpose: the signature dialog runs by itself, and the
             // work happens in the callback above.
             return EventResult.Canceled();
@@ -361,7 +361,7 @@ namespace LordaTia.ViewModel.OfferP2C
             };
 
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateSignatureView(signatureModel);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Dialog);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             return EventResult.Canceled();
 		}
 

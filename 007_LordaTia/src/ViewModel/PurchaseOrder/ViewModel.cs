@@ -150,7 +150,7 @@ namespace LordaTia.ViewModel.PurchaseOrder
             };
 
             XScreen ms = MOT.MLApplication.MLInstance.XViewFatory.CreateMaterialMasterSearch(msvm);
-            XApplication.Instance.NavigateTo(ms, NavigationType.Standard);
+            XApplication.Instance.NavigateTo(ms, NavigationType.Back);
             // Canceled stops the command from going on; the work continues in the search screen's
             // callback.
             return EventResult.Canceled();

@@ -147,7 +147,7 @@ namespace LordaTia.ViewModel.Report
 			controller.UpdateMaterialAdded += OnUpdateMaterialAdded;
 			XScreen xe = MOT.MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/MaterialsEdit.html", controller, null, "EvveTraMaterialEditViewModel");
 			XApplication.Instance.BackToPreviousMarker(Stackmark, true);
-			XApplication.Instance.NavigateTo(xe, NavigationType.Forward);
+			XApplication.Instance.NavigateTo(xe, NavigationType.Back);
 		}
 		private void OnUpdateMaterialAdded(object sender, MaterialAddUpdateArgs args)
 		{
@@ -179,7 +179,7 @@ namespace LordaTia.ViewModel.Report
 			controller.NewMaterialAdded += OnNewMaterialAdded;
 			XScreen xs = (((MOT.MLApplication)EvveTra.EvveTraApplication.EvveTraInstance).XViewFatory as EvveTra.EvveTraViewFactory).CreateMaterialSearchViewScreen(controller);
 			XApplication.Instance.BackToPreviousMarker(MLAbstractTaskMaterialsViewModel.StackMark, true);
-			XApplication.Instance.NavigateTo(xs, NavigationType.Forward);
+			XApplication.Instance.NavigateTo(xs, NavigationType.Back);
 		}
 		private void OnNewMaterialAdded(object sender, MaterialAddUpdateArgs updateArgs)
 		{

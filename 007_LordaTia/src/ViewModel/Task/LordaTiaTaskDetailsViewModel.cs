@@ -500,7 +500,7 @@ namespace LordaTia.ViewModel.Task
             LordaTiaOrderLogisticsViewModel svm = new LordaTiaOrderLogisticsViewModel(WCSeTask);
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("task/TaskLogistics.html", svm);
             XApplication.Instance.BackToPreviousMarker("TaskOverview", true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.StackReset);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Set);
         }
 
         /// <summary>
@@ -523,7 +523,7 @@ namespace LordaTia.ViewModel.Task
              );
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("task/MinimalMaterialList.html", tmivm);
             XApplication.Instance.BackToPreviousMarker("TaskOverview", true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.StackReset);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Set);
         }
 
         public override string TaskMaterialsIndicator
@@ -547,7 +547,7 @@ namespace LordaTia.ViewModel.Task
             MeasurementViewModel vm = (LordaTiaApplication.LordaTiaInstance.EvveTraViewModelFactory as LordaTiaViewModelFactory).CreateMeasurementViewModel(WCSeTask);
             XScreen screen = (LordaTiaApplication.LordaTiaInstance.EvveTraViewFactory as LordaTiaViewFactory).CreateMeasurementView(vm, MeasurementViewModel.StackMark);
             XApplication.Instance.BackToPreviousMarker("TaskOverview", true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.StackReset);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Set);
             return EventResult.Canceled();
         }
 
@@ -727,7 +727,7 @@ namespace LordaTia.ViewModel.Task
             EvveTraP2COfferViewModel p2cvm = new EvveTraP2COfferViewModel(WcTask as MWCTaskSe);
             WebViewHandler whandler = new WebViewHandler(p2cvm);
             XScreen offerP2CView = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/offer/OfferP2C.html", p2cvm, whandler, "EvveTraP2COffer");
-            XApplication.Instance.NavigateTo(offerP2CView, NavigationType.StackForward);
+            XApplication.Instance.NavigateTo(offerP2CView, NavigationType.Back);
             return null;
         }
 
@@ -745,7 +745,7 @@ namespace LordaTia.ViewModel.Task
             XScreen seSSRView = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/report/SsrReport.html", seSSRVM, null, "LordaTiaSSRViewModel");
 
             XApplication.Instance.BackToPreviousMarker("TaskDetails", true);
-            XApplication.Instance.NavigateTo(seSSRView, NavigationType.StackReset);
+            XApplication.Instance.NavigateTo(seSSRView, NavigationType.Set);
         }
     }
 }

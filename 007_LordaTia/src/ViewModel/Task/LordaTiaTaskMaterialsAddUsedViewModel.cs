@@ -72,7 +72,7 @@ namespace LordaTia.ViewModel.Task
                         // Goes back to the add-used-material marker before navigating, so the
                         // result view sits directly above that screen.
                         XApplication.Instance.BackToPreviousMarker(MLTaskMaterialsAddUsedViewModel.Stackmark, true, null, true);
-                        XApplication.Instance.NavigateTo(sc, NavigationType.Right);
+                        XApplication.Instance.NavigateTo(sc, NavigationType.Back);
                         EvviRel.AppBase.MApplication.Instance.Platform.HideActivityScreen();
                     });
                 });

@@ -53,20 +53,20 @@ namespace MOT.ViewModel.AvailabilityCheck
                                         {
                                             Children =
                                             {
-                                                new Label( KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.SlName ), TypographyUtility.TypographyStyle.UiD),
+                                                new Label( KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.SlName ), TypographyUtility.TypographyStyle.Smallest),
                                                 new TextField() { KOBind = KOBuilder.Text<Sql.logistics.QrAvailabilityCheck>(x => x.FixedPlaceLayout), Condition = KOHelpers.IsValidValue<Sql.logistics.QrAvailabilityCheck>(x => x.FixedPlaceLayout)},
-                                                new Hyperlink(Hyperlink.HyperlinkType.Phone, KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.Phone), KOHelpers.FillIfEmptyTxt<Sql.logistics.QrAvailabilityCheck>(x => x.Phone, "--"), iconName: IconType.ICON_CALL)
+                                                new Hyperlink(Hyperlink.HyperlinkType.tel, KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.Phone), KOHelpers.FillIfEmptyTxt<Sql.logistics.QrAvailabilityCheck>(x => x.Phone, "--"), iconName: IconType.Phone)
                                             }
                                         },
                                         new FlexPanel.HorizontalPanel()
                                         {
                                             Children =
                                             {
-                                                new Badge(BadgeVariant.System, new TextField(KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.Distance), TypographyUtility.TypographyStyle.UiA), new TextField( NlsStringUIX.Translate("VanStockNew_KM","KM"), TypographyUtility.TypographyStyle.UiA) )
+                                                new Badge(BadgeVariant.informational, new TextField(KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.Distance), TypographyUtility.TypographyStyle.Paragraph), new TextField( NlsStringUIX.Translate("VanStockNew_KM","KM"), TypographyUtility.TypographyStyle.Paragraph) )
                                                 { Condition = new PValue(KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.Distance)).Evaluate() },
-                                                new Badge(BadgeVariant.RedLight, new TextField( KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x=>x.ReservedQuantity), TypographyUtility.TypographyStyle.UiA), new TextField( NlsStringUIX.Translate("VanStockNew_Reserved", "RES"), TypographyUtility.TypographyStyle.UiA) ) 
+                                                new Badge(BadgeVariant.critical, new TextField( KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x=>x.ReservedQuantity), TypographyUtility.TypographyStyle.Paragraph), new TextField( NlsStringUIX.Translate("VanStockNew_Reserved", "RES"), TypographyUtility.TypographyStyle.Paragraph) ) 
                                                 { Condition = new PValue(KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.ReservedQuantity)).Evaluate() },
-                                                new Badge(BadgeVariant.success, new TextField( KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x=>x.Quantity) , TypographyUtility.TypographyStyle.UiA), new TextField(KOHelpers.KoUnwrappedRoot<MlAvailabilityCheckResultViewModel>(x => x.MaterialMaster!.UnitOfMeasure), TypographyUtility.TypographyStyle.UiA) )
+                                                new Badge(BadgeVariant.success, new TextField( KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x=>x.Quantity) , TypographyUtility.TypographyStyle.Paragraph), new TextField(KOHelpers.KoUnwrappedRoot<MlAvailabilityCheckResultViewModel>(x => x.MaterialMaster!.UnitOfMeasure), TypographyUtility.TypographyStyle.Paragraph) )
                                             }
                                         }
                                     )
@@ -76,7 +76,7 @@ namespace MOT.ViewModel.AvailabilityCheck
                         ,Condition = resultHasValues
                         ,KOBind = KOBuilder.Foreach<MlAvailabilityCheckResultViewModel>(x => x.ResultList)
                     },
-                    new TextField(NlsStringUIX.Translate("AvailabilityCheckResponseView_NoMaterialAvailable", "No Material Available"), TypographyUtility.TypographyStyle.UiC)
+                    new TextField(NlsStringUIX.Translate("AvailabilityCheckResponseView_NoMaterialAvailable", "No Material Available"), TypographyUtility.TypographyStyle.Meta)
                         { Condition = new PValue(resultHasValues).Negate().Evaluate() }
                 }
             };
@@ -93,8 +93,8 @@ namespace MOT.ViewModel.AvailabilityCheck
         {
             // The header fields read MaterialMaster with a null-forgiving operator; the view
             // expects the view model to have it set before rendering.
-            fixedHeader.AddChild(new LabelText(new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialKey", "Material"), TypographyUtility.TypographyStyle.UiD), new TextField(KOHelpers.KoUnwrap<MlAvailabilityCheckResultViewModel>(x => x.MaterialMaster!.MaterialKey), TypographyUtility.TypographyStyle.UiA)));
-            fixedHeader.AddChild(new LabelText(new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialDescription", "Description"), TypographyUtility.TypographyStyle.UiD), new TextField(KOHelpers.KoUnwrap<MlAvailabilityCheckResultViewModel>(x => x.MaterialMaster!.Description), TypographyUtility.TypographyStyle.UiA)));
+            fixedHeader.AddChild(new LabelText(new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialKey", "Material"), TypographyUtility.TypographyStyle.Smallest), new TextField(KOHelpers.KoUnwrap<MlAvailabilityCheckResultViewModel>(x => x.MaterialMaster!.MaterialKey), TypographyUtility.TypographyStyle.Paragraph)));
+            fixedHeader.AddChild(new LabelText(new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialDescription", "Description"), TypographyUtility.TypographyStyle.Smallest), new TextField(KOHelpers.KoUnwrap<MlAvailabilityCheckResultViewModel>(x => x.MaterialMaster!.Description), TypographyUtility.TypographyStyle.Paragraph)));
 
         }
     }

@@ -38,7 +38,7 @@ namespace MOT.ViewModel.ChangePassword
         {
             UIXViewUtility.BuildKonomaHeader(
                 new Title(NlsStringUIX.Translate("ChangePassword_Title", "Change Password"),
-                    TypographyUtility.TypographyStyle.HeadD), 
+                    TypographyUtility.TypographyStyle.Heading3), 
                     Html.Body);
         }
 
@@ -57,7 +57,7 @@ namespace MOT.ViewModel.ChangePassword
 
                     // Error Message
                     new LabelText(       
-                        new Label(NlsStringUIX.Translate("Warning", "Warning"), TypographyUtility.TypographyStyle.UiD),
+                        new Label(NlsStringUIX.Translate("Warning", "Warning"), TypographyUtility.TypographyStyle.Smallest),
                         new TextField() { KOBind = KOBuilder.Text<ChangePasswordViewModel>(((x) => x.ErrorMsg), null) }
                         )
                     {
@@ -80,20 +80,20 @@ namespace MOT.ViewModel.ChangePassword
         {
             // Two-way binding updated on every keyup, so the view model setters run per keystroke
             // and the OK button enables as soon as all three fields have text.
-            KODataBind kod_textInput = KOBuilder.Input(property, KOBindmodeType.TWO_WAYS, KOValueUpdateType.KEYUP);
-            LabelInput inp = new(new Label(text, TypographyUtility.TypographyStyle.UiD), kod_textInput);
+            KODataBind kod_textInput = KOBuilder.Input(property, KOBindmodeType.twoway, KOValueUpdateType.afterkeydown);
+            LabelInput inp = new(new Label(text, TypographyUtility.TypographyStyle.Smallest), kod_textInput);
             // The id is the hook the page script uses to find the field when toggling between
             // password and plain text.
             inp.InputField.Input.Id = id;
-            inp.InputField.Input.SetInputType(InputType.PASSWORD);
+            inp.InputField.Input.SetInputType(InputType.Password);
 
-            inp.IconPosition = PositionEnum.After;
+            inp.IconPosition = PositionEnum.trailing;
             // The icon starts as "visibility off"; the CSS binding adds the visibility icon class
             // whenever the root observable is false, so the icon follows the show/hide state
             // toggled by the click handler.
-            inp.Icon = new Icon(IconType.ICON_VISIBILITY_OFF)
+            inp.Icon = new Icon(IconType.VisibleOff)
             {
-                KOBind = KOBuilder.Click("$root." + eventClick).AddCSS(Icon.GetFontIconName(IconType.ICON_VISIBILITY), "!"+KOHelpers.Root(observable)+"()"),
+                KOBind = KOBuilder.Click("$root." + eventClick).AddCSS(Icon.GetFontIconName(IconType.Visible), "!"+KOHelpers.Root(observable)+"()"),
             };
 
             return inp;

@@ -318,7 +318,7 @@ namespace MOT.ViewModel.Delivery
             XApplication.Instance.BackToPreviousMarker(StackMark);
             XViewModel model = MLApp.MLInstance.MLViewModelFactory.CreateDeliveryViewModel(SelectedDelivery, CleanDataOnSaveToServer, onlyVanStock);
             XScreen view = MLApp.MLInstance.XViewFatory.CreateDeliveryView(model);
-            XApplication.Instance.NavigateTo(view, NavigationType.StackedModally);
+            XApplication.Instance.NavigateTo(view, NavigationType.Back);
         }
 
         /// <summary>

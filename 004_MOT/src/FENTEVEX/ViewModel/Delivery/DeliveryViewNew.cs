@@ -58,20 +58,20 @@ namespace MOT.ViewModel.Delivery
 		{
 			VerticalPanel verticalPanel = new VerticalPanel();
 			// Empty storage location names show "--" instead of a blank field.
-			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_SourceStoragaLocation", "Source storage location"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS), new TextField(KOHelpers.FillIfEmptyTxt<DeliveryViewModelNew>(x => x.Delivery.SourceStoragaLocName, "--"))));
-			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_DestStoragaLocation", "Destination storage location"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS), new TextField(KOHelpers.FillIfEmptyTxt<DeliveryViewModelNew>(x => x.Delivery.DestStorageLocName, "--"))));
-			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_DeliveryDate", "Delivery Date"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS), new TextField(KOHelpers.ToDateString<DeliveryViewModelNew>(x => x.Delivery.ExpectedDeliveryDate, true))));
+			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_SourceStoragaLocation", "Source storage location"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), new TextField(KOHelpers.FillIfEmptyTxt<DeliveryViewModelNew>(x => x.Delivery.SourceStoragaLocName, "--"))));
+			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_DestStoragaLocation", "Destination storage location"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), new TextField(KOHelpers.FillIfEmptyTxt<DeliveryViewModelNew>(x => x.Delivery.DestStorageLocName, "--"))));
+			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_DeliveryDate", "Delivery Date"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), new TextField(KOHelpers.ToDateString<DeliveryViewModelNew>(x => x.Delivery.ExpectedDeliveryDate, true))));
 			// Bound by raw path, so it depends on the first delivery line existing; the row
 			// condition guards the task info itself.
-			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("Delivery_ExternalTask", "External Task Id"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS), new TextField("Delivery.DeliveryLines()[0].TaskInfo.TaskExtId1"))
+			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("Delivery_ExternalTask", "External Task Id"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), new TextField("Delivery.DeliveryLines()[0].TaskInfo.TaskExtId1"))
 			{
 				Condition = taskInfoCond
 			});
-			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("Delivery_ExecutionLocation", "Execution Location"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS), new TextField(taskInfoLoc))
+			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("Delivery_ExecutionLocation", "Execution Location"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), new TextField(taskInfoLoc))
 			{
 				Condition = taskInfoCond
 			});
-			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskOverview_AppointmentDate", "Termin"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS), new TextField
+			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskOverview_AppointmentDate", "Termin"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), new TextField
 			{
 				KOBind = KOBuilder.Html("AppointmentDate")
 			})
@@ -79,9 +79,9 @@ namespace MOT.ViewModel.Delivery
 				Condition = taskInfoCond
 			});
 			// Shown disabled so the barcode message is read-only output.
-			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskOverview_BarcodeMessage", "Barcode Message"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS), new TextField(KOHelpers.FillIfEmptyTxt<DeliveryViewModelNew>(x => x.BarcodeMsg, "--"))
+			verticalPanel.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskOverview_BarcodeMessage", "Barcode Message"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), new TextField(KOHelpers.FillIfEmptyTxt<DeliveryViewModelNew>(x => x.BarcodeMsg, "--"))
 			{
-				State = new ElementState(ElementStatesEnum.Disabled)
+				State = new ElementState(ElementStatesEnum.none)
 			}));
 			return verticalPanel;
 		}
@@ -95,7 +95,7 @@ namespace MOT.ViewModel.Delivery
 			verticalPanel.Children.Add(new TextField(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_DemandCancelled", "Demand Cancelled"))
 			{
 				Condition = KOHelpers.KoUnwrap((DeliveryLineWrapper x) => x.DeliveryLine.DemandCancelled),
-				State = new ElementState(ElementStatesEnum.Disabled)
+				State = new ElementState(ElementStatesEnum.none)
 			});
 			return verticalPanel;
 		}
@@ -106,17 +106,17 @@ namespace MOT.ViewModel.Delivery
 			// Extra inputs render only while the line wrapper is open, toggled by
 			// ExpandDeliveryLine.
 			verticalPanel.Condition = KOHelpers.KoUnwrap((DeliveryLineWrapper x) => x.Open);
-			verticalPanel.Children.Add(new LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_SerialNr", "Serial Nr"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS), KOBuilder.Disable(deliveryLineSN.Evaluate()).AddInput(KOHelpers.KoUnwrap((DeliveryLineWrapper x) => x.DeliveryLine.ReceivedSN)))
+			verticalPanel.Children.Add(new LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_SerialNr", "Serial Nr"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), KOBuilder.Disable(deliveryLineSN.Evaluate()).AddInput(KOHelpers.KoUnwrap((DeliveryLineWrapper x) => x.DeliveryLine.ReceivedSN)))
 			{
 				// Serial number input appears only for serial-number-managed materials.
 				Condition = KOHelpers.KoUnwrap((DeliveryLineWrapper x) => x.DeliveryLine.MaterialMaster.SerialNumberManaged)
 			});
 			// Numeric keypad input writes straight into the line's received quantity, which also
 			// feeds the badge.
-			verticalPanel.Children.Add(new LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_Quantity", "Quantity"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS), KOBuilder.Input((DeliveryLineWrapper x) => x.DeliveryLine.ReceivedQuantity), false, EvviRel.AppBase.UIXView.Elements.Base.InputType.numbers));
+			verticalPanel.Children.Add(new LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_Quantity", "Quantity"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), KOBuilder.Input((DeliveryLineWrapper x) => x.DeliveryLine.ReceivedQuantity), false, EvviRel.AppBase.UIXView.Elements.Base.InputType.Number));
 			// Reason options come from the root ReasonsList, using Code as the stored value and
 			// Text as the label, and the selected code is written to the line's ReasonCode.
-			verticalPanel.Children.Add(new AppBase.UIXView.Elements.Composed.LabelSelect(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_Reason", "Reason"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS), new EvviRel.AppBase.UIXView.Elements.Base.Select(KOBuilder.Select(KOHelpers.NameOf((DeliveryLineWrapper x) => x.DeliveryLine.ReasonCode), KOHelpers.Root((DeliveryViewModelNew x) => x.ReasonsList), "Code", "Text"))));
+			verticalPanel.Children.Add(new AppBase.UIXView.Elements.Composed.LabelSelect(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_Reason", "Reason"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), new EvviRel.AppBase.UIXView.Elements.Base.Select(KOBuilder.Select(KOHelpers.NameOf((DeliveryLineWrapper x) => x.DeliveryLine.ReasonCode), KOHelpers.Root((DeliveryViewModelNew x) => x.ReasonsList), "Code", "Text"))));
 			return verticalPanel;
 		}
 
@@ -126,13 +126,13 @@ namespace MOT.ViewModel.Delivery
 			VerticalPanel verticalPanel = new VerticalPanel();
 			verticalPanel.Gap = Gap.Normal;
 			verticalPanel.Children.Add(getDeliveryInfosPanel());
-			verticalPanel.Children.Add(new CollapsablePanel(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_MaterialList", "Material List"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.bodyS))
+			verticalPanel.Children.Add(new CollapsablePanel(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("DeliveryView_MaterialList", "Material List"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta))
 			{
 				// The whole material list is hidden when there are no delivery lines.
 				Condition = KOHelpers.IsNotEmptyArray((DeliveryViewModelNew x) => x.DeliveryLines),
 				Children =
 				{
-					new List(EvviRel.AppBase.UIXView.Panels.ListStyle.multiCells)
+					new List(EvviRel.AppBase.UIXView.Panels.ListStyle.None)
 					{
 						// Each list item binds to one DeliveryLineWrapper, so the inner lambdas
 						// use that type while root calls use DeliveryViewModelNew.
@@ -162,12 +162,12 @@ namespace MOT.ViewModel.Delivery
 													{
 														Children =
 														{
-															new Badge(BadgeVariant.Primary, new TextField(KOHelpers.TryJoin<DeliveryLineWrapper>(" / ", x => x.DeliveryLine.ReceivedQuantity, x => x.DeliveryLine.ExpectedQuantity)), new TextField(KOHelpers.KoUnwrap((DeliveryLineWrapper x) => x.DeliveryLine.MaterialMaster.UnitOfMeasure))),
-															new Icon(EvviRel.AppBase.UIXView.Elements.Base.IconType.chevronDown)
+															new Badge(BadgeVariant.informational, new TextField(KOHelpers.TryJoin<DeliveryLineWrapper>(" / ", x => x.DeliveryLine.ReceivedQuantity, x => x.DeliveryLine.ExpectedQuantity)), new TextField(KOHelpers.KoUnwrap((DeliveryLineWrapper x) => x.DeliveryLine.MaterialMaster.UnitOfMeasure))),
+															new Icon(EvviRel.AppBase.UIXView.Elements.Base.IconType.Chevrondown)
 															{
 																KOBind = KOBuilder.Click(KOHelpers.Root("ExpandDeliveryLine")).AddStopBubble(true)
 															},
-															new Icon(EvviRel.AppBase.UIXView.Elements.Base.IconType.sliders)
+															new Icon(EvviRel.AppBase.UIXView.Elements.Base.IconType.Filter)
 															{
 																KOBind = KOBuilder.Click(KOHelpers.Root("OpenAdditionalMaterialInfos")).AddStopBubble(true)
 															}

@@ -35,13 +35,13 @@ namespace MOT.ViewModel.Expenses
                         new HorizontalPanel() {
                             Flex = FlexLength.FlexFit(),
                             Children = {
-                                new Title(NlsStringUIX.Translate("ExpensesOverview_Total_Expenses", "Total Expenses"), TypographyUtility.TypographyStyle.LARGE)
+                                new Title(NlsStringUIX.Translate("ExpensesOverview_Total_Expenses", "Total Expenses"), TypographyUtility.TypographyStyle.Heading3)
                             }
                         },
                         new Badge(
-                            new TextField(KOHelpers.KoUnwrap<ExpenseViewModel>(x => x.TotalExpenses), style: TypographyUtility.TypographyStyle.MEDIUM) { Style = TypographyUtility.TypographyStyle.LARGE }
+                            new TextField(KOHelpers.KoUnwrap<ExpenseViewModel>(x => x.TotalExpenses), style: TypographyUtility.TypographyStyle.Paragraph) { Style = TypographyUtility.TypographyStyle.Heading3 }
                         ){
-                            Variant = BadgeVariant.secondary,
+                            Variant = BadgeVariant.defaultBadge,
                         }
                     }
                 }
@@ -55,7 +55,7 @@ namespace MOT.ViewModel.Expenses
         {
             fixedHeader.AddChild(new HorizontalPanel {
                 Children = {
-                    new Button(NlsStringUIX.Translate("ExpensesOverview_CurrentMonth", "Current Month"), TypographyUtility.TypographyStyle.NORMAL) {
+                    new Button(NlsStringUIX.Translate("ExpensesOverview_CurrentMonth", "Current Month"), TypographyUtility.TypographyStyle.Paragraph) {
                         // Month navigation and the jump back to the current month are all handled
                         // by root view model functions; this page only binds the clicks.
                         KOBind = KOBuilder.Click(KOHelpers.Root("CurrentMonthExpense()")),
@@ -63,23 +63,23 @@ namespace MOT.ViewModel.Expenses
                     },
                     new HorizontalPanel {
                         Flex = FlexLength.FlexFit(),
-                        XAlignment = LayoutAlignment.React_Synced_Center,
+                        XAlignment = LayoutAlignment.Center,
                         Children = {
                             new Button() {
                                 KOBind = KOBuilder.Click(KOHelpers.Root("PreviousExpense()")),
-                                Icon = new Icon(IconType.chevron_left),
+                                Icon = new Icon(IconType.Chevronleft),
                                 Style = ButtonStyle.Secondary
                             },
                             new HorizontalPanel {
-                                Width = new ElementLength(5, ElementLength.LengthUnit.Percentage),
-                                XAlignment = LayoutAlignment.React_Synced_Start,
+                                Width = new ElementLength(5, ElementLength.LengthUnit.Percent),
+                                XAlignment = LayoutAlignment.Start,
                                 Children = {
                                     new Badge(new TextField { KOBind = KOBuilder.Text<ExpenseViewModel>(x => x.CurrentMonth) })
                                 },
                             },
                             new Button() {
                                 KOBind = KOBuilder.Click(KOHelpers.Root("NextExpense()")),
-                                Icon = new Icon(IconType.chevron_right),
+                                Icon = new Icon(IconType.Chevronright),
                                 Style = ButtonStyle.Secondary
                             },
                         }
@@ -107,10 +107,10 @@ namespace MOT.ViewModel.Expenses
                     Gap = Gap.Normal,
                     Children = {
                         new ListItem(
-                            new FAB(FABPosition.top_right)
+                            new FAB(FABPosition.TopRight)
                             {
                                 Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.fontSize, "1.1rem") },
-                                Icon = new Icon(IconType.delete_forever),
+                                Icon = new Icon(IconType.Trash),
                                 KOBind = KOBuilder.Click(KOHelpers.Root("DeleteExpense")).AddStopBubble(true),
                                 Condition = new PValue(KOHelpers.KoUnwrap(KOHelpers.Root<ExpenseViewModel>(x => x.ReadOnly))).Negate().Evaluate(),
                             },
@@ -121,16 +121,16 @@ namespace MOT.ViewModel.Expenses
                                     // on the right gets the remaining space.
                                     Width = ElementLength.FitContent(),
                                     Children = {
-                                        new TextField(KOHelpers.ToDateString<MExpense>(t => t.Begin, true), style : TypographyUtility.TypographyStyle.MEDIUM) {
-                                            Style = TypographyUtility.TypographyStyle.NORMAL,
+                                        new TextField(KOHelpers.ToDateString<MExpense>(t => t.Begin, true), style : TypographyUtility.TypographyStyle.Paragraph) {
+                                            Style = TypographyUtility.TypographyStyle.Paragraph,
                                             Flex = FlexLength.FlexFit()
                                         },
                                         new TextField {
-                                            Style = TypographyUtility.TypographyStyle.SMALL,
+                                            Style = TypographyUtility.TypographyStyle.Meta,
                                             KOBind = KOBuilder.Text(KOHelpers.Root($"GetExpensesNameForType({KOHelpers.Data("ExpType")})"))
                                         },
                                         new TextField {
-                                            Style = TypographyUtility.TypographyStyle.SMALL,
+                                            Style = TypographyUtility.TypographyStyle.Meta,
                                             KOBind = KOBuilder.Text<MExpense>(t => t.Comment),
                                             Condition = KOHelpers.IsValidValue<MExpense>(x => x.Comment)
                                         },
@@ -139,11 +139,11 @@ namespace MOT.ViewModel.Expenses
                             },new List<IElement>() {
                                 new Badge(
                                     new TextField {
-                                        Style = TypographyUtility.TypographyStyle.NORMAL,
+                                        Style = TypographyUtility.TypographyStyle.Paragraph,
                                         KOBind = KOBuilder.Text(KOHelpers.TryJoin(" ", KOHelpers.KoUnwrap<MExpense>(x => x.Amount), KOHelpers.KoUnwrap<MExpense>(x => x.Unit)))
                                     }
                                 ){
-                                    Variant = BadgeVariant.secondary,
+                                    Variant = BadgeVariant.defaultBadge,
                                 }
                             }))
                         {
@@ -152,7 +152,7 @@ namespace MOT.ViewModel.Expenses
                             Styles = listItemStyle,
                             Padding = new ElementPadding(ElementLength.SpacingUnit.normal),
                             KOBind = KOBuilder.MarkingClick(KOHelpers.Root("SelectExpense"))
-                                .AddStyle(KOStyleProperty.Background, "getStatusCol($data)"),
+                                .AddStyle(KOStyleProperty.background, "getStatusCol($data)"),
                             Condition = And.@from(new PValue(KOHelpers.KoUnwrap<MExpense>(x => x.Editable)).Evaluate(), new PValue("isExpenseApproved($data)").Negate().Evaluate()).Evaluate()
                         }
                     }

@@ -175,13 +175,13 @@ namespace MOT.ViewModel.Networks
         {
             MApplication.Instance.Platform.BackToPreviousScreen(NodeViewModel.StackMarker, true);
             XScreen webScreenIgnore = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/networks/IgnoreNetwork.html", new IgnoreNetworkViewModel(this), null, IgnoreNetworkViewModel.StackMarker);
-            XApplication.Instance.NavigateTo(webScreenIgnore, EvviRel.AppBase.Gui.NavigationType.MODAL);
+            XApplication.Instance.NavigateTo(webScreenIgnore, EvviRel.AppBase.Gui.NavigationType.Back);
         }
         public void OnFeedBackNetwork()
         {
             MApplication.Instance.Platform.BackToPreviousScreen(NodeViewModel.StackMarker, true);
             XScreen webScreenFeedback = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/networks/FeedbackErrorNetwork.html", new ErrorFeedBackNetworkViewModel(this), null, ErrorFeedBackNetworkViewModel.StackMarker);
-            XApplication.Instance.NavigateTo(webScreenFeedback, EvviRel.AppBase.Gui.NavigationType.MODAL);
+            XApplication.Instance.NavigateTo(webScreenFeedback, EvviRel.AppBase.Gui.NavigationType.Back);
         }
         public void IgnoreNetwork(string abortCode)
         {
@@ -217,7 +217,7 @@ namespace MOT.ViewModel.Networks
             var nvm = MLApplication.MLInstance.MLViewModelFactory.CreateNetworkNodeViewModel(node, this);
 
             var webScreenNetworkNode = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/networks/NetworkNode.html", nvm, null, NodeViewModel.StackMarker);
-            XApplication.Instance.NavigateTo(webScreenNetworkNode, EvviRel.AppBase.Gui.NavigationType.MODAL);
+            XApplication.Instance.NavigateTo(webScreenNetworkNode, EvviRel.AppBase.Gui.NavigationType.Back);
 
             // The hardware back goes through BackNode, so the network state moves back as well.
             // Returning false tells the platform not to do its own back.

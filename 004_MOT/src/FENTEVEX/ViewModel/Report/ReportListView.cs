@@ -71,12 +71,12 @@ namespace MOT.ViewModel.Report
                                         {
                                             new Badge(new TextField(NlsStringUIX.Translate("ReportView_Report_Edited", "Edited"), TypographyStyle.Meta), null)
                                             {
-                                                Variant = BadgeVariant.secondary,
+                                                Variant = BadgeVariant.defaultBadge,
                                                 Condition = And.from(new PValue(KOHelpers.KoUnwrap<ReportListViewModel.ReportInstanceRow>(x => x.IsReportModified)), new PValue(KOHelpers.KoUnwrap<ReportListViewModel.ReportInstanceRow>(x => x.StatusBadge)).NotEqualTo(new PValue(KOHelpers.AddQuotes(ReportListViewModel.StatusBadgeType.Fulfilled.ToString())))).Evaluate()
                                             },
                                             new Badge(new TextField(NlsStringUIX.Translate("ReportView_Report_Required", "Required"), TypographyStyle.Meta), null)
                                             {
-                                                Variant = BadgeVariant.danger,
+                                                Variant = BadgeVariant.critical,
                                                 Condition = new PValue(KOHelpers.KoUnwrap<ReportListViewModel.ReportInstanceRow>(x => x.StatusBadge)).EqualTo(new PValue(KOHelpers.AddQuotes(ReportListViewModel.StatusBadgeType.Required.ToString()))).Evaluate()
                                             },
                                             new Badge(new TextField(NlsStringUIX.Translate("ReportView_Report_Fulfilled", "Fulfilled"), TypographyStyle.Meta), null)
@@ -88,10 +88,10 @@ namespace MOT.ViewModel.Report
                                             },
                                         }
                                     ),
-                                    new FAB(IconType.add, FABPosition.right)
+                                    new FAB(IconType.PlusCircle, FABPosition.BottomRight)
                                     {
                                         Condition = "ShowAddNew",
-                                        State = new ElementState(ElementStatesEnum.allStatesAffect),
+                                        State = new ElementState(ElementStatesEnum.none),
                                         Styles =
                                         {
                                             new HtmlStyle(HtmlStyle.HtmlStyleType.fontSize, "1.1rem")
@@ -164,7 +164,7 @@ namespace MOT.ViewModel.Report
             // The download icon stops click bubbling so opening the document does not also trigger
             // the row's openFilledReport click. It shows only when DocumentAvailable holds a valid
             // value.
-            rightInfoPanel.Add(new Icon(IconType.cloud_download)
+            rightInfoPanel.Add(new Icon(IconType.Download)
             {
                 Condition = KOHelpers.IsValidValue<FilledReport>(x=>x.DocumentAvailable),
                 Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.fontSize, "1.5rem") },
@@ -182,12 +182,12 @@ namespace MOT.ViewModel.Report
             {
                 new Badge(new TextField(NlsStringUIX.Translate("ReportView_StoredOnServer", "Sent"), TypographyStyle.Meta), null)
                 {
-                     Variant = BadgeVariant.primary,
+                     Variant = BadgeVariant.informational,
                      Condition = new PValue(KOHelpers.KoUnwrap<FilledReport>(x => x.StoredOnServer)).Evaluate()
                 },
                 new Badge(new TextField(NlsStringUIX.Translate("ReportView_InTransit", "Sending"), TypographyStyle.Meta), null)
                 {
-                     Variant = BadgeVariant.primary,
+                     Variant = BadgeVariant.informational,
                      Condition = new PValue(KOHelpers.KoUnwrap<FilledReport>(x => x.StoredOnServer)).Negate().Evaluate()
                 },
             };

@@ -49,11 +49,11 @@ namespace MOT.ViewModel.TaskAppointment
         protected override void Build(EvviRel.AppBase.UIXView.Panels.FlexPanel.MainPanel mainPanel)
         {
             mainPanel.AddChild(
-                new VerticalPanel(Gap.Gap3)
+                new VerticalPanel(Gap.Normal)
                 {
                     Children =
                     {
-                        new EvviRel.AppBase.UIXView.Elements.Composed.LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskAppointment_Date", "Date"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Body2),
+                        new EvviRel.AppBase.UIXView.Elements.Composed.LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskAppointment_Date", "Date"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Paragraph),
                         new InputField(
                             EvviRel.AppBase.UIXView.KOBinding.KOBuilder.LoMobiscroll<TaskAppointmentConfirmationViewModel>(x => x.DateAppointment, new MobiscollConfig()
                                 {
@@ -61,7 +61,7 @@ namespace MOT.ViewModel.TaskAppointment
                                     MinDate = "now"
                                 }))
                         ),
-                        new EvviRel.AppBase.UIXView.Elements.Composed.LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskAppointment_BeginTime", "Begin time"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Body2),
+                        new EvviRel.AppBase.UIXView.Elements.Composed.LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskAppointment_BeginTime", "Begin time"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Paragraph),
                         new InputField(
                             EvviRel.AppBase.UIXView.KOBinding.KOBuilder.LoMobiscroll<TaskAppointmentConfirmationViewModel>(x => x.TimeAppointmentFrom, new MobiscollConfig()
                                 {
@@ -70,7 +70,7 @@ namespace MOT.ViewModel.TaskAppointment
                                     MaxTime = "24:00"
                                 }))
                         ),
-                        new EvviRel.AppBase.UIXView.Elements.Composed.LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskAppointment_EndTime", "End time"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Body2),
+                        new EvviRel.AppBase.UIXView.Elements.Composed.LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskAppointment_EndTime", "End time"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Paragraph),
                         new InputField(
                             EvviRel.AppBase.UIXView.KOBinding.KOBuilder.LoMobiscroll<TaskAppointmentConfirmationViewModel>(x => x.TimeAppointmentTo, new MobiscollConfig()
                                 {
@@ -79,9 +79,9 @@ namespace MOT.ViewModel.TaskAppointment
                                     MaxTime = "24:00"
                                 }))
                         ),
-                        new EvviRel.AppBase.UIXView.Elements.Composed.LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskAppointment_Remark", "Remark"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Body2),
+                        new EvviRel.AppBase.UIXView.Elements.Composed.LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskAppointment_Remark", "Remark"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Paragraph),
                         new InputField(
-                            EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Input<TaskAppointmentConfirmationViewModel>(x => x.Remark, Type: KOBindmodeType.textInput), true))
+                            EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Input<TaskAppointmentConfirmationViewModel>(x => x.Remark, Type: KOBindmodeType.twoway), true))
                         {
                             // The remark field is rendered only while RemarkVisible unwraps to
                             // true; the other three pickers are always shown.

@@ -54,7 +54,7 @@ namespace MOT.View.Report
             comboPanel.Fit = true;
             comboPanel.XAlignment = LayoutAlignment.End;
             comboPanel.Children.Add(base._buildInfoPanel());
-            comboPanel.Children.Add(new Badge(new TextField( KOHelpers.KoUnwrap<ReportListViewModel.ReportInstanceRow>(x => x.FilledCounter), TypographyUtility.TypographyStyle.Button4), null));
+            comboPanel.Children.Add(new Badge(new TextField( KOHelpers.KoUnwrap<ReportListViewModel.ReportInstanceRow>(x => x.FilledCounter), TypographyUtility.TypographyStyle.Button), null));
             return comboPanel;
         }
 

@@ -526,7 +526,7 @@ namespace MOT.ViewModel.AbsenceRequest
             }
 
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/resource/NewAbsenceRequest.html", nrVm);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Normal);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         protected virtual void CustomizeVm(NewAbsenceRequestViewModel vm)
@@ -628,7 +628,7 @@ namespace MOT.ViewModel.AbsenceRequest
             nrVm.OnAbsenceRequestDone = OnAbsenceRequestDone;
 
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/resource/NewAbsenceRequest.html", nrVm);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Normal);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
 
             // Canceled stops any further handling of the menu event after navigating.
             return EventResult.Canceled();

@@ -62,8 +62,8 @@ namespace MOT.ViewModel.AbsenceRequest
                         {
                             // Unread-style highlight: rows whose STATUS is 10 get a red
                             // background, all others white.
-                            Styles = StylesBuilder.BorderLeft(SpacingUnit._5),
-                            KOBind = KOBuilder.MarkingClick(KOHelpers.Root("SelectMessage")).AddStyle(KOStyleProperty.BACKGROUND_COLOR, $"{KOHelpers.KoUnwrap<QrUserNotifications>(x => x.STATUS)} == 10 ? '#FFC7C6' : '#FFFFFF'"),
+                            Styles = StylesBuilder.BorderLeft(SpacingUnit.normal),
+                            KOBind = KOBuilder.MarkingClick(KOHelpers.Root("SelectMessage")).AddStyle(KOStyleProperty.backgroundColor, $"{KOHelpers.KoUnwrap<QrUserNotifications>(x => x.STATUS)} == 10 ? '#FFC7C6' : '#FFFFFF'"),
                             Children = {
                                 UIXBuilder.InfosAndActionPanel(
                                     new VerticalPanel()
@@ -85,7 +85,7 @@ namespace MOT.ViewModel.AbsenceRequest
                                                     },
                                                     new TextField(KOHelpers.KoUnwrap<QrUserNotifications>(x => x.FROMNAME), TypographyUtility.TypographyStyle.Heading3)
                                                     {
-                                                        Style = TypographyUtility.TypographyStyle.HEADER_4
+                                                        Style = TypographyUtility.TypographyStyle.Heading3
                                                     },
                                                 }
                                             },
@@ -103,14 +103,14 @@ namespace MOT.ViewModel.AbsenceRequest
                                     {
                                         Gap = Gap.Small,
                                         Children = {
-                                            new Icon(IconType.approve)
+                                            new Icon(IconType.CircleOK)
                                             {
                                                 // The approve icon appears only when the
                                                 // notification carries an ACTIONTYPE value.
                                                 KOBind = KOBuilder.MarkingClick(KOHelpers.Root("ClickAction")),
                                                 Condition = new PValue(KOHelpers.IsValidValue<QrUserNotifications>(x => x.ACTIONTYPE)).Evaluate()
                                             },
-                                            new Icon(IconType.delete)
+                                            new Icon(IconType.Trash)
                                             {
                                                 KOBind = KOBuilder.Click(KOHelpers.Root("DeleteNotification")).AddStopBubble(true),
                                                 Condition = new PValue(KOHelpers.Compare(KOHelpers.KoUnwrap<QrUserNotifications>(x => x.STATUS), "20")).Evaluate()

@@ -312,7 +312,7 @@ namespace MOT.ViewModel.Attachment
             MLApplication.MLInstance.PostponeExecuteInUI(() =>
             {
                 var screen = CreateTaskAttachView(vm);
-                XApplication.Instance.NavigateTo(screen, NavigationType.Stacked);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             });
         }
 

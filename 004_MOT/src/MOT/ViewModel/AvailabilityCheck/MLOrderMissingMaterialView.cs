@@ -33,7 +33,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 
 		protected override void BuildHeader()
 		{
-			UIXViewUtility.BuildKonomaHeader(new Title(NlsStringUIX.Translate("StockOrder_Title", "Order"), TypographyUtility.TypographyStyle.T2), Html.Body);
+			UIXViewUtility.BuildKonomaHeader(new Title(NlsStringUIX.Translate("StockOrder_Title", "Order"), TypographyUtility.TypographyStyle.Heading2), Html.Body);
 		}//end of method BuildHeader
 
 		/// <summary>
@@ -57,7 +57,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 			var jsExpr = And.@from(KOHelpers.KoUnwrap<MLOrderMissingMaterialViewModel>(x => x.MandatoryDeliveryInstuction), KOHelpers.StringNullOrEmpty<MLOrderMissingMaterialViewModel>(x => x.MissingMaterial.CustomInfo.DeliveryInstruction)).Evaluate();
 
 			mainPanel
-				.AddChild(new List(ListStyle.Grid)
+				.AddChild(new List(ListStyle.None)
 				{
 					Children =
 					{
@@ -66,7 +66,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 								new Label(NlsStringUIX.Translate("StockOrderView_MaterialKey", "Material Key")),
 								new TextField
 								{
-									Style = TypographyUtility.TypographyStyle.T3,
+									Style = TypographyUtility.TypographyStyle.Heading3,
 									KOBind = KOBuilder.Text<MLOrderMissingMaterialViewModel>(x=>x.MissingMaterial.MaterialMaster.MaterialKey),
 								}
 							)

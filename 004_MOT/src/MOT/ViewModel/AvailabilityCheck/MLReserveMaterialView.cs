@@ -36,13 +36,13 @@ namespace MOT.ViewModel.AvailabilityCheck
 
 		protected override void BuildHeader()
 		{
-			UIXViewUtility.BuildKonomaHeader(new Title(NlsStringUIX.Translate("StockReservation_Title", "Reservation"), TypographyUtility.TypographyStyle.T2), Html.Body);
+			UIXViewUtility.BuildKonomaHeader(new Title(NlsStringUIX.Translate("StockReservation_Title", "Reservation"), TypographyUtility.TypographyStyle.Heading2), Html.Body);
 		}//end of method BuildHeader
 
 		protected override void Build(MainPanel mainPanel)
 		{
 			mainPanel
-				.AddChild(new List(ListStyle.Grid)
+				.AddChild(new List(ListStyle.None)
 				{
 					Children =
 					{
@@ -51,7 +51,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 								new Label(NlsStringUIX.Translate("StockReservationView_MaterialKey", "Material Key")),
 								new TextField
 								{
-									Style = TypographyUtility.TypographyStyle.T3,
+									Style = TypographyUtility.TypographyStyle.Heading3,
 									KOBind = KOBuilder.Text<MLReserveMaterialViewModel>(x=>x.MaterialMaster.MaterialKey),
 								}
 							)

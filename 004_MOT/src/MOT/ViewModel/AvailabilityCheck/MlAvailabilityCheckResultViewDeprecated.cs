@@ -75,20 +75,20 @@ namespace MOT.ViewModel.AvailabilityCheck
 		protected virtual List<ListItem> getExtraMaterialInfo() {
 			return new() {
 					new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_Warehouse", "Warehouse"), TypographyStyle.Paragraph),
-												new TextField(NlsStringUIX.Translate("AvailabilityCheckResponseView_AllWarehouses", "All Warehouses"), TypographyStyle.Body2), 
-												LabelTextLayout.Fixed, null)) {
+												new TextField(NlsStringUIX.Translate("AvailabilityCheckResponseView_AllWarehouses", "All Warehouses"), TypographyStyle.Paragraph), 
+												LabelTextLayout.row, null)) {
 							// A negative warehouse id stands for the search across all warehouses,
 							// shown as the "All Warehouses" text.
 							Condition = "(SelectedWarehouse.Id() < 0)"
 						},
 					new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_Warehouse", "Warehouse"), TypographyStyle.Paragraph),
-													new TextField("SearchInVanstock()", TypographyStyle.Body2), LabelTextLayout.Fixed, null)) {
+													new TextField("SearchInVanstock()", TypographyStyle.Paragraph), LabelTextLayout.row, null)) {
 							// Exact negation of the condition above, so only one warehouse row is
 							// visible at a time.
 							Condition = "!(SelectedWarehouse.Id() < 0)"
 						},
 						new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_SearchInVanstock", "Search in Vanstock"), TypographyStyle.Paragraph),
-														new TextField("SearchInVanstock()", TypographyStyle.Body2), LabelTextLayout.Fixed, null)) };
+														new TextField("SearchInVanstock()", TypographyStyle.Paragraph), LabelTextLayout.row, null)) };
 		}
 
 		protected virtual IElement getExtraLocationInfo() {
@@ -110,7 +110,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 
 		protected override void Build(MainPanel mainPanel)
 		{
-			mainPanel.Gap = Gap.XS;
+			mainPanel.Gap = Gap.Smallest;
 
 			var extraMaterialInfos = new List<ListItem>();
 			// Called twice, so an override should return fresh items and be free of side effects.
@@ -120,14 +120,14 @@ namespace MOT.ViewModel.AvailabilityCheck
 			}
 
 			extraMaterialInfos.Add(new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialDescription", "Description"), TypographyStyle.Paragraph),
-													new TextField("SelectedMaterial.Description()", TypographyStyle.Body2), LabelTextLayout.Fixed, null)));
+													new TextField("SelectedMaterial.Description()", TypographyStyle.Paragraph), LabelTextLayout.row, null)));
 
 			mainPanel.AddChild(new List(ListStyle.None) { Children = extraMaterialInfos });
 
 			mainPanel.AddChild(
 				new CollapsablePanel(NlsStringUIX.Translate("AvailabilityCheckResponseView_Materials", "Materials"), null, false, false) {
 				Children = {
-				new List(ListStyle.Compact) {
+				new List(ListStyle.None) {
 				// Foreach over ResultList with no bind mode; the list is hidden entirely when
 				// ResultList is empty.
 				Hoverable = true, KOBind=KOBuilder.Foreach<MlAvailabilityCheckResultViewModelDeprecated>((x) => x.ResultList, KOBindmodeType.none), Condition=anyResultList,
@@ -135,12 +135,12 @@ namespace MOT.ViewModel.AvailabilityCheck
 				new ListItem(UIXBuilder.InfosAndActionPanel(new VerticalPanel(){ Children = 
 					{
 						new Label(KOHelpers.TryJoin(" - ", KOHelpers.KoUnwrap<MOT.Communication.Datatypes.Warehousing.MAvailableMaterial>((x)=> x.StorageLocationName), KOHelpers.Root("AdditionalStockInfos($data)")), TypographyStyle.Paragraph),
-						new TextField(KOHelpers.ToDateTimeString((MOT.Communication.Datatypes.Warehousing.MAvailableMaterial x) => x.ExpectedDeliveryDate).FillIfEmptyTxt("--"), TypographyStyle.Body2),
+						new TextField(KOHelpers.ToDateTimeString((MOT.Communication.Datatypes.Warehousing.MAvailableMaterial x) => x.ExpectedDeliveryDate).FillIfEmptyTxt("--"), TypographyStyle.Paragraph),
 						this.getExtraLocationInfo()
 					}}, 
 					new HorizontalPanel(){ Wrap=true, Children={this.getExtraLocationAction(),
 															 new Badge(BadgeVariant.informational, 
-														new TextField(KOHelpers.TryJoin<MOT.Communication.Datatypes.Warehousing.MAvailableMaterial>(" / ", (x) => x.Quantity, (x) => x.TotalQuantity), TypographyStyle.Body2), null)}}, null)) {
+														new TextField(KOHelpers.TryJoin<MOT.Communication.Datatypes.Warehousing.MAvailableMaterial>(" / ", (x) => x.Quantity, (x) => x.TotalQuantity), TypographyStyle.Paragraph), null)}}, null)) {
 					// A click marks the entry and calls the root SelectEntry with it.
 					Condition=notMyPosition, KOBind=KOBuilder.MarkingClick(KOHelpers.Root(selectEntryFName))
 				}}},

@@ -194,7 +194,7 @@ namespace MOT.ViewModel.Delivery
       {
         MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), ex.Message, MessageType.Error);
       }
-      return new ValidationResult() { ValidationAction = ValidationActionType.NONE };
+      return new ValidationResult() { ValidationAction = ValidationActionType.Valid };
     }
 
     /// <summary>
@@ -500,13 +500,13 @@ namespace MOT.ViewModel.Delivery
       }
     }
 
-    public ValidationTriggerType ValidationTrigger => ValidationTriggerType.BEFORE_BACK;
+    public ValidationTriggerType ValidationTrigger => ValidationTriggerType.Deactivating;
 
     public ValidationResult Validate(ValidationTriggerType trigger)
     {
       // No save happens on back while an inventory count runs for this van's own deliveries, or
       // when Delivery is null because it was just finished.
-      return this.Delivery != null && this.Delivery.DestinationId == VanstockManager.Instance.Vanstock.Id && VanstockManager.Instance.VanInventoryCountStarted() ? new ValidationResult() { ValidationAction = ValidationActionType.NONE } : this.OnSaveDelivery();
+      return this.Delivery != null && this.Delivery.DestinationId == VanstockManager.Instance.Vanstock.Id && VanstockManager.Instance.VanInventoryCountStarted() ? new ValidationResult() { ValidationAction = ValidationActionType.Valid } : this.OnSaveDelivery();
     }
   }
 }

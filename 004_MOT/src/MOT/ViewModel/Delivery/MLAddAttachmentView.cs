@@ -43,7 +43,7 @@ namespace MOT.ViewModel.Delivery
 			MainPanel mainPanel2 = mainPanel;
 			var v = new VerticalPanel
 			{
-				Gap = Gap.m
+				Gap = Gap.Normal
 			};
 			// Each of the three pickers is shown only when its list exists and has more than one
 			// entry; with one or none there is nothing to choose, so the select is left out.

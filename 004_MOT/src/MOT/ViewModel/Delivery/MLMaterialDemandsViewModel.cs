@@ -174,7 +174,7 @@ namespace MOT.ViewModel.Delivery
                 // Pops back to the demands page first, so repeated opens do not stack info
                 // screens.
                 XApplication.Instance.BackToPreviousMarker(MLMaterialDemandsViewModel.StackMark, true, null, true);
-                XApplication.Instance.NavigateTo(screen, NavigationType.NewPage);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             }
         }
 

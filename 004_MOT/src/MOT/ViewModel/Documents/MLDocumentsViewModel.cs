@@ -98,7 +98,7 @@ namespace MOT.ViewModel.Documents
             // The screen is shown before the query runs, so it appears with Loading set to true
             // and fills in when the event finishes.
             var scr = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/Documents/Documents.html", this, null, STACKMARK);
-            XApplication.Instance.NavigateTo(scr, NavigationType.Frame_SideNav);
+            XApplication.Instance.NavigateTo(scr, NavigationType.Back);
             LoadDocuments();
         }
 
@@ -188,7 +188,7 @@ namespace MOT.ViewModel.Documents
             { // if document is not buffered in the temp directory, load it from remote
                 // Remote download happens only after the user picks Yes; No ends without any
                 // action.
-                if (MessageResult.Yes == await MApplication.Instance.ShowMessageAsync(new MessageButton[] { MessageButton.No, MessageButton.Yes }, MApplication.Translate("Confirm", "Confirm"), MApplication.Translate("MLDocumentsViewModel_ConfirmDocumentOpen", "Open document?")))
+                if (MessageResult.cmrPositive == await MApplication.Instance.ShowMessageAsync(new MessageButton[] { MessageButton.mbNo, MessageButton.mbYes }, MApplication.Translate("Confirm", "Confirm"), MApplication.Translate("MLDocumentsViewModel_ConfirmDocumentOpen", "Open document?")))
                 {
                     try
                     {

@@ -103,7 +103,7 @@ namespace MOT.ViewModel.Expenses
                             {
                                 KOBind = Click(Root(nameof(EditExpenseViewModel.AddAttachment)))
                                     .AddVisible(KoUnwrap(nameof(EditExpenseViewModel.Expense))),
-                                Icon = new Icon(IconType.Upload)
+                                Icon = new Icon(IconType.CloudSync)
                             }
                         }
                     },
@@ -115,16 +115,16 @@ namespace MOT.ViewModel.Expenses
                             new List
                             {
                                 KOBind = Foreach("Expense.Attachments"),
-                                Gap = Gap.Spacing3,
+                                Gap = Gap.Small,
                                 Children =
                                 {
                                     new ListItem(new HorizontalPanel
                                     {
                                         Fit = true, 
                                         Wrap = true,
-                                        Padding = new ElementPadding(ElementLength.SpacingUnit.spacing3),
+                                        Padding = new ElementPadding(ElementLength.SpacingUnit.small),
                                         YAlignment = LayoutAlignment.Center,
-                                        Gap = Gap.Spacing3,
+                                        Gap = Gap.Small,
                                         Children =
                                         {
                                             new ConditionalElement
@@ -154,7 +154,7 @@ namespace MOT.ViewModel.Expenses
                                             },
                                             new TextField
                                             {
-                                                Style = TypographyStyle.overline,
+                                                Style = TypographyStyle.Meta,
                                                 Flex = new FlexLength(true, false),
                                                 KOBind = Text("Name")
                                             }

@@ -56,7 +56,7 @@ namespace MOT.ViewModel.Forms
 
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(HTMLPage, this);
             // Edit mode replaces the current screen, while view mode pushes a new one.
-            XApplication.Instance.NavigateTo(screen, editMode ? NavigationType.Substitute : NavigationType.NEW);
+            XApplication.Instance.NavigateTo(screen, editMode ? NavigationType.Substitute : NavigationType.Back);
             screen.ManualBack = BackScreen;
             this.PostAction = postAction;
             MiModifyForms.OnEvent.OnEventPre = OnModifyPre;
@@ -245,7 +245,7 @@ namespace MOT.ViewModel.Forms
 
                     var screen =
                         MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/forms/NewTableRow.html", vm);
-                    XApplication.Instance.NavigateTo(screen, NavigationType.NEW);
+                    XApplication.Instance.NavigateTo(screen, NavigationType.Back);
                 }
                 else
                 {

@@ -255,7 +255,7 @@ namespace MOT.ViewModel.Forms
             if (url.StartsWith("I:"))
             {
                 XScreen xs = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(url, this);
-                XApplication.Instance.NavigateTo(xs, NavigationType.Infront);
+                XApplication.Instance.NavigateTo(xs, NavigationType.Back);
             }
             else
             {

@@ -76,15 +76,15 @@ namespace MOT.ViewModel.Gantt
                         {
                             Children =
                             {
-                                new Badge(new Label(NlsStringUIX.Translate("Total", "Total"), TypographyStyle.Detail),
+                                new Badge(new Label(NlsStringUIX.Translate("Total", "Total"), TypographyStyle.Meta),
                                     new TextField(
                                         KOHelpers.KoUnwrap<GanttViewModel>(x => x.DivisionsCounter),
-                                        TypographyStyle.Trace))
+                                        TypographyStyle.Smallest))
                                 {
                                     // The total shows DivisionsCounter as a plain unwrapped value,
                                     // so it reads the view model's count as it stands rather than
                                     // counting the rows on screen.
-                                    Variant = BadgeVariant.Squared
+                                    Variant = BadgeVariant.defaultBadge
                                 },
                             }
                         }
@@ -115,7 +115,7 @@ namespace MOT.ViewModel.Gantt
         private IElement _buildSearchList(
             KODataBind foreachList, string onCLick, KODataBind labelItemBind, string listElemId)
         {
-            return new List(ListStyle.Detailed)
+            return new List(ListStyle.SearchResult)
             {
                 KOBind = foreachList,
                 Id = listElemId,

@@ -92,7 +92,7 @@ namespace MOT.ViewModel.Gantt
                                 }
                             }
                         },
-                        new List(ListStyle.Divided)
+                        new List(ListStyle.None)
                         {
                             Hoverable = true,
                             Condition = KOHelpers.Any<GanttViewModel>(x => x.Divisions),
@@ -102,11 +102,11 @@ namespace MOT.ViewModel.Gantt
                                     UIXBuilder.LeftRightInfoPanel(
                                         new HorizontalPanel
                                         {
-                                            Gap = EvviRel.AppBase.UIXView.Panels.FlexPanel.Gap.Baby,
+                                            Gap = EvviRel.AppBase.UIXView.Panels.FlexPanel.Gap.Smallest,
                                             Children =
                                             {
                                                 new TextField(NlsStringUIX.Translate("Gantt_Divisions", "Divisions"),
-                                                    TypographyStyle.Detail),
+                                                    TypographyStyle.Meta),
                                                 new HorizontalPanel
                                                 {
                                                     Children =
@@ -122,10 +122,10 @@ namespace MOT.ViewModel.Gantt
                                                             // zero hides it. The reset icon below uses an
                                                             // explicit "> 0" test that gives the same result for
                                                             // numbers.
-                                                            Variant = BadgeVariant.Squared,
+                                                            Variant = BadgeVariant.defaultBadge,
                                                             Condition = KOHelpers.KoUnwrap<GanttViewModel>(x => x.SelectedDivisionsCounter)
                                                         },
-                                                        new Icon(IconType.Times_Circle)
+                                                        new Icon(IconType.CloseCircle)
                                                         {
                                                             KOBind = KOBuilder.Command<GanttViewModel>(x => x.ResetDivisionCommand),
                                                             Condition =
@@ -140,7 +140,7 @@ namespace MOT.ViewModel.Gantt
                                         {
                                             Children =
                                             {
-                                                new Icon(IconType.Pen)
+                                                new Icon(IconType.Edit)
                                                 {
                                                     // The pen icon runs SetDivisionCommand, which is the
                                                     // way into choosing divisions. The row holding it
@@ -155,7 +155,7 @@ namespace MOT.ViewModel.Gantt
                             }
                         },
                         new Button(NlsStringUIX.Translate("SearchCalendars_ConfirmFilterCommand", "Search"),
-                            TypographyStyle.Trace)
+                            TypographyStyle.Smallest)
                         {
                             Width = ElementLength.FitContent(),
                             KOBind = KOBuilder.Command<GanttViewModel>(x => x.ConfirmFilterCommand)
@@ -186,11 +186,11 @@ namespace MOT.ViewModel.Gantt
                             // above the chart, which fills the same container.
                             Styles =
                             {
-                                new HtmlStyle(HtmlStyle.HtmlStyleType.MarginTop, "1rem"),
-                                new HtmlStyle(HtmlStyle.HtmlStyleType.MarginLeft, "0.5rem"),
-                                new HtmlStyle(HtmlStyle.HtmlStyleType.ZIndex, "1")
+                                new HtmlStyle(HtmlStyle.HtmlStyleType.top, "1rem"),
+                                new HtmlStyle(HtmlStyle.HtmlStyleType.left, "0.5rem"),
+                                new HtmlStyle(HtmlStyle.HtmlStyleType.zIndex, "1")
                             },
-                            Icon = new Icon(IconType.Columns),
+                            Icon = new Icon(IconType.Layers),
                             KOBind = KOBuilder.Click(KOHelpers.Root("toggleGrid()")),
                         },
                         new Panel

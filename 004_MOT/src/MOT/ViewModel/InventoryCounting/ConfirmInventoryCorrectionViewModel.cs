@@ -112,7 +112,7 @@ namespace MOT.ViewModel.InventoryCounting
         {
             ResourceStatusViewModel first = MLApplication.MLInstance.MLViewModelFactory.CreateResourceStatusViewModel();
             XScreen second = MLApplication.MLInstance.XViewFatory.CreateResourceStatusView(first);
-            EvviRel.AppBase.X.XApplication.Instance.NavigateTo(second, NavigationType.Overlay);
+            EvviRel.AppBase.X.XApplication.Instance.NavigateTo(second, NavigationType.Back);
         }
 
         protected EventResult OnBackBack(MEvent ev, EventResult result)
@@ -126,7 +126,7 @@ namespace MOT.ViewModel.InventoryCounting
         {
             StockCountingViewModel vm = result.ResultValue as StockCountingViewModel;
             var screen = MLApplication.MLInstance.XViewFatory.CreateInventoryCountingView(vm);
-            EvviRel.AppBase.X.XApplication.Instance.NavigateTo(screen, NavigationType.Overlay);
+            EvviRel.AppBase.X.XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         public void SendCorrections()

@@ -79,7 +79,7 @@ namespace MOT.ViewModel.InventoryCounting
             var pickingScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(
                 "/logistics/new/InventoryCountingView.html", vm, null,
                 "/logistics/new/InventoryCountingView.html");
-            EvviRel.AppBase.X.XApplication.Instance.NavigateTo(pickingScreen, NavigationType.Overlay);
+            EvviRel.AppBase.X.XApplication.Instance.NavigateTo(pickingScreen, NavigationType.Back);
         }
 
         public override void AssignMenuCommands(XScreen xcs)

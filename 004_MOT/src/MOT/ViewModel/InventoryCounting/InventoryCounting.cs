@@ -123,7 +123,7 @@ namespace MOT.ViewModel.InventoryCounting
             // The stack is unwound to this list screen before the counting view is pushed after
             // it, so opening tasks one after another never piles up counting screens.
             XApplication.Instance.BackToPreviousMarker(InventoryTasksViewModel.STACKMARK);
-            XApplication.Instance.NavigateTo(v, NavigationType.GO_FORWARD_AFTER_MARKER);
+            XApplication.Instance.NavigateTo(v, NavigationType.Back);
         }
 
         EventResult OnCreateTaskPre(MEvent ev)

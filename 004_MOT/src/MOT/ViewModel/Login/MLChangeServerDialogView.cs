@@ -41,7 +41,7 @@ namespace MOT.ViewModel.Login
 		{
             MainPanel mp = mainPanel;
             
-            List list = new List(ListStyle.Divided, false);
+            List list = new List(ListStyle.None, false);
             list.Hoverable = true;
             // One list item is built per element of the view model's Address collection, so the
             // template below repeats for each server address.

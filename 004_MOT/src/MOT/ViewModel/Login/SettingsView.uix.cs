@@ -34,7 +34,7 @@ namespace MOT.ViewModel.Login
 ,
                 new ConditionalElement($"ServerAddresses().length <= {Splash.JSFunctions.MaxElemAsList()}")
                 {
-                    new EvviRel.AppBase.UIXView.Panels.List(ListStyle.Scroll, false)
+                    new EvviRel.AppBase.UIXView.Panels.List(ListStyle.None, false)
                     {
                         Hoverable = true,
                         KOBind = KOBuilder.Foreach("ServerAddresses"),

@@ -141,7 +141,7 @@ namespace MOT.ViewModel.Logistic
 
             var vanstockVm = MLApplication.MLInstance.MLViewModelFactory.CreateVanstockViewModel();
             var vanstockScreen = MLApplication.MLInstance.XViewFatory.CreateVanstockView(vanstockVm);
-            XApplication.Instance.NavigateTo(vanstockScreen, NavigationType.Instant);
+            XApplication.Instance.NavigateTo(vanstockScreen, NavigationType.Back);
         }
 
         protected override void Dispose(bool disposing)
@@ -211,7 +211,7 @@ namespace MOT.ViewModel.Logistic
             var searchScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/VanStock.html", searchVm);
 
             XApplication.Instance.BackToPreviousMarker(STACKMARK);
-            XApplication.Instance.NavigateTo(searchScreen, NavigationType.NextOnTop);
+            XApplication.Instance.NavigateTo(searchScreen, NavigationType.Back);
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace MOT.ViewModel.Logistic
             vm.OnlyVanStock = true;
             vm.OnMaterialMasterSelected += OnAddMaterial;
             var screen = MLApplication.MLInstance.XViewFatory.CreateMaterialMasterSearch(vm);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Popup);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             return null;
         }
 

@@ -61,13 +61,13 @@ namespace MOT.ViewModel.MaterialsDayList
         {
             var infoPanel = new VerticalPanel();
             infoPanel.Children.Add(new EvviRel.AppBase.UIXView.Elements.Base.Label(KOHelpers.KoUnwrap<IMaterialDemandLine>(x => x.MaterialMaster.MaterialKey),TypographyStyle.ParagraphBold));
-            infoPanel.Children.Add(new TextField(KOHelpers.KoUnwrap<IMaterialDemandLine>(x => x.MaterialMaster.Description), TypographyStyle.Regular_2));
+            infoPanel.Children.Add(new TextField(KOHelpers.KoUnwrap<IMaterialDemandLine>(x => x.MaterialMaster.Description), TypographyStyle.Paragraph));
             return infoPanel;
 
         }
         protected virtual IElement getBadge()
         {
-            return new Badge(BadgeVariant.primary,new TextField(KOHelpers.KoUnwrap<IMaterialDemandLine>(x => x.Quantity), TypographyStyle.Regular_2),new TextField(KOHelpers.KoUnwrap<IMaterialDemandLine>(x => x.MaterialMaster.UnitOfMeasure), TypographyStyle.Regular_2));
+            return new Badge(BadgeVariant.informational,new TextField(KOHelpers.KoUnwrap<IMaterialDemandLine>(x => x.Quantity), TypographyStyle.Paragraph),new TextField(KOHelpers.KoUnwrap<IMaterialDemandLine>(x => x.MaterialMaster.UnitOfMeasure), TypographyStyle.Paragraph));
         }
 
         protected override void Build(MainPanel mainPanel)
@@ -76,7 +76,7 @@ namespace MOT.ViewModel.MaterialsDayList
             // Outer list binds to MaterialDemandsList on the view model, one entry per demand.
             var group1 = new List(default(ListStyle), false);
             group1.KOBind = KOBuilder.Foreach<MLMaterialDemandsViewModel>(x => x.MaterialDemandsList);
-            group1.Gap = EvviRel.AppBase.UIXView.Panels.FlexPanel.Gap.Variant_1;
+            group1.Gap = EvviRel.AppBase.UIXView.Panels.FlexPanel.Gap.Small;
             
             var collPanel = new CollapsablePanel(
                 infoElement: new Label(KOHelpers.KoUnwrap<IMaterialDemand>(x => x.DestinationName), TypographyStyle.ParagraphBold),
@@ -99,9 +99,9 @@ namespace MOT.ViewModel.MaterialsDayList
 
             var actionPanel = new HorizontalPanel();
             actionPanel.Children.Add(getBadge());
-            actionPanel.Children.Add(new Icon(IconType.details_filled) { KOBind = KOBuilder.Click(KOHelpers.Root(detailCommand)), });
+            actionPanel.Children.Add(new Icon(IconType.Info) { KOBind = KOBuilder.Click(KOHelpers.Root(detailCommand)), });
             // Condition is evaluated per line by the binding layer.
-            actionPanel.Children.Add(new Icon(IconType.delete_filled) { Condition = canBeDeleted, KOBind = KOBuilder.Click(KOHelpers.Root(deleteCommand)), });
+            actionPanel.Children.Add(new Icon(IconType.Trash) { Condition = canBeDeleted, KOBind = KOBuilder.Click(KOHelpers.Root(deleteCommand)), });
 
             var listitem =
                 new ListItem(UIXBuilder.InfosAndActionPanel(materialDemandInfo, actionPanel)

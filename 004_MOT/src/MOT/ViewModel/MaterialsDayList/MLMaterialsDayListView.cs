@@ -48,7 +48,7 @@ namespace MOT.ViewModel.MaterialsDayList
             var infoPanel = new VerticalPanel();
             // Row text comes from printRow on the root view model, given the current item.
             infoPanel.Children.Add(new TextField("$root.printRow($data)", TypographyStyle.ParagraphBold));
-            infoPanel.Children.Add(new TextField(KOHelpers.KoUnwrap<QrMaterialOfTheDay>(x => x.Description), TypographyStyle.Regular_2));
+            infoPanel.Children.Add(new TextField(KOHelpers.KoUnwrap<QrMaterialOfTheDay>(x => x.Description), TypographyStyle.Paragraph));
 
             // Detail passes the material id, which OpenAdditionalMaterialInfos resolves through
             // the material master.
@@ -56,13 +56,13 @@ namespace MOT.ViewModel.MaterialsDayList
 
             var actionPanel = new HorizontalPanel();
             // Badge shows Quantity and VanQuantity joined by a slash, followed by the unit.
-            actionPanel.Children.Add(new Badge(BadgeVariant.primary,
+            actionPanel.Children.Add(new Badge(BadgeVariant.informational,
                                                 new TextField(KOHelpers.TryJoin<QrMaterialOfTheDay>
-                                                ("/", x => x.Quantity, x => x.VanQuantity), TypographyStyle.Regular_2),
-                                                new TextField(KOHelpers.KoUnwrap<QrMaterialOfTheDay>(x => x.UnitOfMeasure), TypographyStyle.Regular_2)));
+                                                ("/", x => x.Quantity, x => x.VanQuantity), TypographyStyle.Paragraph),
+                                                new TextField(KOHelpers.KoUnwrap<QrMaterialOfTheDay>(x => x.UnitOfMeasure), TypographyStyle.Paragraph)));
             
 
-            actionPanel.Children.Add(new Icon(IconType.details_filled) { KOBind = KOBuilder.Click(KOHelpers.Root(detailCommand)), });
+            actionPanel.Children.Add(new Icon(IconType.Info) { KOBind = KOBuilder.Click(KOHelpers.Root(detailCommand)), });
 
             group1.Children.Add(new ListItem(UIXBuilder.InfosAndActionPanel(infoPanel, actionPanel)));
             mainPanel.AddChild(group1);

@@ -61,7 +61,7 @@ namespace MOT.ViewModel.MaterialsDayList
                 // Pops back to this list first so repeated detail opens don't stack detail
                 // screens.
                 XApplication.Instance.BackToPreviousMarker(MLMaterialsDayListViewModel.StackMark);
-                XApplication.Instance.NavigateTo(scr, NavigationType.Frame_Push_Normal);                
+                XApplication.Instance.NavigateTo(scr, NavigationType.Back);                
             }
         }
         protected virtual void PostProcess()

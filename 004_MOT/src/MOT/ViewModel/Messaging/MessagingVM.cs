@@ -230,7 +230,7 @@ namespace MOT.ViewModel.Messaging
 			vm.PreviousStackmark = previousStackmark;
 
 			var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(vm.Html, vm, null, Stackmark);
-			XApplication.Instance.NavigateTo(screen, NavigationType.Screen);
+			XApplication.Instance.NavigateTo(screen, NavigationType.Back);
 		}
 
 

@@ -35,7 +35,7 @@ namespace MOT.ViewModel.MlogisticsAlerts
         protected override void Build(MainPanel mainPanel)
         {
             mainPanel.AddChild(
-                new List(ListStyle.KONOMA_DIVIDER, false)
+                new List(ListStyle.None, false)
                 {
                     KOBind = KOBuilder.Foreach("MlogisticsAlerts"),
                     Children =
@@ -45,26 +45,26 @@ namespace MOT.ViewModel.MlogisticsAlerts
                             Fit = true,
                             Children =
                             {
-                                new LabelText(new Label(NlsStringUIX.Translate("MlogisticsAlert_AlertTitle", "Title"), TypographyStyle.KONOMA_STANDARD1), new TextField(KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.AlertName), TypographyStyle.Meta)),
-                                new LabelText(new Label(NlsStringUIX.Translate("MlogisticsAlert_Message", "Message"), TypographyStyle.KONOMA_STANDARD1), new TextField(KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.AlertMessage), TypographyStyle.Meta)),
-                                new CollapsablePanel(new Label(NlsStringUIX.Translate("MlogisticsAlert_Documents", "Documents"), TypographyStyle.KONOMA_STANDARD1))
+                                new LabelText(new Label(NlsStringUIX.Translate("MlogisticsAlert_AlertTitle", "Title"), TypographyStyle.Paragraph), new TextField(KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.AlertName), TypographyStyle.Meta)),
+                                new LabelText(new Label(NlsStringUIX.Translate("MlogisticsAlert_Message", "Message"), TypographyStyle.Paragraph), new TextField(KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.AlertMessage), TypographyStyle.Meta)),
+                                new CollapsablePanel(new Label(NlsStringUIX.Translate("MlogisticsAlert_Documents", "Documents"), TypographyStyle.Paragraph))
                                 {
                                     // The Documents panel is rendered only when the alert has at
                                     // least one attachment.
                                     Condition = KOHelpers.IsNotEmptyArray<MMlogisticsAlert>(x => x.MlogisticsAlertAttachments),
                                     Children =
                                     {
-                                        new List(ListStyle.KONOMA_DIVIDER, false)
+                                        new List(ListStyle.None, false)
                                         {
                                             Hoverable = true,
                                             KOBind = KOBuilder.Foreach<MMlogisticsAlert>(x => x.MlogisticsAlertAttachments),
                                             Children =
                                             {
-                                                new ListItem(new Label(KOHelpers.FillIfEmptyTxt<MMlogisticsAlertAttach>(x => x.Name, "--"), TypographyStyle.KONOMA_STANDARD1) { Icon = new Icon(IconType.DOWNLOAD) })
+                                                new ListItem(new Label(KOHelpers.FillIfEmptyTxt<MMlogisticsAlertAttach>(x => x.Name, "--"), TypographyStyle.Paragraph) { Icon = new Icon(IconType.Download) })
                                                 { KOBind = KOBuilder.Click(KOHelpers.Root($"OpenAttachment({KOHelpers.KoUnwrap<MMlogisticsAlertAttach>(x => x.Id)}, {KOHelpers.ParentContext("$index")})")).AddStopBubble(true) }
                                             }
                                         },
-                                        new Button(NlsStringUIX.Translate("MlogisticsAlert_MarkAlertAsRead", "Mark as read"), TypographyStyle.KONOMA_STANDARD1) { Width = ElementLength.FitContent(), Condition = new PValue( KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.Read)).Negate().Evaluate(), KOBind = KOBuilder.MarkingClick(KOHelpers.Root("MarkAlertAsRead()")), Icon = new Icon(IconType.CHECK_CIRCLE_OUTLINE) }
+                                        new Button(NlsStringUIX.Translate("MlogisticsAlert_MarkAlertAsRead", "Mark as read"), TypographyStyle.Paragraph) { Width = ElementLength.FitContent(), Condition = new PValue( KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.Read)).Negate().Evaluate(), KOBind = KOBuilder.MarkingClick(KOHelpers.Root("MarkAlertAsRead()")), Icon = new Icon(IconType.CircleOK) }
                                     }
                                 }
                             }

@@ -121,11 +121,11 @@ namespace MOT.ViewModel.MlogisticsAlerts
 			// Only reached when no temp file exists; the download happens only if the user answers
 			// Ok.
 			var res = await MApplication.Instance.ShowMessageAsync(
-				new MessageButton[] { MessageButton.Cancel, MessageButton.Ok },
+				new MessageButton[] { MessageButton.mbCancel, MessageButton.mbOk },
 				MApplication.Translate("Confirm", "Confirm"),
 				MApplication.Translate("MLAttachmentViewModel_ConfirmAttachmentOpen", "Open attachment?"));
 
-			if (res == MessageResult.Ok)
+			if (res == MessageResult.cmrPositive)
 			{
 				MMlogisticsAlertAttach alertAttachBody = null;
 				try

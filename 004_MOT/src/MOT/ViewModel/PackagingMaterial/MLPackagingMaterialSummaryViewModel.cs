@@ -109,7 +109,7 @@ namespace MOT.ViewModel.PackagingMaterial
                 var url = "/logistics/PackageMaterials.html";
                 var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(url, vm);
 
-                XApplication.Instance.NavigateTo(screen, NavigationType.Modal);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Back);
                 return null;
              }
 

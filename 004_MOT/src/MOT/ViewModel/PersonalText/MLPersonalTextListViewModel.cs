@@ -91,7 +91,7 @@ namespace MOT.ViewModel.PersonalText
             var screen = MLApplication.MLInstance.XViewFatory.CreatePersonaleTextView(vm);
 
             XApplication.Instance.BackToPreviousMarker(STACKMARK);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Modal);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         public void DeletePersonalText(int id)

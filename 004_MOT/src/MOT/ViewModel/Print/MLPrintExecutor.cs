@@ -282,7 +282,7 @@ namespace MOT.ViewModel.Print
             // Pops back to the print screen before pushing the search, so repeated searches do not
             // stack screens.
             XApplication.Instance.BackToPreviousMarker(STACKMARK, true, null, true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Animated);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         public void OnSearchDeviceCommand()
@@ -300,7 +300,7 @@ namespace MOT.ViewModel.Print
 
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreatePrintDeviceSearchView(viewModel);
             XApplication.Instance.BackToPreviousMarker(STACKMARK, true, null, true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Animated);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         public virtual void OnPrintCommandResource()

@@ -65,7 +65,7 @@ namespace MOT.ViewModel.Print
                 // Unwinds the navigation stack to the print screen marker first, so the modal list
                 // replaces any screens above it instead of stacking on them.
                 XApplication.Instance.BackToPreviousMarker(MLPrintViewModel.STACKMARK);
-                XApplication.Instance.NavigateTo(screen, NavigationType.Modal);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             }
             else
             {

@@ -313,7 +313,7 @@ namespace MOT.ViewModel.ProjectTaskList
 
                     var viewmodel = MLApplication.MLInstance.MLViewModelFactory.CreateTaskDetailsViewModel(mtask);
                     var screen = MLApplication.MLInstance.XViewFatory.CreateProjectTaskOverviewView(viewmodel);
-                    XApplication.Instance.NavigateTo(screen, NavigationType.Animated);
+                    XApplication.Instance.NavigateTo(screen, NavigationType.Back);
                 }
             }, null);
         }

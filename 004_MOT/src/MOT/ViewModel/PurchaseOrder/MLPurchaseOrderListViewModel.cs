@@ -99,7 +99,7 @@ namespace MOT.ViewModel.PurchaseOrder
 			MLPurchaseOrderViewModel model = MLApplication.MLInstance.MLViewModelFactory.CreatePurchaseOrderViewModel(po, false);
 			XScreen screen = MLApplication.MLInstance.XViewFatory.CreatePurchaseOrderView(model);
 
-			XApplication.Instance.NavigateTo(screen, NavigationType.History);
+			XApplication.Instance.NavigateTo(screen, NavigationType.Back);
 		}
 
 		public override void AssignMenuCommands(XScreen xcs)

@@ -29,7 +29,7 @@ namespace MOT.ViewModel.RecallOrder
 
         private MRecallOrderLineElementResult newposition;
 
-        public ValidationTriggerType ValidationTrigger => ValidationTriggerType.All;
+        public ValidationTriggerType ValidationTrigger => ValidationTriggerType.Deactivating;
 
         public List<MLOVEntry> SplitValues
         {
@@ -289,14 +289,14 @@ namespace MOT.ViewModel.RecallOrder
                 return new ValidationResult
                 {
                     FeedbackType = MessageType.Warn,
-                    ValidationAction = ValidationActionType.ShowFeedback,
+                    ValidationAction = ValidationActionType.ShowMessage,
                     FeedbackTitle = MApplication.Translate("Error", "Error"),
                     FeedbackMessage = MApplication.Translate("RecallOrderLine.PositionNotSavedWarn", "Current position is not confirmed!")
                 };
             }
             return new ValidationResult
             {
-                ValidationAction = ValidationActionType.Ok,
+                ValidationAction = ValidationActionType.Valid,
             };
         }
     }

@@ -73,7 +73,7 @@ namespace MOT.ViewModel.RecallOrder
                 return;
             }
 
-			XApplication.Instance.NavigateTo(screen, NavigationType.History);
+			XApplication.Instance.NavigateTo(screen, NavigationType.Back);
 		}
 
 		protected virtual MRecallOrderResult BuildRequest()

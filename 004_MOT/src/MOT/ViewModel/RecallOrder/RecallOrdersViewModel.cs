@@ -56,7 +56,7 @@ namespace MOT.ViewModel.RecallOrder
             // Goes back to this list screen first, so the order screen opens as a new start screen
             // on top of it.
             XApplication.Instance.BackToLastScreenModel(this);
-            XApplication.Instance.NavigateTo(v, NavigationType.StartScreen);            
+            XApplication.Instance.NavigateTo(v, NavigationType.Set);            
             return null;
         }
     }

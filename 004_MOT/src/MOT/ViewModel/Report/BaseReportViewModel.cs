@@ -192,7 +192,7 @@ namespace MOT.ViewModel.Report
             CurrentViewMode = ReportViewMode.Report;
 
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateReportView(this, Context);
-            XApplication.Instance.NavigateTo(screen, NavigationType.AnimatedBack);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
 
             return EventResult.Canceled();
         }
@@ -324,7 +324,7 @@ namespace MOT.ViewModel.Report
                         XApplication.Instance.BackToPreviousMarker(GetStackmark());
                     }
 
-                    navType = NavigationType.AnimatedBack;
+                    navType = NavigationType.Back;
                 }
 
             }
@@ -374,7 +374,7 @@ namespace MOT.ViewModel.Report
                     XApplication.Instance.BackToPreviousMarker(GetStackmark());
                 }
 
-                navType = NavigationType.AnimatedBack;
+                navType = NavigationType.Back;
             }
 
             screen.OnDeactivated += delegate (object sender, EventArgs args)
@@ -593,7 +593,7 @@ namespace MOT.ViewModel.Report
         bool initialized = false;
         public override void WillActivate(XScreen screen, ActivationDirection direction)
         {
-            if (ActivationDirection.GoingForward == direction && !initialized)
+            if (ActivationDirection.Forward == direction && !initialized)
             {
                 Initialize();
 
@@ -787,7 +787,7 @@ namespace MOT.ViewModel.Report
             MLApplication.MLInstance.PostponeExecuteInUI(() =>
             {
                 XScreen screen = MLApplication.MLInstance.XViewFatory.CrateTaskListView(tasksListVm);
-                XApplication.Instance.NavigateTo(screen, NavigationType.None);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             });
         }
 

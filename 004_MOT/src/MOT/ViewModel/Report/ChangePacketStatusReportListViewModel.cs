@@ -163,7 +163,7 @@ namespace MOT.ViewModel.Report
 
             var lv = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(lvm.Html, lvm, null, "/task/report/ChangePacketStatusCommonReportList.html");
             XApplication.Instance.BackToLastScreenModel(this, true, null, true);
-            XApplication.Instance.NavigateTo(lv, NavigationType.AfterHome);
+            XApplication.Instance.NavigateTo(lv, NavigationType.Back);
             return EventResult.Canceled();
         }
 
@@ -417,7 +417,7 @@ namespace MOT.ViewModel.Report
             lvm.IsSetAppointmentVisible = IsSetAppointmentVisible;
             lvm.IsSetAppointmentSlotVisible = IsSetAppointmentSlotVisible;
             var lv = MLApplication.MLInstance.XViewFatory.CreateChangeTaskStatusReportListView(lvm);
-            XApplication.Instance.NavigateTo(lv, NavigationType.AfterHome);
+            XApplication.Instance.NavigateTo(lv, NavigationType.Back);
             lvm.OnReportListDone += () =>
             {
                 XApplication.Instance.BackToLastScreenModel(this, true, null, true);

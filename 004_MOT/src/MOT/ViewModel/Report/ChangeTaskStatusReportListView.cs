@@ -49,7 +49,7 @@ namespace MOT.ViewModel.Report
         protected IPanel SetAppointmentPanelBuilder()
         {
             var panel = new CollapsablePanel(
-                new Label(NlsStringUIX.Translate("ReportView_SetAppointment", "Set Appointment"), TypographyUtility.TypographyStyle.Title),
+                new Label(NlsStringUIX.Translate("ReportView_SetAppointment", "Set Appointment"), TypographyUtility.TypographyStyle.Heading1),
                 false
             );
             // Bound by expression against the task-level view model, not the packet one. The
@@ -64,7 +64,7 @@ namespace MOT.ViewModel.Report
             horizontalPanel.KOBind = KOBuilder.Click(KOHelpers.Root("SetAppointment"));
             horizontalPanel.Children.Add(
                 new LabelText(
-                    new Label(NlsStringUIX.Translate("ReportView_NewAppointment", "New Appointment"), TypographyUtility.TypographyStyle.Title),
+                    new Label(NlsStringUIX.Translate("ReportView_NewAppointment", "New Appointment"), TypographyUtility.TypographyStyle.Heading1),
                     new TextField(KOHelpers.Root("readeableAppointment")),
                     LabelTextLayout.column
                 ).Outstretch()
@@ -81,7 +81,7 @@ namespace MOT.ViewModel.Report
         protected IPanel AppointmentBookingPanelBuilder()
         {
             var panel = new CollapsablePanel(
-                new Label(NlsStringUIX.Translate("ReportView_AppointmentBooking", "Appointment Booking"), TypographyUtility.TypographyStyle.Title),
+                new Label(NlsStringUIX.Translate("ReportView_AppointmentBooking", "Appointment Booking"), TypographyUtility.TypographyStyle.Heading1),
                 false
             );
             panel.Condition = KOHelpers.KoUnwrap<MOT.ViewModel.Report.ChangeTaskStatusReportListViewModel>(x => x.IsSetAppointmentSlotVisible);
@@ -94,7 +94,7 @@ namespace MOT.ViewModel.Report
             horizontalPanel.KOBind = KOBuilder.Click(KOHelpers.Root("AppointmentBooking"));
             horizontalPanel.Children.Add(
                 new LabelText(
-                    new Label(NlsStringUIX.Translate("ReportView_BookingAppointment", "Booking"), TypographyUtility.TypographyStyle.Title),
+                    new Label(NlsStringUIX.Translate("ReportView_BookingAppointment", "Booking"), TypographyUtility.TypographyStyle.Heading1),
                     new TextField(KOHelpers.Root("readeableAppointment")),
                     LabelTextLayout.column
                 ).Outstretch()

@@ -246,7 +246,7 @@ namespace MOT.ViewModel.Report
                 XApplication.Instance.CloseDialog(this, false);
             };
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/report/ReportSkipReason.html", signatureVm);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Dialog);
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
         protected virtual void SkipConfirmed(string reasonCode=null, string reasonText=null, string comments=null)

@@ -58,7 +58,7 @@ namespace MOT.ViewModel.Report
                 .AddChild(new LabelText(new Label(NlsStringUIX.Translate("Signature_Advice", "Advice"),
                             TypographyUtility.TypographyStyle.Paragraph),
                         new TextField(KOHelpers.NameOf<SignatureViewModel>(x => x.SignAdvice),
-                            TypographyUtility.TypographyStyle.__paragraphTextFont))
+                            TypographyUtility.TypographyStyle.Paragraph))
                     { Condition = KOHelpers.KoUnwrap<SignatureViewModel>(x => x.SignAdviceVisible) });
 
             // The canvas keeps the id "newSignature" inside "canvas-container"; the injected
@@ -85,7 +85,7 @@ namespace MOT.ViewModel.Report
             // are driven by the same two values and can never show at the same time.
             var signatorReadOnly = KOHelpers.KoUnwrap<SignatureViewModel>(x => x.SignatorReadOnly);
             mainPanel
-                .AddChild(new List(ListStyle.SplitText, false)
+                .AddChild(new List(ListStyle.None, false)
                     {
                         // When SignatorNameVisible = true (= defined in configuration) and SignatorReadOnly = false ===> hide Signer Name list element
                         Children =
@@ -93,7 +93,7 @@ namespace MOT.ViewModel.Report
                             new ListItem(new LabelText(new Label(NlsStringUIX.Translate("Signature_Name", "Signer Name"),
                                     TypographyUtility.TypographyStyle.Paragraph),
                                 new TextField(KOHelpers.NameOf<SignatureViewModel>(x => x.SignatorName),
-                                    TypographyUtility.TypographyStyle.__paragraphTextFont))
+                                    TypographyUtility.TypographyStyle.Paragraph))
                             ) { Condition = And.from(signatorNameVisible, signatorReadOnly).Evaluate()},
 
                             // When SignatorNameVisible = true (= defined in configuration) and SignatorReadOnly = false ===> show input field for signer name

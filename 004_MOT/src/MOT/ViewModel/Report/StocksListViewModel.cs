@@ -298,7 +298,7 @@ namespace MOT.ViewModel.Report {
 
         // After a warning, at most MaxElem (200) entries are kept.
         if(moreResults) {
-          MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("MoreResultsFound", "More than {0} materials found. Please use the filter to narrow the result.", MaxElem), MessageType.OKOnly);
+          MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("MoreResultsFound", "More than {0} materials found. Please use the filter to narrow the result.", MaxElem), MessageType.Info);
           stocks = stocks.Take(MaxElem);
         }
       }

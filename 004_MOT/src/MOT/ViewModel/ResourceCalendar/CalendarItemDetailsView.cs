@@ -93,10 +93,10 @@ namespace MOT.ViewModel.ResourceCalendar
             {
                 Children =
                 {
-                    new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_Activity", "Activity"), TypographyStyle.NormalLabelText), new TextField { KOBind = KOBuilder.Text("TaskId()") }, condition: "taskReferenced() && typeof TaskId !== 'undefined'"),
-                    new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_Activity", "Activity"), TypographyStyle.NormalLabelText), new TextField { KOBind = KOBuilder.Text("Id()") }, condition: "taskReferenced() && typeof TaskId === 'undefined'"),
+                    new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_Activity", "Activity"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text("TaskId()") }, condition: "taskReferenced() && typeof TaskId !== 'undefined'"),
+                    new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_Activity", "Activity"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text("Id()") }, condition: "taskReferenced() && typeof TaskId === 'undefined'"),
                     new TextField { KOBind = KOBuilder.Text("Title()"), Condition = "taskReferenced()" },
-                    new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_Activity", "Activity"), TypographyStyle.NormalLabelText), new TextField { KOBind = KOBuilder.Text("Title()") }, condition: "!taskReferenced()")
+                    new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_Activity", "Activity"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text("Title()") }, condition: "!taskReferenced()")
                 }
             };
         }
@@ -108,8 +108,8 @@ namespace MOT.ViewModel.ResourceCalendar
                 Children =
                 {
                     UIXBuilder.TextualElementsRow(
-                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_PlannedStart", "Planned Start"), TypographyStyle.NormalLabelText), new TextField(KOH.ToDateTimeString("Begin()"), TypographyStyle.SmallText)),
-                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_PlannedEnd", "Planned End"), TypographyStyle.NormalLabelText), new TextField(KOH.ToDateTimeString("End()"), TypographyStyle.SmallText)))
+                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_PlannedStart", "Planned Start"), TypographyStyle.Label), new TextField(KOH.ToDateTimeString("Begin()"), TypographyStyle.Meta)),
+                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_PlannedEnd", "Planned End"), TypographyStyle.Label), new TextField(KOH.ToDateTimeString("End()"), TypographyStyle.Meta)))
                 }
             };
         }
@@ -121,7 +121,7 @@ namespace MOT.ViewModel.ResourceCalendar
         protected virtual IElement BuildLocationBlock()
         {
             return new LabelText(
-                new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_Location", "Location"), TypographyStyle.NormalLabelText),
+                new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_Location", "Location"), TypographyStyle.Label),
                 new TextField { KOBind = KOBuilder.Text("Location") },
                 condition: "typeof Location !== 'undefined'");
         }
@@ -134,7 +134,7 @@ namespace MOT.ViewModel.ResourceCalendar
         protected virtual IElement BuildInfoIDCBlock()
         {
             return new LabelText(
-                 new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_InfoIdc", "Info IDC"), TypographyStyle.NormalLabelText),
+                 new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_InfoIdc", "Info IDC"), TypographyStyle.Label),
                  new TextField { KOBind = KOBuilder.Text("(InfoIdc().replace(/\r\n|\r/g, '\n'))") },
                  condition: "typeof InfoIdc !== 'undefined' && ko.evvirel.utils.isValidValue(InfoIdc)");
         }
@@ -145,7 +145,7 @@ namespace MOT.ViewModel.ResourceCalendar
         /// </summary>
         protected virtual IElement BuildDescriptionBlock() {
             return new LabelText(
-                 new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_Description", "Description"), TypographyStyle.NormalLabelText),
+                 new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_Description", "Description"), TypographyStyle.Label),
                  new TextField { KOBind = KOBuilder.Text("Description()".FillIfEmptyTxt("--")) },
                  condition: "typeof Description !== 'undefined'");
         }
@@ -162,11 +162,11 @@ namespace MOT.ViewModel.ResourceCalendar
                 Children =
                 {
                     UIXBuilder.TextualElementsRow(
-                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_FirstWorkStart", "First work start"), TypographyStyle.NormalLabelText), new TextField { KOBind = KOBuilder.Text("FirstWorkStart()".FillIfEmptyTxt("--").ToDateTimeString()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"),
-                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_LastWorkEnd", "Last work end"), TypographyStyle.NormalLabelText), new TextField { KOBind = KOBuilder.Text("LastWorkEnd()".FillIfEmptyTxt("--").ToDateTimeString()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()")),
+                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_FirstWorkStart", "First work start"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text("FirstWorkStart()".FillIfEmptyTxt("--").ToDateTimeString()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"),
+                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_LastWorkEnd", "Last work end"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text("LastWorkEnd()".FillIfEmptyTxt("--").ToDateTimeString()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()")),
                     UIXBuilder.TextualElementsRow(
-                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_WorkTime", "Work time"), TypographyStyle.NormalLabelText), new TextField { KOBind = KOBuilder.Text("WorkTime()".ToReadableHourMinutes()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"),
-                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_PauseTime", "Pause time"), TypographyStyle.NormalLabelText), new TextField { KOBind = KOBuilder.Text("PauseTime()".ToReadableHourMinutes()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"))
+                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_WorkTime", "Work time"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text("WorkTime()".ToReadableHourMinutes()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"),
+                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_PauseTime", "Pause time"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text("PauseTime()".ToReadableHourMinutes()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"))
                 }
             };
         }
@@ -182,7 +182,7 @@ namespace MOT.ViewModel.ResourceCalendar
                 Condition = KOH.IsNotEmptyArray<CalendarItemDetailsViewModel>(x => x.WorkActivities),
                 Children =
                 {
-                    new List(ListStyle.AlignChildren)
+                    new List(ListStyle.None)
                     {
                         KOBind = KOBuilder.Foreach<CalendarItemDetailsViewModel>(x => x.WorkActivities),
                         Children =
@@ -194,7 +194,7 @@ namespace MOT.ViewModel.ResourceCalendar
                                 // formatted as a date-time.
                                 Children =
                                 {
-                                    new LabelText(new Label("getWorkActivityString($data)", TypographyStyle.NormalLabelText), new TextField { KOBind = KOBuilder.Text(KOH.ToDateTimeString<IWorkActivity>(x => x.Time)) })
+                                    new LabelText(new Label("getWorkActivityString($data)", TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text(KOH.ToDateTimeString<IWorkActivity>(x => x.Time)) })
                                 }
                             }
                         }
@@ -212,7 +212,7 @@ namespace MOT.ViewModel.ResourceCalendar
             Html.Body.Elements.Add(
                 new Footer(FooterConfig)
                 {
-                    Padding = new ElementPadding(ElementLength.SpacingUnit.Normal),
+                    Padding = new ElementPadding(ElementLength.SpacingUnit.normal),
                     Condition = KOH.KoUnwrap<CalendarItemDetailsViewModel>(x => x.OpenTaskDetailsCommand.IsVisible),
                     Children =
                     {
@@ -224,7 +224,7 @@ namespace MOT.ViewModel.ResourceCalendar
                                 new Button(NlsStringUIX.Translate("CalendarItemDetails_TaskDetails", "Details"))
                                 {
                                     KOBind = KOBuilder.Command<CalendarItemDetailsViewModel>(x => x.OpenTaskDetailsCommand),
-                                    MinWidth = new ElementLength(400, ElementLength.LengthUnit.Pixel)
+                                    MinWidth = new ElementLength(400, ElementLength.LengthUnit.Px)
                                 }
                             }
                         }

@@ -37,7 +37,7 @@ namespace MOT.ViewModel.ResourceCalendar
         protected override void BuildHeader()
         {
             UIXViewUtility.BuildKonomaHeader(new Title(NlsStringUIX.Translate("TaskWorkReportsListOverview_Title", "Reports List"),
-                TypographyUtility.TypographyStyle.TitleLarge),
+                TypographyUtility.TypographyStyle.Heading1),
                 this.Html.Body);
         }
 
@@ -53,16 +53,16 @@ namespace MOT.ViewModel.ResourceCalendar
                 {
                     new ListItem(new LabelText(
                         new Label(NlsStringUIX.Translate("TaskWorkReportsListOverview_Enter_Field", "Enter Field"),
-                            TypographyUtility.TypographyStyle.BodyMedium),
+                            TypographyUtility.TypographyStyle.Paragraph),
                         new TextField(KOHelpers.ToDateTimeString<TaskWorkReportsListOverviewViewModel>(x => x.CalendarItem.Begin),
-                            TypographyUtility.TypographyStyle.BodySmall),
+                            TypographyUtility.TypographyStyle.Meta),
                         LabelTextLayout.row,
                         null)),
                     new ListItem(new LabelText(
                         new Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentQuantity", "Leave Field"),
-                            TypographyUtility.TypographyStyle.BodyMedium),
+                            TypographyUtility.TypographyStyle.Paragraph),
                         new TextField(KOHelpers.ToDateTimeString<TaskWorkReportsListOverviewViewModel>(x => x.CalendarItem.End),
-                            TypographyUtility.TypographyStyle.BodySmall),
+                            TypographyUtility.TypographyStyle.Meta),
                         LabelTextLayout.row,
                         null))
                 },
@@ -76,7 +76,7 @@ namespace MOT.ViewModel.ResourceCalendar
                 ).Evaluate()
             });
             // Shown exactly when the reports section below is hidden.
-            mainPanel.AddChild(new TextField(NlsStringUIX.Translate("TaskWorkReportsListOverview_No_Report_To_Show", "No report to show"), TypographyUtility.TypographyStyle.LabelMedium)
+            mainPanel.AddChild(new TextField(NlsStringUIX.Translate("TaskWorkReportsListOverview_No_Report_To_Show", "No report to show"), TypographyUtility.TypographyStyle.Label)
             {
                 Condition = hasReports.Negate().Evaluate()
             });
@@ -85,7 +85,7 @@ namespace MOT.ViewModel.ResourceCalendar
                 Condition = hasReports.Evaluate(),
                 Children =
                 {
-                    new List(ListStyle.Compact, false)
+                    new List(ListStyle.None, false)
                     {
                         // Each entry of Reports is bound as a report template whose fulfilled
                         // reports form the inner list.
@@ -93,25 +93,25 @@ namespace MOT.ViewModel.ResourceCalendar
                         Gap = Gap.None,
                         Children =
                         {
-                            new ListItem(new List(ListStyle.Divider, false)
+                            new ListItem(new List(ListStyle.None, false)
                             {
                                 KOBind = KOBuilder.Foreach<MReportTemplate>(x => x.FulfilledReports),
                                 Flex = FlexLength.FlexFit(),
                                 Children =
                                 {
                                     new ListItem(UIXBuilder.InfosAndActionPanel(
-                                        new Label(KOHelpers.Parent<MReportTemplate>(x => x.ReportTitle), TypographyUtility.TypographyStyle.BodyMedium),
+                                        new Label(KOHelpers.Parent<MReportTemplate>(x => x.ReportTitle), TypographyUtility.TypographyStyle.Paragraph),
                                         new HorizontalPanel
                                         {
                                             Children =
                                             {
-                                                new Icon(EvviRel.AppBase.UIXView.Elements.Base.IconType.Error)
+                                                new Icon(EvviRel.AppBase.UIXView.Elements.Base.IconType.Alert)
                                                 {
                                                     // Marks reports still pending.
                                                     State = new global::AppBase.UIXView.Elements.Base.ElementState(global::AppBase.UIXView.Elements.Base.ElementStatesEnum.critical),
                                                     Condition = KOHelpers.KoUnwrap<MReport>(x => x.Pending)
                                                 },
-                                                new Icon(EvviRel.AppBase.UIXView.Elements.Base.IconType.ChevronRight)
+                                                new Icon(EvviRel.AppBase.UIXView.Elements.Base.IconType.Chevronright)
                                                 {
                                                     Condition = KOHelpers.KoUnwrap<MReport>(x => x.DocumentAvailable),
                                                     KOBind = KOBuilder.Click("OpenDocument($data)").AddStopBubble()

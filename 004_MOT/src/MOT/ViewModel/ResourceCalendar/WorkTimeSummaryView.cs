@@ -87,14 +87,14 @@ public class WorkTimeSummaryView : BasePage
 
 	private List _dayListBuilder(KODataBind koBind)
 	{
-		List list = new List(ListStyle.borderless);
+		List list = new List(ListStyle.None);
 		list.KOBind = koBind;
 		List list2 = list;
 		List list3 = list2;
 		// In day view an ended entry's heading is its title, not a date range.
 		list3.AddChild(new TextField
 		{
-			Style = TypographyStyle.CompactText,
+			Style = TypographyStyle.Meta,
 			Padding = StylesBuilder.PaddingTop(),
 			Condition = And.from(firstOrNotSameDateCondition("WorkTimes"), "isEndedPlanned( $data )").Evaluate(),
 			KOBind = KOBuilder.Text(KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.Title))
@@ -102,7 +102,7 @@ public class WorkTimeSummaryView : BasePage
 		List list4 = list2;
 		list4.AddChild(new TextField
 		{
-			Style = TypographyStyle.CompactText,
+			Style = TypographyStyle.Meta,
 			Padding = StylesBuilder.PaddingTop(),
 			Condition = And.from(firstOrNotSameDateCondition("WorkTimes"), "!(isEndedPlanned( $data ))").Evaluate(),
 			KOBind = KOBuilder.Text($"getDateString({KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.Begin)}, {KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.End)})")
@@ -123,7 +123,7 @@ public class WorkTimeSummaryView : BasePage
 	/// </summary>
 	private List _listBuilder(KODataBind koBind, string nameOfList, string jsTimePrintF)
 	{
-		List list = new List(ListStyle.borderless);
+		List list = new List(ListStyle.None);
 		list.KOBind = koBind;
 		List list2 = list;
 		List list3 = list2;
@@ -131,7 +131,7 @@ public class WorkTimeSummaryView : BasePage
 		// the planned Begin/End.
 		list3.AddChild(new TextField
 		{
-			Style = TypographyStyle.CompactText,
+			Style = TypographyStyle.Meta,
 			Padding = StylesBuilder.PaddingTop(),
 			Condition = And.from(firstOrNotSameDateCondition(nameOfList), "isEndedPlanned( $data )").Evaluate(),
 			KOBind = KOBuilder.Text($"getDateString({KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.FirstWorkStart)}, {KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.LastWorkEnd)})")
@@ -139,7 +139,7 @@ public class WorkTimeSummaryView : BasePage
 		List list4 = list2;
 		list4.AddChild(new TextField
 		{
-			Style = TypographyStyle.CompactText,
+			Style = TypographyStyle.Meta,
 			Padding = StylesBuilder.PaddingTop(),
 			Condition = And.from(firstOrNotSameDateCondition(nameOfList), "!(isEndedPlanned( $data ))").Evaluate(),
 			KOBind = KOBuilder.Text($"getDateString({KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.Begin)}, {KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.End)})")

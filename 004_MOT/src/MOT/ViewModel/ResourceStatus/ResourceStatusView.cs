@@ -58,7 +58,7 @@ namespace MOT.ViewModel.ResourceStatus
             });
             // The current section is added before the planned one, so the order of these calls
             // sets the on-screen order.
-            mainPanel.Gap = Gap.LARGE;
+            mainPanel.Gap = Gap.Large;
             this.BuildCurrentCalendarCollapsable(mainPanel);
             this.BuildPlannedCalendarCollapsable(mainPanel);
         }
@@ -72,7 +72,7 @@ namespace MOT.ViewModel.ResourceStatus
             this.CurrentCalendarCollapsablePanel = new CollapsablePanel(
                 new Label(
                     NlsStringUIX.Translate("ResourceStatus_CurrentCalendar", "Current Calendar"),
-                    TypographyStyle.ITEM
+                    TypographyStyle.Paragraph
                     )
             )
             { Condition = conditionCurrentCalendar.Evaluate() };
@@ -81,19 +81,19 @@ namespace MOT.ViewModel.ResourceStatus
             // planned section that follows.
             var list = new List(ListStyle.None)
             {
-                Padding = StylesBuilder.PaddingBottom(ElementLength.SpacingUnit.SPACING_10)
+                Padding = StylesBuilder.PaddingBottom(ElementLength.SpacingUnit.larger)
             };
             CurrentCalendarCollapsablePanel.Children.Add(list);
 
             list.AddChild(new LabelText(
-                new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Activity", "Activity"), TypographyStyle.ITEM),
+                new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Activity", "Activity"), TypographyStyle.Paragraph),
                 new TextField() {
                     KOBind = KOBuilder.Text<ResourceStatusViewModel>(x => x.CurrentResourceCalendar.Activity)
                 }
             ));
 
             list.AddChild(new LabelText(
-                new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Partition", "Partition"), TypographyStyle.ITEM),
+                new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Partition", "Partition"), TypographyStyle.Paragraph),
                 new TextField()
                 {
                     KOBind = KOBuilder.Text<ResourceStatusViewModel>(x => x.CurrentResourceCalendar.PartitionName)
@@ -101,7 +101,7 @@ namespace MOT.ViewModel.ResourceStatus
             ));
 
             list.AddChild(new LabelText(
-                new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Region", "Region"), TypographyStyle.ITEM),
+                new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Region", "Region"), TypographyStyle.Paragraph),
                 new TextField()
                 {
                     KOBind = KOBuilder.Text<ResourceStatusViewModel>(x => x.CurrentResourceCalendar.Region)
@@ -113,14 +113,14 @@ namespace MOT.ViewModel.ResourceStatus
             // a missing value differently.
             list.AddChild(UIXBuilder.TextualElementsRow(
                 new LabelText(
-                    new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Start", "Start"), TypographyStyle.ITEM),
+                    new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Start", "Start"), TypographyStyle.Paragraph),
                     new TextField()
                     {
                         KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString<ResourceStatusViewModel>(x => x.CurrentResourceCalendar.Start))
                     }
                 ),
                 new LabelText(
-                    new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_End", "End"), TypographyStyle.ITEM),
+                    new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_End", "End"), TypographyStyle.Paragraph),
                     new TextField()
                     {
                         KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString<ResourceStatusViewModel>(x => x.CurrentResourceCalendar.End))
@@ -131,7 +131,7 @@ namespace MOT.ViewModel.ResourceStatus
             // CanBeEmptyTxt is used for comments because they are optional; the other text fields
             // bind their values directly.
             list.AddChild(new LabelText(
-                new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Comments", "Comments"), TypographyStyle.ITEM),
+                new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Comments", "Comments"), TypographyStyle.Paragraph),
                 new TextField
                 {
                     KOBind = KOBuilder.Text(KOHelpers.CanBeEmptyTxt<ResourceStatusViewModel>(x => x.CurrentResourceCalendar.Comments))
@@ -146,7 +146,7 @@ namespace MOT.ViewModel.ResourceStatus
                 Children =
                 {
                     new LabelText(
-                        new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Credits", "Credits"), TypographyStyle.ITEM),
+                        new Label(NlsStringUIX.Translate("ResourceStatus_CurrentCalendar_Credits", "Credits"), TypographyStyle.Paragraph),
                         new TextField()
                         {
                             KOBind = KOBuilder.Text<ResourceStatusViewModel>(x => x.CurrentResourceCalendar.Credits)
@@ -159,14 +159,14 @@ namespace MOT.ViewModel.ResourceStatus
             // time comes from the view model's TimeClockWorkTime, the same value the footer shows.
             list.AddChild(UIXBuilder.TextualElementsRow(
                 new LabelText(
-                    new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_WorkStart", "Work start"), TypographyStyle.ITEM),
+                    new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_WorkStart", "Work start"), TypographyStyle.Paragraph),
                     new TextField()
                     {
                         KOBind = KOBuilder.Text(KOHelpers.ToDateTimeStringSafe<ResourceStatusViewModel>(x => x.CurrentResourceCalendar.FirstWorkStart))
                     }
                 ),
                 new LabelText(
-                    new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_WorkTime", "Work time"), TypographyStyle.ITEM),
+                    new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_WorkTime", "Work time"), TypographyStyle.Paragraph),
                     new TextField()
                     {
                         KOBind = KOBuilder.Text(KOHelpers.ToDateTimeStringSafe<ResourceStatusViewModel>(x => x.TimeClockWorkTime))
@@ -183,9 +183,9 @@ namespace MOT.ViewModel.ResourceStatus
                 Condition = PValue.from(KOHelpers.IsValidValue<ResourceStatusViewModel>(x => x.CurrentResourceCalendar.BreakStart)).Evaluate(),
                 Children = {
                     new LabelText(
-                        new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_BreakStart", "Break start"), TypographyStyle.ITEM),
+                        new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_BreakStart", "Break start"), TypographyStyle.Paragraph),
                         new TextField(
-                            KOHelpers.ToDateTimeString<ResourceStatusViewModel>(x => x.CurrentResourceCalendar.BreakStart), TypographyStyle.BODYSMALL)
+                            KOHelpers.ToDateTimeString<ResourceStatusViewModel>(x => x.CurrentResourceCalendar.BreakStart), TypographyStyle.Meta)
                     )
                 }
             });
@@ -193,7 +193,7 @@ namespace MOT.ViewModel.ResourceStatus
             // Pause time is bound to TimeClockPauseTime on the view model rather than to the
             // current calendar entry, and it is shown without a visibility condition.
             list.AddChild(new LabelText(
-                    new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_PauseTime", "Pause time"), TypographyStyle.ITEM),
+                    new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_PauseTime", "Pause time"), TypographyStyle.Paragraph),
                     new TextField()
                     {
                         KOBind = KOBuilder.Text<ResourceStatusViewModel>(x => x.TimeClockPauseTime)
@@ -212,7 +212,7 @@ namespace MOT.ViewModel.ResourceStatus
             this.PlannedCalendarCollapsablePanel = new CollapsablePanel(
                 new Label(
                     NlsStringUIX.Translate("ResourceStatus_PlannedCalendar", "Planned Calendar"),
-                    TypographyStyle.ITEM
+                    TypographyStyle.Paragraph
                     )
             )
             { Condition = conditionPlannedCalendar.Evaluate() };
@@ -221,7 +221,7 @@ namespace MOT.ViewModel.ResourceStatus
             PlannedCalendarCollapsablePanel.Children.Add(list);
 
             list.AddChild(new LabelText(
-                new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_Activity", "Activity"), TypographyStyle.ITEM),
+                new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_Activity", "Activity"), TypographyStyle.Paragraph),
                 new TextField()
                 {
                     KOBind = KOBuilder.Text<ResourceStatusViewModel>(x => x.PlannedResourceCalendar.Activity)
@@ -229,7 +229,7 @@ namespace MOT.ViewModel.ResourceStatus
             ));
 
             list.AddChild(new LabelText(
-                new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_Partition", "Partition"), TypographyStyle.ITEM),
+                new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_Partition", "Partition"), TypographyStyle.Paragraph),
                 new TextField()
                 {
                     KOBind = KOBuilder.Text<ResourceStatusViewModel>(x => x.PlannedResourceCalendar.PartitionName)
@@ -237,7 +237,7 @@ namespace MOT.ViewModel.ResourceStatus
             ));
 
             list.AddChild(new LabelText(
-                new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_Region", "Region"), TypographyStyle.ITEM),
+                new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_Region", "Region"), TypographyStyle.Paragraph),
                 new TextField()
                 {
                     KOBind = KOBuilder.Text<ResourceStatusViewModel>(x => x.PlannedResourceCalendar.Region)
@@ -246,14 +246,14 @@ namespace MOT.ViewModel.ResourceStatus
 
             list.AddChild(UIXBuilder.TextualElementsRow(
                 new LabelText(
-                    new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_Start", "Start"), TypographyStyle.ITEM),
+                    new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_Start", "Start"), TypographyStyle.Paragraph),
                     new TextField()
                     {
                         KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString<ResourceStatusViewModel>(x => x.PlannedResourceCalendar.Start))
                     }
                 ),
                 new LabelText(
-                    new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_End", "End"), TypographyStyle.ITEM),
+                    new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_End", "End"), TypographyStyle.Paragraph),
                     new TextField()
                     {
                         KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString<ResourceStatusViewModel>(x => x.PlannedResourceCalendar.End))
@@ -262,7 +262,7 @@ namespace MOT.ViewModel.ResourceStatus
             ));
 
             list.AddChild(new LabelText(
-                new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_Comments", "Comments"), TypographyStyle.ITEM),
+                new Label(NlsStringUIX.Translate("ResourceStatus_PlannedCalendar_Comments", "Comments"), TypographyStyle.Paragraph),
                 new TextField
                 {
                     KOBind = KOBuilder.Text(KOHelpers.CanBeEmptyTxt<ResourceStatusViewModel>(x => x.PlannedResourceCalendar.Comments))

@@ -53,8 +53,8 @@ namespace MOT.ViewModel.Services
                             Children= {
                                 new VerticalPanel {
                                     Children= {
-                                        new TextField(KOBuilder.Text<NetworkLocation>(x => x.LocationName),TypographyUtility.TypographyStyle.Normal),
-                                        new TextField(KOBuilder.Text<NetworkLocation>(x => x.Station),TypographyUtility.TypographyStyle.emphasized)
+                                        new TextField(KOBuilder.Text<NetworkLocation>(x => x.LocationName),TypographyUtility.TypographyStyle.Paragraph),
+                                        new TextField(KOBuilder.Text<NetworkLocation>(x => x.Station),TypographyUtility.TypographyStyle.ParagraphBold)
 
                                     }
                                 },
@@ -62,7 +62,7 @@ namespace MOT.ViewModel.Services
                         }
                     }
                 },
-                new TextField(NlsStringUIX.Translate("UIX.EmptyTable.NoDataToShown","No data to shown"),EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.smallDark) {
+                new TextField(NlsStringUIX.Translate("UIX.EmptyTable.NoDataToShown","No data to shown"),EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta) {
                     Condition=new PValue(KOHelpers.IsEmptyArray<NetworkLocationSearchViewModel>(x => x.List)).Evaluate()
                 }
             });
@@ -83,7 +83,7 @@ namespace MOT.ViewModel.Services
                 new LabelInput(new Label(NlsStringUIX.Translate("NetworkLocationSearchView_Search","Search")),new InputField(KOBuilder.Input<NetworkLocationSearchViewModel>(x=>x.SearchFilter))) {
                     FloatingLabel=true,
                     IconPosition=PositionEnum.trailing,
-                    Icon=new Icon(IconType.icon_search){
+                    Icon=new Icon(IconType.Search){
                         KOBind=KOBuilder.Click("search")
                     }
                 },

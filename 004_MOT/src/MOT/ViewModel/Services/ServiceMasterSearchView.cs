@@ -36,7 +36,7 @@ namespace MOT.ViewModel.Services
         /// </summary>
         protected override void Build(MainPanel mainPanel)
         {
-            mainPanel.AddChild(new List(ListStyle.KONOMA, false)
+            mainPanel.AddChild(new List(ListStyle.None, false)
             {
                 Hoverable = true,
                 KOBind = KOBuilder.Foreach<ServiceMasterSearchViewModel>(x => x.List),
@@ -51,7 +51,7 @@ namespace MOT.ViewModel.Services
                             {
                                 Children =
                                 {
-                                    new TextField { Style = TypographyStyle.KONOMA_STANDARD1, KOBind = KOBuilder.Text<ServiceMaster>(x => x.Key) },
+                                    new TextField { Style = TypographyStyle.Paragraph, KOBind = KOBuilder.Text<ServiceMaster>(x => x.Key) },
                                     new TextField { KOBind = KOBuilder.Text<ServiceMaster>(x => x.Description) }
                                 }
                             }
@@ -65,11 +65,11 @@ namespace MOT.ViewModel.Services
         {
             // The search field binds SearchFilter, but the search runs from the icon's click.
             // Under the UIX style, typing alone does not refresh the list.
-            fixedHeader.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("ServiceMasterSearchView_Search", "SearchFilter"), TypographyStyle.KONOMA_STANDARD1), new InputField(KOBuilder.Input(KOHelpers.Root<ServiceMasterSearchViewModel>(x => x.SearchFilter))))
+            fixedHeader.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("ServiceMasterSearchView_Search", "SearchFilter"), TypographyStyle.Paragraph), new InputField(KOBuilder.Input(KOHelpers.Root<ServiceMasterSearchViewModel>(x => x.SearchFilter))))
             {
                 FloatingLabel = true,
-                IconPosition = PositionEnum.RIGHT,
-                Icon = new Icon(IconType.SEARCH) { KOBind = KOBuilder.Click("search") }
+                IconPosition = PositionEnum.trailing,
+                Icon = new Icon(IconType.Search) { KOBind = KOBuilder.Click("search") }
             });
 
             // The ordering dropdown stores the selected Ordering's Key, and the view model turns

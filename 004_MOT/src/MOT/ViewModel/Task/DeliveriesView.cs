@@ -47,7 +47,7 @@ namespace MOT.ViewModel.Task
             // Scanned or typed input is handed to the view model's onProcessBarcode, so filtering
             // is done in script, not in this class.
             var input = UIXBuilder.BarcodeLabelInput("Filter", "ScanSuffix", "ViewModel.onProcessBarcode");
-            input.Label = new Label(NlsStringUIX.Translate("Barcode","Barcode"), TypographyStyle.Subheading2);
+            input.Label = new Label(NlsStringUIX.Translate("Barcode","Barcode"), TypographyStyle.SubTitle2);
             fixedHeader.AddChild(input);
 
            
@@ -68,10 +68,10 @@ namespace MOT.ViewModel.Task
         {
             // Shown exactly when the delivery list is empty, as the negation of the condition on
             // the list below, so one of the two is always visible.
-            mainPanel.AddChild(new TextField(NlsStringUIX.Translate("DeliveriesView_NoDeliveries", "Keine Lieferungen"), TypographyStyle.Body2)
+            mainPanel.AddChild(new TextField(NlsStringUIX.Translate("DeliveriesView_NoDeliveries", "Keine Lieferungen"), TypographyStyle.Paragraph)
                                             { Condition = new PValue(KOHelpers.IsNotEmptyArray<DeliveriesViewModel>(x => x.Deliveries)).Negate().Evaluate() });
 
-            mainPanel.AddChild(new List(ListStyle.ActionItem)
+            mainPanel.AddChild(new List(ListStyle.Navigation)
             {
                 Condition = KOHelpers.IsNotEmptyArray<DeliveriesViewModel>(x => x.Deliveries),
                 KOBind = KOBuilder.Foreach<DeliveriesViewModel>(x => x.Deliveries),           
@@ -88,19 +88,19 @@ namespace MOT.ViewModel.Task
                         {
                             UIXBuilder.TextualElementsRow(new ITextualElement[]
                             {
-                                new LabelText(new Label(NlsStringUIX.Translate("Delivery_StoragaLocation", "Storage Location"), TypographyStyle.Subheading2),
+                                new LabelText(new Label(NlsStringUIX.Translate("Delivery_StoragaLocation", "Storage Location"), TypographyStyle.SubTitle2),
                                               new TextField(KOHelpers.CanBeEmptyTxt<MDelivery>(x => x.DestStorageLocName), TypographyStyle.Paragraph)),
 
-                                new LabelText(new Label(NlsStringUIX.Translate("Delivery_ExternalId", "External Id"), TypographyStyle.Subheading2),
+                                new LabelText(new Label(NlsStringUIX.Translate("Delivery_ExternalId", "External Id"), TypographyStyle.SubTitle2),
                                               new TextField(KOHelpers.KoUnwrap<MDelivery>(x => x.ExternalId), TypographyStyle.Paragraph)),
 
-                                new LabelText(new Label(NlsStringUIX.Translate("Delivery_DeliveryDate", "Delivery Date"), TypographyStyle.Subheading2),
+                                new LabelText(new Label(NlsStringUIX.Translate("Delivery_DeliveryDate", "Delivery Date"), TypographyStyle.SubTitle2),
                                               new TextField(KOHelpers.ToDateString<MDelivery>(x => x.ExpectedDeliveryDate, true), TypographyStyle.Paragraph)),
 
-                                new LabelText(new Label(NlsStringUIX.Translate("Delivery_State", "State"), TypographyStyle.Subheading2),
+                                new LabelText(new Label(NlsStringUIX.Translate("Delivery_State", "State"), TypographyStyle.SubTitle2),
                                               new TextField(KOHelpers.KoUnwrap<MDelivery>(x => x.State), TypographyStyle.Paragraph)),
 
-                                new LabelText(new Label(NlsStringUIX.Translate("Delivery_ExternalTask", "External Task Id"), TypographyStyle.Subheading2),
+                                new LabelText(new Label(NlsStringUIX.Translate("Delivery_ExternalTask", "External Task Id"), TypographyStyle.SubTitle2),
                                               new TextField(KOHelpers.KoUnwrap<MDelivery>(x => x.DeliveryLines) + "[0].TaskInfo.TaskExtId1", TypographyStyle.Paragraph)
                                               {
                                                   Condition = And.from(new System.Collections.Generic.List<IPredicate>

@@ -57,7 +57,7 @@ namespace MOT.ViewModel.Task
                 {
                     // Tapping the search icon calls the view model's Search handler; typing alone
                     // only updates Filter.
-                    Icon = new Icon(IconType.FRContactSearch)
+                    Icon = new Icon(IconType.Search)
                     {
                         KOBind = KOBuilder.Click("Search")
                     }
@@ -74,7 +74,7 @@ namespace MOT.ViewModel.Task
                 KOHelpers.Any<ForwardSplitTaskBaseViewModel>(x => x.Resources));
             
             
-            var list = new List(ListStyle.STATIC, false)
+            var list = new List(ListStyle.None, false)
             {
                 KOBind = KOBuilder.Foreach<ForwardSplitTaskBaseViewModel>(x => x.Resources),
                 Condition = showIsEmpty.Evaluate(),
@@ -91,10 +91,10 @@ namespace MOT.ViewModel.Task
                                                 .TryJoin<MOT.Sql.task.IActiveServiceEngineer>(" ", x => x.LastName, x => x.FirstName),
                                             TypographyUtility.TypographyStyle.ParagraphBold),
                                         new TextField(KOHelpers.KoUnwrap<MOT.Sql.task.IActiveServiceEngineer>(x => x.WorkingRegion),
-                                            TypographyUtility.TypographyStyle.SMALL)
+                                            TypographyUtility.TypographyStyle.Meta)
                                     }
-                                }, new Hyperlink(Hyperlink.HyperlinkType.PLUGIN, KOHelpers.KoUnwrap<MOT.Sql.task.IActiveServiceEngineer>(x => x.Mobile),
-                                    null, IconType.NCAPhone)
+                                }, new Hyperlink(Hyperlink.HyperlinkType.url, KOHelpers.KoUnwrap<MOT.Sql.task.IActiveServiceEngineer>(x => x.Mobile),
+                                    null, IconType.Phone)
                                 {
                                     Condition = KOHelpers.KoUnwrap<MOT.Sql.task.IActiveServiceEngineer>(x => x.Mobile)
                                 }))
@@ -114,7 +114,7 @@ namespace MOT.ViewModel.Task
                 new AppBase.UIXView.KOBinding.JS.PValue(KOHelpers.Any<ForwardSplitTaskBaseViewModel>(x => x.Resources));
              
              mainPanel.AddChild(new TextField(NlsStringUIX.Translate("ForwardSplitTask_NoResourcesFound", "No service engineer found"),
-                        TypographyUtility.TypographyStyle.SUBHEADER)
+                        TypographyUtility.TypographyStyle.Subheading)
                 { Condition = showIsNotEmpty.Negate().Evaluate() });
         }
 

@@ -41,7 +41,7 @@ namespace MOT.ViewModel.Task
             // Take Photo is always shown; the add buttons are split by platform.
             config.StatusPanel = new HorizontalPanel
             {
-                Padding = new ElementPadding(ElementLength.SpacingUnit.Spacing5),
+                Padding = new ElementPadding(ElementLength.SpacingUnit.normal),
                 Gap = Gap.Small,
                 Fit = true,
                 Children =
@@ -52,28 +52,28 @@ namespace MOT.ViewModel.Task
                         // footer width evenly.
                         Flex = new FlexLength(true, false),
                         KOBind = KOBuilder.Command(nameof(MLAttachmentsViewModel.TakePhoto)),
-                        Label = new Label(NlsStringUIX.Translate("AttachmentsView_TakePhoto", "Take Photo"), TypographyUtility.TypographyStyle.SmallContent)
+                        Label = new Label(NlsStringUIX.Translate("AttachmentsView_TakePhoto", "Take Photo"), TypographyUtility.TypographyStyle.Meta)
                     },
                     new Button
                     {
                         Condition = KOHelpers.KoUnwrap<MLAttachmentsViewModel>(x => x.IsAppTypeIOS) + " == false",
                         Flex = new FlexLength(true, false),
                         KOBind = KOBuilder.Command(nameof(MLAttachmentsViewModel.AddAttachment)),
-                        Label = new Label(NlsStringUIX.Translate("AttachmentsView_Add", "Add"), TypographyUtility.TypographyStyle.SmallContent)
+                        Label = new Label(NlsStringUIX.Translate("AttachmentsView_Add", "Add"), TypographyUtility.TypographyStyle.Meta)
                     },
                     new Button
                     {
                         Condition = KOHelpers.KoUnwrap<MLAttachmentsViewModel>(x => x.IsAppTypeIOS),
                         Flex = new FlexLength(true, false),
                         KOBind = KOBuilder.Command(nameof(MLAttachmentsViewModel.AddAttachment)),
-                        Label = new Label(NlsStringUIX.Translate("AttachmentsView_AddImage", "Add Image"), TypographyUtility.TypographyStyle.SmallContent)
+                        Label = new Label(NlsStringUIX.Translate("AttachmentsView_AddImage", "Add Image"), TypographyUtility.TypographyStyle.Meta)
                     },
                     new Button
                     {
                         Condition = KOHelpers.KoUnwrap<MLAttachmentsViewModel>(x => x.IsAppTypeIOS),
                         Flex = new FlexLength(true, false),
                         KOBind = KOBuilder.Command(nameof(MLAttachmentsViewModel.AddDocumentAttachment)),
-                        Label = new Label(NlsStringUIX.Translate("AttachmentsView_AddDocument", "Add Document"), TypographyUtility.TypographyStyle.SmallContent)
+                        Label = new Label(NlsStringUIX.Translate("AttachmentsView_AddDocument", "Add Document"), TypographyUtility.TypographyStyle.Meta)
                     }
                 }
             };
@@ -99,7 +99,7 @@ namespace MOT.ViewModel.Task
             {
                 KOBind = KOBuilder.Foreach<MLAttachmentsViewModel>(x => x.AttachmentOwners)
             };
-            attachmentsList.Children.Add(new ListItem(new CollapsablePanel(new Label(KOHelpers.KoUnwrap<IMAttachmentOwner>(x => x.AttachmentTitle), TypographyUtility.TypographyStyle.SmallContent))
+            attachmentsList.Children.Add(new ListItem(new CollapsablePanel(new Label(KOHelpers.KoUnwrap<IMAttachmentOwner>(x => x.AttachmentTitle), TypographyUtility.TypographyStyle.Meta))
             {
                 // Owners with no attachments get no collapsible panel at all, so empty groups are
                 // not listed.
@@ -107,7 +107,7 @@ namespace MOT.ViewModel.Task
                 Fit = true,
                 Children =
                 {
-                    new List(ListStyle.ThreeLine)
+                    new List(ListStyle.SearchResult)
                     {
                         // The inner foreach switches the binding context to each attachment, which
                         // is why the conditions below name attachment members such as Name, Size
@@ -147,7 +147,7 @@ namespace MOT.ViewModel.Task
                                                         // time.
                                                         Condition = "ko.evvirel.utils.isValidValue(Name)",
                                                         KOBind = KOBuilder.Text("getName($data)"),
-                                                        Style = TypographyUtility.TypographyStyle.SmallContent
+                                                        Style = TypographyUtility.TypographyStyle.Meta
                                                     },
                                                     new TextField
                                                     {
@@ -171,7 +171,7 @@ namespace MOT.ViewModel.Task
                                         XAlignment = LayoutAlignment.End,
                                         Children =
                                         {
-                                            new Icon(IconType.Eye)
+                                            new Icon(IconType.Visible)
                                             {
                                                 // Root binds to the page view model instead of the
                                                 // current attachment; Knockout passes the clicked

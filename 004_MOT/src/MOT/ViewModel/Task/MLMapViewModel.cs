@@ -255,7 +255,7 @@ namespace MOT.ViewModel.Task
             string gmap_url = ParametersStorage.Instance.Get("GMAP_URL");
             if (gmap_url.IsNullOrEmpty())
             {
-                MApplication.Instance.ShowMessage("Warning", "Not possible to open gmaps", MessageType.Alarm);
+                MApplication.Instance.ShowMessage("Warning", "Not possible to open gmaps", MessageType.Warn);
                 Logger.error("Parameter GMAP_URL not set");
                 return;
             }

@@ -67,7 +67,7 @@ namespace MOT.ViewModel.Task
         protected virtual IPanel UserInfoPanelBuilder()
         {
             HorizontalPanel userInfoContainer = new HorizontalPanel(
-                new Icon(IconType.person),
+                new Icon(IconType.User),
                 new VerticalPanel(
                     new TextField(KoUnwrap<MTaskContact>(x => x.JobTitle))
                     { 
@@ -88,7 +88,7 @@ namespace MOT.ViewModel.Task
         protected virtual IPanel LocationInfoPanelBuilder()
         {
             HorizontalPanel locationInfoContainer = new HorizontalPanel(
-                new Icon(IconType.pickup),
+                new Icon(IconType.Package),
                 new VerticalPanel(
                     new TextField(TryJoin(" ",
                         FillIfEmptyTxt<MTaskContact>(x => x.ContactInformation.Street, "--"),
@@ -113,7 +113,7 @@ namespace MOT.ViewModel.Task
         protected virtual IPanel PhoneInfoPanelBuilder()
         {
             HorizontalPanel phoneInfoContainer = new HorizontalPanel(
-                new Icon(IconType.phone),
+                new Icon(IconType.Phone),
                 new VerticalPanel(
                     new Hyperlink(Hyperlink.HyperlinkType.tel, FillIfEmptyTxt<MTaskContact>(x => x.ContactInformation.Phone, "--"))
                     {
@@ -154,9 +154,9 @@ namespace MOT.ViewModel.Task
         protected virtual IPanel EmailInfoPanelBuilder()
         {
             HorizontalPanel emailInfoContainer = new HorizontalPanel(
-                new Icon(IconType.email),
+                new Icon(IconType.Mail),
                 new VerticalPanel(
-                    new Hyperlink(Hyperlink.HyperlinkType.mail, KOHelpers.KoUnwrap<MTaskContact>(x => x.ContactInformation.Email))
+                    new Hyperlink(Hyperlink.HyperlinkType.mailto, KOHelpers.KoUnwrap<MTaskContact>(x => x.ContactInformation.Email))
                 )
             );
             return emailInfoContainer;
@@ -169,7 +169,7 @@ namespace MOT.ViewModel.Task
         protected virtual IPanel SettingsInfoPanelBuilder()
         {
             HorizontalPanel settingsInfoContainer = new HorizontalPanel(
-                new Icon(IconType.music),
+                new Icon(IconType.Play),
                 new VerticalPanel(
                     new TextField(KoUnwrap<MTaskContact>(x => x.ContactInformation.Language))
                     {
@@ -202,7 +202,7 @@ namespace MOT.ViewModel.Task
                 Gap = Gap.Normal,
                 Children =
                 {
-                   new CollapsablePanel(new Label(KoUnwrap<MTaskContact>(x => x.ContactTypeString), TypographyUtility.TypographyStyle.Smaller),
+                   new CollapsablePanel(new Label(KoUnwrap<MTaskContact>(x => x.ContactTypeString), TypographyUtility.TypographyStyle.Smallest),
                     Collapsed: false,
                     AlwaysExpandable: false)
                    {
@@ -211,7 +211,7 @@ namespace MOT.ViewModel.Task
                          // so no element instance is shared.
                          Children =
                         {
-                            new EvviRel.AppBase.UIXView.Panels.List(ListStyle.Column)
+                            new EvviRel.AppBase.UIXView.Panels.List(ListStyle.None)
                             .AddChild(UserInfoPanelBuilder())
                             .AddChild(LocationInfoPanelBuilder())
                             .AddChild(PhoneInfoPanelBuilder())

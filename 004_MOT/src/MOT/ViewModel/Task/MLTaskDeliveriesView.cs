@@ -45,18 +45,18 @@ namespace MOT.ViewModel.Task
             var vertical = new VerticalPanel();
 
             vertical.Children.Add(new Label(KOHelpers.KoUnwrap<Communication.Datatypes.Warehousing.Delivery.MDeliveryLine>
-                (x => x.MaterialMaster.MaterialKey), TypographyUtility.TypographyStyle.Heading4));
+                (x => x.MaterialMaster.MaterialKey), TypographyUtility.TypographyStyle.Heading3));
 
             vertical.Children.Add(new TextField(KOHelpers.KoUnwrap<Communication.Datatypes.Warehousing.Delivery.MDeliveryLine>
-                (x => x.MaterialMaster.Description), TypographyUtility.TypographyStyle.Thin));
+                (x => x.MaterialMaster.Description), TypographyUtility.TypographyStyle.Paragraph));
 
             // Shown only when DemandCancelled holds; NegateCondition inverts the element state
             // while the condition is true.
-            vertical.Children.Add(new TextField(NlsStringUIX.Translate("TaskDeliveriesView_DemandCancelled", "Demand Cancelled"), TypographyUtility.TypographyStyle.GreenStatus)
+            vertical.Children.Add(new TextField(NlsStringUIX.Translate("TaskDeliveriesView_DemandCancelled", "Demand Cancelled"), TypographyUtility.TypographyStyle.MetaBold)
             {
                 Condition = KOHelpers.NameOf<Communication.Datatypes.Warehousing.Delivery.MDeliveryLine>
                                 (x => x.DemandCancelled),
-                State = new ElementState(ElementStatesEnum.NegateCondition)
+                State = new ElementState(ElementStatesEnum.none)
             });
 
             return vertical;
@@ -68,11 +68,11 @@ namespace MOT.ViewModel.Task
         /// </summary>
         protected virtual IElement getBadge()
         {
-            return new Badge(BadgeVariant.Gray,
+            return new Badge(BadgeVariant.defaultBadge,
                         new TextField(KOHelpers.KoUnwrap<Communication.Datatypes.Warehousing.Delivery.MDeliveryLine>
-                                    (x => x.ExpectedQuantity), TypographyUtility.TypographyStyle.Thin),
+                                    (x => x.ExpectedQuantity), TypographyUtility.TypographyStyle.Paragraph),
                         new TextField(KOHelpers.KoUnwrap<Communication.Datatypes.Warehousing.Delivery.MDeliveryLine>
-                                    (x => x.MaterialMaster.UnitOfMeasure), TypographyUtility.TypographyStyle.Thin));
+                                    (x => x.MaterialMaster.UnitOfMeasure), TypographyUtility.TypographyStyle.Paragraph));
 
         }
 
@@ -85,7 +85,7 @@ namespace MOT.ViewModel.Task
 
             var page = mainPanel;
 
-            var list = new List(ListStyle.clear_list);
+            var list = new List(ListStyle.None);
             list.Gap = Gap.Small;
 
             // Each child added to this list acts as the template repeated per MDelivery in
@@ -97,14 +97,14 @@ namespace MOT.ViewModel.Task
             // titled by its destination storage location.
             var collapse_panel = new CollapsablePanel(
                             new Label(KOHelpers.KoUnwrap<Communication.Datatypes.Warehousing.Delivery.MDelivery>
-                                    (x => x.DestStorageLocName), TypographyUtility.TypographyStyle.Heading4)
+                                    (x => x.DestStorageLocName), TypographyUtility.TypographyStyle.Heading3)
                                 , false, false);
 
             collapse_panel.Fit = true;
 
             var collapse_panel_all_chidren = collapse_panel.Children;
 
-            var task_item_list = new List(ListStyle.colored_list);
+            var task_item_list = new List(ListStyle.None);
 
             // Switches binding context from the delivery to its DeliveryLines; the list item below
             // is the per-line template.

@@ -46,29 +46,29 @@ namespace MOT.ViewModel.Task
 			mainPanel.AddChild(verticalPanel);
 			// Task status is bound by the plain name "TaskStatus", unlike the other fields, which
 			// go through typed expressions on MTask.
-			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_TaskStatus", "Task Status"), TypographyUtility.TypographyStyle.Heading4), new TextField("TaskStatus", TypographyUtility.TypographyStyle.Thin)));
+			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_TaskStatus", "Task Status"), TypographyUtility.TypographyStyle.Heading3), new TextField("TaskStatus", TypographyUtility.TypographyStyle.Paragraph)));
 			// Empty external ids display as "--" so the field never renders blank.
-			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_ExternalId", "External Id"), TypographyUtility.TypographyStyle.Heading4), new TextField(KOHelpers.FillIfEmptyTxt<MLTaskDetailsViewModel>(x => x.MTask.ExternalId, "--"), TypographyUtility.TypographyStyle.Thin)));
-			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_DispId", "Disp Id"), TypographyUtility.TypographyStyle.Heading4), new TextField(KOHelpers.FillIfEmptyTxt<MLTaskDetailsViewModel>(x => x.MTask.Id, "--"), TypographyUtility.TypographyStyle.Thin)));
+			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_ExternalId", "External Id"), TypographyUtility.TypographyStyle.Heading3), new TextField(KOHelpers.FillIfEmptyTxt<MLTaskDetailsViewModel>(x => x.MTask.ExternalId, "--"), TypographyUtility.TypographyStyle.Paragraph)));
+			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_DispId", "Disp Id"), TypographyUtility.TypographyStyle.Heading3), new TextField(KOHelpers.FillIfEmptyTxt<MLTaskDetailsViewModel>(x => x.MTask.Id, "--"), TypographyUtility.TypographyStyle.Paragraph)));
 			// Appointment window: PlanDt as start and DeadlineDt as end, each formatted through
 			// ToDateTimeStringSafe.
 			verticalPanel.AddChild(UIXBuilder.TextualElementsRow(
 
-                new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_AppointmentStart", "Appointment Start"), TypographyUtility.TypographyStyle.Heading4), new TextField(KOHelpers.ToDateTimeStringSafe<MLTaskDetailsViewModel>(x => x.MTask.PlanDt), TypographyUtility.TypographyStyle.Thin)),
-                new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_AppointmentEnd", "Appointment End"), TypographyUtility.TypographyStyle.Heading4), new TextField(KOHelpers.ToDateTimeStringSafe<MLTaskDetailsViewModel>(x => x.MTask.DeadlineDt), TypographyUtility.TypographyStyle.Thin))
+                new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_AppointmentStart", "Appointment Start"), TypographyUtility.TypographyStyle.Heading3), new TextField(KOHelpers.ToDateTimeStringSafe<MLTaskDetailsViewModel>(x => x.MTask.PlanDt), TypographyUtility.TypographyStyle.Paragraph)),
+                new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_AppointmentEnd", "Appointment End"), TypographyUtility.TypographyStyle.Heading3), new TextField(KOHelpers.ToDateTimeStringSafe<MLTaskDetailsViewModel>(x => x.MTask.DeadlineDt), TypographyUtility.TypographyStyle.Paragraph))
 
                 )
             );
 
             // Duration is rendered as hours and minutes by ToReadableHourMinutes instead of the
             // raw value.
-            verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_TaskDuration", "Task Duration"), TypographyUtility.TypographyStyle.Heading4), new TextField(KOHelpers.ToReadableHourMinutes<MLTaskDetailsViewModel>(x => x.MTask.Duration), TypographyUtility.TypographyStyle.Thin)));
-			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_JobDescription", "Job Description"), TypographyUtility.TypographyStyle.Heading4), new TextField(KOHelpers.FillIfEmptyTxt<MLTaskDetailsViewModel>(x => x.MTask.InfoSe, "--"), TypographyUtility.TypographyStyle.Thin)));
+            verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_TaskDuration", "Task Duration"), TypographyUtility.TypographyStyle.Heading3), new TextField(KOHelpers.ToReadableHourMinutes<MLTaskDetailsViewModel>(x => x.MTask.Duration), TypographyUtility.TypographyStyle.Paragraph)));
+			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_JobDescription", "Job Description"), TypographyUtility.TypographyStyle.Heading3), new TextField(KOHelpers.FillIfEmptyTxt<MLTaskDetailsViewModel>(x => x.MTask.InfoSe, "--"), TypographyUtility.TypographyStyle.Paragraph)));
 			// "Accepted On" is read from TimeInfo.PreparationStarted, not from a dedicated
 			// acceptance field.
-			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_AcceptedOn", "Accepted On"), TypographyUtility.TypographyStyle.Heading4), new TextField(KOHelpers.ToDateTimeStringSafe<MLTaskDetailsViewModel>(x => x.MTask.TimeInfo.PreparationStarted), TypographyUtility.TypographyStyle.Thin)));
+			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_AcceptedOn", "Accepted On"), TypographyUtility.TypographyStyle.Heading3), new TextField(KOHelpers.ToDateTimeStringSafe<MLTaskDetailsViewModel>(x => x.MTask.TimeInfo.PreparationStarted), TypographyUtility.TypographyStyle.Paragraph)));
 			// "Reported On" is read from TimeInfo.LeaveField.
-			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_ReportedOn", "Reported On"), TypographyUtility.TypographyStyle.Heading4), new TextField(KOHelpers.ToDateTimeStringSafe<MLTaskDetailsViewModel>(x => x.MTask.TimeInfo.LeaveField), TypographyUtility.TypographyStyle.Thin)));
+			verticalPanel.AddChild(new LabelText(new Label(NlsStringUIX.Translate("TaskDetails_OrderDetails_ReportedOn", "Reported On"), TypographyUtility.TypographyStyle.Heading3), new TextField(KOHelpers.ToDateTimeStringSafe<MLTaskDetailsViewModel>(x => x.MTask.TimeInfo.LeaveField), TypographyUtility.TypographyStyle.Paragraph)));
 		}
 	}
 }

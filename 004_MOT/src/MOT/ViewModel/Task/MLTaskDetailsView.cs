@@ -77,7 +77,7 @@ public class MLTaskDetailsView : BasePage
                     {
                         new LabelText
                                 (label: new Label(title: NlsStringUIX.Translate("TaskOverview_TaskType", "Auftragstyp"),
-                                        typographyStyle: TypographyUtility.TypographyStyle.SectionSmall),
+                                        typographyStyle: TypographyUtility.TypographyStyle.Subheading),
                             textfield: new TextField()
                                       {
                                               Bindings = new List<LOUIXPropertyBind>()
@@ -89,7 +89,7 @@ public class MLTaskDetailsView : BasePage
                         ),
                         new LabelText
                                 (label: new Label(title: NlsStringUIX.Translate("TaskOverview_TaskId", "Task Id"),
-                                        typographyStyle: TypographyUtility.TypographyStyle.SectionSmall),
+                                        typographyStyle: TypographyUtility.TypographyStyle.Subheading),
                             textfield: new TextField()
                                       {
                                               Bindings = new List<LOUIXPropertyBind>()
@@ -101,7 +101,7 @@ public class MLTaskDetailsView : BasePage
                         ),
                         new LabelText
                                 (label: new Label(title: NlsStringUIX.Translate("TaskOverview_TaskDuration", "Task Duration"),
-                                        typographyStyle: TypographyUtility.TypographyStyle.SectionSmall),
+                                        typographyStyle: TypographyUtility.TypographyStyle.Subheading),
                             textfield: new TextField()
                                       {
                                               Bindings = new List<LOUIXPropertyBind>()
@@ -114,7 +114,7 @@ public class MLTaskDetailsView : BasePage
                         ),
                         new LabelText
                                 (label: new Label(title: NlsStringUIX.Translate("TaskOverview_ScheduledInfo_Start", "Scheduled Info Start"),
-                                        typographyStyle: TypographyUtility.TypographyStyle.SectionSmall),
+                                        typographyStyle: TypographyUtility.TypographyStyle.Subheading),
                             textfield: new TextField()
                                       {
                                               Bindings = new List<LOUIXPropertyBind>()
@@ -140,7 +140,7 @@ public class MLTaskDetailsView : BasePage
                                 },
                         new LabelText
                                 (label: new Label(title: NlsStringUIX.Translate("TaskOverview_ScheduledInfo_End", "Scheduled Info End"),
-                                        typographyStyle: TypographyUtility.TypographyStyle.SectionSmall),
+                                        typographyStyle: TypographyUtility.TypographyStyle.Subheading),
                             textfield: new TextField()
                                       {
                                               Bindings = new List<LOUIXPropertyBind>()
@@ -180,7 +180,7 @@ public class MLTaskDetailsView : BasePage
                                 },
                         new LabelText
                                 (label: new Label(title: NlsStringUIX.Translate("TaskOverview_TaskExecution_Location", "Execution Location"),
-                                        typographyStyle: TypographyUtility.TypographyStyle.SectionSmall),
+                                        typographyStyle: TypographyUtility.TypographyStyle.Subheading),
                             textfield: new TextField()
                                       {
                                               Bindings = new List<LOUIXPropertyBind>()
@@ -190,13 +190,13 @@ public class MLTaskDetailsView : BasePage
                                               },
                                               Styles = new List<HtmlStyle>()
                                               {
-                                                      new HtmlStyle(HtmlStyle.HtmlStyleType.WhiteSpace, "pre-wrap") 
+                                                      new HtmlStyle(HtmlStyle.HtmlStyleType.whiteSpace, "pre-wrap") 
                                               }
                                       }
                         ),
                         new HorizontalPanel()
                         {
-                                Gap = Gap.Gap3,
+                                Gap = Gap.Normal,
                                 Wrap = true,
                                 Children = BuildMapButtons()
                         },
@@ -207,7 +207,7 @@ public class MLTaskDetailsView : BasePage
         // MarkingClickProperty call a root-level handler by name, while items bound with
         // MarkingCommand run a command on the view model. The appliance, service contract and
         // report items are shown only when their condition holds.
-        var taskInfoPanel = new List(ListStyle.Links, false)
+        var taskInfoPanel = new List(ListStyle.Navigation, false)
         {
                 Children =
                            {
@@ -220,7 +220,7 @@ public class MLTaskDetailsView : BasePage
                                            Children =
                                            {
                                                    new Label(title: NlsStringUIX.Translate("TaskOverview_Contacts", "Contacts"),
-                                                           typographyStyle: TypographyUtility.TypographyStyle.SectionSmall),
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Subheading),
                                                    new TextField()
                                                    {
                                                            Bindings = new List<LOUIXPropertyBind>()
@@ -236,7 +236,7 @@ public class MLTaskDetailsView : BasePage
                                            Children =
                                            {
                                                    new Label(title: NlsStringUIX.Translate("TaskOverview_CustomerAppliance", "Serviceobjekt"),
-                                                           typographyStyle: TypographyUtility.TypographyStyle.SectionSmall)
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Subheading)
                                            },
                                            Bindings = new List<LOUIXPropertyBind>()
                                            {
@@ -251,7 +251,7 @@ public class MLTaskDetailsView : BasePage
                                            Children =
                                            {
                                                    new Label(title: NlsStringUIX.Translate("ServiceContract", "Service Contract"),
-                                                           typographyStyle: TypographyUtility.TypographyStyle.SectionSmall)
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Subheading)
                                            },
                                            Bindings = new List<LOUIXPropertyBind>()
                                            {
@@ -268,7 +268,7 @@ public class MLTaskDetailsView : BasePage
                                            Children =
                                            {
                                                    new Label(title: NlsStringUIX.Translate("TaskOverview_Details", "Details"),
-                                                           typographyStyle: TypographyUtility.TypographyStyle.SectionSmall)
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Subheading)
                                            }
                                    },
                                    new ListItem()
@@ -277,9 +277,9 @@ public class MLTaskDetailsView : BasePage
                                            Children =
                                            {
                                                    new Label(title: NlsStringUIX.Translate("TaskOverview_Attachments", "Attachments"),
-                                                           typographyStyle: TypographyUtility.TypographyStyle.SectionSmall),
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Subheading),
                                                    new TextField(nameOf: NameOf<MLTaskDetailsViewModel>(x => x.AttachmentsIndicator),
-                                                           typographyStyle: TypographyUtility.TypographyStyle.Note)
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Meta)
                                            }
                                    },
                                    new ListItem()
@@ -288,9 +288,9 @@ public class MLTaskDetailsView : BasePage
                                            Children =
                                            {
                                                    new Label(title: NlsStringUIX.Translate("TaskOverview_TaskVisits", "TaskVisits"),
-                                                           typographyStyle: TypographyUtility.TypographyStyle.SectionSmall),
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Subheading),
                                                    new TextField(nameOf: "TaskVisitsIndicator",
-                                                           typographyStyle: TypographyUtility.TypographyStyle.Note)
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Meta)
                                            }
                                    },
                                    new ListItem()
@@ -299,9 +299,9 @@ public class MLTaskDetailsView : BasePage
                                            Children =
                                            {
                                                    new Label(title: NlsStringUIX.Translate("TaskOverview_Materials", "Materials"),
-                                                           typographyStyle: TypographyUtility.TypographyStyle.SectionSmall),
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Subheading),
                                                    new TextField(nameOf: "TaskMaterialsIndicator",
-                                                           typographyStyle: TypographyUtility.TypographyStyle.Note)
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Meta)
                                            }
                                    },
                                    new ListItem()
@@ -310,7 +310,7 @@ public class MLTaskDetailsView : BasePage
                                            Children =
                                            {
                                                    new Label(title: NlsStringUIX.Translate("TaskOverview_PrintAttachment", "Print Attachments"),
-                                                           typographyStyle: TypographyUtility.TypographyStyle.SectionSmall)
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Subheading)
                                            }
                                    },
                                    new ListItem()
@@ -320,7 +320,7 @@ public class MLTaskDetailsView : BasePage
                                            Children =
                                            {
                                                    new Label(title: NlsStringUIX.Translate("TaskOverview_ReportHistory", "Report"),
-                                                           typographyStyle: TypographyUtility.TypographyStyle.SectionSmall)
+                                                           typographyStyle: TypographyUtility.TypographyStyle.Subheading)
                                            }
                                    }
                            }
@@ -330,7 +330,7 @@ public class MLTaskDetailsView : BasePage
         // the isVisible argument is passed as false here, and vPanel is the panel's only child.
         mainPanel.AddChild(new CollapsablePanel(
                 header: new Label(title: NlsStringUIX.Translate("task_info", "Task Info"),
-                        typographyStyle: TypographyUtility.TypographyStyle.SectionSmall),
+                        typographyStyle: TypographyUtility.TypographyStyle.Subheading),
                 isCollapsed: false,
                 isVisible: false)
                            {
@@ -357,7 +357,7 @@ public class MLTaskDetailsView : BasePage
     {
         var buttons = new List<IElement>();
         
-        buttons.Add(new Button(NlsStringUIX.Translate("TaskDetails_Map", "MapCommand"), typographyStyle: TypographyUtility.TypographyStyle.SectionSmall)
+        buttons.Add(new Button(NlsStringUIX.Translate("TaskDetails_Map", "MapCommand"), typographyStyle: TypographyUtility.TypographyStyle.Subheading)
         {
             Bindings = new List<LOUIXPropertyBind>()
             {
@@ -365,7 +365,7 @@ public class MLTaskDetailsView : BasePage
             }
         });
 
-        buttons.Add(new Button(NlsStringUIX.Translate("TaskDetails_GoogleMap", "GoogleMapCommand"), typographyStyle: TypographyUtility.TypographyStyle.SectionSmall)
+        buttons.Add(new Button(NlsStringUIX.Translate("TaskDetails_GoogleMap", "GoogleMapCommand"), typographyStyle: TypographyUtility.TypographyStyle.Subheading)
         {
             Bindings = new List<LOUIXPropertyBind>()
             {

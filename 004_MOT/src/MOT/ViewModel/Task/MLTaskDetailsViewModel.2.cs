@@ -652,7 +652,7 @@ namespace MOT.ViewModel.Task
             XScreen screen = MLApplication.MLInstance.XViewFatory.CrateTaskListView(model);
             // Renew replaces the navigation stack so back does not return to the task that was put
             // in the work basket.
-            X.XApplication.Instance.NavigateTo(screen, NavigationType.Renew);
+            X.XApplication.Instance.NavigateTo(screen, NavigationType.Substitute);
         }
 
         protected virtual EventResult OnRemoveFromWb(MEvent ev)

@@ -50,17 +50,17 @@ namespace MOT.ViewModel.Task
                     {
                         Children =
                         {
-                            new LabelText(new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialKey", "Material"), TypographyStyle.LabelLargeBold), 
-                                new TextField( KoUnwrap<MLTaskMaterialInfoViewModel>(x => x.TaskMaterialInfo.MaterialMaster.MaterialKey)  , TypographyStyle.BodyLargeBold )),
-                            new LabelText(new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialDescription", "Description"), TypographyStyle.LabelLargeBold), 
-                                new TextField( KoUnwrap<MLTaskMaterialInfoViewModel>(x => x.TaskMaterialInfo.MaterialMaster.Description), TypographyStyle.BodyLargeBold ))
+                            new LabelText(new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialKey", "Material"), TypographyStyle.ParagraphBold), 
+                                new TextField( KoUnwrap<MLTaskMaterialInfoViewModel>(x => x.TaskMaterialInfo.MaterialMaster.MaterialKey)  , TypographyStyle.ParagraphBold )),
+                            new LabelText(new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_MaterialDescription", "Description"), TypographyStyle.ParagraphBold), 
+                                new TextField( KoUnwrap<MLTaskMaterialInfoViewModel>(x => x.TaskMaterialInfo.MaterialMaster.Description), TypographyStyle.ParagraphBold ))
                         } 
                     },
                     new HorizontalPanel() 
                     {
                         Children =
                         {
-                            new Icon(IconType.ic_action_connected_24dp)
+                            new Icon(IconType.CloudOk)
                             {
                                 // Stops the click from bubbling, so it only runs
                                 // OpenAdditionalMaterialInfos and does not reach handlers on the

@@ -41,8 +41,8 @@ namespace MOT.ViewModel.Task
         /// </summary>
         protected override void BuildMainPanelFixedHeader(ref VerticalPanel fixedHeader)
         {
-            fixedHeader.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("TaskMaterialsAddMissing.Search", "Search"), TypographyStyle.headline6),
-                new InputField(KOBuilder.Input<MLTaskMaterialsAddMissingViewModel>(x => x.SearchFilter, KOBindmodeType.KO_BINDINGS))
+            fixedHeader.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("TaskMaterialsAddMissing.Search", "Search"), TypographyStyle.SubTitle2),
+                new InputField(KOBuilder.Input<MLTaskMaterialsAddMissingViewModel>(x => x.SearchFilter, KOBindmodeType.oneway))
                 {
                     FloatingLabel = true,
                     IconPosition = PositionEnum.leading,
@@ -57,14 +57,14 @@ namespace MOT.ViewModel.Task
             // One list row per entry of Materials, showing its key and description.
             customerPanel.AddChild
             (
-                new List(ListStyle.TwoLineListsWithMetaText, false)
+                new List(ListStyle.SearchResult, false)
                         {
                     KOBind = KOBuilder.Foreach<MLTaskMaterialsAddMissingViewModel>(x => x.Materials)
                     , Hoverable = true
                 }.AddChild
                 (
-                    new ListItem(new VerticalPanel().AddChild(new TextField(KOHelpers.KoUnwrap<MOT.Storage.OM.MaterialMaster>(x => x.MaterialKey), TypographyStyle.headline6))
-                               .AddChild(new TextField(KOHelpers.KoUnwrap<MOT.Storage.OM.MaterialMaster>(x => x.Description), TypographyStyle.headline5)))
+                    new ListItem(new VerticalPanel().AddChild(new TextField(KOHelpers.KoUnwrap<MOT.Storage.OM.MaterialMaster>(x => x.MaterialKey), TypographyStyle.SubTitle2))
+                               .AddChild(new TextField(KOHelpers.KoUnwrap<MOT.Storage.OM.MaterialMaster>(x => x.Description), TypographyStyle.SubTitle1)))
                     .WithKOBinding(KOBuilder.MarkingClick(KOHelpers.Root("SelectMaterial")))
                 )
             );

@@ -120,7 +120,7 @@ namespace MOT.ViewModel.Task
             // The stack is unwound to this screen before the favourite view is pushed, so
             // returning lands back here and the favourite callback can refresh the list.
             XApplication.Instance.BackToFirstScreenModel(this, true);
-            XApplication.Instance.NavigateTo(view, NavigationType.Stack);
+            XApplication.Instance.NavigateTo(view, NavigationType.Back);
 
             return null;
         }
@@ -512,7 +512,7 @@ namespace MOT.ViewModel.Task
                         // Stack entries above this screen's Stackmark are removed so the result
                         // view is pushed directly over this screen.
                         XApplication.Instance.BackToPreviousMarker(Stackmark);
-                        XApplication.Instance.NavigateTo(view, NavigationType.Stack);
+                        XApplication.Instance.NavigateTo(view, NavigationType.Back);
                         MApplication.Instance.Platform.HideActivityScreen();
                     });
                 });

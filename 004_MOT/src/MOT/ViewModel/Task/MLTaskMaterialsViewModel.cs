@@ -260,7 +260,7 @@ namespace MOT.ViewModel.Task
 			addUsedMaterialVM.NewMaterialAdded += OnNewMaterialAdded;
 
 			XScreen xScreen = MLApplication.MLInstance.XViewFatory.CreateTaskMaterialsAddUsedScreen(addUsedMaterialVM);
-			XApplication.Instance.NavigateTo(xScreen, NavigationType.ShowModal);
+			XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
 		}
 
 		/// <summary>
@@ -275,7 +275,7 @@ namespace MOT.ViewModel.Task
 			//Close any opend Used Material dialog
 			XApplication.Instance.BackToPreviousMarker(StackMark);
 			XScreen xScreen = MLApplication.MLInstance.XViewFatory.CreateTaskMaterialsAddMissingScreen(addMissingMaterialVM);
-			XApplication.Instance.NavigateTo(xScreen, NavigationType.ShowModal);
+			XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
 		}
 
 		/// <summary>
@@ -290,7 +290,7 @@ namespace MOT.ViewModel.Task
 			addReturnedMaterialVM.NewMaterialAdded += OnNewReturnedMaterialAdded;
 
 			XScreen xScreen = MLApplication.MLInstance.XViewFatory.CreateTaskMaterialsAddReturnedScreen(addReturnedMaterialVM);
-			XApplication.Instance.NavigateTo(xScreen, NavigationType.ShowModal);
+			XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
 		}
 
 		/// <summary>
@@ -337,7 +337,7 @@ namespace MOT.ViewModel.Task
 			// Unwinding to StackMark keeps at most one info dialog stacked over the materials
 			// list.
 			XApplication.Instance.BackToPreviousMarker(StackMark);
-			XApplication.Instance.NavigateTo(xScreen, NavigationType.ShowModal);
+			XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
 		}
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace MOT.ViewModel.Task
                 .CreateAdditionalMaterialInfosViewModel(material);
             var xScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/AdditionalMaterialInfo.html", vm);
             XApplication.Instance.BackToPreviousMarker(StackMark);
-            XApplication.Instance.NavigateTo(xScreen, NavigationType.ShowModal);
+            XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
         }
 
 		/// <summary>

@@ -44,7 +44,7 @@ namespace MOT.ViewModel.Task
 			XScreen xScreen = MLApplication.MLInstance.XViewFatory.CreateTaskOverviewView(this.vm);
 			// ShowCanceledScreenModel replaces this edit screen with the overview; returning true
 			// marks the back action as handled.
-			XApplication.Instance.NavigateTo(xScreen, NavigationType.ShowCanceledScreenModel);
+			XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
 			return true;
 		}
     }

@@ -54,7 +54,7 @@ namespace MOT.ViewModel.Task
 							// A negative DiffCount is how the response signals that more entries
 							// existed than MAXSEARCHRESULT; the shortened list is still shown.
 							if (response.DiffCount < 0) {
-								 MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("MLNetworkLocationSearchViewModel_PaginationWarning", "Result contains more then {0} entries", MLPrintAttachmentConstants.MAXSEARCHRESULT), MessageType.Default);
+								 MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("MLNetworkLocationSearchViewModel_PaginationWarning", "Result contains more then {0} entries", MLPrintAttachmentConstants.MAXSEARCHRESULT), MessageType.Info);
 							}
 						}
 					}

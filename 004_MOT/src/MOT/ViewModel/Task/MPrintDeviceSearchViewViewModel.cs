@@ -89,7 +89,7 @@ namespace MOT.ViewModel.Task
 							// off, so the warning also shows when exactly that many devices exist.
 							if (qrPrintDeviceList.Count == MLPrintAttachmentConstants.MAXSEARCHRESULT)
 							{
-								MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("MLPrintDeviceSearchViewModel_PaginationWarning", "Result contains more then {0} entries", MLPrintAttachmentConstants.MAXSEARCHRESULT), MessageType.Default);
+								MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("MLPrintDeviceSearchViewModel_PaginationWarning", "Result contains more then {0} entries", MLPrintAttachmentConstants.MAXSEARCHRESULT), MessageType.Info);
 							}
 						}
 					}

@@ -58,21 +58,21 @@ namespace MOT.ViewModel.TaskList
         // This will generate markup for the list
         protected virtual List TaskListBuilder(MainPanel mainPanel)
         {
-            var list = new List(ListStyle.TaskList);
+            var list = new List(ListStyle.SearchResult);
             list.KOBind = KOBuilder.Foreach<MLTasksListViewModel>(x => x.ItemsSource, KOBindmodeType.none);
-            list.FlexPanel.Gap = Gap.MEDIUM;
+            list.FlexPanel.Gap = Gap.Normal;
 
             // Each group starts collapsed; its header falls back to "--" when the key text is
             // empty.
             var groupPanel = new CollapsablePanel(
-                new TextField(KOHelpers.FillIfEmptyTxt(KeyString(), "--"), TypographyStyle.H4),
+                new TextField(KOHelpers.FillIfEmptyTxt(KeyString(), "--"), TypographyStyle.Heading3),
                 hasInverseBackground: false,
                 initialExpanded: false
             ) { Fit = true };
 
             // This inner foreach runs inside each group, so its binding context is a
             // TaskListGrouping and each row's $data is one of its TaskInfos.
-            var taskList = new List(ListStyle.TaskContainerList) { KOBind = KOBuilder.Foreach<TaskListGrouping>(x => x.TaskInfos, KOBindmodeType.none) };
+            var taskList = new List(ListStyle.SearchResult) { KOBind = KOBuilder.Foreach<TaskListGrouping>(x => x.TaskInfos, KOBindmodeType.none) };
             taskList.Children.Add(TaskListItemBuilder());
             groupPanel.Children.Add(taskList);
 
@@ -93,7 +93,7 @@ namespace MOT.ViewModel.TaskList
         private ListItem TaskListItemBuilder()
         {
             var item = new ListItem();
-            item.Styles = EvviRel.AppBase.UIXView.Elements.Styles.StylesBuilder.BorderLeft(ElementLength.SpacingUnit.L);
+            item.Styles = EvviRel.AppBase.UIXView.Elements.Styles.StylesBuilder.BorderLeft(ElementLength.SpacingUnit.large);
             // The click calls SelectTask on the root view model, because inside nested foreach
             // loops $data is the task row, not the page model.
             item.KOBind = KOBuilder.MarkingClick(KOHelpers.Root("SelectTask"))
@@ -110,10 +110,10 @@ namespace MOT.ViewModel.TaskList
             layout.Width = ElementLength.FitContent();
 
             layout.Children.Add(new TextField() { Style = TypographyStyle.Paragraph, KOBind = KOBuilder.Text<ITaskInfo>(t => t.Id, null, KOBindmodeType.none), });
-            layout.Children.Add(new TextField() { Style = TypographyStyle.H5, KOBind = KOBuilder.Text($"getRow0($data)") });
-            layout.Children.Add(new TextField() { Style = TypographyStyle.H5, KOBind = KOBuilder.Text($"getRow1($data)") });
+            layout.Children.Add(new TextField() { Style = TypographyStyle.SubTitle1, KOBind = KOBuilder.Text($"getRow0($data)") });
+            layout.Children.Add(new TextField() { Style = TypographyStyle.SubTitle1, KOBind = KOBuilder.Text($"getRow1($data)") });
 
-            layout.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskList.NodeStatus", "Node status"), TypographyStyle.H5)
+            layout.Children.Add(new LabelText(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskList.NodeStatus", "Node status"), TypographyStyle.SubTitle1)
             {
             },
             new TextField()
@@ -129,8 +129,8 @@ namespace MOT.ViewModel.TaskList
 
             // getRow3 is placed before getRow2 on purpose, so row order on screen differs from the
             // function numbering.
-            layout.Children.Add(new TextField() { Style = TypographyStyle.TINY, KOBind = KOBuilder.Text($"getRow3($data)") });
-            layout.Children.Add(new TextField() { Style = TypographyStyle.TINY, KOBind = KOBuilder.Text($"getRow2($data)") });
+            layout.Children.Add(new TextField() { Style = TypographyStyle.Smallest, KOBind = KOBuilder.Text($"getRow3($data)") });
+            layout.Children.Add(new TextField() { Style = TypographyStyle.Smallest, KOBind = KOBuilder.Text($"getRow2($data)") });
             return layout;
         }
         protected virtual IElement[] TaskRowIconBuilder()
@@ -142,7 +142,7 @@ namespace MOT.ViewModel.TaskList
         {
             // The icon shows only when the priority colour differs from '#FFF', so '#FFF' means no
             // priority marking and must match what getPriorityCol returns.
-            return new Icon(IconType.FIRE) { Condition = KOHelpers.KoUnwrap(@"getPriorityCol($data) !== '#FFF'"), KOBind = KOBuilder.Style(KOStyleProperty.color, $"getPriorityCol($data)") };
+            return new Icon(IconType.Flash) { Condition = KOHelpers.KoUnwrap(@"getPriorityCol($data) !== '#FFF'"), KOBind = KOBuilder.Style(KOStyleProperty.color, $"getPriorityCol($data)") };
         }
 
         protected override void BuildHeader()

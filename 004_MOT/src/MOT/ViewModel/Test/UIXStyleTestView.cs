@@ -67,7 +67,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
     {
         // The builders below each append one panel, so the order of the calls is the order of the
         // sections on screen.
-        mainPanel.Gap = Gap.Size16;
+        mainPanel.Gap = Gap.Normal;
 
         // This has to stay first: it adds the Close All and Open All buttons above every panel
         // that they act on.
@@ -97,7 +97,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         // default.
         var readOnlyCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("NavigationPlusReadOnly", "Navigation + Read Only"), TypographyStyle.Label),collapsed );
 
-        var list = new List(ListStyle.Menu);
+        var list = new List(ListStyle.Navigation);
         // MarkingCommand binds the list item to a command on the view model rather than a plain
         // click handler; the second item opens the same screen through the read-only command.
         list.Children.Add(new ListItem(new Label(NlsStringUIX.Translate("UIXStyleTest", "UIX Style Test"), TypographyStyle.Label)){KOBind = KOBuilder.MarkingCommand<UIXStyleTestViewModel>(x => x.OpenUIXStyleScreenCommand)});
@@ -140,7 +140,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
     {
         var listCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("List", "List"), TypographyStyle.Label),collapsed );
 
-        listCollapsablePanel.AddChild(new List(ListStyle.Ordered)
+        listCollapsablePanel.AddChild(new List(ListStyle.Order)
         {
             Children =
             {
@@ -152,7 +152,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
                     }
                 },
                 new ListItem(new Label(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.Label)),
-                new ListItem(new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5)))
+                new ListItem(new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.SubTitle1)))
             }
         });
 
@@ -160,7 +160,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         // label always shows that fixed text and not a view-model member.
         listCollapsablePanel.AddChild(new Label()
         {
-            TextFieldKOBind = KOBuilder.Text("'empty test'", KOBindmodeType.Out)
+            TextFieldKOBind = KOBuilder.Text("'empty test'", KOBindmodeType.writeonly)
         });
         
         // This item's Condition is "false", so it is never rendered; the list is there to show how
@@ -174,7 +174,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
                 new TextField()
                 {
                     // "fafa" is read as an expression in the binding, not as literal text.
-                    KOBind = KOBuilder.Text("fafa", KOBindmodeType.Out)
+                    KOBind = KOBuilder.Text("fafa", KOBindmodeType.writeonly)
                 }
             }
         });
@@ -201,19 +201,19 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
                     // This badge gets its success colour from a CSS binding whose condition is the
                     // constant "true", unlike the later badges that take a BadgeVariant directly;
                     // both routes are shown to compare them.
-                    KOBind = KOBuilder.Css(Badge.Convert2CSS(BadgeVariant.success), "true" ,KOBindmodeType.Out)
+                    KOBind = KOBuilder.Css(Badge.Convert2CSS(BadgeVariant.success), "true" ,KOBindmodeType.writeonly)
                 },
-                new Badge(BadgeVariant.Warning, new TextField()
+                new Badge(BadgeVariant.warning, new TextField()
                 {
-                    KOBind = KOBuilder.Text<UIXStyleTestViewModel>(x=> x.FafaPhoneStr, null , KOBindmodeType.Out)
-                }, new TextField(NlsStringUIX.Translate("Stk", "Stk"), TypographyStyle.h5))
+                    KOBind = KOBuilder.Text<UIXStyleTestViewModel>(x=> x.FafaPhoneStr, null , KOBindmodeType.writeonly)
+                }, new TextField(NlsStringUIX.Translate("Stk", "Stk"), TypographyStyle.SubTitle1))
             }
         };
         
         // A badge with no variant shows the default style.
         badgePanel.Children.Add(new Badge(NlsStringUIX.Translate("Badge.Default", "Default")));
-        badgePanel.Children.Add(new Badge(NlsStringUIX.Translate("Badge.informational", "informational"), null, BadgeVariant.Informational));
-        badgePanel.Children.Add(new Badge(NlsStringUIX.Translate("Badge.critical", "critical"), null, BadgeVariant.Critical));
+        badgePanel.Children.Add(new Badge(NlsStringUIX.Translate("Badge.informational", "informational"), null, BadgeVariant.informational));
+        badgePanel.Children.Add(new Badge(NlsStringUIX.Translate("Badge.critical", "critical"), null, BadgeVariant.critical));
         
         badgeCollapsablePanel.AddChild(badgePanel);
         mainPanel.AddChild(badgeCollapsablePanel);
@@ -270,15 +270,15 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         
         // The Call links below test a literal number, a number taken from FafaPhone, a separate
         // display text from FafaPhoneStr, an icon, and the extra boolean flag.
-        hyperLinkPanel.Children.Add(new Hyperlink(Hyperlink.HyperlinkType.Call,"0123456789"));
-        hyperLinkPanel.Children.Add(new Hyperlink(Hyperlink.HyperlinkType.Call,"FafaPhone"));
-        hyperLinkPanel.Children.Add(new Hyperlink(Hyperlink.HyperlinkType.Call,"FafaPhone", "FafaPhoneStr"));
-        hyperLinkPanel.Children.Add(UIXBuilder.TextualElementsRow(new Hyperlink(Hyperlink.HyperlinkType.Call,"FafaPhone", "FafaPhoneStr", IconType.CallOut),
-            new Hyperlink(Hyperlink.HyperlinkType.Call,"FafaPhone",null, IconType.CallOut)));
-        hyperLinkPanel.Children.Add(new Hyperlink(Hyperlink.HyperlinkType.Call,"FafaPhone", null, IconType.CallOut, true));
+        hyperLinkPanel.Children.Add(new Hyperlink(Hyperlink.HyperlinkType.tel,"0123456789"));
+        hyperLinkPanel.Children.Add(new Hyperlink(Hyperlink.HyperlinkType.tel,"FafaPhone"));
+        hyperLinkPanel.Children.Add(new Hyperlink(Hyperlink.HyperlinkType.tel,"FafaPhone", "FafaPhoneStr"));
+        hyperLinkPanel.Children.Add(UIXBuilder.TextualElementsRow(new Hyperlink(Hyperlink.HyperlinkType.tel,"FafaPhone", "FafaPhoneStr", IconType.Chat),
+            new Hyperlink(Hyperlink.HyperlinkType.tel,"FafaPhone",null, IconType.Chat)));
+        hyperLinkPanel.Children.Add(new Hyperlink(Hyperlink.HyperlinkType.tel,"FafaPhone", null, IconType.Chat, true));
         // For the URL link the target is the unwrapped FafaURL expression, while the displayed
         // text is bound to the FafaURL member by name.
-        hyperLinkPanel.Children.Add(new Hyperlink(Hyperlink.HyperlinkType.URL, KOHelpers.KoUnwrap<UIXStyleTestViewModel>(x => x.FafaURL), "FafaURL", IconType.Url, false));
+        hyperLinkPanel.Children.Add(new Hyperlink(Hyperlink.HyperlinkType.url, KOHelpers.KoUnwrap<UIXStyleTestViewModel>(x => x.FafaURL), "FafaURL", IconType.Link, false));
         
         mainPanel.AddChild(hyperLinkPanel);
     }
@@ -289,10 +289,10 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         // panel and true to open every panel.
         mainPanel.AddChild(new HorizontalPanel()
         {
-            AlignSelf = LayoutAlignment.center,
+            AlignSelf = LayoutAlignment.Center,
             Children = { 
-                new Button(NlsStringUIX.Translate("CloseAll", "Close All"), TypographyStyle.Label){KOBind = KOBuilder.Click("toggleCollapsablePanels(false)"), Icon = new Icon(IconType.FoldCell)}, 
-                new Button(NlsStringUIX.Translate("OpenAll", "Open All"), TypographyStyle.Label){KOBind = KOBuilder.Click("toggleCollapsablePanels(true)"), Icon = new Icon(IconType.UnfoldCell)}
+                new Button(NlsStringUIX.Translate("CloseAll", "Close All"), TypographyStyle.Label){KOBind = KOBuilder.Click("toggleCollapsablePanels(false)"), Icon = new Icon(IconType.Chevronup)}, 
+                new Button(NlsStringUIX.Translate("OpenAll", "Open All"), TypographyStyle.Label){KOBind = KOBuilder.Click("toggleCollapsablePanels(true)"), Icon = new Icon(IconType.Chevrondown)}
             }
         });
         
@@ -304,7 +304,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         var simpleCollapsablePanel = new CollapsablePanel(panelText, true, false);
         var simpleNestedCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("CollapsablePanelNested", "Collapsable Panel Nested"), TypographyStyle.Label), false);
         simpleCollapsablePanel.AddChild(simpleNestedCollapsablePanel);
-        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row));
+        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.SubTitle1), LabelTextLayout.row));
         mainPanel.AddChild(simpleCollapsablePanel);
     }
     
@@ -315,7 +315,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         var notExpandebaleCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("NotCollapsablePanel", "Not Collapsable Panel"), TypographyStyle.Label), false, true);
         var notExpandebaleDieperCollapsablePanel = new CollapsablePanel(new Label(NlsStringUIX.Translate("NotCollapsablePanelNested", "Not Collapsable Panel Nested"), TypographyStyle.Label), false, true);
         notExpandebaleCollapsablePanel.AddChild(notExpandebaleDieperCollapsablePanel);
-        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row));
+        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.SubTitle1), LabelTextLayout.row));
         mainPanel.AddChild(notExpandebaleCollapsablePanel);
     }
 
@@ -327,7 +327,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         // the collapsable and non-collapsable cases in card style.
         var simpleNestedCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("CardPanelNested", "Card Panel Nested"), TypographyStyle.Label), false, false);
         simpleCollapsablePanel.AddChild(simpleNestedCollapsablePanel);
-        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row));
+        simpleNestedCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.SubTitle1), LabelTextLayout.row));
         
         mainPanel.AddChild(simpleCollapsablePanel);
     }
@@ -337,7 +337,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         var notExpandebaleCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("NotCollapsableCardPanel", "Not Collapsable Card Panel"), TypographyStyle.Label), false, true);
         var notExpandebaleDieperCollapsablePanel = new CardPanel(new Label(NlsStringUIX.Translate("NotCollapsablePanelCardNested", "Not Collapsable Card Panel Nested"), TypographyStyle.Label), false, true);
         notExpandebaleCollapsablePanel.AddChild(notExpandebaleDieperCollapsablePanel);
-        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row));
+        notExpandebaleDieperCollapsablePanel.AddChild( new LabelText(new Label(NlsStringUIX.Translate("fafa32", "super fafa 32"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.SubTitle1), LabelTextLayout.row));
         mainPanel.AddChild(notExpandebaleCollapsablePanel);
     }
     
@@ -347,11 +347,11 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         // from the top of that panel.
         var fab = new FAB(FABPosition.TopRight)
         {
-            Icon = new Icon(IconType.Inspect),
+            Icon = new Icon(IconType.Search),
             State = new ElementState(ElementStatesEnum.success),
             Styles =
             {
-                new HtmlStyle(HtmlStyle.HtmlStyleType.Top, "1.5rem")
+                new HtmlStyle(HtmlStyle.HtmlStyleType.top, "1.5rem")
             },
             KOBind = KOBuilder.Click(KOHelpers.Root("openDialogFromFab"))
         };
@@ -385,15 +385,15 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         mainPanel.AddChild(textLabelCollapsablePanel);
         
         // single line 
-        var longRow = new LabelText(new Label(NlsStringUIX.Translate("longlabelfafaCol", "long fafa label text test"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row);
+        var longRow = new LabelText(new Label(NlsStringUIX.Translate("longlabelfafaCol", "long fafa label text test"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.SubTitle1), LabelTextLayout.row);
         textLabelCollapsablePanel.AddChild(longRow);
         
         // single line 
-        var shortCol = new LabelText(new Label(NlsStringUIX.Translate("shortlabelfafaCol", "short fafa lbl"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5), LabelTextLayout.row);
+        var shortCol = new LabelText(new Label(NlsStringUIX.Translate("shortlabelfafaCol", "short fafa lbl"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.SubTitle1), LabelTextLayout.row);
         textLabelCollapsablePanel.AddChild(shortCol);
         
         // stacked input row
-        var stackedInputRow = new LabelText(new Label(NlsStringUIX.Translate("labelfafarow", "label fafa Row"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.h5));
+        var stackedInputRow = new LabelText(new Label(NlsStringUIX.Translate("labelfafarow", "label fafa Row"), TypographyStyle.Label), new TextField(NlsStringUIX.Translate("fafa", "fafa"), TypographyStyle.SubTitle1));
         textLabelCollapsablePanel.AddChild(stackedInputRow);
     }
     
@@ -446,7 +446,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
             KOBuilder.Text("Text"))
         {
             // The "€" badge is placed to the right of the value.
-            Badge = new Badge(new TextField(NlsStringUIX.Translate("€", "€"), TypographyStyle.h5), null),
+            Badge = new Badge(new TextField(NlsStringUIX.Translate("€", "€"), TypographyStyle.SubTitle1), null),
             BadgePosition = PositionEnum.trailing
         };
         labelInputCollapsablePanel.AddChild(labelInputwithBadge);
@@ -458,13 +458,13 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         mainPanel.AddChild(relayCommandCollapsablePanel);
         
         // primary action
-        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("PrimaryCmd", "Primary Cmd"), TypographyStyle.Label){KOBind = KOBuilder.Command("PrimaryCmd"), Style = ButtonStyle.primary, Icon = new Icon(IconType.Buttons)});
+        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("PrimaryCmd", "Primary Cmd"), TypographyStyle.Label){KOBind = KOBuilder.Command("PrimaryCmd"), Style = ButtonStyle.Primary, Icon = new Icon(IconType.Apps)});
         
         // secondary action
-        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("SecondaryCmd", "Secondary Cmd"), TypographyStyle.Label){KOBind = KOBuilder.Command("SecondaryCmd"), Style = ButtonStyle.secondary, Icon = new Icon(IconType.Cancel)});
+        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("SecondaryCmd", "Secondary Cmd"), TypographyStyle.Label){KOBind = KOBuilder.Command("SecondaryCmd"), Style = ButtonStyle.Secondary, Icon = new Icon(IconType.Close)});
         
         // ghost action
-        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("GhostCmd", "Ghost Cmd"), TypographyStyle.Label){KOBind = KOBuilder.Command("GhostCmd"), Style = ButtonStyle.ghost, Icon = new Icon(IconType.Cancel)});
+        relayCommandCollapsablePanel.AddChild(new Button(NlsStringUIX.Translate("GhostCmd", "Ghost Cmd"), TypographyStyle.Label){KOBind = KOBuilder.Command("GhostCmd"), Style = ButtonStyle.Ghost, Icon = new Icon(IconType.Close)});
     }  
     
     private static void _checkboxBuilder(MainPanel mainPanel,bool collapsed = true)
@@ -504,7 +504,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         mainPanel.AddChild(radioInputStateCollapsablePanel);
         // Inside the foreach over LOV1 each radio input is bound to one MLOVEntry, so $data.Code
         // is that entry's code.
-        radioInputStateCollapsablePanel.AddChild(new VerticalPanel(Gap.Zero)
+        radioInputStateCollapsablePanel.AddChild(new VerticalPanel(Gap.None)
         {
             Children =
             {
@@ -518,7 +518,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
                         new RadioInput(new Label(KOHelpers.KoUnwrap<MLOVEntry>(x => x.Text), TypographyStyle.Label),
                             new InputField(null)
                             {
-                                KOBind = KOBuilder.CheckedValue("$data.Code").AddChecked(KOHelpers.Root<UIXStyleTestViewModel>(x => x.SelectedRadioInput), KOBindmodeType.Out)
+                                KOBind = KOBuilder.CheckedValue("$data.Code").AddChecked(KOHelpers.Root<UIXStyleTestViewModel>(x => x.SelectedRadioInput), KOBindmodeType.writeonly)
                             }),
                     }
                 }
@@ -534,7 +534,7 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         
         var select = new Select()
         {
-            KOBind = KOBuilder.Select(nameof(UIXStyleTestViewModel.SelectedLOV1),nameof(UIXStyleTestViewModel.LOV1),nameof(MLOVEntry.Code),nameof(MLOVEntry.Text), null, KOBindmodeType.Out)
+            KOBind = KOBuilder.Select(nameof(UIXStyleTestViewModel.SelectedLOV1),nameof(UIXStyleTestViewModel.LOV1),nameof(MLOVEntry.Code),nameof(MLOVEntry.Text), null, KOBindmodeType.writeonly)
         };
         selectCollapsablePanel.AddChild(select);
     }
@@ -555,6 +555,6 @@ public class UIXStyleTestView : EvviRel.AppBase.UIXView.BasePage
         // above.
         inputFieldCollapsablePanel.AddChild(new InputField(KOBuilder.Input("Text"), true));
         // Search input type with a unit badge on the right.
-        inputFieldCollapsablePanel.AddChild(new InputField(KOBuilder.Input("Text")){ InputType = InputType.Search, Badge = new Badge(new TextField(NlsStringUIX.Translate("Stk", "Stk"), TypographyStyle.h5), null), BadgePosition = PositionEnum.trailing});
+        inputFieldCollapsablePanel.AddChild(new InputField(KOBuilder.Input("Text")){ InputType = InputType.Text, Badge = new Badge(new TextField(NlsStringUIX.Translate("Stk", "Stk"), TypographyStyle.SubTitle1), null), BadgePosition = PositionEnum.trailing});
     }
 }

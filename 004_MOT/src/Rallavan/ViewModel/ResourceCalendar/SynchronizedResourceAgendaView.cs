@@ -42,7 +42,7 @@ namespace Rallavan.ViewModel.ResourceCalendar
         {
             // Fixed row of two read-only dates, AgendaFrom and AgendaTo, each a label above its
             // value. It stays visible while the list scrolls.
-            fixedHeader.AddChildren(new EvviRel.AppBase.UIXView.Elements.Base.IElement[]{EvviRel.AppBase.UIXView.UIXBuilder.TextualElementsRow(new EvviRel.AppBase.UIXView.Elements.Base.ITextualElement[]{new EvviRel.AppBase.UIXView.Elements.Composed.LabelText(new EvviRel.AppBase.UIXView.Elements.Base.Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("From","From"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.label_mup), new EvviRel.AppBase.UIXView.Elements.Base.TextField(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.ToDateString<MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel>((MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel x) => x.AgendaFrom, true), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.date), EvviRel.AppBase.UIXView.Elements.Composed.LabelTextLayout.column, null), new EvviRel.AppBase.UIXView.Elements.Composed.LabelText(new EvviRel.AppBase.UIXView.Elements.Base.Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("To","To"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.label_mup), new EvviRel.AppBase.UIXView.Elements.Base.TextField(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.ToDateString<MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel>((MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel x) => x.AgendaTo, true), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.date), EvviRel.AppBase.UIXView.Elements.Composed.LabelTextLayout.column, null)})});
+            fixedHeader.AddChildren(new EvviRel.AppBase.UIXView.Elements.Base.IElement[]{EvviRel.AppBase.UIXView.UIXBuilder.TextualElementsRow(new EvviRel.AppBase.UIXView.Elements.Base.ITextualElement[]{new EvviRel.AppBase.UIXView.Elements.Composed.LabelText(new EvviRel.AppBase.UIXView.Elements.Base.Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("From","From"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Label), new EvviRel.AppBase.UIXView.Elements.Base.TextField(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.ToDateString<MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel>((MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel x) => x.AgendaFrom, true), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), EvviRel.AppBase.UIXView.Elements.Composed.LabelTextLayout.column, null), new EvviRel.AppBase.UIXView.Elements.Composed.LabelText(new EvviRel.AppBase.UIXView.Elements.Base.Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("To","To"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Label), new EvviRel.AppBase.UIXView.Elements.Base.TextField(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.ToDateString<MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel>((MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel x) => x.AgendaTo, true), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), EvviRel.AppBase.UIXView.Elements.Composed.LabelTextLayout.column, null)})});
         }
         /// <summary>
         /// Two nested foreach lists. The outer one repeats per GroupedCalendarItems and the inner
@@ -52,20 +52,20 @@ namespace Rallavan.ViewModel.ResourceCalendar
         protected override void Build(EvviRel.AppBase.UIXView.Panels.FlexPanel.MainPanel mainPanel)
         {
             EvviRel.AppBase.UIXView.Panels.FlexPanel.MainPanel mainPanel2 = mainPanel;
-            EvviRel.AppBase.UIXView.Panels.List list = new EvviRel.AppBase.UIXView.Panels.List(EvviRel.AppBase.UIXView.Panels.ListStyle.normalStrongSeparator, false);
+            EvviRel.AppBase.UIXView.Panels.List list = new EvviRel.AppBase.UIXView.Panels.List(EvviRel.AppBase.UIXView.Panels.ListStyle.None, false);
             // ONCE binds the group list a single time. A later change to GroupedCalendarItems will
             // not re-render the list unless the view model rebuilds the page.
-            list.KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Foreach<MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel>((MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel x) => x.GroupedCalendarItems, EvviRel.AppBase.UIXView.KOBinding.KOItems.KOBindmodeType.ONCE);
+            list.KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Foreach<MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel>((MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel x) => x.GroupedCalendarItems, EvviRel.AppBase.UIXView.KOBinding.KOItems.KOBindmodeType.oneway);
             System.Collections.Generic.List<EvviRel.AppBase.UIXView.Elements.Base.ListItem> children = list.Children;
             // The group header shows KeyStringValue, or "--" when that value is empty, so items
             // without a key still get a visible header.
-            EvviRel.AppBase.UIXView.Panels.FlexPanel.CollapsablePanel collapsablePanel = new EvviRel.AppBase.UIXView.Panels.FlexPanel.CollapsablePanel(new EvviRel.AppBase.UIXView.Elements.Base.TextField(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.FillIfEmptyTxt("KeyStringValue", "--"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.stronger), false, false);
+            EvviRel.AppBase.UIXView.Panels.FlexPanel.CollapsablePanel collapsablePanel = new EvviRel.AppBase.UIXView.Panels.FlexPanel.CollapsablePanel(new EvviRel.AppBase.UIXView.Elements.Base.TextField(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.FillIfEmptyTxt("KeyStringValue", "--"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.ParagraphBold), false, false);
             collapsablePanel.Fit = true;
             System.Collections.Generic.List<EvviRel.AppBase.UIXView.Elements.Base.IElement> children2 = collapsablePanel.Children;
-            EvviRel.AppBase.UIXView.Panels.List list2 = new EvviRel.AppBase.UIXView.Panels.List(EvviRel.AppBase.UIXView.Panels.ListStyle.dashed, false);
+            EvviRel.AppBase.UIXView.Panels.List list2 = new EvviRel.AppBase.UIXView.Panels.List(EvviRel.AppBase.UIXView.Panels.ListStyle.None, false);
             // Inside the outer foreach the context is one GroupedCalendarItems, so CalendarItems
             // is read from the group and not from the root.
-            list2.KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Foreach<MOT.ViewModel.ResourceCalendar.GroupedCalendarItems>((MOT.ViewModel.ResourceCalendar.GroupedCalendarItems x) => x.CalendarItems, EvviRel.AppBase.UIXView.KOBinding.KOItems.KOBindmodeType.ONCE);
+            list2.KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Foreach<MOT.ViewModel.ResourceCalendar.GroupedCalendarItems>((MOT.ViewModel.ResourceCalendar.GroupedCalendarItems x) => x.CalendarItems, EvviRel.AppBase.UIXView.KOBinding.KOItems.KOBindmodeType.oneway);
             list2.Children.Add(this.ListItemBuilder());
             children2.Add(list2);
             children.Add(new EvviRel.AppBase.UIXView.Elements.Base.ListItem(collapsablePanel));
@@ -79,12 +79,12 @@ namespace Rallavan.ViewModel.ResourceCalendar
         {
             EvviRel.AppBase.UIXView.Elements.Base.ListItem listItem = new EvviRel.AppBase.UIXView.Elements.Base.ListItem();
             // The border width is set here so that the colour bound below has a border to show on.
-            listItem.Styles = EvviRel.AppBase.UIXView.Elements.Styles.StylesBuilder.BorderLeft(EvviRel.AppBase.UIXView.Elements.Styles.ElementLength.SpacingUnit.UNIT_1);
-            listItem.KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.MarkingClick(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.Root("SelectedItem")).AddStyle(EvviRel.AppBase.UIXView.KOBinding.KOItems.KOStyleProperty.BORDER_LEFT_COLOR, EvviRel.AppBase.UIXView.KOBinding.KOHelpers.KoUnwrap<MOT.Sql.calendar.ICalendarItem>((MOT.Sql.calendar.ICalendarItem x) => x.Color));
+            listItem.Styles = EvviRel.AppBase.UIXView.Elements.Styles.StylesBuilder.BorderLeft(EvviRel.AppBase.UIXView.Elements.Styles.ElementLength.SpacingUnit.smaller);
+            listItem.KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.MarkingClick(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.Root("SelectedItem")).AddStyle(EvviRel.AppBase.UIXView.KOBinding.KOItems.KOStyleProperty.borderColor, EvviRel.AppBase.UIXView.KOBinding.KOHelpers.KoUnwrap<MOT.Sql.calendar.ICalendarItem>((MOT.Sql.calendar.ICalendarItem x) => x.Color));
             System.Collections.Generic.List<EvviRel.AppBase.UIXView.Elements.Base.IElement> children = listItem.Children;
             // The badge is shown only when FilledReportsCounter is truthy. A count of zero hides
             // it, so it never shows "0".
-            children.Add(EvviRel.AppBase.UIXView.UIXBuilder.LeftRightInfoPanel(new EvviRel.AppBase.UIXView.Elements.Base.IElement[]{this.RowsBuilder()}, new EvviRel.AppBase.UIXView.Elements.Base.IElement[]{new EvviRel.AppBase.UIXView.Elements.Base.Badge(new EvviRel.AppBase.UIXView.Elements.Base.TextField(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.KoUnwrap("$data.FilledReportsCounter"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.date), null){Condition = EvviRel.AppBase.UIXView.KOBinding.KOHelpers.KoUnwrap("$data.FilledReportsCounter"), Variant = EvviRel.AppBase.UIXView.Elements.Base.BadgeVariant.LIGHT}}));
+            children.Add(EvviRel.AppBase.UIXView.UIXBuilder.LeftRightInfoPanel(new EvviRel.AppBase.UIXView.Elements.Base.IElement[]{this.RowsBuilder()}, new EvviRel.AppBase.UIXView.Elements.Base.IElement[]{new EvviRel.AppBase.UIXView.Elements.Base.Badge(new EvviRel.AppBase.UIXView.Elements.Base.TextField(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.KoUnwrap("$data.FilledReportsCounter"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Meta), null){Condition = EvviRel.AppBase.UIXView.KOBinding.KOHelpers.KoUnwrap("$data.FilledReportsCounter"), Variant = EvviRel.AppBase.UIXView.Elements.Base.BadgeVariant.defaultBadge}}));
             return listItem;
         }
         /// <summary>
@@ -97,15 +97,15 @@ namespace Rallavan.ViewModel.ResourceCalendar
             verticalPanel.Fit = true;
             System.Collections.Generic.List<EvviRel.AppBase.UIXView.Elements.Base.IElement> children = verticalPanel.Children;
             EvviRel.AppBase.UIXView.Elements.Base.TextField textField = new EvviRel.AppBase.UIXView.Elements.Base.TextField();
-            textField.Style = EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.label_mup;
-            textField.KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Text<MOT.Sql.calendar.ICalendarItem>((MOT.Sql.calendar.ICalendarItem t) => t.Title, null, EvviRel.AppBase.UIXView.KOBinding.KOItems.KOBindmodeType.ONCE);
+            textField.Style = EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Label;
+            textField.KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Text<MOT.Sql.calendar.ICalendarItem>((MOT.Sql.calendar.ICalendarItem t) => t.Title, null, EvviRel.AppBase.UIXView.KOBinding.KOItems.KOBindmodeType.oneway);
             children.Add(textField);
             System.Collections.Generic.List<EvviRel.AppBase.UIXView.Elements.Base.IElement> children2 = verticalPanel.Children;
             // TaskId is rendered only when it holds a valid value, so items without a task get no
             // empty line.
             EvviRel.AppBase.UIXView.Elements.Base.TextField obj = new EvviRel.AppBase.UIXView.Elements.Base.TextField
             {
-                KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Text("TaskId", EvviRel.AppBase.UIXView.KOBinding.KOItems.KOBindmodeType.ONCE, null),
+                KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Text("TaskId", EvviRel.AppBase.UIXView.KOBinding.KOItems.KOBindmodeType.oneway, null),
                 Condition = EvviRel.AppBase.UIXView.KOBinding.KOHelpers.IsValidValue(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.Data("TaskId"))
             };
             children2.Add(obj);
@@ -113,7 +113,7 @@ namespace Rallavan.ViewModel.ResourceCalendar
             textField = new EvviRel.AppBase.UIXView.Elements.Base.TextField();
             // Begin and End are shown together. The date is collapsed when both fall on the same
             // day, which avoids repeating it.
-            textField.KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Text(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.ToDateTimeStringWithCollapsedDateIfEquals<MOT.Sql.calendar.ICalendarItem>((MOT.Sql.calendar.ICalendarItem x) => x.Begin, (MOT.Sql.calendar.ICalendarItem x) => x.End), EvviRel.AppBase.UIXView.KOBinding.KOItems.KOBindmodeType.ONCE, null);
+            textField.KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Text(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.ToDateTimeStringWithCollapsedDateIfEquals<MOT.Sql.calendar.ICalendarItem>((MOT.Sql.calendar.ICalendarItem x) => x.Begin, (MOT.Sql.calendar.ICalendarItem x) => x.End), EvviRel.AppBase.UIXView.KOBinding.KOItems.KOBindmodeType.oneway, null);
             children3.Add(textField);
             return verticalPanel;
         }

@@ -97,7 +97,7 @@ namespace LordaTia.ViewModel.CustomFeatures.CashBook
                 {
                     LordaTiaSNAMaterialsViewModel vm = new LordaTiaSNAMaterialsViewModel(lSNAList);
                     var view = ((LordaTiaViewFactory)((MLApplication)EvveTraApplication.EvveTraInstance).XViewFatory).CreateSNAMaterialsView(vm);
-                    XApplication.Instance.NavigateTo(view, NavigationType.Modal);
+                    XApplication.Instance.NavigateTo(view, NavigationType.Back);
                 }
                 else
                 {

@@ -137,7 +137,7 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
                         var scrn = mViewFac.CreateSubstitutionsResultView(vm);
 
                         XApplication.Instance.BackToPreviousMarker(Stackmark, true, null, true);
-                        XApplication.Instance.NavigateTo(scrn, EvviRel.AppBase.Gui.NavigationType.FORWARD);
+                        XApplication.Instance.NavigateTo(scrn, EvviRel.AppBase.Gui.NavigationType.Back);
 
                         MApplication.Instance.Platform.HideActivityScreen();
                     }
@@ -178,7 +178,7 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
                         var scrn = mViewFac.CreateInventoryOnOtherVansResultView(vm);
 
                         XApplication.Instance.BackToPreviousMarker(Stackmark, true, null, true);
-                        XApplication.Instance.NavigateTo(scrn, EvviRel.AppBase.Gui.NavigationType.FORWARD);
+                        XApplication.Instance.NavigateTo(scrn, EvviRel.AppBase.Gui.NavigationType.Back);
 
                         MApplication.Instance.Platform.HideActivityScreen();
                     }

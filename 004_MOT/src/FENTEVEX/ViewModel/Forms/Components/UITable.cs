@@ -384,7 +384,7 @@ namespace MOT.ViewModel.Forms.Components
             // The callback refreshes the row list when the edit screen reports back to this form.
             FormTableInsertRowViewModel vm = new FormTableInsertRowViewModel(this, row) { RowNum = rowNum, UpdateCallerForm = new Action(this.Rows.NotifyCollectionChanged)};
             XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/forms/NewTableRow.html", vm);
-            XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.InternalBackAllowed);
+            XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.Back);
 
             Validate();
         }

@@ -82,7 +82,7 @@ public class MlVanstockViewNew : BasePage
     private void AddMaterialsList(IPanel mainPanel)
     {
         // Lazy loading keeps long van stock lists from rendering every row at once.
-        var list = new List(ListStyle.divide, lazyLoading: true)
+        var list = new List(ListStyle.None, lazyLoading: true)
         {
             Hoverable = true,
             KOBind = KOBuilder.Foreach<MlVanstockViewModelNew>(x => x.Stock)
@@ -103,7 +103,7 @@ public class MlVanstockViewNew : BasePage
                             UIXBuilder.TextualElementsRow(
                                 new TextField
                                 {
-                                    Style = TypographyUtility.TypographyStyle.cell,
+                                    Style = TypographyUtility.TypographyStyle.Paragraph,
                                     KOBind = KOBuilder.Text<IStock>(x => x.MaterialMaster.MaterialKey)
                                 },
                                 new TextField
@@ -127,9 +127,9 @@ public class MlVanstockViewNew : BasePage
                     {
                         Children =
                         {
-                            new Badge(BadgeVariant.secondary,
+                            new Badge(BadgeVariant.defaultBadge,
                                       new TextField { KOBind = KOBuilder.Text("GetMaterialQty($data)", default(KOBindmodeType)) }),
-                            new Icon(IconType.information)
+                            new Icon(IconType.Info)
                                    {KOBind = KOBuilder.Click("OpenAdditionalMaterialInfos($data)").AddStopBubble()}
                         }
                     },

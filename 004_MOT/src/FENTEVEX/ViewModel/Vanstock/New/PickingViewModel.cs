@@ -218,7 +218,7 @@ namespace MOT.ViewModel.Vanstock.New
             MlNewPickingViewModel mvm = new MlNewPickingViewModel(StorageLocations.FirstOrDefault(x => x.Id == SelectedLocationId));
             XScreen accessoryScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/NewPicking.html", mvm);
             XApplication.Instance.BackToPreviousMarker("/logistics/new/PickingList.html");
-            XApplication.Instance.NavigateTo(accessoryScreen, NavigationType.ForwardOverlay);
+            XApplication.Instance.NavigateTo(accessoryScreen, NavigationType.Back);
             // The new picking screen is opened here, so the event is reported as canceled.
             return EventResult.Canceled();
         }

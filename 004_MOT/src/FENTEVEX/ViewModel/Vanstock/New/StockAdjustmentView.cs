@@ -24,22 +24,22 @@ namespace MOT.ViewModel.Vanstock.New
     /// <summary>
     /// "getTitle()" is handed to the header as a binding expression, not as display text.
     /// </summary>
-    protected override void BuildHeader() => UIXViewUtility.BuildKonomaHeader(new Title("getTitle()", TypographyUtility.TypographyStyle.title2), this.Html.Body);
+    protected override void BuildHeader() => UIXViewUtility.BuildKonomaHeader(new Title("getTitle()", TypographyUtility.TypographyStyle.Heading2), this.Html.Body);
 
     protected override void Build(MainPanel mainPanel)
     {
       MainPanel mainPanel1 = mainPanel;
       EvviRel.AppBase.UIXView.Panels.List list1 = new EvviRel.AppBase.UIXView.Panels.List();
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_MaterialKey", "Material Key"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_MaterialKey", "Material Key"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
       {
-        Style = TypographyUtility.TypographyStyle.regular,
+        Style = TypographyUtility.TypographyStyle.Paragraph,
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.MaterialKey))
       }, LabelTextLayout.row)));
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Description", "Description"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Description", "Description"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
       {
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.Description))
       }, LabelTextLayout.row)));
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentQuantity", "Current Quantity"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentQuantity", "Current Quantity"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
       {
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.Quantity))
       }, LabelTextLayout.row))
@@ -47,7 +47,7 @@ namespace MOT.ViewModel.Vanstock.New
         // The current quantity row only shows when KOHelpers.Any holds for StockToAdjust.Quantity.
         Condition = KOHelpers.Any<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.Quantity))
       });
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentSerialNumber", "Current Serial Number"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentSerialNumber", "Current Serial Number"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
       {
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.SerialNumber))
       }, LabelTextLayout.row))
@@ -60,16 +60,16 @@ namespace MOT.ViewModel.Vanstock.New
       // The counted quantity is bound two-way by the literal name "AvailableQuantity", not by an
       // expression, so renaming that member leaves this binding broken with no compile error. The
       // badge shows the material's unit of measure.
-      list1.Children.Add(new ListItem((IElement) new LabelInput(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_AvailableQty", "Available Quantity"), TypographyUtility.TypographyStyle.regular), new AppBase.UIXView.Elements.Base.InputField(KOBuilder.Input("AvailableQuantity", KOBindmodeType.twoway), false)
+      list1.Children.Add(new ListItem((IElement) new LabelInput(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_AvailableQty", "Available Quantity"), TypographyUtility.TypographyStyle.Paragraph), new AppBase.UIXView.Elements.Base.InputField(KOBuilder.Input("AvailableQuantity", KOBindmodeType.twoway), false)
       {
-        Badge = new Badge((ITextualElement) new TextField(KOHelpers.KoUnwrap<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.UnitOfMeasure)), TypographyUtility.TypographyStyle.light))
+        Badge = new Badge((ITextualElement) new TextField(KOHelpers.KoUnwrap<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.UnitOfMeasure)), TypographyUtility.TypographyStyle.Paragraph))
       })));
       // Difference is display-only here; this page does not compute it.
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Difference", "Difference"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Difference", "Difference"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
       {
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.Difference))
       }, LabelTextLayout.row)));
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_SerialNumber", "Serial Number"), TypographyUtility.TypographyStyle.regular), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_SerialNumber", "Serial Number"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
       {
         KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SerialNumber))
       }, LabelTextLayout.row))
@@ -77,7 +77,7 @@ namespace MOT.ViewModel.Vanstock.New
         Condition = KOHelpers.IsValidValue<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SerialNumber))
       });
       // The reason dropdown writes SelectedReasonCode and takes its options from ReasonsList.
-      list1.Children.Add(new ListItem((IElement) new AppBase.UIXView.Elements.Composed.LabelSelect(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Reason", "Reason"), TypographyUtility.TypographyStyle.regular), new EvviRel.AppBase.UIXView.Elements.Base.Select(KOBuilder.LOVSelect<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SelectedReasonCode), (System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.ReasonsList))))));
+      list1.Children.Add(new ListItem((IElement) new AppBase.UIXView.Elements.Composed.LabelSelect(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Reason", "Reason"), TypographyUtility.TypographyStyle.Paragraph), new EvviRel.AppBase.UIXView.Elements.Base.Select(KOBuilder.LOVSelect<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SelectedReasonCode), (System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.ReasonsList))))));
       // All rows sit in a single list, shown in the order they were added.
       mainPanel1.AddChild((IElement) list1);
     }

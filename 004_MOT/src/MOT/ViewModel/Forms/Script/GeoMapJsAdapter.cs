@@ -78,7 +78,7 @@ namespace MOT.ViewModel.Forms.Script
                     XApplication.Instance.BackToPreviousMarker("/task/Map.html", true, null, true);
                     XApplication.Instance.BackToPreviousScreen();
                 }
-                XApplication.Instance.NavigateTo(mapScreen, NavigationType.Deep);
+                XApplication.Instance.NavigateTo(mapScreen, NavigationType.Back);
             }
             else
             {

@@ -80,10 +80,10 @@ namespace MOT.ViewModel.Report.FormReport
                 Height = new ElementLength(5),
                 Visible = true,
                 KOBind = KOBuilder.Visible("false"),
-                XAlignment = LayoutAlignment.NORMAL,
+                XAlignment = LayoutAlignment.Start,
                 Children = new List<IElement>()
                 {
-                  new Icon(IconType.STYLE_PAINT_16X16_PNG)
+                  new Icon(IconType.Edit2)
                 }
             };
         }
@@ -138,7 +138,7 @@ namespace MOT.ViewModel.Report.FormReport
                         // count to the right.
                         XAlignment = LayoutAlignment.SpaceBetween  ,
                         Children = {
-                            new Label(KOHelpers.FillIfEmptyTxt<UIFieldBase>(x => x.Label, "--"), TypographyUtility.TypographyStyle.header_s)
+                            new Label(KOHelpers.FillIfEmptyTxt<UIFieldBase>(x => x.Label, "--"), TypographyUtility.TypographyStyle.Subheading)
                             ,new HorizontalPanel(){
                                 Children =
                                 {
@@ -147,13 +147,13 @@ namespace MOT.ViewModel.Report.FormReport
                                         // true; the same flag is also bound with UNWRAP so the
                                         // label reacts when the observable changes.
                                         Condition = new PValue(KOHelpers.KoUnwrap<UITable>(x => x.MinRowsExceeded)).Evaluate(),
-                                        KOBind = KOBuilder.Bindmode<UITable>(x => x.MinRowsExceeded ,KOBindmodeType.UNWRAP),
-                                        State = new ElementState(ElementStatesEnum.ERROR)
+                                        KOBind = KOBuilder.Bindmode<UITable>(x => x.MinRowsExceeded ,KOBindmodeType.oneway),
+                                        State = new ElementState(ElementStatesEnum.critical)
                                     },
                                     new TextField(NlsStringUIX.Translate("Form.AddRow.TooManyRows","Too Many Rows")) {
                                         Condition = new PValue(KOHelpers.KoUnwrap<UITable>(x => x.MaxRowsExceeded)).Evaluate(),
-                                        KOBind = KOBuilder.Bindmode<UITable>(x => x.MaxRowsExceeded ,KOBindmodeType.UNWRAP),
-                                        State = new ElementState(ElementStatesEnum.ERROR)
+                                        KOBind = KOBuilder.Bindmode<UITable>(x => x.MaxRowsExceeded ,KOBindmodeType.oneway),
+                                        State = new ElementState(ElementStatesEnum.critical)
                                     },
                                     new TextField(KOBuilder.Text<UITable>(x=> x.VisibleRowsCountText).AddBindmode<UITable>(x=> x.VisibleRowsCountText ,KOBindmodeType.twoway) )
                                 }
@@ -164,7 +164,7 @@ namespace MOT.ViewModel.Report.FormReport
                     { Condition = new PValue(KOHelpers.IsEmptyArray<UITable>(x => x.Rows)).Evaluate() },
                     new HorizontalPanel()
                     {
-                        KOBind = KOBuilder.Bindmode<UITable>(x=>x.Rows ,KOBindmodeType.UNWRAP),
+                        KOBind = KOBuilder.Bindmode<UITable>(x=>x.Rows ,KOBindmodeType.oneway),
                         Children = {
                             new List(ListStyle.None, false)
                             {
@@ -240,14 +240,14 @@ namespace MOT.ViewModel.Report.FormReport
                 Fit = true,
                 Children =
                 {
-                    new TextField(KOBuilder.Text("'#' + ($index()+1)", KOBindmodeType.writeonly) ,TypographyUtility.TypographyStyle.paragraph_s),
+                    new TextField(KOBuilder.Text("'#' + ($index()+1)", KOBindmodeType.writeonly) ,TypographyUtility.TypographyStyle.Meta),
                     new HorizontalPanel()
                     {
-                        AlignSelf = LayoutAlignment.CENTER  ,
+                        AlignSelf = LayoutAlignment.Center  ,
                         Gap = Gap.Small,
                         Condition = new PValue(KOHelpers.KoUnwrap<UITableRow>(x=>x.IsReadOnly)).Negate().Evaluate(),
                         Children = {
-                            new Icon(IconType.ICON_14X14_EDITDELETEHEADER){
+                            new Icon(IconType.Trash){
                                 // Row actions run inside the foreach over Rows, so table-level
                                 // permissions are read from $parent while the row is the current
                                 // context. $index() is the zero-based position passed to the
@@ -255,14 +255,14 @@ namespace MOT.ViewModel.Report.FormReport
                                 Condition = new PValue(KOHelpers.ParentUnwrap<UITable>(x=>x.CanCloneRow)).Evaluate(),
                                 KOBind = KOBuilder.Click($"onCloneRow($parent,$index())")
                             },
-                            new Icon(IconType.EYE){
+                            new Icon(IconType.Visible){
                                 Condition = new PValue(KOHelpers.KoUnwrap<UITableRow>(x=>x.CanEditInplace)).Negate().And(
                                     Or.from(
                                         new PValue(KOHelpers.ParentUnwrap<UITable>(x=>x.CanEditRow)),
                                         new PValue(KOHelpers.ParentUnwrap<UITableRow>(x => x.IsNew)) )).Evaluate() ,
                                 KOBind = KOBuilder.Click($"onEditRow($parent,$index())")
                             },
-                            new Icon(IconType.STYLE_PAINT_12X12_PNG){
+                            new Icon(IconType.Edit2){
                                 Condition = new PValue(KOHelpers.ParentUnwrap<UITable>(x=>x.CanDeleteRow)).Evaluate(),
                                 KOBind = KOBuilder.Click($"onDeleteRow($parent,$index())")
                             }

@@ -201,7 +201,7 @@ namespace MOT.ViewModel.Report.MetaReport
 			// Returns to an existing personal text list before opening a new one, so the list is
 			// not stacked twice.
 			XApplication.Instance.BackToPreviousMarker("MLPERSONALTEXTLIST", true);
-			XApplication.Instance.NavigateTo(screen, NavigationType.Normal);
+			XApplication.Instance.NavigateTo(screen, NavigationType.Back);
 		}
 
 		/// <summary>

@@ -820,7 +820,7 @@ namespace MOT.ViewModel.Report.MetaReport
                             BaseMetaReportDialog dlg = field.Dialog;
                             if (dlg != null && !dlg.FulFilled)
                             {
-                                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MetareportConsistencyDialog", "You have to fill the <{0}> Some mandatory fields are not filled", dlg.Name), EvviRel.AppBase.MessageType.Confirmation);
+                                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MetareportConsistencyDialog", "You have to fill the <{0}> Some mandatory fields are not filled", dlg.Name), EvviRel.AppBase.MessageType.Info);
                                 return false;
                             }
                         }
@@ -924,7 +924,7 @@ namespace MOT.ViewModel.Report.MetaReport
                     (dialog as IMaterialDialog).NetworkId = networkId;
                 }
                 XScreen screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(dialog.ViewName, dialog, null, dialog.GetStackmark());
-                XApplication.Instance.NavigateTo(screen, NavigationType.Dialog);
+                XApplication.Instance.NavigateTo(screen, NavigationType.Back);
                 return true;
             }
             return false;
@@ -1031,7 +1031,7 @@ namespace MOT.ViewModel.Report.MetaReport
 
             if (sum > maxTime)
             {
-                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MetareportViewModel.TimeWarningConsistency", "Actung! Mehr als {0} Minuten Zeit eingetragen (Arbeits- und Reisezeit)", maxTime), EvviRel.AppBase.MessageType.Confirmation);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("MetareportViewModel.TimeWarningConsistency", "Actung! Mehr als {0} Minuten Zeit eingetragen (Arbeits- und Reisezeit)", maxTime), EvviRel.AppBase.MessageType.Info);
             }
         }
 

@@ -72,20 +72,20 @@ public class StocksListView : BasePage
     protected override void Build(MainPanel mainPanel)
     {
         mainPanel.AddChild(
-        new List(ListStyle.ExpandableList, withBorder: false) {
-          KOBind = KOBuilder.Foreach<StocksListViewModel>(x => x.List,KOBindmodeType.Disabled),
+        new List(ListStyle.Navigation, withBorder: false) {
+          KOBind = KOBuilder.Foreach<StocksListViewModel>(x => x.List,KOBindmodeType.none),
             Hoverable = true,
             Children = {
               new ListItem(UIXBuilder.InfosAndActionPanel(infos: new VerticalPanel {
                           Children = {
-                              new TextField(KOHelpers.Root("GetMaterialKeyAndSerialNr($data)"), TypographyStyle.label1),
-                              new TextField(text: KOHelpers.KoUnwrap<IStock>(x => x.MaterialMaster.Description),TypographyStyle.label2)
+                              new TextField(KOHelpers.Root("GetMaterialKeyAndSerialNr($data)"), TypographyStyle.Label),
+                              new TextField(text: KOHelpers.KoUnwrap<IStock>(x => x.MaterialMaster.Description),TypographyStyle.Label)
                           }
                 }, action: new Badge(
-                  text: new TextField(text: KOHelpers.KoUnwrap<IStock>(x => x.Quantity),TypographyStyle.label2),
-                  text2: new TextField(text: KOHelpers.KoUnwrap<IStock>(x => x.MaterialMaster.UnitOfMeasure),TypographyStyle.label2)
+                  text: new TextField(text: KOHelpers.KoUnwrap<IStock>(x => x.Quantity),TypographyStyle.Label),
+                  text2: new TextField(text: KOHelpers.KoUnwrap<IStock>(x => x.MaterialMaster.UnitOfMeasure),TypographyStyle.Label)
                   ) {
-                  Variant = BadgeVariant.secondary,
+                  Variant = BadgeVariant.defaultBadge,
                 }
               )) {
                 // Passes the row index to SelectListItem, which resolves it against List.

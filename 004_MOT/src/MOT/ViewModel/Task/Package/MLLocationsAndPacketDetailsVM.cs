@@ -650,7 +650,7 @@ namespace MOT.ViewModel.Task.Package
 
             var package_details = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/package/PackageGeneralDetails.html", this);
             XApplication.Instance.BackToPreviousMarker(STACKMARK_PACKAGE_DETAILS);
-            XApplication.Instance.NavigateTo(package_details, EvviRel.AppBase.Gui.NavigationType.Shift);
+            XApplication.Instance.NavigateTo(package_details, EvviRel.AppBase.Gui.NavigationType.Back);
         }
 
         public void OnOpenPackageLocationDetails(string locationName)
@@ -660,7 +660,7 @@ namespace MOT.ViewModel.Task.Package
 
             var package_details = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/package/PackageLocationDetails.html", this);
             XApplication.Instance.BackToPreviousMarker(STACKMARK_PACKAGE_DETAILS);
-            XApplication.Instance.NavigateTo(package_details, EvviRel.AppBase.Gui.NavigationType.Shift);
+            XApplication.Instance.NavigateTo(package_details, EvviRel.AppBase.Gui.NavigationType.Back);
         }
 
         public void OnOpenPackageTask(int taskId, string stackmark)
@@ -693,7 +693,7 @@ namespace MOT.ViewModel.Task.Package
                 XApplication.Instance.BackToFirstScreenModel(mlTaskDetVM);
             }
 
-            XApplication.Instance.NavigateTo(taskView, EvviRel.AppBase.Gui.NavigationType.Shift);
+            XApplication.Instance.NavigateTo(taskView, EvviRel.AppBase.Gui.NavigationType.Back);
         }
     }
 

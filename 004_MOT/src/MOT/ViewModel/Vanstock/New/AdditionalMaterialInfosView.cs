@@ -31,7 +31,7 @@ namespace MOT.ViewModel.Vanstock.New
         protected override void Build(MainPanel mainPanel)
         {
             mainPanel.AddChild(
-                new CollapsablePanel(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_OrderInfo", "Order Info"), TypographyUtility.TypographyStyle.Headline), false, false)
+                new CollapsablePanel(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_OrderInfo", "Order Info"), TypographyUtility.TypographyStyle.Heading2), false, false)
                 {
                     // The order info panel is shown only when OrderInfo holds a valid value, so
                     // screens opened without a stock hide it.
@@ -46,7 +46,7 @@ namespace MOT.ViewModel.Vanstock.New
                             KOBind = KOBuilder.Foreach("InfoLines"),
                             Children =
                             {
-                                new ListItem(new LabelText(new Label("$data[0]", TypographyUtility.TypographyStyle.Headline), 
+                                new ListItem(new LabelText(new Label("$data[0]", TypographyUtility.TypographyStyle.Heading2), 
                                     new TextField(KOHelpers.FillIfEmptyTxt("$data[1]", "--"), TypographyUtility.TypographyStyle.Paragraph)))
                             }
                         }
@@ -55,7 +55,7 @@ namespace MOT.ViewModel.Vanstock.New
             
             
             mainPanel.AddChild(
-                new CollapsablePanel(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_MaterialMasterInfo", "Material Master Info"), TypographyUtility.TypographyStyle.Headline), false, false) 
+                new CollapsablePanel(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_MaterialMasterInfo", "Material Master Info"), TypographyUtility.TypographyStyle.Heading2), false, false) 
                 { 
                     // Binds the panel to MaterialMaster, so the bindings built in _buildMatInfos
                     // are resolved against IMaterialMaster, not the view model.
@@ -75,19 +75,19 @@ namespace MOT.ViewModel.Vanstock.New
         {
             return new List()
                 .AddChild(new LabelText(
-                    new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_MaterialKey", "Material Key"), TypographyUtility.TypographyStyle.Headline), 
+                    new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_MaterialKey", "Material Key"), TypographyUtility.TypographyStyle.Heading2), 
                     new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.MaterialKey, "--"), TypographyUtility.TypographyStyle.Paragraph)
                     ))
-                .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_Description", "Description"), TypographyUtility.TypographyStyle.Headline), 
+                .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_Description", "Description"), TypographyUtility.TypographyStyle.Heading2), 
                     new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.Description, "--"), TypographyUtility.TypographyStyle.Paragraph)
                     ))
-                .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_UnitOfMeasure", "Unit of Measure"), TypographyUtility.TypographyStyle.Headline), 
+                .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_UnitOfMeasure", "Unit of Measure"), TypographyUtility.TypographyStyle.Heading2), 
                     new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.UnitOfMeasure, "--"), TypographyUtility.TypographyStyle.Paragraph)
                     ))
-                .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_ExternalId2", "ExternalId2"), TypographyUtility.TypographyStyle.Headline), 
+                .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_ExternalId2", "ExternalId2"), TypographyUtility.TypographyStyle.Heading2), 
                     new TextField(KOHelpers.FillIfEmptyTxt<IMaterialMaster>(x => x.ExternalId2, "--"), TypographyUtility.TypographyStyle.Paragraph)
                     ))
-                .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_StockOnly", "Stock only"), TypographyUtility.TypographyStyle.Headline), 
+                .AddChild(new LabelText(new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_StockOnly", "Stock only"), TypographyUtility.TypographyStyle.Heading2), 
                     new TextField(KOHelpers.ToYesOrNot<IMaterialMaster>(x => x.StockOnly), TypographyUtility.TypographyStyle.Paragraph)
                     ))
                 .AddChild(_buildUnitPrice());
@@ -100,7 +100,7 @@ namespace MOT.ViewModel.Vanstock.New
         protected virtual LabelText _buildUnitPrice()
         {
             return new LabelText(
-                new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_Unitprice", "Unitprice"), TypographyUtility.TypographyStyle.Headline), 
+                new Label(NlsStringUIX.Translate("AdditionalMaterialInfo_Unitprice", "Unitprice"), TypographyUtility.TypographyStyle.Heading2), 
                 new TextField(
                     KOHelpers.TryJoin(" ", new string[]
                     {

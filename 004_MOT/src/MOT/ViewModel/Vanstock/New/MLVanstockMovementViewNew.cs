@@ -40,14 +40,14 @@ namespace MOT.ViewModel.Vanstock.New
 
         protected override void Build(MainPanel mainPanel)
         {
-            var list = new List(ListStyle.clickable, true)
+            var list = new List(ListStyle.Navigation, true)
             {
                 Hoverable = true,
                 Condition = new PValue(KOHelpers.Any<MLVanstockMovementViewModelNew>(x => x.AvailableStorageLocations))
                     .Evaluate(),
                 KOBind = KOBuilder.Foreach<MLVanstockMovementViewModelNew>(
                     x => x.AvailableStorageLocations,
-                    KOBindmodeType.PlainOneWay),
+                    KOBindmodeType.oneway),
             };
 
             // This single item is the template repeated by the foreach binding; its click calls
@@ -124,7 +124,7 @@ namespace MOT.ViewModel.Vanstock.New
                     new IElement[]
                     {
                         new LabelText(
-                            new Label(NlsStringUIX.Translate("StockMovement_SelectedMaterial", "Selected Material"), TypographyUtility.TypographyStyle.p_Body2),
+                            new Label(NlsStringUIX.Translate("StockMovement_SelectedMaterial", "Selected Material"), TypographyUtility.TypographyStyle.Paragraph),
                             new TextField()
                             {
                                 KOBind = KOBuilder.Text<MLVanstockMovementViewModelNew>(
@@ -145,8 +145,8 @@ namespace MOT.ViewModel.Vanstock.New
                     }
                     ));
             panel.Children.Add(new LabelInput(
-                new Label(NlsStringUIX.Translate("StockMovement_QuantityToMove", "Quantity to Move"), TypographyUtility.TypographyStyle.p_Body2),
-                KOBuilder.Input<MLVanstockMovementViewModelNew>(x => x.QuantityToMove), false, InputType.number)
+                new Label(NlsStringUIX.Translate("StockMovement_QuantityToMove", "Quantity to Move"), TypographyUtility.TypographyStyle.Paragraph),
+                KOBuilder.Input<MLVanstockMovementViewModelNew>(x => x.QuantityToMove), false, InputType.Number)
             {
                 FloatingLabel = true,
             });
@@ -162,7 +162,7 @@ namespace MOT.ViewModel.Vanstock.New
                         {
                             KOBind = KOBuilder.Click("Search"),
                         },
-                    IconPosition = PositionEnum.right,
+                    IconPosition = PositionEnum.trailing,
                 }
             );
 

@@ -82,7 +82,7 @@ namespace MOT.ViewModel.Vanstock.Old
                 OnEventPost = (MEvent ev, EventResult result) =>
                 {
                     XScreen x = MLApplication.MLInstance.XViewFatory.CreateInventoryItemAdjustmentView(result.ResultValue as MLInventoryItemAdjustmentViewModel);
-                    XApplication.Instance.NavigateTo(x, NavigationType.Command);
+                    XApplication.Instance.NavigateTo(x, NavigationType.Back);
                     // Clearing the selection after navigating hides the adjustment, move and
                     // movement commands until another item is picked.
                     SelectedInventory = null;
@@ -107,7 +107,7 @@ namespace MOT.ViewModel.Vanstock.Old
                 OnEventPost = (MEvent ev, EventResult result) =>
                 {
                     XScreen x = MLApplication.MLInstance.XViewFatory.CreateInventoryItemMovementView(result.ResultValue as MLInventoryItemMovementViewModel);
-                    XApplication.Instance.NavigateTo(x, NavigationType.Command);
+                    XApplication.Instance.NavigateTo(x, NavigationType.Back);
                     SelectedInventory = null;
                 }
             };
@@ -132,7 +132,7 @@ namespace MOT.ViewModel.Vanstock.Old
                 OnEventPost = (MEvent ev, EventResult result) =>
                 {
                     XScreen x = MLApplication.MLInstance.XViewFatory.CreateVanstockMovementView(result.ResultValue as MLVanstockMovementViewModelOld);
-                    XApplication.Instance.NavigateTo(x, NavigationType.Command);
+                    XApplication.Instance.NavigateTo(x, NavigationType.Back);
                 }
             };
             _moveVanstockCmd = new MMenuCommand(MApplication.GuiTranslate("VanstockView_Move", "Move"), null)
@@ -148,7 +148,7 @@ namespace MOT.ViewModel.Vanstock.Old
                 OnEventPost = (MEvent ev, EventResult result) =>
                 {
                     XScreen x = MLApplication.MLInstance.XViewFatory.CreateReplenishmentView(result.ResultValue as MLReplenishmentViewModel);
-                    XApplication.Instance.NavigateTo(x, NavigationType.Command);
+                    XApplication.Instance.NavigateTo(x, NavigationType.Back);
                 }
             };
             _replenishmentCmd = new MMenuCommand(MApplication.GuiTranslate("VanstockView_Replenishment", "Replenishment"), null) { Visible = MLApplication.MLInstance.UserGrants.CanREPLENISHMENT_ALLOWED(false) };
@@ -166,7 +166,7 @@ namespace MOT.ViewModel.Vanstock.Old
                     // after the management view model has been built.
                     XApplication.Instance.BackToPreviousMarker(StackMark);
                     XScreen x = MLApplication.MLInstance.XViewFatory.CreateBinLocationManagementView(result.ResultValue as MLBinLocationManagementViewModel);
-                    XApplication.Instance.NavigateTo(x, NavigationType.Command);
+                    XApplication.Instance.NavigateTo(x, NavigationType.Back);
                 }
             };
             _binLocationManagementCmd = new MMenuCommand(MApplication.GuiTranslate("VanstockView_BinLocationMgmt", "BinLocations"), null) { Visible = MLApplication.MLInstance.UserGrants.CanVANSTOCK_CONFIG(false) };
@@ -269,7 +269,7 @@ namespace MOT.ViewModel.Vanstock.Old
             // The selection is cleared before and after navigating, so the item commands are
             // hidden around the switch to the new-item view.
             SelectedInventory = null;
-            XApplication.Instance.NavigateTo(v, NavigationType.Command);
+            XApplication.Instance.NavigateTo(v, NavigationType.Back);
             SelectedInventory = null;
             // Navigation already happened in this pre-handler, so returning Canceled keeps any
             // later steps from running.

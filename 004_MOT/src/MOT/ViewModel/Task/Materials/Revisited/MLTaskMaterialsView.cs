@@ -36,11 +36,11 @@ namespace MOT.ViewModel.Task.Materials.Revisited
         {
            mainPanel.AddChild(new TextField(
               KOHelpers.KoUnwrap<ViewModel.Task.MLTaskMaterialsViewModel>(x => x.ErrorMsg),
-              TypographyUtility.TypographyStyle.LegendText));
+              TypographyUtility.TypographyStyle.Meta));
 
            // Each row binds to one TaskMaterialInfo from TaskMaterialsList.TaskMaterialInfoList.
            List materialList = new List(
-  ListStyle.Outline)
+  ListStyle.RoundedSearchResult)
               {
                  KOBind =
                     KOBuilder.Foreach<
@@ -50,7 +50,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
                  {
                     new ListItem(
                        UIXBuilder.InfosAndActionPanel(
-                          new VerticalPanel(Gap.x0)
+                          new VerticalPanel(Gap.None)
                           {
                              Children =
                              {
@@ -60,7 +60,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
                                       x => x.MaterialMaster.MaterialKey),
                                    TypographyUtility
                                       .TypographyStyle
-                                      .FormTitleMedium),
+                                      .HeaderMedium),
                                 new TextField(
                                    KOHelpers.KoUnwrap<
                                       TaskMaterialInfo>(
@@ -68,12 +68,12 @@ namespace MOT.ViewModel.Task.Materials.Revisited
                                          .Description),
                                    TypographyUtility
                                       .TypographyStyle
-                                      .LegendText)
+                                      .Meta)
                              }
                           },
-                          new Badge(new TextField(KOHelpers.KoUnwrap<TaskMaterialInfo>(x => x.DisplayMessage), TypographyUtility.TypographyStyle.LegendText))
+                          new Badge(new TextField(KOHelpers.KoUnwrap<TaskMaterialInfo>(x => x.DisplayMessage), TypographyUtility.TypographyStyle.Meta))
                           {
-                             Variant = BadgeVariant.Primary
+                             Variant = BadgeVariant.informational
                           }
                        )
                     )

@@ -41,7 +41,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                 ctrl.Visible = false;
                 ctrl.KOBind.AddHidden<UIFieldBase>(x => x.Hidden)
                     .AddCSS("lo-field-base", "!" + KOHelpers.KoUnwrap<UIFieldBase>(x => x.Hidden))
-                    .AddBindmode<UIFieldBase>(x => x.Hidden, KOBindmodeType.TwoWayBindingAndSave, true);
+                    .AddBindmode<UIFieldBase>(x => x.Hidden, KOBindmodeType.twoway, true);
             }
 
             BaseElement uiField;
@@ -107,13 +107,13 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
             var result = new Label();
             // The label is styled as critical whenever the field is not validated, and hidden when
             // HideLabel is set.
-            result.LabelKOBind = KOBuilder.Bindmode("Validated", KOBindmodeType.OneWayBindingAndSave)
+            result.LabelKOBind = KOBuilder.Bindmode("Validated", KOBindmodeType.oneway)
                                           .AddCssCritical(PValue.from(KOHelpers.KoUnwrap("Validated")).Negate().Evaluate())
                                           .AddHidden("HideLabel");
             result.TextFieldKOBind = KOBuilder.Text("Label")
                 .AddStyle(KOStyleProperty.color, KOHelpers.KoUnwrap<UIFieldBase>(x => x.TextColor));
             result.Icon = BuildHelpText();
-            result.IconPosition = PositionEnum.iRight;
+            result.IconPosition = PositionEnum.trailing;
 
             return result;
         }
@@ -121,10 +121,10 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
         protected Icon BuildHelpText()
         {
             // The help icon only renders when HelpText is set, and the tooltip shows that text.
-            return new Icon(IconType.Question)
+            return new Icon(IconType.Info)
             {
                 Condition = KOHelpers.KoUnwrap<UIFieldBase>(x => x.HelpText),
-                Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.HtmlSize, "small") },
+                Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.fontSize, "small") },
                 State = new ElementState(),
                 Tooltip = new Tooltip()
                 {

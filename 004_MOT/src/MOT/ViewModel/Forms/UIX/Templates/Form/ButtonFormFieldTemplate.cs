@@ -27,7 +27,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                    // forms cannot change the value.
                                    KOBind = KOBuilder.Click(""" function() {var d = new Date();var n = d.getTime();Value(n);}""")
                                                                .AddDisable("ReadOnly") 
-                                                               .AddBindmode("ReadOnly", KOBindmodeType.OneWayBindingAndSave, true),
+                                                               .AddBindmode("ReadOnly", KOBindmodeType.oneway, true),
                                    Label = new Label
                                    {
                                       TextFieldKOBind = KOBuilder.Text<UIFieldBase>(x => x.Label),

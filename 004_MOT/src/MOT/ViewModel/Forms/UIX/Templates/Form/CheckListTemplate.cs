@@ -39,7 +39,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                     Fit = true,
                     Children =
                     [
-                        new List(ListStyle.NO_STYLE)
+                        new List(ListStyle.None)
                         {
                             Fit = true,
                             Children =
@@ -68,7 +68,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                                             new TextField
                                                             (
                                                                 NlsStringUIX.Translate("SelectAll", "Select All"),
-                                                                TypographyStyle.INPUT_LABEL
+                                                                TypographyStyle.Label
                                                             ),
                                                             new Checkbox
                                                             {
@@ -105,7 +105,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                                                 new TextField
                                                                 (
                                                                     NlsStringUIX.Translate("UIX.EmptyTable.NoDataToShown", "No data to shown"),
-                                                                    TypographyStyle.INPUT
+                                                                    TypographyStyle.Paragraph
                                                                 )
                                                                 {
                                                                     // The placeholder is rendered only while Entries is

@@ -26,10 +26,10 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                 {
                     // Checked is bound two-way and updates on blur. The control is disabled from
                     // the field's ReadOnly.
-                    KOBind = KOBuilder.Checked<UICheckboxField>(x=>x.Checked, KOBindmodeType.TwoWayBindingAndSave,KOValueUpdateType.onBlur)
-                                      .AddBindmode<UICheckboxField>(x => x.Checked, KOBindmodeType.TwoWayBindingAndSave, true)
+                    KOBind = KOBuilder.Checked<UICheckboxField>(x=>x.Checked, KOBindmodeType.twoway,KOValueUpdateType.input)
+                                      .AddBindmode<UICheckboxField>(x => x.Checked, KOBindmodeType.twoway, true)
                                       .AddDisable("ReadOnly")
-                                      .AddBindmode<UICheckboxField>(x => x.ReadOnly, KOBindmodeType.OneWayBindingAndSave, true),
+                                      .AddBindmode<UICheckboxField>(x => x.ReadOnly, KOBindmodeType.oneway, true),
 
                     Label = BuildFormLabel(uiwithDebugIfos)
 

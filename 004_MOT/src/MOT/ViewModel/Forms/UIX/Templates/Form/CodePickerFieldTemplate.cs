@@ -53,12 +53,12 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                            new Button
                                            {
                                                KOBind = KOBuilder.Click<UIAbstractPicker>(x => x.DeleteEntityCmd),
-                                               Icon = new Icon(IconType.CIRCLE_MINUS_SOLID)
+                                               Icon = new Icon(IconType.CloseCircle)
                                            },
                                            new Button
                                            {
                                                KOBind = KOBuilder.Click<UIAbstractPicker>(x => x.TakeEntityCmd),
-                                               Icon = new Icon(IconType.PICKER_ICON)
+                                               Icon = new Icon(IconType.List)
                                            }
                                        ]
                                    }

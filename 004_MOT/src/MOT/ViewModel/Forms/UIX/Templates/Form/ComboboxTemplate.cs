@@ -64,14 +64,14 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                                 .AddBindmode("Value", KOBindmodeType.twoway, valueAsUI: true)
                                                 .AddBindmode("Values", KOBindmodeType.oneway, valueAsUI: true),
                                         false,
-                                        InputType.TEXT
+                                        InputType.Text
                                     )
                                     {
                                         // The input is disabled so it only displays the text of
                                         // the current value looked up in Values; the value is
                                         // changed through the dialog command on the surrounding
                                         // panel.
-                                        Icon = new Icon(IconType.SEARCH_ICON),
+                                        Icon = new Icon(IconType.Search),
                                         Disabled= true
                                     }
                                 )

@@ -50,12 +50,12 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                                         new Button() // Delete entity
                                         {
                                             KOBind = KOBuilder.Click<UIEntityPicker>(x => x.DeleteEntityCmd),
-                                            Icon = new Icon(IconType.trash_solid) 
+                                            Icon = new Icon(IconType.Trash) 
                                         } ,
                                         new Button() // Change entity
                                         {
                                             KOBind = KOBuilder.Click<UIEntityPicker>(x => x.TakeEntityCmd),
-                                            Icon = new Icon(IconType.ellipsis_v_solid) 
+                                            Icon = new Icon(IconType.More) 
                                         },
                                     }    
                                 }

@@ -29,7 +29,7 @@ public class MoneyFormFieldTemplate : BaseFormFieldTemplate
 
         infoPanel.AddChild(new LabelInput(BuildFormLabel(uiwithDebugIfos),
                                           KOBuilder
-                                              .LoMobiscroll("Value", new MobiscollConfig() { Types = { MobiscrollTypes.Currency } }, KOBindmodeType.twoway, KOValueUpdateType.Attribute)
+                                              .LoMobiscroll("Value", new MobiscollConfig() { Types = { MobiscrollTypes.Currency } }, KOBindmodeType.twoway, KOValueUpdateType.input)
                                               .AddDisable(KOHelpers.KoUnwrap<UIFieldBase>(x => x.ReadOnly))
                                               .AddBindmode("ReadOnly", KOBindmodeType.oneway, true)
                                               .AddStyle(KOStyleProperty.color, "TextColor"),
@@ -45,7 +45,7 @@ public class MoneyFormFieldTemplate : BaseFormFieldTemplate
         // The button text binds one way to CurrencyText, and ClickCmd runs on click.
         actionPanel.AddChild(new Button()
         {
-            Style = ButtonStyle.AppButton,
+            Style = ButtonStyle.Primary,
             KOBind = KOBuilder.Text<UIMoneyField>(x => x.CurrencyText)
                               .AddBindmode<UIMoneyField>(x => x.CurrencyText, KOBindmodeType.oneway, true)
                               .AddCommand<UIMoneyField>(x => x.ClickCmd)

@@ -48,7 +48,7 @@ public class NotImplementedTemaplate(string[] controlKey) : BaseFormFieldTemplat
                             TextFieldKOBind = KOBuilder.Text("FieldType"),
                             State = new ElementState(ElementStatesEnum.critical)
                         },
-                        new TextField(NlsStringUIX.Translate("TODO", "TODO"), TypographyStyle.Html)
+                        new TextField(NlsStringUIX.Translate("TODO", "TODO"), TypographyStyle.Paragraph)
                     )
                 ]
             },

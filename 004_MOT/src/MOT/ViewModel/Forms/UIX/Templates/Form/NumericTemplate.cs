@@ -21,7 +21,7 @@ public class NumericTemplate : BaseFormFieldTemplate
         // never writes it back.
         var item = new LabelInput(BuildFormLabel(uiwithDebugIfos),
                                   KOBuilder
-                                      .Input("Value", KOBindmodeType.twoway, KOValueUpdateType.Attribute)
+                                      .Input("Value", KOBindmodeType.twoway, KOValueUpdateType.input)
                                       .AddDisable("ReadOnly")
                                       .AddBindmode("ReadOnly", KOBindmodeType.oneway, true)
                                       .AddStyle(KOStyleProperty.color, "TextColor"))
