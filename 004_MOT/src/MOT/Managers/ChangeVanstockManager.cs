@@ -51,7 +51,7 @@ namespace MOT.Managers
         private void OnStorageEventNotification(object sender, TaskStorageEvent e)
         {
             // Only if the storage event was opened from the same task
-            if (e.StorageType.IntValue != (int)MStorageType.Vanstock) return;
+            if (e.StorageType.IntValue != (int)TaskStorageType.ST_NONE) return;
             var task = MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask;
             if (task == null) return;
             if (!e.TaskId.Contains(task.Id)) return;

@@ -103,7 +103,7 @@ namespace MOT.Managers
 				MethodName = UpdateCorrection,
 				ParamList = new List<object> { timeDiffMsec },
 				Guid = MLApplication.MLInstance.CommunicationGuid
-			}, minTimeIntervalBetweenConn: MinTimeIntervalBetweenMeasureMin);
+			}, null, MinTimeIntervalBetweenMeasureMin);
 		}
 
 		static ProbeData _measuring(ICommunicationTransport _ct)
@@ -114,7 +114,7 @@ namespace MOT.Managers
 			pd.UTCMotTimestampTxMillis = DateTimeUtils.ToJavaMillis(DateTime.Now);
 			var result = _sendProbeRPC(_ct);
 			pd.UTCMotTimestampRxMillis = DateTimeUtils.ToJavaMillis(DateTime.Now);
-			if (result.Status != EnumResult.OK)
+			if (result.Status != 0)
 			{
 				Logger.info($"ClientTimeManager.Measuring: failed [Status: {result.Status}]");
 				// The cast assumes that a failed result carries a string message; any other
@@ -132,6 +132,6 @@ namespace MOT.Managers
 			{
 				MethodName = "isConnectionAvailable",
 				ParamList = new List<object> { true }
-			}, minTimeIntervalBetweenConn: MinTimeIntervalBetweenMeasureMin) as MCommunicationResult;
+			}, null, MinTimeIntervalBetweenMeasureMin) as MCommunicationResult;
 	}
 }

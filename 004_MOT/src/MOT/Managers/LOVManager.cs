@@ -100,7 +100,7 @@ namespace MOT.Managers
             // division, so progress 1 of total 3 shows 33%.
             if(total==0) total = 1;
             decimal percent = (100 * progress) / total;
-            MApplication.Instance.SetProgressMessage(string.Format(MApplication.Translate("Synchronization.Info.DownloadLov", "Download LOV") +" {0}%", Math.Round(percent, 0)), showAsModal: true);
+            MApplication.Instance.SetProgressMessage(string.Format(MApplication.Translate("Synchronization.Info.DownloadLov", "Download LOV") +" {0}%", Math.Round(percent, 0)));
         }
 
         public int Frequency()

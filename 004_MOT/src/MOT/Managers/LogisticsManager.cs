@@ -64,7 +64,7 @@ namespace MOT.Managers
                 if (VanstockStorage.Instance.Vanstock != null)
                     locations.Add(VanstockStorage.Instance.Vanstock);
             }
-            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, boid: boId).ToList();
+            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, boid: boId, offset: 0).ToList();
             warehouses.Sort((w1, w2) => string.Compare(w1.Name1, w2.Name1));
             locations.AddRange(warehouses);
 
@@ -75,7 +75,7 @@ namespace MOT.Managers
         {
             ObservableRangeCollection<StorageLocation> locations = new ObservableRangeCollection<StorageLocation>();
 
-            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, active: true, boid: boId, slDirection: slDirection, slRestriction: slRestriction).ToList();
+            List<Warehouse> warehouses = WarehouseCacheStorage.GetWarehouses(filter, boid: boId, slDirection: slDirection, slRestriction: slRestriction).Where(w => w.Active).ToList();
             warehouses.Sort((w1, w2) => string.Compare(w1.Name1, w2.Name1));
             locations.AddRange(warehouses);
 
@@ -139,7 +139,7 @@ namespace MOT.Managers
         {
             // The stored sync date for "WAREHOUSES" is passed to the query. LastSyncDate comes
             // from the last returned row and is null when no rows come back.
-            QueryList<QrWarehouses> data = QrWarehouses.GetListSynchrounous<QrWarehouses>(MLApplication.MLInstance.MOTModel.SynchronizationManager.GetSynchronizationDate("WAREHOUSES"),maxresults:int.MaxValue);
+            QueryList<QrWarehouses> data = QrWarehouses.GetListSynchrounous<QrWarehouses>(MLApplication.MLInstance.MOTModel.SynchronizationManager.GetSynchronizationDate("WAREHOUSES"),maxRec:int.MaxValue);
             return (data.ToList<IWarehouse>(), data.LastOrDefault()?.SynchronizationDate);
         }
 
@@ -149,12 +149,12 @@ namespace MOT.Managers
             // demand query. Subclasses add theirs through AddMaterialDemandSubRequst at this
             // point.
             MultipleQueryRequest qr = new MultipleQueryRequest();
-            qr.MasterRequest = QrMaterialDemand.GetQueryRequest(srcSlId, destSlId: destSlId);
-            QueryRequest subReq = QrMaterialDemandLine.GetQueryRequest(maxresults: int.MaxValue);
+            qr.MasterRequest = QrMaterialDemand.GetQueryRequest(srcSlId, destSl: destSlId);
+            QueryRequest subReq = QrMaterialDemandLine.GetQueryRequest(maxRec: int.MaxValue);
             subReq.GenerateIDParameter = true;
-            qr.AddSubRequest(subReq);
-            qr.AddSubRequest(QrDemandLineMaterialMaster.GetQueryRequest(withThumb: synchAlsoThumb, maxresults: int.MaxValue));
-            qr.AddSubRequest(QrDeliveryLineTaskInfo.GetQueryRequest(maxresults: int.MaxValue));
+            qr.AddSubRequest<QrMaterialDemandLine>(subReq);
+            qr.AddSubRequest<QrDemandLineMaterialMaster>(QrDemandLineMaterialMaster.GetQueryRequest(synchAlsoThumb: synchAlsoThumb, maxRec: int.MaxValue));
+            qr.AddSubRequest<QrDeliveryLineTaskInfo>(QrDeliveryLineTaskInfo.GetQueryRequest(maxRec: int.MaxValue));
             AddMaterialDemandSubRequst(qr);
             qr.Execute();
             List<IMaterialDemand> list = new List<IMaterialDemand>();

@@ -142,10 +142,9 @@ namespace MOT.Managers
                     synchAlsoThumb: synchAlsoThumb,
                     keyExternalFilter: keyExternalFilter,
                     keyExternalFilterContext: keyExternalFilterContext,
-                    keyExternalMatchType: keyExternalMatchType,
-                    additionalWhereRemote: remoteWhereClause,
-                    prepVars: null,
-                    limit: maxResultsetSize
+                    keyExternalFilterMatchType: keyExternalMatchType,
+                    whereClause: remoteWhereClause,
+                    maxRec: maxResultsetSize
                 );
                 return syncResult;
             }).ConfigureAwait(false);

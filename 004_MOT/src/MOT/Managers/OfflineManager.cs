@@ -43,9 +43,9 @@ namespace MOT.Managers
       get
       {
         MTask atask = MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask;
-        // Going offline is only offered with no active task or with the active task in ACTIVE_W or
-        // W_WRAPUP.
-        return OfflineModeAvailable && !IsOffline() && (atask == null || atask.Status == MTask.TaskStatus.ACTIVE_W || atask.Status == MTask.TaskStatus.W_WRAPUP);
+        // Going offline is only offered with no active task or with the active task in InWork or
+        // Completed.
+        return OfflineModeAvailable && !IsOffline() && (atask == null || atask.Status == (int)ViewModel.TaskStatus.InWork || atask.Status == (int)ViewModel.TaskStatus.Completed);
       }
     }
 
@@ -176,7 +176,7 @@ namespace MOT.Managers
       // The calendar period has passed, so the day is rolled over to today.
       if (rcal.Period.EndTime < DateTime.Now)
       {
-        // An open day with no active task is closed with a WPFDEND activity and the resource is
+        // An open day with no active task is closed with a Stopped activity and the resource is
         // set INACTIVE before rolling over.
         if (rcal.Started && !rcal.Ended && MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask == null)
         {
@@ -198,9 +198,9 @@ namespace MOT.Managers
             endTime = lastWa.Time;
           }
 
-          rcal.WorkActivities.Add(new MCalendarWorkActivity() { Status = MCalendarWorkActivity.WorkActivityStatus.WPFDEND, Time = endTime, TimeZoneOffset = DateTimeUtils.GetTimeZoneOffset() });
+          rcal.WorkActivities.Add(new MCalendarWorkActivity() { Status = EMCalendarWorkActivityStatus.Stopped, Time = endTime, TimeZoneOffset = DateTimeUtils.GetTimeZoneOffset() });
           rcal.Ended = true;
-          rsr.Status = MResourceModel.ResourceStatus.INACTIVE;
+          rsr.Status = ResourceStatus.INACTIVE;
         }
 
         // set calendar start to new day and calendar end as usual
@@ -247,7 +247,7 @@ namespace MOT.Managers
         Region = cal?.Region ?? "-",
         RegionId = cal?.RegionId,
         Period = new MTimeInterval() { StartTime = DateTimeUtils.RoundToBeginOfDay(DateTime.Now), EndTime = DateTimeUtils.RoundToEndOfDay(DateTime.Now).AddSeconds(-1) },
-        Started = rm != null && rm.Status != MResourceModel.ResourceStatus.INACTIVE,
+        Started = rm != null && rm.Status != ResourceStatus.INACTIVE,
         ActivableAfter = DateTime.Now,
         TimeZoneOffset = cal?.TimeZoneOffset ?? DateTimeUtils.GetTimeZoneOffset()
       };
@@ -268,10 +268,10 @@ namespace MOT.Managers
     {
       // Each task is restored to its previous status before offline work.
       t.Status = t.PreviousStatus;
-      // A task in W_WRAPUP falls back to ACCEPTED with field and preparation times cleared.
-      if (MTask.TaskStatus.W_WRAPUP == t.Status)
+      // A task in Completed falls back to Accepted with field and preparation times cleared.
+      if ((int)ViewModel.TaskStatus.Completed == t.Status)
       {
-        t.Status = MTask.TaskStatus.ACCEPTED;
+        t.Status = (int)ViewModel.TaskStatus.Accepted;
         t.TimeInfo.EnterField = null;
         t.TimeInfo.LeaveField = null;
 
@@ -281,14 +281,14 @@ namespace MOT.Managers
       }
       if (t.Reports != null)
       {
-        // Only reports created in PLANNED or ASSIGNED are kept, and all of them are marked as
-        // PLANNED.
-        var reports = t.Reports.Where(x => x.SourceStatus == MTask.TaskStatus.PLANNED || x.SourceStatus == MTask.TaskStatus.ASSIGNED).ToList();
+        // Only reports created in PreAssigned or Assigned are kept, and all of them are marked as
+        // PreAssigned.
+        var reports = t.Reports.Where(x => x.SourceStatus == (int)ViewModel.TaskStatus.PreAssigned || x.SourceStatus == (int)ViewModel.TaskStatus.Assigned).ToList();
         t.Reports.Clear();
         t.Reports.AddRange(reports);
         foreach (var report in t.Reports)
         {
-          report.SourceStatus = MTask.TaskStatus.PLANNED;
+          report.SourceStatus = (int)ViewModel.TaskStatus.PreAssigned;
         }
       }
       return t;
@@ -384,7 +384,7 @@ namespace MOT.Managers
       // once the new session is established.
       MLApplication.MLInstance.ResourceModel.UserInfo.SessionToken = null;
       // create new session for the user
-      UserAuthenticationViewModel vm = MLApplication.MLInstance.MLViewModelFactory.CreateUserAuthenticationViewModel(DialogType.Normal, null, afterRestart);
+      UserAuthenticationViewModel vm = MLApplication.MLInstance.MLViewModelFactory.CreateUserAuthenticationViewModel(0, null, afterRestart);
 
       MApplication.Instance.PostponeExecuteInUI(() =>
       {
@@ -434,7 +434,7 @@ namespace MOT.Managers
 
         var reports = MLApplication.MLInstance.ReportManager.FindAll(taskId: t.Id, status: t.Status, taskAllocId: t.TaskAllocId);
         // Only reports with MODIFIED status are sent back for each processed task.
-        rt.Reports = reports.Where(x => x.Status == TaskReportStorageEntry.DirtyFlagType.MODIFIED).ToList();
+        rt.Reports = reports.Where(x => x.Status == (int)MReport.ReportStatus.Changed).ToList();
         infos.Add(rt);
         Log.Logger.info("task {0}, {1} reports", rt.TaskId, rt.Reports.Count);
       }

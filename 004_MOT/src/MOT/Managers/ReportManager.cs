@@ -21,7 +21,6 @@ using MOT.ViewModel;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task;
 using System.Text.Json.Serialization;
-using MOT.ViewModel.TaskList;
 
 
 namespace MOT.Managers
@@ -697,8 +696,8 @@ namespace MOT.Managers
          */
         public void ReportFullFilled(int sourceStatus, int dstStatus, MReport r, int sequence)
         {
-            // SignedApproved is kept as is; any other status becomes FullFilled before saving.
-            if (r.Status != (int)MTaskReport.ReportStatus.SignedApproved)
+            // A report not yet fulfilled becomes FullFilled before saving.
+            if (r.Status != (int)MTaskReport.ReportStatus.Fullfilled)
                 r.Status = (int)MTaskReport.ReportStatus.Fullfilled;
             
             Store(r, sequence, sourceStatus, dstStatus);

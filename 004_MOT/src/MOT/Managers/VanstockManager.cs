@@ -85,15 +85,15 @@ namespace MOT.Managers
             var vsRequest = new MultipleQueryRequest();
             vsRequest.MasterRequest = QrVanStock.GetQueryRequest();
             // Replenishment entries and material masters are each capped at 10000 rows.
-            var rep = QrReplenishmentEntry.GetQueryRequest(maxRecord: 10000);
+            var rep = QrReplenishmentEntry.GetQueryRequest(maxRec: 10000);
             rep.GenerateIDParameter = true;
-            vsRequest.AddSubRequest(rep);
-            vsRequest.AddSubRequest(QrReplenishmentMaterialMaster.GetQueryRequest(maxRecord: 10000));
+            vsRequest.AddSubRequest<QrReplenishmentEntry>(rep);
+            vsRequest.AddSubRequest<QrReplenishmentMaterialMaster>(QrReplenishmentMaterialMaster.GetQueryRequest(0, maxRec: 10000));
             // Bin locations are requested only without new logistics. Otherwise the BinLocations
             // lists stay empty.
             if (!newLogistics)
             {
-                vsRequest.AddSubRequest(QrBinLocation.GetQueryRequest());
+                vsRequest.AddSubRequest<QrBinLocation>(QrBinLocation.GetQueryRequest());
             }
             vsRequest.Execute();
 
@@ -178,7 +178,7 @@ namespace MOT.Managers
         protected List<MSyncObject> SyncInventories(int storageLocationId, int synchAlsoThumb = 0)
         {
             var invRequest = new MultipleQueryRequest();
-            invRequest.MasterRequest = QrInventory.GetQueryRequest(storageLocationId, maxRecord: 10000);
+            invRequest.MasterRequest = QrInventory.GetQueryRequest(storageLocationId, maxRec: 10000);
             invRequest.CrcRequest = InventoryStorage.Instance.GetCrc();
             invRequest.ExecuteSync();
             var inv = invRequest.GetMasterResult<QrInventory>();

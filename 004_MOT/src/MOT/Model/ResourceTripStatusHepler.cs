@@ -1,3 +1,4 @@
+using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Resource;
 using MOT.Communication.Datatypes.Task;

@@ -89,7 +89,7 @@ namespace MOT.Synchronization
                         // The key is rebuilt from the task id and form id, so it can collide with
                         // a key already added by the task's own forms. In that case no
                         // filled-report request is added.
-                        var formIns = new MFormIns(t.Id, ffr.FormIns.FormId, null);
+                        var formIns = new MFormIns(t.Id, ffr.FormIns.FormId, null, null, null);
                         var req = new MFilledFormSyncRequestObj
                         {
                             Hash = oldFulfilledReport?.FormReport?.Crc ?? -1,

@@ -350,24 +350,21 @@ namespace MOT.Synchronization
                 rtpl.ContactReports = new List<MContactInformation>();
                 rtpl.ContactReports.AddRange(reportcontacts[d.Id]?.Select(c => new MContactInformation
                 {
-                    FullName = c.FullName,
                     FirstName = c.FirstName,
                     LastName = c.LastName,
-                    JuristicName1 = c.JuristicName1,
-                    JuristicName2 = c.JuristicName2,
+                    Name = c.JuristicName1,
+                    Name2 = c.JuristicName2,
                     Street = c.Street,
-                    StreetNumber = c.StreetNr,
+                    HouseNr = c.StreetNr,
                     Zipcode = c.Zipcode,
                     City = c.City,
-                    Country = c.Country,
-                    Region = c.Region,
-                    Phone1 = c.Phone1,
+                    CountryCode = c.Country,
+                    Phone = c.Phone1,
                     Phone2 = c.Phone2,
-                    Fax = c.Fax,
                     Email = c.Email,
-                    Mobile = c.Mobile,
-                    Mobile2 = c.Mobile2,
-                    Salutatory = c.Salutatory
+                    Phone3 = c.Mobile,
+                    Phone4 = c.Mobile2,
+                    Title = c.Salutatory
                 }));
             }
         }
@@ -497,7 +494,7 @@ namespace MOT.Synchronization
                                 // Voice attachments never get a file extension. For others the
                                 // extension comes from the path, or from the name when the path is
                                 // empty, and is lower-cased, so "Report.PDF" gives ".pdf".
-                                if (!string.IsNullOrEmpty(s) && att.AttachmentType != (int)MAttachmentType.Voice)
+                                if (!string.IsNullOrEmpty(s) && att.AttachmentType != (int)AttachmentType.Voice)
                                 {
                                     att.FileExtension = Path.GetExtension(s).ToLowerInvariant();
                                 }

@@ -124,7 +124,7 @@ namespace MOT.Synchronization
                         filename = a.Name;
 
                     if (!string.IsNullOrEmpty(filename))
-                        if (a.AttachmentType != (int) EnumAttachType.Link)
+                        if (a.AttachmentType != (int) AttachmentType.URL)
                         {
                             a.FileExtension = Path.GetExtension(filename).ToLowerInvariant();
                     }
@@ -240,7 +240,7 @@ namespace MOT.Synchronization
 
                         if (!string.IsNullOrEmpty(filename))
                         {
-                            if (aTMP.AttachmentType != (int) EnumAttachType.Link)
+                            if (aTMP.AttachmentType != (int) AttachmentType.URL)
                             {
                                 aTMP.FileExtension = Path.GetExtension(filename).ToLowerInvariant();
                             }
@@ -329,7 +329,7 @@ namespace MOT.Synchronization
 
                 if (!string.IsNullOrEmpty(filename))
                 {
-                    if (aTMP.AttachmentType != (int) EnumAttachType.Link)
+                    if (aTMP.AttachmentType != (int) AttachmentType.URL)
                     {
                         // Path.GetExtension returns an empty string when the name has no
                         // extension. Lower-casing makes comparisons case-insensitive.
@@ -380,7 +380,7 @@ namespace MOT.Synchronization
 
                 if (!string.IsNullOrEmpty(filename))
                 {
-                    if (aTMP.AttachmentType != (int) EnumAttachType.Link)
+                    if (aTMP.AttachmentType != (int) AttachmentType.URL)
                     {
                         aTMP.FileExtension = Path.GetExtension(filename).ToLowerInvariant();
                     }
@@ -431,7 +431,7 @@ namespace MOT.Synchronization
 
                 if (!string.IsNullOrEmpty(filename))
                 {
-                    if (aTMP.AttachmentType != (int) EnumAttachType.Link)
+                    if (aTMP.AttachmentType != (int) AttachmentType.URL)
                     {
                         aTMP.FileExtension = Path.GetExtension(filename).ToLowerInvariant();
                     }
@@ -479,7 +479,7 @@ namespace MOT.Synchronization
 
                 if (!string.IsNullOrEmpty(filename))
                 {
-                    if (aTMP.AttachmentType != (int) EnumAttachType.Link)
+                    if (aTMP.AttachmentType != (int) AttachmentType.URL)
                     {
                         aTMP.FileExtension = Path.GetExtension(filename).ToLowerInvariant();
                     }

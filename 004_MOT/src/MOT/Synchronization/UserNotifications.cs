@@ -3,6 +3,8 @@ using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.WeakEvents;
 using EvviRel.AppBase.X;
+using MOT.Communication.Datatypes;
+using MOT.Communication.Datatypes.Resource;
 using MOT.Query;
 using MOT.ViewModel.ResourceCalendar;
 using System;
@@ -40,7 +42,7 @@ namespace MOT.Synchronization
         
         public ch.evvirel.mlogistics.core.QueryList<QrUserNotifications> Notifications { get; private set; }
         /// <summary>
-        /// Counts notifications still in the Saved status; returns 0 before the first Sync has
+        /// Counts notifications still new (not seen); returns 0 before the first Sync has
         /// loaded anything.
         /// </summary>
         public int NotificationsCount
@@ -48,7 +50,7 @@ namespace MOT.Synchronization
             get
             {
                 if (Notifications != null)
-                    return Notifications.Count(x => x.STATUS == (int)MNotificationStatus.Saved);
+                    return Notifications.Count(x => x.STATUS == MNotificationMessageConstants.STATUS_NEW);
                 else
                     return 0;
             }
@@ -62,7 +64,7 @@ namespace MOT.Synchronization
             get
             {
                 if (Notifications != null)
-                    return Notifications.Count(x => x.SHOWATLOGIN && x.STATUS == (int)MNotificationStatus.Saved);
+                    return Notifications.Count(x => x.SHOWATLOGIN && x.STATUS == MNotificationMessageConstants.STATUS_NEW);
                 else
                     return 0;
             }
@@ -110,7 +112,7 @@ namespace MOT.Synchronization
         public void Sync(bool forced, object pars)
         {
             MultipleQueryRequest mqr = new MultipleQueryRequest();
-            mqr.MasterRequest = QrUserNotifications.GetQueryRequest();
+            mqr.MasterRequest = QrUserNotifications.GetQueryRequest(false);
             mqr.AddSubRequest<QrMLogisticsAlertAttachment>(QrMLogisticsAlertAttachment.GetQueryRequest());
 
             // Derived classes add their own sub-requests here, before the request is sent.

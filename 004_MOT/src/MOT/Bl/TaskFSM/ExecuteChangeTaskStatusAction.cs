@@ -152,7 +152,7 @@ namespace MOT.Bl.TaskFSM
                     // afterwards it takes the temporary client id, or 0 when none was assigned.
                     att.Id = 0;
                     Log.Logger.info($"Unespected Attachment on Report {report.Name}, Attachment {att.Name} {att.Description} Id:{att.Id} was not sent!, try to send now...");
-                    AttachmentHelper.Instance.SaveAttachmentOnServer(new TmpAttachmentUploadHendler(), att, updateDb: true, resourceId: 0, isCustomAttachment: null);
+                    AttachmentHelper.Instance.SaveAttachmentOnServer(new TmpAttachmentUploadHendler(), att, true, 0, null);
                     att.Id = att.TempAttachClientId.GetValueOrDefault();
                 }
                 // Bodies are dropped from every attachment, sent or not, so the report carried in
@@ -799,7 +799,7 @@ namespace MOT.Bl.TaskFSM
 
             // The local status is changed after the send; when offline the send is skipped but the
             // status is still changed.
-            if (UpdateTaskIdDB) { MLApplication.MLInstance.MOTModel.TaskModel.UpdateTaskStatus(task, destinationStatus, context: context); }
+            if (UpdateTaskIdDB) { MLApplication.MLInstance.MOTModel.TaskModel.UpdateTaskStatus(task, destinationStatus, null, context); }
 
             // When the calendar conditions hold, the resource's shift ends: its calendar is
             // removed and a task and resource sync is started at once.
@@ -818,11 +818,11 @@ namespace MOT.Bl.TaskFSM
 
         protected virtual bool CalendarChecks(MTask task, MResourceCalendar currentResourceCalendar, int destinationStatus)
         {
-            // Ends the shift only for support tasks moving to PostWork or PackageCompleted while
+            // Ends the shift only for support tasks moving to Completed or Closed while
             // the current calendar has AutoEnd; the parameter is not used and the model's calendar
             // is read directly.
             return task.Support && MLApplication.MLInstance.ResourceModel.CurrentResourceCalendar != null &&
-                   MLApplication.MLInstance.ResourceModel.CurrentResourceCalendar.AutoEnd && (destinationStatus == (int)TaskStatus.PostWork || destinationStatus == (int)TaskStatus.PackageCompleted);
+                   MLApplication.MLInstance.ResourceModel.CurrentResourceCalendar.AutoEnd && (destinationStatus == (int)TaskStatus.Completed || destinationStatus == (int)TaskStatus.Closed);
         }
 
         protected virtual void AddAdditionalInformation(ChangeTaskStatusRequest request, TaskFsmContext context)

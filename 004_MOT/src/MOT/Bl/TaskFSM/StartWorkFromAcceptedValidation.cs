@@ -13,7 +13,7 @@ namespace MOT.Bl.TaskFSM
         public override TaskFsmTransitionState Validate(MTask task)
         {
             if (ParametersStorage.Instance.IsParameterTrue("ENABLE_INWORK_FROM_ACCEPTED")
-                || MLApplication.MLInstance.ResourceModel.User.Resource.IsParameterTrue(ResourceParameterConstants.ENABLE_INWORK_FROM_ACCEPTED))
+                || MLApplication.MLInstance.ResourceModel.User.Resource.IsParameterTrue("ENABLE_INWORK_FROM_ACCEPTED"))
             {
                 return new TaskFsmTransitionState(true, true);
             }

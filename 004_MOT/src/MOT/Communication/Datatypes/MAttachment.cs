@@ -9,8 +9,12 @@ namespace MOT.Communication.Datatypes
     /// with its content (Body) and thumbnail. The page shows the content as a data URL built from
     /// the body and the MIME type of the file extension.
     /// </summary>
-    public class MAttachment : MOTAttachment
+    public class MAttachment : MOTAttachment, MOT.Sql.Attachment.IAttachment
     {
+        // The local attachment rows (IAttachment) hold the ids as long; the server record as int.
+        long MOT.Sql.Attachment.IAttachment.Id { get => Id; set => Id = (int)value; }
+        long MOT.Sql.Attachment.IAttachment.OwnerId { get => OwnerId; set => OwnerId = (int)value; }
+
         public override string getJavaEntityClassName()
         {
             return "ch.evvirel.mlogistics.monomot.comm.datatypes.MAttachment";

@@ -220,6 +220,16 @@ namespace MOT.ViewModel.ResourceCalendar
             OnCalendarItemSelected(item);
         }
 
+        /// <summary>Opens the item of the given class id and id (a user notification's entity).</summary>
+        public void OnCalendarItemClick(int cid, int id)
+        {
+            var item = CalendarItems.FirstOrDefault(c => c.Cid == cid && c.Id == id);
+            if (item == null)
+                return;
+            SelectedItem = item;
+            OnCalendarItemSelected(item);
+        }
+
         protected virtual void OnCalendarItemSelected(ICalendarItem calendarItem)
         {
         }

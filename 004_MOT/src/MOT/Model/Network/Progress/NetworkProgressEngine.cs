@@ -245,7 +245,7 @@ namespace MOT.Model.Network.Progress
 
                 // Appending "" turns a null completion value into an empty string, so callers
                 // always get a string back for a script that ran.
-                String result = jsEngine.Execute(js).GetCompletionValue().ToObject() + "";
+                String result = jsEngine.Evaluate(js).ToObject() + "";
 
                 // The context is persisted only after the script succeeds; on a failure the error
                 // is logged and rethrown.

@@ -11,6 +11,20 @@ namespace MOT.Communication.Datatypes.Warehousing.Materials
     /// </summary>
     public class MMaterialMaster : BindableBase, IBean, IMaterialMaster
     {
+        public MMaterialMaster()
+        {
+        }
+
+        /// <summary>
+        /// Copies every settable IMaterialMaster property of mm (a local row or another record).
+        /// </summary>
+        public MMaterialMaster(IMaterialMaster mm)
+        {
+            foreach (var p in typeof(IMaterialMaster).GetProperties())
+                if (p.CanWrite)
+                    p.SetValue(this, p.GetValue(mm));
+        }
+
         public virtual string getJavaEntityClassName()
         {
             return "ch.evvirel.mlogistics.monomot.comm.datatypes.warehousing.materials.MMaterialMaster";
