@@ -26,6 +26,15 @@ namespace MOT.Communication.Datatypes.Report
 
         public const int PENDING = 8;
 
+        /// <summary>
+        /// Names of the server status codes above as the report screens compare ServerStatus with
+        /// them: a report in the report list is a pending one.
+        /// </summary>
+        public static class ServerStatuses
+        {
+            public const int InReportList = PENDING;
+        }
+
         public const int COMMITTED = 10;
 
         public const int DELIVERED = 20;
