@@ -748,7 +748,7 @@ namespace MOT.Storage
 
 		// increases or decrease inventory
 		// serial provides uniqueness for material entered on vehicle stock
-		public void UpdateQuantity(int materialMasterId, int difference, string serialNumber, int? binLocId = null, bool searchInAggregates=false, int? splitValue=null, string batchNr=null)
+		public void UpdateQuantity(int materialMasterId, int difference, string serialNumber = null, int? binLocId = null, bool searchInAggregates=false, int? splitValue=null, string batchNr=null)
 		{
 			MaterialMaster material = MLApplication.MLInstance.MaterialMasterManager.FindByMaterialId(materialMasterId);
 			if (material == null)

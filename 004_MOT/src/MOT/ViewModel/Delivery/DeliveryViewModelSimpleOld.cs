@@ -29,8 +29,8 @@ namespace MOT.ViewModel.Delivery
     private string _barcode;
     private string _materialKey;
     private int _quantity;
-    protected MMenuCommand FinishCmd = new MMenuCommand((string) MApplication.GuiTranslate("DeliveryView_Finish", "Finish"), (object) null);
-    protected MMenuCommand AddNewLineCmd = new MMenuCommand((string) MApplication.GuiTranslate("DeliveryView_AddNewLine", "New"), (object) null);
+    protected MMenuCommand FinishCmd = new MMenuCommand(MApplication.GuiTranslate("DeliveryView_Finish", "Finish"), (object) null);
+    protected MMenuCommand AddNewLineCmd = new MMenuCommand(MApplication.GuiTranslate("DeliveryView_AddNewLine", "New"), (object) null);
     public BarcodeService BarcodeService => this._barcodeService;
     public MDelivery Delivery { get; private set; }
     public List<MLOVEntry> ReasonsList { get; private set; }
@@ -318,8 +318,8 @@ namespace MOT.ViewModel.Delivery
 
     public override void AssignMenuCommands(XScreen xcs)
     {
-      xcs.AddMenuElement((MCommand) this.FinishCmd);
-      xcs.AddMenuElement((MCommand) this.AddNewLineCmd);
+      xcs.AddMenuElement(this.FinishCmd);
+      xcs.AddMenuElement(this.AddNewLineCmd);
     }
 
     public void AddDeliveryLinePosition()
@@ -459,11 +459,11 @@ namespace MOT.ViewModel.Delivery
                 // A line without positions books its total onto the default bin. A line with
                 // positions books each position onto its own bin.
                 if (!Enumerable.Any<MDeliveryLinePosition>((IEnumerable<MDeliveryLinePosition>) deliveryLine.Positions))
-                  InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, deliveryLine.TotalReceivedQuantity, new int?(), new int?(this.BinLocationId), false, new int?(), deliveryLine.ExpectedBatchNr);
+                  InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, deliveryLine.TotalReceivedQuantity, (string) null, new int?(this.BinLocationId), false, new int?(), deliveryLine.ExpectedBatchNr);
                 else
                 {
                   foreach (MDeliveryLinePosition position in (Collection<MDeliveryLinePosition>) deliveryLine.Positions)
-                    InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, position.Quantity, new int?(), new int?(position.BinLocationId), false, new int?(), deliveryLine.ExpectedBatchNr);
+                    InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, position.Quantity, (string) null, new int?(position.BinLocationId), false, new int?(), deliveryLine.ExpectedBatchNr);
                 }
               }
             }

@@ -61,12 +61,12 @@ namespace MOT.ViewModel.Delivery
 			{
 				Condition = And.from(IsValidValue<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.AttachmentOwners), KoUnwrap<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.AttachmentOwners) + ".length > 1").Evaluate()
 			}));
-			v.Children.Add(new LabelInput(new Label(NlsStringUIX.Translate("AddAttachmentDetails_Name", "Name"), TypographyStyle.Label), Input(KoUnwrap<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.Attachment.Name)), multiline: false));
+			v.Children.Add(new LabelInput(new Label(NlsStringUIX.Translate("AddAttachmentDetails_Name", "Name"), TypographyStyle.Label), Input(KoUnwrap<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.Attachment.Name)), isTextArea: false));
 			// File name and size are shown as text, not inputs; an empty file name is shown as
 			// "--".
 			v.Children.Add(new LabelText(new Label(NlsStringUIX.Translate("AddAttachmentDetails_FileName", "File Name"), TypographyStyle.Label), new TextField(FillIfEmptyTxt<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.Attachment.Filename, "--"))));
 			v.Children.Add(new LabelText(new Label(NlsStringUIX.Translate("AddAttachmentDetails_FileSize", "Size"), TypographyStyle.Label), new TextField(ToReadableFileSize<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.Attachment.Size))));
-			v.Children.Add(new LabelInput(new Label(NlsStringUIX.Translate("AddAttachmentDetails_Comments", "Comments"), TypographyStyle.Label), Input(KoUnwrap<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.Attachment.Comments)), multiline: true));
+			v.Children.Add(new LabelInput(new Label(NlsStringUIX.Translate("AddAttachmentDetails_Comments", "Comments"), TypographyStyle.Label), Input(KoUnwrap<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.Attachment.Comments)), isTextArea: true));
 			mainPanel2.AddChild(v);
 		}
 	}

@@ -53,7 +53,7 @@ namespace MOT.ViewModel.Expenses
             var amountInputLabel = new LabelInput(new Label(Translate("ExpenseEdit_Amount", "Amount")),
                 Input("Expense.Amount")
                     .AddDisable(disableAmount.Evaluate()),
-                mandatory: false, type: InputType.Number)
+                mandatory: false, inputType: InputType.Number)
             {
                 // The unit is shown as a badge on the right instead of being typed into the
                 // amount.
@@ -81,14 +81,14 @@ namespace MOT.ViewModel.Expenses
                         LoMobiscroll("Expense.Begin",
                                 new MobiscollConfig { Types = { MobiscrollTypes.Calendar }, MinDate = "now" })
                             .AddDisable(isEditable.Negate().Evaluate()),
-                        mandatory: false, type: InputType.LoDate),
+                        mandatory: false, inputType: InputType.LoDate),
                     new LabelInput(new Label(Translate("ExpenseEdit_Comment", "Comment")),
                         Input("Expense.Comment")
                             .AddDisable(isEditable.Negate().Evaluate()),
                         mandatory: true),
                     new HorizontalPanel
                     {
-                        Padding = StylesBuilder.PaddingY(5.SpacingUnit()),
+                        Padding = StylesBuilder.PaddingY(ElementLength.SpacingUnit.normal),
                         Condition = isEditable.Evaluate(),
                         Children =
                         {
@@ -96,13 +96,13 @@ namespace MOT.ViewModel.Expenses
                             {
                                 KOBind =
                                     Click(Root(nameof(EditExpenseViewModel.TakePhoto)))
-                                        .AddVisible(KoUnwrap(nameof(EditExpenseViewModel.Expense))),
+                                        .AddVisible(KOHelpers.KoUnwrap(nameof(EditExpenseViewModel.Expense))),
                                 Icon = new Icon(IconType.Camera)
                             },
                             new Button(Translate("TaskAttachmentsView_Upload", "Upload"))
                             {
                                 KOBind = Click(Root(nameof(EditExpenseViewModel.AddAttachment)))
-                                    .AddVisible(KoUnwrap(nameof(EditExpenseViewModel.Expense))),
+                                    .AddVisible(KOHelpers.KoUnwrap(nameof(EditExpenseViewModel.Expense))),
                                 Icon = new Icon(IconType.CloudSync)
                             }
                         }
@@ -147,7 +147,7 @@ namespace MOT.ViewModel.Expenses
                                             },
                                             new Icon(IconType.Attachment)
                                             {
-                                                Padding = StylesBuilder.PaddingXY(10.SpacingUnit(), 10.SpacingUnit()),
+                                                Padding = StylesBuilder.PaddingXY(ElementLength.SpacingUnit.large, ElementLength.SpacingUnit.large),
                                                 Styles = StylesBuilder.Border(true),
                                                 Condition = new PValue(StringEmptyOrWhitespace("BodyBase64")).Evaluate(),
                                                 KOBind = Click(Root("GetAttachment($data.Id)"))

@@ -51,13 +51,13 @@ namespace MOT.ViewModel.Vanstock.New
             };
 
             // This single item is the template repeated by the foreach binding; its click calls
-            // the root view model's SelectStorageLocation, because inside the loop the binding
+            // the root view model's SetSelectedStorageLocationId, because inside the loop the binding
             // context is the row itself.
             list.Children.Add(
                 new ListItem()
                 {
                     KOBind = KOBuilder.MarkingClick(KOHelpers.Root(
-                        nameof(MLVanstockMovementViewModelNew.SelectStorageLocation))),
+                        nameof(MLVanstockMovementViewModelNew.SetSelectedStorageLocationId))),
                     Children = this._listItemBuild().ToList(),
                 }
             );
