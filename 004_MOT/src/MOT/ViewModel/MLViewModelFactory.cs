@@ -307,6 +307,11 @@ namespace MOT
             }, quantityRequired);
         }
 
+        public virtual IMaterialMasterSearchViewModel CreateMaterialMasterSearchViewModel(FieldSearchMaterialMaster fieldSearchMaterialMaster, bool quantityRequired = false)
+        {
+            return new MaterialMasterSearchViewModel(fieldSearchMaterialMaster, quantityRequired);
+        }
+
         /// <summary>
         /// The core has no substitutions screen of its own (SubstitutionsResultViewModel is
         /// abstract): without one the callers show nothing.

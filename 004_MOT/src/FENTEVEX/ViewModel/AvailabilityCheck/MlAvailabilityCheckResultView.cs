@@ -26,14 +26,14 @@ namespace MOT.ViewModel.AvailabilityCheck
             return "MLAvailabilityCheckView";
         }
 
-        protected override void Build(FlexPanel.MainPanel mainPanel)
+        protected override void Build(MainPanel mainPanel)
         {
             // Shared binding expression: true when ResultList has entries. It drives both the list
             // and, negated, the "No Material Available" text, so exactly one of the two is shown.
             string resultHasValues = KOHelpers.Any<MlAvailabilityCheckResultViewModel>(x => x.ResultList);
 
-            FlexPanel.MainPanel main = mainPanel;
-            FlexPanel.CollapsablePanel collapsable = new(NlsStringUIX.Translate("AvailabilityCheckResponseView_Materials", "Materials"))
+            MainPanel main = mainPanel;
+            CollapsablePanel collapsable = new(NlsStringUIX.Translate("AvailabilityCheckResponseView_Materials", "Materials"))
             {
                 Children =
                 {
@@ -49,16 +49,16 @@ namespace MOT.ViewModel.AvailabilityCheck
                                 Children =
                                 {
                                     UIXBuilder.InfosAndActionPanel(
-                                        new FlexPanel.VerticalPanel()
+                                        new VerticalPanel()
                                         {
                                             Children =
                                             {
                                                 new Label( KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.SlName ), TypographyUtility.TypographyStyle.Smallest),
                                                 new TextField() { KOBind = KOBuilder.Text<Sql.logistics.QrAvailabilityCheck>(x => x.FixedPlaceLayout), Condition = KOHelpers.IsValidValue<Sql.logistics.QrAvailabilityCheck>(x => x.FixedPlaceLayout)},
-                                                new Hyperlink(Hyperlink.HyperlinkType.tel, KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.Phone), KOHelpers.FillIfEmptyTxt<Sql.logistics.QrAvailabilityCheck>(x => x.Phone, "--"), iconName: IconType.Phone)
+                                                new Hyperlink(Hyperlink.HyperlinkType.tel, KOHelpers.KoUnwrap<Sql.logistics.QrAvailabilityCheck>(x => x.Phone), KOHelpers.FillIfEmptyTxt<Sql.logistics.QrAvailabilityCheck>(x => x.Phone, "--"), iconProperty: IconType.Phone)
                                             }
                                         },
-                                        new FlexPanel.HorizontalPanel()
+                                        new HorizontalPanel()
                                         {
                                             Children =
                                             {
@@ -89,7 +89,7 @@ namespace MOT.ViewModel.AvailabilityCheck
         }
 
 
-        protected override void BuildMainPanelFixedHeader(ref FlexPanel.VerticalPanel fixedHeader)
+        protected override void BuildMainPanelFixedHeader(ref VerticalPanel fixedHeader)
         {
             // The header fields read MaterialMaster with a null-forgiving operator; the view
             // expects the view model to have it set before rendering.

@@ -16,10 +16,10 @@ using MOT.Storage.OM;
 using MOT.ViewModel.InventoryCounting;
 using EvviRel.AppBase.Gui;
 using ch.evvirel.mlogistics.core;
-using Utils = EvviRel.AppBase.Utils;
 
 namespace MOT.ViewModel.Delivery
 {
+    using Utils = EvviRel.AppBase.Utils;
     /// <summary>
     /// View model for the deliveries list: keeps Deliveries in sync with the delivery manager's
     /// cache, filters it by a scanned or typed material code and opens the selected delivery for

@@ -9,7 +9,6 @@ using MOT.Communication;
 using MOT.ViewModel.InventoryCounting;
 
 using Com = MOT.Communication;
-using Csv = EvviRel.AppBase.Utils.CSV;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.Communication.Datatypes.Warehousing;
 using MOT.Storage.OM;

@@ -65,7 +65,7 @@ namespace MOT.ViewModel.Delivery
                         var materialMaster = MLApplication.MLInstance.MaterialMasterManager.FindByMaterialId(mmId);
                         // The material master may not be found; the line then carries a null
                         // MaterialMaster but still keeps the id.
-                        line = new MDeliveryLine { Id = curTbDeliveryLineLog.GetInt("dlId"), MaterialMasterId = mmId, MaterialMaster = materialMaster==null?null:materialMaster.Value, Positions = new FENTEVEX.EvviRel.AppBase.Utils.ObservableRangeCollection<MDeliveryLinePosition>() };
+                        line = new MDeliveryLine { Id = curTbDeliveryLineLog.GetInt("dlId"), MaterialMasterId = mmId, MaterialMaster = materialMaster==null?null:materialMaster.Value, Positions = new EvviRel.AppBase.Utils.ObservableRangeCollection<MDeliveryLinePosition>() };
                         lines.Add(dlId, line);
                     }
 

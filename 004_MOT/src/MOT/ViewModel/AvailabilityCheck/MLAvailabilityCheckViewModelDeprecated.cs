@@ -760,7 +760,7 @@ namespace MOT.ViewModel.AvailabilityCheck
             var sorting = OrderingsList.FirstOrDefault(x => string.Equals(x.Key, _selectedOrdering.Key));
             string orderExp = sorting?.OrderExp;
             // Limited to 100 unused stocks matching the trimmed filter.
-            AvailableMaterials.ReplaceRange(StockStorage.Instance.GetUnusedStocks(Filter, false, orderExp, null, 100));
+            AvailableMaterials.ReplaceRange(StockStorage.Instance.GetUnusedStocks(Filter, false, orderExp, (MStockType) null, 100));
             MaterialIsMStock = true;
             // Removes a trailing scan suffix of one character so the error lookup compares only
             // the scanned code.
@@ -775,7 +775,7 @@ namespace MOT.ViewModel.AvailabilityCheck
             miOrder.IsVisible = MaterialMaster.Equals(SelectedMaterialQualificationCode);
             if (SelectedMaterial != null) 
             {
-                StockStorage.Instance.GetUnusedStocks(SelectedMaterial.MaterialKey, true, null, null, 100);
+                StockStorage.Instance.GetUnusedStocks(SelectedMaterial.MaterialKey, true, null, (MStockType) null, 100);
             }
             // Ordering requires a purchasable material.
             miOrder.IsEnabled = (SelectedMaterial != null && SelectedMaterial.Purchaseable);

@@ -135,7 +135,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 				new ListItem(UIXBuilder.InfosAndActionPanel(new VerticalPanel(){ Children = 
 					{
 						new Label(KOHelpers.TryJoin(" - ", KOHelpers.KoUnwrap<MOT.Communication.Datatypes.Warehousing.MAvailableMaterial>((x)=> x.StorageLocationName), KOHelpers.Root("AdditionalStockInfos($data)")), TypographyStyle.Paragraph),
-						new TextField(KOHelpers.ToDateTimeString((MOT.Communication.Datatypes.Warehousing.MAvailableMaterial x) => x.ExpectedDeliveryDate).FillIfEmptyTxt("--"), TypographyStyle.Paragraph),
+						new TextField(KOHelpers.FillIfEmptyTxt(KOHelpers.ToDateTimeString((MOT.Communication.Datatypes.Warehousing.MAvailableMaterial x) => x.ExpectedDeliveryDate), "--"), TypographyStyle.Paragraph),
 						this.getExtraLocationInfo()
 					}}, 
 					new HorizontalPanel(){ Wrap=true, Children={this.getExtraLocationAction(),

@@ -57,7 +57,7 @@ namespace MOT.ViewModel.Delivery
 			}));
 			// Bound by plain names rather than lambdas, so renaming AttachmentOwnerSelected or
 			// AttachmentTitle on the view model will not be caught when building.
-			v.Children.Add(new LabelSelect(new Label(NlsStringUIX.Translate("AddAttachmentDetails_AddTo", "Add to"), TypographyStyle.Label), new Select(KOBuilder.Select("AttachmentOwnerSelected", Root<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.AttachmentOwners), "AttachmentTitle"))
+			v.Children.Add(new LabelSelect(new Label(NlsStringUIX.Translate("AddAttachmentDetails_AddTo", "Add to"), TypographyStyle.Label), new Select(KOBuilder.Select("AttachmentOwnerSelected", Root<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.AttachmentOwners), null, "AttachmentTitle"))
 			{
 				Condition = And.from(IsValidValue<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.AttachmentOwners), KoUnwrap<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.AttachmentOwners) + ".length > 1").Evaluate()
 			}));

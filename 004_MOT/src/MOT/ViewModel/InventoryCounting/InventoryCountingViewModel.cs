@@ -330,7 +330,7 @@ namespace MOT.ViewModel.InventoryCounting
                 // The task counts as started only in COUNTING status. The inconsistency flag is
                 // recomputed only in that case, and compares the task id held by the van stock
                 // with the active task.
-                InventoryCountingStarted = activeInventoryTask.Status == (int)eInventoryTaskStatus.COUNTING;
+                InventoryCountingStarted = activeInventoryTask.Status == QrInventoryTask.STATUS_EXECUTING;
                 if (InventoryCountingStarted)
                     InconsistentVanstockStatus = VanstockManager.Instance.Vanstock.InventoryTaskId != activeInventoryTask.TaskId;
             }
@@ -447,7 +447,7 @@ namespace MOT.ViewModel.InventoryCounting
             IInventoryTask invTask = InventoryCountStorage.Instance.ActiveInventoryTask;
             // Having no task is treated as a non-blind count. The service is then called with a
             // null task id, and the id it returns becomes the van stock task.
-            if (invTask == null || invTask.Type == (int)eInventoryTaskType.NON_BLIND_COUNTING)
+            if (invTask == null || invTask.Type == QrInventoryTask.TYPE_PARTIAL)
                 StartNonBlindInventoryCount(invTask);
             else
             {
@@ -514,7 +514,7 @@ namespace MOT.ViewModel.InventoryCounting
             {
                 try
                 {
-                    InventoryCountStorage.Instance.Add(barcode, checkExtMatId, boId: boid);
+                    InventoryCountStorage.Instance.Add(barcode, checkExtMatId, boid: boid);
 
                     ScannedBarcodeMessage = "";
                     ScannedBarcodeMessageColor = InventoryCountingViewModel.HtmlBlack;
@@ -545,7 +545,7 @@ namespace MOT.ViewModel.InventoryCounting
                 }
                 try
                 {
-                    InventoryCountStorage.Instance.Add(barcode, checkExtMatId, binLocation: SelectedBinLocation, boId: boid);
+                    InventoryCountStorage.Instance.Add(barcode, checkExtMatId, binLocation: SelectedBinLocation, boid: boid);
 
                     ScannedBarcodeMessage = "";
                     ScannedBarcodeMessageColor = InventoryCountingViewModel.HtmlBlack;
@@ -646,7 +646,7 @@ namespace MOT.ViewModel.InventoryCounting
             MStartInventoryCountResult startInventoryCountResult = MonoService.Instance.StartInventoryCount(invTask?.TaskId);
             VanstockStorage.Instance.Vanstock.InventoryTaskId = startInventoryCountResult.InventoryTaskId;
             // When invTask is null this does not change the task status or the active task.
-            UpdateInvTaskStatus(invTask, (int)eInventoryTaskStatus.COUNTING);
+            UpdateInvTaskStatus(invTask, QrInventoryTask.STATUS_EXECUTING);
             VanstockStorage.Instance.SetCurrentVanstock(MLApplication.MLInstance.DB, VanstockStorage.Instance.Vanstock);
             InventoryCountStorage.Instance.SetExpectedInventoryCount(startInventoryCountResult.ExpectedInventoryCount);
 
@@ -670,7 +670,7 @@ namespace MOT.ViewModel.InventoryCounting
             {
                 MStartInventoryCountResult startInventoryCountResult = MonoService.Instance.StartInventoryCount(mInventoryTask?.TaskId);
                 HandleStartInventoryCountResult(startInventoryCountResult);
-                UpdateInvTaskStatus(mInventoryTask, (int)eInventoryTaskStatus.COUNTING);
+                UpdateInvTaskStatus(mInventoryTask, QrInventoryTask.STATUS_EXECUTING);
                 VanstockStorage.Instance.Vanstock.InventoryTaskId = startInventoryCountResult.InventoryTaskId;
                 VanstockStorage.Instance.SetCurrentVanstock(MLApplication.MLInstance.DB, VanstockStorage.Instance.Vanstock);
                 return true;
@@ -739,7 +739,7 @@ namespace MOT.ViewModel.InventoryCounting
                 {
                     foreach (var stb in mldb.ExecuteQuery<MaterialMaster>(query, 100))
                     {
-                        Task.Delay(1000).Wait();
+                        System.Threading.Tasks.Task.Delay(1000).Wait();
                         if (!testOnAir)
                             return;
                         MLApplication.MLInstance.PostponeExecuteInUI(() =>

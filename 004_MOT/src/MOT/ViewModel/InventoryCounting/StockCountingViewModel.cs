@@ -298,7 +298,7 @@ namespace MOT.ViewModel.InventoryCounting
             // The sync is queued in the background so it does not hold up the start confirmation.
             MLApplication.MLInstance.PostponeExecuteBack(() =>
             {
-                SmallStuffStorage.Instance.Sync(true);
+                SmallStuffStorage.Instance.Sync(true, null);
             }, true);
 
             return result;

@@ -164,8 +164,7 @@ namespace MOT.ViewModel.Logistic
                                                                                 null,
                                                                                 null,
                                                                                 int.TryParse(this.Material.SplitValue, out var splitValue) ? splitValue : (int?)null,
-                                                                                this.Material.BatchNumber,
-                                                                                onlyInLocation: false);
+                                                                                this.Material.BatchNumber);
             // This message overwrites any earlier error, so a missing inventory entry takes
             // precedence in what the user sees.
             if (this.Material.InventoryRelevant && inventory is null)

@@ -66,7 +66,7 @@ namespace MOT.ViewModel.PurchaseOrder
 
 		private EventResult OnCreatePre(MEvent ev)
 		{
-			PurchaseOrderManager.CreatePurchaseOrder();
+			PurchaseOrderManager.CreatePurchaseOrder(0);
 
 			// Canceled ends the command here; the order appears through the storage change event.
 			return EventResult.Canceled();

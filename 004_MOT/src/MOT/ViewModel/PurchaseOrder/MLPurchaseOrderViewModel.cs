@@ -87,7 +87,7 @@ namespace MOT.ViewModel.PurchaseOrder
 
         protected virtual List<MLOVEntry> FillWarehouseLov()
         {
-            return WarehouseCacheStorage.GetWarehouses()
+            return WarehouseCacheStorage.GetWarehouses(null)
                 .Select(w => new MLOVEntry()
                 {
                     Code = w.Id.ToString(),
@@ -147,7 +147,7 @@ namespace MOT.ViewModel.PurchaseOrder
 
         protected virtual IMaterialMasterSearchViewModel _createMaterialMasterSearchVM()
         {
-            IMaterialMasterSearchViewModel resultVm = MLApplication.MLInstance.MLViewModelFactory.CreateMaterialMasterSearchViewModel(null, false, true, withQuantity: true);
+            IMaterialMasterSearchViewModel resultVm = MLApplication.MLInstance.MLViewModelFactory.CreateMaterialMasterSearchViewModel(null, false, true, quantityRequired: true);
             resultVm.CheckQuantity = CheckQuantity;
             return resultVm;
         }

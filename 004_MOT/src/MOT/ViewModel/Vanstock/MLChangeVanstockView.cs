@@ -1,5 +1,6 @@
 using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Panels;
+using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 
 namespace MOT.ViewModel.Vanstock
 {
@@ -17,6 +18,17 @@ namespace MOT.ViewModel.Vanstock
         public override void SetJSFilePath()
         {
             AddJSFilePath("MOT.ViewModel.Vanstock.MLChangeVanstockView.js");
+        }
+
+        /// <summary>
+        /// The script file builds the header and the content; the page itself adds nothing.
+        /// </summary>
+        protected override void BuildHeader()
+        {
+        }
+
+        protected override void Build(MainPanel mainPanel)
+        {
         }
     }
 }

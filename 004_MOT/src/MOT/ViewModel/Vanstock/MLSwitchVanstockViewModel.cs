@@ -19,7 +19,7 @@ namespace MOT.ViewModel.Vanstock
 
             MApplication.Instance.Platform.ExecuteEvent(new MEventHandler
             {
-                OnEventBack = OnBackSwitchVanstock,
+                OnEventBackground = OnBackSwitchVanstock,
                 OnEventPost = OnPostSwitchVanstock
             });
         }

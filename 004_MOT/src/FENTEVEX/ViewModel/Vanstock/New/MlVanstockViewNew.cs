@@ -128,7 +128,7 @@ public class MlVanstockViewNew : BasePage
                         Children =
                         {
                             new Badge(BadgeVariant.defaultBadge,
-                                      new TextField { KOBind = KOBuilder.Text("GetMaterialQty($data)", default(KOBindmodeType)) }),
+                                      new TextField { KOBind = KOBuilder.Text("GetMaterialQty($data)", default(KOBindmodeType)) }, null),
                             new Icon(IconType.Info)
                                    {KOBind = KOBuilder.Click("OpenAdditionalMaterialInfos($data)").AddStopBubble()}
                         }

@@ -287,12 +287,12 @@ namespace MOT.ViewModel.Vanstock.Old
             _okCmd = new MMenuCommand(MApplication.GuiTranslate("Ok", "Ok"), okCmdEH);
             _cancelCmd = new MMenuCommand(MApplication.GuiTranslate("Cancel", "Cancel"), cancelCmdEH);
 
-            _removeCmd = new MMenuCommand(MApplication.GuiTranslate("Remove", "Remove"),ev =>
+            _removeCmd = new MMenuCommand(MApplication.GuiTranslate("Remove", "Remove"), new MEventHandler(ev =>
             {
                 DoRemoveMaterial();
 
                 return EventResult.Canceled();
-            });
+            }));
 
             // Reasons come from the INVENTORY / INVENTORY_ADJUSTMENT list of values.
             ReasonsList = MLApplication.MLInstance.LOVManager.GetLov("INVENTORY", "INVENTORY_ADJUSTMENT", true);
