@@ -475,8 +475,8 @@ namespace MOT.Helpers
             tempAtt.Body = body;
             tempAtt.Name = att.Name;
             tempAtt.Filename = att.Filename;
-            att.TempAttachClientId = tempAtt.ClientId;
-            att.Id = tempAtt.ClientId;
+            att.TempAttachClientId = (int)tempAtt.ClientId;
+            att.Id = (int)tempAtt.ClientId;
             MLApplication.MLInstance.MainCommunicationManager.StoreTmpAttachAsynch<object>(new NullResultHandler(), 120, tempAtt);
             Logger.info(this + ".ExecStoreTempAttachAsync Stored temporary attachment to server. Size: " + (att.Body == null ? tempAtt.Body?.Length : att.Body.Length) + " ClientId: " + att.TempAttachClientId + " Name: " + att.Name);
         }

@@ -1,5 +1,6 @@
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
+using Log = EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.WeakEvents;
 using MOT.Communication;

@@ -10,6 +10,7 @@ using System.Diagnostics;
 using System.Text;
 using ch.evvirel.mlogistics.core;
 using EvviRel.AppBase;
+using Log = EvviRel.AppBase.Log;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Utils;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using EvviRel.AppBase;
+using Log = EvviRel.AppBase.Log;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using MOT.Sql;

@@ -233,7 +233,7 @@ namespace MOT.ViewModel
                             LocationInfo l = new LocationInfo()
                             {
                                 Location = mTaskPosExecution,
-                                Completed = child.Positions == null || !child.Positions.Any() || child.Positions.Count(x => x.State != MPositionStatus.Completed) == 0,
+                                Completed = child.Positions == null || !child.Positions.Any() || child.Positions.Count(x => x.State != MTaskPositionStateConstants.CLOSED) == 0,
                             };
 
                             values.Add(child.ExecutionLocation.LocationName, l);
@@ -298,14 +298,14 @@ namespace MOT.ViewModel
                 {
                     if (!values.TryGetValue(p.TaskPosExecution.LocationName, out lI))
                     {
-                        values.Add(p.TaskPosExecution.LocationName, new LocationInfo { Location = p.TaskPosExecution, Completed = p.State == MPositionStatus.Completed });
+                        values.Add(p.TaskPosExecution.LocationName, new LocationInfo { Location = p.TaskPosExecution, Completed = p.State == MTaskPositionStateConstants.CLOSED });
                     }
                     else
                     {
                         // Completion is combined with AND. Example: three positions at one
                         // location with states Completed, InWork, Completed leave it not
                         // completed, whatever the visiting order.
-                        lI.Completed &= p.State == MPositionStatus.Completed;
+                        lI.Completed &= p.State == MTaskPositionStateConstants.CLOSED;
                     }
                 }
                 else // Los position location => Task has ExecutionLocation not null with correct value.
@@ -328,11 +328,11 @@ namespace MOT.ViewModel
                         };
  
                         
-                        values.Add(mTaskPosExecution.LocationName, new LocationInfo { Location = mTaskPosExecution, Completed = p.State == MPositionStatus.Completed });
+                        values.Add(mTaskPosExecution.LocationName, new LocationInfo { Location = mTaskPosExecution, Completed = p.State == MTaskPositionStateConstants.CLOSED });
                     }
                     else
                     {
-                        lI.Completed &= p.State == MPositionStatus.Completed;
+                        lI.Completed &= p.State == MTaskPositionStateConstants.CLOSED;
                     }
                 }
             }

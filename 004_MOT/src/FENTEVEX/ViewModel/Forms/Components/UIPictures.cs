@@ -125,8 +125,8 @@ namespace MOT.ViewModel.Forms.Components
             // is built.
             AttachmentTypeNameList = MLApplication.MLInstance.LOVManager.GetLov(
                                         "TASKATTACH_TYPE_NAME", "TASKATTACH_TYPE_NAME",
-                                        new Managers.LovParameters(sort: true, label: lbl, exceptCodes: null, mergeToTopN: Int32.MaxValue, useCachedOrFile: true, fileName: null,
-                                        showOnlyActive: false, useMongo: true, useEmbeddedDb: true, preventServerLookUp: false, null));
+                                        new Managers.LovParameters(true, lbl, null, Int32.MaxValue, true, null,
+                                        false, true, true, false, null));
         }
 
         private void OnChanged(object sender, PropertyChangedEventArgs e)

@@ -362,7 +362,7 @@ namespace MOT.ViewModel.Forms.Components
 
         public void OpenFormRowVM(int rowNum)
         {
-            if (MTableForm.FentevexInlineEdit)
+            if (MTableForm.MotInlineEdit)
             {
                 Logger.warn("Table FentevexInlineEdit: so can be edited in place!");
                 return;

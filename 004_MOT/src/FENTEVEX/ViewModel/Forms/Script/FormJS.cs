@@ -113,7 +113,7 @@ namespace MOT.ViewModel.Forms.Script
         /// </summary>
         private Jint.Runtime.Debugger.StepMode OnEngineStep(object sender, DebugInformation e)
         {
-            EvviRel.AppBase.Log.Logger.info($"Line {e.CurrentStatement.Location.Start.Line}, Char {e.CurrentStatement.Location.Start.Column} ");
+            EvviRel.AppBase.Log.Logger.info($"Line {e.Location.Start.Line}, Char {e.Location.Start.Column} ");
             return Jint.Runtime.Debugger.StepMode.Into;
         }
 
@@ -388,8 +388,7 @@ namespace MOT.ViewModel.Forms.Script
                 }
 
                 // Returns the value of the last statement evaluated.
-                _engine.Execute(js);
-                return _engine.GetCompletionValue().ToObject();
+                return _engine.Evaluate(js).ToObject();
             }
             catch (Exception ex)
             {

@@ -10,6 +10,7 @@ using MOT.Communication.Datatypes.Form.Store;
 using MOT.Communication.Datatypes.Form.Template;
 using MOT.Communication.Datatypes.Form.Value;
 using MOT.Managers.Form;
+using MOT.Managers.Form.Factory;
 using MOT.ViewModel.Forms.Components;
 using System;
 using System.Collections.Generic;
@@ -49,6 +50,10 @@ namespace MOT.Communication.Datatypes.Form
 
         [Transient]
         public bool Validated { get; set; }
+
+        /// <summary>The whole form is shown read only (UIForm.IsFormReadOnly).</summary>
+        [Transient]
+        public bool Readonly { get; set; }
 
         /// <summary>
         /// True as soon as any field or table reports Changed, or any table holds a new row; stops

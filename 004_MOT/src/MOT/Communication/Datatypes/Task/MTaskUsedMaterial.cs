@@ -22,7 +22,7 @@ namespace MOT.Communication.Datatypes.Task
                 // cached master. With an empty key, a master already cached is kept.
                 if(_materialMaster == null || ((!string.IsNullOrEmpty(MaterialKey)) && (!MaterialKey.Equals(_materialMaster.MaterialKey))))
                 {
-                    MOT.Storage.OM.MaterialMaster dbmaster = MOT.Storage.OM.MLApplication.MLInstance.MaterialMasterManager.FindByMaterialKey(MaterialKey);
+                    MOT.Storage.OM.MaterialMaster dbmaster = MOT.MLApplication.MLInstance.MaterialMasterManager.FindByMaterialKey(MaterialKey);
                     // When the key is not found, the earlier cached master, possibly for another
                     // key, is returned, or null.
                     if (dbmaster != null)

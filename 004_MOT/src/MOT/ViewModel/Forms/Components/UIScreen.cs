@@ -273,7 +273,7 @@ namespace MOT.ViewModel.Forms.Components
 
 					if (!string.IsNullOrEmpty(script))
 					{
-						tableRow.UITable.Form.FormCtx.js.ExecuteTableNewRowInitScript(tableRow.UITable, tableRow, script, async: true);
+						tableRow.UITable.Form.FormCtx.js.ExecuteTableNewRowInitScript(tableRow.UITable, tableRow, script, isolate: true);
 						tableRow.JustAdded = false;
 					}
 				}
@@ -305,7 +305,7 @@ namespace MOT.ViewModel.Forms.Components
 
 				if (!string.IsNullOrEmpty(script))
 				{
-					tableRow.UITable.Form.FormCtx.js.ExecuteTableNewRowInitScript(tableRow.UITable, tableRow, script, async: true);
+					tableRow.UITable.Form.FormCtx.js.ExecuteTableNewRowInitScript(tableRow.UITable, tableRow, script, isolate: true);
 				}
 			}
 		}

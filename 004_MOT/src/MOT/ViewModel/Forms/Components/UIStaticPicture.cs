@@ -112,7 +112,7 @@ namespace MOT.ViewModel.Forms.Components
 			if (att.Body == null)
 			{
 				Log.Logger.info($"{this}.SetField: Load from remote.. Name={_staticPicture.Name} - AttachId{_staticPicture.AttachmentId} - AttachHid{_staticPicture.AttachmentHid}");
-				att = AttachmentHelper.Instance.RemoteAttachmentCall(att, cancellationToken: default);
+				att = AttachmentHelper.Instance.RemoteAttachmentCall(att, default);
 
 				// A remote name such as "logo.png" with extension ".png" becomes "logo", so the
 				// cache file name matches the one built before the fetch.

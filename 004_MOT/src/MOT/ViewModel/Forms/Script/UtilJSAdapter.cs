@@ -266,15 +266,15 @@ namespace MOT.ViewModel.Forms.Script
 
         public bool IsIOSPlatform()
         {
-            return MLApplication.MLInstance.Platform.ApplicationType == (int)ApplicationTypes.APPLICATION_TYPE_IOS;
+            return MLApplication.MLInstance.Platform.ApplicationType == (int)EvviRel.AppBase.ApplicationType.AppTypeIOS;
         }
         public bool IsWinPlatform()
         {
-            return MLApplication.MLInstance.Platform.ApplicationType == (int)ApplicationTypes.APPLICATION_TYPE_WINDOWS;
+            return MLApplication.MLInstance.Platform.ApplicationType == (int)EvviRel.AppBase.ApplicationType.AppTypeWin;
         }
         public bool IsAndroidPlatform()
         {
-            return MLApplication.MLInstance.Platform.ApplicationType == (int)ApplicationTypes.APPLICATION_TYPE_ANDROID;
+            return MLApplication.MLInstance.Platform.ApplicationType == (int)EvviRel.AppBase.ApplicationType.AppTypeAndroid;
         }
         public void CopyToClipboard(string text)
         {

@@ -250,7 +250,7 @@ namespace EvviRel.AppBase.UIXView.KOBinding
 		/// The selected value is bound through Input, which makes it two-way with input updates.
 		/// The bindmode argument here applies only to the options part.
 		/// </summary>
-		public static KODataBind Select(string selectedProperty, string optionsProperty, string optionsValue, string optionsText, string optionsCaption = null,
+		public static KODataBind Select(string selectedProperty, string optionsProperty, string optionsValue = null, string optionsText = null, string optionsCaption = null,
 										KOBindmodeType bindmode = KOBindmodeType.none)
 		{
 			return Input(selectedProperty).AddOptions(optionsProperty, optionsValue, optionsText, optionsCaption, bindmode);

@@ -216,12 +216,12 @@ public class KODataBind
 		return this;
 	}
 
-	public KODataBind AddBindmode<TRoot>(Expression<Func<TRoot, object>> pathExpression, KOBindmodeType mode = KOBindmodeType.twoway, bool deferred = true)
+	public KODataBind AddBindmode<TRoot>(Expression<Func<TRoot, object>> pathExpression, KOBindmodeType mode = KOBindmodeType.twoway, bool valueAsUI = true)
 	{
-		return this.AddBindmode(KOHelpers.NameOf<TRoot>(pathExpression), mode, deferred);
+		return this.AddBindmode(KOHelpers.NameOf<TRoot>(pathExpression), mode, valueAsUI);
 	}
 
-	public KODataBind AddBindmode(string property, KOBindmodeType mode, bool deferred = true)
+	public KODataBind AddBindmode(string property, KOBindmodeType mode, bool valueAsUI = true)
 	{
 		KOBindmode kobindmode = this.GetKOItem("bindmode") as KOBindmode;
 		bool flag = kobindmode == null;
@@ -230,7 +230,7 @@ public class KODataBind
 			kobindmode = new KOBindmode();
 			this.AddKoItem(kobindmode);
 		}
-		kobindmode.Add(property, mode, deferred);
+		kobindmode.Add(property, mode, valueAsUI);
 		return this;
 	}
 

@@ -47,5 +47,13 @@ namespace MOT.Communication.Datatypes.Form.Value
             get => _Deleted;
             set => SetProperty(ref _Deleted, value);
         }
+
+        private string _AttTypeName;
+
+        public string AttTypeName
+        {
+            get => _AttTypeName;
+            set => SetProperty(ref _AttTypeName, value);
+        }
     }
 }

@@ -19,7 +19,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
     {
         public string[] ControlKeys { get; protected set; }
 
-        public BaseFormFieldTemplate(string[] controlKey)
+        public BaseFormFieldTemplate(params string[] controlKey)
         {
             ControlKeys = controlKey;
         }
@@ -125,7 +125,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
             {
                 Condition = KOHelpers.KoUnwrap<UIFieldBase>(x => x.HelpText),
                 Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.fontSize, "small") },
-                State = new ElementState(),
+                State = new ElementState(ElementStatesEnum.none),
                 Tooltip = new Tooltip()
                 {
                     KOBind = KOBuilder.Text<UIFieldBase>(x => x.HelpText)

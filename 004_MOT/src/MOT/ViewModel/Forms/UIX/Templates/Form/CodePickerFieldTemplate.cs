@@ -16,7 +16,7 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
     /// </summary>
     public class CodePickerFieldTemplate: BaseFormFieldTemplate
     {
-        public CodePickerFieldTemplate() : base(FormFieldType.CODE_PICKER)
+        public CodePickerFieldTemplate() : base(FormFieldType.CODE_PICKER.Name)
         {
         }
 

@@ -65,8 +65,8 @@ namespace MOT.ViewModel.Forms.UIX.Templates.Form
                     Bindings =
                     [
                         LOUIXPropertyBind.From(
-                            element: BaseElement.ConditionProperty, 
-                            expression: KOHelpers.NameOf<UIFieldBase>(x => x.FormReadOnly),
+                            BaseElement.ConditionProperty, 
+                            KOHelpers.NameOf<UIFieldBase>(x => x.FormReadOnly),
                             mode: LOBindMode.OneWay,
                             transform: new NegateTransform())
                     ]

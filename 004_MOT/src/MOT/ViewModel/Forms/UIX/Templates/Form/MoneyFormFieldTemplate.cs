@@ -25,7 +25,8 @@ public class MoneyFormFieldTemplate : BaseFormFieldTemplate
     {
         // The builder hands back the info and action panels through out parameters; the returned
         // fieldPanel is the one element the template emits, so children go into those panels.
-        var fieldPanel = UIXBuilder.InfosAndActionPanelBuilder(out var infoPanel, out var actionPanel);
+        EvviRel.AppBase.UIXView.Panels.IPanel infoPanel = null, actionPanel = null;
+        var fieldPanel = UIXBuilder.InfosAndActionPanelBuilder(ref infoPanel, ref actionPanel);
 
         infoPanel.AddChild(new LabelInput(BuildFormLabel(uiwithDebugIfos),
                                           KOBuilder
