@@ -363,12 +363,13 @@ namespace MOT.Model
         /// <summary>
         /// Returns the locally stored task when it is complete, and otherwise fetches it either
         /// through the query sync or through the service. It persists the result only when
-        /// storeInDB is set and the fetch returned something.
+        /// storeInDB is set and the fetch returned something. forceFullSync fetches even a complete
+        /// local task again.
         /// </summary>
-        public MTask RetrieveCompleteTask(long taskId, string hid, bool storeInDB = false, bool loadDecision = false)
+        public MTask RetrieveCompleteTask(long taskId, string hid, bool storeInDB = false, bool loadDecision = false, bool forceFullSync = false)
         {
             MTask query_task = this.FindTaskById(taskId);
-            if (query_task != null && !query_task.PartialTask)
+            if (!forceFullSync && query_task != null && !query_task.PartialTask)
             {
                 return query_task;
             }
@@ -566,7 +567,7 @@ namespace MOT.Model
         /// Skipped entirely while a status change is in progress. When called on the UI thread, the
         /// sync is queued as an event so the network work runs off that thread.
         /// </summary>
-        public void Sync(bool forced, object pars)
+        public void Sync(bool forced, object pars = null)
         {
             var syncType = (TaskSyncType?)pars;
             if (this.LastChangeTaskStatusActionStart != null)

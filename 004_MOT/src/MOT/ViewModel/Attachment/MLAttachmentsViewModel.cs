@@ -105,7 +105,7 @@ namespace MOT.ViewModel.Attachment
         {
             get
             {
-                return MApplication.Instance.Platform.ApplicationType.Equals(PlatformOS.IOS);
+                return MApplication.Instance.Platform.ApplicationType.Equals(ApplicationType.AppTypeIOS);
             }
         }
 
@@ -208,7 +208,7 @@ namespace MOT.ViewModel.Attachment
 
         public virtual bool IsTakePhotoAllowed()
         {
-            return MLApplication.MLInstance.UserGrants.CanCAN_ADD_ATTACHMENTS() && !MApplication.Instance.Platform.ApplicationType.Equals(PlatformOS.UWP) && !ReadOnly;
+            return MLApplication.MLInstance.UserGrants.CanCAN_ADD_ATTACHMENTS() && !MApplication.Instance.Platform.ApplicationType.Equals(ApplicationType.AppTypeWinRT_ARM) && !ReadOnly;
         }
 
         protected virtual bool IsAddAttachmentAllowed()
@@ -256,7 +256,7 @@ namespace MOT.ViewModel.Attachment
                 }
                 name = AttachmentHelper.Instance.CheckFileName(attachNamesList);
             }
-            AttachmentHelper.Instance.TakePhoto(AddCreatedAttachment, camera: 0, editing: false, name);
+            AttachmentHelper.Instance.TakePhoto(AddCreatedAttachment, 0, false, name);
         }
 
         //

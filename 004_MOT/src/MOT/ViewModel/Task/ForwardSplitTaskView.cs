@@ -51,8 +51,7 @@ namespace MOT.ViewModel.Task
                         TypographyUtility.TypographyStyle.ParagraphBold),
                     new AppBase.UIXView.Elements.Base.InputField(KOBuilder.Input<ForwardSplitTaskBaseViewModel>(x => x.Filter))
                     {
-                        IconPosition = PositionEnum.trailing,
-                        FloatingLabel = true
+                        IconPosition = PositionEnum.trailing
                     })
                 {
                     // Tapping the search icon calls the view model's Search handler; typing alone
@@ -60,7 +59,8 @@ namespace MOT.ViewModel.Task
                     Icon = new Icon(IconType.Search)
                     {
                         KOBind = KOBuilder.Click("Search")
-                    }
+                    },
+                    FloatingLabel = true
                 };
 
             fixedHeader.AddChild(labelInput);

@@ -13,11 +13,9 @@ namespace MOT.ViewModel.Task
 	/// <summary>
 	/// ML abstract task materials view model.
 	/// </summary>
-	public abstract class MLAbstractTaskMaterialsViewModel: XViewModel
+	public abstract partial class MLAbstractTaskMaterialsViewModel: XViewModel
 	{
-		/// <summary>
-		/// The stack mark constant.
-        /// </summary>
-		public static readonly string StackMark = "TaskMaterials.html";
+		// The stack mark is declared once, in MLAbstractTaskMaterialsViewModel.cs ("TASK_MATERIALS");
+		// the screens are pushed with it by MlViewFactory.
 	}
 }

@@ -18,7 +18,7 @@ namespace MOT.ViewModel.Task
     /// <summary>
     /// Base for the task materials screen; holds only its page path and stack mark.
     /// </summary>
-    public abstract class MLAbstractTaskMaterialsViewModel : XViewModel
+    public abstract partial class MLAbstractTaskMaterialsViewModel : XViewModel
     {
         public const string Html = "/task/logistics/TaskMaterial.html";
 

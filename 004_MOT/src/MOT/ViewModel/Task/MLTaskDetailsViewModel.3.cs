@@ -423,7 +423,7 @@ namespace MOT.ViewModel.Task
             pos.State = status;
 
             // The alarm is skipped for this local position update.
-            MLApplication.MLInstance.MOTModel.TaskModel.UpdateTask(MTask, skipAlarm: true);
+            MLApplication.MLInstance.MOTModel.TaskModel.UpdateTask(MTask);
         }
 
         public virtual void OpenTaskPositionForm(int positionId)

@@ -239,7 +239,7 @@ namespace MOT.ViewModel.Task
                     // name.
                     Dictionary<string, object> adapters = new Dictionary<string, object>();
                     adapters.Add(STACKMARK_DETAILS, this);
-                    form = new Forms.Components.UIForm(Forms.FormContext.New(this.MTask), mForm, adapters);
+                    form = new Forms.Components.UIForm(Forms.FormContext.New(this.MTask), mForm, null, adapters);
                     UIForms.Add(form);
                 }
 
@@ -279,7 +279,7 @@ namespace MOT.ViewModel.Task
                     adapters.Add(STACKMARK_DETAILS, this);
                     foreach (var mForm in mForms)
                     {
-                        Forms.Components.UIForm form = new Forms.Components.UIForm(Forms.FormContext.New(this.MTask), mForm, adapters);
+                        Forms.Components.UIForm form = new Forms.Components.UIForm(Forms.FormContext.New(this.MTask), mForm, null, adapters);
                         form?.MakeReadOnly();
                         forms.Add(form);
                         UIForms.Add(form);
@@ -334,7 +334,7 @@ namespace MOT.ViewModel.Task
             }
             Dictionary<string, object> adapters = new Dictionary<string, object>();
             adapters.Add(STACKMARK_DETAILS, this);
-            MOT.ViewModel.Forms.Components.UIForm formTemp = new Forms.Components.UIForm(Forms.FormContext.New(this.MTask), mForm, adapters);
+            MOT.ViewModel.Forms.Components.UIForm formTemp = new Forms.Components.UIForm(Forms.FormContext.New(this.MTask), mForm, null, adapters);
             formTemp?.MakeReadOnly();
             UIForms.Add(formTemp);
             WebForm webForm = new WebForm()
@@ -381,7 +381,7 @@ namespace MOT.ViewModel.Task
                 adapters.Add(STACKMARK_DETAILS, this);
                 foreach (var mForm in mForms)
                 {
-                    MOT.ViewModel.Forms.Components.UIForm formTemp = new Forms.Components.UIForm(Forms.FormContext.New(this.MTask), mForm, adapters);
+                    MOT.ViewModel.Forms.Components.UIForm formTemp = new Forms.Components.UIForm(Forms.FormContext.New(this.MTask), mForm, null, adapters);
                     formTemp?.MakeReadOnly();
                     UIForms.Add(formTemp);
                     // Every form is added to UIForms, but only those passing CustomizeWebFormList
@@ -431,7 +431,7 @@ namespace MOT.ViewModel.Task
                 // Forms are read from FormStorage per child id, but each form context is built
                 // from the father task.
                 List<MForm> formsTemp = FormStorage.Instance.FindByTaskTypeSubType(task.Id, type, subType);
-                _formDict.Add(task.Id, formsTemp.Select(f => new Forms.Components.UIForm(Forms.FormContext.New(this.MTask), f, customAdapters)).ToList());
+                _formDict.Add(task.Id, formsTemp.Select(f => new Forms.Components.UIForm(Forms.FormContext.New(this.MTask), f, null, customAdapters)).ToList());
             }
 
             return _formDict;
@@ -551,7 +551,7 @@ namespace MOT.ViewModel.Task
             // Only in-work tasks subtract the worked minutes; for example, duration 90 and 30
             // minutes worked give 60/90. The remainder is not clamped and can go negative once
             // work overruns the duration.
-            if ((MTask.Status == (int)TaskStatus.InWork || MTask.Status == (int)TaskStatus.InWorkRemote) && MTask.TimeInfo.CurrentWorkTimeMin(MTaskTimeInfo.TimeRoundingType.Nearest) is int currentWorkTime)
+            if ((MTask.Status == (int)TaskStatus.InWork || MTask.Status == (int)TaskStatus.InWork) && MTask.TimeInfo.CurrentWorkTimeMin(MTaskTimeInfo.TimeRoundingType.Nearest) is int currentWorkTime)
             {
                 return ((duration.Value - currentWorkTime).ToTimeIntervall() + "/" + duration.Value.ToTimeIntervall());
             }

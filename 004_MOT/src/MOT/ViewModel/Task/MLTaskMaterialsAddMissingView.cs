@@ -44,11 +44,10 @@ namespace MOT.ViewModel.Task
             fixedHeader.AddChild(new LabelInput(new Label(NlsStringUIX.Translate("TaskMaterialsAddMissing.Search", "Search"), TypographyStyle.SubTitle2),
                 new InputField(KOBuilder.Input<MLTaskMaterialsAddMissingViewModel>(x => x.SearchFilter, KOBindmodeType.oneway))
                 {
-                    FloatingLabel = true,
                     IconPosition = PositionEnum.leading,
                     Icon = new Icon(IconType.Search)
                 }
-            ));
+            ) { FloatingLabel = true });
         }
 
         protected override void Build(MainPanel mainPanel)
@@ -65,7 +64,7 @@ namespace MOT.ViewModel.Task
                 (
                     new ListItem(new VerticalPanel().AddChild(new TextField(KOHelpers.KoUnwrap<MOT.Storage.OM.MaterialMaster>(x => x.MaterialKey), TypographyStyle.SubTitle2))
                                .AddChild(new TextField(KOHelpers.KoUnwrap<MOT.Storage.OM.MaterialMaster>(x => x.Description), TypographyStyle.SubTitle1)))
-                    .WithKOBinding(KOBuilder.MarkingClick(KOHelpers.Root("SelectMaterial")))
+                    { KOBind = KOBuilder.MarkingClick(KOHelpers.Root("SelectMaterial")) }
                 )
             );
 

@@ -460,7 +460,7 @@ namespace MOT.ViewModel.TaskList
 
                 // + issue#3: 7724
                 var tasksResult = MLApplication.MLInstance.MOTModel.TaskModel.TaskSync.GetTasks(
-                    QrGetTasksByIds.GetQueryRequest(tasks_ids: plannableTask.Select(x => x.Id).ToArray()),
+                    QrGetTasksByIds.GetQueryRequest(plannableTask.Select(x => x.Id).ToArray()),
                     null,
                     TaskSync.SyncMode.partialMode,
                     new TaskSyncParameters(),
@@ -923,7 +923,7 @@ namespace MOT.ViewModel.TaskList
             // the list. The view model is built off the UI thread and navigation happens on it.
             // CurrentSelectedTask is read again at that later point, so a selection made in
             // between decides which view is shown.
-            XApplication.Instance.BackToLastScreenModel(this, true, animated: true);
+            XApplication.Instance.BackToLastScreenModel(this, true);
             MLApplication.MLInstance.PostponeExecuteBack(() =>
             {
                 MLTaskDetailsViewModel viewModel = CreateTaskDetailsViewModel(CurrentSelectedTask);
@@ -976,7 +976,7 @@ namespace MOT.ViewModel.TaskList
         }
 
         private void OnSelfDispatchDone(MTask task) {
-            XApplication.Instance.BackToFirstScreenModel(this, true, animated: true);
+            XApplication.Instance.BackToFirstScreenModel(this, true);
             RebuildData();  // issue#88:8609, to update task list after a scheduling
 
             // ==> makes the timer to check when the active task appears

@@ -1167,6 +1167,20 @@ namespace MOT.Communication.Datatypes.Task
             set { SetProperty(ref _FieldMap, value); }
         }
 
+        /// <summary>
+        /// Value of an additional field that the sync put into FieldMap (e.g. "BUSINESS_UNIT_ID");
+        /// default(T) when the map or the field is missing.
+        /// </summary>
+        public T GetAdditionalField<T>(string name)
+        {
+            object value;
+            if (FieldMap == null || !FieldMap.TryGetValue(name, out value) || value == null)
+                return default(T);
+            if (value is T typed)
+                return typed;
+            return (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
+        }
+
         public List<MFormIns> FormIds
         {
             get { return _FormIds; }

@@ -48,7 +48,7 @@ namespace MOT.ViewModel.Task.Services
 
             // Navigation first unwinds to this screen's marker so that repeated taps do not stack
             // screens on top of each other.
-            XApplication.Instance.BackToPreviousMarker(StackMark, animated: true);
+            XApplication.Instance.BackToPreviousMarker(StackMark);
 
             XScreen scrn = MLApplication.MLInstance.XViewFatory.CreateTaskServicesAddPerformedScreen(svVm);
 
@@ -85,7 +85,7 @@ namespace MOT.ViewModel.Task.Services
             vm.ServiceChanged += OnServiceChanged;
             XScreen scrn = MLApplication.MLInstance.XViewFatory.CreateTaskServiceInfoView(vm);
 
-            XApplication.Instance.BackToPreviousMarker(StackMark, animated: true);
+            XApplication.Instance.BackToPreviousMarker(StackMark);
             XApplication.Instance.NavigateTo(scrn, NavigationType.Back);
         }
 
