@@ -187,6 +187,10 @@ namespace MOT.Storage
         /// </summary>
         /// <param name="um"></param>
         /// <param name="overrideBackflowTracing"></param>
+        public UsedMaterial UseMaterialInTask(UsedMaterial um, bool? overrideBackflowTracing = null)
+        {
+            return UseMaterialInTask(um, overrideBackflowTracing, true);
+        }
 
         /// <summary>
         /// Called from WEB

@@ -81,7 +81,7 @@ namespace MOT.ViewModel.TaskAppointment
                         ),
                         new EvviRel.AppBase.UIXView.Elements.Composed.LabelInput(new Label(EvviRel.AppBase.UIXView.Elements.Base.NlsStringUIX.Translate("TaskAppointment_Remark", "Remark"), EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility.TypographyStyle.Paragraph),
                         new InputField(
-                            EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Input<TaskAppointmentConfirmationViewModel>(x => x.Remark, Type: KOBindmodeType.twoway), true))
+                            EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Input<TaskAppointmentConfirmationViewModel>(x => x.Remark, KOBindmodeType.twoway), true))
                         {
                             // The remark field is rendered only while RemarkVisible unwraps to
                             // true; the other three pickers are always shown.

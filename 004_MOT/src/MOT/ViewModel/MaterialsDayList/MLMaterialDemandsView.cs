@@ -79,7 +79,7 @@ namespace MOT.ViewModel.MaterialsDayList
             group1.Gap = EvviRel.AppBase.UIXView.Panels.FlexPanel.Gap.Small;
             
             var collPanel = new CollapsablePanel(
-                infoElement: new Label(KOHelpers.KoUnwrap<IMaterialDemand>(x => x.DestinationName), TypographyStyle.ParagraphBold),
+                new Label(KOHelpers.KoUnwrap<IMaterialDemand>(x => x.DestinationName), TypographyStyle.ParagraphBold),
              false,false);
             collPanel.Fit = true;
             var list1 = new List();

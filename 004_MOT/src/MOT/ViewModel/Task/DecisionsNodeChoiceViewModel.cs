@@ -110,7 +110,7 @@ namespace MOT.ViewModel.Task
                     int? num3 = null;
                     int? num4 = null;
 
-                    reportManager.Remove(taskId, TBReportStorageEntry.EntityType.TASK, reportType, num4, num3, num2, num, _task.TaskAllocId);
+                    reportManager.Remove(taskId, TBReportStorageEntry.EntityType.Task, reportType, num4, num3, num2, num, _task.TaskAllocId);
                 }
             }
 

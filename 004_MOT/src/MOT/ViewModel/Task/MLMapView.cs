@@ -63,7 +63,7 @@ namespace MOT.ViewModel.Task
 		protected override void Build(MainPanel mainPanel)
 		{
 			// Zero padding and Fit let the map fill the main panel edge to edge.
-			mainPanel.Padding = new ElementPadding(0);
+			mainPanel.Padding = new ElementPadding(0d);
 			mainPanel.AddChild(new VerticalPanel {Id = "map", Fit = true});
 		}
 

@@ -246,7 +246,7 @@ namespace MOT.ViewModel.Task
             UpdateTaskScreen(selectedMTask);
             if (selectedMTask == null)
             {
-                XApplication.Instance.BackToPreviousMarker(MLClockInViewModel.STACKMARK_TASKLIST, true, null, true);
+                XApplication.Instance.BackToPreviousMarker("MLTaskList", true, null, true);
             }
         }
 
@@ -275,7 +275,7 @@ namespace MOT.ViewModel.Task
 
             // Returns to the task list marker before navigating, so the detail screens don't pile
             // up on the back stack.
-            XApplication.Instance.BackToPreviousMarker(MLClockInViewModel.STACKMARK_TASKLIST, true, null, true);
+            XApplication.Instance.BackToPreviousMarker("MLTaskList", true, null, true);
 
             MLTaskDetailsViewModel taskDetailsViewModel = MLApplication.MLInstance.MLViewModelFactory.CreateTaskDetailsViewModel(selectedMTask);
             XScreen taskDetialsScreen = MLApplication.MLInstance.XViewFatory.CreateTaskOverviewView(taskDetailsViewModel);

@@ -203,8 +203,8 @@ namespace MOT.ViewModel.Task
                 Children =
                 {
                    new CollapsablePanel(new Label(KoUnwrap<MTaskContact>(x => x.ContactTypeString), TypographyUtility.TypographyStyle.Smallest),
-                    Collapsed: false,
-                    AlwaysExpandable: false)
+                    defaultCollapsed: false,
+                    doNotCollapse: false)
                    {
                          // Order here is the order on screen: person, address, phones, e-mail,
                          // settings; every section gets all five panels, each built fresh per call

@@ -49,7 +49,7 @@ public class MLTaskDetailsView : BasePage
         // is chosen, otherwise the order-overview title is shown. The translated strings are
         // inserted between single quotes, so a translation containing a single quote would end the
         // literal early and break the expression.
-        BuildKonomaHeader(Text(AppBase.UIXView.KOBinding.JS.And.@from(IsValidValue("IsTaskWork"), KoUnwrap("IsTaskWork")).Evaluate()
+        BuildKonomaHeader(Text(AppBase.UIXView.KOBinding.JS.And.@from(IsValidValue("IsTaskWork"), KOHelpers.KoUnwrap("IsTaskWork")).Evaluate()
                                                       + " ? '" + NlsStringUIX.Translate("TaskWorkHistory_Report_Overiview", "Work Task History Overview") + "' : '" + NlsStringUIX.Translate("TaskOverview_Title", "Order overview") + "'"), Html.Body);
     }
 
@@ -278,8 +278,8 @@ public class MLTaskDetailsView : BasePage
                                            {
                                                    new Label(title: NlsStringUIX.Translate("TaskOverview_Attachments", "Attachments"),
                                                            typographyStyle: TypographyUtility.TypographyStyle.Subheading),
-                                                   new TextField(nameOf: NameOf<MLTaskDetailsViewModel>(x => x.AttachmentsIndicator),
-                                                           typographyStyle: TypographyUtility.TypographyStyle.Meta)
+                                                   new TextField(NameOf<MLTaskDetailsViewModel>(x => x.AttachmentsIndicator),
+                                                           TypographyUtility.TypographyStyle.Meta)
                                            }
                                    },
                                    new ListItem()
@@ -289,8 +289,8 @@ public class MLTaskDetailsView : BasePage
                                            {
                                                    new Label(title: NlsStringUIX.Translate("TaskOverview_TaskVisits", "TaskVisits"),
                                                            typographyStyle: TypographyUtility.TypographyStyle.Subheading),
-                                                   new TextField(nameOf: "TaskVisitsIndicator",
-                                                           typographyStyle: TypographyUtility.TypographyStyle.Meta)
+                                                   new TextField("TaskVisitsIndicator",
+                                                           TypographyUtility.TypographyStyle.Meta)
                                            }
                                    },
                                    new ListItem()
@@ -300,8 +300,8 @@ public class MLTaskDetailsView : BasePage
                                            {
                                                    new Label(title: NlsStringUIX.Translate("TaskOverview_Materials", "Materials"),
                                                            typographyStyle: TypographyUtility.TypographyStyle.Subheading),
-                                                   new TextField(nameOf: "TaskMaterialsIndicator",
-                                                           typographyStyle: TypographyUtility.TypographyStyle.Meta)
+                                                   new TextField("TaskMaterialsIndicator",
+                                                           TypographyUtility.TypographyStyle.Meta)
                                            }
                                    },
                                    new ListItem()
@@ -326,13 +326,12 @@ public class MLTaskDetailsView : BasePage
                            }
         };
         
-        // The task details sit in a collapsible panel that starts expanded (isCollapsed: false);
-        // the isVisible argument is passed as false here, and vPanel is the panel's only child.
+        // The task details sit in a collapsible panel that starts expanded (defaultCollapsed: false);
+        // vPanel is the panel's only child.
         mainPanel.AddChild(new CollapsablePanel(
-                header: new Label(title: NlsStringUIX.Translate("task_info", "Task Info"),
+                new Label(title: NlsStringUIX.Translate("task_info", "Task Info"),
                         typographyStyle: TypographyUtility.TypographyStyle.Subheading),
-                isCollapsed: false,
-                isVisible: false)
+                defaultCollapsed: false)
                            {
                                    Children = { vPanel }
                            }

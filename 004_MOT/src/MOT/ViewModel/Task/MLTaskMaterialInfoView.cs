@@ -249,7 +249,7 @@ namespace MOT.ViewModel.Task
                                         // serial-number managed. This reads the page-level
                                         // material master, not the row's, so every row switches
                                         // together.
-                                        Condition = new PValue(KoUnwrap(Root<MLTaskMaterialInfoViewModel>(x => x.TaskMaterialInfo.MaterialMaster.SerialNumberManaged))).Negate().Evaluate()
+                                        Condition = new PValue(KOHelpers.KoUnwrap(Root<MLTaskMaterialInfoViewModel>(x => x.TaskMaterialInfo.MaterialMaster.SerialNumberManaged))).Negate().Evaluate()
                                     },
                                     new LabelText(new Label(NlsStringUIX.Translate("TaskMaterialInfoView_SerialNumber", "Serial Nr.")),
                                         new TextField() 
@@ -264,7 +264,7 @@ namespace MOT.ViewModel.Task
                                         // Shown only for serial-number-managed materials, the
                                         // opposite case of the editable quantity above, so exactly
                                         // one of the two appears.
-                                        Condition = new PValue(KoUnwrap(Root<MLTaskMaterialInfoViewModel>(x => x.TaskMaterialInfo.MaterialMaster.SerialNumberManaged))).Evaluate()
+                                        Condition = new PValue(KOHelpers.KoUnwrap(Root<MLTaskMaterialInfoViewModel>(x => x.TaskMaterialInfo.MaterialMaster.SerialNumberManaged))).Evaluate()
                                     },
                                     new LabelText(new Label(NlsStringUIX.Translate("TaskMaterialInfoView_Quantity", "Quantity")),
                                         new TextField() 
@@ -279,7 +279,7 @@ namespace MOT.ViewModel.Task
                                         // Also limited to serial-number-managed materials, where
                                         // quantity is shown read-only as text next to the serial
                                         // row.
-                                        Condition = new PValue(KoUnwrap(Root<MLTaskMaterialInfoViewModel>(x => x.TaskMaterialInfo.MaterialMaster.SerialNumberManaged))).Evaluate()
+                                        Condition = new PValue(KOHelpers.KoUnwrap(Root<MLTaskMaterialInfoViewModel>(x => x.TaskMaterialInfo.MaterialMaster.SerialNumberManaged))).Evaluate()
                                     },
                                     new LabelText(new Label(NlsStringUIX.Translate("TaskMaterialInfoView_BinLocation", "BinLocation")),
                                         new TextField() 

@@ -114,8 +114,8 @@ namespace MOT.ViewModel.Task
             MaterialMasterFavouriteManagement mm = new MaterialMasterFavouriteManagement(new FieldSearchMaterialMaster(),
                     false, new FavouriteManager("MATERIAL_MASTER", (string s) => { UpdateFilteredResult(); }));
 
-            var view = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/configuration/MaterialMasterFavouriteView.html", mm,
-                      htmlfile: "/logistics/MaterialMasterSearchView.html");
+            var view = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/MaterialMasterSearchView.html", mm,
+                      stackmark: "/configuration/MaterialMasterFavouriteView.html");
 
             // The stack is unwound to this screen before the favourite view is pushed, so
             // returning lands back here and the favourite callback can refresh the list.

@@ -60,14 +60,13 @@ namespace MOT.ViewModel.TaskList
         {
             var list = new List(ListStyle.SearchResult);
             list.KOBind = KOBuilder.Foreach<MLTasksListViewModel>(x => x.ItemsSource, KOBindmodeType.none);
-            list.FlexPanel.Gap = Gap.Normal;
+            list.Gap = Gap.Normal;
 
             // Each group starts collapsed; its header falls back to "--" when the key text is
             // empty.
             var groupPanel = new CollapsablePanel(
                 new TextField(KOHelpers.FillIfEmptyTxt(KeyString(), "--"), TypographyStyle.Heading3),
-                hasInverseBackground: false,
-                initialExpanded: false
+                defaultCollapsed: true
             ) { Fit = true };
 
             // This inner foreach runs inside each group, so its binding context is a

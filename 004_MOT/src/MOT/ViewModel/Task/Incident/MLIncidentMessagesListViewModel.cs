@@ -43,7 +43,7 @@ namespace MOT.ViewModel.Task.Incident
 
         private void TaskModelOnStorageEventNotification (object sender, TaskStorageEvent e)
         {
-            if (e.StorageType.IntValue != (int) MOT.Storage.StorageType.TaskList)
+            if (e.StorageType.IntValue != TaskStorageType.ST_NONE.IntValue)
                 return;
 
             // Only the active task of the sending model is compared; other tasks and non-task-list

@@ -534,7 +534,7 @@ namespace MOT.ViewModel.Task.Package
                     // Counts only sub-tasks that have left Planned and are below Completed,
                     // grouped by task type name; the result is lines like "3 Pickup" joined by
                     // newlines. With no matching children the summary becomes empty.
-                    if (t.Status != TaskStatus.Planned.ToInt() && t.Status < TaskStatus.Completed.ToInt())
+                    if (t.Status != TaskStatus.PreAssigned.ToInt() && t.Status < TaskStatus.Completed.ToInt())
                     {
                         if (!packetSummary.TryGetValue(t.TaskType.Name, out count))
                         {
@@ -572,7 +572,7 @@ namespace MOT.ViewModel.Task.Package
 
                 if (task.Status != TaskStatus.Completed.ToInt() &&
                     task.Status != TaskStatus.OnHold.ToInt() &&
-                    task.Status != TaskStatus.Cancelled.ToInt() &&
+                    task.Status != TaskStatus.Canceled.ToInt() &&
                     GetAvailablePositionsCount(task) > 0)
                 {
                     count += 1;
@@ -605,7 +605,7 @@ namespace MOT.ViewModel.Task.Package
             {
                 // A state of 0 is treated like an available position, so positions with no state
                 // set still count as pending.
-                return task.Positions.Count(p => (p.State == PositionState.PositionAvailable.ToInt()
+                return task.Positions.Count(p => (p.State == MTaskPositionStateConstants.NEW
                                         || p.State == 0));
             }
 

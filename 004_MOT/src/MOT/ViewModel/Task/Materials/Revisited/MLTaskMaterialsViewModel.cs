@@ -101,7 +101,7 @@ namespace MOT.ViewModel.Task.Materials.Revisited
             this.AddUsedMaterial = new RelayCommand(OnAddUsedMaterial)
             {
                 IsVisible = MLApplication.MLInstance.UserGrants.CanUSE_TASK_MATERIALS(false),
-                IsEnabled = task.Status == MOT.Communication.Datatypes.Task.TaskStatus.TripStarted.ToInt() || task.Status == MOT.Communication.Datatypes.Task.TaskStatus.InWork.ToInt() || task.Status == MOT.Communication.Datatypes.Task.TaskStatus.Completed.ToInt()
+                IsEnabled = task.Status == MOT.ViewModel.TaskStatus.TripStarted.ToInt() || task.Status == MOT.ViewModel.TaskStatus.InWork.ToInt() || task.Status == MOT.ViewModel.TaskStatus.Completed.ToInt()
             };
 
             AddMissingMaterial = new RelayCommand(OnAddMissingMaterial)
