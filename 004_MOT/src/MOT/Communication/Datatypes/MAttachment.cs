@@ -9,7 +9,7 @@ namespace MOT.Communication.Datatypes
     /// with its content (Body) and thumbnail. The page shows the content as a data URL built from
     /// the body and the MIME type of the file extension.
     /// </summary>
-    public class MAttachment : MOTAttachment, MOT.Sql.Attachment.IAttachment
+    public class MAttachment : MOTAttachment
     {
         public override string getJavaEntityClassName()
         {
@@ -51,18 +51,6 @@ namespace MOT.Communication.Datatypes
         {
             get => ClientQueryStreamHID;
             set => ClientQueryStreamHID = value;
-        }
-
-        long MOT.Sql.Attachment.IAttachment.Id
-        {
-            get => Id;
-            set => Id = (int)value;
-        }
-
-        long MOT.Sql.Attachment.IAttachment.OwnerId
-        {
-            get => OwnerId;
-            set => OwnerId = (int)value;
         }
 
         /// <summary>
