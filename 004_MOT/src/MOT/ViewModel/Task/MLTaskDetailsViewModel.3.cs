@@ -553,7 +553,7 @@ namespace MOT.ViewModel.Task
         /// True iff resource is not ready for work
         /// </summary>
         public bool ResourceSuspended =>
-            MLApplication.MLInstance.ResourceModel.Status == ResourceStatus.GOING_TO_HOME;
+            MLApplication.MLInstance.ResourceModel.Status == Communication.Datatypes.ResourceStatus.GOING_TO_HOME;
 
         #endregion
 
