@@ -406,9 +406,9 @@ namespace MOT
             return CreateWebViewScreen(name, viewModel, null, null);
         }
 
-        public XScreen CreateWebViewScreen(string name, XViewModel viewModel, string stackmark)
+        public XScreen CreateWebViewScreen(string name, XViewModel viewModel, string stackMarker)
         {
-            return CreateWebViewScreen(name, viewModel, null, stackmark);
+            return CreateWebViewScreen(name, viewModel, null, stackMarker);
         }
 
         public XScreen CreateWebViewScreen(string name, XViewModel viewModel, WebViewHandler handler)

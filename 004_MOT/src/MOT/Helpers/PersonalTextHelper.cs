@@ -16,7 +16,7 @@ namespace MOT.Helpers
         string _filterGroupName;
         public List<MPersonalText> mpt { get; private set; }
 
-        public PersonalTextHelper(string filterGroupName)
+        public PersonalTextHelper(string filterGroupName = null)
         {
             _filterGroupName = filterGroupName;
             refreshList(_filterGroupName);

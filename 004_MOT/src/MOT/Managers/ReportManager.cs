@@ -64,12 +64,12 @@ namespace MOT.Managers
          * For Report not liked to a Task 
          */
         public List<MReport> FindAllEntityReports(int? id, TBReportStorageEntry.EntityType? entityType,
-            int? reportType, int? EntityTemplReportTemplId,
-            int? sourceState, int? destinationState,
-            int? templateId, int? taskAllocId, int? status = null)
+            int? reportType = null, int? EntityTemplReportTemplId = null,
+            int? sourceStatus = null, int? destinationStatus = null,
+            int? templateId = null, int? taskAllocId = null, int? status = null)
         {
             return FindAllGeneric(id, entityType, reportType, EntityTemplReportTemplId, null,
-                    sourceState, destinationState, templateId, taskAllocId, status)
+                    sourceStatus, destinationStatus, templateId, taskAllocId, status)
                         ?.FindAll((e) => e.Value is MReport)
                         .Select(x =>
                             {
@@ -338,7 +338,7 @@ namespace MOT.Managers
         virtual public void Remove(int entityId, TBReportStorageEntry.EntityType type,
             int? reportType, int? sequence,
             int? sourceState, int? destinationState,
-            int? templateId, int taskAllocId)
+            int? templateId = null, int taskAllocId = -1)
         {
             MLDatabase DB = MLApplication.MLInstance.DB;
 
@@ -427,7 +427,7 @@ namespace MOT.Managers
         /// The function deactivate executions and knockouts of event.
         /// </summary>
         /// <param name="context">the report to show</param>
-        public void ShowReportView(ReportContext context, EventHandler<EventArgs> onReportDone, bool historyReport = false)
+        public void ShowReportView(ReportContext context, EventHandler<EventArgs> onReportDone = null, bool historyReport = false)
         {
             // Fire-and-forget: exceptions inside the async method are not seen by the caller, and
             // historyReport is not passed on.

@@ -75,8 +75,8 @@ namespace MOT.ViewModel
             List<long> allMaterialReports = new List<long>();
             foreach (var ta in Attachments)
             {
-                allAttachments.AddRange(ta.Attachments.Select(x => x.Id));
-                allMaterialReports.AddRange(ta.MaterialReports.Select(x => x.Id));
+                allAttachments.AddRange(ta.Attachments.Select(x => (long)x.Id));
+                allMaterialReports.AddRange(ta.MaterialReports.Select(x => (long)x.Id));
             }
             SelectedAttachments.Clear();
             SelectedAttachments.Set(allAttachments);

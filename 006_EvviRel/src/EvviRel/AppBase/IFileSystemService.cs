@@ -44,5 +44,5 @@ public interface IFileSystemService
 	/// <summary>
 	/// versionNr defaults to 0 when omitted, and every other part must be supplied.
 	/// </summary>
-	string buildtempFilename(long ownerId, int ownerCid, long Id, string attachmentName, string attachmentExtension, int versionNr = 0);
+	string buildtempFilename(long ownerId, int ownerCid, long Id, string attachmentName, string attachmentExtension = null, int versionNr = 0);
 }

@@ -41,7 +41,7 @@ namespace MOT.View.Report
 
         protected override void BuildHeader()
         {
-            UIXViewUtility.BuildTortadorHeader(NlsStringUIX.Translate("ReportView_Title", "Report"), Html.Body);
+            UIXViewUtility.BuildKonomaHeader(NlsStringUIX.Translate("ReportView_Title", "Report"), Html.Body);
         }
 
         /// <summary>

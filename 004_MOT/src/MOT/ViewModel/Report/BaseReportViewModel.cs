@@ -202,7 +202,7 @@ namespace MOT.ViewModel.Report
             if (Context?.Report == null || Context?.ReportTemplate == null)
                 return;
 
-            if (e.EventType == ReportStorageEventType.Synchronized && e.EntityId == Context.Report.EntityID && e.TaskAllocId == Context.TaskAllocId)
+            if (e.EventType == ReportStorageEventType.Changed && e.EntityId == Context.Report.EntityID && e.TaskAllocId == Context.TaskAllocId)
             {
                 if (e.Synchronized.FirstOrDefault(x => x.EntityTemplReportTemplId == Context.ReportTemplate.EntityTemplReportTemplId) == null)
                     return;

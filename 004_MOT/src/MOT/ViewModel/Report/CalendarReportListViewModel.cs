@@ -97,12 +97,12 @@ namespace MOT.ViewModel.Report
                     // warning.
                     if (evRes.ResultValue is bool && (bool)evRes.ResultValue)
                     {
-                        Log.Logger.info("CalendarReportListViewModel.CheckCalendar: the caldendar successfully exists");
+                        Logger.info("CalendarReportListViewModel.CheckCalendar: the caldendar successfully exists");
                         base.OnReportRowSelected(row);
                     }
                     else
                     {
-                        Log.Logger.info("CalendarReportListViewModel.CheckCalendar: the caldendar doesn't exists anymore");
+                        Logger.info("CalendarReportListViewModel.CheckCalendar: the caldendar doesn't exists anymore");
                         MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("CalendarReportListViewModel.CalendarNotAvailableAnymore", "This calendar (id:{0}) is not available anymore, please go back and make a sync before to continue", calendarId), MessageType.Warn);
                     }
                 }
@@ -133,7 +133,7 @@ namespace MOT.ViewModel.Report
                 OnReportDownloadConfirmedPost
             );
 
-            MEventHandler noConfirm = new MEventHandler(null);
+            MEventHandler noConfirm = new MEventHandler();
 
             var header = MApplication.Translate("Confirm", "Confirm");
             var message = MApplication.Translate("ReportListViewModel_DownloadReport", "Do you really want to download the report?");

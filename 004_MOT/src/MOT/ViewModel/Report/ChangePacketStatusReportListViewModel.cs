@@ -253,12 +253,12 @@ namespace MOT.ViewModel.Report
                         report.PropertyChanged += OnReportPropertyChanged;
                         if (row.Mandatory)
                         {
-                            allMandatoryDone &= report.Status == (int)ReportStatus.Done;
-                            mandatoryNotAllDone |= report.Status != (int)ReportStatus.Done;
+                            allMandatoryDone &= report.Status == (int)ReportStatus.Fullfilled;
+                            mandatoryNotAllDone |= report.Status != (int)ReportStatus.Fullfilled;
                         }
                         else
                         {
-                            anyOptionalDone |= report.Status != (int)ReportStatus.Done;
+                            anyOptionalDone |= report.Status != (int)ReportStatus.Fullfilled;
                         }
                     }
                 }
@@ -338,7 +338,7 @@ namespace MOT.ViewModel.Report
                 {
                     // Rows without a context, template or report are skipped, so they never block
                     // Proceed.
-                    canProceed &= !ti.ReportRows.Any(row => row.Context != null && row.Context.ReportTemplate != null && row.Context.Report != null && row.Context.ReportTemplate.Mandatory && row.Context.Report.Status != (int)ReportStatus.Done);
+                    canProceed &= !ti.ReportRows.Any(row => row.Context != null && row.Context.ReportTemplate != null && row.Context.Report != null && row.Context.ReportTemplate.Mandatory && row.Context.Report.Status != (int)ReportStatus.Fullfilled);
                 }
             }
             ProceedCommand.IsEnabled = canProceed && statusAllowsProceeding;

@@ -22,7 +22,7 @@ using Newtonsoft.Json;
 using MOT.Sql.calendar;
 using EvviRel.AppBase.Gui.Command;
 
-using TaskStatus = MOT.Managers.Task.TaskStatus;
+using TaskStatus = MOT.ViewModel.TaskStatus;
 
 namespace MOT.ViewModel.Report
 {

@@ -199,7 +199,7 @@ namespace MOT.ViewModel.Report
         /// </summary>
         public virtual void OnReportRowSelected(ReportInstanceRow row)
         {
-            if (MLApplication.MLInstance.ResourceModel.TripStatus != MOT.Communication.Datatypes.Resource.MResourceModel.TripStatuses.Free)
+            if (MLApplication.MLInstance.ResourceModel.TripStatus != (int)MOT.Model.ResourceTripStatusEnum.None)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Info"), MApplication.Translate("ReportList_CantEditReportWhileTravelling", "Reports can't be opened while travelling"));
                 return;

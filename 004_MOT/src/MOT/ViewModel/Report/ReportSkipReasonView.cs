@@ -38,7 +38,7 @@ namespace MOT.ViewModel.Report
         protected override void BuildHeader()
         {
 
-            UIXViewUtility.BuildTortadorHeader(NlsStringUIX.Translate("ReportSkipReason_Title", "Skip Reason"), Html.Body);
+            UIXViewUtility.BuildKonomaHeader(NlsStringUIX.Translate("ReportSkipReason_Title", "Skip Reason"), Html.Body);
         }
 
         protected override void Build(EvviRel.AppBase.UIXView.Panels.FlexPanel.MainPanel mainPanel)

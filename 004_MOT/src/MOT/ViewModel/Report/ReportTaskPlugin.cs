@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using static EvviRel.AppBase.Utils.Extentions;
-using SubSystem = EvviRel.AppBase.SubSystem;
 using MOT.Communication.Datatypes.Report;
 
 using MOT.Communication.Datatypes.Task;
@@ -9,7 +8,6 @@ using MOT.ViewModel.Report.FormReport;
 using MOT.Bl.TaskFSM;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
-using Server = EvviRel.AppBase.Server;
 
 
 

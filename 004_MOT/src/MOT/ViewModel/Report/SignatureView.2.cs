@@ -312,8 +312,8 @@ namespace MOT.ViewModel.Report
                 // event is only logged and no message is shown.
                 if (!SignatureForm.FormCtx.js.ExecuteSaveScript())
                 {
-                    (this + ".UIForm " + SignatureForm.Form.FormName + ", " + SignatureForm.Form.SaveScript +
-                     " avoid Save!").info();
+                    Logger.info(this + ".UIForm " + SignatureForm.Form.FormName + ", " + SignatureForm.Form.SaveScript +
+                     " avoid Save!");
                     return false;
                 }
             }

@@ -267,7 +267,7 @@ namespace MOT.Communication.Datatypes.Report
         /// compared as nullable ints, so null matches only null, never 0. Throws if Entries is
         /// null.
         /// </summary>
-        public MReportEntry GetEntryValue(string category, string fieldName, int? sequence, int? subSequence)
+        public MReportEntry GetEntryValue(string category, string fieldName, int? sequence = null, int? subSequence = null)
         {
             return Entries.FirstOrDefault(re => StringUtils.ValuesAreEqual(re.Category, category) &&
                                                 StringUtils.ValuesAreEqual(re.Fieldname, fieldName) &&

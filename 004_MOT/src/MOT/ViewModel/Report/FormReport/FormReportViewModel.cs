@@ -169,7 +169,7 @@ namespace MOT.ViewModel.Report.FormReport
                 }
 
                 // When the table edits new rows inside the form, no row dialog is opened.
-                if (table.OnAddRow(this) == UITable.OnAddRowType.EDIT_IN_FORM)
+                if (table.OnAddRow(this) == AddRowResult.AddedFromHandler)
                     return;
 
                 if (!table.ReadOnly && table.MTableForm.CanInsertRow && !table.MTableForm.MotInlineEdit)
@@ -328,7 +328,7 @@ namespace MOT.ViewModel.Report.FormReport
             if (Form == null) return;
             // A validated report is read-only unless it is still pending; both summary modes are
             // always read-only.
-            bool readonlyFlag = this.Report.Status == ReportStatus.StatusValidated && !IsPending();
+            bool readonlyFlag = this.Report.Status == (int)ReportStatus.Fullfilled && !IsPending();
             bool readonlyOptimal = new[] { ReportViewMode.ExternalSummary, ReportViewMode.InternalSummary }.Contains(value) || readonlyFlag;
 
             switch (value)

@@ -15,7 +15,6 @@ using EvviRel.AppBase.Utils;
 using System.ComponentModel;
 using Newtonsoft.Json;
 using MOT.ViewModel.Networks;
-using DbPath = EvviRel.AppBase.Network.DatabaseNetworkConnector.DbPath;
 using EvviRel.AppBase.Log;
 
 namespace MOT.ViewModel.Report.MetaReport

@@ -14,7 +14,6 @@ using MOT.Sql.warehousing;
 using MOT.Storage;
 using MOT.Storage.OM;
 using MOT.Utils;
-using ViewResources = MOT.View.Resources.Strings;
 using static EvviRel.AppBase.UIXView.Renderers.standard.TypographyUtility;
 
 namespace MOT.ViewModel.Report.StocksListView {
