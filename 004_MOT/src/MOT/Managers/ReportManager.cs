@@ -336,8 +336,8 @@ namespace MOT.Managers
          * For Report not liked to a Task
          */
         virtual public void Remove(int entityId, TBReportStorageEntry.EntityType type,
-            int? reportType, int? sequence,
-            int? sourceState, int? destinationState,
+            int? reportType, int? sequence = null,
+            int? sourceState = null, int? destinationState = null,
             int? templateId = null, int taskAllocId = -1)
         {
             MLDatabase DB = MLApplication.MLInstance.DB;
