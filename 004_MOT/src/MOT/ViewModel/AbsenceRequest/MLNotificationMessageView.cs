@@ -6,7 +6,6 @@ using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.KOBinding.KOItems;
 using AppBase.UIXView.KOBinding.JS;
-using static AppBase.UIXView.KOBinding.JS.JSBuilder.GlobalScope;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using EvviRel.AppBase.UIXView;
 using EvviRel.AppBase.UIXView.Panels;
@@ -133,7 +132,7 @@ namespace MOT.ViewModel.AbsenceRequest
         {
             return new TextField(KOHelpers.ToDateTimeStringWithCollapsedDateIfEquals<QrUserNotifications>(x => x.ENTITYSTARTDT, x => x.ENTITYENDDT), TypographyUtility.TypographyStyle.Heading3)
             {
-                Flex = new FlexLength(flexGrow: false, flexShrink: true)
+                Flex = new FlexLength(grow: false, shrink: true)
                 {
                     Auto = true
                 }

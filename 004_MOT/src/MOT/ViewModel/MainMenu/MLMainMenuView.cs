@@ -261,9 +261,8 @@ namespace MOT.ViewModel.MainMenu
                     commandListPanel.AddChild(command);
                 }
             }
-            // initialState: false means every section starts collapsed each time the page is
-            // built.
-            var sectionPanel = new CollapsablePanel(nlsStringUIX, iconType != null ? new Icon(iconType.Value) : null, initialState: false, animated: false) { Fit = true };
+            // Every section starts collapsed each time the page is built.
+            var sectionPanel = new CollapsablePanel(nlsStringUIX, iconType != null ? new Icon(iconType.Value) : null, defaultCollapsed: true) { Fit = true };
             sectionPanel.Condition = condition;
             sectionPanel.Children.Add(commandListPanel);
             return sectionPanel;

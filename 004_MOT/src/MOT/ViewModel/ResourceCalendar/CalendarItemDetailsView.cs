@@ -146,7 +146,7 @@ namespace MOT.ViewModel.ResourceCalendar
         protected virtual IElement BuildDescriptionBlock() {
             return new LabelText(
                  new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_Description", "Description"), TypographyStyle.Label),
-                 new TextField { KOBind = KOBuilder.Text("Description()".FillIfEmptyTxt("--")) },
+                 new TextField { KOBind = KOBuilder.Text(KOHelpers.FillIfEmptyTxt("Description()", "--")) },
                  condition: "typeof Description !== 'undefined'");
         }
 
@@ -162,11 +162,11 @@ namespace MOT.ViewModel.ResourceCalendar
                 Children =
                 {
                     UIXBuilder.TextualElementsRow(
-                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_FirstWorkStart", "First work start"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text("FirstWorkStart()".FillIfEmptyTxt("--").ToDateTimeString()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"),
-                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_LastWorkEnd", "Last work end"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text("LastWorkEnd()".FillIfEmptyTxt("--").ToDateTimeString()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()")),
+                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_FirstWorkStart", "First work start"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString(KOHelpers.FillIfEmptyTxt("FirstWorkStart()", "--"))) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"),
+                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_LastWorkEnd", "Last work end"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString(KOHelpers.FillIfEmptyTxt("LastWorkEnd()", "--"))) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()")),
                     UIXBuilder.TextualElementsRow(
-                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_WorkTime", "Work time"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text("WorkTime()".ToReadableHourMinutes()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"),
-                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_PauseTime", "Pause time"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text("PauseTime()".ToReadableHourMinutes()) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"))
+                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_WorkTime", "Work time"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text(KOHelpers.ToReadableHourMinutes("WorkTime()")) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"),
+                        new LabelText(new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_PauseTime", "Pause time"), TypographyStyle.Label), new TextField { KOBind = KOBuilder.Text(KOHelpers.ToReadableHourMinutes("PauseTime()")) }, condition: "typeof Ended !== 'undefined' && ko.evvirel.utils.isValidValue(Ended) && Ended()"))
                 }
             };
         }
