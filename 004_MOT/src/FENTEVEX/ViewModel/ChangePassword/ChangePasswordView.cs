@@ -42,11 +42,11 @@ namespace MOT.ViewModel.ChangePassword
                     Html.Body);
         }
 
-        protected override void Build(FlexPanel.MainPanel mainPanel)
+        protected override void Build(MainPanel mainPanel)
         {
-            FlexPanel.MainPanel main = mainPanel;
+            MainPanel main = mainPanel;
             // Create elements and add them to the page
-            FlexPanel.VerticalPanel page = new FlexPanel.VerticalPanel()
+            VerticalPanel page = new VerticalPanel()
             {
                 Children =
                 {

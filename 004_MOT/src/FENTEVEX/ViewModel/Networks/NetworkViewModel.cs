@@ -14,6 +14,7 @@ using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Transactionnetwork;
 using MOT.Storage;
 using MOT.Managers;
+using Jint;
 
 namespace MOT.ViewModel.Networks
 {
@@ -114,7 +115,7 @@ namespace MOT.ViewModel.Networks
                         // next prefill pass starts from the finished network.
                         MLApplication.MLInstance.ReportManager.Remove(_task.Id,
                             TBReportStorageEntry.EntityType.Task,
-                            500,
+                            500, null, null, null, null,
                             taskAllocId: _task.TaskAllocId);
                         SaveNetwork();
 

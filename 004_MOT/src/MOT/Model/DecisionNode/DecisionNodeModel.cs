@@ -6,7 +6,7 @@ namespace MOT.Model.DecisionNode
     internal class DecisionNodeModel : BindableBase
     {
         public DecisionNodeModel(int nodeId, string decistionCaption,
-             IEnumerable<DecisionOptionModel> options,  string notice)
+             IEnumerable<DecisionOptionModel> options,  string notice = null)
         {
             DecisionCaption = decistionCaption;
             NodeId = nodeId;

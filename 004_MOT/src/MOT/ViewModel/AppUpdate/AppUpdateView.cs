@@ -25,9 +25,8 @@ namespace MOT.ViewModel.AppUpdate
 
         protected override void BuildHeader()
         {
-            // The header title is translated; the false argument is passed through to the shared
-            // header builder as it stands.
-            UIXViewUtility.BuildTortadorHeader(NlsStringUIX.Translate("AppUpdate_Title", "Application update"), Html.Body, false);
+            // The header title is translated; the header has no expander icon.
+            UIXViewUtility.BuildKonomaHeader(NlsStringUIX.Translate("AppUpdate_Title", "Application update"), Html.Body, false, UIXViewUtility.backCommand);
         }
 
 

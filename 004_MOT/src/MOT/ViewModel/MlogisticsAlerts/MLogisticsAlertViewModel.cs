@@ -75,7 +75,7 @@ namespace MOT.ViewModel.MlogisticsAlerts
 		/// </summary>
 		public async void ShowMlogisticsAlertAttach(MMlogisticsAlertAttach attach)
 		{
-			if (attach.Type == MMlogisticsAlertAttachType.LINK)
+			if (attach.Type == AttachmentType.URL)
 			{
 				var openUrl = new MEventHandler(
 					delegate (MEvent ev)
@@ -95,7 +95,7 @@ namespace MOT.ViewModel.MlogisticsAlerts
 
 			// The same temp file name is used for the cached read and for opening a downloaded
 			// body, so a file already on disk is opened without asking or downloading.
-			string tempFilename = MApplication.Instance.Platform.FileSystemService.buildtempFilename(0, 0, attach.Id, attach.Name);
+			string tempFilename = MApplication.Instance.Platform.FileSystemService.buildtempFilename(0, 0, attach.Id, attach.Name, null);
 			byte[] body = MApplication.Instance.Platform.FileSystemService.ReadTmpFile(tempFilename);
 			if (body != null)
 			{

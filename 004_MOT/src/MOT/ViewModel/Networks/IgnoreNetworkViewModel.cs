@@ -58,7 +58,7 @@ namespace MOT.ViewModel.Networks
             if (task != null)
             {
                 //task aborted
-                MLApplication.MLInstance.ReportManager.Remove(task.Id, TBReportStorageEntry.EntityType.Task, 500, attachToTaskAllocId: task.TaskAllocId);
+                MLApplication.MLInstance.ReportManager.Remove(task.Id, TBReportStorageEntry.EntityType.Task, 500, null, null, null, null, taskAllocId: task.TaskAllocId);
             }
             return EventResult.OK(param);
         }
@@ -70,7 +70,7 @@ namespace MOT.ViewModel.Networks
         /// </summary>
         private void SetIgnoreNetworkPost(MEvent ev, EventResult param)
         {              
-            _networkVM?.OnPropertyChanged(nameof(_networkVM.MTask));
+            _networkVM?.OnPropertyChanged(nameof(_networkVM.Task));
             if (MApplication.Instance.Platform.HasScreenByStackMarker("TaskOverview"))
             {
                 MApplication.Instance.Platform.BackToPreviousMarker("TaskOverview");

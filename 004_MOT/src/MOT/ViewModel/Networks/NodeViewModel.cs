@@ -18,7 +18,6 @@ using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.X;
 using Newtonsoft.Json;
-using ILog = EvviRel.AppBase.Log.ILog;
 
 namespace MOT.ViewModel.Networks
 {

@@ -131,7 +131,7 @@ namespace MOT.ViewModel.Networks
             if (!node.PlugIn.IsNullOrEmpty())
             {
                 var lovTaskNetworkStatus =
-                    MLApplication.MLInstance.LOVManager.GetLov("TASKSTATUSNET_PLUGIN");
+                    MLApplication.MLInstance.LOVManager.GetLov("TASKSTATUSNET_PLUGIN", "TASKSTATUSNET_PLUGIN");
                 var plugInItem = lovTaskNetworkStatus.GetByCode<MOT.Communication.Datatypes.Lov.MLOVEntry>(node.PlugIn);
                 // Falls back to the raw plugin code when the TASKSTATUSNET_PLUGIN list has no
                 // entry for it.

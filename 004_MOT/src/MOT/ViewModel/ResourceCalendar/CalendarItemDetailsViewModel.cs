@@ -159,7 +159,7 @@ namespace MOT.ViewModel.ResourceCalendar
             var view = MLApplication.MLInstance.XViewFatory.CreateTaskOverviewView(vm);
             // Going back to this screen's marker first keeps the task view stacked directly on the
             // calendar item details, not on any screen opened in between.
-            XApplication.Instance.BackToPreviousMarker(ViewModel.ResourceCalendar.CalendarItemDetailsViewModel.WebViewName, saveBackForward: true);
+            XApplication.Instance.BackToPreviousMarker(ViewModel.ResourceCalendar.CalendarItemDetailsViewModel.WebViewName);
             XApplication.Instance.NavigateTo(view, NavigationType.Back);
         }
         #endregion
@@ -203,7 +203,7 @@ namespace MOT.ViewModel.ResourceCalendar
             {
                 return EventResult.Canceled();
             }
-            return EventResult.OK(QrWorkActivity.GetListSynchrounous<QrWorkActivity>(ci.Id, orderByFields: null, columnsToLoad: null, searchFilter: null, limit: null).OrEmptyIfNull().Cast<IWorkActivity>().ToList());
+            return EventResult.OK(QrWorkActivity.GetListSynchrounous<QrWorkActivity>(ci.Id).OrEmptyIfNull().Cast<IWorkActivity>().ToList());
         }
 
         protected virtual void LoadWorkActivitiesPost(EvviRel.AppBase.MEvent ev, EventResult eventResult)
@@ -438,14 +438,14 @@ namespace MOT.ViewModel.ResourceCalendar
         {
             CalendarReportListViewModel vm = MLApplication.MLInstance.MLViewModelFactory.CreateCalendarReportListViewModel(ResourceCalendar, templates, sourceStatus, destinationStatus);
             XScreen view = MLApplication.MLInstance.XViewFatory.CreateChangeResourceStatusReportListView(vm);
-            XApplication.Instance.BackToPreviousMarker(ViewModel.ResourceCalendar.CalendarItemDetailsViewModel.WebViewName, saveBackForward: true);
+            XApplication.Instance.BackToPreviousMarker(ViewModel.ResourceCalendar.CalendarItemDetailsViewModel.WebViewName);
             XApplication.Instance.NavigateTo(view, NavigationType.Back);
             // When the list is done, this returns to the details screen, marks reports filled and
             // re-runs the original handler, which re-enters ValidateAndCheckReports for the
             // mandatory check.
             vm.OnReportListDone += () =>
             {
-                XApplication.Instance.BackToPreviousMarker(ViewModel.ResourceCalendar.CalendarItemDetailsViewModel.WebViewName, saveBackForward: true);
+                XApplication.Instance.BackToPreviousMarker(ViewModel.ResourceCalendar.CalendarItemDetailsViewModel.WebViewName);
                 _reportsFilled = true;
                 MApplication.Instance.Platform.ExecuteEvent(handler, null);
             };

@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
+using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.WeakEvents;
 using EvviRel.AppBase.X;
 using MOT.Communication.Datatypes;
+using MOT.Communication.Datatypes.Task;
 using MOT.Sql.calendar;
 
 namespace MOT.ViewModel.ResourceCalendar
@@ -248,6 +250,26 @@ namespace MOT.ViewModel.ResourceCalendar
         }
 
         #endregion
+
+        /// <summary>
+        /// Grouping roles whose task allocations the calendar leaves out of its queries: the children
+        /// of a task group, which are scheduled through their father.
+        /// </summary>
+        protected virtual Set<int> QrTaskAllocNotSchedGroupingRoles()
+        {
+            return new Set<int>(MTaskSchedGroupingRoleConstants.DYNAMIC_PACKAGE_CHILD,
+                MTaskSchedGroupingRoleConstants.STATIC_PACKAGE_CHILD,
+                MTaskSchedGroupingRoleConstants.AUTO_PACKAGE_CHILD);
+        }
+
+        /// <summary>
+        /// Grouping roles whose task work the calendar leaves out: the children of a task group, whose
+        /// work runs on their father.
+        /// </summary>
+        protected virtual Set<int> QrTaskWorkNotSchedGroupingRoles()
+        {
+            return QrTaskAllocNotSchedGroupingRoles();
+        }
     }
 
     /// <summary>The calendar items of one day of an agenda.</summary>

@@ -7,8 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MOT.ViewModel.ResourceCalendar;
 using ch.evvirel.mlogistics.core;
-using static MOT.ViewModel.CustomQMOM;
-using static MOT.ViewModel.CustomQMOW;
 using MOT.Query;
 using MOT.Sql.calendar;
 using MOT.Sql.QrFakeMultipleMaster.sql;
@@ -103,7 +101,7 @@ namespace MOT.ViewModel.ResourceCalendar
             {
                 // This returns to this screen and drops any details or absence screens opened on
                 // top of it. Those screens may show items that the sync has changed.
-                XApplication.Instance.BackToFirstScreenModel(this, keepNavigateTo: true, toObjectAtEnd: true);
+                XApplication.Instance.BackToLastScreenModel(this);
 
                 CalendarHandler.ExecuteScript("location.reload()");
             });

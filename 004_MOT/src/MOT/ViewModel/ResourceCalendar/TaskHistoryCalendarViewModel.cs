@@ -64,7 +64,7 @@ namespace MOT.ViewModel.ResourceCalendar
                      }
                      if (mTask == null)
                      {
-                         Log.Logger.error("No task found for task work id {0}", calendarItem.Id);
+                         Logger.error("No task found for task work id {0}", calendarItem.Id);
                          MLApplication.MLInstance.ShowMessage(
                             MApplication.
                             Translate("Error", "Error"),

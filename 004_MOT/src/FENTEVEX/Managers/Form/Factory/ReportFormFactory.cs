@@ -13,7 +13,7 @@ namespace MOT.Managers.Form.Factory
            string reportName,
            long formTemplateId,
            IEntity entity,
-           long etrtId)
+           long? etrtId = null)
         {
             // A null list of custom binders becomes an empty list, so the factory works with no
             // binders.
