@@ -18,6 +18,11 @@ namespace LordaTia
         SARAT = MWCReportConstant.SOR_AT,
         OCRAT = MWCReportConstant.OCR_AT,
         SARFR = MWCReportConstant.SOR_FR,
-        PEXCH = MWCReportConstant.PEX_CH_EXCHANGE_REPORT
+        PEXCH = MWCReportConstant.PEX_CH_EXCHANGE_REPORT,
+        /// <summary>
+        /// The work report, one code for every country; it carries the Sirias codes
+        /// (MServicePartnerReportConstants.F_SIRIAS_*).
+        /// </summary>
+        SiriasReport = MWCReportConstant.WORKREPORT_CH
     }
 }

@@ -159,10 +159,10 @@ namespace EvveTra.Model
 
         protected override void prepareRequestSet(List<int?> requestSet)
         {
-            // Only tasks in these three statuses are requested in a sync.
-            requestSet.Add((int)TaskStatus.Finalized /* 10 */); 
-            requestSet.Add((int)TaskStatus.Scheduled /* 30 */); 
-            requestSet.Add((int)TaskStatus.OnHold    /* 40 */);
+            // Only tasks of these three lists are requested in a sync.
+            requestSet.Add((int)TaskStorageType.ST_NONE /* 10 */); 
+            requestSet.Add((int)TaskStorageType.Scheduled /* 30 */); 
+            requestSet.Add((int)TaskStorageType.ST_CLOSED_TASKS /* 40 */);
         }
 
         public void MoveOnHoldTaskToForwarded(MTask task, int destinationStatus, TaskFsmEvent evt)

@@ -13,7 +13,7 @@ namespace EvveTra.Storage
         /// </summary>
         public override bool InventoryTaskEnabled()
         {
-            if ((MLInstance.MOTModel != null) && (MLInstance.MOTModel.TaskModel != null) && (MLInstance.MOTModel.TaskModel.ActiveTask != null) && MLInstance.MOTModel.TaskModel.ActiveTask.Status != TaskStatus.DOWNLOADED.ToInt())
+            if ((MLInstance.MOTModel != null) && (MLInstance.MOTModel.TaskModel != null) && (MLInstance.MOTModel.TaskModel.ActiveTask != null) && MLInstance.MOTModel.TaskModel.ActiveTask.Status != TaskStatus.Assigned.ToInt())
             {
                 return false;
             }

@@ -91,8 +91,8 @@ namespace LordaTia.Bl
 
             int statusNeededInterventioTechnique =
             MLApplication.MLInstance.Preferences.WorkingCountry == "CH"
-                ? (int)TaskStatus.AcceptingA
-                : (int)TaskStatus.AcceptingB;
+                ? (int)TaskStatus.Completed
+                : (int)TaskStatus.Completed;
 
 
             if (destinationStatus != statusNeededInterventioTechnique)
@@ -113,12 +113,12 @@ namespace LordaTia.Bl
 
             switch (MLApplication.MLInstance.Preferences.WorkingCountry)
             {
-                case "DE": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.Germany_AcceptPEX; break;
-                case "NL": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.Holland_AcceptPEX; break;
-                case "BE": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.Belgium_AcceptPEX; break;
-                case "FR": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.France_AcceptPEX; break;
-                case "CH": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.Switzerland_AcceptPEX; break;
-                case "AT": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.Austria_AcceptPEX; break;
+                case "DE": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.SARDE; break;
+                case "NL": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.SARNL; break;
+                case "BE": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.SARBE; break;
+                case "FR": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.SARFR; break;
+                case "CH": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.SARCH; break;
+                case "AT": pexRepTypStatusNeededInterventionTechnique = (int)ReportType.SARAT; break;
                 default:
                     pexRepTypStatusNeededInterventionTechnique = null;
                     break;
@@ -129,13 +129,13 @@ namespace LordaTia.Bl
                         ,  pexRepTypStatusNeededInterventionTechnique, null, null
                         , context.Task.Status
                         , destinationStatus, context.Task.TaskAllocId
-                        ).Where( (MTaskReport mReport) => mReport.Status == (int) ReportInstanceStatus.Filled).ToList();
+                        ).Where( (MTaskReport mReport) => mReport.Status == (int)MReport.ReportStatus.Fullfilled).ToList();
 
             var siriasReports = MLApplication.MLInstance.ReportManager.FindAll(context.Task.Id
                         , (int)ReportType.SiriasReport, null, null
                         , context.Task.Status
                         , destinationStatus, context.Task.TaskAllocId
-                        ).Where( (MTaskReport mReport) => mReport.Status == (int) ReportInstanceStatus.Filled).ToList();
+                        ).Where( (MTaskReport mReport) => mReport.Status == (int)MReport.ReportStatus.Fullfilled).ToList();
 
 
 
@@ -225,18 +225,18 @@ namespace LordaTia.Bl
             {
                 int newStatus = context.CurrentTransition.NextState.Code;
 
-                if (context.Task.Status == (int)TaskStatus.InService
-                    && newStatus == (int)TaskStatus.AcceptingB)
+                if (context.Task.Status == (int)TaskStatus.InWork
+                    && newStatus == (int)TaskStatus.Completed)
                 {
                     var paxReportCode = (int)((MLApplication.MLInstance.Preferences.WorkingCountry == "DE") ?
-                     ReportType.Germany_AcceptPEX : ReportType.Austria_AcceptPEX);
+                     ReportType.SARDE : ReportType.SARAT);
 
                     MTaskReport paxReport = MLApplication.MLInstance.ReportManager.FindAll(context.Task.Id
                     , (paxReportCode)
                                                     , null, null
                                                     , context.Task.Status
                                                     , newStatus, context.Task.TaskAllocId
-                                                    ).Where((MTaskReport mReport) => mReport.Status == (int)ReportInstanceStatus.Filled).First();
+                                                    ).Where((MTaskReport mReport) => mReport.Status == (int)MReport.ReportStatus.Fullfilled).First();
 
                     bool heatMeterFulfilled = MOT.Managers.ReportManager.IsTaskReportFulfilled(
                                                 context.Task, (int)ReportType.SiriasReport, (int)Mode.EDIT, newStatus

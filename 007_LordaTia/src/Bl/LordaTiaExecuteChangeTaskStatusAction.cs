@@ -32,7 +32,7 @@ namespace LordaTia.Bl
 
             // After InService to AcceptingB, the PEX and Sirias reports are reset to empty so they
             // must be filled in again.
-            if (currentStatus == (int)TaskStatus.InService && destinationStatus == (int)TaskStatus.AcceptingB)
+            if (currentStatus == (int)TaskStatus.InWork && destinationStatus == (int)TaskStatus.Completed)
             {
                 var reports = MLApplication.MLInstance.ReportManager.FindAll(task.Id, null, null, null, currentStatus,
                     destinationStatus, task.TaskAllocId);
@@ -41,14 +41,14 @@ namespace LordaTia.Bl
                 {
                     switch (mTaskReport.Type)
                     {
-                        case (int)ReportType.Switzerland_AcceptPEX:
+                        case (int)ReportType.SARCH:
                         case (int)ReportType.SiriasReport:
-                        case (int)ReportType.Belgium_AcceptPEX:
-                        case (int)ReportType.Holland_AcceptPEX:
-                        case (int)ReportType.Germany_AcceptPEX:
-                        case (int)ReportType.Austria_AcceptPEX:
-                        case (int)ReportType.France_AcceptPEX:
-                            mTaskReport.Status = (int)ReportInstanceStatus.Nothing;
+                        case (int)ReportType.SARBE:
+                        case (int)ReportType.SARNL:
+                        case (int)ReportType.SARDE:
+                        case (int)ReportType.SARAT:
+                        case (int)ReportType.SARFR:
+                            mTaskReport.Status = (int)MReport.ReportStatus.NotFullfiled;
                             MLApplication.MLInstance.ReportManager.Store(mTaskReport, 0, currentStatus, destinationStatus);
                             break;
 

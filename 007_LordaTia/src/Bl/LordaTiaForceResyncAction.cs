@@ -22,8 +22,8 @@ namespace LordaTia.Bl
             }
 
             MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNowAsync(null,
-                MOT.Synchronization.SynchSetParameter.FromKeyAndParam("WC-SE-TASKLIST", MOT.Model.TaskSyncType.TasksOnly),
-                MOT.Synchronization.SynchSetParameter.FromKeyAndParam("WC-SE-TASKLIST", MOT.Model.TaskSyncType.TaskInProgress));
+                MOT.Synchronization.SynchSetParameter.FromKeyAndParam("WC-SE-TASKLIST", MOT.Model.TaskSyncType.OtherTasks),
+                MOT.Synchronization.SynchSetParameter.FromKeyAndParam("WC-SE-TASKLIST", MOT.Model.TaskSyncType.ActiveTask));
         }
     }
 }

@@ -36,7 +36,7 @@ namespace LordaTia.Bl
 
                 // On re-entering InService, the existing local visit's enter and start times are
                 // reset to now.
-                if (destinationStatus == (int)TaskStatus.InService)
+                if (destinationStatus == (int)TaskStatus.InWork)
                 {
                     var tv = task.TaskVisits.First(v => v.TaskWorkId == fakeTaskVisitId);
                     tv.EnterField = DateTime.Now;
@@ -46,7 +46,7 @@ namespace LordaTia.Bl
                 return;
             }
 
-            if (destinationStatus == (int)TaskStatus.InService)
+            if (destinationStatus == (int)TaskStatus.InWork)
             {
                 // A visit is added only when no visit is still open, meaning every visit has a
                 // LeaveField set.

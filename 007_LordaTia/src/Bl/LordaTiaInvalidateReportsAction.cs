@@ -30,7 +30,7 @@ namespace LordaTia.Bl
                 if (context.CurrentTransition.State.Code != template.SourceStatus ||
                     destinationStatus != template.DestinationStatus)
                 {
-                    report.Status = (int)MOT.ViewModel.Report.ReportInstanceStatus.Nothing;
+                    report.Status = (int)MOT.Communication.Datatypes.Report.MReport.ReportStatus.NotFullfiled;
                     MOT.MLApplication.MLInstance.ReportManager.Store(report, 0 , template.SourceStatus, template.DestinationStatus);
                 }
 

@@ -67,7 +67,7 @@ namespace LordaTia.Bl {
                 base.UpdateMenuVisibilities();
                 if (this.PreorderMaterialCmd!= null) {
                     // Preordering is only possible while the target status is below Done.
-                    PreorderMaterialCmd.IsEnabled = DestinationStatus < MOT.ViewModel.TaskStatus.Done.ToInt();
+                    PreorderMaterialCmd.IsEnabled = DestinationStatus < MOT.ViewModel.TaskStatus.Completed.ToInt();
                 }
                 if (this.PurchaseMaterialCmd!=null) {
 

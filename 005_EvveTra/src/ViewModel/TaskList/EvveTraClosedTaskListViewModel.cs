@@ -36,7 +36,7 @@ namespace EvveTra.ViewModel.TaskList
         private void SendAgainReport(int taskId)
         {
             var task = MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(taskId);
-            if (task.Status==TaskStatus.COMPLETED.ToInt())
+            if (task.Status==TaskStatus.Completed.ToInt())
             {
                 MLApplication.MLInstance.MOTModel.TaskModel.TaskFSM.DispatchTaskEvent(new CloseEvent { UserConfirmed = true }, task, OnTransitionDone);
             }

@@ -168,9 +168,9 @@ namespace LordaTia.ViewModel.OfferP2C
 
 
 
-            // Work minutes come from the task's recorded time, rounded up by the ROUND_UP_WX_MIN
+            // Work minutes come from the task's recorded time, rounded up by the Ceil
             // rule, and are the default amount of work time offered.
-            WorkMinutesValue = WcTaskSE.TimeInfo.CurrentWorkTimeMin(MTaskTimeInfo.TimeRoundingType.ROUND_UP_WX_MIN, false);
+            WorkMinutesValue = WcTaskSE.TimeInfo.CurrentWorkTimeMin(MTaskTimeInfo.TimeRoundingType.Ceil, false);
 
             AdditionalCost = new ComboInfo();
             AdditionalCost.ListLOV = MLInstance.LOVManager.GetLov(MT_SAR, GT_ADDITIONALCOST);
@@ -221,18 +221,18 @@ namespace LordaTia.ViewModel.OfferP2C
             IsShowOwner = true;
 
             //OwnerContactPanel
-            MTaskContact tc = WcTaskSE.Contacts.SingleOrDefault(c => c.ContactType == ContactType.OwnerContact);
+            MTaskContact tc = WcTaskSE.Contacts.SingleOrDefault(c => c.ContactType == (int)MOT.ViewModel.TaskContactType.Owner);
             // SingleOrDefault throws when the task holds more than one contact of the same type.
             // With none, the panel gets an empty contact so the page can still bind to it.
             OwnerContactPanel = tc == null ? new ContactPanel(new MTaskContact()) : new ContactPanel(tc);
             //InvoiceContactPanel
-            tc = WcTaskSE.Contacts.SingleOrDefault(c => c.ContactType == ContactType.InvoiceContact);
+            tc = WcTaskSE.Contacts.SingleOrDefault(c => c.ContactType == (int)MOT.ViewModel.TaskContactType.Invoice);
             InvoiceContactPanel = tc == null ? new ContactPanel(new MTaskContact()) : new ContactPanel(tc);
             //CustomerContactPanel
-            tc = WcTaskSE.Contacts.SingleOrDefault(c => c.ContactType == ContactType.CustomerContact);
+            tc = WcTaskSE.Contacts.SingleOrDefault(c => c.ContactType == (int)MOT.ViewModel.TaskContactType.Customer);
             CustomerContactPanel = tc == null ? new ContactPanel(new MTaskContact()) : new ContactPanel(tc);
             //CaretakerContactPanel
-            tc = WcTaskSE.Contacts.SingleOrDefault(c => c.ContactType == ContactType.CaretakerContact);
+            tc = WcTaskSE.Contacts.SingleOrDefault(c => c.ContactType == (int)MOT.ViewModel.TaskContactType.CareTaker);
             CaretakerContactPanel = tc == null ? new ContactPanel(new MTaskContact()) : new ContactPanel(tc);
 
             //DeviatedContactPanel

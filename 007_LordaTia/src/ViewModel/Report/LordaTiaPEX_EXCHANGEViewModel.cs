@@ -198,13 +198,13 @@ namespace LordaTia.ViewModel.Report
             IsShowCustomer = true;
             IsShowInvoice = true;
 
-            MTaskContact ownerContact = Task.Contacts.SingleOrDefault(c => (c.ContactType == (Int16)EContactType.OWNER));
+            MTaskContact ownerContact = Task.Contacts.SingleOrDefault(c => (c.ContactType == (Int16)TaskContactType.Owner));
             OwnerContactPanel = ownerContact != null ? new ContactPanel(ownerContact) : new ContactPanel(new MTaskContact());
 
-            MTaskContact invoiceContact = Task.Contacts.SingleOrDefault(c => (c.ContactType == (Int16)EContactType.INVOICE));
+            MTaskContact invoiceContact = Task.Contacts.SingleOrDefault(c => (c.ContactType == (Int16)TaskContactType.Invoice));
             InvoiceContactPanel = invoiceContact != null ? new ContactPanel(invoiceContact) : new ContactPanel(new MTaskContact());
 
-            MTaskContact customerContact = Task.Contacts.SingleOrDefault(c => (c.ContactType == (Int16)EContactType.CUSTOMER));
+            MTaskContact customerContact = Task.Contacts.SingleOrDefault(c => (c.ContactType == (Int16)TaskContactType.Customer));
             CustomerContactPanel = customerContact != null ? new ContactPanel(customerContact) : new ContactPanel(new MTaskContact());
         }
 

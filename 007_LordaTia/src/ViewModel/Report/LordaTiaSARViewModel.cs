@@ -134,8 +134,8 @@ public abstract class LordaTiaSARViewModel : LordaTiaSARCommonStuffViewModel
     {
         MLApplication.MLInstance.MOTModel.TaskModel.StorageEventNotification += OnStorageEventNotification;
 
-        if (ReportTemplate.SourceStatus == TaskStatus.PreventiveInWork.ToInt() &&
-            ReportTemplate.DestinationStatus == TaskStatus.PreventiveInWork.ToInt())
+        if (ReportTemplate.SourceStatus == TaskStatus.InWork.ToInt() &&
+            ReportTemplate.DestinationStatus == TaskStatus.InWork.ToInt())
         {
             IsPreventiveSAR = true;
         }
@@ -393,7 +393,7 @@ public abstract class LordaTiaSARViewModel : LordaTiaSARCommonStuffViewModel
 
         // While the task is not finished, the current user's ongoing visit is added as an extra
         // row.
-        if(Task.Status < TaskStatus.Finished.ToInt())
+        if(Task.Status < TaskStatus.Completed.ToInt())
         {
             TaskVisits.Add(
                 new TaskVisit {User = MLApplication.MLInstance.ResourceModel.FullName,

@@ -30,8 +30,8 @@ namespace LordaTia.ViewModel.Report
         {
             // A report that both starts and ends in the closed-case completed status is treated as
             // preventive.
-            if (ReportTemplate.SourceStatus == TaskStatus.COMPLETED_WITH_CLOSED_CASE.ToInt() &&
-                    ReportTemplate.DestinationStatus == TaskStatus.COMPLETED_WITH_CLOSED_CASE.ToInt())
+            if (ReportTemplate.SourceStatus == TaskStatus.Completed.ToInt() &&
+                    ReportTemplate.DestinationStatus == TaskStatus.Completed.ToInt())
             {
                 IsPreventiveSAR = true;
             }
@@ -66,7 +66,7 @@ namespace LordaTia.ViewModel.Report
 
             // While the task is not yet closed, the current user's ongoing visit is added, running
             // from the work start until now.
-            if (Task.Status < (int)TaskStatus.CLOSED)
+            if (Task.Status < (int)TaskStatus.Closed)
                 TaskVisits.Add(new TaskVisit
                     {
                         User = MLInstance.ResourceModel.FullName,
@@ -203,13 +203,13 @@ namespace LordaTia.ViewModel.Report
 
             // SingleOrDefault throws if a task has two contacts of the same type. When a type is
             // missing, an empty contact is shown instead.
-            var ownerContact = Task.Contacts.SingleOrDefault(c => c.ContactType == (int)ContactTypes.OWNER);
+            var ownerContact = Task.Contacts.SingleOrDefault(c => c.ContactType == (int)TaskContactType.Owner);
             OwnerContactPanel = ownerContact != null ? new ContactPanel(ownerContact) : new ContactPanel(new MTaskContact());
 
-            var invoiceContact = Task.Contacts.SingleOrDefault(c => c.ContactType == (int)ContactTypes.INVOICE);
+            var invoiceContact = Task.Contacts.SingleOrDefault(c => c.ContactType == (int)TaskContactType.Invoice);
             InvoiceContactPanel = invoiceContact != null ? new ContactPanel(invoiceContact) : new ContactPanel(new MTaskContact());
 
-            var customerContact = Task.Contacts.SingleOrDefault(c => c.ContactType == (int)ContactTypes.CUSTOMER);
+            var customerContact = Task.Contacts.SingleOrDefault(c => c.ContactType == (int)TaskContactType.Customer);
             CustomerContactPanel = customerContact != null ? new ContactPanel(customerContact) : new ContactPanel(new MTaskContact());
         }
 

@@ -214,7 +214,7 @@ namespace LordaTia.ViewModel.Report
             {
                 // SingleOrDefault throws when there is more than one invoice contact. The empty
                 // catch then leaves PeppolId unchanged.
-                var peppolIdContact = this.Task.Contacts.SingleOrDefault<MTaskContact>((MTaskContact c) => c.ContactType == MContactType.InvoiceAddress);
+                var peppolIdContact = this.Task.Contacts.SingleOrDefault<MTaskContact>((MTaskContact c) => c.ContactType == (int)MOT.ViewModel.TaskContactType.Invoice);
                 if (peppolIdContact != null)
                 {
                     this.PeppolId = ((peppolIdContact.ContactInformation as EvveTra.Communication.Datatypes.Task.MWCContactInformation)).PeppolId;
@@ -309,6 +309,11 @@ namespace LordaTia.ViewModel.Report
         /// LOV :- ADDITIONAL_COST
         /// </summary>
         public List<ComboInfo> AdditionalCosts { get; private set; }
+
+        /// <summary>
+        /// The additional discount of the summary costs (ReportPrices.TotalAdditionalDiscount).
+        /// </summary>
+        public decimal AdditionalDiscount { get { return this.ReportPrices.TotalAdditionalDiscount; } }
 
         /// <summary>
         /// Pricecode NL opgeven
@@ -479,7 +484,7 @@ namespace LordaTia.ViewModel.Report
             base.InitValues();
 
             // Languages
-            MOT.Communication.Datatypes.Task.MTaskContact taskContact = this.WCSeTask.Contacts.FirstOrDefault((MOT.Communication.Datatypes.Task.MTaskContact x) => x.ContactType == MContactType.CustomerContact);
+            MOT.Communication.Datatypes.Task.MTaskContact taskContact = this.WCSeTask.Contacts.FirstOrDefault((MOT.Communication.Datatypes.Task.MTaskContact x) => x.ContactType == (int)MOT.ViewModel.TaskContactType.Customer);
             string lang = taskContact != null && taskContact.ContactInformation.Language != null ? taskContact.ContactInformation.Language : MLApplication.MLInstance.Preferences.Language;
             // If the contact language is not in the allowed list, no language is preselected.
             this.ReportLanguage.InitSelectedEntry(this.ReportLanguage.ListLOV.FirstOrDefault((MLOVEntry x) => x.Code == lang.ToUpper())?.Code);
@@ -1189,12 +1194,12 @@ namespace LordaTia.ViewModel.Report
             if (this.BillingCodes.GetSelectedEntryCode() == "T")
             {
                 nullIfSarMinValueIsNotIntrested = null;
-                if (this.Report.Type == MReportType.WC_SAR_NL)
+                if (this.Report.Type == EvveTra.Communication.Datatypes.Report.MWCReportConstant.SOR_NL)
                 {
                     nullIfSarMinValueIsNotIntrested = decimal.Parse(ParametersStorage.Instance.Get("MIN_SAR_VALUE_NL"), CultureInfo.InvariantCulture);
                 }
 
-                if (this.Report.Type == MReportType.WC_SAR_BE)
+                if (this.Report.Type == EvveTra.Communication.Datatypes.Report.MWCReportConstant.SOR_BE)
                 {
                     nullIfSarMinValueIsNotIntrested = decimal.Parse(ParametersStorage.Instance.Get("MIN_SAR_VALUE_BE"), CultureInfo.InvariantCulture);
                 }
@@ -1817,7 +1822,7 @@ namespace LordaTia.ViewModel.Report
                     case ACCOUNT_BELGIUM_602825:
 
                         // Belgium: invoice address changed at task level
-                        MTaskContact wccTask = this.Task.Contacts.SingleOrDefault(c => c.ContactType == MContactType.InvoiceAddress);
+                        MTaskContact wccTask = this.Task.Contacts.SingleOrDefault(c => c.ContactType == (int)MOT.ViewModel.TaskContactType.Invoice);
                         this.InvoiceContactPanel = wccTask != null ? new ContactPanel(wccTask) : new ContactPanel(new MTaskContact());
 
                         break;
@@ -1829,7 +1834,7 @@ namespace LordaTia.ViewModel.Report
                             taskMaterial.UnitDiscountPercentage = 100;
                         }
 
-                        MTaskContact wccTask1 = this.Task.Contacts.SingleOrDefault(c => c.ContactType == MContactType.InvoiceAddress);
+                        MTaskContact wccTask1 = this.Task.Contacts.SingleOrDefault(c => c.ContactType == (int)MOT.ViewModel.TaskContactType.Invoice);
                         this.InvoiceContactPanel = wccTask1 != null ? new ContactPanel(wccTask1) : new ContactPanel(new MTaskContact());
                         break;
                     default:
@@ -1844,7 +1849,7 @@ namespace LordaTia.ViewModel.Report
 
                             this.Reasons.SelectedEntry = "V"; // To avoid crash ...
                             this.PaymentMethod.SelectedEntry = "C";
-                            MTaskContact wccTask2 = this.Task.Contacts.SingleOrDefault(c => c.ContactType == MContactType.InvoiceAddress);
+                            MTaskContact wccTask2 = this.Task.Contacts.SingleOrDefault(c => c.ContactType == (int)MOT.ViewModel.TaskContactType.Invoice);
                             this.InvoiceContactPanel = wccTask2 != null ? new ContactPanel(wccTask2) : new ContactPanel(new MTaskContact());
                         }
 
@@ -1853,7 +1858,7 @@ namespace LordaTia.ViewModel.Report
             }
             else
             {
-                MTaskContact wccTask = this.Task.Contacts.SingleOrDefault(c => c.ContactType == MContactType.InvoiceAddress);
+                MTaskContact wccTask = this.Task.Contacts.SingleOrDefault(c => c.ContactType == (int)MOT.ViewModel.TaskContactType.Invoice);
                 this.InvoiceContactPanel = wccTask != null ? new ContactPanel(wccTask) : new ContactPanel(new MTaskContact());
                 this.VatNr = wccTask != null ? (wccTask.ContactInformation as EvveTra.Communication.Datatypes.Task.MWCContactInformation).TaxNumber : "";
                 this.PeppolId = wccTask != null ? (wccTask.ContactInformation as EvveTra.Communication.Datatypes.Task.MWCContactInformation).PeppolId : "";

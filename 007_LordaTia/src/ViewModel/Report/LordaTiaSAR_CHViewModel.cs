@@ -682,7 +682,7 @@ namespace LordaTia.ViewModel.Report
 
             return new { material, usedMaterialInThisVisit, usedMaterialPreviosVisit };
           }).Where(
-            a => ReportTemplate.DestinationStatus == TaskStatus.Finished.ToInt() || a.usedMaterialInThisVisit != null || a.usedMaterialPreviosVisit != null).Select(a => a.material);
+            a => ReportTemplate.DestinationStatus == TaskStatus.Completed.ToInt() || a.usedMaterialInThisVisit != null || a.usedMaterialPreviosVisit != null).Select(a => a.material);
 
       TaskMaterialsList.AddRange(materialsEntries);
       RealignMaterialsToStorageForConsumed();
@@ -1292,7 +1292,7 @@ namespace LordaTia.ViewModel.Report
         // Every assignment recomputes prices, including the intermediate values in
         // FillDefaultReportEntries.
         ComputePrices();
-        OnPropertyChanged(nameof(WorkTimeRounded));
+        OnPropertyChanged(nameof(WorkTime));
       }
     }
 

@@ -46,8 +46,8 @@ namespace LordaTia.ViewModel.ResourceStatus
             // from ACTIVITY_STARTED_SETUP to ACTIVITY_SUSPENDED_SETUP. With no active task or no
             // status, it is allowed.
             if (tx?.Status == null ||
-                tx.Status < TaskStatus.ACTIVITY_STARTED_SETUP.ToInt() ||
-                tx.Status > TaskStatus.ACTIVITY_SUSPENDED_SETUP.ToInt())
+                tx.Status < TaskStatus.InWork.ToInt() ||
+                tx.Status > TaskStatus.OnHold.ToInt())
             {
                 return true;
             }

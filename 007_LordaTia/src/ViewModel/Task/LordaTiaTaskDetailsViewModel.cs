@@ -272,7 +272,7 @@ namespace LordaTia.ViewModel.Task
             MiResetTask.IsEnabled = true;
 
             // Reset is offered only for ORDERED or CANCELED tasks.
-            MiResetTask.Visible = MTask != null && (MTask.Status ==  TaskStatus.ORDERED.ToInt() || MTask.Status == TaskStatus.CANCELED.ToInt());
+            MiResetTask.Visible = MTask != null && (MTask.Status ==  TaskStatus.OnHold.ToInt() || MTask.Status == TaskStatus.Canceled.ToInt());
 
             MTask currentTask = MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask;
 
@@ -290,17 +290,17 @@ namespace LordaTia.ViewModel.Task
                 // calendar 7 gives acknowledge; task calendar 9 gives activate.
                 MiEarlyActivateTask.Visible = (currentTask == null || currentTask.Id != WcTask.Id) &&
                     !(calendarIdTask == calendarId.GetValueOrDefault() && calendarId.HasValue) &&
-                    WcTask.Status == TaskStatus.RESERVED.ToInt();
+                    WcTask.Status == TaskStatus.Assigned.ToInt();
                 // Both items are enabled only when no task is active or the active task is
                 // ACTIVATED, so another task in work blocks them.
                 MiEarlyActivateTask.IsEnabled = MiEarlyActivateTask.Visible &&
-                    (currentTask == null || currentTask.Status == TaskStatus.ACTIVATED.ToInt());
+                    (currentTask == null || currentTask.Status == TaskStatus.Accepted.ToInt());
 
                 MiEarlyAcknowledgeTask.Visible = (currentTask == null || currentTask.Id != WcTask.Id) &&
                     (calendarIdTask == calendarId.GetValueOrDefault() && calendarId.HasValue) &&
-                    WcTask.Status == TaskStatus.RESERVED.ToInt();
+                    WcTask.Status == TaskStatus.Assigned.ToInt();
                 MiEarlyAcknowledgeTask.IsEnabled = MiEarlyAcknowledgeTask.Visible 
-                    && (currentTask == null || currentTask.Status == TaskStatus.ACTIVATED.ToInt());
+                    && (currentTask == null || currentTask.Status == TaskStatus.Accepted.ToInt());
 
             }
             else
@@ -312,9 +312,9 @@ namespace LordaTia.ViewModel.Task
             MiP2COfferCreation.Visible = MLUserGrants.hasGrant("MonoMOT.P2C_OFFER_CREATION_ALLOWED",false);
             // P2C offer creation stays visible with the grant but is disabled unless the active
             // task is IN_WORK.
-            MiP2COfferCreation.IsEnabled = currentTask != null && currentTask.Status == TaskStatus.IN_WORK.ToInt();
+            MiP2COfferCreation.IsEnabled = currentTask != null && currentTask.Status == TaskStatus.InWork.ToInt();
 
-            MiMeasurement.Visible = MLUserGrants.hasGrant("MonoMOT.MEASUREMENT_ALLOWED", false) && WCSeTask.MeasurementNeeded && WCSeTask.Status == (int)TaskStatus.IN_WORK;
+            MiMeasurement.Visible = MLUserGrants.hasGrant("MonoMOT.MEASUREMENT_ALLOWED", false) && WCSeTask.MeasurementNeeded && WCSeTask.Status == (int)TaskStatus.InWork;
         }
 
         private bool isPrepaidOrder()
@@ -335,7 +335,7 @@ namespace LordaTia.ViewModel.Task
         /// </summary>
         protected override bool IsStartWorkVisible()
         {
-            return base.IsStartWorkVisible() && MTask.Status == TaskStatus.CANCELED.ToInt();
+            return base.IsStartWorkVisible() && MTask.Status == TaskStatus.Canceled.ToInt();
         }
 
         protected override bool IsAddReportAllowed(MTask t)

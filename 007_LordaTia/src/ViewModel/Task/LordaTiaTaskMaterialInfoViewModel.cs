@@ -148,12 +148,12 @@ namespace LordaTia.ViewModel.Task
                 }
                 // A signed report is reset only if its type is one of the listed ones and its
                 // template transition is one of those in isToBeInvalidatedOnConsumptionChanges.
-                if (mReport.Status == ReportStatus.Signed.ToInt() && isEvveTraSOR(mReport, template) && isToBeInvalidatedOnConsumptionChanges(mReport, template))
+                if (mReport.Status == (int)MReport.ReportStatus.Fullfilled && isEvveTraSOR(mReport, template) && isToBeInvalidatedOnConsumptionChanges(mReport, template))
                 {
                     // Resetting to Empty means the report has to be signed again after materials
                     // change.
-                    mReport.Status = ReportStatus.Empty.ToInt();
-                    MLApplication.MLInstance.ReportManager.Store(mReport, ReportStatus.Empty.ToInt(), template.SourceStatus, template.DestinationStatus);
+                    mReport.Status = (int)MReport.ReportStatus.NotFullfiled;
+                    MLApplication.MLInstance.ReportManager.Store(mReport, (int)MReport.ReportStatus.NotFullfiled, template.SourceStatus, template.DestinationStatus);
                 }
             }
             // Runs after the reports are handled, whether or not any of them was reset.
@@ -187,8 +187,8 @@ namespace LordaTia.ViewModel.Task
         /// </summary>
         private bool isToBeInvalidatedOnConsumptionChanges(MTaskReport mReport, MReportTemplate template)
         {
-            return (template.SourceStatus == TaskStatus.Operative.ToInt() && template.DestinationStatus == TaskStatus.Operative.ToInt() ||
-                template.SourceStatus == TaskStatus.Operative.ToInt() && template.DestinationStatus == TaskStatus.Completed.ToInt() ||
+            return (template.SourceStatus == TaskStatus.InWork.ToInt() && template.DestinationStatus == TaskStatus.InWork.ToInt() ||
+                template.SourceStatus == TaskStatus.InWork.ToInt() && template.DestinationStatus == TaskStatus.Completed.ToInt() ||
                 template.SourceStatus == TaskStatus.Completed.ToInt() && template.DestinationStatus == TaskStatus.Closed.ToInt());
         }
 

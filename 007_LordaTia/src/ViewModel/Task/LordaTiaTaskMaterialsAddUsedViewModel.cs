@@ -107,10 +107,10 @@ namespace LordaTia.ViewModel.Task
                 }
                 // Same reset rule as in the material info view model; both copies must be kept in
                 // step.
-                if (mReport.Status == ReportStatus.Signed.ToInt() && isEvveTraSOR(mReport, template) && isToBeInvalidatedOnConsumptionChanges(mReport, template))
+                if (mReport.Status == (int)MReport.ReportStatus.Fullfilled && isEvveTraSOR(mReport, template) && isToBeInvalidatedOnConsumptionChanges(mReport, template))
                 {
-                    mReport.Status = ReportStatus.Empty.ToInt();
-                    MLApplication.MLInstance.ReportManager.Store(mReport, ReportStatus.Empty.ToInt(), template.SourceStatus, template.DestinationStatus);
+                    mReport.Status = (int)MReport.ReportStatus.NotFullfiled;
+                    MLApplication.MLInstance.ReportManager.Store(mReport, (int)MReport.ReportStatus.NotFullfiled, template.SourceStatus, template.DestinationStatus);
                 }
             }
             return res;
@@ -118,8 +118,8 @@ namespace LordaTia.ViewModel.Task
 
         private bool isToBeInvalidatedOnConsumptionChanges(MTaskReport mReport, MReportTemplate template)
         {
-            return (template.SourceStatus == TaskStatus.Operative.ToInt() && template.DestinationStatus == TaskStatus.Operative.ToInt() ||
-                template.SourceStatus == TaskStatus.Operative.ToInt() && template.DestinationStatus == TaskStatus.Completed.ToInt() ||
+            return (template.SourceStatus == TaskStatus.InWork.ToInt() && template.DestinationStatus == TaskStatus.InWork.ToInt() ||
+                template.SourceStatus == TaskStatus.InWork.ToInt() && template.DestinationStatus == TaskStatus.Completed.ToInt() ||
                 template.SourceStatus == TaskStatus.Completed.ToInt() && template.DestinationStatus == TaskStatus.Closed.ToInt());
         }
 

@@ -68,7 +68,7 @@ namespace LordaTia.ViewModel.TaskList
 
             // The list is limited to today for archive lists, or when the CLOSED_TASK_LIST_DAYS
             // parameter is exactly "0".
-            ShowOnlyToday = taskListType == MLTaskListType.ARCHIVE || "0".Equals(ParametersStorage.Instance.Get("CLOSED_TASK_LIST_DAYS"));
+            ShowOnlyToday = taskListType == MLTaskListType.Closed || "0".Equals(ParametersStorage.Instance.Get("CLOSED_TASK_LIST_DAYS"));
             ShowFuture = MLUserGrants.hasGrant("MonoMOT.SHOW_FUTURE_TASK_LIST");
 
             // Setting pagination commands
@@ -180,7 +180,7 @@ namespace LordaTia.ViewModel.TaskList
         {
             base.RebuildData();
             
-            if (TaskListType.Equals(MLTaskListType.ARCHIVE))
+            if (TaskListType == MLTaskListType.Closed)
             {
                 CurrentItems = ItemsSource;
                 return;
@@ -236,7 +236,7 @@ namespace LordaTia.ViewModel.TaskList
 
                 if (!dic.TryGetValue(currentDate, out gItem))
                 {
-                    gItem = new TaskListGrouping(currentDate, GroupingBy.TIME);
+                    gItem = new TaskListGrouping(currentDate, GroupingBy.Date);
                     gItem.PartitionName = taskItem.SchedPartitionName;
                     gItem.Region = taskItem.RegionName;
 
@@ -307,7 +307,7 @@ namespace LordaTia.ViewModel.TaskList
 
             // sort unscheduled tasks to the date = 0000 (must be first in list)
             List<TaskListGrouping> tlgList = dic.Values.ToList();
-            var tlgComparer = ChooseSorter(GroupingBy.TIME);
+            var tlgComparer = ChooseSorter(GroupingBy.Date);
             tlgList.Sort(tlgComparer);
 
             foreach (TaskListGrouping item in tlgList)
@@ -503,9 +503,9 @@ namespace LordaTia.ViewModel.TaskList
                 {
                     Data = new[]
                     {
-                        TaskStatus.ACCEPTED.ToInt(),
-                        TaskStatus.STARTED.ToInt(),
-                        TaskStatus.SUSPENDED.ToInt()
+                        TaskStatus.Accepted.ToInt(),
+                        TaskStatus.InWork.ToInt(),
+                        TaskStatus.OnHold.ToInt()
                     }
                 };
 
@@ -569,9 +569,9 @@ namespace LordaTia.ViewModel.TaskList
         protected override void SetMenuCommandVisibility()
         {
             base.SetMenuCommandVisibility();
-            getTodayListPDFDocument.Visible = TaskListType == MLTaskListType.CURRENT;
-            getFutureListPDFDocument.Visible = TaskListType == MLTaskListType.CURRENT;
-            getFutureListForResourcePDFDocument.Visible = TaskListType == MLTaskListType.CURRENT;
+            getTodayListPDFDocument.Visible = TaskListType == MLTaskListType.Plannable;
+            getFutureListPDFDocument.Visible = TaskListType == MLTaskListType.Plannable;
+            getFutureListForResourcePDFDocument.Visible = TaskListType == MLTaskListType.Plannable;
         }
 
         public override void AssignMenuCommands(XScreen xcs)
