@@ -18,7 +18,7 @@ using System.Globalization;
 
 namespace EvveTra
 {
-    public class ComputingUtility
+    public static class ComputingUtility
     {
         /// <summary>
         /// Parses with the invariant culture, so "12.50" reads as 12.50 on every device. Text that
@@ -53,7 +53,7 @@ namespace EvveTra
             return DoApproximation(grossPrice / (1 + vat / 100));
         }
 
-        public static decimal DoApproximation(decimal value)
+        public static decimal DoApproximation(this decimal value)
         {
             return Math.Round(value, 2, MidpointRounding.AwayFromZero);
         }

@@ -81,7 +81,7 @@ namespace EvveTra.ViewModel {
         /// inv may be null; then the inventory id and quantity stay null and the bin location name
         /// is empty. mat must not be null.
         /// </summary>
-        public MaterialMasterPlus(MOT.Storage.OM.MaterialMaster mat, MOT.Storage.OM.Inventory inv) {
+        public MaterialMasterPlus(MOT.Storage.OM.MaterialMaster mat, MOT.Storage.OM.Inventory inv = null) {
             MaterialMaster = mat;
             _materialMasterId = mat.Id;
             _materialKey = mat.MaterialKey;

@@ -23,6 +23,18 @@ internal class ApplianceMasterUtility
         return list.Contains(task.ApplianceBrandCode);
     }
 
+    static readonly string JaldabexApplianceListParamName = "JALDABEX_APPLIANCE_LIST";
+
+    /// <summary>
+    /// Same rule as isBeko, on the JALDABEX_APPLIANCE_LIST brand list.
+    /// </summary>
+    public static bool isJaldabex(MWCTaskSe task)
+    {
+        var list = ((ParametersStorage.Instance.Get(JaldabexApplianceListParamName) ?? "").Split(','))
+            .Select(s => s.Trim()).ToList();
+        return list.Contains(task.ApplianceBrandCode);
+    }
+
     /// <summary>
     /// Only checks that a value is present; `mandatory` does not change the result.
     /// </summary>

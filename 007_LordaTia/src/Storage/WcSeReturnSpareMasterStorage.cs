@@ -9,7 +9,7 @@ namespace LordaTia.Storage
         /// Creating the table in the constructor means every read or write through this instance
         /// can assume the table exists.
         /// </summary>
-        public WcSeReturnSpareMasterStorage() { MLApplication.MLInstance.DB.CreateTable(typeof(WcSeReturnSpareMaster)); }
+        public WcSeReturnSpareMasterStorage() { MLApplication.MLInstance.DB.CreateTable(typeof(WcSeReturnSpareMaster), 1); }
 
         /// <summary>
         /// Deletes all given ids in one transaction. If any delete throws, the batch is rolled

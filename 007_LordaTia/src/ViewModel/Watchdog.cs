@@ -33,7 +33,7 @@ namespace LordaTia.ViewModel
             }
             
             _tokenSource = new CancellationTokenSource();
-            Task.Delay(_sleepMs, _tokenSource.Token)
+            System.Threading.Tasks.Task.Delay(_sleepMs, _tokenSource.Token)
                 .ContinueWith(t =>
                 {
                     if (!t.IsCanceled)

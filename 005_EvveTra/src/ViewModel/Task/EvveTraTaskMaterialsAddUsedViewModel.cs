@@ -482,7 +482,7 @@ public bool RemoteSearchAllowed { get;  private set; }
                 UsedMaterial um = null;
                 if (_task != null && !IsPreventiveMode)
                 {
-                    um = RegisterUsedMaterialInTask(this.WcSelectedUnusedMaterial);
+                    um = RegisterUsedMaterialInTask(this.WcSelectedUnusedMaterial, null, null, -1);
                 }
 
                 return EventResult.OK(um);

@@ -362,7 +362,7 @@ namespace LordaTia.ViewModel.CustomFeatures
 				// The token returned by the activity screen lets the user cancel the download.
 				var ct = MApplication.Instance.Platform.ShowActivityScreen(true);
 				//Get Report PDF and Print it
-				var printableReport = await Task.Run(() => MonoServiceEvveTra.EvveTraInstance.RetrievePDFforTaskReport(ct, taskInfo.TaskId, reportId));
+				var printableReport = await System.Threading.Tasks.Task.Run(() => MonoServiceEvveTra.EvveTraInstance.RetrievePDFforTaskReport(ct, taskInfo.TaskId, reportId));
 				if (printableReport == null)
 				{
 					return;

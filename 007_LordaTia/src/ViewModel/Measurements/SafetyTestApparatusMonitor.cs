@@ -163,7 +163,7 @@ internal class SafetyTestApparatusMonitor {
     /// </summary>
     private static void DumpApparatusInfos(SerialPortDriver driver) {
         driver.Send(GetInfosReq).Wait();
-        Task.Delay(TimeSpan.FromSeconds(1)).Wait();
+        System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(1)).Wait();
         var messageParser = new LineMessageParser();
         byte[]? resBuf = null;
         driver.Read(messageParser.Parse).ContinueWith(t => resBuf = t.Result).Wait();

@@ -95,7 +95,7 @@ class SafetyTestApparatusViewModel : XViewModel, IXDialogMenuCommandProvider {
     }
 
     public async void DoMeasure() {
-        await Task.Run(() => DoMeasureImpl(_ctSource!.Token));
+        await System.Threading.Tasks.Task.Run(() => DoMeasureImpl(_ctSource!.Token));
     }
 
 

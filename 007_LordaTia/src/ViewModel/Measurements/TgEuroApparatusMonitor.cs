@@ -74,11 +74,11 @@ namespace LordaTia.ViewModel.Measurements
 
         public Task<string> GetLanguage(SerialPortDriver driver, CancellationToken? cancel = default)
         {
-            return Task.Run(async () =>
+            return System.Threading.Tasks.Task.Run(async () =>
             {
                 byte[] resBuf = null;
                 await driver.Send(GetLanguageReq);
-                var parser = new TgEuroPackedMessageParser(resendNak: true);
+                var parser = new TgEuroPackedMessageParser(stxFound: true);
                 var res = driver
                     .Read(parser.Parse)
                     .ContinueWith(t => resBuf = t.Result)
@@ -231,7 +231,7 @@ namespace LordaTia.ViewModel.Measurements
             var driver = new SerialPortDriver(port);
             driver.StartService();
             await driver.Send(HandshakeReq);
-            var parser = new TgEuroPackedMessageParser(resendNak: true);
+            var parser = new TgEuroPackedMessageParser(stxFound: true);
             var res = driver
                 .Read(parser.Parse)
                 .ContinueWith(t => resBuf = t.Result)
@@ -254,7 +254,7 @@ namespace LordaTia.ViewModel.Measurements
 
         public Task<MeasurementResult> Measure(SerialPortDriver driver, string command, CancellationToken? cancel = default)
         {
-            return Task.Run(() =>
+            return System.Threading.Tasks.Task.Run(() =>
             {
                 byte[] resBuff = null;
 

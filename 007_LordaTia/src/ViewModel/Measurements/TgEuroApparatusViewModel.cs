@@ -170,7 +170,7 @@ namespace LordaTia.ViewModel.Measurements
 
         public void Discover()
         {
-            Task.Run(DiscoverImpl);
+            System.Threading.Tasks.Task.Run(DiscoverImpl);
         }
 
         /// <summary>

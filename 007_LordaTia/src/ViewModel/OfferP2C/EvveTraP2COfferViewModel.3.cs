@@ -216,7 +216,7 @@ public partial class EvveTraP2COfferViewModel : XViewModel
 		var scr = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/offer/OfferP2C_ExchangeApplianceResearch.html", vm);
 		// Return to the exchange proposal marker first, then replace it, so the picker sits
 		// directly above the proposal screen.
-		XApplication.Instance.BackToPreviousMarker(Stackmark_ExchangeProposal, navigateToIfNotFound: true, isModal: true);
+		XApplication.Instance.BackToPreviousMarker(Stackmark_ExchangeProposal);
 		XApplication.Instance.NavigateTo(scr, NavigationType.Substitute);
     }
 
@@ -302,7 +302,7 @@ public partial class EvveTraP2COfferViewModel : XViewModel
         vm.IsPreventiveMode = true;
         vm.NewMaterialForPreventiveCallBack += OnNewMaterialAddedToRepairProposal;
         var scr = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/logistics/TaskMaterialsAddUsed.html", vm);
-        XApplication.Instance.BackToPreviousMarker(Stackmark_RepairProposal, navigateToIfNotFound: true, isModal: true);
+        XApplication.Instance.BackToPreviousMarker(Stackmark_RepairProposal);
         XApplication.Instance.NavigateTo(scr, NavigationType.Substitute);
     }
 
@@ -343,7 +343,7 @@ public partial class EvveTraP2COfferViewModel : XViewModel
         viewModel.UpdateMaterialAdded += OnUpdateMaterialAdded;
         var whvh = new WebViewHandler(viewModel);
         var scr = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/MaterialsEdit.html", viewModel, whvh, "EvveTraMaterialEditViewModel");
-        XApplication.Instance.BackToPreviousMarker(Stackmark_RepairProposal, navigateToIfNotFound: true, isModal: true);
+        XApplication.Instance.BackToPreviousMarker(Stackmark_RepairProposal);
         XApplication.Instance.NavigateTo(scr, NavigationType.Substitute);
     }
 
@@ -444,7 +444,7 @@ public partial class EvveTraP2COfferViewModel : XViewModel
 		var scr = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/offer/OfferP2C_ExchangeProposal.html", this, wvh, Stackmark_ExchangeProposal);
         // Unwind to this offer's marker before replacing, so switching proposals does not stack
         // screens.
-        XApplication.Instance.BackToPreviousMarker(Stackmark, navigateToIfNotFound: true, isModal: true);
+        XApplication.Instance.BackToPreviousMarker(Stackmark);
 		XApplication.Instance.NavigateTo(scr, NavigationType.Substitute);
 	}
 

@@ -314,17 +314,17 @@ public abstract class LordaTiaSARViewModel : LordaTiaSARCommonStuffViewModel
         var isJaldabex = ApplianceMasterUtility.isJaldabex(WCSeTask);
 
         ApplianceModelStatus = (ApplianceMasterUtility.CheckModel(WCSeTask.ApplianceCommercialCode,
-                                    checkCommercialCode:true) ||
+                                    mandatory:true) ||
                                 isJaldabex) ? "ok" : "nok";
 
         ApplianceModelNumberStatus = (ApplianceMasterUtility.CheckModelNumber(WCSeTask.ApplianceModelNumber,
-                                        checkCommercialCode:true) ||
+                                        mandatory:true) ||
                                     isJaldabex) ? "ok" : "nok";
 
         ApplianceSerialNumberStatus = (ApplianceMasterUtility.CheckSerialNumber(WCSeTask.ApplianceSerialNumber,
                                             (needCheckSerialNr? WCSeTask.AppliancePurchaseDate: null),
                                             (needCheckSerialNr? WCSeTask.CreateDt: null),
-                                            checkCommercialCode:true) ||
+                                            mandatory:true) ||
                                         isJaldabex) ? "ok" : "nok";
 
         // The purchase date counts as valid when a subclass turns its check off.

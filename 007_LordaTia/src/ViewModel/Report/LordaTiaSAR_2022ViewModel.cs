@@ -56,7 +56,7 @@ namespace LordaTia.ViewModel.Report
             // One entry per recorded visit. A visit with no work start falls back to the task's
             // work start time, and an open visit ends now. A visit that entered and left the field
             // without starting work is flagged as NoWork.
-            TaskVisits = Task.TaskVisits.Select(tv => new TaskVisit
+            TaskVisits = Task.TaskVisits.Select(tv => new LordaTiaSARViewModel.TaskVisit
                 {
                     User = tv.User,
                     Start = tv.StartWork.HasValue ? tv.StartWork : Task.TimeInfo.WorkStarted,
@@ -67,7 +67,7 @@ namespace LordaTia.ViewModel.Report
             // While the task is not yet closed, the current user's ongoing visit is added, running
             // from the work start until now.
             if (Task.Status < (int)TaskStatus.Closed)
-                TaskVisits.Add(new TaskVisit
+                TaskVisits.Add(new LordaTiaSARViewModel.TaskVisit
                     {
                         User = MLInstance.ResourceModel.FullName,
                         Start = Task.TimeInfo.WorkStarted.Value,

@@ -26,7 +26,7 @@ namespace LordaTia.ViewModel.ResourceCalendar
 
             //QrTaskWork
             QueryRequest qrTaskWork =
-                QrTaskWork.GetQueryRequest(startTime, endTime, taskWOrkGroupingRoleIdSet.toArray(), maxRecord: 10000);
+                QrTaskWork.GetQueryRequest(startTime, endTime, taskWOrkGroupingRoleIdSet.toArray(), maxRec: 10000);
             mqr.AddSubRequest<QrTaskWork>(qrTaskWork);
 
         }

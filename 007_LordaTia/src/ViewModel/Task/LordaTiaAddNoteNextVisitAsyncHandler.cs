@@ -39,7 +39,7 @@ namespace LordaTia.ViewModel.Task
             if (exception != null)
             {
                 EvviRel.AppBase.Log.Logger.error(exception);
-                MApplication.Instance.ShowMessage("Error".Translate(), exception.Message, EvviRel.AppBase.MessageType.Error);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error"), exception.Message, EvviRel.AppBase.MessageType.Error);
                 return;
             }
         }

@@ -52,7 +52,7 @@ namespace LordaTia.ViewModel.Task
             if (exception != null)
             {
                 EvviRel.AppBase.Log.Logger.error(exception);
-                MApplication.Instance.ShowMessage("Error".Translate(), exception.Message, MessageType.Error);
+                MApplication.Instance.ShowMessage(MApplication.Translate("Error"), exception.Message, MessageType.Error);
                 return;
             }
             // A task that is missing, or is not an MWCTaskSe, is skipped without notice, but the
@@ -72,8 +72,8 @@ namespace LordaTia.ViewModel.Task
             if (!result.ApplianceMasterknown)
             {
                 MApplication.Instance.ShowMessage(
-                    "Warning".Translate(),
-                    "ChangeApplianceNotPossible".Translate("The entered Model is not present or enabled from CRM. Data are reverted: if necessary, please reffer to the Dummy List "),
+                    MApplication.Translate("Warning"),
+                    MApplication.Translate("ChangeApplianceNotPossible", "The entered Model is not present or enabled from CRM. Data are reverted: if necessary, please reffer to the Dummy List "),
                     EvviRel.AppBase.MessageType.Warn);
             }
             // Both callbacks run on success whatever the master state was, and never after an

@@ -144,7 +144,7 @@ namespace LordaTia.ViewModel.Task
             // Null means there is nothing to show from either source.
             if (results == null && multisubs.IsNullOrEmpty())
                 return null;
-            var vm = ((LordaTiaViewModelFactory)EvveTra.EvveTraApplication.EvveTraInstance.EvveTraViewModelFactory).CreateSubstitutionsResultViewModel(null, substitutes: results, multiSubs: multisubs.ToList(), showBackCommand: true, shortlistResults: false) as LordaTiaSubstitutionsResultViewModel;
+            var vm = ((LordaTiaViewModelFactory)EvveTra.EvveTraApplication.EvveTraInstance.EvveTraViewModelFactory).CreateSubstitutionsResultViewModel(null, results, multisubs.ToList(), selectable: true) as LordaTiaSubstitutionsResultViewModel;
             // The handler is created for the loaded kit list; its body is empty, so selecting a
             // kit has no effect here.
             vm.KitSelected += OnKitSelected(multisubs);

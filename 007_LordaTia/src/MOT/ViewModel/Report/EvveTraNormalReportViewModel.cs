@@ -45,7 +45,7 @@ namespace MOT.ViewModel.Report
 		}
 
 		public EvveTraNormalReportViewModel(ReportContext context, bool showCode = false, bool checkMandatoryNoticeParameter = false)
-			: base(context, directAccess: false, false)
+			: base(context, false, false)
 		{
 		}
 

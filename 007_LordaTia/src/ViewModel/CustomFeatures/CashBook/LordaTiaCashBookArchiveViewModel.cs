@@ -24,7 +24,7 @@ namespace LordaTia.ViewModel.CustomFeatures.CashBook
             CancellationToken? ct = MApplication.Instance.Platform.ShowActivityScreen(true);
             try
             {
-                MGetCashBookHistoryResponse response = await Task.Run(() => MonoServiceEvveTra.EvveTraInstance.GetCashBookHistory(ct));
+                MGetCashBookHistoryResponse response = await System.Threading.Tasks.Task.Run(() => MonoServiceEvveTra.EvveTraInstance.GetCashBookHistory(ct));
                 History = response?.History ?? new List<MWCCashbookHistory>();
             }
             catch (Exception exception)

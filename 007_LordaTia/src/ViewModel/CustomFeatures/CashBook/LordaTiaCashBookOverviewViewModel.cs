@@ -29,7 +29,7 @@ namespace LordaTia.ViewModel.CustomFeatures.CashBook
             CancellationToken? ct = MApplication.Instance.Platform.ShowActivityScreen(true);
             try
             {
-                MGetAllCashBookEntriesResponse response = await Task.Run(() => MonoServiceEvveTra.EvveTraInstance.GetAllCashBookEntries(ct, request));
+                MGetAllCashBookEntriesResponse response = await System.Threading.Tasks.Task.Run(() => MonoServiceEvveTra.EvveTraInstance.GetAllCashBookEntries(ct, request));
                 Entries = response?.Entries ?? new List<MWCCashBookEntry>();
             }
             catch (Exception exception)

@@ -27,7 +27,7 @@ namespace LordaTia.ViewModel.CustomFeatures.CashBook
             {
                 // The server call runs on the thread pool so the UI thread stays free while the
                 // activity screen is up; the token from that screen is passed through.
-                cashBookEntries = await Task.Run(() => MonoServiceEvveTra.EvveTraInstance.GetNewCashBookEntries(ct));
+                cashBookEntries = await System.Threading.Tasks.Task.Run(() => MonoServiceEvveTra.EvveTraInstance.GetNewCashBookEntries(ct));
             }
             catch (Exception exception)
             {

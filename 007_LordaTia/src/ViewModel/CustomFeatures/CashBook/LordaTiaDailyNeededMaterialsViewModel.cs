@@ -91,7 +91,7 @@ namespace LordaTia.ViewModel.CustomFeatures.CashBook
             {
                 // The server call runs off the UI thread. It receives the token returned by the
                 // activity screen.
-                lSNAList = await Task.Run(() => EvveTraInstance.RetrieveMaterialListRelatedToTaskInVanStock(ct, vanId));
+                lSNAList = await System.Threading.Tasks.Task.Run(() => EvveTraInstance.RetrieveMaterialListRelatedToTaskInVanStock(ct, vanId));
                 // A null result and an empty list both lead to the same "empty" message.
                 if (lSNAList != null && lSNAList.Count > 0)
                 {
