@@ -107,10 +107,10 @@ namespace LordaTia.ViewModel.Task
                 }
                 // Same reset rule as in the material info view model; both copies must be kept in
                 // step.
-                if (mReport.Status == ReportStatus.Signed.ToInt() && isEvveTraSOR(mReport, template) && isToBeInvalidatedOnConsumptionChanges(mReport, template))
+                if (mReport.Status == (int)MReport.ReportStatus.Fullfilled && isEvveTraSOR(mReport, template) && isToBeInvalidatedOnConsumptionChanges(mReport, template))
                 {
-                    mReport.Status = ReportStatus.Empty.ToInt();
-                    MLApplication.MLInstance.ReportManager.Store(mReport, ReportStatus.Empty.ToInt(), template.SourceStatus, template.DestinationStatus);
+                    mReport.Status = (int)MReport.ReportStatus.NotFullfiled;
+                    MLApplication.MLInstance.ReportManager.Store(mReport, (int)MReport.ReportStatus.NotFullfiled, template.SourceStatus, template.DestinationStatus);
                 }
             }
             return res;
@@ -118,8 +118,8 @@ namespace LordaTia.ViewModel.Task
 
         private bool isToBeInvalidatedOnConsumptionChanges(MTaskReport mReport, MReportTemplate template)
         {
-            return (template.SourceStatus == TaskStatus.Operative.ToInt() && template.DestinationStatus == TaskStatus.Operative.ToInt() ||
-                template.SourceStatus == TaskStatus.Operative.ToInt() && template.DestinationStatus == TaskStatus.Completed.ToInt() ||
+            return (template.SourceStatus == TaskStatus.InWork.ToInt() && template.DestinationStatus == TaskStatus.InWork.ToInt() ||
+                template.SourceStatus == TaskStatus.InWork.ToInt() && template.DestinationStatus == TaskStatus.Completed.ToInt() ||
                 template.SourceStatus == TaskStatus.Completed.ToInt() && template.DestinationStatus == TaskStatus.Closed.ToInt());
         }
 
@@ -144,7 +144,7 @@ namespace LordaTia.ViewModel.Task
             // Null means there is nothing to show from either source.
             if (results == null && multisubs.IsNullOrEmpty())
                 return null;
-            var vm = ((LordaTiaViewModelFactory)EvveTra.EvveTraApplication.EvveTraInstance.EvveTraViewModelFactory).CreateSubstitutionsResultViewModel(null, substitutes: results, multiSubs: multisubs.ToList(), showBackCommand: true, shortlistResults: false) as LordaTiaSubstitutionsResultViewModel;
+            var vm = ((LordaTiaViewModelFactory)EvveTra.EvveTraApplication.EvveTraInstance.EvveTraViewModelFactory).CreateSubstitutionsResultViewModel(null, results, multisubs.ToList(), selectable: true) as LordaTiaSubstitutionsResultViewModel;
             // The handler is created for the loaded kit list; its body is empty, so selecting a
             // kit has no effect here.
             vm.KitSelected += OnKitSelected(multisubs);

@@ -423,7 +423,7 @@ namespace MOT.ViewModel.Task
             pos.State = status;
 
             // The alarm is skipped for this local position update.
-            MLApplication.MLInstance.MOTModel.TaskModel.UpdateTask(MTask, skipAlarm: true);
+            MLApplication.MLInstance.MOTModel.TaskModel.UpdateTask(MTask);
         }
 
         public virtual void OpenTaskPositionForm(int positionId)
@@ -553,7 +553,7 @@ namespace MOT.ViewModel.Task
         /// True iff resource is not ready for work
         /// </summary>
         public bool ResourceSuspended =>
-            MLApplication.MLInstance.ResourceModel.Status == ResourceStatus.GOING_TO_HOME;
+            MLApplication.MLInstance.ResourceModel.Status == Communication.Datatypes.ResourceStatus.GOING_TO_HOME;
 
         #endregion
 
