@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using MOT.Communication.Datatypes.Form;
 using MOT.ViewModel.Forms.Components;
 using MOT.ViewModel.Forms.Script;
+using System;
 
 namespace MOT.ViewModel.Forms
 {
@@ -13,6 +14,7 @@ namespace MOT.ViewModel.Forms
     {
         private readonly Dictionary<string, object> _attributes = new Dictionary<string, object>();
         private FormJS _js;
+        private bool _jsStarted;
 
         protected FormContext(object obj)
         {
@@ -45,14 +47,20 @@ namespace MOT.ViewModel.Forms
         {
             get
             {
-                if (_js == null)
+                if (!_jsStarted)
                 {
-                    _js = MLApplication.MLInstance.FormJS();
-                    _js.Init(this);
+                    _jsStarted = true;
+                    jsTasks.Init(this);
                 }
                 return _js;
             }
         }
+
+        /// <summary>
+        /// The same engine before it is started: what is handed to it before the screens are
+        /// built (datasets) waits there until js starts it over the built form.
+        /// </summary>
+        public FormJS jsTasks => _js ?? (_js = MLApplication.MLInstance.FormJS());
 
         public object GetAttribute(string name)
         {
@@ -63,5 +71,49 @@ namespace MOT.ViewModel.Forms
         {
             _attributes[name] = value;
         }
+    }
+}
+
+namespace MOT.ViewModel.Forms
+{
+    /// <summary>
+    /// A table of the form shown on a dataset row (FormJS.findTableRow): the script function
+    /// (onRowChanged_ plus the dataset name) that answers a change of the row, and the listeners
+    /// told instead while that function is deactivated.
+    /// </summary>
+    public class JsFormCtx
+    {
+        public JsFormCtx(string dataset, UITable table)
+        {
+            Table = table;
+            onRowchangedFunctionName = "onRowChanged_" + dataset;
+        }
+
+        public UITable Table { get; }
+
+        public string onRowchangedFunctionName { get; }
+
+        public event EventHandler OnRowChange;
+
+        internal void RaiseRowChange()
+        {
+            OnRowChange?.Invoke(Table, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    /// A dataset handed to the form's scripts (FormJS.AddDataSetInstance) under its name.
+    /// </summary>
+    public class DatasetJsonProxy
+    {
+        public DatasetJsonProxy(string name, object instance)
+        {
+            Name = name;
+            Instance = instance;
+        }
+
+        public string Name { get; }
+
+        public object Instance { get; }
     }
 }

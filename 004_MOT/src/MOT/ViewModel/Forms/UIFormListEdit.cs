@@ -299,3 +299,74 @@ namespace MOT.ViewModel.Forms
         }
     }
 }
+
+namespace MOT.ViewModel.Forms
+{
+    /// <summary>
+    /// Screen (/forms/NewTableRow.html) that edits one row of a form table on its own page: a row
+    /// of the table by its number, or a new row appended for a table that is not edited in place.
+    /// Saving validates and submits the row, tells the calling form and goes back; a new row left
+    /// without saving is taken out of the table again.
+    /// </summary>
+    public class FormTableInsertRowViewModel : XViewModel
+    {
+        private bool _saved;
+
+        protected MMenuCommand MiSaveRow = new MMenuCommand(MApplication.GuiTranslate("FormTableInsertRow.Save", "Save"), null);
+
+        public UITable Table { get; }
+
+        public UITableRow Row { get; }
+
+        public int RowNum { get; set; }
+
+        /// <summary>Told when the row is saved, so the calling form shows it.</summary>
+        public Action UpdateCallerForm { get; set; }
+
+        public FormTableInsertRowViewModel(UITable table, UITableRow row)
+        {
+            Table = table;
+            Row = row;
+            RowNum = table.Rows.IndexOf(row);
+            MiSaveRow.OnEvent.OnEventPre = OnSaveRowPre;
+        }
+
+        public FormTableInsertRowViewModel(UITable table) : this(table, table.AppendNewRow())
+        {
+        }
+
+        private EventResult OnSaveRowPre(MEvent ev)
+        {
+            Row.Validate();
+            foreach (var column in Row.ColumnValues)
+            {
+                if (!column.CheckValid())
+                {
+                    return EventResult.Canceled();
+                }
+            }
+            Row.SubmitInsert();
+            _saved = true;
+            Table.Validate();
+            UpdateCallerForm?.Invoke();
+            XApplication.Instance.BackToPreviousScreen();
+            return EventResult.OK(null);
+        }
+
+        public override void Deactivated(XScreen screen)
+        {
+            base.Deactivated(screen);
+            // A new row that was never saved leaves the table with the screen.
+            if (!_saved && Row.IsNew && Table.Rows.Contains(Row))
+            {
+                Table.DeleteRow(Table.Rows.IndexOf(Row));
+            }
+        }
+
+        public override void AssignMenuCommands(XScreen screen)
+        {
+            base.AssignMenuCommands(screen);
+            screen.AddMenuElement(MiSaveRow);
+        }
+    }
+}

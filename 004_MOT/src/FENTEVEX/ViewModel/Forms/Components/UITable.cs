@@ -338,6 +338,15 @@ namespace MOT.ViewModel.Forms.Components
             this.OnPropertyChanged("MaxRowsExceeded");
         }
 
+        /// <summary>
+        /// Listener of the dataset row the table shows (UIForm.SubscribeDateSetChange): a change
+        /// of the row reloads the table.
+        /// </summary>
+        public void DataSetChange(object sender, EventArgs e)
+        {
+            Reload();
+        }
+
         public override object Value { get { return null; } set { return; } }
 
         public AddRowResult OnAddRow()

@@ -30,6 +30,10 @@ namespace MOT.ViewModel.Forms.Script
         protected FormContext ctx;
         protected FormJsAdapter _formJs;
 
+        private readonly Dictionary<string, object> _dataSets = new Dictionary<string, object>();
+        private readonly Dictionary<string, JsFormCtx> _tableRows = new Dictionary<string, JsFormCtx>();
+        private readonly HashSet<string> _deactivatedListeners = new HashSet<string>();
+
         protected UIForm UIForm { get { return ctx.UIForm; } }
         protected MForm Form { get { return ctx.UIForm.Form; } }
 
@@ -78,6 +82,12 @@ namespace MOT.ViewModel.Forms.Script
                 {
                     _engine.SetValue(a.Key, a.Value);
                 }
+            }
+
+            //Datasets handed in before the engine started (AddDataSetInstance)
+            foreach (var ds in _dataSets)
+            {
+                _engine.SetValue(ds.Key, ds.Value);
             }
 
             //Init Table row adapters jsengine  
@@ -253,6 +263,70 @@ namespace MOT.ViewModel.Forms.Script
                         }
                     }                    
                 }
+            }
+        }
+
+        /// <summary>
+        /// A dataset the scripts see under its name; kept for a later Init.
+        /// </summary>
+        public void AddDataSetInstance(string name, object instance)
+        {
+            _dataSets[name] = instance;
+            _engine?.SetValue(name, instance);
+        }
+
+        /// <summary>
+        /// The dataset of that name, or null when none was handed in.
+        /// </summary>
+        public DatasetJsonProxy findDataset(string name)
+        {
+            return _dataSets.TryGetValue(name, out var instance) ? new DatasetJsonProxy(name, instance) : null;
+        }
+
+        /// <summary>
+        /// The row context of the table on the dataset of that name (one per pair), or null when
+        /// no such dataset was handed in.
+        /// </summary>
+        public JsFormCtx findTableRow(string dataset, UITable table)
+        {
+            if (!_dataSets.ContainsKey(dataset))
+                return null;
+            var key = dataset + "/" + table.Name;
+            if (!_tableRows.TryGetValue(key, out var row))
+            {
+                row = new JsFormCtx(dataset, table);
+                _tableRows.Add(key, row);
+            }
+            return row;
+        }
+
+        /// <summary>
+        /// A row change function that is not run while its row has listeners of its own.
+        /// </summary>
+        public void AddDeactivatedListener(string functionName)
+        {
+            _deactivatedListeners.Add(functionName);
+        }
+
+        public void RemoveDeactivatedListener(string functionName)
+        {
+            _deactivatedListeners.Remove(functionName);
+        }
+
+        /// <summary>
+        /// After the store results are posted each dataset row tells of its change: to its
+        /// listeners while its function is deactivated, else through the script function when the
+        /// form defines it.
+        /// </summary>
+        public void ExecuteTriggerScript()
+        {
+            foreach (var row in _tableRows.Values.ToList())
+            {
+                var fn = row.onRowchangedFunctionName;
+                if (_deactivatedListeners.Contains(fn))
+                    row.RaiseRowChange();
+                else if (_engine.Evaluate("typeof " + fn + " === 'function'").AsBoolean())
+                    ExecuteScript(fn, fn + "()");
             }
         }
 

@@ -32,6 +32,9 @@ namespace MOT.ViewModel.Forms.Components
 
         public IEnumerable<UITable> Tables => Screens.SelectMany(s => s.Tables);
 
+        /// <summary>The form's script engine (started).</summary>
+        public Script.FormJS JsCtx => FormCtx.js;
+
         protected virtual void AddScreens()
         {
             FormCtx.UIForm = this;

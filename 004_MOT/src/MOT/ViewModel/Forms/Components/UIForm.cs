@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using EvviRel.AppBase.Model;
 using EvviRel.AppBase.UIXView.Elements.Base;
 using EvviRel.AppBase.UIXView.KOBinding;
 using EvviRel.AppBase.UIXView.Panels.FlexPanel;
@@ -16,7 +17,7 @@ namespace MOT.ViewModel.Forms.Components
     /// Screens, fields and tables of one form together with its script context. Building one runs
     /// the form's init scripts.
     /// </summary>
-    public partial class UIForm : ElementViewModel
+    public partial class UIForm : BindableBase
     {
 
 
@@ -55,10 +56,10 @@ namespace MOT.ViewModel.Forms.Components
             // Screens are built before the init scripts run, so the scripts can reach fields and
             // datasets. The context init script runs before the handler's.
             AddScreens();
-            FormCtx.jsTasks.ExecuteInitScript();
+            FormCtx.js.ExecuteInitScript();
             if (fh != null)
             {
-                fh.ExecuteInitScript(FormCtx);
+                fh.InitFormPost();
             }
 
         }
@@ -75,12 +76,15 @@ namespace MOT.ViewModel.Forms.Components
             }
         }
 
-        public void SubmitFields()
+        /// <summary>True when any screen submitted a change.</summary>
+        public bool SubmitFields()
         {
+            bool submitted = false;
             foreach (var screen in Screens)
             {
-                screen.SubmitFields();
+                submitted |= screen.SubmitFields();
             }
+            return submitted;
         }
 
         public void Reset()
@@ -99,14 +103,14 @@ namespace MOT.ViewModel.Forms.Components
 
         public BaseElement GetFormFieldElement(List<UIFormFieldType> allFieldTypes)
         {
-            var elements = new ElementList();
+            var elements = new VerticalPanel();
 
             foreach (var field in this.Screens)
             {
                 var fieldElements = field.GetFormFieldElement(allFieldTypes);
                 if(fieldElements != null)
                 {
-                    elements.Add(fieldElements);
+                    elements.AddChild(fieldElements);
                 }
             }
             return elements;
@@ -139,15 +143,15 @@ namespace MOT.ViewModel.Forms.Components
             return true;
         }
 
-        public TabPanel ScreensUI()
+        public UIXTabPanel ScreensUI()
         {
-            var ctrls = Screens.EmptyIfNull()
+            var ctrls = Screens.OrEmptyIfNull()
                                .Select(x => x.ScreenUI())
                                .Where(x=>x!= null)
                                .Cast<BaseElement>()
                                .ToArray();
 
-            var tabPanel = new TabPanel(ctrls);
+            var tabPanel = new UIXTabPanel(ctrls);
             return tabPanel;
         }
 

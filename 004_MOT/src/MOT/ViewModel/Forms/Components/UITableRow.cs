@@ -93,6 +93,9 @@ namespace MOT.ViewModel.Forms.Components {
 
 		public bool IsNew { get; set; }
 
+		/// <summary>Position of the row in its table; -1 while it is not in it.</summary>
+		public int Index => UITable.Rows.IndexOf(this);
+
 		public bool JustAdded { get; set; }
 
 		public bool IsReadOnly => !UITable.CanAddRow;

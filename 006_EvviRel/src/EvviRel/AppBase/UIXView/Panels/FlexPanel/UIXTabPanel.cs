@@ -11,6 +11,19 @@ namespace EvviRel.AppBase.UIXView.Panels.FlexPanel
         /// </summary>
         public new List<UIXTabPanelItem> Children { get; set; } = new();
 
+        public UIXTabPanel() { }
+
+        /// <summary>
+        /// Each element becomes a tab, in order (AddChild).
+        /// </summary>
+        public UIXTabPanel(params BaseElement[] elements)
+        {
+            foreach (var element in elements)
+            {
+                AddChild(element);
+            }
+        }
+
         /// <summary>
         /// A tab item is stored as is; any other element is wrapped in a new tab item.
         /// </summary>
