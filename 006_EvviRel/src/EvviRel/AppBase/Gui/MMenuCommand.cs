@@ -115,11 +115,16 @@ namespace EvviRel.AppBase.Gui
             this.OnEvent.Persistent = true;
             this.Uid = text.Item1;
         }
+        /// <summary>
+        /// Preferred where it applies, so a handler method or null given as the second argument
+        /// becomes the pre step, not the command parameter.
+        /// </summary>
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
         public MMenuCommand(
            Tuple<string, string> text,
            MEventHandler.EventDelegatePre pre,
-           MEventHandler.EventDelegateBack background,
-           MEventHandler.EventDelegatePost post,
+           MEventHandler.EventDelegateBack background = null,
+           MEventHandler.EventDelegatePost post = null,
            object? param = null) : base(text.Item2, param)
         {
             this.OnEvent = new MEventHandler(pre, background, post);

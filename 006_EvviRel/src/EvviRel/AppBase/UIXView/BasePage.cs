@@ -38,7 +38,23 @@ namespace EvviRel.AppBase.UIXView
             this.JSFilePath.Add(path);
         }
 
-        public abstract void SetJSFilePath();
+        /// <summary>
+        /// Pages that name no scripts themselves take the script of their [JSFilesPath] and the
+        /// header markup of their [HeaderExt].
+        /// </summary>
+        public virtual void SetJSFilePath()
+        {
+            var js = GetType().GetCustomAttribute<JSFilesPathAttribute>();
+            if (js != null)
+            {
+                AddJSFilePath(js.Path);
+            }
+            var header = GetType().GetCustomAttribute<HeaderExtAttribute>();
+            if (header != null && HeaderExt == null)
+            {
+                HeaderExt = header.Html;
+            }
+        }
 
         public virtual FooterConfig SetFooterConfig()
         {

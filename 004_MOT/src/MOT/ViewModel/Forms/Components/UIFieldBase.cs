@@ -17,7 +17,7 @@ namespace MOT.ViewModel.Forms.Components
     /// undo the edit. The MlFormFactory picks the subclass from the field type; a plain
     /// UIFieldBase shows a label or an unknown type.
     /// </summary>
-    public class UIFieldBase : BindableBase
+    public class UIFieldBase : BindableBase, MOT.ViewModel.Report.IReportField
     {
         protected object _value;
         protected FormContext _context;
@@ -92,6 +92,7 @@ namespace MOT.ViewModel.Forms.Components
         }
 
         public string Name => Field?.FieldName;
+        public string DictionaryKey => Field?.DictionaryKey;
         public string Label => Field?.Label;
         public string HelpText => Field?.HelpText;
         public string FieldType => Field?.FieldType;

@@ -31,6 +31,10 @@ namespace AppBase.UIXView.Renderers.uix
 			// Base classes first, then the style class from GetStyle.
 			base.AddCSS(list);
 			list.CSS.Add(GetStyle(list));
+			if (!list.WithBorder)
+				list.CSS.Add("lo-list__no-border");
+			if (list.LazyLoading)
+				list.CSS.Add("lo-list__lazy");
 		}
 
 		private string GetStyle(List l)

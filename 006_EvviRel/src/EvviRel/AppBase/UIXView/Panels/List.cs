@@ -42,9 +42,17 @@ namespace EvviRel.AppBase.UIXView.Panels
             set => Hoverable = value;
         }
 
-        public List(ListStyle type = ListStyle.None, bool clickable = false)
+        /// <summary>False draws the list without its border.</summary>
+        public bool WithBorder { get; }
+
+        /// <summary>The page draws the rows as they scroll into view.</summary>
+        public bool LazyLoading { get; }
+
+        public List(ListStyle type = ListStyle.None, bool clickable = false, bool withBorder = true, bool lazyLoading = false)
         {
             _listStyle = type;
+            WithBorder = withBorder;
+            LazyLoading = lazyLoading;
             // Only Order and Navigation lists are hoverable by default. Setting Hoverable later
             // overrides this.
             Hoverable = type == ListStyle.Order || type == ListStyle.Navigation;

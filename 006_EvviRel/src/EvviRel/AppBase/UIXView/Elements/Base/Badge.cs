@@ -22,7 +22,7 @@ namespace EvviRel.AppBase.UIXView.Elements.Base
         {
         }
 
-        public Badge(ITextualElement leftTxt, ITextualElement rightTxt = null) : this(BadgeVariant.defaultBadge, leftTxt, rightTxt)
+        public Badge(ITextualElement text, ITextualElement text2 = null) : this(BadgeVariant.defaultBadge, text, text2)
         {
         }
 

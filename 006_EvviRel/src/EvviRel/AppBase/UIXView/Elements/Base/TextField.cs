@@ -43,7 +43,7 @@ namespace EvviRel.AppBase.UIXView.Elements.Base
         /// The property name becomes a text binding with bind mode none and no further options,
         /// then goes through the localized-string constructor.
         /// </summary>
-        public TextField(string property, TypographyUtility.TypographyStyle style = TypographyUtility.TypographyStyle.Paragraph) : this(KOBuilder.Text(property, KOBinding.KOItems.KOBindmodeType.none, null), style) { }
+        public TextField(string text, TypographyUtility.TypographyStyle style = TypographyUtility.TypographyStyle.Paragraph) : this(KOBuilder.Text(text, KOBinding.KOItems.KOBindmodeType.none, null), style) { }
         /// <summary>
         /// This overload sets KOBind and leaves NlsText null.
         /// </summary>

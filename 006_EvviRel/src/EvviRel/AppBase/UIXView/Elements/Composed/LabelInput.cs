@@ -95,12 +95,17 @@ namespace EvviRel.AppBase.UIXView.Elements.Composed
         /// The field is first built as Text and only afterwards given inputType, so the chained
         /// constructor always runs with Text.
         /// </summary>
-        public LabelInput(Label label, KODataBind binding, bool isTextArea = false, InputType inputType = InputType.Text) : this(label, new InputField(null, isTextArea, InputType.Text))
+        /// <param name="mandatory">The label is marked (CSS class "mandatory") as a value the user must give.</param>
+        public LabelInput(Label label, KODataBind binding, bool isTextArea = false, InputType inputType = InputType.Text, bool mandatory = false) : this(label, new InputField(null, isTextArea, InputType.Text))
         {
             // The binding attaches to the inner Input, which the chained constructor must have
             // already created.
             InputField.Input.KOBind = binding;
             InputField.InputType = inputType;
+            if (mandatory)
+            {
+                Label?.CSS.Add("mandatory");
+            }
         }
 
         /// <summary>
