@@ -47,14 +47,14 @@ namespace EvviRel.AppBase.UIXView
             return flexPanel;
         }
         
-        public static FlexPanel InfosAndActionPanel(IElement info, IElement action, KODataBind? bind = null)
+        public static FlexPanel InfosAndActionPanel(IElement infos, IElement action, KODataBind? bind = null)
         {
             IPanel? infosPanel = null;
             IPanel? actionPanel = null;
             // Both refs start null, so the builder always creates them and the following AddChild
             // calls have a target.
             FlexPanel flexPanel = InfosAndActionPanelBuilder(ref infosPanel, ref actionPanel);
-            infosPanel.AddChild(info);
+            infosPanel.AddChild(infos);
 
             actionPanel.AddChild(action);
 

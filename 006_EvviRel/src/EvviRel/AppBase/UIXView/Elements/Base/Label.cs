@@ -91,6 +91,13 @@ namespace EvviRel.AppBase.UIXView.Elements.Base {
 		}
 
 		/// <summary>
+		/// A bold paragraph label in the given text colour.
+		/// </summary>
+		public Label(NlsStringUIX title, TypographyColors color) : this(title) {
+			TextField.Styles.Add(new HtmlStyle(HtmlStyle.HtmlStyleType.color, color.ToCss()));
+		}
+
+		/// <summary>
 		/// Sets the binding for the string to display
 		/// </summary>
 		/// <param name="property">property to bind</param>

@@ -43,7 +43,9 @@ namespace EvviRel.AppBase.UIXView.Elements.Base
         /// The property name becomes a text binding with bind mode none and no further options,
         /// then goes through the localized-string constructor.
         /// </summary>
-        public TextField(string text, TypographyUtility.TypographyStyle style = TypographyUtility.TypographyStyle.Paragraph) : this(KOBuilder.Text(text, KOBinding.KOItems.KOBindmodeType.none, null), style) { }
+        public TextField(string text, TypographyUtility.TypographyStyle style = TypographyUtility.TypographyStyle.Paragraph, TypographyColors? color = null) : this(KOBuilder.Text(text, KOBinding.KOItems.KOBindmodeType.none, null), style) {
+            if (color != null) Styles.Add(new HtmlStyle(HtmlStyle.HtmlStyleType.color, color.Value.ToCss()));
+        }
         /// <summary>
         /// This overload sets KOBind and leaves NlsText null.
         /// </summary>
