@@ -421,7 +421,7 @@ namespace MOT
         /// or, failing that, the page name. A caller-supplied handler keeps whatever stack mark it
         /// already has; this method never changes it.
         /// </summary>
-        public XScreen CreateWebViewScreen(string name, XViewModel viewModel, WebViewHandler handler, string stackmark)
+        public XScreen CreateWebViewScreen(string name, XViewModel viewModel, WebViewHandler handler = null, string stackmark = null)
         {
             if (handler == null)
             {

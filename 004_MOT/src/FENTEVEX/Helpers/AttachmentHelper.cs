@@ -776,4 +776,36 @@ namespace MOT.Helpers
 
         #endregion
     }
+
+    /// <summary>
+    /// Image loading for the attachment viewers.
+    /// </summary>
+    public static class AttachmentUtils
+    {
+        /// <summary>
+        /// Gives the attachment with its full image: the body it holds, else the file kept on the
+        /// device, else the server's copy (Body stays null when none is found). The body is kept on
+        /// the attachment, so the next call needs no load.
+        /// </summary>
+        public static void GetImage(MAttachment item, Action<MAttachment> onLoaded)
+        {
+            if (item.Body == null)
+            {
+                item.Body = AttachmentHelper.Instance.LoadAttachmentBodyFromFileSystem(item);
+            }
+            if (item.Body == null && item.Id > 0)
+            {
+                item.Body = AttachmentHelper.Instance.LoadAttachmentBodyRemote(item);
+            }
+            onLoaded(item);
+        }
+
+        /// <summary>
+        /// File name under which the thumbnail of the attachment stands in for its image.
+        /// </summary>
+        public static string RenameAsThumb(MAttachment item)
+        {
+            return "thumb_" + AttachmentHelper.Instance.GetAttachmentTmpFileName(item);
+        }
+    }
 }
