@@ -305,13 +305,10 @@ namespace MOT.ViewModel.Forms
     /// <summary>
     /// Screen (/forms/NewTableRow.html) that edits one row of a form table on its own page: a row
     /// of the table by its number, or a new row appended for a table that is not edited in place.
-    /// Saving validates and submits the row, tells the calling form and goes back; a new row left
-    /// without saving is taken out of the table again.
+    /// Saving validates and submits the row, tells the calling form and goes back.
     /// </summary>
     public class FormTableInsertRowViewModel : XViewModel
     {
-        private bool _saved;
-
         protected MMenuCommand MiSaveRow = new MMenuCommand(MApplication.GuiTranslate("FormTableInsertRow.Save", "Save"), null);
 
         public UITable Table { get; }
@@ -346,21 +343,10 @@ namespace MOT.ViewModel.Forms
                 }
             }
             Row.SubmitInsert();
-            _saved = true;
             Table.Validate();
             UpdateCallerForm?.Invoke();
             XApplication.Instance.BackToPreviousScreen();
             return EventResult.OK(null);
-        }
-
-        public override void Deactivated(XScreen screen)
-        {
-            base.Deactivated(screen);
-            // A new row that was never saved leaves the table with the screen.
-            if (!_saved && Row.IsNew && Table.Rows.Contains(Row))
-            {
-                Table.DeleteRow(Table.Rows.IndexOf(Row));
-            }
         }
 
         public override void AssignMenuCommands(XScreen screen)
