@@ -5,7 +5,6 @@ using System.Windows;
 using FENTEVEX;
 using System.Security.Cryptography;
 using System.Text.Json;
-using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 
 namespace FENTEVEX
 {
