@@ -84,10 +84,10 @@ namespace MOT.ViewModel.Task
             InitialQuantities = CreateTaskMaterialInfo();
             CopyQuantities(taskMaterialInfo,InitialQuantities);
 
-            ReturnOtherCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_ReturnOther", "Return other"), OnReturnOther);
-            AddUsedCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddUsed", "Add used"), OnAddUsed);
-            AddReturnedCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddReturned", "Add returned"), OnAddReturned);
-            AddMissingCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddMissing", "Add missing"), OnAddMissing);
+            ReturnOtherCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_ReturnOther", "Return other"), OnReturnOther, null, null);
+            AddUsedCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddUsed", "Add used"), OnAddUsed, null, null);
+            AddReturnedCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddReturned", "Add returned"), OnAddReturned, null, null);
+            AddMissingCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddMissing", "Add missing"), OnAddMissing, null, null);
 
             _okCommand = new MMenuCommand(MApplication.GuiTranslate("Ok", "Ok"),
                 (ev) => OkCommandValidation() ? EventResult.OK(null) : EventResult.Canceled(),
@@ -109,7 +109,7 @@ namespace MOT.ViewModel.Task
                     UnregisterPropertyChangeEvents();
                     XApplication.Instance.BackToPreviousScreen();
                     return EventResult.Canceled();
-                });
+                }, null, null);
 
             // Handlers are attached here, so every later quantity edit on an existing item is
             // saved immediately.

@@ -64,7 +64,7 @@ namespace MOT.ViewModel.Task
 
 			this.AddPerformedCommand = new MMenuCommand(
 				MApplication.GuiTranslate("MLTaskServices_AddPerformed", "Add performed"),
-				this.OnAddPerformed);
+				this.OnAddPerformed, null, null);
 
 			this._okCommand = new MMenuCommand(
 				MApplication.GuiTranslate("Ok", "Ok"),
@@ -75,7 +75,7 @@ namespace MOT.ViewModel.Task
 					XApplication.Instance.BackToPreviousScreen();
 
 					return EventResult.Canceled();
-				});
+				}, null, null);
 
 			this._cancelCommand = new MMenuCommand(
 				MApplication.GuiTranslate("Cancel", "Cancel"),
@@ -88,7 +88,7 @@ namespace MOT.ViewModel.Task
 					XApplication.Instance.BackToPreviousScreen();
 
 					return EventResult.Canceled();
-				});
+				}, null, null);
 
 			this._taskServiceInfo = tsi;
 			// Must run after _taskServiceInfo is assigned, because it reads TaskServiceInfo; with

@@ -72,7 +72,7 @@ namespace MOT.ViewModel.Task.Services
             {
                 XApplication.Instance.BackToPreviousScreen();
                 return EventResult.Canceled();
-            });
+            }, null, null);
 
             _task = task;
             // The candidate list is loaded once at construction, so _task must be set before this

@@ -68,12 +68,12 @@ namespace MOT.ViewModel.Task.Materials.Revisited
       public MLTaskMaterialInfoViewModel(Communication.Datatypes.Task.MTask task, T editMaterial)
       {
          Task = task;
-         ReturnOtherCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_ReturnOther", "Return other"), OnReturnOther);
+         ReturnOtherCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_ReturnOther", "Return other"), OnReturnOther, null, null);
          // Adding used or missing parts is only enabled while the task is in work or completed.
          // Adding returned parts has no such status gate.
-         AddUsedCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddUsed", "Add used"), OnAddUsed) { IsEnabled = Task.Status == TaskStatus.InWork.ToInt() || Task.Status == TaskStatus.Completed.ToInt() };
-         AddReturnedCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddReturned", "Add returned"), OnAddReturned);
-         AddMissingCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddMissing", "Add missing"), OnAddMissing) { IsEnabled = Task.Status == TaskStatus.InWork.ToInt() || Task.Status == TaskStatus.Completed.ToInt() };
+         AddUsedCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddUsed", "Add used"), OnAddUsed, null, null) { IsEnabled = Task.Status == TaskStatus.InWork.ToInt() || Task.Status == TaskStatus.Completed.ToInt() };
+         AddReturnedCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddReturned", "Add returned"), OnAddReturned, null, null);
+         AddMissingCommand = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterials_AddMissing", "Add missing"), OnAddMissing, null, null) { IsEnabled = Task.Status == TaskStatus.InWork.ToInt() || Task.Status == TaskStatus.Completed.ToInt() };
          // Generierung der Basis-Commands
          OkCommand = new MMenuCommand(MApplication.GuiTranslate("Ok", "Ok"), o =>
          {
@@ -88,12 +88,12 @@ namespace MOT.ViewModel.Task.Materials.Revisited
 
             XApplication.Instance.BackToPreviousScreen();
             return EventResult.Canceled();
-         });
+         }, null, null);
          CancelCommand = new MMenuCommand(MApplication.GuiTranslate("Cancel", "Cancel"), o =>
          {
             XApplication.Instance.BackToPreviousScreen();
             return EventResult.Canceled();
-         });
+         }, null, null);
 
          // Material klonen, zum edit Material, im Falle dass kein change gemacht wird
          _taskMaterialInfo = new T();
