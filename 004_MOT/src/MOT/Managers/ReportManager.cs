@@ -21,7 +21,6 @@ using MOT.ViewModel;
 using MOT.ViewModel.Report;
 using MOT.ViewModel.Task;
 using System.Text.Json.Serialization;
-using MOT.ViewModel.TaskList;
 
 
 namespace MOT.Managers
@@ -64,12 +63,12 @@ namespace MOT.Managers
          * For Report not liked to a Task 
          */
         public List<MReport> FindAllEntityReports(int? id, TBReportStorageEntry.EntityType? entityType,
-            int? reportType, int? EntityTemplReportTemplId,
-            int? sourceState, int? destinationState,
-            int? templateId, int? taskAllocId, int? status = null)
+            int? reportType = null, int? EntityTemplReportTemplId = null,
+            int? sourceStatus = null, int? destinationStatus = null,
+            int? templateId = null, int? taskAllocId = null, int? status = null)
         {
             return FindAllGeneric(id, entityType, reportType, EntityTemplReportTemplId, null,
-                    sourceState, destinationState, templateId, taskAllocId, status)
+                    sourceStatus, destinationStatus, templateId, taskAllocId, status)
                         ?.FindAll((e) => e.Value is MReport)
                         .Select(x =>
                             {
@@ -336,9 +335,9 @@ namespace MOT.Managers
          * For Report not liked to a Task
          */
         virtual public void Remove(int entityId, TBReportStorageEntry.EntityType type,
-            int? reportType, int? sequence,
-            int? sourceState, int? destinationState,
-            int? templateId, int taskAllocId)
+            int? reportType, int? sequence = null,
+            int? sourceState = null, int? destinationState = null,
+            int? templateId = null, int taskAllocId = -1)
         {
             MLDatabase DB = MLApplication.MLInstance.DB;
 
@@ -427,7 +426,7 @@ namespace MOT.Managers
         /// The function deactivate executions and knockouts of event.
         /// </summary>
         /// <param name="context">the report to show</param>
-        public void ShowReportView(ReportContext context, EventHandler<EventArgs> onReportDone, bool historyReport = false)
+        public void ShowReportView(ReportContext context, EventHandler<EventArgs> onReportDone = null, bool historyReport = false)
         {
             // Fire-and-forget: exceptions inside the async method are not seen by the caller, and
             // historyReport is not passed on.
@@ -697,8 +696,8 @@ namespace MOT.Managers
          */
         public void ReportFullFilled(int sourceStatus, int dstStatus, MReport r, int sequence)
         {
-            // SignedApproved is kept as is; any other status becomes FullFilled before saving.
-            if (r.Status != (int)MTaskReport.ReportStatus.SignedApproved)
+            // A report not yet fulfilled becomes FullFilled before saving.
+            if (r.Status != (int)MTaskReport.ReportStatus.Fullfilled)
                 r.Status = (int)MTaskReport.ReportStatus.Fullfilled;
             
             Store(r, sequence, sourceStatus, dstStatus);

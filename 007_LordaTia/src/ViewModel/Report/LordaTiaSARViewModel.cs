@@ -134,8 +134,8 @@ public abstract class LordaTiaSARViewModel : LordaTiaSARCommonStuffViewModel
     {
         MLApplication.MLInstance.MOTModel.TaskModel.StorageEventNotification += OnStorageEventNotification;
 
-        if (ReportTemplate.SourceStatus == TaskStatus.PreventiveInWork.ToInt() &&
-            ReportTemplate.DestinationStatus == TaskStatus.PreventiveInWork.ToInt())
+        if (ReportTemplate.SourceStatus == TaskStatus.InWork.ToInt() &&
+            ReportTemplate.DestinationStatus == TaskStatus.InWork.ToInt())
         {
             IsPreventiveSAR = true;
         }
@@ -314,17 +314,17 @@ public abstract class LordaTiaSARViewModel : LordaTiaSARCommonStuffViewModel
         var isJaldabex = ApplianceMasterUtility.isJaldabex(WCSeTask);
 
         ApplianceModelStatus = (ApplianceMasterUtility.CheckModel(WCSeTask.ApplianceCommercialCode,
-                                    checkCommercialCode:true) ||
+                                    mandatory:true) ||
                                 isJaldabex) ? "ok" : "nok";
 
         ApplianceModelNumberStatus = (ApplianceMasterUtility.CheckModelNumber(WCSeTask.ApplianceModelNumber,
-                                        checkCommercialCode:true) ||
+                                        mandatory:true) ||
                                     isJaldabex) ? "ok" : "nok";
 
         ApplianceSerialNumberStatus = (ApplianceMasterUtility.CheckSerialNumber(WCSeTask.ApplianceSerialNumber,
                                             (needCheckSerialNr? WCSeTask.AppliancePurchaseDate: null),
                                             (needCheckSerialNr? WCSeTask.CreateDt: null),
-                                            checkCommercialCode:true) ||
+                                            mandatory:true) ||
                                         isJaldabex) ? "ok" : "nok";
 
         // The purchase date counts as valid when a subclass turns its check off.
@@ -393,7 +393,7 @@ public abstract class LordaTiaSARViewModel : LordaTiaSARCommonStuffViewModel
 
         // While the task is not finished, the current user's ongoing visit is added as an extra
         // row.
-        if(Task.Status < TaskStatus.Finished.ToInt())
+        if(Task.Status < TaskStatus.Completed.ToInt())
         {
             TaskVisits.Add(
                 new TaskVisit {User = MLApplication.MLInstance.ResourceModel.FullName,
