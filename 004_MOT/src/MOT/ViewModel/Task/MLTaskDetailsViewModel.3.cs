@@ -48,7 +48,7 @@ namespace MOT.ViewModel.Task
         protected virtual void OnForwardSePost(MEvent ev, EventResult param)
         {
             var s = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(@"/task/ForwardSplitTask.html", (ForwardTaskViewModel) param.ResultValue
-                , stackmark: ForwardTaskViewModel.StackMarker
+                , stackMarker: ForwardTaskViewModel.StackMarker
                 );
             XApplication.Instance.BackToPreviousMarker(STACKMARK_OVERVIEW, backRootIfNotFound: true);
             XApplication.Instance.NavigateTo(s, NavigationType.Back);
@@ -71,7 +71,7 @@ namespace MOT.ViewModel.Task
         protected virtual void OnSplitTaskPost(MEvent ev, EventResult param)
         {
             var s = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(@"/task/ForwardSplitTask.html", (SplitTaskViewModel)param.ResultValue
-                , stackmark: SplitTaskViewModel.StackMarker
+                , stackMarker: SplitTaskViewModel.StackMarker
                 );
             XApplication.Instance.BackToPreviousMarker(STACKMARK_OVERVIEW, backRootIfNotFound: true);
             XApplication.Instance.NavigateTo(s, NavigationType.Back);

@@ -115,7 +115,7 @@ namespace MOT.ViewModel.Task
                     false, new FavouriteManager("MATERIAL_MASTER", (string s) => { UpdateFilteredResult(); }));
 
             var view = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/MaterialMasterSearchView.html", mm,
-                      stackmark: "/configuration/MaterialMasterFavouriteView.html");
+                      stackMarker: "/configuration/MaterialMasterFavouriteView.html");
 
             // The stack is unwound to this screen before the favourite view is pushed, so
             // returning lands back here and the favourite callback can refresh the list.
