@@ -493,9 +493,9 @@ namespace MOT.ViewModel.AvailabilityCheck
             }
 
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(AdditionalMaterialInfosViewModel.STACKMARK, vm);
-            // Delayed so the stack is trimmed back to this screen before the details screen is
+            // The stack is trimmed back to this screen before the details screen is
             // pushed.
-            XApplication.Instance.BackToPreviousMarker(StackMark, delayedExecution: true);
+            XApplication.Instance.BackToPreviousMarker(StackMark);
             XApplication.Instance.NavigateTo(screen, NavigationType.Back);
         }
 
@@ -532,7 +532,7 @@ namespace MOT.ViewModel.AvailabilityCheck
                 TaskMaterialsStorage.Instance.UseMaterialInTask(usedMaterial, false, false);
                 XApplication.Instance.BackToPreviousScreen();
             }
-            XApplication.Instance.BackToPreviousMarker(StackMark, delayedExecution: true);
+            XApplication.Instance.BackToPreviousMarker(StackMark);
         }
 
         protected virtual UsedMaterial CreateUsedMaterial(IStock stock)
@@ -625,7 +625,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 	         resultView.StackMarker = "AvailabilityCheckResult";
             // Trims the stack back to this screen first, so repeated checks do not pile up result
             // screens.
-            XApplication.Instance.BackToPreviousMarker(StackMark, delayedExecution: true);
+            XApplication.Instance.BackToPreviousMarker(StackMark);
             XApplication.Instance.NavigateTo(resultView, NavigationType.Back);
         }
 
