@@ -27,6 +27,7 @@ using Newtonsoft.Json.Linq;
 using LordaTia;
 using Android.Runtime;
 using Newtonsoft.Json;
+using Log = EvviRel.AppBase.Log;
 
 namespace EvveTra_Droid
 {

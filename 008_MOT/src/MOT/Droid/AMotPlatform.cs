@@ -11,11 +11,11 @@ namespace MOT.Droid
         {
             switch( MOT.MLApplication.MLInstance.Preferences.SelectedForceLayout )
             {
-                case MOT.LayoutOptionType.DEFAULT:
+                case MOT.LayoutOptionType.Auto:
                     return base.IsPhone();
-                case MOT.LayoutOptionType.PHONE:
+                case MOT.LayoutOptionType.Phone:
                     return true;
-                case MOT.LayoutOptionType.TABLET:
+                case MOT.LayoutOptionType.Tablet:
                     return false;
                 default:
                     // An enum value added without a case here fails loudly instead of picking a

@@ -134,7 +134,7 @@ namespace MOT.Droid
 
                     SendKeepAlive("ForegroundSvc STILL ALIVE!");
 
-                    if( !Utils.IsNotificationChannelEnabled(this, ChannelId) )
+                    if( !EvviRel.PlatformAndroid.Utilities.Utils.IsNotificationChannelEnabled(this, ChannelId) )
                         Log.Logger.info("[BackgroundService] BackgroundServiceNotificationChannel IS DISABLED");
                 }
             });

@@ -16,6 +16,7 @@ using MOT.Oidc;
 using MOT.ViewModel;
 using _Microsoft.Android.Resource.Designer;
 using Log = EvviRel.AppBase.Log;
+using Resource = EvviRel.PlatformAndroid.Resource;
 
 namespace MOT.Droid.Droid
 {
@@ -279,7 +280,7 @@ namespace MOT.Droid.Droid
         {
             // Only server address and user fields change the header title; every property change
             // still refreshes the notification.
-            if (proportyName == nameof(MLPreferences.SelectedServerAddress) || proportyName == nameof(MOTModel.FullUserInfo) || proportyName == nameof(MOTModel.User) || proportyName == nameof(MOTModel.UserInfo))
+            if (proportyName == nameof(Preferences.SelectedServerAddress) || proportyName == nameof(ResourceModel.FullUserInfo) || proportyName == nameof(ResourceModel.User) || proportyName == nameof(ResourceModel.UserInfo))
             {
                 EvviRel.PlatformAndroid.AApplication.Instance.Skin.SetHeaderTitle();
             }
