@@ -164,8 +164,10 @@ namespace Java.Lang
 	{
 		static readonly Runtime runtime = new Runtime();
 		public static Runtime GetRuntime() => runtime;
-		// No Android shell here: every command fails as it does for a program that is not found.
-		public Process Exec(string command) => throw new Java.IO.IOException("Cannot run program \"" + command + "\"");
+		// No Android shell here: every command fails as it does for a program that is not found, but for the
+		// device's log tool, logcat, whose log (the console here) keeps no prune lists or buffers to set: it ends at once.
+		public Process Exec(string command) => command.Split(' ')[0] == "logcat" ? new Process()
+			: throw new Java.IO.IOException("Cannot run program \"" + command + "\"");
 		public Process Exec(string[] command) => Exec(string.Join(" ", command));
 		public long MaxMemory() => 512L * 1024 * 1024;
 		public long TotalMemory() => GC.GetTotalMemory(false);

@@ -199,10 +199,17 @@ namespace Android.Webkit
 		public void RemoveJavascriptInterface(string name) => interfaces.Remove(name);
 		/// <summary>The object bound under the name, as the page's script sees it.</summary>
 		public Java.Lang.Object GetJavascriptInterface(string name) => interfaces.TryGetValue(name, out var o) ? o : null;
+		/// <summary>The document of the last load: what the client served for the URL (the page), or the data given.</summary>
+		public string Document { get; private set; }
 		public void LoadUrl(string url)
 		{
 			Url = url;
 			Progress = 0;
+			// As a browser does, the main document is first asked of the client, which may serve it itself.
+			var uri = Android.Net.Uri.Parse(url);
+			var response = uri == null ? null : client?.ShouldInterceptRequest(this, new WebResourceRequest(uri));
+			using (var reader = response?.Data == null ? null : new System.IO.StreamReader(response.Data))
+				Document = reader?.ReadToEnd();
 			client?.OnPageStarted(this, url, null);
 			Progress = 100;
 			client?.OnPageFinished(this, url);

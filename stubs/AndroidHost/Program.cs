@@ -52,6 +52,7 @@ namespace AndroidHost
 				Step(activity, "create", "OnCreate " + launcher.FullName);
 				Step(activity, "start", "OnStart");
 				Step(activity, "resume", "OnResume");
+				ShowWebViews(activity.Window.DecorView);
 
 				if (stopAfterStart)
 					ui.Add(null);
@@ -74,6 +75,16 @@ namespace AndroidHost
 				Console.Error.WriteLine("host: " + ((e as TargetInvocationException)?.InnerException ?? e));
 				return 1;
 			}
+		}
+
+		// What the screen shows: each web view in the activity's window, its address and the size of the page it holds.
+		static void ShowWebViews(Android.Views.View view)
+		{
+			if (view is Android.Webkit.WebView web)
+				Console.WriteLine("host: web view " + web.Url + ", page of " + (web.Document?.Length ?? 0) + " characters");
+			else if (view is Android.Views.ViewGroup group)
+				for (int i = 0; i < group.ChildCount; i++)
+					ShowWebViews(group.GetChildAt(i));
 		}
 
 		// The stand-in's Activity runs each step as Android does (OnCreate then its options menu, OnResume then

@@ -393,6 +393,7 @@ namespace MOT
             this.AddTableToExclude();
             this.DB.RebuildTables();
             this.Preferences = CreatePreferences();
+            this.UIXStyleEnabled = this.Preferences.UIXStyleEnabled;
             // A stored id is reused. Otherwise a random one is created once and persisted.
             // Convert.ToInt32 throws if the stored value is not numeric.
             var deviceGuid = this.Preferences.GetStoredValue("DEVICEGUID");

@@ -76,8 +76,8 @@ namespace EvviRel.PlatformAndroid
                     using (Intent batteryStatus = AndroidApp.Context.RegisterReceiver(null,
                         batFilter))
                     {
-                        int level = batteryStatus.GetIntExtra(StringLookup.a(23897), -1);
-                        int scale = batteryStatus.GetIntExtra(StringLookup.a(23852), -1);
+                        int level = batteryStatus?.GetIntExtra(StringLookup.a(23897), -1) ?? -1;
+                        int scale = batteryStatus?.GetIntExtra(StringLookup.a(23852), -1) ?? -1;
 
                         // Percent from level and scale, floored: level 37 of scale 50 gives 74. A
                         // missing extra gives -1.
@@ -104,10 +104,10 @@ namespace EvviRel.PlatformAndroid
                         batFilter))
                     {
                         // Are we charging / charged?
-                        int status = batteryStatus.GetIntExtra(StringLookup.a(23951), -1);
+                        int status = batteryStatus?.GetIntExtra(StringLookup.a(23951), -1) ?? -1;
 
                         // How are we charging?
-                        int chargePlug = batteryStatus.GetIntExtra(StringLookup.a(23942), -1);
+                        int chargePlug = batteryStatus?.GetIntExtra(StringLookup.a(23942), -1) ?? -1;
                         // A plug type counts as charging here before the status extra is
                         // consulted, so a plugged-in device reports Charging even when the status
                         // value says full.
@@ -164,7 +164,7 @@ namespace EvviRel.PlatformAndroid
                         batFilter))
                     {
                         //powersource:
-                        int chargePlug = batteryStatus.GetIntExtra(StringLookup.a(24392), -1);
+                        int chargePlug = batteryStatus?.GetIntExtra(StringLookup.a(24392), -1) ?? -1;
                         // Charging:
                         bool isCharging_USB = chargePlug == 2; // USB;
                         bool isCharging_AC = chargePlug == 1; // AC;

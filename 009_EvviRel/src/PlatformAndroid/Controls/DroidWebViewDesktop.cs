@@ -1,21 +1,33 @@
+using System.Collections.Generic;
 using System.Threading;
 using Android.Content;
+using Android.Views;
+using Android.Widget;
 using AppBase.X;
-using EvviRel.AppBase.WebView;
+using EvviRel.AppBase;
+using EvviRel.AppBase.Gui;
+using EvviRel.AppBase.X;
+using EvviRel.PlatformAndroid.Gui.Proxy;
 using EvviRel.PlatformAndroid.Skin;
 
 namespace EvviRel.PlatformAndroid.Controls
 {
 	/// <summary>
-	/// The one web view of the UIX skin (UIXSkinContainer): it shows the application's desktop
-	/// page for its XAppViewModel, as CefWebViewDesktop does on Windows, and shows the wait
-	/// indicator through the skin's progress dialog.
+	/// The desktop of the UIX skin (UIXSkinContainer), the Android twin of CefWebViewDesktop. In UIX
+	/// style a screen or dialog comes without a native view, addressed by its page name
+	/// (APlatform.CreateWebViewScreen); the desktop listens to the screen stack and shows the top
+	/// screen, and each open dialog above it, in a web view of that page with the screen's handler.
+	/// The wait indicator is the skin's progress dialog.
 	/// </summary>
-	public class DroidWebViewDesktop : DroidWebView
+	public class DroidWebViewDesktop : FrameLayout, IScreenStackListener
 	{
-		public DroidWebViewDesktop(Context context, XAppViewModel vm)
-			: base(context, "/stylesUIX/desktopLayout/desktop.html", vm, new WebViewHandler(vm))
+		private readonly XAppViewModel _vm;
+		private readonly Dictionary<XDialog, View> _dialogs = new Dictionary<XDialog, View>();
+
+		public DroidWebViewDesktop(Context context, XAppViewModel vm) : base(context)
 		{
+			_vm = vm;
+			MApplication.Instance.Platform.NavigationHandler.ScreenStack.AddScreenStackListener(this);
 		}
 
 		public void SetWaitMessage(string message)
@@ -29,6 +41,64 @@ namespace EvviRel.PlatformAndroid.Controls
 				return AbstractSkin.ShowProgressDialog(cancellable);
 			AbstractSkin.HideProgressDialog();
 			return null;
+		}
+
+		private void RefreshMain(ScreenStack stack)
+		{
+			var proxy = (stack.Last as MAbstractScreen)?.Proxy as AScreenProxy;
+			RemoveAllViews();
+			if (proxy == null)
+				return;
+			// The page's web view is made once, on first show, and stays the screen's content until the screen is disposed.
+			if (proxy.Content == null && proxy.Page != null)
+				proxy.Content = new DroidWebView(Context, proxy.Page, proxy.WebViewHandler.ViewModel, proxy.WebViewHandler);
+			if (proxy.Content != null)
+				AddView(proxy.Content);
+			foreach (var dialogView in _dialogs.Values)
+				AddView(dialogView);
+		}
+
+		public void ShowDialog(ScreenStack stack, XDialog dlg)
+		{
+			if (!(dlg.Proxy is ADesktopDialogProxy proxy) || _dialogs.ContainsKey(dlg))
+				return;
+			proxy.SetDialog(dlg);
+			var view = new DroidWebView(Context, proxy.Page, proxy.WebViewHandler.ViewModel, proxy.WebViewHandler);
+			_dialogs[dlg] = view;
+			AddView(view);
+		}
+
+		public void CloseDialog(ScreenStack stack, XDialog dlg)
+		{
+			if (!_dialogs.TryGetValue(dlg, out var view))
+				return;
+			_dialogs.Remove(dlg);
+			RemoveView(view);
+			view.Dispose();
+		}
+
+		public void ScreenAdded(ScreenStack stack, List<XScreen> screens) => RefreshMain(stack);
+
+		public void ScreenRemoved(ScreenStack stack, List<XScreen> screens) => RefreshMain(stack);
+
+		public void ContentChanged(ScreenStack stack) => RefreshMain(stack);
+
+		public void Invalidated(ScreenStack stack) => RefreshMain(stack);
+
+		public void Attach(ScreenStack stack)
+		{
+		}
+
+		public void Detach(ScreenStack stack)
+		{
+		}
+
+		public void MenuAdded(ScreenStack stack, IXMenuScreen menu)
+		{
+		}
+
+		public void MenuRemoved(ScreenStack stack)
+		{
 		}
 	}
 }

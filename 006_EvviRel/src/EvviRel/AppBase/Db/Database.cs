@@ -84,17 +84,15 @@ namespace EvviRel.AppBase.Db
         public List<string> GetAllTableNames()
         {
             List<string> tablenames = new List<string>();
-            using (IMCursor dc = ExecuteQuery("SELECT * FROM sqlite_master WHERE type='table'"))
+            using (IMCursor dc = ExecuteQuery("pragma database_list"))
             {
                 while (dc.Next())
                 {
                     string dbname = dc.GetString("name");
-                    using (IMCursor ishtables = ExecuteQuery("pragma " + dbname + ".database_list"))
+                    using (IMCursor ishtables = ExecuteQuery("SELECT * FROM " + dbname + ".sqlite_master WHERE type='table'"))
                     {
                         while (ishtables.Next())
                         {
-                            // Builds each entry as the table name followed by a database name from
-                            // database_list, for example "user.main".
                             string qdbname = dbname + "." + ishtables.GetString(ishtables.GetColumnIndex("name"));
                             tablenames.Add(qdbname);
                         }
