@@ -9,6 +9,7 @@ using EvviRel.AppBase.UIXView.Panels.FlexPanel;
 using EvviRel.AppBase.UIXView.Renderers;
 using EvviRel.AppBase.UIXView.Renderers.standard;
 using EvviRel.AppBase.Utils;
+using System.Linq;
 using System.Text;
 
 namespace AppBase.UIXView.Renderers.uix
@@ -42,8 +43,9 @@ namespace AppBase.UIXView.Renderers.uix
             sb.AppendLine($"<select {AddCustomElementBinding(uSelect)}></select>");
             sb.AppendLine("</div>");
 
-            KOOptions options = uSelect.KOBind.GetKOItem(KOOptions.KOOptionsKey) as KOOptions;
-            KOValue value = uSelect.KOBind.GetKOItem(KOValue.KOInputKey) as KOValue;
+            // Found by type: their keys are hidden strings, which the plain key names don't match.
+            KOOptions options = uSelect.KOBind.Items.Values.OfType<KOOptions>().FirstOrDefault();
+            KOValue value = uSelect.KOBind.Items.Values.OfType<KOValue>().FirstOrDefault();
             // Without an options value or text key, each option falls back to its text field, so
             // value and label are both $data.text.
             string selectedOption = (options.OptionsValue.IsNullOrEmpty() ? "$data.text" : "$data." + options.OptionsValue);
