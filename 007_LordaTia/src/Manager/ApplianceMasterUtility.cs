@@ -8,6 +8,8 @@ using EvveTra.Communication.Datatypes.Task;
 using static System.Math;
 using static EvviRel.AppBase.Utils.Extentions;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace LordaTia.Manager;
 
 internal class ApplianceMasterUtility
