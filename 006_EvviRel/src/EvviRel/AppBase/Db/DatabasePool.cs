@@ -179,12 +179,13 @@ namespace EvviRel.AppBase.Db
     private void AttachTo(IDatabase database, string dbalias, string dbpath)
     {
       // Skips the ATTACH when the alias is already present, since attaching a used name fails.
-      using (IMCursor cursor = database.ExecuteQuery(
-        "SELECT 1 FROM pragma_database_list WHERE name = '" + EscapeLiteral(dbalias) + "';"))
+      // pragma database_list as a statement: SQLCipher 3.4 (SQLite 3.15) has no pragma table functions.
+      using (IMCursor cursor = database.ExecuteQuery("pragma database_list"))
       {
-        if (cursor.Next())
+        while (cursor.Next())
         {
-          return;
+          if (cursor.GetString("name") == dbalias)
+            return;
         }
       }
 
