@@ -175,7 +175,7 @@ namespace MOT
         public string SelectedServerAddress
         {
             get => GetStoredValue("SELECTEDSERVERADDRESS");
-            set => StoreValue("SELECTEDSERVERADDRESS", value);
+            set { StoreValue("SELECTEDSERVERADDRESS", value); OnPropertyChanged(nameof(SelectedServerAddress)); }
         }
 
         /// <summary>

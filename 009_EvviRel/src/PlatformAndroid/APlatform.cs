@@ -550,8 +550,8 @@ namespace EvviRel.PlatformAndroid
         public void ShowDialog(XDialog dialog)
         {
             // With the UIX style disabled the dialog is shown through the UI thread; otherwise it
-            // is shown directly on the calling thread, so callers must already be on the UI thread
-            // in that mode.
+            // goes on the screen stack, whose desktop shows it, directly on the calling thread, so
+            // callers must already be on the UI thread in that mode.
             if(!MApplication.Instance.UIXStyleEnabled)
             {
                 MainActivity.Instance.RunOnUiThread(new Action(() =>
@@ -571,7 +571,7 @@ namespace EvviRel.PlatformAndroid
             {
                 try
                 {
-                    dialog.Show();
+                    NavigationHandler.ShowDialog(dialog);
                 }
                 catch(System.Exception ex)
                 {

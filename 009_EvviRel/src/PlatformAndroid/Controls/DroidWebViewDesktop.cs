@@ -85,8 +85,12 @@ namespace EvviRel.PlatformAndroid.Controls
 
 		public void Invalidated(ScreenStack stack) => RefreshMain(stack);
 
+		/// <summary>What the stack holds when the desktop comes is shown at once, as later changes are.</summary>
 		public void Attach(ScreenStack stack)
 		{
+			foreach (var dlg in stack.Dialogs)
+				ShowDialog(stack, dlg);
+			RefreshMain(stack);
 		}
 
 		public void Detach(ScreenStack stack)

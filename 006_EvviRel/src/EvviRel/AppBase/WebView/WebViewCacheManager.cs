@@ -399,7 +399,7 @@ namespace EvviRel.AppBase.WebView
             // Forcing legacy style bypasses all registered UIX pages.
             if (MApplication.Instance.UIXStyleForceLegacy) return null;
 
-            if (!uixViews.TryGetValue(resourceName.TrimStart('~'), out var page)) return null;
+            if (!uixViews.TryGetValue(resourceName.TrimStart('~'), out var page) && !uixViews.TryGetValue(resourceName.TrimStart('~', '/'), out page)) return null;
 
             StringBuilder sb = new StringBuilder();
             string text = page.Generate(sb, false);
