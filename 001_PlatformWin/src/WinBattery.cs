@@ -66,7 +66,18 @@ namespace Platform_Win
         // Gets the battery status details from the system
         public void GetBatteryDetails()
         {
-            var status = SystemInformation.PowerStatus;
+            PowerStatus status;
+            try
+            {
+                status = SystemInformation.PowerStatus;
+            }
+            catch (NotImplementedException)
+            {
+                // Mono's X11 driver reads no power status: battery and power source stay unknown.
+                _Status = BatteryStatus.Unknown;
+                _PowerSource = PowerSource.Unknown;
+                return;
+            }
 
             // Update "BatteryLevel"
             _RemainingChargePercent =

@@ -6,6 +6,7 @@ using EvviRel.AppBase.WebView;
 using MOT;
 using Platform_Win;
 using Platform_Win.Controls;
+using Platform_Win.Controls.WebView;
 
 namespace MOT_Win.Winform
 {
@@ -28,7 +29,11 @@ namespace MOT_Win.Winform
             return new WelveVik.EvveTraWinPlatform();
         }
 
-        public MainForm MainForm { get; private set; }
+        /// <summary>
+        /// The main window: DesktopForm, the one desktop browser of the UIX style, or else the
+        /// classic MainForm.
+        /// </summary>
+        public Form MainForm { get; private set; }
 
         /// <summary>
         /// Builds everything the first screen needs, in the order the platform expects, and
@@ -48,6 +53,7 @@ namespace MOT_Win.Winform
         /// </summary>
         public void Start()
         {
+            CefInitialization.Initialize();
             WinPlatform platform = CreatePlatform();
             MLApplication app = CreateMLApplication();
             app.Platform = platform;
@@ -59,8 +65,10 @@ namespace MOT_Win.Winform
             WebViewCacheManager.Instance.Install(CreateWebViewStaticCache());
             app.CreateContext();
 
-            MainForm = new MainForm(GetApplicationIcon(), true, GetApplicationTitle(), null, null);
-            MainForm.Text = GetApplicationTitle();
+            if (app.UIXStyleEnabled)
+                MainForm = new DesktopForm(app.CreateNewUIXAppViewModel(), GetApplicationIcon(), GetApplicationTitle());
+            else
+                MainForm = new MainForm(GetApplicationIcon(), true, GetApplicationTitle(), null, null) { Text = GetApplicationTitle() };
             app.StartNavigation();
         }
     }

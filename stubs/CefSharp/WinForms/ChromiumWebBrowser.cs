@@ -50,6 +50,9 @@ namespace CefSharp.WinForms
         /// <summary>Scripts handed to the main frame, in order; none of them runs.</summary>
         public IList<string> ExecutedScripts => browser.Frame.Scripts;
 
+        /// <summary>The documents of the sub-frames loaded so far (LoadFrame), by address.</summary>
+        public IDictionary<string, string> Frames { get; } = new Dictionary<string, string>();
+
         protected override void OnHandleCreated(EventArgs e)
         {
             base.OnHandleCreated(e);
@@ -101,6 +104,26 @@ namespace CefSharp.WinForms
             }
             Page = page;
             FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(frame, 200));
+        }
+
+        /// <summary>
+        /// What the page's frame (an iframe's src) would load: the engine asks the registered
+        /// scheme handler for url on a sub-frame of its own. Since no script runs here, whoever
+        /// plays the page calls this. Returns the document (also kept in Frames), or null.
+        /// </summary>
+        public string LoadFrame(string url)
+        {
+            var frame = new StandInFrame { IsMain = false, Url = url };
+            string error = Fetch(frame, new StandInRequest(url), out string page);
+            if (error != null)
+            {
+                LoadError?.Invoke(this, new LoadErrorEventArgs(frame, CefErrorCode.Failed, error, url));
+                return null;
+            }
+            lock (Frames)
+                Frames[url] = page;
+            FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(frame, 200));
+            return page;
         }
 
         /// <summary>Asks the registered scheme handler factory for the page; no network here.</summary>
@@ -160,7 +183,7 @@ namespace CefSharp.WinForms
         private class StandInFrame : IFrame
         {
             public readonly List<string> Scripts = new List<string>();
-            public bool IsMain => true;
+            public bool IsMain { get; set; } = true;
             public string Url { get; set; }
 
             public void ExecuteJavaScriptAsync(string code, string scriptUrl = "about:blank", int startLine = 1)

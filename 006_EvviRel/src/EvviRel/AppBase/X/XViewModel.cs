@@ -276,6 +276,15 @@ namespace EvviRel.AppBase.X
             MApplication.Instance.PostponeExecuteInUI(() => XApplication.Instance.BackToPreviousScreen(), null);
         }
 
+        /// <summary>
+        /// The back step of a screen of this model. A model that overrides it is a context screen
+        /// (XScreen.IsContext looks for the override).
+        /// </summary>
+        public virtual void DoBack(XScreen screen)
+        {
+            OnBack(screen);
+        }
+
         protected virtual void OnShowMore(object userData)
         {
 
