@@ -15,18 +15,17 @@ namespace EvviRel.PlatformAndroid.Controls
 	/// <summary>
 	/// The desktop of the UIX skin (UIXSkinContainer), the Android twin of CefWebViewDesktop. In UIX
 	/// style a screen or dialog comes without a native view, addressed by its page name
-	/// (APlatform.CreateWebViewScreen); the desktop listens to the screen stack and shows the top
-	/// screen, and each open dialog above it, in a web view of that page with the screen's handler.
-	/// The wait indicator is the skin's progress dialog.
+	/// (APlatform.CreateWebViewScreen); the desktop listens to the screen stack and shows the main
+	/// menu, the top screen and each open dialog above them, in a web view of that page with the
+	/// screen's handler (the application's view model, vm, has no page of its own here). The wait
+	/// indicator is the skin's progress dialog.
 	/// </summary>
 	public class DroidWebViewDesktop : FrameLayout, IScreenStackListener
 	{
-		private readonly XAppViewModel _vm;
 		private readonly Dictionary<XDialog, View> _dialogs = new Dictionary<XDialog, View>();
 
 		public DroidWebViewDesktop(Context context, XAppViewModel vm) : base(context)
 		{
-			_vm = vm;
 			MApplication.Instance.Platform.NavigationHandler.ScreenStack.AddScreenStackListener(this);
 		}
 
@@ -43,19 +42,26 @@ namespace EvviRel.PlatformAndroid.Controls
 			return null;
 		}
 
+		/// <summary>The main menu, the top screen and the open dialogs, in that order from the bottom.</summary>
 		private void RefreshMain(ScreenStack stack)
 		{
-			var proxy = (stack.Last as MAbstractScreen)?.Proxy as AScreenProxy;
 			RemoveAllViews();
-			if (proxy == null)
-				return;
-			// The page's web view is made once, on first show, and stays the screen's content until the screen is disposed.
-			if (proxy.Content == null && proxy.Page != null)
-				proxy.Content = new DroidWebView(Context, proxy.Page, proxy.WebViewHandler.ViewModel, proxy.WebViewHandler);
-			if (proxy.Content != null)
-				AddView(proxy.Content);
+			foreach (var screen in new[] { stack.MainMenu as MAbstractScreen, stack.Last as MAbstractScreen })
+			{
+				var view = ViewOf(screen?.Proxy as AScreenProxy);
+				if (view != null)
+					AddView(view);
+			}
 			foreach (var dialogView in _dialogs.Values)
 				AddView(dialogView);
+		}
+
+		// The page's web view is made once, on first show, and stays the screen's content until the screen is disposed.
+		private View ViewOf(AScreenProxy proxy)
+		{
+			if (proxy != null && proxy.Content == null && proxy.Page != null)
+				proxy.Content = new DroidWebView(Context, proxy.Page, proxy.WebViewHandler.ViewModel, proxy.WebViewHandler);
+			return proxy?.Content;
 		}
 
 		public void ShowDialog(ScreenStack stack, XDialog dlg)
@@ -97,12 +103,8 @@ namespace EvviRel.PlatformAndroid.Controls
 		{
 		}
 
-		public void MenuAdded(ScreenStack stack, IXMenuScreen menu)
-		{
-		}
+		public void MenuAdded(ScreenStack stack, IXMenuScreen menu) => RefreshMain(stack);
 
-		public void MenuRemoved(ScreenStack stack)
-		{
-		}
+		public void MenuRemoved(ScreenStack stack) => RefreshMain(stack);
 	}
 }
