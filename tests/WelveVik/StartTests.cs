@@ -25,7 +25,17 @@ namespace Tests.WelveVik
 			var domain = AppDomain.CreateDomain("WelveVik", null, setup);
 			try
 			{
-				domain.DoCallBack(StartAndReachTheLoginPage);
+				domain.DoCallBack(Start);
+
+				Assert.Equal(nameof(DesktopForm), domain.GetData("window"));
+				Assert.Equal("EvveTra MOT", domain.GetData("title"));
+				Assert.Contains("<html", (string)domain.GetData("desktop"));
+				Assert.Matches(@"^addScreen\('[^']+','http://this.is.fake/settings/LoginView.html'", (string)domain.GetData("addScreen"));
+				var login = (string)domain.GetData("login");
+				Assert.Contains("Username", login);
+				Assert.Contains("id=\"password\"", login);
+				Assert.Contains("LoginCommand", login);
+				Assert.Contains("SettingsCommand", login);
 			}
 			finally
 			{
@@ -33,18 +43,24 @@ namespace Tests.WelveVik
 			}
 		}
 
-		private static void StartAndReachTheLoginPage()
+		// Starts the program, shows its window until the desktop page adds the login screen, and
+		// loads that screen's frame (url?page_id=pageId) as the desktop page would.
+		private static void Start()
 		{
 			var type = typeof(MlWinApplication).Assembly.GetType("WelveVik.WelveVikApplication");
 			var program = (MlWinApplication)Activator.CreateInstance(type, true);
 			program.Start();
 
-			var window = Assert.IsType<DesktopForm>(program.MainForm);
+			var data = AppDomain.CurrentDomain;
+			var window = program.MainForm;
+			data.SetData("window", window.GetType().Name);
+			data.SetData("title", window.Text);
+			if (!(window is DesktopForm desktop))
+				return;
 			try
 			{
-				Assert.Equal("EvveTra MOT", window.Text);
 				window.Show();
-				var browser = window.WebView.Browser;
+				var browser = desktop.WebView.Browser;
 				string addScreen = null;
 				var clock = Stopwatch.StartNew();
 				while (addScreen == null && clock.Elapsed < TimeSpan.FromSeconds(60))
@@ -53,17 +69,11 @@ namespace Tests.WelveVik
 					lock (browser.ExecutedScripts)
 						addScreen = browser.ExecutedScripts.FirstOrDefault(s => s.StartsWith("addScreen(") && s.Contains("/settings/LoginView.html"));
 				}
-				Assert.NotNull(addScreen);
-				Assert.Contains("<html", browser.Page);
-
-				// The frame the desktop page's addScreen(pageId, url, align) makes: url?page_id=pageId.
-				var args = Regex.Match(addScreen, @"addScreen\('([^']+)','([^']+)'");
-				var page = browser.LoadFrame(args.Groups[2].Value + "?page_id=" + args.Groups[1].Value);
-				Assert.NotNull(page);
-				Assert.Contains("Username", page);
-				Assert.Contains("id=\"password\"", page);
-				Assert.Contains("LoginCommand", page);
-				Assert.Contains("SettingsCommand", page);
+				data.SetData("desktop", browser.Page);
+				data.SetData("addScreen", addScreen);
+				var frame = addScreen == null ? null : Regex.Match(addScreen, @"addScreen\('([^']+)','([^']+)'");
+				if (frame != null)
+					data.SetData("login", browser.LoadFrame(frame.Groups[2].Value + "?page_id=" + frame.Groups[1].Value));
 			}
 			finally
 			{

@@ -44,13 +44,15 @@ namespace Platform_Win.Controls
 
         /// <summary>
         /// Same order as the classic main window: browser bindings dropped, application shut
-        /// down, then the engine, then the process.
+        /// down, then the engine, then the process. The desktop browser is disposed here, on the
+        /// UI thread, so that no finalizer tears it down while the process exits.
         /// </summary>
         private void OnFormClosed(object sender, FormClosedEventArgs e)
         {
             CefInitialization.PreShutDown();
             EvviRel.AppBase.MApplication.Instance.OnShutDown(false);
             CefInitialization.ShutDown();
+            WebView.Dispose();
             Application.Exit();
             Environment.Exit(0);
         }
