@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Tests.WelveVik
 {
+	[Collection(LoginJobsTests.Collection)]
 	public class StartTests
 	{
 		// The Windows program's start (WelveVikApplication through MlWinApplication.Start, on

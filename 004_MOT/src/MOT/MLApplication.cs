@@ -492,6 +492,7 @@ namespace MOT
             // Adds the placeholder entry. SetApplicationAddresses clears the list before adding
             // its own, so this entry is not doubled when the config supplies addresses.
             this.Preferences.ServerAddresses.Add(new ServerAddress() { Name = serverAddressSelect, Address = serverAddressSelect });
+            this.ReadAppConfig();
             RefreshSession = CreateRefreshSession();
 
             this.SetAllowedBarcodeFormats();

@@ -52,30 +52,31 @@ namespace MOT.Communication
 
         #region Session and login
 
-        /// <summary>Sent before a session exists, so it runs with default authentication.</summary>
+        /// <summary>Sent before a session exists, so it runs with default authentication and, as every login
+        /// command, at the head of the queue (the only place where a call passes while authentication is needed).</summary>
         public virtual MApplicationVersionSyncResult VerifyMotVersion(int applicationType, int applicationSubType, string applicationVersion)
         {
-            return CommMgr.ExecRpcSynch<MApplicationVersionSyncResult>("verifyMotVersion", Timeout, false, true, applicationType, applicationSubType, applicationVersion);
+            return CommMgr.ExecRpcSynch<MApplicationVersionSyncResult>("verifyMotVersion", Timeout, true, true, applicationType, applicationSubType, applicationVersion);
         }
 
         public virtual MApplicationVersionSyncResult VerifyMotVersion(int applicationType, string applicationVersion)
         {
-            return CommMgr.ExecRpcSynch<MApplicationVersionSyncResult>("verifyMotVersion", Timeout, false, true, applicationType, applicationVersion);
+            return CommMgr.ExecRpcSynch<MApplicationVersionSyncResult>("verifyMotVersion", Timeout, true, true, applicationType, applicationVersion);
         }
 
         public virtual MLoginInfo DoLogin(MApplicationInfo appInfo, MDeviceInfo deviceInfo)
         {
-            return CommMgr.ExecRpcSynch<MLoginInfo>("doLogin", Timeout, false, true, appInfo, deviceInfo);
+            return CommMgr.ExecRpcSynch<MLoginInfo>("doLogin", Timeout, true, true, appInfo, deviceInfo);
         }
 
         public virtual MLoginInfo DoCancellableLogin(CancellationToken? ct, MLoginRequest request, MApplicationInfo appInfo, MDeviceInfo deviceInfo)
         {
-            return CommMgr.ExecCancellableRpcSynch<MLoginInfo>("doCancellableLogin", ct, Timeout, false, true, request, appInfo, deviceInfo);
+            return CommMgr.ExecCancellableRpcSynch<MLoginInfo>("doCancellableLogin", ct, Timeout, true, true, request, appInfo, deviceInfo);
         }
 
         public virtual MLongLoginInfo DoPrelogin(CancellationToken? ct, MLoginRequest request)
         {
-            return CommMgr.ExecCancellableRpcSynch<MLongLoginInfo>("doPrelogin", ct, Timeout, false, true, request);
+            return CommMgr.ExecCancellableRpcSynch<MLongLoginInfo>("doPrelogin", ct, Timeout, true, true, request);
         }
 
         public virtual void ConfirmLongToken(CancellationToken? ct, MConfirmLongSessionRequest request)
@@ -95,7 +96,7 @@ namespace MOT.Communication
 
         public virtual MLoginInfo SwitchUser(string username, string profile)
         {
-            return CommMgr.ExecRpcSynch<MLoginInfo>("switchUser", Timeout, false, true, username, profile);
+            return CommMgr.ExecRpcSynch<MLoginInfo>("switchUser", Timeout, true, true, username, profile);
         }
 
         public virtual List<string> GetProfiles()
@@ -105,7 +106,7 @@ namespace MOT.Communication
 
         public virtual MProfilesAndSessionResult GetProfilesAndCreateSession()
         {
-            return CommMgr.ExecRpcSynch<MProfilesAndSessionResult>("getProfilesAndCreateSession", Timeout, false, false);
+            return CommMgr.ExecRpcSynch<MProfilesAndSessionResult>("getProfilesAndCreateSession", Timeout, true, false);
         }
 
         public virtual void ChangePassword(string oldPassword, string newPassword)

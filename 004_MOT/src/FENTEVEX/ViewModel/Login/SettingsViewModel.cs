@@ -111,6 +111,44 @@ namespace MOT.ViewModel.Login
         public string PhotoResolution { get; set; }
 
         /// <summary>
+        /// Starts from the stored settings: the server list and selected address, the stored photo
+        /// resolution, and the commands of the page's buttons.
+        /// </summary>
+        public SettingsViewModel()
+        {
+            SaveSettingsCommand = new RelayCommand(OnSaveSettings);
+            ClearCacheCommand = new RelayCommand(OnClearCache);
+            SendLogToServerCommand = new RelayCommand(OnSendLogToServer);
+            ClearClientCertificatesCommand = new RelayCommand(OnClearClientCertificates);
+            ClearAttachmentsCommand = new RelayCommand(OnClearAttachments);
+            BarcodeScannerConfigCommand = new RelayCommand(OpenBarcodeScannerConfig);
+            ForgotPasswordCommand = new RelayCommand(OnForgotPasswordCommand);
+
+            ServerAddressEditable = MLApplication.MLInstance.AppConfig?.ServerAddressEditable ?? false;
+            ServerAddresses = new ObservableRangeCollection<ServerAddress>(MLApplication.MLInstance.Preferences.ServerAddresses);
+            ServerAddress = MLApplication.MLInstance.Preferences.SelectedServerAddress;
+            ShowClearCertificate = MLApplication.MLInstance.EnableClearCertificateOnSettingView;
+            ShowForgotPassword = MLApplication.MLInstance.ShowForgotPassword;
+            ApplicationVersion = MApplication.Instance.Platform.ApplicationVersion;
+
+            PhotoResolutions = new List<MLOVEntry>
+            {
+                new MLOVEntry { Code = ((int)PhotoResolutionConst.Low).ToString(), Text = MApplication.Translate("Settings_LowPhotoResolution", "Low") },
+                DefaultResolution,
+                new MLOVEntry { Code = ((int)PhotoResolutionConst.High).ToString(), Text = MApplication.Translate("Settings_HighPhotoResolution", "High") }
+            };
+            PhotoResolution = MLApplication.MLInstance.Preferences.PhotoResolution.ToString();
+        }
+
+        /// <summary>
+        /// A row of the page's server list was chosen.
+        /// </summary>
+        public void SelectAddress(ServerAddress address)
+        {
+            ServerAddress = address.Address;
+        }
+
+        /// <summary>
         /// Persists the edited address and photo resolution when the screen is left, so these
         /// settings take effect without pressing save.
         /// </summary>
