@@ -58,15 +58,16 @@ namespace Tests.WelveVik
 
 		// Login while the server is unreachable: the login command goes through the application's
 		// communication manager, fails on the connection and shows the program's message in a
-		// dialog over the login screen, which stays usable (a second attempt ends the same way).
+		// dialog over the login screen once the wait indicator is gone; the screen stays usable (a
+		// second attempt ends the same way).
 		[Fact]
 		public void LoginWithoutServerShowsTheConnectionErrorOverTheLoginScreen()
 		{
 			var facts = program.Run(nameof(Login));
 			Assert.Equal(new[]
 			{
-				"dialog: No connection available!, on top of LoginViewModel, login enabled: True, waiting: False",
-				"dialog: No connection available!, on top of LoginViewModel, login enabled: True, waiting: False",
+				"dialog: No connection available!, on top of LoginViewModel, login enabled: True",
+				"dialog: No connection available!, on top of LoginViewModel, login enabled: True",
 			}, facts);
 		}
 
@@ -101,11 +102,10 @@ namespace Tests.WelveVik
 			for (int attempt = 0; attempt < 2; attempt++)
 			{
 				Call(login, "execute", "{\"key\":\"login\"}");
-				WaitFor(() => Stack.Dialogs.Count > 0);
+				WaitFor(() => Stack.Dialogs.Count > 0 && Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)");
 				var message = XApplication.Instance.GetLastDialogWrapper()?.GetModel() as YesNoCancelDialogVM;
 				Fact("dialog: " + message?.Message + ", on top of " + Stack.Last.Model.GetType().Name
-					+ ", login enabled: " + ((LoginViewModel)Stack.Last.Model).LoginCommand.IsEnabled
-					+ ", waiting: " + Script("setWaitVisible(").Last().Contains("true"));
+					+ ", login enabled: " + ((LoginViewModel)Stack.Last.Model).LoginCommand.IsEnabled);
 				if (message != null)
 					XApplication.Instance.CloseDialog(message);
 				WaitFor(() => Stack.Dialogs.Count == 0);
