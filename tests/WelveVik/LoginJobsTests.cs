@@ -21,7 +21,7 @@ namespace Tests.WelveVik
 	// server, http://127.0.0.1:8080/, does not listen). The pages are driven as their scripts
 	// would: CsJsInterop.call(pageId, "bindKoObservable" | "updateProperty" | "execute", args).
 	[Collection(Collection)]
-	public class LoginJobsTests
+	public partial class LoginJobsTests
 	{
 		// StartTests runs in this collection too, so this program's domain is made before the
 		// start test unloads its own.

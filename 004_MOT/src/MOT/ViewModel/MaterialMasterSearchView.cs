@@ -130,7 +130,7 @@ namespace MOT.ViewModel
         {
             // The filter input takes typed or scanned text; the last argument is the root handler
             // it calls for the local search, and ScanSuffix is the suffix binding for the scanner.
-            panel.AddChild(new AppBase.UIXView.Elements.Composed.BarcodeLabelInput("Filter", "ScanSuffix", "onLocalSearch"));
+            panel.AddChild(new AppBase.UIXView.Elements.Composed.BarcodeLabelInput("Filter", "ScanSuffix", "ExecuteLocalSearch"));
             panel.AddChild(new HorizontalPanel
             {
                 Children = 
@@ -138,7 +138,7 @@ namespace MOT.ViewModel
                     new Button
                     {
                         Condition = new PValue(KOHelpers.KoUnwrap<MaterialMasterSearchViewModel>(x => x.RemoteSearchAllowed)).Evaluate(),
-                        KOBind = KOBuilder.Click(KOHelpers.Root("onRemoteSearch")),
+                        KOBind = KOBuilder.Click(KOHelpers.Root("ExecuteRemoteSearch")),
                         Label = new Label(NlsStringUIX.Translate("RemoteSearch", "Remote Search"))
                         {
                             Icon = new Icon(IconType.LinkExternal)

@@ -220,6 +220,16 @@ namespace MOT.ViewModel.Login
             return null;
         }
 
+        /// <summary>
+        /// Enter in the send-log credentials ($root.onPressEnter): sends the log as the Send button
+        /// does.
+        /// </summary>
+        public void onPressEnter()
+        {
+            if (SendLogToServerCommand.CanExecute(null))
+                SendLogToServerCommand.Execute(null);
+        }
+
         private void OnSendLogToServer(object userdata)
         {
             MApplication.Instance.Platform.ExecuteEvent( new MEventHandler( null, OnSendLogBack ), null );

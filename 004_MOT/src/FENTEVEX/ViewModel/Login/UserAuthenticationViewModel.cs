@@ -109,6 +109,11 @@ namespace MOT.ViewModel.Login
     }
 
     /// <summary>
+    /// Enter in the page's password field ($root.onPressEnter): logs in as the Login command does.
+    /// </summary>
+    public void onPressEnter() => this.OnLogin((object) null);
+
+    /// <summary>
     /// All work runs through PostponeExecuteBack, off the UI thread; the dialog is closed through
     /// PostponeExecuteInUI.
     /// </summary>

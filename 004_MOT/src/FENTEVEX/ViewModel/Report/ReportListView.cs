@@ -134,7 +134,7 @@ namespace MOT.ViewModel.Report
                             {
                                 // The row's $index is passed so the root handler can pick the
                                 // matching filled report.
-                                KOBind = KOBuilder.Click( KOHelpers.Root("openFilledReport($index)")),
+                                KOBind = KOBuilder.Click( KOHelpers.Root("OpenFilledReport($index)")),
                                 Children =
                                 {
                                     UIXBuilder.LeftRightInfoPanel
@@ -162,7 +162,7 @@ namespace MOT.ViewModel.Report
         {
             var rightInfoPanel = new List<IElement>();
             // The download icon stops click bubbling so opening the document does not also trigger
-            // the row's openFilledReport click. It shows only when DocumentAvailable holds a valid
+            // the row's OpenFilledReport click. It shows only when DocumentAvailable holds a valid
             // value.
             rightInfoPanel.Add(new Icon(IconType.Download)
             {

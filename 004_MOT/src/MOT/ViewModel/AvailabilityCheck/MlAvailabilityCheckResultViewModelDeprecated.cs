@@ -90,6 +90,17 @@ namespace MOT.ViewModel.AvailabilityCheck
 			XApplication.Instance.BackToPreviousMarker(MlAvailabilityCheckResultViewModelDeprecated.StackMark, true, null, true);
 		}			
 
+		/// <summary>
+		/// Shown after an entry's storage location (the page's AdditionalStockInfos($data)): the
+		/// serial and batch numbers of the available stock, where it has them.
+		/// </summary>
+		public virtual string AdditionalStockInfos(MAvailableMaterial entry)
+		{
+			if (entry == null)
+				return "";
+			return string.Join(" - ", new[] { entry.Serial, entry.BatchNr }.Where(x => !string.IsNullOrEmpty(x)));
+		}
+
 		public override void AssignMenuCommands(XScreen xcs)
 		{
 			xcs.AddMenuElement(this.Reserve);

@@ -68,6 +68,16 @@ namespace MOT.ViewModel.Delivery
                 DeliveryLines[index].Open = !DeliveryLines[index].Open;
         }
 
+        /// <summary>
+        /// Called by the page when a line's header is tapped: opens or closes the line's details,
+        /// as its chevron does.
+        /// </summary>
+        public void SelectDeliveryLine(DeliveryLineWrapper line)
+        {
+            if (line != null)
+                line.Open = !line.Open;
+        }
+
         /// <summary>A line whose received quantity differs from the expected one needs a reason.</summary>
         protected virtual EventResult OnFinishPre(MEvent ev)
         {

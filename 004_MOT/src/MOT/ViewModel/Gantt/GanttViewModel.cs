@@ -89,6 +89,17 @@ namespace MOT.ViewModel.Gantt
             OnPropertyChanged(nameof(Resources));
         }
 
+        private bool _showGrid = true;
+
+        /// <summary>Whether the chart shows its grid (the resource columns beside the bars).</summary>
+        public bool ShowGrid { get => _showGrid; set => SetProperty(ref _showGrid, value); }
+
+        /// <summary>Called by the page's layers button: shows or hides the chart's grid.</summary>
+        public void toggleGrid()
+        {
+            ShowGrid = !ShowGrid;
+        }
+
         /// <summary>Called by the search list page for a checked or unchecked division.</summary>
         public void SetDivision(int divisionId)
         {

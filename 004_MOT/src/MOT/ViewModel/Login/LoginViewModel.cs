@@ -971,6 +971,16 @@ namespace MOT.ViewModel.Login
 
 
         /// <summary>
+        /// Enter in the page's username, password or second-factor field ($root.onPressEnter):
+        /// logs in as the login button does.
+        /// </summary>
+        public void onPressEnter()
+        {
+            if (LoginCommand.CanExecute(null))
+                LoginCommand.Execute(null);
+        }
+
+        /// <summary>
         /// Does corporate login request
         /// </summary>
         public void DoCorporateLogin()

@@ -85,7 +85,7 @@ namespace MOT.ViewModel.Login
                     .AddChild(
                     new Title(NlsStringUIX.Translate("Settings_ServerAddress", "Address"), TypographyUtility.TypographyStyle.ParagraphBold)
                     {
-                        LabelKOBind = KOBuilder.Click("onAddressClick")
+                        LabelKOBind = KOBuilder.Click("OnAddressClick")
                     })
                     .AddChild(
                        new Label()

@@ -64,6 +64,15 @@ namespace MOT.ViewModel.Login
             Username = MLApplication.MLInstance.Preferences.Username;
         }
 
+        /// <summary>
+        /// Enter in the page's username field ($root.onPressEnter): switches as the button does.
+        /// </summary>
+        public void onPressEnter()
+        {
+            if (SwitchCommand.CanExecute(null))
+                SwitchCommand.Execute(null);
+        }
+
         public void ExecuteSwitch(object userData = null)
         {
             //set LastSyncDate of recall orders to minimum, so that all recall orders are sent to the new user.

@@ -94,7 +94,7 @@ namespace MOT.ViewModel.MaterialsDayList
 
             // Command strings call root view model methods with the line Id, since the binding
             // context is the line rather than the root.
-            var deleteCommand = "CancelMaterialDemand(" + KOHelpers.NameOf<IMaterialDemandLine>(x => x.Id) + ")";
+            var deleteCommand = "OnCancelMaterialDemandLine(" + KOHelpers.NameOf<IMaterialDemandLine>(x => x.Id) + ")";
             var detailCommand = "OpenAdditionalMaterialInfos(" + KOHelpers.NameOf<IMaterialDemandLine>(x => x.Id) + ")";
 
             var actionPanel = new HorizontalPanel();

@@ -64,6 +64,17 @@ namespace MOT.ViewModel.MaterialsDayList
                 XApplication.Instance.NavigateTo(scr, NavigationType.Back);                
             }
         }
+        /// <summary>
+        /// A row's first line (the page's printRow($data)): the material key and, for a serial
+        /// material, its serial number; the rows are of either logistics' query.
+        /// </summary>
+        public virtual string printRow(BaseClass row)
+        {
+            var key = (row as QrMaterialOfTheDay)?.MaterialKey ?? (row as QrMaterialOfTheDayOldLogistics)?.MaterialKey;
+            var serial = (row as QrMaterialOfTheDay)?.SerialNumber ?? (row as QrMaterialOfTheDayOldLogistics)?.SerialNumber;
+            return string.IsNullOrEmpty(serial) ? key ?? "" : key + " - " + serial;
+        }
+
         protected virtual void PostProcess()
         {
             

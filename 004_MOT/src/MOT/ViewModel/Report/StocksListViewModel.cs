@@ -251,6 +251,16 @@ namespace MOT.ViewModel.Report {
     }
 
     /// <summary>
+    /// A row's first line (the page's GetMaterialKeyAndSerialNr($data)): the material key and,
+    /// for a serial stock, its serial number.
+    /// </summary>
+    public virtual string GetMaterialKeyAndSerialNr(IStock stock) {
+      if (stock == null)
+        return "";
+      return string.IsNullOrEmpty(stock.SerialNumber) ? stock.MaterialMaster?.MaterialKey : stock.MaterialMaster?.MaterialKey + " - " + stock.SerialNumber;
+    }
+
+    /// <summary>
     /// Override point that lets subclasses change or reject each stock before it is listed; the
     /// base class accepts all.
     /// </summary>

@@ -49,7 +49,7 @@ namespace MOT.ViewModel.Services
                         new ListItem {
                             // The unwrapped Knockout $index is passed so the view model can find
                             // the tapped item in List.
-                            KOBind=KOBuilder.Click("selectListItem("+KOHelpers.KoUnwrap("$index")+")"),
+                            KOBind=KOBuilder.Click("SelectListItem("+KOHelpers.KoUnwrap("$index")+")"),
                             Children= {
                                 new VerticalPanel {
                                     Children= {
@@ -84,7 +84,7 @@ namespace MOT.ViewModel.Services
                     FloatingLabel=true,
                     IconPosition=PositionEnum.trailing,
                     Icon=new Icon(IconType.Search){
-                        KOBind=KOBuilder.Click("search")
+                        KOBind=KOBuilder.Click("Search")
                     }
                 },
                 new Select {

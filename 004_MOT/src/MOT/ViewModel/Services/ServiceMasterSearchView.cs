@@ -44,7 +44,7 @@ namespace MOT.ViewModel.Services
                 {
                     new ListItem
                     {
-                        KOBind = KOBuilder.Click(KOHelpers.Root("selectListItem($index)")),
+                        KOBind = KOBuilder.Click(KOHelpers.Root("SelectListItem($index)")),
                         Children =
                         {
                             new VerticalPanel
@@ -69,7 +69,7 @@ namespace MOT.ViewModel.Services
             {
                 FloatingLabel = true,
                 IconPosition = PositionEnum.trailing,
-                Icon = new Icon(IconType.Search) { KOBind = KOBuilder.Click("search") }
+                Icon = new Icon(IconType.Search) { KOBind = KOBuilder.Click("Search") }
             });
 
             // The ordering dropdown stores the selected Ordering's Key, and the view model turns
