@@ -55,7 +55,7 @@ namespace MOT.ViewModel
                     {
                         // A row tap has two modes: when adding is allowed it toggles the tick like
                         // the checkbox does, otherwise it selects the single material.
-                        KOBind = KOBuilder.Click("function (xx){$root.AllowAdding() ? $root.CheckMaterial(xx) : $root.SelectMaterial(xx)}"),
+                        KOBind = KOBuilder.Click("function (xx){$root.AllowAdding() ? $root.CheckMaterialById(xx.Id()) : $root.SetSelectedMaterialId(xx.Id())}"),
                         Children =
                         {
                             new HorizontalPanel
@@ -71,7 +71,7 @@ namespace MOT.ViewModel
                                         // Materials list is rebuilt by a new search or sort.
                                         Condition = new PValue(KOHelpers.RootUnwrap<MaterialMasterSearchViewModel>(x => x.AllowAdding)).Evaluate(),
                                         KOBind = KOBuilder.Checked("$root.CheckedMaterialsIds().indexOf($data.Id()) >= 0")
-                                                          .AddClick("() => $root.CheckMaterial($data)")
+                                                          .AddClick("() => $root.CheckMaterialById($data.Id())")
                                                           .AddStopBubble()
                                     },
                                     UIXBuilder.InfosAndActionPanel(

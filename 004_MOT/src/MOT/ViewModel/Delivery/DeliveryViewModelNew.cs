@@ -68,6 +68,15 @@ namespace MOT.ViewModel.Delivery
                 DeliveryLines[index].Open = !DeliveryLines[index].Open;
         }
 
+        /// <summary>Called by the page: opens the additional infos of the line's material.</summary>
+        public void OpenAdditionalMaterialInfos(int index)
+        {
+            if (index < 0 || index >= DeliveryLines.Count)
+                return;
+            var vm = MLApplication.MLInstance.MLViewModelFactory.CreateAdditionalMaterialInfosViewModel(DeliveryLines[index].DeliveryLine.MaterialMaster);
+            XApplication.Instance.NavigateTo(MLApplication.MLInstance.XViewFatory.CreateWebViewScreen(Vanstock.New.AdditionalMaterialInfosViewModel.STACKMARK, vm), NavigationType.Back);
+        }
+
         /// <summary>
         /// Called by the page when a line's header is tapped: opens or closes the line's details,
         /// as its chevron does.
