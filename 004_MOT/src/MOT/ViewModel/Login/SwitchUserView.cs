@@ -25,7 +25,7 @@ namespace MOT.ViewModel.Login
 {
     /// <summary>
     /// Page that lets an authorised user switch to another account; the bound view model is
-    /// SwitchUserViewModel and its JS file supplies the Enter handler and command wiring.
+    /// SwitchUserViewModel, which holds the Enter handler (onPressEnter) and the command.
     /// </summary>
     public class SwitchUserView : BasePage
     {
