@@ -67,6 +67,7 @@ namespace MOT.Model
         {
             Storage.SetUserInfo(userInfo, store);
             OnPropertyChanged(nameof(UserInfo));
+            MLApplication.MLInstance?.MainCommunicationManager?.UserInfoUpdated();
         }
 
         public void SetUserInfo(MUserInfo userInfo, bool store, MSessionInfo session)

@@ -31,7 +31,7 @@ namespace EvviRel.AppBase.Communication {
         public CommunicationTransport(string url, IConnectionBuilder connectionBuilder) {
             m_baseUrl = FixUrl(url);
             Logger.info("Communication endpoint " + url);
-            m_baseUrlExecuteSQLireResults = m_baseUrl.Substring(0, m_baseUrl.Length - "pub/comm".Length) + "pub/querySQL";
+            m_baseUrlExecuteSQLireResults = m_baseUrl.Substring(0, m_baseUrl.Length - "pub/comm/".Length) + "pub/querySQL";
         }
 
         protected virtual void Dispose(bool disposing) {

@@ -191,7 +191,9 @@ namespace EvviRel.AppBase.Db
 			//allow setting clob column type
 			if (ClassProp.GetCustomAttributesCommon(typeof(ClobSerializedAttribute), true).Length > 0)
 			{
-				// Clob-serialized properties also get "longblob", overriding any earlier type.
+				// Clob-serialized properties are serialized as blob-serialized ones are, into a
+				// "longblob" column.
+				BlobSerialized = true;
 				SQLType = "longblob";
 			}
 		}

@@ -127,15 +127,9 @@ namespace EvviRel.IOS.Database
 		public byte[] GetBlob(int index) {
 			if(index == -1) return null;
 			
-			// Passing a null buffer returns the value's length, which sizes the array; an empty
-			// blob yields a zero-length array.
-			long blobsize = reader.GetBytes(index, 0, null, 0, 0);
-			
-			byte[] image = new byte[blobsize];
-				    
-			if(blobsize > 0)
-                reader.GetBytes(index, 0, image, 0, image.Length);
-			return image;
+			// The value is read whole: GetBytes streams a blob through pragma_table_info, which
+			// the SQLCipher library here (SQLite 3.15) lacks. A null yields a zero-length array.
+			return reader.IsDBNull(index) ? new byte[0] : reader.GetFieldValue<byte[]>(index);
 		}
 		/// Function inherited from Cursor interface. Returns a Blob at the given column (name).
 		/// Name of the column within the cursor.

@@ -8,7 +8,7 @@ namespace EvviRel.IOS.Database
 	/// build that supports the encryption key LOSqliteDB opens its databases with. Loaded through
 	/// SQLitePCLRaw's dynamic provider once, before the first connection.
 	/// </summary>
-	internal static class SqlCipherProvider
+	public static class SqlCipherProvider
 	{
 		private const string LibraryName = "libsqlcipher.so.0";
 		private static readonly object SyncRoot = new object();

@@ -1,0 +1,169 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using AppBase.X.UIX;
+using CefSharp.WinForms;
+using EvviRel.AppBase.X;
+using MOT;
+using MOT_Win.Winform;
+using Platform_Win;
+using Platform_Win.Controls;
+
+namespace Tests.WelveVik
+{
+	// Drives the Windows program in its domain (WelveVikProgram) as its pages' scripts would: the
+	// desktop page adds each screen's frame (addScreen), and a page calls its view model through
+	// CsJsInterop.call(pageId, "bindKoObservable" | "updateProperty" | "execute", args).
+	public static class Driver
+	{
+		private static DesktopForm Window;
+
+		public static ChromiumWebBrowser Browser { get; private set; }
+
+		public static global::EvviRel.AppBase.ScreenStack Stack => WinPlatform.Instance.NavigationHandler.ScreenStack;
+
+		// Waits until the program's Main has shown its window with the login screen.
+		public static void Started()
+		{
+			WaitFor(() => (Window = Application.OpenForms.OfType<DesktopForm>().FirstOrDefault()) != null, 120);
+			Browser = Window.WebView.Browser;
+			LoginPage();
+		}
+
+		public static void RunJob()
+		{
+			var job = ((string)AppDomain.CurrentDomain.GetData("job")).Split('|');
+			try
+			{
+				Type.GetType(job[0]).GetMethod(job[1], System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Invoke(null, null);
+			}
+			catch (Exception e)
+			{
+				Fact((e.InnerException ?? e).ToString().Replace('\n', ' '));
+			}
+		}
+
+		public static void Stop()
+		{
+			MLApplication.MLInstance.StopCommunicationManager();
+			// Disposed, not closed: closing the main window ends the process (DesktopForm.OnFormClosed).
+			Window.Invoke(new Action(Window.Dispose));
+		}
+
+		/// <summary>Notes a fact of the job for the test to compare.</summary>
+		public static void Fact(string fact)
+		{
+			AppDomain.CurrentDomain.SetData("facts", AppDomain.CurrentDomain.GetData("facts") + fact + "\n");
+		}
+
+		/// <summary>Page id of the login screen shown last.</summary>
+		public static string LoginPage() => LastScreen("/settings/LoginView.html");
+
+		/// <summary>Page id of the last screen of that page that the desktop page added.</summary>
+		public static string LastScreen(string page)
+		{
+			WaitFor(() => Script("addScreen(").Any(s => s.Contains(page)));
+			return AddedScreen(page, Script("addScreen(").Count(s => s.Contains(page))).Item1;
+		}
+
+		/// <summary>Page id and address of the count-th screen of that page that the desktop page added.</summary>
+		public static Tuple<string, string> AddedScreen(string page, int count)
+		{
+			WaitFor(() => Script("addScreen(").Count(s => s.Contains(page)) >= count);
+			var match = Regex.Match(Script("addScreen(").Where(s => s.Contains(page)).ElementAt(count - 1), @"addScreen\('([^']+)','([^']+)'");
+			return Tuple.Create(match.Groups[1].Value, match.Groups[2].Value);
+		}
+
+		public static string[] Script(string start)
+		{
+			lock (Browser.ExecutedScripts)
+				return Browser.ExecutedScripts.Where(s => s.StartsWith(start)).ToArray();
+		}
+
+		public static string Call(string pageId, string method, params string[] args)
+		{
+			return Browser.JavascriptObjectRepository.Call("CsJsInterop", "call", pageId, method, Newtonsoft.Json.JsonConvert.SerializeObject(args)) as string ?? "";
+		}
+
+		/// <summary>Binds the page's element to the view model's path and sets it, as the page does when the user types.</summary>
+		public static void Enter(string pageId, string element, string path, string value)
+		{
+			Call(pageId, "bindKoObservable", element, path);
+			Call(pageId, "updateProperty", element, value);
+		}
+
+		/// <summary>Binds the page's element to a command of the view model and executes it, as a click does.</summary>
+		public static void Click(string pageId, string element, string command)
+		{
+			Call(pageId, "bindKoObservable", element, command);
+			Call(pageId, "execute", "{\"key\":\"" + element + "\"}");
+		}
+
+		public static void WaitFor(Func<bool> condition, int seconds = 30)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!condition())
+			{
+				if (clock.Elapsed > TimeSpan.FromSeconds(seconds))
+					throw new TimeoutException();
+				System.Threading.Thread.Sleep(20);
+			}
+		}
+
+		/// <summary>The message of the dialog on top, once the wait indicator is gone; the dialog is closed.</summary>
+		public static string Dialog()
+		{
+			WaitFor(() => Stack.Dialogs.Count > 0 && Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)");
+			var message = XApplication.Instance.GetLastDialogWrapper()?.GetModel() as YesNoCancelDialogVM;
+			if (message != null)
+				XApplication.Instance.CloseDialog(message);
+			WaitFor(() => Stack.Dialogs.Count == 0);
+			return message?.Message;
+		}
+
+		/// <summary>Page id of the main menu that the desktop page shows beside the screens (setMenu).</summary>
+		public static string MenuPage()
+		{
+			WaitFor(() => Script("setMenu(").Any());
+			return Regex.Match(Script("setMenu(").Last(), @"setMenu\('([^']+)'").Groups[1].Value;
+		}
+
+		/// <summary>Closes the dialogs that are open.</summary>
+		public static void CloseDialogs()
+		{
+			while (Stack.Dialogs.Count > 0)
+			{
+				var count = Stack.Dialogs.Count;
+				Window.Invoke(new Action(() => XApplication.Instance.CloseLastOpenDialog()));
+				WaitFor(() => Stack.Dialogs.Count < count);
+			}
+		}
+
+		/// <summary>Brings the program back to the login screen: closes the dialogs and logs out (the menu's LogoutCommand) where a user is logged in.</summary>
+		public static void AtLoginScreen()
+		{
+			CloseDialogs();
+			if (Screen() == "LoginViewModel")
+				return;
+			Window.Invoke(new Action(() => MLApplication.MLInstance.Logout()));
+			WaitFor(() => Screen() == "LoginViewModel");
+			CloseDialogs();
+		}
+
+		/// <summary>The type name of the top screen's view model ("" while there is none).</summary>
+		public static string Screen() => Stack.Last?.Model?.GetType().Name ?? "";
+
+		/// <summary>Logs in from the login screen with the login button and waits for the first screen after it.</summary>
+		public static void LogIn(string user = "tech", string password = "secret")
+		{
+			AtLoginScreen();
+			var login = LoginPage();
+			Enter(login, "user", "Username", user);
+			Enter(login, "password", "Password", password);
+			Click(login, "login", "LoginCommand");
+			WaitFor(() => Screen() != "LoginViewModel" || Stack.Dialogs.Count > 0, 60);
+		}
+	}
+}
