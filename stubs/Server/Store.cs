@@ -14,6 +14,9 @@ namespace Server
 {
 	public sealed class Store : IDisposable
 	{
+		/// <summary>The areas in the order their seeds build on each other; other files come after them.</summary>
+		private static readonly string[] Areas = { "login.sql", "tasks.sql", "logistics.sql", "time.sql", "user.sql", "workflow.sql", "customer.sql" };
+
 		private static readonly Regex QueryLine = new Regex(@"^--\s*query\s+(\S+)\s*$", RegexOptions.Multiline);
 		private readonly SqliteConnection db;
 
@@ -26,7 +29,7 @@ namespace Server
 			db = new SqliteConnection("Data Source=:memory:");
 			db.Open();
 			var assembly = typeof(Store).Assembly;
-			foreach (var name in assembly.GetManifestResourceNames().Where(n => n.EndsWith(".sql")).OrderBy(n => n))
+			foreach (var name in assembly.GetManifestResourceNames().Where(n => n.EndsWith(".sql")).OrderBy(n => Array.IndexOf(Areas, n) & int.MaxValue).ThenBy(n => n))
 			{
 				string text;
 				using (var reader = new StreamReader(assembly.GetManifestResourceStream(name)))

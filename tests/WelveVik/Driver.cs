@@ -130,6 +130,25 @@ namespace Tests.WelveVik
 			return Regex.Match(Script("setMenu(").Last(), @"setMenu\('([^']+)'").Groups[1].Value;
 		}
 
+		/// <summary>Clicks an item of the main menu (a command of the menu's view model), as the menu page does.</summary>
+		public static void Menu(string command)
+		{
+			Click(MenuPage(), command, command);
+		}
+
+		/// <summary>
+		/// Logged in (with the technician unless another user is named), no dialog open and the wait
+		/// indicator gone: logs in from the login screen where needed.
+		/// </summary>
+		public static void LoggedIn(string user = "tech", string password = "secret")
+		{
+			CloseDialogs();
+			if (Screen() == "LoginViewModel")
+				LogIn(user, password);
+			WaitFor(() => Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 120);
+			CloseDialogs();
+		}
+
 		/// <summary>Closes the dialogs that are open.</summary>
 		public static void CloseDialogs()
 		{
