@@ -206,6 +206,8 @@ namespace Platform_Win
             {
                 if (path == null)
                 {
+                    // The temp folder as CreateTmpFile makes it, so that a fresh profile opens files.
+                    Directory.CreateDirectory(_tempFolderPath);
                     path = GetFullTempPath(name);
                 }
                 else

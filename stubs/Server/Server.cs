@@ -166,6 +166,8 @@ namespace Server
 					Write("query " + QueryName(xml) + (answer == null ? " -> 401" : ""));
 					Reply(response, answer == null ? 401 : 200, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(answer ?? "Session not valid"));
 				}
+				else if (path.EndsWith("pub/queryStream/tmpAttachment") || path.EndsWith("pub/queryStream"))
+					QueryStream(request, response, path.EndsWith("tmpAttachment"));
 				else if (request.HttpMethod == "GET" && path.Contains("/Get") && Files.TryGetValue(path.Substring(path.LastIndexOf("/Get") + 4), out var file))
 				{
 					Write("file " + path.Substring(path.LastIndexOf("/Get") + 4));
@@ -188,6 +190,55 @@ namespace Server
 				{
 				}
 			}
+		}
+
+		/// <summary>
+		/// The client query streams (pub/queryStream, table query_streams): a POST to
+		/// .../tmpAttachment?clientId=&amp;name=&amp;ext= keeps the body of a temporary attachment under
+		/// the hid "tmp:" + its client id; a GET ?id=&amp;cid=&amp;hid= answers the body of that hid.
+		/// Both need the session of the header session_token ("token " + base64(user::profile::token)).
+		/// </summary>
+		private void QueryStream(HttpListenerRequest request, HttpListenerResponse response, bool upload)
+		{
+			var header = request.Headers["session_token"] ?? "";
+			string token = null;
+			try
+			{
+				var parts = Encoding.UTF8.GetString(Convert.FromBase64String(header.StartsWith("token ") ? header.Substring(6) : header)).Split(new[] { "::" }, StringSplitOptions.None);
+				token = parts.Length == 3 ? parts[2] : null;
+			}
+			catch (FormatException)
+			{
+			}
+			var session = Sessions.Find(Store, token);
+			if (session == null)
+			{
+				Write("stream -> 401");
+				Reply(response, 401, "text/plain", Encoding.UTF8.GetBytes("Session not valid"));
+				return;
+			}
+			if (upload && request.HttpMethod == "POST")
+			{
+				byte[] body;
+				using (var memory = new MemoryStream())
+				{
+					request.InputStream.CopyTo(memory);
+					body = memory.ToArray();
+				}
+				var clientId = request.QueryString["clientId"];
+				Store.Execute("insert or replace into query_streams (hid, cid, id, username, name, body, received) values (@hid, 0, @id, @username, @name, @body, @now)",
+					new { hid = "tmp:" + clientId, id = long.Parse(clientId), username = session["username"], name = request.QueryString["name"], body, now = DateTime.Now });
+				Write("stream upload tmp:" + clientId + " " + body.Length + " bytes");
+				Reply(response, 200, "text/plain", Encoding.UTF8.GetBytes("tmp:" + clientId));
+				return;
+			}
+			var hid = request.QueryString["hid"];
+			var stored = request.HttpMethod == "GET" ? Store.Scalar("select body from query_streams where hid = @hid", new { hid }) as byte[] : null;
+			Write("stream " + hid + (stored == null ? " -> 404" : ""));
+			if (stored == null)
+				Reply(response, 404, "text/plain", Encoding.UTF8.GetBytes("Unknown query stream " + hid));
+			else
+				Reply(response, 200, "application/octet-stream", stored);
 		}
 
 		private static string QueryName(string xml)

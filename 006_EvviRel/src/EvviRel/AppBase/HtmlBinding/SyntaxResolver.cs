@@ -253,20 +253,13 @@ namespace EvviRel.AppBase.HtmlBinding
                     return new Tuple<string, string[]>(funcName, null);
                 do
                 {
-                    startix = strParams.IndexOf(',', startix);
-                    if (startix < 0)//not exist anymore
-                    {
-                        items.AddRange(strParams.Split(','));
-                        startix = strParams.Length;
-                    }
-                    else if ((endix = FindFuncCallParenthesesMatch(strParams, startix)) >= 0)
-                    {
-                        var count = endix - startix - 1;
-                        var str2 = strParams.Substring(startix + 1, count);
-                        items.Add(str2);
-                        startix = endix + 1;
-                    }
-                } while (startix < strParams.Length);
+                    // An argument runs to the next comma outside brackets and quotes.
+                    endix = startix;
+                    while (endix < strParams.Length && strParams[endix] != ',')
+                        endix = FindFuncCallParenthesesMatch(strParams, endix) + 1;
+                    items.Add(strParams.Substring(startix, endix - startix));
+                    startix = endix + 1;
+                } while (startix <= strParams.Length);
                 var p = items.ToArray();
                 for (var ix = 0; ix < p.Length; ix++)
                 {

@@ -1,0 +1,566 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using AppBase.X.UIX;
+using EvviRel.AppBase.X;
+using MOT;
+using MOT.Communication.Datatypes;
+using MOT.Storage;
+using MOT.Synchronization;
+using MOT.ViewModel.AbsenceRequest;
+using MOT.ViewModel.Expenses;
+using MOT.ViewModel.MainMenu;
+using MOT.ViewModel.MlogisticsAlerts;
+using MOT.ViewModel.PersonalText;
+using Xunit;
+using static Tests.WelveVik.Driver;
+
+namespace Tests.WelveVik
+{
+	// The jobs of the user area (issue 22) on the Windows program against the server stand-in:
+	// expenses, info alerts, personal texts, notifications, the menu's switches, the configuration
+	// menu, and the login screen's settings (clear cache, barcode scanner).
+	[Collection(WelveVikProgram.Collection)]
+	public class UserJobsTests
+	{
+		private readonly WelveVikProgram program;
+
+		public UserJobsTests(WelveVikProgram program)
+		{
+			this.program = program;
+		}
+
+		private object Stored(string sql) => program.Server.Store.Scalar(sql);
+
+		// M27: the overview shows the expenses of the month from the EXPENSES sync with the total per
+		// unit; the month before holds the approved hotel night.
+		[Fact]
+		public void ExpensesOverviewShowsTheMonthsExpensesFromTheSync()
+		{
+			Assert.Equal(new[]
+			{
+				"this month: MEAL 18.50 GBP Lunch at the customer, MILEAGE 42 km Trip to the warehouse",
+				"month before: HOTEL 120 GBP approved 10 editable False",
+				"back: True",
+			}, program.Run(GetType(), nameof(ExpensesOverview)));
+		}
+
+		// M28: a new expense with a receipt: saving without an amount gets the program's own message
+		// and sends nothing; with the amount the receipt is uploaded as a temporary attachment,
+		// createExpense stores both, and the overview shows the expense. Changing it (updateExpense)
+		// and removing the receipt (removeExpenseAttachment) reach the store as well.
+		[Fact]
+		public void NewExpenseWithReceiptReachesTheStoreAndTheOverview()
+		{
+			var before = Convert.ToInt64(Stored("select count(*) from expenses"));
+			var facts = program.Run(GetType(), nameof(CreateExpense));
+			Assert.Equal(new[]
+			{
+				"no amount: Check the type, the amount, the date and the comment of the expense.",
+				"sent without amount: 0",
+				"attachment: receipt-22.txt",
+				"overview: MEAL 23.40 GBP Dinner with the apprentice, receipt-22",
+				"changed: 25.10, receipt removed: True",
+			}, facts);
+			Assert.Equal(before + 1, Convert.ToInt64(Stored("select count(*) from expenses")));
+			var id = Stored("select id from expenses where comment = 'Dinner with the apprentice'");
+			Assert.Equal("25.10", Stored("select amount || '' from expenses where id = " + id));
+			Assert.Equal("Receipt 22: dinner 23.40", System.Text.Encoding.UTF8.GetString((byte[])Stored(
+				"select q.body from expense_attachments a join query_streams q on q.hid = a.hid where a.expense_id = " + id)));
+			Assert.NotNull(Stored("select removed from expense_attachments where expense_id = " + id));
+		}
+
+		// M33: the info alerts of the small-data sync; reading one is confirmed and marked in the
+		// store; its attachment is fetched from the server (getMLogisticsAlertsAttachById) and opened.
+		[Fact]
+		public void InfoAlertIsMarkedReadAndItsAttachmentOpened()
+		{
+			Assert.Equal(new[]
+			{
+				"alerts: Van inspection (1 attachment), New safety rules (1 attachment)",
+				"confirm: Do you want to mark alert as read?",
+				"read: True",
+				"open: Open attachment?",
+				"file: Inspection checklist: lights, tyres, brakes.",
+			}, program.Run(GetType(), nameof(InfoAlerts)));
+			Assert.NotNull(Stored("select read_at from alert_reads where alert_id = 7001 and username = 'tech'"));
+		}
+
+		// M35: a personal text added on its page reaches the store and shows after the sync with the
+		// server's id; a change is stored; removing it removes it from the store and the list.
+		[Fact]
+		public void PersonalTextAddedShowsAfterTheSyncAndItsRemovalRemovesIt()
+		{
+			var facts = program.Run(GetType(), nameof(PersonalTexts));
+			var id = facts.Select(f => Regex.Match(f, @"^synced: Gate locked (\d+)$")).First(m => m.Success).Groups[1].Value;
+			Assert.Equal(new[]
+			{
+				"list: No access, Parts ordered",
+				"added: Gate locked",
+				"synced: Gate locked " + id,
+				"changed: The gate was locked, nobody answered.",
+				"removed: No access, Parts ordered",
+			}, facts);
+			Assert.True(int.Parse(id) > 0);
+			Assert.Null(Stored("select 1 from personal_texts where name = 'Gate locked'"));
+			Assert.Equal(2L, Stored("select count(*) from personal_texts where username = 'tech'"));
+		}
+
+		// M36: the notifications of the sync; opening a new one marks it seen, deleting one marks it
+		// deleted, both in the store (setNotificationMessagesStatus).
+		[Fact]
+		public void NotificationsAreMarkedSeenAndDeleted()
+		{
+			Assert.Equal(new[]
+			{
+				"messages: Please call the office. (10), Your absence request for next Friday is approved. (10), Old message. (20)",
+				"detail: Please call the office.",
+				"deleted: Please call the office. (20), Your absence request for next Friday is approved. (10)",
+			}, program.Run(GetType(), nameof(Notifications)));
+			WaitForStore("select status from user_notifications where id = 9003", 30L);
+			Assert.Equal(20L, Stored("select status from user_notifications where id = 9002"));
+			Assert.Equal(10L, Stored("select status from user_notifications where id = 9001"));
+		}
+
+		// M40: the menu's switches set the legacy view (pages from the page store instead of the UIX
+		// views) and the dark mode (stored in the preferences, pages built dark), and back.
+		[Fact]
+		public void MenuSwitchesLegacyViewAndDarkMode()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy: True, UIX page: False",
+				"legacy: False, UIX page: True",
+				"dark: True, stored: True, page dark: True",
+				"dark: False, stored: False, page dark: False",
+			}, program.Run(GetType(), nameof(LegacyViewAndDarkMode)));
+		}
+
+		// C3: the configuration menu switches the new UIX off; the preference is stored for the next
+		// start, the running program keeps its style.
+		[Fact]
+		public void ConfigurationSwitchesTheNewUix()
+		{
+			Assert.Equal(new[]
+			{
+				"title: Disable New UIX",
+				"stored: False, running: True",
+			}, program.Run(GetType(), nameof(NewUix)));
+		}
+
+		// L5: the login screen's settings clear the attachments (local files), the client
+		// certificates and the local cache, each with the program's message.
+		[Fact]
+		public void SettingsClearAttachmentsCertificatesAndCache()
+		{
+			Assert.Equal(new[]
+			{
+				"attachments: Attachments successfully cleared, file left: False",
+				"certificates: Client Certification successfully cleared",
+				"cache: All local cached data successfully cleared, expenses left: 0",
+			}, program.Run(GetType(), nameof(ClearLocalData)));
+		}
+
+		// L7: the barcode scanner settings (a page of the server's page store) store prefix and
+		// suffix, which the page shows again when opened anew.
+		[Fact]
+		public void BarcodeScannerSettingsAreStored()
+		{
+			Assert.Equal(new[]
+			{
+				"page: True, suffixes: #, <Tab>",
+				"shown: , #",
+				"stored: ]C1, \t",
+				"shown again: ]C1, \t",
+			}, program.Run(GetType(), nameof(BarcodeScanner)));
+		}
+
+		// The EXPENSES sync takes an expense that the server no longer holds off the device (and
+		// keeps those it holds unchanged, with their hash, without sending them again).
+		[Fact]
+		public void ExpenseGoneOnTheServerLeavesTheDevice()
+		{
+			program.Server.Store.Execute("insert into expenses (id, username, begin_date, exp_type, exp_name, amount, unit, comment) "
+				+ "values (5099, 'tech', datetime('now', 'start of month', '+1 day', '+11 hours'), 'MEAL', 'Meal', '7', 'GBP', 'Coffee')");
+			try
+			{
+				Assert.Equal(new[] { "synced: Coffee" }, program.Run(GetType(), nameof(ExpenseOnServer)));
+				program.Server.Store.Execute("delete from expenses where id = 5099");
+				Assert.Equal(new[] { "after removal: MEAL 18.50 GBP Lunch at the customer, MILEAGE 42 km Trip to the warehouse" },
+					program.Run(GetType(), nameof(ExpenseGoneOnServer)));
+			}
+			finally
+			{
+				program.Server.Store.Execute("delete from expenses where id = 5099");
+			}
+		}
+
+		// A personal text of a name the list holds already gets the program's message and is not sent.
+		[Fact]
+		public void PersonalTextOfAnExistingNameIsRefused()
+		{
+			var before = Stored("select count(*) from personal_texts");
+			Assert.Equal(new[] { "refused: Name already exists, please change name.", "still on its page: True" },
+				program.Run(GetType(), nameof(PersonalTextOfExistingName)));
+			Assert.Equal(before, Stored("select count(*) from personal_texts"));
+		}
+
+		private void WaitForStore(string sql, object value)
+		{
+			WaitFor(() => Equals(Stored(sql), value));
+		}
+
+		#region Jobs
+
+		private static void ExpensesOverview()
+		{
+			var vm = OpenExpenses(out var page);
+			Fact("this month: " + Describe(vm.FilteredExpenses.Where(e => e.Id == 5001 || e.Id == 5002)));
+			var month = vm.CurrentMonth;
+			Call(page, "bindKoObservable", "previous" + Guid.NewGuid(), "PreviousExpense()");
+			WaitFor(() => vm.FilteredExpenses.Any(e => e.Id == 5003));
+			Fact("month before: " + string.Join(", ", vm.FilteredExpenses.Select(e => e.ExpType + " " + e.Amount + " " + e.Unit + " approved " + e.ApprovalStatus + " editable " + e.Editable)));
+			Call(page, "bindKoObservable", "current" + Guid.NewGuid(), "CurrentMonthExpense()");
+			WaitFor(() => vm.FilteredExpenses.Any(e => e.Id == 5001));
+			Fact("back: " + (vm.CurrentMonth == month));
+		}
+
+		private static void CreateExpense()
+		{
+			var vm = OpenExpenses(out var overview);
+			var edit = Opened("/resource/ExpenseEdit.html", () => MenuCommand(overview, "New"));
+			WaitFor(() => Screen() == "EditExpenseViewModel");
+			var expense = (EditExpenseViewModel)Stack.Last.Model;
+			Enter(edit, "type", "SelectedExpenseType", "MEAL");
+			Enter(edit, "comment", "Expense.Comment", "Dinner with the apprentice");
+			var sent = MLApplication.MLInstance.MainCommunicationManager.QueueSize;
+			MenuCommand(edit, "Save");
+			Fact("no amount: " + Dialog());
+			Fact("sent without amount: " + (MLApplication.MLInstance.MainCommunicationManager.QueueSize - sent));
+
+			var file = Path.Combine(Path.GetTempPath(), "receipt-22.txt");
+			File.WriteAllText(file, "Receipt 22: dinner 23.40");
+			ChooseFile(file, () => Call(edit, "bindKoObservable", "upload", "AddAttachment"));
+			WaitFor(() => expense.Expense.Attachments.Count == 1);
+			Fact("attachment: " + expense.Expense.Attachments[0].Filename);
+			Enter(edit, "amount", "Expense.Amount", "23.40");
+			MenuCommand(edit, "Save");
+			WaitFor(() => Screen() == "ExpenseViewModel" && vm.FilteredExpenses.Any(e => e.Comment == "Dinner with the apprentice"), 60);
+			var created = vm.FilteredExpenses.First(e => e.Comment == "Dinner with the apprentice");
+			Fact("overview: " + Describe(new[] { created }) + ", " + string.Join(", ", created.Attachments.Select(a => a.Name)));
+
+			// The saved expense opened again: another amount, the receipt removed.
+			var page = Opened("/resource/ExpenseEdit.html", () => Call(overview, "bindKoObservable", "select" + Guid.NewGuid(), "SelectExpense(" + created.Id + ")"));
+			WaitFor(() => Screen() == "EditExpenseViewModel");
+			var change = (EditExpenseViewModel)Stack.Last.Model;
+			Enter(page, "amount", "Expense.Amount", "25.10");
+			change.Expense.Attachments[0].Deleted = true;
+			MenuCommand(page, "Save");
+			WaitFor(() => Screen() == "ExpenseViewModel" && vm.FilteredExpenses.Any(e => e.Id == created.Id && e.Amount == "25.10"), 60);
+			var changed = vm.FilteredExpenses.First(e => e.Id == created.Id);
+			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0);
+			Fact("changed: " + changed.Amount + ", receipt removed: " + (changed.Attachments.Count == 0));
+		}
+
+		private static void InfoAlerts()
+		{
+			LoggedIn();
+			var page = Opened("/resource/MlogisticsAlert.html", () => Menu("OpenMlogisticsAlertsCommand"));
+			WaitFor(() => Screen() == "MLogisticsAlertViewModel");
+			var vm = (MLogisticsAlertViewModel)Stack.Last.Model;
+			Fact("alerts: " + string.Join(", ", vm.MlogisticsAlerts.Select(a => a.AlertName + " (" + a.MlogisticsAlertAttachments.Count + " attachment)")));
+			var alert = vm.MlogisticsAlerts.First(a => a.Id == 7001);
+			Call(page, "bindKoObservable", "read" + Guid.NewGuid(), "MarkAlertAsRead(7001)");
+			Fact("confirm: " + Answer("YesCommand"));
+			WaitFor(() => !MlogisticsAlertsStorage.Instance.MlogisticsAlertsNotReaded.Contains(alert));
+			Fact("read: " + alert.Read);
+
+			var index = vm.MlogisticsAlerts.IndexOf(alert);
+			var name = MLApplication.MLInstance.Platform.FileSystemService.buildtempFilename(0, 0, 7101, "inspection.txt", null);
+			Call(page, "bindKoObservable", "open" + Guid.NewGuid(), "OpenAttachment(7101," + index + ")");
+			Fact("open: " + Answer("YesCommand"));
+			WaitFor(() => MLApplication.MLInstance.Platform.FileSystemService.ReadTmpFile(name) != null);
+			Fact("file: " + System.Text.Encoding.UTF8.GetString(MLApplication.MLInstance.Platform.FileSystemService.ReadTmpFile(name)));
+			CloseDialogs();
+		}
+
+		private static void PersonalTexts()
+		{
+			LoggedIn();
+			var vm = OpenPersonalTexts(out var list);
+			Fact("list: " + string.Join(", ", vm.PersonalTextList.Select(t => t.Name)));
+
+			var page = Opened("/personaltext/PersonalText.html", () => Call(list, "bindKoObservable", "new" + Guid.NewGuid(), "AddEditPersonalById(0)"));
+			WaitFor(() => Screen() == "MLPersonalTextViewModel");
+			Enter(page, "name", "Name", "Gate locked");
+			Enter(page, "text", "Descr", "The gate was locked.");
+			MenuCommand(page, "Save");
+			WaitFor(() => Screen() == "MLPersonalTextListViewModel" && vm.PersonalTextList.Any(t => t.Name == "Gate locked" && t.Id > 0));
+			Fact("added: " + vm.PersonalTextList.Last().Name);
+
+			// After the small-data sync the list opened anew holds the text with the server's id.
+			SmallStuffSync();
+			vm = OpenPersonalTexts(out list);
+			var added = vm.PersonalTextList.First(t => t.Name == "Gate locked");
+			Fact("synced: " + added.Name + " " + added.Id);
+
+			page = Opened("/personaltext/PersonalText.html", () => Call(list, "bindKoObservable", "edit" + Guid.NewGuid(), "AddEditPersonalById(" + added.Id + ")"));
+			WaitFor(() => Screen() == "MLPersonalTextViewModel");
+			Enter(page, "text", "Descr", "The gate was locked, nobody answered.");
+			MenuCommand(page, "Save");
+			WaitFor(() => Screen() == "MLPersonalTextListViewModel");
+			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0);
+			SmallStuffSync();
+			vm = OpenPersonalTexts(out list);
+			Fact("changed: " + vm.PersonalTextList.First(t => t.Id == added.Id).Value);
+
+			Call(list, "bindKoObservable", "delete" + Guid.NewGuid(), "DeletePersonalText(" + added.Id + ")");
+			WaitFor(() => vm.PersonalTextList.All(t => t.Id != added.Id));
+			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0);
+			SmallStuffSync();
+			vm = OpenPersonalTexts(out list);
+			Fact("removed: " + string.Join(", ", vm.PersonalTextList.Select(t => t.Name)));
+		}
+
+		private static void Notifications()
+		{
+			LoggedIn();
+			var page = Opened("/notification/NotificationMessage.html", () => Menu("MessagesCommand"));
+			WaitFor(() => Screen() == "MlNotificationMessageViewModel");
+			var vm = (MlNotificationMessageViewModel)Stack.Last.Model;
+			Fact("messages: " + string.Join(", ", vm.MessageList.OrderByDescending(m => m.DATETIME).Select(m => m.MESSAGE + " (" + m.STATUS + ")")));
+			Opened("/notification/NotificationMessageDetail.html", () => Call(page, "bindKoObservable", "select" + Guid.NewGuid(), "SelectMessage(9002)"));
+			Fact("detail: " + vm.SelectedMessage.MESSAGE);
+			XApplication.Instance.BackToPreviousScreen();
+			WaitFor(() => Screen() == "MlNotificationMessageViewModel" && Stack.Last.Model == vm);
+			Call(page, "bindKoObservable", "delete" + Guid.NewGuid(), "DeleteNotification(9003)");
+			Fact("deleted: " + string.Join(", ", vm.MessageList.OrderByDescending(m => m.DATETIME).Select(m => m.MESSAGE + " (" + m.STATUS + ")")));
+		}
+
+		private static void LegacyViewAndDarkMode()
+		{
+			LoggedIn();
+			var menu = MenuPage();
+			var application = MLApplication.MLInstance;
+			foreach (var value in new[] { "true", "false" })
+			{
+				Enter(menu, "legacy", "LegacyView", value);
+				WaitFor(() => application.UIXStyleForceLegacy == (value == "true"));
+				Fact("legacy: " + application.UIXStyleForceLegacy + ", UIX page: " + Page("/Configuration.html").Contains("ConfigView_Title"));
+			}
+			foreach (var value in new[] { "true", "false" })
+			{
+				Enter(menu, "dark", "DarkMode", value);
+				WaitFor(() => application.DarkMode == (value == "true"));
+				Fact("dark: " + application.DarkMode + ", stored: " + application.Preferences.DarkMode + ", page dark: " + Page("/Configuration.html").Contains("dark bg-white/5"));
+			}
+		}
+
+		private static void NewUix()
+		{
+			LoggedIn();
+			var page = Opened("/Configuration.html", () => Menu("ConfigurationCommand"));
+			WaitFor(() => Screen() == "MlConfigViewModel");
+			Fact("title: " + ((MlConfigViewModel)Stack.Last.Model).EnableNewUIXCommandTitle);
+			try
+			{
+				Click(page, "uix", "EnableNewUIXCommand");
+				WaitFor(() => !MLApplication.MLInstance.Preferences.UIXStyleEnabled);
+				Fact("stored: " + MLApplication.MLInstance.Preferences.UIXStyleEnabled + ", running: " + MLApplication.MLInstance.UIXStyleEnabled);
+			}
+			finally
+			{
+				// The new UIX as the other jobs run it at the next start.
+				MLApplication.MLInstance.Preferences.UIXStyleEnabled = true;
+			}
+		}
+
+		private static void ClearLocalData()
+		{
+			LoggedIn();
+			WaitFor(() => MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Any());
+			var files = MLApplication.MLInstance.Platform.FileSystemService;
+			using (var leftover = files.CreateTmpFile("leftover-22.txt").Stream)
+				leftover.WriteByte(22);
+			// The user's personal certificate store, which Windows always has (Mono makes it when it
+			// is first opened for writing).
+			var personal = new System.Security.Cryptography.X509Certificates.X509Store(System.Security.Cryptography.X509Certificates.StoreName.My, System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser);
+			personal.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
+			personal.Close();
+			AtLoginScreen();
+			var settings = Opened("/settings/SettingsView.html", () => Click(LoginPage(), "settings", "SettingsCommand"));
+			Click(settings, "attachments", "ClearAttachmentsCommand");
+			Fact("attachments: " + Dialog() + ", file left: " + (files.ReadTmpFile("leftover-22.txt") != null));
+			Click(settings, "certificates", "ClearClientCertificatesCommand");
+			Fact("certificates: " + Dialog());
+			Click(settings, "cache", "ClearCacheCommand");
+			Fact("cache: " + Dialog() + ", expenses left: " + MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Count());
+			Click(settings, "back", "BackCommand");
+			WaitFor(() => Screen() == "LoginViewModel");
+		}
+
+		private static void BarcodeScanner()
+		{
+			AtLoginScreen();
+			var settings = Opened("/settings/SettingsView.html", () => Click(LoginPage(), "settings", "SettingsCommand"));
+			for (int round = 0; round < 2; round++)
+			{
+				var scanner = AddedScreenOf("/settings/BarcodeScannerConfigView.html", () => Click(settings, "scanner", "BarcodeScannerConfigCommand"));
+				WaitFor(() => Screen() == "EvveTraBarcodeScannerConfig");
+				if (round == 0)
+				{
+					Fact("page: " + Browser.LoadFrame(scanner.Item2 + "?page_id=" + scanner.Item1).Contains("ScanSuffix")
+						+ ", suffixes: " + string.Join(", ", ((global::MOT.ViewModel.InventoryCounting.BarcodeScannerConfig)Stack.Last.Model).PredefinedSuffix.Select(s => s.Text)));
+					Fact("shown: " + Call(scanner.Item1, "bindKoObservable", "prefix", "ScanPrefix").Trim('"') + ", " + Call(scanner.Item1, "bindKoObservable", "suffix", "ScanSuffix").Trim('"'));
+					Call(scanner.Item1, "updateProperty", "prefix", "]C1");
+					Call(scanner.Item1, "updateProperty", "suffix", "\t");
+					WaitFor(() => MLApplication.MLInstance.Preferences.GetStoredValue("BARCODESCANNER_SUFFIX", "#") == "\t");
+					Fact("stored: " + MLApplication.MLInstance.Preferences.GetStoredValue("BARCODESCANNER_PREFIX", "") + ", " + MLApplication.MLInstance.Preferences.GetStoredValue("BARCODESCANNER_SUFFIX", "#"));
+				}
+				else
+				{
+					Fact("shown again: " + Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Call(scanner.Item1, "bindKoObservable", "prefix", "ScanPrefix"))
+						+ ", " + Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Call(scanner.Item1, "bindKoObservable", "suffix", "ScanSuffix")));
+					// The settings as they were: no prefix, the suffix "#".
+					Call(scanner.Item1, "updateProperty", "prefix", "");
+					Call(scanner.Item1, "updateProperty", "suffix", "#");
+					WaitFor(() => MLApplication.MLInstance.Preferences.GetStoredValue("BARCODESCANNER_SUFFIX", "") == "#");
+				}
+				XApplication.Instance.BackToPreviousScreen();
+				WaitFor(() => Screen() == "SettingsViewModel");
+			}
+			Click(settings, "back", "BackCommand");
+			WaitFor(() => Screen() == "LoginViewModel");
+		}
+
+		private static void ExpenseOnServer()
+		{
+			var vm = OpenExpenses(out _);
+			ExpensesSync();
+			WaitFor(() => vm.FilteredExpenses.Any(e => e.Id == 5099));
+			Fact("synced: " + vm.FilteredExpenses.First(e => e.Id == 5099).Comment);
+		}
+
+		private static void ExpenseGoneOnServer()
+		{
+			var vm = OpenExpenses(out _);
+			ExpensesSync();
+			WaitFor(() => vm.FilteredExpenses.All(e => e.Id != 5099));
+			Fact("after removal: " + Describe(vm.FilteredExpenses.Where(e => e.Id < 5100)));
+		}
+
+		private static void PersonalTextOfExistingName()
+		{
+			LoggedIn();
+			var list = Opened("/personaltext/PersonalTextList.html", () => Menu("OpenPersonalTextCommand"));
+			WaitFor(() => Screen() == "MLPersonalTextListViewModel");
+			var page = Opened("/personaltext/PersonalText.html", () => Call(list, "bindKoObservable", "new" + Guid.NewGuid(), "AddEditPersonalById(0)"));
+			WaitFor(() => Screen() == "MLPersonalTextViewModel");
+			Enter(page, "name", "Name", "No access");
+			Enter(page, "text", "Descr", "Another text of the same name.");
+			MenuCommand(page, "Save");
+			Fact("refused: " + Dialog());
+			Fact("still on its page: " + (Screen() == "MLPersonalTextViewModel"));
+			XApplication.Instance.BackToPreviousScreen();
+		}
+
+		#endregion
+
+		#region Steps
+
+		private static ExpenseViewModel OpenExpenses(out string page)
+		{
+			LoggedIn();
+			page = Opened("/resource/ExpensesOverview.html", () => Menu("ExpensesCommand"));
+			WaitFor(() => Screen() == "ExpenseViewModel");
+			var vm = (ExpenseViewModel)Stack.Last.Model;
+			WaitFor(() => vm.FilteredExpenses.Any(e => e.Id == 5001));
+			return vm;
+		}
+
+		private static MLPersonalTextListViewModel OpenPersonalTexts(out string page)
+		{
+			page = Opened("/personaltext/PersonalTextList.html", () => Menu("OpenPersonalTextCommand"));
+			WaitFor(() => Screen() == "MLPersonalTextListViewModel");
+			return (MLPersonalTextListViewModel)Stack.Last.Model;
+		}
+
+		private static string Describe(IEnumerable<MExpense> expenses)
+		{
+			return string.Join(", ", expenses.OrderBy(e => e.Id).Select(e => e.ExpType + " " + e.Amount + " " + e.Unit + " " + e.Comment));
+		}
+
+		/// <summary>The expenses' sync, as the program forces it.</summary>
+		private static void ExpensesSync()
+		{
+			MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNowAsync(null, SynchSetParameter.FromKey("EXPENSES")).Wait();
+		}
+
+		/// <summary>The small-data sync, as the program forces it.</summary>
+		private static void SmallStuffSync()
+		{
+			MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNowAsync(null, SynchSetParameter.FromKey(SmallStuffStorage.Instance.GetKey())).Wait();
+		}
+
+		/// <summary>Page id of the screen of that page that <paramref name="open"/> adds.</summary>
+		private static string Opened(string page, Action open) => AddedScreenOf(page, open).Item1;
+
+		private static Tuple<string, string> AddedScreenOf(string page, Action open)
+		{
+			var shown = Script("addScreen(").Count(s => s.Contains(page));
+			open();
+			return AddedScreen(page, shown + 1);
+		}
+
+		/// <summary>Executes a command of the screen's menu (its action bar), found by its text.</summary>
+		private static void MenuCommand(string page, string text)
+		{
+			var index = Stack.Last.Model.Menus.FindIndex(m => m.Text == text);
+			Click(page, "menu" + Guid.NewGuid(), "Menus[" + index + "]");
+		}
+
+		/// <summary>The message of the dialog on top, answered with one of its commands (YesCommand, NoCommand, CancelCommand) as its page does.</summary>
+		private static string Answer(string command)
+		{
+			WaitFor(() => Stack.Dialogs.Count > 0 && XApplication.Instance.GetLastDialogWrapper()?.GetModel() is YesNoCancelDialogVM);
+			var dialog = (YesNoCancelDialogVM)XApplication.Instance.GetLastDialogWrapper().GetModel();
+			var count = Stack.Dialogs.Count;
+			var page = Regex.Match(Script("showDialog(").Last(), @"showDialog\('([^']+)'").Groups[1].Value;
+			Click(page, "answer", command);
+			WaitFor(() => Stack.Dialogs.Count < count);
+			return dialog.Message;
+		}
+
+		/// <summary>
+		/// Runs <paramref name="open"/>, which shows the platform's file dialog, on the program's UI
+		/// thread (one thread draws on the display), and chooses the file in the dialog as a user does.
+		/// </summary>
+		private static void ChooseFile(string path, Action open)
+		{
+			var window = Application.OpenForms.OfType<Platform_Win.Controls.DesktopForm>().First();
+			var shown = window.BeginInvoke(open);
+			Form dialog = null;
+			WaitFor(() => (dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible)) != null);
+			dialog.Invoke(new Action(() =>
+			{
+				var controls = dialog.Controls.Cast<Control>().ToList();
+				controls.OfType<ComboBox>().First(c => !c.Text.Contains("*")).Text = path;
+				controls.OfType<Button>().First(b => b.Text == "Open").PerformClick();
+			}));
+			window.EndInvoke(shown);
+		}
+
+		/// <summary>The page that the web view cache gives for a name, as the browser loads it.</summary>
+		private static string Page(string name)
+		{
+			var content = global::EvviRel.AppBase.WebView.WebViewCacheManager.Instance.Get(name, false);
+			return content == null ? "" : System.Text.Encoding.UTF8.GetString(content);
+		}
+
+		#endregion
+	}
+}
