@@ -119,7 +119,10 @@ namespace Android.OS
 		public Java.Lang.Object Obj { get; set; }
 	}
 
-	/// <summary>Runs what is posted on the thread pool, after the given delay.</summary>
+	/// <summary>
+	/// Runs what is posted after the given delay: a handler of the main looper on the UI thread, queued there when the
+	/// host dispatches to it (ActivityHost.UiDispatcher), others on the thread pool.
+	/// </summary>
 	public class Handler : Java.Lang.Object
 	{
 		public Handler() { }
@@ -132,8 +135,11 @@ namespace Android.OS
 		public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) => PostDelayed(r.Run, delayMillis);
 		public bool PostDelayed(Action action, long delayMillis)
 		{
-			if (delayMillis <= 0) ThreadPool.QueueUserWorkItem(_ => action());
-			else new Timer(_ => action(), null, delayMillis, Timeout.Infinite);
+			var ui = Looper == Looper.MainLooper ? Android.App.ActivityHost.UiDispatcher : null;
+			Action run = ui == null ? action : () => ui(action);
+			if (delayMillis <= 0 && ui != null && !Looper.IsMain) run();
+			else if (delayMillis <= 0) ThreadPool.QueueUserWorkItem(_ => run());
+			else new Timer(_ => run(), null, delayMillis, Timeout.Infinite);
 			return true;
 		}
 		public void RemoveCallbacks(Java.Lang.IRunnable r) { }

@@ -1,13 +1,20 @@
 // Stand-in host: plays Android's part for the Android program, which no device runs here. It loads the program's
 // assembly (EvveTraDroid.dll beside it, or the path given), creates the class marked [Application] and the activity
 // marked [Activity(MainLauncher = true)] as Android would, and runs the activity's lifecycle on the Android stand-in
-// (stubs/Android): OnCreate, OnStart, OnResume, then, when told to stop (a line or the end of standard input, or
-// --stop-after-start), OnPause, OnStop, OnDestroy. It prints one line a step. No logic of the program is here.
+// (stubs/Android): OnCreate, OnStart, OnResume, then, when told to stop (a line other than a page call, the end of
+// standard input, or --stop-after-start), OnPause, OnStop, OnDestroy. It prints one line a step, and one each time a
+// web view of the window shows a page it did not show before. No logic of the program is here.
+// While it runs, a line "call <page> <method> <arguments as a JSON array>" plays the page's script: it calls the
+// object that the program bound to the web view of that page (the newest one showing it) as CsJsInterop, as
+// CsJsInterop.call(pageId, method, arguments) in the page would, on the reader's thread as Android's bridge thread
+// does, and prints "host: call <method> answered <result>" or "host: call <method> failed: <error>".
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Android.App;
 using Android.OS;
@@ -58,11 +65,19 @@ namespace AndroidHost
 					ui.Add(null);
 				else
 				{
-					Console.WriteLine("host: running; a line or the end of input stops it");
-					new Thread(() => { Console.In.ReadLine(); ui.Add(null); }) { IsBackground = true }.Start();
+					Console.WriteLine("host: running; a line \"call <page> <method> <arguments>\" calls the page's bridge, another line or the end of input stops it");
+					new Thread(() =>
+					{
+						for (string line; (line = Console.In.ReadLine()) != null && line.StartsWith("call ");)
+							Call(activity, ui, line.Split(new[] { ' ' }, 4));
+						ui.Add(null);
+					}) { IsBackground = true, Name = "JavaBridge" }.Start();
 				}
 				for (Action posted; (posted = ui.Take()) != null;)
+				{
 					posted();
+					ShowWebViews(activity.Window.DecorView);
+				}
 
 				Step(activity, "pause", "OnPause");
 				Step(activity, "stop", "OnStop");
@@ -77,14 +92,64 @@ namespace AndroidHost
 			}
 		}
 
-		// What the screen shows: each web view in the activity's window, its address and the size of the page it holds.
+		// What the screen shows: each web view in the activity's window that shows a page it did not show when last
+		// looked at, with its address and the size of the page it holds.
+		static readonly ConditionalWeakTable<Android.Webkit.WebView, string> shown = new ConditionalWeakTable<Android.Webkit.WebView, string>();
+
 		static void ShowWebViews(Android.Views.View view)
 		{
+			foreach (var web in WebViews(view))
+			{
+				string page = web.Url + ", page of " + (web.Document?.Length ?? 0) + " characters";
+				if (shown.TryGetValue(web, out var before) && before == page)
+					continue;
+				shown.Remove(web);
+				shown.Add(web, page);
+				Console.WriteLine("host: web view " + page);
+			}
+		}
+
+		static IEnumerable<Android.Webkit.WebView> WebViews(Android.Views.View view)
+		{
 			if (view is Android.Webkit.WebView web)
-				Console.WriteLine("host: web view " + web.Url + ", page of " + (web.Document?.Length ?? 0) + " characters");
+				yield return web;
 			else if (view is Android.Views.ViewGroup group)
 				for (int i = 0; i < group.ChildCount; i++)
-					ShowWebViews(group.GetChildAt(i));
+					foreach (var inner in WebViews(group.GetChildAt(i)))
+						yield return inner;
+		}
+
+		// A call of the page's script: the newest web view of the window showing the page (its address ends with it)
+		// gives the object bound as CsJsInterop and the page's id (which the program hands the page's view); its
+		// method exported as "call" is called here, off the UI thread.
+		static void Call(Activity activity, BlockingCollection<Action> ui, string[] words)
+		{
+			string method = words.Length > 2 ? words[2] : "";
+			try
+			{
+				if (words.Length < 3)
+					throw new ArgumentException("call <page> <method> <arguments as a JSON array>");
+				Android.Webkit.WebView web = null;
+				using (var found = new ManualResetEventSlim())
+				{
+					ui.Add(() => { web = WebViews(activity.Window.DecorView).LastOrDefault(w => w.Url?.EndsWith(words[1]) == true); found.Set(); });
+					found.Wait();
+				}
+				if (web == null)
+					throw new InvalidOperationException("no web view shows " + words[1]);
+				var bridge = web.GetJavascriptInterface("CsJsInterop") ?? throw new InvalidOperationException("nothing bound as CsJsInterop");
+				var call = bridge.GetType().GetMethods().First(m => m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == "call");
+				Android.Views.View page = web;
+				while (page != null && !(page is EvviRel.AppBase.HtmlBinding.IWebView))
+					page = page.Parent as Android.Views.View;
+				string pageId = (page as EvviRel.AppBase.HtmlBinding.IWebView)?.WebViewHandler?.PageId;
+				object answer = call.Invoke(bridge, new object[] { pageId, method, words.Length > 3 ? words[3] : "[]" });
+				Console.WriteLine("host: call " + method + " answered " + (answer ?? "").ToString().Replace('\n', ' '));
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("host: call " + method + " failed: " + ((e as TargetInvocationException)?.InnerException ?? e).Message.Replace('\n', ' '));
+			}
 		}
 
 		// The stand-in's Activity runs each step as Android does (OnCreate then its options menu, OnResume then
