@@ -73,6 +73,14 @@ namespace Tests.WelveVik
 				Call(settings.Item1, "updateProperty", "address", round == 0 ? "" : (string)System.AppDomain.CurrentDomain.GetData("address"));
 				Click(settings.Item1, "back", "BackCommand");
 				WaitFor(() => Stack.Last.Model == loginVm);
+				// The command's state follows the stored address on the program's UI thread.
+				try
+				{
+					WaitFor(() => loginVm.LoginCommand.IsEnabled == (round == 1), 10);
+				}
+				catch (System.TimeoutException)
+				{
+				}
 				Fact("stored: " + MLApplication.MLInstance.Preferences.SelectedServerAddress + ", login enabled: " + loginVm.LoginCommand.IsEnabled);
 			}
 		}
