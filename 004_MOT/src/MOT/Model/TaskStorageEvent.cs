@@ -4,15 +4,16 @@ namespace MOT.Model
 {
     /// <summary>
     /// List code of a task storage entry (TBTaskStorageEntry.Type), as the task sync sends it:
-    /// 10 active, 20 work basket, 30 scheduled, 35 n-hours list, 40 closed, 50 project, 60
-    /// processed offline. Derived types add their own codes.
+    /// 10 active, 20 work basket, 30 scheduled (the n-hours task list, whose grant asks for code
+    /// 30: TasksModel.prepareRequestSet), 40 closed, 50 project, 60 processed offline. Derived
+    /// types add their own codes.
     /// </summary>
     public class TaskStorageType
     {
         public static readonly TaskStorageType ST_NONE = new TaskStorageType(10);
         public static readonly TaskStorageType ST_WORKBASKET_TASK = new TaskStorageType(20);
         public static readonly TaskStorageType Scheduled = new TaskStorageType(30);
-        public static readonly TaskStorageType ST_NHOURS_TASKLIST = new TaskStorageType(35);
+        public static readonly TaskStorageType ST_NHOURS_TASKLIST = new TaskStorageType(30);
         public static readonly TaskStorageType ST_NHOURS_TASKTREE = new TaskStorageType(36);
         public static readonly TaskStorageType ST_CLOSED_TASKS = new TaskStorageType(40);
         public static readonly TaskStorageType ST_PROJECT_TASKLIST = new TaskStorageType(50);

@@ -115,9 +115,9 @@ namespace MOT.Model
                 // dropped, because they may be outdated. Deletions from the other-tasks result are
                 // dropped too, so only the active-task result can remove a task.
                 otherSyncList.RemoveAll(x => x.Deleted || notDeletedInSyncResult.Contains(x.Id));
-                // Drops live active-task entries whose id was gathered above, which includes any
-                // child entries of those packages. Deletions stay in the list.
-                activeTask.RemoveAll(x => !x.Deleted && notDeletedInSyncResult.Contains(x.Id));
+                // Drops the live child entries of the active packages gathered above: their
+                // package's entry carries them. Deletions stay in the list.
+                activeTask.RemoveAll(x => !x.Deleted && notDeletedInSyncResult.Contains(x.Id) && (x.Value as MTask)?.IsChild == true);
                 activeTask.AddRange(otherSyncList);
             }
             
@@ -173,7 +173,7 @@ namespace MOT.Model
                             // A child is looked up through its package, because only top-level
                             // entries are stored in the task list.
                             if (mTask.IsChild)
-                                tbts = TaskListHash.FirstOrDefault(x => x.Value.Children.Any(child => child.Id.Equals(mTask.Id)));
+                                tbts = TaskListHash.FirstOrDefault(x => x.Value.Children?.Any(child => child.Id.Equals(mTask.Id)) == true);
 
                             if (tbts != null)
                             {
@@ -279,7 +279,7 @@ namespace MOT.Model
                                 TaskListHash.Add(tisn);
 
                                 // check if child
-                                var father = TaskListHash.FirstOrDefault(x => x.Value.Children.Any(x => x.Id == mTask.Id));
+                                var father = TaskListHash.FirstOrDefault(x => x.Value.Children?.Any(x => x.Id == mTask.Id) == true);
                                 if (father != null)
                                 {
                                     father.Value.Children.RemoveAll(x => x.Id == mTask.Id);
@@ -573,7 +573,7 @@ namespace MOT.Model
         {
             // Matches top-level entries for the task and packages that contain it as a child. In
             // both cases the package or entry itself gets the alloc id, which is narrowed to int.
-            foreach (var task in TaskListHash.Where(x => x.Value.Id == taskId || x.Value.Children.Any(x => x.Id == taskId)))
+            foreach (var task in TaskListHash.Where(x => x.Value.Id == taskId || x.Value.Children?.Any(x => x.Id == taskId) == true))
             {
                 task.Value.TaskAllocId = (int)taskAllocId;
                 UpdateTask(task.Value);

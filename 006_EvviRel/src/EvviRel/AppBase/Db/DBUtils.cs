@@ -552,7 +552,7 @@ namespace EvviRel.AppBase.Db
 			
 			// Every mapped column, id included, is listed, so the caller supplies the id; the
 			// parameter count equals ColumnMapping.Count.
-			return $"INSERT INTO {tableName} ({string.Join(", ", em.ColumnMapping.Select(a => $"{a.ColumnName}"))}) VALUES ({string.Join(", ", Enumerable.Range(0, em.ColumnMapping.Count).Select(a => $"@{a}"))})";
+			return $"INSERT OR REPLACE INTO {tableName} ({string.Join(", ", em.ColumnMapping.Select(a => $"{a.ColumnName}"))}) VALUES ({string.Join(", ", Enumerable.Range(0, em.ColumnMapping.Count).Select(a => $"@{a}"))})";
 			
 		}
 		
