@@ -57,6 +57,17 @@ namespace Server
 			return new MActiveTaskInfo { TaskId = active == null ? -1 : Convert.ToInt32(active) };
 		}
 
+		/// <summary>A workbasket task was opened: it is read.</summary>
+		[Command("markTaskRead")]
+		private static object MarkTaskRead(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			Task(call.Store, taskId);
+			call.Store.Execute("update tasks set workbasket_read = 1 where id = @taskId", new { taskId });
+			Event(call, taskId, "markTaskRead");
+			return null;
+		}
+
 		/// <summary>The technician's project task allocations: the changed ones, and the ones the client holds that are gone.</summary>
 		[Sync("PROJECTTASKLIST")]
 		private static MSyncResult ProjectTaskList(Call call, MSyncRequest request)

@@ -809,3 +809,14 @@ from tasks t
 select id as Id, key as Key, description as Description, unit_of_measure as UnitOfMeasure, duration as Duration, unit_price as UnitPrice,
   price_currency as PriceCurrency, active as Active, task_type_id as TaskTypeId, sync_date as SyncDate, 1 as Chargeable
 from service_master where @syncDate is null or sync_date > @syncDate
+
+-- query MOT.Sql.task.QrWorkTasks
+-- The technician's visits (task works), newest first, with their task.
+select w.id as TaskWorkId, t.id as TaskId, t.hid as THID, t.status as TaskStatsus, t.priority as TaskPrio, t.external_id as ExternalId,
+  t.external_id1 as ExternalId1, t.external_id2 as InternalId, t.plan_dt as TaskPlanDt, t.deadline_dt as TaskDeadlineDt,
+  ty.name as TaskTypeName, t.loc_name as ExecLocName, t.description as ExecLocDescr, t.loc_street as Street, t.loc_house_nr as HouseNr,
+  t.loc_zip as ZipCode, t.loc_city as City, w.enter_field as TwEnterField, w.leave_field as TwLeaveField,
+  coalesce(w.task_alloc_id, 0) as TaskAllocId, 10008 as TaskAllocCId
+from task_works w join tasks t on t.id = w.task_id join task_types ty on ty.id = t.task_type_id
+where w.username = @username
+order by w.enter_field desc
