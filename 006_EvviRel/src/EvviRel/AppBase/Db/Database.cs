@@ -304,7 +304,7 @@ namespace EvviRel.AppBase.Db
             }
 
             var mappingColumn = foreignColumnMapping[0];
-            string firstSelectorField = mappingColumn.FkInfo.ExtendedReference + "." + mappingColumn.ExtendedColumnName;
+            string firstSelectorField = mappingColumn.FkInfo.ExtendedReference + " = " + mappingColumn.ExtendedColumnName;
 
             return "SELECT " + select_sql + " FROM " + metaTable1.TableName + " JOIN " + metaTable2.TableName + " ON " + firstSelectorField;
         }

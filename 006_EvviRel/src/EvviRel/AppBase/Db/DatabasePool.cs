@@ -189,7 +189,8 @@ namespace EvviRel.AppBase.Db
         }
       }
 
-      database.ExecSql("ATTACH DATABASE '" + EscapeLiteral(dbpath) + "' AS " + QuoteIdentifier(dbalias) + ";");
+      var key = (database as EvviRel.IOS.Database.LOSqliteDB)?.Password;
+      database.ExecSql("ATTACH DATABASE '" + EscapeLiteral(dbpath) + "' AS " + QuoteIdentifier(dbalias) + (key == null ? "" : " KEY '" + EscapeLiteral(key) + "'") + ";");
     }
 
     private static string EscapeLiteral(string value)

@@ -87,6 +87,13 @@ namespace EvviRel.IOS.Database
             ExecSql("DROP INDEX IF EXISTS l_track");
         }
 
+        /// <summary>
+        /// The key the database was opened with ("" for a plain database). SQLCipher attaches a
+        /// database named without a key with the main database's derived key and salt, which a
+        /// database made elsewhere does not share, so DatabasePool attaches with this key.
+        /// </summary>
+        public string Password => new SqliteConnectionStringBuilder(conn.ConnectionString).Password;
+
         SqliteCommand CreateCommand(string commandText)
         {
             var comm = conn.CreateCommand();
