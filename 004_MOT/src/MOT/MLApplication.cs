@@ -196,6 +196,7 @@ namespace MOT
             WebViewCacheManager.Instance.AddPage("/logistics/new/StockOrder.html", new MOT.ViewModel.AvailabilityCheck.MLOrderMissingMaterialView());
             WebViewCacheManager.Instance.AddPage("/logistics/AvailabilityCheckQueryResponseView.html", new MOT.ViewModel.AvailabilityCheck.MlAvailabilityCheckResultView());
             WebViewCacheManager.Instance.AddPage("/logistics/DeliveriesView.html", new MOT.ViewModel.Task.DeliveriesView());
+            WebViewCacheManager.Instance.AddPage("/logistics/VanstockSelection.html", new MOT.ViewModel.Vanstock.MLChangeVanstockView());
             WebViewCacheManager.Instance.AddPage("/logistics/new/DeliveryView.html", new MOT.ViewModel.Delivery.DeliveryViewNew());
             WebViewCacheManager.Instance.AddPage("/task/logistics/MaterialDemands.html", new MOT.ViewModel.MaterialsDayList.MLMaterialDemandsView());
             WebViewCacheManager.Instance.AddPage("/resource/ExpensesOverview.html", new MOT.ViewModel.Expenses.ExpenseView());

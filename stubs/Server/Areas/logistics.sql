@@ -217,6 +217,10 @@ select m.id as Id, m.bo_id as BoId, m.material_key as MaterialKey, m.external_id
   m.changed as Changed
 from materials m;
 
+-- The screen commands of the van stock that ask for a grant of their own.
+insert into profile_grants values
+  ('TECHNICIAN', 'MonoMOT.INVENTORY_MOVEMENT_TO_VANSTOCK', 'w');
+
 insert into storage_locations (id, kind, bo_id, external_id, name1, name2, description, type, street, house_number, zip_code, city, phone,
     central, purchasing_enabled, sequence, latitude, longitude, changed) values
   (100, 'W', 1, 'WH-CENTRAL', 'Central warehouse', 'EvveTra Service', 'Central warehouse', 'W', 'Harbour Road', '1', 'AB1 2CD', 'Aberdeen', '+44 1224 000100', 1, 1, 1, 57.14, -2.09, '2026-01-05 08:00:00'),

@@ -99,7 +99,7 @@ public class Vanstock
         MOT.Sql.warehousing.IVanstock vs = ovanstock as MOT.Sql.warehousing.IVanstock;
 
         if (vs != null)
-            return this.Equals(vs);
+            return this.Equals(vs as Vanstock ?? new Vanstock(vs));
 
         Vanstock mvs = ovanstock as Vanstock;
 

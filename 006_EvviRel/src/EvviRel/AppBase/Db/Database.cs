@@ -352,21 +352,18 @@ namespace EvviRel.AppBase.Db
                 throw new DatabaseException("SELECT query is not possible. Tables " + string.Join(", ", types.Select(t => t.Name)) + " do not have any matching foreign key declarations.");
             }
 
-            string joinSelect = "FROM";
+            string joinSelect = "";
             foreach (var fkColumn in foreignColumnMapping)
             {
-                // Adds one JOIN for each matching foreign key column, after a FROM list that
-                // already names every table.
-                joinSelect += " JOIN " + fkColumn.FkInfo.ExtendedReference + " ON " + fkColumn.ExtendedColumnName + "=" + fkColumn.FkInfo.ExtendedReference;
+                // Adds one JOIN for each matching foreign key column, joining the referenced table
+                // to a FROM list of the tables that no foreign key references.
+                joinSelect += " JOIN " + fkColumn.FkInfo.ReferencedTableName + " ON " + fkColumn.ExtendedColumnName + "=" + fkColumn.FkInfo.ExtendedReference;
             }
 
-            string fromClause = "SELECT " + select_sql + " FROM ";
-            for (int i = 0; i < metaTables.Count; i++)
-            {
-                fromClause += (i == 0 ? "" : ", ") + metaTables[i].TableName;
-            }
+            string fromClause = "SELECT " + select_sql + " FROM " + string.Join(", ", metaTables.Select(t => t.TableName)
+                .Where(name => foreignColumnMapping.All(fk => fk.FkInfo.ReferencedTableName != name)));
 
-            select_sql = fromClause + " " + joinSelect;
+            select_sql = fromClause + joinSelect;
 
             return select_sql;
         }
