@@ -55,7 +55,7 @@ namespace Server
 			var clauses = request.Elements("additionalClause").Elements("item").Select(i => i.Value.Trim()).Where(c => c.Length > 0)
 				.Select(c => c.StartsWith("where ", StringComparison.OrdinalIgnoreCase) ? "and " + c.Substring(6)
 					: c.StartsWith("and ", StringComparison.OrdinalIgnoreCase) || c.StartsWith("or ", StringComparison.OrdinalIgnoreCase) ? c : "and " + c);
-			var text = "select * from (" + sql + ") where 1=1 " + string.Join(" ", clauses);
+			var text = "select * from (" + sql + "\n) where 1=1 " + string.Join(" ", clauses);
 			var order = string.Join(" ", request.Elements("additionalOrder").Elements("item").Select(i => i.Value)).Trim();
 			if (order.StartsWith("order by ", StringComparison.OrdinalIgnoreCase))
 				order = order.Substring(9);

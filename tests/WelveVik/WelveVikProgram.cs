@@ -32,8 +32,9 @@ namespace Tests.WelveVik
 			Directory.CreateDirectory(folder);
 			File.WriteAllText(Path.Combine(folder, "AppConfig.json"),
 				"{ \"ServerAddresses\": [ { \"Name\": \"Local\", \"Address\": \"" + Address + "\", \"MandatorySelected\": true } ], \"ServerAddressEditable\": true }");
-			// The program's local data (LocalApplicationData/WelveVik) starts empty.
-			var data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "WelveVik");
+			// The program's local data starts empty: WinPlatform keeps it in LocalApplicationData under
+			// the name of the process's executable (here the test runner's).
+			var data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Path.GetFileNameWithoutExtension(System.Windows.Forms.Application.ExecutablePath));
 			if (Directory.Exists(data))
 				Directory.Delete(data, true);
 

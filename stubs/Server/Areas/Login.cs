@@ -5,7 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using EvviRel.AppBase.Utilities;
 using MOT.Communication.Datatypes;
+using MOT.Communication.Datatypes.Resource;
 using MOT.Communication.Datatypes.Sync;
+using MOT.Communication.Datatypes.Task;
 using OtpNet;
 
 namespace Server
@@ -29,6 +31,9 @@ namespace Server
 
 	public static class Login
 	{
+		/// <summary>A refused change of the user's data (ErrorCodes.LOGIN_VALIDATION_EXCEPTION).</summary>
+		private const int ErrorValidation = 2011;
+
 		/// <summary>The ping and the clock probe: the server's time in Java milliseconds.</summary>
 		[Command("isConnectionAvailable", Session = false)]
 		private static object IsConnectionAvailable(Call call)
@@ -103,6 +108,150 @@ namespace Server
 			return LoginInfo(call.Store, call.User, profile, call.Token);
 		}
 
+		/// <summary>
+		/// Opens a session of another user for the session's user, who must hold the grant
+		/// ADM.SWITCHUSER (username, profile): the other user's login data with the profile named or
+		/// the user's only one.
+		/// </summary>
+		[Command("switchUser")]
+		private static object SwitchUser(Call call)
+		{
+			if (call.Store.Scalar("select 1 from profile_grants where profile = @profile and grant_name = 'MonoMOT.ADM.SWITCHUSER'", new { profile = call.Profile }) == null)
+				throw new Failure("Access denied", Sessions.NotValid);
+			var username = call.Store.Scalar("select username from users where username = @name", new { name = call.Param<string>(0)?.Trim() }) as string;
+			if (username == null)
+				throw new Failure("Access denied", Sessions.NotValid);
+			var profiles = Profiles(call.Store, username);
+			var profile = call.Param<string>(1);
+			if (string.IsNullOrEmpty(profile))
+				profile = profiles.Count == 1 ? profiles[0] : null;
+			else if (!profiles.Contains(profile))
+				throw new Failure("The user has no profile " + profile, Sessions.NotValid);
+			var token = Guid.NewGuid().ToString("N");
+			call.Store.Execute("insert into sessions (token, username, profile, created, switched_by) values (@token, @username, @profile, @now, @by)",
+				new { token, username, profile, now = DateTime.Now, by = call.User });
+			return LoginInfo(call.Store, username, profile, token);
+		}
+
+		/// <summary>Replaces the session user's password (old, new); the old one must be right.</summary>
+		[Command("changePassword")]
+		private static object ChangePassword(Call call)
+		{
+			var old = call.Param<string>(0);
+			var changed = call.Store.Execute("update users set password = @password, force_password_change = 0 where username = @username and password = @old",
+				new { password = call.Param<string>(1), username = call.User, old });
+			if (changed == 0)
+				throw new Failure("The current password is not correct", ErrorValidation);
+			return null;
+		}
+
+		/// <summary>The client logs out (resource, application and device info): its session ends.</summary>
+		[Command("notifyLogout")]
+		private static object NotifyLogout(Call call)
+		{
+			call.Store.Execute("update sessions set logged_out = @now where token = @token", new { now = DateTime.Now, token = call.Token });
+			return null;
+		}
+
+		/// <summary>The client cleared its local data as the user's clear-cache request asked.</summary>
+		[Command("setCacheCleared")]
+		private static object SetCacheCleared(Call call)
+		{
+			call.Store.Execute("update users set clear_cache_request = 0 where username = @username", new { username = call.User });
+			call.Store.Execute("insert into cache_clears (username, received) values (@username, @now)", new { username = call.User, now = DateTime.Now });
+			return null;
+		}
+
+		/// <summary>The program restarted with a stored session (application and device info).</summary>
+		[Command("motRestarted")]
+		private static object MotRestarted(Call call)
+		{
+			var app = call.Param<MApplicationInfo>(0);
+			call.Store.Execute("insert into restarts (username, app_type, app_version, received) values (@username, @type, @version, @now)",
+				new { username = call.User, type = app?.ApplicationType, version = app?.ApplicationVersion, now = DateTime.Now });
+			return null;
+		}
+
+		/// <summary>The push endpoint of the device (endpoint, expiry, application type and subtype).</summary>
+		[Command("updateEndpoint")]
+		private static object UpdateEndpoint(Call call)
+		{
+			call.Store.Execute("insert into endpoints (username, endpoint, expires, app_type, app_sub_type, received) values (@username, @endpoint, @expires, @type, @subType, @now)",
+				new { username = call.User, endpoint = call.Param<string>(0), expires = call[1], type = call[2], subType = call[3], now = DateTime.Now });
+			return null;
+		}
+
+		/// <summary>The log of a start that failed (an MMonoMOTError).</summary>
+		[Command("storeStartupLog")]
+		private static object StoreStartupLog(Call call)
+		{
+			var error = call.Param<MMonoMOTError>(0);
+			call.Store.Execute("insert into startup_logs (username, log, received) values (@username, @log, @now)",
+				new { username = call.User, log = error?.Message + "\n" + error?.StackTrace + "\n" + error?.Log, now = DateTime.Now });
+			return null;
+		}
+
+		/// <summary>The program's metrics (a list of MMetric).</summary>
+		[Command("logTelemetry")]
+		private static object LogTelemetry(Call call)
+		{
+			foreach (var metric in ((System.Collections.IEnumerable)call[0] ?? new object[0]).OfType<MMetric>())
+				call.Store.Execute("insert into telemetry (username, telemetry, received) values (@username, @text, @now)",
+					new { username = call.User, text = metric.MetricId + " " + metric.Key + " " + metric.Text + " " + metric.Val, now = DateTime.Now });
+			return null;
+		}
+
+		/// <summary>
+		/// A log file of the program (its bytes). Sent from the login screen's settings with the user
+		/// name and password that the screen holds, or from the configuration menu in the session.
+		/// </summary>
+		[Command("storeResourceLogFile", Session = false)]
+		private static object StoreResourceLogFile(Call call)
+		{
+			var ui = call.Message.Ui;
+			var username = Sessions.Find(call.Store, ui?.SessionToken)?["username"] as string
+				?? call.Store.Scalar("select username from users where username = @name and password = @password", new { name = ui?.Username?.Trim(), password = ui?.Password }) as string;
+			if (username == null)
+				throw new Failure("Access denied", Sessions.NotValid);
+			call.Store.Execute("insert into log_files (username, name, content, received) values (@username, @name, @content, @now)",
+				new { username, name = "log-" + call.Message.Guid, content = call.Param<byte[]>(0), now = DateTime.Now });
+			return null;
+		}
+
+		/// <summary>
+		/// The user goes offline with the tasks named (their ids): the switch is done at once and
+		/// its process id answered; QrOfflineStatus shows it.
+		/// </summary>
+		[Command("goOffline")]
+		private static object GoOffline(Call call)
+		{
+			call.Store.Execute("delete from offline_tasks where username = @username", new { username = call.User });
+			foreach (var id in ((System.Collections.IEnumerable)call[0] ?? new object[0]).OfType<object>().Select(Convert.ToInt64).Distinct())
+				call.Store.Execute("insert into offline_tasks (username, task_id) values (@username, @id)", new { username = call.User, id });
+			return Switch(call, true, "Offline");
+		}
+
+		/// <summary>
+		/// The user comes back online with the tasks processed offline (MOfflineTaskInfo) and the
+		/// work activities of the time offline.
+		/// </summary>
+		[Command("goOnline")]
+		private static object GoOnline(Call call)
+		{
+			foreach (var info in ((System.Collections.IEnumerable)call[0] ?? new object[0]).OfType<MOfflineTaskInfo>())
+				call.Store.Execute("insert into offline_returns (username, task_id, reports, received) values (@username, @task, @reports, @now)",
+					new { username = call.User, task = info.TaskId, reports = info.Reports?.Count ?? 0, now = DateTime.Now });
+			call.Store.Execute("delete from offline_tasks where username = @username", new { username = call.User });
+			return Switch(call, false, "Online");
+		}
+
+		private static int Switch(Call call, bool offline, string text)
+		{
+			call.Store.Execute("insert into offline_processes (username, offline, state, pct, status_text, created) values (@username, @offline, 2, 100, @text, @now)",
+				new { username = call.User, offline, text, now = DateTime.Now });
+			return (int)(long)call.Store.Scalar("select max(id) from offline_processes where username = @username", new { username = call.User });
+		}
+
 		public static List<string> Profiles(Store store, string username)
 		{
 			return store.Rows("select profile from user_profiles where username = @username order by position", new { username })
@@ -119,7 +268,8 @@ namespace Server
 				Countrycode = (string)user["country"],
 				WorkingCountry = (string)user["working_country"],
 				Grants = store.Rows("select grant_name || '_' || rights as g from profile_grants where profile = @profile", new { profile }).Select(r => (string)r["g"]).ToList(),
-				Parameters = store.Rows("select key, value from parameters").Select(r => new MParameter { Key = (string)r["key"], Value = (string)r["value"] }).ToList(),
+				Parameters = store.Rows("select param_type || param_name as key, value from parameters").Select(r => new MParameter { Key = (string)r["key"], Value = (string)r["value"] }).ToList(),
+				NewPasswordRequired = (long)user["force_password_change"] != 0,
 				User = new MUser
 				{
 					Username = username,
@@ -127,7 +277,16 @@ namespace Server
 					FirstName = (string)user["first_name"],
 					LastName = (string)user["last_name"],
 					PersonalNumber = (string)user["personal_number"],
-					Company = (string)user["company"]
+					Company = (string)user["company"],
+					ClearCacheRequest = (long)user["clear_cache_request"] != 0,
+					Resource = new MResource
+					{
+						Id = (int)(long)user["resource_id"],
+						UserName = username,
+						FirstName = (string)user["first_name"],
+						LastName = (string)user["last_name"],
+						LastUsedBarcode = (string)user["last_used_barcode"]
+					}
 				}
 			};
 		}

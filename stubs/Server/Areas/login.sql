@@ -12,7 +12,11 @@ create table users (
   company text,
   language text not null,
   country text not null,
-  working_country text);
+  working_country text,
+  resource_id integer not null,
+  last_used_barcode text,
+  clear_cache_request integer not null default 0,
+  force_password_change integer not null default 0);
 
 create table user_profiles (username text not null, profile text not null, position integer not null);
 
@@ -23,9 +27,39 @@ create table sessions (
   username text not null,
   profile text,
   created datetime not null,
-  logged_out datetime);
+  logged_out datetime,
+  switched_by text);
 
-create table parameters (key text primary key, value text);
+-- Offline mode (goOffline / goOnline): the switches of a user, each done at once (state 2 =
+-- complete), and the tasks that the user took offline.
+create table offline_processes (
+  id integer primary key autoincrement,
+  username text not null,
+  offline integer not null,
+  state integer not null,
+  pct integer not null,
+  status_text text,
+  created datetime not null);
+create table offline_tasks (username text not null, task_id integer not null);
+create table offline_returns (username text not null, task_id integer not null, reports integer not null, received datetime not null);
+
+-- Parameters of the programs: the key that the client reads is param_type || param_name
+-- (ParametersStorage: type "MonoMOT" and the name).
+create table parameters (
+  param_type text not null,
+  param_name text not null,
+  value text,
+  app_sub_type integer,
+  mapped_param_name text,
+  remapped integer not null default 0);
+
+-- Parameters of the user's organization, which override the general ones of the same key.
+create table organization_parameters (param_type text not null, param_name text not null, value text);
+
+-- Parameters of a scheduling partition.
+create table sched_part_parameters (partition_id integer not null, param_type text not null, param_name text not null, value text);
+
+create table scheduler_partitions (id integer primary key, name text not null, changed datetime not null);
 
 create table application_versions (app_type integer primary key, version text not null, download_url text);
 
@@ -33,10 +67,73 @@ create table clock_corrections (guid integer, difference_ms integer, received da
 
 create table log_files (username text, name text, content blob, received datetime);
 
-insert into users values
-  ('tech', 'secret', null, 1001, 'Tom', 'Tech', 'P-1001', 'EvveTra Service', 'en', 'GB', 'GB'),
-  ('multi', 'secret', null, 1002, 'Mia', 'Multi', 'P-1002', 'EvveTra Service', 'en', 'GB', 'GB'),
-  ('otp', 'secret', 'JBSWY3DPEHPK3PXP', 1003, 'Otto', 'Otp', 'P-1003', 'EvveTra Service', 'en', 'GB', 'GB');
+-- What the programs send around login and logout.
+create table startup_logs (username text, log text, received datetime);
+create table telemetry (username text, telemetry text, received datetime);
+create table endpoints (username text, endpoint text, expires datetime, app_type integer, app_sub_type integer, received datetime);
+create table cache_clears (username text, received datetime);
+create table restarts (username text, app_type integer, app_version text, received datetime);
+
+-- Translations (NLS) of the programs' texts by language; a sync sends those changed since the last.
+create table nls_texts (language text not null, key text not null, value text not null, changed datetime not null);
+
+-- Lists of values (LOV_SQLITE): groups by master and group type, entries (a tree by father_id).
+create table lov_groups (id integer primary key, mastertype text, grouptype text not null, hash integer not null);
+create table lov_entries (
+  id integer primary key,
+  group_id integer not null,
+  text text,
+  text_it text,
+  text_en text,
+  text_fr text,
+  text_de text,
+  code text not null,
+  additionalinfo text,
+  restrictioncode integer,
+  root_id integer,
+  father_id integer,
+  showsequence integer);
+
+-- Code lists (ENV_CODE_SQLITE).
+create table env_codes (
+  id integer primary key,
+  mastertype text,
+  mastervalue text,
+  codetype text not null,
+  codevalue text not null,
+  caption text not null,
+  additionalinfo text,
+  showsequence integer not null);
+
+-- The code map (CODE_MAP), sent whole when a row changed since the client's last sync.
+create table code_map (
+  id integer primary key,
+  logicname text not null,
+  field1 text, field2 text, field3 text, field4 text, field5 text,
+  field6 text, field7 text, field8 text, field9 text, field10 text,
+  codevalue text not null,
+  caption text not null,
+  additionalinfo text not null default '',
+  additionalinfo2 text not null default '',
+  additionalinfo3 text not null default '',
+  showsequence integer not null default 0,
+  changed datetime not null);
+
+-- The page store (WebPages_SQLITE): the pages of stubs/Server/Pages, named as the web view asks
+-- for them ("~/<path>"); filled from the server's embedded pages when a client first asks.
+create table web_pages (
+  id integer primary key,
+  name text not null unique,
+  content blob not null,
+  postprocessing integer not null default 0,
+  changed datetime not null,
+  deleted datetime);
+
+-- Each user is also a resource of the planning (resource_id, the same number).
+insert into users (username, password, totp_secret, user_id, first_name, last_name, personal_number, company, language, country, working_country, resource_id, last_used_barcode) values
+  ('tech', 'secret', null, 1001, 'Tom', 'Tech', 'P-1001', 'EvveTra Service', 'en', 'GB', 'GB', 1001, 'BC-0001'),
+  ('multi', 'secret', null, 1002, 'Mia', 'Multi', 'P-1002', 'EvveTra Service', 'en', 'GB', 'GB', 1002, null),
+  ('otp', 'secret', 'JBSWY3DPEHPK3PXP', 1003, 'Otto', 'Otp', 'P-1003', 'EvveTra Service', 'en', 'GB', 'GB', 1003, null);
 
 insert into user_profiles values
   ('tech', 'TECHNICIAN', 1),
@@ -110,9 +207,95 @@ insert into profile_grants values
   ('DISPATCHER', 'MonoMOT.MANAGE_TASK_LIST', 'r'),
   ('DISPATCHER', 'MonoMOT.SWITCH_PROFILE', 'r');
 
-insert into parameters values
-  ('MATERIALS_LIST_MAX_ELEM', '500');
+insert into parameters (param_type, param_name, value) values
+  ('MonoMOT', 'MATERIALS_LIST_MAX_ELEM', '500'),
+  ('MonoMOT', 'UPLOADABLE_FILE_MAX_SIZE_MB', '10');
+
+insert into organization_parameters values
+  ('MonoMOT', 'UPLOADABLE_FILE_MAX_SIZE_MB', '20');
+
+insert into scheduler_partitions values
+  (1, 'North', '2024-01-01 00:00:00'),
+  (2, 'South', '2024-01-01 00:00:00');
+
+insert into sched_part_parameters values
+  (1, 'MonoMOT', 'PLANNING_HORIZON_DAYS', '14');
+
+insert into nls_texts values
+  ('en', 'AccessDenied', 'Access denied', '2024-01-01 00:00:00'),
+  ('en', 'Error', 'Error', '2024-01-01 00:00:00'),
+  ('en', 'Warning', 'Warning', '2024-01-01 00:00:00'),
+  ('en', 'lo.ok', 'OK', '2024-01-01 00:00:00'),
+  ('en', 'lo.no', 'No', '2024-01-01 00:00:00'),
+  ('en', 'lo.cancel', 'Cancel', '2024-01-01 00:00:00'),
+  ('en', 'Server Error', 'Server error', '2024-01-01 00:00:00'),
+  ('en', 'MLTaskList_Title_Scheduled', 'Scheduled tasks', '2024-01-01 00:00:00'),
+  ('de', 'AccessDenied', 'Zugriff verweigert', '2024-01-01 00:00:00'),
+  ('de', 'Error', 'Fehler', '2024-01-01 00:00:00');
+
+insert into lov_groups values
+  (1, 'TIME_ZONE', 'TIME_ZONE', 1),
+  (2, 'TASK_CONTACT_TYPE', 'TASK_CONTACT_TYPE', 1),
+  (3, 'USER_MANAGEMENT', 'PW_MANAGEMENT', 1);
+
+insert into lov_entries (id, group_id, text, text_en, text_de, code, showsequence) values
+  (1, 1, 'Europe/London', 'Europe/London', 'Europa/London', 'Europe/London', 1),
+  (2, 1, 'Europe/Zurich', 'Europe/Zurich', 'Europa/Zürich', 'Europe/Zurich', 2),
+  (3, 2, 'Site contact', 'Site contact', 'Kontakt vor Ort', 'SITE', 1),
+  (4, 2, 'Customer', 'Customer', 'Kunde', 'CUSTOMER', 2),
+  (5, 3, 'The password has at least 6 characters', 'The password has at least 6 characters', 'Das Passwort hat mindestens 6 Zeichen', 'PW_POLICY', 1);
+
+insert into env_codes values
+  (1, null, null, 'COUNTRY', 'GB', 'United Kingdom', null, 1),
+  (2, null, null, 'COUNTRY', 'CH', 'Switzerland', null, 2);
+
+insert into code_map (id, logicname, field1, field2, codevalue, caption, showsequence, changed) values
+  (1, 'FAULT_CODE', 'HEATING', 'BOILER', 'F01', 'Boiler does not start', 1, '2024-01-01 00:00:00'),
+  (2, 'FAULT_CODE', 'HEATING', 'PUMP', 'F02', 'Pump noise', 2, '2024-01-01 00:00:00');
 
 insert into application_versions values
   (135, '0.0.0.0', null),
   (140, '1.0', null);
+
+-- The small-data sync (SmallStuffSync): a multiple query whose master rows are the two crc groups
+-- of the client, 1 for the data sent every time (grants, texts, alerts ...), 2 for the parameters
+-- sent when the client's parameter sync is due. Each sub-query gives its rows the master_id of
+-- its group, so that the crc of a group changes when one of its rows does.
+-- query FENTEVEX.Sql.QrFakeMultipleMaster.sql.QrFakeMultipleMaster
+select 1 as ID, 1 as master_id
+union all
+select 2, 2
+
+-- query MOT.Sql.sync.QrGrant
+select 1 as master_id, grant_name as RoleName, case rights when 'w' then 'RW' else 'R' end as Permission,
+  'MonoMOT' as GroupName, grant_name as RoleDescription
+from profile_grants where profile = @profile
+
+-- query MOT.Sql.sync.QrResourceLastUsedBarcode
+select 1 as master_id, last_used_barcode as LASTUSEDBARCODE from users where username = @username and last_used_barcode is not null
+
+-- query MOT.Sql.sync.QrParameter
+select 2 as master_id, param_type as ParamType, param_name as ParamName, value as ParamValue,
+  app_sub_type as AppSubType, mapped_param_name as MappedParamName, remapped as Remapped
+from parameters
+
+-- query MOT.Sql.sync.QrParameterOrganization
+select 2 as master_id, param_type as ParamType, param_name as ParamName, value as ParamValue from organization_parameters
+
+-- query MOT.Sql.sync.QrSchedPartParameter
+select 2 as master_id, partition_id as PartitionId, param_type as ParamType, param_name as ParamName, value as ParamValue
+from sched_part_parameters
+
+-- query MOT.Sql.sync.QrLanguage
+select 2 as master_id, language as Language, country as Country from users where username = @username
+
+-- query FENTEVEX.Sql.sync.QrUser
+select 2 as master_id, resource_id as Id, username as Name1, first_name || ' ' || last_name as Description,
+  clear_cache_request as ClearCacheRequest, force_password_change as ForcePasswordChange
+from users where username = @username
+
+-- query MOT.Sql.sync.QrOfflineStatus
+/* The state of the user's last offline switch (OfflineManager waits for state 2, complete). */
+select id as ProcessId, 'MOT-OFFLINE' as Process, state as ProcessState, pct as PctComplete, offline as ResourceOffline,
+  0 as TimedOut, 0 as ErrorCode, status_text as StatusText
+from offline_processes where username = @username and id = (select max(id) from offline_processes where username = @username)
