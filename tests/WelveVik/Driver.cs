@@ -152,11 +152,18 @@ namespace Tests.WelveVik
 		/// <summary>Closes the dialogs that are open.</summary>
 		public static void CloseDialogs()
 		{
+			var clock = Stopwatch.StartNew();
 			while (Stack.Dialogs.Count > 0)
 			{
-				var count = Stack.Dialogs.Count;
+				if (clock.Elapsed > TimeSpan.FromSeconds(30))
+					throw new TimeoutException();
+				// A dialog gone is awaited, not a lower count: the program may open more meanwhile,
+				// and the one closed may be one it is still adding, so it closes again after a while.
+				var open = Stack.Dialogs.ToArray();
 				Window.Invoke(new Action(() => XApplication.Instance.CloseLastOpenDialog()));
-				WaitFor(() => Stack.Dialogs.Count < count);
+				var wait = Stopwatch.StartNew();
+				while (!open.Except(Stack.Dialogs.ToArray()).Any() && wait.Elapsed < TimeSpan.FromSeconds(2))
+					System.Threading.Thread.Sleep(20);
 			}
 		}
 

@@ -1,14 +1,11 @@
 // Stand-in for the company's server (not part of the sources): the synchronize keys of the login
-// area, over the tables of login.sql. Texts and pages go as changes since the client's last sync;
-// lists of values, code lists and the code map go as a database file that the client downloads
-// (GET .../Get<name>) and attaches in place of its own.
+// area, over the tables of login.sql. Texts and pages go as changes since the client's last sync.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using EvviRel.AppBase.Utilities;
-using Microsoft.Data.Sqlite;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Scheduling;
 using MOT.Communication.Datatypes.Sync;
@@ -18,12 +15,6 @@ namespace Server
 {
 	public static class LoginSync
 	{
-		/// <summary>
-		/// The key with which the programs open their local database (LOSqliteDB); a file that they
-		/// attach without a key of its own is read with it, so the files sent are written with it.
-		/// </summary>
-		private const string DatabaseKey = "deadbeef";
-
 		/// <summary>Translations of the session user's language changed since the client's last sync, as one list of MNlsEntry.</summary>
 		[Sync("NLS")]
 		private static MSyncResult Nls(Call call, MSyncRequest request)
@@ -38,45 +29,24 @@ namespace Server
 			return result;
 		}
 
-		/// <summary>The lists of values as a database (tblovgroup, tbloventry) when their highest group hash differs from the client's.</summary>
+		/// <summary>
+		/// The lists of values, code lists and code map go to the client as a database file that it
+		/// downloads and attaches without a key of its own; its SQLCipher connections then use their
+		/// main file's derived key and salt, so no file made elsewhere can be read and the failed
+		/// attach leaves the client without the database. The stand-in says so instead of sending one.
+		/// </summary>
 		[Sync("LOV_SQLITE")]
-		private static MSyncResult Lov(Call call, MSyncRequest request)
-		{
-			var hash = Convert.ToInt64(call.Store.Scalar("select coalesce(max(hash), 0) from lov_groups"));
-			if (request.SyncList?.FirstOrDefault()?.Hash == hash)
-				return Unchanged();
-			var file = DatabaseFile(call, "lov",
-				Tuple.Create("CREATE TABLE tblovgroup (id INTEGER PRIMARY KEY, mastertype VARCHAR(64) NOT NULL, grouptype VARCHAR(64) NOT NULL, hash INTEGER NOT NULL)",
-					"tblovgroup", "select id, mastertype, grouptype, hash from lov_groups"),
-				Tuple.Create("CREATE TABLE tbloventry (id INTEGER PRIMARY KEY, group_id INTEGER NOT NULL, text VARCHAR(32), text_it VARCHAR(32), text_en VARCHAR(32), text_fr VARCHAR(32), text_de VARCHAR(32), code VARCHAR(32) NOT NULL, additionalinfo VARCHAR(64), restrictioncode INTEGER, root_id INTEGER, father_id INTEGER, showsequence INTEGER)",
-					"tbloventry", "select * from lov_entries"));
-			return File(request, file, hash);
-		}
+		private static MSyncResult Lov(Call call, MSyncRequest request) => NoDatabaseFile(request);
 
-		/// <summary>The code lists as a database (tbenvcode) when their hash differs from the one the client keeps.</summary>
 		[Sync("ENV_CODE_SQLITE")]
-		private static MSyncResult EnvCodes(Call call, MSyncRequest request)
-		{
-			var select = "select id as ID, mastertype as MASTERTYPE, mastervalue as MASTERVALUE, codetype as CODETYPE, codevalue as CODEVALUE, caption as CAPTION, additionalinfo as ADDITIONALINFO, showsequence as SHOWSEQUENCE from env_codes order by id";
-			var hash = Hash(call.Store.Select(select));
-			if (request.SyncList?.FirstOrDefault()?.Hash == hash)
-				return Unchanged();
-			var file = DatabaseFile(call, "envcode",
-				Tuple.Create("CREATE TABLE tbenvcode (ID INTEGER NOT NULL, MASTERTYPE VARCHAR(32), MASTERVALUE VARCHAR(32), CODETYPE VARCHAR(32) NOT NULL, CODEVALUE VARCHAR(128) NOT NULL, CAPTION VARCHAR(4000) NOT NULL, ADDITIONALINFO VARCHAR(128), SHOWSEQUENCE INTEGER NOT NULL)",
-					"tbenvcode", select));
-			return File(request, file, hash);
-		}
+		private static MSyncResult EnvCodes(Call call, MSyncRequest request) => NoDatabaseFile(request);
 
-		/// <summary>The code map as a database (tbcodemap) when a row of it changed since the client's last sync.</summary>
 		[Sync("CODE_MAP")]
-		private static MSyncResult CodeMap(Call call, MSyncRequest request)
+		private static MSyncResult CodeMap(Call call, MSyncRequest request) => NoDatabaseFile(request);
+
+		private static MSyncResult NoDatabaseFile(MSyncRequest request)
 		{
-			if (call.Store.Scalar("select 1 from code_map where changed > @since", new { since = request.LastSyncDate ?? DateTime.MinValue }) == null)
-				return Unchanged();
-			var file = DatabaseFile(call, "codemap",
-				Tuple.Create("CREATE TABLE tbcodemap (id INTEGER NOT NULL, logicname VARCHAR2(100) NOT NULL, field1 VARCHAR2(100), field2 VARCHAR2(100), field3 VARCHAR2(100), field4 VARCHAR2(100), field5 VARCHAR2(100), field6 VARCHAR2(100), field7 VARCHAR2(100), field8 VARCHAR2(100), field9 VARCHAR2(100), field10 VARCHAR2(100), codevalue VARCHAR2(100) NOT NULL, caption VARCHAR2(1000) NOT NULL, additionalinfo VARCHAR2(1000) NOT NULL, additionalinfo2 VARCHAR2(1000) NOT NULL, additionalinfo3 VARCHAR2(1000) NOT NULL, showsequence NUMBER(1) DEFAULT 0 NOT NULL)",
-					"tbcodemap", "select id, logicname, field1, field2, field3, field4, field5, field6, field7, field8, field9, field10, codevalue, caption, additionalinfo, additionalinfo2, additionalinfo3, showsequence from code_map"));
-			return File(request, file, 0);
+			return new MSyncResult { ErrorMessage = request.Key + ": a database file can't be sent, the client can't attach one made elsewhere" };
 		}
 
 		/// <summary>
@@ -127,60 +97,6 @@ namespace Server
 			return new MSyncResult { LastSyncDate = DateTime.Now, LastId = Convert.ToInt32(call.Store.Scalar("select force_password_change from users where username = @username", new { username = call.User }) ?? 0L) };
 		}
 
-		private static MSyncResult Unchanged()
-		{
-			return new MSyncResult { LastSyncDate = DateTime.Now, SyncList = new List<MSyncObject>() };
-		}
-
-		private static MSyncResult File(MSyncRequest request, string file, long hash)
-		{
-			return new MSyncResult { LastSyncDate = DateTime.Now, SyncList = new List<MSyncObject> { new MSyncObject { Key = request.Key, Hash = hash, Value = file } } };
-		}
-
-		/// <summary>
-		/// Writes the tables (create statement, table name, select over the store) into a new
-		/// database file, which the client fetches by its name; answers the name.
-		/// </summary>
-		private static string DatabaseFile(Call call, string prefix, params Tuple<string, string, string>[] tables)
-		{
-			var path = Path.GetTempFileName();
-			try
-			{
-				using (var db = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Password = DatabaseKey, Pooling = false }.ToString()))
-				{
-					db.Open();
-					using (var transaction = db.BeginTransaction())
-					{
-						foreach (var table in tables)
-						{
-							using (var create = db.CreateCommand())
-							{
-								create.CommandText = table.Item1;
-								create.ExecuteNonQuery();
-							}
-							var rows = call.Store.Select(table.Item3);
-							foreach (var row in rows.Rows)
-								using (var insert = db.CreateCommand())
-								{
-									insert.CommandText = "insert into " + table.Item2 + " (" + string.Join(", ", rows.Names) + ") values (" + string.Join(", ", rows.Names.Select((n, i) => "@p" + i)) + ")";
-									for (int i = 0; i < row.Length; i++)
-										insert.Parameters.AddWithValue("@p" + i, row[i] ?? DBNull.Value);
-									insert.ExecuteNonQuery();
-								}
-						}
-						transaction.Commit();
-					}
-				}
-				var name = prefix + "-" + Guid.NewGuid().ToString("N") + ".db";
-				call.Server.Files[name] = System.IO.File.ReadAllBytes(path);
-				return name;
-			}
-			finally
-			{
-				System.IO.File.Delete(path);
-			}
-		}
-
 		/// <summary>Puts the pages that the server holds (embedded under "/<path>") into the page store, named "~/<path>" as the web view asks for them.</summary>
 		private static void StorePages(Store store)
 		{
@@ -200,11 +116,6 @@ namespace Server
 				}
 				store.Execute("insert into web_pages (name, content, postprocessing, changed) values (@name, @content, 0, @now)", new { name, content, now = DateTime.Now });
 			}
-		}
-
-		private static long Hash(Table table)
-		{
-			return Hash(string.Join("\n", table.Rows.Select(r => string.Join("|", r))));
 		}
 
 		private static long Hash(string text)

@@ -77,48 +77,6 @@ create table restarts (username text, app_type integer, app_version text, receiv
 -- Translations (NLS) of the programs' texts by language; a sync sends those changed since the last.
 create table nls_texts (language text not null, key text not null, value text not null, changed datetime not null);
 
--- Lists of values (LOV_SQLITE): groups by master and group type, entries (a tree by father_id).
-create table lov_groups (id integer primary key, mastertype text, grouptype text not null, hash integer not null);
-create table lov_entries (
-  id integer primary key,
-  group_id integer not null,
-  text text,
-  text_it text,
-  text_en text,
-  text_fr text,
-  text_de text,
-  code text not null,
-  additionalinfo text,
-  restrictioncode integer,
-  root_id integer,
-  father_id integer,
-  showsequence integer);
-
--- Code lists (ENV_CODE_SQLITE).
-create table env_codes (
-  id integer primary key,
-  mastertype text,
-  mastervalue text,
-  codetype text not null,
-  codevalue text not null,
-  caption text not null,
-  additionalinfo text,
-  showsequence integer not null);
-
--- The code map (CODE_MAP), sent whole when a row changed since the client's last sync.
-create table code_map (
-  id integer primary key,
-  logicname text not null,
-  field1 text, field2 text, field3 text, field4 text, field5 text,
-  field6 text, field7 text, field8 text, field9 text, field10 text,
-  codevalue text not null,
-  caption text not null,
-  additionalinfo text not null default '',
-  additionalinfo2 text not null default '',
-  additionalinfo3 text not null default '',
-  showsequence integer not null default 0,
-  changed datetime not null);
-
 -- The page store (WebPages_SQLITE): the pages of stubs/Server/Pages, named as the web view asks
 -- for them ("~/<path>"); filled from the server's embedded pages when a client first asks.
 create table web_pages (
@@ -232,30 +190,6 @@ insert into nls_texts values
   ('en', 'MLTaskList_Title_Scheduled', 'Scheduled tasks', '2024-01-01 00:00:00'),
   ('de', 'AccessDenied', 'Zugriff verweigert', '2024-01-01 00:00:00'),
   ('de', 'Error', 'Fehler', '2024-01-01 00:00:00');
-
-insert into lov_groups values
-  (1, 'TIME_ZONE', 'TIME_ZONE', 1),
-  (2, 'TASK_CONTACT_TYPE', 'TASK_CONTACT_TYPE', 1),
-  (3, 'USER_MANAGEMENT', 'PW_MANAGEMENT', 1);
-
-insert into lov_entries (id, group_id, text, text_en, text_de, code, showsequence) values
-  (1, 1, 'Europe/London', 'Europe/London', 'Europa/London', 'Europe/London', 1),
-  (2, 1, 'Europe/Zurich', 'Europe/Zurich', 'Europa/Zürich', 'Europe/Zurich', 2),
-  (3, 2, 'Site contact', 'Site contact', 'Kontakt vor Ort', 'SITE', 1),
-  (4, 2, 'Customer', 'Customer', 'Kunde', 'CUSTOMER', 2),
-  (5, 3, 'The password has at least 6 characters', 'The password has at least 6 characters', 'Das Passwort hat mindestens 6 Zeichen', 'PW_POLICY', 1);
-
-insert into env_codes values
-  (1, null, null, 'COUNTRY', 'GB', 'United Kingdom', null, 1),
-  (2, null, null, 'COUNTRY', 'CH', 'Switzerland', null, 2);
-
-insert into code_map (id, logicname, field1, field2, codevalue, caption, showsequence, changed) values
-  (1, 'FAULT_CODE', 'HEATING', 'BOILER', 'F01', 'Boiler does not start', 1, '2024-01-01 00:00:00'),
-  (2, 'FAULT_CODE', 'HEATING', 'PUMP', 'F02', 'Pump noise', 2, '2024-01-01 00:00:00');
-
-insert into application_versions values
-  (135, '0.0.0.0', null),
-  (140, '1.0', null);
 
 -- The small-data sync (SmallStuffSync): a multiple query whose master rows are the two crc groups
 -- of the client, 1 for the data sent every time (grants, texts, alerts ...), 2 for the parameters
