@@ -397,6 +397,12 @@ namespace MOT.Communication
             CommMgr.ExecRpcAsynch<object>("sendCalendarReport", true, handler, Timeout, false, calendarId, reports, motTime);
         }
 
+        /// <summary>The time clock's action on a work day (start, suspend, restart, end); answers the resource's new status.</summary>
+        public virtual MResourceCalendarActionResult ResourceCalendarAction(MResourceCalendarAction action)
+        {
+            return CommMgr.ExecRpcSynch<MResourceCalendarActionResult>("resourceCalendarAction", Timeout, false, false, action);
+        }
+
         public virtual MSyncResult SynchronizeForms(MSyncRequest request)
         {
             return CommMgr.ExecRpcSynch<MSyncResult>("synchronizeForms", Timeout, false, false, request);

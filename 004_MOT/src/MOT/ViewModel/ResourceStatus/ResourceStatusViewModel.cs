@@ -99,14 +99,19 @@ namespace MOT.ViewModel.ResourceStatus
             return PlannedResourceCalendarValid ? EventResult.OK(null) : EventResult.Canceled();
         }
 
-        /// <summary>The planned calendar becomes the current one and the resource is working.</summary>
+        /// <summary>
+        /// The server starts the planned calendar (MResourceCalendarAction.START); it becomes the
+        /// current one with the status the server answers.
+        /// </summary>
         protected virtual EventResult OnStartWorkBackround(MEvent ev, EventResult preResult)
         {
             MResourceCalendar planned = ResourceModel.PlannedResourceCalendar;
+            var now = DateTime.Now;
+            var result = MLApplication.MLInstance.MonoService.ResourceCalendarAction(new MResourceCalendarAction { Action = MResourceCalendarAction.START, ResourceCalendarId1 = planned.Id, TimeStamp = now });
             if (planned.FirstWorkStart == null)
-                planned.FirstWorkStart = DateTime.Now;
+                planned.FirstWorkStart = now;
             planned.Started = true;
-            ResourceModel.UpdateCurrentResourceCalendar(planned, (int)ResourceStatusEnum.Working);
+            ResourceModel.UpdateCurrentResourceCalendar(planned, result.NewResourceStatus);
             return EventResult.OK(null);
         }
 

@@ -2,6 +2,7 @@ using System;
 using EvviRel.AppBase;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.X;
+using MOT.Communication.Datatypes.Resourcecalendar;
 using MOT.Model;
 
 namespace MOT.ViewModel.ResourceStatus
@@ -36,6 +37,18 @@ namespace MOT.ViewModel.ResourceStatus
         /// <summary>Changes the resource's state; runs in the background.</summary>
         protected abstract void Apply(ResourceModel resourceModel);
 
+        /// <summary>Sends the time clock's action on the current calendar with the comment; answers the resource's new status.</summary>
+        protected int Send(ResourceModel resourceModel, int action, DateTime time)
+        {
+            return MLApplication.MLInstance.MonoService.ResourceCalendarAction(new MResourceCalendarAction
+            {
+                Action = action,
+                ResourceCalendarId1 = resourceModel.CurrentResourceCalendarId ?? 0,
+                Notice = Comment,
+                TimeStamp = time
+            }).NewResourceStatus;
+        }
+
         public override void AssignMenuCommands(XScreen screen)
         {
             screen.AddMenuElement(ConfirmCommand);
@@ -49,7 +62,7 @@ namespace MOT.ViewModel.ResourceStatus
 
         protected override void Apply(ResourceModel resourceModel)
         {
-            resourceModel.UpdateCurrentResourceCalendar(resourceModel.CurrentResourceCalendar, (int)ResourceStatusEnum.Suspended);
+            resourceModel.UpdateCurrentResourceCalendar(resourceModel.CurrentResourceCalendar, Send(resourceModel, MResourceCalendarAction.SUSPEND, DateTime.Now));
         }
     }
 
@@ -59,7 +72,7 @@ namespace MOT.ViewModel.ResourceStatus
 
         protected override void Apply(ResourceModel resourceModel)
         {
-            resourceModel.UpdateCurrentResourceCalendar(resourceModel.CurrentResourceCalendar, (int)ResourceStatusEnum.Working);
+            resourceModel.UpdateCurrentResourceCalendar(resourceModel.CurrentResourceCalendar, Send(resourceModel, MResourceCalendarAction.RESUME, DateTime.Now));
         }
     }
 
@@ -71,10 +84,12 @@ namespace MOT.ViewModel.ResourceStatus
         protected override void Apply(ResourceModel resourceModel)
         {
             var current = resourceModel.CurrentResourceCalendar;
+            var now = DateTime.Now;
+            var status = Send(resourceModel, MResourceCalendarAction.END, now);
             if (current != null)
-                current.LastWorkEnd = DateTime.Now;
+                current.LastWorkEnd = now;
             resourceModel.RemoveCurrentResourceCalendar();
-            resourceModel.UpdateCurrentResourceCalendar(null, (int)ResourceStatusEnum.Idle);
+            resourceModel.UpdateCurrentResourceCalendar(null, status);
         }
     }
 }
