@@ -64,6 +64,69 @@ namespace Tests.WelveVik
 			Fact("end: " + (rm.CurrentResourceCalendarId?.ToString() ?? "none") + " status " + rm.Status);
 		}
 
+		// M2: the resource calendar shows the week of yesterday with the seeded entries of that day
+		// (the work day, the task works); the work day's details list its time clock stamps (QrWorkActivity)
+		// and its report template with the form that synchronizeForms hands out.
+		[Fact]
+		public void ResourceCalendarShowsTheWeekAndTheItemDetails()
+		{
+			var facts = program.Run(GetType(), nameof(ResourceCalendar));
+			Assert.Equal(new[] { "yesterday: Boiler service (TaskWork), Field service (PlannedCalendar), Radiator check (TaskWork)", "details: 10,30,40,20", "reports: Daily work report DAILY_WORK_REPORT", "fill report: True" }, facts);
+		}
+
+		private static void ResourceCalendar()
+		{
+			AtMainMenu();
+			Menu("OpenResourceCalendarCommand");
+			var page = LastScreen("/resource/Calendar.html");
+			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
+			var yesterday = System.DateTime.Today.AddDays(-1);
+			// The page's calendar asks for the week it shows, and for an entry that is clicked.
+			Call(page, "bindKoObservable", "view", "OnViewChanged(week," + yesterday.ToString("yyyy-MM-dd") + ")");
+			WaitFor(() => vm.CurrentCalendarInterval != null);
+			Fact("yesterday: " + string.Join(", ", vm.CalendarItems.Where(c => c.Begin.Value.Date == yesterday)
+				.Select(c => c.Title + " (" + c.GetType().Name.Substring(2) + ")").OrderBy(t => t)));
+			var item = vm.CalendarItems.Single(c => c.Id == 500);
+			Call(page, "bindKoObservable", "item", "OnCalendarItemClick(" + item.Cid + ",500)");
+			LastScreen("/resource/CalendarItemDetails.html");
+			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
+			WaitFor(() => details.WorkActivities.Count > 0 && details.FillReportCommand.IsVisible);
+			Fact("details: " + string.Join(",", details.WorkActivities.Select(w => w.Status)));
+			var calendar = (global::MOT.Communication.Datatypes.Resourcecalendar.MResourceCalendar)typeof(global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)
+				.GetField("ResourceCalendar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
+			Fact("reports: " + string.Join(", ", calendar.Reports.Select(r => r.ReportTitle + " " + r.FormReportTemplate?.FormName)));
+			Fact("fill report: " + details.FillReportCommand.IsVisible);
+		}
+
+		// M3: the work time agenda lists today's entries (the work day, the additional calendar, the
+		// allocated task); shown for yesterday, its work summary takes the day's time clock stamps
+		// (QrWorkActivityIdList) and splits the worked time at the pause.
+		[Fact]
+		public void WorkTimeAgendaAndSummary()
+		{
+			var facts = program.Run(GetType(), nameof(WorkTimeAgenda));
+			Assert.Equal(new[] { "today: Boiler repair, Field service, On-call duty", "work: 235+260 min, total 08:15", "planned: Boiler service, Radiator check, total 03:00" }, facts);
+		}
+
+		private static void WorkTimeAgenda()
+		{
+			AtMainMenu();
+			Menu("OpenResourceAgendaCommand");
+			var page = LastScreen("/resource/ResourceAgenda.html");
+			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
+			WaitFor(() => vm.CurrentCalendarInterval != null);
+			Fact("today: " + string.Join(", ", vm.GroupedCalendarItems.Single(g => g.Key == System.DateTime.Today).CalendarItems.Select(c => c.Title).OrderBy(t => t)));
+			var yesterday = System.DateTime.Today.AddDays(-1);
+			Call(page, "bindKoObservable", "view", "OnViewChanged(day," + yesterday.ToString("yyyy-MM-dd") + ")");
+			WaitFor(() => vm.CurrentCalendarInterval.StartTime == yesterday);
+			Click(page, "summary", "Menus[" + vm.Menus.IndexOf(vm.OpenSummaryCommand) + "]");
+			LastScreen("/resource/WorkTimeSummary.html");
+			var summary = (global::MOT.ViewModel.ResourceCalendar.WorkTimeSummaryViewModel)Stack.Last.Model;
+			WaitFor(() => summary.WorkTimes.Count == 2);
+			Fact("work: " + string.Join("+", summary.WorkTimes.Cast<global::MOT.Sql.calendar.QrPlannedCalendar>().Select(w => w.WorkTime)) + " min, total " + summary.TotalWorkTime.ToString(@"hh\:mm"));
+			Fact("planned: " + string.Join(", ", summary.PlannedTimes.Select(c => c.Title)) + ", total " + summary.TotalPlannedTime.ToString(@"hh\:mm"));
+		}
+
 		private static void AtMainMenu()
 		{
 			LoggedIn();

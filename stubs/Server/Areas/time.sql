@@ -6,6 +6,11 @@
 -- Dates are kept as UTC text and seeded relative to the day the stand-in starts. Task ids and
 -- texts are columns of these tables (the tasks area keeps the tasks themselves).
 
+-- The technician may also fill calendar reports and see the work basket's tasks in the calendar.
+insert into profile_grants values
+  ('TECHNICIAN', 'MonoMOT.FILL_CALENDAR_REPORTS', 'w'),
+  ('TECHNICIAN', 'MonoMOT.TASKWORKBASKET_AGENDA_ALLOWED', 'w');
+
 -- Class ids of the calendar items (their Cid), as the server's entity classes.
 create table calendar_classes (name text primary key, cid integer not null);
 insert into calendar_classes values

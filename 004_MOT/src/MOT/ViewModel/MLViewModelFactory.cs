@@ -126,7 +126,9 @@ namespace MOT
 
         public virtual CalendarItemDetailsViewModel CreateCalendarItemDetailsViewModel(ICalendarItem ci, bool onlineRequestsDisabled = false)
         {
-            return new CalendarItemDetailsViewModel(ci, onlineRequestsDisabled);
+            var viewModel = new CalendarItemDetailsViewModel(ci, onlineRequestsDisabled);
+            viewModel.Init();
+            return viewModel;
         }
 
         public virtual CalendarReportListViewModel CreateCalendarReportListViewModel(IReportableEntity entity, List<MReportTemplate> templates, int sourceStatus, int destinationStatus)

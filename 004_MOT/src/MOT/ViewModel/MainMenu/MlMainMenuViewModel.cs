@@ -409,7 +409,9 @@ namespace MOT.ViewModel.MainMenu
 
         public virtual void OpenAbsenceRequest(object userData)
         {
-            Navigate(MLInstance.XViewFatory.CreateAbsenceRequestScreen(new AbsenceRequestViewModel()));
+            var vm = new AbsenceRequestViewModel();
+            vm.Init();
+            Navigate(MLInstance.XViewFatory.CreateAbsenceRequestScreen(vm));
         }
 
         public virtual void SwitchUser(object userData)

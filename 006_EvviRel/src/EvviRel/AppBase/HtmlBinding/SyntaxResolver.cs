@@ -253,7 +253,8 @@ namespace EvviRel.AppBase.HtmlBinding
                     return new Tuple<string, string[]>(funcName, null);
                 do
                 {
-                    startix = strParams.IndexOf(',', startix);
+                    // The next quoted argument; without one, the rest splits at its commas.
+                    startix = strParams.IndexOf('"', startix);
                     if (startix < 0)//not exist anymore
                     {
                         items.AddRange(strParams.Split(','));
