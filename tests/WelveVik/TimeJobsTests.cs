@@ -24,13 +24,13 @@ namespace Tests.WelveVik
 			var facts = program.Run(GetType(), nameof(TimeClock));
 			Assert.Equal(new[] { "planned 501 idle", "start: 501 status 10", "suspend: status 20", "restart: status 10", "end: none status 0" }, facts);
 			var store = program.Server.Store;
-			Assert.Equal("10,30,40,20", string.Join(",", store.Rows("select status from work_activities where calendar_id = 501 order by id").Select(r => r["status"])));
-			Assert.Equal("Dentist", store.Scalar("select notice from work_activities where calendar_id = 501 and status = 30"));
-			var day = store.Rows("select started, ended, first_work_start, last_work_end from resource_calendars where id = 501").Single();
+			Assert.Equal("10,30,40,20", string.Join(",", store.Rows("select status from time_work_activities where calendar_id = 501 order by id").Select(r => r["status"])));
+			Assert.Equal("Dentist", store.Scalar("select notice from time_work_activities where calendar_id = 501 and status = 30"));
+			var day = store.Rows("select started, ended, first_work_start, last_work_end from time_resource_calendars where id = 501").Single();
 			Assert.Equal(1L, day["ended"]);
 			Assert.NotNull(day["first_work_start"]);
 			Assert.NotNull(day["last_work_end"]);
-			Assert.Equal(0L, store.Scalar("select status from resource_status where username = 'tech'"));
+			Assert.Equal(0L, store.Scalar("select status from time_resource_status where username = 'tech'"));
 		}
 
 		private static void TimeClock()
@@ -66,12 +66,12 @@ namespace Tests.WelveVik
 
 		// M2: the resource calendar shows the week of yesterday with the seeded entries of that day
 		// (the work day, the task works); the work day's details list its time clock stamps (QrWorkActivity)
-		// and its report template with the form that synchronizeForms hands out.
+		// and offer its report template to fill.
 		[Fact]
 		public void ResourceCalendarShowsTheWeekAndTheItemDetails()
 		{
 			var facts = program.Run(GetType(), nameof(ResourceCalendar));
-			Assert.Equal(new[] { "yesterday: Boiler service (TaskWork), Field service (PlannedCalendar), Radiator check (TaskWork)", "details: 10,30,40,20", "reports: Daily work report DAILY_WORK_REPORT", "fill report: True" }, facts);
+			Assert.Equal(new[] { "yesterday: Boiler service (TaskWork), Field service (PlannedCalendar), Radiator check (TaskWork)", "details: 10,30,40,20", "reports: Daily work report", "fill report: True" }, facts);
 		}
 
 		private static void ResourceCalendar()
@@ -94,7 +94,7 @@ namespace Tests.WelveVik
 			Fact("details: " + string.Join(",", details.WorkActivities.Select(w => w.Status)));
 			var calendar = (global::MOT.Communication.Datatypes.Resourcecalendar.MResourceCalendar)typeof(global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)
 				.GetField("ResourceCalendar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
-			Fact("reports: " + string.Join(", ", calendar.Reports.Select(r => r.ReportTitle + " " + r.FormReportTemplate?.FormName)));
+			Fact("reports: " + string.Join(", ", calendar.Reports.Select(r => r.ReportTitle)));
 			Fact("fill report: " + details.FillReportCommand.IsVisible);
 		}
 

@@ -1,8 +1,8 @@
 // Stand-in for the company's server (not part of the sources): the time area's synchronize key
 // and commands over the tables of time.sql: the resource status (RESOURCESTATUS), the time clock's
 // actions on the work day (resourceCalendarAction), absence requests and new calendars
-// (createResourceCalendars, removeAbsenceRequest), the forms of calendar report templates
-// (synchronizeForms) and the reports filled for calendars (sendCalendarReport).
+// (createResourceCalendars, removeAbsenceRequest) and the reports filled for calendars
+// (sendCalendarReport).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,7 +12,6 @@ using EvviRel.AppBase.Utilities;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Calendar;
 using MOT.Communication.Datatypes.Form;
-using MOT.Communication.Datatypes.Form.Sync;
 using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Resourcecalendar;
 using MOT.Communication.Datatypes.Sync;
@@ -37,7 +36,7 @@ namespace Server
 		[Sync("RESOURCESTATUS")]
 		private static MSyncResult ResourceStatus(Call call, MSyncRequest request)
 		{
-			var status = call.Store.Rows("select * from resource_status where username = @username", new { username = call.User }).FirstOrDefault();
+			var status = call.Store.Rows("select * from time_resource_status where username = @username", new { username = call.User }).FirstOrDefault();
 			if (status == null)
 				return new MSyncResult { ErrorMessage = "No resource status for " + call.User };
 			var current = Calendar(call.Store, "c.started = 1 and c.ended = 0", call.User);
@@ -66,11 +65,11 @@ namespace Server
 		{
 			var action = call.Param<MResourceCalendarAction>(0);
 			var time = action.TimeStamp ?? DateTime.Now;
-			var calendar = call.Store.Rows("select * from resource_calendars where id = @id and username = @username and additional = 0",
+			var calendar = call.Store.Rows("select * from time_resource_calendars where id = @id and username = @username and additional = 0",
 				new { id = action.ResourceCalendarId1, username = call.User }).FirstOrDefault();
 			if (calendar == null)
 				throw new Failure("The calendar " + action.ResourceCalendarId1 + " is not a work day of " + call.User);
-			var status = Convert.ToInt32(call.Store.Scalar("select status from resource_status where username = @username", new { username = call.User }));
+			var status = Convert.ToInt32(call.Store.Scalar("select status from time_resource_status where username = @username", new { username = call.User }));
 			bool started = Convert.ToInt32(calendar["started"]) == 1, ended = Convert.ToInt32(calendar["ended"]) == 1;
 			int newStatus, stamp;
 			switch (action.Action)
@@ -80,7 +79,7 @@ namespace Server
 						throw new Failure("The work day " + action.ResourceCalendarId1 + " has already been started");
 					newStatus = Working;
 					stamp = WorkStarted;
-					call.Store.Execute("update resource_calendars set started = 1, first_work_start = @time where id = @id", new { time, id = action.ResourceCalendarId1 });
+					call.Store.Execute("update time_resource_calendars set started = 1, first_work_start = @time where id = @id", new { time, id = action.ResourceCalendarId1 });
 					break;
 				case MResourceCalendarAction.SUSPEND:
 					if (!started || ended || status != Working)
@@ -103,15 +102,15 @@ namespace Server
 				default:
 					throw new Failure("Unknown calendar action " + action.Action);
 			}
-			call.Store.Execute("insert into work_activities (calendar_id, status, time, info, notice) values (@id, @stamp, @time, @info, @notice)",
+			call.Store.Execute("insert into time_work_activities (calendar_id, status, time, info, notice) values (@id, @stamp, @time, @info, @notice)",
 				new { id = action.ResourceCalendarId1, stamp, time, info = ActionName(action.Action), notice = action.Notice });
-			call.Store.Execute("insert into resource_calendar_actions (username, calendar_id, action, time, notice, received) values (@username, @id, @action, @time, @notice, @now)",
+			call.Store.Execute("insert into time_calendar_actions (username, calendar_id, action, time, notice, received) values (@username, @id, @action, @time, @notice, @now)",
 				new { username = call.User, id = action.ResourceCalendarId1, action = action.Action, time, notice = action.Notice, now = DateTime.Now });
-			call.Store.Execute("update resource_status set status = @newStatus where username = @username", new { newStatus, username = call.User });
+			call.Store.Execute("update time_resource_status set status = @newStatus where username = @username", new { newStatus, username = call.User });
 			if (action.Action == MResourceCalendarAction.END)
 			{
 				var times = WorkAndPauseMinutes(call.Store, action.ResourceCalendarId1);
-				call.Store.Execute("update resource_calendars set ended = 1, last_work_end = @time, work_time = @work, pause_time = @pause where id = @id",
+				call.Store.Execute("update time_resource_calendars set ended = 1, last_work_end = @time, work_time = @work, pause_time = @pause where id = @id",
 					new { time, work = times.Item1, pause = times.Item2, id = action.ResourceCalendarId1 });
 			}
 			var hash = ResourceStatus(call, new MResourceStatusSyncRequest { Key = "RESOURCESTATUS", Hash = -1 }) as MResourceStatusSyncResult;
@@ -134,7 +133,7 @@ namespace Server
 		{
 			double work = 0, pause = 0;
 			DateTime? workFrom = null, pauseFrom = null;
-			foreach (var row in store.Rows("select status, time from work_activities where calendar_id = @calendarId order by time, id", new { calendarId }))
+			foreach (var row in store.Rows("select status, time from time_work_activities where calendar_id = @calendarId order by time, id", new { calendarId }))
 			{
 				var time = Store.Date(row["time"]).Value;
 				switch (Convert.ToInt32(row["status"]))
@@ -162,8 +161,8 @@ namespace Server
 		/// <summary>The user's first work day (not additional, not an absence) that meets the condition, with its activity and stamps.</summary>
 		private static MResourceCalendar Calendar(Store store, string condition, string username)
 		{
-			var row = store.Rows("select c.*, a.code, a.activity, a.absence, a.office_hour, a.scheduling, a.paid from resource_calendars c " +
-				"join calendar_activities a on a.id = c.activity_id where c.username = @username and c.additional = 0 and a.absence = 0 and " +
+			var row = store.Rows("select c.*, a.code, a.activity, a.absence, a.office_hour, a.scheduling, a.paid from time_resource_calendars c " +
+				"join time_calendar_activities a on a.id = c.activity_id where c.username = @username and c.additional = 0 and a.absence = 0 and " +
 				condition + " order by c.begin_time limit 1", new { username, now = DateTime.Now }).FirstOrDefault();
 			if (row == null)
 				return null;
@@ -194,7 +193,7 @@ namespace Server
 				WorkTime = Convert.ToInt32(row["work_time"]),
 				PauseTime = Convert.ToInt32(row["pause_time"]),
 				ActivableAfter = Store.Date(row["begin_time"]).Value.AddHours(-2),
-				WorkActivities = store.Rows("select status, time, info, notice from work_activities where calendar_id = @id order by time, id", new { id })
+				WorkActivities = store.Rows("select status, time, info, notice from time_work_activities where calendar_id = @id order by time, id", new { id })
 					.Select(w => new MCalendarWorkActivity { Status = Convert.ToInt32(w["status"]), Time = Store.Date(w["time"]), Info = (string)w["info"], Note = (string)w["notice"] })
 					.ToList()
 			};
@@ -228,7 +227,7 @@ namespace Server
 		private static object CreateResourceCalendars(Call call)
 		{
 			var request = call.Param<MResourceCalendarCreationRequest>(0);
-			var activity = call.Store.Rows("select * from calendar_activities where id = @id", new { id = request.CalendarActivityId }).FirstOrDefault();
+			var activity = call.Store.Rows("select * from time_calendar_activities where id = @id", new { id = request.CalendarActivityId }).FirstOrDefault();
 			if (activity == null)
 				throw new Failure("Unknown calendar activity " + request.CalendarActivityId);
 			if (request.StartDate == null || request.EndDate == null)
@@ -239,13 +238,13 @@ namespace Server
 			var end = lastDay.AddHours(request.EndHour).AddMinutes(request.EndMinute);
 			if (end <= begin || request.EndHour * 60 + request.EndMinute <= request.StartHour * 60 + request.StartMinute && firstDay == lastDay)
 				throw new Failure("The calendar ends before it begins");
-			var cid = Convert.ToInt32(call.Store.Scalar("select cid from calendar_classes where name = @name",
+			var cid = Convert.ToInt32(call.Store.Scalar("select cid from time_calendar_classes where name = @name",
 				new { name = Convert.ToInt32(activity["absence"]) == 1 ? "AbsenceRequest" : "ResourceCalendar" }));
 			if (Convert.ToInt32(activity["absence"]) == 1)
 			{
-				var id = Convert.ToInt32(call.Store.Scalar("select coalesce(max(id), 699) + 1 from absence_requests"));
-				var motId = Convert.ToInt64(call.Store.Scalar("select coalesce(max(mot_id), 7000) + 1 from absence_requests"));
-				call.Store.Execute("insert into absence_requests (id, mot_id, username, activity_id, begin_time, end_time, continuous, status, description, time_zone, created) " +
+				var id = Convert.ToInt32(call.Store.Scalar("select coalesce(max(id), 699) + 1 from time_absence_requests"));
+				var motId = Convert.ToInt64(call.Store.Scalar("select coalesce(max(mot_id), 7000) + 1 from time_absence_requests"));
+				call.Store.Execute("insert into time_absence_requests (id, mot_id, username, activity_id, begin_time, end_time, continuous, status, description, time_zone, created) " +
 					"values (@id, @motId, @username, @activityId, @begin, @end, @continuous, @status, @comments, @timeZone, @now)",
 					new
 					{
@@ -267,10 +266,10 @@ namespace Server
 			{
 				if (request.OnlyWorkingDays && (day.DayOfWeek == DayOfWeek.Saturday || day.DayOfWeek == DayOfWeek.Sunday))
 					continue;
-				var id = Convert.ToInt32(call.Store.Scalar("select coalesce(max(id), 499) + 1 from resource_calendars"));
+				var id = Convert.ToInt32(call.Store.Scalar("select coalesce(max(id), 499) + 1 from time_resource_calendars"));
 				var from = day.AddHours(request.StartHour).AddMinutes(request.StartMinute);
 				var to = day.AddHours(request.EndHour).AddMinutes(request.EndMinute);
-				call.Store.Execute("insert into resource_calendars (id, username, activity_id, begin_time, end_time, partition_id, region_id, comments) " +
+				call.Store.Execute("insert into time_resource_calendars (id, username, activity_id, begin_time, end_time, partition_id, region_id, comments) " +
 					"values (@id, @username, @activityId, @from, @to, @partitionId, @regionId, @comments)",
 					new { id, username = call.User, activityId = request.CalendarActivityId, from, to, partitionId = request.SchedulerPartitionId, regionId = request.RegionId, comments = request.Comments });
 				created.Add(new MCalendarItem { Id = id, Cid = cid, Begin = from, End = to });
@@ -284,44 +283,14 @@ namespace Server
 		{
 			var id = call.Param<int>(0);
 			var motId = call.Param<long>(1);
-			var request = call.Store.Rows("select status from absence_requests where id = @id and mot_id = @motId and username = @username and removed is null",
+			var request = call.Store.Rows("select status from time_absence_requests where id = @id and mot_id = @motId and username = @username and removed is null",
 				new { id, motId, username = call.User }).FirstOrDefault();
 			if (request == null)
 				throw new Failure("No absence request " + id + " of " + call.User);
 			if (Convert.ToInt32(request["status"]) == Accepted)
 				throw new Failure("The absence request " + id + " has been accepted");
-			call.Store.Execute("update absence_requests set removed = @now where id = @id", new { now = DateTime.Now, id });
+			call.Store.Execute("update time_absence_requests set removed = @now where id = @id", new { now = DateTime.Now, id });
 			return new MRemoveCalendarResponse();
-		}
-
-		/// <summary>
-		/// The forms of calendar report templates: each requested form instance is answered with
-		/// the form of its configuration, or without a value where the store holds none.
-		/// </summary>
-		[Command("synchronizeForms")]
-		private static object SynchronizeForms(Call call)
-		{
-			var request = call.Param<MSyncRequest>(0);
-			var result = new MSyncResult { Key = request?.Key, SyncList = new List<MSyncObject>() };
-			foreach (var item in (request?.SyncList ?? new List<MSyncRequestObject>()).OfType<MFormSyncRequestObj>())
-			{
-				var form = call.Store.Rows("select * from calendar_forms where config_id = @configId", new { configId = item.FormIns?.ConfigId }).FirstOrDefault();
-				result.SyncList.Add(new MSyncObject
-				{
-					Id = item.FormIns?.ConfigId ?? 0,
-					Value = form == null ? null : new MForm
-					{
-						FormInstance = item.FormIns,
-						FormTemplateId = Convert.ToInt64(form["form_template_id"]),
-						Type = (string)form["form_type"],
-						FormName = (string)form["name"],
-						FormLabel = (string)form["label"],
-						Description = (string)form["description"],
-						Screens = new List<IFormScreen>()
-					}
-				});
-			}
-			return result;
 		}
 
 		/// <summary>The reports filled for one of the user's calendars (calendarId, reports, motTime).</summary>
@@ -330,12 +299,12 @@ namespace Server
 		{
 			var calendarId = call.Param<int>(0);
 			var reports = ((System.Collections.IEnumerable)call[1] ?? new object[0]).OfType<MReport>().ToList();
-			if (call.Store.Scalar("select 1 from resource_calendars where id = @calendarId and username = @username", new { calendarId, username = call.User }) == null)
+			if (call.Store.Scalar("select 1 from time_resource_calendars where id = @calendarId and username = @username", new { calendarId, username = call.User }) == null)
 				throw new Failure("The calendar " + calendarId + " is not one of " + call.User);
 			foreach (var report in reports)
 			{
-				var templateId = call.Store.Scalar("select report_template_id from calendar_report_templates where id = @id", new { id = report.EntityTemplReportTemplId });
-				call.Store.Execute("insert into calendar_reports (calendar_id, report_template_id, hid, status, report_status, form_id, created, received, content) " +
+				var templateId = call.Store.Scalar("select report_template_id from time_report_templates where id = @id", new { id = report.EntityTemplReportTemplId });
+				call.Store.Execute("insert into time_calendar_reports (calendar_id, report_template_id, hid, status, report_status, form_id, created, received, content) " +
 					"values (@calendarId, @templateId, @hid, @status, @reportStatus, @formId, @created, @now, @content)",
 					new
 					{

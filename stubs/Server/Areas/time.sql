@@ -12,15 +12,15 @@ insert into profile_grants values
   ('TECHNICIAN', 'MonoMOT.TASKWORKBASKET_AGENDA_ALLOWED', 'w');
 
 -- Class ids of the calendar items (their Cid), as the server's entity classes.
-create table calendar_classes (name text primary key, cid integer not null);
-insert into calendar_classes values
+create table time_calendar_classes (name text primary key, cid integer not null);
+insert into time_calendar_classes values
   ('ResourceCalendar', 10300),
   ('AbsenceRequest', 10310),
   ('TaskAlloc', 10320),
   ('TaskWork', 10330),
   ('WorkBasketTask', 10340);
 
-create table calendar_activities (
+create table time_calendar_activities (
   id integer primary key,
   code text not null,
   activity text not null,
@@ -37,7 +37,7 @@ create table calendar_activities (
   color text,
   additional_info text);
 
-insert into calendar_activities values
+insert into time_calendar_activities values
   (1, 'WORK', 'Field service', 0, 0, 1, 1, 1, 0, 0, 1, 480, 0, '#3a87ad', null),
   (2, 'TRAINING', 'Training', 0, 0, 1, 1, 1, 0, 0, 1, 240, 0, '#6a5acd', null),
   (3, 'ONCALL', 'On-call duty', 0, 0, 0, 0, 1, 0, 0, 1, 240, 0, '#cd853f', null),
@@ -46,13 +46,13 @@ insert into calendar_activities values
   (12, 'DOCTOR', 'Doctor visit', 1, 40, 0, 0, 1, 1, 1, 1, 60, 15, '#d3d3d3', 'DOC');
 
 -- The calendar range that the synchronised calendar covers (days before and after today).
-create table calendar_range (days_before integer not null, days_after integer not null);
-insert into calendar_range values (1, 7);
+create table time_calendar_range (days_before integer not null, days_after integer not null);
+insert into time_calendar_range values (1, 7);
 
 -- The calendars of the resources: work days (started, ended and their times as the time clock
 -- stamps them), additional calendars (additional = 1) and accepted absences (from an absence
 -- request, mot_id).
-create table resource_calendars (
+create table time_resource_calendars (
   id integer primary key,
   username text not null,
   activity_id integer not null,
@@ -73,26 +73,26 @@ create table resource_calendars (
   work_time integer not null default 0,
   pause_time integer not null default 0);
 
-insert into resource_calendars values
+insert into time_resource_calendars values
   (500, 'tech', 1, datetime('now', 'start of day', '-1 day', '+8 hours'), datetime('now', 'start of day', '-1 day', '+17 hours'),
-   1, 'North service', 11, 'Oslo city', 'Depot Oslo', 'Regular day', 0, null, 1, 1,
+   1, 'North', 11, 'Oslo city', 'Depot Oslo', 'Regular day', 0, null, 1, 1,
    datetime('now', 'start of day', '-1 day', '+8 hours', '+5 minutes'), datetime('now', 'start of day', '-1 day', '+16 hours', '+50 minutes'), 495, 30),
   (501, 'tech', 1, datetime('now', 'start of day', '+8 hours'), datetime('now', 'start of day', '+17 hours'),
-   1, 'North service', 11, 'Oslo city', 'Depot Oslo', 'Regular day', 0, null, 0, 0, null, null, 0, 0),
+   1, 'North', 11, 'Oslo city', 'Depot Oslo', 'Regular day', 0, null, 0, 0, null, null, 0, 0),
   (502, 'tech', 1, datetime('now', 'start of day', '+1 day', '+8 hours'), datetime('now', 'start of day', '+1 day', '+17 hours'),
-   1, 'North service', 12, 'Oslo west', 'Depot Oslo', null, 0, null, 0, 0, null, null, 0, 0),
+   1, 'North', 12, 'Oslo west', 'Depot Oslo', null, 0, null, 0, 0, null, null, 0, 0),
   (503, 'tech', 2, datetime('now', 'start of day', '+2 days', '+9 hours'), datetime('now', 'start of day', '+2 days', '+13 hours'),
-   1, 'North service', 11, 'Oslo city', 'Training centre', 'Heat pump course', 0, null, 0, 0, null, null, 0, 0),
+   1, 'North', 11, 'Oslo city', 'Training centre', 'Heat pump course', 0, null, 0, 0, null, null, 0, 0),
   (504, 'tech', 3, datetime('now', 'start of day', '+18 hours'), datetime('now', 'start of day', '+22 hours'),
-   1, 'North service', 11, 'Oslo city', 'Home', 'Stand-by', 1, null, 0, 0, null, null, 0, 0),
+   1, 'North', 11, 'Oslo city', 'Home', 'Stand-by', 1, null, 0, 0, null, null, 0, 0),
   (510, 'tech', 10, datetime('now', 'start of day', '+4 days'), datetime('now', 'start of day', '+4 days', '+23 hours', '+59 minutes'),
-   1, 'North service', 11, 'Oslo city', null, 'Long weekend', 0, 7001, 0, 0, null, null, 0, 0),
+   1, 'North', 11, 'Oslo city', null, 'Long weekend', 0, 7001, 0, 0, null, null, 0, 0),
   (520, 'multi', 1, datetime('now', 'start of day', '+8 hours'), datetime('now', 'start of day', '+17 hours'),
-   2, 'South service', 21, 'Bergen', 'Depot Bergen', null, 0, null, 0, 0, null, null, 0, 0);
+   2, 'South', 21, 'Bergen', 'Depot Bergen', null, 0, null, 0, 0, null, null, 0, 0);
 
 -- The time clock's stamps of a calendar: 10 work started, 30 pause started, 40 pause ended (work
 -- goes on), 20 work ended.
-create table work_activities (
+create table time_work_activities (
   id integer primary key autoincrement,
   calendar_id integer not null,
   status integer not null,
@@ -100,28 +100,28 @@ create table work_activities (
   info text,
   notice text);
 
-insert into work_activities (calendar_id, status, time, info) values
+insert into time_work_activities (calendar_id, status, time, info) values
   (500, 10, datetime('now', 'start of day', '-1 day', '+8 hours', '+5 minutes'), 'Started at the depot'),
   (500, 30, datetime('now', 'start of day', '-1 day', '+12 hours'), 'Lunch'),
   (500, 40, datetime('now', 'start of day', '-1 day', '+12 hours', '+30 minutes'), null),
   (500, 20, datetime('now', 'start of day', '-1 day', '+16 hours', '+50 minutes'), 'Back at the depot');
 
 -- Where each resource stands: 0 idle, 10 working, 20 suspended, 30 busy (ResourceStatusEnum).
-create table resource_status (
+create table time_resource_status (
   username text primary key,
   status integer not null,
   substatus integer not null default 0,
   trip_status integer not null default 0,
   credits integer);
 
-insert into resource_status values
+insert into time_resource_status values
   ('tech', 0, 0, 0, null),
   ('multi', 0, 0, 0, null),
   ('otp', 0, 0, 0, null);
 
--- Absence requests: 1 waiting for approval, 3 accepted (its calendar is in resource_calendars),
+-- Absence requests: 1 waiting for approval, 3 accepted (its calendar is in time_resource_calendars),
 -- 4 rejected, 5 obsolete (MAbsenceRequestStatus); removed ones are kept with removed set.
-create table absence_requests (
+create table time_absence_requests (
   id integer primary key,
   mot_id integer not null,
   username text not null,
@@ -137,7 +137,7 @@ create table absence_requests (
   created datetime not null,
   removed datetime);
 
-insert into absence_requests values
+insert into time_absence_requests values
   (700, 7001, 'tech', 10, datetime('now', 'start of day', '+4 days'), datetime('now', 'start of day', '+4 days', '+23 hours', '+59 minutes'),
    1, 3, 'Long weekend', null, null, 0, datetime('now', '-20 days'), null),
   (701, 7002, 'tech', 10, datetime('now', 'start of day', '+10 days'), datetime('now', 'start of day', '+12 days', '+23 hours', '+59 minutes'),
@@ -145,9 +145,10 @@ insert into absence_requests values
   (702, 7003, 'tech', 10, datetime('now', 'start of day', '+20 days'), datetime('now', 'start of day', '+21 days', '+23 hours', '+59 minutes'),
    1, 4, 'Fishing trip', 'Too many absences that week', null, 0, datetime('now', '-10 days'), null);
 
--- The report templates of calendars (the parameter names the kind of calendar) and the reports
--- filled for them (sendCalendarReport).
-create table calendar_report_templates (
+-- The report templates of calendars (the parameter names the kind of calendar; a template with a
+-- form names its form template, type, owner and configuration, which synchronizeForms hands out)
+-- and the reports filled for them (sendCalendarReport).
+create table time_report_templates (
   id integer primary key,
   parameter_name text not null,
   calendar_id integer not null,
@@ -168,24 +169,12 @@ create table calendar_report_templates (
   form_owner integer,
   form_config integer);
 
-insert into calendar_report_templates values
-  (601, 'MOT.Sql.calendar.QrPlannedCalendar', 500, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, 41, 'CALENDAR_REPORT', 500, 4101),
-  (602, 'MOT.Sql.calendar.QrPlannedCalendar', 501, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, 41, 'CALENDAR_REPORT', 501, 4101),
-  (603, 'MOT.Sql.calendar.QrPlannedCalendar', 502, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, 41, 'CALENDAR_REPORT', 502, 4101);
+insert into time_report_templates values
+  (601, 'MOT.Sql.calendar.QrPlannedCalendar', 500, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, null, null, null, null),
+  (602, 'MOT.Sql.calendar.QrPlannedCalendar', 501, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, null, null, null, null),
+  (603, 'MOT.Sql.calendar.QrPlannedCalendar', 502, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, null, null, null, null);
 
--- The forms of the report templates that synchronizeForms hands out.
-create table calendar_forms (
-  config_id integer primary key,
-  form_template_id integer not null,
-  form_type text not null,
-  name text not null,
-  label text,
-  description text);
-
-insert into calendar_forms values
-  (4101, 41, 'CALENDAR_REPORT', 'DAILY_WORK_REPORT', 'Daily work report', 'What was done during the work day');
-
-create table calendar_reports (
+create table time_calendar_reports (
   id integer primary key autoincrement,
   calendar_id integer not null,
   report_template_id integer not null,
@@ -200,12 +189,12 @@ create table calendar_reports (
   received datetime,
   content text);
 
-insert into calendar_reports (id, calendar_id, report_template_id, hid, status, report_status, form_id, document_available, created, received, content) values
+insert into time_calendar_reports (id, calendar_id, report_template_id, hid, status, report_status, form_id, document_available, created, received, content) values
   (650, 500, 320, 'R-650', 1, 10, null, 1, datetime('now', 'start of day', '-1 day', '+16 hours', '+45 minutes'),
    datetime('now', 'start of day', '-1 day', '+16 hours', '+46 minutes'), 'Three boilers serviced');
 
 -- Tasks allocated to the resources (planned) and the work done on tasks (task works).
-create table task_allocs (
+create table time_task_allocs (
   id integer primary key,
   username text not null,
   task_id integer not null,
@@ -219,13 +208,13 @@ create table task_allocs (
   task_internal_state_code text,
   color text);
 
-insert into task_allocs values
+insert into time_task_allocs values
   (800, 'tech', 3001, 'T-3001', 'Boiler repair', 'Boiler loses pressure', 'Storgata 1, Oslo',
    datetime('now', 'start of day', '+10 hours'), datetime('now', 'start of day', '+12 hours'), 110, 'ACK', '#4682b4'),
   (801, 'tech', 3002, 'T-3002', 'Heat pump installation', 'New heat pump in the basement', 'Karl Johans gate 5, Oslo',
    datetime('now', 'start of day', '+1 day', '+9 hours'), datetime('now', 'start of day', '+1 day', '+12 hours'), 80, 'ASSIGNED', '#4682b4');
 
-create table task_works (
+create table time_task_works (
   id integer primary key,
   username text not null,
   task_id integer not null,
@@ -242,7 +231,7 @@ create table task_works (
   customer text,
   work_report text);
 
-insert into task_works values
+insert into time_task_works values
   (900, 'tech', 2990, 'T-2990', 'Boiler service', 'Yearly service of the gas boiler', 'Bygdoy alle 12, Oslo',
    datetime('now', 'start of day', '-1 day', '+8 hours', '+30 minutes'), datetime('now', 'start of day', '-1 day', '+10 hours', '+30 minutes'), 200, 'SERVICE', 0, '#708090',
    'Hansen AS', 'Burner cleaned, seals replaced'),
@@ -254,7 +243,7 @@ insert into task_works values
    'Berg', 'Water heater replaced');
 
 -- Tasks of the work basket with their planned slots.
-create table work_basket_tasks (
+create table time_work_basket_tasks (
   id integer primary key,
   username text not null,
   task_id integer not null,
@@ -269,17 +258,17 @@ create table work_basket_tasks (
   task_internal_state_code text,
   color text);
 
-insert into work_basket_tasks values
+insert into time_work_basket_tasks values
   (850, 'tech', 3010, 'T-3010', 'Thermostat exchange', 'Thermostat shows wrong values', 'Parkveien 7, Oslo', 'Oslo city',
    datetime('now', 'start of day', '+1 day', '+13 hours'), datetime('now', 'start of day', '+1 day', '+14 hours'), 20, 'WAITING', '#b0c4de');
 
 -- The resource planning (Gantt): divisions and the resources that belong to them.
-create table gantt_divisions (id integer primary key, name text not null, parent_id integer, sequence integer not null);
-insert into gantt_divisions values
+create table time_gantt_divisions (id integer primary key, name text not null, parent_id integer, sequence integer not null);
+insert into time_gantt_divisions values
   (1, 'North service', null, 1),
   (2, 'South service', null, 2);
 
-create table gantt_resources (
+create table time_gantt_resources (
   id integer primary key,
   division_id integer not null,
   username text,
@@ -294,14 +283,14 @@ create table gantt_resources (
   member_from datetime,
   member_to datetime);
 
-insert into gantt_resources values
-  (1001, 1, 'tech', 'Tom', 'Tech', 'P-1001', 'North service', 'Oslo city', 0, '#3a87ad', 1, datetime('now', '-1 year'), null),
-  (1101, 1, 'anna', 'Anna', 'Alder', 'P-1101', 'North service', 'Oslo west', 10, '#8fbc8f', 2, datetime('now', '-1 year'), null),
-  (1102, 1, 'ben', 'Ben', 'Birch', 'P-1102', 'North service', 'Oslo city', 0, '#cd853f', 3, datetime('now', '-1 year'), datetime('now', '-1 month')),
-  (1002, 2, 'multi', 'Mia', 'Multi', 'P-1002', 'South service', 'Bergen', 0, '#6a5acd', 1, datetime('now', '-1 year'), null);
+insert into time_gantt_resources values
+  (1001, 1, 'tech', 'Tom', 'Tech', 'P-1001', 'North', 'Oslo city', 0, '#3a87ad', 1, datetime('now', '-1 year'), null),
+  (1101, 1, 'anna', 'Anna', 'Alder', 'P-1101', 'North', 'Oslo west', 10, '#8fbc8f', 2, datetime('now', '-1 year'), null),
+  (1102, 1, 'ben', 'Ben', 'Birch', 'P-1102', 'North', 'Oslo city', 0, '#cd853f', 3, datetime('now', '-1 year'), datetime('now', '-1 month')),
+  (1002, 2, 'multi', 'Mia', 'Multi', 'P-1002', 'South', 'Bergen', 0, '#6a5acd', 1, datetime('now', '-1 year'), null);
 
 -- What the time clock sent (resourceCalendarAction), one row a call.
-create table resource_calendar_actions (
+create table time_calendar_actions (
   id integer primary key autoincrement,
   username text not null,
   calendar_id integer,
@@ -310,39 +299,44 @@ create table resource_calendar_actions (
   notice text,
   received datetime not null);
 
+-- The master of the multiple queries (the calendar's sub-queries carry no master_id), as the login
+-- area's small-data sync has it: its two crc groups.
 -- query FENTEVEX.Sql.QrFakeMultipleMaster.sql.QrFakeMultipleMaster
-select 1 as ID
+select 1 as ID, 1 as master_id
+union all
+select 2, 2
 
 -- query MOT.Sql.sync.QrCalendarActivity
-select a.id as Id, a.absence as Absence, a.absence_type as AbsenceType, a.activity as Activity, a.additional_info as AdditionalInfo,
+-- The small-data sync's calendar activities and range, in its crc group 1.
+select 1 as master_id, a.id as Id, a.absence as Absence, a.absence_type as AbsenceType, a.activity as Activity, a.additional_info as AdditionalInfo,
   a.create_on_mot as CreateOnMot, a.default_duration as DefaultDuration, a.code as ExternalId, a.code as ExternalId2,
   null as FixedEndHour, null as FixedEndMinute, null as FixedStartHour, null as FixedStartMinute,
   a.is_absence_request as IsAbsenceRequest, a.min_interval as MinInterval, a.office_hour as OfficeHour, a.paid as Paid,
   a.scheduling as Scheduling, a.show_on_mot as ShowOnMot
-from calendar_activities a
+from time_calendar_activities a
 
 -- query MOT.Sql.sync.QrCalendarRange
-select datetime('now', 'start of day', '-' || days_before || ' days') as Start,
+select 1 as master_id, datetime('now', 'start of day', '-' || days_before || ' days') as Start,
   datetime('now', 'start of day', '+' || (days_after + 1) || ' days', '-1 second') as "End"
-from calendar_range
+from time_calendar_range
 
 -- query MOT.Sql.calendar.QrPlannedCalendar
 select c.id as Id, k.cid as Cid, a.activity as Title, a.activity as Activity, c.comments as Description, c.begin_time as "Begin", c.end_time as "End",
   a.color as Color, c.location as Location, a.absence as Absence, a.scheduling as Scheduling, c.ended as Ended,
   c.first_work_start as FirstWorkStart, c.last_work_end as LastWorkEnd, c.work_time as WorkTime, c.pause_time as PauseTime,
-  (select count(*) from calendar_reports r where r.calendar_id = c.id) as FilledReportsCounter,
+  (select count(*) from time_calendar_reports r where r.calendar_id = c.id) as FilledReportsCounter,
   null as HOMEGEOLOCID, c.partition_name as PARTITIONNAME
-from resource_calendars c
-join calendar_activities a on a.id = c.activity_id
-join calendar_classes k on k.name = 'ResourceCalendar'
+from time_resource_calendars c
+join time_calendar_activities a on a.id = c.activity_id
+join time_calendar_classes k on k.name = 'ResourceCalendar'
 where c.username = @username and c.additional = 0 and c.end_time >= @startTime and c.begin_time <= @endTime
 
 -- query MOT.Sql.calendar.QrResourceAdditionalCalendar
 select c.id as Id, k.cid as Cid, a.activity as Title, c.comments as Description, c.begin_time as "Begin", c.end_time as "End",
   a.color as Color, c.location as Location
-from resource_calendars c
-join calendar_activities a on a.id = c.activity_id
-join calendar_classes k on k.name = 'ResourceCalendar'
+from time_resource_calendars c
+join time_calendar_activities a on a.id = c.activity_id
+join time_calendar_classes k on k.name = 'ResourceCalendar'
 where c.username = @username and c.additional = 1 and c.end_time >= @startTime and c.begin_time <= @endTime
 
 -- query MOT.Sql.calendar.QrCalendarReportTemplates
@@ -351,39 +345,39 @@ select t.id as Id, t.calendar_id as CalendarId, t.report_template_id as ReportTe
   t.signature_mandatory as SignatureMandatory, t.signature_se as SignatureSE, t.signature_se_mandatory as SignatureSEMandatory,
   t.multi_copies as MultiCopies, t.multilingual as Multilingual, t.show_sequence as ShowSequence,
   t.form_template_id as FormTemplateId, t.form_type as FormType, t.form_owner as FormOwner, t.form_config as FormConfig
-from calendar_report_templates t
-join resource_calendars c on c.id = t.calendar_id
+from time_report_templates t
+join time_resource_calendars c on c.id = t.calendar_id
 where c.username = @username and t.parameter_name = @parameterName
 
 -- query MOT.Sql.calendar.QrEntityFulfilledReport
 select r.id as ReportId, r.calendar_id as CalId, r.report_template_id as ReportTemplateId, r.created as CreationDt,
   r.document_available as DocumentAvailable, r.form_id as FormId, r.hid as HID, r.report_status as Report_Status,
   r.status as Status, r.source_status as SourceStatus, r.destination_status as DestinationStatus
-from calendar_reports r
-join resource_calendars c on c.id = r.calendar_id
+from time_calendar_reports r
+join time_resource_calendars c on c.id = r.calendar_id
 where c.username = @username
-  and exists (select 1 from calendar_report_templates t where t.calendar_id = r.calendar_id and t.parameter_name = @parameterName)
+  and exists (select 1 from time_report_templates t where t.calendar_id = r.calendar_id and t.parameter_name = @parameterName)
 
 -- query MOT.Sql.calendar.QrSynchronizedWorkActivity
 select w.calendar_id as CALENDARID, w.status as Status, w.time as Time, w.info as Info, a.activity as Activity, c.activity_id as CalendarActivityId
-from work_activities w
-join resource_calendars c on c.id = w.calendar_id
-join calendar_activities a on a.id = c.activity_id
+from time_work_activities w
+join time_resource_calendars c on c.id = w.calendar_id
+join time_calendar_activities a on a.id = c.activity_id
 where c.username = @username and @parameterName is not null
 order by w.time, w.id
 
 -- query MOT.Sql.calendar.QrWorkActivity
 select w.status as Status, w.time as Time, w.info as Info, a.activity as Activity, c.activity_id as CalendarActivityId
-from work_activities w
-join resource_calendars c on c.id = w.calendar_id
-join calendar_activities a on a.id = c.activity_id
+from time_work_activities w
+join time_resource_calendars c on c.id = w.calendar_id
+join time_calendar_activities a on a.id = c.activity_id
 where c.username = @username and w.calendar_id = @calendarId
 order by w.time, w.id
 
 -- query MOT.Sql.calendar.QrWorkActivityIdList
 select w.calendar_id as CalendarId, w.status as Status, w.time as Time
-from work_activities w
-join resource_calendars c on c.id = w.calendar_id
+from time_work_activities w
+join time_resource_calendars c on c.id = w.calendar_id
 where c.username = @username and instr(',' || replace(@calendarIdList, ' ', '') || ',', ',' || w.calendar_id || ',') > 0
 order by w.calendar_id, w.time, w.id
 
@@ -394,9 +388,9 @@ select r.id as Id, k.cid as Cid, r.mot_id as MotId, a.activity as Title, a.activ
   cast(strftime('%H', r.end_time) as integer) as EndHour, cast(strftime('%M', r.end_time) as integer) as EndMin,
   r.status as Status, r.rejection_reason as RejectionReason, r.time_zone as TimeZone, null as Offset, r.operation_type as OperationType,
   a.color as Color, a.color as DBColor, 0 as HomeGeoLoc
-from absence_requests r
-join calendar_activities a on a.id = r.activity_id
-join calendar_classes k on k.name = 'AbsenceRequest'
+from time_absence_requests r
+join time_calendar_activities a on a.id = r.activity_id
+join time_calendar_classes k on k.name = 'AbsenceRequest'
 where r.username = @username and r.removed is null and r.end_time >= @startDate and r.begin_time <= @endDate
   and instr(',' || replace(@statusList, ' ', '') || ',', ',' || r.status || ',') > 0
 
@@ -406,38 +400,38 @@ select c.id as Id, k.cid as Cid, c.mot_id as MotId, a.activity as Title, c.activ
   a.create_on_mot as CreateOnMot, a.scheduling as Scheduling, a.show_on_mot as ShowOnMot, 0 as IsLastGroupable,
   c.comments as Description, c.begin_time as "Begin", c.end_time as "End", 3 as Status, null as TimeZone, null as Offset,
   0 as OperationType, a.color as Color, a.color as DBColor, 0 as HomeGeoLoc
-from resource_calendars c
-join calendar_activities a on a.id = c.activity_id
-join calendar_classes k on k.name = 'ResourceCalendar'
+from time_resource_calendars c
+join time_calendar_activities a on a.id = c.activity_id
+join time_calendar_classes k on k.name = 'ResourceCalendar'
 where c.username = @username and c.end_time >= @startDate and c.begin_time <= @endDate and a.absence = 1
 
 -- query MOT.Sql.calendar.QrTaskAlloc
 select t.id as Id, k.cid as Cid, t.title as Title, t.task_description as TaskDescription, t.task_id as TaskId, t.thid as THID,
   t.location as Location, t.begin_time as "Begin", t.end_time as "End", t.task_status as TaskStatus,
   t.task_internal_state_code as TaskInternalStateCode, t.color as Color
-from task_allocs t
-join calendar_classes k on k.name = 'TaskAlloc'
+from time_task_allocs t
+join time_calendar_classes k on k.name = 'TaskAlloc'
 where t.username = @username and t.end_time >= @startTime and t.begin_time <= @endTime
 
 -- query MOT.Sql.calendar.QrTaskWork
 select t.id as Id, k.cid as Cid, t.title as Title, t.task_description as TaskDescription, t.task_id as TaskId, t.thid as THID,
   t.location as Location, t.begin_time as "Begin", t.end_time as "End", t.task_status as TaskStatus, t.info_idc as InfoIdc,
   t.support as Support, t.color as Color
-from task_works t
-join calendar_classes k on k.name = 'TaskWork'
+from time_task_works t
+join time_calendar_classes k on k.name = 'TaskWork'
 where t.username = @username and t.end_time >= @startTime and t.begin_time <= @endTime
 
 -- query MOT.Sql.calendar.QrWorkBasketTask
 select t.id as Id, k.cid as Cid, t.title as Title, t.task_description as TaskDescription, t.task_id as TaskId, t.thid as THID,
   t.location as Location, t.execution_location as TaskExecutionLocation, t.begin_time as "Begin", t.end_time as "End",
   t.task_status as TaskStatus, t.task_internal_state_code as TaskInternalStateCode, t.color as Color
-from work_basket_tasks t
-join calendar_classes k on k.name = 'WorkBasketTask'
+from time_work_basket_tasks t
+join time_calendar_classes k on k.name = 'WorkBasketTask'
 where t.username = @username and t.end_time >= @startTime and t.begin_time <= @endTime
 
 -- query FENTEVEX.Sql.gantt.QrGanttDivision
 select d.id as master_id, d.id as DivisionId, d.name as DivisionName, 0 as Checked
-from gantt_divisions d
+from time_gantt_divisions d
 order by d.sequence
 
 -- query MOT.Sql.gantt.QrGanttResource
@@ -448,9 +442,9 @@ select r.division_id as master_id, r.id as RESOURCEID, r.id as USERID, r.usernam
   r.member_from as DIVISIONMEMBERSHIPSTARTDT, r.member_to as DIVISIONMEMBERSHIPENDDT,
   r.partition_name as PARTITIONNAME, r.region_name as REGIONNAME, r.status as RESSTATUS, r.color as RESOURCECOLOR,
   1 as ISHUMAN, 1 as ISINTERN, r.last_name || ' ' || r.first_name as SORTFIELD,
-  (select c.id from resource_calendars c where c.username = r.username and c.started = 1 and c.ended = 0) as CURRENTCALENDARID
-from gantt_resources r
-join gantt_divisions d on d.id = r.division_id
+  (select c.id from time_resource_calendars c where c.username = r.username and c.started = 1 and c.ended = 0) as CURRENTCALENDARID
+from time_gantt_resources r
+join time_gantt_divisions d on d.id = r.division_id
 where (@divisions is null or instr(',' || replace(@divisions, ' ', '') || ',', ',' || r.division_id || ',') > 0)
   and r.member_from <= @endTime and (r.member_to is null or r.member_to >= @startTime)
 order by r.division_id, r.sequence
