@@ -127,6 +127,32 @@ namespace Tests.WelveVik
 			Fact("planned: " + string.Join(", ", summary.PlannedTimes.Select(c => c.Title)) + ", total " + summary.TotalPlannedTime.ToString(@"hh\:mm"));
 		}
 
+		// M5: resource planning lists the divisions; with the North division chosen the search lists
+		// its current resources (a former member is left out).
+		[Fact]
+		public void GanttListsTheResourcesOfTheChosenDivision()
+		{
+			var facts = program.Run(GetType(), nameof(Gantt));
+			Assert.Equal(new[] { "divisions: North service, South service", "chosen: 1", "resources: Tech Tom (Oslo city), Alder Anna (Oslo west)" }, facts);
+		}
+
+		private static void Gantt()
+		{
+			AtMainMenu();
+			Menu("OpenGanttCommand");
+			var page = LastScreen("/resource/Gantt.html");
+			var vm = (global::MOT.ViewModel.Gantt.GanttViewModel)Stack.Last.Model;
+			WaitFor(() => vm.Divisions.Any());
+			Fact("divisions: " + string.Join(", ", vm.Divisions.Select(d => d.DivisionName)));
+			Click(page, "divisions", "SetDivisionCommand");
+			var search = LastScreen("/resource/GanttSearchList.html");
+			Call(search, "bindKoObservable", "north", "SetDivision(" + vm.Divisions.First(d => d.DivisionName == "North service").DivisionId + ")");
+			Fact("chosen: " + string.Join(", ", vm.SelectedDivisionIds));
+			Click(page, "search", "ConfirmFilterCommand");
+			WaitFor(() => vm.Resources.Any());
+			Fact("resources: " + string.Join(", ", vm.Resources.Select(r => r.SORTFIELD + " (" + r.REGIONNAME + ")")));
+		}
+
 		private static void AtMainMenu()
 		{
 			LoggedIn();

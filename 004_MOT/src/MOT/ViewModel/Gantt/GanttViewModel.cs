@@ -69,13 +69,15 @@ namespace MOT.ViewModel.Gantt
         }
 
         /// <summary>
-        /// Sets the first filter: today, and the divisions of the local database.
+        /// Sets the first filter: today, and the divisions, which the server lists in the background.
         /// </summary>
         public virtual void LoadFilterDataInit()
         {
             FilterFrom = DateTime.Today;
             FilterTo = DateTime.Today;
-            Divisions = QrGanttDivision.GetListSynchrounous<QrGanttDivision>().ToList();
+            MLApplication.MLInstance.Platform.ExecuteEvent(new MEventHandler(
+                (ev, pre) => EventResult.OK(QrGanttDivision.GetListSynchrounous<QrGanttDivision>().ToList()),
+                (ev, back) => Divisions = back.ResultValue as List<QrGanttDivision> ?? Divisions), null);
         }
 
         /// <summary>The resources of the chosen divisions within the filter's days, for the chart.</summary>
