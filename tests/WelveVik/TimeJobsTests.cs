@@ -153,6 +153,47 @@ namespace Tests.WelveVik
 			Fact("resources: " + string.Join(", ", vm.Resources.Select(r => r.SORTFIELD + " (" + r.REGIONNAME + ")")));
 		}
 
+		// M29: the absence requests list the open, the rejected and the accepted one (the last from
+		// its calendar); the open one is deleted after the confirmation, leaves the list and the
+		// stand-in marks it removed.
+		[Fact]
+		public void AbsenceRequestsListAndDelete()
+		{
+			var facts = program.Run(GetType(), nameof(AbsenceRequests));
+			Assert.Equal(new[] { "7001 Vacation Accepted, 7002 Vacation Pending, 7003 Vacation Rejected", "after delete: 7001, 7003" }, facts);
+			WaitFor(() => program.Server.Store.Scalar("select removed from time_absence_requests where mot_id = 7002") != null);
+			Assert.Null(program.Server.Store.Scalar("select removed from time_absence_requests where mot_id = 7003"));
+		}
+
+		private static string Absences(global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel vm, bool withStatus)
+		{
+			return string.Join(", ", vm.GroupedItems.SelectMany(g => g.Items).Cast<global::MOT.Sql.BaseClass>()
+				.Select(c => c.GetField("MotIdStr") + (withStatus ? " " + ((global::MOT.Sql.calendar.ICalendarItem)c).Title + " " + c.GetField("StatusLabel") : ""))
+				.Where(t => t.StartsWith("700")).OrderBy(t => t));
+		}
+
+		private static void AbsenceRequests()
+		{
+			AtMainMenu();
+			Menu("OpenAbsenceRequestCommand");
+			var page = LastScreen("/resource/AbsenceRequest.html");
+			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
+			WaitFor(() => vm.GroupedItems.Any());
+			Fact(Absences(vm, true));
+			var dialogs = Script("showDialog(").Length;
+			Call(page, "bindKoObservable", "delete", "OnRemoveAbsenceRequest(7002)");
+			Click(NewDialog(dialogs), "yes", "YesCommand");
+			WaitFor(() => !Absences(vm, false).Contains("7002"));
+			Fact("after delete: " + Absences(vm, false));
+		}
+
+		/// <summary>Page id of the dialog that the desktop page shows after the given number of dialogs (showDialog).</summary>
+		private static string NewDialog(int before)
+		{
+			WaitFor(() => Script("showDialog(").Length > before);
+			return System.Text.RegularExpressions.Regex.Match(Script("showDialog(")[before], @"showDialog\('([^']+)'").Groups[1].Value;
+		}
+
 		private static void AtMainMenu()
 		{
 			LoggedIn();

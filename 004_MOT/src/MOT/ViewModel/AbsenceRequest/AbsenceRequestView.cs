@@ -10,8 +10,9 @@ using MOT.Sql.calendar;
 namespace MOT.ViewModel.AbsenceRequest
 {
     /// <summary>
-    /// Page of the user's absence requests (AbsenceRequestViewModel), grouped by day; a click on a
-    /// request opens it for editing.
+    /// Page of the user's absence requests (AbsenceRequestViewModel), grouped by month with their
+    /// status; a click on a request opens it for editing, its delete button removes it (both by the
+    /// request's MotIdStr, which the view model looks the request up by).
     /// </summary>
     public class AbsenceRequestView : BasePage
     {
@@ -47,11 +48,16 @@ namespace MOT.ViewModel.AbsenceRequest
                         {
                             new ListItem()
                             {
-                                KOBind = KOBuilder.Click("function(data) { $root.OnEditAbsenceRequest('' + data.Id); }"),
+                                KOBind = KOBuilder.Click("function(data) { $root.OnEditAbsenceRequest(data.MotIdStr); }"),
                                 Children =
                                 {
                                     new TextField() { KOBind = KOBuilder.Text<ICalendarItem>(x => x.Title) },
-                                    new TextField() { KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString("Begin") + " + ' - ' + " + KOHelpers.ToDateTimeString("End")) }
+                                    new TextField() { KOBind = KOBuilder.Text(KOHelpers.ToDateTimeString("Begin") + " + ' - ' + " + KOHelpers.ToDateTimeString("End")) },
+                                    new TextField() { KOBind = KOBuilder.Text("StatusLabel") },
+                                    new Button(NlsStringUIX.Translate("AbsenceRequest_Delete", "Delete"))
+                                    {
+                                        KOBind = KOBuilder.Click("function(data) { $root.OnRemoveAbsenceRequest(data.MotIdStr); }")
+                                    }
                                 }
                             }
                         }
