@@ -1,0 +1,213 @@
+using System.Linq;
+using MOT;
+using Xunit;
+using static Tests.WelveVik.Driver;
+
+namespace Tests.WelveVik
+{
+	[Collection(WelveVikProgram.Collection)]
+	public class TimeJobsTests
+	{
+		private readonly WelveVikProgram program;
+
+		public TimeJobsTests(WelveVikProgram program)
+		{
+			this.program = program;
+		}
+
+		// M1: the technician starts the planned work day from the time clock, suspends it with a
+		// comment, restarts it and ends it; each step reaches the stand-in, which stamps the day and
+		// keeps its first start, last end and the minutes worked.
+		[Fact]
+		public void TimeClockStartsSuspendsRestartsAndEndsTheWorkDay()
+		{
+			var facts = program.Run(GetType(), nameof(TimeClock));
+			Assert.Equal(new[] { "planned 501 idle", "start: 501 status 10", "suspend: status 20", "restart: status 10", "end: none status 0" }, facts);
+			var store = program.Server.Store;
+			Assert.Equal("10,30,40,20", string.Join(",", store.Rows("select status from time_work_activities where calendar_id = 501 order by id").Select(r => r["status"])));
+			Assert.Equal("Dentist", store.Scalar("select notice from time_work_activities where calendar_id = 501 and status = 30"));
+			var day = store.Rows("select started, ended, first_work_start, last_work_end from time_resource_calendars where id = 501").Single();
+			Assert.Equal(1L, day["ended"]);
+			Assert.NotNull(day["first_work_start"]);
+			Assert.NotNull(day["last_work_end"]);
+			Assert.Equal(0L, store.Scalar("select status from time_resource_status where username = 'tech'"));
+		}
+
+		private static void TimeClock()
+		{
+			AtMainMenu();
+			var rm = MLApplication.MLInstance.ResourceModel;
+			Fact("planned " + rm.PlannedResourceCalendar?.Id + (rm.Status == 0 ? " idle" : " status " + rm.Status));
+			Menu("OpenTimeClockCommand");
+			var page = LastScreen("/resource/ResourceStatus.html");
+			Click(page, "start", "StartWorkCalendarCommand");
+			WaitFor(() => rm.CurrentResourceCalendarId != null);
+			Fact("start: " + rm.CurrentResourceCalendarId + " status " + rm.Status);
+
+			Click(page, "suspend", "SuspendWorkCalendarCommand");
+			var suspend = LastScreen("/resource/ResourceSuspendWork.html");
+			Enter(suspend, "comment", "Comment", "Dentist");
+			Click(suspend, "confirm", "ConfirmCommand");
+			WaitFor(() => rm.Status == 20 && Screen() == "EvveTraResourceStatusViewModel");
+			Fact("suspend: status " + rm.Status);
+
+			Click(page, "restart", "RestartWorkCalendarCommand");
+			var restart = LastScreen("/resource/ResourceRestartWork.html");
+			Click(restart, "confirm", "ConfirmCommand");
+			WaitFor(() => rm.Status == 10 && Screen() == "EvveTraResourceStatusViewModel");
+			Fact("restart: status " + rm.Status);
+
+			Click(page, "end", "EndWorkCalendarCommand");
+			var end = LastScreen("/resource/ResourceEndWork.html");
+			Click(end, "confirm", "ConfirmCommand");
+			WaitFor(() => rm.Status == 0 && Screen() == "EvveTraResourceStatusViewModel");
+			Fact("end: " + (rm.CurrentResourceCalendarId?.ToString() ?? "none") + " status " + rm.Status);
+		}
+
+		// M2: the resource calendar shows the week of yesterday with the seeded entries of that day
+		// (the work day, the task works); the work day's details list its time clock stamps (QrWorkActivity)
+		// and offer its report template to fill.
+		[Fact]
+		public void ResourceCalendarShowsTheWeekAndTheItemDetails()
+		{
+			var facts = program.Run(GetType(), nameof(ResourceCalendar));
+			Assert.Equal(new[] { "yesterday: Boiler service (TaskWork), Field service (PlannedCalendar), Radiator check (TaskWork)", "details: 10,30,40,20", "reports: Daily work report", "fill report: True" }, facts);
+		}
+
+		private static void ResourceCalendar()
+		{
+			AtMainMenu();
+			Menu("OpenResourceCalendarCommand");
+			var page = LastScreen("/resource/Calendar.html");
+			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
+			var yesterday = System.DateTime.Today.AddDays(-1);
+			// The page's calendar asks for the week it shows, and for an entry that is clicked.
+			Call(page, "bindKoObservable", "view", "OnViewChanged(week," + yesterday.ToString("yyyy-MM-dd") + ")");
+			WaitFor(() => vm.CurrentCalendarInterval != null);
+			Fact("yesterday: " + string.Join(", ", vm.CalendarItems.Where(c => c.Begin.Value.Date == yesterday)
+				.Select(c => c.Title + " (" + c.GetType().Name.Substring(2) + ")").OrderBy(t => t)));
+			var item = vm.CalendarItems.Single(c => c.Id == 500);
+			Call(page, "bindKoObservable", "item", "OnCalendarItemClick(" + item.Cid + ",500)");
+			LastScreen("/resource/CalendarItemDetails.html");
+			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
+			WaitFor(() => details.WorkActivities.Count > 0 && details.FillReportCommand.IsVisible);
+			Fact("details: " + string.Join(",", details.WorkActivities.Select(w => w.Status)));
+			var calendar = (global::MOT.Communication.Datatypes.Resourcecalendar.MResourceCalendar)typeof(global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)
+				.GetField("ResourceCalendar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
+			Fact("reports: " + string.Join(", ", calendar.Reports.Select(r => r.ReportTitle)));
+			Fact("fill report: " + details.FillReportCommand.IsVisible);
+		}
+
+		// M3: the work time agenda lists today's entries (the work day, the additional calendar, the
+		// allocated task); shown for yesterday, its work summary takes the day's time clock stamps
+		// (QrWorkActivityIdList) and splits the worked time at the pause.
+		[Fact]
+		public void WorkTimeAgendaAndSummary()
+		{
+			var facts = program.Run(GetType(), nameof(WorkTimeAgenda));
+			Assert.Equal(new[] { "today: Boiler repair, Field service, On-call duty", "work: 235+260 min, total 08:15", "planned: Boiler service, Radiator check, total 03:00" }, facts);
+		}
+
+		private static void WorkTimeAgenda()
+		{
+			AtMainMenu();
+			Menu("OpenResourceAgendaCommand");
+			var page = LastScreen("/resource/ResourceAgenda.html");
+			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
+			WaitFor(() => vm.CurrentCalendarInterval != null);
+			Fact("today: " + string.Join(", ", vm.GroupedCalendarItems.Single(g => g.Key == System.DateTime.Today).CalendarItems.Select(c => c.Title).OrderBy(t => t)));
+			var yesterday = System.DateTime.Today.AddDays(-1);
+			Call(page, "bindKoObservable", "view", "OnViewChanged(day," + yesterday.ToString("yyyy-MM-dd") + ")");
+			WaitFor(() => vm.CurrentCalendarInterval.StartTime == yesterday);
+			Click(page, "summary", "Menus[" + vm.Menus.IndexOf(vm.OpenSummaryCommand) + "]");
+			LastScreen("/resource/WorkTimeSummary.html");
+			var summary = (global::MOT.ViewModel.ResourceCalendar.WorkTimeSummaryViewModel)Stack.Last.Model;
+			WaitFor(() => summary.WorkTimes.Count == 2);
+			Fact("work: " + string.Join("+", summary.WorkTimes.Cast<global::MOT.Sql.calendar.QrPlannedCalendar>().Select(w => w.WorkTime)) + " min, total " + summary.TotalWorkTime.ToString(@"hh\:mm"));
+			Fact("planned: " + string.Join(", ", summary.PlannedTimes.Select(c => c.Title)) + ", total " + summary.TotalPlannedTime.ToString(@"hh\:mm"));
+		}
+
+		// M5: resource planning lists the divisions; with the North division chosen the search lists
+		// its current resources (a former member is left out).
+		[Fact]
+		public void GanttListsTheResourcesOfTheChosenDivision()
+		{
+			var facts = program.Run(GetType(), nameof(Gantt));
+			Assert.Equal(new[] { "divisions: North service, South service", "chosen: 1", "resources: Tech Tom (Oslo city), Alder Anna (Oslo west)" }, facts);
+		}
+
+		private static void Gantt()
+		{
+			AtMainMenu();
+			Menu("OpenGanttCommand");
+			var page = LastScreen("/resource/Gantt.html");
+			var vm = (global::MOT.ViewModel.Gantt.GanttViewModel)Stack.Last.Model;
+			WaitFor(() => vm.Divisions.Any());
+			Fact("divisions: " + string.Join(", ", vm.Divisions.Select(d => d.DivisionName)));
+			Click(page, "divisions", "SetDivisionCommand");
+			var search = LastScreen("/resource/GanttSearchList.html");
+			Call(search, "bindKoObservable", "north", "SetDivision(" + vm.Divisions.First(d => d.DivisionName == "North service").DivisionId + ")");
+			Fact("chosen: " + string.Join(", ", vm.SelectedDivisionIds));
+			Click(page, "search", "ConfirmFilterCommand");
+			WaitFor(() => vm.Resources.Any());
+			Fact("resources: " + string.Join(", ", vm.Resources.Select(r => r.SORTFIELD + " (" + r.REGIONNAME + ")")));
+		}
+
+		// M29: the absence requests list the open, the rejected and the accepted one (the last from
+		// its calendar); the open one is deleted after the confirmation, leaves the list and the
+		// stand-in marks it removed.
+		[Fact]
+		public void AbsenceRequestsListAndDelete()
+		{
+			var facts = program.Run(GetType(), nameof(AbsenceRequests));
+			Assert.Equal(new[] { "7001 Vacation Accepted, 7002 Vacation Pending, 7003 Vacation Rejected", "after delete: 7001, 7003" }, facts);
+			WaitFor(() => program.Server.Store.Scalar("select removed from time_absence_requests where mot_id = 7002") != null);
+			Assert.Null(program.Server.Store.Scalar("select removed from time_absence_requests where mot_id = 7003"));
+		}
+
+		private static string Absences(global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel vm, bool withStatus)
+		{
+			return string.Join(", ", vm.GroupedItems.SelectMany(g => g.Items).Cast<global::MOT.Sql.BaseClass>()
+				.Select(c => c.GetField("MotIdStr") + (withStatus ? " " + ((global::MOT.Sql.calendar.ICalendarItem)c).Title + " " + c.GetField("StatusLabel") : ""))
+				.Where(t => t.StartsWith("700")).OrderBy(t => t));
+		}
+
+		private static void AbsenceRequests()
+		{
+			AtMainMenu();
+			Menu("OpenAbsenceRequestCommand");
+			var page = LastScreen("/resource/AbsenceRequest.html");
+			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
+			WaitFor(() => vm.GroupedItems.Any());
+			Fact(Absences(vm, true));
+			var dialogs = Script("showDialog(").Length;
+			Call(page, "bindKoObservable", "delete", "OnRemoveAbsenceRequest(7002)");
+			Click(NewDialog(dialogs), "yes", "YesCommand");
+			WaitFor(() => !Absences(vm, false).Contains("7002"));
+			Fact("after delete: " + Absences(vm, false));
+		}
+
+		/// <summary>Page id of the dialog that the desktop page shows after the given number of dialogs (showDialog).</summary>
+		private static string NewDialog(int before)
+		{
+			WaitFor(() => Script("showDialog(").Length > before);
+			return System.Text.RegularExpressions.Regex.Match(Script("showDialog(")[before], @"showDialog\('([^']+)'").Groups[1].Value;
+		}
+
+		private static void AtMainMenu()
+		{
+			LoggedIn();
+			try
+			{
+				WaitFor(() => Screen() == "MLChangeVanstockViewModel", 5);
+			}
+			catch (System.TimeoutException)
+			{
+				return;
+			}
+			global::EvviRel.AppBase.MApplication.Instance.PostponeExecuteInUI(() => { global::EvviRel.AppBase.X.XApplication.Instance.ClearNavigation(); MLApplication.MLInstance.ShowMainMenu(); });
+			WaitFor(() => Screen() != "MLChangeVanstockViewModel");
+			CloseDialogs();
+		}
+	}
+}
