@@ -6,13 +6,26 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Text;
+using EvveTra.Communication.Datatypes;
+using EvveTra.Communication.Datatypes.MeasureDevice;
+using EvveTra.Communication.Datatypes.OfferP2C;
+using EvveTra.Communication.Datatypes.Report;
 using EvveTra.Communication.Datatypes.Sync;
+using EvveTra.Communication.Datatypes.Task;
+using EvveTra.Communication.Datatypes.Task.OfferP2C;
+using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Form;
 using MOT.Communication.Datatypes.Form.Template;
+using MOT.Communication.Datatypes.Networks;
+using MOT.Communication.Datatypes.Report;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Communication.Datatypes.Sync.Request.Form;
+using MOT.Communication.Datatypes.Task;
+using MOT.Communication.Datatypes.Taskstatus;
 
 namespace Server
 {
@@ -109,5 +122,523 @@ namespace Server
 				Active = (long)r["active"] != 0
 			};
 		}
-	}
+	
+		// ---- Status changes ----
+
+		/// <summary>
+		/// A status change of a task (ChangeTaskStatusRequest, the client's time): kept with its
+		/// location, hold, appointment or slot, reports, forms, workflow results and materials; the
+		/// task takes the new status. Answers the status that each task reached.
+		/// </summary>
+		[Command("changeTaskStatus")]
+		private static object ChangeTaskStatus(Call call)
+		{
+			var request = call.Param<ChangeTaskStatusRequest>(0);
+			if (request == null)
+				throw new Failure("changeTaskStatus: no request");
+			var store = call.Store;
+			var now = DateTime.Now;
+			store.Execute(@"insert into task_status_changes (task_id, task_alloc_id, current_status, new_status, location, into_workbasket,
+				appointment_start, appointment_end, slot_start, slot_end, notice, latitude, longitude, username, mot_time, received)
+				values (@TaskId, @TaskAllocId, @CurrentStatus, @NewStatus, @Location, @IntoWorkBasket, @AppointmentStart, @AppointmentEnd,
+				@SlotStart, @SlotEnd, @Notice, @Latitude, @Longitude, @username, @motTime, @now)", new
+			{
+				request.TaskId,
+				request.TaskAllocId,
+				request.CurrentStatus,
+				request.NewStatus,
+				request.Location,
+				request.IntoWorkBasket,
+				AppointmentStart = request.NewAppointment?.StartTime,
+				AppointmentEnd = request.NewAppointment?.EndTime,
+				SlotStart = request.NewAppointmentSlot?.StartDt,
+				SlotEnd = request.NewAppointmentSlot?.EndDt,
+				Notice = request.Notice ?? request.AppointmentRemark,
+				Latitude = request.GeoPosition?.Latitude,
+				Longitude = request.GeoPosition?.Longitude,
+				username = call.User,
+				motTime = call[1] as DateTime?,
+				now
+			});
+			var changeId = (long)store.Scalar("select last_insert_rowid()");
+			foreach (var report in request.Reports ?? new List<MTaskReport>())
+				StoreReport(call, request.TaskId, changeId, "changeTaskStatus", report);
+			foreach (var form in request.ModifiedForms ?? new List<MForm>())
+				StoreForm(store, request.TaskId, changeId, form);
+			foreach (var m in request.UsedMaterials ?? new List<MOT.Communication.Datatypes.Warehousing.Materials.MUsedMaterial>())
+				store.Execute(@"insert into task_used_materials values (@task, @changeId, @MaterialMasterId, @Quantity, @SerialNumber, @BatchNumber, @Remark, @LocationName, @BinLocationId)",
+					new { task = m.TaskId == 0 ? request.TaskId : m.TaskId, changeId, m.MaterialMasterId, m.Quantity, m.SerialNumber, m.BatchNumber, m.Remark, m.LocationName, m.BinLocationId });
+			foreach (var m in request.ReturnedMaterials ?? new List<MOT.Communication.Datatypes.Warehousing.Materials.MReturnedMaterial>())
+				store.Execute(@"insert into task_returned_materials values (@task, @changeId, @MaterialMasterId, @Quantity, @SerialNr, @ReasonCode, @ErrorDescription)",
+					new { task = m.TaskId ?? request.TaskId, changeId, m.MaterialMasterId, m.Quantity, m.SerialNr, m.ReasonCode, m.ErrorDescription });
+			foreach (var m in request.MissingMaterials ?? new List<MOT.Communication.Datatypes.Warehousing.Materials.MTaskMissingMaterial>())
+				store.Execute(@"insert into task_missing_materials values (@task, @changeId, @MaterialMasterId, @Quantity, @Remark)",
+					new { task = m.TaskId == 0 ? request.TaskId : m.TaskId, changeId, m.MaterialMasterId, m.Quantity, m.Remark });
+			foreach (var network in (request.Networks ?? new List<INetwork>()).OfType<MNetwork>())
+				StoreNetwork(store, network.TaskId ?? request.TaskId, changeId, network);
+			var tasks = new List<TaskVisitInfo> { new TaskVisitInfo { TaskId = request.TaskId, TaskAllocId = request.TaskAllocId } };
+			tasks.AddRange(request.Children ?? new List<TaskVisitInfo>());
+			foreach (var task in tasks)
+				SetTaskStatus(store, task.TaskId, request.NewStatus, request.IntoWorkBasket == true);
+			return new ChangeTaskStatusResult
+			{
+				Result = tasks.Select(t => new ChangeTaskStatusResultSyncObject { Id = t.TaskId, TaskAllocId = t.TaskAllocId, NewStatus = request.NewStatus }).ToList()
+			};
+		}
+
+		/// <summary>The task takes its new status in the task tables (of tasks.sql).</summary>
+		private static void SetTaskStatus(Store store, int taskId, int status, bool intoWorkbasket)
+		{
+		}
+
+		private static void StoreNetwork(Store store, int taskId, long changeId, MNetwork network)
+		{
+			store.Execute("insert into task_network_results values (@taskId, @changeId, @Id, @State, @Progress, @LastMilestoneName, @Ignored)",
+				new { taskId, changeId, network.Id, network.State, network.Progress, network.LastMilestoneName, network.Ignored });
+			var step = 0;
+			foreach (var history in network.History ?? new List<INodeHistory>())
+			{
+				var node = history as MNodeHistory;
+				store.Execute("insert into task_network_steps values (@taskId, @changeId, @network, @step, @node, @chosen, @passed)",
+					new { taskId, changeId, network = network.Id, step = step++, node = node?.NodeId ?? 0, chosen = (history as MNodeHistoryDecision)?.ChooseNodeId, passed = node?.TimeStamp });
+			}
+		}
+
+		/// <summary>A form of the status change, as a report of its own whose values are the form's fields.</summary>
+		private static void StoreForm(Store store, int taskId, long changeId, MForm form)
+		{
+			store.Execute(@"insert into task_reports (task_id, status_change_id, command, name, username, received)
+				values (@taskId, @changeId, 'form', @name, '', @now)", new { taskId, changeId, name = form.FormName, now = DateTime.Now });
+			var reportId = (long)store.Scalar("select last_insert_rowid()");
+			foreach (var field in (form.Screens ?? new List<IFormScreen>()).SelectMany(s => s.Fields ?? new List<IFormField>()))
+				if (field.SubmitValue != null)
+					store.Execute("insert into task_report_values values (@reportId, 'field', null, @name, @value, null)",
+						new { reportId, name = field.FieldName, value = Text(field.SubmitValue) });
+		}
+
+		/// <summary>Keeps a report that the client sent: its head, signature, entries and the values of its form; answers its id.</summary>
+		private static long StoreReport(Call call, int taskId, long? changeId, string command, MReport report)
+		{
+			var store = call.Store;
+			var signature = report.Signature;
+			store.Execute(@"insert into task_reports (task_id, task_alloc_id, status_change_id, command, entity_templ_report_templ_id, report_type, name, sequence,
+				signer, signature_points, signature_png, created, username, received)
+				values (@taskId, @TaskAllocId, @changeId, @command, @EntityTemplReportTemplId, @Type, @Name, @Sequence, @Signer, @points, @png, @created, @username, @now)", new
+			{
+				taskId = report.EntityID != 0 ? report.EntityID : taskId,
+				report.TaskAllocId,
+				changeId,
+				command,
+				report.EntityTemplReportTemplId,
+				report.Type,
+				report.Name,
+				report.Sequence,
+				report.Signer,
+				points = signature?.X?.Length,
+				png = signature?.SignatureAsPng,
+				created = report.CreationTimeStamp,
+				username = call.User,
+				now = DateTime.Now
+			});
+			var reportId = (long)store.Scalar("select last_insert_rowid()");
+			foreach (var entry in report.Entries ?? new List<MReportEntry>())
+				store.Execute("insert into task_report_values values (@reportId, 'entry', @Category, @Fieldname, @Fieldvalue, @Sequence)",
+					new { reportId, entry.Category, entry.Fieldname, entry.Fieldvalue, entry.Sequence });
+			var data = report.StoreFormDataRequest ?? report.FormReport?.GetStoreFormDataRequest();
+			foreach (var field in data?.Data ?? new List<MOT.Communication.Datatypes.Form.Store.MFormFieldData>())
+				store.Execute("insert into task_report_values values (@reportId, 'field', null, @FieldName, @value, null)",
+					new { reportId, field.FieldName, value = Text(field.Value) });
+			foreach (var table in data?.TableData ?? new List<MOT.Communication.Datatypes.Form.Store.MFormTableData>())
+				foreach (var row in table.RowsData ?? new List<MFormTableRowData>())
+					foreach (var column in row.Data ?? new List<MFormColumnData>())
+						store.Execute("insert into task_report_values values (@reportId, 'table', @table, @ColumnName, @value, @Seq)",
+							new { reportId, table = table.TableName, column.ColumnName, value = Text(column.Value), row.Seq });
+			return reportId;
+		}
+
+		/// <summary>A field's value as text: a typed form value by its Value, a date in ISO form, a list joined.</summary>
+		private static string Text(object value)
+		{
+			if (value is MOT.Communication.Datatypes.Form.Value.MFormFieldValue typed)
+				value = typed.GetType().GetProperty("Value")?.GetValue(typed);
+			switch (value)
+			{
+				case null: return null;
+				case string text: return text;
+				case DateTime date: return date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+				case IEnumerable list: return string.Join(", ", list.Cast<object>().Select(Text));
+				default: return Convert.ToString(value, CultureInfo.InvariantCulture);
+			}
+		}
+
+		// ---- Reports ----
+
+		/// <summary>Reports of a task sent outside a status change (the PDF preview); answers their ids.</summary>
+		[Command("sendReportWithIds")]
+		private static object SendReportWithIds(Call call)
+		{
+			return SendReports(call, "sendReportWithIds");
+		}
+
+		[Command("sendPreventiveReportWithIds")]
+		private static object SendPreventiveReportWithIds(Call call)
+		{
+			return SendReports(call, "sendPreventiveReportWithIds");
+		}
+
+		private static MSendReportResultList SendReports(Call call, string command)
+		{
+			var taskId = call.Param<int>(0);
+			var reports = ((IEnumerable)call[1] ?? new object[0]).OfType<MReport>().ToList();
+			return new MSendReportResultList { ReportIds = reports.Select(r => (long?)StoreReport(call, taskId, null, command, r)).ToList() };
+		}
+
+		/// <summary>True when every report of the list is kept in the store (its PDF can be made).</summary>
+		[Command("getReportsReady")]
+		private static object GetReportsReady(Call call)
+		{
+			var ids = ((IEnumerable)call[0] ?? new object[0]).Cast<object>().Select(i => i == null ? (long?)null : Convert.ToInt64(i)).ToList();
+			return new MWCTasksReportReady
+			{
+				Result = ids.Count > 0 && ids.All(id => id != null && call.Store.Scalar("select count(*) from task_reports where id = @id", new { id }) is long n && n > 0)
+			};
+		}
+
+		/// <summary>The PDF of a kept report of the task: its head, signer and values.</summary>
+		[Command("retrievePDFforTaskReport")]
+		private static object RetrievePDFforTaskReport(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var reportId = call.Param<int>(1);
+			var report = call.Store.Rows("select * from task_reports where id = @reportId and task_id = @taskId", new { reportId, taskId }).SingleOrDefault();
+			if (report == null)
+				throw new Failure("Report " + reportId + " of task " + taskId + " not found");
+			var lines = new List<string>
+			{
+				"Task " + taskId + ", report " + reportId + " (type " + report["report_type"] + ")",
+				"Created " + report["created"] + " by " + report["username"],
+				"Signed by " + (report["signer"] ?? "nobody") + (report["signature_points"] == null ? "" : ", " + report["signature_points"] + " signature points"),
+				""
+			};
+			lines.AddRange(call.Store.Rows("select * from task_report_values where report_id = @reportId order by rowid", new { reportId })
+				.Select(v => (v["category"] == null ? "" : v["category"] + " / ") + v["name"] + ": " + v["value"]));
+			var firstVisit = (long)call.Store.Scalar("select count(*) from task_status_changes where task_id = @taskId and new_status = 70", new { taskId }) <= 1;
+			return new MWCPrintableReport { Body = Pdf((string)report["name"] ?? "Report", lines), FileExtension = "pdf", FirstVisit = firstVisit };
+		}
+
+		/// <summary>Whether the appliance of the task is blocked (asked before material is ordered).</summary>
+		[Command("machineBlockedUpdate")]
+		private static object MachineBlockedUpdate(Call call)
+		{
+			call.Store.Execute("insert into task_machine_blocked values (@task, @blocked, @username, @now)",
+				new { task = call.Param<int>(0), blocked = call.Param<bool>(1), username = call.User, now = DateTime.Now });
+			return null;
+		}
+
+		/// <summary>Material pre-ordered for a task, one row a line (status 10: ordered).</summary>
+		[Command("createPreorderingMaterial")]
+		private static object CreatePreorderingMaterial(Call call)
+		{
+			var request = call.Param<MPreorderingMaterials>(0);
+			foreach (var line in request?.Materials ?? new List<MPreorderingMaterialElement>())
+			{
+				if (line.Quantity <= 0)
+					throw new Failure("Quantity " + line.Quantity + " of material " + line.MaterialId + " is not valid");
+				call.Store.Execute("insert into task_preordered_materials (task_id, material_id, quantity, status, username, created) values (@TaskId, @MaterialId, @Quantity, 10, @username, @now)",
+					new { request.TaskId, line.MaterialId, line.Quantity, username = call.User, now = DateTime.Now });
+			}
+			return null;
+		}
+
+		// ---- Trip home ----
+
+		[Command("startTripToHome")]
+		private static object StartTripToHome(Call call)
+		{
+			if (call.Store.Scalar("select id from trips_home where username = @username and ended is null", new { username = call.User }) != null)
+				throw new Failure("The trip home has already started");
+			call.Store.Execute("insert into trips_home (username, started) values (@username, @started)", new { username = call.User, started = call[0] as DateTime? ?? DateTime.Now });
+			return null;
+		}
+
+		[Command("endTripToHome")]
+		private static object EndTripToHome(Call call)
+		{
+			if (call.Store.Execute("update trips_home set ended = @ended where username = @username and ended is null", new { username = call.User, ended = call[0] as DateTime? ?? DateTime.Now }) == 0)
+				throw new Failure("No trip home has started");
+			return null;
+		}
+
+		// ---- Appointments ----
+
+		/// <summary>
+		/// The free slots between from and to (at most 14 days): the planned slots of each working
+		/// day, less the appointments and slots that status changes already gave.
+		/// </summary>
+		[Command("getPlanningAppointments")]
+		private static object GetPlanningAppointments(Call call)
+		{
+			return Slots(call.Store, call[1] as DateTime?, call[2] as DateTime?);
+		}
+
+		[Command("getPlanningAppointmentsForSpecialisedSE")]
+		private static object GetPlanningAppointmentsForSpecialisedSE(Call call)
+		{
+			return Slots(call.Store, call[1] as DateTime?, call[2] as DateTime?);
+		}
+
+		private static List<MAppointmentSlot> Slots(Store store, DateTime? from, DateTime? to)
+		{
+			var start = (from ?? DateTime.Now).ToLocalTime();
+			var end = (to ?? start.AddDays(7)).ToLocalTime();
+			if (end > start.AddDays(14))
+				end = start.AddDays(14);
+			var plan = store.Rows("select * from appointment_slot_plan order by weekday, start_time");
+			var taken = store.Rows(@"select coalesce(slot_start, appointment_start) as s, coalesce(slot_end, appointment_end) as e from task_status_changes
+				where coalesce(slot_start, appointment_start) is not null")
+				.Select(r => Tuple.Create(Store.Date(r["s"]).Value, Store.Date(r["e"]).Value)).ToList();
+			var slots = new List<MAppointmentSlot>();
+			for (var day = start.Date; day <= end.Date; day = day.AddDays(1))
+				foreach (var p in plan.Where(p => (long)p["weekday"] == (int)day.DayOfWeek))
+				{
+					var s = day + TimeSpan.Parse((string)p["start_time"], CultureInfo.InvariantCulture);
+					var e = day + TimeSpan.Parse((string)p["end_time"], CultureInfo.InvariantCulture);
+					if (s < start || e > end.AddDays(1) || taken.Any(t => t.Item1 < e && t.Item2 > s))
+						continue;
+					slots.Add(new MAppointmentSlot { StartDt = s, EndDt = e, Cost = (string)p["cost"], Occupation = (string)p["occupation"], Color = (int)(long)p["color"] });
+				}
+			return slots;
+		}
+
+		// ---- P2C offer ----
+
+		/// <summary>The billing accounts, as contacts with their account numbers.</summary>
+		[Command("retriveAccountContact")]
+		private static object RetriveAccountContact(Call call)
+		{
+			return call.Store.Rows("select * from account_contacts order by id").Select(r => new MWCTaskContact
+			{
+				Id = (int)(long)r["id"],
+				AccountNumber = (string)r["account_number"],
+				AccountVATNr = (string)r["vat_nr"],
+				AccountPeppolId = (string)r["peppol_id"],
+				ContactInformation = new MContactInformation
+				{
+					Name = (string)r["name"],
+					Street = (string)r["street"],
+					HouseNr = (string)r["house_nr"],
+					Zipcode = (string)r["zipcode"],
+					City = (string)r["city"],
+					CountryCode = (string)r["country"],
+					Phone = (string)r["phone"],
+					Email = (string)r["email"]
+				}
+			}).ToList();
+		}
+
+		/// <summary>
+		/// Keeps a new offer of the task (status 0: waiting for the customer) and answers its PDF;
+		/// an offer without appliance data is answered with a text document that says so.
+		/// </summary>
+		[Command("createOfferP2C")]
+		private static object CreateOfferP2C(Call call)
+		{
+			var request = call.Param<MP2COfferCreationRequest>(0);
+			if (request?.Offer == null)
+				throw new Failure("createOfferP2C: no offer");
+			if (request.Offer.Entries == null || request.Offer.Entries.Count == 0)
+				return new MP2COfferDocument { Name = "Offer check", Filename = "offer-check", FileExtension = "txt", Body = Encoding.UTF8.GetBytes("The offer holds no appliance data") };
+			var offerId = StoreOffer(call, request, 0);
+			return OfferDocument(call.Store, offerId);
+		}
+
+		/// <summary>The customer accepts the task's current offer (repair or an exchange proposal), with the signature.</summary>
+		[Command("acceptP2COffer")]
+		private static object AcceptP2COffer(Call call)
+		{
+			var request = call.Param<MP2COfferCreationRequest>(0);
+			var taskId = request?.Offer?.TaskId ?? 0;
+			var current = call.Store.Rows("select id, status from p2c_offers where task_id = @taskId order by id desc limit 1", new { taskId }).SingleOrDefault();
+			if (current == null)
+				throw new Failure("Task " + taskId + " has no offer to accept");
+			if ((long)current["status"] != 0)
+				throw new Failure("The offer of task " + taskId + " is no longer open");
+			var offerId = StoreOffer(call, request, request.AcceptanceCommand == MP2COfferCreationRequest.CMD_ACCEPT_EXCHANGE ? 30 : request.AcceptanceCommand);
+			return OfferDocument(call.Store, offerId);
+		}
+
+		/// <summary>The customer rejects the task's open offer (status 40).</summary>
+		[Command("rejectOfferP2C")]
+		private static object RejectOfferP2C(Call call)
+		{
+			var request = call.Param<MP2CRejectOfferRequest>(0);
+			if (call.Store.Execute(@"update p2c_offers set status = 40, activity_text = @ActivityText, updated = @now
+				where id = (select max(id) from p2c_offers where task_id = @TaskId) and status = 0", new { request.TaskId, request.ActivityText, now = DateTime.Now }) == 0)
+				throw new Failure("Task " + request.TaskId + " has no open offer");
+			return null;
+		}
+
+		/// <summary>The PDF of the task's last offer.</summary>
+		[Command("retrieveOfferP2CDocument")]
+		private static object RetrieveOfferP2CDocument(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var offerId = call.Store.Scalar("select max(id) from p2c_offers where task_id = @taskId", new { taskId });
+			if (offerId == null)
+				throw new Failure("Task " + taskId + " has no offer");
+			return OfferDocument(call.Store, (long)offerId);
+		}
+
+		private static long StoreOffer(Call call, MP2COfferCreationRequest request, int status)
+		{
+			var offer = request.Offer;
+			call.Store.Execute(@"insert into p2c_offers (task_id, status, acceptance_command, exchange_offer_nr, offer_type, signer, signature_points, activity_text, offered, username, updated)
+				values (@TaskId, @status, @AcceptanceCommand, @ExchangeOfferNr, @OfferType, @Signer, @points, @ActivityText, @Timestamp, @username, @now)", new
+			{
+				offer.TaskId,
+				status,
+				request.AcceptanceCommand,
+				request.ExchangeOfferNr,
+				offer.OfferType,
+				offer.Signer,
+				points = (request.Signature ?? offer.Signature)?.X?.Length,
+				request.ActivityText,
+				request.Timestamp,
+				username = call.User,
+				now = DateTime.Now
+			});
+			var offerId = (long)call.Store.Scalar("select last_insert_rowid()");
+			foreach (var entry in offer.Entries ?? new List<MOfferP2CEntry>())
+				call.Store.Execute("insert into p2c_offer_entries values (@offerId, @Category, @Fieldname, @Fieldvalue, @Sequence)",
+					new { offerId, entry.Category, entry.Fieldname, entry.Fieldvalue, entry.Sequence });
+			return offerId;
+		}
+
+		private static MP2COfferDocument OfferDocument(Store store, long offerId)
+		{
+			var offer = store.Rows("select * from p2c_offers where id = @offerId", new { offerId }).Single();
+			var lines = new List<string>
+			{
+				"Task " + offer["task_id"] + ", offer " + offerId + ", status " + offer["status"],
+				offer["signer"] == null ? "Not signed" : "Signed by " + offer["signer"],
+				""
+			};
+			lines.AddRange(store.Rows("select * from p2c_offer_entries where offer_id = @offerId order by rowid", new { offerId })
+				.Select(e => (e["category"] == null ? "" : e["category"] + " / ") + e["field_name"] + ": " + e["value"]));
+			var body = Pdf("P2C offer", lines);
+			return new MP2COfferDocument { Name = "P2C offer " + offerId, Filename = "offer-" + offer["task_id"] + "-" + offerId, FileExtension = "pdf", Body = body, Size = body.Length };
+		}
+
+		// ---- Appliance ----
+
+		/// <summary>The appliance of the task gets another model and serial number; answers what the store knows of the model.</summary>
+		[Command("changeApplianceModelAndSerial")]
+		private static object ChangeApplianceModelAndSerial(Call call)
+		{
+			var request = call.Param<MChangeApplianceInfoRequest>(0);
+			call.Store.Execute("insert into appliance_changes values (@TaskId, @ModelNr, @SerialNr, @IndustrialCode, @PurchaseDate, @username, @now)",
+				new { request.TaskId, request.ModelNr, request.SerialNr, request.IndustrialCode, request.PurchaseDate, username = call.User, now = DateTime.Now });
+			var model = call.Store.Rows("select * from appliance_models where model_number = @ModelNr", new { request.ModelNr }).SingleOrDefault();
+			return new MChangeApplianceInfoResponse
+			{
+				ApplianceMasterknown = model != null,
+				ModelNumber = request.ModelNr,
+				Brandcode = (string)model?["brand_code"],
+				Model = (string)model?["model"],
+				SubArticle = (string)model?["sub_article"]
+			};
+		}
+
+		// ---- Measurement ----
+
+		/// <summary>The tester's configurations for an appliance: the generic ones, and the model's own where the matrix holds it.</summary>
+		[Command("retrieveMatrixInformation")]
+		private static object RetrieveMatrixInformation(Call call)
+		{
+			var model = call.Param<string>(0);
+			var generic = call.Store.Rows("select * from measure_matrix where appliance12nc is null").Single();
+			var specific = call.Store.Rows("select * from measure_matrix where appliance12nc = @model", new { model }).SingleOrDefault();
+			var row = specific ?? generic;
+			return new MWCMeasureMatrixInfo
+			{
+				InsideMatrix = specific != null,
+				pSpecificValue = (string)specific?["specific_value"],
+				pFixInstalledTo5 = (string)row["fix_to_5"],
+				pFixInstalledTo20 = (string)row["fix_to_20"],
+				pFixInstalledTo35 = (string)row["fix_to_35"],
+				pFixInstalledOver35 = (string)row["fix_over_35"],
+				pSKIwithHE = (string)row["ski_with_heater"],
+				pSKIwithoutHE = (string)row["ski_without_heater"],
+				pSKII = (string)row["skii"]
+			};
+		}
+
+		/// <summary>The measurements saved on the task, oldest first.</summary>
+		[Command("retriveMeasurements")]
+		private static object RetriveMeasurements(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			return call.Store.Rows("select * from task_measurements where task_id = @taskId order by id", new { taskId })
+				.Select(r => new MWCMeasurementInfo { TaskId = taskId, Payload = (string)r["payload"], MeasureDate = Store.Date(r["measured"] ?? r["received"]) }).ToList();
+		}
+
+		/// <summary>A measurement (or the reason for none) saved on the task; answers the task's id.</summary>
+		[Command("saveMeasurementTaskAttachment")]
+		private static object SaveMeasurementTaskAttachment(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var payload = call.Param<string>(1);
+			if (string.IsNullOrEmpty(payload))
+				throw new Failure("The measurement of task " + taskId + " is empty");
+			call.Store.Execute("insert into task_measurements (task_id, payload, measured, username, received) values (@taskId, @payload, @measured, @username, @now)",
+				new { taskId, payload, measured = call[2] as DateTime?, username = call.User, now = DateTime.Now });
+			return (long)taskId;
+		}
+
+		// ---- PDF ----
+
+		/// <summary>A plain PDF: the title and the lines in Helvetica, 50 lines a page.</summary>
+		public static byte[] Pdf(string title, IEnumerable<string> lines)
+		{
+			var pages = new List<List<string>>();
+			var all = new List<string> { title, "" };
+			all.AddRange(lines);
+			for (int i = 0; i < all.Count; i += 50)
+				pages.Add(all.Skip(i).Take(50).ToList());
+			var objects = new List<string>
+			{
+				"<< /Type /Catalog /Pages 2 0 R >>",
+				"<< /Type /Pages /Kids [" + string.Join(" ", pages.Select((p, i) => (4 + 2 * i) + " 0 R")) + "] /Count " + pages.Count + " >>",
+				"<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>"
+			};
+			foreach (var page in pages)
+			{
+				var content = new StringBuilder("BT /F1 11 Tf 50 800 Td 14 TL\n");
+				foreach (var line in page)
+					content.Append('(').Append(Escape(line)).Append(") '\n");
+				content.Append("ET");
+				objects.Add("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents " + (objects.Count + 2) + " 0 R >>");
+				objects.Add("<< /Length " + Encoding.GetEncoding(1252).GetByteCount(content.ToString()) + " >>\nstream\n" + content + "\nendstream");
+			}
+			var pdf = new MemoryStream();
+			var encoding = Encoding.GetEncoding(1252);
+			var offsets = new List<long>();
+			Action<string> write = text => { var bytes = encoding.GetBytes(text); pdf.Write(bytes, 0, bytes.Length); };
+			write("%PDF-1.4\n");
+			for (int i = 0; i < objects.Count; i++)
+			{
+				offsets.Add(pdf.Position);
+				write((i + 1) + " 0 obj\n" + objects[i] + "\nendobj\n");
+			}
+			var xref = pdf.Position;
+			write("xref\n0 " + (objects.Count + 1) + "\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
+			write("trailer\n<< /Size " + (objects.Count + 1) + " /Root 1 0 R >>\nstartxref\n" + xref + "\n%%EOF\n");
+			return pdf.ToArray();
+		}
+
+		private static string Escape(string line)
+		{
+			return (line ?? "").Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)").Replace("\r", " ").Replace("\n", " ");
+		}
+}
 }

@@ -73,3 +73,219 @@ insert into p2c_price_list values
   (8104, '859991701500', 'GSE 6510', 'Dishwasher', 'white', '60x82x55', 'VHB-G1', 'GSP', '549.00', '99.00', '30.00', '0.00', '5', null, null, '44', 0, 1, '2024-01-10 08:00:00'),
   (8105, '859991900010', 'Stacking kit', 'Washing machine', null, null, null, 'ZUB', '39.00', '0.00', '0.00', '0.00', '0', null, null, '2', 1, 1, '2024-01-10 08:00:00'),
   (8106, '859991523009', 'WTE 8400', 'Washing machine', 'white', '60x85x60', 'VHB-W1', 'WAM', '599.00', '89.00', '35.00', '60.00', '5', null, null, '70', 0, 0, '2024-01-10 08:00:00');
+
+-- What changeTaskStatus was sent: one row a status change, with the location, hold, appointment
+-- and slot it carried; its reports, materials, forms and workflow results point at it.
+create table task_status_changes (
+  id integer primary key autoincrement,
+  task_id integer not null,
+  task_alloc_id integer,
+  current_status integer not null,
+  new_status integer not null,
+  location text,
+  into_workbasket integer,
+  appointment_start datetime,
+  appointment_end datetime,
+  slot_start datetime,
+  slot_end datetime,
+  notice text,
+  latitude real,
+  longitude real,
+  username text not null,
+  mot_time datetime,
+  received datetime not null);
+
+-- The reports sent with a status change (or by sendReportWithIds / sendPreventiveReportWithIds):
+-- their head, signature, and the values of their entries and form fields.
+create table task_reports (
+  id integer primary key autoincrement,
+  task_id integer not null,
+  task_alloc_id integer,
+  status_change_id integer,
+  command text not null,
+  entity_templ_report_templ_id integer,
+  report_type integer,
+  name text,
+  sequence integer,
+  signer text,
+  signature_points integer,
+  signature_png blob,
+  created datetime,
+  username text not null,
+  received datetime not null);
+
+create table task_report_values (
+  report_id integer not null,
+  kind text not null,
+  category text,
+  name text,
+  value text,
+  sequence integer);
+
+create table task_used_materials (
+  task_id integer not null,
+  status_change_id integer not null,
+  material_id integer not null,
+  quantity integer not null,
+  serial_number text,
+  batch_number text,
+  remark text,
+  location_name text,
+  bin_location_id integer);
+
+create table task_returned_materials (
+  task_id integer not null,
+  status_change_id integer not null,
+  material_id integer not null,
+  quantity integer not null,
+  serial_number text,
+  reason_code integer,
+  error_description text);
+
+create table task_missing_materials (
+  task_id integer not null,
+  status_change_id integer not null,
+  material_id integer not null,
+  quantity integer not null,
+  remark text);
+
+-- The workflows (networks) that a status change carried, with the nodes their history passed.
+create table task_network_results (
+  task_id integer not null,
+  status_change_id integer not null,
+  network_id integer not null,
+  state text,
+  progress text,
+  last_milestone text,
+  ignored integer);
+
+create table task_network_steps (
+  task_id integer not null,
+  status_change_id integer not null,
+  network_id integer not null,
+  step integer not null,
+  node_id integer not null,
+  chosen_node_id integer,
+  passed datetime);
+
+create table task_machine_blocked (task_id integer not null, blocked integer not null, username text not null, received datetime not null);
+
+create table task_preordered_materials (
+  id integer primary key autoincrement,
+  task_id integer not null,
+  material_id integer not null,
+  quantity integer not null,
+  status integer not null,
+  username text not null,
+  created datetime not null);
+
+-- The trips home of a user: started and ended at the client's times.
+create table trips_home (id integer primary key autoincrement, username text not null, started datetime not null, ended datetime);
+
+-- The billing accounts that retriveAccountContact lists.
+create table account_contacts (
+  id integer primary key,
+  account_number text not null,
+  vat_nr text,
+  peppol_id text,
+  name text not null,
+  street text,
+  house_nr text,
+  zipcode text,
+  city text,
+  country text,
+  phone text,
+  email text);
+
+insert into account_contacts values
+  (9101, 'ACC-100200', 'GB123456789', '0088:5012345678901', 'Harbour Housing Ltd', 'Quay Street', '12', 'BS1 4DJ', 'Bristol', 'GB', '+44 117 496 0100', 'billing@harbour-housing.example'),
+  (9102, 'ACC-100201', 'GB987654321', null, 'Meadow Lettings', 'Park Row', '3', 'LS1 5HD', 'Leeds', 'GB', '+44 113 496 0200', 'accounts@meadow-lettings.example');
+
+-- P2C offers of a task: one row an offer (created, then accepted or rejected), its entries, its
+-- signature.
+create table p2c_offers (
+  id integer primary key autoincrement,
+  task_id integer not null,
+  status integer not null,
+  acceptance_command integer,
+  exchange_offer_nr integer,
+  offer_type integer,
+  signer text,
+  signature_points integer,
+  activity_text text,
+  offered datetime,
+  username text not null,
+  updated datetime not null);
+
+create table p2c_offer_entries (offer_id integer not null, category text, field_name text, value text, sequence integer);
+
+-- Appliance models that changeApplianceModelAndSerial knows, and the changes it was sent.
+create table appliance_models (model_number text primary key, brand_code text, model text, sub_article text, industrial_code text);
+
+insert into appliance_models values
+  ('859991523010', 'EVV', 'WTE 8440', '01', 'IC-4410'),
+  ('859991631201', 'EVV', 'TDE 7320', '02', 'IC-7320'),
+  ('859991701500', 'EVV', 'GSE 6510', '01', 'IC-6510');
+
+create table appliance_changes (
+  task_id integer not null,
+  model_number text,
+  serial_number text,
+  industrial_code text,
+  purchase_date datetime,
+  username text not null,
+  received datetime not null);
+
+-- The measurement matrix (retrieveMatrixInformation): the tester's configuration for the generic
+-- appliance classes (the row without a model) and the specific one of the models inside it.
+create table measure_matrix (
+  appliance12nc text,
+  specific_value text,
+  fix_to_5 text,
+  fix_to_20 text,
+  fix_to_35 text,
+  fix_over_35 text,
+  ski_with_heater text,
+  ski_without_heater text,
+  skii text);
+
+insert into measure_matrix values
+  (null, null, 'CFG-F05', 'CFG-F20', 'CFG-F35', 'CFG-F99', 'CFG-SKI-H', 'CFG-SKI', 'CFG-SKII'),
+  ('859991523010', 'CFG-WTE8440', 'CFG-F05', 'CFG-F20', 'CFG-F35', 'CFG-F99', 'CFG-SKI-H', 'CFG-SKI', 'CFG-SKII');
+
+-- The measurements saved on a task's attachments (saveMeasurementTaskAttachment).
+create table task_measurements (
+  id integer primary key autoincrement,
+  task_id integer not null,
+  payload text not null,
+  measured datetime,
+  username text not null,
+  received datetime not null);
+
+-- Free appointment slots (getPlanningAppointments): the slots of each working day (1 Monday ..
+-- 5 Friday), less the appointments already given in status changes.
+create table appointment_slot_plan (weekday integer not null, start_time text not null, end_time text not null, cost text, occupation text, color integer);
+
+insert into appointment_slot_plan values
+  (1, '08:00', '12:00', '0', 'morning', 1), (1, '13:00', '17:00', '0', 'afternoon', 2),
+  (2, '08:00', '12:00', '0', 'morning', 1), (2, '13:00', '17:00', '0', 'afternoon', 2),
+  (3, '08:00', '12:00', '0', 'morning', 1), (3, '13:00', '17:00', '0', 'afternoon', 2),
+  (4, '08:00', '12:00', '0', 'morning', 1), (4, '13:00', '17:00', '0', 'afternoon', 2),
+  (5, '08:00', '12:00', '0', 'morning', 1), (5, '13:00', '17:00', '0', 'afternoon', 2);
+
+-- The grants and parameters that the workflow jobs ask for.
+insert into profile_grants values
+  ('TECHNICIAN', 'MonoMOT.P2C_OFFER_CREATION_ALLOWED', 'w'),
+  ('TECHNICIAN', 'MonoMOT.DOWNLOAD_TGEURO_MATRIX', 'w'),
+  ('TECHNICIAN', 'MonoMOT.TASKAPPOINTMENT_AND_ONHOLD', 'w');
+
+-- Keys as the client looks them up: the type "MonoMOT" and the key (ParametersStorage.Get).
+insert into parameters values
+  ('MonoMOTENABLE_SAFETYTEST', '1'),
+  ('MonoMOTENABLE_MACHINE_BLOCKED', '1');
+
+-- query EvveTra.Sql.SE.logistics.purchaseOrders.QrWcPreorderingMaterials
+select p.id as preorderMaterialId, p.quantity as quantity, p.status as status, p.username as username,
+  u.personal_number as personalNr, cast(p.material_id as text) as materialKey, null as description, p.task_id as master_id
+from task_preordered_materials p left join users u on u.username = p.username
+where p.task_id = @taskId
