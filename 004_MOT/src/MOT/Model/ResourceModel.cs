@@ -235,7 +235,7 @@ namespace MOT.Model
         /// </summary>
         public void StartTripToHome(IAsyncResultHandler<object> handler)
         {
-            SetTripStatus((int)ResourceTripStatusEnum.To);
+            SetTripStatus((int)ResourceTripStatusEnum.Back);
             MLApplication.MLInstance.MainCommunicationManager.ExecRpcAsynch<object>("startTripToHome", true, handler, RpcTimeout, false, DateTime.Now);
         }
 
