@@ -322,7 +322,8 @@ namespace Server
 			};
 			lines.AddRange(call.Store.Rows("select * from task_report_values where report_id = @reportId order by rowid", new { reportId })
 				.Select(v => (v["category"] == null ? "" : v["category"] + " / ") + v["name"] + ": " + v["value"]));
-			var firstVisit = (long)call.Store.Scalar("select count(*) from task_status_changes where task_id = @taskId and new_status = 70", new { taskId }) <= 1;
+			// The first visit: the task was never put on hold (160) before.
+			var firstVisit = (long)call.Store.Scalar("select count(*) from task_status_changes where task_id = @taskId and new_status = 160", new { taskId }) == 0;
 			return new MWCPrintableReport { Body = Pdf((string)report["name"] ?? "Report", lines), FileExtension = "pdf", FirstVisit = firstVisit };
 		}
 
@@ -367,47 +368,6 @@ namespace Server
 			if (call.Store.Execute("update trips_home set ended = @ended where username = @username and ended is null", new { username = call.User, ended = call[0] as DateTime? ?? DateTime.Now }) == 0)
 				throw new Failure("No trip home has started");
 			return null;
-		}
-
-		// ---- Appointments ----
-
-		/// <summary>
-		/// The free slots between from and to (at most 14 days): the planned slots of each working
-		/// day, less the appointments and slots that status changes already gave.
-		/// </summary>
-		[Command("getPlanningAppointments")]
-		private static object GetPlanningAppointments(Call call)
-		{
-			return Slots(call.Store, call[1] as DateTime?, call[2] as DateTime?);
-		}
-
-		[Command("getPlanningAppointmentsForSpecialisedSE")]
-		private static object GetPlanningAppointmentsForSpecialisedSE(Call call)
-		{
-			return Slots(call.Store, call[1] as DateTime?, call[2] as DateTime?);
-		}
-
-		private static List<MAppointmentSlot> Slots(Store store, DateTime? from, DateTime? to)
-		{
-			var start = (from ?? DateTime.Now).ToLocalTime();
-			var end = (to ?? start.AddDays(7)).ToLocalTime();
-			if (end > start.AddDays(14))
-				end = start.AddDays(14);
-			var plan = store.Rows("select * from appointment_slot_plan order by weekday, start_time");
-			var taken = store.Rows(@"select coalesce(slot_start, appointment_start) as s, coalesce(slot_end, appointment_end) as e from task_status_changes
-				where coalesce(slot_start, appointment_start) is not null")
-				.Select(r => Tuple.Create(Store.Date(r["s"]).Value, Store.Date(r["e"]).Value)).ToList();
-			var slots = new List<MAppointmentSlot>();
-			for (var day = start.Date; day <= end.Date; day = day.AddDays(1))
-				foreach (var p in plan.Where(p => (long)p["weekday"] == (int)day.DayOfWeek))
-				{
-					var s = day + TimeSpan.Parse((string)p["start_time"], CultureInfo.InvariantCulture);
-					var e = day + TimeSpan.Parse((string)p["end_time"], CultureInfo.InvariantCulture);
-					if (s < start || e > end.AddDays(1) || taken.Any(t => t.Item1 < e && t.Item2 > s))
-						continue;
-					slots.Add(new MAppointmentSlot { StartDt = s, EndDt = e, Cost = (string)p["cost"], Occupation = (string)p["occupation"], Color = (int)(long)p["color"] });
-				}
-			return slots;
 		}
 
 		// ---- P2C offer ----

@@ -262,17 +262,6 @@ create table task_measurements (
   username text not null,
   received datetime not null);
 
--- Free appointment slots (getPlanningAppointments): the slots of each working day (1 Monday ..
--- 5 Friday), less the appointments already given in status changes.
-create table appointment_slot_plan (weekday integer not null, start_time text not null, end_time text not null, cost text, occupation text, color integer);
-
-insert into appointment_slot_plan values
-  (1, '08:00', '12:00', '0', 'morning', 1), (1, '13:00', '17:00', '0', 'afternoon', 2),
-  (2, '08:00', '12:00', '0', 'morning', 1), (2, '13:00', '17:00', '0', 'afternoon', 2),
-  (3, '08:00', '12:00', '0', 'morning', 1), (3, '13:00', '17:00', '0', 'afternoon', 2),
-  (4, '08:00', '12:00', '0', 'morning', 1), (4, '13:00', '17:00', '0', 'afternoon', 2),
-  (5, '08:00', '12:00', '0', 'morning', 1), (5, '13:00', '17:00', '0', 'afternoon', 2);
-
 -- The grants and parameters that the workflow jobs ask for.
 insert into profile_grants values
   ('TECHNICIAN', 'MonoMOT.P2C_OFFER_CREATION_ALLOWED', 'w'),
