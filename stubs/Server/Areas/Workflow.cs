@@ -26,6 +26,7 @@ using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Communication.Datatypes.Sync.Request.Form;
 using MOT.Communication.Datatypes.Task;
 using MOT.Communication.Datatypes.Taskstatus;
+using MOT.Communication.Datatypes.Transactionnetwork;
 
 namespace Server
 {
@@ -269,6 +270,73 @@ namespace Server
 				case IEnumerable list: return string.Join(", ", list.Cast<object>().Select(Text));
 				default: return Convert.ToString(value, CultureInfo.InvariantCulture);
 			}
+		}
+
+		// ---- Guided workflow ----
+
+		/// <summary>
+		/// The guided workflows of a task, each with its transition (source and destination status,
+		/// mandatory, auto start) and its instance on the task (NetworkStateId): the networks of the
+		/// task's type, new. getActiveTaskInfo sends them for the active task.
+		/// </summary>
+		public static Dictionary<MSatusTransactionNetworkInfo, MNetwork> TransactionNetworks(Store store, int taskId)
+		{
+			var result = new Dictionary<MSatusTransactionNetworkInfo, MNetwork>();
+			foreach (var stn in store.Rows("select n.* from task_type_networks n join tasks t on t.task_type_id = n.task_type_id where t.id = @taskId order by n.sequence, n.id", new { taskId }))
+			{
+				var stnId = (long)stn["id"];
+				if (store.Scalar("select id from task_networks where task_id = @taskId and stn_id = @stnId", new { taskId, stnId }) == null)
+					store.Execute("insert into task_networks (task_id, stn_id) values (@taskId, @stnId)", new { taskId, stnId });
+				var stateId = (long)store.Scalar("select id from task_networks where task_id = @taskId and stn_id = @stnId", new { taskId, stnId });
+				var networkId = (long)stn["network_id"];
+				var head = store.Rows("select * from networks where id = @networkId", new { networkId }).Single();
+				var network = new MNetwork
+				{
+					Id = (int)networkId,
+					NetworkStateId = (int)stateId,
+					TaskId = taskId,
+					NetworkProcessName = (string)head["process_name"],
+					Description = (string)head["description"],
+					Progress = "Workflow",
+					State = "New",
+					NodeList = store.Rows("select * from network_nodes where network_id = @networkId order by id", new { networkId }).Select(n => (INode)new MNode
+					{
+						Id = (int)(long)n["id"],
+						NodeId = (int)(long)n["id"],
+						Name = (string)n["name"],
+						TypeName = (string)n["type_name"],
+						StateName = "Idle",
+						LocalizedText = (string)n["localized_text"],
+						Description = (string)n["description"],
+						Milestone = n["milestone_name"] != null,
+						MilestoneName = (string)n["milestone_name"],
+						Form = n["form_template_id"] == null ? null : Form(store, (long)n["form_template_id"]),
+						Parameters = new List<INodeParameter>()
+					}).ToList(),
+					NodeLink = store.Rows("select * from network_links where network_id = @networkId order by rowid", new { networkId }).Select(l => (INodeLink)new MNodeLink
+					{
+						StartNodeId = (int)(long)l["start_node_id"],
+						EndNodeId = (int)(long)l["end_node_id"],
+						Name = (string)l["name"],
+						LocalizedText = (string)l["localized_text"],
+						ShowSequence = (int)(long)l["show_sequence"],
+						TypeName = "Normal"
+					}).ToList()
+				};
+				var info = new MSatusTransactionNetworkInfo
+				{
+					StnId = (int)stateId,
+					TaskId = taskId,
+					SourceStatus = (int)(long)stn["source_status"],
+					DestinationStatus = (int)(long)stn["destination_status"],
+					Mandatory = (long)stn["mandatory"] != 0,
+					AutoStart = (long)stn["auto_start"] != 0,
+					Sequence = (int)(long)stn["sequence"],
+					Crc = networkId * 1000 + stnId
+				};
+				result[info] = network;
+			}
+			return result;
 		}
 
 		// ---- Reports ----

@@ -262,6 +262,63 @@ create table task_measurements (
   username text not null,
   received datetime not null);
 
+-- Guided workflows ("networks"): a network's nodes (Start, Activation, Decision, End; an
+-- activation node may show a form template) and links, and the status transitions of a task type
+-- that run it (getActiveTaskInfo sends those of the active task, each with its instance on the
+-- task, task_networks).
+create table networks (id integer primary key, process_name text not null, description text);
+
+create table network_nodes (
+  network_id integer not null,
+  id integer not null,
+  name text not null,
+  type_name text not null,
+  localized_text text,
+  description text,
+  milestone_name text,
+  form_template_id integer);
+
+create table network_links (
+  network_id integer not null,
+  start_node_id integer not null,
+  end_node_id integer not null,
+  name text,
+  localized_text text,
+  show_sequence integer not null default 0);
+
+create table task_type_networks (
+  id integer primary key,
+  task_type_id integer not null,
+  network_id integer not null,
+  source_status integer not null,
+  destination_status integer not null,
+  mandatory integer not null default 0,
+  auto_start integer not null default 0,
+  sequence integer not null default 0);
+
+create table task_networks (id integer primary key autoincrement, task_id integer not null, stn_id integer not null);
+
+insert into networks values
+  (601, 'Diagnosis', 'Guided diagnosis of a washing machine that does not drain');
+
+insert into network_nodes values
+  (601, 6011, 'Start', 'Start', 'Start', null, null, null),
+  (601, 6012, 'CheckPump', 'Activation', 'Check the drain pump', 'Open the pump cover and check the pump turns freely', null, null),
+  (601, 6013, 'PumpBlocked', 'Decision', 'Is the pump blocked?', null, null, null),
+  (601, 6014, 'CleanPump', 'Activation', 'Clean the pump', 'Remove the foreign body and run a drain programme', null, null),
+  (601, 6015, 'ReplacePump', 'Activation', 'Replace the pump', 'Fit a new drain pump and check it for leaks', null, null),
+  (601, 6016, 'SafetyCheck', 'Activation', 'Safety check', null, null, 7002),
+  (601, 6017, 'End', 'End', 'End', null, null, null);
+
+insert into network_links values
+  (601, 6011, 6012, null, null, 0),
+  (601, 6012, 6013, null, null, 0),
+  (601, 6013, 6014, 'Yes', 'Yes, blocked', 1),
+  (601, 6013, 6015, 'No', 'No, it turns but does not pump', 2),
+  (601, 6014, 6016, null, null, 0),
+  (601, 6015, 6016, null, null, 0),
+  (601, 6016, 6017, null, null, 0);
+
 -- The grants and parameters that the workflow jobs ask for.
 insert into profile_grants values
   ('TECHNICIAN', 'MonoMOT.P2C_OFFER_CREATION_ALLOWED', 'w'),
