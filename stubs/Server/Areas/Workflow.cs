@@ -272,6 +272,47 @@ namespace Server
 			}
 		}
 
+		// ---- Forms of the tasks ----
+
+		/// <summary>
+		/// The forms of the task sync: the form template of each report template (and of its
+		/// signatures), as the report's form of that task, left out where the client holds it
+		/// unchanged (its crc); forms that the store does not hold are answered as deleted.
+		/// </summary>
+		[Command("synchronizeForms")]
+		private static object SynchronizeForms(Call call)
+		{
+			var request = call.Param<MSyncRequest>(0);
+			var answer = new List<MSyncObject>();
+			foreach (var item in request?.SyncList ?? new List<MSyncRequestObject>())
+			{
+				if (item is MOT.Communication.Datatypes.Form.Sync.MFormTplSyncRequestObj template)
+				{
+					var form = Form(call.Store, template.Id);
+					if (form != null)
+					{
+						form.Crc = template.Id * 1000 + form.VersionId;
+						if (form.Crc == template.Hash)
+							continue;
+						form.FormInstance = new MFormIns { FormType = form.Type, TaskId = template.TaskId, OwnerId = template.TaskId, ConfigId = template.EntityTemplReportTemplId, ExtraParam = template.Key };
+					}
+					answer.Add(new MOT.Communication.Datatypes.Form.Sync.MFormTplSyncResponceObj
+					{
+						Id = template.Id,
+						Key = template.Key,
+						TaskId = template.TaskId,
+						EntityTemplReportTemplId = template.EntityTemplReportTemplId,
+						Value = form
+					});
+				}
+				else if (item is MOT.Communication.Datatypes.Form.Sync.MFilledFormSyncRequestObj filled)
+					answer.Add(new MOT.Communication.Datatypes.Form.Sync.MFilledFormSyncResponceObj { Id = item.Id, FormIns = filled.FormIns, Deleted = true });
+				else if (item is MOT.Communication.Datatypes.Form.Sync.MFormSyncRequestObj taskForm)
+					answer.Add(new MOT.Communication.Datatypes.Form.Sync.MFormSyncResponceObj { Id = item.Id, FormIns = taskForm.FormIns, Deleted = true });
+			}
+			return new MSyncResult { SyncList = answer, LastSyncDate = DateTime.Now };
+		}
+
 		// ---- Guided workflow ----
 
 		/// <summary>
