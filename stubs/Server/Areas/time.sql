@@ -301,11 +301,6 @@ create table time_calendar_actions (
 
 -- The master of the multiple queries (the calendar's sub-queries carry no master_id), as the login
 -- area's small-data sync has it: its two crc groups.
--- query FENTEVEX.Sql.QrFakeMultipleMaster.sql.QrFakeMultipleMaster
-select 1 as ID, 1 as master_id
-union all
-select 2, 2
-
 -- query MOT.Sql.sync.QrCalendarActivity
 -- The small-data sync's calendar activities and range, in its crc group 1.
 select 1 as master_id, a.id as Id, a.absence as Absence, a.absence_type as AbsenceType, a.activity as Activity, a.additional_info as AdditionalInfo,
