@@ -189,7 +189,12 @@ namespace EvviRel.AppBase.Db
         }
       }
 
-      var key = (database as EvviRel.IOS.Database.LOSqliteDB)?.Password;
+      // A file with content (one downloaded from the server has a salt of its own) is attached with
+      // the key, from which SQLCipher derives the file's key. An empty file is attached without it,
+      // so every connection gives it the main database's key and salt: with the key, each
+      // connection would choose a salt of its own before the first write.
+      var file = new System.IO.FileInfo(dbpath);
+      var key = file.Exists && file.Length > 0 ? (database as EvviRel.IOS.Database.LOSqliteDB)?.Password : null;
       database.ExecSql("ATTACH DATABASE '" + EscapeLiteral(dbpath) + "' AS " + QuoteIdentifier(dbalias) + (key == null ? "" : " KEY '" + EscapeLiteral(key) + "'") + ";");
     }
 

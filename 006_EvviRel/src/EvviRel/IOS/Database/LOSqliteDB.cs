@@ -90,7 +90,7 @@ namespace EvviRel.IOS.Database
         /// <summary>
         /// The key the database was opened with ("" for a plain database). SQLCipher attaches a
         /// database named without a key with the main database's derived key and salt, which a
-        /// database made elsewhere does not share, so DatabasePool attaches with this key.
+        /// database made elsewhere does not share, so DatabasePool attaches such a file with this key.
         /// </summary>
         public string Password => new SqliteConnectionStringBuilder(conn.ConnectionString).Password;
 
