@@ -193,10 +193,11 @@ namespace Server
 		}
 
 		/// <summary>
-		/// The client query streams (pub/queryStream, table query_streams): a POST to
-		/// .../tmpAttachment?clientId=&amp;name=&amp;ext= keeps the body of a temporary attachment under
-		/// the hid "tmp:" + its client id; a GET ?id=&amp;cid=&amp;hid= answers the body of that hid.
-		/// Both need the session of the header session_token ("token " + base64(user::profile::token)).
+		/// The client query streams (pub/queryStream): a POST to .../tmpAttachment?clientId=&amp;name=&amp;ext=
+		/// keeps the body of a temporary attachment under its client id (table temp_attachments) until
+		/// a command attaches it; a GET ?id=&amp;cid=&amp;hid= answers the body of that hid (table
+		/// query_streams, or "tmp:" + the client id of a temporary attachment). Both need the session
+		/// of the header session_token ("token " + base64(user::profile::token)).
 		/// </summary>
 		private void QueryStream(HttpListenerRequest request, HttpListenerResponse response, bool upload)
 		{
@@ -226,14 +227,15 @@ namespace Server
 					body = memory.ToArray();
 				}
 				var clientId = request.QueryString["clientId"];
-				Store.Execute("insert or replace into query_streams (hid, cid, id, username, name, body, received) values (@hid, 0, @id, @username, @name, @body, @now)",
-					new { hid = "tmp:" + clientId, id = long.Parse(clientId), username = session["username"], name = request.QueryString["name"], body, now = DateTime.Now });
+				Store.Execute("insert or replace into temp_attachments (client_id, username, name, ext, content, received) values (@clientId, @username, @name, @ext, @body, @now)",
+					new { clientId, username = session["username"], name = request.QueryString["name"], ext = request.QueryString["ext"], body, now = DateTime.Now });
 				Write("stream upload tmp:" + clientId + " " + body.Length + " bytes");
 				Reply(response, 200, "text/plain", Encoding.UTF8.GetBytes("tmp:" + clientId));
 				return;
 			}
 			var hid = request.QueryString["hid"];
-			var stored = request.HttpMethod == "GET" ? Store.Scalar("select body from query_streams where hid = @hid", new { hid }) as byte[] : null;
+			var stored = request.HttpMethod != "GET" ? null : (Store.Scalar("select body from query_streams where hid = @hid", new { hid })
+				?? Store.Scalar("select content from temp_attachments where 'tmp:' || client_id = @hid", new { hid })) as byte[];
 			Write("stream " + hid + (stored == null ? " -> 404" : ""));
 			if (stored == null)
 				Reply(response, 404, "text/plain", Encoding.UTF8.GetBytes("Unknown query stream " + hid));

@@ -70,7 +70,7 @@ namespace Tests.WelveVik
 			var id = Stored("select id from expenses where comment = 'Dinner with the apprentice'");
 			Assert.Equal("25.10", Stored("select amount || '' from expenses where id = " + id));
 			Assert.Equal("Receipt 22: dinner 23.40", System.Text.Encoding.UTF8.GetString((byte[])Stored(
-				"select q.body from expense_attachments a join query_streams q on q.hid = a.hid where a.expense_id = " + id)));
+				"select t.content from expense_attachments a join temp_attachments t on 'tmp:' || t.client_id = a.hid where a.expense_id = " + id)));
 			Assert.NotNull(Stored("select removed from expense_attachments where expense_id = " + id));
 		}
 
@@ -232,8 +232,7 @@ namespace Tests.WelveVik
 		private static void CreateExpense()
 		{
 			var vm = OpenExpenses(out var overview);
-			var edit = Opened("/resource/ExpenseEdit.html", () => MenuCommand(overview, "New"));
-			WaitFor(() => Screen() == "EditExpenseViewModel");
+			var edit = Opened("EditExpenseViewModel", () => MenuCommand(overview, "New"));
 			var expense = (EditExpenseViewModel)Stack.Last.Model;
 			Enter(edit, "type", "SelectedExpenseType", "MEAL");
 			Enter(edit, "comment", "Expense.Comment", "Dinner with the apprentice");
@@ -254,8 +253,7 @@ namespace Tests.WelveVik
 			Fact("overview: " + Describe(new[] { created }) + ", " + string.Join(", ", created.Attachments.Select(a => a.Name)));
 
 			// The saved expense opened again: another amount, the receipt removed.
-			var page = Opened("/resource/ExpenseEdit.html", () => Call(overview, "bindKoObservable", "select" + Guid.NewGuid(), "SelectExpense(" + created.Id + ")"));
-			WaitFor(() => Screen() == "EditExpenseViewModel");
+			var page = Opened("EditExpenseViewModel", () => Call(overview, "bindKoObservable", "select" + Guid.NewGuid(), "SelectExpense(" + created.Id + ")"));
 			var change = (EditExpenseViewModel)Stack.Last.Model;
 			Enter(page, "amount", "Expense.Amount", "25.10");
 			change.Expense.Attachments[0].Deleted = true;
@@ -269,20 +267,17 @@ namespace Tests.WelveVik
 		private static void InfoAlerts()
 		{
 			LoggedIn();
-			var page = Opened("/resource/MlogisticsAlert.html", () => Menu("OpenMlogisticsAlertsCommand"));
-			WaitFor(() => Screen() == "MLogisticsAlertViewModel");
+			var page = Opened("MLogisticsAlertViewModel", () => Menu("OpenMlogisticsAlertsCommand"));
 			var vm = (MLogisticsAlertViewModel)Stack.Last.Model;
 			Fact("alerts: " + string.Join(", ", vm.MlogisticsAlerts.Select(a => a.AlertName + " (" + a.MlogisticsAlertAttachments.Count + " attachment)")));
 			var alert = vm.MlogisticsAlerts.First(a => a.Id == 7001);
-			Call(page, "bindKoObservable", "read" + Guid.NewGuid(), "MarkAlertAsRead(7001)");
-			Fact("confirm: " + Answer("YesCommand"));
+			Fact("confirm: " + Answer(() => Call(page, "bindKoObservable", "read" + Guid.NewGuid(), "MarkAlertAsRead(7001)"), "YesCommand"));
 			WaitFor(() => !MlogisticsAlertsStorage.Instance.MlogisticsAlertsNotReaded.Contains(alert));
 			Fact("read: " + alert.Read);
 
 			var index = vm.MlogisticsAlerts.IndexOf(alert);
 			var name = MLApplication.MLInstance.Platform.FileSystemService.buildtempFilename(0, 0, 7101, "inspection.txt", null);
-			Call(page, "bindKoObservable", "open" + Guid.NewGuid(), "OpenAttachment(7101," + index + ")");
-			Fact("open: " + Answer("YesCommand"));
+			Fact("open: " + Answer(() => Call(page, "bindKoObservable", "open" + Guid.NewGuid(), "OpenAttachment(7101," + index + ")"), "YesCommand"));
 			WaitFor(() => MLApplication.MLInstance.Platform.FileSystemService.ReadTmpFile(name) != null);
 			Fact("file: " + System.Text.Encoding.UTF8.GetString(MLApplication.MLInstance.Platform.FileSystemService.ReadTmpFile(name)));
 			CloseDialogs();
@@ -294,8 +289,7 @@ namespace Tests.WelveVik
 			var vm = OpenPersonalTexts(out var list);
 			Fact("list: " + string.Join(", ", vm.PersonalTextList.Select(t => t.Name)));
 
-			var page = Opened("/personaltext/PersonalText.html", () => Call(list, "bindKoObservable", "new" + Guid.NewGuid(), "AddEditPersonalById(0)"));
-			WaitFor(() => Screen() == "MLPersonalTextViewModel");
+			var page = Opened("MLPersonalTextViewModel", () => Call(list, "bindKoObservable", "new" + Guid.NewGuid(), "AddEditPersonalById(0)"));
 			Enter(page, "name", "Name", "Gate locked");
 			Enter(page, "text", "Descr", "The gate was locked.");
 			MenuCommand(page, "Save");
@@ -308,8 +302,7 @@ namespace Tests.WelveVik
 			var added = vm.PersonalTextList.First(t => t.Name == "Gate locked");
 			Fact("synced: " + added.Name + " " + added.Id);
 
-			page = Opened("/personaltext/PersonalText.html", () => Call(list, "bindKoObservable", "edit" + Guid.NewGuid(), "AddEditPersonalById(" + added.Id + ")"));
-			WaitFor(() => Screen() == "MLPersonalTextViewModel");
+			page = Opened("MLPersonalTextViewModel", () => Call(list, "bindKoObservable", "edit" + Guid.NewGuid(), "AddEditPersonalById(" + added.Id + ")"));
 			Enter(page, "text", "Descr", "The gate was locked, nobody answered.");
 			MenuCommand(page, "Save");
 			WaitFor(() => Screen() == "MLPersonalTextListViewModel");
@@ -329,11 +322,10 @@ namespace Tests.WelveVik
 		private static void Notifications()
 		{
 			LoggedIn();
-			var page = Opened("/notification/NotificationMessage.html", () => Menu("MessagesCommand"));
-			WaitFor(() => Screen() == "MlNotificationMessageViewModel");
+			var page = Opened("MlNotificationMessageViewModel", () => Menu("MessagesCommand"));
 			var vm = (MlNotificationMessageViewModel)Stack.Last.Model;
 			Fact("messages: " + string.Join(", ", vm.MessageList.OrderByDescending(m => m.DATETIME).Select(m => m.MESSAGE + " (" + m.STATUS + ")")));
-			Opened("/notification/NotificationMessageDetail.html", () => Call(page, "bindKoObservable", "select" + Guid.NewGuid(), "SelectMessage(9002)"));
+			Opened("MlNotificationMessageViewModel", () => Call(page, "bindKoObservable", "select" + Guid.NewGuid(), "SelectMessage(9002)"));
 			Fact("detail: " + vm.SelectedMessage.MESSAGE);
 			XApplication.Instance.BackToPreviousScreen();
 			WaitFor(() => Screen() == "MlNotificationMessageViewModel" && Stack.Last.Model == vm);
@@ -363,8 +355,7 @@ namespace Tests.WelveVik
 		private static void NewUix()
 		{
 			LoggedIn();
-			var page = Opened("/Configuration.html", () => Menu("ConfigurationCommand"));
-			WaitFor(() => Screen() == "MlConfigViewModel");
+			var page = Opened("MlConfigViewModel", () => Menu("ConfigurationCommand"));
 			Fact("title: " + ((MlConfigViewModel)Stack.Last.Model).EnableNewUIXCommandTitle);
 			try
 			{
@@ -392,7 +383,7 @@ namespace Tests.WelveVik
 			personal.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
 			personal.Close();
 			AtLoginScreen();
-			var settings = Opened("/settings/SettingsView.html", () => Click(LoginPage(), "settings", "SettingsCommand"));
+			var settings = Opened("SettingsViewModel", () => Click(Opened("LoginViewModel", null), "settings", "SettingsCommand"));
 			Click(settings, "attachments", "ClearAttachmentsCommand");
 			Fact("attachments: " + Dialog() + ", file left: " + (files.ReadTmpFile("leftover-22.txt") != null));
 			Click(settings, "certificates", "ClearClientCertificatesCommand");
@@ -405,12 +396,14 @@ namespace Tests.WelveVik
 
 		private static void BarcodeScanner()
 		{
+			// The page comes from the page store, which a login's sync fills.
+			LoggedIn();
 			AtLoginScreen();
-			var settings = Opened("/settings/SettingsView.html", () => Click(LoginPage(), "settings", "SettingsCommand"));
+			var settings = Opened("SettingsViewModel", () => Click(Opened("LoginViewModel", null), "settings", "SettingsCommand"));
 			for (int round = 0; round < 2; round++)
 			{
-				var scanner = AddedScreenOf("/settings/BarcodeScannerConfigView.html", () => Click(settings, "scanner", "BarcodeScannerConfigCommand"));
-				WaitFor(() => Screen() == "EvveTraBarcodeScannerConfig");
+				var id = Opened("EvveTraBarcodeScannerConfig", () => Click(settings, "scanner", "BarcodeScannerConfigCommand"));
+				var scanner = Tuple.Create(id, Regex.Match(Script("addScreen('" + id + "'").Last(), @"addScreen\('[^']+','([^']+)'").Groups[1].Value);
 				if (round == 0)
 				{
 					Fact("page: " + Browser.LoadFrame(scanner.Item2 + "?page_id=" + scanner.Item1).Contains("ScanSuffix")
@@ -456,10 +449,8 @@ namespace Tests.WelveVik
 		private static void PersonalTextOfExistingName()
 		{
 			LoggedIn();
-			var list = Opened("/personaltext/PersonalTextList.html", () => Menu("OpenPersonalTextCommand"));
-			WaitFor(() => Screen() == "MLPersonalTextListViewModel");
-			var page = Opened("/personaltext/PersonalText.html", () => Call(list, "bindKoObservable", "new" + Guid.NewGuid(), "AddEditPersonalById(0)"));
-			WaitFor(() => Screen() == "MLPersonalTextViewModel");
+			var list = Opened("MLPersonalTextListViewModel", () => Menu("OpenPersonalTextCommand"));
+			var page = Opened("MLPersonalTextViewModel", () => Call(list, "bindKoObservable", "new" + Guid.NewGuid(), "AddEditPersonalById(0)"));
 			Enter(page, "name", "Name", "No access");
 			Enter(page, "text", "Descr", "Another text of the same name.");
 			MenuCommand(page, "Save");
@@ -475,8 +466,7 @@ namespace Tests.WelveVik
 		private static ExpenseViewModel OpenExpenses(out string page)
 		{
 			LoggedIn();
-			page = Opened("/resource/ExpensesOverview.html", () => Menu("ExpensesCommand"));
-			WaitFor(() => Screen() == "ExpenseViewModel");
+			page = Opened("ExpenseViewModel", () => Menu("ExpensesCommand"));
 			var vm = (ExpenseViewModel)Stack.Last.Model;
 			WaitFor(() => vm.FilteredExpenses.Any(e => e.Id == 5001));
 			return vm;
@@ -484,8 +474,7 @@ namespace Tests.WelveVik
 
 		private static MLPersonalTextListViewModel OpenPersonalTexts(out string page)
 		{
-			page = Opened("/personaltext/PersonalTextList.html", () => Menu("OpenPersonalTextCommand"));
-			WaitFor(() => Screen() == "MLPersonalTextListViewModel");
+			page = Opened("MLPersonalTextListViewModel", () => Menu("OpenPersonalTextCommand"));
 			return (MLPersonalTextListViewModel)Stack.Last.Model;
 		}
 
@@ -506,14 +495,19 @@ namespace Tests.WelveVik
 			MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNowAsync(null, SynchSetParameter.FromKey(SmallStuffStorage.Instance.GetKey())).Wait();
 		}
 
-		/// <summary>Page id of the screen of that page that <paramref name="open"/> adds.</summary>
-		private static string Opened(string page, Action open) => AddedScreenOf(page, open).Item1;
-
-		private static Tuple<string, string> AddedScreenOf(string page, Action open)
+		/// <summary>
+		/// Runs <paramref name="open"/> (if any) and waits for a screen of that view model on top
+		/// whose page is there to call; returns the page id.
+		/// </summary>
+		private static string Opened(string model, Action open)
 		{
-			var shown = Script("addScreen(").Count(s => s.Contains(page));
-			open();
-			return AddedScreen(page, shown + 1);
+			var before = Stack.Last;
+			open?.Invoke();
+			string id = null;
+			WaitFor(() => Screen() == model && (open == null || Stack.Last != before)
+				&& (id = Stack.Last.WebViewHandler?.PageId) != null && Platform_Win.Controls.WebView.JsBridge.GetHandlerByPageId(id) != null
+				&& Script("addScreen('" + id + "'").Any());
+			return id;
 		}
 
 		/// <summary>Executes a command of the screen's menu (its action bar), found by its text.</summary>
@@ -523,13 +517,18 @@ namespace Tests.WelveVik
 			Click(page, "menu" + Guid.NewGuid(), "Menus[" + index + "]");
 		}
 
-		/// <summary>The message of the dialog on top, answered with one of its commands (YesCommand, NoCommand, CancelCommand) as its page does.</summary>
-		private static string Answer(string command)
+		/// <summary>
+		/// Runs <paramref name="ask"/>, which shows a dialog, and answers it with one of its commands
+		/// (YesCommand, NoCommand, CancelCommand) as its page does; returns its message.
+		/// </summary>
+		private static string Answer(Action ask, string command)
 		{
-			WaitFor(() => Stack.Dialogs.Count > 0 && XApplication.Instance.GetLastDialogWrapper()?.GetModel() is YesNoCancelDialogVM);
+			var shown = Script("showDialog(").Length;
+			ask();
+			WaitFor(() => Script("showDialog(").Length > shown && XApplication.Instance.GetLastDialogWrapper()?.GetModel() is YesNoCancelDialogVM);
 			var dialog = (YesNoCancelDialogVM)XApplication.Instance.GetLastDialogWrapper().GetModel();
 			var count = Stack.Dialogs.Count;
-			var page = Regex.Match(Script("showDialog(").Last(), @"showDialog\('([^']+)'").Groups[1].Value;
+			var page = Regex.Match(Script("showDialog(")[shown], @"showDialog\('([^']+)'").Groups[1].Value;
 			Click(page, "answer", command);
 			WaitFor(() => Stack.Dialogs.Count < count);
 			return dialog.Message;

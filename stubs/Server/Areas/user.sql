@@ -23,8 +23,8 @@ create table expenses (
   changed datetime);
 
 -- The bodies of the server's client query streams by their hid (and class id, cid), which the
--- program fetches through pub/queryStream (Server.cs); a temporary attachment's upload is kept
--- under the hid 'tmp:' || its client id.
+-- program fetches through pub/queryStream (Server.cs). The bodies uploaded as temporary
+-- attachments stay in the tasks area's temp_attachments, their hid is 'tmp:' || client id.
 create table if not exists query_streams (hid text primary key, cid integer, id integer, username text, name text, body blob, received datetime);
 
 -- The receipts of an expense; their bodies are query streams. An attachment uploaded as a
