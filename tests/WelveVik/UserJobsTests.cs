@@ -153,7 +153,8 @@ namespace Tests.WelveVik
 		}
 
 		// L5: the login screen's settings clear the attachments (local files), the client
-		// certificates and the local cache, each with the program's message.
+		// certificates and the local cache, each with the program's message; the next login's sync
+		// fills the cache anew.
 		[Fact]
 		public void SettingsClearAttachmentsCertificatesAndCache()
 		{
@@ -162,6 +163,7 @@ namespace Tests.WelveVik
 				"attachments: Attachments successfully cleared, file left: False",
 				"certificates: Client Certification successfully cleared",
 				"cache: All local cached data successfully cleared, expenses left: 0",
+				"after login: expenses True, page store True",
 			}, program.Run(GetType(), nameof(ClearLocalData)));
 		}
 
@@ -392,6 +394,11 @@ namespace Tests.WelveVik
 			Fact("cache: " + Dialog() + ", expenses left: " + MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Count());
 			Click(settings, "back", "BackCommand");
 			WaitFor(() => Screen() == "LoginViewModel");
+
+			// The next login's sync brings back what the cache held, the page store too.
+			LoggedIn();
+			WaitFor(() => MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Any() && Page("/personaltext/PersonalTextList.html") != "");
+			Fact("after login: expenses " + MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Any() + ", page store " + Page("/personaltext/PersonalTextList.html").Contains("PersonalTextList"));
 		}
 
 		private static void BarcodeScanner()

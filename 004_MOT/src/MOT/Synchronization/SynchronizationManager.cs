@@ -34,6 +34,7 @@ namespace MOT.Synchronization
 
         private static readonly object DatesLock = new object();
         private static Dictionary<string, DateTime> _dates;
+        private static bool _watchingClear;
 
         private readonly SynchronizationScheduler _scheduler;
         private readonly object _syncLock = new object();
@@ -450,6 +451,18 @@ namespace MOT.Synchronization
         {
             var db = MLApplication.MLInstance?.DB;
             if (db == null) return;
+            if (!_watchingClear)
+            {
+                // A cleared database (clear cache at the login screen, where no manager is there
+                // to Reset) has lost the dates: the next requests ask for all data.
+                db.DatabaseEventNotification += (sender, e) =>
+                {
+                    if (e.EventType == MOT.DB.DatabaseEventType.DBCleared)
+                        lock (DatesLock)
+                            _dates = null;
+                };
+                _watchingClear = true;
+            }
             try
             {
                 db.ExecSql("create table if not exists " + SyncDateTable + " (synckey text primary key, syncdate integer)");
