@@ -110,15 +110,18 @@ namespace Tests.WelveVik
 			Assert.Equal(2L, Stored("select count(*) from personal_texts where username = 'tech'"));
 		}
 
-		// M36: the notifications of the sync; opening a new one marks it seen, deleting one marks it
-		// deleted, both in the store (setNotificationMessagesStatus).
+		// M36: the notifications of the sync, the count of new ones beside the menu's entry; opening a
+		// new one marks it seen, deleting one marks it deleted, both in the store
+		// (setNotificationMessagesStatus).
 		[Fact]
 		public void NotificationsAreMarkedSeenAndDeleted()
 		{
 			Assert.Equal(new[]
 			{
 				"messages: Please call the office. (10), Your absence request for next Friday is approved. (10), Old message. (20)",
+				"new on the menu: 2",
 				"detail: Please call the office.",
+				"new on the menu: 1",
 				"deleted: Please call the office. (20), Your absence request for next Friday is approved. (10)",
 			}, program.Run(GetType(), nameof(Notifications)));
 			WaitForStore("select status from user_notifications where id = 9003", 30L);
@@ -327,8 +330,10 @@ namespace Tests.WelveVik
 			var page = Opened("MlNotificationMessageViewModel", () => Menu("MessagesCommand"));
 			var vm = (MlNotificationMessageViewModel)Stack.Last.Model;
 			Fact("messages: " + string.Join(", ", vm.MessageList.OrderByDescending(m => m.DATETIME).Select(m => m.MESSAGE + " (" + m.STATUS + ")")));
+			Fact("new on the menu: " + Call(MenuPage(), "bindKoObservable", "count" + Guid.NewGuid(), "NotificationMessageCount"));
 			Opened("MlNotificationMessageViewModel", () => Call(page, "bindKoObservable", "select" + Guid.NewGuid(), "SelectMessage(9002)"));
 			Fact("detail: " + vm.SelectedMessage.MESSAGE);
+			Fact("new on the menu: " + Call(MenuPage(), "bindKoObservable", "count" + Guid.NewGuid(), "NotificationMessageCount"));
 			XApplication.Instance.BackToPreviousScreen();
 			WaitFor(() => Screen() == "MlNotificationMessageViewModel" && Stack.Last.Model == vm);
 			Call(page, "bindKoObservable", "delete" + Guid.NewGuid(), "DeleteNotification(9003)");

@@ -186,6 +186,8 @@ namespace MOT.ViewModel.MainMenu
             LogoutCommand = new RelayCommand(_ => MLInstance.Logout());
 
             MLInstance.MOTModel.TaskModel.StorageEventNotification += OnTaskStorageEvent;
+            NotificationMessageCount = MOT.Synchronization.UserNotifications.Instance.NotificationsCount;
+            MOT.Synchronization.UserNotifications.Instance.Change += OnNotificationsChanged;
             if (MLInstance.UserGrants.CanREQUIRED_INSTRUMENTS_ENABLED(false))
             {
                 RequiredInstruments = new MLRequiredInstrumentsViewModel();
@@ -298,6 +300,13 @@ namespace MOT.ViewModel.MainMenu
             OnPropertyChanged(nameof(WorkbasketOrdersCount));
             OnPropertyChanged(nameof(ClosedOrdersCount));
             OnPropertyChanged(nameof(ProjectOrdersCount));
+        }
+
+        /// <summary>The count of new notifications beside the notifications' entry.</summary>
+        private void OnNotificationsChanged(object sender, EventArgs e)
+        {
+            NotificationMessageCount = MOT.Synchronization.UserNotifications.Instance.NotificationsCount;
+            OnPropertyChanged(nameof(NotificationMessageCount));
         }
 
         protected void Navigate(XScreen screen)
