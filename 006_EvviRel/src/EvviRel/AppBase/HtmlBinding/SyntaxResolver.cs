@@ -253,7 +253,7 @@ namespace EvviRel.AppBase.HtmlBinding
                     return new Tuple<string, string[]>(funcName, null);
                 do
                 {
-                    startix = strParams.IndexOf(',', startix);
+                    startix = strParams.IndexOf('"', startix);
                     if (startix < 0)//not exist anymore
                     {
                         items.AddRange(strParams.Split(','));
