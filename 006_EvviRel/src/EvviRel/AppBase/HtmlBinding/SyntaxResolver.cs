@@ -253,6 +253,7 @@ namespace EvviRel.AppBase.HtmlBinding
                     return new Tuple<string, string[]>(funcName, null);
                 do
                 {
+                    // The next quoted argument; without one, the rest splits at its commas.
                     startix = strParams.IndexOf('"', startix);
                     if (startix < 0)//not exist anymore
                     {

@@ -1,0 +1,337 @@
+-- Workflow area of the server stand-in: form and report templates (their screens and fields), the
+-- P2C price list, and what the task's status changes, reports, workflow, trip home, offers and
+-- measurements send.
+
+-- Form templates: FORM_TEMPLATES sends those of the asked form types that carry the "Mot template"
+-- flag; a task's report template names the others, which the forms of the task sync send.
+create table form_templates (
+  template_id integer primary key,
+  version_id integer not null,
+  form_type text not null,
+  mot_template integer not null,
+  form_name text not null,
+  form_label text,
+  description text);
+
+-- One row a field, in screens of the template (screen_id, its title), in sort_seq order.
+create table form_template_fields (
+  template_id integer not null,
+  screen_id integer not null,
+  screen_title text,
+  field_id integer not null,
+  field_name text not null,
+  field_type text not null,
+  label text,
+  mandatory integer not null default 0,
+  sort_seq integer not null,
+  max_length integer,
+  default_value text);
+
+-- The P2C price list (WC-SE-P2CPRICELIST): a row changed after the client's last sync date is
+-- sent again; an inactive row is sent so that the client drops it.
+create table p2c_price_list (
+  id integer primary key,
+  model12nc text not null,
+  model text,
+  prod_family text,
+  color text,
+  dimension text,
+  norm text,
+  art text,
+  price text,
+  install_price text,
+  recycle_price text,
+  two_man_price text,
+  basic_discount text,
+  special_action_discount text,
+  special_action_text text,
+  weight text,
+  accessory integer not null default 0,
+  active integer not null default 1,
+  changed datetime not null);
+
+insert into form_templates values
+  (7001, 3, 'Report', 0, 'WORK_REPORT', 'Work report', 'What was done at the customer''s'),
+  (7002, 1, 'Report', 1, 'SAFETY_CHECK', 'Safety check', 'Checks before the appliance is handed back'),
+  (7003, 1, 'Report', 1, 'CUSTOMER_FEEDBACK', 'Customer feedback', 'The customer''s view of the visit');
+
+insert into form_template_fields values
+  (7001, 1, 'Work', 70011, 'WorkDone', 'Textbox', 'Work done', 1, 1, 2000, null),
+  (7001, 1, 'Work', 70012, 'FaultFound', 'Text', 'Fault found', 0, 2, 200, null),
+  (7001, 1, 'Work', 70013, 'Repaired', 'Checkbox', 'Appliance repaired', 0, 3, null, null),
+  (7001, 1, 'Work', 70014, 'WorkHours', 'Numeric', 'Hours worked', 0, 4, null, null),
+  (7002, 1, 'Checks', 70021, 'EarthTested', 'Checkbox', 'Earth conductor tested', 1, 1, null, null),
+  (7002, 1, 'Checks', 70022, 'InsulationTested', 'Checkbox', 'Insulation tested', 1, 2, null, null),
+  (7002, 1, 'Checks', 70023, 'Remarks', 'Text', 'Remarks', 0, 3, 200, null),
+  (7003, 1, 'Feedback', 70031, 'Satisfied', 'Checkbox', 'Customer satisfied', 0, 1, null, null),
+  (7003, 1, 'Feedback', 70032, 'Comment', 'Textbox', 'Comment', 0, 2, 1000, null);
+
+insert into p2c_price_list values
+  (8101, '859991523010', 'WTE 8440', 'Washing machine', 'white', '60x85x60', 'VHB-W1', 'WAM', '699.00', '89.00', '35.00', '60.00', '5', '10', 'Spring offer', '72', 0, 1, '2024-01-10 08:00:00'),
+  (8102, '859991523011', 'WTE 8440', 'Washing machine', 'silver', '60x85x60', 'VHB-W1', 'WAM', '749.00', '89.00', '35.00', '60.00', '5', null, null, '72', 0, 1, '2024-01-10 08:00:00'),
+  (8103, '859991631201', 'TDE 7320', 'Dryer', 'white', '60x85x60', 'VHB-D2', 'TRO', '649.00', '79.00', '35.00', '60.00', '5', null, null, '48', 0, 1, '2024-01-10 08:00:00'),
+  (8104, '859991701500', 'GSE 6510', 'Dishwasher', 'white', '60x82x55', 'VHB-G1', 'GSP', '549.00', '99.00', '30.00', '0.00', '5', null, null, '44', 0, 1, '2024-01-10 08:00:00'),
+  (8105, '859991900010', 'Stacking kit', 'Washing machine', null, null, null, 'ZUB', '39.00', '0.00', '0.00', '0.00', '0', null, null, '2', 1, 1, '2024-01-10 08:00:00'),
+  (8106, '859991523009', 'WTE 8400', 'Washing machine', 'white', '60x85x60', 'VHB-W1', 'WAM', '599.00', '89.00', '35.00', '60.00', '5', null, null, '70', 0, 0, '2024-01-10 08:00:00');
+
+-- What changeTaskStatus was sent: one row a status change, with the location, hold, appointment
+-- and slot it carried; its reports, materials, forms and workflow results point at it.
+create table task_status_changes (
+  id integer primary key autoincrement,
+  task_id integer not null,
+  task_alloc_id integer,
+  current_status integer not null,
+  new_status integer not null,
+  location text,
+  into_workbasket integer,
+  appointment_start datetime,
+  appointment_end datetime,
+  slot_start datetime,
+  slot_end datetime,
+  notice text,
+  latitude real,
+  longitude real,
+  username text not null,
+  mot_time datetime,
+  received datetime not null);
+
+-- The reports sent with a status change (or by sendReportWithIds / sendPreventiveReportWithIds):
+-- their head, signature, and the values of their entries and form fields.
+create table task_reports (
+  id integer primary key autoincrement,
+  task_id integer not null,
+  task_alloc_id integer,
+  status_change_id integer,
+  command text not null,
+  entity_templ_report_templ_id integer,
+  report_type integer,
+  name text,
+  sequence integer,
+  signer text,
+  signature_points integer,
+  signature_png blob,
+  created datetime,
+  username text not null,
+  received datetime not null);
+
+create table task_report_values (
+  report_id integer not null,
+  kind text not null,
+  category text,
+  name text,
+  value text,
+  sequence integer);
+
+create table task_used_materials (
+  task_id integer not null,
+  status_change_id integer not null,
+  material_id integer not null,
+  quantity integer not null,
+  serial_number text,
+  batch_number text,
+  remark text,
+  location_name text,
+  bin_location_id integer);
+
+create table task_returned_materials (
+  task_id integer not null,
+  status_change_id integer not null,
+  material_id integer not null,
+  quantity integer not null,
+  serial_number text,
+  reason_code integer,
+  error_description text);
+
+create table task_missing_materials (
+  task_id integer not null,
+  status_change_id integer not null,
+  material_id integer not null,
+  quantity integer not null,
+  remark text);
+
+-- The workflows (networks) that a status change carried, with the nodes their history passed.
+create table task_network_results (
+  task_id integer not null,
+  status_change_id integer not null,
+  network_id integer not null,
+  state text,
+  progress text,
+  last_milestone text,
+  ignored integer);
+
+create table task_network_steps (
+  task_id integer not null,
+  status_change_id integer not null,
+  network_id integer not null,
+  step integer not null,
+  node_id integer not null,
+  chosen_node_id integer,
+  passed datetime);
+
+create table task_machine_blocked (task_id integer not null, blocked integer not null, username text not null, received datetime not null);
+
+create table task_preordered_materials (
+  id integer primary key autoincrement,
+  task_id integer not null,
+  material_id integer not null,
+  quantity integer not null,
+  status integer not null,
+  username text not null,
+  created datetime not null);
+
+-- The trips home of a user: started and ended at the client's times.
+create table trips_home (id integer primary key autoincrement, username text not null, started datetime not null, ended datetime);
+
+-- The billing accounts that retriveAccountContact lists.
+create table account_contacts (
+  id integer primary key,
+  account_number text not null,
+  vat_nr text,
+  peppol_id text,
+  name text not null,
+  street text,
+  house_nr text,
+  zipcode text,
+  city text,
+  country text,
+  phone text,
+  email text);
+
+insert into account_contacts values
+  (9101, 'ACC-100200', 'GB123456789', '0088:5012345678901', 'Harbour Housing Ltd', 'Quay Street', '12', 'BS1 4DJ', 'Bristol', 'GB', '+44 117 496 0100', 'billing@harbour-housing.example'),
+  (9102, 'ACC-100201', 'GB987654321', null, 'Meadow Lettings', 'Park Row', '3', 'LS1 5HD', 'Leeds', 'GB', '+44 113 496 0200', 'accounts@meadow-lettings.example');
+
+-- P2C offers of a task: one row an offer (created, then accepted or rejected), its entries, its
+-- signature.
+create table p2c_offers (
+  id integer primary key autoincrement,
+  task_id integer not null,
+  status integer not null,
+  acceptance_command integer,
+  exchange_offer_nr integer,
+  offer_type integer,
+  signer text,
+  signature_points integer,
+  activity_text text,
+  offered datetime,
+  username text not null,
+  updated datetime not null);
+
+create table p2c_offer_entries (offer_id integer not null, category text, field_name text, value text, sequence integer);
+
+-- Appliance models that changeApplianceModelAndSerial knows, and the changes it was sent.
+create table appliance_models (model_number text primary key, brand_code text, model text, sub_article text, industrial_code text);
+
+insert into appliance_models values
+  ('859991523010', 'EVV', 'WTE 8440', '01', 'IC-4410'),
+  ('859991631201', 'EVV', 'TDE 7320', '02', 'IC-7320'),
+  ('859991701500', 'EVV', 'GSE 6510', '01', 'IC-6510');
+
+create table appliance_changes (
+  task_id integer not null,
+  model_number text,
+  serial_number text,
+  industrial_code text,
+  purchase_date datetime,
+  username text not null,
+  received datetime not null);
+
+-- The measurement matrix (retrieveMatrixInformation): the tester's configuration for the generic
+-- appliance classes (the row without a model) and the specific one of the models inside it.
+create table measure_matrix (
+  appliance12nc text,
+  specific_value text,
+  fix_to_5 text,
+  fix_to_20 text,
+  fix_to_35 text,
+  fix_over_35 text,
+  ski_with_heater text,
+  ski_without_heater text,
+  skii text);
+
+insert into measure_matrix values
+  (null, null, 'CFG-F05', 'CFG-F20', 'CFG-F35', 'CFG-F99', 'CFG-SKI-H', 'CFG-SKI', 'CFG-SKII'),
+  ('859991523010', 'CFG-WTE8440', 'CFG-F05', 'CFG-F20', 'CFG-F35', 'CFG-F99', 'CFG-SKI-H', 'CFG-SKI', 'CFG-SKII');
+
+-- The measurements saved on a task's attachments (saveMeasurementTaskAttachment).
+create table task_measurements (
+  id integer primary key autoincrement,
+  task_id integer not null,
+  payload text not null,
+  measured datetime,
+  username text not null,
+  received datetime not null);
+
+-- Guided workflows ("networks"): a network's nodes (Start, Activation, Decision, End; an
+-- activation node may show a form template) and links, and the status transitions of a task type
+-- that run it (getActiveTaskInfo sends those of the active task, each with its instance on the
+-- task, task_networks).
+create table networks (id integer primary key, process_name text not null, description text);
+
+create table network_nodes (
+  network_id integer not null,
+  id integer not null,
+  name text not null,
+  type_name text not null,
+  localized_text text,
+  description text,
+  milestone_name text,
+  form_template_id integer);
+
+create table network_links (
+  network_id integer not null,
+  start_node_id integer not null,
+  end_node_id integer not null,
+  name text,
+  localized_text text,
+  show_sequence integer not null default 0);
+
+create table task_type_networks (
+  id integer primary key,
+  task_type_id integer not null,
+  network_id integer not null,
+  source_status integer not null,
+  destination_status integer not null,
+  mandatory integer not null default 0,
+  auto_start integer not null default 0,
+  sequence integer not null default 0);
+
+create table task_networks (id integer primary key autoincrement, task_id integer not null, stn_id integer not null);
+
+insert into networks values
+  (601, 'Diagnosis', 'Guided diagnosis of a washing machine that does not drain');
+
+insert into network_nodes values
+  (601, 6011, 'Start', 'Start', 'Start', null, null, null),
+  (601, 6012, 'CheckPump', 'Activation', 'Check the drain pump', 'Open the pump cover and check the pump turns freely', null, null),
+  (601, 6013, 'PumpBlocked', 'Decision', 'Is the pump blocked?', null, null, null),
+  (601, 6014, 'CleanPump', 'Activation', 'Clean the pump', 'Remove the foreign body and run a drain programme', null, null),
+  (601, 6015, 'ReplacePump', 'Activation', 'Replace the pump', 'Fit a new drain pump and check it for leaks', null, null),
+  (601, 6016, 'SafetyCheck', 'Activation', 'Safety check', null, null, 7002),
+  (601, 6017, 'End', 'End', 'End', null, null, null);
+
+insert into network_links values
+  (601, 6011, 6012, null, null, 0),
+  (601, 6012, 6013, null, null, 0),
+  (601, 6013, 6014, 'Yes', 'Yes, blocked', 1),
+  (601, 6013, 6015, 'No', 'No, it turns but does not pump', 2),
+  (601, 6014, 6016, null, null, 0),
+  (601, 6015, 6016, null, null, 0),
+  (601, 6016, 6017, null, null, 0);
+
+-- The grants and parameters that the workflow jobs ask for.
+insert into profile_grants values
+  ('TECHNICIAN', 'MonoMOT.P2C_OFFER_CREATION_ALLOWED', 'w'),
+  ('TECHNICIAN', 'MonoMOT.DOWNLOAD_TGEURO_MATRIX', 'w'),
+  ('TECHNICIAN', 'MonoMOT.TASKAPPOINTMENT_AND_ONHOLD', 'w');
+
+-- Keys as the client looks them up: the type "MonoMOT" and the key (ParametersStorage.Get).
+insert into parameters values
+  ('MonoMOTENABLE_SAFETYTEST', '1'),
+  ('MonoMOTENABLE_MACHINE_BLOCKED', '1');
+
+-- query EvveTra.Sql.SE.logistics.purchaseOrders.QrWcPreorderingMaterials
+select p.id as preorderMaterialId, p.quantity as quantity, p.status as status, p.username as username,
+  u.personal_number as personalNr, cast(p.material_id as text) as materialKey, null as description, p.task_id as master_id
+from task_preordered_materials p left join users u on u.username = p.username
+where p.task_id = @taskId
