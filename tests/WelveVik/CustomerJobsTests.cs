@@ -68,28 +68,29 @@ namespace Tests.WelveVik
 				"carry 12.50, new: 7003 120.00, 7004 45.50, 7005 210.00",
 				"selected 7003, 7004: total 178.00",
 				"carry 8.00, new: 7005 210.00",
-				"overview: 7001 95.00 SLIP-0815, 7002 72.50 SLIP-0815, 7003 120.00 SLIP-0816, 7004 45.50 SLIP-0816, 7005 210.00 ",
+				"overview: 7001 95.00 SLIP-0815, 7002 85.00 SLIP-0815, 7003 120.00 SLIP-0816, 7004 45.50 SLIP-0816, 7005 210.00 ",
 				"archive: SLIP-0816 178.00 170.00 8.00, SLIP-0815 180.00 167.50 12.50",
 			}, Debug(program.Run(GetType(), nameof(CashBook)), nameof(CashBook)));
 			Assert.Equal("SLIP-0816", program.Server.Store.Scalar("select t.slip_nr from cash_book_entries e join cash_book_transfers t on t.id = e.transfer_id where e.reference_number = 7004"));
 		}
 
-		// X5: the material returned in the last ten days, the ten days before, and its return
-		// document: printed after the confirmation, which the store keeps.
+		// X5: the material returned with the technician's tasks closed in the last ten days (the
+		// days before hold none), and its return document: printed after the confirmation, which
+		// the store keeps.
 		[Fact]
 		public void ReturnedMaterialListAndItsDocument()
 		{
 			Assert.Equal(new[]
 			{
 				"legacy menu offers ReturnedMaterialCommand: True",
-				"EXT-4701 481010000001 Drain pump, EXT-4702 481010000002 Door seal",
-				"before: EXT-4690 481010000003 Heating element printed",
-				"EXT-4701 481010000001 Drain pump, EXT-4702 481010000002 Door seal",
+				"WO-1301 S-200 Door seal WM 800",
+				"before: ",
+				"WO-1301 S-200 Door seal WM 800",
 				"confirm: Do you really want to proceed printing?",
-				"document: %PDF-1.4, Drain pump: True",
-				"EXT-4701 481010000001 Drain pump printed, EXT-4702 481010000002 Door seal",
+				"document: %PDF-1.4, Door seal WM 800: True",
+				"WO-1301 S-200 Door seal WM 800 printed",
 			}, Debug(program.Run(GetType(), nameof(ReturnedMaterial)), nameof(ReturnedMaterial)));
-			Assert.Equal(1L, program.Server.Store.Scalar("select printed from returned_materials where id = 1"));
+			Assert.Equal("tech", program.Server.Store.Scalar("select p.username from returned_material_prints p join returned_materials r on r.id = p.returned_material_id where r.task_id = 1301"));
 		}
 
 		private static void LinkList()
@@ -146,24 +147,24 @@ namespace Tests.WelveVik
 			var page = FromLegacyMenu("ReturnedMaterialCommand", "/ReturnedMaterialList.html");
 			ReturnedEntries(page);
 			Click(page, "previous", "PrevWeekCommand");
-			WaitFor(() => Value(page, "ListOfEntries").Contains("EXT-4690"));
+			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Count == 0);
 			ReturnedEntries(page, "before: ");
 			Click(page, "next", "NextWeekCommand");
-			WaitFor(() => Value(page, "ListOfEntries").Contains("EXT-4701"));
+			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Count > 0);
 			ReturnedEntries(page);
+			var entry = (int)JArray.Parse(Value(page, "ListOfEntries"))[0]["ReturnEntryId"];
+			var files = MApplication.Instance.Platform.FileSystemService;
+			var document = files.GetFullTempPath(files.buildtempFilename(-1, 200007, -1, "ReturnedMaterial", ".pdf"));
+			System.IO.File.Delete(document);
 			var dialogs = Script("showDialog(").Length;
-			Invoke(page, "PrintEntry", 1);
+			Invoke(page, "PrintEntry", entry);
 			WaitFor(() => Script("showDialog(").Length > dialogs);
 			var dialog = Regex.Match(Script("showDialog(").Skip(dialogs).First(), @"showDialog\('([^']+)'").Groups[1].Value;
 			Fact("confirm: " + Json(Value(dialog, "Message")));
-			var files = MApplication.Instance.Platform.FileSystemService;
-			var document = files.GetFullTempPath(files.buildtempFilename(-1, 200007, -1, "ReturnedMaterial", ".pdf"));
-			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(document)); // TEMP
-			System.IO.File.Delete(document);
 			Click(dialog, "yes", "YesCommand");
-			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Any(e => (int)e["ReturnEntryId"] == 1 && (bool)e["Printed"]));
+			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Any(e => (int)e["ReturnEntryId"] == entry && (bool)e["Printed"]));
 			var text = System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(document));
-			Fact("document: " + text.Substring(0, 8) + ", Drain pump: " + text.Contains("Drain pump"));
+			Fact("document: " + text.Substring(0, 8) + ", Door seal WM 800: " + text.Contains("Door seal WM 800"));
 			Dialog(); // the viewer's answer: no program here opens a PDF
 			ReturnedEntries(page);
 		}

@@ -2,7 +2,8 @@
 // synchronize key, over the tables of customer.sql. They serve the customer commands of
 // LordaTiaMainMenuViewModel: link list, print report, sales service report, cash book, returned
 // material, substitutions, daily required materials (SNA list), work activities; and the returned
-// spare part master that the program synchronizes after login.
+// spare part master that the program synchronizes after login. (The reports of X2 are the
+// workflow area's: getReportsReady, retrievePDFforTaskReport.)
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -68,47 +69,12 @@ namespace Server
 			};
 		}
 
-		// X2 -----------------------------------------------------------------------------------
-
-		/// <summary>True when the PDF of any of the reports asked for is ready now.</summary>
-		[Command("getReportsReady")]
-		private static object GetReportsReady(Call call)
-		{
-			var ids = ((IEnumerable)call[0] ?? new object[0]).Cast<object>().Where(i => i != null).Select(Convert.ToInt64).ToList();
-			var ready = ids.Count(id => Convert.ToInt64(call.Store.Scalar(
-				"select count(*) from task_reports where report_id = @id and ready_at is not null and ready_at <= datetime('now')", new { id })) > 0);
-			return new MWCTasksReportReady { Result = ready > 0 };
-		}
-
-		/// <summary>The PDF of a task's report once it is ready; the report counts as printed from then on.</summary>
-		[Command("retrievePDFforTaskReport")]
-		private static object RetrievePdfForTaskReport(Call call)
-		{
-			var taskId = call.Param<int>(0);
-			var reportId = call.Param<int>(1);
-			var report = call.Store.Rows("select *, ready_at is not null and ready_at <= datetime('now') as ready from task_reports where task_id = @taskId and report_id = @reportId",
-				new { taskId, reportId }).FirstOrDefault();
-			if (report == null)
-				throw new Failure("Task " + taskId + " has no report " + reportId);
-			if (Int(report["ready"]) == 0)
-				throw new Failure("The PDF of report " + reportId + " is not ready yet");
-			var firstVisit = Int(report["printed_once"]) == 0;
-			call.Store.Execute("update task_reports set printed_once = 1 where report_id = @reportId", new { reportId });
-			return new MWCPrintableReport
-			{
-				Body = Pdf.Document("Report " + reportId + ": " + report["report_template_name"],
-					"Task " + taskId,
-					"Created " + Store.Date(report["created"])?.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture)),
-				FileExtension = ".pdf",
-				FirstVisit = firstVisit
-			};
-		}
-
 		// X3 -----------------------------------------------------------------------------------
 
 		/// <summary>
-		/// Stores a sales service report with its entries and the materials sold, and books its
-		/// payment (CASH_BOOK_CAT) as a new cash book entry; answers the job number it was filed under.
+		/// Stores a sales service report with its entries and the materials sold (which leave the
+		/// van's stock), and books its payment (CASH_BOOK_CAT) as a new cash book entry; answers the
+		/// job number it was filed under.
 		/// </summary>
 		[Command("sendSalesReport")]
 		private static object SendSalesReport(Call call)
@@ -130,8 +96,14 @@ namespace Server
 				call.Store.Execute("insert into sales_report_entries values (@id, @category, @field, @value, @sequence)",
 					new { id, category = e.Category, field = e.Fieldname, value = e.Fieldvalue, sequence = e.Sequence });
 			foreach (var m in request.UsedMaterials ?? new List<MUsedMaterial>())
+			{
 				call.Store.Execute("insert into sales_report_materials values (@id, @material, @quantity, @bin, @storage)",
 					new { id, material = m.MaterialMasterId, quantity = m.Quantity, bin = m.BinLocationId, storage = m.StorageLocationId });
+				// The material sold leaves the van's stock (logistics' stock), from its bin.
+				call.Store.Execute("update stock set quantity = quantity - @quantity where id = (select id from stock where storage_location_id = @storage "
+					+ "and material_id = @material and (@bin is null or bin_location_id = @bin) and quantity >= @quantity order by id limit 1)",
+					new { material = m.MaterialMasterId, quantity = m.Quantity, bin = m.BinLocationId, storage = m.StorageLocationId });
+			}
 			call.Store.Execute("insert into cash_book_entries (username, reference_number, date, task, external_id, report, customer, payment_method, amount) "
 				+ "values (@user, (select coalesce(max(reference_number), 7000) + 1 from cash_book_entries), @now, @jobNumber, @task, @jobNumber, @customer, @paymentMethod, @amount)",
 				new { user = call.User, now = DateTime.Now, jobNumber, task = Entry("-", "TASK_EXTID2"), customer = (Entry("BILL_ADDR", "FIRST_NAME") + " " + Entry("BILL_ADDR", "LAST_NAME")).Trim(), paymentMethod, amount });
@@ -222,12 +194,8 @@ namespace Server
 
 		private static List<MWCCashBookEntry> CashBookEntries(Call call, string condition, object values)
 		{
-			var parameters = new Dictionary<string, object> { ["user"] = call.User };
-			if (values != null)
-				foreach (var p in values.GetType().GetProperties())
-					parameters[p.Name] = p.GetValue(values);
 			return call.Store.Rows("select e.*, t.slip_nr from cash_book_entries e left join cash_book_transfers t on t.id = e.transfer_id "
-					+ "where e.username = @user and " + condition + " order by e.date, e.id", parameters)
+					+ "where e.username = @user and " + condition + " order by e.date, e.id", Values(call, values))
 				.Select(r => new MWCCashBookEntry
 				{
 					Id = Int(r["id"]),
@@ -245,7 +213,7 @@ namespace Server
 
 		// X5 -----------------------------------------------------------------------------------
 
-		/// <summary>The user's returned material of the tasks closed in the days up to the request's date.</summary>
+		/// <summary>The material returned with the user's tasks closed in the days up to the request's date.</summary>
 		[Command("retrieveReturnedMaterialList")]
 		private static object RetrieveReturnedMaterialList(Call call)
 		{
@@ -256,32 +224,41 @@ namespace Server
 			return new MWCReturnMaterialResponse
 			{
 				Action = request.Action,
-				ResultList = call.Store.Rows("select * from returned_materials where username = @user and task_closed >= @from and task_closed < @to order by task_closed desc, id",
-						new { user = call.User, from = to.AddDays(-ReturnedMaterialDays - 1), to })
+				ResultList = ReturnedMaterials(call, "t.closed_dt >= @from and t.closed_dt < @to", new { from = to.AddDays(-ReturnedMaterialDays - 1), to })
 					.Select(ReturnedMaterial).ToList()
 			};
 		}
 
-		/// <summary>The return document of one returned material of the user; the entry counts as printed from then on.</summary>
+		/// <summary>The return document of a material returned with one of the user's tasks; the entry counts as printed from then on.</summary>
 		[Command("getReturnedMaterialDocument")]
 		private static object GetReturnedMaterialDocument(Call call)
 		{
 			var request = (MWCReturnMaterialRequest)call[0];
 			if (request == null || request.Action != MWCReturnMaterialRequest.GET_PDF)
 				throw new Failure("getReturnedMaterialDocument takes the action " + MWCReturnMaterialRequest.GET_PDF);
-			var row = call.Store.Rows("select * from returned_materials where id = @id and username = @user", new { id = request.ReturningId, user = call.User }).FirstOrDefault();
+			var row = ReturnedMaterials(call, "r.id = @id", new { id = request.ReturningId }).FirstOrDefault();
 			if (row == null)
 				throw new Failure("No returned material " + request.ReturningId);
-			call.Store.Execute("update returned_materials set printed = 1 where id = @id", new { id = request.ReturningId });
-			var entry = ReturnedMaterial(row);
+			call.Store.Execute("delete from returned_material_prints where returned_material_id = @id", new { id = request.ReturningId });
+			call.Store.Execute("insert into returned_material_prints values (@id, @user, @now)", new { id = request.ReturningId, user = call.User, now = DateTime.Now });
 			return new MWCReturnMaterialResponse
 			{
 				Action = request.Action,
 				FileType = ".pdf",
-				Document = Pdf.Document("Returned material " + entry.ReturnEntryId,
-					"Task " + entry.ExternalID2 + ", closed " + entry.TaskCloseDate,
-					"Spare part " + entry.SparePartNumber + " " + entry.SparePartDesc)
+				Document = Pdf.Document("Returned material " + row["id"],
+					"Task " + row["external_id2"] + " (" + row["task_id"] + "), closed " + Store.Date(row["closed_dt"])?.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture),
+					"Spare part " + row["material_key"] + " " + row["description"] + ", quantity " + row["quantity"],
+					"Reason " + row["reason_code"] + ": " + row["error_description"])
 			};
+		}
+
+		/// <summary>Rows of the material returned with the user's closed tasks (tasks' returned_materials), newest first.</summary>
+		private static List<Dictionary<string, object>> ReturnedMaterials(Call call, string condition, object values)
+		{
+			return call.Store.Rows("select r.*, t.external_id2, t.closed_dt, m.material_key, m.description, p.printed from returned_materials r "
+				+ "join tasks t on t.id = r.task_id left join task_material_master m on m.id = r.material_id "
+				+ "left join returned_material_prints p on p.returned_material_id = r.id "
+				+ "where t.username = @user and t.closed_dt is not null and " + condition + " order by t.closed_dt desc, r.id", Values(call, values));
 		}
 
 		private static MWCRerutnMaterialEntry ReturnedMaterial(Dictionary<string, object> r)
@@ -289,58 +266,73 @@ namespace Server
 			return new MWCRerutnMaterialEntry
 			{
 				ReturnEntryId = Int(r["id"]),
-				ExternalID2 = (string)r["task_external_id2"],
-				TaskCloseDate = Store.Date(r["task_closed"])?.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture),
+				ExternalID2 = (string)r["external_id2"],
+				TaskCloseDate = Store.Date(r["closed_dt"])?.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture),
 				MatId = Int(r["material_id"]),
-				SparePartNumber = (string)r["spare_part_number"],
-				SparePartDesc = (string)r["spare_part_desc"],
-				Printed = Int(r["printed"]) != 0
+				SparePartNumber = (string)r["material_key"],
+				SparePartDesc = (string)r["description"],
+				Printed = r["printed"] != null
 			};
 		}
 
 		// X6 -----------------------------------------------------------------------------------
 
-		/// <summary>The substitutes of a material, at most the number asked for.</summary>
+		/// <summary>The substitutes of a material, at most the number asked for, with their availability (the user's van, central and local warehouses).</summary>
 		[Command("getSubstitutionList")]
 		private static object GetSubstitutionList(Call call)
 		{
-			var material = call.Param<int>(0);
 			var max = call.Param<int>(1);
-			return call.Store.Rows("select * from substitutions where parent_material_id = @material order by material_key limit @max",
-					new { material, max = max > 0 ? max : -1 })
+			return call.Store.Rows("select p.id as parent_id, p.material_key as parent_key, m.*, "
+					+ Available("'V'", "c.username = @user", "join current_vans c on c.van_id = s.storage_location_id") + " as van, "
+					+ Available("'W'", "l.central = 1") + " as central, " + Available("'W'", "l.central = 0") + " as local "
+					+ "from substitutions x join materials p on p.id = x.parent_material_id join materials m on m.id = x.material_id "
+					+ "where x.parent_material_id = @material order by m.material_key limit @max",
+					new { material = call.Param<int>(0), max = max > 0 ? max : -1, user = call.User })
 				.Select(r => new MSubstitutionSearchResult
 				{
-					ParentMaterialId = Int(r["parent_material_id"]),
+					ParentMaterialId = Int(r["parent_id"]),
 					ParentKey = (string)r["parent_key"],
-					MaterialId = Int(r["material_id"]),
+					MaterialId = Int(r["id"]),
 					MaterialKey = (string)r["material_key"],
 					MaterialDescription = (string)r["description"],
-					UnitPrice = (string)r["unit_price"],
+					UnitPrice = Text(Convert.ToDecimal(r["unit_price"] ?? 0m)),
 					Managed = Int(r["managed"]) != 0,
-					VanstockAvailable = Int(r["vanstock_available"]) != 0,
-					CentralWhAvailable = Int(r["central_wh_available"]) != 0,
-					LocalWhAvailable = Int(r["local_wh_available"]) != 0
+					VanstockAvailable = Int(r["van"]) != 0,
+					CentralWhAvailable = Int(r["central"]) != 0,
+					LocalWhAvailable = Int(r["local"]) != 0
 				}).ToList();
 		}
 
-		/// <summary>What the other vans hold of a material.</summary>
+		/// <summary>Whether storage locations of that kind (and condition) hold the material (m.id).</summary>
+		private static string Available(string kind, string condition, string join = "")
+		{
+			return "exists (select 1 from stock s join storage_locations l on l.id = s.storage_location_id " + join
+				+ " where l.kind = " + kind + " and " + condition + " and s.material_id = m.id and s.quantity > 0)";
+		}
+
+		/// <summary>What the vans other than the user's current one hold of a material.</summary>
 		[Command("getInvetoryOnOtherVan")]
 		private static object GetInventoryOnOtherVan(Call call)
 		{
-			return call.Store.Rows("select * from other_van_stock where material_id = @material and quantity > 0 order by pvb_number", new { material = call.Param<int>(0) })
+			return call.Store.Rows("select v.pvb_number, v.city, coalesce(v.attached_resource_name, u.first_name || ' ' || u.last_name, v.owner) as engineer, "
+					+ "b.name as bin, s.quantity from stock s join storage_locations v on v.id = s.storage_location_id "
+					+ "left join bin_locations b on b.id = s.bin_location_id left join users u on u.username = v.owner "
+					+ "where v.kind = 'V' and s.material_id = @material and s.quantity > 0 "
+					+ "and v.id not in (select van_id from current_vans where username = @user) order by v.pvb_number, b.name",
+					new { material = call.Param<int>(0), user = call.User })
 				.Select(r => new MInventoryOtherVansSearchResult
 				{
 					PvbNumber = (string)r["pvb_number"],
-					Region = (string)r["region"],
-					ServiceEngineer = (string)r["service_engineer"],
-					BinLocation = (string)r["bin_location"],
+					Region = (string)r["city"],
+					ServiceEngineer = (string)r["engineer"],
+					BinLocation = (string)r["bin"],
 					Quantity = Int(r["quantity"])
 				}).ToList();
 		}
 
 		// X7 -----------------------------------------------------------------------------------
 
-		/// <summary>The spare parts not available (SNA) for the tasks of a van.</summary>
+		/// <summary>The spare parts not available (SNA) for the open tasks of the van's technician, with what the van holds of them.</summary>
 		[Command("retrieveMaterialListRelatedToTaskInVanStock")]
 		private static object RetrieveMaterialListRelatedToTaskInVanStock(Call call)
 		{
@@ -352,36 +344,41 @@ namespace Server
 		private static object RetrieveSnaListDocument(Call call)
 		{
 			var request = (MGetSNAListDocumentRequest)call[0];
-			var spares = SnaSpares(call.Store, request?.VanstockID ?? 0);
-			var lines = new List<string> { "SNA list of van " + request?.VanstockID };
+			if (request == null || call.Store.Scalar("select id from storage_locations where id = @van and kind = 'V'", new { van = request.VanstockID }) == null)
+				throw new Failure("No van " + request?.VanstockID);
+			var spares = SnaSpares(call.Store, request.VanstockID);
+			var lines = new List<string> { "SNA list of van " + request.VanstockID };
 			lines.AddRange(spares.Select(s => s.JobNumber + "  " + s.SpareNumber + "  ordered " + s.PoQty + "  delivered " + (s.DlQty ?? 0) + "  " + s.JobStatus));
 			var body = Pdf.Document(lines.ToArray());
-			return new MGetSNAListDocumentResponse { Body = body, FileExtension = ".pdf", Filename = "SNA_" + request?.VanstockID, Name = "SNA list", Size = body.Length };
+			return new MGetSNAListDocumentResponse { Body = body, FileExtension = ".pdf", Filename = "SNA_" + request.VanstockID, Name = "SNA list", Size = body.Length };
 		}
 
 		private static List<MWCSNASpareEntry> SnaSpares(Store store, long van)
 		{
-			return store.Rows("select * from sna_spares where van_id = @van order by task_id, id", new { van })
+			return store.Rows("select o.*, t.external_id2, t.info, t.loc_first_name, t.loc_last_name, t.loc_street, t.loc_house_nr, t.loc_zip, t.loc_city, t.loc_phone, "
+					+ "t.sched_start, t.call_dt, m.material_key, (select group_concat(b.name || '(' || s.quantity || ')', ' ') from stock s join bin_locations b on b.id = s.bin_location_id "
+					+ "where s.storage_location_id = v.id and s.material_id = o.material_id and s.quantity > 0) as bins "
+					+ "from sna_orders o join tasks t on t.id = o.task_id join storage_locations v on v.owner = t.username join materials m on m.id = o.material_id "
+					+ "where v.id = @van and v.kind = 'V' and t.status not in (180, 200) order by o.task_id, o.id", new { van })
 				.Select(r => new MWCSNASpareEntry
 				{
 					TaskID = Convert.ToInt64(r["task_id"]),
-					JobNumber = (string)r["job_number"],
+					JobNumber = (string)r["external_id2"],
 					JobStatus = (string)r["job_status"],
-					JobNote = (string)r["job_note"],
-					SpareNumber = (string)r["spare_number"],
+					JobNote = (string)r["info"],
+					SpareNumber = (string)r["material_key"],
 					PoQty = Int(r["po_qty"]),
 					PoDate = Store.Date(r["po_date"]),
 					DlQty = r["dl_qty"] == null ? (int?)null : Int(r["dl_qty"]),
 					DlDate = Store.Date(r["dl_date"]),
-					BinInv = (string)r["bin_inv"],
-					CustomerName = (string)r["customer_name"],
-					CustomerStreet = (string)r["customer_street"],
-					CustomerZip = (string)r["customer_zip"],
-					CustomerCity = (string)r["customer_city"],
-					CustomerPhone = (string)r["customer_phone"],
-					CustomerPhone2 = (string)r["customer_phone2"],
-					LastAppointmentDate = Store.Date(r["last_appointment"]),
-					NextAppointmentDate = Store.Date(r["next_appointment"])
+					BinInv = (string)r["bins"],
+					CustomerName = ((string)r["loc_first_name"] + " " + (string)r["loc_last_name"]).Trim(),
+					CustomerStreet = ((string)r["loc_street"] + " " + (string)r["loc_house_nr"]).Trim(),
+					CustomerZip = (string)r["loc_zip"],
+					CustomerCity = (string)r["loc_city"],
+					CustomerPhone = (string)r["loc_phone"],
+					LastAppointmentDate = Store.Date(r["call_dt"]),
+					NextAppointmentDate = Store.Date(r["sched_start"])
 				}).ToList();
 		}
 
@@ -409,6 +406,16 @@ namespace Server
 		}
 
 		// ---------------------------------------------------------------------------------------
+
+		/// <summary>The values of an anonymous object, and the session's user as @user.</summary>
+		private static Dictionary<string, object> Values(Call call, object values)
+		{
+			var parameters = new Dictionary<string, object> { ["user"] = call.User };
+			if (values != null)
+				foreach (var p in values.GetType().GetProperties())
+					parameters[p.Name] = p.GetValue(values);
+			return parameters;
+		}
 
 		private static int Int(object value) => Convert.ToInt32(value, CultureInfo.InvariantCulture);
 

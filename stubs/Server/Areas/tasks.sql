@@ -793,9 +793,6 @@ select 0 as master_id, 0 as MaterialId, 0 as ApplianceId where 0
 -- query EvveTra.Sql.SE.task.sync.QrP2CInformation
 select 0 as master_id, 0 as ExistsOfferP2CInFinalState, 0 as PriceGroupTax where 0
 
--- query EvveTra.Sql.SE.task.sync.QrClosedTaskReportInfo
-select 0 as master_id, 0 as ReportId, 0 as ReportTemplateId where 0
-
 -- query EvveTra.Sql.SE.task.sync.QrSuggestedMaterials
 select 0 as Id, 0 as master_id, 0 as MaterialId, 0 as Quantity where 0
 
