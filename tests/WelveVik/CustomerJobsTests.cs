@@ -93,6 +93,191 @@ namespace Tests.WelveVik
 			Assert.Equal("tech", program.Server.Store.Scalar("select p.username from returned_material_prints p join returned_materials r on r.id = p.returned_material_id where r.task_id = 1301"));
 		}
 
+		// X2: the printable reports of the closed task (from the task sync's report info); a report
+		// printed before is shown again: its PDF, which the server makes from the kept report, is
+		// opened.
+		[Fact]
+		public void PrintReportShowsAReportPrintedBefore()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers PrintReportCommand: True",
+				"1301: WorkReport printed, SAR_GB",
+				"opened: %PDF-1.4, Task 1301, report 8801: True",
+			}, Debug(program.Run(GetType(), nameof(PrintReport)), nameof(PrintReport)));
+		}
+
+		// X6: the materials found by the filter; a material shows its substitutes (with their
+		// availability) and what the other vans hold of it.
+		[Fact]
+		public void SubstitutesAndOtherVansOfAMaterial()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers SubstitutionsCommand: True",
+				"found: MAT-1002 Pressure sensor 0-4 bar",
+				"substitutes of MAT-1002: MAT-1008 Flue gas thermostat, van False, kits True",
+				"other vans for MAT-1002: PVB-202 Aberdeen Mia Multi A1 3",
+			}, Debug(program.Run(GetType(), nameof(Substitutions)), nameof(Substitutions)));
+		}
+
+		// X7: the materials of today's tasks (the active one and the planned ones) with their bins in
+		// the van; the SNA list of the van (the spare parts ordered for the technician's tasks) and
+		// its PDF.
+		[Fact]
+		public void DailyRequiredMaterialsAndTheSnaList()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers DailyRequiredMaterialsCommand: True",
+				"required: 8001 8003 8004 8005",
+				"SNA: WO-1102 MAT-1006 ordered 1 delivered - Waiting for parts, WO-1103 MAT-1003 ordered 2 delivered 2 Parts delivered A2(10)",
+				"SNA list: %PDF-1.4, WO-1103 MAT-1003: ordered 2, delivered 2: True",
+			}, Debug(program.Run(GetType(), nameof(DailyRequiredMaterials)), nameof(DailyRequiredMaterials)));
+		}
+
+		private static void PrintReport()
+		{
+			var page = FromLegacyMenu("PrintReportCommand", "/PrintReport.html");
+			var task = JArray.Parse(Value(page, "ListPrintableReports")).First(t => (int)t["TaskId"] == 1301);
+			Fact("1301: " + string.Join(", ", task["Reports"].Select(r => r["ReportTemplateName"] + ((bool)r["PrintedOnce"] ? " printed" : ""))));
+			var since = DateTime.Now.AddSeconds(-1);
+			Invoke(page, "ReportClickCommand", 8801);
+			Fact("opened: " + Document("*ReportPDF*", since, "Task 1301, report 8801"));
+		}
+
+		private static void Substitutions()
+		{
+			var page = FromLegacyMenu("SubstitutionsCommand", "/Substitutions.html");
+			Enter(page, "filter", "Filter", "sensor");
+			WaitFor(() => JArray.Parse(Value(page, "FilteredListMaterials")).Count > 0);
+			Fact("found: " + string.Join(", ", JArray.Parse(Value(page, "FilteredListMaterials")).Select(m => m["MaterialKey"] + " " + m["Description"])));
+			var result = Opened("/SubstitutionResult.html", () => Invoke(page, "OnMaterialClick", 1002));
+			Fact("substitutes of " + string.Join(", ", JArray.Parse(Value(result, "SubstitutionMaterials")).Select(g => g["ParentMaterial"]["MaterialKey"] + ": "
+				+ string.Join(", ", g["Materials"].Select(m => m["MaterialKey"] + " " + m["Description"] + ", van " + m["VanstockAvailable"]))))
+				+ ", kits " + Json(Value(result, "KitEnabled")));
+			var vans = Opened("/logistics/InventorySearchInOtherVans.html", () => Invoke(page, "SearchOnOtherVans", 1002, "MAT-1002"));
+			Fact("other vans for " + Json(Value(vans, "OriginalMaterialKeySearch")) + ": " + string.Join(", ", JArray.Parse(Value(vans, "ListInvs"))
+				.Select(i => i["PvbNumber"] + " " + i["Region"] + " " + i["ServiceEngineer"] + " " + i["BinLocation"] + " " + i["Quantity"])));
+		}
+
+		private static void DailyRequiredMaterials()
+		{
+			var page = FromLegacyMenu("DailyRequiredMaterialsCommand", "/DailyRequiredMaterials.html");
+			Fact("required: " + string.Join(" ", JArray.Parse(Value(page, "TodayRequiredMaterials")).Select(m => (int)(m["RequiredMaterial"] ?? m["SuggestedMaterial"])["MaterialMasterId"]).OrderBy(i => i)));
+			var sna = Opened("/DailySNAMaterials.html", () => Click(page, "sna", "Menus[0]"));
+			Fact("SNA: " + string.Join(", ", JArray.Parse(Value(sna, "SNAEntries")).Select(e => e["JobNumber"] + " " + e["SpareNumber"] + " ordered " + e["PoQty"]
+				+ " delivered " + (e["DlQty"].Type == JTokenType.Null ? "-" : e["DlQty"]) + " " + e["JobStatus"] + (e["BinInv"].Type == JTokenType.Null ? "" : " " + e["BinInv"]))));
+			var since = DateTime.Now.AddSeconds(-1);
+			Click(sna, "pdf", "Menus[0]");
+			Fact("SNA list: " + Document("*SNA_200*", since, "WO-1103 MAT-1003: ordered 2, delivered 2"));
+		}
+
+		/// <summary>
+		/// The start of the document that the program wrote to its temporary folder (the newest of
+		/// the name) to open it, and whether it holds the text; the viewer's answer (no program here
+		/// opens a PDF) is closed.
+		/// </summary>
+		private static string Document(string name, DateTime since, string text)
+		{
+			var folder = System.IO.Path.GetDirectoryName(MApplication.Instance.Platform.FileSystemService.GetFullTempPath("x"));
+			System.IO.FileInfo file = null;
+			WaitFor(() => (file = new System.IO.DirectoryInfo(folder).GetFiles(name).Where(f => f.LastWriteTime >= since).OrderBy(f => f.LastWriteTime).LastOrDefault()) != null);
+			Dialog();
+			var content = System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(file.FullName));
+			return content.Substring(0, 8) + ", " + text + ": " + content.Contains(text);
+		}
+
+		// X9: the menu counts the van stock due for return (the small-data sync) and offers the list
+		// where the technician's resource has it switched on; an entry returned to the warehouse in
+		// part is adjusted in the van's stock (inventoryAdjustment, reason 80) and shown with what
+		// is left. The van's stock is put back afterwards, as the other jobs read it.
+		[Fact]
+		public void MaterialToReturnAdjusted()
+		{
+			try
+			{
+				Assert.Equal(new[]
+				{
+					"legacy menu offers OpenMaterialToReturnCommand: True",
+					"to return (2), offered True",
+					"MAT-1001 Circulation pump 25/60 A1 2 return, MAT-1005 Control board CB-7 B1 1 scrap",
+					"adjust MAT-1001: 2, Be careful: material will be returned to Warehouse",
+					"MAT-1001 Circulation pump 25/60 A1 1 return, MAT-1005 Control board CB-7 B1 1 scrap",
+				}, Debug(program.Run(GetType(), nameof(MaterialToReturn)), nameof(MaterialToReturn)));
+				Assert.Equal(1L, program.Server.Store.Scalar("select quantity from stock where id = 5001"));
+			}
+			finally
+			{
+				program.Server.Store.Execute("update stock set quantity = 2 where id = 5001");
+			}
+		}
+
+		private static void MaterialToReturn()
+		{
+			var page = FromLegacyMenu("OpenMaterialToReturnCommand", "/MaterialToReturn.html");
+			Fact("to return " + Json(Value(MenuPage(), "MaterialToReturnCount")) + ", offered " + Json(Value(MenuPage(), "OpenMaterialToReturnCommand.IsVisible")));
+			WaitFor(() => JArray.Parse(Value(page, "MaterialsList")).Count > 0);
+			MaterialsToReturn(page);
+			Invoke(page, "SetSelectedEntryId", 5001);
+			var adjustment = Opened("/MaterialToReturnAdjustment.html", () => Click(page, "return", "Menus[0]"));
+			Fact("adjust " + Json(Value(adjustment, "EntryToManage.MaterialKey")) + ": " + Json(Value(adjustment, "Quantity")) + ", " + Json(Value(adjustment, "WarningMessage")));
+			Enter(adjustment, "quantity", "Quantity", "1");
+			Click(adjustment, "ok", "Menus[0]");
+			WaitFor(() => Screen() == "LordaTiaMaterialToReturnViewModel");
+			MaterialsToReturn(page);
+		}
+
+		private static void MaterialsToReturn(string page)
+		{
+			Fact(string.Join(", ", JArray.Parse(Value(page, "MaterialsList")).Select(m => m["MaterialKey"] + " " + m["Description"] + " " + m["BinLocName"] + " " + m["Quantity"]
+				+ ((bool)m["ReturnPossible"] ? " return" : " scrap"))));
+		}
+
+		// The sync after login brings the returned spare part master (WC-SE-RETSPAREMASTER): the
+		// materials whose used parts go back, with their production range; a row the server
+		// deleted is not kept.
+		[Fact]
+		public void LoginSyncBringsTheReturnedSparePartMaster()
+		{
+			Assert.Equal(new[]
+			{
+				"1001 2019-01..2022-12",
+				"1005 2020-06..",
+			}, Debug(program.Run(GetType(), nameof(ReturnSpareMaster)), nameof(ReturnSpareMaster)));
+		}
+
+		// X4: a bank transfer needs the entries and the slip number: without a slip number the
+		// program says so and sends nothing, the entries stay new.
+		[Fact]
+		public void BankTransferWithoutSlipNumberIsNotSent()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers CaskbookCommand: True",
+				"Please select the entries and enter the slip number.",
+			}, Debug(program.Run(GetType(), nameof(TransferWithoutSlip)), nameof(TransferWithoutSlip)));
+			Assert.Equal(0L, program.Server.Store.Scalar("select count(*) from cash_book_entries where reference_number = 7005 and transfer_id is not null"));
+		}
+
+		private static void ReturnSpareMaster()
+		{
+			LoggedIn();
+			WaitFor(() => global::LordaTia.LordaTiaApplication.LordaTiaInstance.ReturnSpareMasterManager.GetReturnSpareMasters().Any());
+			foreach (var master in global::LordaTia.LordaTiaApplication.LordaTiaInstance.ReturnSpareMasterManager.GetReturnSpareMasters().OrderBy(m => m.Id))
+				Fact(master.MaterialMasterid + " " + master.ProductionFrom + ".." + master.ProductionTo);
+		}
+
+		private static void TransferWithoutSlip()
+		{
+			var book = FromLegacyMenu("CaskbookCommand", "/Cashbook.html");
+			var transfer = Opened("/CashbookBankTransfer.html", () => Invoke(book, "OnBankTransfer"));
+			var last = JArray.Parse(Value(transfer, "Entries")).Count - 1;
+			Enter(transfer, "selected" + last, "Entries[" + last + "].Selected", "true");
+			Invoke(transfer, "OnSend");
+			Fact(Dialog());
+		}
+
 		private static void LinkList()
 		{
 			var page = FromLegacyMenu("LinkListCommand", "/LinksList.html");

@@ -310,13 +310,14 @@ namespace Server
 				+ " where l.kind = " + kind + " and " + condition + " and s.material_id = m.id and s.quantity > 0)";
 		}
 
-		/// <summary>What the vans other than the user's current one hold of a material.</summary>
+		/// <summary>What the vans other than the user's current one hold of a material (a van's region: its city, else its return warehouse's).</summary>
 		[Command("getInvetoryOnOtherVan")]
 		private static object GetInventoryOnOtherVan(Call call)
 		{
-			return call.Store.Rows("select v.pvb_number, v.city, coalesce(v.attached_resource_name, u.first_name || ' ' || u.last_name, v.owner) as engineer, "
+			return call.Store.Rows("select v.pvb_number, coalesce(v.city, w.city) as city, coalesce(v.attached_resource_name, u.first_name || ' ' || u.last_name, v.owner) as engineer, "
 					+ "b.name as bin, s.quantity from stock s join storage_locations v on v.id = s.storage_location_id "
 					+ "left join bin_locations b on b.id = s.bin_location_id left join users u on u.username = v.owner "
+					+ "left join storage_locations w on w.id = v.return_storage_location_id "
 					+ "where v.kind = 'V' and s.material_id = @material and s.quantity > 0 "
 					+ "and v.id not in (select van_id from current_vans where username = @user) order by v.pvb_number, b.name",
 					new { material = call.Param<int>(0), user = call.User })
@@ -348,7 +349,7 @@ namespace Server
 				throw new Failure("No van " + request?.VanstockID);
 			var spares = SnaSpares(call.Store, request.VanstockID);
 			var lines = new List<string> { "SNA list of van " + request.VanstockID };
-			lines.AddRange(spares.Select(s => s.JobNumber + "  " + s.SpareNumber + "  ordered " + s.PoQty + "  delivered " + (s.DlQty ?? 0) + "  " + s.JobStatus));
+			lines.AddRange(spares.Select(s => s.JobNumber + " " + s.SpareNumber + ": ordered " + s.PoQty + ", delivered " + (s.DlQty ?? 0) + ", " + s.JobStatus));
 			var body = Pdf.Document(lines.ToArray());
 			return new MGetSNAListDocumentResponse { Body = body, FileExtension = ".pdf", Filename = "SNA_" + request.VanstockID, Name = "SNA list", Size = body.Length };
 		}

@@ -69,8 +69,8 @@ namespace LordaTia.ViewModel.CustomFeatures
             _entryToManage = entry;
             Quantity = _entryToManage.Quantity;
 
-            OkCmd = new MMenuCommand(Translate("Ok", "Ok"), OnOkCmdPre);
-            CancelCmd = new MMenuCommand(Translate("Cancel", "Cancel"), OnCancelCmdPre);
+            OkCmd = new MMenuCommand(Translate("Ok", "Ok"), new MEventHandler(OnOkCmdPre));
+            CancelCmd = new MMenuCommand(Translate("Cancel", "Cancel"), new MEventHandler(OnCancelCmdPre));
 
             _scrap = scrap;
             _retWarehouse = retWarehouse;
