@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using EvviRel.AppBase;
-using MOT;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static Tests.WelveVik.Driver;
@@ -15,7 +13,9 @@ namespace Tests.WelveVik
 	// them on the legacy main menu page, which the server's page store supplies once the menu's
 	// Legacy View switch is on. Each job turns it on, checks that the legacy menu offers its
 	// command, runs the command through the menu page's bridge as a click on that entry does, and
-	// turns Legacy View off again.
+	// turns Legacy View off again once the command's screen is there (FromLegacyMenu); the pages of
+	// the screens come from the page store too. The job's page calls go through the bridge as the
+	// page's bindings make them (Value, Invoke, Click, Enter).
 	[Collection(WelveVikProgram.Collection)]
 	public class CustomerJobsTests
 	{
@@ -24,6 +24,19 @@ namespace Tests.WelveVik
 		public CustomerJobsTests(WelveVikProgram program)
 		{
 			this.program = program;
+		}
+
+		// The sync after login brings the returned spare part master (WC-SE-RETSPAREMASTER): the
+		// materials whose used parts go back, with their production range; a row the server
+		// deleted is not kept.
+		[Fact]
+		public void LoginSyncBringsTheReturnedSparePartMaster()
+		{
+			Assert.Equal(new[]
+			{
+				"1001 2019-01..2022-12",
+				"1005 2020-06..",
+			}, program.Run(GetType(), nameof(ReturnSpareMaster)));
 		}
 
 		// X1: the link list shows the links of the store in their order.
@@ -36,23 +49,21 @@ namespace Tests.WelveVik
 				"1 Service portal https://service.example.com/portal",
 				"2 Spare parts catalogue https://parts.example.com/catalogue",
 				"3 Safety instructions https://service.example.com/safety.pdf",
-			}, Debug(program.Run(GetType(), nameof(LinkList)), nameof(LinkList)));
+			}, program.Run(GetType(), nameof(LinkList)));
 		}
 
-		// X8: the work activities of the last days, newest day first, only today's editable; an
-		// activity of today set to another time is stored and shown at its new time.
+		// X2: the printable reports of the closed task (from the task sync's report info); a report
+		// printed before is shown again: its PDF, which the server makes from the kept report, is
+		// opened.
 		[Fact]
-		public void WorkActivityUpdatedIsStored()
+		public void PrintReportShowsAReportPrintedBefore()
 		{
 			Assert.Equal(new[]
 			{
-				"legacy menu offers OpenWorkActivitiesCommand: True",
-				"today editable: Travel to customer 07:30, Repair 09:00",
-				"yesterday: Travel to customer 08:00, Repair 10:15",
-				"today editable: Travel to customer 07:45, Repair 09:00",
-			}, Debug(program.Run(GetType(), nameof(WorkActivities)), nameof(WorkActivities)));
-			Assert.Equal(DateTime.UtcNow.ToString("yyyy-MM-dd") + " " + DateTime.Today.AddHours(7.75).ToUniversalTime().ToString("HH:mm:ss"),
-				program.Server.Store.Scalar("select time from work_activities where id = 1"));
+				"legacy menu offers PrintReportCommand: True",
+				"1301: WorkReport printed, SAR_GB",
+				"opened: %PDF-1.4, Task 1301, report 8801: True",
+			}, program.Run(GetType(), nameof(PrintReport)));
 		}
 
 		// X4: the bank transfer lists the new entries with the carry of the last transfer; the
@@ -70,8 +81,21 @@ namespace Tests.WelveVik
 				"carry 8.00, new: 7005 210.00",
 				"overview: 7001 95.00 SLIP-0815, 7002 85.00 SLIP-0815, 7003 120.00 SLIP-0816, 7004 45.50 SLIP-0816, 7005 210.00 ",
 				"archive: SLIP-0816 178.00 170.00 8.00, SLIP-0815 180.00 167.50 12.50",
-			}, Debug(program.Run(GetType(), nameof(CashBook)), nameof(CashBook)));
+			}, program.Run(GetType(), nameof(CashBook)));
 			Assert.Equal("SLIP-0816", program.Server.Store.Scalar("select t.slip_nr from cash_book_entries e join cash_book_transfers t on t.id = e.transfer_id where e.reference_number = 7004"));
+		}
+
+		// X4: a bank transfer needs the entries and the slip number: without a slip number the
+		// program says so and sends nothing, the entries stay new.
+		[Fact]
+		public void BankTransferWithoutSlipNumberIsNotSent()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers CaskbookCommand: True",
+				"Please select the entries and enter the slip number.",
+			}, program.Run(GetType(), nameof(TransferWithoutSlip)));
+			Assert.Equal(0L, program.Server.Store.Scalar("select count(*) from cash_book_entries where reference_number = 7005 and transfer_id is not null"));
 		}
 
 		// X5: the material returned with the technician's tasks closed in the last ten days (the
@@ -89,22 +113,8 @@ namespace Tests.WelveVik
 				"confirm: Do you really want to proceed printing?",
 				"document: %PDF-1.4, Door seal WM 800: True",
 				"WO-1301 S-200 Door seal WM 800 printed",
-			}, Debug(program.Run(GetType(), nameof(ReturnedMaterial)), nameof(ReturnedMaterial)));
+			}, program.Run(GetType(), nameof(ReturnedMaterial)));
 			Assert.Equal("tech", program.Server.Store.Scalar("select p.username from returned_material_prints p join returned_materials r on r.id = p.returned_material_id where r.task_id = 1301"));
-		}
-
-		// X2: the printable reports of the closed task (from the task sync's report info); a report
-		// printed before is shown again: its PDF, which the server makes from the kept report, is
-		// opened.
-		[Fact]
-		public void PrintReportShowsAReportPrintedBefore()
-		{
-			Assert.Equal(new[]
-			{
-				"legacy menu offers PrintReportCommand: True",
-				"1301: WorkReport printed, SAR_GB",
-				"opened: %PDF-1.4, Task 1301, report 8801: True",
-			}, Debug(program.Run(GetType(), nameof(PrintReport)), nameof(PrintReport)));
 		}
 
 		// X6: the materials found by the filter; a material shows its substitutes (with their
@@ -118,7 +128,7 @@ namespace Tests.WelveVik
 				"found: MAT-1002 Pressure sensor 0-4 bar",
 				"substitutes of MAT-1002: MAT-1008 Flue gas thermostat, van False, kits True",
 				"other vans for MAT-1002: PVB-202 Aberdeen Mia Multi A1 3",
-			}, Debug(program.Run(GetType(), nameof(Substitutions)), nameof(Substitutions)));
+			}, program.Run(GetType(), nameof(Substitutions)));
 		}
 
 		// X7: the materials of today's tasks (the active one and the planned ones) with their bins in
@@ -133,59 +143,23 @@ namespace Tests.WelveVik
 				"required: 8001 8003 8004 8005",
 				"SNA: WO-1102 MAT-1006 ordered 1 delivered - Waiting for parts, WO-1103 MAT-1003 ordered 2 delivered 2 Parts delivered A2(10)",
 				"SNA list: %PDF-1.4, WO-1103 MAT-1003: ordered 2, delivered 2: True",
-			}, Debug(program.Run(GetType(), nameof(DailyRequiredMaterials)), nameof(DailyRequiredMaterials)));
+			}, program.Run(GetType(), nameof(DailyRequiredMaterials)));
 		}
 
-		private static void PrintReport()
+		// X8: the work activities of the last days, newest day first, only today's editable; an
+		// activity of today set to another time is stored and shown at its new time.
+		[Fact]
+		public void WorkActivityUpdatedIsStored()
 		{
-			var page = FromLegacyMenu("PrintReportCommand", "/PrintReport.html");
-			var task = JArray.Parse(Value(page, "ListPrintableReports")).First(t => (int)t["TaskId"] == 1301);
-			Fact("1301: " + string.Join(", ", task["Reports"].Select(r => r["ReportTemplateName"] + ((bool)r["PrintedOnce"] ? " printed" : ""))));
-			var since = DateTime.Now.AddSeconds(-1);
-			Invoke(page, "ReportClickCommand", 8801);
-			Fact("opened: " + Document("*ReportPDF*", since, "Task 1301, report 8801"));
-		}
-
-		private static void Substitutions()
-		{
-			var page = FromLegacyMenu("SubstitutionsCommand", "/Substitutions.html");
-			Enter(page, "filter", "Filter", "sensor");
-			WaitFor(() => JArray.Parse(Value(page, "FilteredListMaterials")).Count > 0);
-			Fact("found: " + string.Join(", ", JArray.Parse(Value(page, "FilteredListMaterials")).Select(m => m["MaterialKey"] + " " + m["Description"])));
-			var result = Opened("/SubstitutionResult.html", () => Invoke(page, "OnMaterialClick", 1002));
-			Fact("substitutes of " + string.Join(", ", JArray.Parse(Value(result, "SubstitutionMaterials")).Select(g => g["ParentMaterial"]["MaterialKey"] + ": "
-				+ string.Join(", ", g["Materials"].Select(m => m["MaterialKey"] + " " + m["Description"] + ", van " + m["VanstockAvailable"]))))
-				+ ", kits " + Json(Value(result, "KitEnabled")));
-			var vans = Opened("/logistics/InventorySearchInOtherVans.html", () => Invoke(page, "SearchOnOtherVans", 1002, "MAT-1002"));
-			Fact("other vans for " + Json(Value(vans, "OriginalMaterialKeySearch")) + ": " + string.Join(", ", JArray.Parse(Value(vans, "ListInvs"))
-				.Select(i => i["PvbNumber"] + " " + i["Region"] + " " + i["ServiceEngineer"] + " " + i["BinLocation"] + " " + i["Quantity"])));
-		}
-
-		private static void DailyRequiredMaterials()
-		{
-			var page = FromLegacyMenu("DailyRequiredMaterialsCommand", "/DailyRequiredMaterials.html");
-			Fact("required: " + string.Join(" ", JArray.Parse(Value(page, "TodayRequiredMaterials")).Select(m => (int)(m["RequiredMaterial"] ?? m["SuggestedMaterial"])["MaterialMasterId"]).OrderBy(i => i)));
-			var sna = Opened("/DailySNAMaterials.html", () => Click(page, "sna", "Menus[0]"));
-			Fact("SNA: " + string.Join(", ", JArray.Parse(Value(sna, "SNAEntries")).Select(e => e["JobNumber"] + " " + e["SpareNumber"] + " ordered " + e["PoQty"]
-				+ " delivered " + (e["DlQty"].Type == JTokenType.Null ? "-" : e["DlQty"]) + " " + e["JobStatus"] + (e["BinInv"].Type == JTokenType.Null ? "" : " " + e["BinInv"]))));
-			var since = DateTime.Now.AddSeconds(-1);
-			Click(sna, "pdf", "Menus[0]");
-			Fact("SNA list: " + Document("*SNA_200*", since, "WO-1103 MAT-1003: ordered 2, delivered 2"));
-		}
-
-		/// <summary>
-		/// The start of the document that the program wrote to its temporary folder (the newest of
-		/// the name) to open it, and whether it holds the text; the viewer's answer (no program here
-		/// opens a PDF) is closed.
-		/// </summary>
-		private static string Document(string name, DateTime since, string text)
-		{
-			var folder = System.IO.Path.GetDirectoryName(MApplication.Instance.Platform.FileSystemService.GetFullTempPath("x"));
-			System.IO.FileInfo file = null;
-			WaitFor(() => (file = new System.IO.DirectoryInfo(folder).GetFiles(name).Where(f => f.LastWriteTime >= since).OrderBy(f => f.LastWriteTime).LastOrDefault()) != null);
-			Dialog();
-			var content = System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(file.FullName));
-			return content.Substring(0, 8) + ", " + text + ": " + content.Contains(text);
+			Assert.Equal(new[]
+			{
+				"legacy menu offers OpenWorkActivitiesCommand: True",
+				"today editable: Travel to customer 07:30, Repair 09:00",
+				"yesterday: Travel to customer 08:00, Repair 10:15",
+				"today editable: Travel to customer 07:45, Repair 09:00",
+			}, program.Run(GetType(), nameof(WorkActivities)));
+			Assert.Equal(DateTime.UtcNow.ToString("yyyy-MM-dd") + " " + DateTime.Today.AddHours(7.75).ToUniversalTime().ToString("HH:mm:ss"),
+				program.Server.Store.Scalar("select time from work_activities where id = 1"));
 		}
 
 		// X9: the menu counts the van stock due for return (the small-data sync) and offers the list
@@ -204,60 +178,13 @@ namespace Tests.WelveVik
 					"MAT-1001 Circulation pump 25/60 A1 2 return, MAT-1005 Control board CB-7 B1 1 scrap",
 					"adjust MAT-1001: 2, Be careful: material will be returned to Warehouse",
 					"MAT-1001 Circulation pump 25/60 A1 1 return, MAT-1005 Control board CB-7 B1 1 scrap",
-				}, Debug(program.Run(GetType(), nameof(MaterialToReturn)), nameof(MaterialToReturn)));
+				}, program.Run(GetType(), nameof(MaterialToReturn)));
 				Assert.Equal(1L, program.Server.Store.Scalar("select quantity from stock where id = 5001"));
 			}
 			finally
 			{
 				program.Server.Store.Execute("update stock set quantity = 2 where id = 5001");
 			}
-		}
-
-		private static void MaterialToReturn()
-		{
-			var page = FromLegacyMenu("OpenMaterialToReturnCommand", "/MaterialToReturn.html");
-			Fact("to return " + Json(Value(MenuPage(), "MaterialToReturnCount")) + ", offered " + Json(Value(MenuPage(), "OpenMaterialToReturnCommand.IsVisible")));
-			WaitFor(() => JArray.Parse(Value(page, "MaterialsList")).Count > 0);
-			MaterialsToReturn(page);
-			Invoke(page, "SetSelectedEntryId", 5001);
-			var adjustment = Opened("/MaterialToReturnAdjustment.html", () => Click(page, "return", "Menus[0]"));
-			Fact("adjust " + Json(Value(adjustment, "EntryToManage.MaterialKey")) + ": " + Json(Value(adjustment, "Quantity")) + ", " + Json(Value(adjustment, "WarningMessage")));
-			Enter(adjustment, "quantity", "Quantity", "1");
-			Click(adjustment, "ok", "Menus[0]");
-			WaitFor(() => Screen() == "LordaTiaMaterialToReturnViewModel");
-			MaterialsToReturn(page);
-		}
-
-		private static void MaterialsToReturn(string page)
-		{
-			Fact(string.Join(", ", JArray.Parse(Value(page, "MaterialsList")).Select(m => m["MaterialKey"] + " " + m["Description"] + " " + m["BinLocName"] + " " + m["Quantity"]
-				+ ((bool)m["ReturnPossible"] ? " return" : " scrap"))));
-		}
-
-		// The sync after login brings the returned spare part master (WC-SE-RETSPAREMASTER): the
-		// materials whose used parts go back, with their production range; a row the server
-		// deleted is not kept.
-		[Fact]
-		public void LoginSyncBringsTheReturnedSparePartMaster()
-		{
-			Assert.Equal(new[]
-			{
-				"1001 2019-01..2022-12",
-				"1005 2020-06..",
-			}, Debug(program.Run(GetType(), nameof(ReturnSpareMaster)), nameof(ReturnSpareMaster)));
-		}
-
-		// X4: a bank transfer needs the entries and the slip number: without a slip number the
-		// program says so and sends nothing, the entries stay new.
-		[Fact]
-		public void BankTransferWithoutSlipNumberIsNotSent()
-		{
-			Assert.Equal(new[]
-			{
-				"legacy menu offers CaskbookCommand: True",
-				"Please select the entries and enter the slip number.",
-			}, Debug(program.Run(GetType(), nameof(TransferWithoutSlip)), nameof(TransferWithoutSlip)));
-			Assert.Equal(0L, program.Server.Store.Scalar("select count(*) from cash_book_entries where reference_number = 7005 and transfer_id is not null"));
 		}
 
 		private static void ReturnSpareMaster()
@@ -268,16 +195,6 @@ namespace Tests.WelveVik
 				Fact(master.MaterialMasterid + " " + master.ProductionFrom + ".." + master.ProductionTo);
 		}
 
-		private static void TransferWithoutSlip()
-		{
-			var book = FromLegacyMenu("CaskbookCommand", "/Cashbook.html");
-			var transfer = Opened("/CashbookBankTransfer.html", () => Invoke(book, "OnBankTransfer"));
-			var last = JArray.Parse(Value(transfer, "Entries")).Count - 1;
-			Enter(transfer, "selected" + last, "Entries[" + last + "].Selected", "true");
-			Invoke(transfer, "OnSend");
-			Fact(Dialog());
-		}
-
 		private static void LinkList()
 		{
 			var page = FromLegacyMenu("LinkListCommand", "/LinksList.html");
@@ -285,16 +202,14 @@ namespace Tests.WelveVik
 				Fact(link["Sequence"] + " " + link["Text"] + " " + link["LinkUrl"]);
 		}
 
-		private static void WorkActivities()
+		private static void PrintReport()
 		{
-			var page = FromLegacyMenu("OpenWorkActivitiesCommand", "/WorkActivities.html");
-			WaitFor(() => JArray.Parse(Value(page, "ActivityGroups")).Count > 0);
-			ActivityGroups(page);
-			var today = JArray.Parse(Value(page, "ActivityGroups"))[0];
-			var travel = today["Activities"].First(a => (string)a["Description"] == "Travel to customer");
-			Invoke(page, "UpdateWorkActivity", (int)travel["Id"], DateTime.Today.AddHours(7.75));
-			WaitFor(() => JArray.Parse(Value(page, "ActivityGroups"))[0]["Activities"].Any(a => Time(a) == "07:45"));
-			ActivityGroups(page, 1);
+			var page = FromLegacyMenu("PrintReportCommand", "/PrintReport.html");
+			var task = JArray.Parse(Value(page, "ListPrintableReports")).First(t => (int)t["TaskId"] == 1301);
+			Fact("1301: " + string.Join(", ", task["Reports"].Select(r => r["ReportTemplateName"] + ((bool)r["PrintedOnce"] ? " printed" : ""))));
+			var since = DateTime.Now.AddSeconds(-1);
+			Invoke(page, "ReportClickCommand", 8801);
+			Fact("opened: " + Document("*ReportPDF*", since, "Task 1301, report 8801"));
 		}
 
 		private static void CashBook()
@@ -327,6 +242,16 @@ namespace Tests.WelveVik
 			Fact("carry " + Json(Value(transfer, "Carry")) + ", new: " + string.Join(", ", JArray.Parse(Value(transfer, "Entries")).Select(e => e["ReferenceNumber"] + " " + e["Amount"])));
 		}
 
+		private static void TransferWithoutSlip()
+		{
+			var book = FromLegacyMenu("CaskbookCommand", "/Cashbook.html");
+			var transfer = Opened("/CashbookBankTransfer.html", () => Invoke(book, "OnBankTransfer"));
+			var last = JArray.Parse(Value(transfer, "Entries")).Count - 1;
+			Enter(transfer, "selected" + last, "Entries[" + last + "].Selected", "true");
+			Invoke(transfer, "OnSend");
+			Fact(Dialog());
+		}
+
 		private static void ReturnedMaterial()
 		{
 			var page = FromLegacyMenu("ReturnedMaterialCommand", "/ReturnedMaterialList.html");
@@ -338,19 +263,15 @@ namespace Tests.WelveVik
 			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Count > 0);
 			ReturnedEntries(page);
 			var entry = (int)JArray.Parse(Value(page, "ListOfEntries"))[0]["ReturnEntryId"];
-			var files = MApplication.Instance.Platform.FileSystemService;
-			var document = files.GetFullTempPath(files.buildtempFilename(-1, 200007, -1, "ReturnedMaterial", ".pdf"));
-			System.IO.File.Delete(document);
 			var dialogs = Script("showDialog(").Length;
+			var since = DateTime.Now.AddSeconds(-1);
 			Invoke(page, "PrintEntry", entry);
 			WaitFor(() => Script("showDialog(").Length > dialogs);
 			var dialog = Regex.Match(Script("showDialog(").Skip(dialogs).First(), @"showDialog\('([^']+)'").Groups[1].Value;
 			Fact("confirm: " + Json(Value(dialog, "Message")));
 			Click(dialog, "yes", "YesCommand");
+			Fact("document: " + Document("*ReturnedMaterial*", since, "Door seal WM 800"));
 			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Any(e => (int)e["ReturnEntryId"] == entry && (bool)e["Printed"]));
-			var text = System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(document));
-			Fact("document: " + text.Substring(0, 8) + ", Door seal WM 800: " + text.Contains("Door seal WM 800"));
-			Dialog(); // the viewer's answer: no program here opens a PDF
 			ReturnedEntries(page);
 		}
 
@@ -359,9 +280,44 @@ namespace Tests.WelveVik
 			Fact(prefix + string.Join(", ", JArray.Parse(Value(page, "ListOfEntries")).Select(e => e["ExternalID2"] + " " + e["SparePartNumber"] + " " + e["SparePartDesc"] + ((bool)e["Printed"] ? " printed" : ""))));
 		}
 
-		private static string[] Debug(string[] facts, string name) { System.IO.File.WriteAllLines("/tmp/facts-" + name, facts); return facts; }
+		private static void Substitutions()
+		{
+			var page = FromLegacyMenu("SubstitutionsCommand", "/Substitutions.html");
+			Enter(page, "filter", "Filter", "sensor");
+			WaitFor(() => JArray.Parse(Value(page, "FilteredListMaterials")).Count > 0);
+			Fact("found: " + string.Join(", ", JArray.Parse(Value(page, "FilteredListMaterials")).Select(m => m["MaterialKey"] + " " + m["Description"])));
+			var result = Opened("/SubstitutionResult.html", () => Invoke(page, "OnMaterialClick", 1002));
+			Fact("substitutes of " + string.Join(", ", JArray.Parse(Value(result, "SubstitutionMaterials")).Select(g => g["ParentMaterial"]["MaterialKey"] + ": "
+				+ string.Join(", ", g["Materials"].Select(m => m["MaterialKey"] + " " + m["Description"] + ", van " + m["VanstockAvailable"]))))
+				+ ", kits " + Json(Value(result, "KitEnabled")));
+			var vans = Opened("/logistics/InventorySearchInOtherVans.html", () => Invoke(page, "SearchOnOtherVans", 1002, "MAT-1002"));
+			Fact("other vans for " + Json(Value(vans, "OriginalMaterialKeySearch")) + ": " + string.Join(", ", JArray.Parse(Value(vans, "ListInvs"))
+				.Select(i => i["PvbNumber"] + " " + i["Region"] + " " + i["ServiceEngineer"] + " " + i["BinLocation"] + " " + i["Quantity"])));
+		}
 
-		private static string Json(string value) => JToken.Parse(value).ToString();
+		private static void DailyRequiredMaterials()
+		{
+			var page = FromLegacyMenu("DailyRequiredMaterialsCommand", "/DailyRequiredMaterials.html");
+			Fact("required: " + string.Join(" ", JArray.Parse(Value(page, "TodayRequiredMaterials")).Select(m => (int)(m["RequiredMaterial"] ?? m["SuggestedMaterial"])["MaterialMasterId"]).OrderBy(i => i)));
+			var sna = Opened("/DailySNAMaterials.html", () => Click(page, "sna", "Menus[0]"));
+			Fact("SNA: " + string.Join(", ", JArray.Parse(Value(sna, "SNAEntries")).Select(e => e["JobNumber"] + " " + e["SpareNumber"] + " ordered " + e["PoQty"]
+				+ " delivered " + (e["DlQty"].Type == JTokenType.Null ? "-" : e["DlQty"]) + " " + e["JobStatus"] + (e["BinInv"].Type == JTokenType.Null ? "" : " " + e["BinInv"]))));
+			var since = DateTime.Now.AddSeconds(-1);
+			Click(sna, "pdf", "Menus[0]");
+			Fact("SNA list: " + Document("*SNA_200*", since, "WO-1103 MAT-1003: ordered 2, delivered 2"));
+		}
+
+		private static void WorkActivities()
+		{
+			var page = FromLegacyMenu("OpenWorkActivitiesCommand", "/WorkActivities.html");
+			WaitFor(() => JArray.Parse(Value(page, "ActivityGroups")).Count > 0);
+			ActivityGroups(page);
+			var today = JArray.Parse(Value(page, "ActivityGroups"))[0];
+			var travel = today["Activities"].First(a => (string)a["Description"] == "Travel to customer");
+			Invoke(page, "UpdateWorkActivity", (int)travel["Id"], DateTime.Today.AddHours(7.75));
+			WaitFor(() => JArray.Parse(Value(page, "ActivityGroups"))[0]["Activities"].Any(a => Time(a) == "07:45"));
+			ActivityGroups(page, 1);
+		}
 
 		private static void ActivityGroups(string page, int groups = 2)
 		{
@@ -372,6 +328,27 @@ namespace Tests.WelveVik
 		}
 
 		private static string Time(JToken activity) => ((DateTime)activity["Time"]).ToLocalTime().ToString("HH:mm");
+
+		private static void MaterialToReturn()
+		{
+			var page = FromLegacyMenu("OpenMaterialToReturnCommand", "/MaterialToReturn.html");
+			Fact("to return " + Json(Value(MenuPage(), "MaterialToReturnCount")) + ", offered " + Json(Value(MenuPage(), "OpenMaterialToReturnCommand.IsVisible")));
+			WaitFor(() => JArray.Parse(Value(page, "MaterialsList")).Count > 0);
+			MaterialsToReturn(page);
+			Invoke(page, "SetSelectedEntryId", 5001);
+			var adjustment = Opened("/MaterialToReturnAdjustment.html", () => Click(page, "return", "Menus[0]"));
+			Fact("adjust " + Json(Value(adjustment, "EntryToManage.MaterialKey")) + ": " + Json(Value(adjustment, "Quantity")) + ", " + Json(Value(adjustment, "WarningMessage")));
+			Enter(adjustment, "quantity", "Quantity", "1");
+			Click(adjustment, "ok", "Menus[0]");
+			WaitFor(() => Screen() == "LordaTiaMaterialToReturnViewModel");
+			MaterialsToReturn(page);
+		}
+
+		private static void MaterialsToReturn(string page)
+		{
+			Fact(string.Join(", ", JArray.Parse(Value(page, "MaterialsList")).Select(m => m["MaterialKey"] + " " + m["Description"] + " " + m["BinLocName"] + " " + m["Quantity"]
+				+ ((bool)m["ReturnPossible"] ? " return" : " scrap"))));
+		}
 
 		// ---------------------------------------------------------------------------------------
 
@@ -419,6 +396,23 @@ namespace Tests.WelveVik
 		{
 			return Call(page, "bindKoObservable", "invoke-" + method, method + "(" + string.Join(",", arguments.Select(a =>
 				a is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) : Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture))) + ")");
+		}
+
+		private static string Json(string value) => JToken.Parse(value).ToString();
+
+		/// <summary>
+		/// The start of the document that the program wrote to its temporary folder (the newest of
+		/// the name) to open it, and whether it holds the text; the viewer's answer (no program here
+		/// opens a PDF) is closed.
+		/// </summary>
+		private static string Document(string name, DateTime since, string text)
+		{
+			var folder = System.IO.Path.GetDirectoryName(MApplication.Instance.Platform.FileSystemService.GetFullTempPath("x"));
+			System.IO.FileInfo file = null;
+			WaitFor(() => (file = new System.IO.DirectoryInfo(folder).GetFiles(name).Where(f => f.LastWriteTime >= since).OrderBy(f => f.LastWriteTime).LastOrDefault()) != null);
+			Dialog();
+			var content = System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(file.FullName));
+			return content.Substring(0, 8) + ", " + text + ": " + content.Contains(text);
 		}
 	}
 }
