@@ -179,6 +179,8 @@ namespace Tests.WelveVik
 					"adjust MAT-1001: 2, Be careful: material will be returned to Warehouse",
 					"MAT-1001 Circulation pump 25/60 A1 1 return, MAT-1005 Control board CB-7 B1 1 scrap",
 				}, program.Run(GetType(), nameof(MaterialToReturn)));
+				// The adjustment is queued (sent when the connection is there).
+				WaitFor(() => (long)program.Server.Store.Scalar("select quantity from stock where id = 5001") != 2);
 				Assert.Equal(1L, program.Server.Store.Scalar("select quantity from stock where id = 5001"));
 			}
 			finally
