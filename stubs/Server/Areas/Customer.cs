@@ -5,7 +5,6 @@
 // spare part master that the program synchronizes after login. (The reports of X2 are the
 // workflow area's: getReportsReady, retrievePDFforTaskReport.)
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
