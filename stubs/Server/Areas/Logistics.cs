@@ -12,6 +12,7 @@ using EvviRel.AppBase.Utilities;
 using EvviRel.IOS.Database;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
+using MOT.Communication.Datatypes.Warehousing;
 using MOT.Communication.Datatypes.Warehousing.Delivery;
 using MOT.Communication.Datatypes.Warehousing.Materials;
 using MOT.Communication.Datatypes.Warehousing.Purchaseorder;
@@ -69,6 +70,88 @@ namespace Server
 		private static string Text(IEnumerable<Dictionary<string, object>> rows)
 		{
 			return string.Join("\n", rows.Select(r => string.Join("|", r.Values.Select(v => Convert.ToString(v, CultureInfo.InvariantCulture)))));
+		}
+
+		// ---- Stock -------------------------------------------------------------------------------
+
+		/// <summary>
+		/// Changes the stock of a material (with its serial and batch number) in a storage location
+		/// and bin by a signed quantity; the stock may not go below zero.
+		/// </summary>
+		public static void ChangeStock(Store store, int location, int? bin, int material, string serial, string batch, int quantity)
+		{
+			serial = string.IsNullOrEmpty(serial) ? null : serial;
+			batch = string.IsNullOrEmpty(batch) ? null : batch;
+			var values = new { location, bin, material, serial, batch };
+			var row = store.Rows("select id, quantity from stock where storage_location_id = @location and coalesce(bin_location_id, -1) = coalesce(@bin, -1)"
+				+ " and material_id = @material and coalesce(serial_number, '') = coalesce(@serial, '') and coalesce(batch_number, '') = coalesce(@batch, '')", values).FirstOrDefault();
+			var held = row == null ? 0 : Convert.ToInt32(row["quantity"]);
+			if (held + quantity < 0)
+				throw new Failure("Not enough stock of material " + material + " in storage location " + location + ": " + held + " held, " + -quantity + " asked for");
+			if (row == null)
+				store.Execute("insert into stock (id, storage_location_id, bin_location_id, material_id, quantity, serial_number, batch_number)"
+					+ " values ((select coalesce(max(id), 0) + 1 from stock), @location, @bin, @material, @quantity, @serial, @batch)",
+					new { location, bin, material, quantity, serial, batch });
+			else
+				store.Execute("update stock set quantity = @quantity where id = @id", new { id = row["id"], quantity = held + quantity });
+		}
+
+		/// <summary>
+		/// A stock adjustment of the user's van (a material added, counted up or down): the stock
+		/// changes by the request's quantity and the adjustment is kept with its reason.
+		/// </summary>
+		[Command("inventoryAdjustment")]
+		private static object InventoryAdjustment(Call call)
+		{
+			var request = call.Param<MInventoryAdjustmentRequest>(0);
+			var van = CurrentVan(call);
+			if (string.IsNullOrEmpty(request.Reason))
+				throw new Failure("An adjustment needs a reason");
+			ChangeStock(call.Store, van, request.BinLocationId, request.MaterialMasterId, request.SerialNumber, request.BatchNumber, request.Quantity);
+			call.Store.Execute("insert into stock_adjustments (username, storage_location_id, bin_location_id, material_id, quantity, serial_number, batch_number, reason, received)"
+				+ " values (@username, @van, @bin, @material, @quantity, @serial, @batch, @reason, @now)",
+				new { username = call.User, van, bin = request.BinLocationId, material = request.MaterialMasterId, quantity = request.Quantity, serial = request.SerialNumber,
+					batch = request.BatchNumber, reason = request.Reason, now = DateTime.Now });
+			return null;
+		}
+
+		/// <summary>
+		/// A movement of stock: (material, serial, quantity, source van, source bin, destination
+		/// van, destination bin, stock type) between bins or vans, the destination bin being the
+		/// first of the destination van where none is named; (material, serial, quantity, source,
+		/// destination, stock type) between storage locations; (source, destination, counted
+		/// materials) of a count.
+		/// </summary>
+		[Command("moveMaterial")]
+		private static object MoveMaterial(Call call)
+		{
+			var count = call.Message.ParamList.Count;
+			if (count == 3)
+			{
+				foreach (var item in (System.Collections.IEnumerable)call[2] ?? new object[0])
+				{
+					var counted = (MInventoryCount)item;
+					Move(call, counted.MaterialMasterId, counted.SerialNumber, counted.BatchNumber, counted.Quantity, call.Param<int>(0), counted.BinlocationId, call.Param<int>(1), null);
+				}
+			}
+			else if (count == 6)
+				Move(call, call.Param<int>(0), call.Param<string>(1), null, call.Param<int>(2), call.Param<int>(3), null, call.Param<int>(4), null);
+			else
+				Move(call, call.Param<int>(0), call.Param<string>(1), null, call.Param<int>(2), call.Param<int>(3), call.Param<int?>(4), call.Param<int>(5), call.Param<int?>(6));
+			return new MMovementRes { Code = 0 };
+		}
+
+		private static void Move(Call call, int material, string serial, string batch, int quantity, int source, int? sourceBin, int destination, int? destinationBin)
+		{
+			if (quantity <= 0)
+				throw new Failure("The quantity to move must be positive");
+			if (destinationBin == null)
+				destinationBin = (int?)(long?)call.Store.Scalar("select id from bin_locations where storage_location_id = @destination order by name limit 1", new { destination });
+			ChangeStock(call.Store, source, sourceBin, material, serial, batch, -quantity);
+			ChangeStock(call.Store, destination, destinationBin, material, serial, batch, quantity);
+			call.Store.Execute("insert into stock_movements (username, material_id, serial_number, quantity, source_id, source_bin_id, destination_id, destination_bin_id, received)"
+				+ " values (@username, @material, @serial, @quantity, @source, @sourceBin, @destination, @destinationBin, @now)",
+				new { username = call.User, material, serial, quantity, source, sourceBin, destination, destinationBin, now = DateTime.Now });
 		}
 
 		// ---- Material master -------------------------------------------------------------------

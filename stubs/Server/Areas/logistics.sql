@@ -198,6 +198,31 @@ select id as Id, purchase_order_id as PurchaseOrderId, line_nr as LineNr, materi
   serial_nr as SerialNr, split_value as SplitValue, tag_nr as TagNr, batch_nr as BatchNr
 from purchase_order_lines;
 
+-- What the stock jobs send: adjustments (with their reason) and movements between bins or vans.
+create table stock_adjustments (
+  id integer primary key,
+  username text not null,
+  storage_location_id integer not null,
+  bin_location_id integer,
+  material_id integer not null,
+  quantity integer not null,
+  serial_number text,
+  batch_number text,
+  reason text,
+  received datetime not null);
+
+create table stock_movements (
+  id integer primary key,
+  username text not null,
+  material_id integer not null,
+  serial_number text,
+  quantity integer not null,
+  source_id integer not null,
+  source_bin_id integer,
+  destination_id integer not null,
+  destination_bin_id integer,
+  received datetime not null);
+
 -- The material master as the client's Qr classes read it.
 create view material_master as
 select m.id as Id, m.bo_id as BoId, m.material_key as MaterialKey, m.external_id2 as ExternalId2, m.description as Description,

@@ -69,9 +69,8 @@ namespace MOT.ViewModel.Vanstock.Old
                 return null;
             }
 
-            // Adding Difference to the source quantity rejects only negative moves larger than the
-            // stock; a positive move is never compared with what the source bin holds.
-            if (InventoryToAdjust.Quantity + Difference < 0)
+            // The source bin must hold the quantity moved out of it.
+            if (InventoryToAdjust.Quantity - Difference < 0)
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), 
                     MApplication.Translate("NewInventoryItem_QuantityNotSetMsg", "Invalid value for quantity"), 
