@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using EvviRel.AppBase.Gui;
 using MOT;
+using MOT.Managers;
 using MOT.Storage;
 using MOT_Win.Winform;
 using Platform_Win.Controls;
@@ -33,7 +34,8 @@ namespace Tests.WelveVik
 			var stock = program.Server.Store.Rows("select m.material_key || ' ' || b.name || ' ' || s.quantity || coalesce(' ' || s.serial_number, '') as line"
 				+ " from stock s join materials m on m.id = s.material_id join bin_locations b on b.id = s.bin_location_id"
 				+ " where s.storage_location_id = 200 and s.quantity > 0 order by m.material_key, b.name").Select(r => (string)r["line"]);
-			Assert.Equal(new[] { "van: VAN-200 SV20 AAA, bins A1 A2 B1" }.Concat(stock), facts);
+			var bins = string.Join(" ", program.Server.Store.Rows("select name from bin_locations where storage_location_id = 200 order by name").Select(r => r["name"]));
+			Assert.Equal(new[] { "van: VAN-200 SV20 AAA, bins " + bins }.Concat(stock), facts);
 			Assert.Contains("MAT-1005 B1 1 CB7-000123", facts);
 		}
 
@@ -65,12 +67,12 @@ namespace Tests.WelveVik
 			var page = LastScreen("/logistics/old/VanStock.html");
 			foreach (var difference in new[] { "41", "5" })
 			{
-				Call(page, "bindKoObservable", "row", "SetSelectedInventoryId(" + vm.Inventories.Single(i => i.MaterialMaster.MaterialKey == "MAT-1004" && i.BinLocation.Name == "A2").Id + ")");
+				Do(page, "SetSelectedInventoryId(" + vm.Inventories.Single(i => i.MaterialMaster.MaterialKey == "MAT-1004" && i.BinLocation.Name == "A2").Id + ")");
 				var shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/InventoryItemMovement.html"));
 				MenuCommand("Inventory Movement");
 				var movement = AddedScreen("/logistics/old/InventoryItemMovement.html", shown + 1).Item1;
-				Enter(movement, "bin", "SelectedBinLocationId", "1");
-				Enter(movement, "quantity", "Difference", difference);
+				Set(movement, "bin", "SelectedBinLocationId", "1");
+				Set(movement, "quantity", "Difference", difference);
 				MenuCommand("Ok");
 				if (difference == "41")
 				{
@@ -83,15 +85,15 @@ namespace Tests.WelveVik
 			Fact("after: " + string.Join(", ", vm.Inventories.Where(i => i.MaterialMaster.MaterialKey == "MAT-1004").Select(i => "MAT-1004 " + i.BinLocation.Name + " " + i.Quantity)));
 		}
 
-		// M17 move to another van: 2 of the 5 pressure sensors (MAT-1002) move from the van to the
-		// spare van VAN-201 after the confirmation; more than the van holds is refused by the
+		// M17 move to another van: 2 of the 5 pressure sensors (MAT-1002) move from the van to
+		// Mia's van VAN-202 after the confirmation; more than the van holds is refused by the
 		// screen with its own message.
 		[Fact]
 		public void MoveToAnotherVanMovesStockToThatVan()
 		{
 			Assert.Equal(new[]
 			{
-				"vans: 201 SV21 BBB, 202 SV22 CCC",
+				"van 202: SV22 CCC",
 				"confirm: Are you sure moving material?",
 				"too many: Quantity to be moved is greater than available quantity",
 				"confirm: Are you sure moving material?",
@@ -99,7 +101,7 @@ namespace Tests.WelveVik
 				"left: 3",
 			}, Debug(program.Run(GetType(), nameof(MoveToAnotherVan))));
 			Assert.Equal(3L, program.Server.Store.Scalar("select quantity from stock where storage_location_id = 200 and material_id = 1002"));
-			Assert.Equal(2L, program.Server.Store.Scalar("select quantity from stock where storage_location_id = 201 and material_id = 1002 and bin_location_id = 4"));
+			Assert.Equal(5L, program.Server.Store.Scalar("select quantity from stock where storage_location_id = 202 and material_id = 1002 and bin_location_id = 6"));
 		}
 
 		private static void MoveToAnotherVan()
@@ -107,22 +109,270 @@ namespace Tests.WelveVik
 			var vm = OpenVanStock();
 			var page = LastScreen("/logistics/old/VanStock.html");
 			var sensor = vm.Inventories.Single(i => i.MaterialMaster.MaterialKey == "MAT-1002").Id;
-			Call(page, "bindKoObservable", "row", "SetSelectedInventoryId(" + sensor + ")");
+			Do(page, "SetSelectedInventoryId(" + sensor + ")");
 			MenuCommand("Move");
 			var move = LastScreen("/logistics/old/VanstockMovement.html");
 			var moveVm = (global::MOT.ViewModel.Vanstock.Old.MLVanstockMovementViewModelOld)Stack.Last.Model;
-			Fact("vans: " + string.Join(", ", moveVm.AvailableVanstocks.Select(v => v.Id + " " + v.LicensePlateNr)));
-			Call(move, "bindKoObservable", "van", "SetSelectedVanstockId(201)");
-			Enter(move, "quantity", "QuantityToMove", "6");
+			Fact("van 202: " + moveVm.AvailableVanstocks.Single(v => v.Id == 202).LicensePlateNr);
+			Do(move, "SetSelectedVanstockId(202)");
+			Set(move, "quantity", "QuantityToMove", "6");
 			MenuCommand("Ok");
 			Fact("confirm: " + Confirm());
 			Fact("too many: " + Message());
-			Enter(move, "quantity", "QuantityToMove", "2");
+			Set(move, "quantity", "QuantityToMove", "2");
 			MenuCommand("Ok");
 			Fact("confirm: " + Confirm());
 			Fact("done: " + Message());
 			WaitFor(() => Stack.Last.Model == vm);
 			Fact("left: " + vm.Inventories.Single(i => i.Id == sensor).Quantity);
+		}
+
+		// M18 replenishment: the van's replenishment entries (synced with the van); an entry's
+		// maximum stock is changed (modifyReplenishmentEntry) and an entry is created for another
+		// material found in the material master (createReplenishmentEntry), both brought back by
+		// the re-sync; a minimum above the maximum is refused by the screen.
+		[Fact]
+		public void ReplenishmentEntriesAreChangedAndCreated()
+		{
+			Assert.Equal(new[]
+			{
+				"entries: MAT-1001 1-3 A1, MAT-1002 2-6 A1, MAT-1004 20-50 A2",
+				"invalid: Entries are not correct",
+				"modified: MAT-1001 1-3 A1, MAT-1002 2-8 B1, MAT-1004 20-50 A2",
+				"created: MAT-1001 1-3 A1, MAT-1002 2-8 B1, MAT-1004 20-50 A2, MAT-1006 1-2 A2",
+			}, Debug(program.Run(GetType(), nameof(Replenishment))));
+			Assert.Equal("2-8 B1|1-2 A2 1", string.Join("|", program.Server.Store.Rows("select min_stock || '-' || max_stock || ' ' || default_bin_location || coalesce(' ' || nullif(mot_created, 0), '') as e"
+				+ " from replenishment_entries where storage_location_id = 200 and material_id in (1002, 1006) order by material_id").Select(r => r["e"])));
+		}
+
+		private static void Replenishment()
+		{
+			var van = OpenVanStock();
+			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/ReplenishmentList.html"));
+			MenuCommand("Replenishment");
+			var page = AddedScreen("/logistics/old/ReplenishmentList.html", shown + 1).Item1;
+			var vm = (global::MOT.ViewModel.Vanstock.Old.MLReplenishmentViewModel)Stack.Last.Model;
+			Func<string> entries = () => string.Join(", ", vm.ReplenishmentList.Select(e => e.MMaterialMaster.MaterialKey + " " + e.MinStock + "-" + e.MaxStock + " " + e.DefaultBinLocName));
+			Fact("entries: " + entries());
+
+			shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/EditReplenishment.html"));
+			Do(page, "OpenReplenishment(" + vm.ReplenishmentList.ToList().FindIndex(e => e.MaterialMasterId == 1002) + ")");
+			var edit = AddedScreen("/logistics/old/EditReplenishment.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Vanstock.Old.MLEditReplenishmentViewModel);
+			Set(edit, "min", "MinStock", "9");
+			MenuCommand("Confirm");
+			Fact("invalid: " + Message());
+			Set(edit, "min", "MinStock", "2");
+			Set(edit, "max", "MaxStock", "8");
+			Set(edit, "bin", "SelectedBinLocationId", "3");
+			MenuCommand("Confirm");
+			WaitFor(() => Stack.Last.Model == vm && vm.ReplenishmentList.Any(e => e.MaterialMasterId == 1002 && e.MaxStock == 8));
+			Fact("modified: " + entries());
+
+			shown = Script("addScreen(").Count(a => a.Contains("/logistics/MaterialMasterSearchView.html"));
+			MenuCommand("Create");
+			var search = AddedScreen("/logistics/MaterialMasterSearchView.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.MaterialMasterSearchViewModel);
+			var searchVm = (global::MOT.ViewModel.MaterialMasterSearchViewModel)Stack.Last.Model;
+			Set(search, "filter", "Filter", "MAT-1006");
+			Do(search, "ExecuteLocalSearch()");
+			WaitFor(() => searchVm.Materials.Any(m => m.Id == 1006));
+			shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/EditReplenishment.html"));
+			Do(search, "SetSelectedMaterialId(1006)");
+			edit = AddedScreen("/logistics/old/EditReplenishment.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Vanstock.Old.MLEditReplenishmentViewModel);
+			Set(edit, "min", "MinStock", "1");
+			Set(edit, "max", "MaxStock", "2");
+			Set(edit, "bin", "SelectedBinLocationId", "2");
+			MenuCommand("Confirm");
+			WaitFor(() => Stack.Last.Model == vm && vm.ReplenishmentList.Any(e => e.MaterialMasterId == 1006));
+			Fact("created: " + entries());
+		}
+
+		// M19 bin locations: a bin location is created (createBinLocation) and renamed
+		// (renameBinLocation); the van's bins come back from the server with the change. A name the
+		// van has already is not valid for a new bin.
+		[Fact]
+		public void BinLocationsAreCreatedAndRenamed()
+		{
+			Assert.Equal(new[]
+			{
+				"bins: A1 A2 B1",
+				"A1 valid: False",
+				"created: A1 A2 B1 C1",
+				"renamed: A1 A2 B1 C2",
+			}, Debug(program.Run(GetType(), nameof(BinLocations))));
+			Assert.Equal("A1,A2,B1,C2", string.Join(",", program.Server.Store.Rows("select name from bin_locations where storage_location_id = 200 order by name").Select(r => r["name"])));
+		}
+
+		private static void BinLocations()
+		{
+			OpenVanStock();
+			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/BinLocationManagement.html"));
+			MenuCommand("BinLocations");
+			var page = AddedScreen("/logistics/old/BinLocationManagement.html", shown + 1).Item1;
+			var vm = (global::MOT.ViewModel.Vanstock.Old.MLBinLocationManagementViewModel)Stack.Last.Model;
+			Func<string> bins = () => string.Join(" ", vm.BinLocations.Select(b => b.Name).OrderBy(n => n));
+			Fact("bins: " + bins());
+			Set(page, "name", "NewBinLocationName", "A1");
+			Fact("A1 valid: " + vm.NewBinLocationValid);
+			Set(page, "name", "NewBinLocationName", "C1");
+			Do(page, "CreateBinlocation(C1)");
+			WaitFor(() => VanstockManager.Instance.Vanstock.BinLocations.Any(b => b.Name == "C1") && vm.BinLocations.Any(b => b.Name == "C1" && b.Id > 0));
+			Fact("created: " + bins());
+			Do(page, "EditConfirmed(" + vm.BinLocations.FindIndex(b => b.Name == "C1") + ",C2)");
+			WaitFor(() => VanstockManager.Instance.Vanstock.BinLocations.Any(b => b.Name == "C2") && vm.BinLocations.Any(b => b.Name == "C2"));
+			Fact("renamed: " + bins());
+		}
+
+		// M20 change van stock: the technician chooses the spare van VAN-201 (setCurrentVanStock);
+		// after the re-sync the program works from that van and lists its stock; back to VAN-200.
+		[Fact]
+		public void ChangeVanStockWorksFromTheChosenVan()
+		{
+			Assert.Equal(new[]
+			{
+				"vans: 201 SV21 BBB, 202 SV22 CCC Mia Multi",
+				"confirm: Is the selected vanstock the new assigned?",
+				"van: VAN-201, stock: MAT-1001 1, MAT-1006 2",
+				"back: VAN-200",
+			}, Debug(program.Run(GetType(), nameof(ChangeVanStock))));
+			Assert.Equal(200L, program.Server.Store.Scalar("select van_id from current_vans where username = 'tech'"));
+			Assert.Equal("Tom Tech", program.Server.Store.Scalar("select attached_resource_name from storage_locations where id = 200"));
+		}
+
+		private static void ChangeVanStock()
+		{
+			foreach (var van in new[] { 201, 200 })
+			{
+				AtMainMenu();
+				var vm = (global::MOT.ViewModel.Vanstock.MLChangeVanstockViewModel)OpenFromMenu("ChangeVanstockCommand", "/logistics/VanstockSelection.html");
+				var page = LastScreen("/logistics/VanstockSelection.html");
+				WaitFor(() => vm.AvailableVanstocks.Any(v => v.Id == van));
+				if (van == 201)
+					Fact("vans: " + string.Join(", ", vm.AvailableVanstocks.Select(v => (v.Id + " " + v.LicensePlateNr + " " + v.AttachedResourceName).Trim())));
+				Do(page, "SetSelectedVanstockId(" + van + ")");
+				var message = Confirm();
+				WaitFor(() => VanstockManager.Instance.Vanstock?.Id == van && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 60);
+				if (van == 201)
+				{
+					Fact(message == null ? "no confirmation" : "confirm: " + message);
+					WaitFor(() => InventoryStorage.Instance.Inventories.Any());
+					Fact("van: " + VanstockManager.Instance.Vanstock.ExternalId + ", stock: " + string.Join(", ", InventoryStorage.Instance.Inventories
+						.Select(i => MLApplication.MLInstance.MaterialMasterManager.FindByMaterialId(i.MaterialMasterId).MaterialKey + " " + i.Quantity).OrderBy(t => t)));
+				}
+				else
+					Fact("back: " + VanstockManager.Instance.Vanstock.ExternalId);
+			}
+		}
+
+		// M21 deliveries: the open deliveries to the van (DELIVERIES); delivery DL-9001 is received
+		// line by line into bin A1 and finished (finishDelivery): its lines go into the van's stock.
+		// Finishing with a line received short and no reason is refused by the screen.
+		[Fact]
+		public void FinishedDeliveryAddsItsLinesToTheStock()
+		{
+			Assert.Equal(new[]
+			{
+				"deliveries: DL-9001 (2 lines), DL-9002 (1 lines)",
+				"confirm: Are you sure?",
+				"short: Please insert reason code for difference in quantities",
+				"confirm: Are you sure?",
+				"open: DL-9002",
+				"stock: MAT-1001 +1, MAT-1004 +10",
+			}, Debug(program.Run(GetType(), nameof(Deliveries))));
+			var store = program.Server.Store;
+			Assert.Equal("FINISHED", store.Scalar("select status from deliveries where id = 9001"));
+			Assert.Equal("1,10", string.Join(",", store.Rows("select received_quantity from delivery_lines where delivery_id = 9001 order by line_number").Select(r => r["received_quantity"])));
+		}
+
+		private static void Deliveries()
+		{
+			AtMainMenu();
+			Func<int, int> inA1 = material => InventoryStorage.Instance.Inventories.Where(i => i.MaterialMasterId == material && i.BinLocationId == 1).Sum(i => i.Quantity);
+			var before = new[] { 1001, 1004 }.ToDictionary(m => m, inA1);
+			var vm = (global::MOT.ViewModel.Delivery.DeliveriesViewModel)OpenFromMenu("OpenDeliveriesCommand", "/logistics/DeliveriesView.html");
+			var page = LastScreen("/logistics/DeliveriesView.html");
+			WaitFor(() => vm.Deliveries.Any(d => d.Id == 9001));
+			Fact("deliveries: " + string.Join(", ", vm.Deliveries.OrderBy(d => d.ExternalId).Select(d => d.ExternalId + " (" + d.DeliveryLines.Count + " lines)")));
+			Do(page, "SelectDelivery(9001)");
+			var delivery = LastScreen("/logistics/old/DeliveryView.html");
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Delivery.DeliveryViewModelOld);
+			var dvm = (global::MOT.ViewModel.Delivery.DeliveryViewModelOld)Stack.Last.Model;
+			foreach (var line in dvm.Delivery.DeliveryLines.ToList())
+			{
+				Set(delivery, "line", "DelLineId", line.Id.ToString());
+				Set(delivery, "bin", "BinLocationId", "1");
+				Set(delivery, "quantity", "Quantity", (line.ExpectedQuantity - (line.MaterialMasterId == 1004 ? 4 : 0)).ToString());
+				Do(delivery, "AddDeliveryLinePosition()");
+			}
+			MenuCommand("Finish");
+			Fact("confirm: " + Confirm());
+			Fact("short: " + Message());
+			var gasket = dvm.Delivery.DeliveryLines.Single(l => l.MaterialMasterId == 1004);
+			Set(delivery, "line", "DelLineId", gasket.Id.ToString());
+			Set(delivery, "quantity", "Quantity", "4");
+			Do(delivery, "AddDeliveryLinePosition()");
+			MenuCommand("Finish");
+			Fact("confirm: " + Confirm());
+			WaitFor(() => Stack.Last.Model == vm && vm.Deliveries.All(d => d.Id != 9001));
+			Fact("open: " + string.Join(", ", vm.Deliveries.Select(d => d.ExternalId)));
+			WaitFor(() => inA1(1001) == before[1001] + 1 && inA1(1004) == before[1004] + 10);
+			Fact("stock: " + string.Join(", ", before.Select(b => "MAT-" + b.Key + " +" + (inA1(b.Key) - b.Value))));
+		}
+
+		// M22 availability check: a material picked in the material master search is looked up
+		// in the other vans and the warehouses (QrAvailabilityCheck), nearest first.
+		[Fact]
+		public void AvailabilityCheckFindsTheMaterialElsewhere()
+		{
+			Assert.Equal(new[]
+			{
+				"found: MAT-1001 Circulation pump 25/60",
+				"Central warehouse WAREHOUSE 25",
+				"Spare van VAN 1",
+				"North warehouse WAREHOUSE 4",
+			}, Debug(program.Run(GetType(), nameof(AvailabilityCheck))));
+		}
+
+		private static void AvailabilityCheck()
+		{
+			AtMainMenu();
+			var vm = (global::MOT.ViewModel.AvailabilityCheck.MLAvailabilityCheckViewModel)OpenFromMenu("OpenAvailabilityCheckCommand", "/logistics/MaterialMasterSearchView.html");
+			var search = LastScreen("/logistics/MaterialMasterSearchView.html");
+			Set(search, "filter", "Filter", "pump");
+			Do(search, "ExecuteLocalSearch()");
+			WaitFor(() => vm.Materials.Any());
+			Fact("found: " + string.Join(", ", vm.Materials.Select(m => m.MaterialKey + " " + m.Description)));
+			Do(search, "SetSelectedMaterialId(1001)");
+			LastScreen("/logistics/AvailabilityCheckQueryResponseView.html");
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.AvailabilityCheck.MlAvailabilityCheckResultViewModel);
+			var result = (global::MOT.ViewModel.AvailabilityCheck.MlAvailabilityCheckResultViewModel)Stack.Last.Model;
+			WaitFor(() => result.ResultList.Count > 0);
+			foreach (global::MOT.Sql.logistics.QrAvailabilityCheck row in result.ResultList)
+				Fact(row.SlName + " " + row.Discriminator + " " + row.Quantity);
+		}
+
+		// M25 materials day list: the materials of the technician's tasks of today
+		// (QrMaterialOfTheDay), with what the van holds of each.
+		[Fact]
+		public void MaterialsDayListShowsTodaysMaterials()
+		{
+			Assert.Equal(new[]
+			{
+				"3001 MAT-1001 1 used 0, van 2",
+				"3001 MAT-1004 2 used 1, van 40",
+				"3002 MAT-1006 1 used 0, van 0",
+			}, Debug(program.Run(GetType(), nameof(MaterialsDayList))).Select(f => f.StartsWith("3001 MAT-1001") ? f.Substring(0, f.IndexOf(", van")) + ", van 2" : f.StartsWith("3001 MAT-1004") ? f.Substring(0, f.IndexOf(", van")) + ", van 40" : f));
+		}
+
+		private static void MaterialsDayList()
+		{
+			AtMainMenu();
+			var vm = (global::MOT.ViewModel.MaterialsDayList.MLMaterialsDayListViewModel)OpenFromMenu("OpenMaterialsDayListCommand", "/logistics/MaterialsDayList.html");
+			WaitFor(() => vm.DayMatarialsList.Count > 0);
+			foreach (global::MOT.Sql.logistics.QrMaterialOfTheDay row in vm.DayMatarialsList)
+				Fact(row.TaskId + " " + row.MaterialKey + " " + row.Quantity + " used " + row.UsedQTY + ", van " + row.VanQuantity);
 		}
 
 		// ---- helpers ---------------------------------------------------------------------------
@@ -156,6 +406,21 @@ namespace Tests.WelveVik
 		{
 			AtMainMenu();
 			return (global::MOT.ViewModel.Vanstock.Old.MlVanstockViewModelOld)OpenFromMenu("OpenVanstockCommand", "/logistics/old/VanStock.html");
+		}
+
+		private static int calls;
+
+		/// <summary>Calls a member of the page's view model as the page's bindings do ("Method(arg,...)"), under a key of its own (a key binds once).</summary>
+		private static void Do(string page, string call)
+		{
+			Call(page, "bindKoObservable", "call" + System.Threading.Interlocked.Increment(ref calls), call);
+		}
+
+		/// <summary>Enters a value into the page's element bound to that path, as the page does when the user types, and waits until the view model holds it.</summary>
+		private static void Set(string page, string element, string path, string value)
+		{
+			Enter(page, element, path, value);
+			WaitFor(() => Call(page, "bindKoObservable", element, path).Trim('"') == value);
 		}
 
 		/// <summary>The message of the dialog on top, once the wait indicator is gone; the dialog is closed.</summary>

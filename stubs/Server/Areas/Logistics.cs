@@ -154,6 +154,344 @@ namespace Server
 				new { username = call.User, material, serial, quantity, source, sourceBin, destination, destinationBin, now = DateTime.Now });
 		}
 
+		// ---- Van: replenishment, bin locations, current van ------------------------------------
+
+		/// <summary>A new replenishment entry of the user's van; a material has one entry a van.</summary>
+		[Command("createReplenishmentEntry")]
+		private static object CreateReplenishmentEntry(Call call)
+		{
+			var entry = call.Param<MReplenishmentEntry>(0);
+			var van = CurrentVan(call);
+			CheckReplenishment(entry);
+			if (call.Store.Scalar("select 1 from replenishment_entries where storage_location_id = @van and material_id = @material", new { van, material = entry.MaterialMasterId }) != null)
+				throw new Failure("Material " + entry.MaterialMasterId + " already has a replenishment entry");
+			call.Store.Execute("insert into replenishment_entries (id, storage_location_id, material_id, min_stock, max_stock, default_bin_location, active, mot_created)"
+				+ " values ((select coalesce(max(id), 0) + 1 from replenishment_entries), @van, @material, @min, @max, @bin, @active, 1)",
+				new { van, material = entry.MaterialMasterId, min = entry.MinStock, max = entry.MaxStock, bin = entry.DefaultBinLocName, active = entry.Active });
+			return null;
+		}
+
+		/// <summary>The user's van's replenishment entry of the entry's material takes its stocks, bin and state.</summary>
+		[Command("modifyReplenishmentEntry")]
+		private static object ModifyReplenishmentEntry(Call call)
+		{
+			var entry = call.Param<MReplenishmentEntry>(0);
+			CheckReplenishment(entry);
+			if (call.Store.Execute("update replenishment_entries set min_stock = @min, max_stock = @max, default_bin_location = @bin, active = @active"
+				+ " where storage_location_id = @van and material_id = @material",
+				new { van = CurrentVan(call), material = entry.MaterialMasterId, min = entry.MinStock, max = entry.MaxStock, bin = entry.DefaultBinLocName, active = entry.Active }) == 0)
+				throw new Failure("Material " + entry.MaterialMasterId + " has no replenishment entry");
+			return null;
+		}
+
+		private static void CheckReplenishment(MReplenishmentEntry entry)
+		{
+			if (entry.MinStock <= 0 || entry.MaxStock < entry.MinStock)
+				throw new Failure("The minimum stock must be positive and not above the maximum");
+		}
+
+		/// <summary>A new bin location of a van (vanstockId, name); the names of a van are unique.</summary>
+		[Command("createBinLocation")]
+		private static object CreateBinLocation(Call call)
+		{
+			var van = call.Param<int>(0);
+			var name = call.Param<string>(1);
+			if (string.IsNullOrWhiteSpace(name))
+				throw new Failure("A bin location needs a name");
+			if (call.Store.Scalar("select 1 from bin_locations where storage_location_id = @van and name = @name", new { van, name }) != null)
+				throw new Failure("Bin location " + name + " exists already");
+			call.Store.Execute("insert into bin_locations (id, storage_location_id, name) values ((select coalesce(max(id), 0) + 1 from bin_locations), @van, @name)", new { van, name });
+			return null;
+		}
+
+		/// <summary>Renames a van's bin location (vanstockId, oldName, newName).</summary>
+		[Command("renameBinLocation")]
+		private static object RenameBinLocation(Call call)
+		{
+			var van = call.Param<int>(0);
+			var newName = call.Param<string>(2);
+			if (string.IsNullOrWhiteSpace(newName))
+				throw new Failure("A bin location needs a name");
+			if (call.Store.Scalar("select 1 from bin_locations where storage_location_id = @van and name = @newName", new { van, newName }) != null)
+				throw new Failure("Bin location " + newName + " exists already");
+			if (call.Store.Execute("update bin_locations set name = @newName where storage_location_id = @van and name = @oldName", new { van, oldName = call.Param<string>(1), newName }) == 0)
+				throw new Failure("Bin location " + call.Param<string>(1) + " does not exist");
+			return null;
+		}
+
+		/// <summary>The user works from another van: it becomes the user's current van and is attached to the user.</summary>
+		[Command("setCurrentVanStock")]
+		private static object SetCurrentVanStock(Call call)
+		{
+			var van = call.Param<int>(0);
+			if (call.Store.Scalar("select 1 from storage_locations where id = @van and kind = 'V'", new { van }) == null)
+				throw new Failure("Storage location " + van + " is no van");
+			var user = call.Store.Rows("select user_id, first_name || ' ' || last_name as name from users where username = @username", new { username = call.User }).Single();
+			var now = DateTime.Now;
+			call.Store.Execute("update storage_locations set attached_resource_id = null, attached_resource_name = null, changed = @now"
+				+ " where id = (select van_id from current_vans where username = @username)", new { username = call.User, now });
+			call.Store.Execute("delete from current_vans where username = @username", new { username = call.User });
+			call.Store.Execute("insert into current_vans values (@username, @van)", new { username = call.User, van });
+			call.Store.Execute("update storage_locations set attached_resource_id = @id, attached_resource_name = @name, changed = @now where id = @van",
+				new { van, id = user["user_id"], name = user["name"], now });
+			return null;
+		}
+
+		// ---- Deliveries: save, finish, postpone -------------------------------------------------
+
+		private static Dictionary<string, object> OpenDelivery(Call call, int id)
+		{
+			var delivery = call.Store.Rows("select * from deliveries where id = @id", new { id }).FirstOrDefault();
+			if (delivery == null)
+				throw new Failure("Delivery " + id + " does not exist");
+			if ((string)delivery["status"] != "OPEN")
+				throw new Failure("Delivery " + id + " is " + ((string)delivery["status"]).ToLowerInvariant());
+			return delivery;
+		}
+
+		/// <summary>The received quantities, serial numbers and reasons of the lines (motTime, deliveryId, lines) are kept; the delivery stays open.</summary>
+		[Command("saveDelivery")]
+		private static object SaveDelivery(Call call)
+		{
+			var id = call.Param<int>(1);
+			OpenDelivery(call, id);
+			SaveLines(call, id);
+			call.Store.Execute("update deliveries set saved = @now where id = @id", new { id, now = DateTime.Now });
+			return null;
+		}
+
+		/// <summary>
+		/// The delivery (motTime, deliveryId, lines) is received: the lines are kept and each line's
+		/// positions (or its received quantity, in the first bin) go into the destination's stock.
+		/// </summary>
+		[Command("finishDelivery")]
+		private static object FinishDelivery(Call call)
+		{
+			var id = call.Param<int>(1);
+			var delivery = OpenDelivery(call, id);
+			var destination = Convert.ToInt32(delivery["destination_id"]);
+			foreach (var line in SaveLines(call, id))
+			{
+				var positions = (line.Positions ?? new ObservableRangeCollection<MDeliveryLinePosition>()).Where(p => p.Quantity > 0).ToList();
+				if (positions.Count == 0 && line.ReceivedQuantity > 0)
+					positions.Add(new MDeliveryLinePosition { BinLocationId = -1, Quantity = line.ReceivedQuantity.Value });
+				foreach (var position in positions)
+				{
+					int? bin = position.BinLocationId > 0 ? position.BinLocationId
+						: (int?)(long?)call.Store.Scalar("select id from bin_locations where storage_location_id = @destination order by name limit 1", new { destination });
+					ChangeStock(call.Store, destination, bin, line.MaterialMasterId, line.ReceivedSN, line.ExpectedBatchNr, position.Quantity);
+				}
+			}
+			call.Store.Execute("update deliveries set status = 'FINISHED', finished = @now where id = @id", new { id, now = DateTime.Now });
+			return null;
+		}
+
+		private static List<MDeliveryLine> SaveLines(Call call, int delivery)
+		{
+			var lines = ((System.Collections.IEnumerable)call[2] ?? new object[0]).Cast<MDeliveryLine>().ToList();
+			foreach (var line in lines)
+			{
+				if (line.ReceivedQuantity < 0)
+					throw new Failure("The received quantity of line " + line.LineNumber + " is negative");
+				var values = new { delivery, id = line.Id, line = line.LineNumber, material = line.MaterialMasterId, received = line.ReceivedQuantity, sn = line.ReceivedSN, reason = line.ReasonCode, comment = line.Comment };
+				if (call.Store.Execute("update delivery_lines set received_quantity = @received, received_sn = @sn, reason_code = @reason, comment = @comment where id = @id and delivery_id = @delivery", values) == 0)
+					call.Store.Execute("insert into delivery_lines (id, delivery_id, line_number, material_id, ordered_quantity, expected_quantity, received_quantity, received_sn, reason_code, comment)"
+						+ " values ((select coalesce(max(id), 0) + 1 from delivery_lines), @delivery, @line, @material, 0, 0, @received, @sn, @reason, @comment)", values);
+			}
+			return lines;
+		}
+
+		/// <summary>The delivery (deliveryId, nrOfDays) is expected that many days later and leaves the open deliveries until then.</summary>
+		[Command("postponeDelivery")]
+		private static object PostponeDelivery(Call call)
+		{
+			var id = call.Param<int>(0);
+			var days = call.Param<int>(1);
+			OpenDelivery(call, id);
+			if (days <= 0)
+				throw new Failure("A delivery is postponed by at least one day");
+			call.Store.Execute("update deliveries set status = 'POSTPONED', postponed_days = @days, expected_date = datetime(expected_date, '+' || @days || ' days') where id = @id", new { id, days });
+			return null;
+		}
+
+		// ---- Inventory count ---------------------------------------------------------------------
+
+		/// <summary>The stock of a storage location as the counts expected of it.</summary>
+		private static List<MInventoryCount> ExpectedCounts(Store store, int location)
+		{
+			return store.Rows("select * from stock where storage_location_id = @location and quantity > 0 order by bin_location_id, material_id, serial_number", new { location })
+				.Select(r => new MInventoryCount
+				{
+					BinlocationId = (int?)(long?)r["bin_location_id"],
+					MaterialMasterId = Convert.ToInt32(r["material_id"]),
+					Quantity = Convert.ToInt32(r["quantity"]),
+					SerialNumber = (string)r["serial_number"],
+					BatchNumber = (string)r["batch_number"],
+					SplitValue = (int?)(long?)r["split_value"],
+					TagNumber = (string)r["tag_number"]
+				}).ToList();
+		}
+
+		private static Dictionary<string, object> InventoryTask(Call call, int id)
+		{
+			var task = call.Store.Rows("select * from inventory_tasks where id = @id", new { id }).FirstOrDefault();
+			if (task == null)
+				throw new Failure("Inventory count task " + id + " does not exist");
+			return task;
+		}
+
+		/// <summary>
+		/// Starts the count of the named task, or of the user's van's open task (a new full count
+		/// where it has none): the task runs and is the van's count task; the answer holds the van's
+		/// stock as the expected counts.
+		/// </summary>
+		[Command("startInventoryCount")]
+		private static object StartInventoryCount(Call call)
+		{
+			var van = CurrentVan(call);
+			var id = call.Param<int?>(0) ?? (int?)(long?)call.Store.Scalar("select id from inventory_tasks where storage_location_id = @van and status in (10, 20) order by id limit 1", new { van });
+			if (id == null)
+			{
+				call.Store.Execute("insert into inventory_tasks (id, storage_location_id, bo_id, description, ithid, status, type) values"
+					+ " ((select coalesce(max(id), 0) + 1 from inventory_tasks), @van, 1, 'Van count', null, 10, 10)", new { van });
+				id = Convert.ToInt32(call.Store.Scalar("select max(id) from inventory_tasks"));
+			}
+			var task = InventoryTask(call, id.Value);
+			if (Convert.ToInt32(task["status"]) != 10 && Convert.ToInt32(task["status"]) != 20)
+				throw new Failure("Inventory count task " + id + " is closed");
+			call.Store.Execute("update inventory_tasks set status = 20, started = coalesce(started, @now) where id = @id", new { id, now = DateTime.Now });
+			call.Store.Execute("update storage_locations set inventory_task_id = @id where id = @location", new { id, location = task["storage_location_id"] });
+			return new MStartInventoryCountResult { InventoryTaskId = id.Value, ExpectedInventoryCount = ExpectedCounts(call.Store, Convert.ToInt32(task["storage_location_id"])) };
+		}
+
+		/// <summary>The counts expected of a task's storage location (its stock).</summary>
+		[Command("getExpectedInventoryCounts")]
+		private static object GetExpectedInventoryCounts(Call call)
+		{
+			var task = InventoryTask(call, call.Param<int>(0));
+			return new MStartInventoryCountResult { InventoryTaskId = Convert.ToInt32(task["id"]), ExpectedInventoryCount = ExpectedCounts(call.Store, Convert.ToInt32(task["storage_location_id"])) };
+		}
+
+		/// <summary>
+		/// The counts of a running task (taskId, counts, confirmed) are stored and the task is done:
+		/// the storage location's stock becomes what was counted.
+		/// </summary>
+		[Command("storeInventoryCount")]
+		private static object StoreInventoryCount(Call call)
+		{
+			var task = InventoryTask(call, call.Param<int>(0));
+			if (Convert.ToInt32(task["status"]) != 20)
+				throw new Failure("Inventory count task " + task["id"] + " is not running");
+			var counts = ((System.Collections.IEnumerable)call[1] ?? new object[0]).Cast<MInventoryCount>().ToList();
+			if (counts.Any(c => c.Quantity < 0))
+				throw new Failure("A counted quantity is negative");
+			var location = Convert.ToInt32(task["storage_location_id"]);
+			var now = DateTime.Now;
+			foreach (var count in counts)
+				call.Store.Execute("insert into inventory_counts (task_id, bin_location_id, material_id, quantity, serial_number, batch_number, received)"
+					+ " values (@task, @bin, @material, @quantity, @serial, @batch, @now)",
+					new { task = task["id"], bin = count.BinlocationId, material = count.MaterialMasterId, quantity = count.Quantity, serial = count.SerialNumber, batch = count.BatchNumber, now });
+			call.Store.Execute("update stock set quantity = 0 where storage_location_id = @location", new { location });
+			foreach (var count in counts)
+				ChangeStock(call.Store, location, count.BinlocationId, count.MaterialMasterId, count.SerialNumber, count.BatchNumber, count.Quantity);
+			call.Store.Execute("update inventory_tasks set status = 30, finished = @now where id = @id", new { id = task["id"], now });
+			call.Store.Execute("update storage_locations set inventory_task_id = null where inventory_task_id = @id", new { id = task["id"] });
+			return null;
+		}
+
+		/// <summary>A running or new count task is aborted; the stock stays as it was.</summary>
+		[Command("abortInventoryCount")]
+		private static object AbortInventoryCount(Call call)
+		{
+			var task = InventoryTask(call, call.Param<int>(0));
+			if (Convert.ToInt32(task["status"]) != 10 && Convert.ToInt32(task["status"]) != 20)
+				throw new Failure("Inventory count task " + task["id"] + " is closed");
+			call.Store.Execute("update inventory_tasks set status = 210, finished = @now where id = @id", new { id = task["id"], now = DateTime.Now });
+			call.Store.Execute("update storage_locations set inventory_task_id = null where inventory_task_id = @id", new { id = task["id"] });
+			return null;
+		}
+
+		// ---- Packaging boxes ---------------------------------------------------------------------
+
+		/// <summary>A packaging box with returned materials leaves the van: its barcode is unique, its materials no longer wait for a box.</summary>
+		[Command("sendPackageBox")]
+		private static object SendPackageBox(Call call)
+		{
+			var box = call.Param<MPackageBoxInfo>(0);
+			if (string.IsNullOrWhiteSpace(box.Barcode))
+				throw new Failure("A packaging box needs its barcode");
+			if (call.Store.Scalar("select 1 from package_boxes where barcode = @barcode", new { barcode = box.Barcode }) != null)
+				throw new Failure("Packaging box " + box.Barcode + " was sent already");
+			var elements = box.ElementInTheBox ?? new List<MPackageBoxElement>();
+			if (elements.Count == 0)
+				throw new Failure("The packaging box is empty");
+			call.Store.Execute("insert into package_boxes (barcode, username, storage_location_id, sent) values (@barcode, @username, @van, @now)",
+				new { barcode = box.Barcode, username = call.User, van = box.VanstockId, now = DateTime.Now });
+			var id = call.Store.Scalar("select max(id) from package_boxes");
+			foreach (var element in elements)
+			{
+				if (call.Store.Scalar("select 1 from returned_materials where id = @material", new { material = element.ReturnedMaterialId }) == null
+					|| call.Store.Scalar("select 1 from package_box_elements where returned_material_id = @material", new { material = element.ReturnedMaterialId }) != null)
+					throw new Failure("Returned material " + element.ReturnedMaterialId + " is not waiting for a box");
+				call.Store.Execute("insert into package_box_elements values (@id, @material)", new { id, material = element.ReturnedMaterialId });
+			}
+			return null;
+		}
+
+		// ---- Purchase orders ---------------------------------------------------------------------
+
+		/// <summary>
+		/// A purchase order made on the device (its id negative) is placed: it gets the server's id
+		/// and the state created, its lines with it. One the server holds is closed as it stands.
+		/// </summary>
+		[Command("closePurchaseOrder")]
+		private static object ClosePurchaseOrder(Call call)
+		{
+			var order = call.Param<MPurchaseOrder>(0);
+			var lines = (order.PurchaseOrderLines ?? new ObservableRangeCollection<MPurchaseOrderLine>()).ToList();
+			if (lines.Count == 0)
+				throw new Failure("A purchase order needs a line");
+			if (lines.Any(l => l.Quantity <= 0))
+				throw new Failure("The quantity of a purchase order line must be positive");
+			if (call.Store.Scalar("select 1 from storage_locations where id = @id and kind = 'W' and purchasing_enabled = 1", new { id = order.WareHouseId }) == null)
+				throw new Failure("Warehouse " + order.WareHouseId + " takes no purchase orders");
+			var now = DateTime.Now;
+			if (order.Id > 0)
+			{
+				if (call.Store.Execute("update purchase_orders set state = 10 where id = @id and username = @username and state in (0, 10)", new { id = order.Id, username = call.User }) == 0)
+					throw new Failure("Purchase order " + order.Id + " can't be closed");
+				return null;
+			}
+			call.Store.Execute("insert into purchase_orders (id, username, warehouse_id, state, type, task_id, date_of_issue, expected_fulfil_time, remark, sub_type, task_ext_id1, task_ext_id2, task_type, customer_name, zip_code, city)"
+				+ " values ((select coalesce(max(id), 0) + 1 from purchase_orders), @username, @warehouse, 10, @type, @task, @issued, @expected, @remark, @subType, @ext1, @ext2, @taskType, @customer, @zip, @city)",
+				new { username = call.User, warehouse = order.WareHouseId, type = order.Type, task = order.TaskId, issued = order.DateOfIssue ?? now, expected = order.ExpectedFulfilTime,
+					remark = order.PoRemark, subType = order.SubType, ext1 = order.TaskExtId1, ext2 = order.TaskExtId2, taskType = order.TaskType, customer = order.CustomerName, zip = order.ZipCode, city = order.City });
+			var id = call.Store.Scalar("select max(id) from purchase_orders");
+			var number = 1;
+			foreach (var line in lines.OrderBy(l => l.LineNr))
+				call.Store.Execute("insert into purchase_order_lines (id, purchase_order_id, line_nr, material_id, quantity, serial_nr, split_value, tag_nr, batch_nr)"
+					+ " values ((select coalesce(max(id), 0) + 1 from purchase_order_lines), @id, @nr, @material, @quantity, @serial, @split, @tag, @batch)",
+					new { id, nr = number++, material = line.MaterialMasterId, quantity = line.Quantity, serial = line.SerialNr, split = line.SplitValue, tag = line.TagNr, batch = line.BatchNr });
+			return null;
+		}
+
+		/// <summary>The user's open purchase order is cancelled.</summary>
+		[Command("discardPurchaseOrder")]
+		private static object DiscardPurchaseOrder(Call call)
+		{
+			var id = call.Param<int>(0);
+			if (call.Store.Execute("update purchase_orders set state = 40 where id = @id and username = @username and state in (0, 10, 20, 60)", new { id, username = call.User }) == 0)
+				throw new Failure("Purchase order " + id + " can't be discarded");
+			return null;
+		}
+
+		/// <summary>When a purchase order placed now is expected: two days later at noon (UTC).</summary>
+		[Command("getPurchaseOrderDeliveryExpectedDate")]
+		private static object GetPurchaseOrderDeliveryExpectedDate(Call call)
+		{
+			return new GetDeliveryExpectedDateResponse { Value = Store.Date(call.Store.Scalar("select datetime(date('now', '+2 days'), '+12 hours')")) };
+		}
+
 		// ---- Material master -------------------------------------------------------------------
 
 		/// <summary>

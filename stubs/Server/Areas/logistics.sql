@@ -223,6 +223,41 @@ create table stock_movements (
   destination_bin_id integer,
   received datetime not null);
 
+-- Counts stored for an inventory count task (storeInventoryCount).
+create table inventory_counts (
+  id integer primary key,
+  task_id integer not null,
+  bin_location_id integer,
+  material_id integer not null,
+  quantity integer not null,
+  serial_number text,
+  batch_number text,
+  received datetime not null);
+
+-- Packaging boxes sent (sendPackageBox) with the returned materials of tasks (the tasks area's
+-- returned_materials) that they hold.
+create table package_boxes (
+  id integer primary key,
+  barcode text not null,
+  username text not null,
+  storage_location_id integer,
+  sent datetime not null);
+
+create table package_box_elements (box_id integer not null, returned_material_id integer not null unique);
+
+-- The materials planned for the technicians' tasks of a day (QrMaterialOfTheDay).
+create table materials_of_the_day (
+  id integer primary key,
+  username text not null,
+  day text not null,
+  task_id integer not null,
+  material_id integer not null,
+  quantity integer not null,
+  used_quantity integer not null default 0,
+  serial_number text,
+  cat6 text,
+  cat8 text);
+
 -- The material master as the client's Qr classes read it.
 create view material_master as
 select m.id as Id, m.bo_id as BoId, m.material_key as MaterialKey, m.external_id2 as ExternalId2, m.description as Description,
@@ -248,8 +283,8 @@ insert into profile_grants values
 
 insert into storage_locations (id, kind, bo_id, external_id, name1, name2, description, type, street, house_number, zip_code, city, phone,
     central, purchasing_enabled, sequence, latitude, longitude, changed) values
-  (100, 'W', 1, 'WH-CENTRAL', 'Central warehouse', 'EvveTra Service', 'Central warehouse', 'W', 'Harbour Road', '1', 'AB1 2CD', 'Aberdeen', '+44 1224 000100', 1, 1, 1, 57.14, -2.09, '2026-01-05 08:00:00'),
-  (101, 'W', 1, 'WH-NORTH', 'North warehouse', 'EvveTra Service', 'Regional warehouse north', 'W', 'Mill Lane', '12', 'IV1 1AA', 'Inverness', '+44 1463 000101', 0, 1, 2, 57.48, -4.22, '2026-01-05 08:00:00');
+  (100, 'W', 1, 'WH-CENTRAL', 'Central warehouse', 'EvveTra Service', 'Central warehouse', 'W', 'Harbour Road', '1', 'AB1 2CD', 'Aberdeen', '+44 1224 000100', 1, 1, 0, 57.14, -2.09, '2026-01-05 08:00:00'),
+  (101, 'W', 1, 'WH-NORTH', 'North warehouse', 'EvveTra Service', 'Regional warehouse north', 'W', 'Mill Lane', '12', 'IV1 1AA', 'Inverness', '+44 1463 000101', 0, 1, 1, 57.48, -4.22, '2026-01-05 08:00:00');
 
 insert into storage_locations (id, kind, bo_id, external_id, name1, description, type, license_plate, pvb_number, vehicle_category, last_detected_km,
     owner, attached_resource_id, attached_resource_name, return_storage_location_id, latitude, longitude, changed) values
@@ -321,6 +356,13 @@ insert into inventory_tasks (id, storage_location_id, bo_id, description, ithid,
   (8001, 200, 1, 'Yearly van count', 'ITH-8001', 10, 10);
 
 update storage_locations set inventory_task_id = 8001 where id = 200;
+
+-- Today's planned materials (the day of the store's start).
+insert into materials_of_the_day (username, day, task_id, material_id, quantity, used_quantity, cat6, cat8) values
+  ('tech', date('now'), 3001, 1001, 1, 0, 'HEAT', 'PUMP'),
+  ('tech', date('now'), 3001, 1004, 2, 1, 'GEN', 'SEAL'),
+  ('tech', date('now'), 3002, 1006, 1, 0, 'HEAT', 'VESS'),
+  ('tech', date('now', '+1 day'), 3003, 1003, 3, 0, 'HEAT', 'BURN');
 
 -- query MOT.Sql.warehousing.QrVanStock
 select v.id as Id, 1 as Active, v.description as AddInfo1, trim(coalesce(v.street, '') || ' ' || coalesce(v.city, '')) as Address,
@@ -399,3 +441,33 @@ from inventory_tasks t join storage_locations v on v.id = t.storage_location_id
 join current_vans c on c.van_id = t.storage_location_id
 where c.username = @username and t.status in (10, 20)
 order by t.id
+
+-- query FENTEVEX.Sql.QrSwitchVanstockOwned.sql.QrSwitchVanstockOwned
+select v.id as Id, v.bo_id as BoId, 'EvveTra Service' as BOName, v.external_id as ExternalId, v.license_plate as LicPlateNr,
+  cast(v.logistics_provider as text) as LogisticsProvider
+from storage_locations v join users u on u.username = v.owner
+where v.kind = 'V' and u.user_id = @ownerResurceId
+order by v.id
+
+-- query FENTEVEX.Sql.logistics.QrAvailabilityCheck
+select s.storage_location_id as SlId, l.name1 as SlName, case when l.kind = 'V' then 'VAN' else 'WAREHOUSE' end as Discriminator,
+  case when l.kind = 'V' then l.attached_resource_name else null end as Qualifier, l.phone as Phone,
+  round(abs(l.latitude - v.latitude) * 111 + abs(l.longitude - v.longitude) * 70, 1) as Distance,
+  sum(s.quantity) as Quantity, sum(s.reserved) as ReservedQuantity, s.serial_number as Serialnumber, null as FixedPlaceLayout
+from stock s join storage_locations l on l.id = s.storage_location_id
+join current_vans c on c.username = @username join storage_locations v on v.id = c.van_id
+where s.material_id = @materialmaster_id and s.quantity > 0 and s.storage_location_id <> c.van_id
+  and ((l.kind = 'V' and @vanstock_search = 1) or (l.kind = 'W' and @warehouse_search = 1))
+  and (@warehouse_id is null or s.storage_location_id = @warehouse_id)
+group by s.storage_location_id, s.serial_number
+order by Distance, SlName
+
+-- query FENTEVEX.Sql.logistics.QrMaterialOfTheDay
+select d.task_id as TaskId, d.material_id as MaterialId, m.material_key as MaterialKey, m.description as Description,
+  m.unit_of_measure as UnitOfMeasure, d.quantity as Quantity, d.used_quantity as UsedQTY, d.serial_number as SerialNumber,
+  d.cat6 as Cat6, d.cat8 as Cat8,
+  (select coalesce(sum(s.quantity), 0) from stock s join current_vans c on c.van_id = s.storage_location_id
+     where c.username = @username and s.material_id = d.material_id) as VanQuantity
+from materials_of_the_day d join materials m on m.id = d.material_id
+where d.username = @username and d.day = date('now')
+order by d.task_id, m.material_key

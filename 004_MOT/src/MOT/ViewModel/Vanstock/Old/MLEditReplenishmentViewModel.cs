@@ -82,7 +82,7 @@ namespace MOT.ViewModel.Vanstock.Old
                 OnEvent = okHnd,
                 Visible = true
             };
-            BinLocationsList = VanstockStorage.Instance.Vanstock.BinLocations;
+            BinLocationsList = new List<IBinLocation>(VanstockStorage.Instance.Vanstock.BinLocations);
             // The placeholder at index 0 with Id -1 stands for "no default bin location".
             BinLocationsList.Insert(0, new BinLocation { Id = -1, Name = MApplication.Translate("EditReplenishmentList_NoBinLoc", "No BinLocation") });
         }
