@@ -144,9 +144,11 @@ namespace MOT.Communication
             CommMgr.ExecRpcAsynch<object>("storeStartupLog", true, handler, Timeout, false, startupLog);
         }
 
+        /// <summary>Also sent from the login screen's settings with the user name and password typed there, before a
+        /// session exists, so at the head of the queue as the login commands.</summary>
         public virtual void StoreResourceLogFile(object logFile)
         {
-            CommMgr.ExecRpcSynch("storeResourceLogFile", Timeout, false, false, logFile);
+            CommMgr.ExecRpcSynch("storeResourceLogFile", Timeout, true, false, logFile);
         }
 
         public virtual void LogTelemetry<THandler>(THandler handler, object telemetry)

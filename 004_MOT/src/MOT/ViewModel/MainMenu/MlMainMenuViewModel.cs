@@ -8,7 +8,10 @@ using EvviRel.AppBase.Gui.Command;
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.WebView;
 using EvviRel.AppBase.X;
+using MOT.Managers;
 using MOT.Model;
+using MOT.Storage;
+using MOT.Synchronization;
 using MOT.Sql.reportactivities;
 using MOT.ViewModel.AbsenceRequest;
 using MOT.ViewModel.ActivityReport;
@@ -186,6 +189,14 @@ namespace MOT.ViewModel.MainMenu
             LogoutCommand = new RelayCommand(_ => MLInstance.Logout());
 
             MLInstance.MOTModel.TaskModel.StorageEventNotification += OnTaskStorageEvent;
+            // The counters beside deliveries, inventory, purchase orders and notifications follow the
+            // storages that hold what they count (the active inventory task is kept among the small data).
+            if (MLInstance.DeliveryManager != null)
+                MLInstance.DeliveryManager.Deliveries.CollectionChanged += (s, e) => UpdateCounters();
+            SmallStuffStorage.Instance.StorageEventNotification += (s, e) => UpdateCounters();
+            PurchaseOrderManager.StorageChanged += (s, e) => UpdateCounters();
+            UserNotifications.Instance.Change += (s, e) => UpdateCounters();
+            UpdateCounters();
             if (MLInstance.UserGrants.CanREQUIRED_INSTRUMENTS_ENABLED(false))
             {
                 RequiredInstruments = new MLRequiredInstrumentsViewModel();
@@ -298,6 +309,18 @@ namespace MOT.ViewModel.MainMenu
             OnPropertyChanged(nameof(WorkbasketOrdersCount));
             OnPropertyChanged(nameof(ClosedOrdersCount));
             OnPropertyChanged(nameof(ProjectOrdersCount));
+        }
+
+        private void UpdateCounters()
+        {
+            DeliveriesCount = MLInstance.DeliveryManager?.Deliveries.Count ?? 0;
+            InventoryTaskCount = InventoryCountStorage.Instance.ActiveInventoryTask == null ? 0 : 1;
+            PurchaseOrdersCount = MLInstance.PurchaseOrderManager?.GetAll()?.Count() ?? 0;
+            NotificationMessageCount = UserNotifications.Instance.NotificationsCount;
+            OnPropertyChanged(nameof(DeliveriesCount));
+            OnPropertyChanged(nameof(InventoryTaskCount));
+            OnPropertyChanged(nameof(PurchaseOrdersCount));
+            OnPropertyChanged(nameof(NotificationMessageCount));
         }
 
         protected void Navigate(XScreen screen)
