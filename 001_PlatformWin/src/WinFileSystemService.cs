@@ -206,6 +206,8 @@ namespace Platform_Win
             {
                 if (path == null)
                 {
+                    // As in CreateTmpFile, the temp folder may not exist yet on a fresh profile.
+                    Directory.CreateDirectory(_tempFolderPath);
                     path = GetFullTempPath(name);
                 }
                 else

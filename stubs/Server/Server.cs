@@ -166,6 +166,13 @@ namespace Server
 					Write("query " + QueryName(xml) + (answer == null ? " -> 401" : ""));
 					Reply(response, answer == null ? 401 : 200, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(answer ?? "Session not valid"));
 				}
+				else if (path.Contains("pub/queryStream"))
+				{
+					// Attachment bodies, down and up (QueryStream of 004): the tasks area answers them.
+					var answer = Tasks.QueryStream(Store, request);
+					Write("stream " + request.HttpMethod + " " + path.Substring(path.IndexOf("pub/queryStream")) + request.Url.Query + " -> " + answer.Item1);
+					Reply(response, answer.Item1, "application/octet-stream", answer.Item2);
+				}
 				else if (request.HttpMethod == "GET" && path.Contains("/Get") && Files.TryGetValue(path.Substring(path.LastIndexOf("/Get") + 4), out var file))
 				{
 					Write("file " + path.Substring(path.LastIndexOf("/Get") + 4));

@@ -1,5 +1,9 @@
 using System.Linq;
+using AppBase.X.UIX;
+using EvviRel.AppBase.X;
 using MOT;
+using MOT.Communication.Datatypes;
+using MOT.Helpers;
 using MOT.ViewModel.Task;
 using MOT.ViewModel.TaskList;
 using Xunit;
@@ -99,6 +103,40 @@ namespace Tests.WelveVik
 				"work tasks: 1101 1301",
 				"opened 1301: Door seal of the washing machine replaced, Readonly",
 			}, Run(nameof(WorkTasks)));
+		}
+
+		// M10: the planning list asks the stand-in for the tasks to plan (plannedTasks, in the order
+		// chosen on the page) and completes them (QrGetTasksByIds); its menu's today's and future
+		// PDF ask for the technician's list (retrieveSETaskList) and the region's list
+		// (retrieveSERegionTaskList), which the program opens as files.
+		[Fact]
+		public void PlanningListShowsTheTasksToPlanAndItsPdfs()
+		{
+			Assert.Equal(new[]
+			{
+				"plannable by priority: 1602 1601",
+				"task 1602: Replace the dishwasher pump, at Rossi Lugano",
+				"today's pdf: %PDF, 1101 1102 1401",
+				"future pdf of the region: %PDF, 1701 1104",
+			}, Run(nameof(Planning)));
+		}
+
+		// T2: the active task's attachments page lists the attachments of the task and of its
+		// customer and appliance; one is viewed (downloaded through pub/queryStream after the
+		// user confirms), a file is added to the task (uploaded through pub/queryStream, attached
+		// by storeAttachment) and shows after the sync with its server id, and is deleted again
+		// (deleteAttachment) and gone after the next sync.
+		[Fact]
+		public void AttachmentsAreViewedAddedAndDeleted()
+		{
+			Assert.Equal(new[]
+			{
+				"owners: task 1101 checklist.txt | customer 2001 access.txt | appliance 3001 -",
+				"viewed checklist.txt: 1. Check the filter",
+				"added: note, synced with server id True",
+				"deleted: note gone False",
+			}, Run(nameof(Attachments)));
+			Assert.Equal(1L, program.Server.Store.Scalar("select count(*) from attachments where name = 'note' and deleted = 1 and cast(content as text) = 'Fuse replaced'"));
 		}
 
 		/// <summary>Runs the job in the program; its facts, also printed for the log.</summary>
@@ -231,6 +269,120 @@ namespace Tests.WelveVik
 			Fact("work tasks: " + Ids(list.ViewListItemSource.Select(t => t.Id)));
 			var vm = OpenTask(list, 1301);
 			Fact("opened 1301: " + vm.MTask.Description + ", " + Overview(vm));
+		}
+
+		private static void Planning()
+		{
+			Ready();
+			var list = OpenList("OpenPlannableTaskListCommand");
+			var page = LastScreen(MLTasksListViewModel.Html);
+			Enter(page, "sorting", "SortingSelected", "PRIORITY");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			Fact("plannable by priority: " + string.Join(" ", list.ViewListItemSource.Select(t => t.Id)));
+			var t = list.ViewListItemSource.First();
+			Fact("task " + t.Id + ": " + t.Description + ", at " + t.ExecutionLocation.LocationName + " " + t.ExecutionLocation.CustomerInformation.City);
+			Fact("today's pdf: " + Pdf(list, "Get Today PDF"));
+			Fact("future pdf of the region: " + Pdf(list, "Get Future PDF"));
+		}
+
+		/// <summary>Runs the list screen's menu item and reads the PDF file that the program opens: its head and the task ids of its lines.</summary>
+		private static string Pdf(MLTasksListViewModel list, string menu)
+		{
+			var folder = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "Evvirel", "tmp");
+			var before = System.IO.Directory.Exists(folder) ? System.IO.Directory.GetFiles(folder, "*.pdf").ToDictionary(f => f, System.IO.File.GetLastWriteTimeUtc) : new System.Collections.Generic.Dictionary<string, System.DateTime>();
+			var command = Stack.Last.Menus.First(m => m.Text == menu);
+			command.Execute(null);
+			string file = null;
+			WaitFor(() => System.IO.Directory.Exists(folder) && (file = System.IO.Directory.GetFiles(folder, "*.pdf")
+				.FirstOrDefault(f => !before.TryGetValue(f, out var at) || at != System.IO.File.GetLastWriteTimeUtc(f))) != null);
+			System.Threading.Thread.Sleep(200);
+			var text = System.IO.File.ReadAllText(file);
+			return text.Substring(0, 4) + ", " + string.Join(" ", System.Text.RegularExpressions.Regex.Matches(text, @"\(\S+ \S+  (\d+)  ").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
+		}
+
+		/// <summary>Opens the active task's overview from the main menu; its page id.</summary>
+		private static string OpenActiveTask()
+		{
+			var shown = Script("addScreen(").Count(s => s.Contains(MLTaskDetailsViewModel.HTML));
+			Menu("OpenActiveTaskCommand");
+			var page = AddedScreen(MLTaskDetailsViewModel.HTML, shown + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is MLTaskDetailsViewModel);
+			return page;
+		}
+
+		/// <summary>Clicks a command of a page and waits for the screen of the page that it opens; its model.</summary>
+		private static T Open<T>(string page, string command, string html) where T : class
+		{
+			var shown = Script("addScreen(").Count(s => s.Contains(html));
+			Click(page, command, command);
+			AddedScreen(html, shown + 1);
+			WaitFor(() => Stack.Last?.Model is T);
+			return (T)(object)Stack.Last.Model;
+		}
+
+		/// <summary>Answers the confirmation dialog on top with yes, once the wait indicator is gone.</summary>
+		private static void Confirm()
+		{
+			WaitFor(() => Stack.Dialogs.Count > 0 && XApplication.Instance.GetLastDialogWrapper()?.GetModel() is YesNoCancelDialogVM);
+			var dialog = (YesNoCancelDialogVM)XApplication.Instance.GetLastDialogWrapper().GetModel();
+			var count = Stack.Dialogs.Count;
+			dialog.YesCommand.Execute(null);
+			WaitFor(() => Stack.Dialogs.Count < count);
+		}
+
+		/// <summary>Runs the task sync as the synchronisation does, and waits for it.</summary>
+		private static void Sync()
+		{
+			MLApplication.MLInstance.MOTModel.TaskModel.Sync(true, null);
+		}
+
+		/// <summary>Waits for a temporary file of the program whose name contains the text, written after the time; its content.</summary>
+		private static string TempFile(string name, System.DateTime after)
+		{
+			var folder = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "Evvirel", "tmp");
+			string file = null;
+			WaitFor(() => System.IO.Directory.Exists(folder) && (file = System.IO.Directory.GetFiles(folder).FirstOrDefault(f => f.Contains(name) && System.IO.File.GetLastWriteTimeUtc(f) >= after)) != null);
+			System.Threading.Thread.Sleep(200);
+			return System.IO.File.ReadAllText(file);
+		}
+
+		private static void Attachments()
+		{
+			Ready();
+			var overview = OpenActiveTask();
+			var vm = Open<global::MOT.ViewModel.Attachment.MLAttachmentsViewModel>(overview, "OpenAttachmentsCommand", "/task/Attachments.html");
+			Fact("owners: " + string.Join(" | ", vm.AttachmentOwners.Take(3).Select((o, i) => new[] { "task", "customer", "appliance" }[i] + " " + o.Id + " "
+				+ (o.Attachments?.Any() == true ? string.Join(" ", o.Attachments.Select(a => a.Name)) : "-"))));
+			var start = System.DateTime.UtcNow.AddSeconds(-1);
+			vm.ShowAttachmentById(5101, 10007);
+			Confirm();
+			Fact("viewed checklist.txt: " + TempFile("checklist", start).Split('\n')[0]);
+
+			var added = Script("addScreen(").Count(s => s.Contains("/task/AddAttachmentDetails.html"));
+			vm.AddCreatedAttachments(new System.Collections.Generic.List<MAttachment> { AttachmentHelper.Instance.CreateAttachment("note.txt", System.Text.Encoding.UTF8.GetBytes("Fuse replaced")) });
+			AddedScreen("/task/AddAttachmentDetails.html", added + 1);
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.Attachment.MLAddAttachmentViewModel);
+			var add = (global::MOT.ViewModel.Attachment.MLAddAttachmentViewModel)Stack.Last.Model;
+			add.SetAttachmentOwner(1101, 10007);
+			Stack.Last.Menus.First(m => m.Text == "Ok").Execute(null);
+			WaitFor(() => Stack.Last?.Model == vm);
+			MAttachment note = null;
+			WaitFor(() =>
+			{
+				Sync();
+				note = MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Attachments.FirstOrDefault(a => a.Name == "note" && a.Id > 0 && a.ClientQueryStreamCid > 0);
+				return note != null;
+			});
+			Fact("added: " + note.Name + ", synced with server id " + (note.CLIENTQUERYSTREAMHID == "A" + note.Id));
+			vm = Open<global::MOT.ViewModel.Attachment.MLAttachmentsViewModel>(OpenActiveTask(), "OpenAttachmentsCommand", "/task/Attachments.html");
+			vm.DeleteAttachmentById(note.Id, 10007);
+			Confirm();
+			WaitFor(() =>
+			{
+				Sync();
+				return MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Attachments.All(a => a.Name != "note");
+			});
+			Fact("deleted: note gone " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Attachments.Any(a => a.Name == "note"));
 		}
 
 		private static void PlannedList()

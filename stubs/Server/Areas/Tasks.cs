@@ -3,13 +3,17 @@
 // attachments, materials, project allocations, appointment slots and engineers).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using EvviRel.AppBase.Utilities;
+using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Project;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Communication.Datatypes.Task;
+using EvveTra.Communication.Datatypes.Task;
 
 namespace Server
 {
@@ -66,6 +70,191 @@ namespace Server
 			call.Store.Execute("update tasks set workbasket_read = 1 where id = @taskId", new { taskId });
 			Event(call, taskId, "markTaskRead");
 			return null;
+		}
+
+		/// <summary>
+		/// The tasks offered to plan (no technician, plannable), as partial tasks (id and hid) in the
+		/// order that the sorting code names (PRIORITY, DEADLINE, else the plan date).
+		/// </summary>
+		[Command("plannedTasks")]
+		private static object PlannedTasks(Call call)
+		{
+			var sorting = call.Param<string>(0) ?? "";
+			var order = sorting.IndexOf("PRIO", StringComparison.OrdinalIgnoreCase) >= 0 ? "priority, plan_dt"
+				: sorting.IndexOf("DEADLINE", StringComparison.OrdinalIgnoreCase) >= 0 ? "deadline_dt, id" : "plan_dt, id";
+			return call.Store.Rows("select id, hid from tasks where username is null and plannable = 1 order by " + order)
+				.Select(r => new MTask { Id = Convert.ToInt32(r["id"]), Hid = (string)r["hid"], PartialTask = true }).ToList();
+		}
+
+		/// <summary>
+		/// The technician's task list as a PDF: the tasks planned from the request's start date on,
+		/// for NumDays days (-1: no end).
+		/// </summary>
+		[Command("retrieveSETaskList")]
+		private static object RetrieveSETaskList(Call call)
+		{
+			var request = call.Param<MTaskListDocRequest>(0);
+			return TaskListDocument(call, request, "t.username = @user", "Task list " + call.User);
+		}
+
+		/// <summary>
+		/// The task list of the technician's region (the regions of the engineers' table for the
+		/// technician) as a PDF, or only the technician's where the request says so.
+		/// </summary>
+		[Command("retrieveSERegionTaskList")]
+		private static object RetrieveSERegionTaskList(Call call)
+		{
+			var request = call.Param<MTaskListDocRequest>(0);
+			return request.OnlyForResource
+				? TaskListDocument(call, request, "t.username = @user", "Task list " + call.User)
+				: TaskListDocument(call, request, "t.region in (select working_region from engineers where username = @user)", "Task list of the region");
+		}
+
+		private static MTaskListDocResponse TaskListDocument(Call call, MTaskListDocRequest request, string who, string title)
+		{
+			var start = (request.StartDate ?? DateTime.Today);
+			DateTime? end = request.NumDays < 0 ? (DateTime?)null : start.AddDays(request.NumDays);
+			var rows = call.Store.Rows("select t.id, t.plan_dt, t.description, t.loc_name, t.loc_city, t.username from tasks t where " + who
+				+ " and t.status < 180 and t.plan_dt >= @start and (@end is null or t.plan_dt < @end) order by t.plan_dt, t.id",
+				new { user = call.User, start, end });
+			Event(call, null, "taskListDocument", title + ": " + string.Join(",", rows.Select(r => r["id"])));
+			var name = "tasklist-" + start.ToString("yyyyMMdd");
+			if (rows.Count == 0)
+				return new MTaskListDocResponse { Name = name, Filename = name, FileExtension = "pdf", Size = 0 };
+			var lines = new List<string> { title + ", from " + start.ToString("yyyy-MM-dd") };
+			lines.AddRange(rows.Select(r => Store.Date(r["plan_dt"])?.ToString("yyyy-MM-dd HH:mm") + "  " + r["id"] + "  " + r["description"] + "  " + r["loc_name"] + ", " + r["loc_city"]));
+			var body = Pdf(lines);
+			return new MTaskListDocResponse { Name = name, Filename = name, FileExtension = "pdf", Body = body, Size = body.Length };
+		}
+
+		/// <summary>A one-page PDF document with the lines as text.</summary>
+		public static byte[] Pdf(IEnumerable<string> lines)
+		{
+			var text = new StringBuilder("BT /F1 10 Tf 40 800 Td 14 TL");
+			foreach (var line in lines)
+				text.Append(" (").Append(line.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)")).Append(") '");
+			text.Append(" ET");
+			var objects = new[]
+			{
+				"<< /Type /Catalog /Pages 2 0 R >>",
+				"<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+				"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
+				"<< /Length " + Encoding.ASCII.GetByteCount(text.ToString()) + " >>\nstream\n" + text + "\nendstream",
+				"<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>"
+			};
+			var pdf = new StringBuilder("%PDF-1.4\n");
+			var offsets = new List<int>();
+			for (int i = 0; i < objects.Length; i++)
+			{
+				offsets.Add(Encoding.ASCII.GetByteCount(pdf.ToString()));
+				pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+			}
+			var xref = Encoding.ASCII.GetByteCount(pdf.ToString());
+			pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
+			foreach (var offset in offsets)
+				pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
+			pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+			return Encoding.ASCII.GetBytes(pdf.ToString());
+		}
+
+		/// <summary>The class id of the attachments' table, under which the query stream hands out their bodies.</summary>
+		public const int AttachmentCid = 10055;
+
+		/// <summary>
+		/// Attaches a body that the client uploaded before (pub/queryStream/tmpAttachment, under the
+		/// attachment's client id) to its owner (task, customer, appliance): (taskId, attachment
+		/// [, syncWithEis]). Answers the stored attachment with its server id and stream hid.
+		/// </summary>
+		[Command("storeAttachment")]
+		private static object StoreAttachment(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var attachment = call.Param<MAttachment>(1) ?? throw new Failure("storeAttachment: no attachment");
+			Task(call.Store, taskId);
+			var clientId = (attachment.TempAttachClientId ?? attachment.Id).ToString();
+			var upload = call.Store.Rows("select * from temp_attachments where client_id = @clientId", new { clientId }).FirstOrDefault()
+			             ?? throw new Failure("storeAttachment: no uploaded body under client id " + clientId);
+			var ownerId = attachment.OwnerId != 0 ? attachment.OwnerId : taskId;
+			var ownerCid = attachment.OwnerCid != 0 ? attachment.OwnerCid : 10007;
+			var ext = (attachment.FileExtension ?? (string)upload["ext"] ?? "").TrimStart('.');
+			var name = attachment.Name ?? (string)upload["name"];
+			var file = ext.Length == 0 || name.EndsWith("." + ext, StringComparison.OrdinalIgnoreCase) ? name : name + "." + ext;
+			var content = (byte[])upload["content"];
+			call.Store.Execute("insert into attachments (owner_id, owner_cid, task_id, type, type_name, name, path_url, comments, size, created_by, create_date, printable, reference, content) "
+				+ "values (@ownerId, @ownerCid, @taskId, 10, @typeName, @name, @file, @comments, @size, @user, @now, @printable, @reference, @content)",
+				new { ownerId, ownerCid, taskId, typeName = attachment.AttachmentTypeName ?? "File", name, file, comments = attachment.Comments, size = content.Length,
+					user = call.User, now = DateTime.Now, printable = attachment.Printable, reference = attachment.Reference, content });
+			var id = Convert.ToInt32(call.Store.Scalar("select last_insert_rowid()"));
+			call.Store.Execute("delete from temp_attachments where client_id = @clientId", new { clientId });
+			Event(call, taskId, "storeAttachment", id + " " + file);
+			attachment.Id = id;
+			attachment.OwnerId = ownerId;
+			attachment.OwnerCid = ownerCid;
+			attachment.Filename = file;
+			attachment.PathURL = file;
+			attachment.Size = content.Length;
+			attachment.CreateUser = call.User;
+			attachment.CreateDate = DateTime.Now;
+			attachment.ClientQueryStreamCid = AttachmentCid;
+			attachment.CLIENTQUERYSTREAMHID = "A" + id;
+			return attachment;
+		}
+
+		/// <summary>Removes an attachment (the attachment as the client holds it).</summary>
+		[Command("deleteAttachment")]
+		private static object DeleteAttachment(Call call)
+		{
+			var attachment = call.Param<MAttachment>(0) ?? throw new Failure("deleteAttachment: no attachment");
+			var row = call.Store.Rows("select id, task_id from attachments where id = @id and owner_id = @ownerId and owner_cid = @ownerCid and deleted = 0",
+				new { id = attachment.Id, ownerId = attachment.OwnerId, ownerCid = attachment.OwnerCid }).FirstOrDefault()
+				?? throw new Failure("Attachment " + attachment.Id + " not found");
+			call.Store.Execute("update attachments set deleted = 1 where id = @id", new { id = attachment.Id });
+			Event(call, row["task_id"] == null ? (long?)null : Convert.ToInt64(row["task_id"]), "deleteAttachment", attachment.Id + " " + attachment.Name);
+			return null;
+		}
+
+		/// <summary>
+		/// pub/queryStream (QueryStream of 004): GET ?id=&amp;cid=&amp;hid= answers an attachment's body;
+		/// POST /tmpAttachment?clientId=&amp;name=&amp;ext= keeps an uploaded body until storeAttachment
+		/// attaches it. The header session_token carries "token " + base64(user::profile::token).
+		/// Answers the HTTP status and body.
+		/// </summary>
+		public static Tuple<int, byte[]> QueryStream(Store store, HttpListenerRequest request)
+		{
+			var header = request.Headers["session_token"] ?? "";
+			if (header.StartsWith("token "))
+				header = header.Substring(6);
+			string[] parts;
+			try
+			{
+				parts = Encoding.UTF8.GetString(Convert.FromBase64String(header)).Split(new[] { "::" }, StringSplitOptions.None);
+			}
+			catch (FormatException)
+			{
+				parts = new string[0];
+			}
+			var session = parts.Length == 3 ? Sessions.Find(store, parts[2]) : null;
+			if (session == null)
+				return Tuple.Create(401, Encoding.UTF8.GetBytes("Session not valid"));
+			var query = request.QueryString;
+			if (request.HttpMethod == "POST" && request.Url.AbsolutePath.TrimEnd('/').EndsWith("/tmpAttachment"))
+			{
+				byte[] body;
+				using (var memory = new MemoryStream())
+				{
+					request.InputStream.CopyTo(memory);
+					body = memory.ToArray();
+				}
+				store.Execute("insert or replace into temp_attachments (client_id, username, name, ext, content, received) values (@clientId, @user, @name, @ext, @body, @now)",
+					new { clientId = query["clientId"], user = session["username"], name = query["name"], ext = query["ext"], body, now = DateTime.Now });
+				return Tuple.Create(200, Encoding.UTF8.GetBytes(query["clientId"] ?? ""));
+			}
+			if (request.HttpMethod == "GET" && query["cid"] == AttachmentCid.ToString())
+			{
+				var content = store.Scalar("select content from attachments where id = @id and 'A' || id = @hid and deleted = 0", new { id = query["id"], hid = query["hid"] }) as byte[];
+				return content == null ? Tuple.Create(404, Encoding.UTF8.GetBytes("Attachment not found")) : Tuple.Create(200, content);
+			}
+			return Tuple.Create(404, Encoding.UTF8.GetBytes("Unknown stream " + request.Url.Query));
 		}
 
 		/// <summary>The technician's project task allocations: the changed ones, and the ones the client holds that are gone.</summary>

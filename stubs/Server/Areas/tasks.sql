@@ -429,8 +429,8 @@ values
     0, 0, 0, null, null, 0, 1,
     'Rossi', 'Marco', 'Rossi', 'Via Roma', '8', '6900', 'Lugano', 'CH', '+41 91 300 20 03', 'marco.rossi@example.org', 46.0037, 8.9511, 'TI', null),
   (1701, 'H1701', 'multi', 80, null, 1, 2001, 3001, 'Washing machine noisy when spinning', 'Noisy spin', null, 2, 'Normal',
-    'E-1701', 'SO-1701', 'WO-1701', datetime('now', '-1 days'), datetime('now', '-1 days'), datetime('now', 'start of day', '+11 hours'), datetime('now', 'start of day', '+2 days'),
-    datetime('now', 'start of day', '+11 hours'), datetime('now', 'start of day', '+12 hours'), 60, 7701,
+    'E-1701', 'SO-1701', 'WO-1701', datetime('now', '-1 days'), datetime('now', '-1 days'), datetime('now', 'start of day', '+1 day', '+11 hours'), datetime('now', 'start of day', '+2 days'),
+    datetime('now', 'start of day', '+1 day', '+11 hours'), datetime('now', 'start of day', '+1 day', '+12 hours'), 60, 7701,
     0, 0, 0, null, null, 0, 0,
     'Berger', 'Anna', 'Berger', 'Lindenweg', '4', '8001', 'Zurich', 'CH', '+41 44 100 20 01', 'anna.berger@example.org', 47.3769, 8.5417, 'ZH', null);
 
@@ -548,7 +548,9 @@ select id as Id, 30 as TType from tasks where username is null and pullable = 1 
 select id as Id, 30 as TType from tasks where id = @taskId and (@hid is null or @hid = '' or hid = @hid)
 
 -- query MOT.Sql.task.sync.QrGetTasksByIds
+-- In the order of the ids asked for.
 select id as Id, 30 as TType from tasks where ',' || @taskIds || ',' like '%,' || id || ',%'
+order by instr(',' || @taskIds || ',', ',' || id || ',')
 
 -- query MOT.Sql.task.sync.QrTaskSync
 select t.id as master_id, t.hid as THID, 10007 as Cid, t.status as Status, coalesce(t.previous_status, 0) as PreviousStatus, t.sub_state_name as SubStateName,
