@@ -233,7 +233,8 @@ namespace Server
 				return;
 			}
 			var hid = request.QueryString["hid"];
-			var stored = request.HttpMethod == "GET" ? Store.Scalar("select body from query_streams where hid = @hid", new { hid }) as byte[] : null;
+			var stored = request.HttpMethod != "GET" ? null
+				: Tasks.AttachmentBody(Store, request.QueryString) ?? Store.Scalar("select body from query_streams where hid = @hid", new { hid }) as byte[];
 			Write("stream " + hid + (stored == null ? " -> 404" : ""));
 			if (stored == null)
 				Reply(response, 404, "text/plain", Encoding.UTF8.GetBytes("Unknown query stream " + hid));

@@ -195,6 +195,12 @@ insert into nls_texts values
 -- of the client, 1 for the data sent every time (grants, texts, alerts ...), 2 for the parameters
 -- sent when the client's parameter sync is due. Each sub-query gives its rows the master_id of
 -- its group, so that the crc of a group changes when one of its rows does.
+
+-- The bodies of the server's client query streams by their hid (and class id, cid), which the
+-- programs fetch through pub/queryStream (Server.cs); a temporary attachment's upload is kept
+-- under the hid 'tmp:' || its client id.
+create table query_streams (hid text primary key, cid integer, id integer, username text, name text, body blob, received datetime);
+
 -- query FENTEVEX.Sql.QrFakeMultipleMaster.sql.QrFakeMultipleMaster
 select 1 as ID, 1 as master_id
 union all
