@@ -325,10 +325,9 @@ insert into profile_grants values
   ('TECHNICIAN', 'MonoMOT.DOWNLOAD_TGEURO_MATRIX', 'w'),
   ('TECHNICIAN', 'MonoMOT.TASKAPPOINTMENT_AND_ONHOLD', 'w');
 
--- Keys as the client looks them up: the type "MonoMOT" and the key (ParametersStorage.Get).
-insert into parameters values
-  ('MonoMOTENABLE_SAFETYTEST', '1'),
-  ('MonoMOTENABLE_MACHINE_BLOCKED', '1');
+insert into parameters (param_type, param_name, value) values
+  ('MonoMOT', 'ENABLE_SAFETYTEST', '1'),
+  ('MonoMOT', 'ENABLE_MACHINE_BLOCKED', '1');
 
 -- query EvveTra.Sql.SE.logistics.purchaseOrders.QrWcPreorderingMaterials
 select p.id as preorderMaterialId, p.quantity as quantity, p.status as status, p.username as username,
