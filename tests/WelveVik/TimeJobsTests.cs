@@ -38,27 +38,23 @@ namespace Tests.WelveVik
 			AtMainMenu();
 			var rm = MLApplication.MLInstance.ResourceModel;
 			Fact("planned " + rm.PlannedResourceCalendar?.Id + (rm.Status == 0 ? " idle" : " status " + rm.Status));
-			Menu("OpenTimeClockCommand");
-			var page = LastScreen("/resource/ResourceStatus.html");
+			var page = OpenFromMenu("OpenTimeClockCommand", "/resource/ResourceStatus.html");
 			Click(page, "start", "StartWorkCalendarCommand");
 			WaitFor(() => rm.CurrentResourceCalendarId != null);
 			Fact("start: " + rm.CurrentResourceCalendarId + " status " + rm.Status);
 
-			Click(page, "suspend", "SuspendWorkCalendarCommand");
-			var suspend = LastScreen("/resource/ResourceSuspendWork.html");
+			var suspend = Opened("/resource/ResourceSuspendWork.html", () => Click(page, "suspend", "SuspendWorkCalendarCommand"));
 			Enter(suspend, "comment", "Comment", "Dentist");
 			Click(suspend, "confirm", "ConfirmCommand");
 			WaitFor(() => rm.Status == 20 && Screen() == "EvveTraResourceStatusViewModel");
 			Fact("suspend: status " + rm.Status);
 
-			Click(page, "restart", "RestartWorkCalendarCommand");
-			var restart = LastScreen("/resource/ResourceRestartWork.html");
+			var restart = Opened("/resource/ResourceRestartWork.html", () => Click(page, "restart", "RestartWorkCalendarCommand"));
 			Click(restart, "confirm", "ConfirmCommand");
 			WaitFor(() => rm.Status == 10 && Screen() == "EvveTraResourceStatusViewModel");
 			Fact("restart: status " + rm.Status);
 
-			Click(page, "end", "EndWorkCalendarCommand");
-			var end = LastScreen("/resource/ResourceEndWork.html");
+			var end = Opened("/resource/ResourceEndWork.html", () => Click(page, "end", "EndWorkCalendarCommand"));
 			Click(end, "confirm", "ConfirmCommand");
 			WaitFor(() => rm.Status == 0 && Screen() == "EvveTraResourceStatusViewModel");
 			Fact("end: " + (rm.CurrentResourceCalendarId?.ToString() ?? "none") + " status " + rm.Status);
@@ -77,8 +73,7 @@ namespace Tests.WelveVik
 		private static void ResourceCalendar()
 		{
 			AtMainMenu();
-			Menu("OpenResourceCalendarCommand");
-			var page = LastScreen("/resource/Calendar.html");
+			var page = OpenFromMenu("OpenResourceCalendarCommand", "/resource/Calendar.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
 			var yesterday = System.DateTime.Today.AddDays(-1);
 			// The page's calendar asks for the week it shows, and for an entry that is clicked.
@@ -87,8 +82,7 @@ namespace Tests.WelveVik
 			Fact("yesterday: " + string.Join(", ", vm.CalendarItems.Where(c => c.Begin.Value.Date == yesterday)
 				.Select(c => c.Title + " (" + c.GetType().Name.Substring(2) + ")").OrderBy(t => t)));
 			var item = vm.CalendarItems.Single(c => c.Id == 500);
-			Call(page, "bindKoObservable", "item", "OnCalendarItemClick(" + item.Cid + ",500)");
-			LastScreen("/resource/CalendarItemDetails.html");
+			Opened("/resource/CalendarItemDetails.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(" + item.Cid + ",500)"));
 			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
 			WaitFor(() => details.WorkActivities.Count > 0 && details.FillReportCommand.IsVisible);
 			Fact("details: " + string.Join(",", details.WorkActivities.Select(w => w.Status)));
@@ -111,16 +105,14 @@ namespace Tests.WelveVik
 		private static void WorkTimeAgenda()
 		{
 			AtMainMenu();
-			Menu("OpenResourceAgendaCommand");
-			var page = LastScreen("/resource/ResourceAgenda.html");
+			var page = OpenFromMenu("OpenResourceAgendaCommand", "/resource/ResourceAgenda.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
 			WaitFor(() => vm.CurrentCalendarInterval != null);
 			Fact("today: " + string.Join(", ", vm.GroupedCalendarItems.Single(g => g.Key == System.DateTime.Today).CalendarItems.Select(c => c.Title).OrderBy(t => t)));
 			var yesterday = System.DateTime.Today.AddDays(-1);
 			Call(page, "bindKoObservable", "view", "OnViewChanged(day," + yesterday.ToString("yyyy-MM-dd") + ")");
 			WaitFor(() => vm.CurrentCalendarInterval.StartTime == yesterday);
-			Click(page, "summary", "Menus[" + vm.Menus.IndexOf(vm.OpenSummaryCommand) + "]");
-			LastScreen("/resource/WorkTimeSummary.html");
+			Opened("/resource/WorkTimeSummary.html", () => Click(page, "summary", "Menus[" + vm.Menus.IndexOf(vm.OpenSummaryCommand) + "]"));
 			var summary = (global::MOT.ViewModel.ResourceCalendar.WorkTimeSummaryViewModel)Stack.Last.Model;
 			WaitFor(() => summary.WorkTimes.Count == 2);
 			Fact("work: " + string.Join("+", summary.WorkTimes.Cast<global::MOT.Sql.calendar.QrPlannedCalendar>().Select(w => w.WorkTime)) + " min, total " + summary.TotalWorkTime.ToString(@"hh\:mm"));
@@ -139,13 +131,11 @@ namespace Tests.WelveVik
 		private static void Gantt()
 		{
 			AtMainMenu();
-			Menu("OpenGanttCommand");
-			var page = LastScreen("/resource/Gantt.html");
+			var page = OpenFromMenu("OpenGanttCommand", "/resource/Gantt.html");
 			var vm = (global::MOT.ViewModel.Gantt.GanttViewModel)Stack.Last.Model;
 			WaitFor(() => vm.Divisions.Any());
 			Fact("divisions: " + string.Join(", ", vm.Divisions.Select(d => d.DivisionName)));
-			Click(page, "divisions", "SetDivisionCommand");
-			var search = LastScreen("/resource/GanttSearchList.html");
+			var search = Opened("/resource/GanttSearchList.html", () => Click(page, "divisions", "SetDivisionCommand"));
 			Call(search, "bindKoObservable", "north", "SetDivision(" + vm.Divisions.First(d => d.DivisionName == "North service").DivisionId + ")");
 			Fact("chosen: " + string.Join(", ", vm.SelectedDivisionIds));
 			Click(page, "search", "ConfirmFilterCommand");
@@ -175,8 +165,7 @@ namespace Tests.WelveVik
 		private static void AbsenceRequests()
 		{
 			AtMainMenu();
-			Menu("OpenAbsenceRequestCommand");
-			var page = LastScreen("/resource/AbsenceRequest.html");
+			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
 			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
 			WaitFor(() => vm.GroupedItems.Any());
 			Fact(Absences(vm, true));
@@ -185,6 +174,20 @@ namespace Tests.WelveVik
 			Click(NewDialog(dialogs), "yes", "YesCommand");
 			WaitFor(() => !Absences(vm, false).Contains("7002"));
 			Fact("after delete: " + Absences(vm, false));
+		}
+
+		/// <summary>Clicks the menu item and answers the page id of the screen of that page that it adds.</summary>
+		private static string OpenFromMenu(string command, string page)
+		{
+			return Opened(page, () => Menu(command));
+		}
+
+		/// <summary>Does what opens the page and answers the page id of the screen of that page that it adds.</summary>
+		private static string Opened(string page, System.Action open)
+		{
+			var count = Script("addScreen(").Count(a => a.Contains(page));
+			open();
+			return AddedScreen(page, count + 1).Item1;
 		}
 
 		/// <summary>Page id of the dialog that the desktop page shows after the given number of dialogs (showDialog).</summary>

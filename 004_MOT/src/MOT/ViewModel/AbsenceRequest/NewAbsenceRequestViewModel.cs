@@ -58,7 +58,7 @@ namespace MOT.ViewModel.AbsenceRequest
         {
             AbsenceRequest = absenceRequest;
             CalendarItems = calendarItems ?? new List<ICalendarItem>();
-            TypeList = filterTypeList ?? new List<MLOVEntry>();
+            TypeList = filterTypeList ?? MLApplication.MLInstance.CalendarActivityManager.GetLov(MOT.Mangers.CalendarActivityManager.GENERAL_ABSENCE);
             ShowTimeZone = showTimeZone;
             TimeZoneLov = showTimeZone ? MLApplication.MLInstance.LOVManager.GetLov("TIME_ZONE", "TIME_ZONE", new LovParameters(false) { count = int.MaxValue }) : new List<MLOVEntry>();
             TimeIntervalList = new List<MLOVEntry>
@@ -159,10 +159,13 @@ namespace MOT.ViewModel.AbsenceRequest
                 TimeZone = TimeZone,
                 Comments = Comment
             };
-            MLApplication.MLInstance.MonoService.CreateResourceCalendars(request);
+            var answer = MLApplication.MLInstance.MonoService.CreateResourceCalendars(request)?.FirstOrDefault();
 
             var created = new QrAbsenceRequest()
             {
+                Id = answer?.Id ?? 0,
+                MotId = Convert.ToInt64(answer?.MotId ?? "0"),
+                Title = TypeList.FirstOrDefault(t => t.Code == SelectedTypeCode)?.Text,
                 AbsenceType = request.CalendarActivityId,
                 Begin = begin.AddHours(request.StartHour).AddMinutes(request.StartMinute),
                 End = end.AddHours(request.EndHour).AddMinutes(request.EndMinute),
@@ -182,12 +185,17 @@ namespace MOT.ViewModel.AbsenceRequest
             return EventResult.OK(Tuple.Create(AbsenceRequest, EditState.Deleted));
         }
 
+        /// <summary>
+        /// Goes back and hands the result on; the callback is taken first, since going back
+        /// disposes this view model, which clears its delegates.
+        /// </summary>
         protected virtual void OnDonePost(MEvent ev, EventResult result)
         {
             var done = result?.ResultValue as Tuple<QrAbsenceRequest, EditState>;
+            var onDone = OnAbsenceRequestDone;
             XApplication.Instance.BackToPreviousScreen();
             if (done != null)
-                OnAbsenceRequestDone?.Invoke(done.Item1, done.Item2);
+                onDone?.Invoke(done.Item1, done.Item2);
         }
 
         public override void AssignMenuCommands(XScreen screen)
