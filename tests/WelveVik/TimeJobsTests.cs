@@ -176,6 +176,49 @@ namespace Tests.WelveVik
 			Fact("after delete: " + Absences(vm, false));
 		}
 
+		// M4: the work history shows the task works of the week of yesterday, with their tasks.
+		[Fact]
+		public void WorkHistoryShowsTheTaskWorks()
+		{
+			var facts = program.Run(GetType(), nameof(WorkHistory));
+			Assert.Equal(new[] { "yesterday: 2990 Boiler service 08:30-10:30, 2991 Radiator check 11:00-12:00" }, facts);
+		}
+
+		private static void WorkHistory()
+		{
+			AtMainMenu();
+			var page = OpenFromMenu("OpenResourceWorkHistoryOverviewCommand", "/resource/Calendar.html");
+			var vm = (global::MOT.ViewModel.ResourceCalendar.TaskHistoryCalendarViewModel)Stack.Last.Model;
+			var yesterday = System.DateTime.Today.AddDays(-1);
+			Call(page, "bindKoObservable", "view", "OnViewChanged(week," + yesterday.ToString("yyyy-MM-dd") + ")");
+			WaitFor(() => vm.CurrentCalendarInterval != null);
+			Fact("yesterday: " + string.Join(", ", vm.CalendarItems.Where(c => c.Begin.Value.Date == yesterday).Cast<global::MOT.Sql.calendar.QrTaskWork>()
+				.OrderBy(c => c.Begin).Select(c => c.TaskId + " " + c.Title + " " + c.Begin.Value.ToString("HH:mm") + "-" + c.End.Value.ToString("HH:mm"))));
+		}
+
+		// M6: the synchronised agenda shows the planned calendar that the login's calendar sync
+		// stored (CAL: the work days and the additional calendar of yesterday to a week ahead); the
+		// details of a day come from that local copy, with its report template.
+		[Fact]
+		public void SynchronizedAgendaShowsTheStoredCalendar()
+		{
+			var facts = program.Run(GetType(), nameof(SynchronizedAgenda));
+			Assert.Equal(new[] { "agenda: 500 Field service, 501 Field service, 502 Field service, 503 Training, 504 On-call duty", "details of 500: 10,30,40,20, fill report: True" }, facts);
+		}
+
+		private static void SynchronizedAgenda()
+		{
+			AtMainMenu();
+			var page = OpenFromMenu("OpenSynchronizedResourceAgendaCommand", "/resource/SynchronizedResourceAgenda.html");
+			var vm = (global::MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel)Stack.Last.Model;
+			WaitFor(() => vm.CurrentCalendarInterval != null);
+			Fact("agenda: " + string.Join(", ", vm.CalendarItems.Where(c => c.Id < 510).OrderBy(c => c.Id).Select(c => c.Id + " " + c.Title)));
+			Opened("/resource/CalendarItemDetails.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(500)"));
+			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
+			WaitFor(() => details.WorkActivities.Count > 0);
+			Fact("details of 500: " + string.Join(",", details.WorkActivities.Select(w => w.Status)) + ", fill report: " + details.FillReportCommand.IsVisible);
+		}
+
 		/// <summary>Clicks the menu item and answers the page id of the screen of that page that it adds.</summary>
 		private static string OpenFromMenu(string command, string page)
 		{

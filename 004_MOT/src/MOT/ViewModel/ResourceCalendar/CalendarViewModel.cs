@@ -144,9 +144,9 @@ namespace MOT.ViewModel.ResourceCalendar
 
         protected virtual void LoadDataPost(MEvent ev, EventResult eventResult)
         {
-            if (eventResult?.ResultValue is List<ICalendarItem> items)
+            if (eventResult?.ResultValue is IEnumerable<ICalendarItem> items)
             {
-                CalendarItems = items;
+                CalendarItems = items.ToList();
                 CurrentCalendarInterval = ev.Additional as MTimeInterval;
                 ForceReLoadingData = false;
                 ReloadGroupedCalendarItems();
