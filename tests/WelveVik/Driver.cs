@@ -64,8 +64,11 @@ namespace Tests.WelveVik
 		/// <summary>Page id of the last screen of that page that the desktop page added.</summary>
 		public static string LastScreen(string page)
 		{
-			WaitFor(() => Script("addScreen(").Any(s => s.Contains(page)));
-			return AddedScreen(page, Script("addScreen(").Count(s => s.Contains(page))).Item1;
+			string id = null;
+			// The last one that the desktop page still shows (not removed since it was added).
+			WaitFor(() => (id = Script("addScreen(").Where(s => s.Contains(page)).Select(s => Regex.Match(s, @"addScreen\('([^']+)'").Groups[1].Value).LastOrDefault()) != null
+				&& !Script("removeScreen('" + id + "'").Any());
+			return id;
 		}
 
 		/// <summary>Page id and address of the count-th screen of that page that the desktop page added.</summary>
