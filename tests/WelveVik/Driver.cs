@@ -59,7 +59,14 @@ namespace Tests.WelveVik
 		}
 
 		/// <summary>Page id of the login screen shown last.</summary>
-		public static string LoginPage() => LastScreen("/settings/LoginView.html");
+		public static string LoginPage()
+		{
+			// The login screen on top, whose page calls its view model (after a logout the page of
+			// the one before may still be the last added for a moment).
+			string id = null;
+			WaitFor(() => Screen() == "LoginViewModel" && Platform_Win.Controls.WebView.JsBridge.GetHandlerByPageId(id = LastScreen("/settings/LoginView.html")) != null);
+			return id;
+		}
 
 		/// <summary>Page id of the last screen of that page that the desktop page added.</summary>
 		public static string LastScreen(string page)
@@ -142,6 +149,8 @@ namespace Tests.WelveVik
 		/// </summary>
 		public static void LoggedIn(string user = "tech", string password = "secret")
 		{
+			// A screen is on top (none while the program changes the whole stack, as after a logout).
+			WaitFor(() => Screen() != "");
 			CloseDialogs();
 			if (Screen() == "LoginViewModel")
 				LogIn(user, password);

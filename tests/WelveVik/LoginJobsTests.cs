@@ -120,6 +120,44 @@ namespace Tests.WelveVik
 			WaitFor(() => program.Server.Store.Scalar("select logged_out from sessions where token = @token", new { token }) != null);
 		}
 
+		// M31: the technician switches to the user multi: the first switch offers multi's two
+		// profiles, the second with the profile chosen logs multi in; the stand-in opened multi's
+		// session for the technician.
+		[Fact]
+		public void SwitchUserLogsInTheOtherUser()
+		{
+			Assert.Equal(new[] { "profiles: TECHNICIAN, DISPATCHER", "user: multi, profile: TECHNICIAN, menu: True" }, program.Run(GetType(), nameof(SwitchUser)));
+			Assert.Equal("tech", program.Server.Store.Scalar("select switched_by from sessions where username = 'multi' and profile = 'TECHNICIAN' order by created desc limit 1"));
+		}
+
+		// M32: the user multi, logged in with TECHNICIAN, switches to DISPATCHER: the program logs
+		// in again with it (doLogin) and the stand-in's session takes the new profile.
+		[Fact]
+		public void SwitchProfileLogsInWithTheOtherProfile()
+		{
+			var facts = program.Run(GetType(), nameof(SwitchProfile));
+			Assert.Equal(new[] { "profiles: TECHNICIAN, DISPATCHER", "profile: DISPATCHER, menu: True" }, facts.Skip(1));
+			var token = facts[0].Substring("session: ".Length);
+			Assert.Equal("DISPATCHER", program.Server.Store.Scalar("select profile from sessions where token = @token", new { token }));
+		}
+
+		// M34: synchronising the active order from the menu runs the task sync of the active task
+		// (which asks the stand-in for it, getActiveTaskInfo).
+		[Fact]
+		public void SynchroniseActiveOrderSyncsTheActiveTask()
+		{
+			Assert.Equal(new[] { "active task synchronised: True" }, program.Run(GetType(), nameof(SynchroniseActiveOrder)));
+		}
+
+		// The main menu's counters show what the program's storages hold, and follow them: a
+		// delivery that the delivery storage lists counts at once, and no more once gone.
+		[Fact]
+		public void MenuCountersFollowTheStorages()
+		{
+			Assert.Equal(new[] { "counters as stored: True", "deliveries after one more: +1", "after it is gone: +0" },
+				program.Run(GetType(), nameof(MenuCounters)));
+		}
+
 		private int LogFiles() => Convert.ToInt32(program.Server.Store.Scalar("select count(*) from log_files where username = 'tech'"));
 
 		private static void SendLogFromSettings()
@@ -129,6 +167,7 @@ namespace Tests.WelveVik
 			var shown = Script("addScreen(").Count(s => s.Contains("/settings/SettingsView.html"));
 			Click(login, "settings", "SettingsCommand");
 			var settings = AddedScreen("/settings/SettingsView.html", shown + 1).Item1;
+			WaitFor(() => Platform_Win.Controls.WebView.JsBridge.GetHandlerByPageId(settings) != null);
 			Enter(settings, "username", "Username", "tech");
 			Enter(settings, "password", "Password", "secret");
 			Click(settings, "send", "SendLogToServerCommand");
@@ -187,6 +226,106 @@ namespace Tests.WelveVik
 			Fact("screen: " + Screen());
 		}
 
+		private static void SwitchUser()
+		{
+			LoggedIn();
+			MenuShown();
+			try
+			{
+				var page = Opened("/settings/SwitchUser.html", () => Menu("SwitchUserCommand"));
+				var vm = (SwitchUserViewModel)Stack.Last.Model;
+				Enter(page, "username", "Username", "multi");
+				Click(page, "switch", "SwitchCommand");
+				LoginTests.Settled();
+				// The program stops its communication while the user chooses.
+				WaitFor(() => vm.Profiles.Count == 2 && MLApplication.MLInstance.MonoService == null);
+				Fact("profiles: " + string.Join(", ", vm.Profiles));
+				Enter(page, "profile", "Profile", "TECHNICIAN");
+				Click(page, "switch", "SwitchCommand");
+				LoginTests.Settled();
+				MenuShown();
+				var user = MLApplication.MLInstance.ResourceModel.UserInfo;
+				Fact("user: " + user?.Username + ", profile: " + user?.Profile + ", menu: " + (Stack.MainMenu != null));
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		private static void SwitchProfile()
+		{
+			LogInWithProfile("multi", "TECHNICIAN");
+			try
+			{
+				Fact("session: " + MLApplication.MLInstance.ResourceModel.UserInfo.SessionToken);
+				MenuShown();
+				var page = Opened("/settings/SwitchProfile.html", () => Menu("SwitchProfileCommand"));
+				var vm = (SwitchProfileViewModel)Stack.Last.Model;
+				// The page tells its view model when it is ready; the profiles are fetched then.
+				Call(page, "NotifyKnockoutReady");
+				WaitFor(() => vm.Profiles.Count == 2);
+				Fact("profiles: " + string.Join(", ", vm.Profiles));
+				Enter(page, "profile", "NewProfile", "DISPATCHER");
+				Click(page, "switch", "SwitchCommand");
+				LoginTests.Settled();
+				MenuShown();
+				Fact("profile: " + MLApplication.MLInstance.ResourceModel.UserInfo?.Profile + ", menu: " + (Stack.MainMenu != null));
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		private static void SynchroniseActiveOrder()
+		{
+			LoggedIn();
+			MenuShown();
+			var before = TaskSync.LastActiveTaskSync;
+			Menu("ForceSynchronizeActiveTaskCommand");
+			LoginTests.Settled();
+			Fact("active task synchronised: " + (TaskSync.LastActiveTaskSync > before));
+		}
+
+		private static void MenuCounters()
+		{
+			LoggedIn();
+			MenuShown();
+			var vm = (MlMainMenuViewModel)Stack.MainMenu.Model;
+			var app = MLApplication.MLInstance;
+			Fact("counters as stored: " + (vm.DeliveriesCount == (app.DeliveryManager?.Deliveries.Count ?? 0)
+				&& vm.InventoryTaskCount == (global::MOT.Storage.InventoryCountStorage.Instance.ActiveInventoryTask == null ? 0 : 1)
+				&& vm.PurchaseOrdersCount == (app.PurchaseOrderManager.GetAll()?.Count() ?? 0)
+				&& vm.NotificationMessageCount == UserNotifications.Instance.NotificationsCount));
+			var deliveries = app.DeliveryManager.Deliveries;
+			var before = vm.DeliveriesCount;
+			var delivery = new global::MOT.Storage.OM.Delivery();
+			deliveries.Add(delivery);
+			WaitFor(() => vm.DeliveriesCount != before);
+			Fact("deliveries after one more: +" + (vm.DeliveriesCount - before));
+			deliveries.Remove(delivery);
+			WaitFor(() => vm.DeliveriesCount == before);
+			Fact("after it is gone: +" + (vm.DeliveriesCount - before));
+		}
+
+		/// <summary>Logs in a user of several profiles with the one chosen on the login screen.</summary>
+		private static void LogInWithProfile(string user, string profile)
+		{
+			AtLoginScreen();
+			var login = LoginPage();
+			var vm = (LoginViewModel)Stack.Last.Model;
+			Enter(login, "user", "Username", user);
+			Enter(login, "password", "Password", "secret");
+			Click(login, "login", "LoginCommand");
+			LoginTests.Settled();
+			WaitFor(() => vm.Profiles.Count > 1 && MLApplication.MLInstance.MonoService == null);
+			Enter(login, "profile", "Profile", profile);
+			Click(login, "login", "LoginCommand");
+			WaitFor(() => Screen() != "LoginViewModel" || Stack.Dialogs.Count > 0, 60);
+			LoggedIn(user);
+		}
+
 		/// <summary>
 		/// The main menu shown beside the screens; after the login the program may have taken it
 		/// away for a screen it forces (the van stock choice), and shows it again as it does after
@@ -235,6 +374,8 @@ namespace Tests.WelveVik
 				var shown = Script("addScreen(").Count(s => s.Contains("/settings/SettingsView.html"));
 				Click(login, "settings", "SettingsCommand");
 				var settings = AddedScreen("/settings/SettingsView.html", shown + 1);
+				if (round > 0)
+					WaitFor(() => Platform_Win.Controls.WebView.JsBridge.GetHandlerByPageId(settings.Item1) != null);
 				if (round == 0)
 					Fact("settings page: " + Browser.LoadFrame(settings.Item2 + "?page_id=" + settings.Item1).Contains("ServerAddresses"));
 				Fact("address shown: " + Call(settings.Item1, "bindKoObservable", "address", "ServerAddress").Trim('"'));

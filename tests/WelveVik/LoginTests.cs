@@ -98,7 +98,7 @@ namespace Tests.WelveVik
 			WaitFor(() => MApplication.Translate("MLTaskList_Title_Scheduled", "-") == "Scheduled tasks", 60);
 			Fact("text: " + MApplication.Translate("MLTaskList_Title_Scheduled", "-"));
 			WaitFor(() => SmallStuffStorage.Instance.Get<System.Collections.Generic.List<string>>(SmallStuffStorage.GRANTS) != null, 60);
-			Fact("grant synced: " + SmallStuffStorage.Instance.Get<System.Collections.Generic.List<string>>(SmallStuffStorage.GRANTS).Contains("MonoMOT.ADM.SWITCHUSER_w"));
+			Fact("grant synced: " + SmallStuffStorage.Instance.Get<System.Collections.Generic.List<string>>(SmallStuffStorage.GRANTS).Contains("ADM.SWITCHUSER_w"));
 			WaitFor(() => ParametersStorage.Instance.Get("UPLOADABLE_FILE_MAX_SIZE_MB") == "20", 60);
 			Fact("parameter: " + ParametersStorage.Instance.Get("UPLOADABLE_FILE_MAX_SIZE_MB"));
 			WaitFor(() => SchedulerPartitionsStorage.Instance.FindAll().Count == 2, 60);
@@ -189,19 +189,23 @@ namespace Tests.WelveVik
 		}
 
 		/// <summary>
-		/// Waits until the program's events queued so far have run: the program runs its events one
-		/// after the other, so an event queued now runs after them.
+		/// Waits until the program's events queued so far have run, and those that they queued in
+		/// turn (a page's command runs as an event that queues the command's own): the program runs
+		/// its events one after the other, so an event queued now runs after them.
 		/// </summary>
 		public static void Settled()
 		{
-			var done = new ManualResetEventSlim();
-			MApplication.Instance.Platform.ExecuteEvent(new MEventHandler((ev, result) =>
+			for (int pass = 0; pass < 3; pass++)
 			{
-				done.Set();
-				return null;
-			}));
-			if (!done.Wait(TimeSpan.FromSeconds(60)))
-				throw new TimeoutException();
+				var done = new ManualResetEventSlim();
+				MApplication.Instance.Platform.ExecuteEvent(new MEventHandler((ev, result) =>
+				{
+					done.Set();
+					return null;
+				}));
+				if (!done.Wait(TimeSpan.FromSeconds(60)))
+					throw new TimeoutException();
+			}
 		}
 	}
 }

@@ -116,7 +116,10 @@ namespace Server
 		[Command("switchUser")]
 		private static object SwitchUser(Call call)
 		{
-			if (call.Store.Scalar("select 1 from profile_grants where profile = @profile and grant_name = 'MonoMOT.ADM.SWITCHUSER'", new { profile = call.Profile }) == null)
+			// The right is the session's profile's, or, in a session that a switch opened (the
+			// client switches again once the user has chosen a profile), the switching user's.
+			if (call.Store.Scalar("select 1 from sessions s where s.token = @token and (exists (select 1 from profile_grants where profile = s.profile and grant_name = 'ADM.SWITCHUSER')"
+				+ " or exists (select 1 from user_profiles p join profile_grants g on g.profile = p.profile where p.username = s.switched_by and g.grant_name = 'ADM.SWITCHUSER'))", new { token = call.Token }) == null)
 				throw new Failure("Access denied", Sessions.NotValid);
 			var username = call.Store.Scalar("select username from users where username = @name", new { name = call.Param<string>(0)?.Trim() }) as string;
 			if (username == null)
@@ -129,7 +132,7 @@ namespace Server
 				throw new Failure("The user has no profile " + profile, Sessions.NotValid);
 			var token = Guid.NewGuid().ToString("N");
 			call.Store.Execute("insert into sessions (token, username, profile, created, switched_by) values (@token, @username, @profile, @now, @by)",
-				new { token, username, profile, now = DateTime.Now, by = call.User });
+				new { token, username, profile, now = DateTime.Now, by = call.Store.Scalar("select coalesce(switched_by, username) from sessions where token = @token", new { token = call.Token }) });
 			return LoginInfo(call.Store, username, profile, token);
 		}
 

@@ -432,6 +432,13 @@ namespace MOT.Synchronization
         private static Dictionary<string, DateTime> Dates()
         {
             if (_dates != null) return _dates;
+            // The dates are the database's: clearing it (ClearAll, also while no manager exists to
+            // be reset) drops them here too.
+            if (!_watchingDatabase && MLApplication.MLInstance?.DB != null)
+            {
+                MLApplication.MLInstance.DB.DatabaseEventNotification += OnDatabaseEvent;
+                _watchingDatabase = true;
+            }
             _dates = new Dictionary<string, DateTime>();
             ExecDates(db =>
             {
@@ -444,6 +451,15 @@ namespace MOT.Synchronization
                 }
             });
             return _dates;
+        }
+
+        private static bool _watchingDatabase;
+
+        private static void OnDatabaseEvent(object sender, MOT.DB.DatabaseEvent e)
+        {
+            if (e.EventType == MOT.DB.DatabaseEventType.DBCleared)
+                lock (DatesLock)
+                    _dates = null;
         }
 
         private static void ExecDates(Action<Database> action)
