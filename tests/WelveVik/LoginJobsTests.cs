@@ -5,6 +5,7 @@ using System.Text;
 using AppBase.X.UIX;
 using EvviRel.AppBase.X;
 using MOT;
+using MOT.Communication;
 using MOT.Managers;
 using MOT.Synchronization;
 using MOT.ViewModel.ChangePassword;
@@ -149,6 +150,17 @@ namespace Tests.WelveVik
 			Assert.Equal(new[] { "active task synchronised: True" }, program.Run(GetType(), nameof(SynchroniseActiveOrder)));
 		}
 
+		// M37, M38: going offline from the menu: the stand-in switches the user at once
+		// (goOffline, QrOfflineStatus) and the program works offline; going online asks for the
+		// password again, then the stand-in switches back (goOnline) and the program is online.
+		[Fact]
+		public void GoOfflineAndOnline()
+		{
+			Assert.Equal(new[] { "offline: True", "password asked: True", "online: True" }, program.Run(GetType(), nameof(OfflineAndOnline)));
+			Assert.Equal("1,0", string.Join(",", program.Server.Store.Rows("select offline from offline_processes where username = 'tech' order by id desc limit 2")
+				.Select(r => r["offline"]).Reverse()));
+		}
+
 		// The main menu's counters show what the program's storages hold, and follow them: a
 		// delivery that the delivery storage lists counts at once, and no more once gone.
 		[Fact]
@@ -163,6 +175,9 @@ namespace Tests.WelveVik
 		private static void SendLogFromSettings()
 		{
 			AtLoginScreen();
+			// The communication of the last session has ended (its thread notices a stop on its next round).
+			var app = MLApplication.MLInstance;
+			WaitFor(() => app.MonoService != null || app.MainCommunicationManager == null || app.MainCommunicationManager.Status == CommunicationManager.ConnectionStatus.Stopped);
 			var login = LoginPage();
 			var shown = Script("addScreen(").Count(s => s.Contains("/settings/SettingsView.html"));
 			Click(login, "settings", "SettingsCommand");
@@ -171,7 +186,8 @@ namespace Tests.WelveVik
 			Enter(settings, "username", "Username", "tech");
 			Enter(settings, "password", "Password", "secret");
 			Click(settings, "send", "SendLogToServerCommand");
-			Fact("message: " + Dialog());
+			Fact("message: " + DialogModel<YesNoCancelDialogVM>(d => true).Message);
+			CloseDialogs();
 			Click(settings, "back", "BackCommand");
 			WaitFor(() => Screen() == "LoginViewModel");
 		}
@@ -185,7 +201,8 @@ namespace Tests.WelveVik
 			var confirm = DialogModel<YesNoCancelDialogVM>(d => d.Message?.Contains("LOG files") == true);
 			Fact("confirm: " + confirm.Message);
 			confirm.YesCommand.Execute(null);
-			Fact("message: " + Dialog());
+			Fact("message: " + DialogModel<YesNoCancelDialogVM>(d => d != confirm).Message);
+			CloseDialogs();
 		}
 
 		private static void ChangePassword()
@@ -286,6 +303,24 @@ namespace Tests.WelveVik
 			Menu("ForceSynchronizeActiveTaskCommand");
 			LoginTests.Settled();
 			Fact("active task synchronised: " + (TaskSync.LastActiveTaskSync > before));
+		}
+
+		private static void OfflineAndOnline()
+		{
+			LoggedIn();
+			MenuShown();
+			var offline = MLApplication.MLInstance.OfflineManager;
+			Menu("EnableOfflineModeCommand");
+			WaitFor(() => offline.IsOffline() && !offline.InTransition, 60);
+			Fact("offline: " + offline.IsOffline());
+			MenuShown();
+			Menu("DisableOfflineModeCommand");
+			var password = DialogModel<UserAuthenticationViewModel>(d => true);
+			Fact("password asked: " + (password.Username == "tech"));
+			password.Password = "secret";
+			password.LoginCommand.Execute(null);
+			WaitFor(() => !offline.IsOffline() && !offline.InTransition, 60);
+			Fact("online: " + !offline.IsOffline());
 		}
 
 		private static void MenuCounters()

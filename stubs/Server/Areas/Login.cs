@@ -95,17 +95,35 @@ namespace Server
 
 		/// <summary>
 		/// Logs the session in with the profile that the client names, or the user's only profile:
-		/// the user's data, language, grants and parameters.
+		/// the user's data, language, grants and parameters. Without a session (a client renewing an
+		/// expired one) the user name and password open one.
 		/// </summary>
-		[Command("doLogin")]
+		[Command("doLogin", Session = false)]
 		private static object DoLogin(Call call)
 		{
+			var ui = call.Message.Ui;
+			var session = Sessions.Find(call.Store, ui?.SessionToken);
+			string token;
+			if (session != null)
+			{
+				call.User = (string)session["username"];
+				token = ui.SessionToken;
+			}
+			else
+			{
+				call.User = call.Store.Scalar("select username from users where username = @name and password = @password and totp_secret is null",
+					new { name = ui?.Username?.Trim(), password = ui?.Password }) as string;
+				if (call.User == null)
+					throw new Failure("Access denied", Sessions.NotValid);
+				token = Guid.NewGuid().ToString("N");
+				call.Store.Execute("insert into sessions (token, username, created) values (@token, @username, @now)", new { token, username = call.User, now = DateTime.Now });
+			}
 			var profiles = Profiles(call.Store, call.User);
-			var profile = string.IsNullOrEmpty(call.Message.Ui.Profile) && profiles.Count == 1 ? profiles[0] : call.Message.Ui.Profile;
+			var profile = string.IsNullOrEmpty(ui?.Profile) && profiles.Count == 1 ? profiles[0] : ui?.Profile;
 			if (!profiles.Contains(profile))
 				throw new Failure("The user has no profile " + profile, Sessions.NotValid);
-			call.Store.Execute("update sessions set profile = @profile where token = @token", new { profile, token = call.Token });
-			return LoginInfo(call.Store, call.User, profile, call.Token);
+			call.Store.Execute("update sessions set profile = @profile where token = @token", new { profile, token });
+			return LoginInfo(call.Store, call.User, profile, token);
 		}
 
 		/// <summary>

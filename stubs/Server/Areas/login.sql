@@ -233,3 +233,7 @@ from users where username = @username
 select id as ProcessId, 'MOT-OFFLINE' as Process, state as ProcessState, pct as PctComplete, offline as ResourceOffline,
   0 as TimedOut, 0 as ErrorCode, status_text as StatusText
 from offline_processes where username = @username and id = (select max(id) from offline_processes where username = @username)
+
+-- query FENTEVEX.Sql.task.sync.QrTaskSyncSetOffline
+/* The tasks that the user took offline (goOffline); their data come with the task sync's sub-queries. */
+select task_id as Id, 30 as TType from offline_tasks where username = @username
