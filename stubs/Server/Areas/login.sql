@@ -128,7 +128,7 @@ insert into profile_grants values
   ('TECHNICIAN', 'MonoMOT.PURCHASE_ORDERS_ALLOWED', 'w'),
   ('TECHNICIAN', 'MonoMOT.EXPENSES', 'w'),
   ('TECHNICIAN', 'MonoMOT.ABSENCEREQUEST_ALLOWED', 'w'),
-  ('TECHNICIAN', 'MonoMOT.ADM.SWITCHUSER', 'w'),
+  ('TECHNICIAN', 'ADM.SWITCHUSER', 'w'),
   ('TECHNICIAN', 'MonoMOT.SWITCH_PROFILE', 'w'),
   ('TECHNICIAN', 'MonoMOT.MLOGISTICS_ALERT', 'w'),
   ('TECHNICIAN', 'MonoMOT.ACTIVE_TASK_SYNC', 'w'),
@@ -239,3 +239,7 @@ from users where username = @username
 select id as ProcessId, 'MOT-OFFLINE' as Process, state as ProcessState, pct as PctComplete, offline as ResourceOffline,
   0 as TimedOut, 0 as ErrorCode, status_text as StatusText
 from offline_processes where username = @username and id = (select max(id) from offline_processes where username = @username)
+
+-- query FENTEVEX.Sql.task.sync.QrTaskSyncSetOffline
+/* The tasks that the user took offline (goOffline); their data come with the task sync's sub-queries. */
+select task_id as Id, 30 as TType from offline_tasks where username = @username
