@@ -128,7 +128,7 @@ insert into profile_grants values
   ('TECHNICIAN', 'MonoMOT.PURCHASE_ORDERS_ALLOWED', 'w'),
   ('TECHNICIAN', 'MonoMOT.EXPENSES', 'w'),
   ('TECHNICIAN', 'MonoMOT.ABSENCEREQUEST_ALLOWED', 'w'),
-  ('TECHNICIAN', 'MonoMOT.ADM.SWITCHUSER', 'w'),
+  ('TECHNICIAN', 'ADM.SWITCHUSER', 'w'),
   ('TECHNICIAN', 'MonoMOT.SWITCH_PROFILE', 'w'),
   ('TECHNICIAN', 'MonoMOT.MLOGISTICS_ALERT', 'w'),
   ('TECHNICIAN', 'MonoMOT.ACTIVE_TASK_SYNC', 'w'),
@@ -195,6 +195,12 @@ insert into nls_texts values
 -- of the client, 1 for the data sent every time (grants, texts, alerts ...), 2 for the parameters
 -- sent when the client's parameter sync is due. Each sub-query gives its rows the master_id of
 -- its group, so that the crc of a group changes when one of its rows does.
+
+-- The bodies of the server's client query streams by their hid (and class id, cid), which the
+-- programs fetch through pub/queryStream (Server.cs); a temporary attachment's upload is kept
+-- under the hid 'tmp:' || its client id.
+create table query_streams (hid text primary key, cid integer, id integer, username text, name text, body blob, received datetime);
+
 -- query FENTEVEX.Sql.QrFakeMultipleMaster.sql.QrFakeMultipleMaster
 select 1 as ID, 1 as master_id
 union all
@@ -233,3 +239,7 @@ from users where username = @username
 select id as ProcessId, 'MOT-OFFLINE' as Process, state as ProcessState, pct as PctComplete, offline as ResourceOffline,
   0 as TimedOut, 0 as ErrorCode, status_text as StatusText
 from offline_processes where username = @username and id = (select max(id) from offline_processes where username = @username)
+
+-- query FENTEVEX.Sql.task.sync.QrTaskSyncSetOffline
+/* The tasks that the user took offline (goOffline); their data come with the task sync's sub-queries. */
+select task_id as Id, 30 as TType from offline_tasks where username = @username
