@@ -70,7 +70,7 @@ namespace Tests.WelveVik
 			var id = Stored("select id from expenses where comment = 'Dinner with the apprentice'");
 			Assert.Equal("25.10", Stored("select amount || '' from expenses where id = " + id));
 			Assert.Equal("Receipt 22: dinner 23.40", System.Text.Encoding.UTF8.GetString((byte[])Stored(
-				"select t.content from expense_attachments a join temp_attachments t on 'tmp:' || t.client_id = a.hid where a.expense_id = " + id)));
+				"select q.body from expense_attachments a join query_streams q on q.hid = a.hid where a.expense_id = " + id)));
 			Assert.NotNull(Stored("select removed from expense_attachments where expense_id = " + id));
 		}
 
@@ -224,13 +224,13 @@ namespace Tests.WelveVik
 		private static void ExpensesOverview()
 		{
 			var vm = OpenExpenses(out var page);
-			Fact("this month: " + Describe(vm.FilteredExpenses.Where(e => e.Id == 5001 || e.Id == 5002)));
+			Fact("this month: " + Describe(Expenses(vm).Where(e => e.Id == 5001 || e.Id == 5002)));
 			var month = vm.CurrentMonth;
 			Call(page, "bindKoObservable", "previous" + Guid.NewGuid(), "PreviousExpense()");
-			WaitFor(() => vm.FilteredExpenses.Any(e => e.Id == 5003));
-			Fact("month before: " + string.Join(", ", vm.FilteredExpenses.Select(e => e.ExpType + " " + e.Amount + " " + e.Unit + " approved " + e.ApprovalStatus + " editable " + e.Editable)));
+			WaitFor(() => Expenses(vm).Any(e => e.Id == 5003));
+			Fact("month before: " + string.Join(", ", Expenses(vm).Select(e => e.ExpType + " " + e.Amount + " " + e.Unit + " approved " + e.ApprovalStatus + " editable " + e.Editable)));
 			Call(page, "bindKoObservable", "current" + Guid.NewGuid(), "CurrentMonthExpense()");
-			WaitFor(() => vm.FilteredExpenses.Any(e => e.Id == 5001));
+			WaitFor(() => Expenses(vm).Any(e => e.Id == 5001));
 			Fact("back: " + (vm.CurrentMonth == month));
 		}
 
@@ -253,8 +253,8 @@ namespace Tests.WelveVik
 			Fact("attachment: " + expense.Expense.Attachments[0].Filename);
 			Enter(edit, "amount", "Expense.Amount", "23.40");
 			MenuCommand(edit, "Save");
-			WaitFor(() => Screen() == "ExpenseViewModel" && vm.FilteredExpenses.Any(e => e.Comment == "Dinner with the apprentice"), 60);
-			var created = vm.FilteredExpenses.First(e => e.Comment == "Dinner with the apprentice");
+			WaitFor(() => Screen() == "ExpenseViewModel" && Expenses(vm).Any(e => e.Comment == "Dinner with the apprentice"), 60);
+			var created = Expenses(vm).First(e => e.Comment == "Dinner with the apprentice");
 			Fact("overview: " + Describe(new[] { created }) + ", " + string.Join(", ", created.Attachments.Select(a => a.Name)));
 
 			// The saved expense opened again: another amount, the receipt removed.
@@ -263,8 +263,8 @@ namespace Tests.WelveVik
 			Enter(page, "amount", "Expense.Amount", "25.10");
 			change.Expense.Attachments[0].Deleted = true;
 			MenuCommand(page, "Save");
-			WaitFor(() => Screen() == "ExpenseViewModel" && vm.FilteredExpenses.Any(e => e.Id == created.Id && e.Amount == "25.10"), 60);
-			var changed = vm.FilteredExpenses.First(e => e.Id == created.Id);
+			WaitFor(() => Screen() == "ExpenseViewModel" && Expenses(vm).Any(e => e.Id == created.Id && e.Amount == "25.10"), 60);
+			var changed = Expenses(vm).First(e => e.Id == created.Id);
 			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0);
 			Fact("changed: " + changed.Amount + ", receipt removed: " + (changed.Attachments.Count == 0));
 		}
@@ -274,13 +274,13 @@ namespace Tests.WelveVik
 			LoggedIn();
 			var page = Opened("MLogisticsAlertViewModel", () => Menu("OpenMlogisticsAlertsCommand"));
 			var vm = (MLogisticsAlertViewModel)Stack.Last.Model;
-			Fact("alerts: " + string.Join(", ", vm.MlogisticsAlerts.Select(a => a.AlertName + " (" + a.MlogisticsAlertAttachments.Count + " attachment)")));
-			var alert = vm.MlogisticsAlerts.First(a => a.Id == 7001);
+			Fact("alerts: " + string.Join(", ", OnUi(() => vm.MlogisticsAlerts.ToList()).Select(a => a.AlertName + " (" + a.MlogisticsAlertAttachments.Count + " attachment)")));
+			var alert = OnUi(() => vm.MlogisticsAlerts.ToList()).First(a => a.Id == 7001);
 			Fact("confirm: " + Answer(() => Call(page, "bindKoObservable", "read" + Guid.NewGuid(), "MarkAlertAsRead(7001)"), "YesCommand"));
-			WaitFor(() => !MlogisticsAlertsStorage.Instance.MlogisticsAlertsNotReaded.Contains(alert));
+			WaitFor(() => !OnUi(() => MlogisticsAlertsStorage.Instance.MlogisticsAlertsNotReaded.Contains(alert)));
 			Fact("read: " + alert.Read);
 
-			var index = vm.MlogisticsAlerts.IndexOf(alert);
+			var index = OnUi(() => vm.MlogisticsAlerts.ToList()).IndexOf(alert);
 			var name = MLApplication.MLInstance.Platform.FileSystemService.buildtempFilename(0, 0, 7101, "inspection.txt", null);
 			Fact("open: " + Answer(() => Call(page, "bindKoObservable", "open" + Guid.NewGuid(), "OpenAttachment(7101," + index + ")"), "YesCommand"));
 			WaitFor(() => MLApplication.MLInstance.Platform.FileSystemService.ReadTmpFile(name) != null);
@@ -292,19 +292,19 @@ namespace Tests.WelveVik
 		{
 			LoggedIn();
 			var vm = OpenPersonalTexts(out var list);
-			Fact("list: " + string.Join(", ", vm.PersonalTextList.Select(t => t.Name)));
+			Fact("list: " + string.Join(", ", Texts(vm).Select(t => t.Name)));
 
 			var page = Opened("MLPersonalTextViewModel", () => Call(list, "bindKoObservable", "new" + Guid.NewGuid(), "AddEditPersonalById(0)"));
 			Enter(page, "name", "Name", "Gate locked");
 			Enter(page, "text", "Descr", "The gate was locked.");
 			MenuCommand(page, "Save");
-			WaitFor(() => Screen() == "MLPersonalTextListViewModel" && vm.PersonalTextList.Any(t => t.Name == "Gate locked" && t.Id > 0));
-			Fact("added: " + vm.PersonalTextList.Last().Name);
+			WaitFor(() => Screen() == "MLPersonalTextListViewModel" && Texts(vm).Any(t => t.Name == "Gate locked" && t.Id > 0));
+			Fact("added: " + Texts(vm).Last().Name);
 
 			// After the small-data sync the list opened anew holds the text with the server's id.
 			SmallStuffSync();
 			vm = OpenPersonalTexts(out list);
-			var added = vm.PersonalTextList.First(t => t.Name == "Gate locked");
+			var added = Texts(vm).First(t => t.Name == "Gate locked");
 			Fact("synced: " + added.Name + " " + added.Id);
 
 			page = Opened("MLPersonalTextViewModel", () => Call(list, "bindKoObservable", "edit" + Guid.NewGuid(), "AddEditPersonalById(" + added.Id + ")"));
@@ -314,14 +314,14 @@ namespace Tests.WelveVik
 			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0);
 			SmallStuffSync();
 			vm = OpenPersonalTexts(out list);
-			Fact("changed: " + vm.PersonalTextList.First(t => t.Id == added.Id).Value);
+			Fact("changed: " + Texts(vm).First(t => t.Id == added.Id).Value);
 
 			Call(list, "bindKoObservable", "delete" + Guid.NewGuid(), "DeletePersonalText(" + added.Id + ")");
-			WaitFor(() => vm.PersonalTextList.All(t => t.Id != added.Id));
+			WaitFor(() => Texts(vm).All(t => t.Id != added.Id));
 			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0);
 			SmallStuffSync();
 			vm = OpenPersonalTexts(out list);
-			Fact("removed: " + string.Join(", ", vm.PersonalTextList.Select(t => t.Name)));
+			Fact("removed: " + string.Join(", ", Texts(vm).Select(t => t.Name)));
 		}
 
 		private static void Notifications()
@@ -402,7 +402,9 @@ namespace Tests.WelveVik
 
 			// The next login's sync brings back what the cache held, the page store too.
 			LoggedIn();
-			WaitFor(() => MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Any() && Page("/personaltext/PersonalTextList.html") != "");
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			while (clock.Elapsed < TimeSpan.FromSeconds(30) && !(MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Any() && Page("/personaltext/PersonalTextList.html") != ""))
+				Thread.Sleep(50);
 			Fact("after login: expenses " + MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Any() + ", page store " + Page("/personaltext/PersonalTextList.html").Contains("PersonalTextList"));
 		}
 
@@ -446,16 +448,16 @@ namespace Tests.WelveVik
 		{
 			var vm = OpenExpenses(out _);
 			ExpensesSync();
-			WaitFor(() => vm.FilteredExpenses.Any(e => e.Id == 5099));
-			Fact("synced: " + vm.FilteredExpenses.First(e => e.Id == 5099).Comment);
+			WaitFor(() => Expenses(vm).Any(e => e.Id == 5099));
+			Fact("synced: " + Expenses(vm).First(e => e.Id == 5099).Comment);
 		}
 
 		private static void ExpenseGoneOnServer()
 		{
 			var vm = OpenExpenses(out _);
 			ExpensesSync();
-			WaitFor(() => vm.FilteredExpenses.All(e => e.Id != 5099));
-			Fact("after removal: " + Describe(vm.FilteredExpenses.Where(e => e.Id < 5100)));
+			WaitFor(() => Expenses(vm).All(e => e.Id != 5099));
+			Fact("after removal: " + Describe(Expenses(vm).Where(e => e.Id < 5100)));
 		}
 
 		private static void PersonalTextOfExistingName()
@@ -480,7 +482,7 @@ namespace Tests.WelveVik
 			LoggedIn();
 			page = Opened("ExpenseViewModel", () => Menu("ExpensesCommand"));
 			var vm = (ExpenseViewModel)Stack.Last.Model;
-			WaitFor(() => vm.FilteredExpenses.Any(e => e.Id == 5001));
+			WaitFor(() => Expenses(vm).Any(e => e.Id == 5001));
 			return vm;
 		}
 
@@ -489,6 +491,16 @@ namespace Tests.WelveVik
 			page = Opened("MLPersonalTextListViewModel", () => Menu("OpenPersonalTextCommand"));
 			return (MLPersonalTextListViewModel)Stack.Last.Model;
 		}
+
+		/// <summary>A value read on the program's UI thread, where its lists change.</summary>
+		private static T OnUi<T>(Func<T> read)
+		{
+			return (T)Application.OpenForms.OfType<Platform_Win.Controls.DesktopForm>().First().Invoke(read);
+		}
+
+		private static List<MExpense> Expenses(ExpenseViewModel vm) => OnUi(() => vm.FilteredExpenses.ToList());
+
+		private static List<MPersonalText> Texts(MLPersonalTextListViewModel vm) => OnUi(() => vm.PersonalTextList.ToList());
 
 		private static string Describe(IEnumerable<MExpense> expenses)
 		{
@@ -539,10 +551,9 @@ namespace Tests.WelveVik
 			ask();
 			WaitFor(() => Script("showDialog(").Length > shown && XApplication.Instance.GetLastDialogWrapper()?.GetModel() is YesNoCancelDialogVM);
 			var dialog = (YesNoCancelDialogVM)XApplication.Instance.GetLastDialogWrapper().GetModel();
-			var count = Stack.Dialogs.Count;
 			var page = Regex.Match(Script("showDialog(")[shown], @"showDialog\('([^']+)'").Groups[1].Value;
 			Click(page, "answer", command);
-			WaitFor(() => Stack.Dialogs.Count < count);
+			WaitFor(() => Stack.Dialogs.All(d => d.Proxy?.WebViewHandler?.ViewModel != dialog));
 			return dialog.Message;
 		}
 
