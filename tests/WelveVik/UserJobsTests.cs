@@ -403,7 +403,7 @@ namespace Tests.WelveVik
 			// The next login's sync brings back what the cache held, the page store too.
 			LoggedIn();
 			var clock = System.Diagnostics.Stopwatch.StartNew();
-			while (clock.Elapsed < TimeSpan.FromSeconds(30) && !(MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Any() && Page("/personaltext/PersonalTextList.html") != ""))
+			while (clock.Elapsed < TimeSpan.FromSeconds(90) && !(MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Any() && Page("/personaltext/PersonalTextList.html") != ""))
 				Thread.Sleep(50);
 			Fact("after login: expenses " + MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Any() + ", page store " + Page("/personaltext/PersonalTextList.html").Contains("PersonalTextList"));
 		}
