@@ -32,7 +32,9 @@ namespace Tests.WelveVik
 		// opens the session with the user's one profile, the program shows its main menu, and the
 		// sync after the login fills the local tables from the store: the texts (NLS), the grants
 		// and parameters of the small-data sync (the organization's parameter over the general
-		// one), the scheduling partitions and the page store.
+		// one), the scheduling partitions, the page store, and the database files of the lists of
+		// values (the sales service report's VAT and payment methods), the code lists and the code
+		// map.
 		[Fact]
 		public void TechnicianLogsInAndTheSyncFillsTheLocalTables()
 		{
@@ -47,6 +49,9 @@ namespace Tests.WelveVik
 				"parameter: 20",
 				"partitions: North, South",
 				"page: <html>store</html>",
+				"lists of values: SAR/TAX 8.1; SSR/PAYMENT_METHOD Cash, Card, Invoice",
+				"code list: COUNTRY Switzerland, United Kingdom",
+				"code map: FAULT_CODE/HEATING F01 Boiler does not start, F02 Pump noise",
 			}, program.Run(GetType(), nameof(LogInTechnician)));
 			Assert.Equal("TECHNICIAN", program.Server.Store.Scalar("select profile from sessions where username = 'tech' and logged_out is null order by created desc limit 1"));
 		}
@@ -91,6 +96,79 @@ namespace Tests.WelveVik
 			Assert.Equal("DISPATCHER", program.Server.Store.Scalar("select profile from sessions where username = 'multi' order by created desc limit 1"));
 		}
 
+		// The lists of values, code lists and code map after another user's login, which clears the
+		// program's data (the user multi, with the technician's profile): the sync brings the files
+		// again. A list, a code and a code map entry changed on the server then reach the program
+		// at the next sync, which replaces the files it holds.
+		[Fact]
+		public void ListsComeAgainAfterAnotherUsersLoginAndChangesAtTheNextSync()
+		{
+			var store = program.Server.Store;
+			try
+			{
+				Assert.Equal(new[]
+				{
+					"user: multi, lists of values: SAR/TAX 8.1; SSR/PAYMENT_METHOD Cash, Card, Invoice",
+					"code list: COUNTRY Switzerland, United Kingdom",
+					"code map: FAULT_CODE/HEATING F01 Boiler does not start, F02 Pump noise",
+				}, program.Run(GetType(), nameof(ListsAfterAnotherUsersLogin)));
+				store.Execute("insert into lov_entries (id, group_id, text, code, showsequence) values (10054, 1005, 'Voucher', 'VOUCHER', 4)");
+				store.Execute("update lov_groups set hash = 2 where id = 1005");
+				store.Execute("insert into env_codes values (5, null, null, 'COUNTRY', 'DE', 'Germany', null, 3)");
+				store.Execute("insert into code_map (id, logicname, field1, field2, codevalue, caption, showsequence, changed) values (4, 'FAULT_CODE', 'HEATING', 'BURNER', 'F03', 'Burner fault', 3, @now)",
+					new { now = DateTime.Now });
+				Assert.Equal(new[]
+				{
+					"changed: SAR/TAX 8.1; SSR/PAYMENT_METHOD Cash, Card, Invoice, Voucher",
+					"code list: COUNTRY Switzerland, United Kingdom, Germany",
+					"code map: FAULT_CODE/HEATING F01 Boiler does not start, F02 Pump noise, F03 Burner fault",
+				}, program.Run(GetType(), nameof(ListsAfterTheNextSync)));
+			}
+			finally
+			{
+				store.Execute("delete from lov_entries where id = 10054");
+				store.Execute("update lov_groups set hash = 1 where id = 1005");
+				store.Execute("delete from env_codes where id = 5");
+				store.Execute("delete from code_map where id = 4");
+			}
+		}
+
+		private static void ListsAfterAnotherUsersLogin()
+		{
+			LoggedIn();
+			AtLoginScreen();
+			var login = LoginPage();
+			var vm = (LoginViewModel)Stack.Last.Model;
+			Enter(login, "user", "Username", "multi");
+			Enter(login, "password", "Password", "secret");
+			Click(login, "login", "LoginCommand");
+			Settled();
+			WaitFor(() => vm.Profiles.Count == 2 && MLApplication.MLInstance.MonoService == null);
+			Enter(login, "profile", "Profile", "TECHNICIAN");
+			Click(login, "login", "LoginCommand");
+			WaitFor(() => Screen() != "LoginViewModel" || Stack.Dialogs.Count > 0, 60);
+			WaitFor(() => Lists() != "" && CodeList() != "" && CodeMap() != "", 60);
+			Fact("user: " + MLApplication.MLInstance.ResourceModel.UserInfo?.Username + ", lists of values: " + Lists());
+			Fact("code list: " + CodeList());
+			Fact("code map: " + CodeMap());
+		}
+
+		private static void ListsAfterTheNextSync()
+		{
+			try
+			{
+				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow("LOV_SQLITE", "ENV_CODE_SQLITE", "CODE_MAP");
+				Fact("changed: " + Lists());
+				Fact("code list: " + CodeList());
+				Fact("code map: " + CodeMap());
+			}
+			finally
+			{
+				LoggedIn();
+				AtLoginScreen();
+			}
+		}
+
 		private static void LogInTechnician()
 		{
 			LogIn();
@@ -105,6 +183,36 @@ namespace Tests.WelveVik
 			Fact("partitions: " + string.Join(", ", SchedulerPartitionsStorage.Instance.FindAll().Select(p => p.Name).OrderBy(n => n)));
 			WaitFor(() => Page() != null, 60);
 			Fact("page: " + Page());
+			WaitFor(() => Lists() != "" && CodeList() != "" && CodeMap() != "", 60);
+			Fact("lists of values: " + Lists());
+			Fact("code list: " + CodeList());
+			Fact("code map: " + CodeMap());
+		}
+
+		/// <summary>The lists of values of the sales service report (LordaTiaSSRViewModel): the VAT and the payment methods.</summary>
+		private static string Lists()
+		{
+			var vat = MLApplication.MLInstance.LOVManager.GetLov("SAR", "TAX");
+			var payment = MLApplication.MLInstance.LOVManager.GetLov("SSR", "PAYMENT_METHOD");
+			if (vat.Count == 0 || payment.Count == 0)
+				return "";
+			return "SAR/TAX " + string.Join(", ", vat.Select(l => l.Code)) + "; SSR/PAYMENT_METHOD " + string.Join(", ", payment.Select(l => l.Text));
+		}
+
+		/// <summary>The code list of the countries, as a form field of list type "EnvCode" reads it.</summary>
+		private static string CodeList()
+		{
+			var countries = global::MOT.Managers.LOVManagerNew.Instance.GetEnvLov(null, "COUNTRY").ToList();
+			return countries.Count == 0 ? "" : "COUNTRY " + string.Join(", ", countries.OrderBy(c => c.ShowSequence).Select(c => c.Text));
+		}
+
+		/// <summary>The codes of a group of the code map, as a form's code map field reads them (the first entry is the field's empty one).</summary>
+		private static string CodeMap()
+		{
+			var filter = new SearchFilter("FAULT_CODE", false);
+			filter.AddFilter("field1", "HEATING");
+			var codes = MLApplication.MLInstance.CodeMapManager.Get(filter);
+			return codes == null || codes.Count < 2 ? "" : "FAULT_CODE/HEATING " + string.Join(", ", codes.Skip(1).Select(c => c.code + " " + c.text));
 		}
 
 		/// <summary>The check page as the web view's cache has it from the page store.</summary>

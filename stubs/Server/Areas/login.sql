@@ -77,6 +77,52 @@ create table restarts (username text, app_type integer, app_version text, receiv
 -- Translations (NLS) of the programs' texts by language; a sync sends those changed since the last.
 create table nls_texts (language text not null, key text not null, value text not null, changed datetime not null);
 
+-- Lists of values (LOV_SQLITE, a database file): groups by master and group type, their entries
+-- (a tree by father_id). A list changed gets a higher hash: the client sends the highest it holds.
+-- Other areas add the lists of their screens to these tables.
+create table lov_groups (id integer primary key, mastertype text, grouptype text not null, hash integer not null);
+create table lov_entries (
+  id integer primary key,
+  group_id integer not null,
+  text text,
+  text_it text,
+  text_en text,
+  text_fr text,
+  text_de text,
+  code text not null,
+  additionalinfo text,
+  restrictioncode integer,
+  root_id integer,
+  father_id integer,
+  showsequence integer);
+
+-- Code lists (ENV_CODE_SQLITE, a database file), read by the form fields of list type "EnvCode"
+-- (mastertype and codetype of the field); sent when the hash of the rows is not the client's.
+create table env_codes (
+  id integer primary key,
+  mastertype text,
+  mastervalue text,
+  codetype text not null,
+  codevalue text not null,
+  caption text not null,
+  additionalinfo text,
+  showsequence integer not null);
+
+-- The code map (CODE_MAP, a database file), read by the code map fields of the forms (logic
+-- name, group in field1); sent whole when a row changed after the client's last sync.
+create table code_map (
+  id integer primary key,
+  logicname text not null,
+  field1 text, field2 text, field3 text, field4 text, field5 text,
+  field6 text, field7 text, field8 text, field9 text, field10 text,
+  codevalue text not null,
+  caption text not null,
+  additionalinfo text not null default '',
+  additionalinfo2 text not null default '',
+  additionalinfo3 text not null default '',
+  showsequence integer not null default 0,
+  changed datetime not null);
+
 -- The page store (WebPages_SQLITE): the pages of stubs/Server/Pages, named as the web view asks
 -- for them ("~/<path>"); filled from the server's embedded pages when a client first asks.
 create table web_pages (
@@ -190,6 +236,79 @@ insert into nls_texts values
   ('en', 'MLTaskList_Title_Scheduled', 'Scheduled tasks', '2024-01-01 00:00:00'),
   ('de', 'AccessDenied', 'Zugriff verweigert', '2024-01-01 00:00:00'),
   ('de', 'Error', 'Fehler', '2024-01-01 00:00:00');
+
+-- Lists of values of the screens that the jobs open (mastertype, grouptype as the screen asks).
+insert into lov_groups values
+  (1001, 'TIME_ZONE', 'TIME_ZONE', 1),
+  (1002, 'TASK_CONTACT_TYPE', 'TASK_CONTACT_TYPE', 1),
+  (1003, 'USER_MANAGEMENT', 'PW_MANAGEMENT', 1),
+  (1004, 'SAR', 'TAX', 1),
+  (1005, 'SSR', 'PAYMENT_METHOD', 1),
+  (1006, 'INVENTORY', 'INVENTORY_ADJUSTMENT', 1),
+  (1007, 'INVENTORY', 'SPLIT_VALUE', 1),
+  (1008, 'INVENTORY', 'RETURNED_MATERIAL_CODE', 1),
+  (1009, 'MATERIAL_QUALIFICATION', 'USAGE', 1),
+  (1010, 'RECEIVING_GOOD', 'REASON_CODE', 1),
+  (1011, 'DELIVERY_TIMING', 'DELIVERY_TIMING', 1),
+  (1012, 'TASKLIST', 'SORT_PLANNING', 1),
+  (1013, 'TASKATTACH_TYPE_NAME', 'TASKATTACH_TYPE_NAME', 1),
+  (1014, 'MONO_MOT', 'SIGNATURE_SKIP_REASON', 1),
+  (1015, 'PREORDERING_MATERIAL', 'STATE', 1),
+  (1016, 'PLANNING', 'PLANNING_SLOT_TYPE', 1),
+  (1017, 'NETWORKS', 'ABORT_REASON', 1),
+  (1018, 'MEASUREMENT', 'REASON', 1),
+  (1019, 'UOM', 'UOM', 1);
+
+insert into lov_entries (id, group_id, text, text_en, text_de, code, additionalinfo, showsequence) values
+  (10011, 1001, 'Europe/London', 'Europe/London', 'Europa/London', 'Europe/London', null, 1),
+  (10012, 1001, 'Europe/Zurich', 'Europe/Zurich', 'Europa/Zürich', 'Europe/Zurich', null, 2),
+  (10021, 1002, 'Customer', 'Customer', 'Kunde', '10', null, 1),
+  (10022, 1002, 'Site contact', 'Site contact', 'Kontakt vor Ort', '20', null, 2),
+  (10031, 1003, 'At least 6 characters, one of them a digit', 'At least 6 characters, one of them a digit', 'Mindestens 6 Zeichen, davon eine Ziffer', 'PW_POLICY', null, 1),
+  (10041, 1004, 'VAT 8.1 %', 'VAT 8.1 %', 'MWST 8.1 %', '8.1', null, 1),
+  (10051, 1005, 'Cash', 'Cash', 'Bar', 'CASH', null, 1),
+  (10052, 1005, 'Card', 'Card', 'Karte', 'CARD', null, 2),
+  (10053, 1005, 'Invoice', 'Invoice', 'Rechnung', 'INVOICE', null, 3),
+  (10061, 1006, 'Found in the van', 'Found in the van', 'Im Fahrzeug gefunden', '10', null, 1),
+  (10062, 1006, 'Damaged', 'Damaged', 'Beschädigt', '20', null, 2),
+  (10063, 1006, 'Returned to the warehouse', 'Returned to the warehouse', 'An das Lager zurück', '80', null, 3),
+  (10071, 1007, 'New', 'New', 'Neu', 'NEW', null, 1),
+  (10072, 1007, 'Used', 'Used', 'Gebraucht', 'USED', null, 2),
+  (10081, 1008, 'Wrong part delivered', 'Wrong part delivered', 'Falsches Teil geliefert', 'WRONG', null, 1),
+  (10082, 1008, 'Faulty part', 'Faulty part', 'Defektes Teil', 'FAULTY', null, 2),
+  (10091, 1009, 'Spare part', 'Spare part', 'Ersatzteil', 'SPARE', null, 1),
+  (10092, 1009, 'Consumable', 'Consumable', 'Verbrauchsmaterial', 'CONSUMABLE', null, 2),
+  (10101, 1010, 'Damaged in transport', 'Damaged in transport', 'Transportschaden', 'DAMAGED', null, 1),
+  (10102, 1010, 'Not delivered', 'Not delivered', 'Nicht geliefert', 'MISSING', null, 2),
+  (10111, 1011, 'Next day', 'Next day', 'Nächster Tag', 'NEXT_DAY', null, 1),
+  (10112, 1011, 'Standard', 'Standard', 'Standard', 'STANDARD', null, 2),
+  (10121, 1012, 'By date', 'By date', 'Nach Datum', 'DATE', null, 1),
+  (10122, 1012, 'By distance', 'By distance', 'Nach Entfernung', 'DISTANCE', null, 2),
+  (10131, 1013, 'Photo', 'Photo', 'Foto', 'PHOTO', null, 1),
+  (10132, 1013, 'Document', 'Document', 'Dokument', 'DOCUMENT', null, 2),
+  (10141, 1014, 'Customer not present', 'Customer not present', 'Kunde nicht anwesend', 'NOT_PRESENT', null, 1),
+  (10142, 1014, 'Customer refused to sign', 'Customer refused to sign', 'Kunde verweigert Unterschrift', 'REFUSED', null, 2),
+  (10151, 1015, 'Ordered', 'Ordered', 'Bestellt', 'ORDERED', null, 1),
+  (10152, 1015, 'Delivered', 'Delivered', 'Geliefert', 'DELIVERED', null, 2),
+  (10161, 1016, 'Morning', 'Morning', 'Vormittag', 'AM', null, 1),
+  (10162, 1016, 'Afternoon', 'Afternoon', 'Nachmittag', 'PM', null, 2),
+  (10171, 1017, 'Not applicable to this appliance', 'Not applicable to this appliance', 'Für dieses Gerät nicht zutreffend', 'NOT_APPLICABLE', null, 1),
+  (10181, 1018, 'Appliance not reachable', 'Appliance not reachable', 'Gerät nicht erreichbar', 'NOT_REACHABLE', null, 1),
+  (10191, 1019, 'Piece', 'Piece', 'Stück', 'PCE', null, 1),
+  (10192, 1019, 'Metre', 'Metre', 'Meter', 'M', null, 2);
+
+-- Code lists: countries, and the regions of a country (master COUNTRY, master value the country).
+insert into env_codes values
+  (1, null, null, 'COUNTRY', 'CH', 'Switzerland', null, 1),
+  (2, null, null, 'COUNTRY', 'GB', 'United Kingdom', null, 2),
+  (3, 'COUNTRY', 'CH', 'REGION', 'ZH', 'Zurich', null, 1),
+  (4, 'COUNTRY', 'CH', 'REGION', 'BE', 'Bern', null, 2);
+
+-- The code map of fault codes: group (field1) and component (field2) of each code.
+insert into code_map (id, logicname, field1, field2, codevalue, caption, showsequence, changed) values
+  (1, 'FAULT_CODE', 'HEATING', 'BOILER', 'F01', 'Boiler does not start', 1, '2024-01-01 00:00:00'),
+  (2, 'FAULT_CODE', 'HEATING', 'PUMP', 'F02', 'Pump noise', 2, '2024-01-01 00:00:00'),
+  (3, 'FAULT_CODE', 'WASHING', 'DRUM', 'F10', 'Drum does not turn', 1, '2024-01-01 00:00:00');
 
 -- The small-data sync (SmallStuffSync): a multiple query whose master rows are the two crc groups
 -- of the client, 1 for the data sent every time (grants, texts, alerts ...), 2 for the parameters
