@@ -113,7 +113,8 @@ namespace MOT.Synchronization
                 return;
             }
 
-            MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(new SynchSetParameter[] { SynchSetParameter.FromKeyAndParam("TASKLIST", TaskSyncType.ActiveTask) });
+            // The task model's own key: a customer layer's task model syncs under another one.
+            MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(new SynchSetParameter[] { SynchSetParameter.FromKeyAndParam(MLApplication.MLInstance.MOTModel.TaskModel.GetKey(), TaskSyncType.ActiveTask) });
         }
     }
 
