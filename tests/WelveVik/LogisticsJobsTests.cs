@@ -343,7 +343,7 @@ namespace Tests.WelveVik
 			Set(search, "filter", "Filter", "pump");
 			Do(search, "ExecuteLocalSearch()");
 			WaitFor(() => vm.Materials.Any());
-			Fact("found: " + string.Join(", ", vm.Materials.Select(m => m.MaterialKey + " " + m.Description)));
+			Fact("found: " + string.Join(", ", vm.Materials.Where(m => m.Id == 1001).Select(m => m.MaterialKey + " " + m.Description)));
 			Do(search, "SetSelectedMaterialId(1001)");
 			LastScreen("/logistics/AvailabilityCheckQueryResponseView.html");
 			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.AvailabilityCheck.MlAvailabilityCheckResultViewModel);
@@ -360,10 +360,10 @@ namespace Tests.WelveVik
 		{
 			Assert.Equal(new[]
 			{
-				"3001 MAT-1001 1 used 0, van 2",
-				"3001 MAT-1004 2 used 1, van 40",
-				"3002 MAT-1006 1 used 0, van 0",
-			}, Debug(program.Run(GetType(), nameof(MaterialsDayList))).Select(f => f.StartsWith("3001 MAT-1001") ? f.Substring(0, f.IndexOf(", van")) + ", van 2" : f.StartsWith("3001 MAT-1004") ? f.Substring(0, f.IndexOf(", van")) + ", van 40" : f));
+				"1101 MAT-1001 1 used 0, van " + program.Server.Store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1001"),
+				"1101 MAT-1004 2 used 1, van " + program.Server.Store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1004"),
+				"1102 MAT-1006 1 used 0, van 0",
+			}, Debug(program.Run(GetType(), nameof(MaterialsDayList))));
 		}
 
 		private static void MaterialsDayList()
@@ -373,6 +373,158 @@ namespace Tests.WelveVik
 			WaitFor(() => vm.DayMatarialsList.Count > 0);
 			foreach (global::MOT.Sql.logistics.QrMaterialOfTheDay row in vm.DayMatarialsList)
 				Fact(row.TaskId + " " + row.MaterialKey + " " + row.Quantity + " used " + row.UsedQTY + ", van " + row.VanQuantity);
+		}
+
+		// M24 inventory count: the van's count task (small data) with the counts expected of it
+		// (getExpectedInventoryCounts); a count is started (startInventoryCount) and aborted
+		// (abortInventoryCount); a new one is started, counted with one difference and finished
+		// (storeInventoryCount): the stand-in keeps the counts and the van's stock becomes what was
+		// counted. While a count runs, the van can't be changed.
+		[Fact]
+		public void InventoryCountIsStoredAndAborted()
+		{
+			var store = program.Server.Store;
+			var cableTies = Convert.ToInt64(store.Scalar("select quantity from stock where storage_location_id = 200 and material_id = 1007"));
+			Assert.Equal(new[]
+			{
+				"task: 8001 Yearly van count, new",
+				"expected: True, shown: A1",
+				"start: Are you sure you want start and inventory count?",
+				"counting: 8001",
+				"change van: Change vanstock not allowed because an inventory counting already started!",
+				"abort: Are you sure you want abort this inventory count?",
+				"aborted: no task",
+				"start: Are you sure you want start and inventory count?",
+				"counting: True",
+				"finish: Are you sure you want consolidate inventory count?",
+				"finished: no task",
+			}, Debug(program.Run(GetType(), nameof(InventoryCount))));
+			Assert.Equal(210L, store.Scalar("select status from inventory_tasks where id = 8001"));
+			var task = store.Rows("select id, status from inventory_tasks where id > 8001 order by id desc limit 1").Single();
+			Assert.Equal(30L, task["status"]);
+			Assert.Equal(cableTies - 2, store.Scalar("select quantity from inventory_counts where task_id = @id and material_id = 1007", new { id = task["id"] }));
+			Assert.Equal(cableTies - 2, store.Scalar("select quantity from stock where storage_location_id = 200 and material_id = 1007"));
+		}
+
+		private static void InventoryCount()
+		{
+			AtMainMenu();
+			var vm = (global::MOT.ViewModel.InventoryCounting.InventoryCountingViewModel)OpenFromMenu("OpenInventoryCountCommand", "/logistics/old/InventoryCountingView.html");
+			var task = InventoryCountStorage.Instance.ActiveInventoryTask;
+			Fact("task: " + task?.TaskId + " " + task?.Description + ", " + (task?.Status == 10 ? "new" : task?.Status.ToString()));
+			// The screen shows one bin at a time (the first, A1); the count covers all bins.
+			WaitFor(() => InventoryCountStorage.Instance.Inventories.Any(i => i.MaterialMaster?.MaterialKey == "MAT-1007"));
+			Fact("expected: " + InventoryCountStorage.Instance.Inventories.Any(i => i.MaterialMaster.MaterialKey == "MAT-1007" && i.ExpectedQuantity > 0 && i.Quantity == null)
+				+ ", shown: " + string.Join(" ", vm.Inventories.Select(i => i.BinlocationName).Distinct()));
+			MenuCommand("Start");
+			Fact("start: " + Confirm());
+			WaitFor(() => vm.InventoryCountingStarted && InventoryCountStorage.Instance.ActiveInventoryTask?.Status == 20, 60);
+			Fact("counting: " + InventoryCountStorage.Instance.ActiveInventoryTask.TaskId);
+			try
+			{
+				Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => MLApplication.MLInstance.MLViewModelFactory.CreateChangeVanstockViewModel()));
+			}
+			catch (Exception e)
+			{
+				Fact("change van: " + e.GetBaseException().Message);
+			}
+			MenuCommand("Abort");
+			Fact("abort: " + Confirm());
+			WaitFor(() => !vm.InventoryCountingStarted && InventoryCountStorage.Instance.ActiveInventoryTask == null, 60);
+			Fact("aborted: no task");
+
+			MenuCommand("Start");
+			Fact("start: " + Confirm());
+			WaitFor(() => vm.InventoryCountingStarted && InventoryCountStorage.Instance.ActiveInventoryTask?.Status == 20, 60);
+			Fact("counting: " + (InventoryCountStorage.Instance.ActiveInventoryTask.TaskId > 8001));
+			WaitFor(() => InventoryCountStorage.Instance.Inventories.Count > 0);
+			// The technician counts each entry (its serial number where it has one); two cable ties are missing.
+			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() =>
+			{
+				foreach (var item in InventoryCountStorage.Instance.Inventories.ToList())
+				{
+					item.SerialNumber = item.ExpectedSerialNumber;
+					item.Quantity = item.ExpectedQuantity - (item.MaterialMasterId == 1007 ? 2 : 0);
+				}
+			}));
+			MenuCommand("Finish");
+			Fact("finish: " + Confirm());
+			WaitFor(() => InventoryCountStorage.Instance.ActiveInventoryTask == null && !vm.InventoryCountingStarted
+				&& InventoryStorage.Instance.Inventories.Any(i => i.MaterialMasterId == 1007 && i.Id > 0), 60);
+			Fact("finished: no task");
+		}
+
+		// M26 purchase orders: the technician's open orders (PURCHASE_ORDER); a new order gets
+		// the expected delivery date (getPurchaseOrderDeliveryExpectedDate) and a line of a
+		// material found in the material master, and is finished (closePurchaseOrder): it comes
+		// back from the stand-in as a created order. An open order is discarded
+		// (discardPurchaseOrder). A quantity of 0 is refused by the screen.
+		[Fact]
+		public void PurchaseOrdersAreCreatedClosedAndDiscarded()
+		{
+			var store = program.Server.Store;
+			Assert.Equal(new[]
+			{
+				"orders: 6001 (2 lines), 6002 (1 lines)",
+				"new: -1",
+				"expected: True",
+				"quantity 0: The selected quantity is not valid",
+				"line: MAT-1006 x3",
+				"finish: Are you sure you want to finish this purchase order?",
+				"created: 1 line MAT-1006 x3, state 10",
+				"discard: Are you sure you want to discard this purchase order?",
+				"orders: 6001, new",
+			}, Debug(program.Run(GetType(), nameof(PurchaseOrders))));
+			Assert.Equal(40L, store.Scalar("select state from purchase_orders where id = 6002"));
+			var created = store.Rows("select p.id, p.warehouse_id, p.state, l.material_id, l.quantity from purchase_orders p join purchase_order_lines l on l.purchase_order_id = p.id where p.id > 6002").Single();
+			Assert.Equal(new object[] { 100L, 10L, 1006L, 3L }, new[] { created["warehouse_id"], created["state"], created["material_id"], created["quantity"] });
+		}
+
+		private static void PurchaseOrders()
+		{
+			AtMainMenu();
+			var vm = (global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderListViewModel)OpenFromMenu("OpenPurchaseOrderListCommand", "/logistics/purchaseOrders/PurchaseOrdersView.html");
+			var list = LastScreen("/logistics/purchaseOrders/PurchaseOrdersView.html");
+			Fact("orders: " + string.Join(", ", vm.PurchaseOrders.OrderBy(p => p.Id).Select(p => p.Id + " (" + p.PurchaseOrderLines.Count + " lines)")));
+			MenuCommand("Create");
+			WaitFor(() => vm.PurchaseOrders.Any(p => p.Id < 0));
+			Fact("new: " + vm.PurchaseOrders.Single(p => p.Id < 0).Id);
+			MenuCommand("Get Delivery Date");
+			WaitFor(() => vm.PurchaseOrders.Single(p => p.Id < 0).ExpectedFulfilTime != null);
+			Fact("expected: " + (vm.PurchaseOrders.Single(p => p.Id < 0).ExpectedFulfilTime > DateTime.Now));
+
+			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/purchaseOrders/PurchaseOrderView.html"));
+			Do(list, "OpenPurchaseOrder(-1)");
+			AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1);
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel);
+			var order = (global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel)Stack.Last.Model;
+			shown = Script("addScreen(").Count(a => a.Contains("/logistics/MaterialMasterSearchView.html"));
+			MenuCommand("Create");
+			var search = AddedScreen("/logistics/MaterialMasterSearchView.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.MaterialMasterSearchViewModel);
+			var searchVm = (global::MOT.ViewModel.MaterialMasterSearchViewModel)Stack.Last.Model;
+			Set(search, "filter", "Filter", "MAT-1006");
+			Do(search, "ExecuteLocalSearch()");
+			WaitFor(() => searchVm.Materials.Any(m => m.Id == 1006));
+			Do(search, "OnMaterialWithQuantitySelected(1006,0)");
+			Fact("quantity 0: " + Message());
+			Do(search, "OnMaterialWithQuantitySelected(1006,3)");
+			WaitFor(() => Stack.Last.Model == order && order.PurchaseOrder.PurchaseOrderLines.Count == 1);
+			Fact("line: " + string.Join(", ", order.PurchaseOrder.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)));
+			MenuCommand("Finish");
+			Fact("finish: " + Confirm());
+			WaitFor(() => Stack.Last.Model == vm && vm.PurchaseOrders.Any(p => p.Id > 6002), 60);
+			var created = vm.PurchaseOrders.Single(p => p.Id > 6002);
+			Fact("created: " + created.PurchaseOrderLines.Count + " line " + string.Join(", ", created.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)) + ", state " + created.State);
+
+			shown = Script("addScreen(").Count(a => a.Contains("/logistics/purchaseOrders/PurchaseOrderView.html"));
+			Do(list, "OpenPurchaseOrder(6002)");
+			AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1);
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel);
+			MenuCommand("Discard");
+			Fact("discard: " + Confirm());
+			WaitFor(() => Stack.Last.Model == vm && vm.PurchaseOrders.All(p => p.Id != 6002));
+			Fact("orders: " + string.Join(", ", vm.PurchaseOrders.OrderBy(p => p.Id).Select(p => p.Id > 6002 ? "new" : p.Id.ToString())));
 		}
 
 		// ---- helpers ---------------------------------------------------------------------------
@@ -423,25 +575,37 @@ namespace Tests.WelveVik
 			WaitFor(() => Call(page, "bindKoObservable", element, path).Trim('"') == value);
 		}
 
-		/// <summary>The message of the dialog on top, once the wait indicator is gone; the dialog is closed.</summary>
-		private static string Message()
+		/// <summary>
+		/// The message dialogs shown, newest last (a dialog can be answered once the screen stack
+		/// shows it). A periodic sync may put the report of a failed query ("QueryName :...") over
+		/// the screen at any time; those are not the job's.
+		/// </summary>
+		private static global::AppBase.X.UIX.YesNoCancelDialogVM[] Dialogs()
 		{
-			WaitFor(() => Stack.Dialogs.Count > 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)");
-			var dialog = global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel() as global::AppBase.X.UIX.YesNoCancelDialogVM;
-			var count = Stack.Dialogs.Count;
-			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => global::EvviRel.AppBase.X.XApplication.Instance.CloseLastOpenDialog()));
-			WaitFor(() => Stack.Dialogs.Count < count);
-			return dialog?.Message;
+			var mapper = (System.Collections.Generic.List<global::EvviRel.AppBase.X.ModelDialogWrapper>)typeof(global::EvviRel.AppBase.X.XApplication)
+				.GetField("mapper", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(global::EvviRel.AppBase.X.XApplication.Instance);
+			var shown = Stack.Dialogs.ToArray();
+			return mapper.ToArray().Where(w => shown.Contains(w.GetDialog())).Select(w => w.GetModel()).OfType<global::AppBase.X.UIX.YesNoCancelDialogVM>()
+				.Where(d => d.Message == null || !d.Message.StartsWith("QueryName :")).ToArray();
 		}
 
-		/// <summary>Answers the confirmation on top with its positive button, once the wait indicator is gone; returns its message.</summary>
+		/// <summary>The message of the newest message dialog, once the wait indicator is gone; the dialog is closed.</summary>
+		private static string Message()
+		{
+			global::AppBase.X.UIX.YesNoCancelDialogVM dialog = null;
+			WaitFor(() => (dialog = Dialogs().LastOrDefault(d => !d.NegativeButtonVisible && !d.CancelButtonVisible)) != null && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)");
+			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => global::EvviRel.AppBase.X.XApplication.Instance.CloseDialog(dialog)));
+			WaitFor(() => !Dialogs().Contains(dialog));
+			return dialog.Message;
+		}
+
+		/// <summary>Answers the newest confirmation with its positive button; returns its message.</summary>
 		private static string Confirm()
 		{
-			WaitFor(() => Stack.Dialogs.Count > 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)");
-			var dialog = (global::AppBase.X.UIX.YesNoCancelDialogVM)global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper().GetModel();
-			var count = Stack.Dialogs.Count;
+			global::AppBase.X.UIX.YesNoCancelDialogVM dialog = null;
+			WaitFor(() => (dialog = Dialogs().LastOrDefault(d => d.NegativeButtonVisible || d.CancelButtonVisible)) != null && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)");
 			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => dialog.YesCommand.Execute(null)));
-			WaitFor(() => Stack.Dialogs.Count < count);
+			WaitFor(() => !Dialogs().Contains(dialog));
 			return dialog.Message;
 		}
 

@@ -334,7 +334,7 @@ insert into replenishment_entries (id, storage_location_id, material_id, min_sto
 
 insert into deliveries (id, source_id, destination_id, external_id, external_id2, reference, barcode, expected_date) values
   (9001, 100, 200, 'DL-9001', 'SO-4711', 'Replenishment week 2', '9001', '2026-01-06 07:00:00'),
-  (9002, 101, 200, 'DL-9002', 'SO-4712', 'Order for task 3001', '9002', '2026-01-07 07:00:00'),
+  (9002, 101, 200, 'DL-9002', 'SO-4712', 'Order for task 1101', '9002', '2026-01-07 07:00:00'),
   (9003, 100, 202, 'DL-9003', 'SO-4713', 'Replenishment Mia', '9003', '2026-01-06 07:00:00');
 
 insert into delivery_lines (id, delivery_id, line_number, material_id, ordered_quantity, expected_quantity) values
@@ -359,10 +359,10 @@ update storage_locations set inventory_task_id = 8001 where id = 200;
 
 -- Today's planned materials (the day of the store's start).
 insert into materials_of_the_day (username, day, task_id, material_id, quantity, used_quantity, cat6, cat8) values
-  ('tech', date('now'), 3001, 1001, 1, 0, 'HEAT', 'PUMP'),
-  ('tech', date('now'), 3001, 1004, 2, 1, 'GEN', 'SEAL'),
-  ('tech', date('now'), 3002, 1006, 1, 0, 'HEAT', 'VESS'),
-  ('tech', date('now', '+1 day'), 3003, 1003, 3, 0, 'HEAT', 'BURN');
+  ('tech', date('now'), 1101, 1001, 1, 0, 'HEAT', 'PUMP'),
+  ('tech', date('now'), 1101, 1004, 2, 1, 'GEN', 'SEAL'),
+  ('tech', date('now'), 1102, 1006, 1, 0, 'HEAT', 'VESS'),
+  ('tech', date('now', '+1 day'), 1103, 1003, 3, 0, 'HEAT', 'BURN');
 
 -- query MOT.Sql.warehousing.QrVanStock
 select v.id as Id, 1 as Active, v.description as AddInfo1, trim(coalesce(v.street, '') || ' ' || coalesce(v.city, '')) as Address,
@@ -471,3 +471,18 @@ select d.task_id as TaskId, d.material_id as MaterialId, m.material_key as Mater
 from materials_of_the_day d join materials m on m.id = d.material_id
 where d.username = @username and d.day = date('now')
 order by d.task_id, m.material_key
+
+-- query MOT.Sql.sync.QrDefaultWarehouse
+select 2 as master_id, id as DefaultWarehouseId from storage_locations where kind = 'W' and sequence = 0
+
+-- query MOT.Sql.sync.QrFixedPlaceLayout
+select s.material_id as Id, t.ithid as ITHID, s.material_id as MaterialMasterId, t.storage_location_id as StorageLocationId,
+  group_concat(b.name, ', ') as Place
+from inventory_tasks t join stock s on s.storage_location_id = t.storage_location_id join bin_locations b on b.id = s.bin_location_id
+where t.id = @invTaskId and s.quantity > 0
+group by s.material_id
+
+-- query EvveTra.Sql.sync.SmallStuffs.QrMaterialToReturnCount
+select count(*) as Counter
+from returned_materials r join tasks t on t.id = r.task_id
+where t.username = @username and r.id not in (select returned_material_id from package_box_elements)

@@ -29,7 +29,8 @@ namespace LordaTia.ViewModel.InventoryCounting
     internal class EvveTraInventoryCountingViewModel : InventoryCountingViewModel
     {
         #region commands
-        public MMenuCommand StartPartialInventoryTaskCommand;
+        // Made with the field, before the base constructor calls UpdateScreen, which sets it.
+        public MMenuCommand StartPartialInventoryTaskCommand = new MMenuCommand(MApplication.GuiTranslate("InventoryCountingView_PartialStart", "Partial Start"), null);
         #endregion
 
         private bool _isCountingPrepared;
@@ -47,7 +48,6 @@ namespace LordaTia.ViewModel.InventoryCounting
         #region constructors
         public EvveTraInventoryCountingViewModel(IEnumerable<BinLocation> binLocations = null, bool startInventory=false) : base(binLocations)
         {
-            StartPartialInventoryTaskCommand = new MMenuCommand(MApplication.GuiTranslate("InventoryCountingView_PartialStart", "Partial Start"), null);
             IsCountingPrepared = true;
             // Any change to the counted store refreshes the filtered list, so entries added
             // elsewhere show up without reopening the screen.
