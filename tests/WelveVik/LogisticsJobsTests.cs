@@ -47,6 +47,69 @@ namespace Tests.WelveVik
 				Fact((inventory.MaterialMaster.MaterialKey + " " + inventory.BinLocation?.Name + " " + inventory.Quantity + " " + inventory.SerialNumber).Trim());
 		}
 
+		// M17 add item and stock adjustment (the reasons come from the lists of values): a flue gas
+		// thermostat (MAT-1008) found in the van is added to bin A2, and 2 of the ignition
+		// electrodes (MAT-1003) are booked out as lost (inventoryAdjustment); the stand-in's stock
+		// changes and the van stock shows it. A quantity left empty, a missing reason and a
+		// decrease below the stock get the screens' own messages.
+		[Fact]
+		public void AddedItemAndAdjustmentChangeTheStock()
+		{
+			var store = program.Server.Store;
+			var electrodes = Convert.ToInt64(store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1003"));
+			Assert.Equal(new[]
+			{
+				"empty quantity: Invalid value for quantity",
+				"no reason: A reason must be selected",
+				"added: MAT-1008 A2 3",
+				"below stock: Invalid value for quantity",
+				"adjusted: MAT-1003 A2 " + (electrodes - 2),
+			}, Debug(program.Run(GetType(), nameof(AddItemAndAdjust))));
+			Assert.Equal(3L, store.Scalar("select quantity from stock where storage_location_id = 200 and bin_location_id = 2 and material_id = 1008"));
+			Assert.Equal(electrodes - 2, store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1003"));
+			Assert.Equal("FOUND 3,LOSS -2", string.Join(",", store.Rows("select reason || ' ' || quantity as a from stock_adjustments where material_id in (1003, 1008) order by id").Select(r => r["a"])));
+		}
+
+		private static void AddItemAndAdjust()
+		{
+			var vm = OpenVanStock();
+			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/NewInventoryItem.html"));
+			MenuCommand("Add");
+			var add = AddedScreen("/logistics/old/NewInventoryItem.html", shown + 1).Item1;
+			var addVm = (global::MOT.ViewModel.Vanstock.Old.MLNewInventoryItemViewModel)Stack.Last.Model;
+			Set(add, "filter", "Filter", "MAT-1008");
+			Do(add, "ExecuteLocalSearch()");
+			WaitFor(() => addVm.Materials.Any(m => m.Id == 1008));
+			Do(add, "SetSelectedMaterialId(1008)");
+			Set(add, "bin", "SelectedBinLocationId", "2");
+			Set(add, "quantity", "Difference", "0");
+			MenuCommand("Ok");
+			Fact("empty quantity: " + Message());
+			Set(add, "quantity", "Difference", "3");
+			MenuCommand("Ok");
+			Fact("no reason: " + Message());
+			Set(add, "reason", "SelectedReasonCode", "FOUND");
+			MenuCommand("Ok");
+			WaitFor(() => Stack.Last.Model == vm && vm.Inventories.Any(i => i.MaterialMasterId == 1008));
+			Fact("added: " + string.Join(", ", vm.Inventories.Where(i => i.MaterialMasterId == 1008).Select(i => i.MaterialMaster.MaterialKey + " " + i.BinLocation.Name + " " + i.Quantity)));
+
+			var page = LastScreen("/logistics/old/VanStock.html");
+			var electrodes = vm.Inventories.Single(i => i.MaterialMasterId == 1003);
+			var held = electrodes.Quantity;
+			Do(page, "SetSelectedInventoryId(" + electrodes.Id + ")");
+			shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/InventoryItemAdjustment.html"));
+			MenuCommand("Inventory Adjustment");
+			var adjust = AddedScreen("/logistics/old/InventoryItemAdjustment.html", shown + 1).Item1;
+			Set(adjust, "reason", "SelectedReasonCode", "LOSS");
+			Set(adjust, "quantity", "Difference", (-held - 1).ToString());
+			MenuCommand("Ok");
+			Fact("below stock: " + Message());
+			Set(adjust, "quantity", "Difference", "-2");
+			MenuCommand("Ok");
+			WaitFor(() => Stack.Last.Model == vm && vm.Inventories.Any(i => i.MaterialMasterId == 1003 && i.Quantity == held - 2));
+			Fact("adjusted: " + string.Join(", ", vm.Inventories.Where(i => i.MaterialMasterId == 1003).Select(i => i.MaterialMaster.MaterialKey + " " + i.BinLocation.Name + " " + i.Quantity)));
+		}
+
 		// M17 bin movement: 5 of the 40 gasket sets (MAT-1004) move from bin A2 to bin A1; moving
 		// more than the bin holds is refused by the screen with its own message, nothing is sent.
 		[Fact]

@@ -29,15 +29,14 @@ namespace Server
 			return result;
 		}
 
+		// LOV_SQLITE: Lov.cs.
+
 		/// <summary>
 		/// The lists of values, code lists and code map go to the client as a database file that it
 		/// downloads and attaches without a key of its own; its SQLCipher connections then use their
 		/// main file's derived key and salt, so no file made elsewhere can be read and the failed
 		/// attach leaves the client without the database. The stand-in says so instead of sending one.
 		/// </summary>
-		[Sync("LOV_SQLITE")]
-		private static MSyncResult Lov(Call call, MSyncRequest request) => NoDatabaseFile(request);
-
 		[Sync("ENV_CODE_SQLITE")]
 		private static MSyncResult EnvCodes(Call call, MSyncRequest request) => NoDatabaseFile(request);
 

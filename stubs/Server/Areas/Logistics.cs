@@ -512,31 +512,41 @@ namespace Server
 			return new MMaterialSyncResult { SyncFile = name, LastSyncDate = changed };
 		}
 
-		/// <summary>
-		/// The client's material table (MOT.Storage.OM.MaterialMaster) in a database encrypted as the
-		/// client's own databases are (LOSqliteDB), which the client attaches with its key.
-		/// </summary>
+		/// <summary>The client's material table (MOT.Storage.OM.MaterialMaster) as a database file.</summary>
 		private static byte[] MaterialMasterDatabase(Store store)
+		{
+			return DatabaseFile("matmastdb", db =>
+			{
+				db.ExecSql(EntityTableMetadataCache.Get(typeof(MOT.Storage.OM.MaterialMaster)).CreateTableSql());
+				var insert = new CompiledInsertOrReplaceStatement(db, typeof(MOT.Storage.OM.MaterialMaster));
+				foreach (var row in store.Rows("select * from material_master order by Id"))
+				{
+					insert.BindValues(new MOT.Storage.OM.MaterialMaster(Bean<MMaterialMaster>(row)));
+					insert.ExecuteInsertOrReplace();
+				}
+				insert.Close();
+			});
+		}
+
+		/// <summary>
+		/// A database file that the client attaches under that alias in place of its own: made by the
+		/// client's own database class (LOSqliteDB) with the file attached under the alias, so that the
+		/// client's table names (alias.table) and its encryption key apply.
+		/// </summary>
+		public static byte[] DatabaseFile(string alias, Action<LOSqliteDB> fill)
 		{
 			var folder = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			try
 			{
-				var file = Path.Combine(folder, "matmastdb.database");
+				var file = Path.Combine(folder, alias + ".database");
 				using (var db = new LOSqliteDB(Path.Combine(folder, "build")))
 				{
-					db.ExecSql("ATTACH DATABASE '" + file.Replace("'", "''") + "' AS matmastdb KEY '" + db.Password.Replace("'", "''") + "'");
-					db.ExecSql(EntityTableMetadataCache.Get(typeof(MOT.Storage.OM.MaterialMaster)).CreateTableSql());
+					db.ExecSql("ATTACH DATABASE '" + file.Replace("'", "''") + "' AS " + alias + " KEY '" + db.Password.Replace("'", "''") + "'");
 					db.StartTransaction();
-					var insert = new CompiledInsertOrReplaceStatement(db, typeof(MOT.Storage.OM.MaterialMaster));
-					foreach (var row in store.Rows("select * from material_master order by Id"))
-					{
-						insert.BindValues(new MOT.Storage.OM.MaterialMaster(Bean<MMaterialMaster>(row)));
-						insert.ExecuteInsertOrReplace();
-					}
-					insert.Close();
+					fill(db);
 					db.CommitTransaction();
-					db.ExecSql("DETACH DATABASE matmastdb");
+					db.ExecSql("DETACH DATABASE " + alias);
 				}
 				return File.ReadAllBytes(file);
 			}
