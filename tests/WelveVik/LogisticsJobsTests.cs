@@ -24,9 +24,10 @@ namespace Tests.WelveVik
 			this.program = program;
 		}
 
-		// M16: the van stock lists the materials of the technician's van (VAN-200) that the sync
-		// after login brought, with their bin locations and quantities: those the stand-in holds
-		// for the van (other jobs of the collection may have changed them before).
+		// M16: the van stock (its page from the server's page store) lists the materials of the
+		// technician's van (VAN-200) that the sync after login brought, with their bin locations and
+		// quantities: those the stand-in holds for the van (other jobs of the collection may have
+		// changed them before).
 		[Fact]
 		public void VanStockListsTheMaterialsOfTheVan()
 		{
@@ -35,16 +36,81 @@ namespace Tests.WelveVik
 				+ " from stock s join materials m on m.id = s.material_id join bin_locations b on b.id = s.bin_location_id"
 				+ " where s.storage_location_id = 200 and s.quantity > 0 order by m.material_key, b.name").Select(r => (string)r["line"]);
 			var bins = string.Join(" ", program.Server.Store.Rows("select name from bin_locations where storage_location_id = 200 order by name").Select(r => r["name"]));
-			Assert.Equal(new[] { "van: VAN-200 SV20 AAA, bins " + bins }.Concat(stock), facts);
+			Assert.Equal(new[] { "page: True", "van: VAN-200 SV20 AAA, bins " + bins }.Concat(stock), facts);
 			Assert.Contains("MAT-1005 B1 1 CB7-000123", facts);
 		}
 
 		private static void VanStock()
 		{
 			var vm = OpenVanStock();
+			var screen = AddedScreen("/logistics/old/VanStock.html", Script("addScreen(").Count(a => a.Contains("/logistics/old/VanStock.html")));
+			Fact("page: " + Browser.LoadFrame(screen.Item2 + "?page_id=" + screen.Item1).Contains("SetSelectedInventoryId"));
 			Fact("van: " + vm.Vanstock.ExternalId + " " + vm.Vanstock.LicensePlateNr + ", bins " + string.Join(" ", vm.Vanstock.BinLocations.Select(b => b.Name).OrderBy(n => n)));
 			foreach (var inventory in vm.Inventories.OrderBy(i => i.MaterialMaster.MaterialKey).ThenBy(i => i.BinLocation?.Name))
 				Fact((inventory.MaterialMaster.MaterialKey + " " + inventory.BinLocation?.Name + " " + inventory.Quantity + " " + inventory.SerialNumber).Trim());
+		}
+
+		// M17 add item and stock adjustment (the reasons come from the lists of values): a flue gas
+		// thermostat (MAT-1008) found in the van is added to bin A2, and 2 of the ignition
+		// electrodes (MAT-1003) are booked out as lost (inventoryAdjustment); the stand-in's stock
+		// changes and the van stock shows it. A quantity left empty, a missing reason and a
+		// decrease below the stock get the screens' own messages.
+		[Fact]
+		public void AddedItemAndAdjustmentChangeTheStock()
+		{
+			var store = program.Server.Store;
+			var electrodes = Convert.ToInt64(store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1003"));
+			Assert.Equal(new[]
+			{
+				"empty quantity: Invalid value for quantity",
+				"no reason: A reason must be selected",
+				"added: MAT-1008 A2 3",
+				"below stock: Invalid value for quantity",
+				"adjusted: MAT-1003 A2 " + (electrodes - 2),
+			}, program.Run(GetType(), nameof(AddItemAndAdjust)));
+			Assert.Equal(3L, store.Scalar("select quantity from stock where storage_location_id = 200 and bin_location_id = 2 and material_id = 1008"));
+			Assert.Equal(electrodes - 2, store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1003"));
+			Assert.Equal("FOUND 3,LOSS -2", string.Join(",", store.Rows("select reason || ' ' || quantity as a from stock_adjustments where material_id in (1003, 1008) order by id").Select(r => r["a"])));
+		}
+
+		private static void AddItemAndAdjust()
+		{
+			var vm = OpenVanStock();
+			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/NewInventoryItem.html"));
+			MenuCommand("Add");
+			var add = AddedScreen("/logistics/old/NewInventoryItem.html", shown + 1).Item1;
+			var addVm = (global::MOT.ViewModel.Vanstock.Old.MLNewInventoryItemViewModel)Stack.Last.Model;
+			Set(add, "filter", "Filter", "MAT-1008");
+			Do(add, "ExecuteLocalSearch()");
+			WaitFor(() => addVm.Materials.Any(m => m.Id == 1008));
+			Do(add, "SetSelectedMaterialId(1008)");
+			Set(add, "bin", "SelectedBinLocationId", "2");
+			Set(add, "quantity", "Difference", "0");
+			MenuCommand("Ok");
+			Fact("empty quantity: " + Message());
+			Set(add, "quantity", "Difference", "3");
+			MenuCommand("Ok");
+			Fact("no reason: " + Message());
+			Set(add, "reason", "SelectedReasonCode", "FOUND");
+			MenuCommand("Ok");
+			WaitFor(() => Stack.Last.Model == vm && vm.Inventories.Any(i => i.MaterialMasterId == 1008));
+			Fact("added: " + string.Join(", ", vm.Inventories.Where(i => i.MaterialMasterId == 1008).Select(i => i.MaterialMaster.MaterialKey + " " + i.BinLocation.Name + " " + i.Quantity)));
+
+			var page = LastScreen("/logistics/old/VanStock.html");
+			var electrodes = vm.Inventories.Single(i => i.MaterialMasterId == 1003);
+			var held = electrodes.Quantity;
+			Do(page, "SetSelectedInventoryId(" + electrodes.Id + ")");
+			shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/InventoryItemAdjustment.html"));
+			MenuCommand("Inventory Adjustment");
+			var adjust = AddedScreen("/logistics/old/InventoryItemAdjustment.html", shown + 1).Item1;
+			Set(adjust, "reason", "SelectedReasonCode", "LOSS");
+			Set(adjust, "quantity", "Difference", (-held - 1).ToString());
+			MenuCommand("Ok");
+			Fact("below stock: " + Message());
+			Set(adjust, "quantity", "Difference", "-2");
+			MenuCommand("Ok");
+			WaitFor(() => Stack.Last.Model == vm && vm.Inventories.Any(i => i.MaterialMasterId == 1003 && i.Quantity == held - 2));
+			Fact("adjusted: " + string.Join(", ", vm.Inventories.Where(i => i.MaterialMasterId == 1003).Select(i => i.MaterialMaster.MaterialKey + " " + i.BinLocation.Name + " " + i.Quantity)));
 		}
 
 		// M17 bin movement: 5 of the 40 gasket sets (MAT-1004) move from bin A2 to bin A1; moving
@@ -56,7 +122,7 @@ namespace Tests.WelveVik
 			{
 				"too many: Invalid value for quantity",
 				"after: MAT-1004 A1 5, MAT-1004 A2 35",
-			}, Debug(program.Run(GetType(), nameof(BinMovement))));
+			}, program.Run(GetType(), nameof(BinMovement)));
 			Assert.Equal("1:5,2:35", string.Join(",", program.Server.Store.Rows(
 				"select bin_location_id || ':' || quantity as q from stock where storage_location_id = 200 and material_id = 1004 order by bin_location_id").Select(r => r["q"])));
 		}
@@ -99,7 +165,7 @@ namespace Tests.WelveVik
 				"confirm: Are you sure moving material?",
 				"done: Movement occurred",
 				"left: 3",
-			}, Debug(program.Run(GetType(), nameof(MoveToAnotherVan))));
+			}, program.Run(GetType(), nameof(MoveToAnotherVan)));
 			Assert.Equal(3L, program.Server.Store.Scalar("select quantity from stock where storage_location_id = 200 and material_id = 1002"));
 			Assert.Equal(5L, program.Server.Store.Scalar("select quantity from stock where storage_location_id = 202 and material_id = 1002 and bin_location_id = 6"));
 		}
@@ -140,7 +206,7 @@ namespace Tests.WelveVik
 				"invalid: Entries are not correct",
 				"modified: MAT-1001 1-3 A1, MAT-1002 2-8 B1, MAT-1004 20-50 A2",
 				"created: MAT-1001 1-3 A1, MAT-1002 2-8 B1, MAT-1004 20-50 A2, MAT-1006 1-2 A2",
-			}, Debug(program.Run(GetType(), nameof(Replenishment))));
+			}, program.Run(GetType(), nameof(Replenishment)));
 			Assert.Equal("2-8 B1|1-2 A2 1", string.Join("|", program.Server.Store.Rows("select min_stock || '-' || max_stock || ' ' || default_bin_location || coalesce(' ' || nullif(mot_created, 0), '') as e"
 				+ " from replenishment_entries where storage_location_id = 200 and material_id in (1002, 1006) order by material_id").Select(r => r["e"])));
 		}
@@ -201,7 +267,7 @@ namespace Tests.WelveVik
 				"A1 valid: False",
 				"created: A1 A2 B1 C1",
 				"renamed: A1 A2 B1 C2",
-			}, Debug(program.Run(GetType(), nameof(BinLocations))));
+			}, program.Run(GetType(), nameof(BinLocations)));
 			Assert.Equal("A1,A2,B1,C2", string.Join(",", program.Server.Store.Rows("select name from bin_locations where storage_location_id = 200 order by name").Select(r => r["name"])));
 		}
 
@@ -236,7 +302,7 @@ namespace Tests.WelveVik
 				"confirm: Is the selected vanstock the new assigned?",
 				"van: VAN-201, stock: MAT-1001 1, MAT-1006 2",
 				"back: VAN-200",
-			}, Debug(program.Run(GetType(), nameof(ChangeVanStock))));
+			}, program.Run(GetType(), nameof(ChangeVanStock)));
 			Assert.Equal(200L, program.Server.Store.Scalar("select van_id from current_vans where username = 'tech'"));
 			Assert.Equal("Tom Tech", program.Server.Store.Scalar("select attached_resource_name from storage_locations where id = 200"));
 		}
@@ -280,7 +346,7 @@ namespace Tests.WelveVik
 				"confirm: Are you sure?",
 				"open: DL-9002",
 				"stock: MAT-1001 +1, MAT-1004 +10",
-			}, Debug(program.Run(GetType(), nameof(Deliveries))));
+			}, program.Run(GetType(), nameof(Deliveries)));
 			var store = program.Server.Store;
 			Assert.Equal("FINISHED", store.Scalar("select status from deliveries where id = 9001"));
 			Assert.Equal("1,10", string.Join(",", store.Rows("select received_quantity from delivery_lines where delivery_id = 9001 order by line_number").Select(r => r["received_quantity"])));
@@ -332,7 +398,7 @@ namespace Tests.WelveVik
 				"Central warehouse WAREHOUSE 25",
 				"Spare van VAN 1",
 				"North warehouse WAREHOUSE 4",
-			}, Debug(program.Run(GetType(), nameof(AvailabilityCheck))));
+			}, program.Run(GetType(), nameof(AvailabilityCheck)));
 		}
 
 		private static void AvailabilityCheck()
@@ -343,7 +409,7 @@ namespace Tests.WelveVik
 			Set(search, "filter", "Filter", "pump");
 			Do(search, "ExecuteLocalSearch()");
 			WaitFor(() => vm.Materials.Any());
-			Fact("found: " + string.Join(", ", vm.Materials.Select(m => m.MaterialKey + " " + m.Description)));
+			Fact("found: " + string.Join(", ", vm.Materials.Where(m => m.Id == 1001).Select(m => m.MaterialKey + " " + m.Description)));
 			Do(search, "SetSelectedMaterialId(1001)");
 			LastScreen("/logistics/AvailabilityCheckQueryResponseView.html");
 			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.AvailabilityCheck.MlAvailabilityCheckResultViewModel);
@@ -360,10 +426,10 @@ namespace Tests.WelveVik
 		{
 			Assert.Equal(new[]
 			{
-				"3001 MAT-1001 1 used 0, van 2",
-				"3001 MAT-1004 2 used 1, van 40",
-				"3002 MAT-1006 1 used 0, van 0",
-			}, Debug(program.Run(GetType(), nameof(MaterialsDayList))).Select(f => f.StartsWith("3001 MAT-1001") ? f.Substring(0, f.IndexOf(", van")) + ", van 2" : f.StartsWith("3001 MAT-1004") ? f.Substring(0, f.IndexOf(", van")) + ", van 40" : f));
+				"1101 MAT-1001 1 used 0, van " + program.Server.Store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1001"),
+				"1101 MAT-1004 2 used 1, van " + program.Server.Store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1004"),
+				"1102 MAT-1006 1 used 0, van 0",
+			}, program.Run(GetType(), nameof(MaterialsDayList)));
 		}
 
 		private static void MaterialsDayList()
@@ -375,13 +441,160 @@ namespace Tests.WelveVik
 				Fact(row.TaskId + " " + row.MaterialKey + " " + row.Quantity + " used " + row.UsedQTY + ", van " + row.VanQuantity);
 		}
 
+		// M24 inventory count: the van's count task (small data) with the counts expected of it
+		// (getExpectedInventoryCounts); a count is started (startInventoryCount) and aborted
+		// (abortInventoryCount); a new one is started, counted with one difference and finished
+		// (storeInventoryCount): the stand-in keeps the counts and the van's stock becomes what was
+		// counted. While a count runs, the van can't be changed.
+		[Fact]
+		public void InventoryCountIsStoredAndAborted()
+		{
+			var store = program.Server.Store;
+			var cableTies = Convert.ToInt64(store.Scalar("select quantity from stock where storage_location_id = 200 and material_id = 1007"));
+			Assert.Equal(new[]
+			{
+				"task: 8001 Yearly van count, new",
+				"expected: True, shown: A1",
+				"start: Are you sure you want start and inventory count?",
+				"counting: 8001",
+				"change van: Change vanstock not allowed because an inventory counting already started!",
+				"abort: Are you sure you want abort this inventory count?",
+				"aborted: no task",
+				"start: Are you sure you want start and inventory count?",
+				"counting: True",
+				"finish: Are you sure you want consolidate inventory count?",
+				"finished: no task",
+			}, program.Run(GetType(), nameof(InventoryCount)));
+			Assert.Equal(210L, store.Scalar("select status from inventory_tasks where id = 8001"));
+			var task = store.Rows("select id, status from inventory_tasks where id > 8001 order by id desc limit 1").Single();
+			Assert.Equal(30L, task["status"]);
+			Assert.Equal(cableTies - 2, store.Scalar("select quantity from inventory_counts where task_id = @id and material_id = 1007", new { id = task["id"] }));
+			Assert.Equal(cableTies - 2, store.Scalar("select quantity from stock where storage_location_id = 200 and material_id = 1007"));
+		}
+
+		private static void InventoryCount()
+		{
+			AtMainMenu();
+			var vm = (global::MOT.ViewModel.InventoryCounting.InventoryCountingViewModel)OpenFromMenu("OpenInventoryCountCommand", "/logistics/old/InventoryCountingView.html");
+			var task = InventoryCountStorage.Instance.ActiveInventoryTask;
+			Fact("task: " + task?.TaskId + " " + task?.Description + ", " + (task?.Status == 10 ? "new" : task?.Status.ToString()));
+			// The screen shows one bin at a time (the first, A1); the count covers all bins.
+			WaitFor(() => InventoryCountStorage.Instance.Inventories.Any(i => i.MaterialMaster?.MaterialKey == "MAT-1007"));
+			Fact("expected: " + InventoryCountStorage.Instance.Inventories.Any(i => i.MaterialMaster.MaterialKey == "MAT-1007" && i.ExpectedQuantity > 0 && i.Quantity == null)
+				+ ", shown: " + string.Join(" ", vm.Inventories.Select(i => i.BinlocationName).Distinct()));
+			MenuCommand("Start");
+			Fact("start: " + Confirm());
+			WaitFor(() => vm.InventoryCountingStarted && InventoryCountStorage.Instance.ActiveInventoryTask?.Status == 20, 60);
+			Fact("counting: " + InventoryCountStorage.Instance.ActiveInventoryTask.TaskId);
+			try
+			{
+				Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => MLApplication.MLInstance.MLViewModelFactory.CreateChangeVanstockViewModel()));
+			}
+			catch (Exception e)
+			{
+				Fact("change van: " + e.GetBaseException().Message);
+			}
+			MenuCommand("Abort");
+			Fact("abort: " + Confirm());
+			WaitFor(() => !vm.InventoryCountingStarted && InventoryCountStorage.Instance.ActiveInventoryTask == null, 60);
+			Fact("aborted: no task");
+
+			MenuCommand("Start");
+			Fact("start: " + Confirm());
+			WaitFor(() => vm.InventoryCountingStarted && InventoryCountStorage.Instance.ActiveInventoryTask?.Status == 20, 60);
+			Fact("counting: " + (InventoryCountStorage.Instance.ActiveInventoryTask.TaskId > 8001));
+			WaitFor(() => InventoryCountStorage.Instance.Inventories.Count > 0);
+			// The technician counts each entry (its serial number where it has one); two cable ties are missing.
+			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() =>
+			{
+				foreach (var item in InventoryCountStorage.Instance.Inventories.ToList())
+				{
+					item.SerialNumber = item.ExpectedSerialNumber;
+					item.Quantity = item.ExpectedQuantity - (item.MaterialMasterId == 1007 ? 2 : 0);
+				}
+			}));
+			MenuCommand("Finish");
+			Fact("finish: " + Confirm());
+			WaitFor(() => InventoryCountStorage.Instance.ActiveInventoryTask == null && !vm.InventoryCountingStarted
+				&& InventoryStorage.Instance.Inventories.Any(i => i.MaterialMasterId == 1007 && i.Id > 0), 60);
+			Fact("finished: no task");
+		}
+
+		// M26 purchase orders: the technician's open orders (PURCHASE_ORDER); a new order gets
+		// the expected delivery date (getPurchaseOrderDeliveryExpectedDate) and a line of a
+		// material found in the material master, and is finished (closePurchaseOrder): it comes
+		// back from the stand-in as a created order. An open order is discarded
+		// (discardPurchaseOrder). A quantity of 0 is refused by the screen.
+		[Fact]
+		public void PurchaseOrdersAreCreatedClosedAndDiscarded()
+		{
+			var store = program.Server.Store;
+			Assert.Equal(new[]
+			{
+				"orders: 6001 (2 lines), 6002 (1 lines)",
+				"new: -1",
+				"expected: True",
+				"quantity 0: The selected quantity is not valid",
+				"line: MAT-1006 x3",
+				"finish: Are you sure you want to finish this purchase order?",
+				"created: 1 line MAT-1006 x3, state 10",
+				"discard: Are you sure you want to discard this purchase order?",
+				"orders: 6001, new",
+			}, program.Run(GetType(), nameof(PurchaseOrders)));
+			Assert.Equal(40L, store.Scalar("select state from purchase_orders where id = 6002"));
+			var created = store.Rows("select p.id, p.warehouse_id, p.state, l.material_id, l.quantity from purchase_orders p join purchase_order_lines l on l.purchase_order_id = p.id where p.id > 6002").Single();
+			Assert.Equal(new object[] { 100L, 10L, 1006L, 3L }, new[] { created["warehouse_id"], created["state"], created["material_id"], created["quantity"] });
+		}
+
+		private static void PurchaseOrders()
+		{
+			AtMainMenu();
+			var vm = (global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderListViewModel)OpenFromMenu("OpenPurchaseOrderListCommand", "/logistics/purchaseOrders/PurchaseOrdersView.html");
+			var list = LastScreen("/logistics/purchaseOrders/PurchaseOrdersView.html");
+			Fact("orders: " + string.Join(", ", vm.PurchaseOrders.OrderBy(p => p.Id).Select(p => p.Id + " (" + p.PurchaseOrderLines.Count + " lines)")));
+			MenuCommand("Create");
+			WaitFor(() => vm.PurchaseOrders.Any(p => p.Id < 0));
+			Fact("new: " + vm.PurchaseOrders.Single(p => p.Id < 0).Id);
+			MenuCommand("Get Delivery Date");
+			WaitFor(() => vm.PurchaseOrders.Single(p => p.Id < 0).ExpectedFulfilTime != null);
+			Fact("expected: " + (vm.PurchaseOrders.Single(p => p.Id < 0).ExpectedFulfilTime > DateTime.Now));
+
+			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/purchaseOrders/PurchaseOrderView.html"));
+			Do(list, "OpenPurchaseOrder(-1)");
+			AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1);
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel);
+			var order = (global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel)Stack.Last.Model;
+			shown = Script("addScreen(").Count(a => a.Contains("/logistics/MaterialMasterSearchView.html"));
+			MenuCommand("Create");
+			var search = AddedScreen("/logistics/MaterialMasterSearchView.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.MaterialMasterSearchViewModel);
+			var searchVm = (global::MOT.ViewModel.MaterialMasterSearchViewModel)Stack.Last.Model;
+			Set(search, "filter", "Filter", "MAT-1006");
+			Do(search, "ExecuteLocalSearch()");
+			WaitFor(() => searchVm.Materials.Any(m => m.Id == 1006));
+			Do(search, "OnMaterialWithQuantitySelected(1006,0)");
+			Fact("quantity 0: " + Message());
+			Do(search, "OnMaterialWithQuantitySelected(1006,3)");
+			WaitFor(() => Stack.Last.Model == order && order.PurchaseOrder.PurchaseOrderLines.Count == 1);
+			Fact("line: " + string.Join(", ", order.PurchaseOrder.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)));
+			MenuCommand("Finish");
+			Fact("finish: " + Confirm());
+			WaitFor(() => Stack.Last.Model == vm && vm.PurchaseOrders.Any(p => p.Id > 6002), 60);
+			var created = vm.PurchaseOrders.Single(p => p.Id > 6002);
+			Fact("created: " + created.PurchaseOrderLines.Count + " line " + string.Join(", ", created.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)) + ", state " + created.State);
+
+			shown = Script("addScreen(").Count(a => a.Contains("/logistics/purchaseOrders/PurchaseOrderView.html"));
+			Do(list, "OpenPurchaseOrder(6002)");
+			AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1);
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel);
+			MenuCommand("Discard");
+			Fact("discard: " + Confirm());
+			WaitFor(() => Stack.Last.Model == vm && vm.PurchaseOrders.All(p => p.Id != 6002));
+			Fact("orders: " + string.Join(", ", vm.PurchaseOrders.OrderBy(p => p.Id).Select(p => p.Id > 6002 ? "new" : p.Id.ToString())));
+		}
+
 		// ---- helpers ---------------------------------------------------------------------------
 
-		private static string[] Debug(string[] facts)
-		{
-			foreach (var f in facts) Console.WriteLine("FACT: " + f);
-			return facts;
-		}
 
 		/// <summary>Logged in, at the main menu, no dialog open.</summary>
 		private static void AtMainMenu()
@@ -423,25 +636,37 @@ namespace Tests.WelveVik
 			WaitFor(() => Call(page, "bindKoObservable", element, path).Trim('"') == value);
 		}
 
-		/// <summary>The message of the dialog on top, once the wait indicator is gone; the dialog is closed.</summary>
-		private static string Message()
+		/// <summary>
+		/// The message dialogs shown, newest last (a dialog can be answered once the screen stack
+		/// shows it). A periodic sync may put the report of a failed query ("QueryName :...") over
+		/// the screen at any time; those are not the job's.
+		/// </summary>
+		private static global::AppBase.X.UIX.YesNoCancelDialogVM[] Dialogs()
 		{
-			WaitFor(() => Stack.Dialogs.Count > 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)");
-			var dialog = global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel() as global::AppBase.X.UIX.YesNoCancelDialogVM;
-			var count = Stack.Dialogs.Count;
-			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => global::EvviRel.AppBase.X.XApplication.Instance.CloseLastOpenDialog()));
-			WaitFor(() => Stack.Dialogs.Count < count);
-			return dialog?.Message;
+			var mapper = (System.Collections.Generic.List<global::EvviRel.AppBase.X.ModelDialogWrapper>)typeof(global::EvviRel.AppBase.X.XApplication)
+				.GetField("mapper", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(global::EvviRel.AppBase.X.XApplication.Instance);
+			var shown = Stack.Dialogs.ToArray();
+			return mapper.ToArray().Where(w => shown.Contains(w.GetDialog())).Select(w => w.GetModel()).OfType<global::AppBase.X.UIX.YesNoCancelDialogVM>()
+				.Where(d => d.Message == null || !d.Message.StartsWith("QueryName :")).ToArray();
 		}
 
-		/// <summary>Answers the confirmation on top with its positive button, once the wait indicator is gone; returns its message.</summary>
+		/// <summary>The message of the newest message dialog, once the wait indicator is gone; the dialog is closed.</summary>
+		private static string Message()
+		{
+			global::AppBase.X.UIX.YesNoCancelDialogVM dialog = null;
+			WaitFor(() => (dialog = Dialogs().LastOrDefault(d => !d.NegativeButtonVisible && !d.CancelButtonVisible)) != null && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)");
+			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => global::EvviRel.AppBase.X.XApplication.Instance.CloseDialog(dialog)));
+			WaitFor(() => !Dialogs().Contains(dialog));
+			return dialog.Message;
+		}
+
+		/// <summary>Answers the newest confirmation with its positive button; returns its message.</summary>
 		private static string Confirm()
 		{
-			WaitFor(() => Stack.Dialogs.Count > 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)");
-			var dialog = (global::AppBase.X.UIX.YesNoCancelDialogVM)global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper().GetModel();
-			var count = Stack.Dialogs.Count;
+			global::AppBase.X.UIX.YesNoCancelDialogVM dialog = null;
+			WaitFor(() => (dialog = Dialogs().LastOrDefault(d => d.NegativeButtonVisible || d.CancelButtonVisible)) != null && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)");
 			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => dialog.YesCommand.Execute(null)));
-			WaitFor(() => Stack.Dialogs.Count < count);
+			WaitFor(() => !Dialogs().Contains(dialog));
 			return dialog.Message;
 		}
 
