@@ -167,29 +167,88 @@ namespace Server
 			foreach (var form in request.ModifiedForms ?? new List<MForm>())
 				StoreForm(store, request.TaskId, changeId, form);
 			foreach (var m in request.UsedMaterials ?? new List<MOT.Communication.Datatypes.Warehousing.Materials.MUsedMaterial>())
-				store.Execute(@"insert into task_used_materials values (@task, @changeId, @MaterialMasterId, @Quantity, @SerialNumber, @BatchNumber, @Remark, @LocationName, @BinLocationId)",
-					new { task = m.TaskId == 0 ? request.TaskId : m.TaskId, changeId, m.MaterialMasterId, m.Quantity, m.SerialNumber, m.BatchNumber, m.Remark, m.LocationName, m.BinLocationId });
+				UseMaterial(call, m.TaskId == 0 ? request.TaskId : m.TaskId, m.MaterialMasterId, m.Quantity, m.SerialNumber, m.BatchNumber, m.Remark);
 			foreach (var m in request.ReturnedMaterials ?? new List<MOT.Communication.Datatypes.Warehousing.Materials.MReturnedMaterial>())
-				store.Execute(@"insert into task_returned_materials values (@task, @changeId, @MaterialMasterId, @Quantity, @SerialNr, @ReasonCode, @ErrorDescription)",
-					new { task = m.TaskId ?? request.TaskId, changeId, m.MaterialMasterId, m.Quantity, m.SerialNr, m.ReasonCode, m.ErrorDescription });
+			{
+				KnownMaterial(store, m.MaterialMasterId);
+				store.Execute("insert into returned_materials (task_id, material_id, quantity, serial_nr, reason_code, error_description, equipment_state) values (@task, @MaterialMasterId, @Quantity, @SerialNr, @ReasonCode, @ErrorDescription, @EquipmentState)",
+					new { task = m.TaskId ?? request.TaskId, m.MaterialMasterId, m.Quantity, m.SerialNr, m.ReasonCode, m.ErrorDescription, m.EquipmentState });
+			}
 			foreach (var m in request.MissingMaterials ?? new List<MOT.Communication.Datatypes.Warehousing.Materials.MTaskMissingMaterial>())
-				store.Execute(@"insert into task_missing_materials values (@task, @changeId, @MaterialMasterId, @Quantity, @Remark)",
-					new { task = m.TaskId == 0 ? request.TaskId : m.TaskId, changeId, m.MaterialMasterId, m.Quantity, m.Remark });
+			{
+				KnownMaterial(store, m.MaterialMasterId);
+				store.Execute("insert into missing_materials (task_id, material_id, quantity, remarks) values (@task, @MaterialMasterId, @Quantity, @Remark)",
+					new { task = m.TaskId == 0 ? request.TaskId : m.TaskId, m.MaterialMasterId, m.Quantity, m.Remark });
+			}
 			foreach (var network in (request.Networks ?? new List<INetwork>()).OfType<MNetwork>())
 				StoreNetwork(store, network.TaskId ?? request.TaskId, changeId, network);
 			var tasks = new List<TaskVisitInfo> { new TaskVisitInfo { TaskId = request.TaskId, TaskAllocId = request.TaskAllocId } };
 			tasks.AddRange(request.Children ?? new List<TaskVisitInfo>());
 			foreach (var task in tasks)
-				SetTaskStatus(store, task.TaskId, request.NewStatus, request.IntoWorkBasket == true);
+				SetTaskStatus(call, request, task.TaskId, call[1] as DateTime? ?? now);
 			return new ChangeTaskStatusResult
 			{
 				Result = tasks.Select(t => new ChangeTaskStatusResultSyncObject { Id = t.TaskId, TaskAllocId = t.TaskAllocId, NewStatus = request.NewStatus }).ToList()
 			};
 		}
 
-		/// <summary>The task takes its new status in the task tables (of tasks.sql).</summary>
-		private static void SetTaskStatus(Store store, int taskId, int status, bool intoWorkbasket)
+		/// <summary>
+		/// The task takes its new status in the task tables (of tasks.sql): its status, its visit
+		/// (task_works: the trip starts at 140, the work at 150, the visit ends at 160 and 180),
+		/// the workbasket, the appointment or slot of a hold, the closing date; a task event tells
+		/// of the change.
+		/// </summary>
+		private static void SetTaskStatus(Call call, ChangeTaskStatusRequest request, int taskId, DateTime at)
 		{
+			var store = call.Store;
+			var values = new { taskId, status = request.NewStatus, at, username = call.User, alloc = request.TaskAllocId,
+				start = request.NewAppointment?.StartTime ?? request.NewAppointmentSlot?.StartDt, end = request.NewAppointment?.EndTime ?? request.NewAppointmentSlot?.EndDt,
+				workbasket = request.IntoWorkBasket == true, detail = request.CurrentStatus + " -> " + request.NewStatus };
+			store.Execute(@"update tasks set previous_status = status, status = @status, changed = @at,
+				in_workbasket = case when @workbasket then 1 else in_workbasket end,
+				sched_start = coalesce(@start, sched_start), sched_end = coalesce(@end, sched_end),
+				closed_dt = case when @status = 200 then @at else closed_dt end where id = @taskId", values);
+			var open = store.Scalar("select max(id) from task_works where task_id = @taskId and leave_field is null", values);
+			if (request.NewStatus == 140 || request.NewStatus == 150)
+			{
+				if (open == null)
+					store.Execute("insert into task_works (task_id, task_alloc_id, username) values (@taskId, @alloc, @username)", values);
+				store.Execute(request.NewStatus == 140
+					? "update task_works set trip_started = coalesce(trip_started, @at) where task_id = @taskId and leave_field is null"
+					: "update task_works set enter_field = coalesce(enter_field, @at), work_started = coalesce(work_started, @at) where task_id = @taskId and leave_field is null", values);
+			}
+			else if (open != null && (request.NewStatus == 160 || request.NewStatus == 180))
+				store.Execute(@"update task_works set leave_field = @at,
+					travel_time = case when trip_started is null then 0 else cast(round((julianday(coalesce(enter_field, @at)) - julianday(trip_started)) * 1440) as integer) end,
+					work_time = case when work_started is null then 0 else cast(round((julianday(@at) - julianday(work_started)) * 1440) as integer) end
+					where task_id = @taskId and leave_field is null", values);
+			if (request.NewAppointmentSlot?.StartDt != null)
+				store.Execute("update appointment_slots set booked = 1 where task_id = @taskId and start_dt = @start", values);
+			if (values.start != null)
+				store.Execute("update tasks set appointment_booked = 1 where id = @taskId", values);
+			store.Execute("insert into task_events (task_id, username, action, at, detail) values (@taskId, @username, 'changeTaskStatus', @at, @detail)", values);
+		}
+
+		/// <summary>
+		/// A material used on a task (tasks.sql's used_materials, its material known to the task
+		/// sync); it leaves the stock of the technician's van where the van holds it.
+		/// </summary>
+		private static void UseMaterial(Call call, int taskId, int materialId, int quantity, string serial, string batch, string text)
+		{
+			KnownMaterial(call.Store, materialId);
+			call.Store.Execute("insert into used_materials (task_id, material_id, quantity, serial_nr, batch_nr, consumption_text) values (@taskId, @materialId, @quantity, @serial, @batch, @text)",
+				new { taskId, materialId, quantity, serial, batch, text });
+			call.Store.Execute(@"update stock set quantity = quantity - @quantity
+				where id = (select min(id) from stock where material_id = @materialId and quantity >= @quantity
+					and storage_location_id = (select van_id from current_vans where username = @username))", new { materialId, quantity, username = call.User });
+		}
+
+		/// <summary>The material master row of a material (logistics.sql's materials) in the materials the task sync names.</summary>
+		private static void KnownMaterial(Store store, int materialId)
+		{
+			store.Execute(@"insert into task_material_master (id, material_key, description, unit_of_measure, serial_number_managed)
+				select id, material_key, description, unit_of_measure, serial_number_managed from materials
+				where id = @materialId and not exists (select 1 from task_material_master where id = @materialId)", new { materialId });
 		}
 
 		private static void StoreNetwork(Store store, int taskId, long changeId, MNetwork network)
@@ -468,6 +527,8 @@ namespace Server
 			if (call.Store.Scalar("select id from trips_home where username = @username and ended is null", new { username = call.User }) != null)
 				throw new Failure("The trip home has already started");
 			call.Store.Execute("insert into trips_home (username, started) values (@username, @started)", new { username = call.User, started = call[0] as DateTime? ?? DateTime.Now });
+			// The resource is on its trip back home (trip status 20) in the time area's resource status.
+			call.Store.Execute("update time_resource_status set trip_status = 20 where username = @username", new { username = call.User });
 			return null;
 		}
 
@@ -476,6 +537,7 @@ namespace Server
 		{
 			if (call.Store.Execute("update trips_home set ended = @ended where username = @username and ended is null", new { username = call.User, ended = call[0] as DateTime? ?? DateTime.Now }) == 0)
 				throw new Failure("No trip home has started");
+			call.Store.Execute("update time_resource_status set trip_status = 0 where username = @username", new { username = call.User });
 			return null;
 		}
 
@@ -661,6 +723,8 @@ namespace Server
 				throw new Failure("The measurement of task " + taskId + " is empty");
 			call.Store.Execute("insert into task_measurements (task_id, payload, measured, username, received) values (@taskId, @payload, @measured, @username, @now)",
 				new { taskId, payload, measured = call[2] as DateTime?, username = call.User, now = DateTime.Now });
+			// The task has its measurement, charged unless it tells why there is none.
+			call.Store.Execute("update tasks set measurement_exists = 1, charge_measurement = @charge where id = @taskId", new { taskId, charge = !payload.Contains("NO_MEASURE") });
 			return (long)taskId;
 		}
 

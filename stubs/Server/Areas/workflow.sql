@@ -75,7 +75,8 @@ insert into p2c_price_list values
   (8106, '859991523009', 'WTE 8400', 'Washing machine', 'white', '60x85x60', 'VHB-W1', 'WAM', '599.00', '89.00', '35.00', '60.00', '5', null, null, '70', 0, 0, '2024-01-10 08:00:00');
 
 -- What changeTaskStatus was sent: one row a status change, with the location, hold, appointment
--- and slot it carried; its reports, materials, forms and workflow results point at it.
+-- and slot it carried; its reports, forms and workflow results point at it. The task itself takes
+-- the change in the task tables (tasks, task_works, used/returned/missing_materials, task_events).
 create table task_status_changes (
   id integer primary key autoincrement,
   task_id integer not null,
@@ -121,33 +122,6 @@ create table task_report_values (
   name text,
   value text,
   sequence integer);
-
-create table task_used_materials (
-  task_id integer not null,
-  status_change_id integer not null,
-  material_id integer not null,
-  quantity integer not null,
-  serial_number text,
-  batch_number text,
-  remark text,
-  location_name text,
-  bin_location_id integer);
-
-create table task_returned_materials (
-  task_id integer not null,
-  status_change_id integer not null,
-  material_id integer not null,
-  quantity integer not null,
-  serial_number text,
-  reason_code integer,
-  error_description text);
-
-create table task_missing_materials (
-  task_id integer not null,
-  status_change_id integer not null,
-  material_id integer not null,
-  quantity integer not null,
-  remark text);
 
 -- The workflows (networks) that a status change carried, with the nodes their history passed.
 create table task_network_results (
@@ -319,6 +293,68 @@ insert into network_links values
   (601, 6015, 6016, null, null, 0),
   (601, 6016, 6017, null, null, 0);
 
+-- The workflow technician: Fiona Flow ('flow', password 'secret', the technician's profile), who
+-- works the workflow jobs on her own task so that they leave the other technicians' lists alone:
+-- at work (time_resource_status), with her van (storage location 203) and its stock, and her
+-- active task 2101 (a service visit of the washing machine 859991523010, acknowledged), whose task
+-- type (4) has the report templates, the workflow and the trip home of these jobs.
+insert into users (username, password, totp_secret, user_id, first_name, last_name, personal_number, company, language, country, working_country, resource_id, last_used_barcode) values
+  ('flow', 'secret', null, 1004, 'Fiona', 'Flow', 'P-1004', 'EvveTra Service', 'en', 'GB', 'GB', 1004, null);
+insert into user_profiles values ('flow', 'TECHNICIAN', 1);
+
+insert into time_resource_status values ('flow', 10, 0, 0, null);
+
+insert into storage_locations (id, kind, bo_id, external_id, name1, description, type, license_plate, pvb_number, vehicle_category, last_detected_km,
+    owner, attached_resource_id, attached_resource_name, return_storage_location_id, latitude, longitude, changed) values
+  (203, 'V', 1, 'VAN-203', 'Van Fiona Flow', 'Service van 203', 'V', 'SV23 DDD', 'PVB-203', 1, 22140, 'flow', 1004, 'Fiona Flow', 100, 57.15, -2.10, '2026-01-05 08:00:00');
+insert into current_vans values ('flow', 203);
+insert into bin_locations values (7, 203, 'A1');
+insert into stock (id, storage_location_id, bin_location_id, material_id, quantity, serial_number, external_id) values
+  (5201, 203, 7, 1004, 20, null, 'ST-5201'),
+  (5202, 203, 7, 1007, 100, null, 'ST-5202');
+
+insert into task_types values
+  (4, 'Service visit', 'SRV', 'SERVICE', 'SERVICE', 'Service visit', '#996633', 1, 4, 1);
+insert into task_type_params values
+  (4, 'HOME_BACK_TRAVEL_TIME', '1');
+
+insert into appliances values
+  (3101, 10054, 2001, null, 'Washing machine WTE 8440', 'A-3101', 'SN-WTE-0815', 'D-3101', '859991523010', 'Washing machine 8 kg', 'LAUNDRY', 'Washing machine', 'Bathroom',
+    '2022-04-12 00:00:00', null, null);
+
+-- Whether a task needs the safety measurement, and what it has (saveMeasurementTaskAttachment
+-- sets the last two).
+alter table tasks add column measurement_needed integer not null default 0;
+alter table tasks add column measurement_exists integer not null default 0;
+alter table tasks add column charge_measurement integer not null default 0;
+
+insert into tasks (id, hid, username, status, previous_status, task_type_id, customer_id, appliance_id, description, short_description, info, priority, priority_name,
+    external_id, external_id1, external_id2, create_dt, call_dt, plan_dt, deadline_dt, sched_start, sched_end, duration, task_alloc_id,
+    in_workbasket, workbasket_read, is_project_task, project_id, project_name, pullable, plannable,
+    loc_name, loc_first_name, loc_last_name, loc_street, loc_house_nr, loc_zip, loc_city, loc_country, loc_phone, loc_email, latitude, longitude, region, closed_dt,
+    measurement_needed)
+values
+  (2101, 'H2101', 'flow', 110, 80, 4, 2001, 3101, 'Washing machine stops before spinning', 'No spin', 'Ring twice', 1, 'High',
+    'E-2101', 'SO-2101', 'WO-2101', datetime('now', '-1 days'), datetime('now', '-1 days'), datetime('now', 'start of day', '+9 hours'), datetime('now', 'start of day', '+2 days'),
+    datetime('now', 'start of day', '+9 hours'), datetime('now', 'start of day', '+10 hours'), 60, 7201,
+    0, 0, 0, null, null, 0, 0,
+    'Berger', 'Anna', 'Berger', 'Lindenweg', '4', '8001', 'Zurich', 'CH', '+41 44 100 20 01', 'anna.berger@example.org', 47.3769, 8.5417, 'ZH', null,
+    1);
+update tasks set changed = create_dt where id = 2101;
+
+insert into task_contacts (id, task_id, type, reference, title, first_name, last_name, name, phone, email, street, house_nr, zip_code, city, country_code, language) values
+  (4901, 2101, 10, 'Owner', 'Mrs', 'Anna', 'Berger', 'Anna Berger', '+41 44 100 20 01', 'anna.berger@example.org', 'Lindenweg', '4', '8001', 'Zurich', 'CH', 'de');
+
+-- The reports of the service visit: on completing, the work report form (form template 7001, sent
+-- with the task's forms) with the customer's signature; on holding, the reason (the normal report).
+insert into report_templates (id, task_type_id, report_template_id, name, description, type, source_status, destination_status, mandatory, signature, signature_mandatory,
+    printable, mot_template, mot_instance, form_template_id, show_sequence) values
+  (9401, 4, 301, 'ServiceReport', 'Service report', 301, 150, 180, 1, 1, 1, 1, 0, 0, 7001, 1),
+  (9402, 4, 10, 'HoldReason', 'Reason for the hold', 10, 150, 160, 0, 0, 0, 0, 1, 0, null, 2);
+
+-- The diagnosis workflow runs while the service visit is in work.
+insert into task_type_networks values (4601, 4, 601, 150, 150, 0, 1, 1);
+
 -- The grants and parameters that the workflow jobs ask for.
 insert into profile_grants values
   ('TECHNICIAN', 'MonoMOT.P2C_OFFER_CREATION_ALLOWED', 'w'),
@@ -331,6 +367,6 @@ insert into parameters (param_type, param_name, value) values
 
 -- query EvveTra.Sql.SE.logistics.purchaseOrders.QrWcPreorderingMaterials
 select p.id as preorderMaterialId, p.quantity as quantity, p.status as status, p.username as username,
-  u.personal_number as personalNr, cast(p.material_id as text) as materialKey, null as description, p.task_id as master_id
-from task_preordered_materials p left join users u on u.username = p.username
+  u.personal_number as personalNr, m.material_key as materialKey, m.description as description
+from task_preordered_materials p left join users u on u.username = p.username left join materials m on m.id = p.material_id
 where p.task_id = @taskId

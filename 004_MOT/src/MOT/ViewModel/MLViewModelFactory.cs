@@ -452,12 +452,13 @@ namespace MOT
         #region Reports
 
         /// <summary>
-        /// A form report is filled in the form screen; else the report template's type picks the
-        /// screen (as MlViewFactory.CreateReportView shows them).
+        /// A form report (the report's own form, or the template's form that the form screen copies
+        /// for a new report) is filled in the form screen; else the report template's type picks
+        /// the screen (as MlViewFactory.CreateReportView shows them).
         /// </summary>
         public virtual BaseReportViewModel CreateReportViewModel(ReportContext context, bool historyReport = false)
         {
-            if (context.Report?.FormReport != null)
+            if (context.Report?.FormReport != null || context.ReportTemplate?.FormReportTemplate != null)
             {
                 return new FormReportViewModel(context);
             }

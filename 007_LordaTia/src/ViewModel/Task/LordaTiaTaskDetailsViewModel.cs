@@ -331,11 +331,11 @@ namespace LordaTia.ViewModel.Task
         }
 
         /// <summary>
-        /// Start work is kept only for CANCELED tasks, on top of the base condition.
+        /// Start work is not offered for CANCELED tasks, on top of the base condition.
         /// </summary>
         protected override bool IsStartWorkVisible()
         {
-            return base.IsStartWorkVisible() && MTask.Status == TaskStatus.Canceled.ToInt();
+            return base.IsStartWorkVisible() && MTask.Status != TaskStatus.Canceled.ToInt();
         }
 
         protected override bool IsAddReportAllowed(MTask t)

@@ -160,9 +160,18 @@ namespace EvviRel.AppBase.Db
         var existing = this.attachments.FirstOrDefault(y => y.Item1 == dbalias);
         if (existing == null)
         {
+          // A file that does not exist yet is written (its header with the key's salt) through the
+          // first connection before the others attach it: each connection attaching an empty file
+          // would take a salt of its own, and all but the writer's would fail to read it.
+          var isNew = !System.IO.File.Exists(dbpath) || new System.IO.FileInfo(dbpath).Length == 0;
           foreach (var database in this.pooledDatabases)
           {
             this.AttachTo(database, dbalias, dbpath);
+            if (isNew)
+            {
+              database.ExecSql("PRAGMA " + QuoteIdentifier(dbalias) + ".user_version = 0;");
+              isNew = false;
+            }
           }
 
           if (sharedDatabase != null)

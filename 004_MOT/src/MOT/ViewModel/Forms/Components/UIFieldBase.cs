@@ -352,10 +352,12 @@ namespace MOT.ViewModel.Forms.Components
             return max == null || ValueStr == null || ValueStr.Length <= max.Value;
         }
 
-        /// <summary>Validates and keeps the result in Validated; returns it.</summary>
+        /// <summary>Validates and keeps the result in Validated and in the field's IsValid (a form stores valid fields only); returns it.</summary>
         public bool Validate()
         {
             Validated = IsValid();
+            if (Field != null)
+                Field.IsValid = Validated;
             return Validated;
         }
 
