@@ -176,6 +176,31 @@ namespace Tests.WelveVik
 			Fact("after delete: " + Absences(vm, false));
 		}
 
+		// An accepted absence stays: deleting it from the list asks for the confirmation but sends
+		// nothing, and it stays in the list and in the store.
+		[Fact]
+		public void AcceptedAbsenceIsNotDeleted()
+		{
+			var facts = program.Run(GetType(), nameof(DeleteAcceptedAbsence));
+			Assert.Equal(new[] { "after delete: 7001 Vacation Accepted" }, facts);
+			Assert.Equal(0L, program.Server.Store.Scalar("select count(*) from time_absence_requests where mot_id = 7001 and removed is not null"));
+			Assert.Equal(1L, program.Server.Store.Scalar("select count(*) from time_resource_calendars where mot_id = 7001"));
+		}
+
+		private static void DeleteAcceptedAbsence()
+		{
+			AtMainMenu();
+			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
+			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
+			WaitFor(() => vm.GroupedItems.Any());
+			var dialogs = Script("showDialog(").Length;
+			Call(page, "bindKoObservable", "delete", "OnRemoveAbsenceRequest(7001)");
+			var groups = vm.GroupedItems.ToList();
+			Click(NewDialog(dialogs), "yes", "YesCommand");
+			WaitFor(() => !vm.GroupedItems.SequenceEqual(groups));
+			Fact("after delete: " + string.Join(", ", Absences(vm, true).Split(new[] { ", " }, System.StringSplitOptions.None).Where(a => a.StartsWith("7001"))));
+		}
+
 		// M4: the work history shows the task works of the week of yesterday, with their tasks.
 		[Fact]
 		public void WorkHistoryShowsTheTaskWorks()
