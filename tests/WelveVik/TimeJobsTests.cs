@@ -35,7 +35,7 @@ namespace Tests.WelveVik
 
 		private static void TimeClock()
 		{
-			AtMainMenu();
+			LoggedIn();
 			var rm = MLApplication.MLInstance.ResourceModel;
 			Fact("planned " + rm.PlannedResourceCalendar?.Id + (rm.Status == 0 ? " idle" : " status " + rm.Status));
 			var page = OpenFromMenu("OpenTimeClockCommand", "/resource/ResourceStatus.html");
@@ -67,12 +67,12 @@ namespace Tests.WelveVik
 		public void ResourceCalendarShowsTheWeekAndTheItemDetails()
 		{
 			var facts = program.Run(GetType(), nameof(ResourceCalendar));
-			Assert.Equal(new[] { "yesterday: Boiler service (TaskWork), Field service (PlannedCalendar), Radiator check (TaskWork)", "details: 10,30,40,20", "reports: Daily work report", "fill report: True" }, facts);
+			Assert.Equal(new[] { "yesterday: Field service (PlannedCalendar), No drain (TaskWork)", "details: 10,30,40,20", "reports: Daily work report", "fill report: True" }, facts);
 		}
 
 		private static void ResourceCalendar()
 		{
-			AtMainMenu();
+			LoggedIn();
 			var page = OpenFromMenu("OpenResourceCalendarCommand", "/resource/Calendar.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
 			var yesterday = System.DateTime.Today.AddDays(-1);
@@ -93,22 +93,24 @@ namespace Tests.WelveVik
 		}
 
 		// M3: the work time agenda lists today's entries (the work day, the additional calendar, the
-		// allocated task); shown for yesterday, its work summary takes the day's time clock stamps
-		// (QrWorkActivityIdList) and splits the worked time at the pause.
+		// allocated tasks); shown for yesterday, its work summary takes the day's time clock stamps
+		// (QrWorkActivityIdList) and splits the worked time at the pause, beside the task worked on.
 		[Fact]
 		public void WorkTimeAgendaAndSummary()
 		{
 			var facts = program.Run(GetType(), nameof(WorkTimeAgenda));
-			Assert.Equal(new[] { "today: Boiler repair, Field service, On-call duty", "work: 235+260 min, total 08:15", "planned: Boiler service, Radiator check, total 03:00" }, facts);
+			Assert.Equal(new[] { "today: Field service, On-call duty, allocated tasks: True", "work: 235+260 min, total 08:15", "planned: No drain, total 00:45" }, facts);
 		}
 
 		private static void WorkTimeAgenda()
 		{
-			AtMainMenu();
+			LoggedIn();
 			var page = OpenFromMenu("OpenResourceAgendaCommand", "/resource/ResourceAgenda.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
 			WaitFor(() => vm.CurrentCalendarInterval != null);
-			Fact("today: " + string.Join(", ", vm.GroupedCalendarItems.Single(g => g.Key == System.DateTime.Today).CalendarItems.Select(c => c.Title).OrderBy(t => t)));
+			var today = vm.GroupedCalendarItems.Single(g => g.Key == System.DateTime.Today).CalendarItems;
+			Fact("today: " + string.Join(", ", today.Where(c => !(c is global::MOT.Sql.calendar.ITaskCalendarItem)).Select(c => c.Title).OrderBy(t => t))
+				+ ", allocated tasks: " + today.Any(c => c is global::MOT.Sql.calendar.QrTaskAlloc));
 			var yesterday = System.DateTime.Today.AddDays(-1);
 			Call(page, "bindKoObservable", "view", "OnViewChanged(day," + yesterday.ToString("yyyy-MM-dd") + ")");
 			WaitFor(() => vm.CurrentCalendarInterval.StartTime == yesterday);
@@ -130,7 +132,7 @@ namespace Tests.WelveVik
 
 		private static void Gantt()
 		{
-			AtMainMenu();
+			LoggedIn();
 			var page = OpenFromMenu("OpenGanttCommand", "/resource/Gantt.html");
 			var vm = (global::MOT.ViewModel.Gantt.GanttViewModel)Stack.Last.Model;
 			WaitFor(() => vm.Divisions.Any());
@@ -164,7 +166,7 @@ namespace Tests.WelveVik
 
 		private static void AbsenceRequests()
 		{
-			AtMainMenu();
+			LoggedIn();
 			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
 			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
 			WaitFor(() => vm.GroupedItems.Any());
@@ -189,7 +191,7 @@ namespace Tests.WelveVik
 
 		private static void DeleteAcceptedAbsence()
 		{
-			AtMainMenu();
+			LoggedIn();
 			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
 			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
 			WaitFor(() => vm.GroupedItems.Any());
@@ -201,24 +203,27 @@ namespace Tests.WelveVik
 			Fact("after delete: " + string.Join(", ", Absences(vm, true).Split(new[] { ", " }, System.StringSplitOptions.None).Where(a => a.StartsWith("7001"))));
 		}
 
-		// M4: the work history shows the task works of the week of yesterday, with their tasks.
+		// M4: the work history shows the task worked on yesterday; the item opens the task read-only.
 		[Fact]
 		public void WorkHistoryShowsTheTaskWorks()
 		{
 			var facts = program.Run(GetType(), nameof(WorkHistory));
-			Assert.Equal(new[] { "yesterday: 2990 Boiler service 08:30-10:30, 2991 Radiator check 11:00-12:00" }, facts);
+			Assert.Equal(new[] { "yesterday: 1101 No drain 14:00-14:45", "opened: H1101 Washing machine does not drain, read-only: True" }, facts);
 		}
 
 		private static void WorkHistory()
 		{
-			AtMainMenu();
+			LoggedIn();
 			var page = OpenFromMenu("OpenResourceWorkHistoryOverviewCommand", "/resource/Calendar.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.TaskHistoryCalendarViewModel)Stack.Last.Model;
 			var yesterday = System.DateTime.Today.AddDays(-1);
 			Call(page, "bindKoObservable", "view", "OnViewChanged(week," + yesterday.ToString("yyyy-MM-dd") + ")");
 			WaitFor(() => vm.CurrentCalendarInterval != null);
-			Fact("yesterday: " + string.Join(", ", vm.CalendarItems.Where(c => c.Begin.Value.Date == yesterday).Cast<global::MOT.Sql.calendar.QrTaskWork>()
-				.OrderBy(c => c.Begin).Select(c => c.TaskId + " " + c.Title + " " + c.Begin.Value.ToString("HH:mm") + "-" + c.End.Value.ToString("HH:mm"))));
+			var works = vm.CalendarItems.Where(c => c.Begin.Value.Date == yesterday).Cast<global::MOT.Sql.calendar.QrTaskWork>().OrderBy(c => c.Begin).ToList();
+			Fact("yesterday: " + string.Join(", ", works.Select(c => c.TaskId + " " + c.Title + " " + c.Begin.Value.ToString("HH:mm") + "-" + c.End.Value.ToString("HH:mm"))));
+			Opened("/task/TaskOverview.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(" + works[0].Id + ")"));
+			var task = (global::MOT.ViewModel.Task.MLTaskDetailsViewModel)Stack.Last.Model;
+			Fact("opened: " + task.MTask.Hid + " " + task.MTask.Description + ", read-only: " + (task.TaskOverviewType == global::MOT.ViewModel.Task.TaskOverviewType.Readonly));
 		}
 
 		// M6: the synchronised agenda shows the planned calendar that the login's calendar sync
@@ -233,7 +238,7 @@ namespace Tests.WelveVik
 
 		private static void SynchronizedAgenda()
 		{
-			AtMainMenu();
+			LoggedIn();
 			var page = OpenFromMenu("OpenSynchronizedResourceAgendaCommand", "/resource/SynchronizedResourceAgenda.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel)Stack.Last.Model;
 			WaitFor(() => vm.CurrentCalendarInterval != null);
@@ -242,6 +247,47 @@ namespace Tests.WelveVik
 			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
 			WaitFor(() => details.WorkActivities.Count > 0);
 			Fact("details of 500: " + string.Join(",", details.WorkActivities.Select(w => w.Status)) + ", fill report: " + details.FillReportCommand.IsVisible);
+		}
+
+		// M30: a new absence request whose end comes before its begin gets the program's own answer
+		// and is not sent; with the dates in order it reaches the stand-in as a request waiting for
+		// approval and shows in the list.
+		[Fact]
+		public void NewAbsenceRequest()
+		{
+			var facts = program.Run(GetType(), nameof(NewAbsence));
+			Assert.Equal(new[] { "types: Vacation, Sick leave", "end before begin: Check the type and the dates of the absence.", "listed: Sick leave Pending" }, facts);
+			var stored = program.Server.Store.Rows("select * from time_absence_requests where description = 'Flu'").Single();
+			Assert.Equal(1L, stored["status"]);
+			Assert.Equal(11L, stored["activity_id"]);
+			Assert.Equal(System.DateTime.Today.AddDays(30).ToString("yyyy-MM-dd") + " 00:00:00", stored["begin_time"]);
+			Assert.Equal(System.DateTime.Today.AddDays(31).ToString("yyyy-MM-dd") + " 23:59:00", stored["end_time"]);
+		}
+
+		private static void NewAbsence()
+		{
+			LoggedIn();
+			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
+			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
+			WaitFor(() => vm.GroupedItems.Any());
+			var form = Opened("/resource/NewAbsenceRequest.html", () => Click(page, "new", "NewRequestCommand"));
+			var request = (global::MOT.ViewModel.AbsenceRequest.NewAbsenceRequestViewModel)Stack.Last.Model;
+			Fact("types: " + string.Join(", ", request.TypeList.Select(t => t.Text)));
+			Enter(form, "type", "SelectedTypeCode", "11");
+			Enter(form, "comment", "Comment", "Flu");
+			Enter(form, "begin", "BeginDate", System.DateTime.Today.AddDays(30).ToString("yyyy/MM/dd"));
+			Enter(form, "end", "EndDate", System.DateTime.Today.AddDays(29).ToString("yyyy/MM/dd"));
+			Click(form, "save", "SaveCommand");
+			Fact("end before begin: " + Dialog());
+			Enter(form, "end", "EndDate", System.DateTime.Today.AddDays(31).ToString("yyyy/MM/dd"));
+			// A command takes no second press within 200 ms of the first (MCommand.Execute).
+			WaitFor(() => request.SaveCommand.IsEnabled);
+			System.Threading.Thread.Sleep(300);
+			Click(form, "save", "SaveCommand");
+			WaitFor(() => Screen() == "AbsenceRequestViewModel");
+			WaitFor(() => vm.GroupedItems.SelectMany(g => g.Items).Any(c => c.Title == "Sick leave"));
+			Fact("listed: " + string.Join(", ", vm.GroupedItems.SelectMany(g => g.Items).Where(c => c.Title == "Sick leave")
+				.Select(c => c.Title + " " + ((global::MOT.Sql.BaseClass)c).GetField("StatusLabel"))));
 		}
 
 		/// <summary>Clicks the menu item and answers the page id of the screen of that page that it adds.</summary>
@@ -265,20 +311,5 @@ namespace Tests.WelveVik
 			return System.Text.RegularExpressions.Regex.Match(Script("showDialog(")[before], @"showDialog\('([^']+)'").Groups[1].Value;
 		}
 
-		private static void AtMainMenu()
-		{
-			LoggedIn();
-			try
-			{
-				WaitFor(() => Screen() == "MLChangeVanstockViewModel", 5);
-			}
-			catch (System.TimeoutException)
-			{
-				return;
-			}
-			global::EvviRel.AppBase.MApplication.Instance.PostponeExecuteInUI(() => { global::EvviRel.AppBase.X.XApplication.Instance.ClearNavigation(); MLApplication.MLInstance.ShowMainMenu(); });
-			WaitFor(() => Screen() != "MLChangeVanstockViewModel");
-			CloseDialogs();
-		}
 	}
 }

@@ -1,10 +1,10 @@
 -- Time area of the server stand-in: the resources' calendars (the work days the time clock
 -- starts and ends, additional calendars, accepted absences), their work activities (the time
 -- clock's stamps), calendar activities, absence requests, the calendar report templates and the
--- reports filled for calendars, task allocations and task works shown in the calendar, the work
--- basket's planned tasks, and the divisions and resources of the resource planning (Gantt).
--- Dates are kept as UTC text and seeded relative to the day the stand-in starts. Task ids and
--- texts are columns of these tables (the tasks area keeps the tasks themselves).
+-- reports filled for calendars, and the divisions and resources of the resource planning (Gantt).
+-- The tasks that the calendar shows (their allocations, the work done on them, the work basket's
+-- planned ones) are the tasks area's (tasks, task_works, task_types). Dates are kept as UTC text
+-- and seeded relative to the day the stand-in starts.
 
 -- The technician may also fill calendar reports and see the work basket's tasks in the calendar.
 insert into profile_grants values
@@ -193,75 +193,6 @@ insert into time_calendar_reports (id, calendar_id, report_template_id, hid, sta
   (650, 500, 320, 'R-650', 1, 10, null, 1, datetime('now', 'start of day', '-1 day', '+16 hours', '+45 minutes'),
    datetime('now', 'start of day', '-1 day', '+16 hours', '+46 minutes'), 'Three boilers serviced');
 
--- Tasks allocated to the resources (planned) and the work done on tasks (task works).
-create table time_task_allocs (
-  id integer primary key,
-  username text not null,
-  task_id integer not null,
-  thid text,
-  title text not null,
-  task_description text,
-  location text,
-  begin_time datetime not null,
-  end_time datetime not null,
-  task_status integer not null,
-  task_internal_state_code text,
-  color text);
-
-insert into time_task_allocs values
-  (800, 'tech', 3001, 'T-3001', 'Boiler repair', 'Boiler loses pressure', 'Storgata 1, Oslo',
-   datetime('now', 'start of day', '+10 hours'), datetime('now', 'start of day', '+12 hours'), 110, 'ACK', '#4682b4'),
-  (801, 'tech', 3002, 'T-3002', 'Heat pump installation', 'New heat pump in the basement', 'Karl Johans gate 5, Oslo',
-   datetime('now', 'start of day', '+1 day', '+9 hours'), datetime('now', 'start of day', '+1 day', '+12 hours'), 80, 'ASSIGNED', '#4682b4');
-
-create table time_task_works (
-  id integer primary key,
-  username text not null,
-  task_id integer not null,
-  thid text,
-  title text not null,
-  task_description text,
-  location text,
-  begin_time datetime not null,
-  end_time datetime not null,
-  task_status integer not null,
-  info_idc text,
-  support integer not null default 0,
-  color text,
-  customer text,
-  work_report text);
-
-insert into time_task_works values
-  (900, 'tech', 2990, 'T-2990', 'Boiler service', 'Yearly service of the gas boiler', 'Bygdoy alle 12, Oslo',
-   datetime('now', 'start of day', '-1 day', '+8 hours', '+30 minutes'), datetime('now', 'start of day', '-1 day', '+10 hours', '+30 minutes'), 200, 'SERVICE', 0, '#708090',
-   'Hansen AS', 'Burner cleaned, seals replaced'),
-  (901, 'tech', 2991, 'T-2991', 'Radiator check', 'Two radiators stay cold', 'Thereses gate 20, Oslo',
-   datetime('now', 'start of day', '-1 day', '+11 hours'), datetime('now', 'start of day', '-1 day', '+12 hours'), 200, 'REPAIR', 0, '#708090',
-   'Olsen', 'System bled'),
-  (902, 'tech', 2985, 'T-2985', 'Water heater replacement', 'Old water heater leaks', 'Ullevalsveien 3, Oslo',
-   datetime('now', 'start of day', '-3 days', '+13 hours'), datetime('now', 'start of day', '-3 days', '+16 hours'), 200, 'REPAIR', 1, '#708090',
-   'Berg', 'Water heater replaced');
-
--- Tasks of the work basket with their planned slots.
-create table time_work_basket_tasks (
-  id integer primary key,
-  username text not null,
-  task_id integer not null,
-  thid text,
-  title text not null,
-  task_description text,
-  location text,
-  execution_location text,
-  begin_time datetime not null,
-  end_time datetime not null,
-  task_status integer not null,
-  task_internal_state_code text,
-  color text);
-
-insert into time_work_basket_tasks values
-  (850, 'tech', 3010, 'T-3010', 'Thermostat exchange', 'Thermostat shows wrong values', 'Parkveien 7, Oslo', 'Oslo city',
-   datetime('now', 'start of day', '+1 day', '+13 hours'), datetime('now', 'start of day', '+1 day', '+14 hours'), 20, 'WAITING', '#b0c4de');
-
 -- The resource planning (Gantt): divisions and the resources that belong to them.
 create table time_gantt_divisions (id integer primary key, name text not null, parent_id integer, sequence integer not null);
 insert into time_gantt_divisions values
@@ -299,8 +230,8 @@ create table time_calendar_actions (
   notice text,
   received datetime not null);
 
--- The master of the multiple queries (the calendar's sub-queries carry no master_id), as the login
--- area's small-data sync has it: its two crc groups.
+-- The multiple queries of the calendar take the login area's master (QrFakeMultipleMaster); their
+-- sub-queries carry no master_id.
 -- query MOT.Sql.sync.QrCalendarActivity
 -- The small-data sync's calendar activities and range, in its crc group 1.
 select 1 as master_id, a.id as Id, a.absence as Absence, a.absence_type as AbsenceType, a.activity as Activity, a.additional_info as AdditionalInfo,
@@ -401,28 +332,40 @@ join time_calendar_classes k on k.name = 'ResourceCalendar'
 where c.username = @username and c.end_time >= @startDate and c.begin_time <= @endDate and a.absence = 1
 
 -- query MOT.Sql.calendar.QrTaskAlloc
-select t.id as Id, k.cid as Cid, t.title as Title, t.task_description as TaskDescription, t.task_id as TaskId, t.thid as THID,
-  t.location as Location, t.begin_time as "Begin", t.end_time as "End", t.task_status as TaskStatus,
-  t.task_internal_state_code as TaskInternalStateCode, t.color as Color
-from time_task_allocs t
+-- The planned allocations of the user's tasks (not in the work basket).
+select coalesce(t.task_alloc_id, t.id) as Id, k.cid as Cid, coalesce(t.short_description, t.description) as Title, t.description as TaskDescription,
+  t.id as TaskId, t.hid as THID, trim(coalesce(t.loc_street, '') || ' ' || coalesce(t.loc_house_nr, '') || ', ' || coalesce(t.loc_zip, '') || ' ' || coalesce(t.loc_city, '')) as Location,
+  t.sched_start as "Begin", t.sched_end as "End", t.status as TaskStatus, t.sub_state_name as TaskInternalStateCode, y.template_color as Color
+from tasks t
+join task_types y on y.id = t.task_type_id
 join time_calendar_classes k on k.name = 'TaskAlloc'
-where t.username = @username and t.end_time >= @startTime and t.begin_time <= @endTime
+where t.username = @username and t.in_workbasket = 0 and t.sched_start is not null and t.sched_end >= @startTime and t.sched_start <= @endTime
 
 -- query MOT.Sql.calendar.QrTaskWork
-select t.id as Id, k.cid as Cid, t.title as Title, t.task_description as TaskDescription, t.task_id as TaskId, t.thid as THID,
-  t.location as Location, t.begin_time as "Begin", t.end_time as "End", t.task_status as TaskStatus, t.info_idc as InfoIdc,
-  t.support as Support, t.color as Color
-from time_task_works t
+-- The user's finished visits of tasks, from the start of the work (or the trip) to leaving the field.
+select w.id as Id, k.cid as Cid, coalesce(t.short_description, t.description) as Title, t.description as TaskDescription,
+  t.id as TaskId, t.hid as THID, trim(coalesce(t.loc_street, '') || ' ' || coalesce(t.loc_house_nr, '') || ', ' || coalesce(t.loc_zip, '') || ' ' || coalesce(t.loc_city, '')) as Location,
+  coalesce(w.work_started, w.enter_field, w.trip_started) as "Begin", w.leave_field as "End", t.status as TaskStatus, t.info as InfoIdc,
+  0 as Support, y.template_color as Color
+from task_works w
+join tasks t on t.id = w.task_id
+join task_types y on y.id = t.task_type_id
 join time_calendar_classes k on k.name = 'TaskWork'
-where t.username = @username and t.end_time >= @startTime and t.begin_time <= @endTime
+where w.username = @username and w.leave_field is not null and w.leave_field >= @startTime and coalesce(w.work_started, w.enter_field, w.trip_started) <= @endTime
 
 -- query MOT.Sql.calendar.QrWorkBasketTask
-select t.id as Id, k.cid as Cid, t.title as Title, t.task_description as TaskDescription, t.task_id as TaskId, t.thid as THID,
-  t.location as Location, t.execution_location as TaskExecutionLocation, t.begin_time as "Begin", t.end_time as "End",
-  t.task_status as TaskStatus, t.task_internal_state_code as TaskInternalStateCode, t.color as Color
-from time_work_basket_tasks t
+-- The tasks of the user's work basket that are planned (a slot or a plan date and their duration).
+select t.id as Id, k.cid as Cid, coalesce(t.short_description, t.description) as Title, t.description as TaskDescription,
+  t.id as TaskId, t.hid as THID, trim(coalesce(t.loc_street, '') || ' ' || coalesce(t.loc_house_nr, '') || ', ' || coalesce(t.loc_zip, '') || ' ' || coalesce(t.loc_city, '')) as Location,
+  t.region as TaskExecutionLocation, coalesce(t.sched_start, t.plan_dt) as "Begin",
+  coalesce(t.sched_end, datetime(t.plan_dt, '+' || coalesce(t.duration, 60) || ' minutes')) as "End",
+  t.status as TaskStatus, t.sub_state_name as TaskInternalStateCode, y.template_color as Color
+from tasks t
+join task_types y on y.id = t.task_type_id
 join time_calendar_classes k on k.name = 'WorkBasketTask'
-where t.username = @username and t.end_time >= @startTime and t.begin_time <= @endTime
+where t.username = @username and t.in_workbasket = 1 and coalesce(t.sched_start, t.plan_dt) is not null
+  and coalesce(t.sched_end, datetime(t.plan_dt, '+' || coalesce(t.duration, 60) || ' minutes')) >= @startTime
+  and coalesce(t.sched_start, t.plan_dt) <= @endTime
 
 -- query FENTEVEX.Sql.gantt.QrGanttDivision
 select d.id as master_id, d.id as DivisionId, d.name as DivisionName, 0 as Checked

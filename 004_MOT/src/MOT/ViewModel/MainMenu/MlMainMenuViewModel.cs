@@ -358,7 +358,7 @@ namespace MOT.ViewModel.MainMenu
 
         public virtual void OpenResourceWorkHistoryOverview(object userData)
         {
-            Navigate(MLInstance.XViewFatory.CreateWorkHistoryOverviewScreen(new TaskHistoryCalendarViewModel()));
+            Navigate(MLInstance.XViewFatory.CreateWorkHistoryOverviewScreen(new TaskHistoryCalendarViewModel(MOT.ViewModel.Task.TaskOverviewType.Readonly)));
         }
 
         public virtual void OpenGantt(object userData)
