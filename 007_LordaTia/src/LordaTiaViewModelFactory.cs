@@ -63,7 +63,8 @@ namespace LordaTia
         /// </summary>
         public override BaseReportViewModel CreateReportViewModel(ReportContext context, bool historyReport = false)
         {
-            var task = MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(((MWCTaskSe)context.Entity).Id);
+            // A calendar's report has no task (its entity is the resource calendar).
+            var task = MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById((context.Entity as MWCTaskSe)?.Id ?? 0);
             switch ((ReportType)context.ReportTemplate.ReportType)
             {
                 // The DE/AT/other split matches CreateReportView. Here AT gets its own view model

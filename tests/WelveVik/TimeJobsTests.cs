@@ -290,6 +290,47 @@ namespace Tests.WelveVik
 				.Select(c => c.Title + " " + ((global::MOT.Sql.BaseClass)c).GetField("StatusLabel"))));
 		}
 
+		// M6: from the synchronised agenda a day's report is filled in its form (the form template
+		// that synchronizeForms handed out with the calendar) and sent; the stand-in keeps it for
+		// the calendar (sendCalendarReport), and the agenda counts it.
+		[Fact]
+		public void CalendarReportIsFilledAndSent()
+		{
+			var facts = program.Run(GetType(), nameof(CalendarReport));
+			Assert.Equal(new[] { "report: Daily work report, form WORK_REPORT: WorkDone FaultFound Repaired WorkHours", "confirmed: 1", "back at: SynchronizedResourceAgendaViewModel, filled reports: 1" }, facts);
+			WaitFor(() => program.Server.Store.Scalar("select count(*) from time_calendar_reports where calendar_id = 502") as long? == 1);
+			var stored = program.Server.Store.Rows("select report_template_id, status, content from time_calendar_reports where calendar_id = 502").Single();
+			Assert.Equal(320L, stored["report_template_id"]);
+			Assert.Equal(1L, stored["status"]);
+			Assert.Equal("WorkDone=Heat pump course prepared", stored["content"]);
+		}
+
+		private static void CalendarReport()
+		{
+			LoggedIn();
+			var page = OpenFromMenu("OpenSynchronizedResourceAgendaCommand", "/resource/SynchronizedResourceAgenda.html");
+			var agenda = (global::MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel)Stack.Last.Model;
+			WaitFor(() => agenda.CurrentCalendarInterval != null);
+			var detailsPage = Opened("/resource/CalendarItemDetails.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(502)"));
+			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
+			WaitFor(() => details.FillReportCommand.IsVisible);
+			var list = Opened("/resource/ChangeResourceStatusReportList.html", () => Click(detailsPage, "fill", "Menus[" + details.Menus.IndexOf(details.FillReportCommand) + "]"));
+			var reports = (global::MOT.ViewModel.Report.CalendarReportListViewModel)Stack.Last.Model;
+			var form = Opened("/task/report/FormReport.html", () => Call(list, "bindKoObservable", "row", "OnReportRowSelectedByIndex(0)"));
+			var report = (global::MOT.ViewModel.Report.FormReport.FormReportViewModel)Stack.Last.Model;
+			Fact("report: " + report.Context.ReportTemplate.ReportTitle + ", form " + report.Form.FormName + ": " + string.Join(" ", report.Form.Fields.Select(f => f.Name)));
+			Enter(form, "workdone", "Form.Screens[0].Fields[0].Value", "Heat pump course prepared");
+			Click(form, "confirm", "Menus[" + report.Menus.IndexOf(report.confirmMI) + "]");
+			WaitFor(() => Screen() == "CalendarReportListViewModel" && reports.SendReportsCommand.IsVisible);
+			Fact("confirmed: " + report.Context.Report.Status);
+			var dialogs = Script("showDialog(").Length;
+			Click(list, "send", "SendReportsCommand");
+			Click(NewDialog(dialogs), "yes", "YesCommand");
+			WaitFor(() => Screen() == "SynchronizedResourceAgendaViewModel");
+			WaitFor(() => ((global::MOT.Sql.calendar.IReportableCalendarItem)agenda.CalendarItems.Single(c => c.Id == 502)).FilledReportsCounter == 1);
+			Fact("back at: " + Screen() + ", filled reports: " + ((global::MOT.Sql.calendar.IReportableCalendarItem)agenda.CalendarItems.Single(c => c.Id == 502)).FilledReportsCounter);
+		}
+
 		/// <summary>Clicks the menu item and answers the page id of the screen of that page that it adds.</summary>
 		private static string OpenFromMenu(string command, string page)
 		{

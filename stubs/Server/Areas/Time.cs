@@ -293,6 +293,21 @@ namespace Server
 			return new MRemoveCalendarResponse();
 		}
 
+		/// <summary>
+		/// The form of a calendar's report template that synchronizeForms hands out for a form
+		/// instance (its owner the calendar, its configuration the template): the template's form
+		/// (Workflow.Form) as that instance; null for an instance of no calendar template.
+		/// </summary>
+		public static MForm CalendarReportForm(Store store, MFormIns instance)
+		{
+			var templateId = store.Scalar("select form_template_id from time_report_templates where form_config = @config and form_owner = @owner and form_type = @type",
+				new { config = instance?.ConfigId, owner = instance?.OwnerId, type = instance?.FormType });
+			var form = templateId == null ? null : Workflow.Form(store, Convert.ToInt64(templateId));
+			if (form != null)
+				form.FormInstance = instance;
+			return form;
+		}
+
 		/// <summary>The reports filled for one of the user's calendars (calendarId, reports, motTime).</summary>
 		[Command("sendCalendarReport")]
 		private static object SendCalendarReport(Call call)
@@ -310,7 +325,8 @@ namespace Server
 					{
 						calendarId, templateId = templateId ?? report.EntityTemplReportTemplId, hid = report.Hid, status = report.Status, reportStatus = report.Report_Status,
 						formId = report.FormIns?.FormId, created = report.CreationTimeStamp ?? report.CreateDt ?? DateTime.Now, now = DateTime.Now,
-						content = string.Join("; ", (report.Entries ?? new List<MReportEntry>()).Select(e => e.ToString()))
+						content = string.Join("; ", (report.Entries ?? new List<MReportEntry>()).Where(e => e.Fieldvalue != null).Select(e => e.Fieldname + "=" + e.Fieldvalue)
+							.Concat((report.FormReport?.Fields() ?? Enumerable.Empty<IFormField>()).Where(f => (f.SubmitValue ?? f.DataValue) != null).Select(f => f.FieldName + "=" + (f.SubmitValue ?? f.DataValue))))
 					});
 			}
 			return null;

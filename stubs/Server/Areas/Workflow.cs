@@ -277,7 +277,8 @@ namespace Server
 		/// <summary>
 		/// The forms of the task sync: the form template of each report template (and of its
 		/// signatures), as the report's form of that task, left out where the client holds it
-		/// unchanged (its crc); forms that the store does not hold are answered as deleted.
+		/// unchanged (its crc); the form of a calendar's report template (Time.CalendarReportForm);
+		/// forms that the store does not hold are answered as deleted.
 		/// </summary>
 		[Command("synchronizeForms")]
 		private static object SynchronizeForms(Call call)
@@ -308,7 +309,11 @@ namespace Server
 				else if (item is MOT.Communication.Datatypes.Form.Sync.MFilledFormSyncRequestObj filled)
 					answer.Add(new MOT.Communication.Datatypes.Form.Sync.MFilledFormSyncResponceObj { Id = item.Id, FormIns = filled.FormIns, Deleted = true });
 				else if (item is MOT.Communication.Datatypes.Form.Sync.MFormSyncRequestObj taskForm)
-					answer.Add(new MOT.Communication.Datatypes.Form.Sync.MFormSyncResponceObj { Id = item.Id, FormIns = taskForm.FormIns, Deleted = true });
+				{
+					// The form of a calendar's report template (time area), else none.
+					var calendarForm = Time.CalendarReportForm(call.Store, taskForm.FormIns);
+					answer.Add(new MOT.Communication.Datatypes.Form.Sync.MFormSyncResponceObj { Id = item.Id, FormIns = taskForm.FormIns, Value = calendarForm, Deleted = calendarForm == null });
+				}
 			}
 			return new MSyncResult { SyncList = answer, LastSyncDate = DateTime.Now };
 		}

@@ -146,8 +146,9 @@ insert into time_absence_requests values
    1, 4, 'Fishing trip', 'Too many absences that week', null, 0, datetime('now', '-10 days'), null);
 
 -- The report templates of calendars (the parameter names the kind of calendar; a template with a
--- form names its form template, type, owner and configuration, which synchronizeForms hands out)
--- and the reports filled for them (sendCalendarReport).
+-- form names the workflow area's form template, the form's type, owner (the calendar) and
+-- configuration (the template), which synchronizeForms hands out) and the reports filled for them
+-- (sendCalendarReport).
 create table time_report_templates (
   id integer primary key,
   parameter_name text not null,
@@ -170,9 +171,9 @@ create table time_report_templates (
   form_config integer);
 
 insert into time_report_templates values
-  (601, 'MOT.Sql.calendar.QrPlannedCalendar', 500, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, null, null, null, null),
-  (602, 'MOT.Sql.calendar.QrPlannedCalendar', 501, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, null, null, null, null),
-  (603, 'MOT.Sql.calendar.QrPlannedCalendar', 502, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, null, null, null, null);
+  (601, 'MOT.Sql.calendar.QrPlannedCalendar', 500, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, 7001, 'Report', 500, 601),
+  (602, 'MOT.Sql.calendar.QrPlannedCalendar', 501, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, 7001, 'Report', 501, 602),
+  (603, 'MOT.Sql.calendar.QrPlannedCalendar', 502, 320, 'Daily work report', 0, 0, 1, 0, 0, 0, 0, 0, 0, 1, 7001, 'Report', 502, 603);
 
 create table time_calendar_reports (
   id integer primary key autoincrement,
@@ -291,6 +292,9 @@ join time_resource_calendars c on c.id = w.calendar_id
 join time_calendar_activities a on a.id = c.activity_id
 where c.username = @username and @parameterName is not null
 order by w.time, w.id
+
+-- query MOT.Sql.calendar.QrCalendarCheck
+select count(*) as CalendarExists from time_resource_calendars where id = @calendarId and username = @username
 
 -- query MOT.Sql.calendar.QrWorkActivity
 select w.status as Status, w.time as Time, w.info as Info, a.activity as Activity, c.activity_id as CalendarActivityId

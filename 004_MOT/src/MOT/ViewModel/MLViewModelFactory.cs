@@ -133,7 +133,9 @@ namespace MOT
 
         public virtual CalendarReportListViewModel CreateCalendarReportListViewModel(IReportableEntity entity, List<MReportTemplate> templates, int sourceStatus, int destinationStatus)
         {
-            return new CalendarReportListViewModel(entity, templates, sourceStatus, destinationStatus);
+            var viewModel = new CalendarReportListViewModel(entity, templates, sourceStatus, destinationStatus);
+            viewModel.InitializeData();
+            return viewModel;
         }
 
         public virtual WorkTimeSummaryViewModel CreateWorkTimeSummaryViewModel()
@@ -457,7 +459,9 @@ namespace MOT
         /// </summary>
         public virtual BaseReportViewModel CreateReportViewModel(ReportContext context, bool historyReport = false)
         {
-            if (context.Report?.FormReport != null)
+            // A report of a template with a form is a form report; a new one gets its form from the
+            // template (FormReportViewModel).
+            if (context.Report?.FormReport != null || context.ReportTemplate?.FormReportTemplate != null)
             {
                 return new FormReportViewModel(context);
             }
@@ -530,9 +534,10 @@ namespace MOT
             return new ReportFlow();
         }
 
+        /// <summary>A task's report takes the task plug-in; a report of another entity (a calendar's) the base one.</summary>
         public virtual ReportBasePlugin CreateReportPlugIn(ReportContext context)
         {
-            return new ReportTaskPlugin(context);
+            return context?.Entity is MTask ? new ReportTaskPlugin(context) : new ReportBasePlugin(context);
         }
 
         #endregion
