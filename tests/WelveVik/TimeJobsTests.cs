@@ -35,7 +35,7 @@ namespace Tests.WelveVik
 
 		private static void TimeClock()
 		{
-			LoggedIn();
+			AsTechnician();
 			var rm = MLApplication.MLInstance.ResourceModel;
 			Fact("planned " + rm.PlannedResourceCalendar?.Id + (rm.Status == 0 ? " idle" : " status " + rm.Status));
 			var page = OpenFromMenu("OpenTimeClockCommand", "/resource/ResourceStatus.html");
@@ -72,7 +72,7 @@ namespace Tests.WelveVik
 
 		private static void ResourceCalendar()
 		{
-			LoggedIn();
+			AsTechnician();
 			var page = OpenFromMenu("OpenResourceCalendarCommand", "/resource/Calendar.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
 			var yesterday = System.DateTime.Today.AddDays(-1);
@@ -104,7 +104,7 @@ namespace Tests.WelveVik
 
 		private static void WorkTimeAgenda()
 		{
-			LoggedIn();
+			AsTechnician();
 			var page = OpenFromMenu("OpenResourceAgendaCommand", "/resource/ResourceAgenda.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
 			WaitFor(() => vm.CurrentCalendarInterval != null);
@@ -132,7 +132,7 @@ namespace Tests.WelveVik
 
 		private static void Gantt()
 		{
-			LoggedIn();
+			AsTechnician();
 			var page = OpenFromMenu("OpenGanttCommand", "/resource/Gantt.html");
 			var vm = (global::MOT.ViewModel.Gantt.GanttViewModel)Stack.Last.Model;
 			WaitFor(() => vm.Divisions.Any());
@@ -166,7 +166,7 @@ namespace Tests.WelveVik
 
 		private static void AbsenceRequests()
 		{
-			LoggedIn();
+			AsTechnician();
 			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
 			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
 			WaitFor(() => vm.GroupedItems.Any());
@@ -191,7 +191,7 @@ namespace Tests.WelveVik
 
 		private static void DeleteAcceptedAbsence()
 		{
-			LoggedIn();
+			AsTechnician();
 			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
 			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
 			WaitFor(() => vm.GroupedItems.Any());
@@ -213,7 +213,7 @@ namespace Tests.WelveVik
 
 		private static void WorkHistory()
 		{
-			LoggedIn();
+			AsTechnician();
 			var page = OpenFromMenu("OpenResourceWorkHistoryOverviewCommand", "/resource/Calendar.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.TaskHistoryCalendarViewModel)Stack.Last.Model;
 			var yesterday = System.DateTime.Today.AddDays(-1);
@@ -238,7 +238,7 @@ namespace Tests.WelveVik
 
 		private static void SynchronizedAgenda()
 		{
-			LoggedIn();
+			AsTechnician();
 			var page = OpenFromMenu("OpenSynchronizedResourceAgendaCommand", "/resource/SynchronizedResourceAgenda.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel)Stack.Last.Model;
 			WaitFor(() => vm.CurrentCalendarInterval != null);
@@ -266,7 +266,7 @@ namespace Tests.WelveVik
 
 		private static void NewAbsence()
 		{
-			LoggedIn();
+			AsTechnician();
 			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
 			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
 			WaitFor(() => vm.GroupedItems.Any());
@@ -307,7 +307,7 @@ namespace Tests.WelveVik
 
 		private static void CalendarReport()
 		{
-			LoggedIn();
+			AsTechnician();
 			var page = OpenFromMenu("OpenSynchronizedResourceAgendaCommand", "/resource/SynchronizedResourceAgenda.html");
 			var agenda = (global::MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel)Stack.Last.Model;
 			WaitFor(() => agenda.CurrentCalendarInterval != null);
@@ -329,6 +329,14 @@ namespace Tests.WelveVik
 			WaitFor(() => Screen() == "SynchronizedResourceAgendaViewModel");
 			WaitFor(() => ((global::MOT.Sql.calendar.IReportableCalendarItem)agenda.CalendarItems.Single(c => c.Id == 502)).FilledReportsCounter == 1);
 			Fact("back at: " + Screen() + ", filled reports: " + ((global::MOT.Sql.calendar.IReportableCalendarItem)agenda.CalendarItems.Single(c => c.Id == 502)).FilledReportsCounter);
+		}
+
+		/// <summary>Logged in as the technician (logs out another user first).</summary>
+		private static void AsTechnician()
+		{
+			if (Screen() != "LoginViewModel" && MLApplication.MLInstance.ResourceModel.UserInfo?.Username != "tech")
+				AtLoginScreen();
+			LoggedIn();
 		}
 
 		/// <summary>Clicks the menu item and answers the page id of the screen of that page that it adds.</summary>

@@ -29,9 +29,9 @@ namespace Server
 		private const int WaitingApproval = 1, Accepted = 3;
 
 		/// <summary>
-		/// The resource's status with its current (started, not ended) and planned (next not
-		/// started) work day. The hash covers what the answer holds, so a client that holds it
-		/// gets the status again only after a change.
+		/// The resource's status with its current (started, not ended) and planned (the first not
+		/// started of today or later) work day. The hash covers what the answer holds, so a client
+		/// that holds it gets the status again only after a change.
 		/// </summary>
 		[Sync("RESOURCESTATUS")]
 		private static MSyncResult ResourceStatus(Call call, MSyncRequest request)
@@ -40,7 +40,7 @@ namespace Server
 			if (status == null)
 				return new MSyncResult { ErrorMessage = "No resource status for " + call.User };
 			var current = Calendar(call.Store, "c.started = 1 and c.ended = 0", call.User);
-			var planned = Calendar(call.Store, "c.started = 0 and c.ended = 0 and c.end_time >= @now", call.User);
+			var planned = Calendar(call.Store, "c.started = 0 and c.ended = 0 and c.end_time >= @today", call.User);
 			var result = new MResourceStatusSyncResult
 			{
 				Status = Convert.ToInt32(status["status"]),
@@ -163,7 +163,7 @@ namespace Server
 		{
 			var row = store.Rows("select c.*, a.code, a.activity, a.absence, a.office_hour, a.scheduling, a.paid from time_resource_calendars c " +
 				"join time_calendar_activities a on a.id = c.activity_id where c.username = @username and c.additional = 0 and a.absence = 0 and " +
-				condition + " order by c.begin_time limit 1", new { username, now = DateTime.Now }).FirstOrDefault();
+				condition + " order by c.begin_time limit 1", new { username, today = DateTime.Today }).FirstOrDefault();
 			if (row == null)
 				return null;
 			var id = Convert.ToInt32(row["id"]);
