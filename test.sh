@@ -1,15 +1,26 @@
 #!/usr/bin/env bash
 # Builds the whole solution and runs every test under Mono; prints "N passed, N failed".
+# The tests of the Windows program (tests/WelveVik) drive one running program each process, so each
+# of their classes runs in a runner process of its own, after the other tests.
 set -uo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build EvveTra.sln -nologo -clp:NoSummary -v:q || { echo "build failed"; exit 1; }
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
-out=$(mktemp)
-xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noappdomain -parallel none 2>&1 | tee "$out"
-line=$(grep -oP 'Total: \d+, Errors: \d+, Failed: \d+, Skipped: \d+' "$out" | tail -1)
-[ -n "$line" ] || { echo "0 passed, 1 failed"; exit 1; }
-read -r total errors failed skipped < <(echo "$line" | grep -oP '\d+' | tr '\n' ' ')
-echo "$((total - failed - skipped)) passed, $((failed + errors)) failed, $skipped skipped"
-[ "$((failed + errors))" -eq 0 ] && [ "$total" -gt 0 ]
+passed=0; failed=0; skipped=0
+run() {
+  local out line total errors fail skip
+  out=$(mktemp)
+  xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noappdomain -parallel none "$@" 2>&1 | tee "$out"
+  line=$(grep -oP 'Total: \d+, Errors: \d+, Failed: \d+, Skipped: \d+' "$out" | tail -1)
+  if [ -z "$line" ]; then failed=$((failed + 1)); return; fi
+  read -r total errors fail skip < <(echo "$line" | grep -oP '\d+' | tr '\n' ' ')
+  passed=$((passed + total - fail - skip)); failed=$((failed + fail + errors)); skipped=$((skipped + skip))
+}
+run -nonamespace Tests.WelveVik
+for file in tests/WelveVik/*Tests.cs; do
+  run -class "Tests.WelveVik.$(basename "$file" .cs)"
+done
+echo "$passed passed, $failed failed, $skipped skipped"
+[ "$failed" -eq 0 ] && [ "$passed" -gt 0 ]
