@@ -43,6 +43,15 @@ namespace LordaTia
 			taskFsm.AddState(ParkedState);
 
 			//add transition
+			// Start of a planned task (the planned list's Start task dispatches
+			// PromoteToCurrentEvent), as MLTaskFSMConfig holds it.
+			taskFsm.AddTransition("Assigned to Accepted", "promoteToCurrent", AssignedState.Name, AcceptedState.Name)
+				.AddAction(new PromoteTaskToCurrentAction())
+				.AddAction(new ForceResyncAction { Async = false })
+				.AddAction(new StoreTaskWorkAction { Preparation = true, Field = true })
+				.AddAction(new OpenActiveTaskAction())
+				.AddValidation(new PromoteToCurrentTaskValidation());
+
 			taskFsm.AddTransition("Acknowledged to Accepted", "AcceptTask", AcknowledgedState.Name, AcceptedState.Name)
 				.AddAction(new CheckReportsAction() { ShowConfirmMessage = false })
 				.AddAction(new StoreTaskWorkAction() { Preparation = true, Field = true })

@@ -1,6 +1,6 @@
 using System.Linq;
 using AppBase.X.UIX;
-using EvviRel.AppBase.X;
+using global::EvviRel.AppBase.X;
 using MOT;
 using MOT.Communication.Datatypes;
 using MOT.Helpers;
@@ -16,14 +16,32 @@ namespace Tests.WelveVik
 	// technician the active task 1101, the planned tasks 1102-1104, the workbasket tasks 1201 and
 	// 1202, the closed task 1301, the project task 1401, the pullable tasks 1501 and 1502 and the
 	// plannable tasks 1601 and 1602.
+	//
+	// Each test starts from the seeded tasks (Server.Tasks.Restore, which puts back what commands
+	// changed) and leaves them seeded, with the program synchronised, when it is done.
 	[Collection(WelveVikProgram.Collection)]
-	public class TaskJobsTests
+	public class TaskJobsTests : System.IDisposable
 	{
 		private readonly WelveVikProgram program;
 
 		public TaskJobsTests(WelveVikProgram program)
 		{
 			this.program = program;
+			global::Server.Tasks.Restore(program.Server.Store);
+		}
+
+		public void Dispose()
+		{
+			global::Server.Tasks.Restore(program.Server.Store);
+			program.Run(GetType(), nameof(Settle));
+		}
+
+		/// <summary>Closes the dialogs and synchronises the tasks where a user is logged in.</summary>
+		private static void Settle()
+		{
+			CloseDialogs();
+			if (Screen() != "LoginViewModel" && Screen() != "")
+				Sync();
 		}
 
 		// M8: the task sync after login stores the technician's tasks (tbtaskstorage); the menu's
@@ -34,8 +52,8 @@ namespace Tests.WelveVik
 			Assert.Equal(new[]
 			{
 				"page: True",
-				"planned: 1102 1103 1104",
-				"stored: 1101:10 1102:30 1103:30 1104:30 1201:20 1202:20 1301:40 1401:50",
+				"planned: 1102 1103 1104 1105",
+				"stored: 1101:10 1102:30 1103:30 1104:30 1105:30 1201:20 1202:20 1301:40 1401:50",
 			}, Run(nameof(PlannedList)));
 		}
 
@@ -139,6 +157,180 @@ namespace Tests.WelveVik
 			Assert.Equal(1L, program.Server.Store.Scalar("select count(*) from attachments where name = 'note' and deleted = 1 and cast(content as text) = 'Fuse replaced'"));
 		}
 
+		// T3: the visits page of the closed task shows its visit (/task/TaskVisits.html, from the
+		// page store).
+		[Fact]
+		public void VisitsPageShowsTheTasksVisits()
+		{
+			Assert.Equal(new[]
+			{
+				"visits of 1301: Tom Tech 60 min, left True",
+			}, Run(nameof(Visits)));
+		}
+
+		// T4: the active task's materials page shows the required materials and what an earlier
+		// visit used; a missing material is added from the material master and shows as missing.
+		[Fact]
+		public void MaterialsPageShowsRequiredUsedAndAddsMissing()
+		{
+			Assert.Equal(new[]
+			{
+				"F-300: earlier visit (1 PCE used)",
+				"F-300: required 1",
+				"P-100: required 1",
+				"P-100 missing after adding: 1",
+			}, Run(nameof(Materials)));
+		}
+
+		// M15: the menu's required instruments page (/task/RequiredInstruments.html, from the page
+		// store) sums the instruments that the scheduled tasks need, by day. The task sync holds
+		// the scheduled tasks partially (without instruments, TaskSync.AddSubQueries), so it sums
+		// none of them; a task held fully, the active one, shows its instruments on its overview.
+		[Fact]
+		public void RequiredInstrumentsOfTheScheduledTasks()
+		{
+			Assert.Equal(new[]
+			{
+				"page: True, instruments of the scheduled tasks: 0",
+				"active task's instruments: I-10 Multimeter 1",
+			}, Run(nameof(Instruments)));
+		}
+
+		// T9 from the workbasket: with no task in progress, the workbasket task's "Start task"
+		// (acknowledgeTaskInWorkbasket, confirmed) makes it the active task, out of the workbasket.
+		[Fact]
+		public void WorkbasketTaskIsStarted()
+		{
+			program.Server.Store.Execute("update tasks set status = 80 where id = 1101");
+			Assert.Equal(new[]
+			{
+				"start visible: True",
+				"active: 1202 status 110, in workbasket False",
+			}, Run(nameof(StartWorkbasketTask)));
+			Assert.Equal("110 0 tech", Row("select status || ' ' || in_workbasket || ' ' || username from tasks where id = 1202"));
+		}
+
+		// T9 from the pulled list: "Start task" on a pulled task (taskRequestAcknowledgePull)
+		// assigns it to the technician and makes it the active task.
+		[Fact]
+		public void PulledTaskIsStarted()
+		{
+			program.Server.Store.Execute("update tasks set status = 80 where id = 1101");
+			Assert.Equal(new[]
+			{
+				"start visible: True",
+				"active: 1501 status 110",
+			}, Run(nameof(StartPulledTask)));
+			Assert.Equal("110 tech", Row("select status || ' ' || username from tasks where id = 1501"));
+		}
+
+		// T9 first planned: a planned task's "Start first planned task" (acknowledgeTask) makes it
+		// the active task.
+		[Fact]
+		public void FirstPlannedTaskIsStarted()
+		{
+			program.Server.Store.Execute("update tasks set status = 80 where id = 1101");
+			Assert.Equal(new[]
+			{
+				"start visible: True",
+				"active: 1102 status 110",
+			}, Run(nameof(StartFirstPlannedTask)));
+			Assert.Equal("110", Row("select status from tasks where id = 1102"));
+		}
+
+		// T11: a task on hold is reset (resetTask, confirmed); after the sync it is planned again.
+		[Fact]
+		public void TaskOnHoldIsReset()
+		{
+			Assert.Equal(new[]
+			{
+				"reset visible: True",
+				"1105 after the sync: status 80",
+			}, Run(nameof(ResetTask)));
+			Assert.Equal("80 160", Row("select status || ' ' || previous_status from tasks where id = 1105"));
+		}
+
+		// T12 appointment booking: the workbasket task on hold asks for the free morning slots
+		// (getPlanningAppointments) and books one (setAppointment, confirmed).
+		[Fact]
+		public void AppointmentIsBookedFromTheOfferedSlots()
+		{
+			Assert.Equal(new[]
+			{
+				"slots: 1 morning",
+				"booked: True, planned at the slot True",
+				"back on the task's overview: 2 screens",
+			}, Run(nameof(BookAppointment)));
+			Assert.Equal("1 1", Row("select appointment_booked || ' ' || booked from tasks t join appointment_slots s on s.task_id = t.id and s.start_dt = t.plan_dt where t.id = 1201"));
+		}
+
+		// T13 forward: a workbasket task is forwarded to another engineer (QrActiveServiceEngineer,
+		// forwardToWb, confirmed) and leaves the workbasket.
+		[Fact]
+		public void WorkbasketTaskIsForwarded()
+		{
+			Assert.Equal(new[]
+			{
+				"engineers: multi sara",
+				"workbasket after forwarding: 1201",
+			}, Run(nameof(ForwardTask)));
+			Assert.Equal("multi", Row("select username from tasks where id = 1202"));
+		}
+
+		// T13 take out: a workbasket task is given back to the dispatch (removeFromWb, confirmed)
+		// and leaves the workbasket.
+		[Fact]
+		public void WorkbasketTaskIsTakenOut()
+		{
+			Assert.Equal(new[]
+			{
+				"workbasket after taking out: 1202",
+			}, Run(nameof(TakeOutTask)));
+			Assert.Equal("-", Row("select coalesce(username, '-') from tasks where id = 1201"));
+		}
+
+		// T13 split: the active task in work is split to another engineer (splitToWb, confirmed);
+		// after the sync the task knows its split brother, which is in that engineer's workbasket.
+		[Fact]
+		public void TaskInWorkIsSplit()
+		{
+			program.Server.Store.Execute("update tasks set status = 150 where id = 1101");
+			Assert.Equal(new[]
+			{
+				"split visible: True",
+				"split brothers of 1101: 1",
+			}, Run(nameof(SplitTask)));
+			Assert.Equal("sara 1 160", Row("select username || ' ' || in_workbasket || ' ' || status from tasks where split_from = 1101"));
+		}
+
+		// T13 put in: the active task in work is put into the workbasket (putTaskInWorkBasket,
+		// confirmed); the workbasket list then shows it and there is no active task.
+		[Fact]
+		public void TaskInWorkIsPutIntoTheWorkbasket()
+		{
+			program.Server.Store.Execute("update tasks set status = 150 where id = 1101");
+			Assert.Equal(new[]
+			{
+				"put in visible: True",
+				"workbasket: 1101 1201 1202",
+				"active after the sync: none",
+			}, Run(nameof(PutTaskIntoWorkbasket)));
+			Assert.Equal("160 1", Row("select status || ' ' || in_workbasket from tasks where id = 1101"));
+		}
+
+		// T18: the active task's ServiceDocs asks the stand-in for the link of the task's
+		// appliance (serviceDocsUrlInquire); the technician chooses the QR code, whose dialog
+		// (/task/ServiceDocsQR.html) shows the link.
+		[Fact]
+		public void ServiceDocsAreAskedForTheTasksAppliance()
+		{
+			Assert.Equal(new[]
+			{
+				"link: https://servicedocs.example.org/docs/WM800?country=GB&lang=en_GB",
+			}, Run(nameof(ServiceDocs)));
+			Assert.Equal(1L, program.Server.Store.Scalar("select count(*) from task_events where task_id = 1101 and action = 'serviceDocsUrlInquire'"));
+		}
+
 		/// <summary>Runs the job in the program; its facts, also printed for the log.</summary>
 		private string[] Run(string job)
 		{
@@ -161,7 +353,7 @@ namespace Tests.WelveVik
 
 		/// <summary>
 		/// Logged in, and the screens that the login opens (the task list, the van stock choice)
-		/// are shown: the screen stack has not changed for a second.
+		/// are shown: the screen stack has not changed for a second; then the tasks are synchronised.
 		/// </summary>
 		private static void Ready()
 		{
@@ -170,7 +362,10 @@ namespace Tests.WelveVik
 			var since = System.Diagnostics.Stopwatch.StartNew();
 			WaitFor(() =>
 			{
-				var now = string.Join(",", Enumerable.Range(0, Stack.Count).Select(i => Stack[i].Model?.GetType().Name)) + "|" + Stack.Dialogs.Count;
+				// Messages that the synchronisation shows meanwhile (other areas' data) are closed.
+				if (Stack.Dialogs.Count > 0)
+					CloseDialogs();
+				var now = string.Join(",", Enumerable.Range(0, Stack.Count).Select(i => Stack[i].Model?.GetType().Name));
 				if (now != last)
 				{
 					last = now;
@@ -180,6 +375,7 @@ namespace Tests.WelveVik
 				       && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)";
 			}, 120);
 			CloseDialogs();
+			Sync();
 		}
 
 		/// <summary>Waits until the stand-in's store answers the select with the value.</summary>
@@ -195,7 +391,7 @@ namespace Tests.WelveVik
 		private static MLTaskDetailsViewModel OpenTask(MLTasksListViewModel list, int taskId)
 		{
 			var shown = Script("addScreen(").Count(s => s.Contains(MLTaskDetailsViewModel.HTML));
-			list.SetSelectedTaskById(taskId);
+			Call(LastScreen(MLTasksListViewModel.Html), "bindKoObservable", "task" + taskId, "SetSelectedTaskById(" + taskId + ")");
 			AddedScreen(MLTaskDetailsViewModel.HTML, shown + 1);
 			WaitFor(() => Stack.Last?.Model is MLTaskDetailsViewModel d && d.MTask?.Id == taskId);
 			return (MLTaskDetailsViewModel)Stack.Last.Model;
@@ -320,20 +516,33 @@ namespace Tests.WelveVik
 			return (T)(object)Stack.Last.Model;
 		}
 
-		/// <summary>Answers the confirmation dialog on top with yes, once the wait indicator is gone.</summary>
+		/// <summary>
+		/// Answers the newest open question (a message dialog with a No or Cancel) with yes; message
+		/// dialogs that other areas' syncs may show meanwhile are left alone.
+		/// </summary>
 		private static void Confirm()
 		{
-			WaitFor(() => Stack.Dialogs.Count > 0 && XApplication.Instance.GetLastDialogWrapper()?.GetModel() is YesNoCancelDialogVM);
-			var dialog = (YesNoCancelDialogVM)XApplication.Instance.GetLastDialogWrapper().GetModel();
-			var count = Stack.Dialogs.Count;
-			dialog.YesCommand.Execute(null);
-			WaitFor(() => Stack.Dialogs.Count < count);
+			YesNoCancelDialogVM question = null;
+			WaitFor(() => (question = Stack.Dialogs.ToList().Select(d => d.Proxy?.WebViewHandler?.ViewModel).OfType<YesNoCancelDialogVM>()
+				.LastOrDefault(d => d.NegativeButtonVisible || d.CancelButtonVisible)) != null);
+			question.YesCommand.Execute(null);
+			WaitFor(() => Stack.Dialogs.ToList().All(d => d.Proxy?.WebViewHandler?.ViewModel != question));
 		}
 
-		/// <summary>Runs the task sync as the synchronisation does, and waits for it.</summary>
+		/// <summary>
+		/// Runs the task sync (key TASKLIST) through the program's synchronisation on its event
+		/// thread, as the program's own forced syncs do, and waits for it.
+		/// </summary>
 		private static void Sync()
 		{
-			MLApplication.MLInstance.MOTModel.TaskModel.Sync(true, null);
+			var done = new System.Threading.ManualResetEvent(false);
+			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
+			{
+				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow("TASKLIST");
+				return global::EvviRel.AppBase.EventResult.OK(null);
+			}, (ev, result) => done.Set()), null);
+			if (!done.WaitOne(120000))
+				throw new System.TimeoutException("task sync");
 		}
 
 		/// <summary>Waits for a temporary file of the program whose name contains the text, written after the time; its content.</summary>
@@ -385,12 +594,237 @@ namespace Tests.WelveVik
 			Fact("deleted: note gone " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Attachments.Any(a => a.Name == "note"));
 		}
 
+		private static void Visits()
+		{
+			Ready();
+			var list = OpenList("OpenClosedTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 1);
+			OpenTask(list, 1301);
+			var vm = Open<MLTaskVisitsViewModel>(LastScreen(MLTaskDetailsViewModel.HTML), "OpenTaskVisitsCommand", "/task/TaskVisits.html");
+			Fact("visits of 1301: " + string.Join(", ", vm.TaskVisits.Select(v => v.User + " " + v.WorkTime + " min, left " + (v.LeaveField != null))));
+		}
+
+		private static void Materials()
+		{
+			Ready();
+			var overview = OpenActiveTask();
+			var vm = Open<global::MOT.ViewModel.Task.MLAbstractTaskMaterialsViewModel>(overview, "OpenTaskMaterialsCommand", "/task/logistics/TaskMaterial.html");
+			// The program's materials page model is generic over its list (MLTaskMaterialsViewModel<T>).
+			var list = (global::MOT.ViewModel.Task.Materials.TaskMaterialsList)vm.GetType().GetProperty("TaskMaterialsList").GetValue(vm);
+			var infos = list.TaskMaterialInfoList;
+			foreach (var info in infos.OrderBy(i => i.MaterialMaster.MaterialKey).ThenBy(i => i.CurrentVisit))
+				Fact(info.MaterialMaster.MaterialKey + (info.CurrentVisit ? ": required " + info.RequiredCount : ": earlier visit " + info.DisplayMessage));
+			((System.Windows.Input.ICommand)vm.GetType().GetProperty("AddMissingMaterial").GetValue(vm)).Execute(null);
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.Task.MLTaskMaterialsAddMissingViewModel);
+			var add = (global::MOT.ViewModel.Task.MLTaskMaterialsAddMissingViewModel)Stack.Last.Model;
+			add.SearchFilter = "P-100";
+			add.SelectMaterial(add.Materials.FindIndex(m => m.MaterialKey == "P-100"));
+			WaitFor(() => infos.Any(i => i.MaterialMaster.MaterialKey == "P-100" && i.MissingCount > 0));
+			Fact("P-100 missing after adding: " + infos.First(i => i.MaterialMaster.MaterialKey == "P-100").MissingCount);
+		}
+
+		private static void Instruments()
+		{
+			Ready();
+			var shown = Script("addScreen(").Count(s => s.Contains("/task/RequiredInstruments.html"));
+			Menu("OpenRequiredInstrumentsCommand");
+			AddedScreen("/task/RequiredInstruments.html", shown + 1);
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.RequiredInstruments.MLRequiredInstrumentsViewModel);
+			var vm = (global::MOT.ViewModel.RequiredInstruments.MLRequiredInstrumentsViewModel)Stack.Last.Model;
+			Fact("page: " + !vm.IsSingleTask + ", instruments of the scheduled tasks: " + vm.NumRequiredInstruments);
+			OpenActiveTask();
+			var active = ((MLTaskDetailsViewModel)Stack.Last.Model).RequiredInstrumentsViewModel;
+			Fact("active task's instruments: " + string.Join(", ", active.RequiredInstruments.SelectMany(g => g.Instruments).Select(i => i.ArticleNumber + " " + i.ArticleDesc + " " + i.Qty)));
+		}
+
+		/// <summary>The stand-in's store's answer to the select, as text.</summary>
+		private string Row(string sql)
+		{
+			return System.Convert.ToString(program.Server.Store.Scalar(sql));
+		}
+
+		/// <summary>Runs the top screen's menu item of that text through its page, as the desktop's menu does; false where it is not visible.</summary>
+		private static bool RunMenu(string page, string text)
+		{
+			var menus = Stack.Last.Menus;
+			var index = menus.FindIndex(m => m.Text == text && m.IsVisible);
+			if (index < 0)
+				return false;
+			Click(page, "menu" + index, "Menus[" + index + "]");
+			return true;
+		}
+
+		/// <summary>Waits until the task is the program's active task; its status.</summary>
+		private static string Active(int taskId)
+		{
+			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == taskId, 60);
+			return "active: " + taskId + " status " + MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask.Status;
+		}
+
+		private static void StartWorkbasketTask()
+		{
+			Ready();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			OpenTask(list, 1202);
+			Fact("start visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Start task"));
+			Confirm();
+			Fact(Active(1202) + ", in workbasket " + MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask.InWorkBasket);
+		}
+
+		private static void StartPulledTask()
+		{
+			Ready();
+			var list = OpenList("OpenPulledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			OpenTask(list, 1501);
+			Fact("start visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Start task"));
+			Confirm();
+			Fact(Active(1501));
+		}
+
+		private static void StartFirstPlannedTask()
+		{
+			Ready();
+			var list = OpenList("OpenScheduledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1102));
+			OpenTask(list, 1102);
+			Fact("start visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Start first planned task"));
+			Confirm();
+			Fact(Active(1102));
+		}
+
+		private static void ResetTask()
+		{
+			Ready();
+			var list = OpenList("OpenScheduledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1105));
+			OpenTask(list, 1105);
+			Fact("reset visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Reset task"));
+			Confirm();
+			WaitFor(() =>
+			{
+				Sync();
+				return MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1105)?.Status == 80;
+			});
+			Fact("1105 after the sync: status " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1105).Status);
+		}
+
+		private static void BookAppointment()
+		{
+			Ready();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			var task = OpenTask(list, 1201);
+			var booking = Script("addScreen(").Count(s => s.Contains("/task/AppointmentBooking.html"));
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Appointment booking");
+			var page = AddedScreen("/task/AppointmentBooking.html", booking + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel);
+			var vm = (global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel)Stack.Last.Model;
+			Enter(page, "slottype", "SlotType", "10");
+			RunMenu(page, "Check");
+			WaitFor(() => vm.AppointmentSlots.Count > 0);
+			Fact("slots: " + vm.AppointmentSlots.Count + " morning");
+			var slot = vm.AppointmentSlots[0];
+			vm.SelectSlot(slot.StartDt.Value, slot.EndDt.Value, slot.SlotType);
+			Confirm();
+			WaitFor(() => task.MTask.AppointmentBooked);
+			Fact("booked: " + task.MTask.AppointmentBooked + ", planned at the slot " + (task.MTask.PlanDt == slot.StartDt));
+			WaitFor(() => Stack.Last?.Model == task);
+			Fact("back on the task's overview: " + Stack.Count + " screens");
+		}
+
+		private static void ForwardTask()
+		{
+			Ready();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			OpenTask(list, 1202);
+			var forward = Script("addScreen(").Count(s => s.Contains("/task/ForwardSplitTask.html"));
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Forward");
+			var page = AddedScreen("/task/ForwardSplitTask.html", forward + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is ForwardTaskViewModel);
+			var vm = (ForwardTaskViewModel)Stack.Last.Model;
+			Call(page, "bindKoObservable", "ready", "OnKoBindingDone(undefined)");
+			WaitFor(() => vm.Resources.Count > 0);
+			Fact("engineers: " + string.Join(" ", vm.Resources.Select(r => r.UserName).OrderBy(u => u)));
+			Call(page, "bindKoObservable", "select", "SelectResource(multi)");
+			Confirm();
+			WaitFor(() => list.ViewListItemSource.All(t => t.Id != 1202));
+			Fact("workbasket after forwarding: " + Ids(list.ViewListItemSource.Select(t => t.Id)));
+		}
+
+		private static void TakeOutTask()
+		{
+			Ready();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			OpenTask(list, 1201);
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Return Task");
+			Confirm();
+			WaitFor(() => list.ViewListItemSource.All(t => t.Id != 1201));
+			Fact("workbasket after taking out: " + Ids(list.ViewListItemSource.Select(t => t.Id)));
+		}
+
+		private static void SplitTask()
+		{
+			Ready();
+			OpenActiveTask();
+			var split = Script("addScreen(").Count(s => s.Contains("/task/ForwardSplitTask.html"));
+			Fact("split visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Split"));
+			var page = AddedScreen("/task/ForwardSplitTask.html", split + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is SplitTaskViewModel);
+			var vm = (SplitTaskViewModel)Stack.Last.Model;
+			Call(page, "bindKoObservable", "ready", "OnKoBindingDone(undefined)");
+			WaitFor(() => vm.Resources.Count > 0);
+			Call(page, "bindKoObservable", "select", "SelectResource(sara)");
+			Confirm();
+			CloseDialogs();
+			WaitFor(() =>
+			{
+				Sync();
+				return MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101)?.SplittedBrotherIds?.Count > 0;
+			});
+			Fact("split brothers of 1101: " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).SplittedBrotherIds.Count);
+		}
+
+		private static void PutTaskIntoWorkbasket()
+		{
+			Ready();
+			var overview = OpenActiveTask();
+			var shown = Script("addScreen(").Count(s => s.Contains(MLTasksListViewModel.Html));
+			Fact("put in visible: " + RunMenu(overview, "Put in workbasket"));
+			Confirm();
+			AddedScreen(MLTasksListViewModel.Html, shown + 1);
+			WaitFor(() => Stack.Last?.Model is MLTasksListViewModel);
+			var list = (MLTasksListViewModel)Stack.Last.Model;
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1101));
+			Fact("workbasket: " + Ids(list.ViewListItemSource.Select(t => t.Id)));
+			WaitFor(() =>
+			{
+				Sync();
+				return MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask == null;
+			});
+			Fact("active after the sync: none");
+		}
+
+		private static void ServiceDocs()
+		{
+			Ready();
+			var overview = OpenActiveTask();
+			RunMenu(overview, "ServiceDocs");
+			Confirm();
+			WaitFor(() => XApplication.Instance.GetLastDialogWrapper()?.GetModel() is global::LordaTia.ViewModel.Task.LordaTiarviceDocsQRWM);
+			Fact("link: " + ((global::LordaTia.ViewModel.Task.LordaTiarviceDocsQRWM)XApplication.Instance.GetLastDialogWrapper().GetModel()).Url);
+			CloseDialogs();
+		}
+
 		private static void PlannedList()
 		{
 			Ready();
 			var list = OpenList("OpenScheduledTaskListCommand");
 			Fact("page: " + (Stack.Last.Model == list));
-			WaitFor(() => list.ViewListItemSource.Count >= 3);
+			WaitFor(() => list.ViewListItemSource.Count >= 4);
 			Fact("planned: " + Ids(list.ViewListItemSource.Select(t => t.Id)));
 			var db = MLApplication.MLInstance.DB;
 			Fact("stored: " + string.Join(" ", db.ExecuteQuery<global::MOT.Storage.OM.TBTaskStorageEntry>("select * from tbtaskstorage order by id").Select(e => e.Id + ":" + e.Type)));

@@ -13,6 +13,8 @@ using MOT.Communication.Datatypes.Project;
 using MOT.Communication.Datatypes.Sync;
 using MOT.Communication.Datatypes.Sync.Request;
 using MOT.Communication.Datatypes.Task;
+using MOT.Communication.Datatypes.Taskstatus;
+using EvveTra.Communication.Datatypes;
 using EvveTra.Communication.Datatypes.Task;
 
 namespace Server
@@ -255,6 +257,342 @@ namespace Server
 				return content == null ? Tuple.Create(404, Encoding.UTF8.GetBytes("Attachment not found")) : Tuple.Create(200, content);
 			}
 			return Tuple.Create(404, Encoding.UTF8.GetBytes("Unknown stream " + request.Url.Query));
+		}
+
+		/// <summary>
+		/// Puts the seed's tasks and project allocations back and removes the tasks split off them,
+		/// for a test that needs the seeded state (what other areas added stays).
+		/// </summary>
+		public static void Restore(Store store)
+		{
+			store.Execute("delete from tasks where split_from is not null and id not in (select id from seed_tasks)");
+			store.Execute("insert or replace into tasks select * from seed_tasks");
+			store.Execute("insert or replace into project_task_allocs select * from seed_project_task_allocs");
+			store.Execute("update appointment_slots set booked = 0");
+		}
+
+		/// <summary>The task's row, refused where it is not the technician's.</summary>
+		private static Dictionary<string, object> OwnTask(Call call, long taskId)
+		{
+			var task = Task(call.Store, taskId);
+			if ((string)task["username"] != call.User)
+				throw new Failure("Task " + taskId + " is not assigned to " + call.User);
+			return task;
+		}
+
+		/// <summary>
+		/// Makes the task the technician's active one (Acknowledged). A task already active and only
+		/// acknowledged goes back to the planned list; one in progress refuses.
+		/// </summary>
+		private static AcknowledgeTaskResult Acknowledge(Call call, long taskId, string action, int? plannedDuration = null)
+		{
+			var active = call.Store.Rows("select t.id, t.status from tasks t join task_lists l on l.task_id = t.id where l.username = @user and l.ttype = 10 and t.id <> @taskId",
+				new { user = call.User, taskId }).FirstOrDefault();
+			if (active != null)
+			{
+				if (Convert.ToInt32(active["status"]) != 110)
+					throw new Failure("Task " + active["id"] + " is already in progress");
+				call.Store.Execute("update tasks set status = 80, previous_status = 110 where id = @id", new { id = active["id"] });
+			}
+			var now = DateTime.Now;
+			var task = Task(call.Store, taskId);
+			var duration = plannedDuration ?? Convert.ToInt32(task["duration"] ?? 60);
+			call.Store.Execute("update tasks set username = @user, previous_status = status, status = 110, in_workbasket = 0, pullable = 0, "
+				+ "sched_start = coalesce(sched_start, @now), sched_end = coalesce(sched_end, @end), duration = @duration, "
+				+ "task_alloc_id = coalesce(task_alloc_id, 7000 + id) where id = @taskId",
+				new { user = call.User, now, end = now.AddMinutes(duration), duration, taskId });
+			Event(call, taskId, action);
+			return new AcknowledgeTaskResult { NewTaskId = taskId, NewHashLocal = -1 };
+		}
+
+		/// <summary>Starts one of the technician's planned tasks (taskId, motTime): it becomes the active task.</summary>
+		[Command("acknowledgeTask")]
+		private static object AcknowledgeTask(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var task = OwnTask(call, taskId);
+			if (Convert.ToInt32(task["status"]) != 80 || Convert.ToInt32(task["in_workbasket"]) == 1)
+				throw new Failure("Task " + taskId + " is not planned");
+			return Acknowledge(call, taskId, "acknowledgeTask");
+		}
+
+		/// <summary>
+		/// Makes a planned task of the technician the current one at the status the client's
+		/// workflow names (taskId, status[, createAndStartCalendar, calendarActivityExternalId], motTime).
+		/// </summary>
+		[Command("promoteToCurrentTask")]
+		private static object PromoteToCurrentTask(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var status = call.Param<int>(1);
+			var task = OwnTask(call, taskId);
+			if (Convert.ToInt32(task["status"]) != 80 || Convert.ToInt32(task["in_workbasket"]) == 1)
+				throw new Failure("Task " + taskId + " is not planned");
+			if (status != 110 && status != 130)
+				throw new Failure("Task " + taskId + " cannot be made current at status " + status);
+			Acknowledge(call, taskId, "promoteToCurrentTask");
+			call.Store.Execute("update tasks set status = @status where id = @taskId", new { status, taskId });
+			return new PromoteToCurrentTaskResult { NewTaskId = taskId };
+		}
+
+		/// <summary>Starts a task of the technician's workbasket (taskId, plannedDuration, computeTripTime, motTime): it becomes the active task.</summary>
+		[Command("acknowledgeTaskInWorkbasket")]
+		private static object AcknowledgeTaskInWorkbasket(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var task = OwnTask(call, taskId);
+			if (Convert.ToInt32(task["in_workbasket"]) != 1)
+				throw new Failure("Task " + taskId + " is not in the workbasket");
+			return Acknowledge(call, taskId, "acknowledgeTaskInWorkbasket", call.Param<int>(1));
+		}
+
+		/// <summary>Pulls a task that is offered to pull (taskId): it is assigned to the technician and becomes the active task.</summary>
+		[Command("taskRequestAcknowledgePull")]
+		private static object TaskRequestAcknowledgePull(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var task = Task(call.Store, taskId);
+			if (task["username"] != null || Convert.ToInt32(task["pullable"]) != 1)
+				throw new Failure("Task " + taskId + " is not offered to pull");
+			return Acknowledge(call, taskId, "taskRequestAcknowledgePull");
+		}
+
+		/// <summary>Brings a planned task of a later day to the technician's current work day (taskId).</summary>
+		[Command("earlyActivateTask")]
+		private static object EarlyActivateTask(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var task = OwnTask(call, taskId);
+			if (Convert.ToInt32(task["status"]) != 80)
+				throw new Failure("Task " + taskId + " is not planned");
+			var now = DateTime.Now;
+			var duration = Convert.ToInt32(task["duration"] ?? 60);
+			call.Store.Execute("update tasks set plan_dt = @now, sched_start = @now, sched_end = @end, calendar_id = 501 where id = @taskId",
+				new { now, end = now.AddMinutes(duration), taskId });
+			Event(call, taskId, "earlyActivateTask");
+			return null;
+		}
+
+		/// <summary>Resets a task on hold or cancelled (MWCResetTaskRequest) back to planned.</summary>
+		[Command("resetTask")]
+		private static object ResetTask(Call call)
+		{
+			var request = call.Param<MWCResetTaskRequest>(0) ?? throw new Failure("resetTask: no request");
+			var task = OwnTask(call, request.TaskId);
+			var status = Convert.ToInt32(task["status"]);
+			if (status != 160 && status != 190)
+				throw new Failure("Task " + request.TaskId + " is neither on hold nor cancelled");
+			call.Store.Execute("update tasks set previous_status = status, status = 80, sub_state_name = null where id = @id", new { id = request.TaskId });
+			Event(call, request.TaskId, "resetTask", request.WhenOccur?.ToString("s"));
+			return null;
+		}
+
+		/// <summary>
+		/// The free appointment slots of a task (taskId, from, to, slotType, resourceConstrained,
+		/// constraints) from the slots offered for it.
+		/// </summary>
+		[Command("getPlanningAppointments")]
+		private static object GetPlanningAppointments(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			Task(call.Store, taskId);
+			var from = call[1] as DateTime? ?? DateTime.Now;
+			var to = call[2] as DateTime? ?? DateTime.Now.AddMonths(1);
+			var slotType = call.Param<int>(3);
+			return call.Store.Rows("select * from appointment_slots where task_id = @taskId and booked = 0 and slot_type = @slotType and start_dt >= @from and end_dt <= @to order by start_dt",
+					new { taskId, slotType, from, to })
+				.Select(r => new MAppointmentSlot
+				{
+					StartDt = Store.Date(r["start_dt"]),
+					EndDt = Store.Date(r["end_dt"]),
+					SlotType = Convert.ToInt32(r["slot_type"]),
+					CalendarId = Convert.ToInt32(r["id"])
+				}).ToList();
+		}
+
+		/// <summary>
+		/// Books an appointment for the task (slot, taskId, isPureKey): the task is planned from
+		/// the slot's start to its end; an offered slot of that time is taken. Answers the task's
+		/// new hash.
+		/// </summary>
+		[Command("setAppointment")]
+		private static object SetAppointment(Call call)
+		{
+			var slot = call.Param<MAppointmentSlot>(0) ?? throw new Failure("setAppointment: no slot");
+			var taskId = call.Param<int>(1);
+			var task = OwnTask(call, taskId);
+			if (slot.StartDt == null || slot.EndDt == null || slot.EndDt <= slot.StartDt)
+				throw new Failure("setAppointment: the slot has no valid time");
+			call.Store.Execute("update tasks set plan_dt = @start, deadline_dt = @end, appointment_booked = 1, appointment_done = 1 where id = @taskId",
+				new { start = slot.StartDt, end = slot.EndDt, taskId });
+			call.Store.Execute("update appointment_slots set booked = 1 where task_id = @taskId and start_dt = @start and end_dt = @end",
+				new { taskId, start = slot.StartDt, end = slot.EndDt });
+			Event(call, taskId, "setAppointment", Store.ToStore(slot.StartDt) + " - " + Store.ToStore(slot.EndDt));
+			return Hash(Task(call.Store, taskId).Values);
+		}
+
+		/// <summary>Hands a workbasket task over to another engineer's workbasket (taskId, username, hid).</summary>
+		[Command("forwardToWb")]
+		private static object ForwardToWb(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var engineer = Engineer(call, call.Param<string>(1));
+			var task = HidTask(call, taskId, call.Param<string>(2));
+			if (Convert.ToInt32(task["in_workbasket"]) != 1)
+				throw new Failure("Task " + taskId + " is not in the workbasket");
+			call.Store.Execute("update tasks set username = @engineer, workbasket_read = 0 where id = @taskId", new { engineer, taskId });
+			Event(call, taskId, "forwardToWb", engineer);
+			return null;
+		}
+
+		/// <summary>
+		/// Splits the task that is in work (taskId, username, hid): a copy of it, with its contacts
+		/// and required materials, goes to another engineer's workbasket; the task stays.
+		/// </summary>
+		[Command("splitToWb")]
+		private static object SplitToWb(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var engineer = Engineer(call, call.Param<string>(1));
+			HidTask(call, taskId, call.Param<string>(2));
+			var id = Convert.ToInt32(call.Store.Scalar("select max(max(id) + 1, 900001) from tasks"));
+			call.Store.Execute("create temp table if not exists split_row as select * from tasks where 0");
+			call.Store.Execute("delete from split_row");
+			call.Store.Execute("insert into split_row select * from tasks where id = @taskId", new { taskId });
+			call.Store.Execute("update split_row set id = @id, hid = 'H' || @id, username = @engineer, status = 160, previous_status = null, in_workbasket = 1, "
+				+ "workbasket_read = 0, sched_start = null, sched_end = null, task_alloc_id = null, calendar_id = null, split_from = @taskId, changed = @now",
+				new { id, engineer, taskId, now = DateTime.Now });
+			call.Store.Execute("insert into tasks select * from split_row");
+			call.Store.Execute("insert into task_contacts (task_id, type, reference, job_title, title, first_name, last_name, name, phone, phone2, email, street, house_nr, zip_code, city, country_code, language) "
+				+ "select @id, type, reference, job_title, title, first_name, last_name, name, phone, phone2, email, street, house_nr, zip_code, city, country_code, language from task_contacts where task_id = @taskId",
+				new { id, taskId });
+			call.Store.Execute("insert into required_materials (task_id, material_id, quantity, description, delivery_mode, serial_number, comments) "
+				+ "select @id, material_id, quantity, description, delivery_mode, serial_number, comments from required_materials where task_id = @taskId", new { id, taskId });
+			Event(call, taskId, "splitToWb", id + " " + engineer);
+			return null;
+		}
+
+		/// <summary>
+		/// Puts the active task back into the technician's workbasket on hold (taskId, hid).
+		/// Answers the id of the task report that records it.
+		/// </summary>
+		[Command("putTaskInWorkBasket")]
+		private static object PutTaskInWorkBasket(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var task = HidTask(call, taskId, call.Param<string>(1));
+			if ((string)task["username"] != call.User || ListOf(call.Store, taskId) != 10)
+				throw new Failure("Task " + taskId + " is not the active task of " + call.User);
+			call.Store.Execute("update tasks set previous_status = status, status = 160, in_workbasket = 1, workbasket_read = 1, sched_start = null, sched_end = null, calendar_id = null where id = @taskId",
+				new { taskId });
+			Event(call, taskId, "putTaskInWorkBasket");
+			return Convert.ToInt64(call.Store.Scalar("select max(id) from task_events"));
+		}
+
+		/// <summary>Gives a workbasket task back to the dispatch (taskId, hid): it has no technician any more.</summary>
+		[Command("removeFromWb")]
+		private static object RemoveFromWb(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var task = HidTask(call, taskId, call.Param<string>(1));
+			if ((string)task["username"] != call.User || Convert.ToInt32(task["in_workbasket"]) != 1)
+				throw new Failure("Task " + taskId + " is not in the workbasket of " + call.User);
+			call.Store.Execute("update tasks set username = null, in_workbasket = 0, workbasket_read = 0, previous_status = status, status = 60 where id = @taskId", new { taskId });
+			Event(call, taskId, "removeFromWb");
+			return null;
+		}
+
+		/// <summary>The technician's task whose hid the client names.</summary>
+		private static Dictionary<string, object> HidTask(Call call, long taskId, string hid)
+		{
+			var task = OwnTask(call, taskId);
+			if (hid != null && (string)task["hid"] != hid)
+				throw new Failure("Task " + taskId + ": wrong hid");
+			return task;
+		}
+
+		/// <summary>An active engineer's user name, refused where it names none.</summary>
+		private static string Engineer(Call call, string username)
+		{
+			if (call.Store.Scalar("select count(*) from engineers where username = @username and active = 1", new { username }) as long? != 1)
+				throw new Failure("No active engineer " + username);
+			return username;
+		}
+
+		/// <summary>The ServiceDocs link of the task's appliance (taskId, countryCode, language).</summary>
+		[Command("serviceDocsUrlInquire")]
+		private static object ServiceDocsUrlInquire(Call call)
+		{
+			var taskId = call.Param<int>(0);
+			var model = call.Store.Scalar("select p.external_key from tasks t join appliances p on p.id = t.appliance_id where t.id = @taskId", new { taskId }) as string;
+			if (model == null)
+				return new MWCServiceDocsInfoResponse { Status = 1, ErrorMsg = "Task " + taskId + " has no appliance" };
+			Event(call, taskId, "serviceDocsUrlInquire");
+			return new MWCServiceDocsInfoResponse
+			{
+				Status = 0,
+				LinkUrl = "servicedocs.example.org/docs/" + Uri.EscapeDataString(model) + "?country=" + Uri.EscapeDataString(call.Param<string>(1) ?? "")
+				          + "&lang=" + Uri.EscapeDataString(call.Param<string>(2) ?? "")
+			};
+		}
+
+		/// <summary>Accepts a ready project task allocation of the technician (projectTaskAllocId): it is pending start.</summary>
+		[Command("acceptProjectTask")]
+		private static object AcceptProjectTask(Call call)
+		{
+			var id = call.Param<int>(0);
+			var alloc = ProjectAlloc(call, id);
+			if (Convert.ToInt32(alloc["status"]) != 910)
+				throw new Failure("Project task " + id + " is not ready to accept");
+			call.Store.Execute("update project_task_allocs set status = 920 where id = @id", new { id });
+			Event(call, Convert.ToInt64(alloc["task_id"]), "acceptProjectTask", id.ToString());
+			return ProjectAllocResponse(call, id);
+		}
+
+		/// <summary>
+		/// Starts an accepted project task allocation (projectTaskAllocId, durationMin): it is in
+		/// progress and its task becomes the technician's active task, planned for the minutes.
+		/// </summary>
+		[Command("startProjectTask")]
+		private static object StartProjectTask(Call call)
+		{
+			var id = call.Param<int>(0);
+			var minutes = call.Param<int>(1);
+			var alloc = ProjectAlloc(call, id);
+			if (Convert.ToInt32(alloc["status"]) != 920)
+				throw new Failure("Project task " + id + " is not accepted");
+			var taskId = Convert.ToInt64(alloc["task_id"]);
+			call.Store.Execute("update project_task_allocs set status = 930, planned_duration_min = @minutes where id = @id", new { id, minutes });
+			var now = DateTime.Now;
+			call.Store.Execute("update tasks set previous_status = status, status = 130, sched_start = @now, sched_end = @end, task_alloc_id = coalesce(task_alloc_id, 7000 + id) where id = @taskId",
+				new { now, end = now.AddMinutes(minutes), taskId });
+			Event(call, taskId, "startProjectTask", id + " " + minutes);
+			return ProjectAllocResponse(call, id);
+		}
+
+		private static Dictionary<string, object> ProjectAlloc(Call call, int id)
+		{
+			var alloc = call.Store.Rows("select * from project_task_allocs where id = @id", new { id }).FirstOrDefault()
+			            ?? throw new Failure("Project task allocation " + id + " not found");
+			if ((string)alloc["username"] != call.User)
+				throw new Failure("Project task allocation " + id + " is not of " + call.User);
+			return alloc;
+		}
+
+		private static ProjectTaskAllocChangeStatusResponse ProjectAllocResponse(Call call, int id)
+		{
+			var alloc = call.Store.Rows("select * from project_task_allocs where id = @id", new { id }).Single();
+			var task = Task(call.Store, Convert.ToInt64(alloc["task_id"]));
+			return new ProjectTaskAllocChangeStatusResponse
+			{
+				ProjectTaskAllocId = id,
+				Status = Convert.ToInt32(alloc["status"]),
+				PlannedDurationMin = Convert.ToInt32(alloc["planned_duration_min"] ?? 0),
+				ConsumedDurationMin = Convert.ToInt32(alloc["consumed_duration_min"]),
+				NewHash = Hash(alloc.Values),
+				TaskAllocId = Convert.ToInt64(task["task_alloc_id"] ?? 0),
+				TaskNewHash = Hash(task.Values)
+			};
 		}
 
 		/// <summary>The technician's project task allocations: the changed ones, and the ones the client holds that are gone.</summary>

@@ -13,6 +13,8 @@
 --                         previous_status, task_type_id, customer_id, appliance_id, texts,
 --                         priority, external ids, create/call/plan/deadline dates, duration (min),
 --                         sched_start/sched_end and task_alloc_id (the planned allocation),
+--                         calendar_id (the technician's work day it is planned in: the time area's
+--                         time_resource_calendars, 501 today, 502 tomorrow, 503 the day after),
 --                         in_workbasket, workbasket_read, is_project_task, project_id, pullable,
 --                         plannable (offered to plan, M10), split_from (the task it was split
 --                         from), execution location (loc_*), region, closed_dt, changed.
@@ -40,9 +42,12 @@
 --   service_master        services (QrServiceMaster)
 --   project_task_allocs   a technician's project task allocations (status 910 ready, 920 pending
 --                         start, 930 in progress), sync key PROJECTTASKLIST
---   appointment_slots     the slots offered for a task's appointment (getPlanningAppointments)
+--   appointment_slots     the slots offered for a task's appointment (getPlanningAppointments),
+--                         slot_type 10 morning, 20 afternoon; booked once setAppointment took it
 --   engineers             service engineers a workbasket task can be forwarded to
 --   task_events           every command that changed a task: task_id, username, action, at, detail
+--   seed_tasks, seed_project_task_allocs: the seed's rows, which Tasks.Restore (a test's
+--                         precondition) puts back.
 
 create table task_types (
   id integer primary key,
@@ -118,6 +123,7 @@ create table tasks (
   sched_end datetime,
   duration integer,
   task_alloc_id integer,
+  calendar_id integer,
   in_workbasket integer not null default 0,
   workbasket_read integer not null default 0,
   is_project_task integer not null default 0,
@@ -319,7 +325,7 @@ create table appointment_slots (
   task_id integer not null,
   start_dt datetime not null,
   end_dt datetime not null,
-  slot_type text,
+  slot_type integer not null default 10,
   booked integer not null default 0);
 
 create table engineers (
@@ -361,8 +367,9 @@ insert into appliances values
   (3003, 10054, 2002, 3002, 'Circulation pump', 'A-3003', 'SN-CP-0042', null, 'CP1', 'Circulation pump', 'HEATING', 'Heating', 'Technical room', '2020-09-15 00:00:00', null, null),
   (3004, 10054, 2003, null, 'Dishwasher DW 60', 'A-3004', 'SN-DW60-9012', 'D-3004', 'DW60', 'Dishwasher 60 cm', 'KITCHEN', 'Dishwashing', 'Kitchen', '2021-06-01 00:00:00', null, null);
 
--- The technician's tasks: one active, three planned, two in the workbasket, one closed, one
--- project task; two pullable and two plannable tasks of nobody; one task of another technician.
+-- The technician's tasks: one active (accepted), three planned and one on hold, two in the
+-- workbasket (one on hold, one ready), one closed, one project task (ready); two pullable and two
+-- plannable tasks of nobody; one task of another technician.
 insert into tasks (id, hid, username, status, previous_status, task_type_id, customer_id, appliance_id, description, short_description, info, priority, priority_name,
     external_id, external_id1, external_id2, create_dt, call_dt, plan_dt, deadline_dt, sched_start, sched_end, duration, task_alloc_id,
     in_workbasket, workbasket_read, is_project_task, project_id, project_name, pullable, plannable,
@@ -388,12 +395,17 @@ values
     datetime('now', 'start of day', '+2 days', '+8 hours'), datetime('now', 'start of day', '+2 days', '+9 hours'), 30, 7104,
     0, 0, 0, null, null, 0, 0,
     'Berger', 'Anna', 'Berger', 'Lindenweg', '4', '8001', 'Zurich', 'CH', '+41 44 100 20 01', 'anna.berger@example.org', 47.3769, 8.5417, 'ZH', null),
-  (1201, 'H1201', 'tech', 80, null, 1, 2002, 3003, 'Circulation pump noisy', 'Noisy pump', null, 2, 'Normal',
+  (1105, 'H1105', 'tech', 160, 150, 1, 2002, 3002, 'Heat pump loses pressure, waiting for the part', 'Pressure loss', null, 2, 'Normal',
+    'E-1105', 'SO-1105', 'WO-1105', datetime('now', '-6 days'), datetime('now', '-6 days'), datetime('now', 'start of day', '-1 days', '+10 hours'), datetime('now', 'start of day', '+5 days'),
+    null, null, 60, 7105,
+    0, 0, 0, null, null, 0, 0,
+    'Keller AG', 'Peter', 'Keller', 'Industriestrasse', '12', '8400', 'Winterthur', 'CH', '+41 52 200 20 02', 'service@keller.example.org', 47.4988, 8.7237, 'ZH', null),
+  (1201, 'H1201', 'tech', 160, 150, 1, 2002, 3003, 'Circulation pump noisy', 'Noisy pump', null, 2, 'Normal',
     'E-1201', 'SO-1201', 'WO-1201', datetime('now', '-3 days'), datetime('now', '-3 days'), null, datetime('now', 'start of day', '+5 days'),
     null, null, 45, null,
     1, 1, 0, null, null, 0, 0,
     'Keller AG', 'Peter', 'Keller', 'Industriestrasse', '12', '8400', 'Winterthur', 'CH', '+41 52 200 20 02', 'service@keller.example.org', 47.4988, 8.7237, 'ZH', null),
-  (1202, 'H1202', 'tech', 80, null, 1, 2003, 3004, 'Dishwasher shows error E24', 'Error E24', null, 2, 'Normal',
+  (1202, 'H1202', 'tech', 60, null, 1, 2003, 3004, 'Dishwasher shows error E24', 'Error E24', null, 2, 'Normal',
     'E-1202', 'SO-1202', 'WO-1202', datetime('now', '-1 hours'), datetime('now', '-1 hours'), null, datetime('now', 'start of day', '+7 days'),
     null, null, 45, null,
     1, 0, 0, null, null, 0, 0,
@@ -403,7 +415,7 @@ values
     datetime('now', 'start of day', '-3 days', '+8 hours'), datetime('now', 'start of day', '-3 days', '+9 hours'), 60, 7301,
     0, 0, 0, null, null, 0, 0,
     'Berger', 'Anna', 'Berger', 'Lindenweg', '4', '8001', 'Zurich', 'CH', '+41 44 100 20 01', 'anna.berger@example.org', 47.3769, 8.5417, 'ZH', datetime('now', 'start of day', '-3 days', '+9 hours')),
-  (1401, 'H1401', 'tech', 80, null, 3, 2002, 3002, 'Install the second heat pump (project Keller)', 'Heat pump installation', null, 2, 'Normal',
+  (1401, 'H1401', 'tech', 60, null, 3, 2002, 3002, 'Install the second heat pump (project Keller)', 'Heat pump installation', null, 2, 'Normal',
     'E-1401', 'SO-1401', 'WO-1401', datetime('now', '-20 days'), datetime('now', '-20 days'), datetime('now', 'start of day', '+13 hours'), datetime('now', 'start of day', '+14 days'),
     datetime('now', 'start of day', '+13 hours'), datetime('now', 'start of day', '+17 hours'), 240, 7401,
     0, 0, 1, 801, 'Keller heat pumps', 0, 0,
@@ -435,6 +447,13 @@ values
     'Berger', 'Anna', 'Berger', 'Lindenweg', '4', '8001', 'Zurich', 'CH', '+41 44 100 20 01', 'anna.berger@example.org', 47.3769, 8.5417, 'ZH', null);
 
 update tasks set changed = create_dt;
+update tasks set calendar_id = case date(sched_start) when date('now') then 501 when date('now', '+1 day') then 502 when date('now', '+2 days') then 503 end
+  where username = 'tech';
+
+-- The grants of the task jobs that the login area's technician does not hold yet.
+insert into profile_grants values
+  ('TECHNICIAN', 'MonoMOT.ENABLE_START_FUTURE_TASK', 'w'),
+  ('TECHNICIAN', 'MonoMOT.WC_SERVICEDOCS_QR_ENABLED', 'w');
 
 insert into task_contacts (id, task_id, type, reference, job_title, title, first_name, last_name, name, phone, phone2, email, street, house_nr, zip_code, city, country_code, language) values
   (4101, 1101, 10, 'Owner', null, 'Mrs', 'Anna', 'Berger', 'Anna Berger', '+41 44 100 20 01', '+41 79 100 20 01', 'anna.berger@example.org', 'Lindenweg', '4', '8001', 'Zurich', 'CH', 'de'),
@@ -514,17 +533,21 @@ insert into project_task_allocs (id, task_id, username, status, planned_start, p
   (9601, 1401, 'tech', 910, datetime('now', 'start of day', '+13 hours'), datetime('now', 'start of day', '+17 hours'), 240, 0);
 
 insert into appointment_slots (task_id, start_dt, end_dt, slot_type) values
-  (1201, datetime('now', 'start of day', '+1 day', '+8 hours'), datetime('now', 'start of day', '+1 day', '+10 hours'), 'MORNING'),
-  (1201, datetime('now', 'start of day', '+1 day', '+13 hours'), datetime('now', 'start of day', '+1 day', '+15 hours'), 'AFTERNOON'),
-  (1202, datetime('now', 'start of day', '+2 days', '+8 hours'), datetime('now', 'start of day', '+2 days', '+10 hours'), 'MORNING'),
-  (1103, datetime('now', 'start of day', '+3 days', '+8 hours'), datetime('now', 'start of day', '+3 days', '+10 hours'), 'MORNING'),
-  (1103, datetime('now', 'start of day', '+3 days', '+13 hours'), datetime('now', 'start of day', '+3 days', '+15 hours'), 'AFTERNOON');
+  (1201, datetime('now', 'start of day', '+1 day', '+8 hours'), datetime('now', 'start of day', '+1 day', '+10 hours'), 10),
+  (1201, datetime('now', 'start of day', '+1 day', '+13 hours'), datetime('now', 'start of day', '+1 day', '+15 hours'), 20),
+  (1202, datetime('now', 'start of day', '+2 days', '+8 hours'), datetime('now', 'start of day', '+2 days', '+10 hours'), 10),
+  (1103, datetime('now', 'start of day', '+3 days', '+8 hours'), datetime('now', 'start of day', '+3 days', '+10 hours'), 10),
+  (1103, datetime('now', 'start of day', '+3 days', '+13 hours'), datetime('now', 'start of day', '+3 days', '+15 hours'), 20);
 
 insert into engineers (id, username, first_name, last_name, mobile, working_region, active) values
   (1001, 'tech', 'Tom', 'Tech', '+41 79 100 10 01', 'ZH', 1),
   (1002, 'multi', 'Mia', 'Multi', '+41 79 100 10 02', 'ZH', 1),
   (1004, 'sara', 'Sara', 'Service', '+41 79 100 10 04', 'TI', 1),
   (1005, 'old', 'Otto', 'Old', null, 'ZH', 0);
+
+-- The seed's rows of the tables that the task commands change, which Tasks.Restore puts back.
+create table seed_tasks as select * from tasks;
+create table seed_project_task_allocs as select * from project_task_allocs;
 
 -- Queries --------------------------------------------------------------------------------------
 
@@ -564,9 +587,9 @@ select t.id as master_id, t.hid as THID, 10007 as Cid, t.status as Status, coale
   ty.external_key as TaskTypeExternalKey, ty.external_key as TaskTypeExtKey, ty.name_label as TaskTypeNameLabel, ty.template_color as TemplateColor,
   ty.organization_id as TaskTypeOrganizationId, ty.task_template_id as TaskTemplateId, ty.task_template_id as TemplateId, ty.show_planned_time as ShowPlannedTime,
   t.sched_start as TaskAllocSchedStart, t.sched_end as TaskAllocSchedEnd, t.duration as TaskAllocDuration,
-  case when t.sched_start is null then null else t.task_alloc_id end as TaskAllocCalId,
-  case when t.sched_start is null then null else datetime(t.sched_start, 'start of day', '+7 hours') end as TaskAllocCalStart,
-  case when t.sched_start is null then null else datetime(t.sched_start, 'start of day', '+18 hours') end as TaskAllocCalEnd,
+  case when t.sched_start is null then null else coalesce(t.calendar_id, t.task_alloc_id) end as TaskAllocCalId,
+  case when t.sched_start is null then null else datetime(t.sched_start, 'start of day', '+8 hours') end as TaskAllocCalStart,
+  case when t.sched_start is null then null else datetime(t.sched_start, 'start of day', '+17 hours') end as TaskAllocCalEnd,
   case when t.sched_start is null then null else t.region end as TaskAllocCalRegion,
   t.task_alloc_id as TASKALLOCID, case when t.task_alloc_id is null then null else 10008 end as TASKALLOCCID,
   t.region as RegionId, t.region as RegionalExternalId, t.loc_name as ExecLocLocName, c.description as ExecLocDescription, 3 as ExecLocType,
@@ -778,7 +801,7 @@ select 0 as ID, 0 as MASTER_ID, 0 as CONFIGID, 0 as SEQUENCE where 0
 select t.id as master_id, s.id as SERVICEMASTER_ID from tasks t join service_master s on s.task_type_id is null or s.task_type_id = t.task_type_id
 
 -- query MOT.Sql.task.sync.QrAppBookingTimeSlotTypes
-select distinct task_id as master_id, slot_type as SlotType from appointment_slots where slot_type is not null
+select distinct task_id as master_id, cast(slot_type as text) as SlotType from appointment_slots
 
 -- query MOT.Sql.task.sync.QrProjectForms
 select 0 as MASTER_ID, 0 as FORMCONFIGID, 0 as SEQUENCE where 0
@@ -822,3 +845,12 @@ select w.id as TaskWorkId, t.id as TaskId, t.hid as THID, t.status as TaskStatsu
 from task_works w join tasks t on t.id = w.task_id join task_types ty on ty.id = t.task_type_id
 where w.username = @username
 order by w.enter_field desc
+
+-- query FENTEVEX.Sql.task.QrActiveServiceEngineer
+-- The active engineers other than the technician whose name or user name holds the filter.
+select id as Id, username as UserName, first_name as FirstName, last_name as LastName, mobile as Mobile, working_region as WorkingRegion,
+  null as DefaultSchedulerPartitionId
+from engineers
+where active = 1 and username <> @username
+  and (@filter is null or @filter = '' or username like '%' || @filter || '%' or first_name || ' ' || last_name like '%' || @filter || '%')
+order by last_name, first_name

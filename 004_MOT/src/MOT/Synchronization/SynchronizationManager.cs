@@ -273,10 +273,13 @@ namespace MOT.Synchronization
             foreach (var handler in Handlers())
             {
                 string key = handler.GetKey();
-                if (!InSet(syncSet, key) || !Due(handler.Frequency(), round)) continue;
+                // The callers ask for the task list by TasksModel.SYNC_KEY ("TASKLIST"), also where
+                // a derived tasks model keeps its data under a key of its own.
+                string asked = handler is MOT.Model.TasksModel && !InSet(syncSet, key) && InSet(syncSet, MOT.Model.TasksModel.SYNC_KEY) ? MOT.Model.TasksModel.SYNC_KEY : key;
+                if (!InSet(syncSet, asked) || !Due(handler.Frequency(), round)) continue;
                 if (SyncQuery && handler is IQuerySyncHandler qh)
                 {
-                    error |= !Query(qh, forced, Parameter(syncSet, key));
+                    error |= !Query(qh, forced, Parameter(syncSet, asked));
                     queried.Add(key);
                     continue;
                 }

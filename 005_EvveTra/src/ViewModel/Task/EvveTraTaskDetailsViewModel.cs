@@ -30,8 +30,10 @@ namespace EvveTra.ViewModel.Task {
             };
 
             var screen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/AppointmentBooking.html", appointmentBookingViewModel);
-            // The booking screen becomes the navigation root, and the event is cancelled.
-            XApplication.Instance.NavigateTo(screen, NavigationType.Set);
+            // The booking screen is pushed over the task, as the base's booking does: the booking
+            // goes back to the previous screen after the slot is confirmed, and a booking screen
+            // set as the only screen left the stack empty. The event is cancelled.
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
 
             return EventResult.Canceled();
         }

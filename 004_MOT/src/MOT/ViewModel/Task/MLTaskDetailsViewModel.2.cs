@@ -371,9 +371,7 @@ namespace MOT.ViewModel.Task
         #region Self dispatch first planned task
         protected virtual EventResult OnSelfDispatchFirstPlannedTaskPre(MEvent ev)
         {
-            // This reuses the pull task back and post steps; OnSelfDispatchFirstPlannedTaskBack
-            // and Post are not wired here.
-            MEventHandler confirmPressed = new MEventHandler(null, OnSelfDispatchPullTaskBack, OnSelfDispatchPullTaskPost);
+            MEventHandler confirmPressed = new MEventHandler(null, OnSelfDispatchFirstPlannedTaskBack, OnSelfDispatchFirstPlannedTaskPost);
 
             if (_hideTaskConfirmMessages)
             {
@@ -625,6 +623,8 @@ namespace MOT.ViewModel.Task
                 // The server returns a new task report id, which is stored with the local copy so
                 // the change can be matched during synchronization.
                 long newTaskReportId = MLApplication.MLInstance.MonoService.PutTaskInWorkBasket(MTask.Id, MTask.Hid);
+                // The task leaves the active task's place before it is stored as a workbasket task.
+                MLApplication.MLInstance.MOTModel.TaskModel.RemoveTaskById(MTask.Id);
                 // When the server has sent a fake task, we store it locally so that we can handle it localy when synchronizing
                 MLApplication.MLInstance.MOTModel.TaskModel.PutNewTaskInWorkBasket(MTask, newTaskReportId);
             }

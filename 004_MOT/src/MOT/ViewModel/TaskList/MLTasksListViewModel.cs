@@ -953,6 +953,14 @@ namespace MOT.ViewModel.TaskList
         /// </summary>
         protected virtual void SetTaskDetailVmProperties(MLTaskDetailsViewModel viewModel)
         {
+            if (this.TaskListType == MLTaskListType.Scheduled)
+            {
+                viewModel.TaskOverviewType = TaskOverviewType.Scheduled;
+            }
+            if (this.TaskListType == MLTaskListType.WorkBasket)
+            {
+                viewModel.TaskOverviewType = TaskOverviewType.Workbasket;
+            }
             if (this.TaskListType == MLTaskListType.Plannable)
             {
                 viewModel.TaskOverviewType = TaskOverviewType.Plannable;
