@@ -206,7 +206,7 @@ namespace Platform_Win
             {
                 if (path == null)
                 {
-                    // As in CreateTmpFile, the temp folder may not exist yet on a fresh profile.
+                    // The temp folder as CreateTmpFile makes it, so that a fresh profile opens files.
                     Directory.CreateDirectory(_tempFolderPath);
                     path = GetFullTempPath(name);
                 }

@@ -174,11 +174,11 @@ namespace Server
 			var attachment = call.Param<MAttachment>(1) ?? throw new Failure("storeAttachment: no attachment");
 			Task(call.Store, taskId);
 			var clientId = (attachment.TempAttachClientId ?? attachment.Id).ToString();
-			var upload = call.Store.Rows("select * from temp_attachments where client_id = @clientId", new { clientId }).FirstOrDefault()
+			var upload = call.Store.Rows("select name, body as content from query_streams where hid = 'tmp:' || @clientId", new { clientId }).FirstOrDefault()
 			             ?? throw new Failure("storeAttachment: no uploaded body under client id " + clientId);
 			var ownerId = attachment.OwnerId != 0 ? attachment.OwnerId : taskId;
 			var ownerCid = attachment.OwnerCid != 0 ? attachment.OwnerCid : 10007;
-			var ext = (attachment.FileExtension ?? (string)upload["ext"] ?? "").TrimStart('.');
+			var ext = (attachment.FileExtension ?? "").TrimStart('.');
 			var name = attachment.Name ?? (string)upload["name"];
 			var file = ext.Length == 0 || name.EndsWith("." + ext, StringComparison.OrdinalIgnoreCase) ? name : name + "." + ext;
 			var content = (byte[])upload["content"];
@@ -187,7 +187,7 @@ namespace Server
 				new { ownerId, ownerCid, taskId, typeName = attachment.AttachmentTypeName ?? "File", name, file, comments = attachment.Comments, size = content.Length,
 					user = call.User, now = DateTime.Now, printable = attachment.Printable, reference = attachment.Reference, content });
 			var id = Convert.ToInt32(call.Store.Scalar("select last_insert_rowid()"));
-			call.Store.Execute("delete from temp_attachments where client_id = @clientId", new { clientId });
+			call.Store.Execute("delete from query_streams where hid = 'tmp:' || @clientId", new { clientId });
 			Event(call, taskId, "storeAttachment", id + " " + file);
 			attachment.Id = id;
 			attachment.OwnerId = ownerId;
@@ -215,48 +215,12 @@ namespace Server
 			return null;
 		}
 
-		/// <summary>
-		/// pub/queryStream (QueryStream of 004): GET ?id=&amp;cid=&amp;hid= answers an attachment's body;
-		/// POST /tmpAttachment?clientId=&amp;name=&amp;ext= keeps an uploaded body until storeAttachment
-		/// attaches it. The header session_token carries "token " + base64(user::profile::token).
-		/// Answers the HTTP status and body.
-		/// </summary>
-		public static Tuple<int, byte[]> QueryStream(Store store, HttpListenerRequest request)
+		/// <summary>The body of a task attachment that pub/queryStream hands out (GET ?id=&amp;cid=&amp;hid=), null for another class id.</summary>
+		public static byte[] AttachmentBody(Store store, System.Collections.Specialized.NameValueCollection query)
 		{
-			var header = request.Headers["session_token"] ?? "";
-			if (header.StartsWith("token "))
-				header = header.Substring(6);
-			string[] parts;
-			try
-			{
-				parts = Encoding.UTF8.GetString(Convert.FromBase64String(header)).Split(new[] { "::" }, StringSplitOptions.None);
-			}
-			catch (FormatException)
-			{
-				parts = new string[0];
-			}
-			var session = parts.Length == 3 ? Sessions.Find(store, parts[2]) : null;
-			if (session == null)
-				return Tuple.Create(401, Encoding.UTF8.GetBytes("Session not valid"));
-			var query = request.QueryString;
-			if (request.HttpMethod == "POST" && request.Url.AbsolutePath.TrimEnd('/').EndsWith("/tmpAttachment"))
-			{
-				byte[] body;
-				using (var memory = new MemoryStream())
-				{
-					request.InputStream.CopyTo(memory);
-					body = memory.ToArray();
-				}
-				store.Execute("insert or replace into temp_attachments (client_id, username, name, ext, content, received) values (@clientId, @user, @name, @ext, @body, @now)",
-					new { clientId = query["clientId"], user = session["username"], name = query["name"], ext = query["ext"], body, now = DateTime.Now });
-				return Tuple.Create(200, Encoding.UTF8.GetBytes(query["clientId"] ?? ""));
-			}
-			if (request.HttpMethod == "GET" && query["cid"] == AttachmentCid.ToString())
-			{
-				var content = store.Scalar("select content from attachments where id = @id and 'A' || id = @hid and deleted = 0", new { id = query["id"], hid = query["hid"] }) as byte[];
-				return content == null ? Tuple.Create(404, Encoding.UTF8.GetBytes("Attachment not found")) : Tuple.Create(200, content);
-			}
-			return Tuple.Create(404, Encoding.UTF8.GetBytes("Unknown stream " + request.Url.Query));
+			if (query["cid"] != AttachmentCid.ToString())
+				return null;
+			return store.Scalar("select content from attachments where id = @id and 'A' || id = @hid and deleted = 0", new { id = query["id"], hid = query["hid"] }) as byte[];
 		}
 
 		/// <summary>

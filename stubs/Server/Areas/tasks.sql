@@ -26,8 +26,8 @@
 --   attachments           id, owner_id, owner_cid (10007 a task, customers.class_id,
 --                         appliances.class_id), task_id, type (10 file), name, path_url, size,
 --                         comments, created_by, create_date, printable, content (the file),
---                         deleted; temp_attachments: bodies uploaded through pub/queryStream
---                         under the client's id until storeAttachment attaches them.
+--                         deleted (uploaded bodies wait in query_streams, login.sql, under
+--                         'tmp:' || the client's id until storeAttachment attaches them).
 --   notices               id, task_id, notice_type, text, username, notice_date, contact
 --   task_works            a visit of a technician: id, task_id, task_alloc_id, username,
 --                         trip_started, enter_field, work_started, leave_field, travel_time,
@@ -202,7 +202,6 @@ create table attachments (
   content blob,
   deleted integer not null default 0);
 
-create table temp_attachments (client_id text primary key, username text, name text, ext text, content blob, received datetime);
 
 create table notices (
   id integer primary key,
@@ -807,9 +806,10 @@ select distinct task_id as master_id, cast(slot_type as text) as SlotType from a
 select 0 as MASTER_ID, 0 as FORMCONFIGID, 0 as SEQUENCE where 0
 
 -- query EvveTra.Sql.SE.task.sync.QrTHI_SAPCRM
+-- (the measurement columns of tasks are added by workflow.sql)
 select t.id as master_id, p.description as ApplianceDescription, p.serial_no as ApplianceSerialNumber, p.external_key as ApplianceModelNumber,
   p.product_family as ApplianceProductFamily, p.installation_date as AppliancePurchaseDate, c.cust_no as CustomerNumber, t.info as JobNotes,
-  0 as MeasurementNeeded, 0 as MeasurementAlreadyExists, 0 as ChargeMeasurement, 0 as IsPrepaid, 0 as PrepaidAmount
+  t.measurement_needed as MeasurementNeeded, t.measurement_exists as MeasurementAlreadyExists, t.charge_measurement as ChargeMeasurement, 0 as IsPrepaid, 0 as PrepaidAmount
 from tasks t left join appliances p on p.id = t.appliance_id left join customers c on c.id = t.customer_id
 
 -- query EvveTra.Sql.SE.task.sync.QrBOM_List
@@ -817,9 +817,6 @@ select 0 as master_id, 0 as MaterialId, 0 as ApplianceId where 0
 
 -- query EvveTra.Sql.SE.task.sync.QrP2CInformation
 select 0 as master_id, 0 as ExistsOfferP2CInFinalState, 0 as PriceGroupTax where 0
-
--- query EvveTra.Sql.SE.task.sync.QrClosedTaskReportInfo
-select 0 as master_id, 0 as ReportId, 0 as ReportTemplateId where 0
 
 -- query EvveTra.Sql.SE.task.sync.QrSuggestedMaterials
 select 0 as Id, 0 as master_id, 0 as MaterialId, 0 as Quantity where 0

@@ -144,9 +144,11 @@ namespace MOT.Communication
             CommMgr.ExecRpcAsynch<object>("storeStartupLog", true, handler, Timeout, false, startupLog);
         }
 
+        /// <summary>Also sent from the login screen's settings with the user name and password typed there, before a
+        /// session exists, so at the head of the queue as the login commands.</summary>
         public virtual void StoreResourceLogFile(object logFile)
         {
-            CommMgr.ExecRpcSynch("storeResourceLogFile", Timeout, false, false, logFile);
+            CommMgr.ExecRpcSynch("storeResourceLogFile", Timeout, true, false, logFile);
         }
 
         public virtual void LogTelemetry<THandler>(THandler handler, object telemetry)
@@ -395,6 +397,12 @@ namespace MOT.Communication
             where THandler : IAsyncResultHandler<object>
         {
             CommMgr.ExecRpcAsynch<object>("sendCalendarReport", true, handler, Timeout, false, calendarId, reports, motTime);
+        }
+
+        /// <summary>The time clock's action on a work day (start, suspend, restart, end); answers the resource's new status.</summary>
+        public virtual MResourceCalendarActionResult ResourceCalendarAction(MResourceCalendarAction action)
+        {
+            return CommMgr.ExecRpcSynch<MResourceCalendarActionResult>("resourceCalendarAction", Timeout, false, false, action);
         }
 
         public virtual MSyncResult SynchronizeForms(MSyncRequest request)

@@ -160,9 +160,18 @@ namespace EvviRel.AppBase.Db
         var existing = this.attachments.FirstOrDefault(y => y.Item1 == dbalias);
         if (existing == null)
         {
+          // A file that does not exist yet is written (its header with the key's salt) through the
+          // first connection before the others attach it: each connection attaching an empty file
+          // would take a salt of its own, and all but the writer's would fail to read it.
+          var isNew = !System.IO.File.Exists(dbpath) || new System.IO.FileInfo(dbpath).Length == 0;
           foreach (var database in this.pooledDatabases)
           {
             this.AttachTo(database, dbalias, dbpath);
+            if (isNew)
+            {
+              database.ExecSql("PRAGMA " + QuoteIdentifier(dbalias) + ".user_version = 0;");
+              isNew = false;
+            }
           }
 
           if (sharedDatabase != null)
@@ -189,7 +198,13 @@ namespace EvviRel.AppBase.Db
         }
       }
 
-      database.ExecSql("ATTACH DATABASE '" + EscapeLiteral(dbpath) + "' AS " + QuoteIdentifier(dbalias) + ";");
+      // A file with content (one downloaded from the server has a salt of its own) is attached with
+      // the key, from which SQLCipher derives the file's key. An empty file is attached without it,
+      // so every connection gives it the main database's key and salt: with the key, each
+      // connection would choose a salt of its own before the first write.
+      var file = new System.IO.FileInfo(dbpath);
+      var key = file.Exists && file.Length > 0 ? (database as EvviRel.IOS.Database.LOSqliteDB)?.Password : null;
+      database.ExecSql("ATTACH DATABASE '" + EscapeLiteral(dbpath) + "' AS " + QuoteIdentifier(dbalias) + (key == null ? "" : " KEY '" + EscapeLiteral(key) + "'") + ";");
     }
 
     private static string EscapeLiteral(string value)
