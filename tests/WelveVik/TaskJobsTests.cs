@@ -119,6 +119,7 @@ namespace Tests.WelveVik
 			Assert.Equal(new[]
 			{
 				"work tasks: 1101 1301",
+				"rows: 1101 1301",
 				"opened 1301: Door seal of the washing machine replaced, Readonly",
 			}, Run(nameof(WorkTasks)));
 		}
@@ -198,15 +199,33 @@ namespace Tests.WelveVik
 
 		// T9 from the workbasket: with no task in progress, the workbasket task's "Start task"
 		// (acknowledgeTaskInWorkbasket, confirmed) makes it the active task, out of the workbasket.
+		// An inventory count pending on the van (the logistics seed's 8001) holds the start back.
 		[Fact]
 		public void WorkbasketTaskIsStarted()
 		{
-			program.Server.Store.Execute("update tasks set status = 80 where id = 1101");
-			Assert.Equal(new[]
+			var store = program.Server.Store;
+			var count = store.Scalar("select status from inventory_tasks where id = 8001");
+			store.Execute("update tasks set status = 80 where id = 1101");
+			try
 			{
-				"start visible: True",
-				"active: 1202 status 110, in workbasket False",
-			}, Run(nameof(StartWorkbasketTask)));
+				store.Execute("update inventory_tasks set status = 10 where id = 8001");
+				Assert.Equal(new[]
+				{
+					"inventory count pending: True",
+					"start visible: False",
+				}, Run(nameof(WorkbasketTaskWhileCounting)));
+				store.Execute("update inventory_tasks set status = 30 where id = 8001");
+				Assert.Equal(new[]
+				{
+					"inventory count pending: False",
+					"start visible: True",
+					"active: 1202 status 110, in workbasket False",
+				}, Run(nameof(StartWorkbasketTask)));
+			}
+			finally
+			{
+				store.Execute("update inventory_tasks set status = @count where id = 8001", new { count });
+			}
 			Assert.Equal("110 0 tech", Row("select status || ' ' || in_workbasket || ' ' || username from tasks where id = 1202"));
 		}
 
@@ -357,6 +376,9 @@ namespace Tests.WelveVik
 		/// </summary>
 		private static void Ready()
 		{
+			// As the technician (another area's tests may have left another user logged in).
+			if (Screen() != "" && Screen() != "LoginViewModel" && MLApplication.MLInstance.ResourceModel.UserInfo?.Username != "tech")
+				AtLoginScreen();
 			LoggedIn();
 			var last = "";
 			var since = System.Diagnostics.Stopwatch.StartNew();
@@ -463,6 +485,8 @@ namespace Tests.WelveVik
 			var list = OpenList("OpenTaskWorkListCommand");
 			WaitFor(() => list.ViewListItemSource.Count >= 2);
 			Fact("work tasks: " + Ids(list.ViewListItemSource.Select(t => t.Id)));
+			WaitFor(() => list.ItemsSource.SelectMany(g => g.TaskInfos).Count() >= 2);
+			Fact("rows: " + Ids(list.ItemsSource.SelectMany(g => g.TaskInfos).Select(t => t.Id)));
 			var vm = OpenTask(list, 1301);
 			Fact("opened 1301: " + vm.MTask.Description + ", " + Overview(vm));
 		}
@@ -533,6 +557,23 @@ namespace Tests.WelveVik
 		/// Runs the task sync (key TASKLIST) through the program's synchronisation on its event
 		/// thread, as the program's own forced syncs do, and waits for it.
 		/// </summary>
+		/// <summary>
+		/// Synchronises the small reference data (among them the van's pending inventory count,
+		/// QrInventoryTask) as the program does in the background.
+		/// </summary>
+		private static void SyncSmallStuff()
+		{
+			var done = new System.Threading.ManualResetEvent(false);
+			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
+			{
+				global::MOT.Synchronization.SmallStuffStorage.Instance.Sync(true, null);
+				return global::EvviRel.AppBase.EventResult.OK(null);
+			}, (ev, result) => done.Set()), null);
+			if (!done.WaitOne(120000))
+				throw new System.TimeoutException("small stuff sync");
+			Fact("inventory count pending: " + (global::MOT.Storage.InventoryCountStorage.Instance.ActiveInventoryTask != null));
+		}
+
 		private static void Sync()
 		{
 			var done = new System.Threading.ManualResetEvent(false);
@@ -661,9 +702,20 @@ namespace Tests.WelveVik
 			return "active: " + taskId + " status " + MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask.Status;
 		}
 
+		private static void WorkbasketTaskWhileCounting()
+		{
+			Ready();
+			SyncSmallStuff();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			OpenTask(list, 1202);
+			Fact("start visible: " + Stack.Last.Menus.Any(m => m.Text == "Start task" && m.IsVisible));
+		}
+
 		private static void StartWorkbasketTask()
 		{
 			Ready();
+			SyncSmallStuff();
 			var list = OpenList("OpenWorkbasketTaskListCommand");
 			WaitFor(() => list.ViewListItemSource.Count >= 2);
 			OpenTask(list, 1202);

@@ -230,8 +230,12 @@ namespace Server
 		public static void Restore(Store store)
 		{
 			store.Execute("delete from tasks where split_from is not null and id not in (select id from seed_tasks)");
-			store.Execute("insert or replace into tasks select * from seed_tasks");
-			store.Execute("insert or replace into project_task_allocs select * from seed_project_task_allocs");
+			// The seed's columns only: areas loading later add columns to tasks (workflow.sql).
+			foreach (var table in new[] { "tasks", "project_task_allocs" })
+			{
+				var columns = string.Join(", ", store.Rows("pragma table_info(seed_" + table + ")").Select(r => (string)r["name"]));
+				store.Execute("insert or replace into " + table + " (" + columns + ") select " + columns + " from seed_" + table);
+			}
 			store.Execute("update appointment_slots set booked = 0");
 		}
 

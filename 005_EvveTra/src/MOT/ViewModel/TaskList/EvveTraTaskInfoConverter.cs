@@ -9,9 +9,9 @@ namespace MOT.ViewModel.TaskList
         {
             ITaskInfo res = base.Convert(task);
             MWCTaskSe subTask = task as MWCTaskSe;
-            // The cast result is used without a null check, so this converter expects every task
-            // it gets to be an MWCTaskSe.
-            res.FieldMap.Add("LabourOnly", subTask.LabourOnly);
+            // Tasks built from list rows (the work tasks list's QrWorkTasks) are plain MTasks, which
+            // have no labour-only flag.
+            res.FieldMap.Add("LabourOnly", subTask?.LabourOnly);
             var execLoc = task.ExecutionLocation;
             if(execLoc != null && execLoc.CustomerInformation != null)
             {
