@@ -76,6 +76,45 @@ namespace Tests.WelveVik
 				|| ' stock ' || (select quantity from stock where id = 5201) || ' visits ' || (select count(*) from task_works where task_id = t.id and leave_field is not null) from tasks t where t.id = 2101"));
 		}
 
+		// T6: the service visit in work goes on hold four ways: plainly, into the workbasket, with an
+		// appointment chosen in the calendar, with a slot the server offers (getPlanningAppointments);
+		// each through the hold's report list (its reason report optional), the stand-in keeping
+		// the hold, the workbasket, the appointment and the booked slot.
+		[Fact]
+		public void HoldPlainWorkbasketAppointmentSlot()
+		{
+			var store = program.Server.Store;
+			var facts = new System.Collections.Generic.List<string>();
+			foreach (var job in new[] { nameof(HoldPlain), nameof(HoldIntoWorkbasket), nameof(HoldWithAppointment), nameof(HoldWithSlot) })
+			{
+				ResetTask(150, false);
+				facts.AddRange(program.Run(GetType(), job));
+				facts.Add("stored: " + store.Scalar(@"select c.current_status || '>' || c.new_status || ' workbasket ' || coalesce(c.into_workbasket, 0)
+					|| ' appointment ' || coalesce(strftime('%H:%M', c.appointment_start) || '-' || strftime('%H:%M', c.appointment_end), '-')
+					|| ' slot ' || coalesce(strftime('%H:%M', c.slot_start), '-') || ', task ' || t.status || ' ' || t.in_workbasket
+					|| ', booked ' || (select count(*) from appointment_slots where task_id = t.id and booked = 1)
+					from task_status_changes c join tasks t on t.id = c.task_id where c.task_id = 2101 order by c.id desc limit 1"));
+				store.Execute("update appointment_slots set booked = 0 where task_id = 2101");
+			}
+			Assert.Equal(new[]
+			{
+				"hold list 150>160: HoldReason",
+				"held: 160",
+				"stored: 150>160 workbasket 0 appointment - slot -, task 160 0, booked 0",
+				"hold list 150>160: HoldReason",
+				"held: 160",
+				"stored: 150>160 workbasket 1 appointment - slot -, task 160 1, booked 0",
+				"hold list 150>160: HoldReason",
+				"appointment: 09:30-11:00",
+				"held: 160",
+				"stored: 150>160 workbasket 0 appointment 09:30-11:00 slot -, task 160 0, booked 0",
+				"hold list 150>160: HoldReason",
+				"slots: 08:00-10:00, 13:00-15:00",
+				"held: 160",
+				"stored: 150>160 workbasket 0 appointment - slot 08:00, task 160 0, booked 1",
+			}, facts);
+		}
+
 		private static void TemplatesAndPriceList()
 		{
 			LoggedIn();
@@ -127,6 +166,68 @@ namespace Tests.WelveVik
 				if (Status() != 200)
 					Command("ProceedCommand");
 				Fact("closed: " + StatusBecomes(200, 60));
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		private static void HoldPlain() => Hold("MiHold", list => { });
+
+		private static void HoldIntoWorkbasket() => Hold("MiHoldInWorkbasket", list => { });
+
+		/// <summary>The appointment: a day of the calendar (tomorrow 09:30) and its end (11:00) on the confirmation page.</summary>
+		private static void HoldWithAppointment() => Hold("MiHoldAndSetAppointment", list =>
+		{
+			UI(list.OnSetAppointment);
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.TaskAppointment.SetTaskAppointmentDateSearchViewModel, 30);
+			var calendar = (global::MOT.ViewModel.TaskAppointment.SetTaskAppointmentDateSearchViewModel)Stack.Last.Model;
+			var day = DateTime.Today.AddDays(1);
+			UI(() => calendar.OnCalendarSlotSelected(day.AddHours(9.5)));
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Report.SetAppointmentAndOnHoldConfirmationVm, 30);
+			var confirmation = (global::MOT.ViewModel.Report.SetAppointmentAndOnHoldConfirmationVm)Stack.Last.Model;
+			UI(() => confirmation.TimeAppointmentTo = day.AddHours(11));
+			Command("OkCommand");
+			WaitFor(() => Stack.Last.Model == list && list.AppointmentInterval.EndTime != null, 30);
+			Fact("appointment: " + list.AppointmentInterval.StartTime?.ToString("HH:mm") + "-" + list.AppointmentInterval.EndTime?.ToString("HH:mm"));
+		});
+
+		/// <summary>The slot: the booking page asks the server for the slots of type 10 and books the first.</summary>
+		private static void HoldWithSlot() => Hold("MiHoldAndSetAppointmentSlot", list =>
+		{
+			UI(list.OnAppointmentBooking);
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel, 30);
+			var booking = (global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel)Stack.Last.Model;
+			var page = LastScreen("/task/AppointmentBooking.html");
+			Enter(page, "slotType", "SlotType", "10");
+			Command("RequestAppointments");
+			WaitFor(() => booking.AppointmentSlots.Count > 0, 30);
+			Fact("slots: " + string.Join(", ", booking.AppointmentSlots.Select(a => a.StartDt?.ToString("HH:mm") + "-" + a.EndDt?.ToString("HH:mm"))));
+			var slot = booking.AppointmentSlots[0];
+			UI(() => booking.SelectSlot(slot.StartDt.Value, slot.EndDt.Value, slot.SlotType));
+			WaitFor(() => Stack.Dialogs.Count > 0, 30);
+			UI(() => booking.SelectSlotConfirmed(null));
+			CloseDialogs();
+			WaitFor(() => Stack.Last.Model == list && list.AppointmentSlot.StartDt != null, 30);
+		});
+
+		/// <summary>
+		/// The task in work goes on hold through a hold command of its overview: the hold's report
+		/// list opens (its reason report is optional), the variant does its part, Proceed holds.
+		/// </summary>
+		private static void Hold(string command, Action<global::MOT.ViewModel.Report.ChangeTaskStatusReportListViewModel> variant)
+		{
+			try
+			{
+				ActiveTask();
+				Command(command);
+				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Report.ChangeTaskStatusReportListViewModel, 30);
+				var list = (global::MOT.ViewModel.Report.ChangeTaskStatusReportListViewModel)Stack.Last.Model;
+				Fact("hold list " + list.SourceStatus + ">" + list.DestinationStatus + ": " + string.Join(" ", list.ReportRows.Select(r => r.Context.ReportTemplate.ReportName)));
+				variant(list);
+				Command("ProceedCommand");
+				Fact("held: " + StatusBecomes(160, 60));
 			}
 			finally
 			{
@@ -188,6 +289,9 @@ namespace Tests.WelveVik
 				store.Execute("delete from " + table + " where task_id = @TaskId", new { TaskId });
 			store.Execute("delete from task_report_values where report_id not in (select id from task_reports)");
 			store.Execute("update stock set quantity = 20 where id = 5201");
+			if (status >= 140)
+				store.Execute(@"insert into task_works (task_id, task_alloc_id, username, trip_started, enter_field, work_started)
+					values (@TaskId, 7201, 'flow', datetime('now', '-40 minutes'), case when @status >= 150 then datetime('now', '-20 minutes') end, case when @status >= 150 then datetime('now', '-20 minutes') end)", new { TaskId, status });
 			store.Execute("update time_resource_status set trip_status = 0 where username = 'flow'");
 		}
 

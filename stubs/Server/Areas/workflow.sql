@@ -352,6 +352,11 @@ insert into report_templates (id, task_type_id, report_template_id, name, descri
   (9401, 4, 301, 'ServiceReport', 'Service report', 301, 150, 180, 1, 1, 1, 1, 0, 0, 7001, 1),
   (9402, 4, 10, 'HoldReason', 'Reason for the hold', 10, 150, 160, 0, 0, 0, 0, 1, 0, null, 2);
 
+-- The slots offered for the service visit's next appointment (slot type 10).
+insert into appointment_slots (task_id, start_dt, end_dt, slot_type) values
+  (2101, datetime('now', 'start of day', '+1 day', '+8 hours'), datetime('now', 'start of day', '+1 day', '+10 hours'), '10'),
+  (2101, datetime('now', 'start of day', '+2 days', '+13 hours'), datetime('now', 'start of day', '+2 days', '+15 hours'), '10');
+
 -- The diagnosis workflow runs while the service visit is in work.
 insert into task_type_networks values (4601, 4, 601, 150, 150, 0, 1, 1);
 

@@ -34,6 +34,7 @@ namespace MOT.Synchronization
 
         private static readonly object DatesLock = new object();
         private static Dictionary<string, DateTime> _dates;
+        private static MOT.DB.MLDatabase _clearedHandlerOf;
 
         private readonly SynchronizationScheduler _scheduler;
         private readonly object _syncLock = new object();
@@ -433,6 +434,14 @@ namespace MOT.Synchronization
         {
             if (_dates != null) return _dates;
             _dates = new Dictionary<string, DateTime>();
+            // The dates are read again once the database is cleared (the next user's data starts
+            // empty, so its syncs start from the beginning).
+            var database = MLApplication.MLInstance?.DB;
+            if (database != null && _clearedHandlerOf != database)
+            {
+                _clearedHandlerOf = database;
+                database.DatabaseEventNotification += (sender, e) => { if (e.EventType == MOT.DB.DatabaseEventType.DBCleared) lock (DatesLock) _dates = null; };
+            }
             ExecDates(db =>
             {
                 using (IMCursor c = db.ExecuteQuery("select synckey, syncdate from " + SyncDateTable))
