@@ -221,7 +221,10 @@ namespace Server
 			Write("rpc " + message.MethodName + " " + message.Ui?.Username + " -> " + (result.Status == ResultOk ? "ok" : result.ServerCode + " " + result.Value));
 			using (var stream = new MemoryStream())
 			{
-				new BinarySerialization().Serialize(stream, result, "evvirel0", SerlializationDestination.Comm);
+				// Written as the data the client keeps (destination Db), not as the client's own
+				// messages (Comm): the server sends what the client leaves out of its messages but
+				// keeps, such as a workflow's links and tokens ([Transient(DBTransient = false)]).
+				new BinarySerialization().Serialize(stream, result, "evvirel0", SerlializationDestination.Db);
 				return stream.ToArray();
 			}
 		}

@@ -115,6 +115,38 @@ namespace Tests.WelveVik
 			}, facts);
 		}
 
+		// T14: the guided diagnosis of a service visit in work (task type 5: its status changes wait
+		// for it). It runs from the task's menu step by step (a decision, a step with a form) to its
+		// end, is restarted and run the other way; the in-work report then sends its result inside
+		// changeTaskStatus, which the stand-in keeps with the steps the workflow passed.
+		[Fact]
+		public void GuidedWorkflowRunsAndRestarts()
+		{
+			ResetTask(150, false, 5);
+			Assert.Equal(new[]
+			{
+				"waiting: Execute network True, Complete False",
+				"step CheckPump: Check the drain pump",
+				"step PumpBlocked: Is the pump blocked?, decisions Yes, No",
+				"step CleanPump: Clean the pump",
+				"step SafetyCheck: Safety check, form EarthTested InsulationTested Remarks",
+				"finished: Network is finished",
+				"done: Execute network False, Complete True",
+				"restarted: Execute network True, Complete False",
+				"step CheckPump: Check the drain pump",
+				"step PumpBlocked: Is the pump blocked?, decisions Yes, No",
+				"step ReplacePump: Replace the pump",
+				"step SafetyCheck: Safety check, form EarthTested InsulationTested Remarks",
+				"finished: Network is finished",
+				"in work report sent: 150",
+			}, program.Run(GetType(), nameof(GuidedWorkflow)));
+			var store = program.Server.Store;
+			WaitFor(() => (long)store.Scalar("select count(*) from task_network_results where task_id = 2101") > 0, 30);
+			Assert.Equal("150>150 Diagnosis Completed", store.Scalar(@"select c.current_status || '>' || c.new_status || ' ' || n.process_name || ' ' || r.state
+				from task_status_changes c join task_network_results r on r.status_change_id = c.id join networks n on n.id = r.network_id where c.task_id = 2101"));
+			Assert.Equal("6011 6012 6013 6015 6016 6017", string.Join(" ", store.Rows(@"select distinct node_id from task_network_steps where task_id = 2101 order by node_id").Select(r => r["node_id"])));
+		}
+
 		private static void TemplatesAndPriceList()
 		{
 			LoggedIn();
@@ -235,6 +267,77 @@ namespace Tests.WelveVik
 			}
 		}
 
+		private static void GuidedWorkflow()
+		{
+			try
+			{
+				var task = ActiveTask();
+				Fact("waiting: " + Menus(task));
+				Command("MiExecuteNetwork");
+				RunWorkflow("Yes");
+				task = BackToTask();
+				Fact("done: " + Menus(task));
+				Command("MiRestartNetwork");
+				WaitFor(() => Stack.Dialogs.Count > 0, 30);
+				var confirm = (global::AppBase.X.UIX.YesNoCancelDialogVM)global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper().GetModel();
+				UI(() => confirm.YesCommand.Execute(null));
+				WaitFor(() => task.Menus.Any(m => m.Visible && m.Text == "Execute network") && Stack.Dialogs.Count == 0, 30);
+				Fact("restarted: " + Menus(task));
+				Command("MiExecuteNetwork");
+				RunWorkflow("No");
+				BackToTask();
+				var sent = DateTime.Now;
+				Command("MiInWorkReport");
+				WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.LastChangeTaskStatusActionEnd > sent, 60);
+				Fact("in work report sent: " + Status());
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		/// <summary>The status commands that wait for the workflow: Execute network and Complete shown or not.</summary>
+		private static string Menus(global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel task)
+		{
+			WaitFor(() => Stack.Dialogs.Count == 0, 30);
+			System.Threading.Thread.Sleep(500);
+			Func<string, bool> shown = text => task.Menus.Any(m => m.Visible && m.Text == text);
+			return "Execute network " + shown("Execute network") + ", Complete " + shown("Complete");
+		}
+
+		/// <summary>
+		/// Runs the workflow that opened as its step pages do: each step's form filled (its
+		/// checkboxes ticked) and confirmed, the decision taken by its name, to the end.
+		/// </summary>
+		private static void RunWorkflow(string decision)
+		{
+			while (true)
+			{
+				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Networks.NodeViewModel || Stack.Dialogs.Count > 0, 30);
+				if (Stack.Dialogs.Count > 0)
+				{
+					Fact("finished: " + (global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel() as global::AppBase.X.UIX.YesNoCancelDialogVM)?.Message);
+					CloseDialogs();
+					return;
+				}
+				var node = (global::MOT.ViewModel.Networks.NodeViewModel)Stack.Last.Model;
+				if (node.Node.TypeName != "Start" && node.Node.TypeName != "End")
+					Fact("step " + node.Node.Name + ": " + node.Node.LocalizedText
+						+ (node.Links.Count > 0 ? ", decisions " + string.Join(", ", node.Links.Select(l => l.Name)) : "")
+						+ (node.FormCount > 0 ? ", form " + string.Join(" ", node.UiFormModels.SelectMany(m => m.Form.Fields).Select(f => f.Name)) : ""));
+				if (node.Links.Count > 0)
+					UI(() => node.ExecuteDecision(decision));
+				else
+				{
+					foreach (var field in node.UiFormModels.SelectMany(m => m.Form.Fields).Where(f => f.FieldType == "Checkbox"))
+						UI(() => field.Value = true);
+					Command("MiConfirm");
+				}
+				WaitFor(() => Stack.Last.Model != node || Stack.Dialogs.Count > 0, 30);
+			}
+		}
+
 		/// <summary>The service report that completing opens: its fields filled, confirmed; the summary it shows then.</summary>
 		private static global::MOT.ViewModel.Report.FormReport.FormReportViewModel FillServiceReport()
 		{
@@ -279,13 +382,13 @@ namespace Tests.WelveVik
 		// ---- helpers ---------------------------------------------------------------------------
 
 		/// <summary>The store's task 2101 back in a status, without visits, status changes or reports.</summary>
-		private void ResetTask(int status, bool measurementNeeded)
+		private void ResetTask(int status, bool measurementNeeded, int taskType = 4)
 		{
 			var store = program.Server.Store;
 			store.Execute(@"update tasks set status = @status, previous_status = 80, in_workbasket = 0, closed_dt = null, measurement_needed = @measurementNeeded,
-				measurement_exists = 0, charge_measurement = 0, changed = datetime('now') where id = @TaskId", new { status, measurementNeeded, TaskId });
+				measurement_exists = 0, charge_measurement = 0, task_type_id = @taskType, changed = datetime('now') where id = @TaskId", new { status, measurementNeeded, taskType, TaskId });
 			foreach (var table in new[] { "task_works", "used_materials", "returned_materials", "missing_materials", "task_status_changes", "task_reports", "task_measurements", "p2c_offers",
-				"task_events", "task_preordered_materials", "task_machine_blocked" })
+				"task_events", "task_preordered_materials", "task_machine_blocked", "task_network_results", "task_network_steps", "task_networks" })
 				store.Execute("delete from " + table + " where task_id = @TaskId", new { TaskId });
 			store.Execute("delete from task_report_values where report_id not in (select id from task_reports)");
 			store.Execute("update stock set quantity = 20 where id = 5201");
@@ -311,7 +414,13 @@ namespace Tests.WelveVik
 				Enter(login, "password", "Password", "secret");
 				Click(login, "login", "LoginCommand");
 				LoginTests.Settled();
-				WaitFor(() => Screen() != "LoginViewModel" || Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)", 60);
+				try
+				{
+					WaitFor(() => Screen() != "" && Screen() != "LoginViewModel", 30);
+				}
+				catch (TimeoutException)
+				{
+				}
 			}
 			WaitFor(() => Screen() != "" && Screen() != "LoginViewModel", 60);
 			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == TaskId, 60);

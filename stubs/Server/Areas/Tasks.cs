@@ -48,13 +48,18 @@ namespace Server
 
 		/// <summary>
 		/// The active task's information before the active task sync: its id (-1 where the
-		/// technician has no active task); no decision node, networks or custom value lists.
+		/// technician has no active task) and its guided workflows (the workflow area's); no
+		/// decision node or custom value lists.
 		/// </summary>
 		[Command("getActiveTaskInfo")]
 		private static object GetActiveTaskInfo(Call call)
 		{
 			var active = call.Store.Scalar("select task_id from task_lists where username = @user and ttype = 10", new { user = call.User });
-			return new MActiveTaskInfo { TaskId = active == null ? -1 : Convert.ToInt32(active) };
+			return new MActiveTaskInfo
+			{
+				TaskId = active == null ? -1 : Convert.ToInt32(active),
+				TransactionNetworks = active == null ? null : Workflow.TransactionNetworks(call.Store, Convert.ToInt32(active))
+			};
 		}
 
 		/// <summary>A workbasket task was opened: it is read.</summary>

@@ -357,8 +357,11 @@ insert into appointment_slots (task_id, start_dt, end_dt, slot_type) values
   (2101, datetime('now', 'start of day', '+1 day', '+8 hours'), datetime('now', 'start of day', '+1 day', '+10 hours'), '10'),
   (2101, datetime('now', 'start of day', '+2 days', '+13 hours'), datetime('now', 'start of day', '+2 days', '+15 hours'), '10');
 
--- The diagnosis workflow runs while the service visit is in work.
-insert into task_type_networks values (4601, 4, 601, 150, 150, 0, 1, 1);
+-- The diagnosis workflow: a service visit with diagnosis (task type 5) runs it while in work, and
+-- its status changes wait until it is done.
+insert into task_types values
+  (5, 'Service visit with diagnosis', 'SRD', 'SERVICE', 'SERVICE-DIAG', 'Service visit with diagnosis', '#996633', 1, 5, 1);
+insert into task_type_networks values (4601, 5, 601, 150, 150, 1, 1, 1);
 
 -- The grants and parameters that the workflow jobs ask for.
 insert into profile_grants values

@@ -932,13 +932,16 @@ namespace MOT.ViewModel.Task
         /// </summary>
         protected virtual bool IsNetworkProcessed()
         {
-            if (MTask == null || !MTask.HasActiveNetwork)
+            if (MTask == null)
             {
                 return true;
             }
-            if (TaskStatusNetwork == null)
+            // The network of the task's current status is looked up first: finding it is what
+            // makes it the task's active network.
+            TaskStatusNetwork = MOT.Model.Network.NetworkPersistency.Instance.GetCurrentNetwork(MTask);
+            if (!MTask.HasActiveNetwork)
             {
-                TaskStatusNetwork = MOT.Model.Network.NetworkPersistency.Instance.GetCurrentNetwork(MTask);
+                return true;
             }
             if (TaskStatusNetwork == null || !TaskStatusNetwork.Item1.Mandatory)
             {
