@@ -147,6 +147,26 @@ namespace Tests.WelveVik
 			Assert.Equal("6011 6012 6013 6015 6016 6017", string.Join(" ", store.Rows(@"select distinct node_id from task_network_steps where task_id = 2101 order by node_id").Select(r => r["node_id"])));
 		}
 
+		// T15: the trip home starts and ends from the task's menu: the resource is on its trip back
+		// home (trip status 20) in between; the stand-in keeps the trip with its start and end and
+		// the resource's trip status.
+		[Fact]
+		public void TripHomeStartsAndEnds()
+		{
+			ResetTask(150, false);
+			program.Server.Store.Execute("delete from trips_home where username = 'flow'");
+			Assert.Equal(new[]
+			{
+				"before: trip status 0, start shown True, end shown False",
+				"started: trip status 20, start shown False, end shown True",
+				"ended: trip status 0",
+			}, program.Run(GetType(), nameof(TripHome)));
+			var store = program.Server.Store;
+			WaitFor(() => store.Scalar("select ended from trips_home where username = 'flow'") != null, 30);
+			Assert.Equal("1 ended, trip status 0", store.Scalar(@"select count(*) || ' ' || case when min(started) <= min(ended) then 'ended' else '?' end
+				|| ', trip status ' || (select trip_status from time_resource_status where username = 'flow') from trips_home where username = 'flow'"));
+		}
+
 		private static void TemplatesAndPriceList()
 		{
 			LoggedIn();
@@ -335,6 +355,27 @@ namespace Tests.WelveVik
 					Command("MiConfirm");
 				}
 				WaitFor(() => Stack.Last.Model != node || Stack.Dialogs.Count > 0, 30);
+			}
+		}
+
+		private static void TripHome()
+		{
+			try
+			{
+				var task = ActiveTask();
+				var resource = MLApplication.MLInstance.ResourceModel;
+				Func<string, bool> shown = field => ((MMenuCommand)typeof(global::MOT.ViewModel.Task.MLTaskDetailsViewModel).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(task)).Visible;
+				Fact("before: trip status " + resource.TripStatus + ", start shown " + shown("StartTripToHomeCommand") + ", end shown " + shown("EndTripToHomeCommand"));
+				Command("StartTripToHomeCommand");
+				WaitFor(() => resource.TripStatus == 20 && shown("EndTripToHomeCommand"), 30);
+				Fact("started: trip status " + resource.TripStatus + ", start shown " + shown("StartTripToHomeCommand") + ", end shown " + shown("EndTripToHomeCommand"));
+				Command("EndTripToHomeCommand");
+				WaitFor(() => resource.TripStatus == 0, 30);
+				Fact("ended: trip status " + resource.TripStatus);
+			}
+			finally
+			{
+				AtLoginScreen();
 			}
 		}
 

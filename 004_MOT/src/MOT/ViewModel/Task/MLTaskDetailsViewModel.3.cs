@@ -130,6 +130,8 @@ namespace MOT.ViewModel.Task
         private EventResult OnStartTripToHomePre(MEvent ev)
         {
             MLApplication.MLInstance.ResourceModel.StartTripToHome(new TripToHomeAsyncHandler());
+            // The trip commands follow the trip status just set.
+            SetMenusVisibilities();
 
             return null;
         }
@@ -137,6 +139,7 @@ namespace MOT.ViewModel.Task
         protected virtual EventResult OnEndTripToHomePre(MEvent ev)
         {
             MLApplication.MLInstance.ResourceModel.EndTripToHome(new TripToHomeAsyncHandler(), STACKMARK_OVERVIEW, false);
+            SetMenusVisibilities();
 
             return null;
         }
