@@ -59,13 +59,23 @@ namespace Tests.WelveVik
 		}
 
 		/// <summary>Page id of the login screen shown last.</summary>
-		public static string LoginPage() => LastScreen("/settings/LoginView.html");
+		public static string LoginPage()
+		{
+			// The login screen on top, whose page calls its view model (after a logout the page of
+			// the one before may still be the last added for a moment).
+			string id = null;
+			WaitFor(() => Screen() == "LoginViewModel" && Platform_Win.Controls.WebView.JsBridge.GetHandlerByPageId(id = LastScreen("/settings/LoginView.html")) != null);
+			return id;
+		}
 
 		/// <summary>Page id of the last screen of that page that the desktop page added.</summary>
 		public static string LastScreen(string page)
 		{
-			WaitFor(() => Script("addScreen(").Any(s => s.Contains(page)));
-			return AddedScreen(page, Script("addScreen(").Count(s => s.Contains(page))).Item1;
+			string id = null;
+			// The last one that the desktop page still shows (not removed since it was added).
+			WaitFor(() => (id = Script("addScreen(").Where(s => s.Contains(page)).Select(s => Regex.Match(s, @"addScreen\('([^']+)'").Groups[1].Value).LastOrDefault()) != null
+				&& !Script("removeScreen('" + id + "'").Any());
+			return id;
 		}
 
 		/// <summary>Page id and address of the count-th screen of that page that the desktop page added.</summary>
@@ -142,6 +152,8 @@ namespace Tests.WelveVik
 		/// </summary>
 		public static void LoggedIn(string user = "tech", string password = "secret")
 		{
+			// A screen is on top (none while the program changes the whole stack, as after a logout).
+			WaitFor(() => Screen() != "");
 			CloseDialogs();
 			if (Screen() == "LoginViewModel")
 				LogIn(user, password);

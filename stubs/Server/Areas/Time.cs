@@ -29,9 +29,9 @@ namespace Server
 		private const int WaitingApproval = 1, Accepted = 3;
 
 		/// <summary>
-		/// The resource's status with its current (started, not ended) and planned (next not
-		/// started) work day. The hash covers what the answer holds, so a client that holds it
-		/// gets the status again only after a change.
+		/// The resource's status with its current (started, not ended) and planned (the first not
+		/// started of today or later) work day. The hash covers what the answer holds, so a client
+		/// that holds it gets the status again only after a change.
 		/// </summary>
 		[Sync("RESOURCESTATUS")]
 		private static MSyncResult ResourceStatus(Call call, MSyncRequest request)
@@ -40,7 +40,7 @@ namespace Server
 			if (status == null)
 				return new MSyncResult { ErrorMessage = "No resource status for " + call.User };
 			var current = Calendar(call.Store, "c.started = 1 and c.ended = 0", call.User);
-			var planned = Calendar(call.Store, "c.started = 0 and c.ended = 0 and c.end_time >= @now", call.User);
+			var planned = Calendar(call.Store, "c.started = 0 and c.ended = 0 and c.end_time >= @today", call.User);
 			var result = new MResourceStatusSyncResult
 			{
 				Status = Convert.ToInt32(status["status"]),
@@ -163,7 +163,7 @@ namespace Server
 		{
 			var row = store.Rows("select c.*, a.code, a.activity, a.absence, a.office_hour, a.scheduling, a.paid from time_resource_calendars c " +
 				"join time_calendar_activities a on a.id = c.activity_id where c.username = @username and c.additional = 0 and a.absence = 0 and " +
-				condition + " order by c.begin_time limit 1", new { username, now = DateTime.Now }).FirstOrDefault();
+				condition + " order by c.begin_time limit 1", new { username, today = DateTime.Today }).FirstOrDefault();
 			if (row == null)
 				return null;
 			var id = Convert.ToInt32(row["id"]);
@@ -293,6 +293,21 @@ namespace Server
 			return new MRemoveCalendarResponse();
 		}
 
+		/// <summary>
+		/// The form of a calendar's report template that synchronizeForms hands out for a form
+		/// instance (its owner the calendar, its configuration the template): the template's form
+		/// (Workflow.Form) as that instance; null for an instance of no calendar template.
+		/// </summary>
+		public static MForm CalendarReportForm(Store store, MFormIns instance)
+		{
+			var templateId = store.Scalar("select form_template_id from time_report_templates where form_config = @config and form_owner = @owner and form_type = @type",
+				new { config = instance?.ConfigId, owner = instance?.OwnerId, type = instance?.FormType });
+			var form = templateId == null ? null : Workflow.Form(store, Convert.ToInt64(templateId));
+			if (form != null)
+				form.FormInstance = instance;
+			return form;
+		}
+
 		/// <summary>The reports filled for one of the user's calendars (calendarId, reports, motTime).</summary>
 		[Command("sendCalendarReport")]
 		private static object SendCalendarReport(Call call)
@@ -310,7 +325,8 @@ namespace Server
 					{
 						calendarId, templateId = templateId ?? report.EntityTemplReportTemplId, hid = report.Hid, status = report.Status, reportStatus = report.Report_Status,
 						formId = report.FormIns?.FormId, created = report.CreationTimeStamp ?? report.CreateDt ?? DateTime.Now, now = DateTime.Now,
-						content = string.Join("; ", (report.Entries ?? new List<MReportEntry>()).Select(e => e.ToString()))
+						content = string.Join("; ", (report.Entries ?? new List<MReportEntry>()).Where(e => e.Fieldvalue != null).Select(e => e.Fieldname + "=" + e.Fieldvalue)
+							.Concat((report.FormReport?.Fields() ?? Enumerable.Empty<IFormField>()).Where(f => (f.SubmitValue ?? f.DataValue) != null).Select(f => f.FieldName + "=" + (f.SubmitValue ?? f.DataValue))))
 					});
 			}
 			return null;

@@ -369,6 +369,7 @@ insert into profile_grants values
   ('TECHNICIAN', 'MonoMOT.DOWNLOAD_TGEURO_MATRIX', 'w'),
   ('TECHNICIAN', 'MonoMOT.TASKAPPOINTMENT_AND_ONHOLD', 'w');
 
+-- Keys as the client looks them up: the type "MonoMOT" and the key (ParametersStorage.Get).
 insert into parameters (param_type, param_name, value) values
   ('MonoMOT', 'ENABLE_SAFETYTEST', '1'),
   ('MonoMOT', 'ENABLE_MACHINE_BLOCKED', '1');
