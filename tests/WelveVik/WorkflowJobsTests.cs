@@ -76,6 +76,97 @@ namespace Tests.WelveVik
 				|| ' stock ' || (select quantity from stock where id = 5201) || ' visits ' || (select count(*) from task_works where task_id = t.id and leave_field is not null) from tasks t where t.id = 2101"));
 		}
 
+		// T6: the service visit in work goes on hold four ways: plainly, into the workbasket, with an
+		// appointment chosen in the calendar, with a slot the server offers (getPlanningAppointments);
+		// each through the hold's report list (its reason report optional), the stand-in keeping
+		// the hold, the workbasket, the appointment and the booked slot.
+		[Fact]
+		public void HoldPlainWorkbasketAppointmentSlot()
+		{
+			var store = program.Server.Store;
+			var facts = new System.Collections.Generic.List<string>();
+			foreach (var job in new[] { nameof(HoldPlain), nameof(HoldIntoWorkbasket), nameof(HoldWithAppointment), nameof(HoldWithSlot) })
+			{
+				ResetTask(150, false);
+				facts.AddRange(program.Run(GetType(), job));
+				facts.Add("stored: " + store.Scalar(@"select c.current_status || '>' || c.new_status || ' workbasket ' || coalesce(c.into_workbasket, 0)
+					|| ' appointment ' || coalesce(strftime('%H:%M', c.appointment_start) || '-' || strftime('%H:%M', c.appointment_end), '-')
+					|| ' slot ' || coalesce(strftime('%H:%M', c.slot_start), '-') || ', task ' || t.status || ' ' || t.in_workbasket
+					|| ', booked ' || (select count(*) from appointment_slots where task_id = t.id and booked = 1)
+					from task_status_changes c join tasks t on t.id = c.task_id where c.task_id = 2101 order by c.id desc limit 1"));
+				store.Execute("update appointment_slots set booked = 0 where task_id = 2101");
+			}
+			Assert.Equal(new[]
+			{
+				"hold list 150>160: HoldReason",
+				"held: 160",
+				"stored: 150>160 workbasket 0 appointment - slot -, task 160 0, booked 0",
+				"hold list 150>160: HoldReason",
+				"held: 160",
+				"stored: 150>160 workbasket 1 appointment - slot -, task 160 1, booked 0",
+				"hold list 150>160: HoldReason",
+				"appointment: 09:30-11:00",
+				"held: 160",
+				"stored: 150>160 workbasket 0 appointment 09:30-11:00 slot -, task 160 0, booked 0",
+				"hold list 150>160: HoldReason",
+				"slots: 08:00-10:00, 13:00-15:00",
+				"held: 160",
+				"stored: 150>160 workbasket 0 appointment - slot 08:00, task 160 0, booked 1",
+			}, facts);
+		}
+
+		// T14: the guided diagnosis of a service visit in work (task type 5: its status changes wait
+		// for it). It runs from the task's menu step by step (a decision, a step with a form) to its
+		// end, is restarted and run the other way; the in-work report then sends its result inside
+		// changeTaskStatus, which the stand-in keeps with the steps the workflow passed.
+		[Fact]
+		public void GuidedWorkflowRunsAndRestarts()
+		{
+			ResetTask(150, false, 5);
+			Assert.Equal(new[]
+			{
+				"waiting: Execute network True, Complete False",
+				"step CheckPump: Check the drain pump",
+				"step PumpBlocked: Is the pump blocked?, decisions Yes, No",
+				"step CleanPump: Clean the pump",
+				"step SafetyCheck: Safety check, form EarthTested InsulationTested Remarks",
+				"finished: Network is finished",
+				"done: Execute network False, Complete True",
+				"restarted: Execute network True, Complete False",
+				"step CheckPump: Check the drain pump",
+				"step PumpBlocked: Is the pump blocked?, decisions Yes, No",
+				"step ReplacePump: Replace the pump",
+				"step SafetyCheck: Safety check, form EarthTested InsulationTested Remarks",
+				"finished: Network is finished",
+				"in work report sent: 150",
+			}, program.Run(GetType(), nameof(GuidedWorkflow)));
+			var store = program.Server.Store;
+			WaitFor(() => (long)store.Scalar("select count(*) from task_network_results where task_id = 2101") > 0, 30);
+			Assert.Equal("150>150 Diagnosis Completed", store.Scalar(@"select c.current_status || '>' || c.new_status || ' ' || n.process_name || ' ' || r.state
+				from task_status_changes c join task_network_results r on r.status_change_id = c.id join networks n on n.id = r.network_id where c.task_id = 2101"));
+			Assert.Equal("6011 6012 6013 6015 6016 6017", string.Join(" ", store.Rows(@"select distinct node_id from task_network_steps where task_id = 2101 order by node_id").Select(r => r["node_id"])));
+		}
+
+		// T15: the trip home starts and ends from the task's menu: the resource is on its trip back
+		// home (trip status 20) in between; the stand-in keeps the trip with its start and end and
+		// the resource's trip status.
+		[Fact]
+		public void TripHomeStartsAndEnds()
+		{
+			ResetTask(150, false);
+			program.Server.Store.Execute("delete from trips_home where username = 'flow'");
+			Assert.Equal(new[]
+			{
+				"before: trip status 0, start shown True, end shown False",
+				"started: trip status 20, start shown False, end shown True",
+				"ended: trip status 0",
+			}, program.Run(GetType(), nameof(TripHome)));
+			var store = program.Server.Store;
+			WaitFor(() => store.Scalar("select ended from trips_home where username = 'flow'") != null, 30);
+			Assert.Equal("1 ended, trip status 0", store.Scalar(@"select count(*) || ' ' || case when min(started) <= min(ended) then 'ended' else '?' end
+				|| ', trip status ' || (select trip_status from time_resource_status where username = 'flow') from trips_home where username = 'flow'"));
+		}
+
 		private static void TemplatesAndPriceList()
 		{
 			LoggedIn();
@@ -134,6 +225,160 @@ namespace Tests.WelveVik
 			}
 		}
 
+		private static void HoldPlain() => Hold("MiHold", list => { });
+
+		private static void HoldIntoWorkbasket() => Hold("MiHoldInWorkbasket", list => { });
+
+		/// <summary>The appointment: a day of the calendar (tomorrow 09:30) and its end (11:00) on the confirmation page.</summary>
+		private static void HoldWithAppointment() => Hold("MiHoldAndSetAppointment", list =>
+		{
+			UI(list.OnSetAppointment);
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.TaskAppointment.SetTaskAppointmentDateSearchViewModel, 30);
+			var calendar = (global::MOT.ViewModel.TaskAppointment.SetTaskAppointmentDateSearchViewModel)Stack.Last.Model;
+			var day = DateTime.Today.AddDays(1);
+			UI(() => calendar.OnCalendarSlotSelected(day.AddHours(9.5)));
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Report.SetAppointmentAndOnHoldConfirmationVm, 30);
+			var confirmation = (global::MOT.ViewModel.Report.SetAppointmentAndOnHoldConfirmationVm)Stack.Last.Model;
+			UI(() => confirmation.TimeAppointmentTo = day.AddHours(11));
+			Command("OkCommand");
+			WaitFor(() => Stack.Last.Model == list && list.AppointmentInterval.EndTime != null, 30);
+			Fact("appointment: " + list.AppointmentInterval.StartTime?.ToString("HH:mm") + "-" + list.AppointmentInterval.EndTime?.ToString("HH:mm"));
+		});
+
+		/// <summary>The slot: the booking page asks the server for the slots of type 10 and books the first.</summary>
+		private static void HoldWithSlot() => Hold("MiHoldAndSetAppointmentSlot", list =>
+		{
+			UI(list.OnAppointmentBooking);
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel, 30);
+			var booking = (global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel)Stack.Last.Model;
+			var page = LastScreen("/task/AppointmentBooking.html");
+			Enter(page, "slotType", "SlotType", "10");
+			Command("RequestAppointments");
+			WaitFor(() => booking.AppointmentSlots.Count > 0, 30);
+			Fact("slots: " + string.Join(", ", booking.AppointmentSlots.Select(a => a.StartDt?.ToString("HH:mm") + "-" + a.EndDt?.ToString("HH:mm"))));
+			var slot = booking.AppointmentSlots[0];
+			UI(() => booking.SelectSlot(slot.StartDt.Value, slot.EndDt.Value, slot.SlotType));
+			WaitFor(() => Stack.Dialogs.Count > 0, 30);
+			UI(() => booking.SelectSlotConfirmed(null));
+			CloseDialogs();
+			WaitFor(() => Stack.Last.Model == list && list.AppointmentSlot.StartDt != null, 30);
+		});
+
+		/// <summary>
+		/// The task in work goes on hold through a hold command of its overview: the hold's report
+		/// list opens (its reason report is optional), the variant does its part, Proceed holds.
+		/// </summary>
+		private static void Hold(string command, Action<global::MOT.ViewModel.Report.ChangeTaskStatusReportListViewModel> variant)
+		{
+			try
+			{
+				ActiveTask();
+				Command(command);
+				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Report.ChangeTaskStatusReportListViewModel, 30);
+				var list = (global::MOT.ViewModel.Report.ChangeTaskStatusReportListViewModel)Stack.Last.Model;
+				Fact("hold list " + list.SourceStatus + ">" + list.DestinationStatus + ": " + string.Join(" ", list.ReportRows.Select(r => r.Context.ReportTemplate.ReportName)));
+				variant(list);
+				Command("ProceedCommand");
+				Fact("held: " + StatusBecomes(160, 60));
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		private static void GuidedWorkflow()
+		{
+			try
+			{
+				var task = ActiveTask();
+				Fact("waiting: " + Menus(task));
+				Command("MiExecuteNetwork");
+				RunWorkflow("Yes");
+				task = BackToTask();
+				Fact("done: " + Menus(task));
+				Command("MiRestartNetwork");
+				WaitFor(() => Stack.Dialogs.Count > 0, 30);
+				var confirm = (global::AppBase.X.UIX.YesNoCancelDialogVM)global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper().GetModel();
+				UI(() => confirm.YesCommand.Execute(null));
+				WaitFor(() => task.Menus.Any(m => m.Visible && m.Text == "Execute network") && Stack.Dialogs.Count == 0, 30);
+				Fact("restarted: " + Menus(task));
+				Command("MiExecuteNetwork");
+				RunWorkflow("No");
+				BackToTask();
+				var sent = DateTime.Now;
+				Command("MiInWorkReport");
+				WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.LastChangeTaskStatusActionEnd > sent, 60);
+				Fact("in work report sent: " + Status());
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		/// <summary>The status commands that wait for the workflow: Execute network and Complete shown or not.</summary>
+		private static string Menus(global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel task)
+		{
+			WaitFor(() => Stack.Dialogs.Count == 0, 30);
+			System.Threading.Thread.Sleep(500);
+			Func<string, bool> shown = text => task.Menus.Any(m => m.Visible && m.Text == text);
+			return "Execute network " + shown("Execute network") + ", Complete " + shown("Complete");
+		}
+
+		/// <summary>
+		/// Runs the workflow that opened as its step pages do: each step's form filled (its
+		/// checkboxes ticked) and confirmed, the decision taken by its name, to the end.
+		/// </summary>
+		private static void RunWorkflow(string decision)
+		{
+			while (true)
+			{
+				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Networks.NodeViewModel || Stack.Dialogs.Count > 0, 30);
+				if (Stack.Dialogs.Count > 0)
+				{
+					Fact("finished: " + (global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel() as global::AppBase.X.UIX.YesNoCancelDialogVM)?.Message);
+					CloseDialogs();
+					return;
+				}
+				var node = (global::MOT.ViewModel.Networks.NodeViewModel)Stack.Last.Model;
+				if (node.Node.TypeName != "Start" && node.Node.TypeName != "End")
+					Fact("step " + node.Node.Name + ": " + node.Node.LocalizedText
+						+ (node.Links.Count > 0 ? ", decisions " + string.Join(", ", node.Links.Select(l => l.Name)) : "")
+						+ (node.FormCount > 0 ? ", form " + string.Join(" ", node.UiFormModels.SelectMany(m => m.Form.Fields).Select(f => f.Name)) : ""));
+				if (node.Links.Count > 0)
+					UI(() => node.ExecuteDecision(decision));
+				else
+				{
+					foreach (var field in node.UiFormModels.SelectMany(m => m.Form.Fields).Where(f => f.FieldType == "Checkbox"))
+						UI(() => field.Value = true);
+					Command("MiConfirm");
+				}
+				WaitFor(() => Stack.Last.Model != node || Stack.Dialogs.Count > 0, 30);
+			}
+		}
+
+		private static void TripHome()
+		{
+			try
+			{
+				var task = ActiveTask();
+				var resource = MLApplication.MLInstance.ResourceModel;
+				Func<string, bool> shown = field => ((MMenuCommand)typeof(global::MOT.ViewModel.Task.MLTaskDetailsViewModel).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(task)).Visible;
+				Fact("before: trip status " + resource.TripStatus + ", start shown " + shown("StartTripToHomeCommand") + ", end shown " + shown("EndTripToHomeCommand"));
+				Command("StartTripToHomeCommand");
+				WaitFor(() => resource.TripStatus == 20 && shown("EndTripToHomeCommand"), 30);
+				Fact("started: trip status " + resource.TripStatus + ", start shown " + shown("StartTripToHomeCommand") + ", end shown " + shown("EndTripToHomeCommand"));
+				Command("EndTripToHomeCommand");
+				WaitFor(() => resource.TripStatus == 0, 30);
+				Fact("ended: trip status " + resource.TripStatus);
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
 		/// <summary>The service report that completing opens: its fields filled, confirmed; the summary it shows then.</summary>
 		private static global::MOT.ViewModel.Report.FormReport.FormReportViewModel FillServiceReport()
 		{
@@ -178,16 +423,19 @@ namespace Tests.WelveVik
 		// ---- helpers ---------------------------------------------------------------------------
 
 		/// <summary>The store's task 2101 back in a status, without visits, status changes or reports.</summary>
-		private void ResetTask(int status, bool measurementNeeded)
+		private void ResetTask(int status, bool measurementNeeded, int taskType = 4)
 		{
 			var store = program.Server.Store;
 			store.Execute(@"update tasks set status = @status, previous_status = 80, in_workbasket = 0, closed_dt = null, measurement_needed = @measurementNeeded,
-				measurement_exists = 0, charge_measurement = 0, changed = datetime('now') where id = @TaskId", new { status, measurementNeeded, TaskId });
+				measurement_exists = 0, charge_measurement = 0, task_type_id = @taskType, changed = datetime('now') where id = @TaskId", new { status, measurementNeeded, taskType, TaskId });
 			foreach (var table in new[] { "task_works", "used_materials", "returned_materials", "missing_materials", "task_status_changes", "task_reports", "task_measurements", "p2c_offers",
-				"task_events", "task_preordered_materials", "task_machine_blocked" })
+				"task_events", "task_preordered_materials", "task_machine_blocked", "task_network_results", "task_network_steps", "task_networks" })
 				store.Execute("delete from " + table + " where task_id = @TaskId", new { TaskId });
 			store.Execute("delete from task_report_values where report_id not in (select id from task_reports)");
 			store.Execute("update stock set quantity = 20 where id = 5201");
+			if (status >= 140)
+				store.Execute(@"insert into task_works (task_id, task_alloc_id, username, trip_started, enter_field, work_started)
+					values (@TaskId, 7201, 'flow', datetime('now', '-40 minutes'), case when @status >= 150 then datetime('now', '-20 minutes') end, case when @status >= 150 then datetime('now', '-20 minutes') end)", new { TaskId, status });
 			store.Execute("update time_resource_status set trip_status = 0 where username = 'flow'");
 		}
 
@@ -207,7 +455,13 @@ namespace Tests.WelveVik
 				Enter(login, "password", "Password", "secret");
 				Click(login, "login", "LoginCommand");
 				LoginTests.Settled();
-				WaitFor(() => Screen() != "LoginViewModel" || Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)", 60);
+				try
+				{
+					WaitFor(() => Screen() != "" && Screen() != "LoginViewModel", 30);
+				}
+				catch (TimeoutException)
+				{
+				}
 			}
 			WaitFor(() => Screen() != "" && Screen() != "LoginViewModel", 60);
 			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == TaskId, 60);
