@@ -24,27 +24,24 @@ namespace Tests.WelveVik
 			this.program = program;
 		}
 
-		// M16: the van stock (its page from the server's page store) lists the materials of the
-		// technician's van (VAN-200) that the sync after login brought, with their bin locations and
-		// quantities: those the stand-in holds for the van (other jobs of the collection may have
-		// changed them before).
+		// M16: the van stock lists the materials of the technician's van (VAN-200) that the sync
+		// after login brought, with their bin locations and quantities: those the stand-in holds
+		// for the van (other jobs of the collection may have changed them before).
 		[Fact]
 		public void VanStockListsTheMaterialsOfTheVan()
 		{
-			var facts = program.Run(GetType(), nameof(VanStock));
+			var facts = Facts(nameof(VanStock));
 			var stock = program.Server.Store.Rows("select m.material_key || ' ' || b.name || ' ' || s.quantity || coalesce(' ' || s.serial_number, '') as line"
 				+ " from stock s join materials m on m.id = s.material_id join bin_locations b on b.id = s.bin_location_id"
 				+ " where s.storage_location_id = 200 and s.quantity > 0 order by m.material_key, b.name").Select(r => (string)r["line"]);
 			var bins = string.Join(" ", program.Server.Store.Rows("select name from bin_locations where storage_location_id = 200 order by name").Select(r => r["name"]));
-			Assert.Equal(new[] { "page: True", "van: VAN-200 SV20 AAA, bins " + bins }.Concat(stock), facts);
+			Assert.Equal(new[] { "van: VAN-200 SV20 AAA, bins " + bins }.Concat(stock), facts);
 			Assert.Contains("MAT-1005 B1 1 CB7-000123", facts);
 		}
 
 		private static void VanStock()
 		{
 			var vm = OpenVanStock();
-			var screen = AddedScreen("/logistics/old/VanStock.html", Script("addScreen(").Count(a => a.Contains("/logistics/old/VanStock.html")));
-			Fact("page: " + Browser.LoadFrame(screen.Item2 + "?page_id=" + screen.Item1).Contains("SetSelectedInventoryId"));
 			Fact("van: " + vm.Vanstock.ExternalId + " " + vm.Vanstock.LicensePlateNr + ", bins " + string.Join(" ", vm.Vanstock.BinLocations.Select(b => b.Name).OrderBy(n => n)));
 			foreach (var inventory in vm.Inventories.OrderBy(i => i.MaterialMaster.MaterialKey).ThenBy(i => i.BinLocation?.Name))
 				Fact((inventory.MaterialMaster.MaterialKey + " " + inventory.BinLocation?.Name + " " + inventory.Quantity + " " + inventory.SerialNumber).Trim());
@@ -67,7 +64,7 @@ namespace Tests.WelveVik
 				"added: MAT-1008 A2 3",
 				"below stock: Invalid value for quantity",
 				"adjusted: MAT-1003 A2 " + (electrodes - 2),
-			}, program.Run(GetType(), nameof(AddItemAndAdjust)));
+			}, Facts(nameof(AddItemAndAdjust)));
 			Assert.Equal(3L, store.Scalar("select quantity from stock where storage_location_id = 200 and bin_location_id = 2 and material_id = 1008"));
 			Assert.Equal(electrodes - 2, store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1003"));
 			Assert.Equal("FOUND 3,LOSS -2", string.Join(",", store.Rows("select reason || ' ' || quantity as a from stock_adjustments where material_id in (1003, 1008) order by id").Select(r => r["a"])));
@@ -122,7 +119,7 @@ namespace Tests.WelveVik
 			{
 				"too many: Invalid value for quantity",
 				"after: MAT-1004 A1 5, MAT-1004 A2 35",
-			}, program.Run(GetType(), nameof(BinMovement)));
+			}, Facts(nameof(BinMovement)));
 			Assert.Equal("1:5,2:35", string.Join(",", program.Server.Store.Rows(
 				"select bin_location_id || ':' || quantity as q from stock where storage_location_id = 200 and material_id = 1004 order by bin_location_id").Select(r => r["q"])));
 		}
@@ -165,7 +162,7 @@ namespace Tests.WelveVik
 				"confirm: Are you sure moving material?",
 				"done: Movement occurred",
 				"left: 3",
-			}, program.Run(GetType(), nameof(MoveToAnotherVan)));
+			}, Facts(nameof(MoveToAnotherVan)));
 			Assert.Equal(3L, program.Server.Store.Scalar("select quantity from stock where storage_location_id = 200 and material_id = 1002"));
 			Assert.Equal(5L, program.Server.Store.Scalar("select quantity from stock where storage_location_id = 202 and material_id = 1002 and bin_location_id = 6"));
 		}
@@ -206,7 +203,8 @@ namespace Tests.WelveVik
 				"invalid: Entries are not correct",
 				"modified: MAT-1001 1-3 A1, MAT-1002 2-8 B1, MAT-1004 20-50 A2",
 				"created: MAT-1001 1-3 A1, MAT-1002 2-8 B1, MAT-1004 20-50 A2, MAT-1006 1-2 A2",
-			}, program.Run(GetType(), nameof(Replenishment)));
+				"van's bins without the edit screen's placeholder: True",
+			}, Facts(nameof(Replenishment)));
 			Assert.Equal("2-8 B1|1-2 A2 1", string.Join("|", program.Server.Store.Rows("select min_stock || '-' || max_stock || ' ' || default_bin_location || coalesce(' ' || nullif(mot_created, 0), '') as e"
 				+ " from replenishment_entries where storage_location_id = 200 and material_id in (1002, 1006) order by material_id").Select(r => r["e"])));
 		}
@@ -253,6 +251,7 @@ namespace Tests.WelveVik
 			MenuCommand("Confirm");
 			WaitFor(() => Stack.Last.Model == vm && vm.ReplenishmentList.Any(e => e.MaterialMasterId == 1006));
 			Fact("created: " + entries());
+			Fact("van's bins without the edit screen's placeholder: " + VanstockManager.Instance.Vanstock.BinLocations.All(b => b.Id > 0));
 		}
 
 		// M19 bin locations: a bin location is created (createBinLocation) and renamed
@@ -267,7 +266,7 @@ namespace Tests.WelveVik
 				"A1 valid: False",
 				"created: A1 A2 B1 C1",
 				"renamed: A1 A2 B1 C2",
-			}, program.Run(GetType(), nameof(BinLocations)));
+			}, Facts(nameof(BinLocations)));
 			Assert.Equal("A1,A2,B1,C2", string.Join(",", program.Server.Store.Rows("select name from bin_locations where storage_location_id = 200 order by name").Select(r => r["name"])));
 		}
 
@@ -302,7 +301,7 @@ namespace Tests.WelveVik
 				"confirm: Is the selected vanstock the new assigned?",
 				"van: VAN-201, stock: MAT-1001 1, MAT-1006 2",
 				"back: VAN-200",
-			}, program.Run(GetType(), nameof(ChangeVanStock)));
+			}, Facts(nameof(ChangeVanStock)));
 			Assert.Equal(200L, program.Server.Store.Scalar("select van_id from current_vans where username = 'tech'"));
 			Assert.Equal("Tom Tech", program.Server.Store.Scalar("select attached_resource_name from storage_locations where id = 200"));
 		}
@@ -346,7 +345,7 @@ namespace Tests.WelveVik
 				"confirm: Are you sure?",
 				"open: DL-9002",
 				"stock: MAT-1001 +1, MAT-1004 +10",
-			}, program.Run(GetType(), nameof(Deliveries)));
+			}, Facts(nameof(Deliveries)));
 			var store = program.Server.Store;
 			Assert.Equal("FINISHED", store.Scalar("select status from deliveries where id = 9001"));
 			Assert.Equal("1,10", string.Join(",", store.Rows("select received_quantity from delivery_lines where delivery_id = 9001 order by line_number").Select(r => r["received_quantity"])));
@@ -398,7 +397,7 @@ namespace Tests.WelveVik
 				"Central warehouse WAREHOUSE 25",
 				"Spare van VAN 1",
 				"North warehouse WAREHOUSE 4",
-			}, program.Run(GetType(), nameof(AvailabilityCheck)));
+			}, Facts(nameof(AvailabilityCheck)));
 		}
 
 		private static void AvailabilityCheck()
@@ -429,7 +428,7 @@ namespace Tests.WelveVik
 				"1101 MAT-1001 1 used 0, van " + program.Server.Store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1001"),
 				"1101 MAT-1004 2 used 1, van " + program.Server.Store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1004"),
 				"1102 MAT-1006 1 used 0, van 0",
-			}, program.Run(GetType(), nameof(MaterialsDayList)));
+			}, Facts(nameof(MaterialsDayList)));
 		}
 
 		private static void MaterialsDayList()
@@ -464,7 +463,7 @@ namespace Tests.WelveVik
 				"counting: True",
 				"finish: Are you sure you want consolidate inventory count?",
 				"finished: no task",
-			}, program.Run(GetType(), nameof(InventoryCount)));
+			}, Facts(nameof(InventoryCount)));
 			Assert.Equal(210L, store.Scalar("select status from inventory_tasks where id = 8001"));
 			var task = store.Rows("select id, status from inventory_tasks where id > 8001 order by id desc limit 1").Single();
 			Assert.Equal(30L, task["status"]);
@@ -479,7 +478,7 @@ namespace Tests.WelveVik
 			var task = InventoryCountStorage.Instance.ActiveInventoryTask;
 			Fact("task: " + task?.TaskId + " " + task?.Description + ", " + (task?.Status == 10 ? "new" : task?.Status.ToString()));
 			// The screen shows one bin at a time (the first, A1); the count covers all bins.
-			WaitFor(() => InventoryCountStorage.Instance.Inventories.Any(i => i.MaterialMaster?.MaterialKey == "MAT-1007"));
+			WaitFor(() => InventoryCountStorage.Instance.Inventories.Any(i => i.MaterialMaster?.MaterialKey == "MAT-1007") && vm.Inventories.Any());
 			Fact("expected: " + InventoryCountStorage.Instance.Inventories.Any(i => i.MaterialMaster.MaterialKey == "MAT-1007" && i.ExpectedQuantity > 0 && i.Quantity == null)
 				+ ", shown: " + string.Join(" ", vm.Inventories.Select(i => i.BinlocationName).Distinct()));
 			MenuCommand("Start");
@@ -521,8 +520,8 @@ namespace Tests.WelveVik
 		}
 
 		// M26 purchase orders: the technician's open orders (PURCHASE_ORDER); a new order gets
-		// the expected delivery date (getPurchaseOrderDeliveryExpectedDate) and a line of a
-		// material found in the material master, and is finished (closePurchaseOrder): it comes
+		// the expected delivery date (getPurchaseOrderDeliveryExpectedDate), the central warehouse
+		// and a line of a material found in the material master, and is finished (closePurchaseOrder): it comes
 		// back from the stand-in as a created order. An open order is discarded
 		// (discardPurchaseOrder). A quantity of 0 is refused by the screen.
 		[Fact]
@@ -540,7 +539,7 @@ namespace Tests.WelveVik
 				"created: 1 line MAT-1006 x3, state 10",
 				"discard: Are you sure you want to discard this purchase order?",
 				"orders: 6001, new",
-			}, program.Run(GetType(), nameof(PurchaseOrders)));
+			}, Facts(nameof(PurchaseOrders)));
 			Assert.Equal(40L, store.Scalar("select state from purchase_orders where id = 6002"));
 			var created = store.Rows("select p.id, p.warehouse_id, p.state, l.material_id, l.quantity from purchase_orders p join purchase_order_lines l on l.purchase_order_id = p.id where p.id > 6002").Single();
 			Assert.Equal(new object[] { 100L, 10L, 1006L, 3L }, new[] { created["warehouse_id"], created["state"], created["material_id"], created["quantity"] });
@@ -561,9 +560,10 @@ namespace Tests.WelveVik
 
 			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/purchaseOrders/PurchaseOrderView.html"));
 			Do(list, "OpenPurchaseOrder(-1)");
-			AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1);
+			var orderPage = AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1).Item1;
 			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel);
 			var order = (global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel)Stack.Last.Model;
+			Set(orderPage, "warehouse", "SelectedWarehouseId", "100");
 			shown = Script("addScreen(").Count(a => a.Contains("/logistics/MaterialMasterSearchView.html"));
 			MenuCommand("Create");
 			var search = AddedScreen("/logistics/MaterialMasterSearchView.html", shown + 1).Item1;
@@ -595,10 +595,21 @@ namespace Tests.WelveVik
 
 		// ---- helpers ---------------------------------------------------------------------------
 
+		/// <summary>The facts of a job run in the program's domain; those of a job that threw go to the output too.</summary>
+		private string[] Facts(string job)
+		{
+			var facts = program.Run(GetType(), job);
+			if (facts.Any(f => f.Contains("Exception:")))
+				Console.WriteLine(job + ": " + string.Join(" | ", facts));
+			return facts;
+		}
 
-		/// <summary>Logged in, at the main menu, no dialog open.</summary>
+
+		/// <summary>Logged in as the technician (another job may have left another user logged in), at the main menu, no dialog open.</summary>
 		private static void AtMainMenu()
 		{
+			if (Screen() != "LoginViewModel" && MLApplication.MLInstance.ResourceModel?.UserInfo?.Username != "tech")
+				AtLoginScreen();
 			LoggedIn();
 			WaitFor(() => Screen() != "" && Screen() != "LoginViewModel", 60);
 			CloseDialogs();

@@ -276,7 +276,8 @@ namespace MOT.Storage.OM
                 SplitValue = this.SplitValue,
                 SerialNr = this.SerialNr,
                 MaterialMasterId = this.MaterialMasterId,
-                MMaterialMaster = (MMaterialMaster)this.MaterialMaster.Value,
+                // The stored material may be any IMaterialMaster (a query row kept by another sync).
+                MMaterialMaster = this.MaterialMaster.Value as MMaterialMaster ?? (this.MaterialMaster.Value is { } material ? new MMaterialMaster(material) : null),
                 TagNr = this.TagNr,
                 BatchNr = this.BatchNr,
                 Quantity = this.Quantity,
