@@ -1,6 +1,16 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Text;
+using AppBase.X.UIX;
+using EvviRel.AppBase.X;
 using MOT;
+using MOT.Communication;
+using MOT.Managers;
+using MOT.Synchronization;
+using MOT.ViewModel.ChangePassword;
 using MOT.ViewModel.Login;
+using MOT.ViewModel.MainMenu;
 using Xunit;
 using static Tests.WelveVik.Driver;
 
@@ -57,6 +67,338 @@ namespace Tests.WelveVik
 			}
 		}
 
+		// L6: the login screen's settings send the program's log files with the user name and
+		// password typed there (no session yet); the stand-in keeps them for that user.
+		[Fact]
+		public void SendLogFilesFromTheLoginSettings()
+		{
+			var before = LogFiles();
+			Assert.Equal(new[] { "message: Log files successfully sent" }, program.Run(GetType(), nameof(SendLogFromSettings)));
+			Assert.True(LogFiles() > before);
+		}
+
+		// C2: the configuration menu sends the log files after the user confirms, in the session.
+		[Fact]
+		public void SendLogFilesFromTheConfigurationMenu()
+		{
+			var before = LogFiles();
+			Assert.Equal(new[] { "confirm: You are going to send the LOG files to the server. Proceed?", "message: Log files successfully sent" },
+				program.Run(GetType(), nameof(SendLogFromConfiguration)));
+			Assert.True(LogFiles() > before);
+		}
+
+		// C1: changing the password: a wrong current password is refused with the stand-in's
+		// message on the page; the right one stores the new password, so the old one then fails
+		// ("Access denied") and the new one logs in. The seed's password is put back afterwards.
+		[Fact]
+		public void ChangePasswordReplacesTheOldOne()
+		{
+			try
+			{
+				Assert.Equal(new[]
+				{
+					"error: The current password is not correct",
+					"changed, back on: " + true,
+					"old password: Access denied",
+					"new password logs in: True",
+				}, program.Run(GetType(), nameof(ChangePassword)));
+				Assert.Equal("secret2", program.Server.Store.Scalar("select password from users where username = 'tech'"));
+			}
+			finally
+			{
+				program.Server.Store.Execute("update users set password = 'secret' where username = 'tech'");
+			}
+		}
+
+		// M39: logging out from the menu brings back the login screen, and the stand-in ends the
+		// session (notifyLogout).
+		[Fact]
+		public void LogoutEndsTheSession()
+		{
+			var facts = program.Run(GetType(), nameof(LogOut));
+			Assert.Equal("screen: LoginViewModel", facts[1]);
+			var token = facts[0].Substring("session: ".Length);
+			WaitFor(() => program.Server.Store.Scalar("select logged_out from sessions where token = @token", new { token }) != null);
+		}
+
+		// M31: the technician switches to the user multi: the first switch offers multi's two
+		// profiles, the second with the profile chosen logs multi in; the stand-in opened multi's
+		// session for the technician.
+		[Fact]
+		public void SwitchUserLogsInTheOtherUser()
+		{
+			Assert.Equal(new[] { "profiles: TECHNICIAN, DISPATCHER", "user: multi, profile: TECHNICIAN, menu: True" }, program.Run(GetType(), nameof(SwitchUser)));
+			Assert.Equal("tech", program.Server.Store.Scalar("select switched_by from sessions where username = 'multi' and profile = 'TECHNICIAN' order by created desc limit 1"));
+		}
+
+		// M32: the user multi, logged in with TECHNICIAN, switches to DISPATCHER: the program logs
+		// in again with it (doLogin) and the stand-in's session takes the new profile.
+		[Fact]
+		public void SwitchProfileLogsInWithTheOtherProfile()
+		{
+			var facts = program.Run(GetType(), nameof(SwitchProfile));
+			Assert.Equal(new[] { "profiles: TECHNICIAN, DISPATCHER", "profile: DISPATCHER, menu: True" }, facts.Skip(1));
+			var token = facts[0].Substring("session: ".Length);
+			Assert.Equal("DISPATCHER", program.Server.Store.Scalar("select profile from sessions where token = @token", new { token }));
+		}
+
+		// M34: synchronising the active order from the menu runs the task sync of the active task
+		// (which asks the stand-in for it, getActiveTaskInfo).
+		[Fact]
+		public void SynchroniseActiveOrderSyncsTheActiveTask()
+		{
+			Assert.Equal(new[] { "active task synchronised: True" }, program.Run(GetType(), nameof(SynchroniseActiveOrder)));
+		}
+
+		// M37, M38: going offline from the menu: the stand-in switches the user at once
+		// (goOffline, QrOfflineStatus) and the program works offline; going online asks for the
+		// password again, then the stand-in switches back (goOnline) and the program is online.
+		[Fact]
+		public void GoOfflineAndOnline()
+		{
+			Assert.Equal(new[] { "offline: True", "password asked: True", "online: True" }, program.Run(GetType(), nameof(OfflineAndOnline)));
+			Assert.Equal("1,0", string.Join(",", program.Server.Store.Rows("select offline from offline_processes where username = 'tech' order by id desc limit 2")
+				.Select(r => r["offline"]).Reverse()));
+		}
+
+		// The main menu's counters show what the program's storages hold, and follow them: a
+		// delivery that the delivery storage lists counts at once, and no more once gone.
+		[Fact]
+		public void MenuCountersFollowTheStorages()
+		{
+			Assert.Equal(new[] { "counters as stored: True", "deliveries after one more: +1", "after it is gone: +0" },
+				program.Run(GetType(), nameof(MenuCounters)));
+		}
+
+		private int LogFiles() => Convert.ToInt32(program.Server.Store.Scalar("select count(*) from log_files where username = 'tech'"));
+
+		private static void SendLogFromSettings()
+		{
+			AtLoginScreen();
+			// The communication of the last session has ended (its thread notices a stop on its next round).
+			var app = MLApplication.MLInstance;
+			WaitFor(() => app.MonoService != null || app.MainCommunicationManager == null || app.MainCommunicationManager.Status == CommunicationManager.ConnectionStatus.Stopped);
+			var login = LoginPage();
+			var shown = Script("addScreen(").Count(s => s.Contains("/settings/SettingsView.html"));
+			Click(login, "settings", "SettingsCommand");
+			var settings = AddedScreen("/settings/SettingsView.html", shown + 1).Item1;
+			WaitFor(() => Platform_Win.Controls.WebView.JsBridge.GetHandlerByPageId(settings) != null);
+			Enter(settings, "username", "Username", "tech");
+			Enter(settings, "password", "Password", "secret");
+			Click(settings, "send", "SendLogToServerCommand");
+			Fact("message: " + DialogModel<YesNoCancelDialogVM>(d => true).Message);
+			CloseDialogs();
+			Click(settings, "back", "BackCommand");
+			WaitFor(() => Screen() == "LoginViewModel");
+		}
+
+		private static void SendLogFromConfiguration()
+		{
+			LoggedIn();
+			MenuShown();
+			var config = Opened("/Configuration.html", () => Menu("ConfigurationCommand"));
+			Click(config, "sendLog", "SendLogToServerCommand");
+			var confirm = DialogModel<YesNoCancelDialogVM>(d => d.Message?.Contains("LOG files") == true);
+			Fact("confirm: " + confirm.Message);
+			confirm.YesCommand.Execute(null);
+			Fact("message: " + DialogModel<YesNoCancelDialogVM>(d => d != confirm).Message);
+			CloseDialogs();
+		}
+
+		private static void ChangePassword()
+		{
+			LoggedIn();
+			MenuShown();
+			var config = Opened("/Configuration.html", () => Menu("ConfigurationCommand"));
+			var page = Opened("/settings/ChangePassword.html", () => Click(config, "changePassword", "ChangePasswordCommand"));
+			WaitFor(() => Stack.Last.Model is ChangePasswordViewModel);
+			var vm = (ChangePasswordViewModel)Stack.Last.Model;
+			Enter(page, "actualpassword", "ActualPassword", "wrong");
+			Enter(page, "newpassword", "NewPassword", "secret2");
+			Enter(page, "newpasswordconfirmed", "NewPasswordConfirmed", "secret2");
+			// The page's action bar runs the screen's menu command (OK).
+			vm.Menus.First().Execute(null);
+			LoginTests.Settled();
+			Fact("error: " + vm.ErrorMsg);
+			Enter(page, "actualpassword", "ActualPassword", "secret");
+			// Pressed again later than the command's guard against a double press (200 ms).
+			System.Threading.Thread.Sleep(500);
+			vm.Menus.First().Execute(null);
+			WaitFor(() => !(Stack.Last?.Model is ChangePasswordViewModel));
+			Fact("changed, back on: " + (Screen() != "ChangePasswordViewModel"));
+			LogIn("tech", "secret");
+			Fact("old password: " + Dialog());
+			LogIn("tech", "secret2");
+			Fact("new password logs in: " + (Screen() != "LoginViewModel" && MLApplication.MLInstance.ResourceModel.UserInfo?.Username == "tech"));
+			LoggedIn("tech", "secret2");
+		}
+
+		private static void LogOut()
+		{
+			LoggedIn();
+			Fact("session: " + MLApplication.MLInstance.ResourceModel.UserInfo.SessionToken);
+			MenuShown();
+			Menu("LogoutCommand");
+			WaitFor(() => Screen() == "LoginViewModel");
+			Fact("screen: " + Screen());
+		}
+
+		private static void SwitchUser()
+		{
+			LoggedIn();
+			MenuShown();
+			try
+			{
+				var page = Opened("/settings/SwitchUser.html", () => Menu("SwitchUserCommand"));
+				var vm = (SwitchUserViewModel)Stack.Last.Model;
+				Enter(page, "username", "Username", "multi");
+				Click(page, "switch", "SwitchCommand");
+				LoginTests.Settled();
+				// The program stops its communication while the user chooses.
+				WaitFor(() => vm.Profiles.Count == 2 && MLApplication.MLInstance.MonoService == null);
+				Fact("profiles: " + string.Join(", ", vm.Profiles));
+				Enter(page, "profile", "Profile", "TECHNICIAN");
+				Click(page, "switch", "SwitchCommand");
+				LoginTests.Settled();
+				MenuShown();
+				var user = MLApplication.MLInstance.ResourceModel.UserInfo;
+				Fact("user: " + user?.Username + ", profile: " + user?.Profile + ", menu: " + (Stack.MainMenu != null));
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		private static void SwitchProfile()
+		{
+			LogInWithProfile("multi", "TECHNICIAN");
+			try
+			{
+				Fact("session: " + MLApplication.MLInstance.ResourceModel.UserInfo.SessionToken);
+				MenuShown();
+				var page = Opened("/settings/SwitchProfile.html", () => Menu("SwitchProfileCommand"));
+				var vm = (SwitchProfileViewModel)Stack.Last.Model;
+				// The page tells its view model when it is ready; the profiles are fetched then.
+				Call(page, "NotifyKnockoutReady");
+				WaitFor(() => vm.Profiles.Count == 2);
+				Fact("profiles: " + string.Join(", ", vm.Profiles));
+				Enter(page, "profile", "NewProfile", "DISPATCHER");
+				Click(page, "switch", "SwitchCommand");
+				LoginTests.Settled();
+				MenuShown();
+				Fact("profile: " + MLApplication.MLInstance.ResourceModel.UserInfo?.Profile + ", menu: " + (Stack.MainMenu != null));
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		private static void SynchroniseActiveOrder()
+		{
+			LoggedIn();
+			MenuShown();
+			var before = TaskSync.LastActiveTaskSync;
+			Menu("ForceSynchronizeActiveTaskCommand");
+			LoginTests.Settled();
+			Fact("active task synchronised: " + (TaskSync.LastActiveTaskSync > before));
+		}
+
+		private static void OfflineAndOnline()
+		{
+			LoggedIn();
+			MenuShown();
+			var offline = MLApplication.MLInstance.OfflineManager;
+			Menu("EnableOfflineModeCommand");
+			WaitFor(() => offline.IsOffline() && !offline.InTransition, 60);
+			Fact("offline: " + offline.IsOffline());
+			MenuShown();
+			Menu("DisableOfflineModeCommand");
+			var password = DialogModel<UserAuthenticationViewModel>(d => true);
+			Fact("password asked: " + (password.Username == "tech"));
+			password.Password = "secret";
+			password.LoginCommand.Execute(null);
+			WaitFor(() => !offline.IsOffline() && !offline.InTransition, 60);
+			Fact("online: " + !offline.IsOffline());
+		}
+
+		private static void MenuCounters()
+		{
+			LoggedIn();
+			MenuShown();
+			var vm = (MlMainMenuViewModel)Stack.MainMenu.Model;
+			var app = MLApplication.MLInstance;
+			Fact("counters as stored: " + (vm.DeliveriesCount == (app.DeliveryManager?.Deliveries.Count ?? 0)
+				&& vm.InventoryTaskCount == (global::MOT.Storage.InventoryCountStorage.Instance.ActiveInventoryTask == null ? 0 : 1)
+				&& vm.PurchaseOrdersCount == (app.PurchaseOrderManager.GetAll()?.Count() ?? 0)
+				&& vm.NotificationMessageCount == UserNotifications.Instance.NotificationsCount));
+			var deliveries = app.DeliveryManager.Deliveries;
+			var before = vm.DeliveriesCount;
+			var delivery = new global::MOT.Storage.OM.Delivery();
+			deliveries.Add(delivery);
+			WaitFor(() => vm.DeliveriesCount != before);
+			Fact("deliveries after one more: +" + (vm.DeliveriesCount - before));
+			deliveries.Remove(delivery);
+			WaitFor(() => vm.DeliveriesCount == before);
+			Fact("after it is gone: +" + (vm.DeliveriesCount - before));
+		}
+
+		/// <summary>Logs in a user of several profiles with the one chosen on the login screen.</summary>
+		private static void LogInWithProfile(string user, string profile)
+		{
+			AtLoginScreen();
+			var login = LoginPage();
+			var vm = (LoginViewModel)Stack.Last.Model;
+			Enter(login, "user", "Username", user);
+			Enter(login, "password", "Password", "secret");
+			Click(login, "login", "LoginCommand");
+			LoginTests.Settled();
+			WaitFor(() => vm.Profiles.Count > 1 && MLApplication.MLInstance.MonoService == null);
+			Enter(login, "profile", "Profile", profile);
+			Click(login, "login", "LoginCommand");
+			WaitFor(() => Screen() != "LoginViewModel" || Stack.Dialogs.Count > 0, 60);
+			LoggedIn(user);
+		}
+
+		/// <summary>
+		/// The main menu shown beside the screens; after the login the program may have taken it
+		/// away for a screen it forces (the van stock choice), and shows it again as it does after
+		/// that screen.
+		/// </summary>
+		public static void MenuShown()
+		{
+			// What the login queued (the sync, then the screens it forces) has run first.
+			LoginTests.Settled();
+			var ui = new System.Threading.ManualResetEventSlim();
+			MLApplication.MLInstance.PostponeExecuteInUI(() => ui.Set());
+			ui.Wait(TimeSpan.FromSeconds(30));
+			if (Stack.MainMenu == null)
+				MLApplication.MLInstance.PostponeExecuteInUI(() => MLApplication.MLInstance.ShowMainMenu());
+			WaitFor(() => Stack.MainMenu?.Model is MlMainMenuViewModel);
+			CloseDialogs();
+		}
+
+		/// <summary>
+		/// Page id of the screen of that page that the action opens, once its frame has loaded and
+		/// the page can call its view model.
+		/// </summary>
+		public static string Opened(string page, Action open)
+		{
+			var shown = Script("addScreen(").Count(s => s.Contains(page));
+			open();
+			var id = AddedScreen(page, shown + 1).Item1;
+			WaitFor(() => Platform_Win.Controls.WebView.JsBridge.GetHandlerByPageId(id) != null);
+			return id;
+		}
+
+		/// <summary>The model of the dialog on top once it is of that type and the wait indicator is gone.</summary>
+		public static T DialogModel<T>(Func<T, bool> which) where T : XViewModel
+		{
+			WaitFor(() => XApplication.Instance.GetLastDialogWrapper()?.GetModel() is T model && which(model) && Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)");
+			return (T)XApplication.Instance.GetLastDialogWrapper().GetModel();
+		}
+
 		private static void Settings()
 		{
 			AtLoginScreen();
@@ -67,20 +409,17 @@ namespace Tests.WelveVik
 				var shown = Script("addScreen(").Count(s => s.Contains("/settings/SettingsView.html"));
 				Click(login, "settings", "SettingsCommand");
 				var settings = AddedScreen("/settings/SettingsView.html", shown + 1);
+				if (round > 0)
+					WaitFor(() => Platform_Win.Controls.WebView.JsBridge.GetHandlerByPageId(settings.Item1) != null);
 				if (round == 0)
 					Fact("settings page: " + Browser.LoadFrame(settings.Item2 + "?page_id=" + settings.Item1).Contains("ServerAddresses"));
 				Fact("address shown: " + Call(settings.Item1, "bindKoObservable", "address", "ServerAddress").Trim('"'));
 				Call(settings.Item1, "updateProperty", "address", round == 0 ? "" : (string)System.AppDomain.CurrentDomain.GetData("address"));
 				Click(settings.Item1, "back", "BackCommand");
 				WaitFor(() => Stack.Last.Model == loginVm);
-				// The command's state follows the stored address on the program's UI thread.
-				try
-				{
-					WaitFor(() => loginVm.LoginCommand.IsEnabled == (round == 1), 10);
-				}
-				catch (System.TimeoutException)
-				{
-				}
+				// The settings' change notifications raised off the UI thread reach the login screen
+				// when the program delivers them on its UI thread.
+				Platform_Win.WinEventHandler.NotifyAllBindablePendings();
 				Fact("stored: " + MLApplication.MLInstance.Preferences.SelectedServerAddress + ", login enabled: " + loginVm.LoginCommand.IsEnabled);
 			}
 		}

@@ -95,17 +95,35 @@ namespace Server
 
 		/// <summary>
 		/// Logs the session in with the profile that the client names, or the user's only profile:
-		/// the user's data, language, grants and parameters.
+		/// the user's data, language, grants and parameters. Without a session (a client renewing an
+		/// expired one) the user name and password open one.
 		/// </summary>
-		[Command("doLogin")]
+		[Command("doLogin", Session = false)]
 		private static object DoLogin(Call call)
 		{
+			var ui = call.Message.Ui;
+			var session = Sessions.Find(call.Store, ui?.SessionToken);
+			string token;
+			if (session != null)
+			{
+				call.User = (string)session["username"];
+				token = ui.SessionToken;
+			}
+			else
+			{
+				call.User = call.Store.Scalar("select username from users where username = @name and password = @password and totp_secret is null",
+					new { name = ui?.Username?.Trim(), password = ui?.Password }) as string;
+				if (call.User == null)
+					throw new Failure("Access denied", Sessions.NotValid);
+				token = Guid.NewGuid().ToString("N");
+				call.Store.Execute("insert into sessions (token, username, created) values (@token, @username, @now)", new { token, username = call.User, now = DateTime.Now });
+			}
 			var profiles = Profiles(call.Store, call.User);
-			var profile = string.IsNullOrEmpty(call.Message.Ui.Profile) && profiles.Count == 1 ? profiles[0] : call.Message.Ui.Profile;
+			var profile = string.IsNullOrEmpty(ui?.Profile) && profiles.Count == 1 ? profiles[0] : ui?.Profile;
 			if (!profiles.Contains(profile))
 				throw new Failure("The user has no profile " + profile, Sessions.NotValid);
-			call.Store.Execute("update sessions set profile = @profile where token = @token", new { profile, token = call.Token });
-			return LoginInfo(call.Store, call.User, profile, call.Token);
+			call.Store.Execute("update sessions set profile = @profile where token = @token", new { profile, token });
+			return LoginInfo(call.Store, call.User, profile, token);
 		}
 
 		/// <summary>
@@ -116,7 +134,10 @@ namespace Server
 		[Command("switchUser")]
 		private static object SwitchUser(Call call)
 		{
-			if (call.Store.Scalar("select 1 from profile_grants where profile = @profile and grant_name = 'MonoMOT.ADM.SWITCHUSER'", new { profile = call.Profile }) == null)
+			// The right is the session's profile's, or, in a session that a switch opened (the
+			// client switches again once the user has chosen a profile), the switching user's.
+			if (call.Store.Scalar("select 1 from sessions s where s.token = @token and (exists (select 1 from profile_grants where profile = s.profile and grant_name = 'ADM.SWITCHUSER')"
+				+ " or exists (select 1 from user_profiles p join profile_grants g on g.profile = p.profile where p.username = s.switched_by and g.grant_name = 'ADM.SWITCHUSER'))", new { token = call.Token }) == null)
 				throw new Failure("Access denied", Sessions.NotValid);
 			var username = call.Store.Scalar("select username from users where username = @name", new { name = call.Param<string>(0)?.Trim() }) as string;
 			if (username == null)
@@ -129,7 +150,7 @@ namespace Server
 				throw new Failure("The user has no profile " + profile, Sessions.NotValid);
 			var token = Guid.NewGuid().ToString("N");
 			call.Store.Execute("insert into sessions (token, username, profile, created, switched_by) values (@token, @username, @profile, @now, @by)",
-				new { token, username, profile, now = DateTime.Now, by = call.User });
+				new { token, username, profile, now = DateTime.Now, by = call.Store.Scalar("select coalesce(switched_by, username) from sessions where token = @token", new { token = call.Token }) });
 			return LoginInfo(call.Store, username, profile, token);
 		}
 

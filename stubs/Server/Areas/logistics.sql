@@ -364,6 +364,18 @@ insert into materials_of_the_day (username, day, task_id, material_id, quantity,
   ('tech', date('now'), 1102, 1006, 1, 0, 'HEAT', 'VESS'),
   ('tech', date('now', '+1 day'), 1103, 1003, 3, 0, 'HEAT', 'BURN');
 
+
+-- Lists of values (login.sql's LOV tables): the reasons of a stock adjustment and of a delivery
+-- received otherwise than expected. restrictioncode: 0 none, 101 positive only, 102 negative only,
+-- 103 zero or positive, 104 zero or negative (MLOVEntryRestriction).
+insert into lov_entries (id, group_id, text, text_en, text_de, code, restrictioncode, showsequence) values
+  (10061, 1006, 'Found in the van', 'Found in the van', 'Im Fahrzeug gefunden', 'FOUND', 101, 1),
+  (10062, 1006, 'Lost or broken', 'Lost or broken', 'Verloren oder defekt', 'LOSS', 102, 2),
+  (10063, 1006, 'Correction', 'Correction', 'Korrektur', 'CORR', 0, 3),
+  (10101, 1010, 'Short delivery', 'Short delivery', 'Unterlieferung', 'SHORT', 102, 1),
+  (10102, 1010, 'Over delivery', 'Over delivery', 'Überlieferung', 'OVER', 101, 2),
+  (10103, 1010, 'Damaged in transport', 'Damaged in transport', 'Transportschaden', 'DAMAGED', 104, 3);
+
 -- query MOT.Sql.warehousing.QrVanStock
 select v.id as Id, 1 as Active, v.description as AddInfo1, trim(coalesce(v.street, '') || ' ' || coalesce(v.city, '')) as Address,
   null as AlternativeAddress, v.attached_resource_id as AttachedResourceId, v.attached_resource_name as AttachedResourceName,

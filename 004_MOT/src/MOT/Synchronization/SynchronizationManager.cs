@@ -34,6 +34,7 @@ namespace MOT.Synchronization
 
         private static readonly object DatesLock = new object();
         private static Dictionary<string, DateTime> _dates;
+        private static bool _watchingClear;
 
         private readonly SynchronizationScheduler _scheduler;
         private readonly object _syncLock = new object();
@@ -432,6 +433,13 @@ namespace MOT.Synchronization
         private static Dictionary<string, DateTime> Dates()
         {
             if (_dates != null) return _dates;
+            // The dates are the database's: clearing it (ClearAll, also while no manager exists to
+            // be reset) drops them here too.
+            if (!_watchingDatabase && MLApplication.MLInstance?.DB != null)
+            {
+                MLApplication.MLInstance.DB.DatabaseEventNotification += OnDatabaseEvent;
+                _watchingDatabase = true;
+            }
             _dates = new Dictionary<string, DateTime>();
             ExecDates(db =>
             {
@@ -446,10 +454,31 @@ namespace MOT.Synchronization
             return _dates;
         }
 
+        private static bool _watchingDatabase;
+
+        private static void OnDatabaseEvent(object sender, MOT.DB.DatabaseEvent e)
+        {
+            if (e.EventType == MOT.DB.DatabaseEventType.DBCleared)
+                lock (DatesLock)
+                    _dates = null;
+        }
+
         private static void ExecDates(Action<Database> action)
         {
             var db = MLApplication.MLInstance?.DB;
             if (db == null) return;
+            if (!_watchingClear)
+            {
+                // A cleared database (clear cache at the login screen, where no manager is there
+                // to Reset) has lost the dates: the next requests ask for all data.
+                db.DatabaseEventNotification += (sender, e) =>
+                {
+                    if (e.EventType == MOT.DB.DatabaseEventType.DBCleared)
+                        lock (DatesLock)
+                            _dates = null;
+                };
+                _watchingClear = true;
+            }
             try
             {
                 db.ExecSql("create table if not exists " + SyncDateTable + " (synckey text primary key, syncdate integer)");

@@ -1,0 +1,420 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using EvviRel.AppBase;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static Tests.WelveVik.Driver;
+
+namespace Tests.WelveVik
+{
+	// The customer commands of LordaTiaMainMenuViewModel (X1-X9), on the Windows program against the
+	// server stand-in (WelveVikProgram). The UIX menu page has no entry for them: the program offers
+	// them on the legacy main menu page, which the server's page store supplies once the menu's
+	// Legacy View switch is on. Each job turns it on, checks that the legacy menu offers its
+	// command, runs the command through the menu page's bridge as a click on that entry does, and
+	// turns Legacy View off again once the command's screen is there (FromLegacyMenu); the pages of
+	// the screens come from the page store too. The job's page calls go through the bridge as the
+	// page's bindings make them (Value, Invoke, Click, Enter).
+	[Collection(WelveVikProgram.Collection)]
+	public class CustomerJobsTests
+	{
+		private readonly WelveVikProgram program;
+
+		public CustomerJobsTests(WelveVikProgram program)
+		{
+			this.program = program;
+		}
+
+		// The sync after login brings the returned spare part master (WC-SE-RETSPAREMASTER): the
+		// materials whose used parts go back, with their production range; a row the server
+		// deleted is not kept.
+		[Fact]
+		public void LoginSyncBringsTheReturnedSparePartMaster()
+		{
+			Assert.Equal(new[]
+			{
+				"1001 2019-01..2022-12",
+				"1005 2020-06..",
+			}, program.Run(GetType(), nameof(ReturnSpareMaster)));
+		}
+
+		// X1: the link list shows the links of the store in their order.
+		[Fact]
+		public void LinkListShowsTheLinks()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers LinkListCommand: True",
+				"1 Service portal https://service.example.com/portal",
+				"2 Spare parts catalogue https://parts.example.com/catalogue",
+				"3 Safety instructions https://service.example.com/safety.pdf",
+			}, program.Run(GetType(), nameof(LinkList)));
+		}
+
+		// X2: the printable reports of the closed task (from the task sync's report info); a report
+		// printed before is shown again: its PDF, which the server makes from the kept report, is
+		// opened.
+		[Fact]
+		public void PrintReportShowsAReportPrintedBefore()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers PrintReportCommand: True",
+				"1301: WorkReport printed, SAR_GB",
+				"opened: %PDF-1.4, Task 1301, report 8801: True",
+			}, program.Run(GetType(), nameof(PrintReport)));
+		}
+
+		// X4: the bank transfer lists the new entries with the carry of the last transfer; the
+		// selected entries sent with the slip number are settled (they leave the new entries, the
+		// amount not paid is the next carry); the overview shows the month's entries with their
+		// slips, the archive the transfers.
+		[Fact]
+		public void CashBookEntriesSentLeaveTheNewEntries()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers CaskbookCommand: True",
+				"carry 12.50, new: 7003 120.00, 7004 45.50, 7005 210.00",
+				"selected 7003, 7004: total 178.00",
+				"carry 8.00, new: 7005 210.00",
+				"overview: 7001 95.00 SLIP-0815, 7002 85.00 SLIP-0815, 7003 120.00 SLIP-0816, 7004 45.50 SLIP-0816, 7005 210.00 ",
+				"archive: SLIP-0816 178.00 170.00 8.00, SLIP-0815 180.00 167.50 12.50",
+			}, program.Run(GetType(), nameof(CashBook)));
+			Assert.Equal("SLIP-0816", program.Server.Store.Scalar("select t.slip_nr from cash_book_entries e join cash_book_transfers t on t.id = e.transfer_id where e.reference_number = 7004"));
+		}
+
+		// X4: a bank transfer needs the entries and the slip number: without a slip number the
+		// program says so and sends nothing, the entries stay new.
+		[Fact]
+		public void BankTransferWithoutSlipNumberIsNotSent()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers CaskbookCommand: True",
+				"Please select the entries and enter the slip number.",
+			}, program.Run(GetType(), nameof(TransferWithoutSlip)));
+			Assert.Equal(0L, program.Server.Store.Scalar("select count(*) from cash_book_entries where reference_number = 7005 and transfer_id is not null"));
+		}
+
+		// X5: the material returned with the technician's tasks closed in the last ten days (the
+		// days before hold none), and its return document: printed after the confirmation, which
+		// the store keeps.
+		[Fact]
+		public void ReturnedMaterialListAndItsDocument()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers ReturnedMaterialCommand: True",
+				"WO-1301 S-200 Door seal WM 800",
+				"before: ",
+				"WO-1301 S-200 Door seal WM 800",
+				"confirm: Do you really want to proceed printing?",
+				"document: %PDF-1.4, Door seal WM 800: True",
+				"WO-1301 S-200 Door seal WM 800 printed",
+			}, program.Run(GetType(), nameof(ReturnedMaterial)));
+			Assert.Equal("tech", program.Server.Store.Scalar("select p.username from returned_material_prints p join returned_materials r on r.id = p.returned_material_id where r.task_id = 1301"));
+		}
+
+		// X6: the materials found by the filter; a material shows its substitutes (with their
+		// availability) and what the other vans hold of it.
+		[Fact]
+		public void SubstitutesAndOtherVansOfAMaterial()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers SubstitutionsCommand: True",
+				"found: MAT-1002 Pressure sensor 0-4 bar",
+				"substitutes of MAT-1002: MAT-1008 Flue gas thermostat, van False, kits True",
+				"other vans for MAT-1002: PVB-202 Aberdeen Mia Multi A1 3",
+			}, program.Run(GetType(), nameof(Substitutions)));
+		}
+
+		// X7: the materials of today's tasks (the active one and the planned ones) with their bins in
+		// the van; the SNA list of the van (the spare parts ordered for the technician's tasks) and
+		// its PDF.
+		[Fact]
+		public void DailyRequiredMaterialsAndTheSnaList()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers DailyRequiredMaterialsCommand: True",
+				"required: 8001 8003 8004 8005",
+				"SNA: WO-1102 MAT-1006 ordered 1 delivered - Waiting for parts, WO-1103 MAT-1003 ordered 2 delivered 2 Parts delivered A2(10)",
+				"SNA list: %PDF-1.4, WO-1103 MAT-1003: ordered 2, delivered 2: True",
+			}, program.Run(GetType(), nameof(DailyRequiredMaterials)));
+		}
+
+		// X8: the work activities of the last days, newest day first, only today's editable; an
+		// activity of today set to another time is stored and shown at its new time.
+		[Fact]
+		public void WorkActivityUpdatedIsStored()
+		{
+			Assert.Equal(new[]
+			{
+				"legacy menu offers OpenWorkActivitiesCommand: True",
+				"today editable: Travel to customer 07:30, Repair 09:00",
+				"yesterday: Travel to customer 08:00, Repair 10:15",
+				"today editable: Travel to customer 07:45, Repair 09:00",
+			}, program.Run(GetType(), nameof(WorkActivities)));
+			Assert.Equal(DateTime.UtcNow.ToString("yyyy-MM-dd") + " " + DateTime.Today.AddHours(7.75).ToUniversalTime().ToString("HH:mm:ss"),
+				program.Server.Store.Scalar("select time from work_activities where id = 1"));
+		}
+
+		// X9: the menu counts the van stock due for return (the small-data sync) and offers the list
+		// where the technician's resource has it switched on; an entry returned to the warehouse in
+		// part is adjusted in the van's stock (inventoryAdjustment, reason 80) and shown with what
+		// is left. The van's stock is put back afterwards, as the other jobs read it.
+		[Fact]
+		public void MaterialToReturnAdjusted()
+		{
+			try
+			{
+				Assert.Equal(new[]
+				{
+					"legacy menu offers OpenMaterialToReturnCommand: True",
+					"to return (2), offered True",
+					"MAT-1001 Circulation pump 25/60 A1 2 return, MAT-1005 Control board CB-7 B1 1 scrap",
+					"adjust MAT-1001: 2, Be careful: material will be returned to Warehouse",
+					"MAT-1001 Circulation pump 25/60 A1 1 return, MAT-1005 Control board CB-7 B1 1 scrap",
+				}, program.Run(GetType(), nameof(MaterialToReturn)));
+				// The adjustment is queued (sent when the connection is there).
+				WaitFor(() => (long)program.Server.Store.Scalar("select quantity from stock where id = 5001") != 2);
+				Assert.Equal(1L, program.Server.Store.Scalar("select quantity from stock where id = 5001"));
+			}
+			finally
+			{
+				program.Server.Store.Execute("update stock set quantity = 2 where id = 5001");
+			}
+		}
+
+		private static void ReturnSpareMaster()
+		{
+			LoggedIn();
+			WaitFor(() => global::LordaTia.LordaTiaApplication.LordaTiaInstance.ReturnSpareMasterManager.GetReturnSpareMasters().Any());
+			foreach (var master in global::LordaTia.LordaTiaApplication.LordaTiaInstance.ReturnSpareMasterManager.GetReturnSpareMasters().OrderBy(m => m.Id))
+				Fact(master.MaterialMasterid + " " + master.ProductionFrom + ".." + master.ProductionTo);
+		}
+
+		private static void LinkList()
+		{
+			var page = FromLegacyMenu("LinkListCommand", "/LinksList.html");
+			foreach (var link in JArray.Parse(Value(page, "ListLinks")))
+				Fact(link["Sequence"] + " " + link["Text"] + " " + link["LinkUrl"]);
+		}
+
+		private static void PrintReport()
+		{
+			var page = FromLegacyMenu("PrintReportCommand", "/PrintReport.html");
+			var task = JArray.Parse(Value(page, "ListPrintableReports")).First(t => (int)t["TaskId"] == 1301);
+			Fact("1301: " + string.Join(", ", task["Reports"].Select(r => r["ReportTemplateName"] + ((bool)r["PrintedOnce"] ? " printed" : ""))));
+			var since = DateTime.Now.AddSeconds(-1);
+			Invoke(page, "ReportClickCommand", 8801);
+			Fact("opened: " + Document("*ReportPDF*", since, "Task 1301, report 8801"));
+		}
+
+		private static void CashBook()
+		{
+			var book = FromLegacyMenu("CaskbookCommand", "/Cashbook.html");
+			var transfer = Opened("/CashbookBankTransfer.html", () => Invoke(book, "OnBankTransfer"));
+			NewEntries(transfer);
+			var entries = JArray.Parse(Value(transfer, "Entries"));
+			for (int i = 0; i < 2; i++)
+				Enter(transfer, "selected" + i, "Entries[" + i + "].Selected", "true");
+			Invoke(transfer, "OnSelectionChanged");
+			Fact("selected " + entries[0]["ReferenceNumber"] + ", " + entries[1]["ReferenceNumber"] + ": total " + Json(Value(transfer, "Total")));
+			Enter(transfer, "slip", "SlipNr", "SLIP-0816");
+			Enter(transfer, "paid", "Payed", "170.00");
+			Invoke(transfer, "OnSend");
+			WaitFor(() => Screen() == "LordaTiaCashBookViewModel");
+			NewEntries(Opened("/CashbookBankTransfer.html", () => Invoke(book, "OnBankTransfer")));
+			var overview = Opened("/CashbookOverview.html", () => Invoke(book, "OnCashbookOverview"));
+			Invoke(overview, "OnSearch");
+			WaitFor(() => JArray.Parse(Value(overview, "Entries")).Count > 0);
+			Fact("overview: " + string.Join(", ", JArray.Parse(Value(overview, "Entries")).Select(e => e["ReferenceNumber"] + " " + e["Amount"] + " " + e["SlipNumber"])));
+			var archive = Opened("/CashbookHistory.html", () => Invoke(book, "OnCashbookArchive"));
+			Invoke(archive, "OnLoadHistory");
+			WaitFor(() => JArray.Parse(Value(archive, "History")).Count > 0);
+			Fact("archive: " + string.Join(", ", JArray.Parse(Value(archive, "History")).Select(h => h["Hid"] + " " + h["Total"] + " " + h["Paid"] + " " + h["Outstanding"])));
+		}
+
+		private static void NewEntries(string transfer)
+		{
+			Fact("carry " + Json(Value(transfer, "Carry")) + ", new: " + string.Join(", ", JArray.Parse(Value(transfer, "Entries")).Select(e => e["ReferenceNumber"] + " " + e["Amount"])));
+		}
+
+		private static void TransferWithoutSlip()
+		{
+			var book = FromLegacyMenu("CaskbookCommand", "/Cashbook.html");
+			var transfer = Opened("/CashbookBankTransfer.html", () => Invoke(book, "OnBankTransfer"));
+			var last = JArray.Parse(Value(transfer, "Entries")).Count - 1;
+			Enter(transfer, "selected" + last, "Entries[" + last + "].Selected", "true");
+			Invoke(transfer, "OnSend");
+			Fact(Dialog());
+		}
+
+		private static void ReturnedMaterial()
+		{
+			var page = FromLegacyMenu("ReturnedMaterialCommand", "/ReturnedMaterialList.html");
+			ReturnedEntries(page);
+			Click(page, "previous", "PrevWeekCommand");
+			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Count == 0);
+			ReturnedEntries(page, "before: ");
+			Click(page, "next", "NextWeekCommand");
+			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Count > 0);
+			ReturnedEntries(page);
+			var entry = (int)JArray.Parse(Value(page, "ListOfEntries"))[0]["ReturnEntryId"];
+			var dialogs = Script("showDialog(").Length;
+			var since = DateTime.Now.AddSeconds(-1);
+			Invoke(page, "PrintEntry", entry);
+			WaitFor(() => Script("showDialog(").Length > dialogs);
+			var dialog = Regex.Match(Script("showDialog(").Skip(dialogs).First(), @"showDialog\('([^']+)'").Groups[1].Value;
+			Fact("confirm: " + Json(Value(dialog, "Message")));
+			Click(dialog, "yes", "YesCommand");
+			Fact("document: " + Document("*ReturnedMaterial*", since, "Door seal WM 800"));
+			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Any(e => (int)e["ReturnEntryId"] == entry && (bool)e["Printed"]));
+			ReturnedEntries(page);
+		}
+
+		private static void ReturnedEntries(string page, string prefix = "")
+		{
+			Fact(prefix + string.Join(", ", JArray.Parse(Value(page, "ListOfEntries")).Select(e => e["ExternalID2"] + " " + e["SparePartNumber"] + " " + e["SparePartDesc"] + ((bool)e["Printed"] ? " printed" : ""))));
+		}
+
+		private static void Substitutions()
+		{
+			var page = FromLegacyMenu("SubstitutionsCommand", "/Substitutions.html");
+			Enter(page, "filter", "Filter", "sensor");
+			WaitFor(() => JArray.Parse(Value(page, "FilteredListMaterials")).Count > 0);
+			Fact("found: " + string.Join(", ", JArray.Parse(Value(page, "FilteredListMaterials")).Select(m => m["MaterialKey"] + " " + m["Description"])));
+			var result = Opened("/SubstitutionResult.html", () => Invoke(page, "OnMaterialClick", 1002));
+			Fact("substitutes of " + string.Join(", ", JArray.Parse(Value(result, "SubstitutionMaterials")).Select(g => g["ParentMaterial"]["MaterialKey"] + ": "
+				+ string.Join(", ", g["Materials"].Select(m => m["MaterialKey"] + " " + m["Description"] + ", van " + m["VanstockAvailable"]))))
+				+ ", kits " + Json(Value(result, "KitEnabled")));
+			var vans = Opened("/logistics/InventorySearchInOtherVans.html", () => Invoke(page, "SearchOnOtherVans", 1002, "MAT-1002"));
+			Fact("other vans for " + Json(Value(vans, "OriginalMaterialKeySearch")) + ": " + string.Join(", ", JArray.Parse(Value(vans, "ListInvs"))
+				.Select(i => i["PvbNumber"] + " " + i["Region"] + " " + i["ServiceEngineer"] + " " + i["BinLocation"] + " " + i["Quantity"])));
+		}
+
+		private static void DailyRequiredMaterials()
+		{
+			var page = FromLegacyMenu("DailyRequiredMaterialsCommand", "/DailyRequiredMaterials.html");
+			Fact("required: " + string.Join(" ", JArray.Parse(Value(page, "TodayRequiredMaterials")).Select(m => (int)(m["RequiredMaterial"] ?? m["SuggestedMaterial"])["MaterialMasterId"]).OrderBy(i => i)));
+			var sna = Opened("/DailySNAMaterials.html", () => Click(page, "sna", "Menus[0]"));
+			Fact("SNA: " + string.Join(", ", JArray.Parse(Value(sna, "SNAEntries")).Select(e => e["JobNumber"] + " " + e["SpareNumber"] + " ordered " + e["PoQty"]
+				+ " delivered " + (e["DlQty"].Type == JTokenType.Null ? "-" : e["DlQty"]) + " " + e["JobStatus"] + (e["BinInv"].Type == JTokenType.Null ? "" : " " + e["BinInv"]))));
+			var since = DateTime.Now.AddSeconds(-1);
+			Click(sna, "pdf", "Menus[0]");
+			Fact("SNA list: " + Document("*SNA_200*", since, "WO-1103 MAT-1003: ordered 2, delivered 2"));
+		}
+
+		private static void WorkActivities()
+		{
+			var page = FromLegacyMenu("OpenWorkActivitiesCommand", "/WorkActivities.html");
+			WaitFor(() => JArray.Parse(Value(page, "ActivityGroups")).Count > 0);
+			ActivityGroups(page);
+			var today = JArray.Parse(Value(page, "ActivityGroups"))[0];
+			var travel = today["Activities"].First(a => (string)a["Description"] == "Travel to customer");
+			Invoke(page, "UpdateWorkActivity", (int)travel["Id"], DateTime.Today.AddHours(7.75));
+			WaitFor(() => JArray.Parse(Value(page, "ActivityGroups"))[0]["Activities"].Any(a => Time(a) == "07:45"));
+			ActivityGroups(page, 1);
+		}
+
+		private static void ActivityGroups(string page, int groups = 2)
+		{
+			foreach (var group in JArray.Parse(Value(page, "ActivityGroups")).Take(groups))
+				Fact(((DateTime)group["Date"] == DateTime.Today ? "today" : (DateTime)group["Date"] == DateTime.Today.AddDays(-1) ? "yesterday" : (string)group["Date"])
+					+ ((bool)group["Editable"] ? " editable" : "") + ": "
+					+ string.Join(", ", group["Activities"].OrderBy(Time).Select(a => a["Description"] + " " + Time(a))));
+		}
+
+		private static string Time(JToken activity) => ((DateTime)activity["Time"]).ToLocalTime().ToString("HH:mm");
+
+		private static void MaterialToReturn()
+		{
+			var page = FromLegacyMenu("OpenMaterialToReturnCommand", "/MaterialToReturn.html");
+			Fact("to return " + Json(Value(MenuPage(), "MaterialToReturnCount")) + ", offered " + Json(Value(MenuPage(), "OpenMaterialToReturnCommand.IsVisible")));
+			WaitFor(() => JArray.Parse(Value(page, "MaterialsList")).Count > 0);
+			MaterialsToReturn(page);
+			Invoke(page, "SetSelectedEntryId", 5001);
+			var adjustment = Opened("/MaterialToReturnAdjustment.html", () => Click(page, "return", "Menus[0]"));
+			Fact("adjust " + Json(Value(adjustment, "EntryToManage.MaterialKey")) + ": " + Json(Value(adjustment, "Quantity")) + ", " + Json(Value(adjustment, "WarningMessage")));
+			Enter(adjustment, "quantity", "Quantity", "1");
+			Click(adjustment, "ok", "Menus[0]");
+			WaitFor(() => Screen() == "LordaTiaMaterialToReturnViewModel");
+			MaterialsToReturn(page);
+		}
+
+		private static void MaterialsToReturn(string page)
+		{
+			Fact(string.Join(", ", JArray.Parse(Value(page, "MaterialsList")).Select(m => m["MaterialKey"] + " " + m["Description"] + " " + m["BinLocName"] + " " + m["Quantity"]
+				+ ((bool)m["ReturnPossible"] ? " return" : " scrap"))));
+		}
+
+		// ---------------------------------------------------------------------------------------
+
+		/// <summary>
+		/// Logged in, turns the menu's Legacy View switch on, loads the legacy main menu into the
+		/// menu's frame and notes whether it offers the command; clicks the command there and turns
+		/// Legacy View off again once its screen is added (with Legacy View on, the program's
+		/// messages are Windows message boxes, which the test can't answer). Returns the page id of
+		/// the screen.
+		/// </summary>
+		private static string FromLegacyMenu(string command, string page)
+		{
+			LoggedIn();
+			var menu = MenuPage();
+			Enter(menu, "legacy", "LegacyView", "true");
+			WaitFor(() => MApplication.Instance.UIXStyleForceLegacy);
+			try
+			{
+				var html = Browser.LoadFrame(MenuAddress() + "?page_id=" + menu) ?? "";
+				Fact("legacy menu offers " + command + ": " + Regex.IsMatch(html, @"data-bind=""command: " + command + @"\b"));
+				return Opened(page, () => Click(menu, command, command));
+			}
+			finally
+			{
+				Enter(menu, "legacy", "LegacyView", "false");
+				WaitFor(() => !MApplication.Instance.UIXStyleForceLegacy);
+			}
+		}
+
+		private static string MenuAddress() => Regex.Match(Script("setMenu(").Last(), @"setMenu\('[^']+','([^']+)'").Groups[1].Value;
+
+		/// <summary>Page id of the screen of that page that the action adds.</summary>
+		private static string Opened(string page, Action action)
+		{
+			var shown = Script("addScreen(").Count(s => s.Contains(page));
+			action();
+			return AddedScreen(page, shown + 1).Item1;
+		}
+
+		/// <summary>The value of a view model's path as the page's binding reads it (JSON).</summary>
+		private static string Value(string page, string path) => Call(page, "bindKoObservable", "value-" + path, path);
+
+		/// <summary>Calls a view model's method with arguments, as the page's click on an item does (a binding of the call).</summary>
+		private static string Invoke(string page, string method, params object[] arguments)
+		{
+			return Call(page, "bindKoObservable", "invoke-" + method, method + "(" + string.Join(",", arguments.Select(a =>
+				a is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) : Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture))) + ")");
+		}
+
+		private static string Json(string value) => JToken.Parse(value).ToString();
+
+		/// <summary>
+		/// The start of the document that the program wrote to its temporary folder (the newest of
+		/// the name) to open it, and whether it holds the text; the viewer's answer (no program here
+		/// opens a PDF) is closed.
+		/// </summary>
+		private static string Document(string name, DateTime since, string text)
+		{
+			var folder = System.IO.Path.GetDirectoryName(MApplication.Instance.Platform.FileSystemService.GetFullTempPath("x"));
+			System.IO.FileInfo file = null;
+			WaitFor(() => (file = new System.IO.DirectoryInfo(folder).GetFiles(name).Where(f => f.LastWriteTime >= since).OrderBy(f => f.LastWriteTime).LastOrDefault()) != null);
+			Dialog();
+			var content = System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(file.FullName));
+			return content.Substring(0, 8) + ", " + text + ": " + content.Contains(text);
+		}
+	}
+}
