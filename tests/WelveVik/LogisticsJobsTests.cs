@@ -297,7 +297,7 @@ namespace Tests.WelveVik
 		{
 			Assert.Equal(new[]
 			{
-				"vans: 201 SV21 BBB, 202 SV22 CCC Mia Multi",
+				"van 201: SV21 BBB, attached to nobody; own van listed: False",
 				"confirm: Is the selected vanstock the new assigned?",
 				"van: VAN-201, stock: MAT-1001 1, MAT-1006 2",
 				"back: VAN-200",
@@ -315,7 +315,8 @@ namespace Tests.WelveVik
 				var page = LastScreen("/logistics/VanstockSelection.html");
 				WaitFor(() => vm.AvailableVanstocks.Any(v => v.Id == van));
 				if (van == 201)
-					Fact("vans: " + string.Join(", ", vm.AvailableVanstocks.Select(v => (v.Id + " " + v.LicensePlateNr + " " + v.AttachedResourceName).Trim())));
+					Fact("van 201: " + vm.AvailableVanstocks.Where(v => v.Id == 201).Select(v => v.LicensePlateNr + ", attached to " + (v.AttachedResourceName ?? "nobody")).Single()
+						+ "; own van listed: " + vm.AvailableVanstocks.Any(v => v.Id == 200));
 				Do(page, "SetSelectedVanstockId(" + van + ")");
 				var message = Confirm();
 				WaitFor(() => VanstockManager.Instance.Vanstock?.Id == van && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 60);
