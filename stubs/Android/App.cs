@@ -239,6 +239,7 @@ namespace Android.App
 					OnCreateOptionsMenu(OptionsMenu);
 					break;
 				case "start": OnStart(); break;
+				case "restart": OnRestart(); break;
 				case "resume": OnResume(); OnPostResume(); break;
 				case "pause": OnPause(); break;
 				case "stop": OnStop(); break;

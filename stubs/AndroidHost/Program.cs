@@ -8,6 +8,10 @@
 // object that the program bound to the web view of that page (the newest one showing it) as CsJsInterop, as
 // CsJsInterop.call(pageId, method, arguments) in the page would, on the reader's thread as Android's bridge thread
 // does, and prints "host: call <method> answered <result>" or "host: call <method> failed: <error>".
+// An activity that the program starts in another app (an intent without a component of the program, such as a web
+// address to view, which Android hands to the browser) is printed as "host: activity <action> <data>", and the
+// program's activity then goes to the background as under that app (OnPause, OnStop); a line "return" brings it back
+// to the front, as when the user returns from that app (OnRestart, OnStart, OnResume).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -68,8 +72,19 @@ namespace AndroidHost
 					Console.WriteLine("host: running; a line \"call <page> <method> <arguments>\" calls the page's bridge, another line or the end of input stops it");
 					new Thread(() =>
 					{
-						for (string line; (line = Console.In.ReadLine()) != null && line.StartsWith("call ");)
-							Call(activity, ui, line.Split(new[] { ' ' }, 4));
+						for (string line; (line = Console.In.ReadLine()) != null && (line.StartsWith("call ") || line == "return");)
+							if (line == "return")
+								ui.Add(() =>
+								{
+									Step(activity, "restart", "OnRestart");
+									Step(activity, "start", "OnStart");
+									Step(activity, "resume", "OnResume");
+								});
+							else
+							{
+								Call(activity, ui, line.Split(new[] { ' ' }, 4));
+								ui.Add(() => { });
+							}
 						ui.Add(null);
 					}) { IsBackground = true, Name = "JavaBridge" }.Start();
 				}
@@ -77,6 +92,7 @@ namespace AndroidHost
 				{
 					posted();
 					ShowWebViews(activity.Window.DecorView);
+					OtherApps(activity);
 				}
 
 				Step(activity, "pause", "OnPause");
@@ -89,6 +105,27 @@ namespace AndroidHost
 			{
 				Console.Error.WriteLine("host: " + ((e as TargetInvocationException)?.InnerException ?? e));
 				return 1;
+			}
+		}
+
+		static int activitiesSeen;
+
+		// The activities that the program started in other apps since last looked at: each is printed, and the program's
+		// activity goes to the background under the first.
+		static void OtherApps(Activity activity)
+		{
+			List<Android.Content.Intent> started;
+			lock (Android.Content.Services.StartedActivities)
+			{
+				started = Android.Content.Services.StartedActivities.Skip(activitiesSeen).Where(i => i.Component == null).ToList();
+				activitiesSeen = Android.Content.Services.StartedActivities.Count;
+			}
+			foreach (var intent in started)
+				Console.WriteLine("host: activity " + intent.Action + " " + intent.DataString);
+			if (started.Count > 0)
+			{
+				Step(activity, "pause", "OnPause");
+				Step(activity, "stop", "OnStop");
 			}
 		}
 

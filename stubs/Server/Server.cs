@@ -10,6 +10,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using EvviRel.AppBase.Serialization;
@@ -92,12 +93,19 @@ namespace Server
 			.SelectMany(m => m.GetCustomAttributes<SyncAttribute>().Select(a => Tuple.Create(m, a)))
 			.ToDictionary(s => s.Item2.Key, s => s.Item1);
 
-		private readonly HttpListener listener = new HttpListener();
+		private readonly HttpListener listener;
 
 		public Store Store { get; } = new Store();
 
 		/// <summary>The RPC address, e.g. http://127.0.0.1:8080/pub/comm.</summary>
 		public string Address { get; }
+
+		/// <summary>
+		/// The certificate of an https address (the programs' corporate login asks for one): a
+		/// self-signed placeholder for 127.0.0.1 (Certificates/server.pfx), which a client trusts
+		/// where its trust store holds it.
+		/// </summary>
+		public X509Certificate2 Certificate { get; }
 
 		/// <summary>Files that answers name (a database of a sync ...), fetched by GET .../Get{name}.</summary>
 		public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
@@ -116,6 +124,20 @@ namespace Server
 		{
 			Address = address.TrimEnd('/');
 			var uri = new Uri(Address);
+			if (uri.Scheme == Uri.UriSchemeHttps)
+			{
+				using (var stream = typeof(Server).Assembly.GetManifestResourceStream("server.pfx"))
+				using (var copy = new MemoryStream())
+				{
+					stream.CopyTo(copy);
+					Certificate = new X509Certificate2(copy.ToArray(), "stand-in");
+				}
+				// Mono's listener takes the certificate of its https addresses this way (Mono.Security's public factory).
+				listener = (HttpListener)Type.GetType("Mono.Security.Interface.MonoTlsProviderFactory, Mono.Security, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756", true)
+					.GetMethod("CreateHttpListener").Invoke(null, new object[] { Certificate, null, null });
+			}
+			else
+				listener = new HttpListener();
 			listener.Prefixes.Add(uri.Scheme + "://" + uri.Authority + "/");
 		}
 
@@ -166,6 +188,8 @@ namespace Server
 					Write("query " + QueryName(xml) + (answer == null ? " -> 401" : ""));
 					Reply(response, answer == null ? 401 : 200, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(answer ?? "Session not valid"));
 				}
+				else if (path.Contains("/MOT/oidc"))
+					LoginOidc.Handle(this, request, response, path);
 				else if (path.EndsWith("pub/queryStream/tmpAttachment") || path.EndsWith("pub/queryStream"))
 					QueryStream(request, response, path.EndsWith("tmpAttachment"));
 				else if (request.HttpMethod == "GET" && path.Contains("/Get") && Files.TryGetValue(path.Substring(path.LastIndexOf("/Get") + 4), out var file))
@@ -248,7 +272,7 @@ namespace Server
 			return start < 0 ? "?" : xml.Substring(start + 7, Math.Max(0, xml.IndexOf("</query>", start) - start - 7));
 		}
 
-		private static void Reply(HttpListenerResponse response, int status, string type, byte[] body)
+		internal static void Reply(HttpListenerResponse response, int status, string type, byte[] body)
 		{
 			response.StatusCode = status;
 			response.ContentType = type;
@@ -257,7 +281,7 @@ namespace Server
 			response.Close();
 		}
 
-		private void Write(string line)
+		internal void Write(string line)
 		{
 			lock (this)
 				Log?.WriteLine("server: " + line);

@@ -72,7 +72,7 @@ namespace Tests.Android
 		}
 
 		// The host without --stop-after-start: it runs until a line other than a page call arrives.
-		private static Process Start(string home, List<string> lines)
+		internal static Process Start(string home, List<string> lines)
 		{
 			string host = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(AndroidLoginTests).Assembly.Location),
 				"..", "..", "..", "stubs", "AndroidHost", "bin", "Debug", "AndroidHost.exe"));
@@ -85,6 +85,7 @@ namespace Tests.Android
 				WorkingDirectory = home
 			};
 			psi.EnvironmentVariables["HOME"] = home;
+			psi.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(home, ".config");
 			psi.EnvironmentVariables["TMPDIR"] = home;
 			var process = Process.Start(psi);
 			process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
@@ -95,20 +96,20 @@ namespace Tests.Android
 		}
 
 		// A call of the page's script, CsJsInterop.call(pageId, method, arguments), made through the host.
-		private static void Call(Process process, string page, string method, params string[] args)
+		internal static void Call(Process process, string page, string method, params string[] args)
 		{
 			process.StandardInput.WriteLine("call " + page + " " + method + " " + JsonConvert.SerializeObject(args));
 			process.StandardInput.Flush();
 		}
 
-		private static void WaitFor(List<string> lines, string pattern, int seconds = 120)
+		internal static void WaitFor(List<string> lines, string pattern, int seconds = 120, int count = 1)
 		{
 			var clock = Stopwatch.StartNew();
 			while (true)
 			{
 				lock (lines)
 				{
-					if (lines.Any(l => Regex.IsMatch(l, "^" + pattern + "$")))
+					if (lines.Count(l => Regex.IsMatch(l, "^" + pattern + "$")) >= count)
 						return;
 					if (clock.Elapsed > TimeSpan.FromSeconds(seconds))
 						throw new TimeoutException(pattern + " not seen in: " + string.Join("\n", lines));
@@ -117,7 +118,7 @@ namespace Tests.Android
 			}
 		}
 
-		private static int FreePort()
+		internal static int FreePort()
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();

@@ -41,6 +41,12 @@ namespace MOT
 			get; set;
 		}
 
+		/// <summary>The identity provider's page where the corporate login's password is changed.</summary>
+		public string ChangePasswordOIDCUrl
+		{
+			get; set;
+		}
+
 		private bool _debugOutput;
 		public bool DebugOutput
 		{

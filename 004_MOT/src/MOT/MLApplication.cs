@@ -312,6 +312,12 @@ namespace MOT
                     break;
             }
 
+            // The corporate login's "Change Password" opens this page of the identity provider.
+            if (AppConfig?.ChangePasswordOIDCUrl != null)
+            {
+                MOT.ViewModel.Login.LoginViewModel.ChangePasswordOIDCUrl = AppConfig.ChangePasswordOIDCUrl;
+            }
+
             this.SetApplicationAddresses();
         }
 

@@ -174,6 +174,19 @@ namespace Server
 			return new MSyncResult { LastSyncDate = DateTime.Now, SyncList = list };
 		}
 
+		/// <summary>
+		/// The version that the application type must run, as verifyMotVersion answers it; where the
+		/// store names none, a result without one (the client then asks for no update).
+		/// </summary>
+		[Sync("APPUPDATE")]
+		private static MSyncResult AppUpdate(Call call, MSyncRequest request)
+		{
+			var row = call.Store.Rows("select version, download_url from application_versions where app_type = @type", new { type = (request as MApplicationVersionSyncRequest)?.AppType }).FirstOrDefault();
+			if (row == null)
+				return new MSyncResult { LastSyncDate = DateTime.Now };
+			return new MApplicationVersionSyncResult { LastSyncDate = DateTime.Now, MotVersion = (string)row["version"], MotDownloadUrl = (string)row["download_url"], MandatoryUpdate = true };
+		}
+
 		/// <summary>A password change that the server asks of the user: LastId 1 when the user's password must be changed.</summary>
 		[Sync("PwChange")]
 		private static MSyncResult PasswordChange(Call call, MSyncRequest request)

@@ -123,6 +123,24 @@ create table code_map (
   showsequence integer not null default 0,
   changed datetime not null);
 
+-- Corporate login (OpenID Connect, LoginOidc.cs): the identity provider with which the server
+-- signs the programs' users in (its issuer address; the server's client id and secret there).
+create table oidc_provider (issuer text not null, client_id text not null, client_secret text not null);
+
+-- A corporate login: the SHA-256 hash of the program's secret (hex), the program's address that
+-- the browser goes back to, the state and nonce of the sign-in at the provider; once signed in the
+-- session opened (token, user, profile); fetched when the program has taken it.
+create table oidc_logins (
+  hash text primary key,
+  return_uri text not null,
+  state text not null unique,
+  nonce text not null,
+  created datetime not null,
+  token text,
+  username text,
+  profile text,
+  fetched datetime);
+
 -- The page store (WebPages_SQLITE): the pages of stubs/Server/Pages, named as the web view asks
 -- for them ("~/<path>"); filled from the server's embedded pages when a client first asks.
 create table web_pages (
@@ -236,6 +254,9 @@ insert into nls_texts values
   ('en', 'MLTaskList_Title_Scheduled', 'Scheduled tasks', '2024-01-01 00:00:00'),
   ('de', 'AccessDenied', 'Zugriff verweigert', '2024-01-01 00:00:00'),
   ('de', 'Error', 'Fehler', '2024-01-01 00:00:00');
+
+-- The identity provider stand-in (stubs/IdentityProvider) at its default address.
+insert into oidc_provider values ('http://127.0.0.1:8081', 'evvetra', 'evvetra-secret');
 
 -- Lists of values of the screens that the jobs open (mastertype, grouptype as the screen asks).
 insert into lov_groups values

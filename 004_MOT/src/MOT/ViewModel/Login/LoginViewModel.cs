@@ -238,6 +238,16 @@ namespace MOT.ViewModel.Login
             MLApplication.MLInstance.DB.DatabaseEventNotification += OnDBEvent;
         }
 
+        /// <summary>
+        /// The login page's "Switch Login Type" ($root.ToggleCorporateLogin): shows the corporate
+        /// login in place of the user name and password, or back.
+        /// </summary>
+        public void ToggleCorporateLogin()
+        {
+            ShowCorporateLogin = !ShowCorporateLogin;
+            OnPropertyChanged("ShowCorporateLogin");
+        }
+
         private void ChangeOIDCPassword(object userData)
         {
             MApplication.Instance.Platform.OpenUrlInBrowser(ChangePasswordOIDCUrl);
