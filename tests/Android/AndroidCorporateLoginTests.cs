@@ -59,6 +59,27 @@ namespace Tests.Android
 		}
 
 		/// <summary>
+		/// L2 when the user comes back to the program without signing in: the server knows no sign-in for the
+		/// program's secret (401), the program shows its "Access denied" and opens no session.
+		/// </summary>
+		[Fact]
+		public void CorporateLoginWithoutSigningInIsRefused()
+		{
+			Run(changePasswordPage: null, (server, provider, process, lines) =>
+			{
+				var sessions = server.Store.Scalar("select count(*) from sessions");
+				Call(process, LoginPage, "bindKoObservable", "corporate" + Guid.NewGuid().ToString("N"), "DoCorporateLogin()");
+				Assert.StartsWith(server.Address + "/MOT/oidc?hash=", Opened(lines));
+				process.StandardInput.WriteLine("return");
+				process.StandardInput.Flush();
+				WaitFor(lines, "log: .*Showing message titled: Error with message: .*", 60);
+				lock (lines)
+					Assert.EndsWith("Showing message titled: Error with message: Access denied type: Error", lines.First(l => l.Contains("Showing message titled: Error")));
+				Assert.Equal(sessions, server.Store.Scalar("select count(*) from sessions"));
+			});
+		}
+
+		/// <summary>
 		/// L3: where the program's configuration names the identity provider's password page, the corporate login's
 		/// "Change Password" opens it in the browser, and the program stays at its login screen.
 		/// </summary>

@@ -89,7 +89,8 @@ namespace Tests.Android
 			psi.EnvironmentVariables["TMPDIR"] = home;
 			var process = Process.Start(psi);
 			process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
-			process.ErrorDataReceived += (s, e) => { };
+			// The program's log (standard error): its lines "log: ...".
+			process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add("log: " + e.Data); };
 			process.BeginOutputReadLine();
 			process.BeginErrorReadLine();
 			return process;
