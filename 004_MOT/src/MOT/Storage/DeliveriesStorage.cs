@@ -58,7 +58,9 @@ namespace MOT.Storage
         private void InitializeDbTable()
         {
             var db = MLApplication.MLInstance.DB;
-            // Runs on every Initialize, including the one started from OnDBEvent.
+            // Registered once: Initialize runs again on every DatabaseCreate (OnDBEvent), which
+            // would otherwise add the handler once more each time.
+            db.DatabaseEventNotification -= OnDBEvent;
             db.DatabaseEventNotification += OnDBEvent;
 
             int? v1 = db.TableVersion("tbdelivery");
