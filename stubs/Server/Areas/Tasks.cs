@@ -365,7 +365,7 @@ namespace Server
 		/// constraints) from the slots offered for it.
 		/// </summary>
 		[Command("getPlanningAppointments")]
-		private static object GetPlanningAppointments(Call call)
+		internal static object GetPlanningAppointments(Call call)
 		{
 			var taskId = call.Param<int>(0);
 			Task(call.Store, taskId);

@@ -548,35 +548,11 @@ namespace Server
 
 		// ---- Appointments ----
 
-		/// <summary>
-		/// The slots offered for a task's appointment (tasks.sql's appointment_slots) between from
-		/// and to that are not booked, of the asked slot type where the slot names one.
-		/// </summary>
-		[Command("getPlanningAppointments")]
-		private static object GetPlanningAppointments(Call call)
-		{
-			return Slots(call.Store, call.Param<int>(0), call[1] as DateTime?, call[2] as DateTime?, call.Param<int>(3));
-		}
-
+		/// <summary>The specialised booking's slots: the ones getPlanningAppointments (tasks area) offers.</summary>
 		[Command("getPlanningAppointmentsForSpecialisedSE")]
 		private static object GetPlanningAppointmentsForSpecialisedSE(Call call)
 		{
-			return Slots(call.Store, call.Param<int>(0), call[1] as DateTime?, call[2] as DateTime?, call.Param<int>(3));
-		}
-
-		private static List<MAppointmentSlot> Slots(Store store, int taskId, DateTime? from, DateTime? to, int slotType)
-		{
-			return store.Rows(@"select * from appointment_slots where task_id = @taskId and booked = 0
-				and (@from is null or end_dt >= @from) and (@to is null or start_dt <= @to)
-				and (slot_type is null or slot_type = cast(@slotType as text)) order by start_dt", new { taskId, from, to, slotType })
-				.Select(r => new MAppointmentSlot
-				{
-					StartDt = Store.Date(r["start_dt"]),
-					EndDt = Store.Date(r["end_dt"]),
-					SlotType = int.TryParse((string)r["slot_type"], out var type) ? type : slotType,
-					Occupation = (string)r["slot_type"],
-					CalendarId = (int)(long)r["id"]
-				}).ToList();
+			return Tasks.GetPlanningAppointments(call);
 		}
 
 		// ---- P2C offer ----

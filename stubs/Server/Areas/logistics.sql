@@ -494,7 +494,3 @@ from inventory_tasks t join stock s on s.storage_location_id = t.storage_locatio
 where t.id = @invTaskId and s.quantity > 0
 group by s.material_id
 
--- query EvveTra.Sql.sync.SmallStuffs.QrMaterialToReturnCount
-select count(*) as Counter
-from returned_materials r join tasks t on t.id = r.task_id
-where t.username = @username and r.id not in (select returned_material_id from package_box_elements)
