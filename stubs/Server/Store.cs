@@ -37,7 +37,11 @@ namespace Server
 				var blocks = QueryLine.Split(text);
 				Execute(blocks[0]);
 				for (int i = 1; i + 1 < blocks.Length; i += 2)
+				{
+					if (Queries.ContainsKey(blocks[i]))
+						throw new InvalidOperationException("Query " + blocks[i] + " is defined twice (" + name + ")");
 					Queries[blocks[i]] = blocks[i + 1].Trim().TrimEnd(';');
+				}
 			}
 		}
 
