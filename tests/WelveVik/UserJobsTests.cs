@@ -70,7 +70,7 @@ namespace Tests.WelveVik
 			var id = Stored("select id from expenses where comment = 'Dinner with the apprentice'");
 			Assert.Equal("25.10", Stored("select amount || '' from expenses where id = " + id));
 			Assert.Equal("Receipt 22: dinner 23.40", System.Text.Encoding.UTF8.GetString((byte[])Stored(
-				"select t.content from expense_attachments a join temp_attachments t on 'tmp:' || t.client_id = a.hid where a.expense_id = " + id)));
+				"select s.body from expense_attachments a join query_streams s on s.hid = a.hid where a.expense_id = " + id)));
 			Assert.NotNull(Stored("select removed from expense_attachments where expense_id = " + id));
 		}
 
