@@ -292,6 +292,8 @@ namespace Tests.WelveVik
 			try
 			{
 				var task = ActiveTask();
+				// The workflow comes with the active task's sync (again after the login's lookup files arrive).
+				try { WaitFor(() => task.Menus.Any(m => m.Visible && m.Text == "Execute network"), 60); } catch (TimeoutException) { }
 				Fact("waiting: " + Menus(task));
 				Command("MiExecuteNetwork");
 				RunWorkflow("Yes");
@@ -467,8 +469,10 @@ namespace Tests.WelveVik
 			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == TaskId, 60);
 			System.Threading.Thread.Sleep(3000);
 			CloseDialogs();
+			// The overview that the menu opens (after the login the program may show one already).
+			var before = Stack.Last.Model;
 			Menu("OpenActiveTaskCommand");
-			WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel, 30);
+			WaitFor(() => Stack.Last.Model != before && Stack.Last.Model is global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel, 30);
 			return (global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel)Stack.Last.Model;
 		}
 

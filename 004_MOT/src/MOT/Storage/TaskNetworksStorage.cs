@@ -73,8 +73,12 @@ namespace MOT.Storage
     void OnDBNotification (object sender, DatabaseEvent e)
     {
       //db changed, reset the intance.
-      if (e.EventType == DatabaseEventType.DBReplaced)
+      if (e.EventType == DatabaseEventType.DBReplaced) {
         ClearAll ();
+        // The networks are the active task's and come only with its sync: it is asked for again
+        // (a replaced lookup database, as after a login, dropped those that the login's sync had brought).
+        MLApplication.MLInstance.ForceSynchronizeActiveTask ();
+      }
     }
 
     /// <summary>
