@@ -147,6 +147,60 @@ namespace Tests.WelveVik
 			Assert.Equal("6011 6012 6013 6015 6016 6017", string.Join(" ", store.Rows(@"select distinct node_id from task_network_steps where task_id = 2101 order by node_id").Select(r => r["node_id"])));
 		}
 
+		// T16: a P2C offer for the service visit in work: refused while it holds no proposal; with
+		// the repair proposal and the appliance's data chosen from the price lists, its totals
+		// computed, saved (the stand-in keeps it and answers its PDF, which the program opens), its
+		// PDF fetched again, then accepted with the customer's signature; a second offer is
+		// rejected. The stand-in keeps each offer with its entries, status and signer.
+		[Fact]
+		public void P2COfferCreatedAcceptedRejected()
+		{
+			var store = program.Server.Store;
+			ResetTask(150, false);
+			var facts = program.Run(GetType(), nameof(OfferAccepted)).ToList();
+			facts.Add("stored: " + string.Join(", ", store.Rows(@"select o.status || ' ' || coalesce(o.signer, '-') || ' ' || coalesce(o.signature_points, 0)
+				|| ' total ' || (select value from p2c_offer_entries e where e.offer_id = o.id and e.field_name = 'TOTAL_REPAIRCOSTWITHVAT5C') as o
+				from p2c_offers o where o.task_id = 2101 order by o.id").Select(r => r["o"])));
+			ResetTask(150, false);
+			facts.AddRange(program.Run(GetType(), nameof(OfferRejected)));
+			facts.Add("stored: " + string.Join(", ", store.Rows("select status || ' ' || activity_text as o from p2c_offers where task_id = 2101 order by id").Select(r => r["o"])));
+			var offered = new[]
+			{
+				"save without a proposal: No repair and exchange proposal",
+				"repair: net 259.02, VAT 20.98, gross 280.00",
+				"saved: %PDF-1.4, Task 2101: True",
+				"commands: Save, Accept Repair, Reject Offer, PDF Offer",
+				"fetched: %PDF-1.4, TOTAL_REPAIRCOSTWITHVAT5C: 280.00: True",
+			};
+			Assert.Equal(offered.Concat(new[]
+			{
+				"signature: Anna Berger",
+				"accepted: status 20, commands: PDF Offer",
+				"stored: 0 - 0 total 280.00, 20 Anna Berger 30 total 280.00",
+			}).Concat(offered).Concat(new[]
+			{
+				"rejected: status 40, commands: PDF Offer",
+				"stored: 40 rejected by Customer directly to SE",
+			}), facts);
+		}
+
+		// The offer's checks: a repair proposal with an extra cost but no description of it is
+		// refused, and so is one whose caretaker has no name (the customer's contacts are copied
+		// from the task, the caretaker's emptied here), without anything sent; with both given
+		// the check passes.
+		[Fact]
+		public void P2COfferCheckRefusesMissingData()
+		{
+			ResetTask(150, false);
+			Assert.Equal(new[]
+			{
+				"extra cost without description: Missing mandatory field: ExtraCostDescription",
+				"caretaker without name: Missing mandatory field: Caretaker Contact",
+				"complete: The Offer is valid",
+			}, program.Run(GetType(), nameof(OfferChecks)));
+			Assert.Equal(0L, program.Server.Store.Scalar("select count(*) from p2c_offers where task_id = 2101"));
+		}
+
 		// T15: the trip home starts and ends from the task's menu: the resource is on its trip back
 		// home (trip status 20) in between; the stand-in keeps the trip with its start and end and
 		// the resource's trip status.
@@ -381,6 +435,122 @@ namespace Tests.WelveVik
 			}
 		}
 
+		private static void OfferAccepted() => Offer(offer =>
+		{
+			Command("AcceptRepairCommand");
+			Sign("Anna Berger");
+			WaitFor(() => Stack.Last.Model == offer && LordaTiaApplication.LordaTiaInstance.OfferP2CManager.Read(TaskId)?.Status == 20, 30);
+			Fact("accepted: status " + LordaTiaApplication.LordaTiaInstance.OfferP2CManager.Read(TaskId).Status + ", commands: " + OfferCommands(offer));
+		});
+
+		private static void OfferRejected() => Offer(offer =>
+		{
+			Command("RejectOfferCommand");
+			WaitFor(() => LordaTiaApplication.LordaTiaInstance.OfferP2CManager.Read(TaskId)?.Status == 40 && !offer.RejectOfferCommand.Visible, 30);
+			Fact("rejected: status " + LordaTiaApplication.LordaTiaInstance.OfferP2CManager.Read(TaskId).Status + ", commands: " + OfferCommands(offer));
+		});
+
+		private static void OfferChecks()
+		{
+			try
+			{
+				ActiveTask();
+				Command("MiP2COfferCreation");
+				WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel, 30);
+				var offer = (global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel)Stack.Last.Model;
+				var caretaker = offer.CaretakerContactPanel.Contact.ContactInformation.LastName;
+				UI(() =>
+				{
+					offer.EnableRepairProposal = true;
+					offer.ApplianceColor.SelectedEntry = "STEEL";
+					offer.ElectricConnection.SelectedEntry = "FIXED";
+					offer.ElectricVoltage.SelectedEntry = "400";
+					offer.ElectricNorm.SelectedEntry = "CH55";
+					offer.ExtraCostValue = 20m;
+				});
+				Command("SaveCommand");
+				Fact("extra cost without description: " + Dialog());
+				UI(() =>
+				{
+					offer.ExtraCostDescription = "Second technician for the stairs";
+					offer.CaretakerContactPanel.Contact.ContactInformation.LastName = "";
+				});
+				System.Threading.Thread.Sleep(500);
+				Command("SaveCommand");
+				Fact("caretaker without name: " + Dialog());
+				UI(() => offer.CaretakerContactPanel.Contact.ContactInformation.LastName = caretaker);
+				Command("CheckConsistency");
+				Fact("complete: " + Dialog());
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		/// <summary>
+		/// The offer screen of the task's menu: saving it empty, then with the repair proposal and
+		/// the appliance's data chosen (90 minutes of work), its PDF fetched again; then the
+		/// customer's answer.
+		/// </summary>
+		private static void Offer(Action<global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel> answer)
+		{
+			try
+			{
+				ActiveTask();
+				Command("MiP2COfferCreation");
+				WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel, 30);
+				var offer = (global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel)Stack.Last.Model;
+				Command("SaveCommand");
+				Fact("save without a proposal: " + Dialog());
+				UI(() =>
+				{
+					offer.EnableRepairProposal = true;
+					offer.ApplianceColor.SelectedEntry = "WHITE";
+					offer.ElectricConnection.SelectedEntry = "PLUG";
+					offer.ElectricVoltage.SelectedEntry = "230";
+					offer.ElectricNorm.SelectedEntry = "EURO60";
+					offer.WorkMinutesValue = 90;
+				});
+				Fact("repair: net " + offer.RepairProp.TotNet + ", VAT " + offer.RepairProp.Vatvalue + ", gross " + offer.RepairProp.TotGrossRounded);
+				var since = DateTime.Now.AddSeconds(-1);
+				// A command pressed again within 200 ms is ignored (MCommand's lockout).
+				System.Threading.Thread.Sleep(500);
+				Command("SaveCommand");
+				Fact("saved: " + Document("*offer-2101-*", since, "Task 2101"));
+				WaitFor(() => offer.AcceptRepairCommand.Visible, 30);
+				Fact("commands: " + OfferCommands(offer));
+				since = DateTime.Now.AddSeconds(-1);
+				Command("PDFOfferCommand");
+				Fact("fetched: " + Document("*offer-2101-*", since, "TOTAL_REPAIRCOSTWITHVAT5C: 280.00"));
+				answer(offer);
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		private static string OfferCommands(global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel offer)
+		{
+			return string.Join(", ", new[] { offer.SaveCommand, offer.AcceptRepairCommand, offer.RejectOfferCommand, offer.PDFOfferCommand }.Where(c => c.Visible).Select(c => c.Text));
+		}
+
+		/// <summary>
+		/// The newest file of the temporary folder that matches the name, written since then (as the
+		/// program writes a PDF to open it), and whether it holds the text; the viewer's answer (no
+		/// program here opens a PDF) is closed.
+		/// </summary>
+		private static string Document(string name, DateTime since, string text)
+		{
+			var folder = System.IO.Path.GetDirectoryName(global::EvviRel.AppBase.MApplication.Instance.Platform.FileSystemService.GetFullTempPath("x"));
+			System.IO.FileInfo file = null;
+			WaitFor(() => (file = new System.IO.DirectoryInfo(folder).GetFiles(name).Where(f => f.LastWriteTime >= since).OrderBy(f => f.LastWriteTime).LastOrDefault()) != null);
+			Dialog();
+			var content = System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(file.FullName));
+			return content.Substring(0, 8) + ", " + text + ": " + content.Contains(text);
+		}
+
 		/// <summary>The service report that completing opens: its fields filled, confirmed; the summary it shows then.</summary>
 		private static global::MOT.ViewModel.Report.FormReport.FormReportViewModel FillServiceReport()
 		{
@@ -467,6 +637,8 @@ namespace Tests.WelveVik
 			}
 			WaitFor(() => Screen() != "" && Screen() != "LoginViewModel", 60);
 			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == TaskId, 60);
+			// No offer of the task kept by an earlier job (the stand-in's are gone too).
+			UI(() => LordaTiaApplication.LordaTiaInstance.OfferP2CManager.RemoveTaskOffers(TaskId));
 			System.Threading.Thread.Sleep(3000);
 			CloseDialogs();
 			// The overview that the menu opens (after the login the program may show one already).

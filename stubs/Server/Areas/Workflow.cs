@@ -607,7 +607,8 @@ namespace Server
 
 		/// <summary>
 		/// Keeps a new offer of the task (status 0: waiting for the customer) and answers its PDF;
-		/// an offer without appliance data is answered with a text document that says so.
+		/// an offer for a task whose appliance has no model number is answered with a text document
+		/// that says so (the client's sign of a failed check).
 		/// </summary>
 		[Command("createOfferP2C")]
 		private static object CreateOfferP2C(Call call)
@@ -615,8 +616,8 @@ namespace Server
 			var request = call.Param<MP2COfferCreationRequest>(0);
 			if (request?.Offer == null)
 				throw new Failure("createOfferP2C: no offer");
-			if (request.Offer.Entries == null || request.Offer.Entries.Count == 0)
-				return new MP2COfferDocument { Name = "Offer check", Filename = "offer-check", FileExtension = "txt", Body = Encoding.UTF8.GetBytes("The offer holds no appliance data") };
+			if (call.Store.Scalar("select p.external_key from tasks t join appliances p on p.id = t.appliance_id where t.id = @TaskId", new { request.Offer.TaskId }) == null)
+				return new MP2COfferDocument { Name = "Offer check", Filename = "offer-check", FileExtension = "txt", Body = Encoding.UTF8.GetBytes("The appliance of task " + request.Offer.TaskId + " has no model number") };
 			var offerId = StoreOffer(call, request, 0);
 			return OfferDocument(call.Store, offerId);
 		}

@@ -793,7 +793,10 @@ from tasks t left join appliances p on p.id = t.appliance_id left join customers
 select 0 as master_id, 0 as MaterialId, 0 as ApplianceId where 0
 
 -- query EvveTra.Sql.SE.task.sync.QrP2CInformation
-select 0 as master_id, 0 as ExistsOfferP2CInFinalState, 0 as PriceGroupTax where 0
+-- (the task's P2C offers are the workflow area's: accepted or rejected is final; the tax is its P2C list's)
+select o.task_id as master_id, max(case when o.status in (10, 20, 30, 40) then 1 else 0 end) as ExistsOfferP2CInFinalState,
+  (select cast(e.text as real) from lov_entries e join lov_groups g on g.id = e.group_id where g.mastertype = 'OFFER_P2C' and g.grouptype = 'TAX') as PriceGroupTax
+from p2c_offers o group by o.task_id
 
 -- query EvveTra.Sql.SE.task.sync.QrSuggestedMaterials
 select 0 as Id, 0 as master_id, 0 as MaterialId, 0 as Quantity where 0

@@ -343,7 +343,10 @@ values
 update tasks set changed = create_dt where id = 2101;
 
 insert into task_contacts (id, task_id, type, reference, title, first_name, last_name, name, phone, email, street, house_nr, zip_code, city, country_code, language) values
-  (4901, 2101, 10, 'Owner', 'Mrs', 'Anna', 'Berger', 'Anna Berger', '+41 44 100 20 01', 'anna.berger@example.org', 'Lindenweg', '4', '8001', 'Zurich', 'CH', 'de');
+  (4901, 2101, 40, 'Owner', 'Mrs', 'Anna', 'Berger', 'Anna Berger', '+41 44 100 20 01', 'anna.berger@example.org', 'Lindenweg', '4', '8001', 'Zurich', 'CH', 'de'),
+  (4902, 2101, 20, 'Customer', 'Mrs', 'Anna', 'Berger', 'Anna Berger', '+41 44 100 20 01', 'anna.berger@example.org', 'Lindenweg', '4', '8001', 'Zurich', 'CH', 'de'),
+  (4903, 2101, 30, 'Invoice', null, null, 'Berger Immobilien', 'Berger Immobilien AG', '+41 44 100 20 90', 'rechnung@berger-immo.example.org', 'Seestrasse', '18', '8002', 'Zurich', 'CH', 'de'),
+  (4904, 2101, 50, 'Caretaker', 'Mr', 'Marco', 'Keller', 'Marco Keller', '+41 79 300 40 50', null, 'Lindenweg', '6', '8001', 'Zurich', 'CH', 'de');
 
 -- The reports of the service visit: on completing, the work report form (form template 7001, sent
 -- with the task's forms) with the customer's signature; on holding, the reason (the normal report).
@@ -362,6 +365,56 @@ insert into appointment_slots (task_id, start_dt, end_dt, slot_type) values
 insert into task_types values
   (5, 'Service visit with diagnosis', 'SRD', 'SERVICE', 'SERVICE-DIAG', 'Service visit with diagnosis', '#996633', 1, 5, 1);
 insert into task_type_networks values (4601, 5, 601, 150, 150, 1, 1, 1);
+
+-- Lists of values (login.sql's LOV tables) of the P2C offer screen: its general data (OFFER_P2C)
+-- and the repair costs (SAR_CH); additionalinfo of a cost is its price, the text of the travel
+-- factor (SAR_LI_CODE) and of the tax (TAX) are numbers, an install/delivery entry's additionalinfo
+-- is "action,price".
+insert into lov_groups values
+  (19001, 'OFFER_P2C', 'APPLIANCE_COLOR', 1),
+  (19002, 'OFFER_P2C', 'ELECTRIC_CONNECTION', 1),
+  (19003, 'OFFER_P2C', 'ELECTRIC_VOLTAGE', 1),
+  (19004, 'OFFER_P2C', 'ELECTRIC_NORM', 1),
+  (19005, 'OFFER_P2C', 'ELECTRIC_DOORSTOP', 1),
+  (19006, 'OFFER_P2C', 'IMAGEPLATES', 1),
+  (19007, 'OFFER_P2C', 'TWOMENCASES', 1),
+  (19008, 'OFFER_P2C', 'SERVICE_PRICE', 1),
+  (19009, 'OFFER_P2C', 'INSTALL_TRANSPORT_PRICE', 1),
+  (19010, 'OFFER_P2C', 'TAX', 1),
+  (19011, 'SAR_CH', 'TTFR', 1),
+  (19012, 'SAR_CH', 'SAR_LI_CODE', 1),
+  (19013, 'SAR_CH', 'WTFR', 1),
+  (19014, 'SAR_CH', 'ACFR', 1),
+  (19015, 'SAR_CH', 'MCFR', 1),
+  (19016, 'SAR_CH', 'MORECOSTSSAR_LOV', 1);
+insert into lov_entries (id, group_id, text, text_it, text_en, text_fr, text_de, code, additionalinfo, showsequence) values
+  (1900101, 19001, 'White', 'Bianco', 'White', 'Blanc', 'Weiss', 'WHITE', null, 1),
+  (1900102, 19001, 'Stainless steel', 'Acciaio', 'Stainless steel', 'Inox', 'Chromstahl', 'STEEL', null, 2),
+  (1900201, 19002, 'Plug', 'Spina', 'Plug', 'Fiche', 'Stecker', 'PLUG', null, 1),
+  (1900202, 19002, 'Fixed connection', 'Fisso', 'Fixed connection', 'Raccordement fixe', 'Festanschluss', 'FIXED', null, 2),
+  (1900301, 19003, '230 V', '230 V', '230 V', '230 V', '230 V', '230', null, 1),
+  (1900302, 19003, '400 V', '400 V', '400 V', '400 V', '400 V', '400', null, 2),
+  (1900401, 19004, 'Euro norm 60 cm', 'Euro 60 cm', 'Euro norm 60 cm', 'Norme euro 60 cm', 'Euronorm 60 cm', 'EURO60', null, 1),
+  (1900402, 19004, 'Swiss norm 55 cm', 'Norma CH 55 cm', 'Swiss norm 55 cm', 'Norme suisse 55 cm', 'Schweizer Norm 55 cm', 'CH55', null, 2),
+  (1900501, 19005, 'Right', 'Destra', 'Right', 'Droite', 'Rechts', 'R', null, 1),
+  (1900502, 19005, 'Left', 'Sinistra', 'Left', 'Gauche', 'Links', 'L', null, 2),
+  (1900601, 19006, 'None', 'Nessuna', 'None', 'Aucune', 'Keine', 'NONE', null, 1),
+  (1900701, 19007, 'One person', 'Una persona', 'One person', 'Une personne', 'Eine Person', 'ONE', null, 1),
+  (1900702, 19007, 'Two people', 'Due persone', 'Two people', 'Deux personnes', 'Zwei Personen', 'TWO', '80.00', 2),
+  (1900801, 19008, 'Disposal of the old appliance', 'Smaltimento', 'Disposal of the old appliance', 'Elimination', 'Entsorgung Altgerät', 'DISPOSAL', '45.00', 1),
+  (1900901, 19009, 'Buyer takes away and transports', 'Ritiro cliente', 'Buyer takes away and transports', 'Enlèvement par l''acheteur', 'Abholung durch Käufer', '0', '10,0.00', 1),
+  (1900902, 19009, 'Delivery and installation', 'Consegna e installazione', 'Delivery and installation', 'Livraison et installation', 'Lieferung und Montage', 'DI', '20,120.00', 2),
+  (1901001, 19010, '8.1', '8.1', '8.1', '8.1', '8.1', 'VAT', null, 1),
+  (1901101, 19011, 'Travel zone 1', 'Zona 1', 'Travel zone 1', 'Zone 1', 'Reisezone 1', 'TZ1', '65.00', 1),
+  (1901102, 19011, 'Travel zone 2', 'Zona 2', 'Travel zone 2', 'Zone 2', 'Reisezone 2', 'TZ2', '95.00', 2),
+  (1901201, 19012, '1.0', '1.0', '1.0', '1.0', '1.0', 'F1', null, 1),
+  (1901202, 19012, '1.5', '1.5', '1.5', '1.5', '1.5', 'F15', null, 2),
+  (1901301, 19013, 'Work per hour', 'Lavoro all''ora', 'Work per hour', 'Travail à l''heure', 'Arbeit pro Stunde', 'WH', '120.00', 1),
+  (1901401, 19014, 'Surcharge for difficult access', 'Supplemento', 'Surcharge for difficult access', 'Supplément', 'Zusatzpauschale für Erschwernis', 'A', '0.00', 1),
+  (1901402, 19014, 'Weekend surcharge', 'Supplemento weekend', 'Weekend surcharge', 'Supplément week-end', 'Wochenendzuschlag', 'W', '50.00', 2),
+  (1901501, 19015, 'No measurement', 'Nessuna misura', 'No measurement', 'Pas de mesure', 'Keine Messung', '-', '0.00', 1),
+  (1901502, 19015, 'Safety measurement', 'Misura di sicurezza', 'Safety measurement', 'Mesure de sécurité', 'Sicherheitsmessung', '781911301361', '35.00', 2),
+  (1901601, 19016, 'Parking fee', 'Parcheggio', 'Parking fee', 'Parking', 'Parkgebühr', 'PARK', '8.00', 1);
 
 -- The grants and parameters that the workflow jobs ask for.
 insert into profile_grants values
