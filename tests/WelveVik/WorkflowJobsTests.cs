@@ -201,6 +201,48 @@ namespace Tests.WelveVik
 			Assert.Equal(0L, program.Server.Store.Scalar("select count(*) from p2c_offers where task_id = 2101"));
 		}
 
+		// T17: the safety measurement of a service visit that needs one: the measurement screen
+		// reads the appliance's tester configuration (retrieveMatrixInformation); the safety tester
+		// (the stand-in on its serial line, the port configured on the device) is found, gives its
+		// last measurement, which is confirmed and saved on the task (saveMeasurementTaskAttachment)
+		// and then deleted on the tester; the task has its charged measurement; the history shows
+		// it (retriveMeasurements).
+		[Fact]
+		public void MeasurementWithTheSafetyTester()
+		{
+			ResetTask(150, true);
+			Assert.Equal(new[]
+			{
+				"menu: Measurement",
+				"matrix: CFG-WTE8440, cables 5=CFG-F05 20=CFG-F20 35=CFG-F35 1000=CFG-F99",
+				"tester: Successful measurement retrieved, VisualCheckPassed=1 ProtectiveConductor=0.08 Insulation=550 LeakageCurrent=0.12",
+				"result: VisualCheckPassed=1 ProtectiveConductor=0.08 Insulation=550 LeakageCurrent=0.12",
+				"saved: measurement exists True, charged True",
+				"tester asked: 12345678REM IDN? 12345678MSE 12345678REM IDN? 12345678MSD",
+				"history: MEASURE OK SAR1 {\"VisualCheckPassed\": 1, \"ProtectiveConductor\": 0.08, \"Insulation\": 550, \"LeakageCurrent\": 0.12}",
+			}, program.Run(GetType(), nameof(Measurement)));
+			var store = program.Server.Store;
+			Assert.Equal("STATUS=MEASURE OK;SAR_TEXT=SAR1;MEASURE_PAYLOAD={\"VisualCheckPassed\": 1, \"ProtectiveConductor\": 0.08, \"Insulation\": 550, \"LeakageCurrent\": 0.12};",
+				(string)store.Scalar("select substr(payload, 1, instr(payload, 'REASON_CODE=') - 1) from task_measurements where task_id = 2101"));
+			Assert.Equal("1 1", store.Scalar("select measurement_exists || ' ' || charge_measurement from tasks where id = 2101"));
+		}
+
+		// A measurement that cannot be taken is saved with its reason (NO_MEASURE) and is not
+		// charged; a tester that holds no measurement is told as such and nothing is confirmed.
+		[Fact]
+		public void MeasurementNotTakenIsNotCharged()
+		{
+			ResetTask(150, true);
+			Assert.Equal(new[]
+			{
+				"empty tester: There is no measurement stored in the apparatus, confirm enabled False",
+				"saved: measurement exists True, charged False",
+			}, program.Run(GetType(), nameof(NoMeasurement)));
+			var store = program.Server.Store;
+			Assert.Equal("STATUS=NO_MEASURE;SAR_TEXT=SAR4;MEASURE_PAYLOAD=NOT_REACHABLE;", (string)store.Scalar("select substr(payload, 1, instr(payload, 'REASON_CODE=') - 1) from task_measurements where task_id = 2101"));
+			Assert.Equal("1 0", store.Scalar("select measurement_exists || ' ' || charge_measurement from tasks where id = 2101"));
+		}
+
 		// T15: the trip home starts and ends from the task's menu: the resource is on its trip back
 		// home (trip status 20) in between; the stand-in keeps the trip with its start and end and
 		// the resource's trip status.
@@ -549,6 +591,133 @@ namespace Tests.WelveVik
 			Dialog();
 			var content = System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(file.FullName));
 			return content.Substring(0, 8) + ", " + text + ": " + content.Contains(text);
+		}
+
+		private const string TesterMeasurement = "{\"VisualCheckPassed\": 1, \"ProtectiveConductor\": 0.08, \"Insulation\": 550, \"LeakageCurrent\": 0.12}";
+
+		private static void Measurement()
+		{
+			using (var tester = new SafetyTester.SafetyTestApparatus(TesterMeasurement))
+			{
+				try
+				{
+					var task = ActiveTask();
+					TesterPort(tester.PortName);
+					Fact("menu: " + string.Join(", ", task.Menus.Where(m => m.Visible && m.Text == "Measurement").Select(m => m.Text)));
+					var measurement = OpenMeasurement();
+					Fact("matrix: " + measurement.SpecificConfiguration + ", cables " + string.Join(" ", measurement.FixedCables.ListLOV.Skip(1).Select(e => e.Code + "=" + e.Additionalinfo)));
+					var dialog = TesterDialog(measurement);
+					var ok = (MMenuCommand)dialog.GetType().GetField("_okCmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+					// Confirm is offered as the reading shows, the port closed just after it.
+					var driver = dialog.GetType().GetField("_driver", BindingFlags.Instance | BindingFlags.NonPublic);
+					WaitFor(() => ok.IsEnabled && driver.GetValue(dialog) == null, 60);
+					Fact("tester: " + dialog.GetType().GetProperty("StatusMessage").GetValue(dialog) + ", "
+						+ Rows((System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, string>>)dialog.GetType().GetProperty("MeasureResultRows").GetValue(dialog)));
+					UI(() => ok.Execute(null));
+					WaitFor(() => measurement.MeasureResultRows?.Any() == true && Stack.Dialogs.Count == 0, 30);
+					Fact("result: " + Rows(measurement.MeasureResultRows));
+					// The result read before saving: the closed port's reader ends with its read
+					// timeout (2 s); saving reconnects to the tester (to delete the measurement),
+					// and a reader still polling would take the new connection's answers (Mono
+					// gives the new port the closed one's descriptor).
+					System.Threading.Thread.Sleep(2500);
+					UI(measurement.SaveMeasure);
+					WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel, 30);
+					Fact("saved: " + MeasurementFlags());
+					WaitFor(() => tester.Requests.Contains("12345678MSD"), 30);
+					Fact("tester asked: " + string.Join(" ", tester.Requests));
+					measurement = OpenMeasurement();
+					Command("_historyCmd");
+					WaitFor(() => Stack.Last.Model.GetType().Name == "MeasurementHistory", 30);
+					var history = (System.Collections.Generic.IEnumerable<global::EvveTra.Communication.Datatypes.Task.MWCMeasurementInfo>)Stack.Last.Model.GetType().GetProperty("Measurements").GetValue(Stack.Last.Model);
+					foreach (var entry in history)
+						Fact("history: " + entry.Status + " " + entry.SarText + " " + entry.MeasurePayload.Substring(0, entry.MeasurePayload.IndexOf(";REASON_CODE=", StringComparison.Ordinal)));
+				}
+				finally
+				{
+					AtLoginScreen();
+				}
+			}
+		}
+
+		private static void NoMeasurement()
+		{
+			using (var tester = new SafetyTester.SafetyTestApparatus())
+			{
+				try
+				{
+					ActiveTask();
+					TesterPort(tester.PortName);
+					var measurement = OpenMeasurement();
+					var dialog = TesterDialog(measurement);
+					var ok = (MMenuCommand)dialog.GetType().GetField("_okCmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+					// The answer shown, the port closed just after it.
+					var driver = dialog.GetType().GetField("_driver", BindingFlags.Instance | BindingFlags.NonPublic);
+					WaitFor(() => (bool)dialog.GetType().GetProperty("StatusError").GetValue(dialog) && driver.GetValue(dialog) == null, 60);
+					Fact("empty tester: " + dialog.GetType().GetProperty("StatusMessage").GetValue(dialog) + ", confirm enabled " + ok.IsEnabled);
+					var cancel = (MMenuCommand)dialog.GetType().GetField("_cancelCmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+					UI(() => cancel.Execute(null));
+					WaitFor(() => Stack.Dialogs.Count == 0, 30);
+					UI(() =>
+					{
+						measurement.MeasureAvailable = "N";
+						measurement.NoMeasureReason.SelectedEntry = "NOT_REACHABLE";
+						measurement.SaveNoMeasure();
+					});
+					WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel, 30);
+					CloseDialogs();
+					Fact("saved: " + MeasurementFlags());
+				}
+				finally
+				{
+					AtLoginScreen();
+				}
+			}
+		}
+
+		/// <summary>The tester's serial port as the device keeps it once the tester was found there.</summary>
+		private static void TesterPort(string port)
+		{
+			var type = typeof(global::LordaTia.ViewModel.Measurements.MeasurementViewModel).Assembly.GetType("LordaTia.ViewModel.Measurements.SerialConfiguration");
+			var configuration = Activator.CreateInstance(type, true);
+			type.GetProperty("PortNumber").SetValue(configuration, port);
+			type.GetProperty("BaudRate").SetValue(configuration, 19200);
+			type.GetProperty("DataBits").SetValue(configuration, 8);
+			UI(() => global::MOT.Synchronization.SmallStuffStorage.Instance.Store("SafetyTestMeasurementSerialConfiguration", 0, configuration, false));
+		}
+
+		/// <summary>The measurement screen of the task's menu.</summary>
+		private static global::LordaTia.ViewModel.Measurements.MeasurementViewModel OpenMeasurement()
+		{
+			Command("MiMeasurement");
+			WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Measurements.MeasurementViewModel, 30);
+			return (global::LordaTia.ViewModel.Measurements.MeasurementViewModel)Stack.Last.Model;
+		}
+
+		/// <summary>The measurement is taken with the safety tester (as the page chooses it): its dialog, asked to measure.</summary>
+		private static object TesterDialog(global::LordaTia.ViewModel.Measurements.MeasurementViewModel measurement)
+		{
+			UI(() =>
+			{
+				measurement.MeasureAvailable = "Y";
+				measurement.ApparatusModel = "ST";
+				measurement.DoMeasureSafetyTest();
+			});
+			object dialog = null;
+			WaitFor(() => (dialog = global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel())?.GetType().Name == "SafetyTestApparatusViewModel", 30);
+			UI(() => dialog.GetType().GetMethod("DoMeasure").Invoke(dialog, null));
+			return dialog;
+		}
+
+		private static string Rows(System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, string>> rows)
+		{
+			return string.Join(" ", rows.Select(r => r.Key + "=" + r.Value));
+		}
+
+		private static string MeasurementFlags()
+		{
+			var task = (global::EvveTra.Communication.Datatypes.Task.MWCTaskSe)MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(TaskId);
+			return "measurement exists " + task.MeasurementAlreadyExists + ", charged " + task.ChargeMeasurementCost;
 		}
 
 		/// <summary>The service report that completing opens: its fields filled, confirmed; the summary it shows then.</summary>

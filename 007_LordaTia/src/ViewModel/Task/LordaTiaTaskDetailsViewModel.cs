@@ -547,7 +547,8 @@ namespace LordaTia.ViewModel.Task
             MeasurementViewModel vm = (LordaTiaApplication.LordaTiaInstance.EvveTraViewModelFactory as LordaTiaViewModelFactory).CreateMeasurementViewModel(WCSeTask);
             XScreen screen = (LordaTiaApplication.LordaTiaInstance.EvveTraViewFactory as LordaTiaViewFactory).CreateMeasurementView(vm, MeasurementViewModel.StackMark);
             XApplication.Instance.BackToPreviousMarker("TaskOverview", true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Set);
+            // Pushed onto the task overview, to which every end of the measurement goes back.
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             return EventResult.Canceled();
         }
 
