@@ -115,6 +115,28 @@ namespace Tests.WelveVik
 			}, facts);
 		}
 
+		// T8: from the hold's report list the technician pre-orders material: asked whether the
+		// machine is blocked (yes: machineBlockedUpdate), the preorder screen lists the task's
+		// earlier preorder (QrWcPreorderingMaterials), a material found in the material master is
+		// added with its quantity and sent (createPreorderingMaterial); the stand-in keeps both.
+		[Fact]
+		public void HoldListPreordersMaterialMachineBlocked()
+		{
+			var store = program.Server.Store;
+			ResetTask(150, false);
+			store.Execute("insert into task_preordered_materials (task_id, material_id, quantity, status, username, created) values (2101, 1007, 1, 10, 'flow', datetime('now', '-1 day'))");
+			Assert.Equal(new[]
+			{
+				"asked: Is the machine blocked?",
+				"earlier: MAT-1007 x1 (10) by P-1004",
+				"to order: MAT-1004 x3",
+			}, program.Run(GetType(), nameof(Preorder)));
+			WaitFor(() => (long)store.Scalar("select count(*) from task_preordered_materials where task_id = 2101") == 2, 30);
+			Assert.Equal("1007x1 1004x3", string.Join(" ", store.Rows("select material_id || 'x' || quantity as m from task_preordered_materials where task_id = 2101 order by id").Select(r => r["m"])));
+			WaitFor(() => store.Scalar("select blocked from task_machine_blocked where task_id = 2101") != null, 30);
+			Assert.Equal("1 flow", store.Scalar("select blocked || ' ' || username from task_machine_blocked where task_id = 2101"));
+		}
+
 		// T14: the guided diagnosis of a service visit in work (task type 5: its status changes wait
 		// for it). It runs from the task's menu step by step (a decision, a step with a form) to its
 		// end, is restarted and run the other way; the in-work report then sends its result inside
@@ -376,6 +398,38 @@ namespace Tests.WelveVik
 				variant(list);
 				Command("ProceedCommand");
 				Fact("held: " + StatusBecomes(160, 60));
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		private static void Preorder()
+		{
+			try
+			{
+				ActiveTask();
+				Command("MiHold");
+				WaitFor(() => Stack.Last.Model is global::LordaTia.Bl.LordaTiaReportListViewModel, 30);
+				Command("PreorderMaterialCmd");
+				global::AppBase.X.UIX.YesNoCancelDialogVM question = null;
+				WaitFor(() => (question = global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel() as global::AppBase.X.UIX.YesNoCancelDialogVM) != null, 30);
+				Fact("asked: " + question.Message);
+				UI(() => question.YesCommand.Execute(null));
+				WaitFor(() => Stack.Dialogs.Count == 0 && Stack.Last.Model is global::LordaTia.ViewModel.PurchaseOrder.EvveTraMaterialPreorderViewModel, 30);
+				var preorder = (global::LordaTia.ViewModel.PurchaseOrder.EvveTraMaterialPreorderViewModel)Stack.Last.Model;
+				WaitFor(() => preorder.PreorderMaterialList.Count > 0, 30);
+				Fact("earlier: " + string.Join(", ", preorder.PreorderMaterialList.Select(m => m.materialKey + " x" + m.quantity + " (" + m.status + ") by " + m.personalNr)));
+				Command("addMaterial");
+				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.MaterialMasterSearchViewModel, 30);
+				var search = (global::MOT.ViewModel.MaterialMasterSearchViewModel)Stack.Last.Model;
+				UI(() => { search.Filter = "MAT-1004"; search.ExecuteLocalSearch(); });
+				WaitFor(() => search.Materials.Any(m => m.Id == 1004), 30);
+				UI(() => search.OnMaterialWithQuantitySelected(1004, 3));
+				WaitFor(() => Stack.Last.Model == preorder && preorder.PreorderMaterials.Count == 1, 30);
+				Fact("to order: " + string.Join(", ", preorder.PreorderMaterials.Select(m => m.Material.MaterialKey + " x" + m.Quantity)));
+				Command("confirmPurchaseOrder");
 			}
 			finally
 			{
