@@ -115,6 +115,28 @@ namespace Tests.WelveVik
 			}, facts);
 		}
 
+		// T8: from the hold's report list the technician pre-orders material: asked whether the
+		// machine is blocked (yes: machineBlockedUpdate), the preorder screen lists the task's
+		// earlier preorder (QrWcPreorderingMaterials), a material found in the material master is
+		// added with its quantity and sent (createPreorderingMaterial); the stand-in keeps both.
+		[Fact]
+		public void HoldListPreordersMaterialMachineBlocked()
+		{
+			var store = program.Server.Store;
+			ResetTask(150, false);
+			store.Execute("insert into task_preordered_materials (task_id, material_id, quantity, status, username, created) values (2101, 1007, 1, 10, 'flow', datetime('now', '-1 day'))");
+			Assert.Equal(new[]
+			{
+				"asked: Is the machine blocked?",
+				"earlier: MAT-1007 x1 (10) by P-1004",
+				"to order: MAT-1004 x3",
+			}, program.Run(GetType(), nameof(Preorder)));
+			WaitFor(() => (long)store.Scalar("select count(*) from task_preordered_materials where task_id = 2101") == 2, 30);
+			Assert.Equal("1007x1 1004x3", string.Join(" ", store.Rows("select material_id || 'x' || quantity as m from task_preordered_materials where task_id = 2101 order by id").Select(r => r["m"])));
+			WaitFor(() => store.Scalar("select blocked from task_machine_blocked where task_id = 2101") != null, 30);
+			Assert.Equal("1 flow", store.Scalar("select blocked || ' ' || username from task_machine_blocked where task_id = 2101"));
+		}
+
 		// T14: the guided diagnosis of a service visit in work (task type 5: its status changes wait
 		// for it). It runs from the task's menu step by step (a decision, a step with a form) to its
 		// end, is restarted and run the other way; the in-work report then sends its result inside
@@ -145,6 +167,102 @@ namespace Tests.WelveVik
 			Assert.Equal("150>150 Diagnosis Completed", store.Scalar(@"select c.current_status || '>' || c.new_status || ' ' || n.process_name || ' ' || r.state
 				from task_status_changes c join task_network_results r on r.status_change_id = c.id join networks n on n.id = r.network_id where c.task_id = 2101"));
 			Assert.Equal("6011 6012 6013 6015 6016 6017", string.Join(" ", store.Rows(@"select distinct node_id from task_network_steps where task_id = 2101 order by node_id").Select(r => r["node_id"])));
+		}
+
+		// T16: a P2C offer for the service visit in work: refused while it holds no proposal; with
+		// the repair proposal and the appliance's data chosen from the price lists, its totals
+		// computed, saved (the stand-in keeps it and answers its PDF, which the program opens), its
+		// PDF fetched again, then accepted with the customer's signature; a second offer is
+		// rejected. The stand-in keeps each offer with its entries, status and signer.
+		[Fact]
+		public void P2COfferCreatedAcceptedRejected()
+		{
+			var store = program.Server.Store;
+			ResetTask(150, false);
+			var facts = program.Run(GetType(), nameof(OfferAccepted)).ToList();
+			facts.Add("stored: " + string.Join(", ", store.Rows(@"select o.status || ' ' || coalesce(o.signer, '-') || ' ' || coalesce(o.signature_points, 0)
+				|| ' total ' || (select value from p2c_offer_entries e where e.offer_id = o.id and e.field_name = 'TOTAL_REPAIRCOSTWITHVAT5C') as o
+				from p2c_offers o where o.task_id = 2101 order by o.id").Select(r => r["o"])));
+			ResetTask(150, false);
+			facts.AddRange(program.Run(GetType(), nameof(OfferRejected)));
+			facts.Add("stored: " + string.Join(", ", store.Rows("select status || ' ' || activity_text as o from p2c_offers where task_id = 2101 order by id").Select(r => r["o"])));
+			var offered = new[]
+			{
+				"save without a proposal: No repair and exchange proposal",
+				"repair: net 259.02, VAT 20.98, gross 280.00",
+				"saved: %PDF-1.4, Task 2101: True",
+				"commands: Save, Accept Repair, Reject Offer, PDF Offer",
+				"fetched: %PDF-1.4, TOTAL_REPAIRCOSTWITHVAT5C: 280.00: True",
+			};
+			Assert.Equal(offered.Concat(new[]
+			{
+				"signature: Anna Berger",
+				"accepted: status 20, commands: PDF Offer",
+				"stored: 0 - 0 total 280.00, 20 Anna Berger 30 total 280.00",
+			}).Concat(offered).Concat(new[]
+			{
+				"rejected: status 40, commands: PDF Offer",
+				"stored: 40 rejected by Customer directly to SE",
+			}), facts);
+		}
+
+		// The offer's checks: a repair proposal with an extra cost but no description of it is
+		// refused, and so is one whose caretaker has no name (the customer's contacts are copied
+		// from the task, the caretaker's emptied here), without anything sent; with both given
+		// the check passes.
+		[Fact]
+		public void P2COfferCheckRefusesMissingData()
+		{
+			ResetTask(150, false);
+			Assert.Equal(new[]
+			{
+				"extra cost without description: Missing mandatory field: ExtraCostDescription",
+				"caretaker without name: Missing mandatory field: Caretaker Contact",
+				"complete: The Offer is valid",
+			}, program.Run(GetType(), nameof(OfferChecks)));
+			Assert.Equal(0L, program.Server.Store.Scalar("select count(*) from p2c_offers where task_id = 2101"));
+		}
+
+		// T17: the safety measurement of a service visit that needs one: the measurement screen
+		// reads the appliance's tester configuration (retrieveMatrixInformation); the safety tester
+		// (the stand-in on its serial line, the port configured on the device) is found, gives its
+		// last measurement, which is confirmed and saved on the task (saveMeasurementTaskAttachment)
+		// and then deleted on the tester; the task has its charged measurement; the history shows
+		// it (retriveMeasurements).
+		[Fact]
+		public void MeasurementWithTheSafetyTester()
+		{
+			ResetTask(150, true);
+			Assert.Equal(new[]
+			{
+				"menu: Measurement",
+				"matrix: CFG-WTE8440, cables 5=CFG-F05 20=CFG-F20 35=CFG-F35 1000=CFG-F99",
+				"tester: Successful measurement retrieved, VisualCheckPassed=1 ProtectiveConductor=0.08 Insulation=550 LeakageCurrent=0.12",
+				"result: VisualCheckPassed=1 ProtectiveConductor=0.08 Insulation=550 LeakageCurrent=0.12",
+				"saved: measurement exists True, charged True",
+				"tester asked: 12345678REM IDN? 12345678MSE 12345678REM IDN? 12345678MSD",
+				"history: MEASURE OK SAR1 {\"VisualCheckPassed\": 1, \"ProtectiveConductor\": 0.08, \"Insulation\": 550, \"LeakageCurrent\": 0.12}",
+			}, program.Run(GetType(), nameof(Measurement)));
+			var store = program.Server.Store;
+			Assert.Equal("STATUS=MEASURE OK;SAR_TEXT=SAR1;MEASURE_PAYLOAD={\"VisualCheckPassed\": 1, \"ProtectiveConductor\": 0.08, \"Insulation\": 550, \"LeakageCurrent\": 0.12};",
+				(string)store.Scalar("select substr(payload, 1, instr(payload, 'REASON_CODE=') - 1) from task_measurements where task_id = 2101"));
+			Assert.Equal("1 1", store.Scalar("select measurement_exists || ' ' || charge_measurement from tasks where id = 2101"));
+		}
+
+		// A measurement that cannot be taken is saved with its reason (NO_MEASURE) and is not
+		// charged; a tester that holds no measurement is told as such and nothing is confirmed.
+		[Fact]
+		public void MeasurementNotTakenIsNotCharged()
+		{
+			ResetTask(150, true);
+			Assert.Equal(new[]
+			{
+				"empty tester: There is no measurement stored in the apparatus, confirm enabled False",
+				"saved: measurement exists True, charged False",
+			}, program.Run(GetType(), nameof(NoMeasurement)));
+			var store = program.Server.Store;
+			Assert.Equal("STATUS=NO_MEASURE;SAR_TEXT=SAR4;MEASURE_PAYLOAD=NOT_REACHABLE;", (string)store.Scalar("select substr(payload, 1, instr(payload, 'REASON_CODE=') - 1) from task_measurements where task_id = 2101"));
+			Assert.Equal("1 0", store.Scalar("select measurement_exists || ' ' || charge_measurement from tasks where id = 2101"));
 		}
 
 		// T15: the trip home starts and ends from the task's menu: the resource is on its trip back
@@ -287,11 +405,45 @@ namespace Tests.WelveVik
 			}
 		}
 
+		private static void Preorder()
+		{
+			try
+			{
+				ActiveTask();
+				Command("MiHold");
+				WaitFor(() => Stack.Last.Model is global::LordaTia.Bl.LordaTiaReportListViewModel, 30);
+				Command("PreorderMaterialCmd");
+				global::AppBase.X.UIX.YesNoCancelDialogVM question = null;
+				WaitFor(() => (question = global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel() as global::AppBase.X.UIX.YesNoCancelDialogVM) != null, 30);
+				Fact("asked: " + question.Message);
+				UI(() => question.YesCommand.Execute(null));
+				WaitFor(() => Stack.Dialogs.Count == 0 && Stack.Last.Model is global::LordaTia.ViewModel.PurchaseOrder.EvveTraMaterialPreorderViewModel, 30);
+				var preorder = (global::LordaTia.ViewModel.PurchaseOrder.EvveTraMaterialPreorderViewModel)Stack.Last.Model;
+				WaitFor(() => preorder.PreorderMaterialList.Count > 0, 30);
+				Fact("earlier: " + string.Join(", ", preorder.PreorderMaterialList.Select(m => m.materialKey + " x" + m.quantity + " (" + m.status + ") by " + m.personalNr)));
+				Command("addMaterial");
+				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.MaterialMasterSearchViewModel, 30);
+				var search = (global::MOT.ViewModel.MaterialMasterSearchViewModel)Stack.Last.Model;
+				UI(() => { search.Filter = "MAT-1004"; search.ExecuteLocalSearch(); });
+				WaitFor(() => search.Materials.Any(m => m.Id == 1004), 30);
+				UI(() => search.OnMaterialWithQuantitySelected(1004, 3));
+				WaitFor(() => Stack.Last.Model == preorder && preorder.PreorderMaterials.Count == 1, 30);
+				Fact("to order: " + string.Join(", ", preorder.PreorderMaterials.Select(m => m.Material.MaterialKey + " x" + m.Quantity)));
+				Command("confirmPurchaseOrder");
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
 		private static void GuidedWorkflow()
 		{
 			try
 			{
 				var task = ActiveTask();
+				// The workflow comes with the active task's sync (again after the login's lookup files arrive).
+				try { WaitFor(() => task.Menus.Any(m => m.Visible && m.Text == "Execute network"), 60); } catch (TimeoutException) { }
 				Fact("waiting: " + Menus(task));
 				Command("MiExecuteNetwork");
 				RunWorkflow("Yes");
@@ -377,6 +529,249 @@ namespace Tests.WelveVik
 			{
 				AtLoginScreen();
 			}
+		}
+
+		private static void OfferAccepted() => Offer(offer =>
+		{
+			Command("AcceptRepairCommand");
+			Sign("Anna Berger");
+			WaitFor(() => Stack.Last.Model == offer && LordaTiaApplication.LordaTiaInstance.OfferP2CManager.Read(TaskId)?.Status == 20, 30);
+			Fact("accepted: status " + LordaTiaApplication.LordaTiaInstance.OfferP2CManager.Read(TaskId).Status + ", commands: " + OfferCommands(offer));
+		});
+
+		private static void OfferRejected() => Offer(offer =>
+		{
+			Command("RejectOfferCommand");
+			WaitFor(() => LordaTiaApplication.LordaTiaInstance.OfferP2CManager.Read(TaskId)?.Status == 40 && !offer.RejectOfferCommand.Visible, 30);
+			Fact("rejected: status " + LordaTiaApplication.LordaTiaInstance.OfferP2CManager.Read(TaskId).Status + ", commands: " + OfferCommands(offer));
+		});
+
+		private static void OfferChecks()
+		{
+			try
+			{
+				ActiveTask();
+				Command("MiP2COfferCreation");
+				WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel, 30);
+				var offer = (global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel)Stack.Last.Model;
+				var caretaker = offer.CaretakerContactPanel.Contact.ContactInformation.LastName;
+				UI(() =>
+				{
+					offer.EnableRepairProposal = true;
+					offer.ApplianceColor.SelectedEntry = "STEEL";
+					offer.ElectricConnection.SelectedEntry = "FIXED";
+					offer.ElectricVoltage.SelectedEntry = "400";
+					offer.ElectricNorm.SelectedEntry = "CH55";
+					offer.ExtraCostValue = 20m;
+				});
+				Command("SaveCommand");
+				Fact("extra cost without description: " + Dialog());
+				UI(() =>
+				{
+					offer.ExtraCostDescription = "Second technician for the stairs";
+					offer.CaretakerContactPanel.Contact.ContactInformation.LastName = "";
+				});
+				System.Threading.Thread.Sleep(500);
+				Command("SaveCommand");
+				Fact("caretaker without name: " + Dialog());
+				UI(() => offer.CaretakerContactPanel.Contact.ContactInformation.LastName = caretaker);
+				Command("CheckConsistency");
+				Fact("complete: " + Dialog());
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		/// <summary>
+		/// The offer screen of the task's menu: saving it empty, then with the repair proposal and
+		/// the appliance's data chosen (90 minutes of work), its PDF fetched again; then the
+		/// customer's answer.
+		/// </summary>
+		private static void Offer(Action<global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel> answer)
+		{
+			try
+			{
+				ActiveTask();
+				Command("MiP2COfferCreation");
+				WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel, 30);
+				var offer = (global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel)Stack.Last.Model;
+				Command("SaveCommand");
+				Fact("save without a proposal: " + Dialog());
+				UI(() =>
+				{
+					offer.EnableRepairProposal = true;
+					offer.ApplianceColor.SelectedEntry = "WHITE";
+					offer.ElectricConnection.SelectedEntry = "PLUG";
+					offer.ElectricVoltage.SelectedEntry = "230";
+					offer.ElectricNorm.SelectedEntry = "EURO60";
+					offer.WorkMinutesValue = 90;
+				});
+				Fact("repair: net " + offer.RepairProp.TotNet + ", VAT " + offer.RepairProp.Vatvalue + ", gross " + offer.RepairProp.TotGrossRounded);
+				var since = DateTime.Now.AddSeconds(-1);
+				// A command pressed again within 200 ms is ignored (MCommand's lockout).
+				System.Threading.Thread.Sleep(500);
+				Command("SaveCommand");
+				Fact("saved: " + Document("*offer-2101-*", since, "Task 2101"));
+				WaitFor(() => offer.AcceptRepairCommand.Visible, 30);
+				Fact("commands: " + OfferCommands(offer));
+				since = DateTime.Now.AddSeconds(-1);
+				Command("PDFOfferCommand");
+				Fact("fetched: " + Document("*offer-2101-*", since, "TOTAL_REPAIRCOSTWITHVAT5C: 280.00"));
+				answer(offer);
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
+
+		private static string OfferCommands(global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel offer)
+		{
+			return string.Join(", ", new[] { offer.SaveCommand, offer.AcceptRepairCommand, offer.RejectOfferCommand, offer.PDFOfferCommand }.Where(c => c.Visible).Select(c => c.Text));
+		}
+
+		/// <summary>
+		/// The newest file of the temporary folder that matches the name, written since then (as the
+		/// program writes a PDF to open it), and whether it holds the text; the viewer's answer (no
+		/// program here opens a PDF) is closed.
+		/// </summary>
+		private static string Document(string name, DateTime since, string text)
+		{
+			var folder = System.IO.Path.GetDirectoryName(global::EvviRel.AppBase.MApplication.Instance.Platform.FileSystemService.GetFullTempPath("x"));
+			System.IO.FileInfo file = null;
+			WaitFor(() => (file = new System.IO.DirectoryInfo(folder).GetFiles(name).Where(f => f.LastWriteTime >= since).OrderBy(f => f.LastWriteTime).LastOrDefault()) != null);
+			Dialog();
+			var content = System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(file.FullName));
+			return content.Substring(0, 8) + ", " + text + ": " + content.Contains(text);
+		}
+
+		private const string TesterMeasurement = "{\"VisualCheckPassed\": 1, \"ProtectiveConductor\": 0.08, \"Insulation\": 550, \"LeakageCurrent\": 0.12}";
+
+		private static void Measurement()
+		{
+			using (var tester = new SafetyTester.SafetyTestApparatus(TesterMeasurement))
+			{
+				try
+				{
+					var task = ActiveTask();
+					TesterPort(tester.PortName);
+					Fact("menu: " + string.Join(", ", task.Menus.Where(m => m.Visible && m.Text == "Measurement").Select(m => m.Text)));
+					var measurement = OpenMeasurement();
+					Fact("matrix: " + measurement.SpecificConfiguration + ", cables " + string.Join(" ", measurement.FixedCables.ListLOV.Skip(1).Select(e => e.Code + "=" + e.Additionalinfo)));
+					var dialog = TesterDialog(measurement);
+					var ok = (MMenuCommand)dialog.GetType().GetField("_okCmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+					// Confirm is offered as the reading shows, the port closed just after it.
+					var driver = dialog.GetType().GetField("_driver", BindingFlags.Instance | BindingFlags.NonPublic);
+					WaitFor(() => ok.IsEnabled && driver.GetValue(dialog) == null, 60);
+					Fact("tester: " + dialog.GetType().GetProperty("StatusMessage").GetValue(dialog) + ", "
+						+ Rows((System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, string>>)dialog.GetType().GetProperty("MeasureResultRows").GetValue(dialog)));
+					UI(() => ok.Execute(null));
+					WaitFor(() => measurement.MeasureResultRows?.Any() == true && Stack.Dialogs.Count == 0, 30);
+					Fact("result: " + Rows(measurement.MeasureResultRows));
+					// The result read before saving: the closed port's reader ends with its read
+					// timeout (2 s); saving reconnects to the tester (to delete the measurement),
+					// and a reader still polling would take the new connection's answers (Mono
+					// gives the new port the closed one's descriptor).
+					System.Threading.Thread.Sleep(2500);
+					UI(measurement.SaveMeasure);
+					WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel, 30);
+					Fact("saved: " + MeasurementFlags());
+					WaitFor(() => tester.Requests.Contains("12345678MSD"), 30);
+					Fact("tester asked: " + string.Join(" ", tester.Requests));
+					measurement = OpenMeasurement();
+					Command("_historyCmd");
+					WaitFor(() => Stack.Last.Model.GetType().Name == "MeasurementHistory", 30);
+					var history = (System.Collections.Generic.IEnumerable<global::EvveTra.Communication.Datatypes.Task.MWCMeasurementInfo>)Stack.Last.Model.GetType().GetProperty("Measurements").GetValue(Stack.Last.Model);
+					foreach (var entry in history)
+						Fact("history: " + entry.Status + " " + entry.SarText + " " + entry.MeasurePayload.Substring(0, entry.MeasurePayload.IndexOf(";REASON_CODE=", StringComparison.Ordinal)));
+				}
+				finally
+				{
+					AtLoginScreen();
+				}
+			}
+		}
+
+		private static void NoMeasurement()
+		{
+			using (var tester = new SafetyTester.SafetyTestApparatus())
+			{
+				try
+				{
+					ActiveTask();
+					TesterPort(tester.PortName);
+					var measurement = OpenMeasurement();
+					var dialog = TesterDialog(measurement);
+					var ok = (MMenuCommand)dialog.GetType().GetField("_okCmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+					// The answer shown, the port closed just after it.
+					var driver = dialog.GetType().GetField("_driver", BindingFlags.Instance | BindingFlags.NonPublic);
+					WaitFor(() => (bool)dialog.GetType().GetProperty("StatusError").GetValue(dialog) && driver.GetValue(dialog) == null, 60);
+					Fact("empty tester: " + dialog.GetType().GetProperty("StatusMessage").GetValue(dialog) + ", confirm enabled " + ok.IsEnabled);
+					var cancel = (MMenuCommand)dialog.GetType().GetField("_cancelCmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+					UI(() => cancel.Execute(null));
+					WaitFor(() => Stack.Dialogs.Count == 0, 30);
+					UI(() =>
+					{
+						measurement.MeasureAvailable = "N";
+						measurement.NoMeasureReason.SelectedEntry = "NOT_REACHABLE";
+						measurement.SaveNoMeasure();
+					});
+					WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel, 30);
+					CloseDialogs();
+					Fact("saved: " + MeasurementFlags());
+				}
+				finally
+				{
+					AtLoginScreen();
+				}
+			}
+		}
+
+		/// <summary>The tester's serial port as the device keeps it once the tester was found there.</summary>
+		private static void TesterPort(string port)
+		{
+			var type = typeof(global::LordaTia.ViewModel.Measurements.MeasurementViewModel).Assembly.GetType("LordaTia.ViewModel.Measurements.SerialConfiguration");
+			var configuration = Activator.CreateInstance(type, true);
+			type.GetProperty("PortNumber").SetValue(configuration, port);
+			type.GetProperty("BaudRate").SetValue(configuration, 19200);
+			type.GetProperty("DataBits").SetValue(configuration, 8);
+			UI(() => global::MOT.Synchronization.SmallStuffStorage.Instance.Store("SafetyTestMeasurementSerialConfiguration", 0, configuration, false));
+		}
+
+		/// <summary>The measurement screen of the task's menu.</summary>
+		private static global::LordaTia.ViewModel.Measurements.MeasurementViewModel OpenMeasurement()
+		{
+			Command("MiMeasurement");
+			WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Measurements.MeasurementViewModel, 30);
+			return (global::LordaTia.ViewModel.Measurements.MeasurementViewModel)Stack.Last.Model;
+		}
+
+		/// <summary>The measurement is taken with the safety tester (as the page chooses it): its dialog, asked to measure.</summary>
+		private static object TesterDialog(global::LordaTia.ViewModel.Measurements.MeasurementViewModel measurement)
+		{
+			UI(() =>
+			{
+				measurement.MeasureAvailable = "Y";
+				measurement.ApparatusModel = "ST";
+				measurement.DoMeasureSafetyTest();
+			});
+			object dialog = null;
+			WaitFor(() => (dialog = global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel())?.GetType().Name == "SafetyTestApparatusViewModel", 30);
+			UI(() => dialog.GetType().GetMethod("DoMeasure").Invoke(dialog, null));
+			return dialog;
+		}
+
+		private static string Rows(System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, string>> rows)
+		{
+			return string.Join(" ", rows.Select(r => r.Key + "=" + r.Value));
+		}
+
+		private static string MeasurementFlags()
+		{
+			var task = (global::EvveTra.Communication.Datatypes.Task.MWCTaskSe)MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(TaskId);
+			return "measurement exists " + task.MeasurementAlreadyExists + ", charged " + task.ChargeMeasurementCost;
 		}
 
 		/// <summary>The service report that completing opens: its fields filled, confirmed; the summary it shows then.</summary>
@@ -465,10 +860,14 @@ namespace Tests.WelveVik
 			}
 			WaitFor(() => Screen() != "" && Screen() != "LoginViewModel", 60);
 			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == TaskId, 60);
+			// No offer of the task kept by an earlier job (the stand-in's are gone too).
+			UI(() => LordaTiaApplication.LordaTiaInstance.OfferP2CManager.RemoveTaskOffers(TaskId));
 			System.Threading.Thread.Sleep(3000);
 			CloseDialogs();
+			// The overview that the menu opens (after the login the program may show one already).
+			var before = Stack.Last.Model;
 			Menu("OpenActiveTaskCommand");
-			WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel, 30);
+			WaitFor(() => Stack.Last.Model != before && Stack.Last.Model is global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel, 30);
 			return (global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel)Stack.Last.Model;
 		}
 
