@@ -41,7 +41,36 @@ namespace Tests.WelveVik
 		{
 			CloseDialogs();
 			if (Screen() != "LoginViewModel" && Screen() != "")
-				Sync();
+				Sync("TASKLIST", "RESOURCESTATUS", "PROJECTTASKLIST");
+		}
+
+		/// <summary>
+		/// The technician's work day of today (the time area's calendar 501) runs from an hour ago
+		/// to four hours from now and is started (resource status 10, working) until disposed,
+		/// when the store's values come back.
+		/// </summary>
+		private System.IDisposable WorkDayStarted()
+		{
+			var store = program.Server.Store;
+			store.Execute("drop table if exists tasks_test_day");
+			store.Execute("create table tasks_test_day as select c.*, s.status as resource_status from time_resource_calendars c, time_resource_status s where c.id = 501 and s.username = 'tech'");
+			store.Execute("update time_resource_calendars set begin_time = datetime('now', '-1 hours'), end_time = datetime('now', '+4 hours'), started = 1, ended = 0, "
+				+ "first_work_start = datetime('now', '-1 hours') where id = 501");
+			store.Execute("update time_resource_status set status = 10 where username = 'tech'");
+			return new Undo(() =>
+			{
+				store.Execute("update time_resource_calendars set (begin_time, end_time, started, ended, first_work_start) = "
+					+ "(select begin_time, end_time, started, ended, first_work_start from tasks_test_day) where id = 501");
+				store.Execute("update time_resource_status set status = (select resource_status from tasks_test_day) where username = 'tech'");
+				store.Execute("drop table tasks_test_day");
+			});
+		}
+
+		private sealed class Undo : System.IDisposable
+		{
+			private readonly System.Action undo;
+			public Undo(System.Action undo) => this.undo = undo;
+			public void Dispose() => undo();
 		}
 
 		// M8: the task sync after login stores the technician's tasks (tbtaskstorage); the menu's
@@ -227,6 +256,81 @@ namespace Tests.WelveVik
 				store.Execute("update inventory_tasks set status = @count where id = 8001", new { count });
 			}
 			Assert.Equal("110 0 tech", Row("select status || ' ' || in_workbasket || ' ' || username from tasks where id = 1202"));
+		}
+
+		// T9 from the planned list: on the started work day, with no task active, a planned task's
+		// "Start task" (confirmed) runs the workflow's promote-to-current step
+		// (promoteToCurrentTask): the task becomes the active one.
+		[Fact]
+		public void PlannedTaskIsStartedOnTheWorkDay()
+		{
+			program.Server.Store.Execute("update tasks set status = 80 where id = 1101");
+			using (WorkDayStarted())
+				Assert.Equal(new[]
+				{
+					"work day: 501, in work True",
+					"start visible: True",
+					"active: 1103 status 130",
+				}, Run(nameof(StartPlannedTask)));
+			Assert.Equal("130 tech", Row("select status || ' ' || username from tasks where id = 1103"));
+			Assert.Equal("1101 80", Row("select id || ' ' || status from tasks where id = 1101"));
+		}
+
+		// T10 early acknowledge: on the started work day a planned task of that day (1102, calendar
+		// 501) offers "Early Acknowledge" while the active task 1101 is only activated; confirmed,
+		// the task is acknowledged (acknowledgeTask) and becomes the active one, 1101 goes back
+		// to the planned ones.
+		[Fact]
+		public void TaskOfTheWorkDayIsAcknowledgedEarly()
+		{
+			using (WorkDayStarted())
+				Assert.Equal(new[]
+				{
+					"work day: 501, in work True",
+					"early acknowledge: True, early activate: False",
+					"active: 1102 status 110",
+				}, Run(nameof(EarlyAcknowledge)));
+			Assert.Equal("110 80", Row("select (select status from tasks where id = 1102) || ' ' || (select status from tasks where id = 1101)"));
+		}
+
+		// T10 early activate: a planned task of a later day (1103, calendar 502) offers "Early
+		// activate" instead; confirmed (earlyActivateTask), it is planned into the current work day
+		// and the program is back on the task list.
+		[Fact]
+		public void TaskOfALaterDayIsActivatedEarly()
+		{
+			using (WorkDayStarted())
+				Assert.Equal(new[]
+				{
+					"work day: 501, in work True",
+					"early acknowledge: False, early activate: True",
+					"back on the list: True",
+					"1103 on the work day: 501",
+				}, Run(nameof(EarlyActivate)));
+			Assert.Equal("501 80", Row("select calendar_id || ' ' || status from tasks where id = 1103"));
+		}
+
+		// M14: the project task list (/task/ProjectTaskList.html, PROJECTTASKLIST) shows the project
+		// task allocation 9601 of task 1401; on the started work day its row opens the task's
+		// overview and the list's "Accept" (acceptProjectTask) makes it pending start, its "Start"
+		// (startProjectTask, no task active) makes the task the active one.
+		[Fact]
+		public void ProjectTaskIsAcceptedAndStarted()
+		{
+			program.Server.Store.Execute("update tasks set status = 80 where id = 1101");
+			using (WorkDayStarted())
+				Assert.Equal(new[]
+				{
+					"work day: 501, in work True",
+					"project tasks: 9601 of 1401 (910)",
+					"overview: 1401",
+					"accept visible: True, start visible: False",
+					"accepted: 920",
+					"accept visible: False, start visible: True",
+					"active: 1401",
+					"project tasks: 9601 of 1401 (930)",
+				}, Run(nameof(ProjectTask)));
+			Assert.Equal("930", Row("select status from project_task_allocs where id = 9601"));
 		}
 
 		// T9 from the pulled list: "Start task" on a pulled task (taskRequestAcknowledgePull)
@@ -574,12 +678,15 @@ namespace Tests.WelveVik
 			Fact("inventory count pending: " + (global::MOT.Storage.InventoryCountStorage.Instance.ActiveInventoryTask != null));
 		}
 
-		private static void Sync()
+		/// <summary>Synchronises the keys now (the tasks where none are named) and waits until it is done.</summary>
+		private static void Sync(params string[] keys)
 		{
+			if (keys.Length == 0)
+				keys = new[] { "TASKLIST" };
 			var done = new System.Threading.ManualResetEvent(false);
 			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
 			{
-				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow("TASKLIST");
+				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(keys);
 				return global::EvviRel.AppBase.EventResult.OK(null);
 			}, (ev, result) => done.Set()), null);
 			if (!done.WaitOne(120000))
@@ -722,6 +829,116 @@ namespace Tests.WelveVik
 			Fact("start visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Start task"));
 			Confirm();
 			Fact(Active(1202) + ", in workbasket " + MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask.InWorkBasket);
+		}
+
+		/// <summary>Synchronises the resource status and waits for the started work day 501.</summary>
+		private static void WorkDay()
+		{
+			Sync("RESOURCESTATUS", "TASKLIST");
+			var rm = MLApplication.MLInstance.ResourceModel;
+			WaitFor(() => rm.CurrentResourceCalendarId == 501 && rm.IsInWork());
+			Fact("work day: " + rm.CurrentResourceCalendarId + ", in work " + rm.IsInWork());
+		}
+
+		private static void StartPlannedTask()
+		{
+			Ready();
+			WorkDay();
+			var list = OpenList("OpenScheduledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1103));
+			OpenTask(list, 1103);
+			Fact("start visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Start task"));
+			Confirm();
+			Fact(Active(1103));
+		}
+
+		private static string EarlyMenus()
+		{
+			var menus = Stack.Last.Menus;
+			return "early acknowledge: " + menus.Any(m => m.Text == "Early Acknowledge" && m.IsVisible)
+				+ ", early activate: " + menus.Any(m => m.Text == "Early activate" && m.IsVisible);
+		}
+
+		private static void EarlyAcknowledge()
+		{
+			Ready();
+			WorkDay();
+			var list = OpenList("OpenScheduledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1102));
+			OpenTask(list, 1102);
+			Fact(EarlyMenus());
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Early Acknowledge");
+			Confirm();
+			Fact(Active(1102));
+		}
+
+		private static void EarlyActivate()
+		{
+			Ready();
+			WorkDay();
+			var list = OpenList("OpenScheduledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1103));
+			var task = OpenTask(list, 1103);
+			Fact(EarlyMenus());
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Early activate");
+			Confirm();
+			WaitFor(() => Stack.Last?.Model is MLTasksListViewModel);
+			Fact("back on the list: " + (Stack.Last.Model is MLTasksListViewModel));
+			Sync();
+			WaitFor(() => (MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1103) as global::EvveTra.Communication.Datatypes.Task.MWCTaskSe)?.ScheduleInfo?.ResourceCalendar?.Id == 501);
+			Fact("1103 on the work day: " + (MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1103) as global::EvveTra.Communication.Datatypes.Task.MWCTaskSe).ScheduleInfo.ResourceCalendar.Id);
+		}
+
+		private static string ProjectTasks(global::MOT.ViewModel.ProjectTaskList.ProjectTaskListViewModel vm) =>
+			"project tasks: " + string.Join(", ", vm.ProjectTasks.Select(p => p.Id + " of " + p.TaskId + " (" + p.Status + ")"));
+
+		private static void ProjectTask()
+		{
+			Ready();
+			WorkDay();
+			Sync("PROJECTTASKLIST");
+			var shown = Script("addScreen(").Count(s => s.Contains("/task/ProjectTaskList.html"));
+			Menu("OpenProjectTaskListCommand");
+			var page = AddedScreen("/task/ProjectTaskList.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.ProjectTaskList.ProjectTaskListViewModel);
+			var vm = (global::MOT.ViewModel.ProjectTaskList.ProjectTaskListViewModel)Stack.Last.Model;
+			WaitFor(() => vm.ProjectTasks.Any(p => p.Id == 9601));
+			Fact(ProjectTasks(vm));
+
+			Fact("overview: " + SelectProjectTask(page, vm));
+			Fact(ProjectMenus());
+			RunMenu(page, "Accept");
+			Confirm();
+			WaitFor(() => MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Any(p => p.Id == 9601 && p.Status == 920));
+			Fact("accepted: " + MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Single(p => p.Id == 9601).Status);
+
+			SelectProjectTask(page, vm);
+			Fact(ProjectMenus());
+			RunMenu(page, "Start");
+			Confirm();
+			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == 1401, 60);
+			Fact("active: " + MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask.Id);
+			WaitFor(() => MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Any(p => p.Id == 9601 && p.Status == 930));
+			Fact("project tasks: " + string.Join(", ", MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Select(p => p.Id + " of " + p.TaskId + " (" + p.Status + ")")));
+		}
+
+		/// <summary>Selects the allocation 9601 on the list's page (its row), waits for the task's overview and goes back to the list.</summary>
+		private static int SelectProjectTask(string page, global::MOT.ViewModel.ProjectTaskList.ProjectTaskListViewModel vm)
+		{
+			var shown = Script("addScreen(").Count(s => s.Contains(MLTaskDetailsViewModel.HTML));
+			Call(page, "bindKoObservable", "select" + System.Guid.NewGuid().ToString("N"), "SetSelectedProjectTaskById(9601)");
+			AddedScreen(MLTaskDetailsViewModel.HTML, shown + 1);
+			WaitFor(() => Stack.Last?.Model is MLTaskDetailsViewModel d && d.MTask?.Id == 1401);
+			var overview = ((MLTaskDetailsViewModel)Stack.Last.Model).MTask.Id;
+			XApplication.Instance.BackToPreviousScreen();
+			WaitFor(() => Stack.Last?.Model == vm);
+			return overview;
+		}
+
+		private static string ProjectMenus()
+		{
+			var menus = Stack.Last.Menus;
+			return "accept visible: " + menus.Any(m => m.Text == "Accept" && m.IsVisible) + ", start visible: " + menus.Any(m => m.Text == "Start" && m.IsVisible);
 		}
 
 		private static void StartPulledTask()

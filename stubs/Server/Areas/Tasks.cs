@@ -250,17 +250,19 @@ namespace Server
 
 		/// <summary>
 		/// Makes the task the technician's active one (Acknowledged). A task already active and only
-		/// acknowledged goes back to the planned list; one in progress refuses.
+		/// acknowledged or activated (no trip, no work yet) goes back to the planned list; one in
+		/// progress refuses.
 		/// </summary>
 		private static AcknowledgeTaskResult Acknowledge(Call call, long taskId, string action, int? plannedDuration = null)
 		{
-			var active = call.Store.Rows("select t.id, t.status from tasks t join task_lists l on l.task_id = t.id where l.username = @user and l.ttype = 10 and t.id <> @taskId",
+			var active = call.Store.Rows("select t.id as id, t.status as status from tasks t join task_lists l on l.task_id = t.id where l.username = @user and l.ttype = 10 and t.id <> @taskId",
 				new { user = call.User, taskId }).FirstOrDefault();
 			if (active != null)
 			{
-				if (Convert.ToInt32(active["status"]) != 110)
+				var activeStatus = Convert.ToInt32(active["status"]);
+				if (activeStatus != 110 && activeStatus != 130)
 					throw new Failure("Task " + active["id"] + " is already in progress");
-				call.Store.Execute("update tasks set status = 80, previous_status = 110 where id = @id", new { id = active["id"] });
+				call.Store.Execute("update tasks set status = 80, previous_status = @activeStatus where id = @id", new { id = active["id"], activeStatus });
 			}
 			var now = DateTime.Now;
 			var task = Task(call.Store, taskId);
@@ -519,7 +521,8 @@ namespace Server
 
 		/// <summary>
 		/// Starts an accepted project task allocation (projectTaskAllocId, durationMin): it is in
-		/// progress and its task becomes the technician's active task, planned for the minutes.
+		/// progress and its task becomes the technician's active task (Acknowledged, as the client
+		/// holds it before its workflow accepts it), planned for the minutes.
 		/// </summary>
 		[Command("startProjectTask")]
 		private static object StartProjectTask(Call call)
@@ -532,7 +535,7 @@ namespace Server
 			var taskId = Convert.ToInt64(alloc["task_id"]);
 			call.Store.Execute("update project_task_allocs set status = 930, planned_duration_min = @minutes where id = @id", new { id, minutes });
 			var now = DateTime.Now;
-			call.Store.Execute("update tasks set previous_status = status, status = 130, sched_start = @now, sched_end = @end, task_alloc_id = coalesce(task_alloc_id, 7000 + id) where id = @taskId",
+			call.Store.Execute("update tasks set previous_status = status, status = 110, sched_start = @now, sched_end = @end, task_alloc_id = coalesce(task_alloc_id, 7000 + id) where id = @taskId",
 				new { now, end = now.AddMinutes(minutes), taskId });
 			Event(call, taskId, "startProjectTask", id + " " + minutes);
 			return ProjectAllocResponse(call, id);

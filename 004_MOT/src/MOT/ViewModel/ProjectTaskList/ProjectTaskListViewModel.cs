@@ -82,6 +82,9 @@ namespace MOT.ViewModel.ProjectTaskList
 
             // be informed, if loading of tasks changes
             MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.CollectionChanged += OnProjectTasksChanged;
+            // The list shows the allocations held now; without this it stayed empty until the
+            // manager's list changed after the screen was opened.
+            BuildProjectTasks();
         }
 
         /**
@@ -224,6 +227,20 @@ namespace MOT.ViewModel.ProjectTaskList
             return result;
         }
 
+        /// <summary>
+        /// Back on the list (from the selected task's overview) Accept and Start follow what holds
+        /// now: they were set when the list was last rebuilt, which opening the overview causes
+        /// while it reloads the task.
+        /// </summary>
+        public override void Activated(XScreen screen, ActivationDirection direction)
+        {
+            base.Activated(screen, direction);
+            if (direction == ActivationDirection.Back)
+            {
+                SetMenuVisibilities();
+            }
+        }
+
         public override void AssignMenuCommands(XScreen xcs)
         {
             xcs.AddMenuElement(MiAccept);
@@ -285,7 +302,11 @@ namespace MOT.ViewModel.ProjectTaskList
             {
                 BuildProjectTasks();
 
-                SelectedMProjectTaskAlloc = null;
+                // The selected allocation stays selected where it is still listed: opening its
+                // overview reloads the list (the task's storage event), which dropped the
+                // selection and with it Accept and Start.
+                var selectedId = SelectedMProjectTaskAlloc?.Id;
+                SelectedMProjectTaskAlloc = selectedId == null ? null : ProjectTasks.FirstOrDefault(x => x.Id == selectedId);
                 SetMenuVisibilities();
             }, null);
         }
@@ -293,7 +314,10 @@ namespace MOT.ViewModel.ProjectTaskList
         private void UpdateProjectTaskScreen()
         {
             // Do it
-            if (SelectedMProjectTaskAlloc == null)
+            // The selection is taken now: the list may be rebuilt (and the selection replaced)
+            // before the background step runs, which then read a null selection.
+            var selected = SelectedMProjectTaskAlloc;
+            if (selected == null)
             {
                 return;
             }
@@ -301,8 +325,8 @@ namespace MOT.ViewModel.ProjectTaskList
             MLApplication.MLInstance.Platform.ExecuteEvent(new MEventHandler()
             {
                 OnEventBackground = (ev, result) => EventResult.OK(MLApplication.MLInstance
-                    .MOTModel.TaskModel.RetrieveCompleteTask(SelectedMProjectTaskAlloc.TaskId,
-                        SelectedMProjectTaskAlloc.Task.Hid, true, false)),
+                    .MOTModel.TaskModel.RetrieveCompleteTask(selected.TaskId,
+                        selected.Task?.Hid ?? MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(selected.TaskId)?.Hid, true, false)),
 
                 OnEventPost = (ev, result) =>
                 {

@@ -1204,23 +1204,21 @@ namespace EvviRel.AppBase.Db
                 {
                     StartTransaction();
 
-                    // last_insert_rowid() is per connection, so this reads the id most recently
-                    // inserted on this pooled connection, not the largest id in the sequence
-                    // table. The FROM clause only makes the query fail when the table does not
-                    // exist.
-                    cursor = ExecuteQuery("SELECT last_insert_rowid() AS val FROM " + name + " LIMIT 1");
+                    // The largest id of the sequence table (0 while it is empty, as CreateSequence
+                    // leaves it). It read last_insert_rowid(), which is per connection (any
+                    // table's last insert) and gave no row on the empty table, so the first call
+                    // of every sequence failed as a missing sequence. The FROM clause makes the
+                    // query fail when the table does not exist.
+                    cursor = ExecuteQuery("SELECT coalesce(max(id), 0) AS val FROM " + name);
 
-                    // If the sequence table has no rows, the query returns nothing and this is
-                    // reported as a missing sequence.
                     if (cursor.Next() == false)
                     {
                         throw new DatabaseException("Error sequence for table " + name + " does not exist.");
                     }
 
-                    result = cursor.GetInt("val");
-                    // Inserts result + 1 so the next call sees it as the last inserted row id. The
-                    // value returned is the id read before this insert.
-                    ExecSql("insert into " + name + "(id) values(" + (result + 1) + ")");
+                    // The next id is inserted and returned: 1, 2, 3 ...
+                    result = cursor.GetInt("val") + 1;
+                    ExecSql("insert into " + name + "(id) values(" + result + ")");
 
                     CommitTransaction();
                 }
