@@ -1,6 +1,6 @@
 using System.Linq;
 using AppBase.X.UIX;
-using EvviRel.AppBase.X;
+using global::EvviRel.AppBase.X;
 using MOT;
 using MOT.Communication.Datatypes;
 using MOT.Helpers;
@@ -16,14 +16,61 @@ namespace Tests.WelveVik
 	// technician the active task 1101, the planned tasks 1102-1104, the workbasket tasks 1201 and
 	// 1202, the closed task 1301, the project task 1401, the pullable tasks 1501 and 1502 and the
 	// plannable tasks 1601 and 1602.
+	//
+	// Each test starts from the seeded tasks (Server.Tasks.Restore, which puts back what commands
+	// changed) and leaves them seeded, with the program synchronised, when it is done.
 	[Collection(WelveVikProgram.Collection)]
-	public class TaskJobsTests
+	public class TaskJobsTests : System.IDisposable
 	{
 		private readonly WelveVikProgram program;
 
 		public TaskJobsTests(WelveVikProgram program)
 		{
 			this.program = program;
+			global::Server.Tasks.Restore(program.Server.Store);
+		}
+
+		public void Dispose()
+		{
+			global::Server.Tasks.Restore(program.Server.Store);
+			program.Run(GetType(), nameof(Settle));
+		}
+
+		/// <summary>Closes the dialogs and synchronises the tasks where a user is logged in.</summary>
+		private static void Settle()
+		{
+			CloseDialogs();
+			if (Screen() != "LoginViewModel" && Screen() != "")
+				Sync("TASKLIST", "RESOURCESTATUS", "PROJECTTASKLIST");
+		}
+
+		/// <summary>
+		/// The technician's work day of today (the time area's calendar 501) runs from an hour ago
+		/// to four hours from now and is started (resource status 10, working) until disposed,
+		/// when the store's values come back.
+		/// </summary>
+		private System.IDisposable WorkDayStarted()
+		{
+			var store = program.Server.Store;
+			store.Execute("drop table if exists tasks_test_day");
+			store.Execute("create table tasks_test_day as select c.*, s.status as resource_status from time_resource_calendars c, time_resource_status s where c.id = 501 and s.username = 'tech'");
+			store.Execute("update time_resource_calendars set begin_time = datetime('now', '-1 hours'), end_time = datetime('now', '+4 hours'), started = 1, ended = 0, "
+				+ "first_work_start = datetime('now', '-1 hours') where id = 501");
+			store.Execute("update time_resource_status set status = 10 where username = 'tech'");
+			return new Undo(() =>
+			{
+				store.Execute("update time_resource_calendars set (begin_time, end_time, started, ended, first_work_start) = "
+					+ "(select begin_time, end_time, started, ended, first_work_start from tasks_test_day) where id = 501");
+				store.Execute("update time_resource_status set status = (select resource_status from tasks_test_day) where username = 'tech'");
+				store.Execute("drop table tasks_test_day");
+			});
+		}
+
+		private sealed class Undo : System.IDisposable
+		{
+			private readonly System.Action undo;
+			public Undo(System.Action undo) => this.undo = undo;
+			public void Dispose() => undo();
 		}
 
 		// M8: the task sync after login stores the technician's tasks (tbtaskstorage); the menu's
@@ -34,8 +81,8 @@ namespace Tests.WelveVik
 			Assert.Equal(new[]
 			{
 				"page: True",
-				"planned: 1102 1103 1104",
-				"stored: 1101:10 1102:30 1103:30 1104:30 1201:20 1202:20 1301:40 1401:50",
+				"planned: 1102 1103 1104 1105",
+				"stored: 1101:10 1102:30 1103:30 1104:30 1105:30 1201:20 1202:20 1301:40 1401:50",
 			}, Run(nameof(PlannedList)));
 		}
 
@@ -101,6 +148,7 @@ namespace Tests.WelveVik
 			Assert.Equal(new[]
 			{
 				"work tasks: 1101 1301",
+				"rows: 1101 1301",
 				"opened 1301: Door seal of the washing machine replaced, Readonly",
 			}, Run(nameof(WorkTasks)));
 		}
@@ -139,6 +187,273 @@ namespace Tests.WelveVik
 			Assert.Equal(1L, program.Server.Store.Scalar("select count(*) from attachments where name = 'note' and deleted = 1 and cast(content as text) = 'Fuse replaced'"));
 		}
 
+		// T3: the visits page of the closed task shows its visit (/task/TaskVisits.html, from the
+		// page store).
+		[Fact]
+		public void VisitsPageShowsTheTasksVisits()
+		{
+			Assert.Equal(new[]
+			{
+				"visits of 1301: Tom Tech 60 min, left True",
+			}, Run(nameof(Visits)));
+		}
+
+		// T4: the active task's materials page shows the required materials and what an earlier
+		// visit used; a missing material is added from the material master and shows as missing.
+		[Fact]
+		public void MaterialsPageShowsRequiredUsedAndAddsMissing()
+		{
+			Assert.Equal(new[]
+			{
+				"F-300: earlier visit (1 PCE used)",
+				"F-300: required 1",
+				"P-100: required 1",
+				"P-100 missing after adding: 1",
+			}, Run(nameof(Materials)));
+		}
+
+		// M15: the menu's required instruments page (/task/RequiredInstruments.html, from the page
+		// store) sums the instruments that the scheduled tasks need, by day. The task sync holds
+		// the scheduled tasks partially (without instruments, TaskSync.AddSubQueries), so it sums
+		// none of them; a task held fully, the active one, shows its instruments on its overview.
+		[Fact]
+		public void RequiredInstrumentsOfTheScheduledTasks()
+		{
+			Assert.Equal(new[]
+			{
+				"page: True, instruments of the scheduled tasks: 0",
+				"active task's instruments: I-10 Multimeter 1",
+			}, Run(nameof(Instruments)));
+		}
+
+		// T9 from the workbasket: with no task in progress, the workbasket task's "Start task"
+		// (acknowledgeTaskInWorkbasket, confirmed) makes it the active task, out of the workbasket.
+		// An inventory count pending on the van (the logistics seed's 8001) holds the start back.
+		[Fact]
+		public void WorkbasketTaskIsStarted()
+		{
+			var store = program.Server.Store;
+			var count = store.Scalar("select status from inventory_tasks where id = 8001");
+			store.Execute("update tasks set status = 80 where id = 1101");
+			try
+			{
+				store.Execute("update inventory_tasks set status = 10 where id = 8001");
+				Assert.Equal(new[]
+				{
+					"inventory count pending: True",
+					"start visible: False",
+				}, Run(nameof(WorkbasketTaskWhileCounting)));
+				store.Execute("update inventory_tasks set status = 30 where id = 8001");
+				Assert.Equal(new[]
+				{
+					"inventory count pending: False",
+					"start visible: True",
+					"active: 1202 status 110, in workbasket False",
+				}, Run(nameof(StartWorkbasketTask)));
+			}
+			finally
+			{
+				store.Execute("update inventory_tasks set status = @count where id = 8001", new { count });
+			}
+			Assert.Equal("110 0 tech", Row("select status || ' ' || in_workbasket || ' ' || username from tasks where id = 1202"));
+		}
+
+		// T9 from the planned list: on the started work day, with no task active, a planned task's
+		// "Start task" (confirmed) runs the workflow's promote-to-current step
+		// (promoteToCurrentTask): the task becomes the active one.
+		[Fact]
+		public void PlannedTaskIsStartedOnTheWorkDay()
+		{
+			program.Server.Store.Execute("update tasks set status = 80 where id = 1101");
+			using (WorkDayStarted())
+				Assert.Equal(new[]
+				{
+					"work day: 501, in work True",
+					"start visible: True",
+					"active: 1103 status 130",
+				}, Run(nameof(StartPlannedTask)));
+			Assert.Equal("130 tech", Row("select status || ' ' || username from tasks where id = 1103"));
+			Assert.Equal("1101 80", Row("select id || ' ' || status from tasks where id = 1101"));
+		}
+
+		// T10 early acknowledge: on the started work day a planned task of that day (1102, calendar
+		// 501) offers "Early Acknowledge" while the active task 1101 is only activated; confirmed,
+		// the task is acknowledged (acknowledgeTask) and becomes the active one, 1101 goes back
+		// to the planned ones.
+		[Fact]
+		public void TaskOfTheWorkDayIsAcknowledgedEarly()
+		{
+			using (WorkDayStarted())
+				Assert.Equal(new[]
+				{
+					"work day: 501, in work True",
+					"early acknowledge: True, early activate: False",
+					"active: 1102 status 110",
+				}, Run(nameof(EarlyAcknowledge)));
+			Assert.Equal("110 80", Row("select (select status from tasks where id = 1102) || ' ' || (select status from tasks where id = 1101)"));
+		}
+
+		// T10 early activate: a planned task of a later day (1103, calendar 502) offers "Early
+		// activate" instead; confirmed (earlyActivateTask), it is planned into the current work day
+		// and the program is back on the task list.
+		[Fact]
+		public void TaskOfALaterDayIsActivatedEarly()
+		{
+			using (WorkDayStarted())
+				Assert.Equal(new[]
+				{
+					"work day: 501, in work True",
+					"early acknowledge: False, early activate: True",
+					"back on the list: True",
+					"1103 on the work day: 501",
+				}, Run(nameof(EarlyActivate)));
+			Assert.Equal("501 80", Row("select calendar_id || ' ' || status from tasks where id = 1103"));
+		}
+
+		// M14: the project task list (/task/ProjectTaskList.html, PROJECTTASKLIST) shows the project
+		// task allocation 9601 of task 1401; on the started work day its row opens the task's
+		// overview and the list's "Accept" (acceptProjectTask) makes it pending start, its "Start"
+		// (startProjectTask, no task active) makes the task the active one.
+		[Fact]
+		public void ProjectTaskIsAcceptedAndStarted()
+		{
+			program.Server.Store.Execute("update tasks set status = 80 where id = 1101");
+			using (WorkDayStarted())
+				Assert.Equal(new[]
+				{
+					"work day: 501, in work True",
+					"project tasks: 9601 of 1401 (910)",
+					"overview: 1401",
+					"accept visible: True, start visible: False",
+					"accepted: 920",
+					"accept visible: False, start visible: True",
+					"active: 1401",
+					"project tasks: 9601 of 1401 (930)",
+				}, Run(nameof(ProjectTask)));
+			Assert.Equal("930", Row("select status from project_task_allocs where id = 9601"));
+		}
+
+		// T9 from the pulled list: "Start task" on a pulled task (taskRequestAcknowledgePull)
+		// assigns it to the technician and makes it the active task.
+		[Fact]
+		public void PulledTaskIsStarted()
+		{
+			program.Server.Store.Execute("update tasks set status = 80 where id = 1101");
+			Assert.Equal(new[]
+			{
+				"start visible: True",
+				"active: 1501 status 110",
+			}, Run(nameof(StartPulledTask)));
+			Assert.Equal("110 tech", Row("select status || ' ' || username from tasks where id = 1501"));
+		}
+
+		// T9 first planned: a planned task's "Start first planned task" (acknowledgeTask) makes it
+		// the active task.
+		[Fact]
+		public void FirstPlannedTaskIsStarted()
+		{
+			program.Server.Store.Execute("update tasks set status = 80 where id = 1101");
+			Assert.Equal(new[]
+			{
+				"start visible: True",
+				"active: 1102 status 110",
+			}, Run(nameof(StartFirstPlannedTask)));
+			Assert.Equal("110", Row("select status from tasks where id = 1102"));
+		}
+
+		// T11: a task on hold is reset (resetTask, confirmed); after the sync it is planned again.
+		[Fact]
+		public void TaskOnHoldIsReset()
+		{
+			Assert.Equal(new[]
+			{
+				"reset visible: True",
+				"1105 after the sync: status 80",
+			}, Run(nameof(ResetTask)));
+			Assert.Equal("80 160", Row("select status || ' ' || previous_status from tasks where id = 1105"));
+		}
+
+		// T12 appointment booking: the workbasket task on hold asks for the free morning slots
+		// (getPlanningAppointments) and books one (setAppointment, confirmed).
+		[Fact]
+		public void AppointmentIsBookedFromTheOfferedSlots()
+		{
+			Assert.Equal(new[]
+			{
+				"slots: 1 morning",
+				"booked: True, planned at the slot True",
+				"back on the task's overview: 2 screens",
+			}, Run(nameof(BookAppointment)));
+			Assert.Equal("1 1", Row("select appointment_booked || ' ' || booked from tasks t join appointment_slots s on s.task_id = t.id and s.start_dt = t.plan_dt where t.id = 1201"));
+		}
+
+		// T13 forward: a workbasket task is forwarded to another engineer (QrActiveServiceEngineer,
+		// forwardToWb, confirmed) and leaves the workbasket.
+		[Fact]
+		public void WorkbasketTaskIsForwarded()
+		{
+			Assert.Equal(new[]
+			{
+				"engineers: multi sara",
+				"workbasket after forwarding: 1201",
+			}, Run(nameof(ForwardTask)));
+			Assert.Equal("multi", Row("select username from tasks where id = 1202"));
+		}
+
+		// T13 take out: a workbasket task is given back to the dispatch (removeFromWb, confirmed)
+		// and leaves the workbasket.
+		[Fact]
+		public void WorkbasketTaskIsTakenOut()
+		{
+			Assert.Equal(new[]
+			{
+				"workbasket after taking out: 1202",
+			}, Run(nameof(TakeOutTask)));
+			Assert.Equal("-", Row("select coalesce(username, '-') from tasks where id = 1201"));
+		}
+
+		// T13 split: the active task in work is split to another engineer (splitToWb, confirmed);
+		// after the sync the task knows its split brother, which is in that engineer's workbasket.
+		[Fact]
+		public void TaskInWorkIsSplit()
+		{
+			program.Server.Store.Execute("update tasks set status = 150 where id = 1101");
+			Assert.Equal(new[]
+			{
+				"split visible: True",
+				"split brothers of 1101: 1",
+			}, Run(nameof(SplitTask)));
+			Assert.Equal("sara 1 160", Row("select username || ' ' || in_workbasket || ' ' || status from tasks where split_from = 1101"));
+		}
+
+		// T13 put in: the active task in work is put into the workbasket (putTaskInWorkBasket,
+		// confirmed); the workbasket list then shows it and there is no active task.
+		[Fact]
+		public void TaskInWorkIsPutIntoTheWorkbasket()
+		{
+			program.Server.Store.Execute("update tasks set status = 150 where id = 1101");
+			Assert.Equal(new[]
+			{
+				"put in visible: True",
+				"workbasket: 1101 1201 1202",
+				"active after the sync: none",
+			}, Run(nameof(PutTaskIntoWorkbasket)));
+			Assert.Equal("160 1", Row("select status || ' ' || in_workbasket from tasks where id = 1101"));
+		}
+
+		// T18: the active task's ServiceDocs asks the stand-in for the link of the task's
+		// appliance (serviceDocsUrlInquire); the technician chooses the QR code, whose dialog
+		// (/task/ServiceDocsQR.html) shows the link.
+		[Fact]
+		public void ServiceDocsAreAskedForTheTasksAppliance()
+		{
+			Assert.Equal(new[]
+			{
+				"link: https://servicedocs.example.org/docs/WM800?country=GB&lang=en_GB",
+			}, Run(nameof(ServiceDocs)));
+			Assert.Equal(1L, program.Server.Store.Scalar("select count(*) from task_events where task_id = 1101 and action = 'serviceDocsUrlInquire'"));
+		}
+
 		/// <summary>Runs the job in the program; its facts, also printed for the log.</summary>
 		private string[] Run(string job)
 		{
@@ -161,16 +476,22 @@ namespace Tests.WelveVik
 
 		/// <summary>
 		/// Logged in, and the screens that the login opens (the task list, the van stock choice)
-		/// are shown: the screen stack has not changed for a second.
+		/// are shown: the screen stack has not changed for a second; then the tasks are synchronised.
 		/// </summary>
 		private static void Ready()
 		{
+			// As the technician (another area's tests may have left another user logged in).
+			if (Screen() != "" && Screen() != "LoginViewModel" && MLApplication.MLInstance.ResourceModel.UserInfo?.Username != "tech")
+				AtLoginScreen();
 			LoggedIn();
 			var last = "";
 			var since = System.Diagnostics.Stopwatch.StartNew();
 			WaitFor(() =>
 			{
-				var now = string.Join(",", Enumerable.Range(0, Stack.Count).Select(i => Stack[i].Model?.GetType().Name)) + "|" + Stack.Dialogs.Count;
+				// Messages that the synchronisation shows meanwhile (other areas' data) are closed.
+				if (Stack.Dialogs.Count > 0)
+					CloseDialogs();
+				var now = string.Join(",", Enumerable.Range(0, Stack.Count).Select(i => Stack[i].Model?.GetType().Name));
 				if (now != last)
 				{
 					last = now;
@@ -180,6 +501,7 @@ namespace Tests.WelveVik
 				       && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)";
 			}, 120);
 			CloseDialogs();
+			Sync();
 		}
 
 		/// <summary>Waits until the stand-in's store answers the select with the value.</summary>
@@ -195,7 +517,7 @@ namespace Tests.WelveVik
 		private static MLTaskDetailsViewModel OpenTask(MLTasksListViewModel list, int taskId)
 		{
 			var shown = Script("addScreen(").Count(s => s.Contains(MLTaskDetailsViewModel.HTML));
-			list.SetSelectedTaskById(taskId);
+			Call(LastScreen(MLTasksListViewModel.Html), "bindKoObservable", "task" + taskId, "SetSelectedTaskById(" + taskId + ")");
 			AddedScreen(MLTaskDetailsViewModel.HTML, shown + 1);
 			WaitFor(() => Stack.Last?.Model is MLTaskDetailsViewModel d && d.MTask?.Id == taskId);
 			return (MLTaskDetailsViewModel)Stack.Last.Model;
@@ -267,6 +589,8 @@ namespace Tests.WelveVik
 			var list = OpenList("OpenTaskWorkListCommand");
 			WaitFor(() => list.ViewListItemSource.Count >= 2);
 			Fact("work tasks: " + Ids(list.ViewListItemSource.Select(t => t.Id)));
+			WaitFor(() => list.ItemsSource.SelectMany(g => g.TaskInfos).Count() >= 2);
+			Fact("rows: " + Ids(list.ItemsSource.SelectMany(g => g.TaskInfos).Select(t => t.Id)));
 			var vm = OpenTask(list, 1301);
 			Fact("opened 1301: " + vm.MTask.Description + ", " + Overview(vm));
 		}
@@ -320,20 +644,53 @@ namespace Tests.WelveVik
 			return (T)(object)Stack.Last.Model;
 		}
 
-		/// <summary>Answers the confirmation dialog on top with yes, once the wait indicator is gone.</summary>
+		/// <summary>
+		/// Answers the newest open question (a message dialog with a No or Cancel) with yes; message
+		/// dialogs that other areas' syncs may show meanwhile are left alone.
+		/// </summary>
 		private static void Confirm()
 		{
-			WaitFor(() => Stack.Dialogs.Count > 0 && XApplication.Instance.GetLastDialogWrapper()?.GetModel() is YesNoCancelDialogVM);
-			var dialog = (YesNoCancelDialogVM)XApplication.Instance.GetLastDialogWrapper().GetModel();
-			var count = Stack.Dialogs.Count;
-			dialog.YesCommand.Execute(null);
-			WaitFor(() => Stack.Dialogs.Count < count);
+			YesNoCancelDialogVM question = null;
+			WaitFor(() => (question = Stack.Dialogs.ToList().Select(d => d.Proxy?.WebViewHandler?.ViewModel).OfType<YesNoCancelDialogVM>()
+				.LastOrDefault(d => d.NegativeButtonVisible || d.CancelButtonVisible)) != null);
+			question.YesCommand.Execute(null);
+			WaitFor(() => Stack.Dialogs.ToList().All(d => d.Proxy?.WebViewHandler?.ViewModel != question));
 		}
 
-		/// <summary>Runs the task sync as the synchronisation does, and waits for it.</summary>
-		private static void Sync()
+		/// <summary>
+		/// Runs the task sync (key TASKLIST) through the program's synchronisation on its event
+		/// thread, as the program's own forced syncs do, and waits for it.
+		/// </summary>
+		/// <summary>
+		/// Synchronises the small reference data (among them the van's pending inventory count,
+		/// QrInventoryTask) as the program does in the background.
+		/// </summary>
+		private static void SyncSmallStuff()
 		{
-			MLApplication.MLInstance.MOTModel.TaskModel.Sync(true, null);
+			var done = new System.Threading.ManualResetEvent(false);
+			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
+			{
+				global::MOT.Synchronization.SmallStuffStorage.Instance.Sync(true, null);
+				return global::EvviRel.AppBase.EventResult.OK(null);
+			}, (ev, result) => done.Set()), null);
+			if (!done.WaitOne(120000))
+				throw new System.TimeoutException("small stuff sync");
+			Fact("inventory count pending: " + (global::MOT.Storage.InventoryCountStorage.Instance.ActiveInventoryTask != null));
+		}
+
+		/// <summary>Synchronises the keys now (the tasks where none are named) and waits until it is done.</summary>
+		private static void Sync(params string[] keys)
+		{
+			if (keys.Length == 0)
+				keys = new[] { "TASKLIST" };
+			var done = new System.Threading.ManualResetEvent(false);
+			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
+			{
+				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(keys);
+				return global::EvviRel.AppBase.EventResult.OK(null);
+			}, (ev, result) => done.Set()), null);
+			if (!done.WaitOne(120000))
+				throw new System.TimeoutException("task sync");
 		}
 
 		/// <summary>Waits for a temporary file of the program whose name contains the text, written after the time; its content.</summary>
@@ -385,12 +742,358 @@ namespace Tests.WelveVik
 			Fact("deleted: note gone " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Attachments.Any(a => a.Name == "note"));
 		}
 
+		private static void Visits()
+		{
+			Ready();
+			var list = OpenList("OpenClosedTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 1);
+			OpenTask(list, 1301);
+			var vm = Open<MLTaskVisitsViewModel>(LastScreen(MLTaskDetailsViewModel.HTML), "OpenTaskVisitsCommand", "/task/TaskVisits.html");
+			Fact("visits of 1301: " + string.Join(", ", vm.TaskVisits.Select(v => v.User + " " + v.WorkTime + " min, left " + (v.LeaveField != null))));
+		}
+
+		private static void Materials()
+		{
+			Ready();
+			var overview = OpenActiveTask();
+			var vm = Open<global::MOT.ViewModel.Task.MLAbstractTaskMaterialsViewModel>(overview, "OpenTaskMaterialsCommand", "/task/logistics/TaskMaterial.html");
+			// The program's materials page model is generic over its list (MLTaskMaterialsViewModel<T>).
+			var list = (global::MOT.ViewModel.Task.Materials.TaskMaterialsList)vm.GetType().GetProperty("TaskMaterialsList").GetValue(vm);
+			var infos = list.TaskMaterialInfoList;
+			foreach (var info in infos.OrderBy(i => i.MaterialMaster.MaterialKey).ThenBy(i => i.CurrentVisit))
+				Fact(info.MaterialMaster.MaterialKey + (info.CurrentVisit ? ": required " + info.RequiredCount : ": earlier visit " + info.DisplayMessage));
+			((System.Windows.Input.ICommand)vm.GetType().GetProperty("AddMissingMaterial").GetValue(vm)).Execute(null);
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.Task.MLTaskMaterialsAddMissingViewModel);
+			var add = (global::MOT.ViewModel.Task.MLTaskMaterialsAddMissingViewModel)Stack.Last.Model;
+			add.SearchFilter = "P-100";
+			add.SelectMaterial(add.Materials.FindIndex(m => m.MaterialKey == "P-100"));
+			WaitFor(() => infos.Any(i => i.MaterialMaster.MaterialKey == "P-100" && i.MissingCount > 0));
+			Fact("P-100 missing after adding: " + infos.First(i => i.MaterialMaster.MaterialKey == "P-100").MissingCount);
+		}
+
+		private static void Instruments()
+		{
+			Ready();
+			var shown = Script("addScreen(").Count(s => s.Contains("/task/RequiredInstruments.html"));
+			Menu("OpenRequiredInstrumentsCommand");
+			AddedScreen("/task/RequiredInstruments.html", shown + 1);
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.RequiredInstruments.MLRequiredInstrumentsViewModel);
+			var vm = (global::MOT.ViewModel.RequiredInstruments.MLRequiredInstrumentsViewModel)Stack.Last.Model;
+			Fact("page: " + !vm.IsSingleTask + ", instruments of the scheduled tasks: " + vm.NumRequiredInstruments);
+			OpenActiveTask();
+			var active = ((MLTaskDetailsViewModel)Stack.Last.Model).RequiredInstrumentsViewModel;
+			Fact("active task's instruments: " + string.Join(", ", active.RequiredInstruments.SelectMany(g => g.Instruments).Select(i => i.ArticleNumber + " " + i.ArticleDesc + " " + i.Qty)));
+		}
+
+		/// <summary>The stand-in's store's answer to the select, as text.</summary>
+		private string Row(string sql)
+		{
+			return System.Convert.ToString(program.Server.Store.Scalar(sql));
+		}
+
+		/// <summary>Runs the top screen's menu item of that text through its page, as the desktop's menu does; false where it is not visible.</summary>
+		private static bool RunMenu(string page, string text)
+		{
+			var menus = Stack.Last.Menus;
+			var index = menus.FindIndex(m => m.Text == text && m.IsVisible);
+			if (index < 0)
+				return false;
+			Click(page, "menu" + index, "Menus[" + index + "]");
+			return true;
+		}
+
+		/// <summary>Waits until the task is the program's active task; its status.</summary>
+		private static string Active(int taskId)
+		{
+			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == taskId, 60);
+			return "active: " + taskId + " status " + MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask.Status;
+		}
+
+		private static void WorkbasketTaskWhileCounting()
+		{
+			Ready();
+			SyncSmallStuff();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			OpenTask(list, 1202);
+			Fact("start visible: " + Stack.Last.Menus.Any(m => m.Text == "Start task" && m.IsVisible));
+		}
+
+		private static void StartWorkbasketTask()
+		{
+			Ready();
+			SyncSmallStuff();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			OpenTask(list, 1202);
+			Fact("start visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Start task"));
+			Confirm();
+			Fact(Active(1202) + ", in workbasket " + MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask.InWorkBasket);
+		}
+
+		/// <summary>Synchronises the resource status and waits for the started work day 501.</summary>
+		private static void WorkDay()
+		{
+			Sync("RESOURCESTATUS", "TASKLIST");
+			var rm = MLApplication.MLInstance.ResourceModel;
+			WaitFor(() => rm.CurrentResourceCalendarId == 501 && rm.IsInWork());
+			Fact("work day: " + rm.CurrentResourceCalendarId + ", in work " + rm.IsInWork());
+		}
+
+		private static void StartPlannedTask()
+		{
+			Ready();
+			WorkDay();
+			var list = OpenList("OpenScheduledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1103));
+			OpenTask(list, 1103);
+			Fact("start visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Start task"));
+			Confirm();
+			Fact(Active(1103));
+		}
+
+		private static string EarlyMenus()
+		{
+			var menus = Stack.Last.Menus;
+			return "early acknowledge: " + menus.Any(m => m.Text == "Early Acknowledge" && m.IsVisible)
+				+ ", early activate: " + menus.Any(m => m.Text == "Early activate" && m.IsVisible);
+		}
+
+		private static void EarlyAcknowledge()
+		{
+			Ready();
+			WorkDay();
+			var list = OpenList("OpenScheduledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1102));
+			OpenTask(list, 1102);
+			Fact(EarlyMenus());
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Early Acknowledge");
+			Confirm();
+			Fact(Active(1102));
+		}
+
+		private static void EarlyActivate()
+		{
+			Ready();
+			WorkDay();
+			var list = OpenList("OpenScheduledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1103));
+			var task = OpenTask(list, 1103);
+			Fact(EarlyMenus());
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Early activate");
+			Confirm();
+			WaitFor(() => Stack.Last?.Model is MLTasksListViewModel);
+			Fact("back on the list: " + (Stack.Last.Model is MLTasksListViewModel));
+			Sync();
+			WaitFor(() => (MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1103) as global::EvveTra.Communication.Datatypes.Task.MWCTaskSe)?.ScheduleInfo?.ResourceCalendar?.Id == 501);
+			Fact("1103 on the work day: " + (MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1103) as global::EvveTra.Communication.Datatypes.Task.MWCTaskSe).ScheduleInfo.ResourceCalendar.Id);
+		}
+
+		private static string ProjectTasks(global::MOT.ViewModel.ProjectTaskList.ProjectTaskListViewModel vm) =>
+			"project tasks: " + string.Join(", ", vm.ProjectTasks.Select(p => p.Id + " of " + p.TaskId + " (" + p.Status + ")"));
+
+		private static void ProjectTask()
+		{
+			Ready();
+			WorkDay();
+			Sync("PROJECTTASKLIST");
+			var shown = Script("addScreen(").Count(s => s.Contains("/task/ProjectTaskList.html"));
+			Menu("OpenProjectTaskListCommand");
+			var page = AddedScreen("/task/ProjectTaskList.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.ProjectTaskList.ProjectTaskListViewModel);
+			var vm = (global::MOT.ViewModel.ProjectTaskList.ProjectTaskListViewModel)Stack.Last.Model;
+			WaitFor(() => vm.ProjectTasks.Any(p => p.Id == 9601));
+			Fact(ProjectTasks(vm));
+
+			Fact("overview: " + SelectProjectTask(page, vm));
+			Fact(ProjectMenus());
+			RunMenu(page, "Accept");
+			Confirm();
+			WaitFor(() => MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Any(p => p.Id == 9601 && p.Status == 920));
+			Fact("accepted: " + MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Single(p => p.Id == 9601).Status);
+
+			SelectProjectTask(page, vm);
+			Fact(ProjectMenus());
+			RunMenu(page, "Start");
+			Confirm();
+			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == 1401, 60);
+			Fact("active: " + MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask.Id);
+			WaitFor(() => MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Any(p => p.Id == 9601 && p.Status == 930));
+			Fact("project tasks: " + string.Join(", ", MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Select(p => p.Id + " of " + p.TaskId + " (" + p.Status + ")")));
+		}
+
+		/// <summary>Selects the allocation 9601 on the list's page (its row), waits for the task's overview and goes back to the list.</summary>
+		private static int SelectProjectTask(string page, global::MOT.ViewModel.ProjectTaskList.ProjectTaskListViewModel vm)
+		{
+			var shown = Script("addScreen(").Count(s => s.Contains(MLTaskDetailsViewModel.HTML));
+			Call(page, "bindKoObservable", "select" + System.Guid.NewGuid().ToString("N"), "SetSelectedProjectTaskById(9601)");
+			AddedScreen(MLTaskDetailsViewModel.HTML, shown + 1);
+			WaitFor(() => Stack.Last?.Model is MLTaskDetailsViewModel d && d.MTask?.Id == 1401);
+			var overview = ((MLTaskDetailsViewModel)Stack.Last.Model).MTask.Id;
+			XApplication.Instance.BackToPreviousScreen();
+			WaitFor(() => Stack.Last?.Model == vm);
+			return overview;
+		}
+
+		private static string ProjectMenus()
+		{
+			var menus = Stack.Last.Menus;
+			return "accept visible: " + menus.Any(m => m.Text == "Accept" && m.IsVisible) + ", start visible: " + menus.Any(m => m.Text == "Start" && m.IsVisible);
+		}
+
+		private static void StartPulledTask()
+		{
+			Ready();
+			var list = OpenList("OpenPulledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			OpenTask(list, 1501);
+			Fact("start visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Start task"));
+			Confirm();
+			Fact(Active(1501));
+		}
+
+		private static void StartFirstPlannedTask()
+		{
+			Ready();
+			var list = OpenList("OpenScheduledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1102));
+			OpenTask(list, 1102);
+			Fact("start visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Start first planned task"));
+			Confirm();
+			Fact(Active(1102));
+		}
+
+		private static void ResetTask()
+		{
+			Ready();
+			var list = OpenList("OpenScheduledTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1105));
+			OpenTask(list, 1105);
+			Fact("reset visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Reset task"));
+			Confirm();
+			WaitFor(() =>
+			{
+				Sync();
+				return MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1105)?.Status == 80;
+			});
+			Fact("1105 after the sync: status " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1105).Status);
+		}
+
+		private static void BookAppointment()
+		{
+			Ready();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			var task = OpenTask(list, 1201);
+			var booking = Script("addScreen(").Count(s => s.Contains("/task/AppointmentBooking.html"));
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Appointment booking");
+			var page = AddedScreen("/task/AppointmentBooking.html", booking + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel);
+			var vm = (global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel)Stack.Last.Model;
+			Enter(page, "slottype", "SlotType", "10");
+			RunMenu(page, "Check");
+			WaitFor(() => vm.AppointmentSlots.Count > 0);
+			Fact("slots: " + vm.AppointmentSlots.Count + " morning");
+			var slot = vm.AppointmentSlots[0];
+			vm.SelectSlot(slot.StartDt.Value, slot.EndDt.Value, slot.SlotType);
+			Confirm();
+			WaitFor(() => task.MTask.AppointmentBooked);
+			Fact("booked: " + task.MTask.AppointmentBooked + ", planned at the slot " + (task.MTask.PlanDt == slot.StartDt));
+			WaitFor(() => Stack.Last?.Model == task);
+			Fact("back on the task's overview: " + Stack.Count + " screens");
+		}
+
+		private static void ForwardTask()
+		{
+			Ready();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			OpenTask(list, 1202);
+			var forward = Script("addScreen(").Count(s => s.Contains("/task/ForwardSplitTask.html"));
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Forward");
+			var page = AddedScreen("/task/ForwardSplitTask.html", forward + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is ForwardTaskViewModel);
+			var vm = (ForwardTaskViewModel)Stack.Last.Model;
+			Call(page, "bindKoObservable", "ready", "OnKoBindingDone(undefined)");
+			WaitFor(() => vm.Resources.Count > 0);
+			Fact("engineers: " + string.Join(" ", vm.Resources.Select(r => r.UserName).OrderBy(u => u)));
+			Call(page, "bindKoObservable", "select", "SelectResource(multi)");
+			Confirm();
+			WaitFor(() => list.ViewListItemSource.All(t => t.Id != 1202));
+			Fact("workbasket after forwarding: " + Ids(list.ViewListItemSource.Select(t => t.Id)));
+		}
+
+		private static void TakeOutTask()
+		{
+			Ready();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			OpenTask(list, 1201);
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Return Task");
+			Confirm();
+			WaitFor(() => list.ViewListItemSource.All(t => t.Id != 1201));
+			Fact("workbasket after taking out: " + Ids(list.ViewListItemSource.Select(t => t.Id)));
+		}
+
+		private static void SplitTask()
+		{
+			Ready();
+			OpenActiveTask();
+			var split = Script("addScreen(").Count(s => s.Contains("/task/ForwardSplitTask.html"));
+			Fact("split visible: " + RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Split"));
+			var page = AddedScreen("/task/ForwardSplitTask.html", split + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is SplitTaskViewModel);
+			var vm = (SplitTaskViewModel)Stack.Last.Model;
+			Call(page, "bindKoObservable", "ready", "OnKoBindingDone(undefined)");
+			WaitFor(() => vm.Resources.Count > 0);
+			Call(page, "bindKoObservable", "select", "SelectResource(sara)");
+			Confirm();
+			CloseDialogs();
+			WaitFor(() =>
+			{
+				Sync();
+				return MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101)?.SplittedBrotherIds?.Count > 0;
+			});
+			Fact("split brothers of 1101: " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).SplittedBrotherIds.Count);
+		}
+
+		private static void PutTaskIntoWorkbasket()
+		{
+			Ready();
+			var overview = OpenActiveTask();
+			var shown = Script("addScreen(").Count(s => s.Contains(MLTasksListViewModel.Html));
+			Fact("put in visible: " + RunMenu(overview, "Put in workbasket"));
+			Confirm();
+			AddedScreen(MLTasksListViewModel.Html, shown + 1);
+			WaitFor(() => Stack.Last?.Model is MLTasksListViewModel);
+			var list = (MLTasksListViewModel)Stack.Last.Model;
+			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1101));
+			Fact("workbasket: " + Ids(list.ViewListItemSource.Select(t => t.Id)));
+			WaitFor(() =>
+			{
+				Sync();
+				return MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask == null;
+			});
+			Fact("active after the sync: none");
+		}
+
+		private static void ServiceDocs()
+		{
+			Ready();
+			var overview = OpenActiveTask();
+			RunMenu(overview, "ServiceDocs");
+			Confirm();
+			WaitFor(() => XApplication.Instance.GetLastDialogWrapper()?.GetModel() is global::LordaTia.ViewModel.Task.LordaTiarviceDocsQRWM);
+			Fact("link: " + ((global::LordaTia.ViewModel.Task.LordaTiarviceDocsQRWM)XApplication.Instance.GetLastDialogWrapper().GetModel()).Url);
+			CloseDialogs();
+		}
+
 		private static void PlannedList()
 		{
 			Ready();
 			var list = OpenList("OpenScheduledTaskListCommand");
 			Fact("page: " + (Stack.Last.Model == list));
-			WaitFor(() => list.ViewListItemSource.Count >= 3);
+			WaitFor(() => list.ViewListItemSource.Count >= 4);
 			Fact("planned: " + Ids(list.ViewListItemSource.Select(t => t.Id)));
 			var db = MLApplication.MLInstance.DB;
 			Fact("stored: " + string.Join(" ", db.ExecuteQuery<global::MOT.Storage.OM.TBTaskStorageEntry>("select * from tbtaskstorage order by id").Select(e => e.Id + ":" + e.Type)));

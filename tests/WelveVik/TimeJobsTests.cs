@@ -35,7 +35,7 @@ namespace Tests.WelveVik
 
 		private static void TimeClock()
 		{
-			AtMainMenu();
+			AsTechnician();
 			var rm = MLApplication.MLInstance.ResourceModel;
 			Fact("planned " + rm.PlannedResourceCalendar?.Id + (rm.Status == 0 ? " idle" : " status " + rm.Status));
 			var page = OpenFromMenu("OpenTimeClockCommand", "/resource/ResourceStatus.html");
@@ -67,12 +67,12 @@ namespace Tests.WelveVik
 		public void ResourceCalendarShowsTheWeekAndTheItemDetails()
 		{
 			var facts = program.Run(GetType(), nameof(ResourceCalendar));
-			Assert.Equal(new[] { "yesterday: Boiler service (TaskWork), Field service (PlannedCalendar), Radiator check (TaskWork)", "details: 10,30,40,20", "reports: Daily work report", "fill report: True" }, facts);
+			Assert.Equal(new[] { "yesterday: Field service (PlannedCalendar), No drain (TaskWork)", "details: 10,30,40,20", "reports: Daily work report", "fill report: True" }, facts);
 		}
 
 		private static void ResourceCalendar()
 		{
-			AtMainMenu();
+			AsTechnician();
 			var page = OpenFromMenu("OpenResourceCalendarCommand", "/resource/Calendar.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
 			var yesterday = System.DateTime.Today.AddDays(-1);
@@ -93,22 +93,24 @@ namespace Tests.WelveVik
 		}
 
 		// M3: the work time agenda lists today's entries (the work day, the additional calendar, the
-		// allocated task); shown for yesterday, its work summary takes the day's time clock stamps
-		// (QrWorkActivityIdList) and splits the worked time at the pause.
+		// allocated tasks); shown for yesterday, its work summary takes the day's time clock stamps
+		// (QrWorkActivityIdList) and splits the worked time at the pause, beside the task worked on.
 		[Fact]
 		public void WorkTimeAgendaAndSummary()
 		{
 			var facts = program.Run(GetType(), nameof(WorkTimeAgenda));
-			Assert.Equal(new[] { "today: Boiler repair, Field service, On-call duty", "work: 235+260 min, total 08:15", "planned: Boiler service, Radiator check, total 03:00" }, facts);
+			Assert.Equal(new[] { "today: Field service, On-call duty, allocated tasks: True", "work: 235+260 min, total 08:15", "planned: No drain, total 00:45" }, facts);
 		}
 
 		private static void WorkTimeAgenda()
 		{
-			AtMainMenu();
+			AsTechnician();
 			var page = OpenFromMenu("OpenResourceAgendaCommand", "/resource/ResourceAgenda.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
 			WaitFor(() => vm.CurrentCalendarInterval != null);
-			Fact("today: " + string.Join(", ", vm.GroupedCalendarItems.Single(g => g.Key == System.DateTime.Today).CalendarItems.Select(c => c.Title).OrderBy(t => t)));
+			var today = vm.GroupedCalendarItems.Single(g => g.Key == System.DateTime.Today).CalendarItems;
+			Fact("today: " + string.Join(", ", today.Where(c => !(c is global::MOT.Sql.calendar.ITaskCalendarItem)).Select(c => c.Title).OrderBy(t => t))
+				+ ", allocated tasks: " + today.Any(c => c is global::MOT.Sql.calendar.QrTaskAlloc));
 			var yesterday = System.DateTime.Today.AddDays(-1);
 			Call(page, "bindKoObservable", "view", "OnViewChanged(day," + yesterday.ToString("yyyy-MM-dd") + ")");
 			WaitFor(() => vm.CurrentCalendarInterval.StartTime == yesterday);
@@ -130,7 +132,7 @@ namespace Tests.WelveVik
 
 		private static void Gantt()
 		{
-			AtMainMenu();
+			AsTechnician();
 			var page = OpenFromMenu("OpenGanttCommand", "/resource/Gantt.html");
 			var vm = (global::MOT.ViewModel.Gantt.GanttViewModel)Stack.Last.Model;
 			WaitFor(() => vm.Divisions.Any());
@@ -164,7 +166,7 @@ namespace Tests.WelveVik
 
 		private static void AbsenceRequests()
 		{
-			AtMainMenu();
+			AsTechnician();
 			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
 			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
 			WaitFor(() => vm.GroupedItems.Any());
@@ -176,24 +178,52 @@ namespace Tests.WelveVik
 			Fact("after delete: " + Absences(vm, false));
 		}
 
-		// M4: the work history shows the task works of the week of yesterday, with their tasks.
+		// An accepted absence stays: deleting it from the list asks for the confirmation but sends
+		// nothing, and it stays in the list and in the store.
+		[Fact]
+		public void AcceptedAbsenceIsNotDeleted()
+		{
+			var facts = program.Run(GetType(), nameof(DeleteAcceptedAbsence));
+			Assert.Equal(new[] { "after delete: 7001 Vacation Accepted" }, facts);
+			Assert.Equal(0L, program.Server.Store.Scalar("select count(*) from time_absence_requests where mot_id = 7001 and removed is not null"));
+			Assert.Equal(1L, program.Server.Store.Scalar("select count(*) from time_resource_calendars where mot_id = 7001"));
+		}
+
+		private static void DeleteAcceptedAbsence()
+		{
+			AsTechnician();
+			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
+			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
+			WaitFor(() => vm.GroupedItems.Any());
+			var dialogs = Script("showDialog(").Length;
+			Call(page, "bindKoObservable", "delete", "OnRemoveAbsenceRequest(7001)");
+			var groups = vm.GroupedItems.ToList();
+			Click(NewDialog(dialogs), "yes", "YesCommand");
+			WaitFor(() => !vm.GroupedItems.SequenceEqual(groups));
+			Fact("after delete: " + string.Join(", ", Absences(vm, true).Split(new[] { ", " }, System.StringSplitOptions.None).Where(a => a.StartsWith("7001"))));
+		}
+
+		// M4: the work history shows the task worked on yesterday; the item opens the task read-only.
 		[Fact]
 		public void WorkHistoryShowsTheTaskWorks()
 		{
 			var facts = program.Run(GetType(), nameof(WorkHistory));
-			Assert.Equal(new[] { "yesterday: 2990 Boiler service 08:30-10:30, 2991 Radiator check 11:00-12:00" }, facts);
+			Assert.Equal(new[] { "yesterday: 1101 No drain 14:00-14:45", "opened: H1101 Washing machine does not drain, read-only: True" }, facts);
 		}
 
 		private static void WorkHistory()
 		{
-			AtMainMenu();
+			AsTechnician();
 			var page = OpenFromMenu("OpenResourceWorkHistoryOverviewCommand", "/resource/Calendar.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.TaskHistoryCalendarViewModel)Stack.Last.Model;
 			var yesterday = System.DateTime.Today.AddDays(-1);
 			Call(page, "bindKoObservable", "view", "OnViewChanged(week," + yesterday.ToString("yyyy-MM-dd") + ")");
 			WaitFor(() => vm.CurrentCalendarInterval != null);
-			Fact("yesterday: " + string.Join(", ", vm.CalendarItems.Where(c => c.Begin.Value.Date == yesterday).Cast<global::MOT.Sql.calendar.QrTaskWork>()
-				.OrderBy(c => c.Begin).Select(c => c.TaskId + " " + c.Title + " " + c.Begin.Value.ToString("HH:mm") + "-" + c.End.Value.ToString("HH:mm"))));
+			var works = vm.CalendarItems.Where(c => c.Begin.Value.Date == yesterday).Cast<global::MOT.Sql.calendar.QrTaskWork>().OrderBy(c => c.Begin).ToList();
+			Fact("yesterday: " + string.Join(", ", works.Select(c => c.TaskId + " " + c.Title + " " + c.Begin.Value.ToString("HH:mm") + "-" + c.End.Value.ToString("HH:mm"))));
+			Opened("/task/TaskOverview.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(" + works[0].Id + ")"));
+			var task = (global::MOT.ViewModel.Task.MLTaskDetailsViewModel)Stack.Last.Model;
+			Fact("opened: " + task.MTask.Hid + " " + task.MTask.Description + ", read-only: " + (task.TaskOverviewType == global::MOT.ViewModel.Task.TaskOverviewType.Readonly));
 		}
 
 		// M6: the synchronised agenda shows the planned calendar that the login's calendar sync
@@ -208,7 +238,7 @@ namespace Tests.WelveVik
 
 		private static void SynchronizedAgenda()
 		{
-			AtMainMenu();
+			AsTechnician();
 			var page = OpenFromMenu("OpenSynchronizedResourceAgendaCommand", "/resource/SynchronizedResourceAgenda.html");
 			var vm = (global::MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel)Stack.Last.Model;
 			WaitFor(() => vm.CurrentCalendarInterval != null);
@@ -217,6 +247,96 @@ namespace Tests.WelveVik
 			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
 			WaitFor(() => details.WorkActivities.Count > 0);
 			Fact("details of 500: " + string.Join(",", details.WorkActivities.Select(w => w.Status)) + ", fill report: " + details.FillReportCommand.IsVisible);
+		}
+
+		// M30: a new absence request whose end comes before its begin gets the program's own answer
+		// and is not sent; with the dates in order it reaches the stand-in as a request waiting for
+		// approval and shows in the list.
+		[Fact]
+		public void NewAbsenceRequest()
+		{
+			var facts = program.Run(GetType(), nameof(NewAbsence));
+			Assert.Equal(new[] { "types: Vacation, Sick leave", "end before begin: Check the type and the dates of the absence.", "listed: Sick leave Pending" }, facts);
+			var stored = program.Server.Store.Rows("select * from time_absence_requests where description = 'Flu'").Single();
+			Assert.Equal(1L, stored["status"]);
+			Assert.Equal(11L, stored["activity_id"]);
+			Assert.Equal(System.DateTime.Today.AddDays(30).ToString("yyyy-MM-dd") + " 00:00:00", stored["begin_time"]);
+			Assert.Equal(System.DateTime.Today.AddDays(31).ToString("yyyy-MM-dd") + " 23:59:00", stored["end_time"]);
+		}
+
+		private static void NewAbsence()
+		{
+			AsTechnician();
+			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
+			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
+			WaitFor(() => vm.GroupedItems.Any());
+			var form = Opened("/resource/NewAbsenceRequest.html", () => Click(page, "new", "NewRequestCommand"));
+			var request = (global::MOT.ViewModel.AbsenceRequest.NewAbsenceRequestViewModel)Stack.Last.Model;
+			Fact("types: " + string.Join(", ", request.TypeList.Select(t => t.Text)));
+			Enter(form, "type", "SelectedTypeCode", "11");
+			Enter(form, "comment", "Comment", "Flu");
+			Enter(form, "begin", "BeginDate", System.DateTime.Today.AddDays(30).ToString("yyyy/MM/dd"));
+			Enter(form, "end", "EndDate", System.DateTime.Today.AddDays(29).ToString("yyyy/MM/dd"));
+			Click(form, "save", "SaveCommand");
+			Fact("end before begin: " + Dialog());
+			Enter(form, "end", "EndDate", System.DateTime.Today.AddDays(31).ToString("yyyy/MM/dd"));
+			// A command takes no second press within 200 ms of the first (MCommand.Execute).
+			WaitFor(() => request.SaveCommand.IsEnabled);
+			System.Threading.Thread.Sleep(300);
+			Click(form, "save", "SaveCommand");
+			WaitFor(() => Screen() == "AbsenceRequestViewModel");
+			WaitFor(() => vm.GroupedItems.SelectMany(g => g.Items).Any(c => c.Title == "Sick leave"));
+			Fact("listed: " + string.Join(", ", vm.GroupedItems.SelectMany(g => g.Items).Where(c => c.Title == "Sick leave")
+				.Select(c => c.Title + " " + ((global::MOT.Sql.BaseClass)c).GetField("StatusLabel"))));
+		}
+
+		// M6: from the synchronised agenda a day's report is filled in its form (the form template
+		// that synchronizeForms handed out with the calendar) and sent; the stand-in keeps it for
+		// the calendar (sendCalendarReport), and the agenda counts it.
+		[Fact]
+		public void CalendarReportIsFilledAndSent()
+		{
+			var facts = program.Run(GetType(), nameof(CalendarReport));
+			Assert.Equal(new[] { "report: Daily work report, form WORK_REPORT: WorkDone FaultFound Repaired WorkHours", "confirmed: 1", "back at: SynchronizedResourceAgendaViewModel, filled reports: 1" }, facts);
+			WaitFor(() => program.Server.Store.Scalar("select count(*) from time_calendar_reports where calendar_id = 502") as long? == 1);
+			var stored = program.Server.Store.Rows("select report_template_id, status, content from time_calendar_reports where calendar_id = 502").Single();
+			Assert.Equal(320L, stored["report_template_id"]);
+			Assert.Equal(1L, stored["status"]);
+			Assert.Equal("WorkDone=Heat pump course prepared", stored["content"]);
+		}
+
+		private static void CalendarReport()
+		{
+			AsTechnician();
+			var page = OpenFromMenu("OpenSynchronizedResourceAgendaCommand", "/resource/SynchronizedResourceAgenda.html");
+			var agenda = (global::MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel)Stack.Last.Model;
+			WaitFor(() => agenda.CurrentCalendarInterval != null);
+			var detailsPage = Opened("/resource/CalendarItemDetails.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(502)"));
+			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
+			WaitFor(() => details.FillReportCommand.IsVisible);
+			var list = Opened("/resource/ChangeResourceStatusReportList.html", () => Click(detailsPage, "fill", "Menus[" + details.Menus.IndexOf(details.FillReportCommand) + "]"));
+			var reports = (global::MOT.ViewModel.Report.CalendarReportListViewModel)Stack.Last.Model;
+			var form = Opened("/task/report/FormReport.html", () => Call(list, "bindKoObservable", "row", "OnReportRowSelectedByIndex(0)"));
+			var report = (global::MOT.ViewModel.Report.FormReport.FormReportViewModel)Stack.Last.Model;
+			Fact("report: " + report.Context.ReportTemplate.ReportTitle + ", form " + report.Form.FormName + ": " + string.Join(" ", report.Form.Fields.Select(f => f.Name)));
+			Enter(form, "workdone", "Form.Screens[0].Fields[0].Value", "Heat pump course prepared");
+			Click(form, "confirm", "Menus[" + report.Menus.IndexOf(report.confirmMI) + "]");
+			WaitFor(() => Screen() == "CalendarReportListViewModel" && reports.SendReportsCommand.IsVisible);
+			Fact("confirmed: " + report.Context.Report.Status);
+			var dialogs = Script("showDialog(").Length;
+			Click(list, "send", "SendReportsCommand");
+			Click(NewDialog(dialogs), "yes", "YesCommand");
+			WaitFor(() => Screen() == "SynchronizedResourceAgendaViewModel");
+			WaitFor(() => ((global::MOT.Sql.calendar.IReportableCalendarItem)agenda.CalendarItems.Single(c => c.Id == 502)).FilledReportsCounter == 1);
+			Fact("back at: " + Screen() + ", filled reports: " + ((global::MOT.Sql.calendar.IReportableCalendarItem)agenda.CalendarItems.Single(c => c.Id == 502)).FilledReportsCounter);
+		}
+
+		/// <summary>Logged in as the technician (logs out another user first).</summary>
+		private static void AsTechnician()
+		{
+			if (Screen() != "LoginViewModel" && MLApplication.MLInstance.ResourceModel.UserInfo?.Username != "tech")
+				AtLoginScreen();
+			LoggedIn();
 		}
 
 		/// <summary>Clicks the menu item and answers the page id of the screen of that page that it adds.</summary>
@@ -240,20 +360,5 @@ namespace Tests.WelveVik
 			return System.Text.RegularExpressions.Regex.Match(Script("showDialog(")[before], @"showDialog\('([^']+)'").Groups[1].Value;
 		}
 
-		private static void AtMainMenu()
-		{
-			LoggedIn();
-			try
-			{
-				WaitFor(() => Screen() == "MLChangeVanstockViewModel", 5);
-			}
-			catch (System.TimeoutException)
-			{
-				return;
-			}
-			global::EvviRel.AppBase.MApplication.Instance.PostponeExecuteInUI(() => { global::EvviRel.AppBase.X.XApplication.Instance.ClearNavigation(); MLApplication.MLInstance.ShowMainMenu(); });
-			WaitFor(() => Screen() != "MLChangeVanstockViewModel");
-			CloseDialogs();
-		}
 	}
 }

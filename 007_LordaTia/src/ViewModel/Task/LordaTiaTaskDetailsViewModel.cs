@@ -331,11 +331,11 @@ namespace LordaTia.ViewModel.Task
         }
 
         /// <summary>
-        /// Start work is kept only for CANCELED tasks, on top of the base condition.
+        /// Start work is not offered for CANCELED tasks, on top of the base condition.
         /// </summary>
         protected override bool IsStartWorkVisible()
         {
-            return base.IsStartWorkVisible() && MTask.Status == TaskStatus.Canceled.ToInt();
+            return base.IsStartWorkVisible() && MTask.Status != TaskStatus.Canceled.ToInt();
         }
 
         protected override bool IsAddReportAllowed(MTask t)
@@ -547,7 +547,8 @@ namespace LordaTia.ViewModel.Task
             MeasurementViewModel vm = (LordaTiaApplication.LordaTiaInstance.EvveTraViewModelFactory as LordaTiaViewModelFactory).CreateMeasurementViewModel(WCSeTask);
             XScreen screen = (LordaTiaApplication.LordaTiaInstance.EvveTraViewFactory as LordaTiaViewFactory).CreateMeasurementView(vm, MeasurementViewModel.StackMark);
             XApplication.Instance.BackToPreviousMarker("TaskOverview", true);
-            XApplication.Instance.NavigateTo(screen, NavigationType.Set);
+            // Pushed onto the task overview, to which every end of the measurement goes back.
+            XApplication.Instance.NavigateTo(screen, NavigationType.Back);
             return EventResult.Canceled();
         }
 
