@@ -60,9 +60,12 @@ namespace Tests.WelveVik
 				"accepted: 130",
 				"trip started: 140",
 				"in work: 150",
+				"page /task/logistics/TaskMaterialsAddUsed.html: SetSelectedUnusedMaterialId True",
 				"used: MAT-1004 x2",
 				"report Service report: WorkDone FaultFound Repaired WorkHours",
+				"page /task/report/FormReport.html: FormReadOnly True",
 				"summary: Sign, Edit",
+				"page /report/FormReportSummary.html: ValueStr True",
 				"signature: Anna Berger",
 				"closed: 200",
 			}, program.Run(GetType(), nameof(StatusChanges)));
@@ -109,6 +112,7 @@ namespace Tests.WelveVik
 				"held: 160",
 				"stored: 150>160 workbasket 0 appointment 09:30-11:00 slot -, task 160 0, booked 0",
 				"hold list 150>160: HoldReason",
+				"page /task/AppointmentBooking.html: SelectSlot True",
 				"slots: 08:00-10:00, 13:00-15:00",
 				"held: 160",
 				"stored: 150>160 workbasket 0 appointment - slot 08:00, task 160 0, booked 1",
@@ -128,6 +132,7 @@ namespace Tests.WelveVik
 			Assert.Equal(new[]
 			{
 				"asked: Is the machine blocked?",
+				"page /logistics/purchaseOrders/PreorderingMaterial.html: RemoveLine True",
 				"earlier: MAT-1007 x1 (10) by P-1004",
 				"to order: MAT-1004 x3",
 			}, program.Run(GetType(), nameof(Preorder)));
@@ -148,6 +153,7 @@ namespace Tests.WelveVik
 			Assert.Equal(new[]
 			{
 				"waiting: Execute network True, Complete False",
+				"page /networks/NetworkNode.html: ExecuteDecision True",
 				"step CheckPump: Check the drain pump",
 				"step PumpBlocked: Is the pump blocked?, decisions Yes, No",
 				"step CleanPump: Clean the pump",
@@ -188,6 +194,7 @@ namespace Tests.WelveVik
 			facts.Add("stored: " + string.Join(", ", store.Rows("select status || ' ' || activity_text as o from p2c_offers where task_id = 2101 order by id").Select(r => r["o"])));
 			var offered = new[]
 			{
+				"page /task/offer/OfferP2C.html: ShowRepairProposalCommand True",
 				"save without a proposal: No repair and exchange proposal",
 				"repair: net 259.02, VAT 20.98, gross 280.00",
 				"saved: %PDF-1.4, Task 2101: True",
@@ -216,6 +223,9 @@ namespace Tests.WelveVik
 			ResetTask(150, false);
 			Assert.Equal(new[]
 			{
+				"page /task/offer/OfferP2C_GeneralInfo.html: ApplianceColor True",
+				"page /task/offer/OfferP2C_ContactInfo.html: CaretakerContactPanel True",
+				"page /task/offer/OfferP2C_RepairProposal.html: ExtraCostDescription True",
 				"extra cost without description: Missing mandatory field: ExtraCostDescription",
 				"caretaker without name: Missing mandatory field: Caretaker Contact",
 				"complete: The Offer is valid",
@@ -237,10 +247,13 @@ namespace Tests.WelveVik
 			{
 				"menu: Measurement",
 				"matrix: CFG-WTE8440, cables 5=CFG-F05 20=CFG-F20 35=CFG-F35 1000=CFG-F99",
+				"page /task/Measurement/Measurement.html: DoMeasureSafetyTest True",
+				"page /task/Measurement/SafetyTestMeasurement.html: StatusMessage True",
 				"tester: Successful measurement retrieved, VisualCheckPassed=1 ProtectiveConductor=0.08 Insulation=550 LeakageCurrent=0.12",
 				"result: VisualCheckPassed=1 ProtectiveConductor=0.08 Insulation=550 LeakageCurrent=0.12",
 				"saved: measurement exists True, charged True",
 				"tester asked: 12345678REM IDN? 12345678MSE 12345678REM IDN? 12345678MSD",
+				"page /task/Measurement/MeasurementHistory.html: MeasurePayload True",
 				"history: MEASURE OK SAR1 {\"VisualCheckPassed\": 1, \"ProtectiveConductor\": 0.08, \"Insulation\": 550, \"LeakageCurrent\": 0.12}",
 			}, program.Run(GetType(), nameof(Measurement)));
 			var store = program.Server.Store;
@@ -318,6 +331,7 @@ namespace Tests.WelveVik
 				Command("_addUsedMaterialMC");
 				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Task.MLTaskMaterialsAddUsedViewModel, 30);
 				var add = (global::MOT.ViewModel.Task.MLTaskMaterialsAddUsedViewModel)Stack.Last.Model;
+				Fact(Page("/task/logistics/TaskMaterialsAddUsed.html", "SetSelectedUnusedMaterialId"));
 				UI(() => { add.SearchFilter = "MAT-1004"; add.UpdateFilteredResult(); });
 				WaitFor(() => add.UnusedMaterials != null && add.UnusedMaterials.Count == 1, 30);
 				UI(() => { add.SetSelectedUnusedMaterialId(add.UnusedMaterials[0].Id); add.Quantity = 2; });
@@ -370,6 +384,7 @@ namespace Tests.WelveVik
 			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel, 30);
 			var booking = (global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel)Stack.Last.Model;
 			var page = LastScreen("/task/AppointmentBooking.html");
+			Fact(Page("/task/AppointmentBooking.html", "SelectSlot"));
 			Enter(page, "slotType", "SlotType", "10");
 			Command("RequestAppointments");
 			WaitFor(() => booking.AppointmentSlots.Count > 0, 30);
@@ -419,6 +434,7 @@ namespace Tests.WelveVik
 				UI(() => question.YesCommand.Execute(null));
 				WaitFor(() => Stack.Dialogs.Count == 0 && Stack.Last.Model is global::LordaTia.ViewModel.PurchaseOrder.EvveTraMaterialPreorderViewModel, 30);
 				var preorder = (global::LordaTia.ViewModel.PurchaseOrder.EvveTraMaterialPreorderViewModel)Stack.Last.Model;
+				Fact(Page("/logistics/purchaseOrders/PreorderingMaterial.html", "RemoveLine"));
 				WaitFor(() => preorder.PreorderMaterialList.Count > 0, 30);
 				Fact("earlier: " + string.Join(", ", preorder.PreorderMaterialList.Select(m => m.materialKey + " x" + m.quantity + " (" + m.status + ") by " + m.personalNr)));
 				Command("addMaterial");
@@ -446,6 +462,8 @@ namespace Tests.WelveVik
 				try { WaitFor(() => task.Menus.Any(m => m.Visible && m.Text == "Execute network"), 60); } catch (TimeoutException) { }
 				Fact("waiting: " + Menus(task));
 				Command("MiExecuteNetwork");
+				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Networks.NodeViewModel, 30);
+				Fact(Page("/networks/NetworkNode.html", "ExecuteDecision"));
 				RunWorkflow("Yes");
 				task = BackToTask();
 				Fact("done: " + Menus(task));
@@ -555,6 +573,16 @@ namespace Tests.WelveVik
 				WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel, 30);
 				var offer = (global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel)Stack.Last.Model;
 				var caretaker = offer.CaretakerContactPanel.Contact.ContactInformation.LastName;
+				// The offer's parts, each a page of its own (the last stays open); the repair
+				// proposal's is offered once the offer holds one.
+				UI(() => offer.EnableRepairProposal = true);
+				foreach (var part in new[] { Tuple.Create(offer.ShowGeneralInfoCommand, "/task/offer/OfferP2C_GeneralInfo.html", "ApplianceColor"),
+					Tuple.Create(offer.ShowContactInfoCommand, "/task/offer/OfferP2C_ContactInfo.html", "CaretakerContactPanel"),
+					Tuple.Create(offer.ShowRepairProposalCommand, "/task/offer/OfferP2C_RepairProposal.html", "ExtraCostDescription") })
+				{
+					UI(() => part.Item1.Execute(null));
+					Fact(Page(part.Item2, part.Item3));
+				}
 				UI(() =>
 				{
 					offer.EnableRepairProposal = true;
@@ -597,6 +625,7 @@ namespace Tests.WelveVik
 				Command("MiP2COfferCreation");
 				WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel, 30);
 				var offer = (global::LordaTia.ViewModel.OfferP2C.EvveTraP2COfferViewModel)Stack.Last.Model;
+				Fact(Page("/task/offer/OfferP2C.html", "ShowRepairProposalCommand"));
 				Command("SaveCommand");
 				Fact("save without a proposal: " + Dialog());
 				UI(() =>
@@ -660,7 +689,9 @@ namespace Tests.WelveVik
 					Fact("menu: " + string.Join(", ", task.Menus.Where(m => m.Visible && m.Text == "Measurement").Select(m => m.Text)));
 					var measurement = OpenMeasurement();
 					Fact("matrix: " + measurement.SpecificConfiguration + ", cables " + string.Join(" ", measurement.FixedCables.ListLOV.Skip(1).Select(e => e.Code + "=" + e.Additionalinfo)));
+					Fact(Page("/task/Measurement/Measurement.html", "DoMeasureSafetyTest"));
 					var dialog = TesterDialog(measurement);
+					Fact(Page("/task/Measurement/SafetyTestMeasurement.html", "StatusMessage"));
 					var ok = (MMenuCommand)dialog.GetType().GetField("_okCmd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
 					// Confirm is offered as the reading shows, the port closed just after it.
 					var driver = dialog.GetType().GetField("_driver", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -683,6 +714,7 @@ namespace Tests.WelveVik
 					measurement = OpenMeasurement();
 					Command("_historyCmd");
 					WaitFor(() => Stack.Last.Model.GetType().Name == "MeasurementHistory", 30);
+					Fact(Page("/task/Measurement/MeasurementHistory.html", "MeasurePayload"));
 					var history = (System.Collections.Generic.IEnumerable<global::EvveTra.Communication.Datatypes.Task.MWCMeasurementInfo>)Stack.Last.Model.GetType().GetProperty("Measurements").GetValue(Stack.Last.Model);
 					foreach (var entry in history)
 						Fact("history: " + entry.Status + " " + entry.SarText + " " + entry.MeasurePayload.Substring(0, entry.MeasurePayload.IndexOf(";REASON_CODE=", StringComparison.Ordinal)));
@@ -780,6 +812,7 @@ namespace Tests.WelveVik
 			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Report.FormReport.FormReportViewModel, 30);
 			var report = (global::MOT.ViewModel.Report.FormReport.FormReportViewModel)Stack.Last.Model;
 			Fact("report " + report.ReportTemplate.ReportTitle + ": " + string.Join(" ", report.Fields.Select(f => f.Name)));
+			Fact(Page("/task/report/FormReport.html", "FormReadOnly"));
 			UI(() =>
 			{
 				report.Fields.Single(f => f.Name == "WorkDone").Value = "Foreign body removed from the drain pump";
@@ -790,6 +823,7 @@ namespace Tests.WelveVik
 			Command("confirmMI");
 			WaitFor(() => report.summaryConfirmMI.Visible, 30);
 			Fact("summary: " + string.Join(", ", report.Menus.Where(m => m.Visible).Select(m => m.Text)));
+			Fact(Page("/report/FormReportSummary.html", "ValueStr"));
 			return report;
 		}
 
@@ -813,6 +847,19 @@ namespace Tests.WelveVik
 		{
 			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(TaskId)?.Status == status, seconds);
 			return status;
+		}
+
+		/// <summary>
+		/// The page of the screen or dialog shown last at that address, as its frame loads it (the
+		/// server's page store sends it): whether it holds a binding of its view model.
+		/// </summary>
+		private static string Page(string page, string binding)
+		{
+			System.Text.RegularExpressions.Match shown = null;
+			WaitFor(() => (shown = Script("").Where(s => (s.StartsWith("addScreen(") || s.StartsWith("showDialog(")) && s.Contains(page))
+				.Select(s => System.Text.RegularExpressions.Regex.Match(s, @"^(?:addScreen|showDialog)\('([^']+)','([^']+)'")).LastOrDefault()) != null, 30);
+			var html = Browser.LoadFrame(shown.Groups[2].Value + "?page_id=" + shown.Groups[1].Value) ?? "";
+			return "page " + page + ": " + binding + " " + html.Contains(binding);
 		}
 
 		// ---- helpers ---------------------------------------------------------------------------
