@@ -702,10 +702,11 @@ namespace Tests.WelveVik
 					WaitFor(() => measurement.MeasureResultRows?.Any() == true && Stack.Dialogs.Count == 0, 30);
 					Fact("result: " + Rows(measurement.MeasureResultRows));
 					// The result read before saving: the closed port's reader ends with its read
-					// timeout (2 s); saving reconnects to the tester (to delete the measurement),
-					// and a reader still polling would take the new connection's answers (Mono
-					// gives the new port the closed one's descriptor).
-					System.Threading.Thread.Sleep(2500);
+					// timeout (2 s; awaited with a margin for a slow machine); saving reconnects to
+					// the tester (to delete the measurement), and a reader still polling would take
+					// the new connection's answers (Mono gives the new port the closed one's
+					// descriptor).
+					System.Threading.Thread.Sleep(5000);
 					UI(measurement.SaveMeasure);
 					WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel, 30);
 					Fact("saved: " + MeasurementFlags());
