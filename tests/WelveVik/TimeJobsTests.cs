@@ -159,9 +159,11 @@ namespace Tests.WelveVik
 
 		private static string Absences(global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel vm, bool withStatus)
 		{
+			// The seeded requests only (a new request of another test may be listed too).
 			return string.Join(", ", vm.GroupedItems.SelectMany(g => g.Items).Cast<global::MOT.Sql.BaseClass>()
+				.Where(c => new[] { "7001", "7002", "7003" }.Contains(c.GetField("MotIdStr") as string))
 				.Select(c => c.GetField("MotIdStr") + (withStatus ? " " + ((global::MOT.Sql.calendar.ICalendarItem)c).Title + " " + c.GetField("StatusLabel") : ""))
-				.Where(t => t.StartsWith("700")).OrderBy(t => t));
+				.OrderBy(t => t));
 		}
 
 		private static void AbsenceRequests()

@@ -49,6 +49,23 @@ insert into time_calendar_activities values
 create table time_calendar_range (days_before integer not null, days_after integer not null);
 insert into time_calendar_range values (1, 7);
 
+-- The named time intervals of a day (key, translated name, hours and minutes) that the small-data
+-- sync stores.
+create table time_calendar_intervals (
+  id integer primary key,
+  key_name text not null,
+  name text not null,
+  add_info text,
+  start_hour integer not null,
+  start_minute integer not null,
+  end_hour integer not null,
+  end_minute integer not null,
+  sequence integer not null);
+insert into time_calendar_intervals values
+  (1, 'MORNING', 'Morning', 'Before lunch', 8, 0, 12, 0, 1),
+  (2, 'AFTERNOON', 'Afternoon', 'After lunch', 12, 30, 17, 0, 2),
+  (3, 'EVENING', 'Evening', 'On-call hours', 18, 0, 22, 0, 3);
+
 -- The calendars of the resources: work days (started, ended and their times as the time clock
 -- stamps them), additional calendars (additional = 1) and accepted absences (from an absence
 -- request, mot_id).
@@ -246,6 +263,11 @@ from time_calendar_activities a
 select 1 as master_id, datetime('now', 'start of day', '-' || days_before || ' days') as Start,
   datetime('now', 'start of day', '+' || (days_after + 1) || ' days', '-1 second') as "End"
 from time_calendar_range
+
+-- query MOT.Sql.sync.QrCalendarTimeInterval
+select 1 as master_id, i.id as ID, i.name as KEYNAME, i.key_name as KEYNAMEUNTRANSLATED, i.add_info as ADDINFO, i.add_info as ADDINFOUNTRANSLATED,
+  i.start_hour as STARTHOUR, i.start_minute as STARTMINUTE, i.end_hour as ENDHOUR, i.end_minute as ENDMINUTE, i.sequence as SHOWSEQUENCE
+from time_calendar_intervals i
 
 -- query MOT.Sql.calendar.QrPlannedCalendar
 select c.id as Id, k.cid as Cid, a.activity as Title, a.activity as Activity, c.comments as Description, c.begin_time as "Begin", c.end_time as "End",
