@@ -27,6 +27,7 @@ namespace Tests.WelveVik
 			Assert.Equal("10,30,40,20", string.Join(",", store.Rows("select status from time_work_activities where calendar_id = 501 order by id").Select(r => r["status"])));
 			Assert.Equal("Dentist", store.Scalar("select notice from time_work_activities where calendar_id = 501 and status = 30"));
 			var day = store.Rows("select started, ended, first_work_start, last_work_end from time_resource_calendars where id = 501").Single();
+			Assert.Equal(1L, day["started"]);
 			Assert.Equal(1L, day["ended"]);
 			Assert.NotNull(day["first_work_start"]);
 			Assert.NotNull(day["last_work_end"]);
@@ -40,7 +41,8 @@ namespace Tests.WelveVik
 			Fact("planned " + rm.PlannedResourceCalendar?.Id + (rm.Status == 0 ? " idle" : " status " + rm.Status));
 			var page = OpenFromMenu("OpenTimeClockCommand", "/resource/ResourceStatus.html");
 			Click(page, "start", "StartWorkCalendarCommand");
-			WaitFor(() => rm.CurrentResourceCalendarId != null);
+			// The calendar is set before the status (ResourceModel.UpdateCurrentResourceCalendar).
+			WaitFor(() => rm.CurrentResourceCalendarId != null && rm.Status != 0);
 			Fact("start: " + rm.CurrentResourceCalendarId + " status " + rm.Status);
 
 			var suspend = Opened("/resource/ResourceSuspendWork.html", () => Click(page, "suspend", "SuspendWorkCalendarCommand"));
@@ -84,8 +86,8 @@ namespace Tests.WelveVik
 			var item = vm.CalendarItems.Single(c => c.Id == 500);
 			Opened("/resource/CalendarItemDetails.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(" + item.Cid + ",500)"));
 			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
-			WaitFor(() => details.WorkActivities.Count > 0 && details.FillReportCommand.IsVisible);
-			Fact("details: " + string.Join(",", details.WorkActivities.Select(w => w.Status)));
+			WaitFor(() => Stamps(details) != "" && details.FillReportCommand.IsVisible);
+			Fact("details: " + Stamps(details));
 			var calendar = (global::MOT.Communication.Datatypes.Resourcecalendar.MResourceCalendar)typeof(global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)
 				.GetField("ResourceCalendar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
 			Fact("reports: " + string.Join(", ", calendar.Reports.Select(r => r.ReportTitle)));
@@ -160,7 +162,7 @@ namespace Tests.WelveVik
 		private static string Absences(global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel vm, bool withStatus)
 		{
 			// The seeded requests only (a new request of another test may be listed too).
-			return string.Join(", ", vm.GroupedItems.SelectMany(g => g.Items).Cast<global::MOT.Sql.BaseClass>()
+			return string.Join(", ", Items(vm).Cast<global::MOT.Sql.BaseClass>()
 				.Where(c => new[] { "7001", "7002", "7003" }.Contains(c.GetField("MotIdStr") as string))
 				.Select(c => c.GetField("MotIdStr") + (withStatus ? " " + ((global::MOT.Sql.calendar.ICalendarItem)c).Title + " " + c.GetField("StatusLabel") : ""))
 				.OrderBy(t => t));
@@ -171,7 +173,7 @@ namespace Tests.WelveVik
 			AsTechnician();
 			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
 			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
-			WaitFor(() => vm.GroupedItems.Any());
+			WaitFor(() => Items(vm).Any());
 			Fact(Absences(vm, true));
 			var dialogs = Script("showDialog(").Length;
 			Call(page, "bindKoObservable", "delete", "OnRemoveAbsenceRequest(7002)");
@@ -196,12 +198,12 @@ namespace Tests.WelveVik
 			AsTechnician();
 			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
 			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
-			WaitFor(() => vm.GroupedItems.Any());
+			WaitFor(() => Items(vm).Any());
 			var dialogs = Script("showDialog(").Length;
 			Call(page, "bindKoObservable", "delete", "OnRemoveAbsenceRequest(7001)");
-			var groups = vm.GroupedItems.ToList();
+			var groups = OnUi(() => vm.GroupedItems.ToList());
 			Click(NewDialog(dialogs), "yes", "YesCommand");
-			WaitFor(() => !vm.GroupedItems.SequenceEqual(groups));
+			WaitFor(() => !OnUi(() => vm.GroupedItems.SequenceEqual(groups)));
 			Fact("after delete: " + string.Join(", ", Absences(vm, true).Split(new[] { ", " }, System.StringSplitOptions.None).Where(a => a.StartsWith("7001"))));
 		}
 
@@ -247,8 +249,8 @@ namespace Tests.WelveVik
 			Fact("agenda: " + string.Join(", ", vm.CalendarItems.Where(c => c.Id < 510).OrderBy(c => c.Id).Select(c => c.Id + " " + c.Title)));
 			Opened("/resource/CalendarItemDetails.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(500)"));
 			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
-			WaitFor(() => details.WorkActivities.Count > 0);
-			Fact("details of 500: " + string.Join(",", details.WorkActivities.Select(w => w.Status)) + ", fill report: " + details.FillReportCommand.IsVisible);
+			WaitFor(() => Stamps(details) != "");
+			Fact("details of 500: " + Stamps(details) + ", fill report: " + details.FillReportCommand.IsVisible);
 		}
 
 		// M30: a new absence request whose end comes before its begin gets the program's own answer
@@ -271,7 +273,7 @@ namespace Tests.WelveVik
 			AsTechnician();
 			var page = OpenFromMenu("OpenAbsenceRequestCommand", "/resource/AbsenceRequest.html");
 			var vm = (global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel)Stack.Last.Model;
-			WaitFor(() => vm.GroupedItems.Any());
+			WaitFor(() => Items(vm).Any());
 			var form = Opened("/resource/NewAbsenceRequest.html", () => Click(page, "new", "NewRequestCommand"));
 			var request = (global::MOT.ViewModel.AbsenceRequest.NewAbsenceRequestViewModel)Stack.Last.Model;
 			Fact("types: " + string.Join(", ", request.TypeList.Select(t => t.Text)));
@@ -287,8 +289,8 @@ namespace Tests.WelveVik
 			System.Threading.Thread.Sleep(300);
 			Click(form, "save", "SaveCommand");
 			WaitFor(() => Screen() == "AbsenceRequestViewModel");
-			WaitFor(() => vm.GroupedItems.SelectMany(g => g.Items).Any(c => c.Title == "Sick leave"));
-			Fact("listed: " + string.Join(", ", vm.GroupedItems.SelectMany(g => g.Items).Where(c => c.Title == "Sick leave")
+			WaitFor(() => Items(vm).Any(c => c.Title == "Sick leave"));
+			Fact("listed: " + string.Join(", ", Items(vm).Where(c => c.Title == "Sick leave")
 				.Select(c => c.Title + " " + ((global::MOT.Sql.BaseClass)c).GetField("StatusLabel"))));
 		}
 
@@ -331,6 +333,27 @@ namespace Tests.WelveVik
 			WaitFor(() => Screen() == "SynchronizedResourceAgendaViewModel");
 			WaitFor(() => ((global::MOT.Sql.calendar.IReportableCalendarItem)agenda.CalendarItems.Single(c => c.Id == 502)).FilledReportsCounter == 1);
 			Fact("back at: " + Screen() + ", filled reports: " + ((global::MOT.Sql.calendar.IReportableCalendarItem)agenda.CalendarItems.Single(c => c.Id == 502)).FilledReportsCounter);
+		}
+
+		/// <summary>
+		/// Reads on the program's UI thread, where the view models fill their lists (ReplaceRange
+		/// clears and adds one by one): a read from another thread may meet a half-filled list.
+		/// </summary>
+		private static T OnUi<T>(System.Func<T> read)
+		{
+			return (T)System.Windows.Forms.Application.OpenForms.OfType<Platform_Win.Controls.DesktopForm>().First().Invoke(read);
+		}
+
+		/// <summary>The absence requests that the list shows (its month groups' items).</summary>
+		private static System.Collections.Generic.List<global::MOT.Sql.calendar.ICalendarItem> Items(global::MOT.ViewModel.AbsenceRequest.AbsenceRequestViewModel vm)
+		{
+			return OnUi(() => vm.GroupedItems.SelectMany(g => g.Items).ToList());
+		}
+
+		/// <summary>The statuses of the time clock's stamps that the calendar item's details list.</summary>
+		private static string Stamps(global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel details)
+		{
+			return OnUi(() => string.Join(",", details.WorkActivities.Select(w => w.Status)));
 		}
 
 		/// <summary>Logged in as the technician (logs out another user first).</summary>
