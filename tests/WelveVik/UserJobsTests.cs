@@ -36,6 +36,9 @@ namespace Tests.WelveVik
 
 		private object Stored(string sql) => program.Server.Store.Scalar(sql);
 
+		/// <summary>Seconds to wait for what needs the stand-in's answer or a sync (ample for a slow machine).</summary>
+		private const int Slow = 60;
+
 		// M27: the overview shows the expenses of the month from the EXPENSES sync with the total per
 		// unit; the month before holds the approved hotel night.
 		[Fact]
@@ -144,7 +147,8 @@ namespace Tests.WelveVik
 		}
 
 		// C3: the configuration menu switches the new UIX off; the preference is stored for the next
-		// start, the running program keeps its style.
+		// start, the running program keeps its style. A program started with it off offers to switch
+		// it on again.
 		[Fact]
 		public void ConfigurationSwitchesTheNewUix()
 		{
@@ -152,6 +156,8 @@ namespace Tests.WelveVik
 			{
 				"title: Disable New UIX",
 				"stored: False, running: True",
+				"title: Enable New UIX",
+				"stored: True, running: False",
 			}, program.Run(GetType(), nameof(NewUix)));
 		}
 
@@ -216,7 +222,7 @@ namespace Tests.WelveVik
 
 		private void WaitForStore(string sql, object value)
 		{
-			WaitFor(() => Equals(Stored(sql), value));
+			WaitFor(() => Equals(Stored(sql), value), Slow);
 		}
 
 		#region Jobs
@@ -227,10 +233,10 @@ namespace Tests.WelveVik
 			Fact("this month: " + Describe(Expenses(vm).Where(e => e.Id == 5001 || e.Id == 5002)));
 			var month = vm.CurrentMonth;
 			Call(page, "bindKoObservable", "previous" + Guid.NewGuid(), "PreviousExpense()");
-			WaitFor(() => Expenses(vm).Any(e => e.Id == 5003));
+			WaitFor(() => Expenses(vm).Any(e => e.Id == 5003), Slow);
 			Fact("month before: " + string.Join(", ", Expenses(vm).Select(e => e.ExpType + " " + e.Amount + " " + e.Unit + " approved " + e.ApprovalStatus + " editable " + e.Editable)));
 			Call(page, "bindKoObservable", "current" + Guid.NewGuid(), "CurrentMonthExpense()");
-			WaitFor(() => Expenses(vm).Any(e => e.Id == 5001));
+			WaitFor(() => Expenses(vm).Any(e => e.Id == 5001), Slow);
 			Fact("back: " + (vm.CurrentMonth == month));
 		}
 
@@ -249,7 +255,7 @@ namespace Tests.WelveVik
 			var file = Path.Combine(Path.GetTempPath(), "receipt-22.txt");
 			File.WriteAllText(file, "Receipt 22: dinner 23.40");
 			ChooseFile(file, () => Call(edit, "bindKoObservable", "upload", "AddAttachment"));
-			WaitFor(() => expense.Expense.Attachments.Count == 1);
+			WaitFor(() => expense.Expense.Attachments.Count == 1, Slow);
 			Fact("attachment: " + expense.Expense.Attachments[0].Filename);
 			Enter(edit, "amount", "Expense.Amount", "23.40");
 			MenuCommand(edit, "Save");
@@ -265,7 +271,7 @@ namespace Tests.WelveVik
 			MenuCommand(page, "Save");
 			WaitFor(() => Screen() == "ExpenseViewModel" && Expenses(vm).Any(e => e.Id == created.Id && e.Amount == "25.10"), 60);
 			var changed = Expenses(vm).First(e => e.Id == created.Id);
-			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0);
+			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0, Slow);
 			Fact("changed: " + changed.Amount + ", receipt removed: " + (changed.Attachments.Count == 0));
 		}
 
@@ -277,13 +283,13 @@ namespace Tests.WelveVik
 			Fact("alerts: " + string.Join(", ", OnUi(() => vm.MlogisticsAlerts.ToList()).Select(a => a.AlertName + " (" + a.MlogisticsAlertAttachments.Count + " attachment)")));
 			var alert = OnUi(() => vm.MlogisticsAlerts.ToList()).First(a => a.Id == 7001);
 			Fact("confirm: " + Answer(() => Call(page, "bindKoObservable", "read" + Guid.NewGuid(), "MarkAlertAsRead(7001)"), "YesCommand"));
-			WaitFor(() => !OnUi(() => MlogisticsAlertsStorage.Instance.MlogisticsAlertsNotReaded.Contains(alert)));
+			WaitFor(() => !OnUi(() => MlogisticsAlertsStorage.Instance.MlogisticsAlertsNotReaded.Contains(alert)), Slow);
 			Fact("read: " + alert.Read);
 
 			var index = OnUi(() => vm.MlogisticsAlerts.ToList()).IndexOf(alert);
 			var name = MLApplication.MLInstance.Platform.FileSystemService.buildtempFilename(0, 0, 7101, "inspection.txt", null);
 			Fact("open: " + Answer(() => Call(page, "bindKoObservable", "open" + Guid.NewGuid(), "OpenAttachment(7101," + index + ")"), "YesCommand"));
-			WaitFor(() => MLApplication.MLInstance.Platform.FileSystemService.ReadTmpFile(name) != null);
+			WaitFor(() => MLApplication.MLInstance.Platform.FileSystemService.ReadTmpFile(name) != null, Slow);
 			Fact("file: " + System.Text.Encoding.UTF8.GetString(MLApplication.MLInstance.Platform.FileSystemService.ReadTmpFile(name)));
 			CloseDialogs();
 		}
@@ -298,7 +304,7 @@ namespace Tests.WelveVik
 			Enter(page, "name", "Name", "Gate locked");
 			Enter(page, "text", "Descr", "The gate was locked.");
 			MenuCommand(page, "Save");
-			WaitFor(() => Screen() == "MLPersonalTextListViewModel" && Texts(vm).Any(t => t.Name == "Gate locked" && t.Id > 0));
+			WaitFor(() => Screen() == "MLPersonalTextListViewModel" && Texts(vm).Any(t => t.Name == "Gate locked" && t.Id > 0), Slow);
 			Fact("added: " + Texts(vm).Last().Name);
 
 			// After the small-data sync the list opened anew holds the text with the server's id.
@@ -311,14 +317,14 @@ namespace Tests.WelveVik
 			Enter(page, "text", "Descr", "The gate was locked, nobody answered.");
 			MenuCommand(page, "Save");
 			WaitFor(() => Screen() == "MLPersonalTextListViewModel");
-			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0);
+			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0, Slow);
 			SmallStuffSync();
 			vm = OpenPersonalTexts(out list);
 			Fact("changed: " + Texts(vm).First(t => t.Id == added.Id).Value);
 
 			Call(list, "bindKoObservable", "delete" + Guid.NewGuid(), "DeletePersonalText(" + added.Id + ")");
-			WaitFor(() => Texts(vm).All(t => t.Id != added.Id));
-			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0);
+			WaitFor(() => Texts(vm).All(t => t.Id != added.Id), Slow);
+			WaitFor(() => MLApplication.MLInstance.MainCommunicationManager.QueueSize == 0, Slow);
 			SmallStuffSync();
 			vm = OpenPersonalTexts(out list);
 			Fact("removed: " + string.Join(", ", Texts(vm).Select(t => t.Name)));
@@ -369,10 +375,19 @@ namespace Tests.WelveVik
 				Click(page, "uix", "EnableNewUIXCommand");
 				WaitFor(() => !MLApplication.MLInstance.Preferences.UIXStyleEnabled);
 				Fact("stored: " + MLApplication.MLInstance.Preferences.UIXStyleEnabled + ", running: " + MLApplication.MLInstance.UIXStyleEnabled);
+
+				// The style as the next start takes it from the preferences (MLApplication.CreateContext);
+				// the window keeps the style it was built with, so the page stays open.
+				MLApplication.MLInstance.UIXStyleEnabled = MLApplication.MLInstance.Preferences.UIXStyleEnabled;
+				Fact("title: " + Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Call(page, "bindKoObservable", "title" + Guid.NewGuid(), "EnableNewUIXCommandTitle")));
+				Click(page, "uix-on", "EnableNewUIXCommand");
+				WaitFor(() => MLApplication.MLInstance.Preferences.UIXStyleEnabled);
+				Fact("stored: " + MLApplication.MLInstance.Preferences.UIXStyleEnabled + ", running: " + MLApplication.MLInstance.UIXStyleEnabled);
 			}
 			finally
 			{
-				// The new UIX as the other jobs run it at the next start.
+				// The new UIX as the other jobs run it, now and at the next start.
+				MLApplication.MLInstance.UIXStyleEnabled = true;
 				MLApplication.MLInstance.Preferences.UIXStyleEnabled = true;
 			}
 		}
@@ -380,7 +395,7 @@ namespace Tests.WelveVik
 		private static void ClearLocalData()
 		{
 			LoggedIn();
-			WaitFor(() => MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Any());
+			WaitFor(() => MLApplication.MLInstance.ExpenseManager.GetExpenses(null, null, false).Any(), Slow);
 			var files = MLApplication.MLInstance.Platform.FileSystemService;
 			using (var leftover = files.CreateTmpFile("leftover-22.txt").Stream)
 				leftover.WriteByte(22);
@@ -448,7 +463,7 @@ namespace Tests.WelveVik
 		{
 			var vm = OpenExpenses(out _);
 			ExpensesSync();
-			WaitFor(() => Expenses(vm).Any(e => e.Id == 5099));
+			WaitFor(() => Expenses(vm).Any(e => e.Id == 5099), Slow);
 			Fact("synced: " + Expenses(vm).First(e => e.Id == 5099).Comment);
 		}
 
@@ -456,7 +471,7 @@ namespace Tests.WelveVik
 		{
 			var vm = OpenExpenses(out _);
 			ExpensesSync();
-			WaitFor(() => Expenses(vm).All(e => e.Id != 5099));
+			WaitFor(() => Expenses(vm).All(e => e.Id != 5099), Slow);
 			Fact("after removal: " + Describe(Expenses(vm).Where(e => e.Id < 5100)));
 		}
 
@@ -482,7 +497,7 @@ namespace Tests.WelveVik
 			LoggedIn();
 			page = Opened("ExpenseViewModel", () => Menu("ExpensesCommand"));
 			var vm = (ExpenseViewModel)Stack.Last.Model;
-			WaitFor(() => Expenses(vm).Any(e => e.Id == 5001));
+			WaitFor(() => Expenses(vm).Any(e => e.Id == 5001), Slow);
 			return vm;
 		}
 
