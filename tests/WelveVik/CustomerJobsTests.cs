@@ -66,6 +66,47 @@ namespace Tests.WelveVik
 			}, program.Run(GetType(), nameof(PrintReport)));
 		}
 
+		// X3: the sales service report of the newest closed task with a SAR report: a material of
+		// the van sold (chosen in the search, its discount set in the line's editor), the payment
+		// method chosen and the report confirmed; the stand-in stores it and answers its job number.
+		// The van's stock and the cash book are put back afterwards, as the other jobs read them.
+		[Fact]
+		public void SalesServiceReportSentIsStored()
+		{
+			try
+			{
+				Assert.Equal(new[]
+				{
+					"legacy menu offers SalesServiceReportCommand: True",
+					"sold: MAT-1004 Gasket set DN20 A2 2 x 3.80 (discount 0.95)",
+					"net 9.50, material discount 1.90, VAT 0.62, gross 8.22",
+					"Your SaleServiceReport is created within these references: DispID: 900001 JobNumber:SSR-00001",
+				}, program.Run(GetType(), nameof(SalesServiceReport)));
+				Assert.Equal("tech WO-1301 8802 CARD 8.22 1004 2", program.Server.Store.Scalar(
+					"select r.username || ' ' || r.task_external_id2 || ' ' || r.original_sor_id || ' ' || r.payment_method || ' ' || printf('%.2f', r.amount) || ' ' || m.material_id || ' ' || m.quantity "
+					+ "from sales_reports r join sales_report_materials m on m.report_id = r.id where r.job_number = 'SSR-00001'"));
+			}
+			finally
+			{
+				program.Server.Store.Execute("update stock set quantity = 40 where id = 5004");
+				program.Server.Store.Execute("delete from cash_book_entries where report like 'SSR-%'");
+			}
+		}
+
+		// X3: a sales service report without a payment method is not confirmed: the program names
+		// the missing field and sends nothing.
+		[Fact]
+		public void SalesServiceReportWithoutPaymentMethodIsNotSent()
+		{
+			var before = program.Server.Store.Scalar("select count(*) from sales_reports");
+			Assert.Equal(new[]
+			{
+				"legacy menu offers SalesServiceReportCommand: True",
+				"Missing mandatory field: Payment method",
+			}, program.Run(GetType(), nameof(SalesServiceReportWithoutPaymentMethod)));
+			Assert.Equal(before, program.Server.Store.Scalar("select count(*) from sales_reports"));
+		}
+
 		// X4: the bank transfer lists the new entries with the carry of the last transfer; the
 		// selected entries sent with the slip number are settled (they leave the new entries, the
 		// amount not paid is the next carry); the overview shows the month's entries with their
@@ -214,6 +255,52 @@ namespace Tests.WelveVik
 			Fact("opened: " + Document("*ReportPDF*", since, "Task 1301, report 8801"));
 		}
 
+		private static void SalesServiceReport()
+		{
+			var page = FromLegacyMenu("SalesServiceReportCommand", "/task/report/SsrReport.html");
+			var search = Opened("/logistics/MaterialsSearch.html", () => Click(page, "add", "AddSoldMaterialCommand"));
+			Enter(search, "filter", "SearchFilter", "gasket");
+			var inventory = (int)JArray.Parse(Value(search, "ListMaterials")).Single()["Id"];
+			Invoke(search, "SetSelectedUnusedMaterialId", inventory);
+			Enter(search, "quantity", "Quantity", "2");
+			Click(search, "ok", "Menus[0]");
+			WaitFor(() => Screen() == "LordaTiaSSRViewModel");
+			var edit = Opened("/logistics/MaterialsEdit.html", () => Invoke(page, "MaterialChangeCommand", 0));
+			Enter(edit, "discount", "Discount", "20");
+			Click(edit, "ok", "Menus[1]");
+			WaitFor(() => Screen() == "LordaTiaSSRViewModel");
+			var line = JArray.Parse(Value(page, "SoldMaterials.ListMaterials")).Single();
+			Fact("sold: " + line["MaterialMaster"]["MaterialKey"] + " " + line["MaterialMaster"]["Description"] + " " + line["BinLocationName"] + " " + line["Quantity"]
+				+ " x " + ((decimal)line["FinalPrice"]).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)
+				+ " (discount " + ((decimal)line["Discount"]).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + ")");
+			var prices = JObject.Parse(Value(page, "ReportPrices"));
+			Fact("net " + Money(prices["TotalNetPrice"]) + ", material discount " + Money(prices["TotalMaterialDiscountNetto"]) + ", VAT " + Money(prices["TotalVATValue"])
+				+ ", gross " + Money(prices["TotalWithDiscountAndGross"]));
+			Enter(page, "payment", "PaymentMethod.SelectedEntry", "CARD");
+			Fact(ShownDialog(() => Click(page, "ok", "Menus[0]")));
+		}
+
+		private static string Money(JToken value) => ((decimal)value).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+
+		private static void SalesServiceReportWithoutPaymentMethod()
+		{
+			var page = FromLegacyMenu("SalesServiceReportCommand", "/task/report/SsrReport.html");
+			Fact(ShownDialog(() => Click(page, "ok", "Menus[0]")));
+		}
+
+		/// <summary>
+		/// The message of the dialog that the action opens, once its page is shown; the dialog is
+		/// closed. A dialog that the sync after the login opened late is closed first.
+		/// </summary>
+		private static string ShownDialog(Action action)
+		{
+			CloseDialogs();
+			var dialogs = Script("showDialog(").Length;
+			action();
+			WaitFor(() => Script("showDialog(").Length > dialogs);
+			return Dialog();
+		}
+
 		private static void CashBook()
 		{
 			var book = FromLegacyMenu("CaskbookCommand", "/Cashbook.html");
@@ -222,6 +309,7 @@ namespace Tests.WelveVik
 			var entries = JArray.Parse(Value(transfer, "Entries"));
 			for (int i = 0; i < 2; i++)
 				Enter(transfer, "selected" + i, "Entries[" + i + "].Selected", "true");
+			WaitFor(() => JArray.Parse(Value(transfer, "Entries")).Count(e => (bool)e["Selected"]) == 2);
 			Invoke(transfer, "OnSelectionChanged");
 			Fact("selected " + entries[0]["ReferenceNumber"] + ", " + entries[1]["ReferenceNumber"] + ": total " + Json(Value(transfer, "Total")));
 			Enter(transfer, "slip", "SlipNr", "SLIP-0816");
