@@ -419,6 +419,59 @@ namespace Tests.WelveVik
 				Fact(row.SlName + " " + row.Discriminator + " " + row.Quantity);
 		}
 
+		// M23 return materials: the job opens the packaging box; its Add lists the returned
+		// materials of the technician's tasks (task 1301's door seal) and one is put into the box,
+		// which is sent with its barcode (sendPackageBox): the stand-in keeps the box with its
+		// material. Sending without a barcode gets the screen's own message; the barcode of a box
+		// sent before is refused by the stand-in.
+		[Fact]
+		public void PackagingBoxIsSentWithItsReturnedMaterial()
+		{
+			Assert.Equal(new[]
+			{
+				"returned: 1301 S-200 1",
+				"in the box: 1301 S-200",
+				"no barcode: Please fill up the barcode.",
+				"barcode taken: Packaging box PB-1001 was sent already",
+				"sent: box empty, at the start screen",
+			}, Facts(nameof(PackagingBox)));
+			var returned = program.Server.Store.Scalar("select id from returned_materials where task_id = 1301");
+			Assert.Equal("PB-2001 200 " + returned, string.Join("|", program.Server.Store.Rows("select b.barcode || ' ' || b.storage_location_id || ' ' || e.returned_material_id as b"
+				+ " from package_boxes b join package_box_elements e on e.box_id = b.id where b.username = 'tech' and b.barcode = 'PB-2001'").Select(r => r["b"])));
+		}
+
+		private static void PackagingBox()
+		{
+			AtMainMenu();
+			// The program holds task 1301 whole (as it holds the task in work), with the door seal that came back.
+			var tasks = MLApplication.MLInstance.MOTModel.TaskModel;
+			WaitFor(() => tasks.FindTaskById(1301) != null && tasks.RetrieveCompleteTask(1301, null, true, forceFullSync: true) != null
+				&& tasks.FindTaskById(1301).ReturnedMaterialHistory?.Count > 0, 90);
+			var vm = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel)OpenFromMenu("OpenPackagingMaterialCommand", "/logistics/PackageMaterialsSummary.html");
+			var summary = LastScreen("/logistics/PackageMaterialsSummary.html");
+			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/PackageMaterials.html"));
+			MenuCommand("Add");
+			var page = AddedScreen("/logistics/PackageMaterials.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel);
+			var list = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel)Stack.Last.Model;
+			Fact("returned: " + string.Join(", ", list.ListReturnMaterial.Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey + " " + e.ReturnedMaterial.Quantity + (e.InBox ? " in the box" : ""))));
+			Do(page, "SetSelectedMaterialId(" + list.ListReturnMaterial.Single(e => e.ReturnedMaterial.TaskId == 1301).ReturnedMaterial.Id + ")");
+			MenuCommand("Add to box");
+			WaitFor(() => list.ListReturnMaterial.Any(e => e.InBox));
+			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => list.BackCommand.Execute(null)));
+			WaitFor(() => Stack.Last.Model == vm);
+			Fact("in the box: " + string.Join(", ", vm.ListMaterialsInTheBox.Where(e => e.InBox).Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey)));
+			MenuCommand("Send");
+			Fact("no barcode: " + Message());
+			Set(summary, "barcode", "Barcode", "PB-1001");
+			MenuCommand("Send");
+			Fact("barcode taken: " + Message());
+			Set(summary, "barcode", "Barcode", "PB-2001");
+			MenuCommand("Send");
+			WaitFor(() => Stack.Last.Model != vm && PackageboxManager.Instance.PackageBox.Val.ElementInTheBox.Count == 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 60);
+			Fact("sent: box empty, at the start screen");
+		}
+
 		// M25 materials day list: the materials of the technician's tasks of today
 		// (QrMaterialOfTheDay), with what the van holds of each.
 		[Fact]

@@ -357,6 +357,10 @@ insert into inventory_tasks (id, storage_location_id, bo_id, description, ithid,
 
 update storage_locations set inventory_task_id = 8001 where id = 200;
 
+-- A packaging box that the technician sent from the van a week ago (its barcode is taken).
+insert into package_boxes (id, barcode, username, storage_location_id, sent) values
+  (1, 'PB-1001', 'tech', 200, datetime('now', '-7 days'));
+
 -- Today's planned materials (the day of the store's start).
 insert into materials_of_the_day (username, day, task_id, material_id, quantity, used_quantity, cat6, cat8) values
   ('tech', date('now'), 1101, 1001, 1, 0, 'HEAT', 'PUMP'),

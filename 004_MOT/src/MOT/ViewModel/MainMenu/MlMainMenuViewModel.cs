@@ -82,6 +82,7 @@ namespace MOT.ViewModel.MainMenu
         [MainMenuCommand(Type = typeof(MLAvailabilityCheckViewModel))]
         public RelayCommand OpenAvailabilityCheckCommand { get; private set; }
         [MainMenuCommand(Type = typeof(MLPackagingMaterialViewModel))]
+        [MainMenuCommand(Type = typeof(MLPackagingMaterialSummaryViewModel))]
         public RelayCommand OpenPackagingMaterialCommand { get; private set; }
         public RelayCommand OpenInventoryCountCommand { get; private set; }
         [MainMenuCommand(Type = typeof(MLMaterialsDayListViewModel))]
@@ -406,8 +407,10 @@ namespace MOT.ViewModel.MainMenu
 
         public virtual void OpenPackagingMaterial(object userData)
         {
-            var vm = MLInstance.MLViewModelFactory.CreateMLPackagingMaterialViewModel();
-            Navigate(MLInstance.XViewFatory.CreateWebViewScreen("/logistics/PackageMaterials.html", vm));
+            // The box's summary is the job's screen (its Add opens the returned materials); the
+            // returned materials are those of the tasks the program holds.
+            PackageboxManager.Instance.InitializeFromReturnedMaterials(MLInstance.MOTModel.TaskModel.Where(t => t.ReturnedMaterialHistory != null).SelectMany(t => t.ReturnedMaterialHistory).ToList());
+            Navigate(MLInstance.XViewFatory.CreateWebViewScreen("/logistics/PackageMaterialsSummary.html", new MLPackagingMaterialSummaryViewModel(), MLPackagingMaterialSummaryViewModel.STACKMARK));
         }
 
         public virtual void OpenInventoryCount(object userData)
