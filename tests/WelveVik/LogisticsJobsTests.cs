@@ -575,7 +575,8 @@ namespace Tests.WelveVik
 
 		// M26 purchase orders: the technician's open orders (PURCHASE_ORDER); a new order gets
 		// the expected delivery date (getPurchaseOrderDeliveryExpectedDate), the central warehouse
-		// and a line of a material found in the material master, and is finished (closePurchaseOrder): it comes
+		// and a line of a material found in the material master, whose quantity is then changed on the
+		// order's screen, and is finished (closePurchaseOrder): it comes
 		// back from the stand-in as a created order. An open order is discarded
 		// (discardPurchaseOrder). A quantity of 0 is refused by the screen.
 		[Fact]
@@ -589,14 +590,15 @@ namespace Tests.WelveVik
 				"expected: True",
 				"quantity 0: The selected quantity is not valid",
 				"line: MAT-1006 x3",
+				"edited: MAT-1006 x4",
 				"finish: Are you sure you want to finish this purchase order?",
-				"created: 1 line MAT-1006 x3, state 10",
+				"created: 1 line MAT-1006 x4, state 10",
 				"discard: Are you sure you want to discard this purchase order?",
 				"orders: 6001, new",
 			}, Facts(nameof(PurchaseOrders)));
 			Assert.Equal(40L, store.Scalar("select state from purchase_orders where id = 6002"));
 			var created = store.Rows("select p.id, p.warehouse_id, p.state, l.material_id, l.quantity from purchase_orders p join purchase_order_lines l on l.purchase_order_id = p.id where p.id > 6002").Single();
-			Assert.Equal(new object[] { 100L, 10L, 1006L, 3L }, new[] { created["warehouse_id"], created["state"], created["material_id"], created["quantity"] });
+			Assert.Equal(new object[] { 100L, 10L, 1006L, 4L }, new[] { created["warehouse_id"], created["state"], created["material_id"], created["quantity"] });
 		}
 
 		private static void PurchaseOrders()
@@ -631,6 +633,8 @@ namespace Tests.WelveVik
 			Do(search, "OnMaterialWithQuantitySelected(1006,3)");
 			WaitFor(() => Stack.Last.Model == order && order.PurchaseOrder.PurchaseOrderLines.Count == 1);
 			Fact("line: " + string.Join(", ", order.PurchaseOrder.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)));
+			Set(orderPage, "quantity0", "PurchaseOrder.PurchaseOrderLines[0].Quantity", "4");
+			Fact("edited: " + string.Join(", ", order.PurchaseOrder.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)));
 			MenuCommand("Finish");
 			Fact("finish: " + Confirm());
 			WaitFor(() => Stack.Last.Model == vm && vm.PurchaseOrders.Any(p => p.Id > 6002), 60);
@@ -648,6 +652,15 @@ namespace Tests.WelveVik
 		}
 
 		// ---- helpers ---------------------------------------------------------------------------
+
+		/// <summary>
+		/// Driver.WaitFor with room for a slower machine (CI): a wait ends as soon as its condition
+		/// holds, so only a failing wait takes the longer time.
+		/// </summary>
+		private static void WaitFor(Func<bool> condition, int seconds = 90)
+		{
+			Driver.WaitFor(condition, Math.Max(seconds, 90));
+		}
 
 		/// <summary>The facts of a job run in the program's domain; those of a job that threw go to the output too.</summary>
 		private string[] Facts(string job)
