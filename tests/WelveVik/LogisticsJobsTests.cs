@@ -110,42 +110,48 @@ namespace Tests.WelveVik
 			Fact("adjusted: " + string.Join(", ", vm.Inventories.Where(i => i.MaterialMasterId == 1003).Select(i => i.MaterialMaster.MaterialKey + " " + i.BinLocation.Name + " " + i.Quantity)));
 		}
 
-		// M17 bin movement: 5 of the 40 gasket sets (MAT-1004) move from bin A2 to bin A1; moving
+		// M17 bin movement: 5 of the gasket sets (MAT-1004) move from bin A2 to bin A1; moving
 		// more than the bin holds is refused by the screen with its own message, nothing is sent.
+		// (A delivery of another test may have put gasket sets into A1 before.)
 		[Fact]
 		public void BinMovementMovesStockBetweenBins()
 		{
+			Func<int, long> held = bin => Convert.ToInt64(program.Server.Store.Scalar("select coalesce(sum(quantity), 0) from stock where storage_location_id = 200 and material_id = 1004 and bin_location_id = @bin", new { bin }));
+			var a1 = held(1);
+			var a2 = held(2);
 			Assert.Equal(new[]
 			{
 				"too many: Invalid value for quantity",
-				"after: MAT-1004 A1 5, MAT-1004 A2 35",
+				"moved: A1 +5, A2 -5",
 			}, Facts(nameof(BinMovement)));
-			Assert.Equal("1:5,2:35", string.Join(",", program.Server.Store.Rows(
-				"select bin_location_id || ':' || quantity as q from stock where storage_location_id = 200 and material_id = 1004 order by bin_location_id").Select(r => r["q"])));
+			Assert.Equal(new[] { a1 + 5, a2 - 5 }, new[] { held(1), held(2) });
 		}
 
 		private static void BinMovement()
 		{
 			var vm = OpenVanStock();
 			var page = LastScreen("/logistics/old/VanStock.html");
-			foreach (var difference in new[] { "41", "5" })
+			Func<string, int> held = bin => vm.Inventories.Where(i => i.MaterialMaster.MaterialKey == "MAT-1004" && i.BinLocation?.Name == bin).Sum(i => i.Quantity);
+			var a1 = held("A1");
+			var a2 = held("A2");
+			foreach (var difference in new[] { a2 + 1, 5 })
 			{
 				Do(page, "SetSelectedInventoryId(" + vm.Inventories.Single(i => i.MaterialMaster.MaterialKey == "MAT-1004" && i.BinLocation.Name == "A2").Id + ")");
 				var shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/InventoryItemMovement.html"));
 				MenuCommand("Inventory Movement");
 				var movement = AddedScreen("/logistics/old/InventoryItemMovement.html", shown + 1).Item1;
 				Set(movement, "bin", "SelectedBinLocationId", "1");
-				Set(movement, "quantity", "Difference", difference);
+				Set(movement, "quantity", "Difference", difference.ToString());
 				MenuCommand("Ok");
-				if (difference == "41")
+				if (difference != 5)
 				{
 					Fact("too many: " + Message());
 					MenuCommand("Cancel");
 				}
 				WaitFor(() => Stack.Last.Model == vm);
 			}
-			WaitFor(() => vm.Inventories.Count(i => i.MaterialMaster.MaterialKey == "MAT-1004") == 2);
-			Fact("after: " + string.Join(", ", vm.Inventories.Where(i => i.MaterialMaster.MaterialKey == "MAT-1004").Select(i => "MAT-1004 " + i.BinLocation.Name + " " + i.Quantity)));
+			WaitFor(() => held("A1") == a1 + 5 && held("A2") == a2 - 5);
+			Fact("moved: A1 +" + (held("A1") - a1) + ", A2 -" + (a2 - held("A2")));
 		}
 
 		// M17 move to another van: 2 of the 5 pressure sensors (MAT-1002) move from the van to
@@ -655,11 +661,22 @@ namespace Tests.WelveVik
 
 		/// <summary>
 		/// Driver.WaitFor with room for a slower machine (CI): a wait ends as soon as its condition
-		/// holds, so only a failing wait takes the longer time.
+		/// holds, so only a failing wait takes the longer time. A condition that reads a list while
+		/// the program fills it is asked again.
 		/// </summary>
 		private static void WaitFor(Func<bool> condition, int seconds = 90)
 		{
-			Driver.WaitFor(condition, Math.Max(seconds, 90));
+			Driver.WaitFor(() =>
+			{
+				try
+				{
+					return condition();
+				}
+				catch (InvalidOperationException e) when (e.Message.StartsWith("Collection was modified"))
+				{
+					return false;
+				}
+			}, Math.Max(seconds, 90));
 		}
 
 		/// <summary>The facts of a job run in the program's domain; those of a job that threw go to the output too.</summary>
