@@ -439,7 +439,7 @@ namespace Tests.WelveVik
 				"in the box: 1301 S-200",
 				"no barcode: Please fill up the barcode.",
 				"barcode taken: Packaging box PB-1001 was sent already",
-				"sent: box empty, at the start screen",
+				"sent: box empty, box screen left",
 			}, Facts(nameof(PackagingBox)));
 			var returned = program.Server.Store.Scalar("select id from returned_materials where task_id = 1301");
 			Assert.Equal("PB-2001 200 " + returned, string.Join("|", program.Server.Store.Rows("select b.barcode || ' ' || b.storage_location_id || ' ' || e.returned_material_id as b"
@@ -475,7 +475,7 @@ namespace Tests.WelveVik
 			Set(summary, "barcode", "Barcode", "PB-2001");
 			MenuCommand("Send");
 			WaitFor(() => Stack.Last.Model != vm && PackageboxManager.Instance.PackageBox.Val.ElementInTheBox.Count == 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 60);
-			Fact("sent: box empty, at the start screen");
+			Fact("sent: box empty, box screen left");
 		}
 
 		// M25 materials day list: the materials of the technician's tasks of today
