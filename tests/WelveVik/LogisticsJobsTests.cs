@@ -110,42 +110,48 @@ namespace Tests.WelveVik
 			Fact("adjusted: " + string.Join(", ", vm.Inventories.Where(i => i.MaterialMasterId == 1003).Select(i => i.MaterialMaster.MaterialKey + " " + i.BinLocation.Name + " " + i.Quantity)));
 		}
 
-		// M17 bin movement: 5 of the 40 gasket sets (MAT-1004) move from bin A2 to bin A1; moving
+		// M17 bin movement: 5 of the gasket sets (MAT-1004) move from bin A2 to bin A1; moving
 		// more than the bin holds is refused by the screen with its own message, nothing is sent.
+		// (A delivery of another test may have put gasket sets into A1 before.)
 		[Fact]
 		public void BinMovementMovesStockBetweenBins()
 		{
+			Func<int, long> held = bin => Convert.ToInt64(program.Server.Store.Scalar("select coalesce(sum(quantity), 0) from stock where storage_location_id = 200 and material_id = 1004 and bin_location_id = @bin", new { bin }));
+			var a1 = held(1);
+			var a2 = held(2);
 			Assert.Equal(new[]
 			{
 				"too many: Invalid value for quantity",
-				"after: MAT-1004 A1 5, MAT-1004 A2 35",
+				"moved: A1 +5, A2 -5",
 			}, Facts(nameof(BinMovement)));
-			Assert.Equal("1:5,2:35", string.Join(",", program.Server.Store.Rows(
-				"select bin_location_id || ':' || quantity as q from stock where storage_location_id = 200 and material_id = 1004 order by bin_location_id").Select(r => r["q"])));
+			Assert.Equal(new[] { a1 + 5, a2 - 5 }, new[] { held(1), held(2) });
 		}
 
 		private static void BinMovement()
 		{
 			var vm = OpenVanStock();
 			var page = LastScreen("/logistics/old/VanStock.html");
-			foreach (var difference in new[] { "41", "5" })
+			Func<string, int> held = bin => vm.Inventories.Where(i => i.MaterialMaster.MaterialKey == "MAT-1004" && i.BinLocation?.Name == bin).Sum(i => i.Quantity);
+			var a1 = held("A1");
+			var a2 = held("A2");
+			foreach (var difference in new[] { a2 + 1, 5 })
 			{
 				Do(page, "SetSelectedInventoryId(" + vm.Inventories.Single(i => i.MaterialMaster.MaterialKey == "MAT-1004" && i.BinLocation.Name == "A2").Id + ")");
 				var shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/InventoryItemMovement.html"));
 				MenuCommand("Inventory Movement");
 				var movement = AddedScreen("/logistics/old/InventoryItemMovement.html", shown + 1).Item1;
 				Set(movement, "bin", "SelectedBinLocationId", "1");
-				Set(movement, "quantity", "Difference", difference);
+				Set(movement, "quantity", "Difference", difference.ToString());
 				MenuCommand("Ok");
-				if (difference == "41")
+				if (difference != 5)
 				{
 					Fact("too many: " + Message());
 					MenuCommand("Cancel");
 				}
 				WaitFor(() => Stack.Last.Model == vm);
 			}
-			WaitFor(() => vm.Inventories.Count(i => i.MaterialMaster.MaterialKey == "MAT-1004") == 2);
-			Fact("after: " + string.Join(", ", vm.Inventories.Where(i => i.MaterialMaster.MaterialKey == "MAT-1004").Select(i => "MAT-1004 " + i.BinLocation.Name + " " + i.Quantity)));
+			WaitFor(() => held("A1") == a1 + 5 && held("A2") == a2 - 5);
+			Fact("moved: A1 +" + (held("A1") - a1) + ", A2 -" + (a2 - held("A2")));
 		}
 
 		// M17 move to another van: 2 of the 5 pressure sensors (MAT-1002) move from the van to
@@ -419,6 +425,59 @@ namespace Tests.WelveVik
 				Fact(row.SlName + " " + row.Discriminator + " " + row.Quantity);
 		}
 
+		// M23 return materials: the job opens the packaging box; its Add lists the returned
+		// materials of the technician's tasks (task 1301's door seal) and one is put into the box,
+		// which is sent with its barcode (sendPackageBox): the stand-in keeps the box with its
+		// material. Sending without a barcode gets the screen's own message; the barcode of a box
+		// sent before is refused by the stand-in.
+		[Fact]
+		public void PackagingBoxIsSentWithItsReturnedMaterial()
+		{
+			Assert.Equal(new[]
+			{
+				"returned: 1301 S-200 1",
+				"in the box: 1301 S-200",
+				"no barcode: Please fill up the barcode.",
+				"barcode taken: Packaging box PB-1001 was sent already",
+				"sent: box empty, box screen left",
+			}, Facts(nameof(PackagingBox)));
+			var returned = program.Server.Store.Scalar("select id from returned_materials where task_id = 1301");
+			Assert.Equal("PB-2001 200 " + returned, string.Join("|", program.Server.Store.Rows("select b.barcode || ' ' || b.storage_location_id || ' ' || e.returned_material_id as b"
+				+ " from package_boxes b join package_box_elements e on e.box_id = b.id where b.username = 'tech' and b.barcode = 'PB-2001'").Select(r => r["b"])));
+		}
+
+		private static void PackagingBox()
+		{
+			AtMainMenu();
+			// The program holds task 1301 whole (as it holds the task in work), with the door seal that came back.
+			var tasks = MLApplication.MLInstance.MOTModel.TaskModel;
+			WaitFor(() => tasks.FindTaskById(1301) != null && tasks.RetrieveCompleteTask(1301, null, true, forceFullSync: true) != null
+				&& tasks.FindTaskById(1301).ReturnedMaterialHistory?.Count > 0, 90);
+			var vm = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel)OpenFromMenu("OpenPackagingMaterialCommand", "/logistics/PackageMaterialsSummary.html");
+			var summary = LastScreen("/logistics/PackageMaterialsSummary.html");
+			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/PackageMaterials.html"));
+			MenuCommand("Add");
+			var page = AddedScreen("/logistics/PackageMaterials.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel);
+			var list = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel)Stack.Last.Model;
+			Fact("returned: " + string.Join(", ", list.ListReturnMaterial.Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey + " " + e.ReturnedMaterial.Quantity + (e.InBox ? " in the box" : ""))));
+			Do(page, "SetSelectedMaterialId(" + list.ListReturnMaterial.Single(e => e.ReturnedMaterial.TaskId == 1301).ReturnedMaterial.Id + ")");
+			MenuCommand("Add to box");
+			WaitFor(() => list.ListReturnMaterial.Any(e => e.InBox));
+			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => list.BackCommand.Execute(null)));
+			WaitFor(() => Stack.Last.Model == vm);
+			Fact("in the box: " + string.Join(", ", vm.ListMaterialsInTheBox.Where(e => e.InBox).Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey)));
+			MenuCommand("Send");
+			Fact("no barcode: " + Message());
+			Set(summary, "barcode", "Barcode", "PB-1001");
+			MenuCommand("Send");
+			Fact("barcode taken: " + Message());
+			Set(summary, "barcode", "Barcode", "PB-2001");
+			MenuCommand("Send");
+			WaitFor(() => Stack.Last.Model != vm && PackageboxManager.Instance.PackageBox.Val.ElementInTheBox.Count == 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 60);
+			Fact("sent: box empty, box screen left");
+		}
+
 		// M25 materials day list: the materials of the technician's tasks of today
 		// (QrMaterialOfTheDay), with what the van holds of each.
 		[Fact]
@@ -522,7 +581,8 @@ namespace Tests.WelveVik
 
 		// M26 purchase orders: the technician's open orders (PURCHASE_ORDER); a new order gets
 		// the expected delivery date (getPurchaseOrderDeliveryExpectedDate), the central warehouse
-		// and a line of a material found in the material master, and is finished (closePurchaseOrder): it comes
+		// and a line of a material found in the material master, whose quantity is then changed on the
+		// order's screen, and is finished (closePurchaseOrder): it comes
 		// back from the stand-in as a created order. An open order is discarded
 		// (discardPurchaseOrder). A quantity of 0 is refused by the screen.
 		[Fact]
@@ -536,14 +596,15 @@ namespace Tests.WelveVik
 				"expected: True",
 				"quantity 0: The selected quantity is not valid",
 				"line: MAT-1006 x3",
+				"edited: MAT-1006 x4",
 				"finish: Are you sure you want to finish this purchase order?",
-				"created: 1 line MAT-1006 x3, state 10",
+				"created: 1 line MAT-1006 x4, state 10",
 				"discard: Are you sure you want to discard this purchase order?",
 				"orders: 6001, new",
 			}, Facts(nameof(PurchaseOrders)));
 			Assert.Equal(40L, store.Scalar("select state from purchase_orders where id = 6002"));
 			var created = store.Rows("select p.id, p.warehouse_id, p.state, l.material_id, l.quantity from purchase_orders p join purchase_order_lines l on l.purchase_order_id = p.id where p.id > 6002").Single();
-			Assert.Equal(new object[] { 100L, 10L, 1006L, 3L }, new[] { created["warehouse_id"], created["state"], created["material_id"], created["quantity"] });
+			Assert.Equal(new object[] { 100L, 10L, 1006L, 4L }, new[] { created["warehouse_id"], created["state"], created["material_id"], created["quantity"] });
 		}
 
 		private static void PurchaseOrders()
@@ -578,6 +639,8 @@ namespace Tests.WelveVik
 			Do(search, "OnMaterialWithQuantitySelected(1006,3)");
 			WaitFor(() => Stack.Last.Model == order && order.PurchaseOrder.PurchaseOrderLines.Count == 1);
 			Fact("line: " + string.Join(", ", order.PurchaseOrder.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)));
+			Set(orderPage, "quantity0", "PurchaseOrder.PurchaseOrderLines[0].Quantity", "4");
+			Fact("edited: " + string.Join(", ", order.PurchaseOrder.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)));
 			MenuCommand("Finish");
 			Fact("finish: " + Confirm());
 			WaitFor(() => Stack.Last.Model == vm && vm.PurchaseOrders.Any(p => p.Id > 6002), 60);
@@ -595,6 +658,26 @@ namespace Tests.WelveVik
 		}
 
 		// ---- helpers ---------------------------------------------------------------------------
+
+		/// <summary>
+		/// Driver.WaitFor with room for a slower machine (CI): a wait ends as soon as its condition
+		/// holds, so only a failing wait takes the longer time. A condition that reads a list while
+		/// the program fills it is asked again.
+		/// </summary>
+		private static void WaitFor(Func<bool> condition, int seconds = 90)
+		{
+			Driver.WaitFor(() =>
+			{
+				try
+				{
+					return condition();
+				}
+				catch (InvalidOperationException e) when (e.Message.StartsWith("Collection was modified"))
+				{
+					return false;
+				}
+			}, Math.Max(seconds, 90));
+		}
 
 		/// <summary>The facts of a job run in the program's domain; those of a job that threw go to the output too.</summary>
 		private string[] Facts(string job)
