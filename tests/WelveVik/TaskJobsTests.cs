@@ -387,6 +387,25 @@ namespace Tests.WelveVik
 			Assert.Equal("1 1", Row("select appointment_booked || ' ' || booked from tasks t join appointment_slots s on s.task_id = t.id and s.start_dt = t.plan_dt where t.id = 1201"));
 		}
 
+		// T12 set appointment: the workbasket task on hold opens the technician's calendar ("Set
+		// appointment", /resource/Calendar.html); an hour of tomorrow chosen there opens the
+		// appointment's confirmation (/task/TaskAppointment.html) from that hour; with its end
+		// entered, Ok books it (setAppointment) and the program is back on the task's overview.
+		[Fact]
+		public void AppointmentIsSetFromTheCalendar()
+		{
+			Assert.Equal(new[]
+			{
+				"calendar: True",
+				"confirmation from 10:00",
+				"booked: True, planned 10:00 to 11:30",
+				"back on the task's overview: True",
+			}, Run(nameof(SetAppointment)));
+			var day = System.DateTime.Today.AddDays(1);
+			Assert.Equal(global::Server.Store.ToStore(day.AddHours(10)) + " " + global::Server.Store.ToStore(day.AddHours(11.5)) + " 1",
+				Row("select plan_dt || ' ' || deadline_dt || ' ' || appointment_booked from tasks where id = 1201"));
+		}
+
 		// T13 forward: a workbasket task is forwarded to another engineer (QrActiveServiceEngineer,
 		// forwardToWb, confirmed) and leaves the workbasket.
 		[Fact]
@@ -655,12 +674,22 @@ namespace Tests.WelveVik
 				.LastOrDefault(d => d.NegativeButtonVisible || d.CancelButtonVisible)) != null);
 			question.YesCommand.Execute(null);
 			WaitFor(() => Stack.Dialogs.ToList().All(d => d.Proxy?.WebViewHandler?.ViewModel != question));
+			Drain();
 		}
 
 		/// <summary>
-		/// Runs the task sync (key TASKLIST) through the program's synchronisation on its event
-		/// thread, as the program's own forced syncs do, and waits for it.
+		/// Waits until the program's event queue has run what was queued so far (a confirmed
+		/// command's handlers run there one after another; the dialog closes before they end).
 		/// </summary>
+		private static void Drain()
+		{
+			var done = new System.Threading.ManualResetEvent(false);
+			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null,
+				(ev, result) => global::EvviRel.AppBase.EventResult.OK(null), (ev, result) => done.Set()), null);
+			if (!done.WaitOne(120000))
+				throw new System.TimeoutException("event queue");
+		}
+
 		/// <summary>
 		/// Synchronises the small reference data (among them the van's pending inventory count,
 		/// QrInventoryTask) as the program does in the background.
@@ -1001,6 +1030,33 @@ namespace Tests.WelveVik
 			Fact("booked: " + task.MTask.AppointmentBooked + ", planned at the slot " + (task.MTask.PlanDt == slot.StartDt));
 			WaitFor(() => Stack.Last?.Model == task);
 			Fact("back on the task's overview: " + Stack.Count + " screens");
+		}
+
+		private static void SetAppointment()
+		{
+			Ready();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			var task = OpenTask(list, 1201);
+			var shown = Script("addScreen(").Count(s => s.Contains("/resource/Calendar.html"));
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Set appointment");
+			var calendar = AddedScreen("/resource/Calendar.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.TaskAppointment.SetTaskAppointmentDateSearchViewModel);
+			Fact("calendar: " + (Stack.Last.Model is global::MOT.ViewModel.TaskAppointment.SetTaskAppointmentDateSearchViewModel));
+			var from = System.DateTime.Today.AddDays(1).AddHours(10);
+			shown = Script("addScreen(").Count(s => s.Contains("/task/TaskAppointment.html"));
+			Call(calendar, "bindKoObservable", "slot", "OnCalendarSlotSelected(" + from.ToString("yyyy/MM/dd HH:mm") + ")");
+			var page = AddedScreen("/task/TaskAppointment.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.TaskAppointment.TaskAppointmentConfirmationViewModel);
+			var vm = (global::MOT.ViewModel.TaskAppointment.TaskAppointmentConfirmationViewModel)Stack.Last.Model;
+			Fact("confirmation from " + vm.TimeAppointmentFrom?.ToString("HH:mm"));
+			Enter(page, "to", "TimeAppointmentTo", "11:30");
+			WaitFor(() => vm.TimeAppointmentTo != null);
+			RunMenu(page, "Ok");
+			WaitFor(() => task.MTask.AppointmentBooked && task.MTask.PlanDt == from);
+			Fact("booked: " + task.MTask.AppointmentBooked + ", planned " + task.MTask.PlanDt?.ToString("HH:mm") + " to " + task.MTask.DeadlineDt?.ToString("HH:mm"));
+			WaitFor(() => Stack.Last?.Model == task);
+			Fact("back on the task's overview: " + (Stack.Last.Model == task));
 		}
 
 		private static void ForwardTask()

@@ -40,7 +40,7 @@ public class BindNotificationManager
     /// Lista de threads que estão trabalhando com propriedades que não devem ter seu NotifyPropertyChanged 
     /// chamado.
     /// </summary>
-    private HashSet<string> _ThreadNoPropertyNotify = new HashSet<string>();
+    private HashSet<int> _ThreadNoPropertyNotify = new HashSet<int>();
 
 
     public void SuspendPropertyNotificationsForThread()
@@ -48,7 +48,7 @@ public class BindNotificationManager
         lock (_ThreadNoPropertyNotify)
         {
 
-            _ThreadNoPropertyNotify.Add(ThreadContext.GetCurrentThreadIdentifier());
+            _ThreadNoPropertyNotify.Add(System.Environment.CurrentManagedThreadId);
         }
     }
 
@@ -56,7 +56,7 @@ public class BindNotificationManager
     {
         lock (_ThreadNoPropertyNotify)
         {
-            _ThreadNoPropertyNotify.Remove(ThreadContext.GetCurrentThreadIdentifier());
+            _ThreadNoPropertyNotify.Remove(System.Environment.CurrentManagedThreadId);
         }
     }
 
@@ -64,7 +64,7 @@ public class BindNotificationManager
     {
         lock (_ThreadNoPropertyNotify)
         {
-            return _ThreadNoPropertyNotify.Contains(ThreadContext.GetCurrentThreadIdentifier());
+            return _ThreadNoPropertyNotify.Contains(System.Environment.CurrentManagedThreadId);
         }
     }
 }
