@@ -198,18 +198,45 @@ namespace Tests.WelveVik
 			}, Run(nameof(Visits)));
 		}
 
-		// T4: the active task's materials page shows the required materials and what an earlier
-		// visit used; a missing material is added from the material master and shows as missing.
+		// T4: the materials page of the active task in work shows the required materials and what
+		// an earlier visit used; a material from the van is added as used, one from the material
+		// master as missing, one as returned; the status change that follows (On hold, confirmed)
+		// sends them inside changeTaskStatus, and the stand-in keeps them (the van's stock is put back after).
 		[Fact]
-		public void MaterialsPageShowsRequiredUsedAndAddsMissing()
+		public void MaterialsUsedMissingAndReturnedAreSentWithTheStatusChange()
 		{
-			Assert.Equal(new[]
+			var store = program.Server.Store;
+			// In work since half an hour, on its visit (an open task work).
+			store.Execute("update tasks set status = 150 where id = 1101");
+			store.Execute("insert into task_works (task_id, task_alloc_id, username, trip_started, enter_field, work_started) "
+				+ "values (1101, 7101, 'tech', datetime('now', '-1 hours'), datetime('now', '-30 minutes'), datetime('now', '-30 minutes'))");
+			var tables = new[] { "used_materials", "missing_materials", "returned_materials", "task_status_changes", "task_works" };
+			var seeded = tables.ToDictionary(t => t, t => System.Convert.ToInt64(store.Scalar("select coalesce(max(id), 0) from " + t)));
+			store.Execute("drop table if exists tasks_test_stock");
+			store.Execute("create table tasks_test_stock as select id, quantity from stock");
+			try
 			{
-				"F-300: earlier visit (1 PCE used)",
-				"F-300: required 1",
-				"P-100: required 1",
-				"P-100 missing after adding: 1",
-			}, Run(nameof(Materials)));
+				Assert.Equal(new[]
+				{
+					"F-300: earlier visit (1 PCE used)",
+					"F-300: required 1",
+					"P-100: required 1",
+					"P-100 missing after adding: 1",
+					"MAT-1004 used after adding: 2",
+					"F-300 returned after adding: 1",
+					"on hold: 160",
+				}, Run(nameof(Materials)));
+				Assert.Equal("used MAT-1004x2, missing P-100x1, returned F-300x1", string.Join(", ", new[] { "used", "missing", "returned" }.Select(kind =>
+					kind + " " + Row("select group_concat(m.material_key || 'x' || x.quantity) from " + kind + "_materials x join task_material_master m on m.id = x.material_id "
+						+ "where x.task_id = 1101 and x.id > " + seeded[kind + "_materials"]))));
+			}
+			finally
+			{
+				foreach (var table in tables)
+					store.Execute("delete from " + table + " where id > @id", new { id = seeded[table] });
+				store.Execute("update stock set quantity = (select b.quantity from tasks_test_stock b where b.id = stock.id) where id in (select id from tasks_test_stock)");
+				store.Execute("drop table tasks_test_stock");
+			}
 		}
 
 		// M15: the menu's required instruments page (/task/RequiredInstruments.html, from the page
@@ -791,13 +818,49 @@ namespace Tests.WelveVik
 			var infos = list.TaskMaterialInfoList;
 			foreach (var info in infos.OrderBy(i => i.MaterialMaster.MaterialKey).ThenBy(i => i.CurrentVisit))
 				Fact(info.MaterialMaster.MaterialKey + (info.CurrentVisit ? ": required " + info.RequiredCount : ": earlier visit " + info.DisplayMessage));
-			((System.Windows.Input.ICommand)vm.GetType().GetProperty("AddMissingMaterial").GetValue(vm)).Execute(null);
+			System.Windows.Input.ICommand Command(string name) => (System.Windows.Input.ICommand)vm.GetType().GetProperty(name).GetValue(vm);
+			int Count(string key, System.Func<global::MOT.ViewModel.Task.Materials.TaskMaterialInfo, int> count) =>
+				list.TaskMaterialInfoList.Where(i => i.MaterialMaster.MaterialKey == key && i.CurrentVisit).Sum(count);
+
+			UI(() => Command("AddMissingMaterial").Execute(null));
 			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.Task.MLTaskMaterialsAddMissingViewModel);
-			var add = (global::MOT.ViewModel.Task.MLTaskMaterialsAddMissingViewModel)Stack.Last.Model;
-			add.SearchFilter = "P-100";
-			add.SelectMaterial(add.Materials.FindIndex(m => m.MaterialKey == "P-100"));
-			WaitFor(() => infos.Any(i => i.MaterialMaster.MaterialKey == "P-100" && i.MissingCount > 0));
-			Fact("P-100 missing after adding: " + infos.First(i => i.MaterialMaster.MaterialKey == "P-100").MissingCount);
+			var missing = (global::MOT.ViewModel.Task.MLTaskMaterialsAddMissingViewModel)Stack.Last.Model;
+			UI(() => { missing.SearchFilter = "P-100"; missing.SelectMaterial(missing.Materials.FindIndex(m => m.MaterialKey == "P-100")); });
+			WaitFor(() => Count("P-100", i => i.MissingCount) > 0 && Stack.Last?.Model == vm);
+			Fact("P-100 missing after adding: " + Count("P-100", i => i.MissingCount));
+
+			UI(() => Command("AddUsedMaterial").Execute(null));
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.Task.MLTaskMaterialsAddUsedViewModel);
+			var used = (global::MOT.ViewModel.Task.MLTaskMaterialsAddUsedViewModel)Stack.Last.Model;
+			UI(() => { used.SearchFilter = "MAT-1004"; used.UpdateFilteredResult(); });
+			WaitFor(() => used.UnusedMaterials != null && used.UnusedMaterials.Count == 1);
+			UI(() => { used.SetSelectedUnusedMaterialId(used.UnusedMaterials[0].Id); used.Quantity = 2; });
+			var ok = (global::EvviRel.AppBase.Gui.MMenuCommand)typeof(global::MOT.ViewModel.Task.MLTaskMaterialsAddUsedViewModel)
+				.GetField("_okCommand", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(used);
+			UI(() => ok.Execute(null));
+			WaitFor(() => Count("MAT-1004", i => i.UsedCount) > 0 && Stack.Last?.Model is global::MOT.ViewModel.Task.MLAbstractTaskMaterialsViewModel);
+			vm = (global::MOT.ViewModel.Task.MLAbstractTaskMaterialsViewModel)Stack.Last.Model;
+			Fact("MAT-1004 used after adding: " + Count("MAT-1004", i => i.UsedCount));
+
+			UI(() => Command("AddReturnedMaterial").Execute(null));
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.Task.MLTaskMaterialsAddReturnedViewModel);
+			var returned = (global::MOT.ViewModel.Task.MLTaskMaterialsAddReturnedViewModel)Stack.Last.Model;
+			UI(() => { returned.SearchFilter = "F-300"; returned.SelectMaterial(returned.Materials.FindIndex(m => m.MaterialKey == "F-300")); });
+			WaitFor(() => Count("F-300", i => i.ReturnedCount) > 0 && Stack.Last?.Model == vm);
+			Fact("F-300 returned after adding: " + Count("F-300", i => i.ReturnedCount));
+
+			overview = OpenActiveTask();
+			RunMenu(overview, "On hold");
+			Confirm();
+			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101)?.Status == 160, 60);
+			Fact("on hold: " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Status);
+			Drain();
+		}
+
+		/// <summary>Runs the action on the program's UI thread, as a click on its window does.</summary>
+		private static void UI(System.Action action)
+		{
+			System.Windows.Forms.Application.OpenForms.OfType<global::Platform_Win.Controls.DesktopForm>().First().Invoke(action);
 		}
 
 		private static void Instruments()
