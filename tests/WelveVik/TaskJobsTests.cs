@@ -999,9 +999,12 @@ namespace Tests.WelveVik
 
 			Fact("overview: " + SelectProjectTask(page, vm));
 			Fact(ProjectMenus());
+			// The accept's answer (its new hash) is handled on a thread of its own: a start sent
+			// before it arrives has its status overwritten by it, so the user waits for it.
+			var hash = MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Single(p => p.Id == 9601).Hash;
 			RunMenu(page, "Accept");
 			Confirm();
-			WaitFor(() => MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Any(p => p.Id == 9601 && p.Status == 920));
+			WaitFor(() => MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Any(p => p.Id == 9601 && p.Status == 920 && p.Hash != hash));
 			Fact("accepted: " + MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Single(p => p.Id == 9601).Status);
 
 			SelectProjectTask(page, vm);
@@ -1010,13 +1013,7 @@ namespace Tests.WelveVik
 			Confirm();
 			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == 1401, 60);
 			Fact("active: " + MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask.Id);
-			try
-			{
-				WaitFor(() => MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Any(p => p.Id == 9601 && p.Status == 930));
-			}
-			catch (System.TimeoutException)
-			{
-			}
+			WaitFor(() => MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Any(p => p.Id == 9601 && p.Status == 930));
 			Fact("project tasks: " + string.Join(", ", MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Select(p => p.Id + " of " + p.TaskId + " (" + p.Status + ")")));
 		}
 
