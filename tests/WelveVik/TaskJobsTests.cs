@@ -198,18 +198,45 @@ namespace Tests.WelveVik
 			}, Run(nameof(Visits)));
 		}
 
-		// T4: the active task's materials page shows the required materials and what an earlier
-		// visit used; a missing material is added from the material master and shows as missing.
+		// T4: the materials page of the active task in work shows the required materials and what
+		// an earlier visit used; a material from the van is added as used, one from the material
+		// master as missing, one as returned; the status change that follows (On hold, confirmed)
+		// sends them inside changeTaskStatus, and the stand-in keeps them (the van's stock is put back after).
 		[Fact]
-		public void MaterialsPageShowsRequiredUsedAndAddsMissing()
+		public void MaterialsUsedMissingAndReturnedAreSentWithTheStatusChange()
 		{
-			Assert.Equal(new[]
+			var store = program.Server.Store;
+			var tables = new[] { "used_materials", "missing_materials", "returned_materials", "task_status_changes", "task_works" };
+			var seeded = tables.ToDictionary(t => t, t => System.Convert.ToInt64(store.Scalar("select coalesce(max(id), 0) from " + t)));
+			// In work since half an hour, on its visit (an open task work).
+			store.Execute("update tasks set status = 150 where id = 1101");
+			store.Execute("insert into task_works (task_id, task_alloc_id, username, trip_started, enter_field, work_started) "
+				+ "values (1101, 7101, 'tech', datetime('now', '-1 hours'), datetime('now', '-30 minutes'), datetime('now', '-30 minutes'))");
+			store.Execute("drop table if exists tasks_test_stock");
+			store.Execute("create table tasks_test_stock as select id, quantity from stock");
+			try
 			{
-				"F-300: earlier visit (1 PCE used)",
-				"F-300: required 1",
-				"P-100: required 1",
-				"P-100 missing after adding: 1",
-			}, Run(nameof(Materials)));
+				Assert.Equal(new[]
+				{
+					"F-300: earlier visit (1 PCE used)",
+					"F-300: required 1",
+					"P-100: required 1",
+					"P-100 missing after adding: 1",
+					"MAT-1004 used after adding: 2",
+					"F-300 returned after adding: 1",
+					"on hold: 160",
+				}, Run(nameof(Materials)));
+				Assert.Equal("used MAT-1004x2, missing P-100x1, returned F-300x1", string.Join(", ", new[] { "used", "missing", "returned" }.Select(kind =>
+					kind + " " + Row("select group_concat(m.material_key || 'x' || x.quantity) from " + kind + "_materials x join task_material_master m on m.id = x.material_id "
+						+ "where x.task_id = 1101 and x.id > " + seeded[kind + "_materials"]))));
+			}
+			finally
+			{
+				foreach (var table in tables)
+					store.Execute("delete from " + table + " where id > @id", new { id = seeded[table] });
+				store.Execute("update stock set quantity = (select b.quantity from tasks_test_stock b where b.id = stock.id) where id in (select id from tasks_test_stock)");
+				store.Execute("drop table tasks_test_stock");
+			}
 		}
 
 		// M15: the menu's required instruments page (/task/RequiredInstruments.html, from the page
@@ -385,6 +412,25 @@ namespace Tests.WelveVik
 				"back on the task's overview: 2 screens",
 			}, Run(nameof(BookAppointment)));
 			Assert.Equal("1 1", Row("select appointment_booked || ' ' || booked from tasks t join appointment_slots s on s.task_id = t.id and s.start_dt = t.plan_dt where t.id = 1201"));
+		}
+
+		// T12 set appointment: the workbasket task on hold opens the technician's calendar ("Set
+		// appointment", /resource/Calendar.html); an hour of tomorrow chosen there opens the
+		// appointment's confirmation (/task/TaskAppointment.html) from that hour; with its end
+		// entered, Ok books it (setAppointment) and the program is back on the task's overview.
+		[Fact]
+		public void AppointmentIsSetFromTheCalendar()
+		{
+			Assert.Equal(new[]
+			{
+				"calendar: True",
+				"confirmation from 10:00",
+				"booked: True, planned 10:00 to 11:30",
+				"back on the task's overview: True",
+			}, Run(nameof(SetAppointment)));
+			var day = System.DateTime.Today.AddDays(1);
+			Assert.Equal(global::Server.Store.ToStore(day.AddHours(10)) + " " + global::Server.Store.ToStore(day.AddHours(11.5)) + " 1",
+				Row("select plan_dt || ' ' || deadline_dt || ' ' || appointment_booked from tasks where id = 1201"));
 		}
 
 		// T13 forward: a workbasket task is forwarded to another engineer (QrActiveServiceEngineer,
@@ -655,12 +701,22 @@ namespace Tests.WelveVik
 				.LastOrDefault(d => d.NegativeButtonVisible || d.CancelButtonVisible)) != null);
 			question.YesCommand.Execute(null);
 			WaitFor(() => Stack.Dialogs.ToList().All(d => d.Proxy?.WebViewHandler?.ViewModel != question));
+			Drain();
 		}
 
 		/// <summary>
-		/// Runs the task sync (key TASKLIST) through the program's synchronisation on its event
-		/// thread, as the program's own forced syncs do, and waits for it.
+		/// Waits until the program's event queue has run what was queued so far (a confirmed
+		/// command's handlers run there one after another; the dialog closes before they end).
 		/// </summary>
+		private static void Drain()
+		{
+			var done = new System.Threading.ManualResetEvent(false);
+			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null,
+				(ev, result) => global::EvviRel.AppBase.EventResult.OK(null), (ev, result) => done.Set()), null);
+			if (!done.WaitOne(120000))
+				throw new System.TimeoutException("event queue");
+		}
+
 		/// <summary>
 		/// Synchronises the small reference data (among them the van's pending inventory count,
 		/// QrInventoryTask) as the program does in the background.
@@ -729,7 +785,7 @@ namespace Tests.WelveVik
 				Sync();
 				note = MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Attachments.FirstOrDefault(a => a.Name == "note" && a.Id > 0 && a.ClientQueryStreamCid > 0);
 				return note != null;
-			});
+			}, 90);
 			Fact("added: " + note.Name + ", synced with server id " + (note.CLIENTQUERYSTREAMHID == "A" + note.Id));
 			vm = Open<global::MOT.ViewModel.Attachment.MLAttachmentsViewModel>(OpenActiveTask(), "OpenAttachmentsCommand", "/task/Attachments.html");
 			vm.DeleteAttachmentById(note.Id, 10007);
@@ -738,7 +794,7 @@ namespace Tests.WelveVik
 			{
 				Sync();
 				return MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Attachments.All(a => a.Name != "note");
-			});
+			}, 90);
 			Fact("deleted: note gone " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Attachments.Any(a => a.Name == "note"));
 		}
 
@@ -762,13 +818,49 @@ namespace Tests.WelveVik
 			var infos = list.TaskMaterialInfoList;
 			foreach (var info in infos.OrderBy(i => i.MaterialMaster.MaterialKey).ThenBy(i => i.CurrentVisit))
 				Fact(info.MaterialMaster.MaterialKey + (info.CurrentVisit ? ": required " + info.RequiredCount : ": earlier visit " + info.DisplayMessage));
-			((System.Windows.Input.ICommand)vm.GetType().GetProperty("AddMissingMaterial").GetValue(vm)).Execute(null);
+			System.Windows.Input.ICommand Command(string name) => (System.Windows.Input.ICommand)vm.GetType().GetProperty(name).GetValue(vm);
+			int Count(string key, System.Func<global::MOT.ViewModel.Task.Materials.TaskMaterialInfo, int> count) =>
+				list.TaskMaterialInfoList.Where(i => i.MaterialMaster.MaterialKey == key && i.CurrentVisit).Sum(count);
+
+			UI(() => Command("AddMissingMaterial").Execute(null));
 			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.Task.MLTaskMaterialsAddMissingViewModel);
-			var add = (global::MOT.ViewModel.Task.MLTaskMaterialsAddMissingViewModel)Stack.Last.Model;
-			add.SearchFilter = "P-100";
-			add.SelectMaterial(add.Materials.FindIndex(m => m.MaterialKey == "P-100"));
-			WaitFor(() => infos.Any(i => i.MaterialMaster.MaterialKey == "P-100" && i.MissingCount > 0));
-			Fact("P-100 missing after adding: " + infos.First(i => i.MaterialMaster.MaterialKey == "P-100").MissingCount);
+			var missing = (global::MOT.ViewModel.Task.MLTaskMaterialsAddMissingViewModel)Stack.Last.Model;
+			UI(() => { missing.SearchFilter = "P-100"; missing.SelectMaterial(missing.Materials.FindIndex(m => m.MaterialKey == "P-100")); });
+			WaitFor(() => Count("P-100", i => i.MissingCount) > 0 && Stack.Last?.Model == vm);
+			Fact("P-100 missing after adding: " + Count("P-100", i => i.MissingCount));
+
+			UI(() => Command("AddUsedMaterial").Execute(null));
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.Task.MLTaskMaterialsAddUsedViewModel);
+			var used = (global::MOT.ViewModel.Task.MLTaskMaterialsAddUsedViewModel)Stack.Last.Model;
+			UI(() => { used.SearchFilter = "MAT-1004"; used.UpdateFilteredResult(); });
+			WaitFor(() => used.UnusedMaterials != null && used.UnusedMaterials.Count == 1);
+			UI(() => { used.SetSelectedUnusedMaterialId(used.UnusedMaterials[0].Id); used.Quantity = 2; });
+			var ok = (global::EvviRel.AppBase.Gui.MMenuCommand)typeof(global::MOT.ViewModel.Task.MLTaskMaterialsAddUsedViewModel)
+				.GetField("_okCommand", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(used);
+			UI(() => ok.Execute(null));
+			WaitFor(() => Count("MAT-1004", i => i.UsedCount) > 0 && Stack.Last?.Model is global::MOT.ViewModel.Task.MLAbstractTaskMaterialsViewModel);
+			vm = (global::MOT.ViewModel.Task.MLAbstractTaskMaterialsViewModel)Stack.Last.Model;
+			Fact("MAT-1004 used after adding: " + Count("MAT-1004", i => i.UsedCount));
+
+			UI(() => Command("AddReturnedMaterial").Execute(null));
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.Task.MLTaskMaterialsAddReturnedViewModel);
+			var returned = (global::MOT.ViewModel.Task.MLTaskMaterialsAddReturnedViewModel)Stack.Last.Model;
+			UI(() => { returned.SearchFilter = "F-300"; returned.SelectMaterial(returned.Materials.FindIndex(m => m.MaterialKey == "F-300")); });
+			WaitFor(() => Count("F-300", i => i.ReturnedCount) > 0 && Stack.Last?.Model == vm);
+			Fact("F-300 returned after adding: " + Count("F-300", i => i.ReturnedCount));
+
+			overview = OpenActiveTask();
+			RunMenu(overview, "On hold");
+			Confirm();
+			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101)?.Status == 160, 60);
+			Fact("on hold: " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Status);
+			Drain();
+		}
+
+		/// <summary>Runs the action on the program's UI thread, as a click on its window does.</summary>
+		private static void UI(System.Action action)
+		{
+			System.Windows.Forms.Application.OpenForms.OfType<global::Platform_Win.Controls.DesktopForm>().First().Invoke(action);
 		}
 
 		private static void Instruments()
@@ -907,9 +999,12 @@ namespace Tests.WelveVik
 
 			Fact("overview: " + SelectProjectTask(page, vm));
 			Fact(ProjectMenus());
+			// The accept's answer (its new hash) is handled on a thread of its own: a start sent
+			// before it arrives has its status overwritten by it, so the user waits for it.
+			var hash = MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Single(p => p.Id == 9601).Hash;
 			RunMenu(page, "Accept");
 			Confirm();
-			WaitFor(() => MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Any(p => p.Id == 9601 && p.Status == 920));
+			WaitFor(() => MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Any(p => p.Id == 9601 && p.Status == 920 && p.Hash != hash));
 			Fact("accepted: " + MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Single(p => p.Id == 9601).Status);
 
 			SelectProjectTask(page, vm);
@@ -975,7 +1070,7 @@ namespace Tests.WelveVik
 			{
 				Sync();
 				return MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1105)?.Status == 80;
-			});
+			}, 90);
 			Fact("1105 after the sync: status " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1105).Status);
 		}
 
@@ -1001,6 +1096,33 @@ namespace Tests.WelveVik
 			Fact("booked: " + task.MTask.AppointmentBooked + ", planned at the slot " + (task.MTask.PlanDt == slot.StartDt));
 			WaitFor(() => Stack.Last?.Model == task);
 			Fact("back on the task's overview: " + Stack.Count + " screens");
+		}
+
+		private static void SetAppointment()
+		{
+			Ready();
+			var list = OpenList("OpenWorkbasketTaskListCommand");
+			WaitFor(() => list.ViewListItemSource.Count >= 2);
+			var task = OpenTask(list, 1201);
+			var shown = Script("addScreen(").Count(s => s.Contains("/resource/Calendar.html"));
+			RunMenu(LastScreen(MLTaskDetailsViewModel.HTML), "Set appointment");
+			var calendar = AddedScreen("/resource/Calendar.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.TaskAppointment.SetTaskAppointmentDateSearchViewModel);
+			Fact("calendar: " + (Stack.Last.Model is global::MOT.ViewModel.TaskAppointment.SetTaskAppointmentDateSearchViewModel));
+			var from = System.DateTime.Today.AddDays(1).AddHours(10);
+			shown = Script("addScreen(").Count(s => s.Contains("/task/TaskAppointment.html"));
+			Call(calendar, "bindKoObservable", "slot", "OnCalendarSlotSelected(" + from.ToString("yyyy/MM/dd HH:mm") + ")");
+			var page = AddedScreen("/task/TaskAppointment.html", shown + 1).Item1;
+			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.TaskAppointment.TaskAppointmentConfirmationViewModel);
+			var vm = (global::MOT.ViewModel.TaskAppointment.TaskAppointmentConfirmationViewModel)Stack.Last.Model;
+			Fact("confirmation from " + vm.TimeAppointmentFrom?.ToString("HH:mm"));
+			Enter(page, "to", "TimeAppointmentTo", "11:30");
+			WaitFor(() => vm.TimeAppointmentTo != null);
+			RunMenu(page, "Ok");
+			WaitFor(() => task.MTask.AppointmentBooked && task.MTask.PlanDt == from);
+			Fact("booked: " + task.MTask.AppointmentBooked + ", planned " + task.MTask.PlanDt?.ToString("HH:mm") + " to " + task.MTask.DeadlineDt?.ToString("HH:mm"));
+			WaitFor(() => Stack.Last?.Model == task);
+			Fact("back on the task's overview: " + (Stack.Last.Model == task));
 		}
 
 		private static void ForwardTask()
@@ -1053,7 +1175,7 @@ namespace Tests.WelveVik
 			{
 				Sync();
 				return MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101)?.SplittedBrotherIds?.Count > 0;
-			});
+			}, 90);
 			Fact("split brothers of 1101: " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).SplittedBrotherIds.Count);
 		}
 
@@ -1073,7 +1195,7 @@ namespace Tests.WelveVik
 			{
 				Sync();
 				return MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask == null;
-			});
+			}, 90);
 			Fact("active after the sync: none");
 		}
 
