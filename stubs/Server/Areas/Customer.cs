@@ -244,10 +244,10 @@ namespace Server
 			{
 				Action = request.Action,
 				FileType = ".pdf",
-				Document = Pdf.Document("Returned material " + row["id"],
+				Document = Workflow.Pdf("Returned material " + row["id"], new[] {
 					"Task " + row["external_id2"] + " (" + row["task_id"] + "), closed " + Store.Date(row["closed_dt"])?.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture),
 					"Spare part " + row["material_key"] + " " + row["description"] + ", quantity " + row["quantity"],
-					"Reason " + row["reason_code"] + ": " + row["error_description"])
+					"Reason " + row["reason_code"] + ": " + row["error_description"] })
 			};
 		}
 
@@ -347,9 +347,7 @@ namespace Server
 			if (request == null || call.Store.Scalar("select id from storage_locations where id = @van and kind = 'V'", new { van = request.VanstockID }) == null)
 				throw new Failure("No van " + request?.VanstockID);
 			var spares = SnaSpares(call.Store, request.VanstockID);
-			var lines = new List<string> { "SNA list of van " + request.VanstockID };
-			lines.AddRange(spares.Select(s => s.JobNumber + " " + s.SpareNumber + ": ordered " + s.PoQty + ", delivered " + (s.DlQty ?? 0) + ", " + s.JobStatus));
-			var body = Pdf.Document(lines.ToArray());
+			var body = Workflow.Pdf("SNA list of van " + request.VanstockID, spares.Select(s => s.JobNumber + " " + s.SpareNumber + ": ordered " + s.PoQty + ", delivered " + (s.DlQty ?? 0) + ", " + s.JobStatus));
 			return new MGetSNAListDocumentResponse { Body = body, FileExtension = ".pdf", Filename = "SNA_" + request.VanstockID, Name = "SNA list", Size = body.Length };
 		}
 
@@ -426,39 +424,6 @@ namespace Server
 			if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out var value))
 				return value;
 			throw new Failure("Not an amount: " + text);
-		}
-	}
-
-	/// <summary>A one-page PDF of text lines, for the documents that the customer commands answer.</summary>
-	public static class Pdf
-	{
-		public static byte[] Document(params string[] lines)
-		{
-			var text = new StringBuilder("BT /F1 11 Tf 50 790 Td 14 TL");
-			foreach (var line in lines)
-				text.Append(" (").Append((line ?? "").Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)")).Append(") '");
-			text.Append(" ET");
-			var objects = new[]
-			{
-				"<< /Type /Catalog /Pages 2 0 R >>",
-				"<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-				"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
-				"<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
-				"<< /Length " + Encoding.ASCII.GetByteCount(text.ToString()) + " >>\nstream\n" + text + "\nendstream"
-			};
-			var pdf = new StringBuilder("%PDF-1.4\n");
-			var offsets = new List<int>();
-			for (int i = 0; i < objects.Length; i++)
-			{
-				offsets.Add(Encoding.ASCII.GetByteCount(pdf.ToString()));
-				pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
-			}
-			var xref = Encoding.ASCII.GetByteCount(pdf.ToString());
-			pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
-			foreach (var offset in offsets)
-				pdf.Append(offset.ToString("0000000000", CultureInfo.InvariantCulture)).Append(" 00000 n \n");
-			pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
-			return Encoding.ASCII.GetBytes(pdf.ToString());
 		}
 	}
 }

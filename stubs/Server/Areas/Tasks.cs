@@ -128,40 +128,8 @@ namespace Server
 			var name = "tasklist-" + start.ToString("yyyyMMdd");
 			if (rows.Count == 0)
 				return new MTaskListDocResponse { Name = name, Filename = name, FileExtension = "pdf", Size = 0 };
-			var lines = new List<string> { title + ", from " + start.ToString("yyyy-MM-dd") };
-			lines.AddRange(rows.Select(r => Store.Date(r["plan_dt"])?.ToString("yyyy-MM-dd HH:mm") + "  " + r["id"] + "  " + r["description"] + "  " + r["loc_name"] + ", " + r["loc_city"]));
-			var body = Pdf(lines);
+			var body = Workflow.Pdf(title + ", from " + start.ToString("yyyy-MM-dd"), rows.Select(r => Store.Date(r["plan_dt"])?.ToString("yyyy-MM-dd HH:mm") + "  " + r["id"] + "  " + r["description"] + "  " + r["loc_name"] + ", " + r["loc_city"]));
 			return new MTaskListDocResponse { Name = name, Filename = name, FileExtension = "pdf", Body = body, Size = body.Length };
-		}
-
-		/// <summary>A one-page PDF document with the lines as text.</summary>
-		public static byte[] Pdf(IEnumerable<string> lines)
-		{
-			var text = new StringBuilder("BT /F1 10 Tf 40 800 Td 14 TL");
-			foreach (var line in lines)
-				text.Append(" (").Append(line.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)")).Append(") '");
-			text.Append(" ET");
-			var objects = new[]
-			{
-				"<< /Type /Catalog /Pages 2 0 R >>",
-				"<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-				"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
-				"<< /Length " + Encoding.ASCII.GetByteCount(text.ToString()) + " >>\nstream\n" + text + "\nendstream",
-				"<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>"
-			};
-			var pdf = new StringBuilder("%PDF-1.4\n");
-			var offsets = new List<int>();
-			for (int i = 0; i < objects.Length; i++)
-			{
-				offsets.Add(Encoding.ASCII.GetByteCount(pdf.ToString()));
-				pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
-			}
-			var xref = Encoding.ASCII.GetByteCount(pdf.ToString());
-			pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
-			foreach (var offset in offsets)
-				pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
-			pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
-			return Encoding.ASCII.GetBytes(pdf.ToString());
 		}
 
 		/// <summary>The class id of the attachments' table, under which the query stream hands out their bodies.</summary>
