@@ -94,43 +94,28 @@ namespace Server
 
 		private static byte[] Database(string alias, (string Create, string Name, Table Rows)[] tables)
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			try
+			return Logistics.DatabaseFile(alias, db =>
 			{
-				var file = Path.Combine(folder, alias + ".database");
-				using (var db = new LOSqliteDB(Path.Combine(folder, "build")))
+				foreach (var table in tables)
 				{
-					db.ExecSql("ATTACH DATABASE '" + file.Replace("'", "''") + "' AS " + alias + " KEY '" + db.Password.Replace("'", "''") + "'");
-					db.StartTransaction();
-					foreach (var table in tables)
-					{
-						db.ExecSql(table.Create);
-						using (var insert = db.CompileSql("insert into " + alias + "." + table.Name + " (" + string.Join(", ", table.Rows.Names) + ") values ("
-							+ string.Join(", ", table.Rows.Names.Select((n, i) => "@p" + i)) + ")"))
-							foreach (var row in table.Rows.Rows)
-							{
-								for (int i = 0; i < row.Length; i++)
-									switch (row[i])
-									{
-										case null: insert.BindNull("@p" + i); break;
-										case long number: insert.BindLong("@p" + i, number); break;
-										case double number: insert.BindDouble("@p" + i, number); break;
-										case byte[] bytes: insert.BindBlob("@p" + i, bytes); break;
-										default: insert.BindString("@p" + i, Convert.ToString(row[i], CultureInfo.InvariantCulture)); break;
-									}
-								insert.ExecuteNonQuery();
-							}
-					}
-					db.CommitTransaction();
-					db.ExecSql("DETACH DATABASE " + alias);
+					db.ExecSql(table.Create);
+					using (var insert = db.CompileSql("insert into " + alias + "." + table.Name + " (" + string.Join(", ", table.Rows.Names) + ") values ("
+						+ string.Join(", ", table.Rows.Names.Select((n, i) => "@p" + i)) + ")"))
+						foreach (var row in table.Rows.Rows)
+						{
+							for (int i = 0; i < row.Length; i++)
+								switch (row[i])
+								{
+									case null: insert.BindNull("@p" + i); break;
+									case long number: insert.BindLong("@p" + i, number); break;
+									case double number: insert.BindDouble("@p" + i, number); break;
+									case byte[] bytes: insert.BindBlob("@p" + i, bytes); break;
+									default: insert.BindString("@p" + i, Convert.ToString(row[i], CultureInfo.InvariantCulture)); break;
+								}
+							insert.ExecuteNonQuery();
+						}
 				}
-				return File.ReadAllBytes(file);
-			}
-			finally
-			{
-				Directory.Delete(folder, true);
-			}
+			});
 		}
 
 		/// <summary>
