@@ -426,33 +426,44 @@ namespace Tests.WelveVik
 		}
 
 		// M23 return materials: the job opens the packaging box; its Add lists the returned
-		// materials of the technician's tasks (task 1301's door seal) and one is put into the box,
-		// which is sent with its barcode (sendPackageBox): the stand-in keeps the box with its
-		// material. Sending without a barcode gets the screen's own message; the barcode of a box
-		// sent before is refused by the stand-in.
+		// materials of the tasks the program holds whole, which is the task in work (the list
+		// tasks are synchronised partially, without them): 1101, in work, with a door seal taken
+		// out. It is put into the box, which is sent with its barcode (sendPackageBox): the
+		// stand-in keeps the box with its material. Sending without a barcode gets the screen's own
+		// message; the barcode of a box sent before is refused by the stand-in.
 		[Fact]
 		public void PackagingBoxIsSentWithItsReturnedMaterial()
 		{
-			Assert.Equal(new[]
+			var store = program.Server.Store;
+			store.Execute("update tasks set status = 150 where id = 1101");
+			store.Execute("insert into returned_materials (task_id, material_id, quantity, serial_nr, reason_code, error_description, equipment_state) values (1101, 8002, 1, null, 10, 'Seal torn', 20)");
+			var returned = store.Scalar("select max(id) from returned_materials");
+			try
 			{
-				"returned: 1301 S-200 1",
-				"in the box: 1301 S-200",
-				"no barcode: Please fill up the barcode.",
-				"barcode taken: Packaging box PB-1001 was sent already",
-				"sent: box empty, box screen left",
-			}, Facts(nameof(PackagingBox)));
-			var returned = program.Server.Store.Scalar("select id from returned_materials where task_id = 1301");
-			Assert.Equal("PB-2001 200 " + returned, string.Join("|", program.Server.Store.Rows("select b.barcode || ' ' || b.storage_location_id || ' ' || e.returned_material_id as b"
-				+ " from package_boxes b join package_box_elements e on e.box_id = b.id where b.username = 'tech' and b.barcode = 'PB-2001'").Select(r => r["b"])));
+				Assert.Equal(new[]
+				{
+					"returned: 1101 S-200 1",
+					"in the box: 1101 S-200",
+					"no barcode: Please fill up the barcode.",
+					"barcode taken: Packaging box PB-1001 was sent already",
+					"sent: box empty, box screen left",
+				}, Facts(nameof(PackagingBox)));
+				Assert.Equal("PB-2001 200 " + returned, string.Join("|", store.Rows("select b.barcode || ' ' || b.storage_location_id || ' ' || e.returned_material_id as b"
+					+ " from package_boxes b join package_box_elements e on e.box_id = b.id where b.username = 'tech' and b.barcode = 'PB-2001'").Select(r => r["b"])));
+			}
+			finally
+			{
+				store.Execute("delete from package_box_elements where returned_material_id = @returned", new { returned });
+				store.Execute("delete from package_boxes where barcode = 'PB-2001'");
+				store.Execute("delete from returned_materials where id = @returned", new { returned });
+			}
 		}
 
 		private static void PackagingBox()
 		{
 			AtMainMenu();
-			// The program holds task 1301 whole (as it holds the task in work), with the door seal that came back.
-			var tasks = MLApplication.MLInstance.MOTModel.TaskModel;
-			WaitFor(() => tasks.FindTaskById(1301) != null && tasks.RetrieveCompleteTask(1301, null, true, forceFullSync: true) != null
-				&& tasks.FindTaskById(1301).ReturnedMaterialHistory?.Count > 0, 90);
+			// The task in work, which the program holds whole, comes with the door seal taken out.
+			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101)?.ReturnedMaterialHistory?.Count > 0, 90);
 			var vm = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel)OpenFromMenu("OpenPackagingMaterialCommand", "/logistics/PackageMaterialsSummary.html");
 			var summary = LastScreen("/logistics/PackageMaterialsSummary.html");
 			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/PackageMaterials.html"));
@@ -461,7 +472,7 @@ namespace Tests.WelveVik
 			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel);
 			var list = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel)Stack.Last.Model;
 			Fact("returned: " + string.Join(", ", list.ListReturnMaterial.Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey + " " + e.ReturnedMaterial.Quantity + (e.InBox ? " in the box" : ""))));
-			Do(page, "SetSelectedMaterialId(" + list.ListReturnMaterial.Single(e => e.ReturnedMaterial.TaskId == 1301).ReturnedMaterial.Id + ")");
+			Do(page, "SetSelectedMaterialId(" + list.ListReturnMaterial.Single(e => e.ReturnedMaterial.TaskId == 1101).ReturnedMaterial.Id + ")");
 			MenuCommand("Add to box");
 			WaitFor(() => list.ListReturnMaterial.Any(e => e.InBox));
 			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => list.BackCommand.Execute(null)));
