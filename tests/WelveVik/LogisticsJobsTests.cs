@@ -236,8 +236,9 @@ namespace Tests.WelveVik
 			Set(edit, "max", "MaxStock", "8");
 			Set(edit, "bin", "SelectedBinLocationId", "3");
 			MenuCommand("Confirm");
-			WaitFor(() => Stack.Last.Model == vm && vm.ReplenishmentList.Any(e => e.MaterialMasterId == 1002 && e.MaxStock == 8));
-			Fact("modified: " + entries());
+			string shownEntries = null;
+			WaitFor(() => Stack.Last.Model == vm && vm.ReplenishmentList.Any(e => e.MaterialMasterId == 1002 && e.MaxStock == 8) && (shownEntries = entries()) != null);
+			Fact("modified: " + shownEntries);
 
 			shown = Script("addScreen(").Count(a => a.Contains("/logistics/MaterialMasterSearchView.html"));
 			MenuCommand("Create");
@@ -255,8 +256,8 @@ namespace Tests.WelveVik
 			Set(edit, "max", "MaxStock", "2");
 			Set(edit, "bin", "SelectedBinLocationId", "2");
 			MenuCommand("Confirm");
-			WaitFor(() => Stack.Last.Model == vm && vm.ReplenishmentList.Any(e => e.MaterialMasterId == 1006));
-			Fact("created: " + entries());
+			WaitFor(() => Stack.Last.Model == vm && vm.ReplenishmentList.Any(e => e.MaterialMasterId == 1006) && (shownEntries = entries()) != null);
+			Fact("created: " + shownEntries);
 			Fact("van's bins without the edit screen's placeholder: " + VanstockManager.Instance.Vanstock.BinLocations.All(b => b.Id > 0));
 		}
 
@@ -462,7 +463,13 @@ namespace Tests.WelveVik
 		private static void PackagingBox()
 		{
 			AtMainMenu();
-			// The task in work, which the program holds whole, comes with the door seal taken out.
+			// The task in work, which the program holds whole, comes with the door seal taken out
+			// with the task sync.
+			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
+			{
+				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow("TASKLIST");
+				return global::EvviRel.AppBase.EventResult.OK(null);
+			}, null), null);
 			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101)?.ReturnedMaterialHistory?.Count > 0, 90);
 			var vm = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel)OpenFromMenu("OpenPackagingMaterialCommand", "/logistics/PackageMaterialsSummary.html");
 			var summary = LastScreen("/logistics/PackageMaterialsSummary.html");
