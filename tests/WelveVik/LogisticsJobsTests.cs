@@ -436,6 +436,7 @@ namespace Tests.WelveVik
 		public void PackagingBoxIsSentWithItsReturnedMaterial()
 		{
 			var store = program.Server.Store;
+			var status = store.Scalar("select status from tasks where id = 1101");
 			store.Execute("update tasks set status = 150 where id = 1101");
 			store.Execute("insert into returned_materials (task_id, material_id, quantity, serial_nr, reason_code, error_description, equipment_state) values (1101, 8002, 1, null, 10, 'Seal torn', 20)");
 			var returned = store.Scalar("select max(id) from returned_materials");
@@ -457,6 +458,7 @@ namespace Tests.WelveVik
 				store.Execute("delete from package_box_elements where returned_material_id = @returned", new { returned });
 				store.Execute("delete from package_boxes where barcode = 'PB-2001'");
 				store.Execute("delete from returned_materials where id = @returned", new { returned });
+				store.Execute("update tasks set status = @status where id = 1101", new { status });
 			}
 		}
 
