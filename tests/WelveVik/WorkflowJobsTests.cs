@@ -142,6 +142,34 @@ namespace Tests.WelveVik
 			Assert.Equal("1 flow", store.Scalar("select blocked || ' ' || username from task_machine_blocked where task_id = 2101"));
 		}
 
+		// T8: the PDF preview of the hold's report list: the SAR report of Belgium (report type 175,
+		// of the service visit with SAR, task type 6) filled (the appliance's data checked, the
+		// materials confirmed, costs, billing code, the technical part, compliance, payment) and
+		// confirmed; Preview PDF sends it (sendPreventiveReportWithIds), waits until the server has
+		// it (getReportsReady) and opens the PDF that the server makes of the stored report
+		// (retrievePDFforTaskReport).
+		[Fact]
+		public void HoldListPreviewsSarReportPdf()
+		{
+			var store = program.Server.Store;
+			ResetTask(150, false, 6);
+			Assert.Equal(new[]
+			{
+				"hold list 150>160: SarBE",
+				"page /task/report/SorBeneluxReport.html: CustomerDescription True",
+				"appliance: ok ok ok ok",
+				"prices: net 105.00, gross 127.05",
+				"filled: 1",
+				"page /task/ReportPDFPreview.html: MTask.Hid True",
+				"preview: %PDF-1.4, SOLUTION: Pump cleaned: True",
+			}, program.Run(GetType(), nameof(PreviewSarPdf)));
+			Assert.Equal("sendPreventiveReportWithIds 175 - BI 127.05",
+				store.Scalar(@"select r.command || ' ' || r.report_type || ' ' || coalesce(r.status_change_id, '-')
+					|| ' ' || (select value from task_report_values where report_id = r.id and name = 'REPORT_TYPE')
+					|| ' ' || (select value from task_report_values where report_id = r.id and name = 'INCL')
+					from task_reports r where r.task_id = 2101 and exists (select 1 from task_report_values where report_id = r.id and name = 'SOLUTION' and value = 'Pump cleaned')"));
+		}
+
 		// T14: the guided diagnosis of a service visit in work (task type 5: its status changes wait
 		// for it). It runs from the task's menu step by step (a decision, a step with a form) to its
 		// end, is restarted and run the other way; the in-work report then sends its result inside
@@ -449,6 +477,58 @@ namespace Tests.WelveVik
 			}
 			finally
 			{
+				AtLoginScreen();
+			}
+		}
+
+		private static void PreviewSarPdf()
+		{
+			try
+			{
+				ActiveTask();
+				Command("MiHold");
+				WaitFor(() => Stack.Last.Model is global::LordaTia.Bl.LordaTiaReportListViewModel, 30);
+				var list = (global::LordaTia.Bl.LordaTiaReportListViewModel)Stack.Last.Model;
+				Fact("hold list " + list.SourceStatus + ">" + list.DestinationStatus + ": " + string.Join(" ", list.ReportRows.Select(r => r.Context.ReportTemplate.ReportName)));
+				UI(() => list.OnReportRowSelectedByIndex(0));
+				WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Report.LordaTiaSAR_BeneluxViewModel, 30);
+				var sar = (global::LordaTia.ViewModel.Report.LordaTiaSAR_BeneluxViewModel)Stack.Last.Model;
+				Fact(Page("/task/report/SorBeneluxReport.html", "CustomerDescription"));
+				Fact("appliance: " + sar.ApplianceModelStatus + " " + sar.ApplianceModelNumberStatus + " " + sar.ApplianceSerialNumberStatus + " " + sar.AppliancePurchaseDateStatus);
+				UI(() =>
+				{
+					sar.ReportType.SelectedEntry = "BI";
+					sar.ApplianceInfoConfirmed = true;
+					sar.MatListConfirmed = true;
+					sar.BillingCodes.SelectedEntry = "T1";
+					sar.TravelCost.SelectedEntry = "TT1";
+					sar.WorkCost.SelectedEntry = "WT1";
+					sar.CustomerDescription = "Does not spin";
+					sar.ProbableCause = "Drain pump blocked";
+					sar.Solution = "Pump cleaned";
+					sar.SiriasComponentCode.SelectedEntry = "PUMP";
+					sar.SiriasDefectCode.SelectedEntry = "BLOCKED";
+					sar.SiriasReclamationCode.SelectedEntry = "NOSPIN";
+					sar.Compliants.SelectedEntry = "Y";
+					sar.PaymentMethod.SelectedEntry = "C";
+				});
+				Fact("prices: net " + sar.ReportPrices.TotalWithDiscountAndNetto.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)
+					+ ", gross " + sar.ReportPrices.TotalWithDiscountAndGross.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+				Command("confirmMI");
+				WaitFor(() => Stack.Last.Model == list && list.ReportRows[0].Context.Report.Status == 1, 30);
+				Fact("filled: " + list.ReportRows[0].Context.Report.Status);
+				var since = DateTime.Now.AddSeconds(-1);
+				Command("PreviewPDFCmd");
+				WaitFor(() => global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel() is global::LordaTia.ViewModel.Task.EvveTraReportPDFPreviewViewModel, 30);
+				Fact(Page("/task/ReportPDFPreview.html", "MTask.Hid"));
+				Fact("preview: " + Document("*ReportPDF*", since, "SOLUTION: Pump cleaned"));
+				WaitFor(() => Stack.Dialogs.Count == 0, 30);
+			}
+			finally
+			{
+				// The filled report is not kept by the program: the other jobs' task type has no
+				// template of it (their status changes look up a template for each kept report).
+				UI(() => MLApplication.MLInstance.ReportManager.Remove(TaskId, global::MOT.Managers.TBReportStorageEntry.EntityType.Task, 175, null, null, null, null, 7201));
 				AtLoginScreen();
 			}
 		}

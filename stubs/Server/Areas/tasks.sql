@@ -806,10 +806,11 @@ select distinct task_id as master_id, cast(slot_type as text) as SlotType from a
 select 0 as MASTER_ID, 0 as FORMCONFIGID, 0 as SEQUENCE where 0
 
 -- query EvveTra.Sql.SE.task.sync.QrTHI_SAPCRM
--- (the measurement columns of tasks are added by workflow.sql)
+-- (the measurement columns of tasks and the appliance models are added by workflow.sql)
 select t.id as master_id, p.description as ApplianceDescription, p.serial_no as ApplianceSerialNumber, p.external_key as ApplianceModelNumber,
   p.product_family as ApplianceProductFamily, p.installation_date as AppliancePurchaseDate, c.cust_no as CustomerNumber, t.info as JobNotes,
-  t.measurement_needed as MeasurementNeeded, t.measurement_exists as MeasurementAlreadyExists, t.charge_measurement as ChargeMeasurement, 0 as IsPrepaid, 0 as PrepaidAmount
+  t.measurement_needed as MeasurementNeeded, t.measurement_exists as MeasurementAlreadyExists, t.charge_measurement as ChargeMeasurement, 0 as IsPrepaid, 0 as PrepaidAmount,
+  (select m.model from appliance_models m where m.model_number = p.external_key) as ApplianceCommercialCode
 from tasks t left join appliances p on p.id = t.appliance_id left join customers c on c.id = t.customer_id
 
 -- query EvveTra.Sql.SE.task.sync.QrBOM_List

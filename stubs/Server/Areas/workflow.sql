@@ -319,7 +319,7 @@ insert into task_type_params values
   (4, 'HOME_BACK_TRAVEL_TIME', '1');
 
 insert into appliances values
-  (3101, 10054, 2001, null, 'Washing machine WTE 8440', 'A-3101', 'SN-WTE-0815', 'D-3101', '859991523010', 'Washing machine 8 kg', 'LAUNDRY', 'Washing machine', 'Bathroom',
+  (3101, 10054, 2001, null, 'Washing machine WTE 8440', 'A-3101', '215400815', 'D-3101', '859991523010', 'Washing machine 8 kg', 'LAUNDRY', 'Washing machine', 'Bathroom',
     '2022-04-12 00:00:00', null, null);
 
 -- Whether a task needs the safety measurement, and what it has (saveMeasurementTaskAttachment
@@ -354,6 +354,14 @@ insert into report_templates (id, task_type_id, report_template_id, name, descri
     printable, mot_template, mot_instance, form_template_id, show_sequence) values
   (9401, 4, 301, 'ServiceReport', 'Service report', 301, 150, 180, 1, 1, 1, 1, 0, 0, 7001, 1),
   (9402, 4, 10, 'HoldReason', 'Reason for the hold', 10, 150, 160, 0, 0, 0, 0, 1, 0, null, 2);
+
+-- The service visit with the SAR report of Belgium (task type 6): its hold's report list holds the
+-- SAR report (type 175, optional, no signature), whose PDF the list previews.
+insert into task_types values
+  (6, 'Service visit with SAR', 'SRB', 'SERVICE', 'SERVICE-SAR', 'Service visit with SAR', '#996633', 1, 6, 1);
+insert into report_templates (id, task_type_id, report_template_id, name, description, type, source_status, destination_status, mandatory, signature, signature_mandatory,
+    printable, mot_template, mot_instance, form_template_id, show_sequence) values
+  (9403, 6, 175, 'SarBE', 'Service report (SAR)', 175, 150, 160, 0, 0, 0, 1, 1, 0, null, 1);
 
 -- The slots offered for the service visit's next appointment (slot type 10).
 insert into appointment_slots (task_id, start_dt, end_dt, slot_type) values
@@ -416,6 +424,46 @@ insert into lov_entries (id, group_id, text, text_it, text_en, text_fr, text_de,
   (1901502, 19015, 'Safety measurement', 'Misura di sicurezza', 'Safety measurement', 'Mesure de sécurité', 'Sicherheitsmessung', '781911301361', '35.00', 2),
   (1901601, 19016, 'Parking fee', 'Parcheggio', 'Parking fee', 'Parking', 'Parkgebühr', 'PARK', '8.00', 1);
 
+-- Lists of values of the SAR report of Belgium (master type SAR_BE; its notes from SAR_CH, its
+-- compliance from COMPLIANCE_VALUE): the code of the tax is its rate; additionalinfo of a travel,
+-- work or additional cost is its price, of a billing code the days after the purchase it applies
+-- from and until (-1: open); a billing code starting with T is charged (at least MIN_SAR_VALUE_BE),
+-- the others are warranty (BILLINGCODE_WARRANTY).
+insert into lov_groups values
+  (19101, 'SAR_BE', 'SIRIAS_COMPONENT_CODE', 1),
+  (19102, 'SAR_BE', 'SIRIAS_DEFECT_CONDITION', 1),
+  (19103, 'SAR_BE', 'SIRIAS_RECLAMATION', 1),
+  (19104, 'SAR_BE', 'REPORT_TYPE', 1),
+  (19105, 'SAR_BE', 'PAYMENT_METHOD', 1),
+  (19106, 'SAR_BE', 'TAX', 1),
+  (19107, 'SAR_BE', 'TTFR', 1),
+  (19108, 'SAR_BE', 'WTFR', 1),
+  (19109, 'SAR_BE', 'ADDITIONAL_COST', 1),
+  (19110, 'SAR_BE', 'SAR_FC_CODE', 1),
+  (19111, 'SAR_BE', 'MAXFR', 1),
+  (19112, 'SAR_BE', 'REPORT_CODE', 1),
+  (19113, 'SAR_BE', 'ACCOUNTFR', 1),
+  (19114, 'SAR_CH', 'SAR_NOTICES', 1),
+  (19115, 'COMPLIANCE_VALUE', 'COMPLIANCE_VALUE', 1);
+insert into lov_entries (id, group_id, text, text_it, text_en, text_fr, text_de, code, additionalinfo, showsequence) values
+  (1910101, 19101, 'Drain pump', 'Pompa di scarico', 'Drain pump', 'Pompe de vidange', 'Laugenpumpe', 'PUMP', null, 1),
+  (1910201, 19102, 'Blocked', 'Bloccato', 'Blocked', 'Bloqué', 'Blockiert', 'BLOCKED', null, 1),
+  (1910301, 19103, 'Does not spin', 'Non centrifuga', 'Does not spin', 'N''essore pas', 'Schleudert nicht', 'NOSPIN', null, 1),
+  (1910401, 19104, 'Invoice', 'Fattura', 'Invoice', 'Facture', 'Rechnung', 'BI', null, 1),
+  (1910402, 19104, 'Quotation', 'Preventivo', 'Quotation', 'Devis', 'Kostenvoranschlag', 'EC', null, 2),
+  (1910501, 19105, 'Cash', 'Contanti', 'Cash', 'Espèces', 'Bar', 'C', null, 1),
+  (1910601, 19106, '21', '21', '21', '21', '21', '21', null, 1),
+  (1910701, 19107, 'Travel flat rate', 'Forfait viaggio', 'Travel flat rate', 'Forfait déplacement', 'Reisepauschale', 'TT1', '45.00', 1),
+  (1910801, 19108, 'Work flat rate', 'Forfait lavoro', 'Work flat rate', 'Forfait travail', 'Arbeitspauschale', 'WT1', '60.00', 1),
+  (1910901, 19109, 'Parking fee', 'Parcheggio', 'Parking fee', 'Parking', 'Parkgebühr', 'PARK', '8.00', 1),
+  (1911001, 19110, 'Out of warranty', 'Fuori garanzia', 'Out of warranty', 'Hors garantie', 'Ausser Garantie', 'T1', '730,-1', 1),
+  (1911002, 19110, 'Warranty', 'Garanzia', 'Warranty', 'Garantie', 'Garantie', 'W', '0,730', 2),
+  (1911101, 19111, 'Up to 150', 'Fino a 150', 'Up to 150', 'Jusqu''à 150', 'Bis 150', 'M150', null, 1),
+  (1911201, 19112, 'Goodwill', 'Cortesia', 'Goodwill', 'Geste commercial', 'Kulanz', 'G', null, 1),
+  (1911301, 19113, 'Account 619', 'Conto 619', 'Account 619', 'Compte 619', 'Konto 619', '619', null, 1),
+  (1911401, 19114, 'Customer advised to clean the filter', 'Pulire il filtro', 'Customer advised to clean the filter', 'Nettoyer le filtre', 'Filter reinigen', 'FILTER', null, 1),
+  (1911501, 19115, 'Compliant', 'Conforme', 'Compliant', 'Conforme', 'Konform', 'Y', null, 1);
+
 -- The grants and parameters that the workflow jobs ask for.
 insert into profile_grants values
   ('TECHNICIAN', 'MonoMOT.P2C_OFFER_CREATION_ALLOWED', 'w'),
@@ -425,7 +473,9 @@ insert into profile_grants values
 -- Keys as the client looks them up: the type "MonoMOT" and the key (ParametersStorage.Get).
 insert into parameters (param_type, param_name, value) values
   ('MonoMOT', 'ENABLE_SAFETYTEST', '1'),
-  ('MonoMOT', 'ENABLE_MACHINE_BLOCKED', '1');
+  ('MonoMOT', 'ENABLE_MACHINE_BLOCKED', '1'),
+  ('MonoMOT', 'BILLINGCODE_WARRANTY', 'W'),
+  ('MonoMOT', 'MIN_SAR_VALUE_BE', '50.00');
 
 -- query EvveTra.Sql.SE.logistics.purchaseOrders.QrWcPreorderingMaterials
 select p.id as preorderMaterialId, p.quantity as quantity, p.status as status, p.username as username,
