@@ -127,9 +127,11 @@ namespace Tests.WelveVik
 		{
 			WaitFor(() => Stack.Dialogs.Count > 0 && Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)");
 			var message = XApplication.Instance.GetLastDialogWrapper()?.GetModel() as YesNoCancelDialogVM;
+			var dialog = Stack.Dialogs.LastOrDefault();
 			if (message != null)
 				XApplication.Instance.CloseDialog(message);
-			WaitFor(() => Stack.Dialogs.Count == 0);
+			// Gone, while another dialog that the program opened meanwhile may stay.
+			WaitFor(() => message == null ? Stack.Dialogs.Count == 0 : !Stack.Dialogs.Contains(dialog));
 			return message?.Message;
 		}
 
@@ -201,7 +203,8 @@ namespace Tests.WelveVik
 			Enter(login, "user", "Username", user);
 			Enter(login, "password", "Password", password);
 			Click(login, "login", "LoginCommand");
-			WaitFor(() => Screen() != "LoginViewModel" || Stack.Dialogs.Count > 0, 60);
+			// No screen is on top while the program changes the whole stack after the login.
+			WaitFor(() => Screen() != "LoginViewModel" && Screen() != "" || Stack.Dialogs.Count > 0, 60);
 		}
 	}
 }
