@@ -494,7 +494,7 @@ namespace Tests.WelveVik
 			Fact("barcode taken: " + Message());
 			Set(summary, "barcode", "Barcode", "PB-2001");
 			MenuCommand("Send");
-			WaitFor(() => Stack.Last.Model != vm && PackageboxManager.Instance.PackageBox.Val.ElementInTheBox.Count == 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 60);
+			WaitFor(() => Stack.Last.Model != vm && (PackageboxManager.Instance.PackageBox?.Val?.ElementInTheBox?.Count ?? 0) == 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 60);
 			Fact("sent: box empty, box screen left");
 		}
 
