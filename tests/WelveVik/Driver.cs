@@ -203,8 +203,14 @@ namespace Tests.WelveVik
 			Enter(login, "user", "Username", user);
 			Enter(login, "password", "Password", password);
 			Click(login, "login", "LoginCommand");
-			// No screen is on top while the program changes the whole stack after the login.
-			WaitFor(() => Screen() != "LoginViewModel" && Screen() != "" || Stack.Dialogs.Count > 0, 60);
+			LoginEnded();
 		}
+
+		/// <summary>
+		/// Waits for the end of a login: the first screen after it (none is on top while the program
+		/// changes the whole stack), or the program's message over the login screen.
+		/// </summary>
+		public static void LoginEnded() => WaitFor(() => Screen() != "LoginViewModel" && Screen() != ""
+			|| XApplication.Instance.GetLastDialogWrapper()?.GetModel() is YesNoCancelDialogVM, 60);
 	}
 }

@@ -357,7 +357,7 @@ namespace Tests.WelveVik
 			WaitFor(() => vm.Profiles.Count > 1 && MLApplication.MLInstance.MonoService == null);
 			Enter(login, "profile", "Profile", profile);
 			Click(login, "login", "LoginCommand");
-			WaitFor(() => Screen() != "LoginViewModel" || Stack.Dialogs.Count > 0, 60);
+			LoginEnded();
 			LoggedIn(user);
 		}
 

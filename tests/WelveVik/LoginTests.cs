@@ -146,7 +146,7 @@ namespace Tests.WelveVik
 			WaitFor(() => vm.Profiles.Count == 2 && MLApplication.MLInstance.MonoService == null);
 			Enter(login, "profile", "Profile", "TECHNICIAN");
 			Click(login, "login", "LoginCommand");
-			WaitFor(() => Screen() != "LoginViewModel" || Stack.Dialogs.Count > 0, 60);
+			LoginEnded();
 			WaitFor(() => Lists() != "" && CodeList() != "" && CodeMap() != "", 60);
 			Fact("user: " + MLApplication.MLInstance.ResourceModel.UserInfo?.Username + ", lists of values: " + Lists());
 			Fact("code list: " + CodeList());
@@ -259,7 +259,7 @@ namespace Tests.WelveVik
 				Fact("code field: " + vm.SecondFactorEnabled + ", screen: " + Screen());
 				Enter(login, "secondFactor", "SecondFactor", new OtpNet.Totp(OtpNet.Base32Encoding.ToBytes(OtpSecret)).ComputeTotp());
 				Click(login, "login", "LoginCommand");
-				WaitFor(() => Screen() != "LoginViewModel" || Stack.Dialogs.Count > 0, 60);
+				LoginEnded();
 				Fact("logged in: " + (MLApplication.MLInstance.ResourceModel.UserInfo?.Username == "otp" && Screen() != "LoginViewModel"));
 			}
 			finally
@@ -285,7 +285,7 @@ namespace Tests.WelveVik
 				Fact("profiles: " + string.Join(", ", vm.Profiles) + ", screen: " + Screen());
 				Enter(login, "profile", "Profile", "DISPATCHER");
 				Click(login, "login", "LoginCommand");
-				WaitFor(() => Screen() != "LoginViewModel" || Stack.Dialogs.Count > 0, 60);
+				LoginEnded();
 				Fact("logged in: " + (MLApplication.MLInstance.ResourceModel.UserInfo?.Username == "multi" && Screen() != "LoginViewModel")
 					+ ", profile: " + MLApplication.MLInstance.ResourceModel.UserInfo?.Profile);
 			}
