@@ -114,11 +114,24 @@ namespace Tests.WelveVik
 		public static void WaitFor(Func<bool> condition, int seconds = 30)
 		{
 			var clock = Stopwatch.StartNew();
-			while (!condition())
+			while (!Holds(condition))
 			{
 				if (clock.Elapsed > TimeSpan.FromSeconds(seconds))
 					throw new TimeoutException();
 				System.Threading.Thread.Sleep(20);
+			}
+		}
+
+		/// <summary>A condition that read the program's state while the program changed it (a list being filled, a screen being replaced) is asked again.</summary>
+		private static bool Holds(Func<bool> condition)
+		{
+			try
+			{
+				return condition();
+			}
+			catch (Exception e) when (e is InvalidOperationException || e is NullReferenceException)
+			{
+				return false;
 			}
 		}
 

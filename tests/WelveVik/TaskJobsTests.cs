@@ -1014,7 +1014,9 @@ namespace Tests.WelveVik
 			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == 1401, 60);
 			Fact("active: " + MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask.Id);
 			WaitFor(() => MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Any(p => p.Id == 9601 && p.Status == 930));
-			Fact("project tasks: " + string.Join(", ", MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Select(p => p.Id + " of " + p.TaskId + " (" + p.Status + ")")));
+			string projectTasks = null;
+			WaitFor(() => (projectTasks = string.Join(", ", MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.Select(p => p.Id + " of " + p.TaskId + " (" + p.Status + ")"))) != null);
+			Fact("project tasks: " + projectTasks);
 		}
 
 		/// <summary>Selects the allocation 9601 on the list's page (its row), waits for the task's overview and goes back to the list.</summary>
