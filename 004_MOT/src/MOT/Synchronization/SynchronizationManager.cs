@@ -436,13 +436,6 @@ namespace MOT.Synchronization
         private static Dictionary<string, DateTime> Dates()
         {
             if (_dates != null) return _dates;
-            // The dates are the database's: clearing it (ClearAll, also while no manager exists to
-            // be reset) drops them here too.
-            if (!_watchingDatabase && MLApplication.MLInstance?.DB != null)
-            {
-                MLApplication.MLInstance.DB.DatabaseEventNotification += OnDatabaseEvent;
-                _watchingDatabase = true;
-            }
             _dates = new Dictionary<string, DateTime>();
             ExecDates(db =>
             {
@@ -456,8 +449,6 @@ namespace MOT.Synchronization
             });
             return _dates;
         }
-
-        private static bool _watchingDatabase;
 
         private static void OnDatabaseEvent(object sender, MOT.DB.DatabaseEvent e)
         {
@@ -474,12 +465,7 @@ namespace MOT.Synchronization
             {
                 // A cleared database (clear cache at the login screen, where no manager is there
                 // to Reset) has lost the dates: the next requests ask for all data.
-                db.DatabaseEventNotification += (sender, e) =>
-                {
-                    if (e.EventType == MOT.DB.DatabaseEventType.DBCleared)
-                        lock (DatesLock)
-                            _dates = null;
-                };
+                db.DatabaseEventNotification += OnDatabaseEvent;
                 _watchingClear = true;
             }
             try
