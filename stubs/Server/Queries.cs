@@ -150,9 +150,7 @@ namespace Server
 						foreach (var subRow in sub.Item2.Rows.Where(r => r[column] != null && Convert.ToInt64(r[column]) == id))
 							text.Append('\n').Append(string.Join("|", subRow));
 				}
-				var hasher = new Crc32Hasher();
-				hasher.Update(Encoding.UTF8.GetBytes(text.ToString()));
-				crcs[id] = (long)hasher.Value;
+				crcs[id] = Store.Crc(text.ToString());
 			}
 			var changed = new HashSet<long>(crcs.Where(c => !known.TryGetValue(c.Key, out var crc) || crc != c.Value).Select(c => c.Key));
 			answer.Add(new XElement("crcs",

@@ -131,6 +131,14 @@ namespace Server
 			}
 		}
 
+		/// <summary>The CRC-32 of a text (UTF-8): the hash that the stand-in's answers give their rows.</summary>
+		public static long Crc(string text)
+		{
+			var hasher = new EvviRel.AppBase.Utilities.Crc32Hasher();
+			hasher.Update(System.Text.Encoding.UTF8.GetBytes(text));
+			return (long)hasher.Value;
+		}
+
 		public static DateTime? Date(object stored)
 		{
 			if (stored == null)

@@ -85,7 +85,7 @@ namespace Server
 		/// </summary>
 		private static MSyncResult DatabaseFile(Call call, MSyncRequest request, string alias, long hash, DateTime syncDate, params (string Create, string Name, Table Rows)[] tables)
 		{
-			var name = alias + "-" + Hash(string.Join("\n", tables.Select(t => t.Create + "\n" + Hash(t.Rows)))).ToString(CultureInfo.InvariantCulture) + ".db";
+			var name = alias + "-" + Store.Crc(string.Join("\n", tables.Select(t => t.Create + "\n" + Hash(t.Rows)))).ToString(CultureInfo.InvariantCulture) + ".db";
 			lock (call.Server.Files)
 				if (!call.Server.Files.ContainsKey(name))
 					call.Server.Files[name] = Database(alias, tables);
@@ -151,7 +151,7 @@ namespace Server
 			foreach (var row in partitions.Rows)
 			{
 				var id = (int)(long)row[0];
-				var hash = Hash(string.Join("|", row));
+				var hash = Store.Crc(string.Join("|", row));
 				if (!held.TryGetValue(id, out var heldHash) || heldHash != hash)
 					list.Add(new MSyncObject { Id = id, Hash = hash, Value = new MSchedulerPartition { Id = id, Name = (string)row[1], Regions = new List<MRegion>() } });
 			}
@@ -202,14 +202,7 @@ namespace Server
 
 		private static long Hash(Table table)
 		{
-			return Hash(string.Join("\n", table.Rows.Select(r => string.Join("|", r.Select(v => Convert.ToString(v, CultureInfo.InvariantCulture))))));
-		}
-
-		private static long Hash(string text)
-		{
-			var hasher = new Crc32Hasher();
-			hasher.Update(Encoding.UTF8.GetBytes(text));
-			return (long)hasher.Value;
+			return Store.Crc(string.Join("\n", table.Rows.Select(r => string.Join("|", r.Select(v => Convert.ToString(v, CultureInfo.InvariantCulture))))));
 		}
 	}
 }

@@ -60,13 +60,6 @@ namespace Server
 			return Convert.ToInt32(van);
 		}
 
-		private static long Hash(string text)
-		{
-			var hasher = new Crc32Hasher();
-			hasher.Update(Encoding.UTF8.GetBytes(text));
-			return (long)hasher.Value;
-		}
-
 		private static string Text(IEnumerable<Dictionary<string, object>> rows)
 		{
 			return string.Join("\n", rows.Select(r => string.Join("|", r.Values.Select(v => Convert.ToString(v, CultureInfo.InvariantCulture)))));
@@ -585,7 +578,7 @@ namespace Server
 			foreach (var row in open)
 			{
 				var id = Convert.ToInt32(row["Id"]);
-				var hash = Hash(Text(new[] { row }) + "\n" + Text(call.Store.Rows("select * from delivery_line_view where DeliveryId = @id order by LineNumber", new { id })));
+				var hash = Store.Crc(Text(new[] { row }) + "\n" + Text(call.Store.Rows("select * from delivery_line_view where DeliveryId = @id order by LineNumber", new { id })));
 				if (!held.TryGetValue(id, out var heldHash) || heldHash != hash)
 					result.SyncList.Add(new MSyncObject { Id = id, Hash = hash, Value = Delivery(call.Store, row) });
 			}

@@ -47,9 +47,7 @@ namespace Server
 		/// <summary>A hash of a row's values, as the sync keys compare them with the client's.</summary>
 		public static long Hash(IEnumerable<object> values)
 		{
-			var hasher = new Crc32Hasher();
-			hasher.Update(Encoding.UTF8.GetBytes(string.Join("|", values)));
-			return (long)hasher.Value;
+			return Store.Crc(string.Join("|", values));
 		}
 
 		/// <summary>

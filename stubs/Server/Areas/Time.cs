@@ -213,9 +213,7 @@ namespace Server
 				foreach (var activity in calendar.WorkActivities)
 					text.Append('|').Append(activity.Status).Append('@').Append(activity.Time);
 			}
-			var hasher = new Crc32Hasher();
-			hasher.Update(Encoding.UTF8.GetBytes(text.ToString()));
-			return (long)hasher.Value;
+			return Store.Crc(text.ToString());
 		}
 
 		/// <summary>
