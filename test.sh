@@ -12,7 +12,8 @@ passed=0; failed=0; skipped=0; report=""
 run() {
   local out line total errors fail skip
   out=$(mktemp)
-  xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noappdomain -parallel none "$@" 2>&1 | tee "$out"
+  # A runner that hangs on its way out after its summary is stopped; its summary still counts.
+  timeout -k 10 1200 xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noappdomain -parallel none "$@" 2>&1 | tee "$out"
   line=$(grep -oP 'Total: \d+, Errors: \d+, Failed: \d+, Skipped: \d+' "$out" | tail -1)
   report+=$(grep -F '[FAIL]' "$out" | sed 's/^/\n/')
   if [ -z "$line" ]; then failed=$((failed + 1)); report+=$'\n'"no result: $*"; return; fi
