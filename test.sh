@@ -8,6 +8,9 @@ export MONO_IOMAP=all
 dotnet build EvveTra.sln -nologo -clp:NoSummary -v:q || { echo "build failed"; exit 1; }
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
+# The Windows program keeps its local data under LocalApplicationData: one folder a clone, so that
+# two clones' runs on one machine do not share it.
+export XDG_DATA_HOME="$PWD/tests/bin/data"
 passed=0; failed=0; skipped=0; report=""
 run() {
   local out line total errors fail skip
