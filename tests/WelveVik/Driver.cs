@@ -101,7 +101,37 @@ namespace Tests.WelveVik
 		public static void Enter(string pageId, string element, string path, string value)
 		{
 			Call(pageId, "bindKoObservable", element, path);
+			Update(pageId, element, value);
+		}
+
+		/// <summary>
+		/// Sets the bound element's value as the page does when the user types, and returns once the
+		/// view model holds it (called off the UI thread, the program queues the write as an event).
+		/// </summary>
+		public static void Update(string pageId, string element, string value)
+		{
 			Call(pageId, "updateProperty", element, value);
+			Settled();
+		}
+
+		/// <summary>
+		/// Waits until the program's events queued so far have run, and those that they queued in
+		/// turn (a page's command runs as an event that queues the command's own): the program runs
+		/// its events one after the other, so an event queued now runs after them.
+		/// </summary>
+		public static void Settled()
+		{
+			for (int pass = 0; pass < 3; pass++)
+			{
+				var done = new System.Threading.ManualResetEventSlim();
+				global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler((ev, result) =>
+				{
+					done.Set();
+					return null;
+				}));
+				if (!done.Wait(TimeSpan.FromSeconds(60)))
+					throw new TimeoutException();
+			}
 		}
 
 		/// <summary>Binds the page's element to a command of the view model and executes it, as a click does.</summary>

@@ -218,7 +218,7 @@ namespace Tests.WelveVik
 			Enter(page, "newpasswordconfirmed", "NewPasswordConfirmed", "secret2");
 			// The page's action bar runs the screen's menu command (OK).
 			vm.Menus.First().Execute(null);
-			LoginTests.Settled();
+			Settled();
 			Fact("error: " + vm.ErrorMsg);
 			Enter(page, "actualpassword", "ActualPassword", "secret");
 			// Pressed again later than the command's guard against a double press (200 ms).
@@ -253,13 +253,13 @@ namespace Tests.WelveVik
 				var vm = (SwitchUserViewModel)Stack.Last.Model;
 				Enter(page, "username", "Username", "multi");
 				Click(page, "switch", "SwitchCommand");
-				LoginTests.Settled();
+				Settled();
 				// The program stops its communication while the user chooses.
 				WaitFor(() => vm.Profiles.Count == 2 && MLApplication.MLInstance.MonoService == null);
 				Fact("profiles: " + string.Join(", ", vm.Profiles));
 				Enter(page, "profile", "Profile", "TECHNICIAN");
 				Click(page, "switch", "SwitchCommand");
-				LoginTests.Settled();
+				Settled();
 				MenuShown();
 				var user = MLApplication.MLInstance.ResourceModel.UserInfo;
 				Fact("user: " + user?.Username + ", profile: " + user?.Profile + ", menu: " + (Stack.MainMenu != null));
@@ -285,7 +285,7 @@ namespace Tests.WelveVik
 				Fact("profiles: " + string.Join(", ", vm.Profiles));
 				Enter(page, "profile", "NewProfile", "DISPATCHER");
 				Click(page, "switch", "SwitchCommand");
-				LoginTests.Settled();
+				Settled();
 				MenuShown();
 				Fact("profile: " + MLApplication.MLInstance.ResourceModel.UserInfo?.Profile + ", menu: " + (Stack.MainMenu != null));
 			}
@@ -301,7 +301,7 @@ namespace Tests.WelveVik
 			MenuShown();
 			var before = TaskSync.LastActiveTaskSync;
 			Menu("ForceSynchronizeActiveTaskCommand");
-			LoginTests.Settled();
+			Settled();
 			Fact("active task synchronised: " + (TaskSync.LastActiveTaskSync > before));
 		}
 
@@ -353,7 +353,7 @@ namespace Tests.WelveVik
 			Enter(login, "user", "Username", user);
 			Enter(login, "password", "Password", "secret");
 			Click(login, "login", "LoginCommand");
-			LoginTests.Settled();
+			Settled();
 			WaitFor(() => vm.Profiles.Count > 1 && MLApplication.MLInstance.MonoService == null);
 			Enter(login, "profile", "Profile", profile);
 			Click(login, "login", "LoginCommand");
@@ -369,7 +369,7 @@ namespace Tests.WelveVik
 		public static void MenuShown()
 		{
 			// What the login queued (the sync, then the screens it forces) has run first.
-			LoginTests.Settled();
+			Settled();
 			var ui = new System.Threading.ManualResetEventSlim();
 			MLApplication.MLInstance.PostponeExecuteInUI(() => ui.Set());
 			ui.Wait(TimeSpan.FromSeconds(30));
@@ -414,7 +414,7 @@ namespace Tests.WelveVik
 				if (round == 0)
 					Fact("settings page: " + Browser.LoadFrame(settings.Item2 + "?page_id=" + settings.Item1).Contains("ServerAddresses"));
 				Fact("address shown: " + Call(settings.Item1, "bindKoObservable", "address", "ServerAddress").Trim('"'));
-				Call(settings.Item1, "updateProperty", "address", round == 0 ? "" : (string)System.AppDomain.CurrentDomain.GetData("address"));
+				Update(settings.Item1, "address", round == 0 ? "" : (string)System.AppDomain.CurrentDomain.GetData("address"));
 				Click(settings.Item1, "back", "BackCommand");
 				WaitFor(() => Stack.Last.Model == loginVm);
 				// The settings' change notifications raised off the UI thread reach the login screen

@@ -295,25 +295,5 @@ namespace Tests.WelveVik
 				AtLoginScreen();
 			}
 		}
-
-		/// <summary>
-		/// Waits until the program's events queued so far have run, and those that they queued in
-		/// turn (a page's command runs as an event that queues the command's own): the program runs
-		/// its events one after the other, so an event queued now runs after them.
-		/// </summary>
-		public static void Settled()
-		{
-			for (int pass = 0; pass < 3; pass++)
-			{
-				var done = new ManualResetEventSlim();
-				MApplication.Instance.Platform.ExecuteEvent(new MEventHandler((ev, result) =>
-				{
-					done.Set();
-					return null;
-				}));
-				if (!done.Wait(TimeSpan.FromSeconds(60)))
-					throw new TimeoutException();
-			}
-		}
 	}
 }

@@ -701,20 +701,7 @@ namespace Tests.WelveVik
 				.LastOrDefault(d => d.NegativeButtonVisible || d.CancelButtonVisible)) != null);
 			question.YesCommand.Execute(null);
 			WaitFor(() => Stack.Dialogs.ToList().All(d => d.Proxy?.WebViewHandler?.ViewModel != question));
-			Drain();
-		}
-
-		/// <summary>
-		/// Waits until the program's event queue has run what was queued so far (a confirmed
-		/// command's handlers run there one after another; the dialog closes before they end).
-		/// </summary>
-		private static void Drain()
-		{
-			var done = new System.Threading.ManualResetEvent(false);
-			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null,
-				(ev, result) => global::EvviRel.AppBase.EventResult.OK(null), (ev, result) => done.Set()), null);
-			if (!done.WaitOne(120000))
-				throw new System.TimeoutException("event queue");
+			Settled();
 		}
 
 		/// <summary>
@@ -854,7 +841,7 @@ namespace Tests.WelveVik
 			Confirm();
 			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101)?.Status == 160, 60);
 			Fact("on hold: " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Status);
-			Drain();
+			Settled();
 		}
 
 		/// <summary>Runs the action on the program's UI thread, as a click on its window does.</summary>
@@ -1184,6 +1171,10 @@ namespace Tests.WelveVik
 		private static void PutTaskIntoWorkbasket()
 		{
 			Ready();
+			// The store's change (in work) is in the program before the task is put in: a round that
+			// brings it meanwhile stores the task again between the put-in's removal of the task
+			// and its storing in the workbasket (TasksModel.PutNewTaskInWorkBasket refuses it then).
+			Sync();
 			var overview = OpenActiveTask();
 			var shown = Script("addScreen(").Count(s => s.Contains(MLTasksListViewModel.Html));
 			Fact("put in visible: " + RunMenu(overview, "Put in workbasket"));

@@ -438,8 +438,8 @@ namespace Tests.WelveVik
 					Fact("page: " + Browser.LoadFrame(scanner.Item2 + "?page_id=" + scanner.Item1).Contains("ScanSuffix")
 						+ ", suffixes: " + string.Join(", ", ((global::MOT.ViewModel.InventoryCounting.BarcodeScannerConfig)Stack.Last.Model).PredefinedSuffix.Select(s => s.Text)));
 					Fact("shown: " + Call(scanner.Item1, "bindKoObservable", "prefix", "ScanPrefix").Trim('"') + ", " + Call(scanner.Item1, "bindKoObservable", "suffix", "ScanSuffix").Trim('"'));
-					Call(scanner.Item1, "updateProperty", "prefix", "]C1");
-					Call(scanner.Item1, "updateProperty", "suffix", "\t");
+					Update(scanner.Item1, "prefix", "]C1");
+					Update(scanner.Item1, "suffix", "\t");
 					WaitFor(() => MLApplication.MLInstance.Preferences.GetStoredValue("BARCODESCANNER_SUFFIX", "#") == "\t");
 					Fact("stored: " + MLApplication.MLInstance.Preferences.GetStoredValue("BARCODESCANNER_PREFIX", "") + ", " + MLApplication.MLInstance.Preferences.GetStoredValue("BARCODESCANNER_SUFFIX", "#"));
 				}
@@ -448,8 +448,8 @@ namespace Tests.WelveVik
 					Fact("shown again: " + Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Call(scanner.Item1, "bindKoObservable", "prefix", "ScanPrefix"))
 						+ ", " + Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Call(scanner.Item1, "bindKoObservable", "suffix", "ScanSuffix")));
 					// The settings as they were: no prefix, the suffix "#".
-					Call(scanner.Item1, "updateProperty", "prefix", "");
-					Call(scanner.Item1, "updateProperty", "suffix", "#");
+					Update(scanner.Item1, "prefix", "");
+					Update(scanner.Item1, "suffix", "#");
 					WaitFor(() => MLApplication.MLInstance.Preferences.GetStoredValue("BARCODESCANNER_SUFFIX", "") == "#");
 				}
 				XApplication.Instance.BackToPreviousScreen();

@@ -977,7 +977,7 @@ namespace Tests.WelveVik
 				Enter(login, "user", "Username", "flow");
 				Enter(login, "password", "Password", "secret");
 				Click(login, "login", "LoginCommand");
-				LoginTests.Settled();
+				Settled();
 				try
 				{
 					WaitFor(() => Screen() != "" && Screen() != "LoginViewModel", 30);

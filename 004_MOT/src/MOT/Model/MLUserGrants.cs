@@ -491,6 +491,8 @@ namespace MOT.Model {
         public void DropSyncManager()
         {
             EvviRel.AppBase.Log.Logger.info($"{this}.DropSyncManager!");
+            // The dropped manager's thread ends after its round instead of running on without a manager.
+            SynchronizationManager?.Stop();
             SynchronizationManager = null;
             OnPropertyChanged("SynchronizationManager");
         }

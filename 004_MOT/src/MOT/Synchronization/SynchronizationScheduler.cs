@@ -42,7 +42,7 @@ namespace MOT.Synchronization
 
         public virtual int GetPollIntervall()
         {
-            var lastSyncError = MLApplication.MLInstance.MOTModel.SynchronizationManager.LastSynchError;
+            var lastSyncError = MLApplication.MLInstance?.MOTModel?.SynchronizationManager?.LastSynchError == true;
 
             // A running active task allows the longer interval; without one polling is faster.
             var pollIntervall = MLApplication.MLInstance?.MOTModel?.TaskModel?.ActiveTask != null
