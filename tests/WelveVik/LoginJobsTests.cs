@@ -151,12 +151,14 @@ namespace Tests.WelveVik
 		}
 
 		// M37, M38: going offline from the menu: the stand-in switches the user at once
-		// (goOffline, QrOfflineStatus) and the program works offline; going online asks for the
-		// password again, then the stand-in switches back (goOnline) and the program is online.
+		// (goOffline, QrOfflineStatus) and the program works offline, its menu offering to go
+		// online; going online asks for the password again, then the stand-in switches back
+		// (goOnline), the program is online and its menu offers to go offline again.
 		[Fact]
 		public void GoOfflineAndOnline()
 		{
-			Assert.Equal(new[] { "offline: True", "password asked: True", "online: True" }, program.Run(GetType(), nameof(OfflineAndOnline)));
+			Assert.Equal(new[] { "offline: True", "menu: go online true, go offline false", "password asked: True", "online: True", "menu: go online false, go offline true" },
+				program.Run(GetType(), nameof(OfflineAndOnline)));
 			Assert.Equal("1,0", string.Join(",", program.Server.Store.Rows("select offline from offline_processes where username = 'tech' order by id desc limit 2")
 				.Select(r => r["offline"]).Reverse()));
 		}
@@ -314,6 +316,7 @@ namespace Tests.WelveVik
 			WaitFor(() => offline.IsOffline() && !offline.InTransition, 60);
 			Fact("offline: " + offline.IsOffline());
 			MenuShown();
+			Fact(OfflineMenu());
 			Menu("DisableOfflineModeCommand");
 			var password = DialogModel<UserAuthenticationViewModel>(d => true);
 			Fact("password asked: " + (password.Username == "tech"));
@@ -321,6 +324,15 @@ namespace Tests.WelveVik
 			password.LoginCommand.Execute(null);
 			WaitFor(() => !offline.IsOffline() && !offline.InTransition, 60);
 			Fact("online: " + !offline.IsOffline());
+			MenuShown();
+			Fact(OfflineMenu());
+		}
+
+		/// <summary>Which of the menu page's items of the offline mode are shown.</summary>
+		private static string OfflineMenu()
+		{
+			return "menu: go online " + Call(MenuPage(), "bindKoObservable", "online", "DisableOfflineModeCommand.IsVisible")
+				+ ", go offline " + Call(MenuPage(), "bindKoObservable", "offline", "EnableOfflineModeCommand.IsVisible");
 		}
 
 		private static void MenuCounters()

@@ -72,6 +72,7 @@ namespace MOT.Managers
     {
       MEventHandler h = new MEventHandler(GoOfflineBack, (ev, args) => 
       { 
+        MLApplication.MLInstance.MainMenuModel?.RefreshMenuVisibilities();
         MLApplication.MLInstance.PostponeExecuteInUI(() => 
           { 
             MLApplication.MLInstance.NavigateToInitialScreenAfterLogin(); 
@@ -334,6 +335,7 @@ namespace MOT.Managers
       {
         MEventHandler h = new MEventHandler(GoOnlineBack, (ev, args) => 
         { 
+          MLApplication.MLInstance.MainMenuModel?.RefreshMenuVisibilities();
           MLApplication.MLInstance.NavigateToInitialScreenAfterLogin(); 
         });
         MLApplication.MLInstance.ExecuteEvent(h);
