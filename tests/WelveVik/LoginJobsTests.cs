@@ -68,12 +68,13 @@ namespace Tests.WelveVik
 		}
 
 		// L6: the login screen's settings send the program's log files with the user name and
-		// password typed there (no session yet); the stand-in keeps them for that user.
+		// password typed there (no session yet); the stand-in keeps them for that user. A wrong
+		// password ends with the program's message of the stand-in's refusal.
 		[Fact]
 		public void SendLogFilesFromTheLoginSettings()
 		{
 			var before = LogFiles();
-			Assert.Equal(new[] { "message: Log files successfully sent" }, program.Run(GetType(), nameof(SendLogFromSettings)));
+			Assert.Equal(new[] { "message: Access denied", "message: Log files successfully sent" }, program.Run(GetType(), nameof(SendLogFromSettings)));
 			Assert.True(LogFiles() > before);
 		}
 
@@ -186,10 +187,13 @@ namespace Tests.WelveVik
 			var settings = AddedScreen("/settings/SettingsView.html", shown + 1).Item1;
 			WaitFor(() => Platform_Win.Controls.WebView.JsBridge.GetHandlerByPageId(settings) != null);
 			Enter(settings, "username", "Username", "tech");
-			Enter(settings, "password", "Password", "secret");
-			Click(settings, "send", "SendLogToServerCommand");
-			Fact("message: " + DialogModel<YesNoCancelDialogVM>(d => true).Message);
-			CloseDialogs();
+			foreach (var password in new[] { "nope", "secret" })
+			{
+				Enter(settings, "password", "Password", password);
+				Click(settings, "send", "SendLogToServerCommand");
+				Fact("message: " + DialogModel<YesNoCancelDialogVM>(d => true).Message);
+				CloseDialogs();
+			}
 			Click(settings, "back", "BackCommand");
 			WaitFor(() => Screen() == "LoginViewModel");
 		}

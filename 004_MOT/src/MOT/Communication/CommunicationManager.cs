@@ -944,17 +944,17 @@ namespace MOT.Communication
                 }
 
                 // On an expired session the message is kept so it can be resent after
-                // re-authentication. Re-authentication starts only when a session token or a
-                // long-token login exists.
-                if (SessionExpired(msg))
+                // re-authentication, which starts only when a session token or a long-token login
+                // exists; without one the message ends with its failure.
+                if (SessionExpired(msg)
+                    && (!string.IsNullOrEmpty(MLApplication.MLInstance.ResourceModel.UserInfo?.SessionToken)
+                        || MLApplication.MLInstance.IsResLoggedWithLongToken()))
                 {
                     msg.RetryCount--;
                     if (msg.RetryCount < 0)
                         msg.RetryCount = 0;
 
-                    if (!string.IsNullOrEmpty(MLApplication.MLInstance.ResourceModel.UserInfo?.SessionToken)
-                        || MLApplication.MLInstance.IsResLoggedWithLongToken())
-                        OnSessionExpired();
+                    OnSessionExpired();
 
                     return;
                 }
