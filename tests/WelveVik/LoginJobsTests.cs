@@ -8,6 +8,7 @@ using MOT;
 using MOT.Communication;
 using MOT.Managers;
 using MOT.Synchronization;
+using MOT.ViewModel.AppUpdate;
 using MOT.ViewModel.ChangePassword;
 using MOT.ViewModel.Login;
 using MOT.ViewModel.MainMenu;
@@ -76,6 +77,22 @@ namespace Tests.WelveVik
 			var before = LogFiles();
 			Assert.Equal(new[] { "message: Access denied", "message: Log files successfully sent" }, program.Run(GetType(), nameof(SendLogFromSettings)));
 			Assert.True(LogFiles() > before);
+		}
+
+		// L1: the login asks the stand-in for the version that the program must run; a newer one
+		// than the program's offers the mandatory update and the login goes no further.
+		[Fact]
+		public void LoginWithANewerServerVersionOffersTheUpdate()
+		{
+			program.Server.Store.Execute("update application_versions set version = '99.0.0.0', download_url = 'download/WelveVik.zip' where app_type = 135");
+			try
+			{
+				Assert.Equal(new[] { "update: 0.0.0.0 -> 99.0.0.0, mandatory: True, login screen: True" }, program.Run(GetType(), nameof(LoginWithNewerVersion)));
+			}
+			finally
+			{
+				program.Server.Store.Execute("update application_versions set version = '0.0.0.0', download_url = null where app_type = 135");
+			}
 		}
 
 		// C2: the configuration menu sends the log files after the user confirms, in the session.
@@ -196,6 +213,18 @@ namespace Tests.WelveVik
 			}
 			Click(settings, "back", "BackCommand");
 			WaitFor(() => Screen() == "LoginViewModel");
+		}
+
+		private static void LoginWithNewerVersion()
+		{
+			AtLoginScreen();
+			var login = LoginPage();
+			Enter(login, "user", "Username", "tech");
+			Enter(login, "password", "Password", "secret");
+			Click(login, "login", "LoginCommand");
+			var update = DialogModel<AppUpdateViewModel>(d => true);
+			Fact("update: " + update.CurrentVersion + " -> " + update.NewVersion + ", mandatory: " + update.MandatoryUpdate + ", login screen: " + (Screen() == "LoginViewModel"));
+			CloseDialogs();
 		}
 
 		private static void SendLogFromConfiguration()

@@ -258,6 +258,10 @@ insert into nls_texts values
 -- The identity provider stand-in (stubs/IdentityProvider) at its default address.
 insert into oidc_provider values ('http://127.0.0.1:8081', 'evvetra', 'evvetra-secret');
 
+-- The versions that the programs carry (verifyMotVersion, APPUPDATE): the Windows program (135, its
+-- assembly's version) and the Android program (140, its package's version name); no download.
+insert into application_versions values (135, '0.0.0.0', null), (140, '1.0', null);
+
 -- Lists of values of the screens that the jobs open (mastertype, grouptype as the screen asks).
 insert into lov_groups values
   (1001, 'TIME_ZONE', 'TIME_ZONE', 1),
