@@ -8,6 +8,7 @@ using MOT;
 using MOT.Communication;
 using MOT.Managers;
 using MOT.Synchronization;
+using MOT.ViewModel.AppUpdate;
 using MOT.ViewModel.ChangePassword;
 using MOT.ViewModel.Login;
 using MOT.ViewModel.MainMenu;
@@ -68,13 +69,30 @@ namespace Tests.WelveVik
 		}
 
 		// L6: the login screen's settings send the program's log files with the user name and
-		// password typed there (no session yet); the stand-in keeps them for that user.
+		// password typed there (no session yet); the stand-in keeps them for that user. A wrong
+		// password ends with the program's message of the stand-in's refusal.
 		[Fact]
 		public void SendLogFilesFromTheLoginSettings()
 		{
 			var before = LogFiles();
-			Assert.Equal(new[] { "message: Log files successfully sent" }, program.Run(GetType(), nameof(SendLogFromSettings)));
+			Assert.Equal(new[] { "message: Access denied", "message: Log files successfully sent" }, program.Run(GetType(), nameof(SendLogFromSettings)));
 			Assert.True(LogFiles() > before);
+		}
+
+		// L1: the login asks the stand-in for the version that the program must run; a newer one
+		// than the program's offers the mandatory update and the login goes no further.
+		[Fact]
+		public void LoginWithANewerServerVersionOffersTheUpdate()
+		{
+			program.Server.Store.Execute("update application_versions set version = '99.0.0.0', download_url = 'download/WelveVik.zip' where app_type = 135");
+			try
+			{
+				Assert.Equal(new[] { "update: 0.0.0.0 -> 99.0.0.0, mandatory: True, login screen: True" }, program.Run(GetType(), nameof(LoginWithNewerVersion)));
+			}
+			finally
+			{
+				program.Server.Store.Execute("update application_versions set version = '0.0.0.0', download_url = null where app_type = 135");
+			}
 		}
 
 		// C2: the configuration menu sends the log files after the user confirms, in the session.
@@ -151,12 +169,14 @@ namespace Tests.WelveVik
 		}
 
 		// M37, M38: going offline from the menu: the stand-in switches the user at once
-		// (goOffline, QrOfflineStatus) and the program works offline; going online asks for the
-		// password again, then the stand-in switches back (goOnline) and the program is online.
+		// (goOffline, QrOfflineStatus) and the program works offline, its menu offering to go
+		// online; going online asks for the password again, then the stand-in switches back
+		// (goOnline), the program is online and its menu offers to go offline again.
 		[Fact]
 		public void GoOfflineAndOnline()
 		{
-			Assert.Equal(new[] { "offline: True", "password asked: True", "online: True" }, program.Run(GetType(), nameof(OfflineAndOnline)));
+			Assert.Equal(new[] { "offline: True", "menu: go online true, go offline false", "password asked: True", "online: True", "menu: go online false, go offline true" },
+				program.Run(GetType(), nameof(OfflineAndOnline)));
 			Assert.Equal("1,0", string.Join(",", program.Server.Store.Rows("select offline from offline_processes where username = 'tech' order by id desc limit 2")
 				.Select(r => r["offline"]).Reverse()));
 		}
@@ -184,12 +204,27 @@ namespace Tests.WelveVik
 			var settings = AddedScreen("/settings/SettingsView.html", shown + 1).Item1;
 			WaitFor(() => Platform_Win.Controls.WebView.JsBridge.GetHandlerByPageId(settings) != null);
 			Enter(settings, "username", "Username", "tech");
-			Enter(settings, "password", "Password", "secret");
-			Click(settings, "send", "SendLogToServerCommand");
-			Fact("message: " + DialogModel<YesNoCancelDialogVM>(d => true).Message);
-			CloseDialogs();
+			foreach (var password in new[] { "nope", "secret" })
+			{
+				Enter(settings, "password", "Password", password);
+				Click(settings, "send", "SendLogToServerCommand");
+				Fact("message: " + DialogModel<YesNoCancelDialogVM>(d => true).Message);
+				CloseDialogs();
+			}
 			Click(settings, "back", "BackCommand");
 			WaitFor(() => Screen() == "LoginViewModel");
+		}
+
+		private static void LoginWithNewerVersion()
+		{
+			AtLoginScreen();
+			var login = LoginPage();
+			Enter(login, "user", "Username", "tech");
+			Enter(login, "password", "Password", "secret");
+			Click(login, "login", "LoginCommand");
+			var update = DialogModel<AppUpdateViewModel>(d => true);
+			Fact("update: " + update.CurrentVersion + " -> " + update.NewVersion + ", mandatory: " + update.MandatoryUpdate + ", login screen: " + (Screen() == "LoginViewModel"));
+			CloseDialogs();
 		}
 
 		private static void SendLogFromConfiguration()
@@ -314,6 +349,7 @@ namespace Tests.WelveVik
 			WaitFor(() => offline.IsOffline() && !offline.InTransition, 60);
 			Fact("offline: " + offline.IsOffline());
 			MenuShown();
+			Fact(OfflineMenu());
 			Menu("DisableOfflineModeCommand");
 			var password = DialogModel<UserAuthenticationViewModel>(d => true);
 			Fact("password asked: " + (password.Username == "tech"));
@@ -321,6 +357,15 @@ namespace Tests.WelveVik
 			password.LoginCommand.Execute(null);
 			WaitFor(() => !offline.IsOffline() && !offline.InTransition, 60);
 			Fact("online: " + !offline.IsOffline());
+			MenuShown();
+			Fact(OfflineMenu());
+		}
+
+		/// <summary>Which of the menu page's items of the offline mode are shown.</summary>
+		private static string OfflineMenu()
+		{
+			return "menu: go online " + Call(MenuPage(), "bindKoObservable", "online", "DisableOfflineModeCommand.IsVisible")
+				+ ", go offline " + Call(MenuPage(), "bindKoObservable", "offline", "EnableOfflineModeCommand.IsVisible");
 		}
 
 		private static void MenuCounters()
