@@ -86,12 +86,13 @@ namespace MOT.Synchronization
             mqr.AddSubRequest<QrTaskTypeParam>(QrTaskTypeParam.GetQueryRequest());
 
             mqr.AddSubRequest<QrTaskContact>(QrTaskContact.GetQueryRequest());
+            mqr.AddSubRequest<QrTaskRequiredInstrument>(QrTaskRequiredInstrument.GetQueryRequest());
 
             // Partial (without bundle), project task sync not used so return.
             if (partial)
             {
-                // In partial mode only task rows, time constraints, type parameters and contacts
-                // are requested; every later sub-request is skipped, so the fields filled from
+                // In partial mode only task rows, time constraints, type parameters, contacts and
+                // required instruments are requested; every later sub-request is skipped, so the fields filled from
                 // them in ParseResult hold whatever GetQueryList returns for a request that was
                 // never added.
                 return;
@@ -149,7 +150,6 @@ namespace MOT.Synchronization
             mqr.AddSubRequest<QrTaskRequiredMaterial>(QrTaskRequiredMaterial.GetQueryRequest());
             mqr.AddSubRequest<QrTaskRequiredMaterialAttachment>(QrTaskRequiredMaterialAttachment.GetQueryRequest());
             mqr.AddSubRequest<QrTaskRequiredService>(QrTaskRequiredService.GetQueryRequest());
-            mqr.AddSubRequest<QrTaskRequiredInstrument>(QrTaskRequiredInstrument.GetQueryRequest());
 
             // Goes through a virtual hook so a subclass can replace the notice query; it must stay
             // paired with GetTaskNoticeQryList, which reads the results back.
