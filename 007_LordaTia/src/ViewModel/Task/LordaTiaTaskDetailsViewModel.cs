@@ -672,7 +672,7 @@ namespace LordaTia.ViewModel.Task
         /// </summary>
         private EventResult OnEarlyActivateTaskPre(MEvent ev)
         {
-            if (MLApplication.MLInstance.ResourceModel.CurrentResourceCalendar.CalendarActivity.Absence)
+            if (MLApplication.MLInstance.ResourceModel.CurrentResourceCalendar?.CalendarActivity?.Absence == true)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"),
                     MApplication.Translate("Impossible_EarlyActivation", "EarlyActivation is not possible while you are in an absence-calendar"), MessageType.Error);
