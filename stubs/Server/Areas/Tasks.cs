@@ -79,15 +79,19 @@ namespace Server
 
 		/// <summary>
 		/// The tasks offered to plan (no technician, plannable), as partial tasks (id and hid) in the
-		/// order that the sorting code names (PRIORITY, DEADLINE, else the plan date).
+		/// order that the sorting code of the planning list (TASKLIST SORT_PLANNING) names: DATE the
+		/// plan date, DISTANCE the distance from the technician's van (as the availability check
+		/// reckons it).
 		/// </summary>
 		[Command("plannedTasks")]
 		private static object PlannedTasks(Call call)
 		{
-			var sorting = call.Param<string>(0) ?? "";
-			var order = sorting.IndexOf("PRIO", StringComparison.OrdinalIgnoreCase) >= 0 ? "priority, plan_dt"
-				: sorting.IndexOf("DEADLINE", StringComparison.OrdinalIgnoreCase) >= 0 ? "deadline_dt, id" : "plan_dt, id";
-			return call.Store.Rows("select id, hid from tasks where username is null and plannable = 1 order by " + order)
+			var sorting = call.Param<string>(0);
+			var order = sorting == "DATE" ? "t.plan_dt, t.id"
+				: sorting == "DISTANCE" ? "abs(t.latitude - v.latitude) * 111 + abs(t.longitude - v.longitude) * 70, t.id"
+				: throw new Failure("plannedTasks: unknown sorting " + sorting);
+			return call.Store.Rows("select t.id, t.hid from tasks t left join current_vans c on c.username = @user left join storage_locations v on v.id = c.van_id "
+					+ "where t.username is null and t.plannable = 1 order by " + order, new { user = call.User })
 				.Select(r => new MTask { Id = Convert.ToInt32(r["id"]), Hid = (string)r["hid"], PartialTask = true }).ToList();
 		}
 
@@ -99,7 +103,7 @@ namespace Server
 		private static object RetrieveSETaskList(Call call)
 		{
 			var request = call.Param<MTaskListDocRequest>(0);
-			return TaskListDocument(call, request, "t.username = @user", "Task list " + call.User);
+			return TaskListDocument(call, request, "t.username = @user", "Task list " + call.User, "tasklist-" + call.User);
 		}
 
 		/// <summary>
@@ -111,11 +115,13 @@ namespace Server
 		{
 			var request = call.Param<MTaskListDocRequest>(0);
 			return request.OnlyForResource
-				? TaskListDocument(call, request, "t.username = @user", "Task list " + call.User)
-				: TaskListDocument(call, request, "t.region in (select working_region from engineers where username = @user)", "Task list of the region");
+				? TaskListDocument(call, request, "t.username = @user", "Task list " + call.User, "tasklist-" + call.User)
+				: TaskListDocument(call, request, "t.region in (select working_region from engineers where username = @user)", "Task list of the region",
+					"tasklist-region-" + call.Store.Scalar("select group_concat(working_region, '-') from engineers where username = @user", new { user = call.User }));
 		}
 
-		private static MTaskListDocResponse TaskListDocument(Call call, MTaskListDocRequest request, string who, string title)
+		/// <summary>The list's PDF, named after what it lists (the name given) and its start date.</summary>
+		private static MTaskListDocResponse TaskListDocument(Call call, MTaskListDocRequest request, string who, string title, string listName)
 		{
 			var start = (request.StartDate ?? DateTime.Today);
 			DateTime? end = request.NumDays < 0 ? (DateTime?)null : start.AddDays(request.NumDays);
@@ -123,7 +129,7 @@ namespace Server
 				+ " and t.status < 180 and t.plan_dt >= @start and (@end is null or t.plan_dt < @end) order by t.plan_dt, t.id",
 				new { user = call.User, start, end });
 			Event(call, null, "taskListDocument", title + ": " + string.Join(",", rows.Select(r => r["id"])));
-			var name = "tasklist-" + start.ToString("yyyyMMdd");
+			var name = listName + "-" + start.ToString("yyyyMMdd");
 			if (rows.Count == 0)
 				return new MTaskListDocResponse { Name = name, Filename = name, FileExtension = "pdf", Size = 0 };
 			var body = Workflow.Pdf(title + ", from " + start.ToString("yyyy-MM-dd"), rows.Select(r => Store.Date(r["plan_dt"])?.ToString("yyyy-MM-dd HH:mm") + "  " + r["id"] + "  " + r["description"] + "  " + r["loc_name"] + ", " + r["loc_city"]));
@@ -306,10 +312,15 @@ namespace Server
 			var task = OwnTask(call, taskId);
 			if (Convert.ToInt32(task["status"]) != 80)
 				throw new Failure("Task " + taskId + " is not planned");
+			// The current work day: the started one, else the next to start (as RESOURCESTATUS answers them).
+			var calendarId = call.Store.Scalar("select c.id from time_resource_calendars c join time_calendar_activities a on a.id = c.activity_id "
+				+ "where c.username = @user and c.additional = 0 and a.absence = 0 and c.ended = 0 and (c.started = 1 or c.end_time >= @today) "
+				+ "order by c.started desc, c.begin_time limit 1", new { user = call.User, today = DateTime.Today })
+				?? throw new Failure("No work day of " + call.User + " to activate task " + taskId + " on");
 			var now = DateTime.Now;
 			var duration = Convert.ToInt32(task["duration"] ?? 60);
-			call.Store.Execute("update tasks set plan_dt = @now, sched_start = @now, sched_end = @end, calendar_id = 501 where id = @taskId",
-				new { now, end = now.AddMinutes(duration), taskId });
+			call.Store.Execute("update tasks set plan_dt = @now, sched_start = @now, sched_end = @end, calendar_id = @calendarId where id = @taskId",
+				new { now, end = now.AddMinutes(duration), calendarId, taskId });
 			Event(call, taskId, "earlyActivateTask");
 			return null;
 		}

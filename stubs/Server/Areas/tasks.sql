@@ -435,7 +435,7 @@ values
     0, 0, 0, null, null, 0, 1,
     'Keller AG', 'Peter', 'Keller', 'Industriestrasse', '12', '8400', 'Winterthur', 'CH', '+41 52 200 20 02', 'service@keller.example.org', 47.4988, 8.7237, 'ZH', null),
   (1602, 'H1602', null, 60, null, 1, 2003, 3004, 'Replace the dishwasher pump', 'Pump replacement', null, 1, 'High',
-    'E-1602', 'SO-1602', 'WO-1602', datetime('now', '-4 days'), datetime('now', '-4 days'), datetime('now', 'start of day', '+1 day', '+14 hours'), datetime('now', 'start of day', '+3 days'),
+    'E-1602', 'SO-1602', 'WO-1602', datetime('now', '-4 days'), datetime('now', '-4 days'), datetime('now', 'start of day', '+11 hours'), datetime('now', 'start of day', '+3 days'),
     null, null, 90, null,
     0, 0, 0, null, null, 0, 1,
     'Rossi', 'Marco', 'Rossi', 'Via Roma', '8', '6900', 'Lugano', 'CH', '+41 91 300 20 03', 'marco.rossi@example.org', 46.0037, 8.9511, 'TI', null),
