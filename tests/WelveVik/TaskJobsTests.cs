@@ -154,18 +154,20 @@ namespace Tests.WelveVik
 		}
 
 		// M10: the planning list asks the stand-in for the tasks to plan (plannedTasks, in the order
-		// chosen on the page) and completes them (QrGetTasksByIds); its menu's today's and future
-		// PDF ask for the technician's list (retrieveSETaskList) and the region's list
-		// (retrieveSERegionTaskList), which the program opens as files.
+		// chosen on the page, here by distance) and completes them (QrGetTasksByIds); its menu's
+		// today's and future PDFs ask for the technician's list (retrieveSETaskList) and the
+		// region's list (retrieveSERegionTaskList), which the program opens as files, one each.
 		[Fact]
 		public void PlanningListShowsTheTasksToPlanAndItsPdfs()
 		{
 			Assert.Equal(new[]
 			{
-				"plannable by priority: 1602 1601",
-				"task 1602: Replace the dishwasher pump, at Rossi Lugano",
+				"plannable by distance: 1601 1602",
+				"task 1601: Check the heat pump pressure, at Keller AG Winterthur",
 				"today's pdf: %PDF, 1101 1102 1401",
 				"future pdf of the region: %PDF, 1701 1104",
+				"future pdf of the technician: %PDF, 1103 1104",
+				"both future pdfs kept: True",
 			}, Run(nameof(Planning)));
 		}
 
@@ -240,15 +242,15 @@ namespace Tests.WelveVik
 		}
 
 		// M15: the menu's required instruments page (/task/RequiredInstruments.html, from the page
-		// store) sums the instruments that the scheduled tasks need, by day. The task sync holds
-		// the scheduled tasks partially (without instruments, TaskSync.AddSubQueries), so it sums
-		// none of them; a task held fully, the active one, shows its instruments on its overview.
+		// store) sums the instruments that the scheduled tasks need, by day (the task sync holds
+		// them partially, with their instruments); the active task shows its own on its overview.
 		[Fact]
 		public void RequiredInstrumentsOfTheScheduledTasks()
 		{
 			Assert.Equal(new[]
 			{
-				"page: True, instruments of the scheduled tasks: 0",
+				"page: True, instruments of the scheduled tasks: 2",
+				"by day: I-20 Pressure gauge 1, I-30 Leak detector 1",
 				"active task's instruments: I-10 Multimeter 1",
 			}, Run(nameof(Instruments)));
 		}
@@ -320,20 +322,20 @@ namespace Tests.WelveVik
 			Assert.Equal("110 80", Row("select (select status from tasks where id = 1102) || ' ' || (select status from tasks where id = 1101)"));
 		}
 
-		// T10 early activate: a planned task of a later day (1103, calendar 502) offers "Early
-		// activate" instead; confirmed (earlyActivateTask), it is planned into the current work day
-		// and the program is back on the task list.
+		// T10 early activate: before the work day is started (no current calendar, today's 501
+		// planned) a planned task of a later day (1103, calendar 502) offers "Early activate";
+		// confirmed (earlyActivateTask), it is planned into the technician's work day and the
+		// program is back on the task list.
 		[Fact]
 		public void TaskOfALaterDayIsActivatedEarly()
 		{
-			using (WorkDayStarted())
-				Assert.Equal(new[]
-				{
-					"work day: 501, in work True",
-					"early acknowledge: False, early activate: True",
-					"back on the list: True",
-					"1103 on the work day: 501",
-				}, Run(nameof(EarlyActivate)));
+			Assert.Equal(new[]
+			{
+				"current work day: none, planned 501",
+				"early acknowledge: False, early activate: True",
+				"back on the list: True",
+				"1103 on the work day: 501",
+			}, Run(nameof(EarlyActivate)));
 			Assert.Equal("501 80", Row("select calendar_id || ' ' || status from tasks where id = 1103"));
 		}
 
@@ -495,6 +497,7 @@ namespace Tests.WelveVik
 		{
 			Assert.Equal(new[]
 			{
+				"question: Yes / No",
 				"link: https://servicedocs.example.org/docs/WM800?country=GB&lang=en_GB",
 			}, Run(nameof(ServiceDocs)));
 			Assert.Equal(1L, program.Server.Store.Scalar("select count(*) from task_events where task_id = 1101 and action = 'serviceDocsUrlInquire'"));
@@ -646,27 +649,29 @@ namespace Tests.WelveVik
 			Ready();
 			var list = OpenList("OpenPlannableTaskListCommand");
 			var page = LastScreen(MLTasksListViewModel.Html);
-			Enter(page, "sorting", "SortingSelected", "PRIORITY");
+			Enter(page, "sorting", "SortingSelected", "DISTANCE");
 			WaitFor(() => list.ViewListItemSource.Count >= 2);
-			Fact("plannable by priority: " + string.Join(" ", list.ViewListItemSource.Select(t => t.Id)));
+			Fact("plannable by distance: " + string.Join(" ", list.ViewListItemSource.Select(t => t.Id)));
 			var t = list.ViewListItemSource.First();
 			Fact("task " + t.Id + ": " + t.Description + ", at " + t.ExecutionLocation.LocationName + " " + t.ExecutionLocation.CustomerInformation.City);
-			Fact("today's pdf: " + Pdf(list, "Get Today PDF"));
-			Fact("future pdf of the region: " + Pdf(list, "Get Future PDF"));
+			Fact("today's pdf: " + Pdf(list, "Get Today PDF", out _));
+			Fact("future pdf of the region: " + Pdf(list, "Get Future PDF", out var region));
+			Fact("future pdf of the technician: " + Pdf(list, "Get Future PDF for Resource", out var own));
+			Fact("both future pdfs kept: " + (own != region && System.IO.File.Exists(region)));
 		}
 
 		/// <summary>Runs the list screen's menu item and reads the PDF file that the program opens: its head and the task ids of its lines.</summary>
-		private static string Pdf(MLTasksListViewModel list, string menu)
+		private static string Pdf(MLTasksListViewModel list, string menu, out string file)
 		{
 			var folder = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "Evvirel", "tmp");
 			var before = System.IO.Directory.Exists(folder) ? System.IO.Directory.GetFiles(folder, "*.pdf").ToDictionary(f => f, System.IO.File.GetLastWriteTimeUtc) : new System.Collections.Generic.Dictionary<string, System.DateTime>();
 			var command = Stack.Last.Menus.First(m => m.Text == menu);
 			command.Execute(null);
-			string file = null;
-			WaitFor(() => System.IO.Directory.Exists(folder) && (file = System.IO.Directory.GetFiles(folder, "*.pdf")
+			string found = null;
+			WaitFor(() => System.IO.Directory.Exists(folder) && (found = System.IO.Directory.GetFiles(folder, "*.pdf")
 				.FirstOrDefault(f => !before.TryGetValue(f, out var at) || at != System.IO.File.GetLastWriteTimeUtc(f))) != null);
 			System.Threading.Thread.Sleep(200);
-			var text = System.IO.File.ReadAllText(file);
+			var text = System.IO.File.ReadAllText(file = found);
 			return text.Substring(0, 4) + ", " + string.Join(" ", System.Text.RegularExpressions.Regex.Matches(text, @"\(\S+ \S+  (\d+)  ").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
 		}
 
@@ -692,9 +697,9 @@ namespace Tests.WelveVik
 
 		/// <summary>
 		/// Answers the newest open question (a message dialog with a No or Cancel) with yes; message
-		/// dialogs that other areas' syncs may show meanwhile are left alone.
+		/// dialogs that other areas' syncs may show meanwhile are left alone. Its buttons' texts.
 		/// </summary>
-		private static void Confirm()
+		private static string Confirm()
 		{
 			YesNoCancelDialogVM question = null;
 			WaitFor(() => (question = Stack.Dialogs.ToList().Select(d => d.Proxy?.WebViewHandler?.ViewModel).OfType<YesNoCancelDialogVM>()
@@ -702,6 +707,7 @@ namespace Tests.WelveVik
 			question.YesCommand.Execute(null);
 			WaitFor(() => Stack.Dialogs.ToList().All(d => d.Proxy?.WebViewHandler?.ViewModel != question));
 			Drain();
+			return question.PositiveButtonText + " / " + question.NegativeButtonText;
 		}
 
 		/// <summary>
@@ -872,6 +878,7 @@ namespace Tests.WelveVik
 			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.RequiredInstruments.MLRequiredInstrumentsViewModel);
 			var vm = (global::MOT.ViewModel.RequiredInstruments.MLRequiredInstrumentsViewModel)Stack.Last.Model;
 			Fact("page: " + !vm.IsSingleTask + ", instruments of the scheduled tasks: " + vm.NumRequiredInstruments);
+			Fact("by day: " + string.Join(" | ", vm.RequiredInstruments.Select(g => string.Join(", ", g.Instruments.Select(i => i.ArticleNumber + " " + i.ArticleDesc + " " + i.Qty)))));
 			OpenActiveTask();
 			var active = ((MLTaskDetailsViewModel)Stack.Last.Model).RequiredInstrumentsViewModel;
 			Fact("active task's instruments: " + string.Join(", ", active.RequiredInstruments.SelectMany(g => g.Instruments).Select(i => i.ArticleNumber + " " + i.ArticleDesc + " " + i.Qty)));
@@ -967,7 +974,10 @@ namespace Tests.WelveVik
 		private static void EarlyActivate()
 		{
 			Ready();
-			WorkDay();
+			Sync("RESOURCESTATUS", "TASKLIST");
+			var rm = MLApplication.MLInstance.ResourceModel;
+			WaitFor(() => rm.CurrentResourceCalendarId == null && rm.PlannedResourceCalendar != null);
+			Fact("current work day: " + (rm.CurrentResourceCalendar?.Id.ToString() ?? "none") + ", planned " + rm.PlannedResourceCalendar.Id);
 			var list = OpenList("OpenScheduledTaskListCommand");
 			WaitFor(() => list.ViewListItemSource.Any(t => t.Id == 1103));
 			var task = OpenTask(list, 1103);
@@ -1206,7 +1216,7 @@ namespace Tests.WelveVik
 			Ready();
 			var overview = OpenActiveTask();
 			RunMenu(overview, "ServiceDocs");
-			Confirm();
+			Fact("question: " + Confirm());
 			WaitFor(() => XApplication.Instance.GetLastDialogWrapper()?.GetModel() is global::LordaTia.ViewModel.Task.LordaTiarviceDocsQRWM);
 			Fact("link: " + ((global::LordaTia.ViewModel.Task.LordaTiarviceDocsQRWM)XApplication.Instance.GetLastDialogWrapper().GetModel()).Url);
 			CloseDialogs();
