@@ -200,7 +200,8 @@ namespace MOT.Managers
 				// refresh once per entry; the finally block always resumes them.
 				BindNotificationManager.Instance.SuspendPropertyNotificationsForThread();
 				ProjectTasks.Set(db.ExecuteQuery<ProjectTaskAlloc>("select * from tbprojecttaskallocstorage", 100, 0));
-				foreach (var pt in ProjectTasks)
+				// A copy: a status answer handled on its own thread may replace an entry meanwhile.
+				foreach (var pt in ProjectTasks.ToList())
 				{
 					pt.HtmlColor = GetStatusColor(pt);
 				}
