@@ -52,23 +52,38 @@ namespace Tests.WelveVik
 			}, program.Run(GetType(), nameof(LinkList)));
 		}
 
-		// X2: the printable reports of the closed task (from the task sync's report info); a report
-		// printed before is shown again: its PDF, which the server makes from the kept report, is
-		// opened.
+		// X2: the printable reports of the closed task (from the task sync's report info); one whose
+		// PDF is not made yet is waited for (getReportsReady, then the task sync); a report printed
+		// before is shown again: its PDF, which the server makes from the kept report, is opened;
+		// one not printed is printed, which the server keeps, so the next task sync shows it printed.
 		[Fact]
 		public void PrintReportShowsAReportPrintedBefore()
 		{
-			Assert.Equal(new[]
+			try
 			{
-				"legacy menu offers PrintReportCommand: True",
-				"1301: WorkReport printed, SAR_GB",
-				"opened: %PDF-1.4, Task 1301, report 8801: True",
-			}, program.Run(GetType(), nameof(PrintReport)));
+				Assert.Equal(new[]
+				{
+					"8802 ready after the login's sync: False",
+					"legacy menu offers PrintReportCommand: True",
+					"1301: WorkReport printed, SAR_GB",
+					"opened: %PDF-1.4, Task 1301, report 8801: True",
+					"printing temp.pdf: %PDF-1.4, Task 1301, report 8802: True",
+					"1301: WorkReport printed, SAR_GB printed",
+					"after the task sync: WorkReport printed, SAR_GB printed",
+				}, program.Run(GetType(), nameof(PrintReport)));
+				Assert.Equal("tech", program.Server.Store.Scalar("select username from report_prints where report_id = 8802"));
+			}
+			finally
+			{
+				program.Server.Store.Execute("delete from report_prints where report_id = 8802");
+				program.Server.Store.Execute("delete from report_documents where report_id = 8802");
+			}
 		}
 
 		// X3: the sales service report of the newest closed task with a SAR report: a material of
 		// the van sold (chosen in the search, its discount set in the line's editor), the payment
-		// method chosen and the report confirmed; the stand-in stores it and answers its job number.
+		// method chosen and the report confirmed; the stand-in stores it with the bill address of the
+		// task's invoice contact, books it in the cash book under the customer and answers its job number.
 		// The van's stock and the cash book are put back afterwards, as the other jobs read them.
 		[Fact]
 		public void SalesServiceReportSentIsStored()
@@ -85,6 +100,9 @@ namespace Tests.WelveVik
 				Assert.Equal("tech WO-1301 8802 CARD 8.22 1004 2", program.Server.Store.Scalar(
 					"select r.username || ' ' || r.task_external_id2 || ' ' || r.original_sor_id || ' ' || r.payment_method || ' ' || printf('%.2f', r.amount) || ' ' || m.material_id || ' ' || m.quantity "
 					+ "from sales_reports r join sales_report_materials m on m.report_id = r.id where r.job_number = 'SSR-00001'"));
+				// Billed to the invoice contact of the task's customer, whom the cash book entry names.
+				Assert.Equal("Anna Berger: Lindenweg 4 8001 Zurich", program.Server.Store.Scalar("select customer || ': ' || (select group_concat(fieldvalue, ' ') from sales_report_entries "
+					+ "where report_id = r.id and category = 'BILL_ADDR' and fieldname in ('STREET', 'HOUSENR', 'ZIP', 'CITY')) from cash_book_entries e join sales_reports r on r.job_number = e.report where e.report = 'SSR-00001'"));
 			}
 			finally
 			{
@@ -206,7 +224,9 @@ namespace Tests.WelveVik
 		// X9: the menu counts the van stock due for return (the small-data sync) and offers the list
 		// where the technician's resource has it switched on; an entry returned to the warehouse in
 		// part is adjusted in the van's stock (inventoryAdjustment, reason 80) and shown with what
-		// is left. The van's stock is put back afterwards, as the other jobs read it.
+		// is left; the serial-numbered control board is scrapped (reason 60, the list names no
+		// serial), and after the sync it is neither counted nor listed nor in the van. The van's
+		// stock is put back afterwards (and synced), as the other jobs read it.
 		[Fact]
 		public void MaterialToReturnAdjusted()
 		{
@@ -219,14 +239,25 @@ namespace Tests.WelveVik
 					"MAT-1001 Circulation pump 25/60 A1 2 return, MAT-1005 Control board CB-7 B1 1 scrap",
 					"adjust MAT-1001: 2, Be careful: material will be returned to Warehouse",
 					"MAT-1001 Circulation pump 25/60 A1 1 return, MAT-1005 Control board CB-7 B1 1 scrap",
+					"adjust MAT-1005: 1, Be careful: material will be scraped",
+					"MAT-1001 Circulation pump 25/60 A1 1 return, MAT-1005 Control board CB-7 B1 0 scrap",
 				}, program.Run(GetType(), nameof(MaterialToReturn)));
-				// The adjustment is queued (sent when the connection is there).
-				WaitFor(() => (long)program.Server.Store.Scalar("select quantity from stock where id = 5001") != 2);
-				Assert.Equal(1L, program.Server.Store.Scalar("select quantity from stock where id = 5001"));
+				// The adjustments are queued (sent when the connection is there).
+				WaitFor(() => (long)program.Server.Store.Scalar("select quantity from stock where id = 5001") != 2
+					&& (long)program.Server.Store.Scalar("select quantity from stock where id = 5005") != 1);
+				Assert.Equal("1 0", program.Server.Store.Scalar("select group_concat(quantity, ' ') from stock where id in (5001, 5005)"));
+				Assert.Equal(new[]
+				{
+					"after the sync: to return (1), MAT-1005 in the van: 0",
+					"legacy menu offers OpenMaterialToReturnCommand: True",
+					"MAT-1001 Circulation pump 25/60 A1 1 return",
+				}, program.Run(GetType(), nameof(MaterialToReturnSynced)));
 			}
 			finally
 			{
 				program.Server.Store.Execute("update stock set quantity = 2 where id = 5001");
+				program.Server.Store.Execute("update stock set quantity = 1 where id = 5005");
+				program.Run(GetType(), nameof(BoardSynced));
 			}
 		}
 
@@ -247,13 +278,30 @@ namespace Tests.WelveVik
 
 		private static void PrintReport()
 		{
+			LoggedIn();
+			Fact("8802 ready after the login's sync: " + Task1301().ClosedTaskReportInfo.Single(r => r.ReportId == 8802).PrintReady);
 			var page = FromLegacyMenu("PrintReportCommand", "/PrintReport.html");
-			var task = JArray.Parse(Value(page, "ListPrintableReports")).First(t => (int)t["TaskId"] == 1301);
-			Fact("1301: " + string.Join(", ", task["Reports"].Select(r => r["ReportTemplateName"] + ((bool)r["PrintedOnce"] ? " printed" : ""))));
+			WaitFor(() => !(bool)JToken.Parse(Value(page, "IsServerProcessingReports")));
+			Fact("1301: " + Reports(page));
 			var since = DateTime.Now.AddSeconds(-1);
 			Invoke(page, "ReportClickCommand", 8801);
 			Fact("opened: " + Document("*ReportPDF*", since, "Task 1301, report 8801"));
+			Invoke(page, "ReportClickCommand", 8802);
+			Fact("printing " + Printed("Task 1301, report 8802"));
+			Fact("1301: " + Reports(page));
+			var synced = Task1301();
+			global::MOT.MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(global::MOT.MLApplication.MLInstance.MOTModel.TaskModel.GetKey());
+			WaitFor(() => Task1301() != synced);
+			Fact("after the task sync: " + string.Join(", ", Task1301().ClosedTaskReportInfo.OrderBy(r => r.ReportId).Select(r => r.ReportTemplateName + (r.PrintedOnce ? " printed" : ""))));
 		}
+
+		private static string Reports(string page)
+		{
+			var task = JArray.Parse(Value(page, "ListPrintableReports")).First(t => (int)t["TaskId"] == 1301);
+			return string.Join(", ", task["Reports"].Select(r => r["ReportTemplateName"] + ((bool)r["PrintedOnce"] ? " printed" : "") + ((bool)r["PrintReady"] ? "" : " not ready")));
+		}
+
+		private static global::EvveTra.Communication.Datatypes.Task.MWCTaskSe Task1301() => (global::EvveTra.Communication.Datatypes.Task.MWCTaskSe)global::MOT.MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1301);
 
 		private static void SalesServiceReport()
 		{
@@ -432,6 +480,30 @@ namespace Tests.WelveVik
 			Click(adjustment, "ok", "Menus[0]");
 			WaitFor(() => Screen() == "LordaTiaMaterialToReturnViewModel");
 			MaterialsToReturn(page);
+			Invoke(page, "SetSelectedEntryId", 5005);
+			var scrap = Opened("/MaterialToReturnAdjustment.html", () => Click(page, "scrap", "Menus[1]"));
+			Fact("adjust " + Json(Value(scrap, "EntryToManage.MaterialKey")) + ": " + Json(Value(scrap, "Quantity")) + ", " + Json(Value(scrap, "WarningMessage")));
+			Click(scrap, "ok", "Menus[0]");
+			WaitFor(() => Screen() == "LordaTiaMaterialToReturnViewModel");
+			MaterialsToReturn(page);
+		}
+
+		private static int Board() => global::MOT.Storage.InventoryStorage.Instance.FindInventories(1005).Sum(i => i.Quantity);
+
+		private static void MaterialToReturnSynced()
+		{
+			global::MOT.MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
+			WaitFor(() => Json(Value(MenuPage(), "MaterialToReturnCount")) != "(2)" && Board() != 1);
+			Fact("after the sync: to return " + Json(Value(MenuPage(), "MaterialToReturnCount")) + ", MAT-1005 in the van: " + Board());
+			var page = FromLegacyMenu("OpenMaterialToReturnCommand", "/MaterialToReturn.html");
+			WaitFor(() => JArray.Parse(Value(page, "MaterialsList")).Count > 0);
+			MaterialsToReturn(page);
+		}
+
+		private static void BoardSynced()
+		{
+			global::MOT.MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow();
+			WaitFor(() => Board() == 1);
 		}
 
 		private static void MaterialsToReturn(string page)
@@ -484,11 +556,28 @@ namespace Tests.WelveVik
 		/// <summary>Calls a view model's method with arguments, as the page's click on an item does (a binding of the call).</summary>
 		private static string Invoke(string page, string method, params object[] arguments)
 		{
-			return Call(page, "bindKoObservable", "invoke-" + method, method + "(" + string.Join(",", arguments.Select(a =>
-				a is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) : Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture))) + ")");
+			// One element a call: an element keeps the binding it was first given.
+			var call = method + "(" + string.Join(",", arguments.Select(a =>
+				a is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) : Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture))) + ")";
+			return Call(page, "bindKoObservable", "invoke-" + call, call);
 		}
 
 		private static string Json(string value) => JToken.Parse(value).ToString();
+
+		/// <summary>
+		/// The document that the program wrote to print (its name and start, and whether it holds the
+		/// text), read while the print dialog is open; the dialog is closed (no printer here).
+		/// </summary>
+		private static string Printed(string text)
+		{
+			System.Windows.Forms.Form dialog = null;
+			WaitFor(() => (dialog = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f.Text == "Print")) != null);
+			var folder = System.IO.Path.GetDirectoryName(MApplication.Instance.Platform.FileSystemService.GetFullTempPath("x"));
+			var file = new System.IO.DirectoryInfo(folder).GetFiles("temp*").OrderBy(f => f.LastWriteTime).Last();
+			var content = System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(file.FullName));
+			dialog.Invoke(new Action(dialog.Close));
+			return file.Name + ": " + content.Substring(0, 8) + ", " + text + ": " + content.Contains(text);
+		}
 
 		/// <summary>
 		/// The start of the document that the program wrote to its temporary folder (the newest of

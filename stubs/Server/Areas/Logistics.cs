@@ -69,15 +69,18 @@ namespace Server
 
 		/// <summary>
 		/// Changes the stock of a material (with its serial and batch number) in a storage location
-		/// and bin by a signed quantity; the stock may not go below zero.
+		/// and bin by a signed quantity; the stock may not go below zero. Stock taken out without a
+		/// serial number comes from the bin's row of the material, whatever its serial (the
+		/// material to return names the bin's stock of a material, no serial).
 		/// </summary>
 		public static void ChangeStock(Store store, int location, int? bin, int material, string serial, string batch, int quantity)
 		{
 			serial = string.IsNullOrEmpty(serial) ? null : serial;
 			batch = string.IsNullOrEmpty(batch) ? null : batch;
-			var values = new { location, bin, material, serial, batch };
+			var values = new { location, bin, material, serial, batch, anySerial = serial == null && quantity < 0 };
 			var row = store.Rows("select id, quantity from stock where storage_location_id = @location and coalesce(bin_location_id, -1) = coalesce(@bin, -1)"
-				+ " and material_id = @material and coalesce(serial_number, '') = coalesce(@serial, '') and coalesce(batch_number, '') = coalesce(@batch, '')", values).FirstOrDefault();
+				+ " and material_id = @material and (@anySerial or coalesce(serial_number, '') = coalesce(@serial, '')) and coalesce(batch_number, '') = coalesce(@batch, '')"
+				+ " order by serial_number is not null, id", values).FirstOrDefault();
 			var held = row == null ? 0 : Convert.ToInt32(row["quantity"]);
 			if (held + quantity < 0)
 				throw new Failure("Not enough stock of material " + material + " in storage location " + location + ": " + held + " held, " + -quantity + " asked for");

@@ -466,15 +466,16 @@ namespace Server
 			return new MSendReportResultList { ReportIds = reports.Select(r => (long?)StoreReport(call, taskId, null, command, r)).ToList() };
 		}
 
-		/// <summary>True when every report of the list is kept in the store (its PDF can be made).</summary>
+		/// <summary>True when every report of the list is kept in the store (its PDF can be made); their PDFs are made.</summary>
 		[Command("getReportsReady")]
 		private static object GetReportsReady(Call call)
 		{
 			var ids = ((IEnumerable)call[0] ?? new object[0]).Cast<object>().Select(i => i == null ? (long?)null : Convert.ToInt64(i)).ToList();
-			return new MWCTasksReportReady
-			{
-				Result = ids.Count > 0 && ids.All(id => id != null && call.Store.Scalar("select count(*) from task_reports where id = @id", new { id }) is long n && n > 0)
-			};
+			var ready = ids.Count > 0 && ids.All(id => id != null && call.Store.Scalar("select count(*) from task_reports where id = @id", new { id }) is long n && n > 0);
+			if (ready)
+				foreach (var id in ids)
+					call.Store.Execute("insert or ignore into report_documents values (@id, @now)", new { id, now = DateTime.Now });
+			return new MWCTasksReportReady { Result = ready };
 		}
 
 		/// <summary>The PDF of a kept report of the task: its head, signer and values.</summary>
@@ -497,7 +498,10 @@ namespace Server
 				.Select(v => (v["category"] == null ? "" : v["category"] + " / ") + v["name"] + ": " + v["value"]));
 			// The first visit: the task was never put on hold (160) before.
 			var firstVisit = (long)call.Store.Scalar("select count(*) from task_status_changes where task_id = @taskId and new_status = 160", new { taskId }) == 0;
-			return new MWCPrintableReport { Body = Pdf((string)report["name"] ?? "Report", lines), FileExtension = "pdf", FirstVisit = firstVisit };
+			// The PDF made, and the report printed (customer's report_prints): the report list shows it printed from now on.
+			call.Store.Execute("insert or ignore into report_documents values (@reportId, @now)", new { reportId, now = DateTime.Now });
+			call.Store.Execute("insert or ignore into report_prints values (@reportId, @username, @now)", new { reportId, username = call.User, now = DateTime.Now });
+			return new MWCPrintableReport { Body = Pdf((string)report["name"] ?? "Report", lines), FileExtension = ".pdf", FirstVisit = firstVisit };
 		}
 
 		/// <summary>Whether the appliance of the task is blocked (asked before material is ordered).</summary>

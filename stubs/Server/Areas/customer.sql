@@ -3,15 +3,16 @@
 -- the returned material and its documents, substitutions, the spare parts not available (SNA) for
 -- the tasks of a van, the work activities, the materials to return and the returned spare part
 -- master (WC-SE-RETSPAREMASTER). It loads last and builds on the other areas' tables: tasks,
--- task_material_master and returned_materials (tasks), task_reports (workflow), storage_locations,
+-- task_contacts, task_material_master and returned_materials (tasks), task_reports and
+-- report_documents (workflow), storage_locations,
 -- current_vans, bin_locations, materials and stock (logistics), users (login).
 -- Dates are UTC text 'yyyy-MM-dd HH:mm:ss', most of them relative to the start of the store.
 
 -- X1: the links of the link list, for every user.
 create table links (id integer primary key, sequence integer not null, text text not null, link_url text not null);
 
--- X2: the reports of tasks (workflow's task_reports) printed before: a printed report is shown
--- again, not printed again.
+-- X2: the reports of tasks (workflow's task_reports) printed before (their PDF fetched,
+-- retrievePDFforTaskReport): a printed report is shown again, not printed again.
 create table report_prints (report_id integer primary key, username text not null, printed datetime not null);
 
 -- X3: the sales service reports received (sendSalesReport), their entries and the materials sold.
@@ -94,11 +95,18 @@ insert into links values
   (2, 2, 'Spare parts catalogue', 'https://parts.example.com/catalogue'),
   (3, 3, 'Safety instructions', 'https://service.example.com/safety.pdf');
 
--- The closed task 1301 has its work report (shown before, so printed) and a SAR report.
+-- The closed task 1301 has its work report (shown before, so its PDF made and printed) and a SAR
+-- report, whose PDF nobody asked for yet.
 insert into task_reports (id, task_id, command, entity_templ_report_templ_id, report_type, name, created, username, received) values
   (8801, 1301, 'changeTaskStatus', 9101, 320, 'WorkReport', strftime('%Y-%m-%d 09:00:00', 'now', '-3 days'), 'tech', strftime('%Y-%m-%d 09:00:10', 'now', '-3 days')),
   (8802, 1301, 'changeTaskStatus', null, 2022, 'SAR_GB', strftime('%Y-%m-%d 09:05:00', 'now', '-3 days'), 'tech', strftime('%Y-%m-%d 09:05:10', 'now', '-3 days'));
 insert into report_prints values (8801, 'tech', strftime('%Y-%m-%d 09:10:00', 'now', '-3 days'));
+insert into report_documents values (8801, strftime('%Y-%m-%d 09:10:00', 'now', '-3 days'));
+
+-- X3: the invoice contact (type 20) of the active task's customer (2001, Anna Berger) on her closed
+-- task 1301, to which the sales service report is linked: its bill address and cash book customer.
+insert into task_contacts (id, task_id, type, reference, job_title, title, first_name, last_name, name, phone, phone2, email, street, house_nr, zip_code, city, country_code, language) values
+  (4301, 1301, 20, 'Invoice', null, 'Mrs', 'Anna', 'Berger', 'Anna Berger', '+41 44 100 20 01', null, 'anna.berger@example.org', 'Lindenweg', '4', '8001', 'Zurich', 'CH', 'de');
 
 insert into cash_book_transfers values
   (1, 'tech', datetime('now', '-20 days'), 'SLIP-0815', 'BANK_TRANSFER', 180.00, 167.50, 12.50);
@@ -142,13 +150,14 @@ insert into profile_grants values
   ('TECHNICIAN', 'MonoMOT.WC_ENABLE_MULTI_SUBSTITUTION', 'w'),
   ('TECHNICIAN', 'MonoMOT.WC_ENABLE_SEARCHINVONOTHERVAN', 'w');
 
--- X2: the reports of the technician's tasks (workflow's task_reports); a kept report's PDF is ready.
+-- X2: the reports of the technician's tasks (workflow's task_reports); a report whose PDF is made
+-- (workflow's report_documents) is ready.
 -- query EvveTra.Sql.SE.task.sync.QrClosedTaskReportInfo
 select r.task_id as master_id, r.id as ReportId, coalesce(rt.report_template_id, r.report_type) as ReportTemplateId,
   coalesce(rt.name, r.name) as ReportTemplateName, coalesce(rt.destination_status, t.status) as DestinationStatus,
-  coalesce(rt.printable, 1) as Printable, p.report_id is not null as PrintedOnce, 1 as PrintReady, r.created as CreationTimeStamp
+  coalesce(rt.printable, 1) as Printable, p.report_id is not null as PrintedOnce, d.report_id is not null as PrintReady, r.created as CreationTimeStamp
 from task_reports r join tasks t on t.id = r.task_id left join report_templates rt on rt.id = r.entity_templ_report_templ_id
-  left join report_prints p on p.report_id = r.id
+  left join report_prints p on p.report_id = r.id left join report_documents d on d.report_id = r.id
 where t.username = @username and r.created is not null
 
 -- X6: the kits that replace a material, with the availability of their parts (the technician's

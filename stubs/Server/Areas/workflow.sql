@@ -123,6 +123,10 @@ create table task_report_values (
   value text,
   sequence integer);
 
+-- The PDFs made of kept reports: the server makes a report's PDF when it is first asked for it
+-- (getReportsReady, retrievePDFforTaskReport); a report is ready to print once it is made.
+create table report_documents (report_id integer primary key, made datetime not null);
+
 -- The workflows (networks) that a status change carried, with the nodes their history passed.
 create table task_network_results (
   task_id integer not null,
