@@ -279,6 +279,7 @@ namespace Tests.WelveVik
 		private static void PrintReport()
 		{
 			LoggedIn();
+			WaitFor(() => Task1301() != null);
 			Fact("8802 ready after the login's sync: " + Task1301().ClosedTaskReportInfo.Single(r => r.ReportId == 8802).PrintReady);
 			var page = FromLegacyMenu("PrintReportCommand", "/PrintReport.html");
 			WaitFor(() => !(bool)JToken.Parse(Value(page, "IsServerProcessingReports")));
