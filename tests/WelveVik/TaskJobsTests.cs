@@ -98,7 +98,7 @@ namespace Tests.WelveVik
 				"task 1101: Washing machine does not drain, status 130",
 				"customer C-2001 Anna Berger, contact Anna Berger +41 44 100 20 01",
 				"appliance Washing machine 8 kg SN-WM800-1234",
-				"notices 2, attachments checklist.txt, required P-100 F-300, instruments Multimeter, visits 1",
+				"notices 2, attachments checklist.txt, required P-100 F-300, instruments Multimeter, visits 2",
 				"details page: 1101",
 			}, Run(nameof(ActiveTask)));
 		}
@@ -147,8 +147,8 @@ namespace Tests.WelveVik
 		{
 			Assert.Equal(new[]
 			{
-				"work tasks: 1101 1301",
-				"rows: 1101 1301",
+				"work tasks: 1101 1101 1301",
+				"rows: 1101 1101 1301",
 				"opened 1301: Door seal of the washing machine replaced, Readonly",
 			}, Run(nameof(WorkTasks)));
 		}
@@ -400,13 +400,15 @@ namespace Tests.WelveVik
 			Assert.Equal("80 160", Row("select status || ' ' || previous_status from tasks where id = 1105"));
 		}
 
-		// T12 appointment booking: the workbasket task on hold asks for the free morning slots
-		// (getPlanningAppointments) and books one (setAppointment, confirmed).
+		// T12 appointment booking: the workbasket task on hold offers the slot types it allows, the
+		// first (morning) chosen, asks for its free slots (getPlanningAppointments) and books one
+		// (setAppointment, confirmed).
 		[Fact]
 		public void AppointmentIsBookedFromTheOfferedSlots()
 		{
 			Assert.Equal(new[]
 			{
+				"slot types: 10 Morning, 20 Afternoon, chosen 10",
 				"slots: 1 morning",
 				"booked: True, planned at the slot True",
 				"back on the task's overview: 2 screens",
@@ -1087,7 +1089,7 @@ namespace Tests.WelveVik
 			var page = AddedScreen("/task/AppointmentBooking.html", booking + 1).Item1;
 			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel);
 			var vm = (global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel)Stack.Last.Model;
-			Enter(page, "slottype", "SlotType", "10");
+			Fact("slot types: " + string.Join(", ", vm.SlotTypes.Select(t => t.Code + " " + t.Text)) + ", chosen " + vm.SlotType);
 			RunMenu(page, "Check");
 			WaitFor(() => vm.AppointmentSlots.Count > 0);
 			Fact("slots: " + vm.AppointmentSlots.Count + " morning");

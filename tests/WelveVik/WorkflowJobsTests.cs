@@ -16,8 +16,9 @@ namespace Tests.WelveVik
 	// The jobs of the task's status changes, reports, workflow, trip home, offer and measurement, on
 	// the Windows program against the server stand-in (WelveVikProgram). They run as the workflow
 	// technician Fiona Flow ('flow') on her task 2101, which each job first puts back into the
-	// status it starts from, and log out at the end, so that the other technicians' lists stay as
-	// their jobs expect them.
+	// status it starts from, or as the workflow area's other technicians on their seeded tasks of
+	// the task types that 2101's lacks, and log out at the end, so that the other technicians'
+	// lists stay as their jobs expect them.
 	[Collection(WelveVikProgram.Collection)]
 	public class WorkflowJobsTests
 	{
@@ -46,11 +47,12 @@ namespace Tests.WelveVik
 			}, program.Run(GetType(), nameof(TemplatesAndPriceList)));
 		}
 
-		// T5: the active service visit goes accept, start trip, in work (2 gasket sets from the van,
-		// the service report form filled and signed by the customer), complete and close (the
-		// LordaTia workflow closes a completed task by itself); the stand-in keeps each status
-		// change, the report with its values and signature, the used material (out of the van) and
-		// the visit.
+		// T5: the active service visit goes accept, start trip (after a new login: the accepted
+		// task's field entry comes with the sync), in work (2 gasket sets from the van, the service
+		// report form filled and signed by the customer), complete and close (the LordaTia workflow
+		// closes a completed task by itself); the stand-in keeps each status change, the report
+		// with its values and signature, the used material (out of the van) and the visit. The
+		// workshop repair, whose geolocation is not relevant, is accepted and started at once.
 		[Fact]
 		public void StatusChangesAcceptTripWorkCompleteClose()
 		{
@@ -58,6 +60,7 @@ namespace Tests.WelveVik
 			Assert.Equal(new[]
 			{
 				"accepted: 130",
+				"after a new login: 130",
 				"trip started: 140",
 				"in work: 150",
 				"page /task/logistics/TaskMaterialsAddUsed.html: SetSelectedUnusedMaterialId True",
@@ -77,12 +80,17 @@ namespace Tests.WelveVik
 					where r.task_id = 2101 and r.name = 'ServiceReport' and r.signer = 'Anna Berger' and r.signature_points = 30 and v.kind = 'field' order by v.rowid").Select(r => (string)r["v"]));
 			Assert.Equal("200 1004x2 stock 18 visits 1", store.Scalar(@"select t.status || ' ' || (select group_concat(material_id || 'x' || quantity) from used_materials where task_id = t.id)
 				|| ' stock ' || (select quantity from stock where id = 5201) || ' visits ' || (select count(*) from task_works where task_id = t.id and leave_field is not null) from tasks t where t.id = 2101"));
+			Assert.Equal(new[] { "asked: Transit to status Accepted ?", "accepted and started: 130, work started True" }, program.Run(GetType(), nameof(AcceptAndStart)));
+			WaitFor(() => store.Scalar("select new_status from task_status_changes where task_id = 2104") != null, 30);
+			Assert.Equal("110>130, in the field 1", store.Scalar(@"select current_status || '>' || new_status
+				|| ', in the field ' || (select count(*) from task_works where task_id = 2104 and enter_field is not null and leave_field is null) from task_status_changes where task_id = 2104"));
 		}
 
-		// T6: the service visit in work goes on hold four ways: plainly, into the workbasket, with an
-		// appointment chosen in the calendar, with a slot the server offers (getPlanningAppointments);
-		// each through the hold's report list (its reason report optional), the stand-in keeping
-		// the hold, the workbasket, the appointment and the booked slot.
+		// T6: the service visit in work goes on hold four ways: plainly (with its reason report
+		// filled), into the workbasket, with an appointment chosen in the calendar, with a slot of a
+		// type the task allows that the server offers (getPlanningAppointments); each through the
+		// hold's report list (its reason report optional), the stand-in keeping the hold, its
+		// reason, the workbasket, the appointment and the booked slot.
 		[Fact]
 		public void HoldPlainWorkbasketAppointmentSlot()
 		{
@@ -96,26 +104,31 @@ namespace Tests.WelveVik
 					|| ' appointment ' || coalesce(strftime('%H:%M', c.appointment_start) || '-' || strftime('%H:%M', c.appointment_end), '-')
 					|| ' slot ' || coalesce(strftime('%H:%M', c.slot_start), '-') || ', task ' || t.status || ' ' || t.in_workbasket
 					|| ', booked ' || (select count(*) from appointment_slots where task_id = t.id and booked = 1)
+					|| ', reason ' || coalesce((select group_concat(v.name || '=' || v.value, ' ') from task_reports r join task_report_values v on v.report_id = r.id
+						where r.status_change_id = c.id and r.report_type = 10 and v.name in ('CODE', 'NOTICE')), '-')
 					from task_status_changes c join tasks t on t.id = c.task_id where c.task_id = 2101 order by c.id desc limit 1"));
 				store.Execute("update appointment_slots set booked = 0 where task_id = 2101");
 			}
 			Assert.Equal(new[]
 			{
 				"hold list 150>160: HoldReason",
+				"page /task/report/NormalReport.html: SelectedReasonCode True",
+				"reasons: 31 Spare part needed, 33 Customer not at home",
 				"held: 160",
-				"stored: 150>160 workbasket 0 appointment - slot -, task 160 0, booked 0",
+				"stored: 150>160 workbasket 0 appointment - slot -, task 160 0, booked 0, reason CODE=33 NOTICE=Nobody opened the door",
 				"hold list 150>160: HoldReason",
 				"held: 160",
-				"stored: 150>160 workbasket 1 appointment - slot -, task 160 1, booked 0",
+				"stored: 150>160 workbasket 1 appointment - slot -, task 160 1, booked 0, reason -",
 				"hold list 150>160: HoldReason",
 				"appointment: 09:30-11:00",
 				"held: 160",
-				"stored: 150>160 workbasket 0 appointment 09:30-11:00 slot -, task 160 0, booked 0",
+				"stored: 150>160 workbasket 0 appointment 09:30-11:00 slot -, task 160 0, booked 0, reason -",
 				"hold list 150>160: HoldReason",
 				"page /task/AppointmentBooking.html: SelectSlot True",
+				"slot types: 10 Morning, chosen 10",
 				"slots: 08:00-10:00, 13:00-15:00",
 				"held: 160",
-				"stored: 150>160 workbasket 0 appointment - slot 08:00, task 160 0, booked 1",
+				"stored: 150>160 workbasket 0 appointment - slot 08:00, task 160 0, booked 1, reason -",
 			}, facts);
 		}
 
@@ -143,7 +156,7 @@ namespace Tests.WelveVik
 		}
 
 		// T8: the PDF preview of the hold's report list: the SAR report of Belgium (report type 175,
-		// of the service visit with SAR, task type 6) filled (the appliance's data checked, the
+		// of Sam Sar's service visit with SAR 2103, task type 6) filled (the appliance's data checked, the
 		// materials confirmed, costs, billing code, the technical part, compliance, payment) and
 		// confirmed; Preview PDF sends it (sendPreventiveReportWithIds), waits until the server has
 		// it (getReportsReady) and opens the PDF that the server makes of the stored report
@@ -152,7 +165,6 @@ namespace Tests.WelveVik
 		public void HoldListPreviewsSarReportPdf()
 		{
 			var store = program.Server.Store;
-			ResetTask(150, false, 6);
 			Assert.Equal(new[]
 			{
 				"hold list 150>160: SarBE",
@@ -167,17 +179,16 @@ namespace Tests.WelveVik
 				store.Scalar(@"select r.command || ' ' || r.report_type || ' ' || coalesce(r.status_change_id, '-')
 					|| ' ' || (select value from task_report_values where report_id = r.id and name = 'REPORT_TYPE')
 					|| ' ' || (select value from task_report_values where report_id = r.id and name = 'INCL')
-					from task_reports r where r.task_id = 2101 and exists (select 1 from task_report_values where report_id = r.id and name = 'SOLUTION' and value = 'Pump cleaned')"));
+					from task_reports r where r.task_id = 2103 and exists (select 1 from task_report_values where report_id = r.id and name = 'SOLUTION' and value = 'Pump cleaned')"));
 		}
 
-		// T14: the guided diagnosis of a service visit in work (task type 5: its status changes wait
-		// for it). It runs from the task's menu step by step (a decision, a step with a form) to its
+		// T14: the guided diagnosis of Dina Diag's service visit in work 2102 (task type 5: its
+		// status changes wait for it). It runs from the task's menu step by step (a decision, a step with a form) to its
 		// end, is restarted and run the other way; the in-work report then sends its result inside
 		// changeTaskStatus, which the stand-in keeps with the steps the workflow passed.
 		[Fact]
 		public void GuidedWorkflowRunsAndRestarts()
 		{
-			ResetTask(150, false, 5);
 			Assert.Equal(new[]
 			{
 				"waiting: Execute network True, Complete False",
@@ -197,10 +208,10 @@ namespace Tests.WelveVik
 				"in work report sent: 150",
 			}, program.Run(GetType(), nameof(GuidedWorkflow)));
 			var store = program.Server.Store;
-			WaitFor(() => (long)store.Scalar("select count(*) from task_network_results where task_id = 2101") > 0, 30);
+			WaitFor(() => (long)store.Scalar("select count(*) from task_network_results where task_id = 2102") > 0, 30);
 			Assert.Equal("150>150 Diagnosis Completed", store.Scalar(@"select c.current_status || '>' || c.new_status || ' ' || n.process_name || ' ' || r.state
-				from task_status_changes c join task_network_results r on r.status_change_id = c.id join networks n on n.id = r.network_id where c.task_id = 2101"));
-			Assert.Equal("6011 6012 6013 6015 6016 6017", string.Join(" ", store.Rows(@"select distinct node_id from task_network_steps where task_id = 2101 order by node_id").Select(r => r["node_id"])));
+				from task_status_changes c join task_network_results r on r.status_change_id = c.id join networks n on n.id = r.network_id where c.task_id = 2102"));
+			Assert.Equal("6011 6012 6013 6015 6016 6017", string.Join(" ", store.Rows(@"select distinct node_id from task_network_steps where task_id = 2102 order by node_id").Select(r => r["node_id"])));
 		}
 
 		// T16: a P2C offer for the service visit in work: refused while it holds no proposal; with
@@ -279,14 +290,15 @@ namespace Tests.WelveVik
 				"page /task/Measurement/SafetyTestMeasurement.html: StatusMessage True",
 				"tester: Successful measurement retrieved, VisualCheckPassed=1 ProtectiveConductor=0.08 Insulation=550 LeakageCurrent=0.12",
 				"result: VisualCheckPassed=1 ProtectiveConductor=0.08 Insulation=550 LeakageCurrent=0.12",
+				"message: Measure successfully saved",
 				"saved: measurement exists True, charged True",
 				"tester asked: 12345678REM IDN? 12345678MSE 12345678REM IDN? 12345678MSD",
 				"page /task/Measurement/MeasurementHistory.html: MeasurePayload True",
 				"history: MEASURE OK SAR1 {\"VisualCheckPassed\": 1, \"ProtectiveConductor\": 0.08, \"Insulation\": 550, \"LeakageCurrent\": 0.12}",
 			}, program.Run(GetType(), nameof(Measurement)));
 			var store = program.Server.Store;
-			Assert.Equal("STATUS=MEASURE OK;SAR_TEXT=SAR1;MEASURE_PAYLOAD={\"VisualCheckPassed\": 1, \"ProtectiveConductor\": 0.08, \"Insulation\": 550, \"LeakageCurrent\": 0.12};",
-				(string)store.Scalar("select substr(payload, 1, instr(payload, 'REASON_CODE=') - 1) from task_measurements where task_id = 2101"));
+			Assert.Equal("STATUS=MEASURE OK;SAR_TEXT=SAR1;MEASURE_PAYLOAD={\"VisualCheckPassed\": 1, \"ProtectiveConductor\": 0.08, \"Insulation\": 550, \"LeakageCurrent\": 0.12};REASON_CODE=",
+				(string)store.Scalar("select payload from task_measurements where task_id = 2101"));
 			Assert.Equal("1 1", store.Scalar("select measurement_exists || ' ' || charge_measurement from tasks where id = 2101"));
 		}
 
@@ -299,10 +311,11 @@ namespace Tests.WelveVik
 			Assert.Equal(new[]
 			{
 				"empty tester: There is no measurement stored in the apparatus, confirm enabled False",
+				"message: Measure successfully saved",
 				"saved: measurement exists True, charged False",
 			}, program.Run(GetType(), nameof(NoMeasurement)));
 			var store = program.Server.Store;
-			Assert.Equal("STATUS=NO_MEASURE;SAR_TEXT=SAR4;MEASURE_PAYLOAD=NOT_REACHABLE;", (string)store.Scalar("select substr(payload, 1, instr(payload, 'REASON_CODE=') - 1) from task_measurements where task_id = 2101"));
+			Assert.Equal("STATUS=NO_MEASURE;SAR_TEXT=SAR4;MEASURE_PAYLOAD=NOT_REACHABLE;REASON_CODE=Appliance not reachable", (string)store.Scalar("select payload from task_measurements where task_id = 2101"));
 			Assert.Equal("1 0", store.Scalar("select measurement_exists || ' ' || charge_measurement from tasks where id = 2101"));
 		}
 
@@ -348,6 +361,9 @@ namespace Tests.WelveVik
 				ActiveTask();
 				Command("MiAccept");
 				Fact("accepted: " + StatusBecomes(130));
+				AtLoginScreen();
+				ActiveTask();
+				Fact("after a new login: " + Status());
 				Command("MiStartTrip");
 				Fact("trip started: " + StatusBecomes(140));
 				BackToTask();
@@ -385,7 +401,38 @@ namespace Tests.WelveVik
 			}
 		}
 
-		private static void HoldPlain() => Hold("MiHold", list => { });
+		/// <summary>The hold's reason report: a reason of its list chosen, a notice typed, confirmed.</summary>
+		private static void HoldPlain() => Hold("MiHold", list =>
+		{
+			UI(() => list.OnReportRowSelectedByIndex(0));
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Report.NormalReportViewModel, 30);
+			var reason = (global::MOT.ViewModel.Report.NormalReportViewModel)Stack.Last.Model;
+			Fact(Page("/task/report/NormalReport.html", "SelectedReasonCode"));
+			Fact("reasons: " + string.Join(", ", reason.ReasonsList.Select(r => r.Code + " " + r.Text)));
+			UI(() => { reason.SelectedReasonCode = "33"; reason.NoticeText = "Nobody opened the door"; });
+			Command("confirmMI");
+			WaitFor(() => Stack.Last.Model == list && list.ReportRows[0].Context.Report.Status == 1, 30);
+		});
+
+		/// <summary>The workshop repair's Accept: its geolocation is not relevant, so its work starts with it.</summary>
+		private static void AcceptAndStart()
+		{
+			try
+			{
+				ActiveTask("shop", 2104);
+				Command("MiAccept");
+				global::AppBase.X.UIX.YesNoCancelDialogVM question = null;
+				WaitFor(() => (question = global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel() as global::AppBase.X.UIX.YesNoCancelDialogVM) != null, 30);
+				Fact("asked: " + question.Message);
+				UI(() => question.YesCommand.Execute(null));
+				WaitFor(() => Status(2104) == 130);
+				Fact("accepted and started: " + Status(2104) + ", work started " + (MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(2104).TimeInfo.WorkStarted != null));
+			}
+			finally
+			{
+				AtLoginScreen();
+			}
+		}
 
 		private static void HoldIntoWorkbasket() => Hold("MiHoldInWorkbasket", list => { });
 
@@ -405,15 +452,14 @@ namespace Tests.WelveVik
 			Fact("appointment: " + list.AppointmentInterval.StartTime?.ToString("HH:mm") + "-" + list.AppointmentInterval.EndTime?.ToString("HH:mm"));
 		});
 
-		/// <summary>The slot: the booking page asks the server for the slots of type 10 and books the first.</summary>
+		/// <summary>The slot: the booking page offers the slot types that the task allows (the first chosen), asks the server for its slots and books the first.</summary>
 		private static void HoldWithSlot() => Hold("MiHoldAndSetAppointmentSlot", list =>
 		{
 			UI(list.OnAppointmentBooking);
 			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel, 30);
 			var booking = (global::MOT.ViewModel.TaskAppointment.AppointmentBookingViewModel)Stack.Last.Model;
-			var page = LastScreen("/task/AppointmentBooking.html");
 			Fact(Page("/task/AppointmentBooking.html", "SelectSlot"));
-			Enter(page, "slotType", "SlotType", "10");
+			Fact("slot types: " + string.Join(", ", booking.SlotTypes.Select(t => t.Code + " " + t.Text)) + ", chosen " + booking.SlotType);
 			Command("RequestAppointments");
 			WaitFor(() => booking.AppointmentSlots.Count > 0, 30);
 			Fact("slots: " + string.Join(", ", booking.AppointmentSlots.Select(a => a.StartDt?.ToString("HH:mm") + "-" + a.EndDt?.ToString("HH:mm"))));
@@ -485,7 +531,7 @@ namespace Tests.WelveVik
 		{
 			try
 			{
-				ActiveTask();
+				ActiveTask("sar", 2103);
 				Command("MiHold");
 				WaitFor(() => Stack.Last.Model is global::LordaTia.Bl.LordaTiaReportListViewModel, 30);
 				var list = (global::LordaTia.Bl.LordaTiaReportListViewModel)Stack.Last.Model;
@@ -526,9 +572,6 @@ namespace Tests.WelveVik
 			}
 			finally
 			{
-				// The filled report is not kept by the program: the other jobs' task type has no
-				// template of it (their status changes look up a template for each kept report).
-				UI(() => MLApplication.MLInstance.ReportManager.Remove(TaskId, global::MOT.Managers.TBReportStorageEntry.EntityType.Task, 175, null, null, null, null, 7201));
 				AtLoginScreen();
 			}
 		}
@@ -537,7 +580,7 @@ namespace Tests.WelveVik
 		{
 			try
 			{
-				var task = ActiveTask();
+				var task = ActiveTask("diag", 2102);
 				// The workflow comes with the active task's sync (again after the login's lookup files arrive).
 				try { WaitFor(() => task.Menus.Any(m => m.Visible && m.Text == "Execute network"), 60); } catch (TimeoutException) { }
 				Fact("waiting: " + Menus(task));
@@ -559,7 +602,7 @@ namespace Tests.WelveVik
 				var sent = DateTime.Now;
 				Command("MiInWorkReport");
 				WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.LastChangeTaskStatusActionEnd > sent, 60);
-				Fact("in work report sent: " + Status());
+				Fact("in work report sent: " + Status(2102));
 			}
 			finally
 			{
@@ -789,6 +832,7 @@ namespace Tests.WelveVik
 					System.Threading.Thread.Sleep(5000);
 					UI(measurement.SaveMeasure);
 					WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel, 30);
+					Fact("message: " + Dialog());
 					Fact("saved: " + MeasurementFlags());
 					WaitFor(() => tester.Requests.Contains("12345678MSD"), 30);
 					Fact("tester asked: " + string.Join(" ", tester.Requests));
@@ -832,7 +876,7 @@ namespace Tests.WelveVik
 						measurement.SaveNoMeasure();
 					});
 					WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel, 30);
-					CloseDialogs();
+					Fact("message: " + Dialog());
 					Fact("saved: " + MeasurementFlags());
 				}
 				finally
@@ -921,7 +965,7 @@ namespace Tests.WelveVik
 			Fact("signature: " + signature.SignatorName);
 		}
 
-		private static int? Status() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(TaskId)?.Status;
+		private static int? Status(int taskId = TaskId) => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(taskId)?.Status;
 
 		/// <summary>Waits until the program holds the task in that status; answers it.</summary>
 		private static int StatusBecomes(int status, int seconds = 30)
@@ -946,11 +990,11 @@ namespace Tests.WelveVik
 		// ---- helpers ---------------------------------------------------------------------------
 
 		/// <summary>The store's task 2101 back in a status, without visits, status changes or reports.</summary>
-		private void ResetTask(int status, bool measurementNeeded, int taskType = 4)
+		private void ResetTask(int status, bool measurementNeeded)
 		{
 			var store = program.Server.Store;
 			store.Execute(@"update tasks set status = @status, previous_status = 80, in_workbasket = 0, closed_dt = null, measurement_needed = @measurementNeeded,
-				measurement_exists = 0, charge_measurement = 0, task_type_id = @taskType, changed = datetime('now') where id = @TaskId", new { status, measurementNeeded, taskType, TaskId });
+				measurement_exists = 0, charge_measurement = 0, changed = datetime('now') where id = @TaskId", new { status, measurementNeeded, TaskId });
 			foreach (var table in new[] { "task_works", "used_materials", "returned_materials", "missing_materials", "task_status_changes", "task_reports", "task_measurements", "p2c_offers",
 				"task_events", "task_preordered_materials", "task_machine_blocked", "task_network_results", "task_network_steps", "task_networks" })
 				store.Execute("delete from " + table + " where task_id = @TaskId", new { TaskId });
@@ -962,11 +1006,11 @@ namespace Tests.WelveVik
 			store.Execute("update time_resource_status set trip_status = 0 where username = 'flow'");
 		}
 
-		/// <summary>Logged in as the workflow technician (logging out whoever else is), at the overview of her active task.</summary>
-		private static global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel ActiveTask()
+		/// <summary>Logged in as the workflow technician (or another user; logging out whoever else is), at the overview of the active task.</summary>
+		private static global::LordaTia.ViewModel.Task.LordaTiaTaskDetailsViewModel ActiveTask(string user = "flow", int taskId = TaskId)
 		{
 			CloseDialogs();
-			if (Screen() != "LoginViewModel" && MLApplication.MLInstance.ResourceModel.UserInfo?.Username != "flow")
+			if (Screen() != "LoginViewModel" && MLApplication.MLInstance.ResourceModel.UserInfo?.Username != user)
 				AtLoginScreen();
 			// A login of another user than the last one clears the program's data first and stays
 			// at the login screen: the login is then given again.
@@ -974,7 +1018,7 @@ namespace Tests.WelveVik
 			{
 				CloseDialogs();
 				var login = LoginPage();
-				Enter(login, "user", "Username", "flow");
+				Enter(login, "user", "Username", user);
 				Enter(login, "password", "Password", "secret");
 				Click(login, "login", "LoginCommand");
 				LoginTests.Settled();
@@ -987,9 +1031,9 @@ namespace Tests.WelveVik
 				}
 			}
 			WaitFor(() => Screen() != "" && Screen() != "LoginViewModel", 60);
-			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == TaskId, 60);
+			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask?.Id == taskId, 60);
 			// No offer of the task kept by an earlier job (the stand-in's are gone too).
-			UI(() => LordaTiaApplication.LordaTiaInstance.OfferP2CManager.RemoveTaskOffers(TaskId));
+			UI(() => LordaTiaApplication.LordaTiaInstance.OfferP2CManager.RemoveTaskOffers(taskId));
 			System.Threading.Thread.Sleep(3000);
 			CloseDialogs();
 			// The overview that the menu opens (after the login the program may show one already).

@@ -195,14 +195,15 @@ namespace Server
 		}
 
 		/// <summary>
-		/// Puts the seed's tasks and project allocations back and removes the tasks split off them,
+		/// Puts the seed's tasks, visits and project allocations back and removes the tasks split off them,
 		/// for a test that needs the seeded state (what other areas added stays).
 		/// </summary>
 		public static void Restore(Store store)
 		{
 			store.Execute("delete from tasks where split_from is not null and id not in (select id from seed_tasks)");
+			store.Execute("delete from task_works where task_id in (select id from seed_tasks) and id not in (select id from seed_task_works)");
 			// The seed's columns only: areas loading later add columns to tasks (workflow.sql).
-			foreach (var table in new[] { "tasks", "project_task_allocs" })
+			foreach (var table in new[] { "tasks", "task_works", "project_task_allocs" })
 			{
 				var columns = string.Join(", ", store.Rows("pragma table_info(seed_" + table + ")").Select(r => (string)r["name"]));
 				store.Execute("insert or replace into " + table + " (" + columns + ") select " + columns + " from seed_" + table);
@@ -221,8 +222,8 @@ namespace Server
 
 		/// <summary>
 		/// Makes the task the technician's active one (Acknowledged). A task already active and only
-		/// acknowledged or activated (no trip, no work yet) goes back to the planned list; one in
-		/// progress refuses.
+		/// acknowledged or activated (no trip, no work yet) goes back to the planned list, its visit
+		/// (the field entry of an activated one) dropped; one in progress refuses.
 		/// </summary>
 		private static AcknowledgeTaskResult Acknowledge(Call call, long taskId, string action, int? plannedDuration = null)
 		{
@@ -234,6 +235,7 @@ namespace Server
 				if (activeStatus != 110 && activeStatus != 130)
 					throw new Failure("Task " + active["id"] + " is already in progress");
 				call.Store.Execute("update tasks set status = 80, previous_status = @activeStatus where id = @id", new { id = active["id"], activeStatus });
+				call.Store.Execute("delete from task_works where task_id = @id and leave_field is null", new { id = active["id"] });
 			}
 			var now = DateTime.Now;
 			var task = Task(call.Store, taskId);

@@ -194,7 +194,8 @@ namespace Server
 
 		/// <summary>
 		/// The task takes its new status in the task tables (of tasks.sql): its status, its visit
-		/// (task_works: the trip starts at 140, the work at 150, the visit ends at 160 and 180),
+		/// (task_works: accepting, 130, enters the field and starts the preparation, which the trip,
+		/// 140, or the work, 150, ends; the visit ends at 160 and 180),
 		/// the workbasket, the appointment or slot of a hold, the closing date; a task event tells
 		/// of the change.
 		/// </summary>
@@ -209,17 +210,19 @@ namespace Server
 				sched_start = coalesce(@start, sched_start), sched_end = coalesce(@end, sched_end),
 				closed_dt = case when @status = 200 then @at else closed_dt end where id = @taskId", values);
 			var open = store.Scalar("select max(id) from task_works where task_id = @taskId and leave_field is null", values);
-			if (request.NewStatus == 140 || request.NewStatus == 150)
+			if (request.NewStatus == 130 || request.NewStatus == 140 || request.NewStatus == 150)
 			{
 				if (open == null)
 					store.Execute("insert into task_works (task_id, task_alloc_id, username) values (@taskId, @alloc, @username)", values);
-				store.Execute(request.NewStatus == 140
-					? "update task_works set trip_started = coalesce(trip_started, @at) where task_id = @taskId and leave_field is null"
-					: "update task_works set enter_field = coalesce(enter_field, @at), work_started = coalesce(work_started, @at) where task_id = @taskId and leave_field is null", values);
+				store.Execute(request.NewStatus == 130
+					? "update task_works set enter_field = coalesce(enter_field, @at), preparation_started = coalesce(preparation_started, @at) where task_id = @taskId and leave_field is null"
+					: request.NewStatus == 140
+					? "update task_works set trip_started = coalesce(trip_started, @at), preparation_started = null where task_id = @taskId and leave_field is null"
+					: "update task_works set enter_field = coalesce(enter_field, @at), work_started = coalesce(work_started, @at), preparation_started = null where task_id = @taskId and leave_field is null", values);
 			}
 			else if (open != null && (request.NewStatus == 160 || request.NewStatus == 180))
 				store.Execute(@"update task_works set leave_field = @at,
-					travel_time = case when trip_started is null then 0 else cast(round((julianday(coalesce(enter_field, @at)) - julianday(trip_started)) * 1440) as integer) end,
+					travel_time = case when trip_started is null then 0 else cast(round((julianday(coalesce(work_started, @at)) - julianday(trip_started)) * 1440) as integer) end,
 					work_time = case when work_started is null then 0 else cast(round((julianday(@at) - julianday(work_started)) * 1440) as integer) end
 					where task_id = @taskId and leave_field is null", values);
 			if (request.NewAppointmentSlot?.StartDt != null)

@@ -30,7 +30,8 @@
 --                         'tmp:' || the client's id until storeAttachment attaches them).
 --   notices               id, task_id, notice_type, text, username, notice_date, contact
 --   task_works            a visit of a technician: id, task_id, task_alloc_id, username,
---                         trip_started, enter_field, work_started, leave_field, travel_time,
+--                         preparation_started (the task accepted, 130, until its trip or work
+--                         starts), trip_started, enter_field, work_started, leave_field, travel_time,
 --                         work_time (min); the open one (leave_field null) feeds QrTaskSync's
 --                         TaskWork* fields.
 --   task_material_master  the materials that the task rows name (id, material_key, description,
@@ -46,7 +47,7 @@
 --                         slot_type 10 morning, 20 afternoon; booked once setAppointment took it
 --   engineers             service engineers a workbasket task can be forwarded to
 --   task_events           every command that changed a task: task_id, username, action, at, detail
---   seed_tasks, seed_project_task_allocs: the seed's rows, which Tasks.Restore (a test's
+--   seed_tasks, seed_task_works, seed_project_task_allocs: the seed's rows, which Tasks.Restore (a test's
 --                         precondition) puts back.
 
 create table task_types (
@@ -219,6 +220,7 @@ create table task_works (
   task_id integer not null,
   task_alloc_id integer,
   username text not null,
+  preparation_started datetime,
   trip_started datetime,
   enter_field datetime,
   work_started datetime,
@@ -487,6 +489,9 @@ insert into task_works (id, task_id, task_alloc_id, username, trip_started, ente
     datetime('now', 'start of day', '-3 days', '+8 hours'), datetime('now', 'start of day', '-3 days', '+9 hours'), 20, 60),
   (7902, 1101, 7101, 'tech', datetime('now', 'start of day', '-1 days', '+13 hours', '+30 minutes'), datetime('now', 'start of day', '-1 days', '+14 hours'),
     datetime('now', 'start of day', '-1 days', '+14 hours'), datetime('now', 'start of day', '-1 days', '+14 hours', '+45 minutes'), 30, 45);
+-- The active task's visit of today: accepted (130), in the field and preparing, no trip yet.
+insert into task_works (id, task_id, task_alloc_id, username, preparation_started, enter_field) values
+  (7903, 1101, 7101, 'tech', datetime('now', '-30 minutes'), datetime('now', '-30 minutes'));
 
 insert into task_material_master (id, material_key, description, unit_of_measure, serial_number_managed) values
   (8001, 'P-100', 'Drain pump WM 800', 'PCE', 1),
@@ -546,6 +551,7 @@ insert into engineers (id, username, first_name, last_name, mobile, working_regi
 
 -- The seed's rows of the tables that the task commands change, which Tasks.Restore puts back.
 create table seed_tasks as select * from tasks;
+create table seed_task_works as select * from task_works;
 create table seed_project_task_allocs as select * from project_task_allocs;
 
 -- Queries --------------------------------------------------------------------------------------
@@ -598,7 +604,7 @@ select t.id as master_id, t.hid as THID, 10007 as Cid, t.status as Status, coale
   t.latitude as ExecLocGeoLat, t.longitude as ExecLocGeoLon, case when t.latitude is null then 0 else 1 end as Geolocalized,
   w.enter_field as TaskWorkEnterField, w.leave_field as TaskWorkLeaveField, w.trip_started as TaskWorkTripStarted, w.trip_started as TaskWorkFirstTripStart,
   w.work_started as TaskWorkWorkStarted, w.work_started as TaskWorkFirstWorkStart, coalesce(w.travel_time, 0) as TaskWorkTravelTime,
-  coalesce(w.work_time, 0) as TaskWorkWorktime, w.task_alloc_id as TWTASKALLOCID
+  coalesce(w.work_time, 0) as TaskWorkWorktime, w.task_alloc_id as TWTASKALLOCID, w.preparation_started as TaskWorkPreparationstarted
 from tasks t
 join task_types ty on ty.id = t.task_type_id
 left join customers c on c.id = t.customer_id

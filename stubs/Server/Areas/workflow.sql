@@ -355,6 +355,12 @@ insert into report_templates (id, task_type_id, report_template_id, name, descri
   (9401, 4, 301, 'ServiceReport', 'Service report', 301, 150, 180, 1, 1, 1, 1, 0, 0, 7001, 1),
   (9402, 4, 10, 'HoldReason', 'Reason for the hold', 10, 150, 160, 0, 0, 0, 0, 1, 0, null, 2);
 
+-- The reasons of the hold (the normal report's reasons: the report's name and REPORT_CODE).
+insert into lov_groups values (19201, 'HoldReason', 'REPORT_CODE', 1);
+insert into lov_entries (id, group_id, text, text_it, text_en, text_fr, text_de, code, additionalinfo, showsequence) values
+  (1920101, 19201, 'Spare part needed', 'Ricambio necessario', 'Spare part needed', 'Pièce de rechange nécessaire', 'Ersatzteil nötig', '31', null, 1),
+  (1920102, 19201, 'Customer not at home', 'Cliente assente', 'Customer not at home', 'Client absent', 'Kunde nicht zu Hause', '33', null, 2);
+
 -- The service visit with the SAR report of Belgium (task type 6): its hold's report list holds the
 -- SAR report (type 175, optional, no signature), whose PDF the list previews.
 insert into task_types values
@@ -373,6 +379,44 @@ insert into appointment_slots (task_id, start_dt, end_dt, slot_type) values
 insert into task_types values
   (5, 'Service visit with diagnosis', 'SRD', 'SERVICE', 'SERVICE-DIAG', 'Service visit with diagnosis', '#996633', 1, 5, 1);
 insert into task_type_networks values (4601, 5, 601, 150, 150, 1, 1, 1);
+
+-- A workshop repair (task type 7): the appliance is at the workshop, so its geolocation is not
+-- relevant and accepting the task also starts its work.
+insert into task_types values
+  (7, 'Workshop repair', 'WSR', 'SERVICE', 'SERVICE-SHOP', 'Workshop repair', '#996633', 1, 7, 1);
+insert into task_type_params values
+  (7, 'GEOLOCATION_NOT_RELEVANT', '1');
+
+-- The workflow area's other technicians (password 'secret', the technician's profile, at work),
+-- each with an active task of Anna Berger's washing machine (as 2101, with its contacts) whose
+-- task type offers a job that 2101's does not: Dina Diag ('diag') in work on the visit with
+-- diagnosis 2102 (type 5, the guided workflow), Sam Sar ('sar') in work on the visit with SAR 2103
+-- (type 6, the SAR report's PDF preview on the hold), Sheila Shop ('shop') with the workshop
+-- repair 2104 acknowledged (type 7, accepted and started at once). A visit in work was accepted
+-- (the field entry), its trip and work started.
+insert into users (username, password, totp_secret, user_id, first_name, last_name, personal_number, company, language, country, working_country, resource_id, last_used_barcode) values
+  ('diag', 'secret', null, 1005, 'Dina', 'Diag', 'P-1005', 'EvveTra Service', 'en', 'GB', 'GB', 1005, null),
+  ('sar', 'secret', null, 1006, 'Sam', 'Sar', 'P-1006', 'EvveTra Service', 'en', 'GB', 'GB', 1006, null),
+  ('shop', 'secret', null, 1007, 'Sheila', 'Shop', 'P-1007', 'EvveTra Service', 'en', 'GB', 'GB', 1007, null);
+insert into user_profiles values ('diag', 'TECHNICIAN', 1), ('sar', 'TECHNICIAN', 1), ('shop', 'TECHNICIAN', 1);
+insert into time_resource_status values ('diag', 10, 0, 0, null), ('sar', 10, 0, 0, null), ('shop', 10, 0, 0, null);
+
+create temp table task_copy as select * from tasks where id = 2101;
+update task_copy set id = 2102, hid = 'H2102', username = 'diag', status = 150, previous_status = 140, task_type_id = 5, task_alloc_id = 7202, measurement_needed = 0;
+insert into tasks select * from task_copy;
+update task_copy set id = 2103, hid = 'H2103', username = 'sar', task_type_id = 6, task_alloc_id = 7203;
+insert into tasks select * from task_copy;
+update task_copy set id = 2104, hid = 'H2104', username = 'shop', status = 110, previous_status = 80, task_type_id = 7, task_alloc_id = 7204;
+insert into tasks select * from task_copy;
+drop table task_copy;
+
+insert into task_contacts (id, task_id, type, reference, title, first_name, last_name, name, phone, email, street, house_nr, zip_code, city, country_code, language)
+  select c.id + (t.id - 2101) * 10, t.id, c.type, c.reference, c.title, c.first_name, c.last_name, c.name, c.phone, c.email, c.street, c.house_nr, c.zip_code, c.city, c.country_code, c.language
+  from task_contacts c join tasks t on t.id in (2102, 2103, 2104) where c.task_id = 2101;
+
+insert into task_works (task_id, task_alloc_id, username, enter_field, trip_started, work_started) values
+  (2102, 7202, 'diag', datetime('now', '-60 minutes'), datetime('now', '-50 minutes'), datetime('now', '-20 minutes')),
+  (2103, 7203, 'sar', datetime('now', '-60 minutes'), datetime('now', '-50 minutes'), datetime('now', '-20 minutes'));
 
 -- Lists of values (login.sql's LOV tables) of the P2C offer screen: its general data (OFFER_P2C)
 -- and the repair costs (SAR_CH); additionalinfo of a cost is its price, the text of the travel

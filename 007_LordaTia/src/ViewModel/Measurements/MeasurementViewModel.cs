@@ -294,7 +294,7 @@ namespace LordaTia.ViewModel.Measurements
             string reasonCode = NoMeasureReason.GetSelectedEntryCode();
             // The selected reason code goes into the payload field. The reason text becomes the
             // reason code, and the success text is shown as an info message.
-            RegisterMeasurementToTask(ResNoMeasure, SarText4, reasonCode, true, SavingMeasureSuccess, NoMeasureReason.GetSelectedEntryText());
+            RegisterMeasurementToTask(ResNoMeasure, SarText4, reasonCode, true, NoMeasureReason.GetSelectedEntryText(), SavingMeasureSuccess);
             EvviRel.AppBase.Log.Logger.info("SaveNoMeasure");
             XApplication.Instance.BackToPreviousMarker("TaskOverview", true, null, true);
         }
@@ -312,7 +312,7 @@ namespace LordaTia.ViewModel.Measurements
                 {
                     // Runs in the background step of the event. Navigation happens only in the
                     // post step, after the attachment request has been sent.
-                    RegisterMeasurementToTask(ResMeasure, SarText1, _measurePayload, true, SavingMeasureSuccess);
+                    RegisterMeasurementToTask(ResMeasure, SarText1, _measurePayload, true, messageNotification: SavingMeasureSuccess);
                     if (ApparatusModel == "ST")
                     {
                         // Clears the stored result on the safety tester after it is saved.
