@@ -93,18 +93,18 @@ namespace Tests.WelveVik
 			Assert.NotNull(Stored("select read_at from alert_reads where alert_id = 7001 and username = 'tech'"));
 		}
 
-		// M35: a personal text added on its page reaches the store and shows after the sync with the
-		// server's id; a change is stored; removing it removes it from the store and the list.
+		// M35: a personal text added on its page reaches the store and shows with the server's id,
+		// before any sync; so a change is stored, and removing it removes it from the store and the list.
 		[Fact]
 		public void PersonalTextAddedShowsAfterTheSyncAndItsRemovalRemovesIt()
 		{
 			var facts = program.Run(GetType(), nameof(PersonalTexts));
-			var id = facts.Select(f => Regex.Match(f, @"^synced: Gate locked (\d+)$")).First(m => m.Success).Groups[1].Value;
+			var id = facts.Select(f => Regex.Match(f, @"^reopened: Gate locked (-?\d+)$")).First(m => m.Success).Groups[1].Value;
 			Assert.Equal(new[]
 			{
 				"list: No access, Parts ordered",
 				"added: Gate locked",
-				"synced: Gate locked " + id,
+				"reopened: Gate locked " + id,
 				"changed: The gate was locked, nobody answered.",
 				"removed: No access, Parts ordered",
 			}, facts);
@@ -307,11 +307,10 @@ namespace Tests.WelveVik
 			WaitFor(() => Screen() == "MLPersonalTextListViewModel" && Texts(vm).Any(t => t.Name == "Gate locked" && t.Id > 0), Slow);
 			Fact("added: " + Texts(vm).Last().Name);
 
-			// After the small-data sync the list opened anew holds the text with the server's id.
-			SmallStuffSync();
+			// The list opened anew, before any sync, holds the text with the server's id.
 			vm = OpenPersonalTexts(out list);
 			var added = Texts(vm).First(t => t.Name == "Gate locked");
-			Fact("synced: " + added.Name + " " + added.Id);
+			Fact("reopened: " + added.Name + " " + added.Id);
 
 			page = Opened("MLPersonalTextViewModel", () => Call(list, "bindKoObservable", "edit" + Guid.NewGuid(), "AddEditPersonalById(" + added.Id + ")"));
 			Enter(page, "text", "Descr", "The gate was locked, nobody answered.");

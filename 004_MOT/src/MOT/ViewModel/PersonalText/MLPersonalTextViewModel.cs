@@ -120,6 +120,12 @@ namespace MOT.ViewModel.PersonalText
                     OnPersonalTextEntered.Invoke(new MPersonalText() {Id = this.motId, Name = this.Name, Value = this.Descr, GroupName = MLPersonalTextConstants.GROUPNAME_GENERAL});                    
                 }
             }
+            // A new text is sent once it is listed: the server's answer finds its row by the
+            // temporary id and gives it the server's id.
+            if (!_editMode)
+            {
+                MonoService.Instance.AddPersonalText<SendPersonalTextAsyncHandler>(new SendPersonalTextAsyncHandler(this.OnPersonalTextEntered), MLPersonalTextConstants.GROUPNAME_GENERAL, this.Name, this.Descr, motId);
+            }
             XApplication.Instance.BackToPreviousScreen();
 
         }
@@ -133,11 +139,9 @@ namespace MOT.ViewModel.PersonalText
             else
             {
                 // Temporary local id: always zero or less. For example, ticks cast to int as
-                // 123456789 become -123456789. The same value is sent to the server so its reply
-                // can be matched back to this row.
+                // 123456789 become -123456789. The same value is sent to the server (OnCreatePost)
+                // so its reply can be matched back to this row.
                 this.motId = -Math.Abs((int)DateTime.Now.Ticks);
-                MonoService.Instance.AddPersonalText<SendPersonalTextAsyncHandler>(new SendPersonalTextAsyncHandler(this.OnPersonalTextEntered), MLPersonalTextConstants.GROUPNAME_GENERAL, this.Name, this.Descr, motId);
-
             }
 
             return EventResult.OK(null);
