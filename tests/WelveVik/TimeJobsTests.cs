@@ -96,12 +96,13 @@ namespace Tests.WelveVik
 
 		// M3: the work time agenda lists today's entries (the work day, the additional calendar, the
 		// allocated tasks); shown for yesterday, its work summary takes the day's time clock stamps
-		// (QrWorkActivityIdList) and splits the worked time at the pause, beside the task worked on.
+		// (QrWorkActivityIdList) and splits the worked time at the pause, beside the task worked on;
+		// switched back to today, the summary takes today's work day and additional calendar.
 		[Fact]
 		public void WorkTimeAgendaAndSummary()
 		{
 			var facts = program.Run(GetType(), nameof(WorkTimeAgenda));
-			Assert.Equal(new[] { "today: Field service, On-call duty, allocated tasks: True", "work: 235+260 min, total 08:15", "planned: No drain, total 00:45" }, facts);
+			Assert.Equal(new[] { "today: Field service, On-call duty, allocated tasks: True", "work: 235+260 min, total 08:15", "planned: No drain, total 00:45", "summary of today: Field service, On-call duty" }, facts);
 		}
 
 		private static void WorkTimeAgenda()
@@ -121,6 +122,15 @@ namespace Tests.WelveVik
 			WaitFor(() => summary.WorkTimes.Count == 2);
 			Fact("work: " + string.Join("+", summary.WorkTimes.Cast<global::MOT.Sql.calendar.QrPlannedCalendar>().Select(w => w.WorkTime)) + " min, total " + summary.TotalWorkTime.ToString(@"hh\:mm"));
 			Fact("planned: " + string.Join(", ", summary.PlannedTimes.Select(c => c.Title)) + ", total " + summary.TotalPlannedTime.ToString(@"hh\:mm"));
+
+			// Back at the agenda, today is chosen; the summary asked for again shows the same view model.
+			global::EvviRel.AppBase.X.XApplication.Instance.BackToPreviousScreen();
+			WaitFor(() => Stack.Last.Model == vm);
+			Call(page, "bindKoObservable", "today", "OnViewChanged(day," + System.DateTime.Today.ToString("yyyy-MM-dd") + ")");
+			// Worked or planned, as the time clock test may have ended today's day before.
+			System.Func<string> day = () => string.Join(", ", summary.WorkTimes.Concat(summary.PlannedTimes).Where(c => !(c is global::MOT.Sql.calendar.ITaskCalendarItem)).Select(c => c.Title).Distinct().OrderBy(t => t));
+			WaitFor(() => day() == "Field service, On-call duty");
+			Fact("summary of today: " + day());
 		}
 
 		// M5: resource planning lists the divisions; with the North division chosen the search lists

@@ -107,9 +107,9 @@ namespace MOT.ViewModel.ResourceCalendar
             });
         }
 
-        public override void OnViewChanged(string mode, DateTime date)
+        protected override void LoadDataPost(MEvent ev, EventResult eventResult)
         {
-            base.OnViewChanged(mode, date);
+            base.LoadDataPost(ev, eventResult);
             this.UpdateWorkTimeSummaryData();
         }
 
@@ -463,7 +463,7 @@ namespace MOT.ViewModel.ResourceCalendar
         protected virtual EventResult OpenSummaryView(MEvent ev)
         {
             // The summary view model is created on first use and filled once. Later view changes
-            // refresh it through OnViewChanged.
+            // refresh it when their period is loaded (LoadDataPost).
             if (this.WorkTimeSummaryViewModel == null)
             {
                 this.WorkTimeSummaryViewModel = MLApplication.MLInstance.MLViewModelFactory.CreateWorkTimeSummaryViewModel();
