@@ -241,13 +241,14 @@ namespace Tests.WelveVik
 		}
 
 		// M6: the synchronised agenda shows the planned calendar that the login's calendar sync
-		// stored (CAL: the work days and the additional calendar of yesterday to a week ahead); the
-		// details of a day come from that local copy, with its report template.
+		// stored (CAL: the work days and the additional calendar of yesterday to a week ahead), a day
+		// with its one filled report counted once; the details of a day come from that local copy,
+		// with its report template.
 		[Fact]
 		public void SynchronizedAgendaShowsTheStoredCalendar()
 		{
 			var facts = program.Run(GetType(), nameof(SynchronizedAgenda));
-			Assert.Equal(new[] { "agenda: 500 Field service, 501 Field service, 502 Field service, 503 Training, 504 On-call duty", "details of 500: 10,30,40,20, fill report: True" }, facts);
+			Assert.Equal(new[] { "agenda: 500 Field service, 501 Field service, 502 Field service, 503 Training, 504 On-call duty", "filled reports of 500: 1", "details of 500: 10,30,40,20, fill report: True" }, facts);
 		}
 
 		private static void SynchronizedAgenda()
@@ -257,6 +258,7 @@ namespace Tests.WelveVik
 			var vm = (global::MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel)Stack.Last.Model;
 			WaitFor(() => vm.CurrentCalendarInterval != null);
 			Fact("agenda: " + string.Join(", ", vm.CalendarItems.Where(c => c.Id < 510).OrderBy(c => c.Id).Select(c => c.Id + " " + c.Title)));
+			Fact("filled reports of 500: " + ((global::MOT.Sql.calendar.IReportableCalendarItem)vm.CalendarItems.Single(c => c.Id == 500)).FilledReportsCounter);
 			Opened("/resource/CalendarItemDetails.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(500)"));
 			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
 			WaitFor(() => Stamps(details) != "");

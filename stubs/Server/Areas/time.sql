@@ -270,10 +270,10 @@ select 1 as master_id, i.id as ID, i.name as KEYNAME, i.key_name as KEYNAMEUNTRA
 from time_calendar_intervals i
 
 -- query MOT.Sql.calendar.QrPlannedCalendar
+-- No count of filled reports: the client counts them from QrEntityFulfilledReport (FilledReportsCounter is its own).
 select c.id as Id, k.cid as Cid, a.activity as Title, a.activity as Activity, c.comments as Description, c.begin_time as "Begin", c.end_time as "End",
   a.color as Color, c.location as Location, a.absence as Absence, a.scheduling as Scheduling, c.ended as Ended,
   c.first_work_start as FirstWorkStart, c.last_work_end as LastWorkEnd, c.work_time as WorkTime, c.pause_time as PauseTime,
-  (select count(*) from time_calendar_reports r where r.calendar_id = c.id) as FilledReportsCounter,
   null as HOMEGEOLOCID, c.partition_name as PARTITIONNAME
 from time_resource_calendars c
 join time_calendar_activities a on a.id = c.activity_id
