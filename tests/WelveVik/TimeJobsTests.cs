@@ -16,13 +16,16 @@ namespace Tests.WelveVik
 		}
 
 		// M1: the technician starts the planned work day from the time clock, suspends it with a
-		// comment, restarts it and ends it; each step reaches the stand-in, which stamps the day and
-		// keeps its first start, last end and the minutes worked.
+		// comment, restarts it and ends it with a comment; each step reaches the stand-in, which stamps
+		// the day and keeps its first start, last end and the minutes worked. The time clock shows the
+		// state that the stand-in answers (the break, after the end the next day to start), and the
+		// day's details in the resource calendar show the comments.
 		[Fact]
 		public void TimeClockStartsSuspendsRestartsAndEndsTheWorkDay()
 		{
 			var facts = program.Run(GetType(), nameof(TimeClock));
-			Assert.Equal(new[] { "planned 501 idle", "start: 501 status 10", "suspend: status 20", "restart: status 10", "end: none status 0" }, facts);
+			Assert.Equal(new[] { "planned 501 idle", "start: 501 status 10", "suspend: status 20, break start: True", "restart: status 10",
+				"end: none status 0, planned 502, start: True", "details of 501: Work started, Dentist, Work restarted, Home early" }, facts);
 			var store = program.Server.Store;
 			Assert.Equal("10,30,40,20", string.Join(",", store.Rows("select status from time_work_activities where calendar_id = 501 order by id").Select(r => r["status"])));
 			Assert.Equal("Dentist", store.Scalar("select notice from time_work_activities where calendar_id = 501 and status = 30"));
@@ -40,6 +43,7 @@ namespace Tests.WelveVik
 			var rm = MLApplication.MLInstance.ResourceModel;
 			Fact("planned " + rm.PlannedResourceCalendar?.Id + (rm.Status == 0 ? " idle" : " status " + rm.Status));
 			var page = OpenFromMenu("OpenTimeClockCommand", "/resource/ResourceStatus.html");
+			var clock = (global::MOT.ViewModel.ResourceStatus.ResourceStatusViewModel)Stack.Last.Model;
 			Click(page, "start", "StartWorkCalendarCommand");
 			// The calendar is set before the status (ResourceModel.UpdateCurrentResourceCalendar).
 			WaitFor(() => rm.CurrentResourceCalendarId != null && rm.Status != 0);
@@ -48,8 +52,8 @@ namespace Tests.WelveVik
 			var suspend = Opened("/resource/ResourceSuspendWork.html", () => Click(page, "suspend", "SuspendWorkCalendarCommand"));
 			Enter(suspend, "comment", "Comment", "Dentist");
 			Click(suspend, "confirm", "ConfirmCommand");
-			WaitFor(() => rm.Status == 20 && Screen() == "EvveTraResourceStatusViewModel");
-			Fact("suspend: status " + rm.Status);
+			WaitFor(() => rm.Status == 20 && Screen() == "EvveTraResourceStatusViewModel" && clock.CurrentResourceCalendar.BreakStart != null);
+			Fact("suspend: status " + rm.Status + ", break start: " + (clock.CurrentResourceCalendar.BreakStart != null));
 
 			var restart = Opened("/resource/ResourceRestartWork.html", () => Click(page, "restart", "RestartWorkCalendarCommand"));
 			Click(restart, "confirm", "ConfirmCommand");
@@ -57,9 +61,19 @@ namespace Tests.WelveVik
 			Fact("restart: status " + rm.Status);
 
 			var end = Opened("/resource/ResourceEndWork.html", () => Click(page, "end", "EndWorkCalendarCommand"));
+			Enter(end, "comment", "Comment", "Home early");
 			Click(end, "confirm", "ConfirmCommand");
-			WaitFor(() => rm.Status == 0 && Screen() == "EvveTraResourceStatusViewModel");
-			Fact("end: " + (rm.CurrentResourceCalendarId?.ToString() ?? "none") + " status " + rm.Status);
+			WaitFor(() => rm.Status == 0 && Screen() == "EvveTraResourceStatusViewModel" && clock.StartWorkCalendarCommand.IsVisible);
+			Fact("end: " + (rm.CurrentResourceCalendarId?.ToString() ?? "none") + " status " + rm.Status + ", planned " + rm.PlannedResourceCalendar?.Id + ", start: " + clock.StartWorkCalendarCommand.IsVisible);
+
+			var calendar = OpenFromMenu("OpenResourceCalendarCommand", "/resource/Calendar.html");
+			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
+			Call(calendar, "bindKoObservable", "view", "OnViewChanged(day," + System.DateTime.Today.ToString("yyyy-MM-dd") + ")");
+			WaitFor(() => vm.CurrentCalendarInterval?.StartTime == System.DateTime.Today);
+			Opened("/resource/CalendarItemDetails.html", () => Call(calendar, "bindKoObservable", "item", "OnCalendarItemClick(" + vm.CalendarItems.Single(c => c.Id == 501).Cid + ",501)"));
+			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
+			WaitFor(() => Stamps(details) == "10,30,40,20");
+			Fact("details of 501: " + OnUi(() => string.Join(", ", details.WorkActivities.Select(w => w.Info))));
 		}
 
 		// M2: the resource calendar shows the week of yesterday with the seeded entries of that day

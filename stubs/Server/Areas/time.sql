@@ -308,7 +308,8 @@ where c.username = @username
   and exists (select 1 from time_report_templates t where t.calendar_id = r.calendar_id and t.parameter_name = @parameterName)
 
 -- query MOT.Sql.calendar.QrSynchronizedWorkActivity
-select w.calendar_id as CALENDARID, w.status as Status, w.time as Time, w.info as Info, a.activity as Activity, c.activity_id as CalendarActivityId
+-- A stamp's text (Info, here and in QrWorkActivity): the comment typed at the time clock, else its info.
+select w.calendar_id as CALENDARID, w.status as Status, w.time as Time, coalesce(w.notice, w.info) as Info, a.activity as Activity, c.activity_id as CalendarActivityId
 from time_work_activities w
 join time_resource_calendars c on c.id = w.calendar_id
 join time_calendar_activities a on a.id = c.activity_id
@@ -319,7 +320,7 @@ order by w.time, w.id
 select count(*) as CalendarExists from time_resource_calendars where id = @calendarId and username = @username
 
 -- query MOT.Sql.calendar.QrWorkActivity
-select w.status as Status, w.time as Time, w.info as Info, a.activity as Activity, c.activity_id as CalendarActivityId
+select w.status as Status, w.time as Time, coalesce(w.notice, w.info) as Info, a.activity as Activity, c.activity_id as CalendarActivityId
 from time_work_activities w
 join time_resource_calendars c on c.id = w.calendar_id
 join time_calendar_activities a on a.id = c.activity_id

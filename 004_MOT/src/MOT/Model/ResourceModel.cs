@@ -299,6 +299,16 @@ namespace MOT.Model
             OnPropertyChanged(nameof(CurrentResourceCalendar));
         }
 
+        /// <summary>
+        /// After a time clock action: where the server's new status hash differs from the one held,
+        /// the resource status is synchronised (the new current and planned calendar with their stamps).
+        /// </summary>
+        public void SynchronizeChangedStatus(long newHash)
+        {
+            if (newHash != Storage.Hash)
+                MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(new[] { SYNC_KEY });
+        }
+
         #endregion
 
         #region ISynchronizationHandler

@@ -101,7 +101,8 @@ namespace MOT.ViewModel.ResourceStatus
 
         /// <summary>
         /// The server starts the planned calendar (MResourceCalendarAction.START); it becomes the
-        /// current one with the status the server answers.
+        /// current one with the status the server answers, then the status is synchronised where
+        /// the server changed it.
         /// </summary>
         protected virtual EventResult OnStartWorkBackround(MEvent ev, EventResult preResult)
         {
@@ -112,6 +113,7 @@ namespace MOT.ViewModel.ResourceStatus
                 planned.FirstWorkStart = now;
             planned.Started = true;
             ResourceModel.UpdateCurrentResourceCalendar(planned, result.NewResourceStatus);
+            ResourceModel.SynchronizeChangedStatus(result.NewHash);
             return EventResult.OK(null);
         }
 

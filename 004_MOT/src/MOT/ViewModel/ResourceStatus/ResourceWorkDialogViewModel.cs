@@ -9,11 +9,13 @@ namespace MOT.ViewModel.ResourceStatus
 {
     /// <summary>
     /// Base of the suspend, restart and end work dialogs: a comment and a confirm command that sets
-    /// the resource's new status and goes back to the resource status screen.
+    /// the resource's new status, synchronises it where the server changed it, and goes back to the
+    /// resource status screen.
     /// </summary>
     public abstract class ResourceWorkDialogViewModel : XViewModel
     {
         private string _comment;
+        private long _newHash;
 
         public string Comment { get => _comment; set => SetProperty(ref _comment, value); }
 
@@ -25,6 +27,7 @@ namespace MOT.ViewModel.ResourceStatus
             ConfirmCommand = new MMenuCommand(confirmText, null, (ev, pre) =>
             {
                 Apply(MLApplication.MLInstance.ResourceModel);
+                MLApplication.MLInstance.ResourceModel.SynchronizeChangedStatus(_newHash);
                 return EventResult.OK(null);
             }, (ev, back) => XApplication.Instance.BackToPreviousScreen());
             CancelCommand = new MMenuCommand(MApplication.GuiTranslate("Cancel", "Cancel"), ev =>
@@ -37,16 +40,21 @@ namespace MOT.ViewModel.ResourceStatus
         /// <summary>Changes the resource's state; runs in the background.</summary>
         protected abstract void Apply(ResourceModel resourceModel);
 
-        /// <summary>Sends the time clock's action on the current calendar with the comment; answers the resource's new status.</summary>
+        /// <summary>
+        /// Sends the time clock's action on the current calendar with the comment; answers the
+        /// resource's new status and keeps the server's new status hash.
+        /// </summary>
         protected int Send(ResourceModel resourceModel, int action, DateTime time)
         {
-            return MLApplication.MLInstance.MonoService.ResourceCalendarAction(new MResourceCalendarAction
+            var result = MLApplication.MLInstance.MonoService.ResourceCalendarAction(new MResourceCalendarAction
             {
                 Action = action,
                 ResourceCalendarId1 = resourceModel.CurrentResourceCalendarId ?? 0,
                 Notice = Comment,
                 TimeStamp = time
-            }).NewResourceStatus;
+            });
+            _newHash = result.NewHash;
+            return result.NewResourceStatus;
         }
 
         public override void AssignMenuCommands(XScreen screen)
