@@ -17,9 +17,9 @@ namespace Tests.WelveVik
 
 		// M1: the technician starts the planned work day from the time clock, suspends it with a
 		// comment, restarts it and ends it with a comment; each step reaches the stand-in, which stamps
-		// the day and keeps its first start, last end and the minutes worked. The time clock shows the
-		// state that the stand-in answers (the break, after the end the next day to start), and the
-		// day's details in the resource calendar show the comments.
+		// the day and keeps its first start, last end and the minutes worked. The time clock, opened
+		// after a look at the calendar, stays and shows the state that the stand-in answers (the break,
+		// after the end the next day to start), and the day's details in the calendar show the comments.
 		[Fact]
 		public void TimeClockStartsSuspendsRestartsAndEndsTheWorkDay()
 		{
@@ -42,6 +42,17 @@ namespace Tests.WelveVik
 			AsTechnician();
 			var rm = MLApplication.MLInstance.ResourceModel;
 			Fact("planned " + rm.PlannedResourceCalendar?.Id + (rm.Status == 0 ? " idle" : " status " + rm.Status));
+			// Today's calendar, looked at before the time clock (while open it goes back to itself on
+			// each synchronisation) and after the day's end for the day's details.
+			(string, global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel) Today()
+			{
+				var day = OpenFromMenu("OpenResourceCalendarCommand", "/resource/Calendar.html");
+				var agenda = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
+				Call(day, "bindKoObservable", "view", "OnViewChanged(day," + System.DateTime.Today.ToString("yyyy-MM-dd") + ")");
+				WaitFor(() => agenda.CurrentCalendarInterval?.StartTime == System.DateTime.Today);
+				return (day, agenda);
+			}
+			Today();
 			var page = OpenFromMenu("OpenTimeClockCommand", "/resource/ResourceStatus.html");
 			var clock = (global::MOT.ViewModel.ResourceStatus.ResourceStatusViewModel)Stack.Last.Model;
 			Click(page, "start", "StartWorkCalendarCommand");
@@ -66,10 +77,7 @@ namespace Tests.WelveVik
 			WaitFor(() => rm.Status == 0 && Screen() == "EvveTraResourceStatusViewModel" && clock.StartWorkCalendarCommand.IsVisible);
 			Fact("end: " + (rm.CurrentResourceCalendarId?.ToString() ?? "none") + " status " + rm.Status + ", planned " + rm.PlannedResourceCalendar?.Id + ", start: " + clock.StartWorkCalendarCommand.IsVisible);
 
-			var calendar = OpenFromMenu("OpenResourceCalendarCommand", "/resource/Calendar.html");
-			var vm = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
-			Call(calendar, "bindKoObservable", "view", "OnViewChanged(day," + System.DateTime.Today.ToString("yyyy-MM-dd") + ")");
-			WaitFor(() => vm.CurrentCalendarInterval?.StartTime == System.DateTime.Today);
+			var (calendar, vm) = Today();
 			Opened("/resource/CalendarItemDetails.html", () => Call(calendar, "bindKoObservable", "item", "OnCalendarItemClick(" + vm.CalendarItems.Single(c => c.Id == 501).Cid + ",501)"));
 			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
 			WaitFor(() => Stamps(details) == "10,30,40,20");

@@ -1701,11 +1701,16 @@ namespace MOT
             return MainMenuModel.OpenTimeClockCommand.IsVisible && MainMenuModel.OpenTimeClockCommand.IsEnabled;
         }
 
+        /// <summary>
+        /// The time clock, a screen of its own as the main menu's other entries (and the first
+        /// screens after the login beside it) are: a screen left below it, such as the calendar that
+        /// goes back to itself on each synchronisation, would take its place after an action.
+        /// </summary>
         public virtual void OpenResourceStatusView()
         {
             var viewModel = MLInstance.MLViewModelFactory.CreateResourceStatusViewModel();
             var screen = this.XViewFatory.CreateResourceStatusView(viewModel);
-            XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.Back);
+            XApplication.Instance.NavigateTo(screen, EvviRel.AppBase.Gui.NavigationType.Set);
         }
 
         public virtual void ShowMainMenu()
