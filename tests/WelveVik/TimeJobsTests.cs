@@ -16,13 +16,16 @@ namespace Tests.WelveVik
 		}
 
 		// M1: the technician starts the planned work day from the time clock, suspends it with a
-		// comment, restarts it and ends it; each step reaches the stand-in, which stamps the day and
-		// keeps its first start, last end and the minutes worked.
+		// comment, restarts it and ends it with a comment; each step reaches the stand-in, which stamps
+		// the day and keeps its first start, last end and the minutes worked. The time clock, opened
+		// after a look at the calendar, stays and shows the state that the stand-in answers (the break,
+		// after the end the next day to start), and the day's details in the calendar show the comments.
 		[Fact]
 		public void TimeClockStartsSuspendsRestartsAndEndsTheWorkDay()
 		{
 			var facts = program.Run(GetType(), nameof(TimeClock));
-			Assert.Equal(new[] { "planned 501 idle", "start: 501 status 10", "suspend: status 20", "restart: status 10", "end: none status 0" }, facts);
+			Assert.Equal(new[] { "planned 501 idle", "start: 501 status 10", "suspend: status 20, break start: True", "restart: status 10",
+				"end: none status 0, planned 502, start: True", "details of 501: Work started, Dentist, Work restarted, Home early" }, facts);
 			var store = program.Server.Store;
 			Assert.Equal("10,30,40,20", string.Join(",", store.Rows("select status from time_work_activities where calendar_id = 501 order by id").Select(r => r["status"])));
 			Assert.Equal("Dentist", store.Scalar("select notice from time_work_activities where calendar_id = 501 and status = 30"));
@@ -39,7 +42,19 @@ namespace Tests.WelveVik
 			AsTechnician();
 			var rm = MLApplication.MLInstance.ResourceModel;
 			Fact("planned " + rm.PlannedResourceCalendar?.Id + (rm.Status == 0 ? " idle" : " status " + rm.Status));
+			// Today's calendar, looked at before the time clock (while open it goes back to itself on
+			// each synchronisation) and after the day's end for the day's details.
+			(string, global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel) Today()
+			{
+				var day = OpenFromMenu("OpenResourceCalendarCommand", "/resource/Calendar.html");
+				var agenda = (global::MOT.ViewModel.ResourceCalendar.ResourceAgendaViewModel)Stack.Last.Model;
+				Call(day, "bindKoObservable", "view", "OnViewChanged(day," + System.DateTime.Today.ToString("yyyy-MM-dd") + ")");
+				WaitFor(() => agenda.CurrentCalendarInterval?.StartTime == System.DateTime.Today);
+				return (day, agenda);
+			}
+			Today();
 			var page = OpenFromMenu("OpenTimeClockCommand", "/resource/ResourceStatus.html");
+			var clock = (global::MOT.ViewModel.ResourceStatus.ResourceStatusViewModel)Stack.Last.Model;
 			Click(page, "start", "StartWorkCalendarCommand");
 			// The calendar is set before the status (ResourceModel.UpdateCurrentResourceCalendar).
 			WaitFor(() => rm.CurrentResourceCalendarId != null && rm.Status != 0);
@@ -48,8 +63,8 @@ namespace Tests.WelveVik
 			var suspend = Opened("/resource/ResourceSuspendWork.html", () => Click(page, "suspend", "SuspendWorkCalendarCommand"));
 			Enter(suspend, "comment", "Comment", "Dentist");
 			Click(suspend, "confirm", "ConfirmCommand");
-			WaitFor(() => rm.Status == 20 && Screen() == "EvveTraResourceStatusViewModel");
-			Fact("suspend: status " + rm.Status);
+			WaitFor(() => rm.Status == 20 && Screen() == "EvveTraResourceStatusViewModel" && clock.CurrentResourceCalendar.BreakStart != null);
+			Fact("suspend: status " + rm.Status + ", break start: " + (clock.CurrentResourceCalendar.BreakStart != null));
 
 			var restart = Opened("/resource/ResourceRestartWork.html", () => Click(page, "restart", "RestartWorkCalendarCommand"));
 			Click(restart, "confirm", "ConfirmCommand");
@@ -57,9 +72,16 @@ namespace Tests.WelveVik
 			Fact("restart: status " + rm.Status);
 
 			var end = Opened("/resource/ResourceEndWork.html", () => Click(page, "end", "EndWorkCalendarCommand"));
+			Enter(end, "comment", "Comment", "Home early");
 			Click(end, "confirm", "ConfirmCommand");
-			WaitFor(() => rm.Status == 0 && Screen() == "EvveTraResourceStatusViewModel");
-			Fact("end: " + (rm.CurrentResourceCalendarId?.ToString() ?? "none") + " status " + rm.Status);
+			WaitFor(() => rm.Status == 0 && Screen() == "EvveTraResourceStatusViewModel" && clock.StartWorkCalendarCommand.IsVisible);
+			Fact("end: " + (rm.CurrentResourceCalendarId?.ToString() ?? "none") + " status " + rm.Status + ", planned " + rm.PlannedResourceCalendar?.Id + ", start: " + clock.StartWorkCalendarCommand.IsVisible);
+
+			var (calendar, vm) = Today();
+			Opened("/resource/CalendarItemDetails.html", () => Call(calendar, "bindKoObservable", "item", "OnCalendarItemClick(" + vm.CalendarItems.Single(c => c.Id == 501).Cid + ",501)"));
+			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
+			WaitFor(() => Stamps(details) == "10,30,40,20");
+			Fact("details of 501: " + OnUi(() => string.Join(", ", details.WorkActivities.Select(w => w.Info))));
 		}
 
 		// M2: the resource calendar shows the week of yesterday with the seeded entries of that day
@@ -96,12 +118,13 @@ namespace Tests.WelveVik
 
 		// M3: the work time agenda lists today's entries (the work day, the additional calendar, the
 		// allocated tasks); shown for yesterday, its work summary takes the day's time clock stamps
-		// (QrWorkActivityIdList) and splits the worked time at the pause, beside the task worked on.
+		// (QrWorkActivityIdList) and splits the worked time at the pause, beside the task worked on;
+		// switched back to today, the summary takes today's work day and additional calendar.
 		[Fact]
 		public void WorkTimeAgendaAndSummary()
 		{
 			var facts = program.Run(GetType(), nameof(WorkTimeAgenda));
-			Assert.Equal(new[] { "today: Field service, On-call duty, allocated tasks: True", "work: 235+260 min, total 08:15", "planned: No drain, total 00:45" }, facts);
+			Assert.Equal(new[] { "today: Field service, On-call duty, allocated tasks: True", "work: 235+260 min, total 08:15", "planned: No drain, total 00:45", "summary of today: Field service, On-call duty" }, facts);
 		}
 
 		private static void WorkTimeAgenda()
@@ -121,6 +144,15 @@ namespace Tests.WelveVik
 			WaitFor(() => summary.WorkTimes.Count == 2);
 			Fact("work: " + string.Join("+", summary.WorkTimes.Cast<global::MOT.Sql.calendar.QrPlannedCalendar>().Select(w => w.WorkTime)) + " min, total " + summary.TotalWorkTime.ToString(@"hh\:mm"));
 			Fact("planned: " + string.Join(", ", summary.PlannedTimes.Select(c => c.Title)) + ", total " + summary.TotalPlannedTime.ToString(@"hh\:mm"));
+
+			// Back at the agenda, today is chosen; the summary asked for again shows the same view model.
+			global::EvviRel.AppBase.X.XApplication.Instance.BackToPreviousScreen();
+			WaitFor(() => Stack.Last.Model == vm);
+			Call(page, "bindKoObservable", "today", "OnViewChanged(day," + System.DateTime.Today.ToString("yyyy-MM-dd") + ")");
+			// Worked or planned, as the time clock test may have ended today's day before.
+			System.Func<string> day = () => string.Join(", ", summary.WorkTimes.Concat(summary.PlannedTimes).Where(c => !(c is global::MOT.Sql.calendar.ITaskCalendarItem)).Select(c => c.Title).Distinct().OrderBy(t => t));
+			WaitFor(() => day() == "Field service, On-call duty");
+			Fact("summary of today: " + day());
 		}
 
 		// M5: resource planning lists the divisions; with the North division chosen the search lists
@@ -231,13 +263,14 @@ namespace Tests.WelveVik
 		}
 
 		// M6: the synchronised agenda shows the planned calendar that the login's calendar sync
-		// stored (CAL: the work days and the additional calendar of yesterday to a week ahead); the
-		// details of a day come from that local copy, with its report template.
+		// stored (CAL: the work days and the additional calendar of yesterday to a week ahead), a day
+		// with its one filled report counted once; the details of a day come from that local copy,
+		// with its report template.
 		[Fact]
 		public void SynchronizedAgendaShowsTheStoredCalendar()
 		{
 			var facts = program.Run(GetType(), nameof(SynchronizedAgenda));
-			Assert.Equal(new[] { "agenda: 500 Field service, 501 Field service, 502 Field service, 503 Training, 504 On-call duty", "details of 500: 10,30,40,20, fill report: True" }, facts);
+			Assert.Equal(new[] { "agenda: 500 Field service, 501 Field service, 502 Field service, 503 Training, 504 On-call duty", "filled reports of 500: 1", "details of 500: 10,30,40,20, fill report: True" }, facts);
 		}
 
 		private static void SynchronizedAgenda()
@@ -247,6 +280,7 @@ namespace Tests.WelveVik
 			var vm = (global::MOT.ViewModel.ResourceCalendar.SynchronizedResourceAgendaViewModel)Stack.Last.Model;
 			WaitFor(() => vm.CurrentCalendarInterval != null);
 			Fact("agenda: " + string.Join(", ", vm.CalendarItems.Where(c => c.Id < 510).OrderBy(c => c.Id).Select(c => c.Id + " " + c.Title)));
+			Fact("filled reports of 500: " + ((global::MOT.Sql.calendar.IReportableCalendarItem)vm.CalendarItems.Single(c => c.Id == 500)).FilledReportsCounter);
 			Opened("/resource/CalendarItemDetails.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(500)"));
 			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
 			WaitFor(() => Stamps(details) != "");

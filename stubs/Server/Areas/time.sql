@@ -270,10 +270,10 @@ select 1 as master_id, i.id as ID, i.name as KEYNAME, i.key_name as KEYNAMEUNTRA
 from time_calendar_intervals i
 
 -- query MOT.Sql.calendar.QrPlannedCalendar
+-- No count of filled reports: the client counts them from QrEntityFulfilledReport (FilledReportsCounter is its own).
 select c.id as Id, k.cid as Cid, a.activity as Title, a.activity as Activity, c.comments as Description, c.begin_time as "Begin", c.end_time as "End",
   a.color as Color, c.location as Location, a.absence as Absence, a.scheduling as Scheduling, c.ended as Ended,
   c.first_work_start as FirstWorkStart, c.last_work_end as LastWorkEnd, c.work_time as WorkTime, c.pause_time as PauseTime,
-  (select count(*) from time_calendar_reports r where r.calendar_id = c.id) as FilledReportsCounter,
   null as HOMEGEOLOCID, c.partition_name as PARTITIONNAME
 from time_resource_calendars c
 join time_calendar_activities a on a.id = c.activity_id
@@ -308,7 +308,8 @@ where c.username = @username
   and exists (select 1 from time_report_templates t where t.calendar_id = r.calendar_id and t.parameter_name = @parameterName)
 
 -- query MOT.Sql.calendar.QrSynchronizedWorkActivity
-select w.calendar_id as CALENDARID, w.status as Status, w.time as Time, w.info as Info, a.activity as Activity, c.activity_id as CalendarActivityId
+-- A stamp's text (Info, here and in QrWorkActivity): the comment typed at the time clock, else its info.
+select w.calendar_id as CALENDARID, w.status as Status, w.time as Time, coalesce(w.notice, w.info) as Info, a.activity as Activity, c.activity_id as CalendarActivityId
 from time_work_activities w
 join time_resource_calendars c on c.id = w.calendar_id
 join time_calendar_activities a on a.id = c.activity_id
@@ -319,7 +320,7 @@ order by w.time, w.id
 select count(*) as CalendarExists from time_resource_calendars where id = @calendarId and username = @username
 
 -- query MOT.Sql.calendar.QrWorkActivity
-select w.status as Status, w.time as Time, w.info as Info, a.activity as Activity, c.activity_id as CalendarActivityId
+select w.status as Status, w.time as Time, coalesce(w.notice, w.info) as Info, a.activity as Activity, c.activity_id as CalendarActivityId
 from time_work_activities w
 join time_resource_calendars c on c.id = w.calendar_id
 join time_calendar_activities a on a.id = c.activity_id
