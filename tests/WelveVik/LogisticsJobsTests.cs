@@ -26,7 +26,9 @@ namespace Tests.WelveVik
 
 		// M16: the van stock lists the materials of the technician's van (VAN-200) that the sync
 		// after login brought, with their bin locations and quantities: those the stand-in holds
-		// for the van (other jobs of the collection may have changed them before).
+		// for the van (other jobs of the collection may have changed them before). After the
+		// program is closed and started again with its local data, it lists the same, from the
+		// material master and the lists of values (lovdb, envcodedb, codemapdb) downloaded before.
 		[Fact]
 		public void VanStockListsTheMaterialsOfTheVan()
 		{
@@ -35,14 +37,20 @@ namespace Tests.WelveVik
 				+ " from stock s join materials m on m.id = s.material_id join bin_locations b on b.id = s.bin_location_id"
 				+ " where s.storage_location_id = 200 and s.quantity > 0 order by m.material_key, b.name").Select(r => (string)r["line"]);
 			var bins = string.Join(" ", program.Server.Store.Rows("select name from bin_locations where storage_location_id = 200 order by name").Select(r => r["name"]));
-			Assert.Equal(new[] { "van: VAN-200 SV20 AAA, bins " + bins }.Concat(stock), facts);
+			var expected = new[] { "van: VAN-200 SV20 AAA, bins " + bins, "lists: FOUND LOSS CORR, CH GB, F01 F02 F10" }.Concat(stock).ToArray();
+			Assert.Equal(expected, facts);
 			Assert.Contains("MAT-1005 B1 1 CB7-000123", facts);
+			program.Restart();
+			Assert.Equal(expected, Facts(nameof(VanStock)));
 		}
 
 		private static void VanStock()
 		{
 			var vm = OpenVanStock();
 			Fact("van: " + vm.Vanstock.ExternalId + " " + vm.Vanstock.LicensePlateNr + ", bins " + string.Join(" ", vm.Vanstock.BinLocations.Select(b => b.Name).OrderBy(n => n)));
+			Fact("lists: " + string.Join(" ", MLApplication.MLInstance.LOVManager.GetLov("INVENTORY", "INVENTORY_ADJUSTMENT").Select(l => l.Code))
+				+ ", " + string.Join(" ", EnvCodeStorage.Instance.Get(null, "COUNTRY").Select(c => c.CODEVALUE))
+				+ ", " + string.Join(" ", MLApplication.MLInstance.CodeMapManager.GetDefaultFiltered(logicname: "FAULT_CODE").Select(c => c.Codevalue).OrderBy(c => c)));
 			foreach (var inventory in vm.Inventories.OrderBy(i => i.MaterialMaster.MaterialKey).ThenBy(i => i.BinLocation?.Name))
 				Fact((inventory.MaterialMaster.MaterialKey + " " + inventory.BinLocation?.Name + " " + inventory.Quantity + " " + inventory.SerialNumber).Trim());
 		}

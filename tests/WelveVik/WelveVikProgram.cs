@@ -13,13 +13,14 @@ namespace Tests.WelveVik
 	// AppConfig.json names that port (the server list's setting). Its local data starts empty. The
 	// jobs run in the program's domain on the tests' thread, as the page's calls come from the
 	// browser's. The domain stays until the process ends (under Mono, a domain created after
-	// another was unloaded may crash while it starts); the window is closed when the collection is
+	// another was unloaded may crash while it starts): a restart closes the window and runs Main
+	// again in a new domain, with the local data kept; the window is closed when the collection is
 	// done.
 	public sealed class WelveVikProgram : IDisposable
 	{
 		public const string Collection = "WelveVik program";
 
-		private readonly AppDomain domain;
+		private AppDomain domain;
 
 		public global::Server.Server Server { get; private set; }
 
@@ -28,7 +29,7 @@ namespace Tests.WelveVik
 			var port = FreePort();
 			Address = "http://127.0.0.1:" + port + "/pub/comm";
 			StartServer();
-			var folder = Path.Combine(Path.GetTempPath(), "welvevik-" + port);
+			folder = Path.Combine(Path.GetTempPath(), "welvevik-" + port);
 			Directory.CreateDirectory(folder);
 			File.WriteAllText(Path.Combine(folder, "AppConfig.json"),
 				"{ \"ServerAddresses\": [ { \"Name\": \"Local\", \"Address\": \"" + Address + "\", \"MandatorySelected\": true } ], \"ServerAddressEditable\": true }");
@@ -38,7 +39,21 @@ namespace Tests.WelveVik
 				Path.GetFileNameWithoutExtension(System.Windows.Forms.Application.ExecutablePath));
 			if (Directory.Exists(data))
 				Directory.Delete(data, true);
+			Start();
+		}
 
+		private readonly string folder;
+
+		/// <summary>Closes the program and starts it again from its Main in a new domain, its local data kept.</summary>
+		public void Restart()
+		{
+			domain.DoCallBack(Driver.Stop);
+			main.Join(30000);
+			Start();
+		}
+
+		private void Start()
+		{
 			var tests = typeof(WelveVikProgram).Assembly.Location;
 			var setup = new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(tests), ConfigurationFile = tests + ".config" };
 			domain = AppDomain.CreateDomain("WelveVik jobs", null, setup);
@@ -47,7 +62,8 @@ namespace Tests.WelveVik
 			Environment.CurrentDirectory = folder;
 			try
 			{
-				main = new Thread(() => domain.ExecuteAssembly(Path.Combine(Path.GetDirectoryName(tests), "WelveVik.exe"))) { Name = "WelveVik" };
+				var started = domain;
+				main = new Thread(() => started.ExecuteAssembly(Path.Combine(Path.GetDirectoryName(tests), "WelveVik.exe"))) { Name = "WelveVik" };
 				main.SetApartmentState(ApartmentState.STA);
 				main.Start();
 				domain.DoCallBack(Driver.Started);
@@ -58,7 +74,7 @@ namespace Tests.WelveVik
 			}
 		}
 
-		private readonly Thread main;
+		private Thread main;
 
 		/// <summary>The RPC address of the stand-in that the program's server list names.</summary>
 		public string Address { get; }

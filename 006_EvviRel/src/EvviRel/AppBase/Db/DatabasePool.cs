@@ -82,8 +82,9 @@ namespace EvviRel.AppBase.Db
         // Detach first so Attach below does not skip the alias as already recorded.
         Detach(dbAlias);
 
+        // The copy goes where the storages attach the alias at every start (<alias>.database).
         string newSchemaFile = MApplication.Instance.Platform.CreateDatabase(
-          dbAlias + "_NewSchema",
+          dbAlias + ".database",
           dbFile);
 
         AttachOrCleanup(dbAlias, newSchemaFile);
