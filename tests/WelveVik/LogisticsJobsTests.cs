@@ -610,8 +610,9 @@ namespace Tests.WelveVik
 		// M26 purchase orders: the technician's open orders (PURCHASE_ORDER); a new order gets
 		// the expected delivery date (getPurchaseOrderDeliveryExpectedDate), the central warehouse
 		// and a line of a material found in the material master, whose quantity is then changed on the
-		// order's screen, and is finished (closePurchaseOrder): it comes
-		// back from the stand-in as a created order. An open order is discarded
+		// order's screen (kept: the order read again after a sync shows it), and is finished
+		// (closePurchaseOrder): it comes back from the stand-in as a created order. Finish is
+		// offered to a new order with a line only. An open order is discarded
 		// (discardPurchaseOrder). A quantity of 0 is refused by the screen.
 		[Fact]
 		public void PurchaseOrdersAreCreatedClosedAndDiscarded()
@@ -622,11 +623,14 @@ namespace Tests.WelveVik
 				"orders: 6001 (2 lines), 6002 (1 lines)",
 				"new: -1",
 				"expected: True",
+				"menu: Create, Discard",
 				"quantity 0: The selected quantity is not valid",
 				"line: MAT-1006 x3",
+				"menu: Create, Discard, Finish",
 				"edited: MAT-1006 x4",
 				"finish: Are you sure you want to finish this purchase order?",
 				"created: 1 line MAT-1006 x4, state 10",
+				"6002 menu: Discard",
 				"discard: Are you sure you want to discard this purchase order?",
 				"orders: 6001, new",
 			}, Facts(nameof(PurchaseOrders)));
@@ -653,6 +657,7 @@ namespace Tests.WelveVik
 			var orderPage = AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1).Item1;
 			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel);
 			var order = (global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel)Stack.Last.Model;
+			Fact("menu: " + Menus());
 			Set(orderPage, "warehouse", "SelectedWarehouseId", "100");
 			shown = Script("addScreen(").Count(a => a.Contains("/logistics/MaterialMasterSearchView.html"));
 			MenuCommand("Create");
@@ -667,7 +672,21 @@ namespace Tests.WelveVik
 			Do(search, "OnMaterialWithQuantitySelected(1006,3)");
 			WaitFor(() => Stack.Last.Model == order && order.PurchaseOrder.PurchaseOrderLines.Count == 1);
 			Fact("line: " + string.Join(", ", order.PurchaseOrder.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)));
+			Fact("menu: " + Menus());
 			Set(orderPage, "quantity0", "PurchaseOrder.PurchaseOrderLines[0].Quantity", "4");
+			// The list reads the orders stored again after the purchase order sync; the order is opened again from it.
+			var held = vm.PurchaseOrders;
+			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
+			{
+				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow("PURCHASE_ORDER");
+				return global::EvviRel.AppBase.EventResult.OK(null);
+			}, null), null);
+			WaitFor(() => vm.PurchaseOrders != held);
+			shown = Script("addScreen(").Count(a => a.Contains("/logistics/purchaseOrders/PurchaseOrderView.html"));
+			Do(list, "OpenPurchaseOrder(-1)");
+			AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1);
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel && Stack.Last.Model != order);
+			order = (global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel)Stack.Last.Model;
 			Fact("edited: " + string.Join(", ", order.PurchaseOrder.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)));
 			MenuCommand("Finish");
 			Fact("finish: " + Confirm());
@@ -679,6 +698,7 @@ namespace Tests.WelveVik
 			Do(list, "OpenPurchaseOrder(6002)");
 			AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1);
 			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel);
+			Fact("6002 menu: " + Menus());
 			MenuCommand("Discard");
 			Fact("discard: " + Confirm());
 			WaitFor(() => Stack.Last.Model == vm && vm.PurchaseOrders.All(p => p.Id != 6002));
@@ -792,6 +812,9 @@ namespace Tests.WelveVik
 			WaitFor(() => !Dialogs().Contains(dialog));
 			return dialog.Message;
 		}
+
+		/// <summary>The visible commands of the top screen's menu bar.</summary>
+		private static string Menus() => string.Join(", ", Stack.Last.Model.Menus.Where(m => m.Visible).Select(m => m.Text).OrderBy(t => t));
 
 		/// <summary>Runs the visible command of the top screen's menu bar named so, as its menu button does (on the UI thread).</summary>
 		private static void MenuCommand(string text)

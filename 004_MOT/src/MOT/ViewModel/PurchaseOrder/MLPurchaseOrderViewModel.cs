@@ -83,6 +83,8 @@ namespace MOT.ViewModel.PurchaseOrder
             {
                 pol.PropertyChanged += UpdatePurchaseOrder;
             }
+
+            UpdateMenuStatus();
         }
 
         protected virtual List<MLOVEntry> FillWarehouseLov()
@@ -110,7 +112,7 @@ namespace MOT.ViewModel.PurchaseOrder
 
         protected void UpdatePurchaseOrder(object s, PropertyChangedEventArgs e)
         {
-            PurchaseOrderManager.UpdatePurchaseOrder(PurchaseOrder);
+            PurchaseOrderManager.UpdatePurchaseOrder(PurchaseOrder, true);
         }
 
         public virtual void UpdateMenuStatus()
