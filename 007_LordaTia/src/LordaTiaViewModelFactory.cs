@@ -251,7 +251,9 @@ namespace LordaTia
 
         /// <summary>
         /// The new-logistics setting chooses the implementation. The old one ignores onlyVanstock
-        /// and always passes true.
+        /// and always passes true. Its save sends the lines to the server and books no stock: the
+        /// van's stock takes the whole delivery when it is finished (into one bin location, the bin
+        /// locations being managed), as the server's does.
         /// </summary>
         public override XViewModel CreateDeliveryViewModel(MOT.Communication.Datatypes.Warehousing.Delivery.MDelivery delivery, System.Action cleanDataOnSaveToServer, bool onlyVanstock = true)
         {
@@ -259,7 +261,7 @@ namespace LordaTia
             {
                 return new DeliveryViewModelNew(delivery, onlyVanstock);
             }
-            return new DeliveryViewModelOld(delivery, true, true, default(SaveDeliveryPolicy), false, cleanDataOnSaveToServer);
+            return new DeliveryViewModelOld(delivery, true, false, default(SaveDeliveryPolicy), false, cleanDataOnSaveToServer);
         }
 
         public ViewModel.CustomFeatures.LordaTiaarchInventoryOnOtherVansResultViewModel CreateInventoryOnOtherVansViewModel(string materialKey, List<MInventoryOtherVansSearchResult> inventoryResult)

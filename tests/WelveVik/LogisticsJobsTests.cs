@@ -347,22 +347,32 @@ namespace Tests.WelveVik
 			}
 		}
 
-		// M21 deliveries: the open deliveries to the van (DELIVERIES); delivery DL-9001 is received
-		// line by line into bin A1 and finished (finishDelivery): its lines go into the van's stock.
-		// Finishing with a line received short and no reason is refused by the screen.
+		// M21 deliveries: the open deliveries to the van (DELIVERIES); on delivery DL-9001 one
+		// pump and 7 of the 10 gasket sets are received into bin A1 and saved (saveDelivery);
+		// opened again it shows them. Finishing with a line received short
+		// and no reason is refused by the screen; the 3 gasket sets left are received and the
+		// delivery is finished (finishDelivery): all its lines go into the van's stock, in the
+		// program as at the stand-in.
 		[Fact]
 		public void FinishedDeliveryAddsItsLinesToTheStock()
 		{
+			var store = program.Server.Store;
+			Func<int, long> held = material => Convert.ToInt64(store.Scalar("select coalesce(sum(quantity), 0) from stock where storage_location_id = 200 and bin_location_id = 1 and material_id = @material", new { material }));
+			var before = new[] { held(1001), held(1004) };
+			var facts = Facts(nameof(Deliveries));
 			Assert.Equal(new[]
 			{
 				"deliveries: DL-9001 (2 lines), DL-9002 (1 lines)",
+				"confirm: Are you sure?",
+				"saved and opened again: MAT-1001 1, MAT-1004 7",
 				"confirm: Are you sure?",
 				"short: Please insert reason code for difference in quantities",
 				"confirm: Are you sure?",
 				"open: DL-9002",
 				"stock: MAT-1001 +1, MAT-1004 +10",
-			}, Facts(nameof(Deliveries)));
-			var store = program.Server.Store;
+				"in A1: MAT-1001 " + held(1001) + ", MAT-1004 " + held(1004),
+			}, facts);
+			Assert.Equal(new[] { before[0] + 1, before[1] + 10 }, new[] { held(1001), held(1004) });
 			Assert.Equal("FINISHED", store.Scalar("select status from deliveries where id = 9001"));
 			Assert.Equal("1,10", string.Join(",", store.Rows("select received_quantity from delivery_lines where delivery_id = 9001 order by line_number").Select(r => r["received_quantity"])));
 		}
@@ -376,30 +386,41 @@ namespace Tests.WelveVik
 			var page = LastScreen("/logistics/DeliveriesView.html");
 			WaitFor(() => vm.Deliveries.Any(d => d.Id == 9001));
 			Fact("deliveries: " + string.Join(", ", vm.Deliveries.OrderBy(d => d.ExternalId).Select(d => d.ExternalId + " (" + d.DeliveryLines.Count + " lines)")));
-			Do(page, "SelectDelivery(9001)");
-			var delivery = LastScreen("/logistics/old/DeliveryView.html");
-			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Delivery.DeliveryViewModelOld);
-			var dvm = (global::MOT.ViewModel.Delivery.DeliveryViewModelOld)Stack.Last.Model;
-			foreach (var line in dvm.Delivery.DeliveryLines.ToList())
+			Func<global::MOT.ViewModel.Delivery.DeliveryViewModelOld> open = () =>
 			{
-				Set(delivery, "line", "DelLineId", line.Id.ToString());
+				var shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/DeliveryView.html"));
+				Do(page, "SelectDelivery(9001)");
+				AddedScreen("/logistics/old/DeliveryView.html", shown + 1);
+				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Delivery.DeliveryViewModelOld);
+				return (global::MOT.ViewModel.Delivery.DeliveryViewModelOld)Stack.Last.Model;
+			};
+			Action<global::MOT.ViewModel.Delivery.DeliveryViewModelOld, int, int> receive = (dvm, material, quantity) =>
+			{
+				var delivery = LastScreen("/logistics/old/DeliveryView.html");
+				Set(delivery, "line", "DelLineId", dvm.Delivery.DeliveryLines.Single(l => l.MaterialMasterId == material).Id.ToString());
 				Set(delivery, "bin", "BinLocationId", "1");
-				Set(delivery, "quantity", "Quantity", (line.ExpectedQuantity - (line.MaterialMasterId == 1004 ? 4 : 0)).ToString());
+				Set(delivery, "quantity", "Quantity", quantity.ToString());
 				Do(delivery, "AddDeliveryLinePosition()");
-			}
+			};
+			var dvm = open();
+			receive(dvm, 1001, 1);
+			receive(dvm, 1004, 7);
+			MenuCommand("Save");
+			Fact("confirm: " + Confirm());
+			WaitFor(() => Stack.Last.Model == vm);
+			dvm = open();
+			Fact("saved and opened again: " + string.Join(", ", dvm.Delivery.DeliveryLines.OrderBy(l => l.LineNumber).Select(l => l.MaterialMaster.MaterialKey + " " + l.TotalReceivedQuantity)));
 			MenuCommand("Finish");
 			Fact("confirm: " + Confirm());
 			Fact("short: " + Message());
-			var gasket = dvm.Delivery.DeliveryLines.Single(l => l.MaterialMasterId == 1004);
-			Set(delivery, "line", "DelLineId", gasket.Id.ToString());
-			Set(delivery, "quantity", "Quantity", "4");
-			Do(delivery, "AddDeliveryLinePosition()");
+			receive(dvm, 1004, 3);
 			MenuCommand("Finish");
 			Fact("confirm: " + Confirm());
 			WaitFor(() => Stack.Last.Model == vm && vm.Deliveries.All(d => d.Id != 9001));
 			Fact("open: " + string.Join(", ", vm.Deliveries.Select(d => d.ExternalId)));
 			WaitFor(() => inA1(1001) == before[1001] + 1 && inA1(1004) == before[1004] + 10);
 			Fact("stock: " + string.Join(", ", before.Select(b => "MAT-" + b.Key + " +" + (inA1(b.Key) - b.Value))));
+			Fact("in A1: MAT-1001 " + inA1(1001) + ", MAT-1004 " + inA1(1004));
 		}
 
 		// M22 availability check: a material picked in the material master search is looked up

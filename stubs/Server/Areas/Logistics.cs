@@ -242,7 +242,7 @@ namespace Server
 			return delivery;
 		}
 
-		/// <summary>The received quantities, serial numbers and reasons of the lines (motTime, deliveryId, lines) are kept; the delivery stays open.</summary>
+		/// <summary>The received quantities, positions, serial numbers and reasons of the lines (motTime, deliveryId, lines) are kept; the delivery stays open.</summary>
 		[Command("saveDelivery")]
 		private static object SaveDelivery(Call call)
 		{
@@ -255,7 +255,8 @@ namespace Server
 
 		/// <summary>
 		/// The delivery (motTime, deliveryId, lines) is received: the lines are kept and each line's
-		/// positions (or its received quantity, in the first bin) go into the destination's stock.
+		/// positions, those saved before with these (or its received quantity, in the first bin),
+		/// go into the destination's stock.
 		/// </summary>
 		[Command("finishDelivery")]
 		private static object FinishDelivery(Call call)
@@ -263,9 +264,10 @@ namespace Server
 			var id = call.Param<int>(1);
 			var delivery = OpenDelivery(call, id);
 			var destination = Convert.ToInt32(delivery["destination_id"]);
-			foreach (var line in SaveLines(call, id))
+			SaveLines(call, id);
+			foreach (var line in call.Store.Rows("select * from delivery_line_view where DeliveryId = @id", new { id }).Select(Bean<MDeliveryLine>))
 			{
-				var positions = (line.Positions ?? new ObservableRangeCollection<MDeliveryLinePosition>()).Where(p => p.Quantity > 0).ToList();
+				var positions = Positions(call.Store, line.Id);
 				if (positions.Count == 0 && line.ReceivedQuantity > 0)
 					positions.Add(new MDeliveryLinePosition { BinLocationId = -1, Quantity = line.ReceivedQuantity.Value });
 				foreach (var position in positions)
@@ -279,7 +281,11 @@ namespace Server
 			return null;
 		}
 
-		private static List<MDeliveryLine> SaveLines(Call call, int delivery)
+		/// <summary>
+		/// The lines sent carry what was received since the last save (the positions of the bin
+		/// locations and their sum): it is added to what the lines hold.
+		/// </summary>
+		private static void SaveLines(Call call, int delivery)
 		{
 			var lines = ((System.Collections.IEnumerable)call[2] ?? new object[0]).Cast<MDeliveryLine>().ToList();
 			foreach (var line in lines)
@@ -287,11 +293,20 @@ namespace Server
 				if (line.ReceivedQuantity < 0)
 					throw new Failure("The received quantity of line " + line.LineNumber + " is negative");
 				var values = new { delivery, id = line.Id, line = line.LineNumber, material = line.MaterialMasterId, received = line.ReceivedQuantity, sn = line.ReceivedSN, reason = line.ReasonCode, comment = line.Comment };
-				if (call.Store.Execute("update delivery_lines set received_quantity = @received, received_sn = @sn, reason_code = @reason, comment = @comment where id = @id and delivery_id = @delivery", values) == 0)
+				if (call.Store.Execute("update delivery_lines set received_quantity = coalesce(received_quantity, 0) + coalesce(@received, 0), received_sn = @sn, reason_code = @reason, comment = @comment where id = @id and delivery_id = @delivery", values) == 0)
 					call.Store.Execute("insert into delivery_lines (id, delivery_id, line_number, material_id, ordered_quantity, expected_quantity, received_quantity, received_sn, reason_code, comment)"
 						+ " values ((select coalesce(max(id), 0) + 1 from delivery_lines), @delivery, @line, @material, 0, 0, @received, @sn, @reason, @comment)", values);
+				var id = call.Store.Scalar("select id from delivery_lines where delivery_id = @delivery and line_number = @line", values);
+				foreach (var position in (line.Positions ?? new ObservableRangeCollection<MDeliveryLinePosition>()).Where(p => p.Quantity > 0))
+					call.Store.Execute("insert into delivery_line_positions values (@id, @bin, @quantity)", new { id, bin = position.BinLocationId, quantity = position.Quantity });
 			}
-			return lines;
+		}
+
+		/// <summary>The quantities received into each bin location of a delivery line.</summary>
+		private static List<MDeliveryLinePosition> Positions(Store store, int line)
+		{
+			return store.Rows("select bin_location_id as BinLocationId, sum(quantity) as Quantity from delivery_line_positions where line_id = @line group by bin_location_id order by bin_location_id", new { line })
+				.Select(Bean<MDeliveryLinePosition>).ToList();
 		}
 
 		/// <summary>The delivery (deliveryId, nrOfDays) is expected that many days later and leaves the open deliveries until then.</summary>
@@ -560,6 +575,7 @@ namespace Server
 				{
 					var line = Bean<MDeliveryLine>(l);
 					line.MaterialMaster = Material(store, line.MaterialMasterId);
+					line.Positions = new ObservableRangeCollection<MDeliveryLinePosition>(Positions(store, line.Id));
 					return line;
 				}));
 			return delivery;

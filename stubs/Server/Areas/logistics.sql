@@ -114,7 +114,8 @@ create table inventory_tasks (
   finished datetime);
 
 -- Deliveries to a storage location (status OPEN until the technician finishes or postpones it)
--- and their lines; saveDelivery keeps the received quantities on the lines.
+-- and their lines; saveDelivery keeps the received quantities on the lines and the quantities
+-- received into each bin location (delivery_line_positions), which finishDelivery books.
 create table deliveries (
   id integer primary key,
   source_id integer not null,
@@ -143,6 +144,8 @@ create table delivery_lines (
   received_sn text,
   reason_code text,
   comment text);
+
+create table delivery_line_positions (line_id integer not null, bin_location_id integer, quantity integer not null);
 
 create view delivery_view as
 select d.id as Id, d.source_id as SourceId, s.name1 as SourceStoragaLocName, d.destination_id as DestinationId, t.name1 as DestStorageLocName,
