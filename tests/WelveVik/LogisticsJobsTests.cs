@@ -456,28 +456,26 @@ namespace Tests.WelveVik
 		}
 
 		// M23 return materials: the job opens the packaging box; its Add lists the returned
-		// materials of the tasks the program holds whole, which is the task in work (the list
-		// tasks are synchronised partially, without them): 1101, in work, with a door seal taken
-		// out. It is put into the box, which is sent with its barcode (sendPackageBox): the
-		// stand-in keeps the box with its material. Sending without a barcode gets the screen's own
-		// message; the barcode of a box sent before is refused by the stand-in.
+		// materials that wait for a box, from the returned-material history of the tasks held (the
+		// list tasks' too): the door seal returned on the closed task 1301. It is put into the box,
+		// which is sent with its barcode (sendPackageBox): the stand-in keeps the box with its
+		// material, which is no longer offered after the next task sync. Sending without a barcode
+		// gets the screen's own message; the barcode of a box sent before is refused by the stand-in.
 		[Fact]
 		public void PackagingBoxIsSentWithItsReturnedMaterial()
 		{
 			var store = program.Server.Store;
-			var status = store.Scalar("select status from tasks where id = 1101");
-			store.Execute("update tasks set status = 150 where id = 1101");
-			store.Execute("insert into returned_materials (task_id, material_id, quantity, serial_nr, reason_code, error_description, equipment_state) values (1101, 8002, 1, null, 10, 'Seal torn', 20)");
-			var returned = store.Scalar("select max(id) from returned_materials");
+			var returned = store.Scalar("select id from returned_materials where task_id = 1301");
 			try
 			{
 				Assert.Equal(new[]
 				{
-					"returned: 1101 S-200 1",
-					"in the box: 1101 S-200",
+					"returned: 1301 S-200 1",
+					"in the box: 1301 S-200",
 					"no barcode: Please fill up the barcode.",
 					"barcode taken: Packaging box PB-1001 was sent already",
 					"sent: box empty, box screen left",
+					"returned after the task sync: ",
 				}, Facts(nameof(PackagingBox)));
 				Assert.Equal("PB-2001 200 " + returned, string.Join("|", store.Rows("select b.barcode || ' ' || b.storage_location_id || ' ' || e.returned_material_id as b"
 					+ " from package_boxes b join package_box_elements e on e.box_id = b.id where b.username = 'tech' and b.barcode = 'PB-2001'").Select(r => r["b"])));
@@ -486,36 +484,34 @@ namespace Tests.WelveVik
 			{
 				store.Execute("delete from package_box_elements where returned_material_id = @returned", new { returned });
 				store.Execute("delete from package_boxes where barcode = 'PB-2001'");
-				store.Execute("delete from returned_materials where id = @returned", new { returned });
-				store.Execute("update tasks set status = @status where id = 1101", new { status });
 			}
 		}
 
 		private static void PackagingBox()
 		{
 			AtMainMenu();
-			// The task in work, which the program holds whole, comes with the door seal taken out
-			// with the task sync.
-			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
+			Func<global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel> add = () =>
 			{
-				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow("TASKLIST");
-				return global::EvviRel.AppBase.EventResult.OK(null);
-			}, null), null);
-			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101)?.ReturnedMaterialHistory?.Count > 0, 90);
-			var vm = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel)OpenFromMenu("OpenPackagingMaterialCommand", "/logistics/PackageMaterialsSummary.html");
-			var summary = LastScreen("/logistics/PackageMaterialsSummary.html");
-			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/PackageMaterials.html"));
-			MenuCommand("Add");
-			var page = AddedScreen("/logistics/PackageMaterials.html", shown + 1).Item1;
-			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel);
-			var list = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel)Stack.Last.Model;
-			Fact("returned: " + string.Join(", ", list.ListReturnMaterial.Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey + " " + e.ReturnedMaterial.Quantity + (e.InBox ? " in the box" : ""))));
-			Do(page, "SetSelectedMaterialId(" + list.ListReturnMaterial.Single(e => e.ReturnedMaterial.TaskId == 1101).ReturnedMaterial.Id + ")");
+				var vm = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel)OpenFromMenu("OpenPackagingMaterialCommand", "/logistics/PackageMaterialsSummary.html");
+				var shown = Script("addScreen(").Count(a => a.Contains("/logistics/PackageMaterials.html"));
+				MenuCommand("Add");
+				AddedScreen("/logistics/PackageMaterials.html", shown + 1);
+				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel);
+				return (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel)Stack.Last.Model;
+			};
+			Func<global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel, string> offered = vm => string.Join(", ", vm.ListReturnMaterial.Where(e => !e.InBox)
+				.Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey + " " + e.ReturnedMaterial.Quantity));
+			var list = add();
+			var page = LastScreen("/logistics/PackageMaterials.html");
+			Fact("returned: " + offered(list));
+			Do(page, "SetSelectedMaterialId(" + list.ListReturnMaterial.Single(e => e.ReturnedMaterial.TaskId == 1301).ReturnedMaterial.Id + ")");
 			MenuCommand("Add to box");
 			WaitFor(() => list.ListReturnMaterial.Any(e => e.InBox));
 			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => list.BackCommand.Execute(null)));
-			WaitFor(() => Stack.Last.Model == vm);
-			Fact("in the box: " + string.Join(", ", vm.ListMaterialsInTheBox.Where(e => e.InBox).Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey)));
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel);
+			var summaryVm = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel)Stack.Last.Model;
+			var summary = LastScreen("/logistics/PackageMaterialsSummary.html");
+			Fact("in the box: " + string.Join(", ", summaryVm.ListMaterialsInTheBox.Where(e => e.InBox).Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey)));
 			MenuCommand("Send");
 			Fact("no barcode: " + Message());
 			Set(summary, "barcode", "Barcode", "PB-1001");
@@ -523,8 +519,18 @@ namespace Tests.WelveVik
 			Fact("barcode taken: " + Message());
 			Set(summary, "barcode", "Barcode", "PB-2001");
 			MenuCommand("Send");
-			WaitFor(() => Stack.Last.Model != vm && (PackageboxManager.Instance.PackageBox?.Val?.ElementInTheBox?.Count ?? 0) == 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 60);
+			WaitFor(() => Stack.Last.Model != summaryVm && (PackageboxManager.Instance.PackageBox?.Val?.ElementInTheBox?.Count ?? 0) == 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 60);
 			Fact("sent: box empty, box screen left");
+
+			// The program's task sync brings the tasks' returned materials again.
+			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
+			{
+				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow("TASKLIST");
+				return global::EvviRel.AppBase.EventResult.OK(null);
+			}, null), null);
+			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1301)?.ReturnedMaterialHistory?.Count == 0);
+			AtMainMenu();
+			Fact("returned after the task sync: " + offered(add()));
 		}
 
 		// M25 materials day list: the materials of the technician's tasks of today

@@ -433,16 +433,15 @@ namespace Server
 			var elements = box.ElementInTheBox ?? new List<MPackageBoxElement>();
 			if (elements.Count == 0)
 				throw new Failure("The packaging box is empty");
+			foreach (var element in elements)
+				if (call.Store.Scalar("select 1 from returned_materials where id = @material", new { material = element.ReturnedMaterialId }) == null
+					|| call.Store.Scalar("select 1 from package_box_elements where returned_material_id = @material", new { material = element.ReturnedMaterialId }) != null)
+					throw new Failure("Returned material " + element.ReturnedMaterialId + " is not waiting for a box");
 			call.Store.Execute("insert into package_boxes (barcode, username, storage_location_id, sent) values (@barcode, @username, @van, @now)",
 				new { barcode = box.Barcode, username = call.User, van = box.VanstockId, now = DateTime.Now });
 			var id = call.Store.Scalar("select max(id) from package_boxes");
 			foreach (var element in elements)
-			{
-				if (call.Store.Scalar("select 1 from returned_materials where id = @material", new { material = element.ReturnedMaterialId }) == null
-					|| call.Store.Scalar("select 1 from package_box_elements where returned_material_id = @material", new { material = element.ReturnedMaterialId }) != null)
-					throw new Failure("Returned material " + element.ReturnedMaterialId + " is not waiting for a box");
 				call.Store.Execute("insert into package_box_elements values (@id, @material)", new { id, material = element.ReturnedMaterialId });
-			}
 			return null;
 		}
 

@@ -678,9 +678,11 @@ select u.id as Id, u.task_id as master_id, u.material_id as MaterialId, m.materi
 from used_materials u join task_material_master m on m.id = u.material_id
 
 -- query MOT.Sql.task.sync.QrReturnedMaterial
+-- Those that wait for a packaging box (not in one sent: logistics.sql's package_box_elements).
 select r.id as Id, r.task_id as master_id, r.material_id as MaterialId, r.quantity as Quantity, r.serial_nr as SerialNr,
   r.reason_code as ReasonCode, r.error_description as ErrorDescription, r.equipment_state as EquipmentState
 from returned_materials r
+where r.id not in (select returned_material_id from package_box_elements)
 
 -- query MOT.Sql.task.sync.QrPastTimeInfo
 select task_id as master_id, sum(work_time) as PastWorkTime, sum(travel_time) as PastTravelTime

@@ -87,13 +87,18 @@ namespace MOT.Synchronization
 
             mqr.AddSubRequest<QrTaskContact>(QrTaskContact.GetQueryRequest());
 
+            // The returned materials of every task held, partial ones too: a task's returned
+            // materials are sent when it leaves work, and they wait for a packaging box
+            // (PackageboxManager) from the task's returned-material history.
+            mqr.AddSubRequest<QrReturnedMaterial>(QrReturnedMaterial.GetQueryRequest());
+
             // Partial (without bundle), project task sync not used so return.
             if (partial)
             {
-                // In partial mode only task rows, time constraints, type parameters and contacts
-                // are requested; every later sub-request is skipped, so the fields filled from
-                // them in ParseResult hold whatever GetQueryList returns for a request that was
-                // never added.
+                // In partial mode only task rows, time constraints, type parameters, contacts and
+                // returned materials are requested; every later sub-request is skipped, so the
+                // fields filled from them in ParseResult hold whatever GetQueryList returns for a
+                // request that was never added.
                 return;
             }
 
@@ -116,7 +121,6 @@ namespace MOT.Synchronization
             mqr.AddSubRequest<QrTaskVisit>(QrTaskVisit.GetQueryRequest());
 
             mqr.AddSubRequest<QrUsedMaterial>(QrUsedMaterial.GetQueryRequest());
-            mqr.AddSubRequest<QrReturnedMaterial>(QrReturnedMaterial.GetQueryRequest());
 
             mqr.AddSubRequest<QrPastTimeInfo>(QrPastTimeInfo.GetQueryRequest());
             mqr.AddSubRequest<QrTaskPastVisit>(QrTaskPastVisit.GetQueryRequest());
