@@ -349,10 +349,9 @@ namespace Tests.WelveVik
 
 		// M21 deliveries: the open deliveries to the van (DELIVERIES); on delivery DL-9001 one
 		// pump and 7 of the 10 gasket sets are received into bin A1 and saved (saveDelivery);
-		// opened again it shows them. Finishing with a line received short
-		// and no reason is refused by the screen; the 3 gasket sets left are received and the
-		// delivery is finished (finishDelivery): all its lines go into the van's stock, in the
-		// program as at the stand-in.
+		// opened again it shows them. Finishing with a line received short and no reason is
+		// refused by the screen; the 3 gasket sets left are received and the delivery is finished
+		// (finishDelivery): all its lines go into the van's stock, in the program as at the stand-in.
 		[Fact]
 		public void FinishedDeliveryAddsItsLinesToTheStock()
 		{
