@@ -26,7 +26,9 @@ namespace Tests.WelveVik
 
 		// M16: the van stock lists the materials of the technician's van (VAN-200) that the sync
 		// after login brought, with their bin locations and quantities: those the stand-in holds
-		// for the van (other jobs of the collection may have changed them before).
+		// for the van (other jobs of the collection may have changed them before). After the
+		// program is closed and started again with its local data, it lists the same, from the
+		// material master and the lists of values (lovdb, envcodedb, codemapdb) downloaded before.
 		[Fact]
 		public void VanStockListsTheMaterialsOfTheVan()
 		{
@@ -35,14 +37,20 @@ namespace Tests.WelveVik
 				+ " from stock s join materials m on m.id = s.material_id join bin_locations b on b.id = s.bin_location_id"
 				+ " where s.storage_location_id = 200 and s.quantity > 0 order by m.material_key, b.name").Select(r => (string)r["line"]);
 			var bins = string.Join(" ", program.Server.Store.Rows("select name from bin_locations where storage_location_id = 200 order by name").Select(r => r["name"]));
-			Assert.Equal(new[] { "van: VAN-200 SV20 AAA, bins " + bins }.Concat(stock), facts);
+			var expected = new[] { "van: VAN-200 SV20 AAA, bins " + bins, "lists: FOUND LOSS CORR, CH GB, F01 F02 F10" }.Concat(stock).ToArray();
+			Assert.Equal(expected, facts);
 			Assert.Contains("MAT-1005 B1 1 CB7-000123", facts);
+			program.Restart();
+			Assert.Equal(expected, Facts(nameof(VanStock)));
 		}
 
 		private static void VanStock()
 		{
 			var vm = OpenVanStock();
 			Fact("van: " + vm.Vanstock.ExternalId + " " + vm.Vanstock.LicensePlateNr + ", bins " + string.Join(" ", vm.Vanstock.BinLocations.Select(b => b.Name).OrderBy(n => n)));
+			Fact("lists: " + string.Join(" ", MLApplication.MLInstance.LOVManager.GetLov("INVENTORY", "INVENTORY_ADJUSTMENT").Select(l => l.Code))
+				+ ", " + string.Join(" ", EnvCodeStorage.Instance.Get(null, "COUNTRY").Select(c => c.CODEVALUE))
+				+ ", " + string.Join(" ", MLApplication.MLInstance.CodeMapManager.GetDefaultFiltered(logicname: "FAULT_CODE").Select(c => c.Codevalue).OrderBy(c => c)));
 			foreach (var inventory in vm.Inventories.OrderBy(i => i.MaterialMaster.MaterialKey).ThenBy(i => i.BinLocation?.Name))
 				Fact((inventory.MaterialMaster.MaterialKey + " " + inventory.BinLocation?.Name + " " + inventory.Quantity + " " + inventory.SerialNumber).Trim());
 		}
@@ -339,22 +347,31 @@ namespace Tests.WelveVik
 			}
 		}
 
-		// M21 deliveries: the open deliveries to the van (DELIVERIES); delivery DL-9001 is received
-		// line by line into bin A1 and finished (finishDelivery): its lines go into the van's stock.
-		// Finishing with a line received short and no reason is refused by the screen.
+		// M21 deliveries: the open deliveries to the van (DELIVERIES); on delivery DL-9001 one
+		// pump and 7 of the 10 gasket sets are received into bin A1 and saved (saveDelivery);
+		// opened again it shows them. Finishing with a line received short and no reason is
+		// refused by the screen; the 3 gasket sets left are received and the delivery is finished
+		// (finishDelivery): all its lines go into the van's stock, in the program as at the stand-in.
 		[Fact]
 		public void FinishedDeliveryAddsItsLinesToTheStock()
 		{
+			var store = program.Server.Store;
+			Func<int, long> held = material => Convert.ToInt64(store.Scalar("select coalesce(sum(quantity), 0) from stock where storage_location_id = 200 and bin_location_id = 1 and material_id = @material", new { material }));
+			var before = new[] { held(1001), held(1004) };
+			var facts = Facts(nameof(Deliveries));
 			Assert.Equal(new[]
 			{
 				"deliveries: DL-9001 (2 lines), DL-9002 (1 lines)",
+				"confirm: Are you sure?",
+				"saved and opened again: MAT-1001 1, MAT-1004 7",
 				"confirm: Are you sure?",
 				"short: Please insert reason code for difference in quantities",
 				"confirm: Are you sure?",
 				"open: DL-9002",
 				"stock: MAT-1001 +1, MAT-1004 +10",
-			}, Facts(nameof(Deliveries)));
-			var store = program.Server.Store;
+				"in A1: MAT-1001 " + held(1001) + ", MAT-1004 " + held(1004),
+			}, facts);
+			Assert.Equal(new[] { before[0] + 1, before[1] + 10 }, new[] { held(1001), held(1004) });
 			Assert.Equal("FINISHED", store.Scalar("select status from deliveries where id = 9001"));
 			Assert.Equal("1,10", string.Join(",", store.Rows("select received_quantity from delivery_lines where delivery_id = 9001 order by line_number").Select(r => r["received_quantity"])));
 		}
@@ -368,30 +385,41 @@ namespace Tests.WelveVik
 			var page = LastScreen("/logistics/DeliveriesView.html");
 			WaitFor(() => vm.Deliveries.Any(d => d.Id == 9001));
 			Fact("deliveries: " + string.Join(", ", vm.Deliveries.OrderBy(d => d.ExternalId).Select(d => d.ExternalId + " (" + d.DeliveryLines.Count + " lines)")));
-			Do(page, "SelectDelivery(9001)");
-			var delivery = LastScreen("/logistics/old/DeliveryView.html");
-			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Delivery.DeliveryViewModelOld);
-			var dvm = (global::MOT.ViewModel.Delivery.DeliveryViewModelOld)Stack.Last.Model;
-			foreach (var line in dvm.Delivery.DeliveryLines.ToList())
+			Func<global::MOT.ViewModel.Delivery.DeliveryViewModelOld> open = () =>
 			{
-				Set(delivery, "line", "DelLineId", line.Id.ToString());
+				var shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/DeliveryView.html"));
+				Do(page, "SelectDelivery(9001)");
+				AddedScreen("/logistics/old/DeliveryView.html", shown + 1);
+				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.Delivery.DeliveryViewModelOld);
+				return (global::MOT.ViewModel.Delivery.DeliveryViewModelOld)Stack.Last.Model;
+			};
+			Action<global::MOT.ViewModel.Delivery.DeliveryViewModelOld, int, int> receive = (dvm, material, quantity) =>
+			{
+				var delivery = LastScreen("/logistics/old/DeliveryView.html");
+				Set(delivery, "line", "DelLineId", dvm.Delivery.DeliveryLines.Single(l => l.MaterialMasterId == material).Id.ToString());
 				Set(delivery, "bin", "BinLocationId", "1");
-				Set(delivery, "quantity", "Quantity", (line.ExpectedQuantity - (line.MaterialMasterId == 1004 ? 4 : 0)).ToString());
+				Set(delivery, "quantity", "Quantity", quantity.ToString());
 				Do(delivery, "AddDeliveryLinePosition()");
-			}
+			};
+			var dvm = open();
+			receive(dvm, 1001, 1);
+			receive(dvm, 1004, 7);
+			MenuCommand("Save");
+			Fact("confirm: " + Confirm());
+			WaitFor(() => Stack.Last.Model == vm);
+			dvm = open();
+			Fact("saved and opened again: " + string.Join(", ", dvm.Delivery.DeliveryLines.OrderBy(l => l.LineNumber).Select(l => l.MaterialMaster.MaterialKey + " " + l.TotalReceivedQuantity)));
 			MenuCommand("Finish");
 			Fact("confirm: " + Confirm());
 			Fact("short: " + Message());
-			var gasket = dvm.Delivery.DeliveryLines.Single(l => l.MaterialMasterId == 1004);
-			Set(delivery, "line", "DelLineId", gasket.Id.ToString());
-			Set(delivery, "quantity", "Quantity", "4");
-			Do(delivery, "AddDeliveryLinePosition()");
+			receive(dvm, 1004, 3);
 			MenuCommand("Finish");
 			Fact("confirm: " + Confirm());
 			WaitFor(() => Stack.Last.Model == vm && vm.Deliveries.All(d => d.Id != 9001));
 			Fact("open: " + string.Join(", ", vm.Deliveries.Select(d => d.ExternalId)));
 			WaitFor(() => inA1(1001) == before[1001] + 1 && inA1(1004) == before[1004] + 10);
 			Fact("stock: " + string.Join(", ", before.Select(b => "MAT-" + b.Key + " +" + (inA1(b.Key) - b.Value))));
+			Fact("in A1: MAT-1001 " + inA1(1001) + ", MAT-1004 " + inA1(1004));
 		}
 
 		// M22 availability check: a material picked in the material master search is looked up
@@ -427,28 +455,26 @@ namespace Tests.WelveVik
 		}
 
 		// M23 return materials: the job opens the packaging box; its Add lists the returned
-		// materials of the tasks the program holds whole, which is the task in work (the list
-		// tasks are synchronised partially, without them): 1101, in work, with a door seal taken
-		// out. It is put into the box, which is sent with its barcode (sendPackageBox): the
-		// stand-in keeps the box with its material. Sending without a barcode gets the screen's own
-		// message; the barcode of a box sent before is refused by the stand-in.
+		// materials that wait for a box, from the returned-material history of the tasks held (the
+		// list tasks' too): the door seal returned on the closed task 1301. It is put into the box,
+		// which is sent with its barcode (sendPackageBox): the stand-in keeps the box with its
+		// material, which is no longer offered after the next task sync. Sending without a barcode
+		// gets the screen's own message; the barcode of a box sent before is refused by the stand-in.
 		[Fact]
 		public void PackagingBoxIsSentWithItsReturnedMaterial()
 		{
 			var store = program.Server.Store;
-			var status = store.Scalar("select status from tasks where id = 1101");
-			store.Execute("update tasks set status = 150 where id = 1101");
-			store.Execute("insert into returned_materials (task_id, material_id, quantity, serial_nr, reason_code, error_description, equipment_state) values (1101, 8002, 1, null, 10, 'Seal torn', 20)");
-			var returned = store.Scalar("select max(id) from returned_materials");
+			var returned = store.Scalar("select id from returned_materials where task_id = 1301");
 			try
 			{
 				Assert.Equal(new[]
 				{
-					"returned: 1101 S-200 1",
-					"in the box: 1101 S-200",
+					"returned: 1301 S-200 1",
+					"in the box: 1301 S-200",
 					"no barcode: Please fill up the barcode.",
 					"barcode taken: Packaging box PB-1001 was sent already",
 					"sent: box empty, box screen left",
+					"returned after the task sync: ",
 				}, Facts(nameof(PackagingBox)));
 				Assert.Equal("PB-2001 200 " + returned, string.Join("|", store.Rows("select b.barcode || ' ' || b.storage_location_id || ' ' || e.returned_material_id as b"
 					+ " from package_boxes b join package_box_elements e on e.box_id = b.id where b.username = 'tech' and b.barcode = 'PB-2001'").Select(r => r["b"])));
@@ -457,36 +483,34 @@ namespace Tests.WelveVik
 			{
 				store.Execute("delete from package_box_elements where returned_material_id = @returned", new { returned });
 				store.Execute("delete from package_boxes where barcode = 'PB-2001'");
-				store.Execute("delete from returned_materials where id = @returned", new { returned });
-				store.Execute("update tasks set status = @status where id = 1101", new { status });
 			}
 		}
 
 		private static void PackagingBox()
 		{
 			AtMainMenu();
-			// The task in work, which the program holds whole, comes with the door seal taken out
-			// with the task sync.
-			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
+			Func<global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel> add = () =>
 			{
-				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow("TASKLIST");
-				return global::EvviRel.AppBase.EventResult.OK(null);
-			}, null), null);
-			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101)?.ReturnedMaterialHistory?.Count > 0, 90);
-			var vm = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel)OpenFromMenu("OpenPackagingMaterialCommand", "/logistics/PackageMaterialsSummary.html");
-			var summary = LastScreen("/logistics/PackageMaterialsSummary.html");
-			var shown = Script("addScreen(").Count(a => a.Contains("/logistics/PackageMaterials.html"));
-			MenuCommand("Add");
-			var page = AddedScreen("/logistics/PackageMaterials.html", shown + 1).Item1;
-			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel);
-			var list = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel)Stack.Last.Model;
-			Fact("returned: " + string.Join(", ", list.ListReturnMaterial.Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey + " " + e.ReturnedMaterial.Quantity + (e.InBox ? " in the box" : ""))));
-			Do(page, "SetSelectedMaterialId(" + list.ListReturnMaterial.Single(e => e.ReturnedMaterial.TaskId == 1101).ReturnedMaterial.Id + ")");
+				var vm = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel)OpenFromMenu("OpenPackagingMaterialCommand", "/logistics/PackageMaterialsSummary.html");
+				var shown = Script("addScreen(").Count(a => a.Contains("/logistics/PackageMaterials.html"));
+				MenuCommand("Add");
+				AddedScreen("/logistics/PackageMaterials.html", shown + 1);
+				WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel);
+				return (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel)Stack.Last.Model;
+			};
+			Func<global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialViewModel, string> offered = vm => string.Join(", ", vm.ListReturnMaterial.Where(e => !e.InBox)
+				.Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey + " " + e.ReturnedMaterial.Quantity));
+			var list = add();
+			var page = LastScreen("/logistics/PackageMaterials.html");
+			Fact("returned: " + offered(list));
+			Do(page, "SetSelectedMaterialId(" + list.ListReturnMaterial.Single(e => e.ReturnedMaterial.TaskId == 1301).ReturnedMaterial.Id + ")");
 			MenuCommand("Add to box");
 			WaitFor(() => list.ListReturnMaterial.Any(e => e.InBox));
 			Application.OpenForms.OfType<DesktopForm>().First().Invoke(new Action(() => list.BackCommand.Execute(null)));
-			WaitFor(() => Stack.Last.Model == vm);
-			Fact("in the box: " + string.Join(", ", vm.ListMaterialsInTheBox.Where(e => e.InBox).Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey)));
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel);
+			var summaryVm = (global::MOT.ViewModel.PackagingMaterial.MLPackagingMaterialSummaryViewModel)Stack.Last.Model;
+			var summary = LastScreen("/logistics/PackageMaterialsSummary.html");
+			Fact("in the box: " + string.Join(", ", summaryVm.ListMaterialsInTheBox.Where(e => e.InBox).Select(e => e.ReturnedMaterial.TaskId + " " + e.ReturnedMaterial.MaterialMaster?.MaterialKey)));
 			MenuCommand("Send");
 			Fact("no barcode: " + Message());
 			Set(summary, "barcode", "Barcode", "PB-1001");
@@ -494,8 +518,18 @@ namespace Tests.WelveVik
 			Fact("barcode taken: " + Message());
 			Set(summary, "barcode", "Barcode", "PB-2001");
 			MenuCommand("Send");
-			WaitFor(() => Stack.Last.Model != vm && (PackageboxManager.Instance.PackageBox?.Val?.ElementInTheBox?.Count ?? 0) == 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 60);
+			WaitFor(() => Stack.Last.Model != summaryVm && (PackageboxManager.Instance.PackageBox?.Val?.ElementInTheBox?.Count ?? 0) == 0 && Script("setWaitVisible(").LastOrDefault() != "setWaitVisible(true)", 60);
 			Fact("sent: box empty, box screen left");
+
+			// The program's task sync brings the tasks' returned materials again.
+			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
+			{
+				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow("TASKLIST");
+				return global::EvviRel.AppBase.EventResult.OK(null);
+			}, null), null);
+			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1301)?.ReturnedMaterialHistory?.Count == 0);
+			AtMainMenu();
+			Fact("returned after the task sync: " + offered(add()));
 		}
 
 		// M25 materials day list: the materials of the technician's tasks of today
@@ -602,8 +636,9 @@ namespace Tests.WelveVik
 		// M26 purchase orders: the technician's open orders (PURCHASE_ORDER); a new order gets
 		// the expected delivery date (getPurchaseOrderDeliveryExpectedDate), the central warehouse
 		// and a line of a material found in the material master, whose quantity is then changed on the
-		// order's screen, and is finished (closePurchaseOrder): it comes
-		// back from the stand-in as a created order. An open order is discarded
+		// order's screen (kept: the order read again after a sync shows it), and is finished
+		// (closePurchaseOrder): it comes back from the stand-in as a created order. Finish is
+		// offered to a new order with a line only. An open order is discarded
 		// (discardPurchaseOrder). A quantity of 0 is refused by the screen.
 		[Fact]
 		public void PurchaseOrdersAreCreatedClosedAndDiscarded()
@@ -614,11 +649,14 @@ namespace Tests.WelveVik
 				"orders: 6001 (2 lines), 6002 (1 lines)",
 				"new: -1",
 				"expected: True",
+				"menu: Create, Discard",
 				"quantity 0: The selected quantity is not valid",
 				"line: MAT-1006 x3",
+				"menu: Create, Discard, Finish",
 				"edited: MAT-1006 x4",
 				"finish: Are you sure you want to finish this purchase order?",
 				"created: 1 line MAT-1006 x4, state 10",
+				"6002 menu: Discard",
 				"discard: Are you sure you want to discard this purchase order?",
 				"orders: 6001, new",
 			}, Facts(nameof(PurchaseOrders)));
@@ -645,6 +683,7 @@ namespace Tests.WelveVik
 			var orderPage = AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1).Item1;
 			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel);
 			var order = (global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel)Stack.Last.Model;
+			Fact("menu: " + Menus());
 			Set(orderPage, "warehouse", "SelectedWarehouseId", "100");
 			shown = Script("addScreen(").Count(a => a.Contains("/logistics/MaterialMasterSearchView.html"));
 			MenuCommand("Create");
@@ -659,7 +698,21 @@ namespace Tests.WelveVik
 			Do(search, "OnMaterialWithQuantitySelected(1006,3)");
 			WaitFor(() => Stack.Last.Model == order && order.PurchaseOrder.PurchaseOrderLines.Count == 1);
 			Fact("line: " + string.Join(", ", order.PurchaseOrder.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)));
+			Fact("menu: " + Menus());
 			Set(orderPage, "quantity0", "PurchaseOrder.PurchaseOrderLines[0].Quantity", "4");
+			// The list reads the orders stored again after the purchase order sync; the order is opened again from it.
+			var held = vm.PurchaseOrders;
+			global::EvviRel.AppBase.MApplication.Instance.Platform.ExecuteEvent(new global::EvviRel.AppBase.MEventHandler(null, (ev, result) =>
+			{
+				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow("PURCHASE_ORDER");
+				return global::EvviRel.AppBase.EventResult.OK(null);
+			}, null), null);
+			WaitFor(() => vm.PurchaseOrders != held);
+			shown = Script("addScreen(").Count(a => a.Contains("/logistics/purchaseOrders/PurchaseOrderView.html"));
+			Do(list, "OpenPurchaseOrder(-1)");
+			AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1);
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel && Stack.Last.Model != order);
+			order = (global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel)Stack.Last.Model;
 			Fact("edited: " + string.Join(", ", order.PurchaseOrder.PurchaseOrderLines.Select(l => l.MMaterialMaster.MaterialKey + " x" + l.Quantity)));
 			MenuCommand("Finish");
 			Fact("finish: " + Confirm());
@@ -671,6 +724,7 @@ namespace Tests.WelveVik
 			Do(list, "OpenPurchaseOrder(6002)");
 			AddedScreen("/logistics/purchaseOrders/PurchaseOrderView.html", shown + 1);
 			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.PurchaseOrder.MLPurchaseOrderViewModel);
+			Fact("6002 menu: " + Menus());
 			MenuCommand("Discard");
 			Fact("discard: " + Confirm());
 			WaitFor(() => Stack.Last.Model == vm && vm.PurchaseOrders.All(p => p.Id != 6002));
@@ -784,6 +838,9 @@ namespace Tests.WelveVik
 			WaitFor(() => !Dialogs().Contains(dialog));
 			return dialog.Message;
 		}
+
+		/// <summary>The visible commands of the top screen's menu bar.</summary>
+		private static string Menus() => string.Join(", ", Stack.Last.Model.Menus.Where(m => m.Visible).Select(m => m.Text).OrderBy(t => t));
 
 		/// <summary>Runs the visible command of the top screen's menu bar named so, as its menu button does (on the UI thread).</summary>
 		private static void MenuCommand(string text)
