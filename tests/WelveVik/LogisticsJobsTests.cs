@@ -98,11 +98,14 @@ namespace Tests.WelveVik
 			Fact("no reason: " + Message());
 			Set(add, "reason", "SelectedReasonCode", "FOUND");
 			MenuCommand("Ok");
-			WaitFor(() => Stack.Last.Model == vm && vm.Inventories.Any(i => i.MaterialMasterId == 1008));
-			Fact("added: " + string.Join(", ", vm.Inventories.Where(i => i.MaterialMasterId == 1008).Select(i => i.MaterialMaster.MaterialKey + " " + i.BinLocation.Name + " " + i.Quantity)));
+			// The list is read in the waits, which ask again while a sync refills it.
+			string added = null;
+			WaitFor(() => Stack.Last.Model == vm && (added = string.Join(", ", vm.Inventories.Where(i => i.MaterialMasterId == 1008).Select(i => i.MaterialMaster.MaterialKey + " " + i.BinLocation.Name + " " + i.Quantity))) != "");
+			Fact("added: " + added);
 
 			var page = LastScreen("/logistics/old/VanStock.html");
-			var electrodes = vm.Inventories.Single(i => i.MaterialMasterId == 1003);
+			global::MOT.Storage.OM.Inventory electrodes = null;
+			WaitFor(() => (electrodes = vm.Inventories.Single(i => i.MaterialMasterId == 1003)) != null);
 			var held = electrodes.Quantity;
 			Do(page, "SetSelectedInventoryId(" + electrodes.Id + ")");
 			shown = Script("addScreen(").Count(a => a.Contains("/logistics/old/InventoryItemAdjustment.html"));
@@ -114,8 +117,10 @@ namespace Tests.WelveVik
 			Fact("below stock: " + Message());
 			Set(adjust, "quantity", "Difference", "-2");
 			MenuCommand("Ok");
-			WaitFor(() => Stack.Last.Model == vm && vm.Inventories.Any(i => i.MaterialMasterId == 1003 && i.Quantity == held - 2));
-			Fact("adjusted: " + string.Join(", ", vm.Inventories.Where(i => i.MaterialMasterId == 1003).Select(i => i.MaterialMaster.MaterialKey + " " + i.BinLocation.Name + " " + i.Quantity)));
+			string adjusted = null;
+			WaitFor(() => Stack.Last.Model == vm && vm.Inventories.Any(i => i.MaterialMasterId == 1003 && i.Quantity == held - 2)
+				&& (adjusted = string.Join(", ", vm.Inventories.Where(i => i.MaterialMasterId == 1003).Select(i => i.MaterialMaster.MaterialKey + " " + i.BinLocation.Name + " " + i.Quantity))) != null);
+			Fact("adjusted: " + adjusted);
 		}
 
 		// M17 bin movement: 5 of the gasket sets (MAT-1004) move from bin A2 to bin A1; moving
