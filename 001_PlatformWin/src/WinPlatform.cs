@@ -579,7 +579,8 @@ namespace Platform_Win
 
 		public async Task<MessageResult> ShowMessageAsync(MessageButton[] buttons, string title, string message)
 		{
-			if (MApplication.Instance.UIXStyleEnabled)
+			// With Legacy View on, the application hands the message to the platform.
+			if (MApplication.Instance.UIXStyleEnabled && !MApplication.Instance.UIXStyleForceLegacy)
 				return await MApplication.Instance.ShowMessageAsync(buttons, title, message);
 
 			// The task completes only through a button callback. Closing the dialog any other way

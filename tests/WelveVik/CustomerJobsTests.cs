@@ -295,9 +295,7 @@ namespace Tests.WelveVik
 		private static string ShownDialog(Action action)
 		{
 			CloseDialogs();
-			var dialogs = Script("showDialog(").Length;
 			action();
-			WaitFor(() => Script("showDialog(").Length > dialogs);
 			return Dialog();
 		}
 
@@ -353,13 +351,15 @@ namespace Tests.WelveVik
 			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Count > 0);
 			ReturnedEntries(page);
 			var entry = (int)JArray.Parse(Value(page, "ListOfEntries"))[0]["ReturnEntryId"];
-			var dialogs = Script("showDialog(").Length;
 			var since = DateTime.Now.AddSeconds(-1);
 			Invoke(page, "PrintEntry", entry);
-			WaitFor(() => Script("showDialog(").Length > dialogs);
-			var dialog = Regex.Match(Script("showDialog(").Skip(dialogs).First(), @"showDialog\('([^']+)'").Groups[1].Value;
-			Fact("confirm: " + Json(Value(dialog, "Message")));
-			Click(dialog, "yes", "YesCommand");
+			WaitFor(() => MessageBox() != null);
+			var box = MessageBox();
+			box.Invoke(new Action(() =>
+			{
+				Fact("confirm: " + box.Controls.OfType<System.Windows.Forms.Label>().First().Text);
+				box.Controls.OfType<System.Windows.Forms.FlowLayoutPanel>().Single().Controls.OfType<System.Windows.Forms.Button>().First(b => b.Text == box.PositiveButtonText).PerformClick();
+			}));
 			Fact("document: " + Document("*ReturnedMaterial*", since, "Door seal WM 800"));
 			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Any(e => (int)e["ReturnEntryId"] == entry && (bool)e["Printed"]));
 			ReturnedEntries(page);
@@ -443,11 +443,10 @@ namespace Tests.WelveVik
 		// ---------------------------------------------------------------------------------------
 
 		/// <summary>
-		/// Logged in, turns the menu's Legacy View switch on, loads the legacy main menu into the
-		/// menu's frame and notes whether it offers the command; clicks the command there and turns
-		/// Legacy View off again once its screen is added (with Legacy View on, the program's
-		/// messages are Windows message boxes, which the test can't answer). Returns the page id of
-		/// the screen.
+		/// Logged in, turns the menu's Legacy View switch on (it stays on: the job runs as a user of
+		/// the legacy menu does, its messages are Windows message boxes), loads the legacy main menu
+		/// into the menu's frame and notes whether it offers the command; clicks the command there.
+		/// Returns the page id of the screen.
 		/// </summary>
 		private static string FromLegacyMenu(string command, string page)
 		{
@@ -455,17 +454,9 @@ namespace Tests.WelveVik
 			var menu = MenuPage();
 			Enter(menu, "legacy", "LegacyView", "true");
 			WaitFor(() => MApplication.Instance.UIXStyleForceLegacy);
-			try
-			{
-				var html = Browser.LoadFrame(MenuAddress() + "?page_id=" + menu) ?? "";
-				Fact("legacy menu offers " + command + ": " + Regex.IsMatch(html, @"data-bind=""command: " + command + @"\b"));
-				return Opened(page, () => Click(menu, command, command));
-			}
-			finally
-			{
-				Enter(menu, "legacy", "LegacyView", "false");
-				WaitFor(() => !MApplication.Instance.UIXStyleForceLegacy);
-			}
+			var html = Browser.LoadFrame(MenuAddress() + "?page_id=" + menu) ?? "";
+			Fact("legacy menu offers " + command + ": " + Regex.IsMatch(html, @"data-bind=""command: " + command + @"\b"));
+			return Opened(page, () => Click(menu, command, command));
 		}
 
 		private static string MenuAddress() => Regex.Match(Script("setMenu(").Last(), @"setMenu\('[^']+','([^']+)'").Groups[1].Value;

@@ -135,10 +135,16 @@ namespace Tests.WelveVik
 			}
 		}
 
-		/// <summary>The message of the dialog on top, once the wait indicator is gone; the dialog is closed.</summary>
+		/// <summary>
+		/// The message of the dialog on top, once the wait indicator is gone (a message box, which
+		/// holds the program until it is answered, at once); the dialog is closed.
+		/// </summary>
 		public static string Dialog()
 		{
-			WaitFor(() => Stack.Dialogs.Count > 0 && Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)");
+			WaitFor(() => MessageBox() != null || Stack.Dialogs.Count > 0 && Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)");
+			var box = MessageBox();
+			if (box != null)
+				return (string)box.Invoke(new Func<string>(() => { var text = box.Controls.OfType<Label>().First().Text; box.Close(); return text; }));
 			var message = XApplication.Instance.GetLastDialogWrapper()?.GetModel() as YesNoCancelDialogVM;
 			var dialog = Stack.Dialogs.LastOrDefault();
 			if (message != null)
@@ -147,6 +153,9 @@ namespace Tests.WelveVik
 			WaitFor(() => message == null ? Stack.Dialogs.Count == 0 : !Stack.Dialogs.Contains(dialog));
 			return message?.Message;
 		}
+
+		/// <summary>The Windows message box that the program shows in place of its message dialog while Legacy View is on (null while none is open).</summary>
+		public static YesNoCancelDialog MessageBox() => Application.OpenForms.OfType<YesNoCancelDialog>().FirstOrDefault(f => f.Visible);
 
 		/// <summary>Page id of the main menu that the desktop page shows beside the screens (setMenu).</summary>
 		public static string MenuPage()
