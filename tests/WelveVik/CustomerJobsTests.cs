@@ -11,11 +11,12 @@ namespace Tests.WelveVik
 	// The customer commands of LordaTiaMainMenuViewModel (X1-X9), on the Windows program against the
 	// server stand-in (WelveVikProgram). The UIX menu page has no entry for them: the program offers
 	// them on the legacy main menu page, which the server's page store supplies once the menu's
-	// Legacy View switch is on. Each job turns it on, checks that the legacy menu offers its
-	// command, runs the command through the menu page's bridge as a click on that entry does, and
-	// turns Legacy View off again once the command's screen is there (FromLegacyMenu); the pages of
-	// the screens come from the page store too. The job's page calls go through the bridge as the
-	// page's bindings make them (Value, Invoke, Click, Enter).
+	// Legacy View switch is on. Each job turns it on and runs with it on, as a user of the legacy
+	// menu does: it checks that the legacy menu offers its command and runs the command through the
+	// menu page's bridge as a click on that entry does (FromLegacyMenu); the pages of the screens
+	// come from the page store too, the program's messages are Windows message boxes. The job's
+	// page calls go through the bridge as the page's bindings make them (Value, Invoke, Click,
+	// Enter).
 	[Collection(WelveVikProgram.Collection)]
 	public class CustomerJobsTests
 	{
@@ -289,8 +290,8 @@ namespace Tests.WelveVik
 		}
 
 		/// <summary>
-		/// The message of the dialog that the action opens, once its page is shown; the dialog is
-		/// closed. A dialog that the sync after the login opened late is closed first.
+		/// The message of the dialog that the action opens; the dialog is closed. A dialog that the
+		/// sync after the login opened late is closed first.
 		/// </summary>
 		private static string ShownDialog(Action action)
 		{
@@ -352,14 +353,7 @@ namespace Tests.WelveVik
 			ReturnedEntries(page);
 			var entry = (int)JArray.Parse(Value(page, "ListOfEntries"))[0]["ReturnEntryId"];
 			var since = DateTime.Now.AddSeconds(-1);
-			Invoke(page, "PrintEntry", entry);
-			WaitFor(() => MessageBox() != null);
-			var box = MessageBox();
-			box.Invoke(new Action(() =>
-			{
-				Fact("confirm: " + box.Controls.OfType<System.Windows.Forms.Label>().First().Text);
-				box.Controls.OfType<System.Windows.Forms.FlowLayoutPanel>().Single().Controls.OfType<System.Windows.Forms.Button>().First(b => b.Text == box.PositiveButtonText).PerformClick();
-			}));
+			Fact("confirm: " + Confirm(() => Invoke(page, "PrintEntry", entry)));
 			Fact("document: " + Document("*ReturnedMaterial*", since, "Door seal WM 800"));
 			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Any(e => (int)e["ReturnEntryId"] == entry && (bool)e["Printed"]));
 			ReturnedEntries(page);

@@ -157,6 +157,20 @@ namespace Tests.WelveVik
 		/// <summary>The Windows message box that the program shows in place of its message dialog while Legacy View is on (null while none is open).</summary>
 		public static YesNoCancelDialog MessageBox() => Application.OpenForms.OfType<YesNoCancelDialog>().FirstOrDefault(f => f.Visible);
 
+		/// <summary>The message of the Windows message box that the action opens, answered with its first button (yes or OK).</summary>
+		public static string Confirm(Action action)
+		{
+			action();
+			WaitFor(() => MessageBox() != null);
+			var box = MessageBox();
+			return (string)box.Invoke(new Func<string>(() =>
+			{
+				var text = box.Controls.OfType<Label>().First().Text;
+				box.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(b => b.Text == box.PositiveButtonText).PerformClick();
+				return text;
+			}));
+		}
+
 		/// <summary>Page id of the main menu that the desktop page shows beside the screens (setMenu).</summary>
 		public static string MenuPage()
 		{

@@ -87,6 +87,25 @@ namespace Tests.WelveVik
 			Assert.True(LogFiles() > before);
 		}
 
+		// M40: with Legacy View on, every page comes from the server's page store: after a logout
+		// the store's login page logs in again and the store's menu page follows; the legacy menu's
+		// configuration screen sends the log files, its confirmation and message being Windows
+		// message boxes.
+		[Fact]
+		public void LegacyViewLogsOutAndInAndSendsTheLogFiles()
+		{
+			var before = LogFiles();
+			Assert.Equal(new[]
+			{
+				"login page: value: Username True",
+				"menu page: command: ConfigurationCommand True",
+				"configuration page: command: SendLogToServerCommand True",
+				"confirm: You are going to send the LOG files to the server. Proceed?",
+				"message: Log files successfully sent",
+			}, program.Run(GetType(), nameof(LegacyView)));
+			Assert.True(LogFiles() > before);
+		}
+
 		// C1: changing the password: a wrong current password is refused with the stand-in's
 		// message on the page; the right one stores the new password, so the old one then fails
 		// ("Access denied") and the new one logs in. The seed's password is put back afterwards.
@@ -203,6 +222,38 @@ namespace Tests.WelveVik
 			confirm.YesCommand.Execute(null);
 			Fact("message: " + DialogModel<YesNoCancelDialogVM>(d => d != confirm).Message);
 			CloseDialogs();
+		}
+
+		private static void LegacyView()
+		{
+			LoggedIn();
+			MenuShown();
+			Enter(MenuPage(), "legacy", "LegacyView", "true");
+			WaitFor(() => MLApplication.MLInstance.UIXStyleForceLegacy);
+			try
+			{
+				Menu("LogoutCommand");
+				var login = LoginPage();
+				Fact("login page: value: Username " + Frame(login).Contains("data-bind=\"value: Username\""));
+				LogIn();
+				MenuShown();
+				Fact("menu page: command: ConfigurationCommand " + Frame(MenuPage()).Contains("data-bind=\"command: ConfigurationCommand\""));
+				var config = Opened("/Configuration.html", () => Menu("ConfigurationCommand"));
+				Fact("configuration page: command: SendLogToServerCommand " + Frame(config).Contains("data-bind=\"command: SendLogToServerCommand\""));
+				Fact("confirm: " + Confirm(() => Click(config, "sendLog", "SendLogToServerCommand")));
+				Fact("message: " + Dialog());
+			}
+			finally
+			{
+				MLApplication.MLInstance.UIXStyleForceLegacy = false;
+			}
+		}
+
+		/// <summary>The page that the desktop page's frame of that page id loads (addScreen, setMenu).</summary>
+		private static string Frame(string pageId)
+		{
+			var shown = Script("").Last(s => (s.StartsWith("addScreen(") || s.StartsWith("setMenu(")) && s.Contains(pageId));
+			return Browser.LoadFrame(System.Text.RegularExpressions.Regex.Match(shown, @"\('[^']+','([^']+)'").Groups[1].Value + "?page_id=" + pageId) ?? "";
 		}
 
 		private static void ChangePassword()
