@@ -11,11 +11,12 @@ namespace Tests.WelveVik
 	// The customer commands of LordaTiaMainMenuViewModel (X1-X9), on the Windows program against the
 	// server stand-in (WelveVikProgram). The UIX menu page has no entry for them: the program offers
 	// them on the legacy main menu page, which the server's page store supplies once the menu's
-	// Legacy View switch is on. Each job turns it on, checks that the legacy menu offers its
-	// command, runs the command through the menu page's bridge as a click on that entry does, and
-	// turns Legacy View off again once the command's screen is there (FromLegacyMenu); the pages of
-	// the screens come from the page store too. The job's page calls go through the bridge as the
-	// page's bindings make them (Value, Invoke, Click, Enter).
+	// Legacy View switch is on. Each job turns it on and runs with it on, as a user of the legacy
+	// menu does: it checks that the legacy menu offers its command and runs the command through the
+	// menu page's bridge as a click on that entry does (FromLegacyMenu); the pages of the screens
+	// come from the page store too, the program's messages are Windows message boxes. The job's
+	// page calls go through the bridge as the page's bindings make them (Value, Invoke, Click,
+	// Enter).
 	[Collection(WelveVikProgram.Collection)]
 	public class CustomerJobsTests
 	{
@@ -338,15 +339,13 @@ namespace Tests.WelveVik
 		}
 
 		/// <summary>
-		/// The message of the dialog that the action opens, once its page is shown; the dialog is
-		/// closed. A dialog that the sync after the login opened late is closed first.
+		/// The message of the dialog that the action opens; the dialog is closed. A dialog that the
+		/// sync after the login opened late is closed first.
 		/// </summary>
 		private static string ShownDialog(Action action)
 		{
 			CloseDialogs();
-			var dialogs = Script("showDialog(").Length;
 			action();
-			WaitFor(() => Script("showDialog(").Length > dialogs);
 			return Dialog();
 		}
 
@@ -402,13 +401,8 @@ namespace Tests.WelveVik
 			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Count > 0);
 			ReturnedEntries(page);
 			var entry = (int)JArray.Parse(Value(page, "ListOfEntries"))[0]["ReturnEntryId"];
-			var dialogs = Script("showDialog(").Length;
 			var since = DateTime.Now.AddSeconds(-1);
-			Invoke(page, "PrintEntry", entry);
-			WaitFor(() => Script("showDialog(").Length > dialogs);
-			var dialog = Regex.Match(Script("showDialog(").Skip(dialogs).First(), @"showDialog\('([^']+)'").Groups[1].Value;
-			Fact("confirm: " + Json(Value(dialog, "Message")));
-			Click(dialog, "yes", "YesCommand");
+			Fact("confirm: " + Confirm(() => Invoke(page, "PrintEntry", entry)));
 			Fact("document: " + Document("*ReturnedMaterial*", since, "Door seal WM 800"));
 			WaitFor(() => JArray.Parse(Value(page, "ListOfEntries")).Any(e => (int)e["ReturnEntryId"] == entry && (bool)e["Printed"]));
 			ReturnedEntries(page);
@@ -516,11 +510,10 @@ namespace Tests.WelveVik
 		// ---------------------------------------------------------------------------------------
 
 		/// <summary>
-		/// Logged in, turns the menu's Legacy View switch on, loads the legacy main menu into the
-		/// menu's frame and notes whether it offers the command; clicks the command there and turns
-		/// Legacy View off again once its screen is added (with Legacy View on, the program's
-		/// messages are Windows message boxes, which the test can't answer). Returns the page id of
-		/// the screen.
+		/// Logged in, turns the menu's Legacy View switch on (it stays on: the job runs as a user of
+		/// the legacy menu does, its messages are Windows message boxes), loads the legacy main menu
+		/// into the menu's frame and notes whether it offers the command; clicks the command there.
+		/// Returns the page id of the screen.
 		/// </summary>
 		private static string FromLegacyMenu(string command, string page)
 		{
@@ -528,17 +521,9 @@ namespace Tests.WelveVik
 			var menu = MenuPage();
 			Enter(menu, "legacy", "LegacyView", "true");
 			WaitFor(() => MApplication.Instance.UIXStyleForceLegacy);
-			try
-			{
-				var html = Browser.LoadFrame(MenuAddress() + "?page_id=" + menu) ?? "";
-				Fact("legacy menu offers " + command + ": " + Regex.IsMatch(html, @"data-bind=""command: " + command + @"\b"));
-				return Opened(page, () => Click(menu, command, command));
-			}
-			finally
-			{
-				Enter(menu, "legacy", "LegacyView", "false");
-				WaitFor(() => !MApplication.Instance.UIXStyleForceLegacy);
-			}
+			var html = Browser.LoadFrame(MenuAddress() + "?page_id=" + menu) ?? "";
+			Fact("legacy menu offers " + command + ": " + Regex.IsMatch(html, @"data-bind=""command: " + command + @"\b"));
+			return Opened(page, () => Click(menu, command, command));
 		}
 
 		private static string MenuAddress() => Regex.Match(Script("setMenu(").Last(), @"setMenu\('[^']+','([^']+)'").Groups[1].Value;

@@ -165,10 +165,16 @@ namespace Tests.WelveVik
 			}
 		}
 
-		/// <summary>The message of the dialog on top, once the wait indicator is gone; the dialog is closed.</summary>
+		/// <summary>
+		/// The message of the dialog on top, once the wait indicator is gone (a message box, which
+		/// holds the program until it is answered, at once); the dialog is closed.
+		/// </summary>
 		public static string Dialog()
 		{
-			WaitFor(() => Stack.Dialogs.Count > 0 && Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)");
+			WaitFor(() => MessageBox() != null || Stack.Dialogs.Count > 0 && Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)");
+			var box = MessageBox();
+			if (box != null)
+				return (string)box.Invoke(new Func<string>(() => { var text = box.Controls.OfType<Label>().First().Text; box.Close(); return text; }));
 			var message = XApplication.Instance.GetLastDialogWrapper()?.GetModel() as YesNoCancelDialogVM;
 			var dialog = Stack.Dialogs.LastOrDefault();
 			if (message != null)
@@ -176,6 +182,23 @@ namespace Tests.WelveVik
 			// Gone, while another dialog that the program opened meanwhile may stay.
 			WaitFor(() => message == null ? Stack.Dialogs.Count == 0 : !Stack.Dialogs.Contains(dialog));
 			return message?.Message;
+		}
+
+		/// <summary>The Windows message box that the program shows in place of its message dialog while Legacy View is on (null while none is open).</summary>
+		public static YesNoCancelDialog MessageBox() => Application.OpenForms.OfType<YesNoCancelDialog>().FirstOrDefault(f => f.Visible);
+
+		/// <summary>The message of the Windows message box that the action opens, answered with its first button (yes or OK).</summary>
+		public static string Confirm(Action action)
+		{
+			action();
+			WaitFor(() => MessageBox() != null);
+			var box = MessageBox();
+			return (string)box.Invoke(new Func<string>(() =>
+			{
+				var text = box.Controls.OfType<Label>().First().Text;
+				box.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(b => b.Text == box.PositiveButtonText).PerformClick();
+				return text;
+			}));
 		}
 
 		/// <summary>Page id of the main menu that the desktop page shows beside the screens (setMenu).</summary>
