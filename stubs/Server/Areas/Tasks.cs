@@ -315,10 +315,8 @@ namespace Server
 			if (Convert.ToInt32(task["status"]) != 80)
 				throw new Failure("Task " + taskId + " is not planned");
 			// The current work day: the started one, else the next to start (as RESOURCESTATUS answers them).
-			var calendarId = call.Store.Scalar("select c.id from time_resource_calendars c join time_calendar_activities a on a.id = c.activity_id "
-				+ "where c.username = @user and c.additional = 0 and a.absence = 0 and c.ended = 0 and (c.started = 1 or c.end_time >= @today) "
-				+ "order by c.started desc, c.begin_time limit 1", new { user = call.User, today = DateTime.Today })
-				?? throw new Failure("No work day of " + call.User + " to activate task " + taskId + " on");
+			var calendarId = (Time.Calendar(call.Store, Time.CurrentDay, call.User) ?? Time.Calendar(call.Store, Time.PlannedDay, call.User)
+				?? throw new Failure("No work day of " + call.User + " to activate task " + taskId + " on")).Id;
 			var now = DateTime.Now;
 			var duration = Convert.ToInt32(task["duration"] ?? 60);
 			call.Store.Execute("update tasks set plan_dt = @now, sched_start = @now, sched_end = @end, calendar_id = @calendarId where id = @taskId",

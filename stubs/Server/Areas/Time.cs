@@ -28,6 +28,9 @@ namespace Server
 		// Absence request status codes (MAbsenceRequestStatus).
 		private const int WaitingApproval = 1, Accepted = 3;
 
+		/// <summary>The conditions of the technician's current and planned work day (Calendar).</summary>
+		internal const string CurrentDay = "c.started = 1 and c.ended = 0", PlannedDay = "c.started = 0 and c.ended = 0 and c.end_time >= @today";
+
 		/// <summary>
 		/// The resource's status with its current (started, not ended) and planned (the first not
 		/// started of today or later) work day. The hash covers what the answer holds, so a client
@@ -39,8 +42,8 @@ namespace Server
 			var status = call.Store.Rows("select * from time_resource_status where username = @username", new { username = call.User }).FirstOrDefault();
 			if (status == null)
 				return new MSyncResult { ErrorMessage = "No resource status for " + call.User };
-			var current = Calendar(call.Store, "c.started = 1 and c.ended = 0", call.User);
-			var planned = Calendar(call.Store, "c.started = 0 and c.ended = 0 and c.end_time >= @today", call.User);
+			var current = Calendar(call.Store, CurrentDay, call.User);
+			var planned = Calendar(call.Store, PlannedDay, call.User);
 			var result = new MResourceStatusSyncResult
 			{
 				Status = Convert.ToInt32(status["status"]),
@@ -159,7 +162,7 @@ namespace Server
 		}
 
 		/// <summary>The user's first work day (not additional, not an absence) that meets the condition, with its activity and stamps.</summary>
-		private static MResourceCalendar Calendar(Store store, string condition, string username)
+		internal static MResourceCalendar Calendar(Store store, string condition, string username)
 		{
 			var row = store.Rows("select c.*, a.code, a.activity, a.absence, a.office_hour, a.scheduling, a.paid from time_resource_calendars c " +
 				"join time_calendar_activities a on a.id = c.activity_id where c.username = @username and c.additional = 0 and a.absence = 0 and " +
