@@ -111,6 +111,8 @@ namespace Server
 		/// The master rows are keyed by master_id (else Id); the crc of a key covers its master row and
 		/// the sub-query rows of that master_id. Masters whose crc the client holds unchanged are left
 		/// out with their sub-rows; a key the client holds that is gone is answered without a value.
+		/// A key that the master query's "&lt;QueryID&gt;.held" select names is not gone (a task that the
+		/// technician holds in a list that this query was not asked for).
 		/// </summary>
 		private static XElement Multiple(Store store, Dictionary<string, object> session, XElement root)
 		{
@@ -137,6 +139,8 @@ namespace Server
 					failed.Add(Error(f.Message, (string)sub.Element("query")));
 				}
 			var known = root.Elements("crcs").Elements("crc").ToDictionary(c => (long)c.Attribute("id"), c => (long)c.Attribute("value"));
+			var held = new HashSet<long>(store.Queries.TryGetValue((string)root.Element("MasterQueryRequest").Element("query") + ".held", out var heldSql)
+				? store.Select(heldSql, session).Rows.Select(r => Convert.ToInt64(r[0])) : Enumerable.Empty<long>());
 			int key = master.Column("master_id") >= 0 ? master.Column("master_id") : master.Column("Id");
 			var crcs = new Dictionary<long, long>();
 			foreach (var row in master.Rows.Where(r => key >= 0 && r[key] != null))
@@ -155,7 +159,7 @@ namespace Server
 			var changed = new HashSet<long>(crcs.Where(c => !known.TryGetValue(c.Key, out var crc) || crc != c.Value).Select(c => c.Key));
 			answer.Add(new XElement("crcs",
 				crcs.Select(c => new XElement("crc", new XAttribute("id", c.Key), new XAttribute("value", c.Value))),
-				known.Keys.Where(k => !crcs.ContainsKey(k)).Select(k => new XElement("crc", new XAttribute("id", k)))));
+				known.Keys.Where(k => !crcs.ContainsKey(k) && !held.Contains(k)).Select(k => new XElement("crc", new XAttribute("id", k)))));
 			if (key >= 0)
 				master.Rows.RemoveAll(r => r[key] != null && !changed.Contains(Convert.ToInt64(r[key])));
 			answer.Add(new XElement("MasterQueryResult", Result(master)), failed);

@@ -166,7 +166,9 @@ namespace Server
 				{
 					return;
 				}
-				ThreadPool.QueueUserWorkItem(_ => Handle(context));
+				// One request after the other, in the order they arrive: a query sent after a command
+				// is answered with what the command stored.
+				Handle(context);
 			}
 		}
 

@@ -134,6 +134,17 @@ namespace Tests.WelveVik
 			}
 		}
 
+		/// <summary>
+		/// Once the program's events have run, notes the message of a dialog left open: an action
+		/// that ends cleanly leaves none (the program shows an error's message in one).
+		/// </summary>
+		public static void NoDialog()
+		{
+			Settled();
+			if (Stack.Dialogs.Count > 0)
+				Fact("dialog: " + (XApplication.Instance.GetLastDialogWrapper()?.GetModel() as YesNoCancelDialogVM)?.Message);
+		}
+
 		/// <summary>Binds the page's element to a command of the view model and executes it, as a click does.</summary>
 		public static void Click(string pageId, string element, string command)
 		{

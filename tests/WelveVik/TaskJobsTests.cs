@@ -849,7 +849,7 @@ namespace Tests.WelveVik
 			Confirm();
 			WaitFor(() => MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101)?.Status == 160, 60);
 			Fact("on hold: " + MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Status);
-			Settled();
+			NoDialog();
 		}
 
 		/// <summary>Runs the action on the program's UI thread, as a click on its window does.</summary>

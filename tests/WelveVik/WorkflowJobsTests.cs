@@ -487,6 +487,7 @@ namespace Tests.WelveVik
 				variant(list);
 				Command("ProceedCommand");
 				Fact("held: " + StatusBecomes(160, 60));
+				NoDialog();
 			}
 			finally
 			{

@@ -566,6 +566,11 @@ where l.username = @username and l.ttype <> 10
        or (@taskIdsPolicyEnabled = 1 and @excludeMode = 0 and ',' || @taskIDs || ',' like '%,' || l.task_id || ',%'))
   and not (@taskIdsPolicyEnabled = 1 and @excludeMode = 1 and ',' || @taskIDs || ',' like '%,' || l.task_id || ',%')
 
+-- query MOT.Sql.task.sync.QrTaskSyncSet.held
+-- The technician's tasks in any list: one that the client holds and that the set above was not
+-- asked for (the active task, which QrTaskSyncSetActive synchronises) is not answered as gone.
+select task_id as Id from task_lists where username = @username
+
 -- query MOT.Sql.task.sync.QrTaskSyncSetActive
 select task_id as Id, ttype as TType from task_lists where username = @username and ttype = 10
 

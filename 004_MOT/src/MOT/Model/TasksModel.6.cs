@@ -38,8 +38,8 @@ namespace MOT.Model
             // determiene tasks that jumped from partial sync mode to full sync mode
             var completeTaskSyncType = TaskSync.CalculateTaskListSyncType(TaskSync.SyncMode.partialMode);
             // These are the tasks whose sync type moved from the partial set to the full set. The
-            // partial query fetches only their skeleton, and the jumped query fetches their full
-            // data.
+            // partial query leaves them out (it sends the hashes of the others, so that an unchanged
+            // task is not sent again), and the jumped query fetches their full data.
             var jumpedTaskIds = TaskSync.JumpedFromPartialToFullTaskIds(list, completeTaskSyncType);
 
             var partialList = SyncOtherPartial(list, jumpedTaskIds, completeTaskSyncType);
@@ -80,6 +80,7 @@ namespace MOT.Model
         {
             var qryParams = new SyncSetQryParams(syncSet,
                                                  taskIdsPolicyEnabled: true,
+                                                 excludeMode: true,
                                                  taskIDs: jumpedTaskIds.ToArray());
 
             var payload = TaskSync.SyncOther(TaskSync.SyncMode.partialMode, qryParams, list);

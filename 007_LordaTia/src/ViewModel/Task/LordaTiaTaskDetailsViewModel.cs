@@ -485,14 +485,19 @@ namespace LordaTia.ViewModel.Task
 
         /// <summary>
         /// Any storage event reloads this task from the model by id, so the view follows
-        /// synchronization changes. A null task or an id of -1 or less is skipped.
+        /// synchronization changes. A null task or an id of -1 or less is skipped. The events come
+        /// from other threads; the task is set on the UI thread, so that it does not change while
+        /// the menus are set from it there.
         /// </summary>
         private void OnStorageNotification(Object sender, TaskStorageEvent e)
         {
-            if (WCSeTask == null || WCSeTask.Id <= -1)
-                return;
-            SetTask(MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(WCSeTask.Id));
-            OnPropertyChanged("MWCSeTask");
+            MLApplication.MLInstance.ExecuteInUI(() =>
+            {
+                if (WCSeTask == null || WCSeTask.Id <= -1)
+                    return;
+                SetTask(MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(WCSeTask.Id));
+                OnPropertyChanged("MWCSeTask");
+            });
         }
 
         protected void OpenTaskLogistics(Object userdata)

@@ -932,22 +932,24 @@ namespace MOT.ViewModel.Task
         /// </summary>
         protected virtual bool IsNetworkProcessed()
         {
-            if (MTask == null)
+            // Read once: a storage event sets the task (and clears its network) from another thread.
+            MTask task = MTask;
+            if (task == null)
             {
                 return true;
             }
             // The network of the task's current status is looked up first: finding it is what
             // makes it the task's active network.
-            TaskStatusNetwork = MOT.Model.Network.NetworkPersistency.Instance.GetCurrentNetwork(MTask);
-            if (!MTask.HasActiveNetwork)
+            var network = TaskStatusNetwork = MOT.Model.Network.NetworkPersistency.Instance.GetCurrentNetwork(task);
+            if (!task.HasActiveNetwork)
             {
                 return true;
             }
-            if (TaskStatusNetwork == null || !TaskStatusNetwork.Item1.Mandatory)
+            if (network == null || !network.Item1.Mandatory)
             {
                 return true;
             }
-            return TaskStatusNetwork.Item2 != null && MOT.Model.Network.NetworkPersistency.Instance.IsCompletedNetwork(TaskStatusNetwork.Item2.NetworkStateId);
+            return network.Item2 != null && MOT.Model.Network.NetworkPersistency.Instance.IsCompletedNetwork(network.Item2.NetworkStateId);
         }
 
         protected bool ContainsTransition(int destination)
