@@ -24,12 +24,15 @@ namespace Tests.WelveVik
 
 		public static global::EvviRel.AppBase.ScreenStack Stack => WinPlatform.Instance.NavigationHandler.ScreenStack;
 
-		// Waits until the program's Main has shown its window with the login screen.
+		// Waits until the program's Main has shown its window with its first screen: the login
+		// screen, or the one after the login that the start runs for a stored user.
 		public static void Started()
 		{
 			WaitFor(() => (Window = Application.OpenForms.OfType<DesktopForm>().FirstOrDefault()) != null, 120);
 			Browser = Window.WebView.Browser;
-			LoginPage();
+			WaitFor(() => Screen() != "", 120);
+			if (Screen() == "LoginViewModel")
+				LoginPage();
 		}
 
 		public static void RunJob()

@@ -188,14 +188,17 @@ namespace Tests.WelveVik
 		}
 
 		// M37, M38: going offline from the menu: the stand-in switches the user at once
-		// (goOffline, QrOfflineStatus) and the program works offline, its menu offering to go
-		// online; going online asks for the password again, then the stand-in switches back
-		// (goOnline), the program is online and its menu offers to go offline again.
+		// (goOffline, QrOfflineStatus) and the program works offline; started again, it logs the
+		// stored user in itself and comes to the main menu, which offers to go online; going
+		// online asks for the password again, then the stand-in switches back (goOnline), the
+		// program is online and its menu offers to go offline again.
 		[Fact]
 		public void GoOfflineAndOnline()
 		{
-			Assert.Equal(new[] { "offline: True", "menu: go online true, go offline false", "password asked: True", "online: True", "menu: go online false, go offline true" },
-				program.Run(GetType(), nameof(OfflineAndOnline)));
+			Assert.Equal(new[] { "offline: True" }, program.Run(GetType(), nameof(GoOffline)));
+			program.Restart();
+			Assert.Equal(new[] { "main menu after the restart, offline: True", "menu: go online true, go offline false", "password asked: True", "online: True", "menu: go online false, go offline true" },
+				program.Run(GetType(), nameof(GoOnline)));
 			Assert.Equal("1,0", string.Join(",", program.Server.Store.Rows("select offline from offline_processes where username = 'tech' order by id desc limit 2")
 				.Select(r => r["offline"]).Reverse()));
 		}
@@ -391,7 +394,7 @@ namespace Tests.WelveVik
 			Fact("active task synchronised: " + (TaskSync.LastActiveTaskSync > before));
 		}
 
-		private static void OfflineAndOnline()
+		private static void GoOffline()
 		{
 			LoggedIn();
 			MenuShown();
@@ -399,6 +402,14 @@ namespace Tests.WelveVik
 			Menu("EnableOfflineModeCommand");
 			WaitFor(() => offline.IsOffline() && !offline.InTransition, 60);
 			Fact("offline: " + offline.IsOffline());
+		}
+
+		private static void GoOnline()
+		{
+			// No login: the start logs the stored user in.
+			WaitFor(() => Stack.MainMenu?.Model is MlMainMenuViewModel, 120);
+			var offline = MLApplication.MLInstance.OfflineManager;
+			Fact("main menu after the restart, offline: " + offline.IsOffline());
 			MenuShown();
 			Fact(OfflineMenu());
 			Menu("DisableOfflineModeCommand");
@@ -410,6 +421,9 @@ namespace Tests.WelveVik
 			Fact("online: " + !offline.IsOffline());
 			MenuShown();
 			Fact(OfflineMenu());
+			// The sync round that going online started (all that the offline start could not
+			// sync) has ended before the next job, which may switch the user.
+			MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(MLApplication.MLInstance.ResourceModel.GetKey());
 		}
 
 		/// <summary>Which of the menu page's items of the offline mode are shown.</summary>

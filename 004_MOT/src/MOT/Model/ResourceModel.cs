@@ -27,6 +27,8 @@ namespace MOT.Model
 
         private const int RpcTimeout = 60;
 
+        private const string UserKey = "RESOURCE_USER";
+
         private ResourceStatusStorage _storage;
         private ResourceCalendarStorage _calendars;
         private MUser _user;
@@ -76,12 +78,17 @@ namespace MOT.Model
             SetUserInfo(userInfo, store);
         }
 
+        /// <summary>
+        /// Kept in the small-data store beside the stored user info, so that the start's automatic
+        /// login finds it after a restart.
+        /// </summary>
         public MUser User
         {
-            get { return _user; }
+            get { return _user ?? (_user = SmallStuffStorage.Instance.Get<MUser>(UserKey)); }
             set
             {
                 _user = value;
+                SmallStuffStorage.Instance.Store(UserKey, SmallStuffStorage.DEFAULT_PARTITION, value);
                 if (value != null)
                 {
                     Storage.SetFullName((value.FirstName + " " + value.LastName).Trim(), true);
