@@ -54,7 +54,8 @@ namespace Tests.WelveVik
 
 		// M28: a new expense with a receipt: saving without an amount gets the program's own message
 		// and sends nothing; with the amount the receipt is uploaded as a temporary attachment,
-		// createExpense stores both, and the overview shows the expense. Changing it (updateExpense)
+		// createExpense stores both, and the overview shows the expense; opened again, the expense's
+		// receipt is downloaded (pub/queryStream by its hid) and opened. Changing it (updateExpense)
 		// and removing the receipt (removeExpenseAttachment) reach the store as well.
 		[Fact]
 		public void NewExpenseWithReceiptReachesTheStoreAndTheOverview()
@@ -67,6 +68,8 @@ namespace Tests.WelveVik
 				"sent without amount: 0",
 				"attachment: receipt-22.txt",
 				"overview: MEAL 23.40 GBP Dinner with the apprentice, receipt-22",
+				"open: Download attachment?",
+				"receipt: Receipt 22: dinner 23.40",
 				"changed: 25.10, receipt removed: True",
 			}, facts);
 			Assert.Equal(before + 1, Convert.ToInt64(Stored("select count(*) from expenses")));
@@ -263,9 +266,14 @@ namespace Tests.WelveVik
 			var created = Expenses(vm).First(e => e.Comment == "Dinner with the apprentice");
 			Fact("overview: " + Describe(new[] { created }) + ", " + string.Join(", ", created.Attachments.Select(a => a.Name)));
 
-			// The saved expense opened again: another amount, the receipt removed.
+			// The saved expense opened again: its receipt opens (downloaded from the stand-in), then
+			// another amount, the receipt removed.
 			var page = Opened("EditExpenseViewModel", () => Call(overview, "bindKoObservable", "select" + Guid.NewGuid(), "SelectExpense(" + created.Id + ")"));
 			var change = (EditExpenseViewModel)Stack.Last.Model;
+			var name = global::MOT.Helpers.AttachmentHelper.Instance.GetAttachmentTmpFileName(change.Expense.Attachments[0]);
+			Fact("open: " + Answer(() => Call(page, "bindKoObservable", "show" + Guid.NewGuid(), "ShowAttachment(" + change.Expense.Attachments[0].Id + ")"), "YesCommand"));
+			WaitFor(() => MLApplication.MLInstance.Platform.FileSystemService.ReadTmpFile(name) != null, Slow);
+			Fact("receipt: " + System.Text.Encoding.UTF8.GetString(MLApplication.MLInstance.Platform.FileSystemService.ReadTmpFile(name)));
 			Enter(page, "amount", "Expense.Amount", "25.10");
 			change.Expense.Attachments[0].Deleted = true;
 			MenuCommand(page, "Save");

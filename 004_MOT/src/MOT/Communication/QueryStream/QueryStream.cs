@@ -46,7 +46,7 @@ namespace MOT.Communication.QueryStream
             Action<long, long> progress, int? maxWidth = null, int? maxHeight = null, CancellationToken? ct = null, bool? preview = null)
         {
             ct?.ThrowIfCancellationRequested();
-            var query = new StringBuilder($"{BaseUrl(url)}{Endpoint}?id={id}&cid={cid}&hid={Uri.EscapeDataString(hid ?? "")}");
+            var query = new StringBuilder($"{BaseUrl(url)}{Endpoint}?id={id}&cid={cid}&hid={hid}");
             if (maxWidth.HasValue)
                 query.Append("&maxWidth=").Append(maxWidth.Value);
             if (maxHeight.HasValue)
