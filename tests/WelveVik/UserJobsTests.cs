@@ -406,11 +406,6 @@ namespace Tests.WelveVik
 			var files = MLApplication.MLInstance.Platform.FileSystemService;
 			using (var leftover = files.CreateTmpFile("leftover-22.txt").Stream)
 				leftover.WriteByte(22);
-			// The user's personal certificate store, which Windows always has (Mono makes it when it
-			// is first opened for writing).
-			var personal = new System.Security.Cryptography.X509Certificates.X509Store(System.Security.Cryptography.X509Certificates.StoreName.My, System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser);
-			personal.Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
-			personal.Close();
 			AtLoginScreen();
 			var settings = Opened("SettingsViewModel", () => Click(Opened("LoginViewModel", null), "settings", "SettingsCommand"));
 			Click(settings, "attachments", "ClearAttachmentsCommand");

@@ -65,8 +65,8 @@ namespace Platform_Win.Communication
         public X509Certificate2Collection ReadClientCertificates()
         {
             X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-            // OpenExistingOnly throws if the personal store does not exist.
-            store.Open(OpenFlags.OpenExistingOnly);
+            // A personal store that does not exist yet opens as an empty one.
+            store.Open(OpenFlags.ReadOnly);
             X509Certificate2Collection certList = new X509Certificate2Collection(store.Certificates);
             store.Close();
             return certList;
