@@ -58,9 +58,7 @@ namespace LordaTia
 				.AddAction(new LordaTia.Bl.LordaTiaHandleTaskVisitsInOfflineAction())
 				.AddAction(new ExecuteChangeTaskStatusAction());
 
-			// Despite its name and trigger, this transition targets AcceptedState, not
-			// InWorkState.
-			taskFsm.AddTransition("Acknowledged to InWork", "AcceptAndStartTask", AcknowledgedState.Name, AcceptedState.Name)
+			taskFsm.AddTransition("Acknowledged to InWork", "AcceptAndStartTask", AcknowledgedState.Name, InWorkState.Name)
 				.AddAction(new CheckReportsAction())
 				.AddAction(new StoreTaskWorkAction() { Field = true, Work = true })
 				.AddAction(new ExecuteAcceptAndStartWorkAction());

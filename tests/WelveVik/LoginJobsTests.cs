@@ -106,9 +106,9 @@ namespace Tests.WelveVik
 		}
 
 		// M40: with Legacy View on, every page comes from the server's page store: after a logout
-		// the store's login page logs in again and the store's menu page follows; the legacy menu's
-		// configuration screen sends the log files, its confirmation and message being Windows
-		// message boxes.
+		// the store's login page logs in again and the store's menu page follows; the store's task
+		// list shows the planned tasks; the legacy menu's configuration screen sends the log files,
+		// its confirmation and message being Windows message boxes.
 		[Fact]
 		public void LegacyViewLogsOutAndInAndSendsTheLogFiles()
 		{
@@ -117,6 +117,7 @@ namespace Tests.WelveVik
 			{
 				"login page: value: Username True",
 				"menu page: command: ConfigurationCommand True",
+				"planned list page: 1102 Keller AG, 1103 Rossi, 1104 Berger, 1105 Keller AG",
 				"configuration page: command: SendLogToServerCommand True",
 				"confirm: You are going to send the LOG files to the server. Proceed?",
 				"message: Log files successfully sent",
@@ -124,9 +125,10 @@ namespace Tests.WelveVik
 			Assert.True(LogFiles() > before);
 		}
 
-		// C1: changing the password: a wrong current password is refused with the stand-in's
-		// message on the page; the right one stores the new password, so the old one then fails
-		// ("Access denied") and the new one logs in. The seed's password is put back afterwards.
+		// C1: changing the password: a new password against the policy that the page shows, and a
+		// wrong current password, are refused with the stand-in's message on the page; the right
+		// one stores the new password, so the old one then fails ("Access denied") and the new one
+		// logs in. The seed's password is put back afterwards.
 		[Fact]
 		public void ChangePasswordReplacesTheOldOne()
 		{
@@ -134,6 +136,7 @@ namespace Tests.WelveVik
 			{
 				Assert.Equal(new[]
 				{
+					"policy: At least 6 characters, one of them a digit, error: At least 6 characters, one of them a digit",
 					"error: The current password is not correct",
 					"changed, back on: " + true,
 					"old password: Access denied",
@@ -273,6 +276,7 @@ namespace Tests.WelveVik
 				LogIn();
 				MenuShown();
 				Fact("menu page: command: ConfigurationCommand " + Frame(MenuPage()).Contains("data-bind=\"command: ConfigurationCommand\""));
+				Fact("planned list page: " + Rows(Opened("/task/TaskList.html", () => Menu("OpenScheduledTaskListCommand"))));
 				var config = Opened("/Configuration.html", () => Menu("ConfigurationCommand"));
 				Fact("configuration page: command: SendLogToServerCommand " + Frame(config).Contains("data-bind=\"command: SendLogToServerCommand\""));
 				Fact("confirm: " + Confirm(() => Click(config, "sendLog", "SendLogToServerCommand")));
@@ -282,6 +286,15 @@ namespace Tests.WelveVik
 			{
 				MLApplication.MLInstance.UIXStyleForceLegacy = false;
 			}
+		}
+
+		/// <summary>A task list's rows as its page binds them: the rows of each group (the page's inner foreach), each row's Id and customer (the text after ExternalId).</summary>
+		private static string Rows(string list)
+		{
+			var row = System.Text.RegularExpressions.Regex.Match(Frame(list), @"foreach: (\w+)"">\s*<li.*?text: ExternalId.*?text: ([\w.]+)""");
+			WaitFor(() => Stack.Last.Model is global::MOT.ViewModel.TaskList.MLTasksListViewModel model && model.ItemsSource.Any(g => g.TaskInfos.Any()));
+			var groups = Newtonsoft.Json.Linq.JArray.Parse(Call(list, "bindKoObservable", "rows", "ItemsSource"));
+			return string.Join(", ", groups.SelectMany(g => g[row.Groups[1].Value]).Select(t => t["Id"] + " " + t.SelectToken(row.Groups[2].Value)).OrderBy(r => r));
 		}
 
 		/// <summary>The page that the desktop page's frame of that page id loads (addScreen, setMenu).</summary>
@@ -299,10 +312,17 @@ namespace Tests.WelveVik
 			var page = Opened("/settings/ChangePassword.html", () => Click(config, "changePassword", "ChangePasswordCommand"));
 			WaitFor(() => Stack.Last.Model is ChangePasswordViewModel);
 			var vm = (ChangePasswordViewModel)Stack.Last.Model;
+			Enter(page, "actualpassword", "ActualPassword", "secret");
+			Enter(page, "newpassword", "NewPassword", "abc");
+			Enter(page, "newpasswordconfirmed", "NewPasswordConfirmed", "abc");
+			// The page's action bar runs the screen's menu command (OK).
+			vm.Menus.First().Execute(null);
+			Settled();
+			Fact("policy: " + vm.PwPolicyDescription + ", error: " + vm.ErrorMsg);
 			Enter(page, "actualpassword", "ActualPassword", "wrong");
 			Enter(page, "newpassword", "NewPassword", "secret2");
 			Enter(page, "newpasswordconfirmed", "NewPasswordConfirmed", "secret2");
-			// The page's action bar runs the screen's menu command (OK).
+			System.Threading.Thread.Sleep(500);
 			vm.Menus.First().Execute(null);
 			Settled();
 			Fact("error: " + vm.ErrorMsg);

@@ -324,8 +324,8 @@ namespace Tests.WelveVik
 
 		// T10 early activate: before the work day is started (no current calendar, today's 501
 		// planned) a planned task of a later day (1103, calendar 502) offers "Early activate";
-		// confirmed (earlyActivateTask), it is planned into the technician's work day and the
-		// program is back on the task list.
+		// confirmed (earlyActivateTask), it is planned into the technician's work day (not before
+		// the day's start) and the program is back on the task list.
 		[Fact]
 		public void TaskOfALaterDayIsActivatedEarly()
 		{
@@ -334,7 +334,7 @@ namespace Tests.WelveVik
 				"current work day: none, planned 501",
 				"early acknowledge: False, early activate: True",
 				"back on the list: True",
-				"1103 on the work day: 501",
+				"1103 on the work day: 501, not before its start: True",
 			}, Run(nameof(EarlyActivate)));
 			Assert.Equal("501 80", Row("select calendar_id || ' ' || status from tasks where id = 1103"));
 		}
@@ -977,7 +977,8 @@ namespace Tests.WelveVik
 			Fact("back on the list: " + (Stack.Last.Model is MLTasksListViewModel));
 			Sync();
 			WaitFor(() => (MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1103) as global::EvveTra.Communication.Datatypes.Task.MWCTaskSe)?.ScheduleInfo?.ResourceCalendar?.Id == 501);
-			Fact("1103 on the work day: " + (MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1103) as global::EvveTra.Communication.Datatypes.Task.MWCTaskSe).ScheduleInfo.ResourceCalendar.Id);
+			var schedule = (MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1103) as global::EvveTra.Communication.Datatypes.Task.MWCTaskSe).ScheduleInfo;
+			Fact("1103 on the work day: " + schedule.ResourceCalendar.Id + ", not before its start: " + (schedule.ScheduledInterval.StartTime >= rm.PlannedResourceCalendar.Period.StartTime));
 		}
 
 		private static string ProjectTasks(global::MOT.ViewModel.ProjectTaskList.ProjectTaskListViewModel vm) =>

@@ -52,7 +52,8 @@ namespace Tests.WelveVik
 		// report form filled and signed by the customer), complete and close (the LordaTia workflow
 		// closes a completed task by itself); the stand-in keeps each status change, the report
 		// with its values and signature, the used material (out of the van) and the visit. The
-		// workshop repair, whose geolocation is not relevant, is accepted and started at once.
+		// workshop repair, whose geolocation is not relevant, is accepted and started at once (in
+		// work after a new login too), then completed.
 		[Fact]
 		public void StatusChangesAcceptTripWorkCompleteClose()
 		{
@@ -80,10 +81,11 @@ namespace Tests.WelveVik
 					where r.task_id = 2101 and r.name = 'ServiceReport' and r.signer = 'Anna Berger' and r.signature_points = 30 and v.kind = 'field' order by v.rowid").Select(r => (string)r["v"]));
 			Assert.Equal("200 1004x2 stock 18 visits 1", store.Scalar(@"select t.status || ' ' || (select group_concat(material_id || 'x' || quantity) from used_materials where task_id = t.id)
 				|| ' stock ' || (select quantity from stock where id = 5201) || ' visits ' || (select count(*) from task_works where task_id = t.id and leave_field is not null) from tasks t where t.id = 2101"));
-			Assert.Equal(new[] { "asked: Transit to status Accepted ?", "accepted and started: 130, work started True" }, program.Run(GetType(), nameof(AcceptAndStart)));
-			WaitFor(() => store.Scalar("select new_status from task_status_changes where task_id = 2104") != null, 30);
-			Assert.Equal("110>130, in the field 1", store.Scalar(@"select current_status || '>' || new_status
-				|| ', in the field ' || (select count(*) from task_works where task_id = 2104 and enter_field is not null and leave_field is null) from task_status_changes where task_id = 2104"));
+			Assert.Equal(new[] { "asked: Transit to status InWork ?", "accepted and started: 150, work started True", "after a new login: 150, work started True", "completed and closed: 200" },
+				program.Run(GetType(), nameof(AcceptAndStart)));
+			WaitFor(() => store.Scalar("select 1 from task_status_changes where task_id = 2104 and new_status = 200") != null, 30);
+			Assert.Equal("110>130 150>180 180>200, worked 1", store.Scalar(@"select group_concat(s, ' ') || ', worked ' || (select count(*) from task_works where task_id = 2104 and work_started is not null and leave_field is not null)
+				from (select current_status || '>' || new_status as s from task_status_changes where task_id = 2104 order by id)"));
 		}
 
 		// T6: the service visit in work goes on hold four ways: plainly (with its reason report
@@ -414,7 +416,7 @@ namespace Tests.WelveVik
 			WaitFor(() => Stack.Last.Model == list && list.ReportRows[0].Context.Report.Status == 1, 30);
 		});
 
-		/// <summary>The workshop repair's Accept: its geolocation is not relevant, so its work starts with it.</summary>
+		/// <summary>The workshop repair's Accept: its geolocation is not relevant, so its work starts with it; then Complete.</summary>
 		private static void AcceptAndStart()
 		{
 			try
@@ -425,8 +427,14 @@ namespace Tests.WelveVik
 				WaitFor(() => (question = global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel() as global::AppBase.X.UIX.YesNoCancelDialogVM) != null, 30);
 				Fact("asked: " + question.Message);
 				UI(() => question.YesCommand.Execute(null));
-				WaitFor(() => Status(2104) == 130);
+				WaitFor(() => Status(2104) == 150);
 				Fact("accepted and started: " + Status(2104) + ", work started " + (MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(2104).TimeInfo.WorkStarted != null));
+				AtLoginScreen();
+				ActiveTask("shop", 2104);
+				Fact("after a new login: " + Status(2104) + ", work started " + (MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(2104).TimeInfo.WorkStarted != null));
+				Command("MiComplete");
+				WaitFor(() => Status(2104) == 200, 60);
+				Fact("completed and closed: " + Status(2104));
 			}
 			finally
 			{

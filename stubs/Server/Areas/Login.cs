@@ -50,14 +50,14 @@ namespace Server
 			return null;
 		}
 
-		/// <summary>The version that the application type must run (appType, [subType,] version); null where the store names none.</summary>
+		/// <summary>The version that the application type must run (appType, [subType,] version), and whether its update is mandatory; null where the store names none.</summary>
 		[Command("verifyMotVersion", Session = false)]
 		private static object VerifyMotVersion(Call call)
 		{
-			var row = call.Store.Rows("select version, download_url from application_versions where app_type = @type", new { type = call.Param<int>(0) }).FirstOrDefault();
+			var row = call.Store.Rows("select version, download_url, mandatory from application_versions where app_type = @type", new { type = call.Param<int>(0) }).FirstOrDefault();
 			if (row == null)
 				return null;
-			return new MApplicationVersionSyncResult { MotVersion = (string)row["version"], MotDownloadUrl = (string)row["download_url"], MandatoryUpdate = true };
+			return new MApplicationVersionSyncResult { MotVersion = (string)row["version"], MotDownloadUrl = (string)row["download_url"], MandatoryUpdate = (long)row["mandatory"] != 0 };
 		}
 
 		/// <summary>Checks the user's password (and one-time code where the user has a secret), opens a session and lists the user's profiles.</summary>
@@ -154,13 +154,21 @@ namespace Server
 			return LoginInfo(call.Store, username, profile, token);
 		}
 
-		/// <summary>Replaces the session user's password (old, new); the old one must be right.</summary>
+		/// <summary>
+		/// Replaces the session user's password (old, new); the new one must meet the policy that
+		/// the list of values states (USER_MANAGEMENT, PW_MANAGEMENT: at least 6 characters, one of
+		/// them a digit), the old one must be right.
+		/// </summary>
 		[Command("changePassword")]
 		private static object ChangePassword(Call call)
 		{
 			var old = call.Param<string>(0);
+			var password = call.Param<string>(1);
+			if (password == null || password.Length < 6 || !password.Any(char.IsDigit))
+				throw new Failure((string)call.Store.Scalar("select e.text from lov_entries e join lov_groups g on g.id = e.group_id where g.mastertype = @master and g.grouptype = @group order by e.showsequence limit 1",
+					new { master = "USER_MANAGEMENT", group = "PW_MANAGEMENT" }), ErrorValidation);
 			var changed = call.Store.Execute("update users set password = @password, force_password_change = 0 where username = @username and password = @old",
-				new { password = call.Param<string>(1), username = call.User, old });
+				new { password, username = call.User, old });
 			if (changed == 0)
 				throw new Failure("The current password is not correct", ErrorValidation);
 			return null;

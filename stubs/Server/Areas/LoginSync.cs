@@ -166,10 +166,10 @@ namespace Server
 		[Sync("APPUPDATE")]
 		private static MSyncResult AppUpdate(Call call, MSyncRequest request)
 		{
-			var row = call.Store.Rows("select version, download_url from application_versions where app_type = @type", new { type = (request as MApplicationVersionSyncRequest)?.AppType }).FirstOrDefault();
+			var row = call.Store.Rows("select version, download_url, mandatory from application_versions where app_type = @type", new { type = (request as MApplicationVersionSyncRequest)?.AppType }).FirstOrDefault();
 			if (row == null)
 				return new MSyncResult { LastSyncDate = DateTime.Now };
-			return new MApplicationVersionSyncResult { LastSyncDate = DateTime.Now, MotVersion = (string)row["version"], MotDownloadUrl = (string)row["download_url"], MandatoryUpdate = true };
+			return new MApplicationVersionSyncResult { LastSyncDate = DateTime.Now, MotVersion = (string)row["version"], MotDownloadUrl = (string)row["download_url"], MandatoryUpdate = (long)row["mandatory"] != 0 };
 		}
 
 		/// <summary>A password change that the server asks of the user: LastId 1 when the user's password must be changed.</summary>

@@ -306,7 +306,7 @@ namespace Server
 			return Acknowledge(call, taskId, "taskRequestAcknowledgePull");
 		}
 
-		/// <summary>Brings a planned task of a later day to the technician's current work day (taskId).</summary>
+		/// <summary>Brings a planned task of a later day to the technician's current work day (taskId), planned not before the day's start.</summary>
 		[Command("earlyActivateTask")]
 		private static object EarlyActivateTask(Call call)
 		{
@@ -315,12 +315,13 @@ namespace Server
 			if (Convert.ToInt32(task["status"]) != 80)
 				throw new Failure("Task " + taskId + " is not planned");
 			// The current work day: the started one, else the next to start (as RESOURCESTATUS answers them).
-			var calendarId = (Time.Calendar(call.Store, Time.CurrentDay, call.User) ?? Time.Calendar(call.Store, Time.PlannedDay, call.User)
-				?? throw new Failure("No work day of " + call.User + " to activate task " + taskId + " on")).Id;
-			var now = DateTime.Now;
+			var day = Time.Calendar(call.Store, Time.CurrentDay, call.User) ?? Time.Calendar(call.Store, Time.PlannedDay, call.User)
+				?? throw new Failure("No work day of " + call.User + " to activate task " + taskId + " on");
+			// Planned now, or at the day's start where the day starts later.
+			var start = day.Period.StartTime > DateTime.Now ? day.Period.StartTime.Value : DateTime.Now;
 			var duration = Convert.ToInt32(task["duration"] ?? 60);
-			call.Store.Execute("update tasks set plan_dt = @now, sched_start = @now, sched_end = @end, calendar_id = @calendarId where id = @taskId",
-				new { now, end = now.AddMinutes(duration), calendarId, taskId });
+			call.Store.Execute("update tasks set plan_dt = @start, sched_start = @start, sched_end = @end, calendar_id = @calendarId where id = @taskId",
+				new { start, end = start.AddMinutes(duration), calendarId = day.Id, taskId });
 			Event(call, taskId, "earlyActivateTask");
 			return null;
 		}

@@ -195,14 +195,17 @@ namespace Server
 		/// <summary>
 		/// The task takes its new status in the task tables (of tasks.sql): its status, its visit
 		/// (task_works: accepting, 130, enters the field and starts the preparation, which the trip,
-		/// 140, or the work, 150, ends; the visit ends at 160 and 180),
+		/// 140, or the work, 150, ends; the visit ends at 160 and 180; accepting a task whose
+		/// geolocation is not relevant starts its work, 150),
 		/// the workbasket, the appointment or slot of a hold, the closing date; a task event tells
 		/// of the change.
 		/// </summary>
 		private static void SetTaskStatus(Call call, ChangeTaskStatusRequest request, int taskId, DateTime at)
 		{
 			var store = call.Store;
-			var values = new { taskId, status = request.NewStatus, at, username = call.User, alloc = request.TaskAllocId,
+			var status = request.NewStatus == 130 && store.Scalar(@"select 1 from tasks t join task_type_params p on p.task_type_id = t.task_type_id
+				where t.id = @taskId and p.name = 'GEOLOCATION_NOT_RELEVANT' and (p.value = '1' or lower(p.value) = 'true')", new { taskId }) != null ? 150 : request.NewStatus;
+			var values = new { taskId, status, at, username = call.User, alloc = request.TaskAllocId,
 				start = request.NewAppointment?.StartTime ?? request.NewAppointmentSlot?.StartDt, end = request.NewAppointment?.EndTime ?? request.NewAppointmentSlot?.EndDt,
 				workbasket = request.IntoWorkBasket == true, detail = request.CurrentStatus + " -> " + request.NewStatus };
 			store.Execute(@"update tasks set previous_status = status, status = @status, changed = @at,
@@ -214,7 +217,7 @@ namespace Server
 			{
 				if (open == null)
 					store.Execute("insert into task_works (task_id, task_alloc_id, username) values (@taskId, @alloc, @username)", values);
-				store.Execute(request.NewStatus == 130
+				store.Execute(status == 130
 					? "update task_works set enter_field = coalesce(enter_field, @at), preparation_started = coalesce(preparation_started, @at) where task_id = @taskId and leave_field is null"
 					: request.NewStatus == 140
 					? "update task_works set trip_started = coalesce(trip_started, @at), preparation_started = null where task_id = @taskId and leave_field is null"

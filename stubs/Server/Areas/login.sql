@@ -61,7 +61,7 @@ create table sched_part_parameters (partition_id integer not null, param_type te
 
 create table scheduler_partitions (id integer primary key, name text not null, changed datetime not null);
 
-create table application_versions (app_type integer primary key, version text not null, download_url text);
+create table application_versions (app_type integer primary key, version text not null, download_url text, mandatory integer not null);
 
 create table clock_corrections (guid integer, difference_ms integer, received datetime);
 
@@ -268,8 +268,9 @@ insert into nls_texts values
 insert into oidc_provider values ('http://127.0.0.1:8081', 'evvetra', 'evvetra-secret');
 
 -- The versions that the programs carry (verifyMotVersion, APPUPDATE): the Windows program (135, its
--- assembly's version) and the Android program (140, its package's version name); no download.
-insert into application_versions values (135, '0.0.0.0', null), (140, '1.0', null);
+-- assembly's version) and the Android program (140, its package's version name); no download;
+-- mandatory: whether the update to a newer version of the row must be made (0: it may be declined).
+insert into application_versions values (135, '0.0.0.0', null, 1), (140, '1.0', null, 1);
 
 -- Lists of values of the screens that the jobs open (mastertype, grouptype as the screen asks).
 insert into lov_groups values
