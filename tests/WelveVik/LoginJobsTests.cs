@@ -325,6 +325,7 @@ namespace Tests.WelveVik
 			Enter(page, "actualpassword", "ActualPassword", "wrong");
 			Enter(page, "newpassword", "NewPassword", "secret2");
 			Enter(page, "newpasswordconfirmed", "NewPasswordConfirmed", "secret2");
+			// Pressed again later than the command's guard against a double press (200 ms).
 			System.Threading.Thread.Sleep(500);
 			vm.Menus.First().Execute(null);
 			Settled();
