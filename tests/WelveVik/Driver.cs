@@ -207,12 +207,15 @@ namespace Tests.WelveVik
 			action();
 			WaitFor(() => MessageBox() != null);
 			var box = MessageBox();
-			return (string)box.Invoke(new Func<string>(() =>
+			var message = (string)box.Invoke(new Func<string>(() =>
 			{
 				var text = box.Controls.OfType<Label>().First().Text;
 				box.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(b => b.Text == box.PositiveButtonText).PerformClick();
 				return text;
 			}));
+			// Answered once it is gone: a box that the answer opens is not this one.
+			WaitFor(() => MessageBox() != box);
+			return message;
 		}
 
 		/// <summary>Page id of the main menu that the desktop page shows beside the screens (setMenu).</summary>
