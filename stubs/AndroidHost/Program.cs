@@ -30,7 +30,18 @@ namespace AndroidHost
 	{
 		const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-		public static void Main(string[] args) => System.Environment.Exit(Run(args));
+		// The process ends at once after the last step, as Android ends an app's process: the runtime's own shutdown
+		// waits to suspend the program's threads, which may be at work then (a synchronisation), and can hang.
+		public static void Main(string[] args)
+		{
+			int code = Run(args);
+			Console.Out.Flush();
+			Console.Error.Flush();
+			_exit(code);
+		}
+
+		[System.Runtime.InteropServices.DllImport("libc")]
+		static extern void _exit(int status);
 
 		/// <summary>Starts the launcher activity, waits for the stop signal, stops it; returns the exit code.</summary>
 		public static int Run(string[] args)
