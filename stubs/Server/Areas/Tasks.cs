@@ -318,7 +318,8 @@ namespace Server
 			var day = Time.Calendar(call.Store, Time.CurrentDay, call.User) ?? Time.Calendar(call.Store, Time.PlannedDay, call.User)
 				?? throw new Failure("No work day of " + call.User + " to activate task " + taskId + " on");
 			// Planned now, or at the day's start where the day starts later.
-			var start = day.Period.StartTime > DateTime.Now ? day.Period.StartTime.Value : DateTime.Now;
+			var now = DateTime.Now;
+			var start = day.Period.StartTime > now ? day.Period.StartTime.Value : now;
 			var duration = Convert.ToInt32(task["duration"] ?? 60);
 			call.Store.Execute("update tasks set plan_dt = @start, sched_start = @start, sched_end = @end, calendar_id = @calendarId where id = @taskId",
 				new { start, end = start.AddMinutes(duration), calendarId = day.Id, taskId });

@@ -213,17 +213,17 @@ namespace Server
 				sched_start = coalesce(@start, sched_start), sched_end = coalesce(@end, sched_end),
 				closed_dt = case when @status = 200 then @at else closed_dt end where id = @taskId", values);
 			var open = store.Scalar("select max(id) from task_works where task_id = @taskId and leave_field is null", values);
-			if (request.NewStatus == 130 || request.NewStatus == 140 || request.NewStatus == 150)
+			if (status == 130 || status == 140 || status == 150)
 			{
 				if (open == null)
 					store.Execute("insert into task_works (task_id, task_alloc_id, username) values (@taskId, @alloc, @username)", values);
 				store.Execute(status == 130
 					? "update task_works set enter_field = coalesce(enter_field, @at), preparation_started = coalesce(preparation_started, @at) where task_id = @taskId and leave_field is null"
-					: request.NewStatus == 140
+					: status == 140
 					? "update task_works set trip_started = coalesce(trip_started, @at), preparation_started = null where task_id = @taskId and leave_field is null"
 					: "update task_works set enter_field = coalesce(enter_field, @at), work_started = coalesce(work_started, @at), preparation_started = null where task_id = @taskId and leave_field is null", values);
 			}
-			else if (open != null && (request.NewStatus == 160 || request.NewStatus == 180))
+			else if (open != null && (status == 160 || status == 180))
 				store.Execute(@"update task_works set leave_field = @at,
 					travel_time = case when trip_started is null then 0 else cast(round((julianday(coalesce(work_started, @at)) - julianday(trip_started)) * 1440) as integer) end,
 					work_time = case when work_started is null then 0 else cast(round((julianday(@at) - julianday(work_started)) * 1440) as integer) end
