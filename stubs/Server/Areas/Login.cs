@@ -52,9 +52,12 @@ namespace Server
 
 		/// <summary>The version that the application type must run (appType, [subType,] version), and whether its update is mandatory; null where the store names none.</summary>
 		[Command("verifyMotVersion", Session = false)]
-		private static object VerifyMotVersion(Call call)
+		private static object VerifyMotVersion(Call call) => ApplicationVersion(call.Store, call.Param<int>(0));
+
+		/// <summary>The version of the store for the application type, and whether its update is mandatory; null where the store names none (verifyMotVersion, APPUPDATE).</summary>
+		public static MApplicationVersionSyncResult ApplicationVersion(Store store, int? appType)
 		{
-			var row = call.Store.Rows("select version, download_url, mandatory from application_versions where app_type = @type", new { type = call.Param<int>(0) }).FirstOrDefault();
+			var row = store.Rows("select version, download_url, mandatory from application_versions where app_type = @type", new { type = appType }).FirstOrDefault();
 			if (row == null)
 				return null;
 			return new MApplicationVersionSyncResult { MotVersion = (string)row["version"], MotDownloadUrl = (string)row["download_url"], MandatoryUpdate = (long)row["mandatory"] != 0 };

@@ -166,10 +166,11 @@ namespace Server
 		[Sync("APPUPDATE")]
 		private static MSyncResult AppUpdate(Call call, MSyncRequest request)
 		{
-			var row = call.Store.Rows("select version, download_url, mandatory from application_versions where app_type = @type", new { type = (request as MApplicationVersionSyncRequest)?.AppType }).FirstOrDefault();
-			if (row == null)
+			var version = Login.ApplicationVersion(call.Store, (request as MApplicationVersionSyncRequest)?.AppType);
+			if (version == null)
 				return new MSyncResult { LastSyncDate = DateTime.Now };
-			return new MApplicationVersionSyncResult { LastSyncDate = DateTime.Now, MotVersion = (string)row["version"], MotDownloadUrl = (string)row["download_url"], MandatoryUpdate = (long)row["mandatory"] != 0 };
+			version.LastSyncDate = DateTime.Now;
+			return version;
 		}
 
 		/// <summary>A password change that the server asks of the user: LastId 1 when the user's password must be changed.</summary>
