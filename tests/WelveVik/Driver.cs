@@ -290,10 +290,16 @@ namespace Tests.WelveVik
 		}
 
 		/// <summary>
-		/// Waits for the end of a login: the first screen after it (none is on top while the program
-		/// changes the whole stack), or the program's message over the login screen.
+		/// Waits for the end of a login: the first screen after it on top (none is while the program
+		/// changes the whole stack), or the program's message open over the login screen; then for
+		/// the steps that the login queued after its first screen (the van stock choice that takes
+		/// its place for a user who has none).
 		/// </summary>
-		public static void LoginEnded() => WaitFor(() => Screen() != "LoginViewModel" && Screen() != ""
-			|| XApplication.Instance.GetLastDialogWrapper()?.GetModel() is YesNoCancelDialogVM, 60);
+		public static void LoginEnded()
+		{
+			WaitFor(() => Screen() != "LoginViewModel" && Screen() != ""
+				|| Stack.Dialogs.ToList().Any(d => d.Proxy?.WebViewHandler?.ViewModel is YesNoCancelDialogVM), 60);
+			Settled();
+		}
 	}
 }

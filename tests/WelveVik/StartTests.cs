@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using MOT;
 using Platform_Win.Controls;
 using Xunit;
 using static Tests.WelveVik.Driver;
@@ -31,6 +33,30 @@ namespace Tests.WelveVik
 			Assert.Contains("id=\"password\"", facts[3]);
 			Assert.Contains("LoginCommand", facts[3]);
 			Assert.Contains("SettingsCommand", facts[3]);
+		}
+
+		// L1 and M39 on the local database of a fresh start (no other test of this class logs in):
+		// logged out while the login's sync still runs, whose new lookup files ask for the active
+		// task's sync after the logout has dropped the sync manager; the login screen comes back
+		// with no error.
+		[Fact]
+		public void LogoutDuringTheFirstLoginsSyncShowsNoError()
+		{
+			Assert.Equal(new[] { "screen: LoginViewModel" }, program.Run(GetType(), nameof(LogOutDuringTheFirstSync)));
+		}
+
+		private static void LogOutDuringTheFirstSync()
+		{
+			var login = LoginPage();
+			Enter(login, "user", "Username", "tech");
+			Enter(login, "password", "Password", "secret");
+			Click(login, "login", "LoginCommand");
+			// The sync begins with its manager.
+			WaitFor(() => MLApplication.MLInstance.MOTModel.SynchronizationManager != null, 60);
+			Application.OpenForms.OfType<DesktopForm>().Single().Invoke(new Action(() => MLApplication.MLInstance.Logout()));
+			WaitFor(() => MLApplication.MLInstance.ResourceModel.UserInfo == null && Screen() == "LoginViewModel", 60);
+			NoDialog();
+			Fact("screen: " + Screen());
 		}
 
 		private static void Start()

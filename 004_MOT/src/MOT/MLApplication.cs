@@ -2437,7 +2437,7 @@ namespace MOT
             var eh = new MEventHandler(null, (MEvent ev, EventResult result) =>
             {
                 // The task model's own key: a customer layer's task model syncs under another one.
-                MOT.MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(SynchSetParameter.FromKeyAndParam(MOTModel.TaskModel.GetKey(), TaskSyncType.ActiveTask));
+                MOT.MLApplication.MLInstance.MOTModel.SynchronizationManager?.ForceNow(SynchSetParameter.FromKeyAndParam(MOTModel.TaskModel.GetKey(), TaskSyncType.ActiveTask));
                 return EventResult.OK(null);
             }, null);
             eh.EventType = "SyncActiveTask";
