@@ -145,8 +145,12 @@ namespace Tests.WelveVik
 		{
 			Settled();
 			if (Stack.Dialogs.Count > 0)
-				Fact("dialog: " + (XApplication.Instance.GetLastDialogWrapper()?.GetModel() as YesNoCancelDialogVM)?.Message);
+				Fact("dialog: " + OpenDialog<YesNoCancelDialogVM>()?.Message);
 		}
+
+		/// <summary>The view model of the last dialog of that type open over the screens (null while none is).</summary>
+		public static T OpenDialog<T>(Func<T, bool> which = null) where T : XViewModel =>
+			Stack.Dialogs.ToList().Select(d => d.Proxy?.WebViewHandler?.ViewModel).OfType<T>().LastOrDefault(which ?? (m => true));
 
 		/// <summary>Binds the page's element to a command of the view model and executes it, as a click does.</summary>
 		public static void Click(string pageId, string element, string command)
@@ -189,8 +193,8 @@ namespace Tests.WelveVik
 			var box = MessageBox();
 			if (box != null)
 				return (string)box.Invoke(new Func<string>(() => { var text = box.Controls.OfType<Label>().First().Text; box.Close(); return text; }));
-			var message = XApplication.Instance.GetLastDialogWrapper()?.GetModel() as YesNoCancelDialogVM;
-			var dialog = Stack.Dialogs.LastOrDefault();
+			var dialog = Stack.Dialogs.ToList().LastOrDefault(d => d.Proxy?.WebViewHandler?.ViewModel is YesNoCancelDialogVM) ?? Stack.Dialogs.LastOrDefault();
+			var message = dialog?.Proxy?.WebViewHandler?.ViewModel as YesNoCancelDialogVM;
 			if (message != null)
 				XApplication.Instance.CloseDialog(message);
 			// Gone, while another dialog that the program opened meanwhile may stay.

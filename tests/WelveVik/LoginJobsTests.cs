@@ -523,11 +523,12 @@ namespace Tests.WelveVik
 			return id;
 		}
 
-		/// <summary>The model of the dialog on top once it is of that type and the wait indicator is gone.</summary>
+		/// <summary>The model of the last dialog of that type open once the wait indicator is gone.</summary>
 		public static T DialogModel<T>(Func<T, bool> which) where T : XViewModel
 		{
-			WaitFor(() => XApplication.Instance.GetLastDialogWrapper()?.GetModel() is T model && which(model) && Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)");
-			return (T)XApplication.Instance.GetLastDialogWrapper().GetModel();
+			T model = null;
+			WaitFor(() => (model = OpenDialog(which)) != null && Script("setWaitVisible(").LastOrDefault() == "setWaitVisible(false)");
+			return model;
 		}
 
 		private static void Settings()
