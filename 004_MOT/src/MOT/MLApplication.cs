@@ -2291,6 +2291,8 @@ namespace MOT
         /// </summary>
         public virtual void AuthenticateUserOnSessionExpired(int numOfUnsentMsg, string errorMsg = null)
         {
+            // The user whose session expired: a report that a logout overtook leaves the next login alone.
+            var userInfo = MLInstance.ResourceModel.UserInfo;
             if (IsResLoggedWithLongToken())
             {
                 this.AuthenticateAutoLoginUserOnSessionExpired(0, errorMsg);
@@ -2307,7 +2309,7 @@ namespace MOT
 
             MLInstance.PostponeExecuteInUI(() =>
             {
-                if (XApplication.Instance.HasDialogByStackMarker(MOT.ViewModel.Login.UserAuthenticationViewModel.STACKMARK) == false && MLInstance.ResourceModel.UserInfo != null)
+                if (XApplication.Instance.HasDialogByStackMarker(MOT.ViewModel.Login.UserAuthenticationViewModel.STACKMARK) == false && MLInstance.ResourceModel.UserInfo != null && MLInstance.ResourceModel.UserInfo == userInfo)
                 {
                     if (MLInstance.ResourceModel.UserInfo.SecondFactor != null)
                     {
