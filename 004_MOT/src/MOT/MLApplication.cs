@@ -2286,12 +2286,12 @@ namespace MOT
 
         /// <summary>
         /// Long-token sessions re-authenticate silently. OIDC sessions log out. Otherwise the login
-        /// dialog is shown, unless it is already open or a second factor is set, which logs out
-        /// instead.
+        /// dialog is shown, unless it is already open, another login has replaced the user whose
+        /// session expired, or a second factor is set, which logs out instead.
         /// </summary>
         public virtual void AuthenticateUserOnSessionExpired(int numOfUnsentMsg, string errorMsg = null)
         {
-            // The user whose session expired: a report that a logout overtook leaves the next login alone.
+            // The user whose session expired.
             var userInfo = MLInstance.ResourceModel.UserInfo;
             if (IsResLoggedWithLongToken())
             {
