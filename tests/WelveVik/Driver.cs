@@ -302,7 +302,7 @@ namespace Tests.WelveVik
 		public static void LoginEnded()
 		{
 			WaitFor(() => Screen() != "LoginViewModel" && Screen() != ""
-				|| Stack.Dialogs.ToList().Any(d => d.Proxy?.WebViewHandler?.ViewModel is YesNoCancelDialogVM), 60);
+				|| OpenDialog<YesNoCancelDialogVM>() != null, 60);
 			Settled();
 		}
 	}
