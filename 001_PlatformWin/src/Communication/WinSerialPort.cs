@@ -53,6 +53,8 @@ namespace Platform_Win.Communication
             catch (Exception e)
             {
                 Log.Logger.error(e);
+                if (_serialPort != null) _serialPort.Dispose();
+                _serialPort = null;
                 return false;
             }
 
