@@ -7,6 +7,7 @@ using MetroFramework;
 using Platform_Win.Notifications;
 using System;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using ZXing;
@@ -127,13 +128,25 @@ namespace Platform_Win.Controls
             }
         }
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         private LuminanceSource CreateLuminanceSource(System.Drawing.Bitmap bmp)
         {
-            System.Windows.Media.Imaging.BitmapSource bmpSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                bmp.GetHbitmap(),
-                System.IntPtr.Zero,
-                System.Windows.Int32Rect.Empty,
-                System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            IntPtr hBitmap = bmp.GetHbitmap();
+            System.Windows.Media.Imaging.BitmapSource bmpSource;
+            try
+            {
+                bmpSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                    hBitmap,
+                    System.IntPtr.Zero,
+                    System.Windows.Int32Rect.Empty,
+                    System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
 
             int stride = (bmpSource.PixelWidth * bmpSource.Format.BitsPerPixel + 7) / 8;
             byte[] pixelArray = new byte[stride * bmpSource.PixelHeight];
