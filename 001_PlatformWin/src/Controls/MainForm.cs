@@ -539,7 +539,9 @@ namespace Platform_Win.Controls
                         ((MenuBarButton)item).VisibleChanged -= OnButtonVisibilityChanged;
                     }
                 }
+                var oldRightControls = RightMenuPanel.Controls.Cast<Control>().ToList();
                 RightMenuPanel.Controls.Clear();
+                oldRightControls.ForEach(c => c.Dispose());
                 if (ss != null)
                 {
                     for (int index = ss.Count - 1; index >= 0; index--)
@@ -588,7 +590,9 @@ namespace Platform_Win.Controls
                         ((MenuBarButton)item).VisibleChanged -= OnButtonVisibilityChanged;
                     }
                 }
+                var oldLeftControls = LeftMenuPanel.Controls.Cast<Control>().ToList();
                 LeftMenuPanel.Controls.Clear();
+                oldLeftControls.ForEach(c => c.Dispose());
                 if (ss != null)
                 {
                     for (int index = ss.Count - 1; index >= 0; index--)
