@@ -74,7 +74,7 @@ namespace Platform_Win.Controls
         /// </summary>
         void IScreenStackListener.Invalidated(ScreenStack stack)
         {
-            layoutEngine.ResetDimensions();
+            (layoutEngine ??= new TabletDesktopContentLayoutEngine()).ResetDimensions();
             this.PerformLayout();
         }
 
@@ -260,7 +260,7 @@ namespace Platform_Win.Controls
 
                 container.Content.BringToFront();
 
-                layoutEngine.SetChildsVisibilityProperties(this);
+                (layoutEngine ??= new TabletDesktopContentLayoutEngine()).SetChildsVisibilityProperties(this);
             }
             finally
             {
