@@ -148,7 +148,7 @@ namespace Platform_Win.Controls.WebView
                         {
                             InitializeTabletLayout();
                             if (browseLoaded)
-                                Reload();
+                                MApplication.Instance.PostponeExecuteInUI(new System.Action(Reload), null);
                             browseLoaded= true;
                         }
                     };
@@ -197,13 +197,13 @@ namespace Platform_Win.Controls.WebView
                 Remove(ss[i]);
             for (int j = 0; j < ss.Count; j++)
                 Load(ss[j]);
-            // Dialogs are closed, then after 500 ms shown again, giving the queued closeDialog
-            // calls time to run first.
+            // Dialogs are closed, then after 500 ms shown again through the same queue, so the
+            // queued closeDialog calls run first.
             for (int k = 0; k < ss.Dialogs.Count; k++)
                 CloseDialog(ss, ss.Dialogs[k]);
             await System.Threading.Tasks.Task.Delay(500);
             for (int l = 0; l < ss.Dialogs.Count; l++)
-                ShowDialog(ss.Dialogs[l]);
+                DialogAddedFunc(ss.Dialogs[l]);
         }
 
         /// <summary>
