@@ -43,6 +43,7 @@ namespace CefSharp
     public interface IRequest
     {
         string Url { get; }
+        NameValueCollection Headers { get; }
     }
 
     public interface IResponse

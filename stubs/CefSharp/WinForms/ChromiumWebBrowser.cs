@@ -169,6 +169,7 @@ namespace CefSharp.WinForms
         {
             public StandInRequest(string url) { Url = url; }
             public string Url { get; }
+            public NameValueCollection Headers { get; } = new NameValueCollection();
         }
 
         private class StandInCallback : ICallback

@@ -46,8 +46,11 @@ namespace Platform_Win.Controls.WebView
             // The read runs on a pool thread; the request waits until AsyncRead calls Continue.
             Task.Run(() => AsyncRead(callback));
 
-            Headers.Add("Access-Control-Allow-Origin", "http://js.binding.mot");
-            Headers.Add("Access-Control-Allow-Origin", "http://local.mot");
+            string origin = request.Headers?["Origin"];
+            if (origin == "http://js.binding.mot" || origin == "http://local.mot")
+            {
+                Headers.Add("Access-Control-Allow-Origin", origin);
+            }
 
             string abs = _uri.ToString();
             WebPageSynchronizationRegistry.RegisterReferencedPage(string.IsNullOrEmpty(abs) ? this._fileName : new Uri(abs).PathAndQuery, this._fileName);
@@ -61,9 +64,14 @@ namespace Platform_Win.Controls.WebView
             System.Threading.Thread.CurrentThread.Name = "AsyncCefBrowser";
             ThreadContext.AddCurrentThread("AsyncCefBrowser");
 
-            // If ReadFromFile returns null, the MemoryStream constructor throws on the pool thread
-            // and Continue is never called.
-            MemoryStream stream = new MemoryStream(ReadFromFile());
+            // If ReadFromFile returns null, the request is cancelled so it does not wait forever.
+            byte[] data = ReadFromFile();
+            if (data == null)
+            {
+                callback.Cancel();
+                return;
+            }
+            MemoryStream stream = new MemoryStream(data);
 
             this.Stream = stream;
 
