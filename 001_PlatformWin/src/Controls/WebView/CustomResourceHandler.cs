@@ -170,8 +170,10 @@ namespace Platform_Win.Controls.WebView {
             string urlString = uri.ToString();
             WebPageSynchronizationRegistry.RegisterReferencedPage(String.IsNullOrEmpty(urlString) ? _fileName : new Uri(urlString).PathAndQuery, _fileName);
 
-            Headers.Add("Access-Control-Allow-Origin", "http://js.binding.mot");
-            Headers.Add("Access-Control-Allow-Origin", "http://local.mot");
+            string origin = request.Headers?["Origin"];
+            if (origin == "http://js.binding.mot" || origin == "http://local.mot") {
+                Headers.Add("Access-Control-Allow-Origin", origin);
+            }
             // ContinueAsync tells CefSharp that the callback will be completed later from another
             // thread.
             return CefReturnValue.ContinueAsync;
