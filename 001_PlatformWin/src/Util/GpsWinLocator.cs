@@ -45,13 +45,22 @@ namespace Platform_Win.Util
 
 			var s = await Geolocator.RequestAccessAsync();
 
-			if ( s == GeolocationAccessStatus.Denied )
+			if ( s != GeolocationAccessStatus.Allowed )
 			{
 				Log.Logger.warn( "No access to GPS position" );
 				return;
 			}
 			
-			var coordinates = ( await geolocator.GetGeopositionAsync() ).Coordinate;
+			Geocoordinate coordinates;
+			try
+			{
+				coordinates = ( await geolocator.GetGeopositionAsync() ).Coordinate;
+			}
+			catch ( Exception e )
+			{
+				Log.Logger.warn( "Unable to get GPS position: " + e.Message );
+				return;
+			}
 
 			FirePositionChangedEvent( this, new( new Position
 			{
