@@ -83,8 +83,11 @@ namespace Platform_Win
             _RemainingChargePercent =
                 Convert.ToInt32(status.BatteryLifePercent * 100.0f);
 
-            // Only Charging and Unknown are mapped. Other states keep the last stored status.
-            switch (status.BatteryChargeStatus)
+            // The status is a set of flags: any state with the Charging flag is Charging, Unknown
+            // stays Unknown, and any other state is Discharging on battery power, else NotCharging.
+            switch (status.BatteryChargeStatus == BatteryChargeStatus.Unknown
+                ? BatteryChargeStatus.Unknown
+                : status.BatteryChargeStatus & BatteryChargeStatus.Charging)
             {
                 case BatteryChargeStatus.Charging:
                     _Status = BatteryStatus.Charging;
@@ -95,6 +98,7 @@ namespace Platform_Win
                     break;
 
                 default:
+                    _Status = status.PowerLineStatus == PowerLineStatus.Offline ? BatteryStatus.Discharging : BatteryStatus.NotCharging;
                     break;
             }
 
