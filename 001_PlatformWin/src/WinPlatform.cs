@@ -984,9 +984,9 @@ namespace Platform_Win
 
 		public async Task<PlatformFile> ChooseFileAsync()
 		{
-			// The dialog runs on a thread-pool thread, which is not STA. The file is opened with
+			// The dialog runs on a dedicated STA thread. The file is opened with
 			// FileMode.Open and no access argument, which requests read/write.
-			return await Task.Run( () =>
+			return await RunInStaThread( () =>
 				{
 					var fileDialog = new OpenFileDialog()
 					{
@@ -1007,6 +1007,26 @@ namespace Platform_Win
 				});
 
 
+		}
+
+		private static Task<T> RunInStaThread<T>( Func<T> func )
+		{
+			var tcs = new TaskCompletionSource<T>();
+			var thread = new Thread( () =>
+			{
+				try
+				{
+					tcs.SetResult( func() );
+				}
+				catch( Exception ex )
+				{
+					tcs.SetException( ex );
+				}
+			} );
+			thread.SetApartmentState( ApartmentState.STA );
+			thread.IsBackground = true;
+			thread.Start();
+			return tcs.Task;
 		}
 
 		private bool? photoCapable;
@@ -1059,6 +1079,7 @@ namespace Platform_Win
 					using (var ts = new MemoryStream())
 					{
 						result.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+						ms.Seek(0, SeekOrigin.Begin);
 						// CompressImage reads source.Length and decodes the stream as given,
 						// without rewinding it.
 						CompressImage(ms, ts, maxSize * 1024);
@@ -1092,8 +1113,8 @@ namespace Platform_Win
 		{
 			//Convirtiendo a IMAGE...
 			Image image = null;
-			using (Stream stream = new MemoryStream(body))
-				image = Image.FromStream(stream);
+			Stream stream = new MemoryStream(body);
+			image = Image.FromStream(stream);
 
 			if (image == null || (height == 0 && width == 0))
 				throw new Exception("No valid Image or Size");
