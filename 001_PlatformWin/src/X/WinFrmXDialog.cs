@@ -31,10 +31,7 @@ namespace Platform_Win.X
 
 		public static WinFrmXDialog NewXScreen( Control content )
 		{
-			var screen = new WinFrmXDialog( content )
-			{
-				Content = new DialogContent( content )
-			};
+			var screen = new WinFrmXDialog( content );
 
 
 			return screen;
