@@ -64,8 +64,11 @@ namespace Platform_Win.X
 			disposed = true;
 
 			// dispose your stuff ...
-            Content.Dispose();
-            Content = null;
+            if ( disposing )
+            {
+                Content.Dispose();
+                Content = null;
+            }
 		}
 		#endregion
 		
