@@ -195,8 +195,11 @@ namespace EvviRel.Push
                 // before the thread is killed outright.
                 if (!_currentThread.Join(1000))
                 {
-                    // A killed thread never reaches the finally block in ServiceProc, so Status is
-                    // not moved back to Stopped on this path.
+                    // A stalled thread may never reach the finally block in ServiceProc, so Status
+                    // is moved back to Stopped here, and the stop signal that it did not take is
+                    // cleared, so that the loop of the next Start does not end at once.
+                    Status = PushManagerStatus.Stopped;
+                    stopEvent?.Reset();
                     _currentThread.Kill();
                 }
             }
@@ -417,6 +420,8 @@ namespace EvviRel.Push
             }
 
             // Write client message (output stream closed by "using" clause)
+            try
+            {
             using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(requestStream))
             {
                 // Serialize message to XML
@@ -444,6 +449,12 @@ namespace EvviRel.Push
 
             // All ready to get the response
             request.BeginGetResponse(AsyncResponse, request);
+            }
+            catch (Exception exception)
+            {
+                // Error writing request body
+                OnExceptionThrown(false, exception);
+            }
         }
 
         /// <summary>
@@ -470,6 +481,11 @@ namespace EvviRel.Push
             }
             catch (WebException webException)
             {
+                if (webException.Response != null)
+                {
+                    webException.Response.Close();
+                }
+
                 // Check if exception triggered from using Abort() - if that was the case
                 if (webException.Status != WebExceptionStatus.RequestCanceled)
                 {
@@ -511,14 +527,28 @@ namespace EvviRel.Push
             if (webResponse.StatusCode != HttpStatusCode.OK)
             {
                 // The loop is not woken here, so the next request is sent only after the timeout.
+                webResponse.Close();
                 return; // Handle OK only
             }
 
             // Parse body of response
             ServerResponseBody notificationResponse;
-            // XDocument.Load throws on malformed XML, and that exception escapes on the callback
-            // thread instead of reaching this check.
-            if( !ServerResponseBody.TryParse( XDocument.Load(webResponse.GetResponseStream()).Root, out notificationResponse ) )
+            // XDocument.Load throws on malformed XML; that exception is reported as non-terminating.
+            XDocument document;
+            try
+            {
+                document = XDocument.Load(webResponse.GetResponseStream());
+            }
+            catch (Exception exception)
+            {
+                OnExceptionThrown(false, exception);
+                return;
+            }
+            finally
+            {
+                webResponse.Close();
+            }
+            if( !ServerResponseBody.TryParse( document.Root, out notificationResponse ) )
             {
                 // Invalid response body
                 return;
