@@ -15,15 +15,26 @@ namespace MOT.Extensions
         // distinct by multiple attributes
         public static IEnumerable<TSource> DistinctBy<TSource>(this IEnumerable<TSource> source, params Func<TSource, object>[] keySelectors)
         {
-            var seenKeysTable = keySelectors.ToDictionary(x => x, x => new HashSet<object>());
+            var seenKeysTable = new HashSet<object[]>(new KeyComparer());
 
             foreach (var e in source)
             {
-                var add = true;
-                foreach (var p in seenKeysTable)
-                    add = add && p.Value.Add(p.Key(e));
+                var add = keySelectors.Length == 0 || seenKeysTable.Add(keySelectors.Select(k => k(e)).ToArray());
 
                 if (add) yield return e;
+            }
+        }
+
+        private sealed class KeyComparer : IEqualityComparer<object[]>
+        {
+            public bool Equals(object[] x, object[] y)
+            {
+                return x.SequenceEqual(y);
+            }
+
+            public int GetHashCode(object[] obj)
+            {
+                return obj.Aggregate(17, (h, k) => unchecked(h * 31 + (k == null ? 0 : k.GetHashCode())));
             }
         }
     }
