@@ -46,9 +46,9 @@ namespace MOT.Extensions
         public static TT Value<T, TT>(this Dictionary<T, TT> self, T name, TT defaultValue = default, Func<TT, bool> checker = null)
         {
             TT value = defaultValue;
-            // If the key is missing, TryGetValue sets value to default(TT), not defaultValue, but
-            // the null check then returns defaultValue for reference types.
-            self?.TryGetValue(name, out value);
+            // If the key is missing or the dictionary is null, defaultValue is returned.
+            if (self == null || !self.TryGetValue(name, out value))
+                return defaultValue;
 
             var okValue = checker?.Invoke(value) ?? value != null;
 
