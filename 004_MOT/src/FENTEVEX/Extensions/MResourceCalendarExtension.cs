@@ -10,8 +10,8 @@ namespace MOT.Extensions
     {
         public static bool IsActivable(this MResourceCalendar self)
         {
-            if (self == null || self.Id <= 0) return false;
-            // Throws if ActivableAfter has no value on a calendar with a positive id.
+            if (self == null || self.Id <= 0 || !self.ActivableAfter.HasValue) return false;
+            // Returns false if ActivableAfter has no value.
             return DateTime.Now.Ticks > self.ActivableAfter.Value.Ticks;
         }
 
@@ -36,8 +36,7 @@ namespace MOT.Extensions
             {
                 foreach (var wa in self.WorkActivities)
                 {
-                    // Null activities are skipped here, but the pause computation below does not
-                    // skip them.
+                    // Null activities are skipped here, as in the pause computation below.
                     if (wa == null) continue;
 
                     if (wa.Time < self.FirstWorkStart) continue;
@@ -92,6 +91,8 @@ namespace MOT.Extensions
             {
                 foreach (var wa in self.WorkActivities)
                 {
+                    if (wa == null) continue;
+
                     if (wa.Time < self.FirstWorkStart) continue;
 
                     switch (wa.Status)
@@ -130,7 +131,7 @@ namespace MOT.Extensions
         public static DateTime? WhenLastPauseIsFinished(this MResourceCalendar self)
         {
             // Returns the time of the last Finished activity, or null if there is none.
-            var last = self.WorkActivities?.LastOrDefault(wa => wa.Status == EMCalendarWorkActivityStatus.Finished);
+            var last = self.WorkActivities?.LastOrDefault(wa => wa != null && wa.Status == EMCalendarWorkActivityStatus.Finished);
             return last?.Time;
         }
     }
