@@ -583,7 +583,7 @@ namespace MOT.Helpers
                                 ? (int)(100 * progress / total)
                                 : 100 - (200 / iter);
                             MApplication.Instance.SetProgressMessage(String.Format(msg + " {0}%", perc), true);
-                        });
+                        }, null, null, ct, null);
                     // The downloaded bytes are written into the attachment that was passed in, and
                     // that same instance is returned.
                     a.Body = m.ToArray();
