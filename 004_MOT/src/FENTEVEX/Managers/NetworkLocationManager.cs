@@ -98,9 +98,9 @@ namespace MOT.Managers
 
             if (!string.IsNullOrEmpty(filter))
             {
-                // Commas, semicolons and spaces all split terms. Two separators in a row yield an
-                // empty term, which becomes '%%'.
-                var filters = filter.Split(new char[] { ',', ';', ' ' });
+                // Commas, semicolons and spaces all split terms. Empty terms between adjacent
+                // separators are dropped.
+                var filters = filter.Split(new char[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                 if (filters.Length > 0)
                 {
