@@ -6,6 +6,7 @@ using MOT.Communication.Datatypes;
 using MOT.Query.Types;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
@@ -474,7 +475,7 @@ namespace MOT.Query
 			else if (typeof(double).IsAssignableFrom(paramType))
 			{
 				// Double and decimal both go out as "decimal". Double goes through the Serializer,
-				// while decimal uses its ToString, which depends on culture.
+				// while decimal uses its ToString with the invariant culture.
 				paramElement.Add(new XAttribute("type", "decimal"));
 				paramElement.Add(param != null ? Serializer.Double((double)param) : "");
 			}
@@ -511,7 +512,7 @@ namespace MOT.Query
 			else if (typeof(decimal).IsAssignableFrom(paramType))
 			{
 				paramElement.Add(new XAttribute("type", "decimal"));
-				paramElement.Add(param != null ? param.ToString() : "");
+				paramElement.Add(param != null ? ((decimal)param).ToString(CultureInfo.InvariantCulture) : "");
 			}
 			else
 			{
@@ -617,9 +618,19 @@ namespace MOT.Query
                 throw new SilentException(cex);
 
             }
+            catch (Exception)
+            {
+                lock (lockObj)
+                {
+                    _onExecuting = false;
+                }
+                throw;
+            }
 			
             // Each error shows a message and goes to listeners through notifyError. Only a zero
             // ErrorCode reaches notifyOk.
+            try
+            {
             if ((result.ErrorCode & APP_ERROR) != 0)
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Application Error", "Application Error"), result.ErrorMessage, MessageType.Error);
@@ -642,12 +653,15 @@ namespace MOT.Query
 			{
 				notifyOk(result);
 			}
-
+			}
+			finally
+			{
 			// Cleared only after listeners have run, so an onResult handler cannot start this same
 			// request again.
 			lock (lockObj)
 			{
 				_onExecuting = false;
+			}
 			}
 
 			return result;
@@ -1073,7 +1087,7 @@ namespace MOT.Query
 				if (NullParameterTypes == null)
 					NullParameterTypes = new Dictionary<string, Type>();
 
-				NullParameterTypes.Add(paramName, typeof(object));
+				NullParameterTypes.Add(paramName, typeof(String));
 			}
 		}
 
