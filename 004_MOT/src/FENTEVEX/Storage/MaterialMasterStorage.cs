@@ -207,7 +207,11 @@ namespace MOT.Storage {
                     try {
                         cs = insertFromFileToCache(mldb, syncResult.LastSyncDate, tmpFile);
                     } catch (Exception ex) {
+                        Log.Logger.error(ex);
+                        SynchronizationManager.ResetSynchronizationDate(SQLiteSyncKey);
+                        NeedFullResync = true;
                         mldb.RollbackTransaction();
+                        throw;
                     } finally {
                         cs?.Close();
                     }
@@ -264,6 +268,7 @@ namespace MOT.Storage {
                                             CustomerGroup,
                                             CustomerSubGroup,
                                             CurrentGroup,
+                                            Value,
                                             addinfo1,
                                             addinfo2,
                                             addinfo3,
@@ -311,6 +316,7 @@ namespace MOT.Storage {
                                             :CustomerGroup,
                                             :CustomerSubGroup,
                                             :CurrentGroup,
+                                            :Value,
                                             :addinfo1,
                                             :addinfo2,
                                             :addinfo3,
