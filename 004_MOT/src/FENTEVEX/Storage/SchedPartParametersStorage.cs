@@ -81,7 +81,10 @@ namespace MOT.Storage
             string result;
             // The lookup key is type, key and part id joined with no separator, e.g. "SCHEDULING"
             // + "MAXLOAD" + 12 gives "SCHEDULINGMAXLOAD12". A missing key returns null.
-            map.TryGetValue(type + key + partId, out result);
+            lock (map)
+            {
+                map.TryGetValue(type + key + partId, out result);
+            }
 
             return result;
         }
