@@ -574,7 +574,7 @@ namespace MOT.Storage
             else if (stock.StockType.Equals(adj.DestinationStockType))
             {
                 dbStock.Quantity = adj.Quantity;
-                db.Update(new Stock(stock, 0));
+                db.Update(new Stock(dbStock, 0));
                 VanstockStorage.Instance.NotifyStorageChange();
             }
         }
