@@ -50,7 +50,7 @@ namespace MOT.ViewModel.ChangePassword
             {
                 Children =
                 {
-                    new TextField() { KOBind = KOBuilder.Input<ChangePasswordViewModel>(x => x.PwPolicyDescription), Condition = KOHelpers.IsNotEmptyArray<ChangePasswordViewModel>((x => x.PwPolicyDescription)) },
+                    new TextField() { KOBind = KOBuilder.Text<ChangePasswordViewModel>((x => x.PwPolicyDescription), null), Condition = KOHelpers.IsNotEmptyArray<ChangePasswordViewModel>((x => x.PwPolicyDescription)) },
                     CreatePasswordInput("ActualPassword", NlsStringUIX.Translate("ChangePassword_ActualPassword", "Actual Password"),"actualpassword","onActualPasswordClick", "IsActualPasswordHidden"),
                     CreatePasswordInput("NewPassword", NlsStringUIX.Translate("ChangePassword_NewPassword","New Password"),"newpassword","onNewPasswordClick", "IsNewPasswordHidden"),
                     CreatePasswordInput("NewPasswordConfirmed", NlsStringUIX.Translate("ChangePassword_NewPasswordConfirmed","Confirm New Password"),"newpasswordconfirmed","onNewPasswordConfirmedClick", "IsNewPasswordConfirmedHidden"),
