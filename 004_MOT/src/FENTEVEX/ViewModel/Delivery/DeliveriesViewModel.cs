@@ -277,7 +277,9 @@ namespace MOT.ViewModel.Delivery
             {
                 foreach (var adj in DeliveryLinesLog.GetDeliveryLineAdjustments(del.Id))
                 {
-                    del.DeliveryLines.SingleOrDefault(dl => dl.Id == adj.Id).Positions = new Utils.ObservableRangeCollection<MDeliveryLinePosition>(adj.Positions);
+                    var line = del.DeliveryLines.SingleOrDefault(dl => dl.Id == adj.Id);
+                    if (line != null)
+                        line.Positions = new Utils.ObservableRangeCollection<MDeliveryLinePosition>(adj.Positions);
                 }
             }
         }
@@ -364,7 +366,9 @@ namespace MOT.ViewModel.Delivery
             {
                 foreach (var adj in DeliveryLinesLog.GetDeliveryLineAdjustments(del.Id))
                 {
-                    del.DeliveryLines.SingleOrDefault(dl => dl.Id == adj.Id).Positions = new Utils.ObservableRangeCollection<MDeliveryLinePosition>(adj.Positions);
+                    var line = del.DeliveryLines.SingleOrDefault(dl => dl.Id == adj.Id);
+                    if (line != null)
+                        line.Positions = new Utils.ObservableRangeCollection<MDeliveryLinePosition>(adj.Positions);
                 }
             }
 
