@@ -105,9 +105,12 @@ namespace MOT.ViewModel.Delivery
             }
             catch (Exception)
             {
-                // A failure rolls back even a transaction started by the caller, so that caller's
-                // earlier work is lost too; the error is reported only as false.
-                Mldb.RollbackTransaction();
+                // A failure rolls back only a transaction started here, leaving the caller's own
+                // transaction to the caller; the error is reported only as false.
+                if (!wasInTransaction)
+                {
+                    Mldb.RollbackTransaction();
+                }
                 return false;
             }
 
@@ -135,7 +138,10 @@ namespace MOT.ViewModel.Delivery
             }
             catch (Exception)
             {
-                Mldb.RollbackTransaction();
+                if (!wasInTransaction)
+                {
+                    Mldb.RollbackTransaction();
+                }
                 return false;
             }
 
@@ -163,7 +169,10 @@ namespace MOT.ViewModel.Delivery
             }
             catch (Exception)
             {
-                Mldb.RollbackTransaction();
+                if (!wasInTransaction)
+                {
+                    Mldb.RollbackTransaction();
+                }
                 return false;
             }
 
