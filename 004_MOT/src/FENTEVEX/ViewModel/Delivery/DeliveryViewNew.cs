@@ -37,7 +37,7 @@ namespace MOT.ViewModel.Delivery
 		/// Serial input is disabled when the line already carries an expected serial number,
 		/// meaning a valid value whose unwrapped content is greater than "0".
 		/// </summary>
-		private IPredicate deliveryLineSN = And.from(KOHelpers.IsValidValue<MDeliveryLine>(x => x.ExpectedSN), (new PValue(KOHelpers.KoUnwrap<MDeliveryLine>(x => x.ExpectedSN))).GreatThan(new PValue("0")).Evaluate());
+		private IPredicate deliveryLineSN = And.from(KOHelpers.IsValidValue<DeliveryLineWrapper>(x => x.DeliveryLine.ExpectedSN), (new PValue(KOHelpers.KoUnwrap<DeliveryLineWrapper>(x => x.DeliveryLine.ExpectedSN))).GreatThan(new PValue("0")).Evaluate());
 
 		public override string SetPageTitle()
 		{
