@@ -548,9 +548,9 @@ namespace MOT.ViewModel.Forms.Components
                 return false;
             }
 
-            // A mandatory field counts attachments flagged as deleted as present, unlike
+            // A mandatory field ignores attachments flagged as deleted, like
             // IsNullOrEmpty.
-            if (Mandatory && AttachList.IsNullOrEmpty())
+            if (Mandatory && !AttachList.Any(a => !a.Deleted))
             {
                 return false;
             }
