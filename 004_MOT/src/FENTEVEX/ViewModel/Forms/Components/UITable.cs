@@ -296,9 +296,8 @@ namespace MOT.ViewModel.Forms.Components
 
         public void Reload()
         {
-            // Reset first so the load below runs again; it is set again before the call, though
-            // InitiRowsFromHandler checks the flag itself and returns early, so no rows are
-            // reloaded through this path.
+            // Reset first so the load below runs again; InitiRowsFromHandler sets the flag itself
+            // when it loads.
             initialized = false;
 
             // Disable notifications on all properties during init/reload
@@ -308,7 +307,6 @@ namespace MOT.ViewModel.Forms.Components
 
                 if (FormHandler != null && !initialized)
                 {
-                    initialized = true;
                     InitiRowsFromHandler();
                 }
 
@@ -475,7 +473,7 @@ namespace MOT.ViewModel.Forms.Components
                 if (row.Data == null)
                 {
                     insertNewRowData = true;
-                    row.Data = CreateNewRowData();
+                    row.Data = CreateColumnData();
                 }
 
                 r.ColumnValues = new List<UIFieldBase>(Columns.Count);
@@ -509,7 +507,7 @@ namespace MOT.ViewModel.Forms.Components
                 if (insertNewRowData)
                 {
                     var myTable = this.Field as MFormTable;
-                    if (myTable != null)
+                    if (myTable != null && !myTable.RowsData.Any(x => ReferenceEquals(x, row)))
                     {
                         var rowData = new MFormTableRowData();
                         rowData.Data = row.Data;
@@ -552,6 +550,19 @@ namespace MOT.ViewModel.Forms.Components
             _Rows.CollectionChangedDelayed = true;
 
             return addedRows;
+        }
+
+        private List<MFormColumnData> CreateColumnData()
+        {
+            var rowData = new List<MFormColumnData>();
+            for (int idx = 0; idx < Columns.Count(); idx++)
+            {
+                var col = new MFormColumnData();
+                col.DefaultValue = Columns[idx].Field.DefaultValue;
+                col.ColumnName = this.Columns[idx].Name;
+                rowData.Add(col);
+            }
+            return rowData;
         }
 
         private List<MFormColumnData> CreateNewRowData(UITableRow data = null)
