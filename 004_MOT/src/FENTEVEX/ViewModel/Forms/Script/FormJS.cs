@@ -242,7 +242,7 @@ namespace MOT.ViewModel.Forms.Script
             }
             
             //Table OnInitRow scripts
-            foreach (var t in UIForm.Screens.SelectMany(s => s.Tables))
+            foreach (var t in UIForm.Screens.Where(s => s.Tables != null).SelectMany(s => s.Tables))
             {
                 var column = t.Field as MFormTable;
                 // Rows run only for table fields that have a non-empty OnRowInitScript and a
@@ -515,17 +515,16 @@ namespace MOT.ViewModel.Forms.Script
             if (o is long)
                 return o.ToString();
 
-            // Uses the current culture, so a comma decimal separator would split one argument into
-            // two.
+            // Uses the invariant culture, so the decimal separator is always a dot.
             if (o is double)
-                return o.ToString();
+                return ((double)o).ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             if (o is DateTime)
             {
                 DateTime dt = (DateTime)o;
                 // Milliseconds since the Unix epoch with no time-zone conversion, so the DateTime
                 // is read as if it were UTC. Example: 1970-01-02 gives new Date(86400000).
-                return $"new Date({ dt.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds })";
+                return $"new Date({ dt.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds.ToString(System.Globalization.CultureInfo.InvariantCulture) })";
             }
 
             throw new Exception("unhandled object type $" + o.GetType().FullName);
