@@ -41,8 +41,7 @@ namespace MOT.ViewModel.Forms.Script
 
         public FormJsAdapter(FormContext ctx, Dictionary<string, UIFieldBase> fields) : base(ctx)
         {
-            // This constructor leaves _t and _s null, so find on an unknown name, the seq lookup
-            // and setVisible throw.
+            // This constructor leaves _t and _s null, so the seq lookup throws.
             _f = fields;
         }
         public FieldJsAdapter find(string name)
@@ -54,8 +53,8 @@ namespace MOT.ViewModel.Forms.Script
             if (fieldBase != null)
                 return new FieldJsAdapter(fieldBase);
 
-            TableRowJSAdapter table;
-            _t.TryGetValue(name, out table);
+            TableRowJSAdapter table = null;
+            _t?.TryGetValue(name, out table);
             if (table != null)
                 return table;
 
@@ -96,7 +95,7 @@ namespace MOT.ViewModel.Forms.Script
         public void setVisible(string name, bool value)
         {
             // Screen names are checked before fields, so a screen hides a field of the same name.
-            if (_s.ContainsKey(name))
+            if (_s != null && _s.ContainsKey(name))
             {
                 _s[name].SetVisible(value);
                 return;
