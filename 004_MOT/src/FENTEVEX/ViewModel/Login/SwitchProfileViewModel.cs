@@ -109,8 +109,12 @@ namespace MOT.ViewModel.Login
 
         public virtual EventResult OnSwitchPre( MEvent ev )
         {
-            // NewProfile must be set before this runs; if no profile is selected, Equals on null
-            // throws.
+            // NewProfile must be set before this runs; if no profile is selected, the switch is
+            // cancelled.
+            if ( NewProfile == null )
+            {
+                return EventResult.Canceled();
+            }
             if ( NewProfile.Equals( CurrentProfile ) )
             {
                 var headerMessage = MApplication.Translate( "Warning", "Warning" );
@@ -125,6 +129,7 @@ namespace MOT.ViewModel.Login
         {
             // Swaps only the profile into the current user info and keeps the credentials and
             // tokens, so DoLogin logs in again under the new profile.
+            var previousUserInfo = MLApplication.MLInstance.ResourceModel.UserInfo;
             MLApplication.MLInstance.ResourceModel.SetUserInfo( new MUserInfo
             {
                 Username = MLApplication.MLInstance.ResourceModel.UserInfo.Username,
@@ -144,8 +149,9 @@ namespace MOT.ViewModel.Login
                 result = MLApplication.MLInstance.MonoService.DoLogin( appInfo, platformInfo );
             } catch( CommunicationException ex ) {
                 // Code 2009 is shown as access denied and cancels the switch; every other
-                // communication error is rethrown. The profile set above stays in the user info.
+                // communication error is rethrown. On access denied the previous user info is restored.
                 if( ex.Code == 2009 ) {
+                    MLApplication.MLInstance.ResourceModel.SetUserInfo( previousUserInfo, false );
                     var headerMessage = MApplication.Translate( "Error", "Error" );
                     var textMessage = MApplication.Translate("AccessDenied", "Access denied");
                     MApplication.Instance.ShowMessage( headerMessage,textMessage );
