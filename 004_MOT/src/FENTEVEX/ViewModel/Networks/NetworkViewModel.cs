@@ -515,7 +515,7 @@ namespace MOT.ViewModel.Networks
                 // The raw value is escaped before it enters the script so '[', ']', '=' and ';' in
                 // user input cannot break the "[field]=value;format" entries built by the helper
                 // functions.
-                engine.SetValue("value", convertUsingFieldTypeFormat(field, escapeValue(field.SubmitValue) as string));
+                engine.SetValue("value", convertUsingFieldTypeFormat(field, escapeValue(field.SubmitValue)?.ToString()));
             }
 
             if (field.FieldType == "Combobox")
