@@ -210,6 +210,7 @@ public class PickingListViewModel : XViewModel
 
     public virtual EventResult ConfirmBack(bool move)
     {
+        var originalQuantities = Lines.Select(x => x.DemandLine.Quantity).ToList();
         foreach (PickingLine line in Lines)
         {
             // Each line's picked quantity overwrites its demand quantity before sending, so
@@ -237,8 +238,11 @@ public class PickingListViewModel : XViewModel
         catch (CommunicationException ce)
         {
             // On a communication failure the error is shown and the command is cancelled, so the
-            // screen stays open. The demand quantities have already been overwritten at that
-            // point.
+            // screen stays open. The demand quantities are restored to their previous values.
+            for (int i = 0; i < originalQuantities.Count; i++)
+            {
+                Lines[i].DemandLine.Quantity = originalQuantities[i];
+            }
             MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), ce.Message, default(MessageType));
         }
 
