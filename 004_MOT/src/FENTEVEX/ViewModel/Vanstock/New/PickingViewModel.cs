@@ -67,8 +67,8 @@ namespace MOT.ViewModel.Vanstock.New
             get { return _selectedLocationId; }
             set
             {
-                // Assigning the same id is a no-op. Update relies on this and reassigns the
-                // current id, so reloading only happens through an actual change.
+                // Assigning the same id is a no-op. Update reassigns the current id and
+                // schedules the reload itself.
                 if (_selectedLocationId == value) return;
 
                 SetProperty(ref _selectedLocationId, value);
@@ -147,12 +147,13 @@ namespace MOT.ViewModel.Vanstock.New
         }
 
         /// <summary>
-        /// Reassigns the current id. Because of the equality guard in the setter, this does not
-        /// trigger a reload by itself.
+        /// Reassigns the current id. Because of the equality guard in the setter, the reload is
+        /// scheduled here explicitly.
         /// </summary>
         public void Update()
         {
             SelectedLocationId = _selectedLocationId;
+            MLApplication.MLInstance.PostponeExecuteBack(() => { UpdateDemands(); }, true);
         }
 
         /**
