@@ -122,7 +122,7 @@ namespace MOT.Bl.TaskFSM
                         // Restore the reports sent in the transaction
                         if (!PreserveReports && mReq.CurrentStatus == mReq.NewStatus && !mReq.Reports.IsNullOrEmpty())
                         {
-                            ReportManager.RestoreInTransactionSentReport(request);
+                            ReportManager.RestoreInTransactionSentReport(mReq);
                         }
                     }
                 }
@@ -147,10 +147,10 @@ namespace MOT.Bl.TaskFSM
             {
                 // Get the first one to use taskId and tasAllocId
                 changeStatusRequest = null;
-                // Only set when more than one parameter exists; with a single parameter
-                // changeStatusRequest stays null and the IsFinal check below throws, which the
-                // catch reports to the user.
-                if (msg.ParamList.Count() > 1)
+                // Only set when at least one parameter exists; otherwise changeStatusRequest
+                // stays null and the IsFinal check below throws, which the catch reports to the
+                // user.
+                if (msg.ParamList.Count() > 0)
                 {
                     changeStatusRequest = msg.ParamList[0] as ChangeTaskStatusRequest;
                 }
