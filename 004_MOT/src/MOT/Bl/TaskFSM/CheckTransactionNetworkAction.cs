@@ -101,7 +101,7 @@ namespace MOT.Bl.TaskFSM
                 // pass.
                 clonedContext.SetAttribute(TRANSACTION_NETWORK_CONFIRMED, true);
                 TaskFsm fSm = fsmCtx.FSM;
-                fSm.DispatchEvent(fsmEv, task, clonedContext);
+                fSm.DispatchEvent(fsmEv, context.Task, clonedContext);
             };
 
             MLApplication.MLInstance.PostponeExecuteInUI(() => new TransactionNetworkVM(task, destinationStatus, onDone, null, false, true, false), null);
