@@ -175,11 +175,10 @@ namespace MOT.Bl.TaskFSM
                     MTask taskToAssignReport = task;
 
                     // For a parent, the report goes to the child with the same allocation id; if
-                    // no child matches, the lookup yields null and the following loop over its
-                    // templates fails.
+                    // no child matches, it stays with the task itself.
                     if (task.Children != null && task.Children.Any())
                         taskToAssignReport =
-                            task.Children.FirstOrDefault(x => x.TaskAllocId == report.TaskAllocId);
+                            task.Children.FirstOrDefault(x => x.TaskAllocId == report.TaskAllocId) ?? task;
 
                     // for instance one Track Template
                     foreach (var reportTemplate in taskToAssignReport.Reports)
