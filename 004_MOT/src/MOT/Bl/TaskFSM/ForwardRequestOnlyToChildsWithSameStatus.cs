@@ -1,5 +1,6 @@
 using EvviRel.AppBase;
 using MOT.Communication.Datatypes.Task;
+using System.Linq;
 using Log = EvviRel.AppBase.Log;
 
 namespace MOT.Bl.TaskFSM
@@ -25,13 +26,18 @@ namespace MOT.Bl.TaskFSM
                 if (children != null)
                 {
                     ForwardingInfo.Forward(context, true);
-                    foreach (MTask child in children)
+                    // Iterates a copy because dispatching to a child may remove it from Children.
+                    foreach (MTask child in children.ToList())
                     {
                         // Children in another state or already reached by this propagation are
                         // left unchanged.
                         if ((child.Status == context.CurrentTransition.State.Code) && (!ForwardingInfo.HasBeenForwarded(context, child)))
                         {
-                            context.FSM.DispatchEvent(context.CurrentEvent.Clone(), child, context);
+                            // Each child gets its own context without the completion callback, so
+                            // the father's callback is not run once per child.
+                            var childContext = context.Clone();
+                            childContext.OnTransitionDone = null;
+                            context.FSM.DispatchEvent(context.CurrentEvent.Clone(), child, childContext);
                             child.Status = context.CurrentTransition.NextState.Code;
                         }
                     }
