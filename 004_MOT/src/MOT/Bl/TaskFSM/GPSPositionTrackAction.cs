@@ -23,7 +23,7 @@ namespace MOT.Bl.TaskFSM
 
         /// <summary>
         /// Defaults only; Execute overwrites all three from stored parameters, and a missing or
-        /// unparsable value leaves zero.
+        /// unparsable value keeps the current value.
         /// </summary>
         public int LocationMaxAge = 10;
         public int LocationSearchTimeout = 15;
@@ -31,16 +31,17 @@ namespace MOT.Bl.TaskFSM
              
         public override void Execute(TaskFsmContext context)
         {
-            // A missing grant is only logged; tracking still runs.
+            // A missing grant is logged and tracking is skipped.
             if (MLApplication.MLInstance?.UserGrants == null ||
                 !MLApplication.MLInstance.UserGrants.CanTASK_POSITION_TRACKING_ENABLED(false))
             {
                 Log.Logger.info($"{this} - Task Position Tracking GPS disabled for current user (missed grant MonoMOT.TASK_POSITION_TRACKING_ENABLED)");
+                return;
             }
 
-            Int32.TryParse(ParametersStorage.Instance.Get("GPS_LOCATION_MAX_AGE"),out LocationMaxAge);
-            Int32.TryParse(ParametersStorage.Instance.Get("GPS_LOCATION_TIMEOUT"), out LocationSearchTimeout);
-            Int32.TryParse(ParametersStorage.Instance.Get("GPS_ACCURACY"), out DesiredAccuracy);
+            if (Int32.TryParse(ParametersStorage.Instance.Get("GPS_LOCATION_MAX_AGE"), out int maxAge)) LocationMaxAge = maxAge;
+            if (Int32.TryParse(ParametersStorage.Instance.Get("GPS_LOCATION_TIMEOUT"), out int searchTimeout)) LocationSearchTimeout = searchTimeout;
+            if (Int32.TryParse(ParametersStorage.Instance.Get("GPS_ACCURACY"), out int accuracy)) DesiredAccuracy = accuracy;
             Log.Logger.info($"GET GPS Position maxAge:{LocationMaxAge} SearchTimeOut:{LocationSearchTimeout} Accurancy:{DesiredAccuracy} Is Blocking Request:{Blocking} Mandatory:{MLApplication.MLInstance.Platform.GPSLocator?.GPSMandatory}");
 
             if(MLApplication.MLInstance.Platform.GPSLocator == null)
