@@ -186,10 +186,17 @@ namespace MOT.Bl.TaskFSM
                 // Stays false if any action throws, so the finally block rolls back any database
                 // transaction still open.
                 var transactionCommitSuccessfully = false;
+                // A re-dispatched event may still carry Aborted from its earlier dispatch.
+                evt.Aborted = false;
                 try
                 {
                     // Execute the FSM transition actions
                     DoActions(context, tran, evt, task);
+
+                    if (evt.Aborted)
+                    {
+                        return;
+                    }
 
                     transactionCommitSuccessfully = true;
                     
@@ -262,7 +269,7 @@ namespace MOT.Bl.TaskFSM
         
         /// <summary>
         /// Runs the enabled actions of a transition in list order; a failed blocking validation
-        /// returns without running any action and without an exception.
+        /// returns without running any action and without an exception, marking the event Aborted.
         /// </summary>
         protected virtual void DoActions(TaskFsmContext context, TaskFsmTransition transition, TaskFsmEvent evt, MTask task)
         {
@@ -292,6 +299,7 @@ namespace MOT.Bl.TaskFSM
                     Log.Logger.error("Task Validation failed! Not allowed to proceed the transaction. Active: '{0}' - Enable: '{1}' !", validation.Active, validation.Enabled);
                     if (!validation.ErrorMessage.IsNullOrEmpty())
                         MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), validation.ErrorMessage, MessageType.Error);
+                    evt.Aborted = true;
                     return;
                 }
             }
