@@ -56,7 +56,7 @@ namespace MOT.Bl.TaskFSM
         {
             taskUpdatedInThisContext = false;
             FSM = ctx.FSM;
-            taskId = ctx.Task.Id;
+            taskId = ctx.taskId;
             Task = ctx.Task;
             CurrentEvent = ctx.CurrentEvent;
             CurrentTransition = ctx.CurrentTransition;
