@@ -1370,7 +1370,8 @@ namespace MOT.Communication
                 {
                     CommMessage commMessage = this._queue.ElementAt(i);
                     // if we reprogram with the session token.. remove it from the password too
-                    commMessage.Request.Ui.Password = null;
+                    if (commMessage.Request.Ui != null)
+                        commMessage.Request.Ui.Password = null;
                     if (commMessage.Synchronous)
                     {
                         if (e != null) commMessage.Exception = e;
@@ -1383,7 +1384,7 @@ namespace MOT.Communication
                         i--;
                     }
                     // when session expires.. remove it so it could generate a new one
-                    else if (removeSessionToken)
+                    else if (removeSessionToken && commMessage.Request.Ui != null)
                     {
                         commMessage.Request.Ui.SessionToken = null;
                     }
