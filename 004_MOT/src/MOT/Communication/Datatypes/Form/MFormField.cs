@@ -654,16 +654,20 @@ namespace MOT.Communication.Datatypes.Form
                     // An unknown culture name falls back to the device culture instead of failing.
                     provider = CultureInfo.CurrentCulture;
                 }
-                // ParseExact throws FormatException when the text does not match. The exception is
-                // not caught here, so it propagates out of the constructor or setter.
-                dateValue = DateTime.ParseExact(value, "dd/MM/yyyy HH:mm:ss", provider);
+                // Text that does not match the format leaves dateValue null. The separators are
+                // quoted so they stay literal whatever the culture's separators are.
+                DateTime parsed;
+                if (DateTime.TryParseExact(value, "dd'/'MM'/'yyyy HH':'mm':'ss", provider, DateTimeStyles.None, out parsed))
+                {
+                    dateValue = parsed;
+                }
 
             }
             return dateValue;
         }
         /// <summary>
         /// Unlike the Datetime variant, any text that is neither numeric nor "CurrentDate..."
-        /// yields null instead of throwing.
+        /// yields null, with no text format tried.
         /// </summary>
         private DateTime? DateFromString(string value)
         {
