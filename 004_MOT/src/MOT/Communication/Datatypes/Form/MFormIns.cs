@@ -28,9 +28,8 @@ namespace MOT.Communication.Datatypes.Form
         #endregion
 
         /// <summary>
-        /// A matching non-null FormId is enough for equality. If the ids differ, equality still
-        /// falls through to the composite key, so two different FormIds with the same other fields
-        /// compare equal.
+        /// A matching non-null FormId is enough for equality. If both ids are set and differ, the
+        /// instances are not equal; otherwise equality falls back to the composite key.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -40,12 +39,9 @@ namespace MOT.Communication.Datatypes.Form
                 return false;
             }
 
-            if (FormId != null)
+            if (FormId != null && otherFormIns.FormId != null)
             {
-                if (FormId == otherFormIns.FormId)
-                {
-                    return true;
-                }
+                return FormId == otherFormIns.FormId;
             }
 
             if (ConfigId == otherFormIns.ConfigId &&
