@@ -89,7 +89,11 @@ namespace MOT.Communication.Datatypes.Task
             {
                 if (_FatherId.HasValue && _Father == null)
                 {
-                    Father = MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(_FatherId.Value);
+                    MTask found = MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(_FatherId.Value);
+                    if (found != null)
+                    {
+                        Father = found;
+                    }
                 }
 
                 MTask target;
@@ -383,6 +387,8 @@ namespace MOT.Communication.Datatypes.Task
 
         private string _lastLocation;
 
+        private List<MTaskPosition> _lastPositions;
+
         private List<MTaskPosition> _visiblePositions = new List<MTaskPosition>(); 
 
         private readonly object positionsLockObj = new object();
@@ -406,12 +412,13 @@ namespace MOT.Communication.Datatypes.Task
                     // The cached list is reused only when the computed location is unchanged and
                     // not null, and only when AllowVisiblePosOptimization is true. A null location
                     // always rebuilds, so switching back to "no location" still clears the filter.
-                    if (actualLoc == _lastLocation && _lastLocation != null && AllowVisiblePosOptimization)
+                    if (actualLoc == _lastLocation && _lastLocation != null && AllowVisiblePosOptimization && Positions == _lastPositions)
                     {
                         return _visiblePositions;
                     }
 
                     _lastLocation = actualLoc;
+                    _lastPositions = Positions;
                     
                     // The list is cleared before any early return below. With no positions, or a
                     // child whose father cannot be resolved, the caller gets an empty or
