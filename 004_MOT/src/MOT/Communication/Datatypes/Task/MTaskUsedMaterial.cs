@@ -23,11 +23,14 @@ namespace MOT.Communication.Datatypes.Task
                 if(_materialMaster == null || ((!string.IsNullOrEmpty(MaterialKey)) && (!MaterialKey.Equals(_materialMaster.MaterialKey))))
                 {
                     MOT.Storage.OM.MaterialMaster dbmaster = MOT.MLApplication.MLInstance.MaterialMasterManager.FindByMaterialKey(MaterialKey);
-                    // When the key is not found, the earlier cached master, possibly for another
-                    // key, is returned, or null.
+                    // When the key is not found, null is returned.
                     if (dbmaster != null)
                     {
                         _materialMaster = dbmaster.Value;
+                    }
+                    else
+                    {
+                        _materialMaster = null;
                     }
                 }
                 return _materialMaster;
