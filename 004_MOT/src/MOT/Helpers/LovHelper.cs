@@ -21,8 +21,8 @@ namespace MOT.Helpers
             if (lov2 is null)
                 return false;
 
-            // Plain Equals on the codes, so a null Code on the first entry throws here.
-            return lov.Code.Equals(lov2.Code);
+            // Plain ordinal Equals on the codes; a null Code on either entry is compared, not dereferenced.
+            return string.Equals(lov.Code, lov2.Code);
         }
 
         public static string GetCode(this MLOVEntry lov)
