@@ -23,6 +23,10 @@ namespace MOT.Helpers
                 // Throws on an invalid format, so a bad string fails construction.
                 computeMultiple(qualification);
             }
+            else
+            {
+                computeMultiple(_qualification);
+            }
         }
 
         public string Qualification
@@ -113,7 +117,7 @@ namespace MOT.Helpers
 
         public virtual List<MStockType> ToStockTypes()
         {
-            // An empty list happens only when no string was ever given; the first computed list is
+            // An empty list is not expected once constructed; the first computed list is
             // returned again then.
             if (multipleQualifications.Count == 0 && defaultSTocksType != null)
             {
