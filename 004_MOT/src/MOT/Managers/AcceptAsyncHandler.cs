@@ -37,10 +37,12 @@ namespace MOT.Managers
 				MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNow(MLApplication.MLInstance.ProjectTaskAllocManager.GetKey());
 				return;
 			}
+			var pta = MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.FirstOrDefault(t => t.Id == result.ProjectTaskAllocId);
+			if (pta == null)
+				return;
 			MLApplication.MLInstance.ProjectTaskAllocManager.UpdateProjectTaskAllocHash(result.ProjectTaskAllocId, result.Status, result.NewHash, result.TaskNewHash);
 
 			//Set replacement task allocation ID if there is a fake one
-			var pta = MLApplication.MLInstance.ProjectTaskAllocManager.ProjectTasks.FirstOrDefault(t => t.Id == result.ProjectTaskAllocId);
 			var pt = MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(pta.TaskId);
 			if (pt != null)
 			{
