@@ -83,10 +83,10 @@ namespace MOT.Managers
 			public double UTCServerTimestampMillis { get; set; }
 			double _getTimestampAverageBetweenTxAndRx()
 			{
-				// Worked example: Tx=1000, Rx=1200, server=5100. server_offset is 4100, the
-				// average is round((200+4100)/2)=2150, and GetTimeDiffMsec gives 2150-100=2050.
+				// Worked example: Tx=1000, Rx=1200, server=5100. server_offset is 4100, and
+				// GetTimeDiffMsec gives 4100-100=4000, the server time minus the Tx/Rx midpoint.
 				double server_offset = UTCServerTimestampMillis - UTCMotTimestampTxMillis;
-				return Math.Round((UTCMotTimestampRxMillis - UTCMotTimestampTxMillis + server_offset) / 2.0);
+				return Math.Round(server_offset);
 			}
 
 			/// <summary>
