@@ -33,8 +33,8 @@ namespace MOT.Managers
 
         public bool AddFavouriteKey(string key, bool save = true)
         {
-            // Returns false without saving when the key already occurs in the stored string.
-            if (_value != null && _value.IndexOf(key) >= 0)
+            // Returns false without saving when the key is already one of the stored keys.
+            if (_value != null && _value.Split(',').Contains(key))
                 return false;
 
             if (_value.IsNullOrEmpty())
@@ -50,17 +50,17 @@ namespace MOT.Managers
 
         public bool RemoveKey(string key, bool save = true)
         {
-            if (_value == null || _value.IndexOf(key) < 0)
+            if (_value == null || !_value.Split(',').Contains(key))
                 return false;
 
-            // Empty pieces left by the replacement are dropped, so no doubled commas remain:
-            // removing "b" from "a,b,c" gives "a,,,c", which becomes "a,c".
-            var keys = _value.Replace(key, ",").Split(',');
+            // Pieces equal to the key and empty pieces are dropped, so no doubled commas remain:
+            // removing "b" from "a,b,c" gives "a,c".
+            var keys = _value.Split(',');
             _value = "";
 
             for (int i = 0; i < keys.Length; i++)
             {
-                if (!keys[i].IsNullOrEmpty())
+                if (!keys[i].IsNullOrEmpty() && keys[i] != key)
                 {
                     if (_value.IsNullOrEmpty())
                         _value = keys[i];
