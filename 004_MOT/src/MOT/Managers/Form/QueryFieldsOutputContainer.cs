@@ -182,10 +182,9 @@ namespace MOT.Managers.Form
 
         IEnumerator<KeyValuePair<string, object>> IEnumerable<KeyValuePair<string, object>>.GetEnumerator()
         {
-            // Returns null instead of an empty enumerator, so a foreach over a container with no
-            // FieldsOutput throws.
+            // Returns an empty enumerator when there is no FieldsOutput.
             if (FieldsOutput == null)
-                return null;
+                return Enumerable.Empty<KeyValuePair<string, object>>().GetEnumerator();
 
             return FieldsOutput.FieldMap.GetEnumerator();
         }
@@ -193,7 +192,7 @@ namespace MOT.Managers.Form
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
             if (FieldsOutput == null)
-                return null;
+                return Enumerable.Empty<KeyValuePair<string, object>>().GetEnumerator();
 
             return FieldsOutput.FieldMap.GetEnumerator();
         }
