@@ -249,7 +249,7 @@ namespace MOT.Managers
             {
                 Sort(list, comp);
             }
-            if (defaultFirstValue)
+            if (list != null && defaultFirstValue)
             {
                 list.Insert(0, defaultFirstText == null ? new DefaultMLOVEntry() : new DefaultMLOVEntry(defaultFirstText));
             }
