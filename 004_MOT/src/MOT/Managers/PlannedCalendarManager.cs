@@ -376,7 +376,7 @@ namespace MOT.Managers
 						// A returned form is tied back to its template through the owner id of its
 						// instance matching the calendar id and its config id matching the
 						// template's form instance.
-						var iCalItems = result.Cast<IReportableCalendarItem>()?
+						var iCalItems = result.OfType<IReportableCalendarItem>()?
 							.Where(x => x.Id == form.FormInstance?.OwnerId);
 						foreach (var iCalItem in iCalItems)
 						{
