@@ -114,6 +114,7 @@ namespace MOT.Managers
 			// A shallow copy of the list, restored if any entry fails, so the in-memory list
 			// matches the rolled-back database.
 			var backup      = new ObservableRangeCollection<ProjectTaskAlloc>(ProjectTasks);
+			var saved       = ProjectTasks.Select(x => new { Item = x, x.Hash, x.HtmlColor }).ToList();
 			var db          = MLApplication.MLInstance.DB;
 			var transaction = db.InTransaction();
 			try
@@ -139,7 +140,10 @@ namespace MOT.Managers
 						if (obj != null)
 						{
 							if (newso.Value != null)
+							{
+								obj = new ProjectTaskAlloc();
 								obj.From(msgOrder);
+							}
 						}
 						else
 						{
@@ -163,6 +167,11 @@ namespace MOT.Managers
 					db.RollbackTransaction();
 				// The restored list is a new instance, so anything bound to the old collection
 				// object no longer sees changes.
+				foreach (var s in saved)
+				{
+					s.Item.Hash = s.Hash;
+					s.Item.HtmlColor = s.HtmlColor;
+				}
 				ProjectTasks = backup;
 				throw new SynchronizedStorageException(ex.Message, ex);
 			}
