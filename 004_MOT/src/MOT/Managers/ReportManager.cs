@@ -704,7 +704,7 @@ namespace MOT.Managers
             var logFull = false;
             // The wide log layout is used as soon as one entry has a dialog name, destination or
             // dialog mapping type.
-            foreach (var entry in r.Entries)
+            foreach (var entry in r.Entries.OrEmptyIfNull())
             {
                 if (!entry.DialogName.IsNullOrEmpty() || !entry.Destination.IsNullOrEmpty() || entry.DialogMappingReportType.HasValue)
                 {
@@ -1003,9 +1003,8 @@ namespace MOT.Managers
                 if (storedReport == null)
                 {
                     Logger.warn("ReportManager.RestoreInTransactionSentReport: storedReport is null..");
-                    // This returns from the whole method, so reports later in the request are
-                    // neither restored nor deleted from the sent table.
-                    return;
+                    // This report is skipped; reports later in the request are still handled.
+                    continue;
                 }
 
                 // Report that should be present in _tbreportstorage, regularly stored from the FillUp VM.
@@ -1036,9 +1035,13 @@ namespace MOT.Managers
             MLDatabase mldb = MLApplication.MLInstance.DB;
             foreach (var rep in request.Reports)
             {
-                // A null result is not checked here, so a report with no matching sent entry
-                // throws when its Id is read.
+                // A report with no matching sent entry is skipped.
                 TBReportStorageEntry? storedReport = _getSentReportFromStorage(mldb, rep);
+                if (storedReport == null)
+                {
+                    Logger.warn("ReportManager.RemoveInTransactionSentReport: storedReport is null..");
+                    continue;
+                }
                 Logger.info("ReportManager.RemoveInTransactionSentReport:" + _logRE(storedReport));
                 MLApplication.MLInstance.DB.Delete(typeof(TbSentReportStorageEntry), storedReport.Id);
             }
