@@ -111,7 +111,7 @@ namespace MOT.Managers
 
             if (!string.IsNullOrEmpty(filter))
             {
-                string[] toks = filter.Split(',', ';', ' ');
+                string[] toks = filter.Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (toks.Length > 0)
                 {                   
                     sqlSearch += $"\n AND (";
