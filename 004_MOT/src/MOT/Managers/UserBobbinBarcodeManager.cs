@@ -164,7 +164,7 @@ namespace MOT.Managers
                         MApplication.Translate("Warn", "Warn"),
                         MApplication.Translate("BarcodeError.UnexpectedBarCode", "Unexpected barcode. Use as current value?"));
                     if (res == MessageResult.cmrPositive)
-                        SetMaxBarCode(barcode, true);
+                        SetMaxBarCode(barcode.Trim(), true);
 
                     break;
                 default:
