@@ -67,8 +67,8 @@ namespace MOT.Messaging
 
 		public static void SetConversationAsRead(ConversationWrapper conversation)
 		{
-			// UnreadMsgCounter is read before the null check below, so a null wrapper throws here.
-			if (conversation.UnreadMsgCounter > 0)
+			// A null wrapper skips the counter update and returns at the null check below.
+			if (conversation != null && conversation.UnreadMsgCounter > 0)
 			{
 				// The counter is cleared and stored only when it is above zero, which avoids a
 				// needless update.
