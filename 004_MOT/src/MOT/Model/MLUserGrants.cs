@@ -440,7 +440,7 @@ namespace MOT.Model {
         private void SetTaskModel(TasksModel tm)
         {
             _taskModel = tm;
-            OnPropertyChanged("TasksModel");
+            OnPropertyChanged("TaskModel");
         }
         private MOT.Model.TasksModel GetTaskModel()
         {
