@@ -200,11 +200,12 @@ namespace MOT.Model.Network
 
     public INetwork GetUpdatedNetwork(MTask task, MSatusTransactionNetworkInfo tNetworkInfo)
     {
-      // Refreshes the cached row but not _currentNetInfo, so the two can point at different
-      // networks.
+      // Refreshes the cached row and _currentNetInfo together, so both point at the same
+      // network.
       var network = TaskNetworksStorage.Instance.GetTaskTransactionStatusNetworkById(tNetworkInfo.StnId);
       network = Load(network);
       _currentNetwork = CreatePersistencyRow(network, tNetworkInfo, task);
+      _currentNetInfo = new Tuple<MSatusTransactionNetworkInfo, INetwork>(tNetworkInfo, network);
       return network;
     }
 
@@ -493,8 +494,12 @@ namespace MOT.Model.Network
         db.CommitTransaction();
         Log.Logger.info("Nodes saved: " + DateTime.Now.Subtract(t2) + " size:" + i);
         Log.Logger.info("Total Time: " + DateTime.Now.Subtract(t0));
-      } catch (Exception) {        
+      } catch (Exception e) {        
+        Log.Logger.error(e);
         db.RollbackTransaction();
+        _currentNetwork = null;
+        _currentNetInfo = null;
+        return;
       } finally {
         cst?.Close();
       }
