@@ -211,9 +211,10 @@ namespace MOT.Model.Network
 			INodeParameter param = node.NodeDt.Parameters.FirstOrDefault(x => "IncidentHide".Equals(x.Name));
 			if (param == null)
 				return false;
-			// A numeric value such as "1" makes Convert.ToBoolean throw before the integer check
-			// runs, so only "true" or "false" are read safely here.
-			return Convert.ToBoolean(param.Value) || Convert.ToInt32(param.Value) == 1;
+			// A numeric value counts as true only when equal to 1; other text is read as "true"
+			// or "false".
+			int intVal;
+			return int.TryParse(param.Value, out intVal) ? (intVal == 1) : Convert.ToBoolean(param.Value);
 		}
 	}
 }
