@@ -417,7 +417,8 @@ namespace MOT.Model.Network.Progress
                 removedHistoryList.Add(hist);
                 if (hist is MNodeHistoryDecision)
                 {
-                    this.ActivateReactivateAutomaticDecision(node);
+                    Node decisionNode = network.Nodes.FirstOrDefault(n => n.Id == hist.NodeIndex);
+                    if (decisionNode != null) { this.ActivateReactivateAutomaticDecision(decisionNode); }
                 } else if (hist is MNodeHistoryMilestone)
                 {
                     // The milestone entry being removed is still in the list at this point, so
@@ -431,9 +432,9 @@ namespace MOT.Model.Network.Progress
                     if (hist.NodeIndex == node.Id) { node.State = oldState; }//set the oldState
 
                     found |= hist.NodeIndex == node.Id;
-                    // A form stored on a removed status entry is put back onto the node being
-                    // rewound, even when the entry belongs to another node.
-                    if (setState.Form != null)
+                    // A form stored on a removed status entry of the node being rewound is put
+                    // back onto that node.
+                    if (setState.Form != null && hist.NodeIndex == node.Id)
                     {
                         node.NodeDt.Form = setState.Form;
                     }
