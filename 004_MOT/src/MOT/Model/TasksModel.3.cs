@@ -126,7 +126,7 @@ namespace MOT.Model
 								// the server copy, so it is carried over from the in-memory task,
 								// including for matching children by id. Children missing from the
 								// old task keep the server status.
-								if ((oldTask != null) && (newTask.Id == oldTask.Id))
+								if ((oldTask != null) && (newTask != null) && (newTask.Id == oldTask.Id))
 								{
 									CopyPosStatus(oldTask, newTask);
 
@@ -598,7 +598,7 @@ namespace MOT.Model
 					}
 
 					//remove an oldentry when the task has a child already cached
-					if (t.Value.Children != null)
+					if (t.Value?.Children != null)
 						foreach(MTask child in t.Value.Children)
 						{
 							var tc = TaskListHash.FirstOrDefault(x => x.Id == child.Id);
