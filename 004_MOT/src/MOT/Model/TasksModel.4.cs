@@ -222,13 +222,13 @@ namespace MOT.Model
                 if(timeinfo.TripStarted == null) {
                     // should never happen
                     Logger.error($"{this}.RecordTaskWorkTrip: TripStarted null!? Should never happen.. Handled npe!");
-                    // DateTime.Now is local time and is used here as a fallback. It is only passed
-                    // on to the first call, which converts it to server time.
-                    timeinfo.TripStarted = DateTime.Now;
+                    // The current time, converted to server time like every stored timestamp, is
+                    // used here as a fallback.
+                    timeinfo.TripStarted = ClientServerDateTimeAdjustment.LocalToServer(DateTime.Now);
                 }
 
                 //if we are doing trip, then we are leaving any activity we might be doing
-                RecordTaskWorkInternal(task, timeinfo.TripStarted.Value, null, !isPreparationStarted, null, !isWorkStarted, null, !isPostWorkStarted, false, editedHomeTravelTime: editedHomeTravelTime);
+                RecordTaskWorkInternal(task, timeinfo.TripStarted.Value.ServerToLocal(), null, !isPreparationStarted, null, !isWorkStarted, null, !isPostWorkStarted, false, editedHomeTravelTime: editedHomeTravelTime);
             }
 
             // The second call records the trip itself. When trip is false, this call also reopens
@@ -283,9 +283,8 @@ namespace MOT.Model
                         var pkgDuration = 0;
                         foreach (MTask childTask in task.Father.Children)
                         {
-                            // Every child must have a Duration. A child without one throws
-                            // InvalidOperationException when Value is read.
-                            pkgDuration += childTask.Duration.Value;
+                            // A child without a Duration counts as 0 minutes.
+                            pkgDuration += childTask.Duration ?? 0;
                         }
                         task.TimeInfo.PkgDuration = pkgDuration;
                     }
@@ -294,7 +293,7 @@ namespace MOT.Model
                         var pkgDuration = 0;
                         foreach (MTask childTask in task.Children)
                         {
-                            pkgDuration += childTask.Duration.Value;
+                            pkgDuration += childTask.Duration ?? 0;
                         }
                         task.TimeInfo.PkgDuration = pkgDuration;
                     }
@@ -578,7 +577,7 @@ namespace MOT.Model
                                 // During a package operation the siblings are left alone. Each one
                                 // is recorded through its own call instead.
                                 if(!doingPackage) {
-                                    if(childTimeInfo.EnterField != null) {
+                                    if(childTimeInfo != null && childTimeInfo.EnterField != null) {
                                         if(childTimeInfo.LeaveField == null) {
                                             // record start of work time, so that this job doesn't "accrue" work time until re-arriving
                                             if(childTimeInfo.WorkStarted != null) {
