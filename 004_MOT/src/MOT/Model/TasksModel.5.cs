@@ -304,8 +304,8 @@ namespace MOT.Model
         }
 
         /// <summary>
-        /// Mirror of OnSuspendTask, except that children and Assigned tasks return at once, so they
-        /// are not resumed through this path.
+        /// Mirror of OnSuspendTask, except that children and Assigned tasks without an open suspend
+        /// return at once.
         /// </summary>
         private void OnResumeTask(MTask task, DateTime timestamp)
         {
@@ -314,13 +314,13 @@ namespace MOT.Model
                 return;
             }
 
-            if (task.IsChild)
+            if (task.IsChild && task.TimeInfo.SuspendStarted == null)
             {
                 return;
             }
 
-            // Assigned returns here, so the Assigned case in the switch below is never reached.
-            if (task.Status == TaskStatus.Assigned.ToInt())
+            // Assigned without an open suspend returns here; only a suspended one reaches the switch.
+            if (task.Status == TaskStatus.Assigned.ToInt() && task.TimeInfo.SuspendStarted == null)
             {
                 return;
             }
@@ -351,8 +351,8 @@ namespace MOT.Model
 
             foreach (var child in task.Children)
             {
-                // The numeric statuses 240 and 200 are excluded from resuming. Because child tasks
-                // return at the IsChild check above, this loop has no effect on the timers.
+                // The numeric statuses 240 and 200 are excluded from resuming. Child tasks without
+                // an open suspend return at the IsChild check above.
                 if (child.Status != 240 && child.Status != 200)
                 {
                     this.OnResumeTask(child, timestamp);
