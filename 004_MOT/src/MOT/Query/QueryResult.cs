@@ -70,8 +70,8 @@ namespace MOT.Query
 			data              = new List<Row>();
 			parsed            = false;
 			currentRow        = -1;
-			// A null answer marks the result as a general error; unparsable XML keeps RESULT_OK
-			// with no root, so it reads as an empty result unless the text contains "503".
+			// A null answer marks the result as a general error; unparsable XML is also marked as a
+			// general error, unless the text contains "503".
 			if (xmlResult != null)
 			{
 				try
@@ -79,14 +79,17 @@ namespace MOT.Query
 					XDocument doc = XDocument.Parse(xmlResult);
 					ParseXML(doc.Element("QueryResult"));
 				}
-				catch (Exception)
+				catch (Exception e)
 				{
 					// Only a text containing "503" is rethrown, as a CommunicationException; any
-					// other parse failure is swallowed.
+					// other parse failure marks the result as a general error.
 					if (xmlResult.Contains("503"))
 					{
 						throw new CommunicationException("Service temporarily unavailable");
 					}
+					ErrorCode = ERROR_GENERAL;
+					ErrorMessage = e.Message;
+					Error = e;
 				}
 			}
 			else
