@@ -32,22 +32,22 @@ namespace MOT.Query
 
         public static string quotedStringArray(String[] stringArray)
         {
-            // Embedded quotes are not escaped; "O'x" becomes 'O'x'.
-            var quotedStringArray = stringArray.Select(str => "'" + str + "'");
+            // Embedded quotes are doubled; "O'x" becomes 'O''x'.
+            var quotedStringArray = stringArray.Select(str => "'" + (str ?? "").Replace("'", "''") + "'");
             return string.Join(",", quotedStringArray);
         }
 
         public static string FormatDoubleStd(double value)
         {
-            // Uses the current culture, so 1.5 may print as "1,50" instead of "1.50".
-            return String.Format("{0:0.00}", value);
+            // Uses the invariant culture, so 1.5 prints as "1.50".
+            return String.Format(CultureInfo.InvariantCulture, "{0:0.00}", value);
         }
 
         public static string FormatDoubleStd(double? value)
         {
             if (value != null)
             {
-                return String.Format("{0:0.00}", value);
+                return String.Format(CultureInfo.InvariantCulture, "{0:0.00}", value);
             }
             return string.Empty;
         }
