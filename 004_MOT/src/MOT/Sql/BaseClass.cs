@@ -201,7 +201,7 @@ namespace MOT.Sql
 					// decimal and nullable types, starts as null.
 					if (t == typeof(int) || t == typeof(UInt32) || t == typeof(long) || t == typeof(float) || t == typeof(double) || t == typeof(Int64))
 					{
-						val = 0;
+						val = Activator.CreateInstance(t);
 					}
 					else if (t == typeof(Boolean))
 					{
