@@ -221,17 +221,17 @@ namespace MOT.Sql.gantt
 		}
 		public virtual DateTime DIVISIONMEMBERSHIPENDDT
 		{
-			// Unlike the other fields, this one is a plain cast with no Deserializer call. The
-			// stored field must therefore hold a boxed DateTime: unboxing null throws
-			// NullReferenceException, and any other type throws InvalidCastException.
-			get { return (DateTime) GetField("DIVISIONMEMBERSHIPENDDT"); }
+			// Unlike the other fields, this one is a cast with no Deserializer call. A null
+			// value reads as default(DateTime), and any other non-DateTime type throws
+			// InvalidCastException.
+			get { return (DateTime?) GetField("DIVISIONMEMBERSHIPENDDT") ?? default(DateTime); }
 			set { SetField("DIVISIONMEMBERSHIPENDDT", value); }
 		}
 		public virtual DateTime DIVISIONMEMBERSHIPSTARTDT
 		{
-			// Same rule as the end date. A null or non-DateTime value in this field throws when
-			// the property is read.
-			get { return (DateTime) GetField("DIVISIONMEMBERSHIPSTARTDT"); }
+			// Same rule as the end date. A null value reads as default(DateTime), and a
+			// non-DateTime value in this field throws when the property is read.
+			get { return (DateTime?) GetField("DIVISIONMEMBERSHIPSTARTDT") ?? default(DateTime); }
 			set { SetField("DIVISIONMEMBERSHIPSTARTDT", value); }
 		}
 		public virtual int DIVISIONSEQUENCENR
