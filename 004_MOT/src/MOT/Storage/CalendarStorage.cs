@@ -339,7 +339,7 @@ namespace MOT.Storage
             var db = MLApplication.MLInstance.DB;
             // MotId must be numeric, or long.Parse throws before anything is deleted.
             var sql =
-                $"delete from {TbName} where motid = {long.Parse(item.MotId)} or (serverid = {item.Id} and type = {item.Type})";
+                $"delete from {TbName} where (motid <> -1 and motid = {long.Parse(item.MotId)}) or (serverid = {item.Id} and type = {item.Type})";
             db.ExecSql(sql);
 
             // A brand-new item (both ids -1) had no stored row, so no removal is reported for it.
@@ -361,11 +361,8 @@ namespace MOT.Storage
             if (intervall != null)
             {
                 var begin = intervall.StartTime.HasValue ? DateTimeUtils.ToJavaMillis(intervall.StartTime.Value) : 0;
-                // An open end becomes 0, so the begin and end ranges match only items at or before
-                // the epoch and the spanning test can only pass for items reaching before it. For
-                // example, start 1000 and no end gives "begin >= 1000 and begin <= 0", which
-                // matches nothing.
-                var end = intervall.EndTime.HasValue ? DateTimeUtils.ToJavaMillis(intervall.EndTime.Value) : 0;
+                // An open end becomes the largest value, so all items from the start on match.
+                var end = intervall.EndTime.HasValue ? DateTimeUtils.ToJavaMillis(intervall.EndTime.Value) : long.MaxValue;
                 query += $" and ((begin >= {begin} and begin <= {end}) " +
                          $"or (end >= {begin} and end <= {end}) or (begin < {begin} and end > {end}))";
             }
@@ -396,10 +393,10 @@ namespace MOT.Storage
         public void SetRemoved(bool value, int serverId, int serverCid, long motId)
         {
             var db = MLApplication.MLInstance.DB;
-            // An id of -1 on either side disables that half of the match. Unlike the deletes, the
-            // type column is not checked here.
-            var query = string.Format("update {0} set removed = {1} where (serverId <> -1 and serverid = {2}) or (motid <> -1 and motid = {3})"
-                , TbName, value ? 1 : 0, serverId, motId);
+            // An id of -1 on either side disables that half of the match. The type column is
+            // checked for the server id half.
+            var query = string.Format("update {0} set removed = {1} where (serverId <> -1 and serverid = {2} and type = {4}) or (motid <> -1 and motid = {3})"
+                , TbName, value ? 1 : 0, serverId, motId, serverCid);
 
             db.ExecSql(query);
 
