@@ -37,9 +37,9 @@ namespace MOT.Storage
 
         public void StoreGroupForTask(int taskId, MLOVGroup g, bool skipDelete = false)
         {
-            // Only when skipDelete is true are rows with the same task and key deleted first.
+            // Unless skipDelete is true, rows with the same task and key are deleted first.
             // Otherwise the new entries are added to those already stored.
-            if (skipDelete)
+            if (!skipDelete)
                 Db.ExecSql($"delete from {CustomLovEntry.TableName} " + $" where taskId = {taskId} and key = '{g.Key?.Replace("'", "''")}'");
 
             // One row per entry in g.LovEntries, all written by a single CreateBulk call.
