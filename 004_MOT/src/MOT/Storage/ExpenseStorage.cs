@@ -131,9 +131,9 @@ namespace MOT.Storage
                     var cursor = db.ExecuteQuerySingle<ExpenseStorageEntry>(selectQuery1);
                     if (cursor == null)
                     {
-                        // CreateExpense stores the row with Modified = true and raises Added once
+                        // CreateExpense stores the row with Modified = false and raises Added once
                         // per row, before the commit.
-                        CreateExpense(syncObject.Value as MExpense, true, syncObject.Hash);
+                        CreateExpense(syncObject.Value as MExpense, false, syncObject.Hash);
                         continue;
                     }
 
@@ -141,7 +141,7 @@ namespace MOT.Storage
                         {
                             var selectQuery2 = $@"delete from {"tbexpense"} where id={syncObject.Id}";
                             db.ExecSql(selectQuery2);
-                            CreateExpense(syncObject.Value as MExpense, true, syncObject.Hash);
+                            CreateExpense(syncObject.Value as MExpense, false, syncObject.Hash);
                         }
                     }
                 }
@@ -367,15 +367,15 @@ namespace MOT.Storage
         {
             var db = MLApplication.MLInstance.DB;
 
-            // Always stores Modified = false and a freshly computed hash, and raises no event.
+            // A hash of 0 means the hash is computed from e. Raises no event.
             ExpenseStorageEntry entry = new ExpenseStorageEntry
             {
                 Date = e.Begin.Value,
                 Id = e.Id,
-                Modified = false,
+                Modified = modified,
                 ApprovalStatus = e.ApprovalStatus,
                 Value = e,
-                Hash = CalculateHash(e)
+                Hash = hash == 0 ? CalculateHash(e) : hash
             };
 
             db.Update(entry);
