@@ -71,17 +71,9 @@ namespace MOT.Storage
 
             if (!um.BinLocationId.HasValue)
             {
-                // Van stock here is total inventory minus the used amounts whose serial matches
-                // each row, treating two nulls as a match. The used total is subtracted again
+                // Van stock here is the total inventory quantity; the used total is subtracted
                 // below.
-                using (IMCursor cursor = db.ExecuteQuery(string.Format("select sum(quantity) - (" +
-                    "select coalesce(sum(quantity),0) " +
-                    "from tbusedmaterial u" +
-                    " where u.materialmasterid=i.materialmasterid and ( " +
-                            "(i.serialnumber is null and u.serialnumber is null) or " +
-                            "i.serialnumber=u.serialnumber" +
-                            ")" +
-                        ") from tbinventoryitem i " +
+                using (IMCursor cursor = db.ExecuteQuery(string.Format("select sum(quantity) from tbinventoryitem i " +
                         " where materialmasterid = {0}",
                     um.MaterialMasterId)))
                 {
