@@ -79,7 +79,7 @@ namespace MOT.Storage
         {
             // This updates every row and relies on StoreLongToken keeping just one. Quotes are
             // doubled for the SQL literal.
-            var sql = string.Format("update {0} set token = '{1}', " + "expires = {2}",LongSessionToken.TableName, newToken?.Replace("'", "''"), newExpire?.ToJavaMillis());
+            var sql = string.Format("update {0} set token = '{1}', " + "expires = {2}",LongSessionToken.TableName, newToken?.Replace("'", "''"), (object)newExpire?.ToJavaMillis() ?? "null");
             // This second statement masks the token so it never reaches the log.
             var loggedSql = string.Format("update {0} set token = '***', " + "expires = {1}", LongSessionToken.TableName, newExpire?.ToJavaMillis());
             Logger.info("{0} Query >> {1}", LongSessionToken.TableName, loggedSql);
