@@ -185,7 +185,6 @@ namespace MOT.Storage {
                 filter = filter.Replace("'", "''"); // hack sql-injection sichere version erhalten um sich unnoetige arbeit zu sparen
             }
             if (!string.IsNullOrEmpty(regExFilter)) {
-                regExFilter = System.Text.RegularExpressions.Regex.Replace(regExFilter.ToUpperInvariant(), @"[^\u0000-\u007F]", "_");
                 regExFilter = regExFilter.Replace("'", "''"); // hack sql-injection sichere version erhalten um sich unnoetige arbeit zu sparen
             }
 
