@@ -93,6 +93,7 @@ namespace MOT.Storage
         {
             var db = MLApplication.MLInstance.DB;
             db.StartTransaction();
+            bool rolledBack = false;
 
             try
             {
@@ -128,11 +129,13 @@ namespace MOT.Storage
             catch (Exception ex)
             {
                 db.RollbackTransaction();
+                rolledBack = true;
                 throw new DatabaseException(ex.Message, ex);
             }
             finally
             {
-                db.CommitTransaction();
+                if (!rolledBack)
+                    db.CommitTransaction();
             }
 
         }
