@@ -55,7 +55,7 @@ namespace MOT.Storage.OM
         }
 
         /// <summary>
-        /// Only Id is copied. LocationName, Station and Active keep their current values.
+        /// Copies Id, LocationName, Station and Active.
         /// </summary>
         public void Assign(NetworkLocation sm)
         {
@@ -64,6 +64,9 @@ namespace MOT.Storage.OM
                 throw new ArgumentNullException("sm", "Failed to create a db entity");
             }
             Id = sm.Id;
+            Active = sm.Active;
+            LocationName = sm.LocationName;
+            Station = sm.Station;
             
         }
 
