@@ -82,10 +82,10 @@ namespace MOT.Storage
 
 			//update or insert? -- update of entry with cid.
 			MLDatabase ModelInstance = MLApplication.MLInstance.DB;
-			// Only the id column is read here. The existing row is then overwritten field by field
-			// from value.
+			// Only the id and hash columns are read here. The existing row is then overwritten field
+			// by field from value, and keeps its stored hash.
 			TBPlannedCalendarEntry existing = ModelInstance.ExecuteQuerySingle<TBPlannedCalendarEntry>(
-										"select id from TBPlannedCalendarEntry"
+										"select id, hash from TBPlannedCalendarEntry"
 										+ " where id='" + id.ToString() + "'");
 
 			if (existing != null) {
@@ -109,7 +109,7 @@ namespace MOT.Storage
 			else {
 				if (value.Hash == 0)
 				{
-					CalculateHash(value);
+					value.Hash = CalculateHash(value);
 				}
 
 				ModelInstance.Save(value);
@@ -162,6 +162,7 @@ namespace MOT.Storage
 		{
 			MLDatabase dbInstance = MLApplication.MLInstance.DB;
 			var counter = -1;
+			var rolledBack = false;
 
 			dbInstance.StartTransaction();
 
@@ -198,18 +199,22 @@ namespace MOT.Storage
 			catch (Exception e)
 			{
 				dbInstance.RollbackTransaction();
+				rolledBack = true;
 				Log.Logger.error(e);
 				throw;
 			}
 			finally
 			{
-				dbInstance.CommitTransaction();
-
-				var evt_ret = new Dictionary<int, int>()
+				if (!rolledBack)
 				{
-					{calId, counter}
-				};
-				PlannedCalendarCounterUpdateEvt?.Raise(evt_ret, null, true);
+					dbInstance.CommitTransaction();
+
+					var evt_ret = new Dictionary<int, int>()
+					{
+						{calId, counter}
+					};
+					PlannedCalendarCounterUpdateEvt?.Raise(evt_ret, null, true);
+				}
 			}
 		}
 
@@ -219,16 +224,16 @@ namespace MOT.Storage
 		/// <param name="interval">Interval.</param>
 		public List<TBPlannedCalendarEntry> GetByTimeInterval(MTimeInterval interval)
 		{
-			// A missing start or end time becomes 0 milliseconds.
+			// A missing start time becomes 0 milliseconds and a missing end time the largest value.
 			long beginTimeStampMilis = interval.StartTime.HasValue ? DateTimeUtils.ToJavaMillis(interval.StartTime.Value) : 0,
-				endTimeStampMilis = interval.EndTime.HasValue ? DateTimeUtils.ToJavaMillis(interval.EndTime.Value) : 0;
+				endTimeStampMilis = interval.EndTime.HasValue ? DateTimeUtils.ToJavaMillis(interval.EndTime.Value) : long.MaxValue;
 			MLDatabase dbInstance = MLApplication.MLInstance.DB;
 			if (dbInstance.TableExists("TBPlannedCalendarEntry"))
 			{
 				return dbInstance.ExecuteQuery<TBPlannedCalendarEntry>(
 							$"select * from TBPlannedCalendarEntry where " +
-							$"begin >= '{beginTimeStampMilis}' or " +
-							$"end <= '{endTimeStampMilis}'",
+							$"begin <= '{endTimeStampMilis}' and " +
+							$"end >= '{beginTimeStampMilis}'",
 							100, 0);
 			}
 			// Returns null, not an empty list, when the table does not exist. The other getters
