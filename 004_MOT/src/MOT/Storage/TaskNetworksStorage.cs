@@ -112,15 +112,18 @@ namespace MOT.Storage
 
       MLDatabase db = MLApplication.MLInstance.DB;
 
+      bool rolledBack = false;
       try {
         db.StartTransaction ();
         // taskId is an int, so interpolating it can only put a number into the statement.
         db.ExecSql ($"delete from {tableName} where {TaskNetworkStorageEntry.TaskIdColumn} = {taskId}");
       } catch (Exception ex) {
         Log.Logger.warn (ex.Message);
+        rolledBack = true;
         db.RollbackTransaction ();
       } finally {
-        db.CommitTransaction ();
+        if (!rolledBack)
+          db.CommitTransaction ();
       }
     }
 
@@ -141,6 +144,7 @@ namespace MOT.Storage
           Log.Logger.info ("Saving Task Network for Task Id:" + taskId);
           Log.Logger.info ("******************************************* REMOVETD!"); 
           fireChange = true;
+          NotifyChange ();
 
           MTask activeTask = MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask;
           if (activeTask != null && activeTask.Id != taskId) {
