@@ -126,6 +126,7 @@ namespace MOT.Storage
 
       ps.TaskId = taskId;
       ps.Assign (serviceMaster);
+      ps.Quantity = quantity;
       return ps;
     }
 
