@@ -73,8 +73,8 @@ namespace MOT.Storage
 
 
 			var db = MLApplication.MLInstance.DB;
-			// The lookup uses the name alone, whatever the category, unlike Set.
-			var tav = db.ExecuteQuerySingle<TempEntityStorageEntry>("select id, name from TbTempEntityStorage where name='" + Escape(name) + "'");
+			// The lookup uses the name in the null category, like Set.
+			var tav = db.ExecuteQuerySingle<TempEntityStorageEntry>("select id, name from TbTempEntityStorage where name='" + Escape(name) + "' and category is null");
 
 			if (tav != null)
 			{
