@@ -198,6 +198,7 @@ namespace MOT.Storage
       catch (Exception)
       {
         mldb.RollbackTransaction();
+        _vanStock = null;
         throw;
       }
     }
@@ -403,7 +404,7 @@ namespace MOT.Storage
         if (!cur.Next())
           return false;
 
-        return cur.IsNull(0) || cur.GetInt(0) > 0;
+        return !cur.IsNull(0) && cur.GetInt(0) > 0;
       }
       catch (Exception e)
       {
