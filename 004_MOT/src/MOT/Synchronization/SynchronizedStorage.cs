@@ -127,7 +127,7 @@ namespace MOT.Synchronization
             
             // Snapshot of the list taken before any change, so a failed run can restore the
             // in-memory state.
-            List<TB> hash = new List<TB>(Hash);
+            List<TB> hash = Hash.Select(x => new TB { Id = x.Id, Hash = x.Hash, Value = x.Value }).ToList();
             // An empty list may mean it was never loaded, so it is filled from the table before
             // comparing hashes.
             if (Hash.Count == 0)
