@@ -235,14 +235,14 @@ namespace MOT.Synchronization
                     }
                 }
 
-                // The conditional binds looser than &&: grouped WMS element requests always take
-                // the included-id branch. In excluding mode the others are kept unless ignored;
-                // otherwise only requests whose id is in the sync set's task id list are kept.
+                // Grouped WMS element requests are left out. In excluding mode the others are
+                // kept unless ignored; otherwise only requests whose id is in the sync set's task
+                // id list are kept.
                 var filteredRequests = taskSyncRequests.OrEmptyIfNull()
                                              .Where(x => x.TaskListSyncType != MTaskListSyncObject.MTaskListSyncEnum.WMSElementsGroupedInTask
-                                                        && syncParams.IsTaskIdsPolicyEnabled && syncParams.IsExcludingMode 
+                                                        && (syncParams.IsTaskIdsPolicyEnabled && syncParams.IsExcludingMode 
                                                                                               ? !ignoredSet.Contains(x.Id)
-                                                                                              : syncParams.GetTaskIDs().Contains(x.Id))
+                                                                                              : syncParams.GetTaskIDs().Contains(x.Id)))
                                          .ToList();              
                 return GetTasks(req, filteredRequests, syncMode, CreateSyncOtherParameters(), null);
             }
