@@ -282,8 +282,8 @@ namespace MOT.Synchronization
 					if (mLocalTask != null)
 						CopyLocalFormsToNewTask(mLocalTask, mTask);
 
-					// The same postponed notice is queued once per task in the sync list, and
-					// every copy uses the TaskAllocId of the task from its own pass.
+					// The same postponed notice is queued once per task in the sync list; every
+					// copy reports each changed task with that task's own TaskAllocId.
 					if (changed.Any())
 					{
 						//Post to the end!
@@ -291,7 +291,7 @@ namespace MOT.Synchronization
 						{
 							foreach (int taskId in changed.Keys)
 							{
-								MLApplication.MLInstance.ReportManager.Changed(changed[taskId], taskId, mTask.TaskAllocId);
+								MLApplication.MLInstance.ReportManager.Changed(changed[taskId], taskId, tplTaskDict.Values.First(t => t.Id == taskId).TaskAllocId);
 							}
 						}, true);
 					}
