@@ -53,7 +53,7 @@ namespace MOT.Synchronization
                 // The previous state of the task (oldt) supplies the hashes. A template is matched
                 // across the two states by EntityTemplReportTemplId. When oldt is null, every hash
                 // below falls back to -1.
-                var oldReportTpl = oldt?.Reports.FirstOrDefault(x=> x.EntityTemplReportTemplId == reportTpl.EntityTemplReportTemplId);
+                var oldReportTpl = oldt?.Reports?.FirstOrDefault(x=> x.EntityTemplReportTemplId == reportTpl.EntityTemplReportTemplId);
 
                 // Only templates that are not MOT templates get a template request here. For MOT
                 // templates, only their filled reports and signatures are requested.
@@ -84,7 +84,7 @@ namespace MOT.Synchronization
                         // A filled report is matched to its old counterpart by template id
                         // together with Sequence, because one template can have several filled
                         // reports.
-                        var oldFulfilledReport = oldReportTpl?.FulfilledReports.FirstOrDefault(x => x.EntityTemplReportTemplId == ffr.EntityTemplReportTemplId && x.Sequence == ffr.Sequence);
+                        var oldFulfilledReport = oldReportTpl?.FulfilledReports?.FirstOrDefault(x => x.EntityTemplReportTemplId == ffr.EntityTemplReportTemplId && x.Sequence == ffr.Sequence);
                         
                         // The key is rebuilt from the task id and form id, so it can collide with
                         // a key already added by the task's own forms. In that case no
