@@ -492,6 +492,8 @@ namespace MOT.Synchronization
                             Group = qrMaintItem.GroupName,
                             SubGroup = qrMaintItem.SubGroup
                         });
+
+                    qrContr.MaintenanceVariant = maintenanceVariant;
                 }
             }
 

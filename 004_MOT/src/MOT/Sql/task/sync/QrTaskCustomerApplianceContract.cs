@@ -55,6 +55,7 @@ namespace MOT.Sql.task.sync
         /// Nullable because a contract may have no maintenance variant.
         /// </summary>
         public virtual int? MaintenanceVariantId { get { return Deserializer.NullableInt(GetField("MaintenanceVariantId")); } set { SetField("MaintenanceVariantId", value); } }
+        public virtual MOT.Communication.Datatypes.Task.MMaintenanceVariant MaintenanceVariant { get { return (MOT.Communication.Datatypes.Task.MMaintenanceVariant)GetField("MaintenanceVariant"); } set { SetField("MaintenanceVariant", value); } }
         public virtual int? ReactionTime { get { return Deserializer.NullableInt(GetField("ReactionTime")); } set { SetField("ReactionTime", value); } }
         public virtual int? RecoverTime { get { return Deserializer.NullableInt(GetField("RecoverTime")); } set { SetField("RecoverTime", value); } }
         public virtual string Remarks { get { return Deserializer.String(GetField("Remarks")); } set { SetField("Remarks", value); } }
