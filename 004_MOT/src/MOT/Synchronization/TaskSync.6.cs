@@ -290,7 +290,7 @@ namespace MOT.Synchronization
             }
 
             // Contactreports
-            var reportcontacts = qrTaskReportContact.Where(a => a.master_id == t.Id).ToLookup(a => a.master_id, a => a);
+            var reportcontacts = qrTaskReportContact.Where(a => a.master_id == t.Id).ToLookup(a => a.TaskReportTemplate, a => a);
 
             foreach (var d in qrTaskReportTemplates.Where(c => c.master_id == t.Id).ToList())
             {
