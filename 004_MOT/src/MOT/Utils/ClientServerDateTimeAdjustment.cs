@@ -52,9 +52,9 @@ namespace MOT.Utils
         /// <returns></returns>
         public static bool HasValue()
         {
-            // Zero counts as "no value", and so does a negative offset. A server clock behind the
-            // device therefore reads as not adjusted.
-            return ClientServerDiff.TotalMilliseconds > 0;
+            // Zero counts as "no value". A negative offset means the server clock is behind the
+            // device and is a valid adjustment.
+            return ClientServerDiff != TimeSpan.Zero;
         }
 
         /// <summary>
