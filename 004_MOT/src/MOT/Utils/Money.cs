@@ -44,9 +44,9 @@ namespace MOT.Utils
         /// </summary>
         public static String ToTwoDigit(Decimal x)
         {
-            // N2 uses the current culture, so group separators also become dots, e.g. "1,234.50"
-            // becomes "1.234.50".
-            return string.Format("{0:N2}", x).Replace(",", ".");
+            // "0.00" has no group separators, so only the decimal separator becomes a dot, e.g.
+            // "1234,50" becomes "1234.50".
+            return string.Format("{0:0.00}", x).Replace(",", ".");
         }
         public static String ToDotString(Decimal x)
         {
@@ -61,15 +61,15 @@ namespace MOT.Utils
         public static String ToTwoDigit(String x)
         {
 
-            // Appending "." when needed and then "00" before cutting the last two chars keeps a
-            // value like "5" as "5." and "3,1" as "3.1".
+            // Appending "." when needed and then "00" pads the decimals; the cut keeps at least two
+            // decimals, so "5" becomes "5.00" and "3,1" becomes "3.10".
             x = x.Replace(",", ".");
             if (!x.Contains("."))
             {
                 x += ".";
             }
             x += "00";
-            return x.FirstChars(x.Length - 2);
+            return x.FirstChars(Math.Max(x.Length - 2, x.IndexOf('.') + 3));
         }
 
 
