@@ -193,7 +193,7 @@ namespace MOT.ViewModel.AbsenceRequest
             }
 
             // Keeps an unfiltered snapshot that the status filter restores from. Items added or
-            // removed later through edit or delete are not reflected in it.
+            // removed later through edit or delete are applied to it as well.
             InitialCalendarItems = Cloner.Clone(CalendarItems);
             
             // Each call inserts another default entry and three more status entries. The lists are
@@ -495,6 +495,7 @@ namespace MOT.ViewModel.AbsenceRequest
                 
                 CalendarItems.Clear();
                 CalendarItems.AddRange(items);
+                RemoveInitialItem(SelectedAbsence);
                 GenerateGroupedItems();
             });
             MApplication.Instance.ShowConfirmMessage(
@@ -545,9 +546,11 @@ namespace MOT.ViewModel.AbsenceRequest
                 {
                     case NewAbsenceRequestViewModel.EditState.New:
                         CalendarItems.Add(qrAbsenceRequest);
+                        if (InitialCalendarItems != null) InitialCalendarItems.Add(qrAbsenceRequest);
                         break;
                     case NewAbsenceRequestViewModel.EditState.Deleted:
                         CalendarItems.Remove(qrAbsenceRequest);
+                        RemoveInitialItem(qrAbsenceRequest);
                         break;
                     case NewAbsenceRequestViewModel.EditState.Failed:
                         QrAbsenceRequest rm = null;
@@ -561,6 +564,7 @@ namespace MOT.ViewModel.AbsenceRequest
                             }
                         }
                         CalendarItems.Remove(rm);
+                        RemoveInitialItem(qrAbsenceRequest);
                         break;
                 }
 
@@ -570,14 +574,23 @@ namespace MOT.ViewModel.AbsenceRequest
             XApplication.Instance.BackToPreviousMarker(StackMark);
         }
 
+        private void RemoveInitialItem(QrAbsenceRequest request)
+        {
+            if (InitialCalendarItems != null && request != null)
+            {
+                InitialCalendarItems.RemoveAll(c => c is QrAbsenceRequest && ((QrAbsenceRequest) c).MotId == request.MotId);
+            }
+        }
+
         /// <summary>
         /// Always returns the navigation to StackMark first. An accepted item is wrapped in a new
         /// QrAbsenceRequest with ACCEPTED status, so changes to SelectedAbsence do not reach the
-        /// list item. If nothing matches, the previous selection is kept.
+        /// list item. If nothing matches, the selection is cleared.
         /// </summary>
         protected void SetSelectedAbsenceById(long id)
         {
             XApplication.Instance.BackToPreviousMarker(StackMark);
+            SelectedAbsence = null;
 
             foreach (var item in CalendarItems)
             {
