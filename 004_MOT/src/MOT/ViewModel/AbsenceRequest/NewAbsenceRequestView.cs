@@ -63,7 +63,7 @@ namespace MOT.ViewModel.AbsenceRequest
                     KOBind = KOBuilder.Style<NewAbsenceRequestViewModel>(KOStyleProperty.backgroundColor, x => x.StatusColor)
                 })
             //Creating the panel is a condition
-            { Condition = (new PValue(KoUnwrap<NewAbsenceRequestViewModel>(x => x.Status)).And(isNewAbs)).Evaluate() });
+            { Condition = (new PValue(KoUnwrap<NewAbsenceRequestViewModel>(x => x.Status)).And(isNewAbs.Negate())).Evaluate() });
 
             // Each field is built as an editable/read-only pair whose conditions are allowChanges
             // and its negation. Keep both conditions in sync when adding a field.
