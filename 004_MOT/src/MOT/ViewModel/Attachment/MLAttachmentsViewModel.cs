@@ -204,6 +204,7 @@ namespace MOT.ViewModel.Attachment
             AddAttachment.IsVisible = IsAddAttachmentAllowed();
             AddDocumentAttachment.IsVisible = IsAddDocumentAttachmentAllowed();
             TakePhoto.IsVisible = IsTakePhotoAllowed();
+            RecordAudio.IsVisible = IsAddAttachmentAllowed();
         }
 
         public virtual bool IsTakePhotoAllowed()
@@ -421,7 +422,7 @@ namespace MOT.ViewModel.Attachment
         {
             foreach (var owner in AttachmentOwners)
             {
-                if (owner.ClassId == ownerClassId)
+                if (owner.ClassId == ownerClassId && owner.Attachments != null)
                 {
                     var attach = owner.Attachments.FirstOrDefault(a => a.Id == id);
                     if (attach != null)
@@ -444,7 +445,7 @@ namespace MOT.ViewModel.Attachment
 
             // If not found - maybe this is an attachment of the root Task
             // Search and show
-            foreach (var taskAttachment in MTask.Attachments)
+            foreach (var taskAttachment in MTask.Attachments.OrEmptyIfNull())
             {
                 if (taskAttachment.Id == id && taskAttachment.OwnerCid == ownerClassId)
                 {
@@ -508,7 +509,7 @@ namespace MOT.ViewModel.Attachment
                 {
                     foreach (var owner in AttachmentOwners)
                     {
-                        if (owner.ClassId == ownerClassId)
+                        if (owner.ClassId == ownerClassId && owner.Attachments != null)
                         {
                             var attachment = owner.Attachments.FirstOrDefault(a =>
                             {
