@@ -17,6 +17,8 @@ namespace MOT.ViewModel.Attachment
 	/// </summary>
 	public class StoreAttachmentResultHandler : IAsyncResultHandler<MAttachment>
 	{
+		private bool resending;
+
 		public virtual void AsyncResultHandler(MRpcMessage msg, MAttachment mAttachment, Exception exception)
 		{
 			// ParamList[0] holds the task id and ParamList[1] the attachment as sent; both are
@@ -45,17 +47,23 @@ namespace MOT.ViewModel.Attachment
 
 					// Resends only a non-empty body under 10485760 bytes (10 MB); larger or empty
 					// bodies get the timeout logged and are not retried.
-					if (sentAttachment.Body != null
+					if (!resending
+						&& sentAttachment.Body != null
 						&& sentAttachment.Body.Length > 0
 						&& sentAttachment.Body.Length < 10485760)
 					{
 						Log.Logger.info("Resend attachment " + sentAttachment.Id);
-						// The resend reuses this handler, so each later timeout can trigger
-						// another resend with no retry limit.
+						// The resend gets its own copy of this handler marked as a resend, so a
+						// timeout of the resend is not retried again (other uploads sharing this
+						// handler keep their own retry), and local attachments are kept until it
+						// replies.
+						var resendHandler = (StoreAttachmentResultHandler)MemberwiseClone();
+						resendHandler.resending = true;
 						MonoService.Instance.StoreAttachment(
-							this,
+							resendHandler,
 							taskId,
 							sentAttachment);
+						return;
 					}
 				}
 				else
