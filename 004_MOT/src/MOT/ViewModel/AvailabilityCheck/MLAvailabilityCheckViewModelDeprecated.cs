@@ -476,7 +476,8 @@ namespace MOT.ViewModel.AvailabilityCheck
 
         public void OpenAdditionalMaterialInfos(int id)
         {
-            SetSelectedMaterialId(id);
+            if (MaterialMaster.Equals(SelectedMaterialQualificationCode))
+                SetSelectedMaterialId(id);
             AdditionalMaterialInfosViewModel vm;
             if (MaterialMaster.Equals(SelectedMaterialQualificationCode))
             {
