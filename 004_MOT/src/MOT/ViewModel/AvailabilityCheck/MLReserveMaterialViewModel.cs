@@ -45,8 +45,14 @@ namespace MOT.ViewModel.AvailabilityCheck
 
         protected virtual EventResult OnReservePre(MEvent ev)
         {
-            // Only the upper bound is checked here; a zero or negative Quantity passes, and
-            // cancelling keeps the screen open so the user can correct the value.
+            // Both bounds are checked here, and cancelling keeps the screen open so the user
+            // can correct the value.
+            if (Quantity <= 0)
+            {
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"),
+                    MApplication.Translate("ReserveMaterial_QuantityPositive", "The quantity must be greater than 0."), MessageType.Info);
+                return EventResult.Canceled();
+            }
             if (Quantity > AvailableMaterial.Quantity)
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"),
