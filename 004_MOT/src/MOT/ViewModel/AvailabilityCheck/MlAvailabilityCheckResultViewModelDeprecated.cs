@@ -50,7 +50,8 @@ namespace MOT.ViewModel.AvailabilityCheck
 				throw new Exception("Material not found");
 			}
 
-			this.Reserve.IsEnabled = MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask != null && this.SelectedEntry != null;;
+			this.Reserve.IsEnabled = MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask != null && this.SelectedEntry != null &&
+					this.SelectedEntry.VanStock == false;
 			this.Reserve.OnEvent.OnEventPre = this.OnReserve;
 		}
 
