@@ -164,9 +164,9 @@ namespace MOT.ViewModel.Delivery
       // Save is shown as a menu command only for UseMenuCommand; otherwise the delivery is saved
       // when the screen is left, in Deactivating.
       SaveCmd.IsVisible = savePolicy == SaveDeliveryPolicy.UseMenuCommand;
-      // This overwrites the inventory count check from the line above, so SaveCmd's enabled state
-      // depends only on SaveToServerDuringStore.
-      SaveCmd.IsEnabled = SaveToServerDuringStore;
+      // This keeps the inventory count check from the line above and also requires
+      // SaveToServerDuringStore.
+      SaveCmd.IsEnabled = SaveCmd.IsEnabled && SaveToServerDuringStore;
 
       AddNewLineCmd.OnEvent.OnEventBackground = OnAddNewLineBack;
       AddNewLineCmd.OnEvent.OnEventPost = OnAddNewLinePost;
@@ -400,7 +400,7 @@ namespace MOT.ViewModel.Delivery
                               ExpectedQuantity = 0, ReceivedQuantity = 0,
                               MaterialMaster = mat, MaterialMasterId = mat.Id,
                               Positions = new ObservableRangeCollection<MDeliveryLinePosition>(),
-                              LineNumber = Delivery.DeliveryLines.Max(dl => dl.LineNumber) + 1
+                              LineNumber = Delivery.DeliveryLines.Select(dl => dl.LineNumber).DefaultIfEmpty().Max() + 1
                             };
         ObservableRangeCollection<MDeliveryLine> dlLst = Delivery.DeliveryLines;
         if (dlLst.Count > 0)
