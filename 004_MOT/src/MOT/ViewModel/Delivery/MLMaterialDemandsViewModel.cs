@@ -54,6 +54,10 @@ namespace MOT.ViewModel.Delivery
             // MMaterialMaster is set so the view never meets a null.
             foreach (IMaterialDemand demand in materialDemands)
             {
+                if (demand.DemandLines == null)
+                {
+                    continue;
+                }
                 foreach (IMaterialDemandLine line in demand.DemandLines)
                 {
                     if (line.MaterialMaster == null)
@@ -107,7 +111,7 @@ namespace MOT.ViewModel.Delivery
             String reservationId = null;
             foreach (IMaterialDemand demand in MaterialDemandsList)
             {
-                IMaterialDemandLine dl = demand.DemandLines.FirstOrDefault((x) => x.Id == (int)eventResult.ResultValue);
+                IMaterialDemandLine dl = demand.DemandLines?.FirstOrDefault((x) => x.Id == (int)eventResult.ResultValue);
                 if (dl != null)
                 {
                     if (!CanBeDeleted(dl))
@@ -161,7 +165,7 @@ namespace MOT.ViewModel.Delivery
             // No break, so when an id occurs in several demands, the last match wins.
             foreach (IMaterialDemand demand in MaterialDemandsList)
             {
-                IMaterialDemandLine dl = demand.DemandLines.FirstOrDefault((x) => x.Id == demandLineId);
+                IMaterialDemandLine dl = demand.DemandLines?.FirstOrDefault((x) => x.Id == demandLineId);
                 if(dl != null)
                 {
                     materialMaster = dl.MaterialMaster;
