@@ -107,8 +107,8 @@ namespace MOT.ViewModel.Delivery
             if (!lines[0].MaterialMaster.SerialNumberManaged)
             {
 
-                // increment first element of collection
-                DeliveryLine dl = lines.FirstOrDefault();
+                // increment the first line still short of its expected quantity (else the first line)
+                DeliveryLine dl = lines.FirstOrDefault(l => l.ReceivedQuantity == null || l.ReceivedQuantity < l.ExpectedQuantity) ?? lines.FirstOrDefault();
                 if (dl!=null)
                 {
                     if (dl.ReceivedQuantity == null)
@@ -118,6 +118,11 @@ namespace MOT.ViewModel.Delivery
                     else if (dl.ReceivedQuantity != dl.ExpectedQuantity)
                     {
                         dl.ReceivedQuantity++;
+                    }
+                    else
+                    {
+                        NotifyCountingEvent(DeliveryEventType.Error, "All expected lines for product key " + materialKey + " are completed.");
+                        return;
                     }
 
                     NotifyCountingEvent(DeliveryEventType.Info, "Line updated.");
@@ -205,6 +210,7 @@ namespace MOT.ViewModel.Delivery
         /// </summary>
         private void _ProcessExactSerialNumber(string sn)
         {
+            _pendingSNManagedCount = false;
             DeliveryLine dl = _SNToDeliveryLine[sn];
             if (dl == null)
                 return;
@@ -222,6 +228,7 @@ namespace MOT.ViewModel.Delivery
                 DeliveryLine dl = _FindAPendingDeliveryLine(temporaryDeliveryLines);
                 if (dl != null)
                 {
+                    temporaryDeliveryLines = null;
                     if (dl.ReceivedQuantity == null)
                     {
                         dl.ReceivedQuantity = 1;
