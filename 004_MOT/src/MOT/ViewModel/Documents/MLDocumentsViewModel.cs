@@ -208,7 +208,14 @@ namespace MOT.ViewModel.Documents
                     }
                     if (body != null)
                     {
-                        OpenDocument(body, tempFilename);
+                        try
+                        {
+                            OpenDocument(body, tempFilename);
+                        }
+                        catch (CommunicationException e)
+                        {
+                            MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), e.Message, MessageType.Warn);
+                        }
                     }
                 }
             }
