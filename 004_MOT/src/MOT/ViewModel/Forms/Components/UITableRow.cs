@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Gui;
 using EvviRel.AppBase.Gui.Command;
@@ -125,10 +126,10 @@ namespace MOT.ViewModel.Forms.Components {
 
 		protected virtual string ReadonlyFieldHtml(UIFieldBase fld) {
 			return $@"<div class='entryContainer'>
-		            <span class='entryLabel' style='white-space: pre-wrap;'>{fld.Label}</span>
+		            <span class='entryLabel' style='white-space: pre-wrap;'>{WebUtility.HtmlEncode(fld.Label)}</span>
 	           </div>
 	           <div class='fullWidth' style='display: inline-block;word-wrap: wrap;  word-break: break-word;'>
-		            <span class='entryValue' style='resize: vertical;white-space: pre-wrap;'>{fld.ValueStr}</span >
+		            <span class='entryValue' style='resize: vertical;white-space: pre-wrap;'>{WebUtility.HtmlEncode(fld.ValueStr)}</span >
                </div>";
 		}
 
