@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Log = EvviRel.AppBase.Log;
 
@@ -302,9 +303,9 @@ namespace MOT.ViewModel.Forms.Script
             }
             else
             {
-                // double.ToString uses the current culture, so this can read "45,1" where the JSON
-                // from getGPSCoordinates has 45.1.
-                return position.Latitude.ToString();
+                // The invariant culture is used, so this reads 45.1, matching the JSON from
+                // getGPSCoordinates.
+                return position.Latitude.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -327,7 +328,7 @@ namespace MOT.ViewModel.Forms.Script
             }
             else
             {
-                return position.Longitude.ToString();
+                return position.Longitude.ToString(CultureInfo.InvariantCulture);
             }
         }
     }
