@@ -188,7 +188,7 @@ namespace MOT.ViewModel.Forms
             var run = false;
             // The check stops at the first field whose ReadOnly is false. Null screen or field
             // lists count as empty.
-            var allForms = EditableForms.Select(f => f.Form).ToList();
+            var allForms = EditableForms.OrEmptyIfNull().Select(f => f.Form).ToList();
 
             if (allForms != null)
             {
