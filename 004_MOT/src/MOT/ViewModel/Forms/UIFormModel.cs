@@ -337,8 +337,9 @@ namespace MOT.ViewModel.Forms
 
         /// <summary>
         /// The form is rebuilt only when the stored task still holds a form with this instance id.
-        /// The final equality check returns early whenever the ids match, so SetForm runs only if
-        /// that lookup returns a different instance.
+        /// The lookup reads a fresh copy from storage, so the final check compares the data
+        /// version: SetForm runs only when the stored form holds another data version than the
+        /// form shown.
         /// </summary>
         private void OnTasksNotification(Object sender, TaskStorageEvent e)
         {
@@ -364,7 +365,7 @@ namespace MOT.ViewModel.Forms
             {
                 return;
             }
-            bool eq = form.FormInstance.Equals(this.Form.Form.FormInstance);
+            bool eq = form.DataVersion == this.Form.Form.DataVersion;
             if (eq)
             {
                 return;
