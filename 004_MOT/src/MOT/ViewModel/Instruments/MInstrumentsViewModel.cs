@@ -249,6 +249,8 @@ using MOT.ViewModel.AvailabilityCheck;
     /// </summary>
     private EventResult OnReturnBack(MEvent ev, EventResult param)
     {
+      if (SelectedWarehouse == null)
+        return OnReturnPre(ev, param);
       var idList = InstrumentsToManage.Select(x => { return (long?)x.InstrumentId; }).ToList();
       var resultList = MonoService.Instance.ReturnInstrument(idList, SelectedWarehouse.Id);
       if (resultList == null || resultList.Count == 0)
