@@ -589,10 +589,10 @@ namespace MOT.ViewModel.InventoryCounting
         {
             // The material read last sorts ahead of everything else, so a fresh scan lands at the
             // top of the list. All other items keep ordinal order by material key.
-            if (elem1.MaterialMaster.MaterialKey == _lastReadBarcode)
-                return -1;
-            if (elem2.MaterialMaster.MaterialKey == _lastReadBarcode)
-                return 1;
+            bool first1 = elem1.MaterialMaster.MaterialKey == _lastReadBarcode;
+            bool first2 = elem2.MaterialMaster.MaterialKey == _lastReadBarcode;
+            if (first1 != first2)
+                return first1 ? -1 : 1;
             return String.CompareOrdinal(elem1.MaterialMaster.MaterialKey, elem2.MaterialMaster.MaterialKey);
         }
 
