@@ -176,8 +176,7 @@ namespace MOT.ViewModel.InventoryCounting
 
             // set filtered bindable collection
             SetInventories(InventoryCountStorage.Instance.Inventories);
-            // Not unsubscribed in Dispose, so the storage keeps this instance alive and keeps
-            // calling it.
+            // Unsubscribed in Dispose, so the storage does not keep this instance alive.
             MOT.Storage.InventoryCountStorage.Instance.Inventories.CollectionChanged += Inventories_CollectionChanged;
 
             // default sorting by updated time desc
@@ -252,6 +251,7 @@ namespace MOT.ViewModel.InventoryCounting
         protected override void Dispose(bool disposing)
         {
             BarcodeService.CountingNotification -= OnCountingNotification;
+            MOT.Storage.InventoryCountStorage.Instance.Inventories.CollectionChanged -= Inventories_CollectionChanged;
             base.Dispose(disposing);
         }
         #endregion
@@ -279,9 +279,10 @@ namespace MOT.ViewModel.InventoryCounting
         /// </summary>
         protected virtual EventResult OnStartBack(MEvent ev, EventResult result)
         {
-            // On failure this clears the active task and queues navigation away, but the code
-            // below still sets status 20 and reactivates the task.
+            // On failure this clears the active task and queues navigation away, and the start
+            // stops here.
             StartBlindInventoryCount(InventoryTask.TaskId);
+            if (InventoryCountStorage.Instance.ActiveInventoryTask == null) return EventResult.Canceled();
             // The task is linked to the van stock only when it counts the van the user currently
             // holds.
             if (VanstockManager.Instance.Vanstock != null && VanstockManager.Instance.Vanstock.Id == InventoryTask.SlId)
