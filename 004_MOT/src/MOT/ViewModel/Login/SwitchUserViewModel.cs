@@ -84,7 +84,7 @@ namespace MOT.ViewModel.Login
         public virtual EventResult OnSwitchPre(MEvent ev)
         {
             //remove blanks in username
-            Username = Username.Replace(" ", "");
+            Username = Username?.Replace(" ", "");
 
             return EventResult.OK(null);
         }
