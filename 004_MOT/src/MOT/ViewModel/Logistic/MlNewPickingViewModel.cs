@@ -117,7 +117,7 @@ namespace MOT.ViewModel.Logistic
 
             var vanstockId = VanstockManager.Instance.Vanstock.Id;
             // Bestand der VOR-Lagerort entfernen
-            foreach (var stock in Materials)
+            foreach (var stock in move != null ? materialsToMove : new List<IStock>())
             {
                 stock.StorageLocationId = vanstockId;
                 StockStorage.Instance.UpdateStock(stock);
