@@ -276,7 +276,14 @@ namespace MOT.ViewModel
                         MApplication.Instance.ShowYesNoCancelMessage(
                             MApplication.Translate("Warning"),
                             MApplication.Translate("MLPrintAttachmentListViewModel_PrintableSomeAttachFlagFalse", "Not all selected attachments are printable. Non-printable will be deelected. Continue? Yes/No"),
-                            new MEventHandler(OnPrintBack, OnPrintPost));
+                            new MEventHandler((e, r) =>
+                            {
+                                foreach (var nonPrintable in nonPrintablesAttachmentList)
+                                {
+                                    SelectedAttachments.Remove(nonPrintable.Id);
+                                }
+                                return OnPrintBack(e, r);
+                            }, OnPrintPost));
                         return EventResult.Canceled();
                     }
                 }
