@@ -42,7 +42,7 @@ namespace MOT.ViewModel.MaterialsDayList
         protected virtual void OnGetMaterialksPost(MEvent ev, EventResult param)
         {
             // A result of another type or null clears the list instead of keeping stale rows.
-            var list = param.ResultValue as ch.evvirel.mlogistics.core.QueryList<QrMaterialOfTheDay>;
+            var list = param.ResultValue as System.Collections.Generic.IEnumerable<BaseClass>;
             if (list == null)   {
                 this.DayMatarialsList.Clear();
             }
