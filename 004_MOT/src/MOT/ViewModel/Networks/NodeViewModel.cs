@@ -387,7 +387,7 @@ namespace MOT.ViewModel.Networks
                                         (NodeLink e) => e.ChooseName == decisionName);
             // The stored value is the end node id of the chosen link, not the link's name.
             // ConfirmNode later looks the link up again by that id.
-            SelectedLink = (decisionNode.Link.EndNodeId.ToString() ?? "");
+            SelectedLink = decisionNode == null ? null : (decisionNode.Link.EndNodeId.ToString() ?? "");
         }
 
         public override void AssignMenuCommands(XScreen screen)
