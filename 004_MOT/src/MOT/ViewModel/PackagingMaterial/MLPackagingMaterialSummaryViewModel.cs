@@ -99,7 +99,7 @@ namespace MOT.ViewModel.PackagingMaterial
 
         void ReturnMaterialsStatus_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            ListMaterialsInTheBox.NotifyCollectionChanged();
+            ListMaterialsInTheBox = new ObservableRangeCollection<ElementReturnMaterialList>(pm.ReturnMaterialsStatus);
         }
 
         #region EVENT_HANDLERS
@@ -116,6 +116,7 @@ namespace MOT.ViewModel.PackagingMaterial
         #endregion
         protected override void Dispose(bool disposing)
         {
+            pm.ReturnMaterialsStatus.CollectionChanged -= ReturnMaterialsStatus_CollectionChanged;
             base.Dispose(disposing);
         }
 
