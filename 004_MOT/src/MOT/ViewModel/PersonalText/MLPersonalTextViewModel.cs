@@ -113,7 +113,7 @@ namespace MOT.ViewModel.PersonalText
                 {
                     // Edit mode keeps the existing Id. In create mode motId is the temporary
                     // negative id that was set in OnCreateBack, which runs before this post step.
-                    OnPersonalTextEntered.Invoke(new MPersonalText() { Id = this.PersonalText.Id, Name = this.Name, Value = this.Descr, GroupName = MLPersonalTextConstants.GROUPNAME_GENERAL});
+                    OnPersonalTextEntered.Invoke(new MPersonalText() { Id = this.PersonalText.Id, MotId = this.PersonalText.Id < 0 ? this.PersonalText.Id : 0, Name = this.Name, Value = this.Descr, GroupName = MLPersonalTextConstants.GROUPNAME_GENERAL});
                 }
                 else
                 {
