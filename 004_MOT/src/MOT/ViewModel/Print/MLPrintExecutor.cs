@@ -237,7 +237,8 @@ namespace MOT.ViewModel.Print
                             // SelNetLocation is read again on the background thread; the callback
                             // has already set it just before this call.
                             MPrintDeviceResponse response =  MonoService.Instance.GetprintDevicesByNetLocId(SelNetLocation.Id, MLPrintAttachmentConstants.MAXSEARCHRESULT);
-                            // When no devices are found, _locationDevices keeps its earlier value.
+                            // When no devices are found, _locationDevices is left null.
+                            _locationDevices = null;
                             if (response != null && response.List.Count > 0)
                             {
                                 _locationDevices = new List<MPrintDevice>();
