@@ -42,6 +42,7 @@ namespace MOT.ViewModel.Report
             // are zero.
             SendReportsCommand.IsVisible = false;
 
+            if (ResourceCalendar.Reports != null)
             foreach (var r in ResourceCalendar.Reports)
             {
                 if (r.FulfilledReports != null && r.FulfilledReports.Any())
