@@ -430,8 +430,8 @@ namespace MOT.ViewModel.Report
                 InitializeData();
             };
 
-            // Adds this handler again each time the sub-list opens, while Dispose removes it only
-            // once.
+            // Removing the handler before adding it keeps one subscription, which Dispose removes.
+            MLApplication.MLInstance.ResourceModel.PropertyChanged -= OnResourceModelPropertyChanged;
             MLApplication.MLInstance.ResourceModel.PropertyChanged += OnResourceModelPropertyChanged;
             UpdateTripStatusValues();
         }
