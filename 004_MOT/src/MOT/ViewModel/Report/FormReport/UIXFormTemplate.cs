@@ -259,7 +259,7 @@ namespace MOT.ViewModel.Report.FormReport
                                 Condition = new PValue(KOHelpers.KoUnwrap<UITableRow>(x=>x.CanEditInplace)).Negate().And(
                                     Or.from(
                                         new PValue(KOHelpers.ParentUnwrap<UITable>(x=>x.CanEditRow)),
-                                        new PValue(KOHelpers.ParentUnwrap<UITableRow>(x => x.IsNew)) )).Evaluate() ,
+                                        new PValue(KOHelpers.KoUnwrap<UITableRow>(x => x.IsNew)) )).Evaluate() ,
                                 KOBind = KOBuilder.Click($"onEditRow($parent,$index())")
                             },
                             new Icon(IconType.Edit2){
