@@ -36,15 +36,15 @@ namespace MOT.ViewModel.Report.MetaReport
                 return false;
 
             // "[a-b]" is an inclusive range, e.g. "[1-5]" matches "3". The first '-' is the
-            // separator, so negative bounds are not parsed as such, and the closing bracket stays
-            // in the end text.
+            // separator, so negative bounds are not parsed as such, and the closing bracket is
+            // dropped from the end text.
             if (Constraints[0] == '[')
             {
                 int separator = this.Constraints.IndexOf('-');
                 string begin = Constraints.Substring(1, separator - 1);
-                string end = Constraints.Substring(separator + 1, (Constraints.Length - (separator + 1)));
-                // Non-numeric bounds or value fall back to ordinal-like string comparison unless
-                // the type is integer, in which case the FormatException propagates.
+                string end = Constraints.Substring(separator + 1, (Constraints.Length - (separator + 1))).TrimEnd(']');
+                // Non-numeric or out-of-int-range bounds or value fall back to ordinal-like string
+                // comparison unless the type is integer, in which case the exception propagates.
                 try
                 {
                     int _begin = Int32.Parse(begin.Trim());
@@ -53,7 +53,7 @@ namespace MOT.ViewModel.Report.MetaReport
                     int _value = Int32.Parse(field.GetFieldValue().Trim());
                     return _value >= _begin && _value <= _end;
                 }
-                catch (FormatException)
+                catch (Exception e) when (e is FormatException || e is OverflowException)
                 {
                     if (type == T_INTEGER)
                         throw;
