@@ -35,6 +35,8 @@ namespace MOT.ViewModel.Report.MetaReport
 
         private Dictionary<string, object> _prefill = null;
 
+        private readonly HashSet<MetaReportScreenViewModel> _cascadePath = new HashSet<MetaReportScreenViewModel>();
+
         #endregion Members(Metareport)
 
         #region Properties(Metareport)
@@ -505,7 +507,7 @@ namespace MOT.ViewModel.Report.MetaReport
                     {
                         validated = validateLinkCascade(link);
                     }
-                    link.Validated = validated;
+                    link.Validated = validated || link.Disabled;
                 }
                 catch (Exception e)
                 {
@@ -633,8 +635,8 @@ namespace MOT.ViewModel.Report.MetaReport
         /// <summary>
         /// Walks the hidden screen named by the link's DefaultValue and requires every field there
         /// to be validated, following nested links recursively. Disabled or empty links, and
-        /// unknown screen names, count as valid. Reaching the first visited screen again throws to
-        /// stop endless recursion.
+        /// unknown screen names, count as valid. Reaching a screen already on the current link path
+        /// throws to stop endless recursion.
         /// </summary>
         private bool validateLinkCascade(LinkMetaReportField link, MetaReportScreenViewModel first = null)
         {
@@ -649,9 +651,13 @@ namespace MOT.ViewModel.Report.MetaReport
                 Logger.error("Metareport screen " + link.MMetaReportField.DefaultValue + " not found in metareport screens definition");
                 return true;
             }
-            // On the outer call first is null, so this can only match on a nested call that loops
-            // back to the starting screen.
-            if (screen == first)
+            // On the outer call first is null, so the path starts empty; a screen already on the
+            // path means the links loop back.
+            if (first == null)
+            {
+                _cascadePath.Clear();
+            }
+            if (!_cascadePath.Add(screen))
             {
                 throw new Exception("Cycle detected on screen " + screen.MMetaReportScreen.Name);
             }
@@ -673,6 +679,7 @@ namespace MOT.ViewModel.Report.MetaReport
                     return false;
             }
 
+            _cascadePath.Remove(screen);
             return true;
         }
 
