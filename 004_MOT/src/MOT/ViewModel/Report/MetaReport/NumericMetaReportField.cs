@@ -82,7 +82,7 @@ namespace MOT.ViewModel.Report.MetaReport
 
         protected void InitRangeValues()
         {
-            if (MMetaReportField.Range != null)
+            if (!String.IsNullOrWhiteSpace(MMetaReportField.Range))
             {
                 // Range "5,10" gives [5, 10]; ",10" sets only the maximum and "5" only the
                 // minimum.
