@@ -36,12 +36,15 @@ namespace MOT.ViewModel.Report.MetaReport
             {
                 try
                 {
-                    // Convert.ToInt32 throws OverflowException for values beyond int, which this
-                    // catch does not handle.
+                    // Convert.ToInt32 throws OverflowException for values beyond int, which
+                    // counts as invalid.
                     Convert.ToInt32(GetFieldValue());
                     valid = true;
                 }
                 catch (FormatException)
+                {
+                }
+                catch (OverflowException)
                 {
                 }
             }
@@ -71,7 +74,7 @@ namespace MOT.ViewModel.Report.MetaReport
 
         protected void InitRangeValues()
         {
-            if (MMetaReportField.Range != null)
+            if (!String.IsNullOrWhiteSpace(MMetaReportField.Range))
             {
                 // Range "5,10" gives Minimum 5 and Maximum 10; an empty side leaves that bound
                 // unset.
