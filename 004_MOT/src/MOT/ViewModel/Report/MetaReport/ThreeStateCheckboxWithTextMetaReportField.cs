@@ -80,8 +80,8 @@ namespace MOT.ViewModel.Report.MetaReport
 
             // set current value here
             Value = MMetaReportField.DefaultValue ?? "NO VALUE";
-            // The result is discarded, so VisualState is not set from the default here.
-            ConvertToGraphState(MMetaReportField.DefaultValue);
+            // VisualState is set from the current value here.
+            VisualState = ConvertToGraphState(Value);
         }
 
         public override string GetFieldValue()
