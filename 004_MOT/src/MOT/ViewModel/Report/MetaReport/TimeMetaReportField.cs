@@ -262,6 +262,10 @@ namespace MOT.ViewModel.Report.MetaReport
                 {
                     return null;
                 }
+                catch (OverflowException)
+                {
+                    return null;
+                }
             }
 
             return null;
