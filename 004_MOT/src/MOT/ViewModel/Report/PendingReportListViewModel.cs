@@ -48,6 +48,7 @@ namespace MOT.ViewModel.Report
 
             ProceedCommand = new MMenuCommand(MApplication.GuiTranslate("Proceed", "Proceed"));
             ProceedCommand.OnEvent.OnEventPre = OnProceedPre;
+            CalculateProceedCommandEnabled();
         }
         #endregion // Constructors
 
@@ -116,6 +117,12 @@ namespace MOT.ViewModel.Report
                 return;
             }
 
+            foreach (var oldRow in ReportRows)
+            {
+                oldRow.Context.Report.PropertyChanged -= OnReportPropertyChanged;
+                oldRow.Dispose();
+            }
+
             ReportRows.Set(rows);
         }
 
@@ -171,10 +178,11 @@ namespace MOT.ViewModel.Report
 
         public void OnAddReportRow(ReportInstanceRow row)
         {
-            // The new context has no report and a sequence one above the source row's.
+            // The new context gets its report below and a sequence one above the source row's.
             var context = new ReportContext(row.Context.Entity, row.Context.ReportTemplate, null, row.Context.Sequence + 1, row.Context.SourceStatus, row.Context.DestinationStatus, row.Context.TaskAllocId);
-            // The type is read from context.Report, which is null in the context built just above.
-            var report = this.CreateReport(context, (Managers.TBReportStorageEntry.EntityType)context.Report.Type);
+            // The list's entity is a task, so the copy is a task report.
+            var report = this.CreateReport(context, Managers.TBReportStorageEntry.EntityType.Task);
+            context.SetReport(report);
             var rowVM = new ReportInstanceRow(context);
 
             this.ReportRows.Add(rowVM);
