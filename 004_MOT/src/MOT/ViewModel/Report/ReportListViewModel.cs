@@ -358,9 +358,10 @@ namespace MOT.ViewModel.Report
             // --- Create a new report context, and increase the sequence by 1 ---
             ReportContext newReportContext = new ReportContext(row.Context.Entity, row.Context.ReportTemplate, null, row.Context.Sequence + 1, row.Context.SourceStatus, row.Context.DestinationStatus, row.Context.TaskAllocId);
 
-            // ReportType is cast straight to the entity type enum, so it relies on those values
-            // matching. InitializeData instead derives the type from the entity.
-            MReport newReport = this.CreateReport(newReportContext, (TBReportStorageEntry.EntityType)newReportContext.ReportTemplate.ReportType);
+            // A calendar copy gets the calendar entity type, as in InitializeData. A task copy keeps
+            // the report type cast: the task lists' CreateReport then builds a new MTaskReport
+            // (stored as a task report), while EntityType.Task would reuse the stored report.
+            MReport newReport = this.CreateReport(newReportContext, newReportContext.Entity is MResourceCalendar ? TBReportStorageEntry.EntityType.Calendar : (TBReportStorageEntry.EntityType)newReportContext.ReportTemplate.ReportType);
 
             newReportContext.SetReport(newReport);
 
