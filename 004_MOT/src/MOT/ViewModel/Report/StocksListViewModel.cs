@@ -46,8 +46,8 @@ namespace MOT.ViewModel.Report {
       this.OnListItemSelected = new NotifyListItemSelected(onStockSelected);
       this.onMaterialSelected = onMaterialSelected;
 
-      // This handler is never removed in Dispose, so the service keeps a reference to this view
-      // model after the screen closes.
+      // This handler is removed in Dispose, so the service drops its reference to this view
+      // model when the screen closes.
       BarcodeService.CountingNotification += BarcodeProcessed;
 
       this._onSearchFilterUpdated = new NotifySearchFilterUpdated(SearchAvailableStocks);
@@ -67,7 +67,7 @@ namespace MOT.ViewModel.Report {
         Logger.info("No vanstock, remove qualification with van");
         // With no vanstock, qualifications whose code starts with "V" are dropped so the user
         // cannot pick a van location that does not exist.
-        MaterialQualificationsList.RemoveAll(x => x.Code.StartsWith("V"));
+        MaterialQualificationsList?.RemoveAll(x => x.Code.StartsWith("V"));
       }
       // Runs after the van entries are removed, so the first remaining entry becomes the
       // selection, overriding the single-entry default set above.
@@ -118,6 +118,7 @@ namespace MOT.ViewModel.Report {
     protected override void Dispose(bool disposing) {
       base.Dispose(disposing);
       List.CollectionChanged -= OnListCollectionChanged;
+      BarcodeService.CountingNotification -= BarcodeProcessed;
     }
 
     /// <summary>
@@ -299,7 +300,7 @@ namespace MOT.ViewModel.Report {
               MaterialMasterUtils.Translate(s.MaterialMaster);
             }
             tmpStocks.Add(s);
-            if(stocks.Count() > MaxElem) {
+            if(tmpStocks.Count >= MaxElem) {
               break;
             }
           }
