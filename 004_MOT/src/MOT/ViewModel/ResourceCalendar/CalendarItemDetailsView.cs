@@ -135,7 +135,7 @@ namespace MOT.ViewModel.ResourceCalendar
         {
             return new LabelText(
                  new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_InfoIdc", "Info IDC"), TypographyStyle.Label),
-                 new TextField { KOBind = KOBuilder.Text("(InfoIdc().replace(/\r\n|\r/g, '\n'))") },
+                 new TextField { KOBind = KOBuilder.Text(@"(InfoIdc().replace(/\r\n|\r/g, '\n'))") },
                  condition: "typeof InfoIdc !== 'undefined' && ko.evvirel.utils.isValidValue(InfoIdc)");
         }
 
