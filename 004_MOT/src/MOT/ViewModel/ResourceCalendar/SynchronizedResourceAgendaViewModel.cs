@@ -46,16 +46,18 @@ namespace MOT.ViewModel.ResourceCalendar
             {
                 return;
             }
-            // Only the first entry is applied, so a dictionary holding several changed calendars
-            // updates just one of them. An empty dictionary throws here.
-            int calId = ChangedCounters.First().Key;
-            int newCounter = ChangedCounters.First().Value;
-            // A calendar not in the current list is skipped, but the change notifications below
-            // are still raised.
-            ICalendarItem ici = CalendarItems.FirstOrDefault((ci => ci.Id == calId));
-            if(ici != null)
+            // Every entry is applied; an empty dictionary changes no counter.
+            foreach (KeyValuePair<int, int> changed in ChangedCounters)
             {
-                ((IReportableCalendarItem)ici).FilledReportsCounter = newCounter;
+                int calId = changed.Key;
+                int newCounter = changed.Value;
+                // A calendar not in the current list is skipped, but the change notifications below
+                // are still raised.
+                ICalendarItem ici = CalendarItems.FirstOrDefault((ci => ci.Id == calId));
+                if(ici != null)
+                {
+                    ((IReportableCalendarItem)ici).FilledReportsCounter = newCounter;
+                }
             }
             // Notifications are posted to the UI thread because the event can arrive from a
             // background thread.
