@@ -59,7 +59,7 @@ namespace MOT.ViewModel.ResourceCalendar
                         LabelTextLayout.row,
                         null)),
                     new ListItem(new LabelText(
-                        new Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentQuantity", "Leave Field"),
+                        new Label(NlsStringUIX.Translate("TaskWorkReportsListOverview_Leave_Field", "Leave Field"),
                             TypographyUtility.TypographyStyle.Paragraph),
                         new TextField(KOHelpers.ToDateTimeString<TaskWorkReportsListOverviewViewModel>(x => x.CalendarItem.End),
                             TypographyUtility.TypographyStyle.Meta),
