@@ -22,6 +22,7 @@ namespace MOT.ViewModel.ResourceCalendar
 
 		private String _type;
 		private CancellationTokenSource cancelationToken;
+		private readonly object workTimesLock = new object();
 
 		public String Type
 		{
@@ -108,6 +109,13 @@ namespace MOT.ViewModel.ResourceCalendar
 			// removes them, so a three-day absence seen in a day view adds only that day's piece.
 			calendarItemsTmp.RemoveAll(x => x.End <= from || x.Begin >= to);
 
+            lock (workTimesLock)
+            {
+                if (cancelationToken != null)
+                {
+                    cancelationToken.Cancel();
+                }
+            }
             CategorizeCalendarItems(calendarItemsTmp);
 
             int[] currentCalendarsIds = currentCalendarItems.Select(e => e.Id).ToArray();
@@ -128,6 +136,8 @@ namespace MOT.ViewModel.ResourceCalendar
                         cancelationToken.Cancel();
                     }
                     cancelationToken = new CancellationTokenSource();
+                    CancellationToken token = cancelationToken.Token;
+                    List<ICalendarItem> workTimesSnapshot = WorkTimes.ToList();
 
                     System.Threading.Tasks.Task.Run(() =>
 			        {
@@ -137,7 +147,7 @@ namespace MOT.ViewModel.ResourceCalendar
                         }
 				        // Passing the token means a later UpdateData or Dispose can stop this
 				        // query.
-				        var qrWorkActivityIdLists =  QrWorkActivityIdList.GetListSynchrounous<QrWorkActivityIdList>(currentCalendarsIds,cancelationToken.Token);
+				        var qrWorkActivityIdLists =  QrWorkActivityIdList.GetListSynchrounous<QrWorkActivityIdList>(currentCalendarsIds,token);
 
                         List<ICalendarItem> workTimesTmp = new List<ICalendarItem>();
 				        if (qrWorkActivityIdLists != null && qrWorkActivityIdLists.Count > 0)
@@ -145,7 +155,7 @@ namespace MOT.ViewModel.ResourceCalendar
 					        // Goes over WorkTimes as set by CategorizeCalendarItems. Items with
 					        // matching events are kept or split into work intervals, and items
 					        // with no matching events are left out of workTimesTmp.
-					        foreach (ICalendarItem elem in WorkTimes)
+					        foreach (ICalendarItem elem in workTimesSnapshot)
 					        {
 						        var StartEndsTimes = qrWorkActivityIdLists.Where(x => x.CalendarId == elem.Id).ToList();
 						        // With exactly one start (status 10) followed by one end (status
@@ -190,8 +200,14 @@ namespace MOT.ViewModel.ResourceCalendar
                             // Replaces the collection and recomputes totals from inside the
                             // background task. This only happens when at least one event was
                             // found.
-                            WorkTimes.ReplaceRange(workTimesTmp);
-                            ComputeTotalTimes();
+                            lock (workTimesLock)
+                            {
+                                if (!token.IsCancellationRequested)
+                                {
+                                    WorkTimes.ReplaceRange(workTimesTmp);
+                                    ComputeTotalTimes();
+                                }
+                            }
 				        }
 				        
 			        }); 
@@ -200,7 +216,10 @@ namespace MOT.ViewModel.ResourceCalendar
             }
 			// Sets the totals from the categorized lists right away. In the day view they are set
 			// again once the background lookup finishes.
-			ComputeTotalTimes();
+			lock (workTimesLock)
+			{
+				ComputeTotalTimes();
+			}
 		}
 
 	    protected override void Dispose(bool disposing)
