@@ -257,8 +257,8 @@ namespace MOT.ViewModel.ResourceStatus
         private EventResult OnConfirm(MEvent ev, EventResult preResult)
         {
             // The offset is worked out only when time zones are shown and a begin date, a begin
-            // time and a zone are all set. Otherwise TimeZoneOffset keeps whatever value it
-            // already holds.
+            // time and a zone are all set. Otherwise TimeZoneOffset stays empty.
+            TimeZoneOffset = null;
             if (ShowTimeZones)
             {
                 if (BeginDate.HasValue)
@@ -334,8 +334,8 @@ namespace MOT.ViewModel.ResourceStatus
             var endDateTime = new DateTime(_beginDate.Value.Year, _beginDate.Value.Month, _beginDate.Value.Day, _endTime.Value.Hour, _endTime.Value.Minute, 0);
             if (!string.IsNullOrEmpty(TimeZoneOffset))
             {
-                beginDateTime.SetOffset(TimeZoneOffset);
-                endDateTime.SetOffset(TimeZoneOffset);
+                beginDateTime = beginDateTime.SetOffset(TimeZoneOffset);
+                endDateTime = endDateTime.SetOffset(TimeZoneOffset);
             }
 
             // Both ends are compared with the device's local current time.
@@ -456,7 +456,10 @@ namespace MOT.ViewModel.ResourceStatus
                 request.StartDate = request.StartDate.Value.SetOffset(TimeZoneOffset);
                 // The end date gets the same offset as the start. In a one-off entry it is
                 // replaced by the start date below.
-                request.EndDate = RepeatUntilDate.Value.SetOffset(TimeZoneOffset);
+                if (RepeatUntilDate.HasValue)
+                {
+                    request.EndDate = RepeatUntilDate.Value.SetOffset(TimeZoneOffset);
+                }
             }
 
             request.StartHour = BeginTime.Value.Hour;
