@@ -169,7 +169,7 @@ namespace MOT.ViewModel.ResourceStatus
                     new Label(NlsStringUIX.Translate("ResourceCalendarItemDetails_WorkTime", "Work time"), TypographyStyle.Paragraph),
                     new TextField()
                     {
-                        KOBind = KOBuilder.Text(KOHelpers.ToDateTimeStringSafe<ResourceStatusViewModel>(x => x.TimeClockWorkTime))
+                        KOBind = KOBuilder.Text(KOHelpers.ToReadableHourMinutes<ResourceStatusViewModel>(x => x.TimeClockWorkTime))
                     }
                 )
             ));
