@@ -98,7 +98,7 @@ namespace MOT.ViewModel.Task
 
             // When a different branch was stored before, reports tied to the new branch's decision
             // are removed for this task.
-            if (keyValue.HasValue && (keyValue ?? 0) != decision.NextNodeId)
+            if (keyValue.HasValue && decision != null && (keyValue ?? 0) != decision.NextNodeId)
             {
                 foreach (var report in decision.Reports.OrEmptyIfNull())
                 {
