@@ -117,6 +117,10 @@ namespace MOT.ViewModel.Task
         /// </summary>
         public virtual EventResult OnAdd(MEvent ev)
         {
+			if (Selected == null)
+			{
+				return null;
+			}
 			MLApplication.MLInstance.MonoService.AddPositionToTask(task.Id, Selected.Id, Duration, PosText);
 			MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNowAsync();
 
