@@ -73,7 +73,7 @@ namespace MOT.ViewModel.Task
 
         /// <summary>
         /// With a selection and ShowNotSelectedTasksMarker true, the selected task's markers are
-        /// added twice, once in each branch, and so count twice in the centre average.
+        /// added once, alongside those of the other tasks, and so count once in the centre average.
         /// </summary>
         public void RebuildMarkers()
         {
@@ -83,7 +83,7 @@ namespace MOT.ViewModel.Task
             {
                 foreach (MTask t in this.Tasks)
                 {
-                    if (this.ShowNotSelectedTasksMarker == true)
+                    if (this.ShowNotSelectedTasksMarker == true && SelectedTask.Id != t.Id)
                     {
                         this.Markers.AddRange(GetMarkerForTask(t));
                     }
