@@ -145,12 +145,12 @@ namespace MOT.ViewModel.Task
                                 // The device lookup runs through ExecuteEvent, and its result only
                                 // reaches the UI in the second delegate, which runs after this
                                 // one.
+                                _locationDevices = null;
                                 MPrintDeviceResponse resDevice = MonoService.Instance.GetprintDevicesByNetLocId(SelNetLocation.Id, MLPrintAttachmentConstants.MAXSEARCHRESULT);
                                 if (resDevice != null && resDevice.List.Count > 0)
                                 {
-                                    // The cached device list is replaced only when the lookup
-                                    // finds devices; an empty result keeps the list from the
-                                    // previous location.
+                                    // The cached device list is filled only when the lookup
+                                    // finds devices; an empty result leaves no cached list.
                                     _locationDevices = new List<MPrintDevice>();
                                     _locationDevices.AddRange(resDevice.List);
 
