@@ -487,7 +487,7 @@ namespace MOT.ViewModel.Task
 
         protected virtual bool IsPositionExecutable(MTaskPosition pos)
         {
-            return !pos.ReadOnly && MTask.Status != TaskStatus.InWork.ToInt();
+            return !pos.ReadOnly && MTask.Status == TaskStatus.InWork.ToInt();
         }
 
         public void OpenForm(string iFormId, string configId, string ownerId, string formType)
