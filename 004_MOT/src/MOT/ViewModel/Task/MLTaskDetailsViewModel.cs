@@ -169,6 +169,7 @@ namespace MOT.ViewModel.Task
         public ObservableRangeCollection<MOT.ViewModel.Forms.Components.UIForm> UIForms { get; set; }
         public ObservableRangeCollection<WebForm> WebForms { get; set; }
         private Dictionary<int, List<MOT.ViewModel.Forms.Components.UIForm>> _formDict;
+        private string _formDictKey;
         private Dictionary<string, MOT.ViewModel.Forms.Components.UIForm> _formCacheDict;
         private Dictionary<string, List<MOT.ViewModel.Forms.Components.UIForm>> _formListCacheDict;
         private Set<String> FuncCallPropertyNotifications;
@@ -417,12 +418,14 @@ namespace MOT.ViewModel.Task
             {
                 return null;
             }
-            // Once filled, _formDict is returned for any type and subtype, so it holds the result
-            // of the first call only.
-            if (_formDict.Any())
+            // Once filled, _formDict is returned only for the same type and subtype; another pair
+            // builds a new dictionary.
+            if (_formDictKey == key && _formDict.Any())
             {
                 return _formDict;
             }
+            _formDict = new Dictionary<int, List<MOT.ViewModel.Forms.Components.UIForm>>();
+            _formDictKey = key;
             // Child forms get this view model under the "PackageOverview" adapter name, and unlike
             // the other getters they are not made read-only.
             Dictionary<string, object> customAdapters = new Dictionary<string, object> { { "PackageOverview", this } };
@@ -533,7 +536,7 @@ namespace MOT.ViewModel.Task
         protected virtual string GetRemainingScheduledTime()
         {
             // Without a scheduled end time, now minus now gives zero remaining.
-            TimeSpan timeSpan = (MTask.ScheduleInfo?.ScheduledInterval.EndTime.Value ?? DateTime.Now) - DateTime.Now;
+            TimeSpan timeSpan = (MTask.ScheduleInfo?.ScheduledInterval.EndTime ?? DateTime.Now) - DateTime.Now;
             int totalMinutes = (int)timeSpan.TotalMinutes;
             // Overdue times are clamped to zero, so a negative span shows as 0 rather than a
             // negative interval.
