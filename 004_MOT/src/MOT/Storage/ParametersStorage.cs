@@ -86,7 +86,10 @@ namespace MOT.Storage
 		{
 			string value;
 			// A missing key yields null.
-			map.TryGetValue(type + key, out value);
+			lock (map)
+			{
+				map.TryGetValue(type + key, out value);
+			}
 			return value;
 		}
 
