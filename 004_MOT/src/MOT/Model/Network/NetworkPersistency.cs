@@ -438,20 +438,21 @@ namespace MOT.Model.Network
       string tableName = NetworkPersistency.NetPersistency.TableNameNetwork;
       Log.Logger.info($"{tableName} >>> Removing by task Id: {taskId} ...");
       MLDatabase db = MLApplication.MLInstance.DB;
+      bool rolledBack = false;
       try
       {
         db.StartTransaction();
         db.ExecSql($"delete from {tableName} where TaskId = {taskId}");       
-        // The finally block commits even after the catch rolled back, so a failure commits after a
-        // rollback.
+        // The finally block commits unless the catch rolled back.
         return;
       }catch (Exception e)
       {
         Log.Logger.warn(e.Message);
+        rolledBack = true;
         db.RollbackTransaction();
         return;
       }
-      finally { db.CommitTransaction(); }
+      finally { if (!rolledBack) db.CommitTransaction(); }
     }
 
 
