@@ -299,7 +299,7 @@ namespace MOT.ViewModel.Delivery
             MaterialMaster = mat,
             MaterialMasterId = mat.Id,
             Positions = new ObservableRangeCollection<MDeliveryLinePosition>(),
-            LineNumber = Enumerable.Max<MDeliveryLine>((IEnumerable<MDeliveryLine>) this.Delivery.DeliveryLines, (Func<MDeliveryLine, int>) (dl => dl.LineNumber)) + 1
+            LineNumber = Enumerable.Max(Enumerable.DefaultIfEmpty(Enumerable.Select<MDeliveryLine, int>((IEnumerable<MDeliveryLine>) this.Delivery.DeliveryLines, (Func<MDeliveryLine, int>) (dl => dl.LineNumber)))) + 1
           };
           ObservableRangeCollection<MDeliveryLine> deliveryLines = this.Delivery.DeliveryLines;
           if (((Collection<MDeliveryLine>) deliveryLines).Count > 0)
