@@ -51,9 +51,9 @@ namespace MOT.ViewModel.Vanstock.New
             MaterialQualificationsList = MLApplication.MLInstance.LOVManager.GetLov("MATERIAL_QUALIFICATION", "USAGE", new LovParameters());
             if (VanstockManager.Instance.Vanstock == null)
             {
-                MaterialQualificationsList.RemoveAll(x => x.Code.StartsWith("V"));
+                MaterialQualificationsList?.RemoveAll(x => x.Code.StartsWith("V"));
             }
-            _selectedMaterialQualification = new MaterialQualification(MaterialQualificationsList.FirstOrDefault()?.Code);
+            _selectedMaterialQualification = new MaterialQualification(MaterialQualificationsList?.FirstOrDefault()?.Code);
             StorageLocations = MLApplication.MLInstance.LogisticsManager.GetStorageLocations(null, true);
             _selectedLocationId = VanstockManager.Instance.Vanstock?.Id ?? StorageLocations.FirstOrDefault()?.Id ?? -1;
 
