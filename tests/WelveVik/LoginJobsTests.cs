@@ -172,12 +172,13 @@ namespace Tests.WelveVik
 		}
 
 		// M32: the user multi, logged in with TECHNICIAN, switches to DISPATCHER: the program logs
-		// in again with it (doLogin) and the stand-in's session takes the new profile.
+		// in again with it (doLogin) and the stand-in's session takes the new profile. Switch
+		// pressed before a profile is chosen does nothing.
 		[Fact]
 		public void SwitchProfileLogsInWithTheOtherProfile()
 		{
 			var facts = program.Run(GetType(), nameof(SwitchProfile));
-			Assert.Equal(new[] { "profiles: TECHNICIAN, DISPATCHER", "profile: DISPATCHER, menu: True" }, facts.Skip(1));
+			Assert.Equal(new[] { "profiles: TECHNICIAN, DISPATCHER", "none chosen: SwitchProfileViewModel", "profile: DISPATCHER, menu: True" }, facts.Skip(1));
 			var token = facts[0].Substring("session: ".Length);
 			Assert.Equal("DISPATCHER", program.Server.Store.Scalar("select profile from sessions where token = @token", new { token }));
 		}
@@ -393,6 +394,9 @@ namespace Tests.WelveVik
 				Call(page, "NotifyKnockoutReady");
 				WaitFor(() => vm.Profiles.Count == 2);
 				Fact("profiles: " + string.Join(", ", vm.Profiles));
+				Click(page, "switch", "SwitchCommand");
+				NoDialog();
+				Fact("none chosen: " + Screen());
 				Enter(page, "profile", "NewProfile", "DISPATCHER");
 				Click(page, "switch", "SwitchCommand");
 				Settled();

@@ -265,12 +265,14 @@ namespace Tests.WelveVik
 		// M6: the synchronised agenda shows the planned calendar that the login's calendar sync
 		// stored (CAL: the work days and the additional calendar of yesterday to a week ahead), a day
 		// with its one filled report counted once; the details of a day come from that local copy,
-		// with its report template.
+		// with its report template, on a page whose Info IDC binding keeps its line breaks as script
+		// escapes. A week four weeks ahead, with no planned day, lists none of them.
 		[Fact]
 		public void SynchronizedAgendaShowsTheStoredCalendar()
 		{
 			var facts = program.Run(GetType(), nameof(SynchronizedAgenda));
-			Assert.Equal(new[] { "agenda: 500 Field service, 501 Field service, 502 Field service, 503 Training, 504 On-call duty", "filled reports of 500: 1", "details of 500: 10,30,40,20, fill report: True" }, facts);
+			Assert.Equal(new[] { "agenda: 500 Field service, 501 Field service, 502 Field service, 503 Training, 504 On-call duty", "filled reports of 500: 1", "details of 500: 10,30,40,20, fill report: True",
+				"details page: Info IDC line breaks as escapes: True", "four weeks ahead: " }, facts);
 		}
 
 		private static void SynchronizedAgenda()
@@ -281,10 +283,16 @@ namespace Tests.WelveVik
 			WaitFor(() => vm.CurrentCalendarInterval != null);
 			Fact("agenda: " + string.Join(", ", vm.CalendarItems.Where(c => c.Id < 510).OrderBy(c => c.Id).Select(c => c.Id + " " + c.Title)));
 			Fact("filled reports of 500: " + ((global::MOT.Sql.calendar.IReportableCalendarItem)vm.CalendarItems.Single(c => c.Id == 500)).FilledReportsCounter);
-			Opened("/resource/CalendarItemDetails.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(500)"));
+			var detailsPage = Opened("/resource/CalendarItemDetails.html", () => Call(page, "bindKoObservable", "item", "OnCalendarItemClick(500)"));
 			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
 			WaitFor(() => Stamps(details) != "");
 			Fact("details of 500: " + Stamps(details) + ", fill report: " + details.FillReportCommand.IsVisible);
+			var address = System.Text.RegularExpressions.Regex.Match(Script("addScreen('" + detailsPage + "'").Last(), @"addScreen\('[^']+','([^']+)'").Groups[1].Value;
+			Fact("details page: Info IDC line breaks as escapes: " + (Browser.LoadFrame(address + "?page_id=" + detailsPage) ?? "").Contains(@"replace(/\r\n|\r/g"));
+			var later = System.DateTime.Today.AddDays(28);
+			Call(page, "bindKoObservable", "view", "OnViewChanged(week," + later.ToString("yyyy-MM-dd") + ")");
+			WaitFor(() => vm.CurrentCalendarInterval.EndTime > later);
+			Fact("four weeks ahead: " + string.Join(", ", vm.CalendarItems.Select(c => c.Id)));
 		}
 
 		// M30: a new absence request whose end comes before its begin gets the program's own answer
