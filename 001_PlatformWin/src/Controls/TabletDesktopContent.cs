@@ -74,7 +74,7 @@ namespace Platform_Win.Controls
         /// </summary>
         void IScreenStackListener.Invalidated(ScreenStack stack)
         {
-            (layoutEngine ??= new TabletDesktopContentLayoutEngine()).ResetDimensions();
+            ((TabletDesktopContentLayoutEngine)LayoutEngine).ResetDimensions();
             this.PerformLayout();
         }
 
@@ -260,7 +260,7 @@ namespace Platform_Win.Controls
 
                 container.Content.BringToFront();
 
-                (layoutEngine ??= new TabletDesktopContentLayoutEngine()).SetChildsVisibilityProperties(this);
+                ((TabletDesktopContentLayoutEngine)LayoutEngine).SetChildsVisibilityProperties(this);
             }
             finally
             {

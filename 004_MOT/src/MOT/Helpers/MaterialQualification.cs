@@ -20,13 +20,9 @@ namespace MOT.Helpers
             if (qualification != null)
             {
                 _qualification = qualification;
-                // Throws on an invalid format, so a bad string fails construction.
-                computeMultiple(qualification);
             }
-            else
-            {
-                computeMultiple(_qualification);
-            }
+            // Throws on an invalid format, so a bad string fails construction.
+            computeMultiple(_qualification);
         }
 
         public string Qualification

@@ -113,14 +113,14 @@ namespace MOT.Messaging
 				// The next sync date is pulled back by twice the paging time, so rows changed on
 				// the server while the pages were read are fetched again. Example: newest change
 				// at 10:00:00.000 and 300 ms of paging give 09:59:59.400.
-				if (queriesRes.Conversations.Any(c => c.MAX_ITEM_UPDATE_DT.HasValue))
+				// Conversations without MAX_ITEM_UPDATE_DT are skipped by Max; with none dated the
+				// date is not moved.
+				DateTime? newest = queriesRes.Conversations.Max(c => c.MAX_ITEM_UPDATE_DT);
+				if (newest.HasValue)
 				{
-					// Max reads MAX_ITEM_UPDATE_DT.Value only for conversations that have that date;
-					// the others are skipped.
 					MLApplication.MLInstance.MOTModel.SynchronizationManager
 						.RefreshSynchronizationDate(Conversation,
-							queriesRes.Conversations.Where(c => c.MAX_ITEM_UPDATE_DT.HasValue).Max(c => c.MAX_ITEM_UPDATE_DT.Value)
-								.AddMilliseconds(-queriesRes.ConversationElapsedMsec * 2));
+							newest.Value.AddMilliseconds(-queriesRes.ConversationElapsedMsec * 2));
 				}
 
 				// Item dates are recorded after the conversation date, and only when items came

@@ -61,7 +61,7 @@ namespace MOT.Synchronization
                     // Poll interval is read from the stored parameter in seconds on every pass, so
                     // changes apply without a restart; without it, 60 seconds, e.g. a value of 5
                     // gives 5000 ms.
-                    PollMSecs = !p.IsNullOrEmpty() && int.TryParse(Convert.ToString(p), out var pollSecs) ? pollSecs * 1000 : 60 * 1000;
+                    PollMSecs = int.TryParse(p, out var pollSecs) ? pollSecs * 1000 : 60 * 1000;
                     // Waiting on the token makes Stop end the delay at once with an
                     // OperationCanceledException.
                     Task.Delay(PollMSecs).Wait(cts.Token);

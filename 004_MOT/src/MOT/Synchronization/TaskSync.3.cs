@@ -291,7 +291,7 @@ namespace MOT.Synchronization
 						{
 							foreach (int taskId in changed.Keys)
 							{
-								MLApplication.MLInstance.ReportManager.Changed(changed[taskId], taskId, tplTaskDict.Values.First(t => t.Id == taskId).TaskAllocId);
+								MLApplication.MLInstance.ReportManager.Changed(changed[taskId], taskId, tplTaskDict[taskId].TaskAllocId);
 							}
 						}, true);
 					}

@@ -44,9 +44,9 @@ namespace MOT.Utils
         /// </summary>
         public static String ToTwoDigit(Decimal x)
         {
-            // "0.00" has no group separators, so only the decimal separator becomes a dot, e.g.
-            // "1234,50" becomes "1234.50".
-            return string.Format("{0:0.00}", x).Replace(",", ".");
+            // As ToDotString: "0.00" has no group separators, so only the decimal separator
+            // becomes a dot, e.g. "1234,50" becomes "1234.50".
+            return ToDotString(x);
         }
         public static String ToDotString(Decimal x)
         {

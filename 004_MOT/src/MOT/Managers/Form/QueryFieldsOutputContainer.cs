@@ -191,10 +191,7 @@ namespace MOT.Managers.Form
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            if (FieldsOutput == null)
-                return Enumerable.Empty<KeyValuePair<string, object>>().GetEnumerator();
-
-            return FieldsOutput.FieldMap.GetEnumerator();
+            return ((IEnumerable<KeyValuePair<string, object>>)this).GetEnumerator();
         }
     }
 }

@@ -476,11 +476,10 @@ namespace MOT.ViewModel.AvailabilityCheck
 
         public void OpenAdditionalMaterialInfos(int id)
         {
-            if (MaterialMaster.Equals(SelectedMaterialQualificationCode))
-                SetSelectedMaterialId(id);
             AdditionalMaterialInfosViewModel vm;
             if (MaterialMaster.Equals(SelectedMaterialQualificationCode))
             {
+                SetSelectedMaterialId(id);
                 var selectedMaterialSummary = AllMaterials.FirstOrDefault(x => x.Id == id);
                 // Throws if the id is not in AllMaterials, because FirstOrDefault then returns
                 // null.

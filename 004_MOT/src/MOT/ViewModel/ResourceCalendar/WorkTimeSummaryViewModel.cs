@@ -129,12 +129,8 @@ namespace MOT.ViewModel.ResourceCalendar
 			        ComputeTotalTimes();
                     return;
                 }else{
-                    // Cancels the lookup from any earlier call first, so a slow older request does
-                    // not keep running and its token is replaced before the new task starts.
-                    if (cancelationToken != null)
-                    {
-                        cancelationToken.Cancel();
-                    }
+                    // The lookup of any earlier call was cancelled above, so a slow older request does
+                    // not keep running; its token is replaced before the new task starts.
                     cancelationToken = new CancellationTokenSource();
                     CancellationToken token = cancelationToken.Token;
                     List<ICalendarItem> workTimesSnapshot = WorkTimes.ToList();

@@ -552,24 +552,9 @@ namespace MOT.ViewModel.Forms.Components
             return addedRows;
         }
 
-        private List<MFormColumnData> CreateColumnData()
+        private List<MFormColumnData> CreateColumnData(UITableRow data = null)
         {
             var rowData = new List<MFormColumnData>();
-            for (int idx = 0; idx < Columns.Count(); idx++)
-            {
-                var col = new MFormColumnData();
-                col.DefaultValue = Columns[idx].Field.DefaultValue;
-                col.ColumnName = this.Columns[idx].Name;
-                rowData.Add(col);
-            }
-            return rowData;
-        }
-
-        private List<MFormColumnData> CreateNewRowData(UITableRow data = null)
-        {
-            var rowData = new List<MFormColumnData>();
-            var myTable = this.Field as MFormTable;
-
             for (int idx = 0; idx < Columns.Count(); idx++)
             {
                 var col = new MFormColumnData();
@@ -579,6 +564,13 @@ namespace MOT.ViewModel.Forms.Components
 
                 rowData.Add(col);
             }
+            return rowData;
+        }
+
+        private List<MFormColumnData> CreateNewRowData(UITableRow data = null)
+        {
+            var rowData = CreateColumnData(data);
+            var myTable = this.Field as MFormTable;
 
             var d = new MFormTableRowData();
             d.Data = rowData;

@@ -24,14 +24,7 @@ namespace MOT.Communication.Datatypes.Task
                 {
                     MOT.Storage.OM.MaterialMaster dbmaster = MOT.MLApplication.MLInstance.MaterialMasterManager.FindByMaterialKey(MaterialKey);
                     // When the key is not found, null is returned.
-                    if (dbmaster != null)
-                    {
-                        _materialMaster = dbmaster.Value;
-                    }
-                    else
-                    {
-                        _materialMaster = null;
-                    }
+                    _materialMaster = dbmaster?.Value;
                 }
                 return _materialMaster;
             }

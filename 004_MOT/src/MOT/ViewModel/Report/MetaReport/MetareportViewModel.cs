@@ -35,8 +35,6 @@ namespace MOT.ViewModel.Report.MetaReport
 
         private Dictionary<string, object> _prefill = null;
 
-        private readonly HashSet<MetaReportScreenViewModel> _cascadePath = new HashSet<MetaReportScreenViewModel>();
-
         #endregion Members(Metareport)
 
         #region Properties(Metareport)
@@ -638,7 +636,7 @@ namespace MOT.ViewModel.Report.MetaReport
         /// unknown screen names, count as valid. Reaching a screen already on the current link path
         /// throws to stop endless recursion.
         /// </summary>
-        private bool validateLinkCascade(LinkMetaReportField link, MetaReportScreenViewModel first = null)
+        private bool validateLinkCascade(LinkMetaReportField link, HashSet<MetaReportScreenViewModel> path = null)
         {
             if (link.Disabled || link.IsEmpty())
             {
@@ -651,19 +649,12 @@ namespace MOT.ViewModel.Report.MetaReport
                 Logger.error("Metareport screen " + link.MMetaReportField.DefaultValue + " not found in metareport screens definition");
                 return true;
             }
-            // On the outer call first is null, so the path starts empty; a screen already on the
-            // path means the links loop back.
-            if (first == null)
-            {
-                _cascadePath.Clear();
-            }
-            if (!_cascadePath.Add(screen))
+            // The outer call starts an empty path; a screen already on the path means the links
+            // loop back.
+            path = path ?? new HashSet<MetaReportScreenViewModel>();
+            if (!path.Add(screen))
             {
                 throw new Exception("Cycle detected on screen " + screen.MMetaReportScreen.Name);
-            }
-            if (first == null) 
-            { 
-                first = screen;
             }
 
             foreach (var field in screen.Fields)
@@ -671,7 +662,7 @@ namespace MOT.ViewModel.Report.MetaReport
                 var l = field as LinkMetaReportField;
                 if (l != null)
                 {
-                    if (validateLinkCascade(l, first))
+                    if (validateLinkCascade(l, path))
                         continue;
                     return false;
                 }
@@ -679,7 +670,7 @@ namespace MOT.ViewModel.Report.MetaReport
                     return false;
             }
 
-            _cascadePath.Remove(screen);
+            path.Remove(screen);
             return true;
         }
 
