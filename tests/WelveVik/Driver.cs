@@ -89,6 +89,13 @@ namespace Tests.WelveVik
 			return Tuple.Create(match.Groups[1].Value, match.Groups[2].Value);
 		}
 
+		/// <summary>The page that the desktop page's frame of that page id loads (addScreen, setMenu).</summary>
+		public static string Frame(string pageId)
+		{
+			var shown = Script("").Last(s => (s.StartsWith("addScreen(") || s.StartsWith("setMenu(")) && s.Contains(pageId));
+			return Browser.LoadFrame(System.Text.RegularExpressions.Regex.Match(shown, @"\('[^']+','([^']+)'").Groups[1].Value + "?page_id=" + pageId) ?? "";
+		}
+
 		public static string[] Script(string start)
 		{
 			lock (Browser.ExecutedScripts)

@@ -301,13 +301,6 @@ namespace Tests.WelveVik
 			return string.Join(", ", groups.SelectMany(g => g[row.Groups[1].Value]).Select(t => t["Id"] + " " + t.SelectToken(row.Groups[2].Value)).OrderBy(r => r));
 		}
 
-		/// <summary>The page that the desktop page's frame of that page id loads (addScreen, setMenu).</summary>
-		private static string Frame(string pageId)
-		{
-			var shown = Script("").Last(s => (s.StartsWith("addScreen(") || s.StartsWith("setMenu(")) && s.Contains(pageId));
-			return Browser.LoadFrame(System.Text.RegularExpressions.Regex.Match(shown, @"\('[^']+','([^']+)'").Groups[1].Value + "?page_id=" + pageId) ?? "";
-		}
-
 		private static void ChangePassword()
 		{
 			LoggedIn();

@@ -287,8 +287,7 @@ namespace Tests.WelveVik
 			var details = (global::MOT.ViewModel.ResourceCalendar.CalendarItemDetailsViewModel)Stack.Last.Model;
 			WaitFor(() => Stamps(details) != "");
 			Fact("details of 500: " + Stamps(details) + ", fill report: " + details.FillReportCommand.IsVisible);
-			var address = System.Text.RegularExpressions.Regex.Match(Script("addScreen('" + detailsPage + "'").Last(), @"addScreen\('[^']+','([^']+)'").Groups[1].Value;
-			Fact("details page: Info IDC line breaks as escapes: " + (Browser.LoadFrame(address + "?page_id=" + detailsPage) ?? "").Contains(@"replace(/\r\n|\r/g"));
+			Fact("details page: Info IDC line breaks as escapes: " + Frame(detailsPage).Contains(@"replace(/\r\n|\r/g"));
 			var later = System.DateTime.Today.AddDays(28);
 			Call(page, "bindKoObservable", "view", "OnViewChanged(week," + later.ToString("yyyy-MM-dd") + ")");
 			WaitFor(() => vm.CurrentCalendarInterval.EndTime > later);
