@@ -123,15 +123,15 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
 
     protected virtual bool IsStartWorkVisible()
     {
-        // Start work needs the workflow transition first; after that it is shown for
-        // geolocation-relevant tasks in any status, and for other tasks only once the trip has
+        // Start work needs the workflow transition first; after that it is shown for tasks whose
+        // geolocation is not relevant in any status, and for other tasks only once the trip has
         // started.
         if (!MLApplication.MLInstance.MOTModel.TaskModel.TaskFSM.ContainsTransition(MTask.Status, TaskStatus.InWork.ToInt(), "StartTask"))
         {
             return false;
         }
 
-        if (MTask.GeolocationRelevant)
+        if (MTask.GeolocationNotRelevant)
         {
             return true;
         }
@@ -265,8 +265,8 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
         bool statusInWorkOrRestored = MTask.Status == TaskStatus.InWork.ToInt() ||
                                       MTask.Status == TaskStatus.Restored.ToInt();
 
-        // TimeInfo is read without a null check here, unlike in IsStartRemoteWorkVisible.
-        if (statusInWorkOrRestored && MTask.TimeInfo.RemoteWork)
+        // A null time info counts as not in remote work, as in IsStartRemoteWorkVisible.
+        if (statusInWorkOrRestored && MTask.TimeInfo != null && MTask.TimeInfo.RemoteWork)
         {
             return true;
         }
