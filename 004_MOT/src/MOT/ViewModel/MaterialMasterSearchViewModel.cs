@@ -318,9 +318,8 @@ namespace MOT.ViewModel
         }
 
         /// <summary>
-        /// The activity screen is hidden on every path: no result, after navigating, or on
-        /// cancellation. The catch only covers code that runs before Task.Run returns, not
-        /// exceptions inside the task.
+        /// The activity screen is hidden on every path: no result, a failed lookup, after
+        /// navigating, or on cancellation.
         /// </summary>
         public void SelectSubstitution(int matId)
         {
@@ -333,7 +332,17 @@ namespace MOT.ViewModel
                 System.Threading.Tasks.Task.Run(() =>
                 {
 
-                    var vm = CreateSubstitutionsResultViewModel(matId, ct);
+                    SubstitutionsResultViewModel vm;
+                    try
+                    {
+                        vm = CreateSubstitutionsResultViewModel(matId, ct);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.error(ex);
+                        MLApplication.MLInstance.PostponeExecuteInUI(() => MApplication.Instance.Platform.HideActivityScreen());
+                        return;
+                    }
                     if (vm == null)
                     {
                         MLApplication.MLInstance.PostponeExecuteInUI(() =>

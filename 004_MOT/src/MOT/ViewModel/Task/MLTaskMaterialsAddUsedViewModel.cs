@@ -416,10 +416,9 @@ namespace MOT.ViewModel.Task
                         this.UnusedMaterials.Clear();
                         return;
                     }
-                    // The fixed seed makes every remote search produce the same Id sequence, so
-                    // Ids given to rows are stable across refreshes but carry no link to real
-                    // inventory records.
-                    Random rnd = new Random(int.MaxValue);
+                    // An unseeded generator gives each remote search its own Id sequence; the Ids
+                    // carry no link to real inventory records.
+                    Random rnd = new Random();
                     // Remote results are wrapped as synthetic Inventory rows with quantity 1 so
                     // the same list, selection and OK path serve both local and remote search; the
                     // Id only lets SetSelectedUnusedMaterialId find the row again.
@@ -436,7 +435,7 @@ namespace MOT.ViewModel.Task
             InventorySearchFilter isf = new InventorySearchFilter()
             {
                 Filter = this.SearchFilter,
-                InventorySearchFilterType = InventorySearchFilterType.All
+                InventorySearchFilterType = this.SelectedSearchType?.InventorySearchFilterType ?? InventorySearchFilterType.All
             };
 
             List<Inventory> matlist = this.GetLocalUnusedMaterials(isf);
@@ -474,7 +473,16 @@ namespace MOT.ViewModel.Task
             xcs.AddMenuElement(_cancelCommand);
 
             if (FavouriteEnabled)
+            {
+                if (_configureFavourite == null)
+                {
+                    _configureFavourite = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterialsAddUsedViewModel.Configure", "Configure"), null)
+                    {
+                        OnEvent = { OnEventPre = configureFavourite }
+                    };
+                }
                 xcs.AddMenuElement(_configureFavourite);
+            }
         }
 
         protected virtual SubstitutionsResultViewModel CreateSubstitutionsResultViewModel(int matId, CancellationToken? ct)
@@ -499,7 +507,17 @@ namespace MOT.ViewModel.Task
                 // hiding the activity screen, is posted back to the UI.
                 System.Threading.Tasks.Task.Run(() =>
                 {
-                    SubstitutionsResultViewModel vm = CreateSubstitutionsResultViewModel(matId, ct);
+                    SubstitutionsResultViewModel vm;
+                    try
+                    {
+                        vm = CreateSubstitutionsResultViewModel(matId, ct);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.error(ex);
+                        MLApplication.MLInstance.PostponeExecuteInUI(() => MApplication.Instance.Platform.HideActivityScreen());
+                        return;
+                    }
                     if (vm == null)
                     {
                         MLApplication.MLInstance.PostponeExecuteInUI(() => MApplication.Instance.Platform.HideActivityScreen());
