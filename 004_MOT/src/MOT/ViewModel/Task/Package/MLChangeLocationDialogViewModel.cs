@@ -80,8 +80,8 @@ namespace MOT.ViewModel.Task.Package
         public void SetSelectedEntry(string locationName)
         {
             // Matches by exact name and takes the first hit, so duplicate names always select the
-            // earliest one; an entry with a null Location throws here.
-            SelectedEntry = Locations.FirstOrDefault(x => x.Location.LocationName == locationName);
+            // earliest one; the entry's own name is compared, so a null Location is allowed.
+            SelectedEntry = Locations.FirstOrDefault(x => x.LocationName == locationName);
         }
 
         #region IXDialogMenuCommandProvider interface
