@@ -187,6 +187,25 @@ namespace MOT.ViewModel.Task.Package
                 }
             }
         }
+        private void UnsubscribeTask(MTask task)
+        {
+            task.PropertyChanged -= OnTaskPropertyChanged;
+            if (task.Children != null)
+            {
+                foreach (MTask t2 in task.Children)
+                {
+                    t2.PropertyChanged -= OnTaskPropertyChanged;
+                    if (t2.Positions != null)
+                    {
+                        foreach (MTaskPosition p in t2.Positions)
+                        {
+                            p.PropertyChanged -= OnTaskPropertyChanged;
+                        }
+                    }
+                }
+            }
+        }
+
         private void UpdateActualPosition()
         {
             if (MTask.IsChild)
@@ -215,6 +234,7 @@ namespace MOT.ViewModel.Task.Package
             if (ActualLocation.IsNullOrEmpty())
             {
                 HandleActualLocationNullCase(ref selectedLocationInfo);
+                SelectedLocation = selectedLocationInfo?.Location;
             }
             else
             {
@@ -286,6 +306,10 @@ namespace MOT.ViewModel.Task.Package
         }
         public void Update(MTask t)
         {
+            if (MTask != null)
+            {
+                UnsubscribeTask(MTask);
+            }
             MTask = t;
 
             LoadLocation();
@@ -311,8 +335,8 @@ namespace MOT.ViewModel.Task.Package
             RebuildTaskAtLocation();
             #endregion
 
-            // Handlers are added on every Update but never removed here, so each further Update on
-            // the same task adds another subscription; Dispose removes the handlers.
+            // Handlers of the previous task are removed at the start of Update before these are
+            // added; Dispose removes the handlers.
             MTask.PropertyChanged += OnTaskPropertyChanged;
 
             if (MTask.Children != null)
@@ -655,7 +679,7 @@ namespace MOT.ViewModel.Task.Package
 
         public void OnOpenPackageLocationDetails(string locationName)
         {
-            SetSelectedLocationByName(locationName);
+            SelectedLocation = Locations.FirstOrDefault(x => x.Location.LocationName == locationName)?.Location;
             RebuildTaskAtLocation();
 
             var package_details = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/package/PackageLocationDetails.html", this);
