@@ -209,8 +209,8 @@ namespace MOT.ViewModel.Task.Services
         protected virtual PerformedService CreateTaskServiceMaster(ServiceMaster serviceMaster)
         {
             // _task.Id is read without a null check, so this path needs a task even in preventive
-            // mode. The quantity passed is always 1, not the Quantity property.
-            var taskSvc = TaskServiceStorage.Instance.CreatePerformedService(_task.Id, serviceMaster, 1);
+            // mode. The quantity passed is the Quantity property.
+            var taskSvc = TaskServiceStorage.Instance.CreatePerformedService(_task.Id, serviceMaster, Quantity);
           
             // Subscribers see the service before RegisterTaskServiceMasterInTask sets its task id
             // and stores it.
@@ -223,7 +223,7 @@ namespace MOT.ViewModel.Task.Services
         {
             var taskSvc = CreateTaskServiceMaster(serviceMaster);
 
-            taskSvc.Quantity = 1;
+            taskSvc.Quantity = Quantity;
             taskSvc.TaskId = _task.Id;
             TaskServiceStorage.Instance.Store(taskSvc);
 
