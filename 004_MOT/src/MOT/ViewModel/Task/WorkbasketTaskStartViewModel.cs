@@ -207,8 +207,8 @@ namespace MOT.ViewModel.Task
                 this.Time = now.AddDays(1);
             }
 
-            // CurrentResourceCalendar is used here without a null check, unlike in the setters.
-            if (MLApplication.MLInstance.ResourceModel.CurrentResourceCalendar.Period.EndTime != null && this.Time > MLApplication.MLInstance.ResourceModel.CurrentResourceCalendar.Period.EndTime)
+            // Without a current resource calendar there is no end time to check against.
+            if (MLApplication.MLInstance.ResourceModel.CurrentResourceCalendar != null && MLApplication.MLInstance.ResourceModel.CurrentResourceCalendar.Period.EndTime != null && this.Time > MLApplication.MLInstance.ResourceModel.CurrentResourceCalendar.Period.EndTime)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("Time_not_available_in_calendar", "Sorry time not available in your calendar, please reduce it"), MessageType.Info);
 
