@@ -83,10 +83,15 @@ namespace EvveTra.ViewModel.TaskAppointment
 
         /// <summary>
         /// Specialised slots come from a separate service call that has no resource-constraint
-        /// flag. SlotType must parse as an integer, or int.Parse throws.
+        /// flag. SlotType must parse as an integer, or int.Parse throws; with no slot type there
+        /// are no slots to search.
         /// </summary>
         protected override List<MAppointmentSlot> getSlots()
         {
+            if (SlotType == null)
+            {
+                return null;
+            }
             if (SpecializedResourceConstrained)
             {
             return EvveTraApplication.EvveTraInstance.MonoServiceEvveTra.GetPlanningAppointmentsForSpecialisedSE(Task.Id, From, To, int.Parse(SlotType));

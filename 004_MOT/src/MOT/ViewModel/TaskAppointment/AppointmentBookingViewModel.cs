@@ -124,7 +124,12 @@ namespace MOT.ViewModel.TaskAppointment
 
         protected virtual List<MAppointmentSlot> getSlots()
         {
-            // SlotType is parsed as an int, so it must hold a numeric code.
+            // SlotType is parsed as an int, so it must hold a numeric code. With no slot type there
+            // are no slots to search.
+            if (SlotType == null)
+            {
+                return null;
+            }
             return MLApplication.MLInstance.MonoService.GetPlanningAppointments(Task.Id, From, To, int.Parse(SlotType), ResourceConstrained, null);
         }
 
