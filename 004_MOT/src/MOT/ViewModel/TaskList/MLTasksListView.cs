@@ -21,7 +21,7 @@ namespace MOT.ViewModel.TaskList
         public MLTasksListView() : base()
         {
             // Include the converters (i.e. getRow1(), getRow2(), SelectTask(), etc.)
-            HeaderExt = "<script src='http://static.example/js/converters.js'></script>";
+            HeaderExt = "<script src='https://static.example/js/converters.js'></script>";
         }
 
         public override void SetJSFilePath()
