@@ -430,21 +430,18 @@ namespace MOT.ViewModel.TaskList
                 return null;
             }
 
-            // The list is cleared even when no sort code is chosen, so an empty selection yields
+            // The group is created even when no sort code is chosen, so an empty selection yields
             // one empty group.
-            ViewListItemSource.Clear();
+            defgrps.Add(new TaskListGrouping(new DateTime(0), GroupingBy.Date));
             if (!String.IsNullOrEmpty(SortingSelected))
             {
                 var tasks = GetPlannableTask();
                 MLog.Logger.info($"{this}.LoadPlannableTaskBack: retrieved #{tasks?.Count} tasks");
                 if (tasks != null && tasks.Any())
                 {
-                    ViewListItemSource.AddRange(tasks);
+                    defgrps[0].Tasks.AddRange(tasks);
                 }
             }
-
-            defgrps.Add(new TaskListGrouping(new DateTime(0), GroupingBy.Date));
-            defgrps[0].Tasks.AddRange(ViewListItemSource);
 
             return EventResult.OK(defgrps);
         }
@@ -480,6 +477,11 @@ namespace MOT.ViewModel.TaskList
         protected virtual void LoadPlannableTaskPost(MEvent ev, EventResult backResult)
         {
             var defgrps = backResult.ResultValue as List<TaskListGrouping>;
+            if (defgrps != null && defgrps.Any() && ViewListItemSource != null)
+            {
+                ViewListItemSource.Clear();
+                ViewListItemSource.AddRange(defgrps[0].Tasks);
+            }
             UpdateItemSource(defgrps);
         }
 
@@ -988,10 +990,13 @@ namespace MOT.ViewModel.TaskList
             RebuildData();  // issue#88:8609, to update task list after a scheduling
 
             // ==> makes the timer to check when the active task appears
+            if (selfDispatchedActiveTaskTimer != null) {
+                selfDispatchedActiveTaskTimer.Stop();
+                selfDispatchedActiveTaskTimer.Tick -= OnSelfDispatchedTaskCheck;
+            }
             selfDispatchedActiveTaskTimer = new Timer(2 * 1000);
-            // The task id travels in Tag and is cast back to int on each tick. Because the timer
-            // is periodic and never stops itself, OpenActiveTask is called on every tick for as
-            // long as that task stays active.
+            // The task id travels in Tag and is cast back to int on each tick. The timer is
+            // periodic and stops once that task has become active and OpenActiveTask is called.
             selfDispatchedActiveTaskTimer.Tag = task.Id;
             selfDispatchedActiveTaskTimer.Tick += OnSelfDispatchedTaskCheck;
             selfDispatchedActiveTaskTimer.Periodic = true;
@@ -1009,6 +1014,7 @@ namespace MOT.ViewModel.TaskList
             var selfDispatchedTaskId = (int) te.Tag;    // convert from the param 'tag' initialized above
             var task = MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask; // check if some active task comes along 
             if(task != null && task.Id == selfDispatchedTaskId) {
+                selfDispatchedActiveTaskTimer.Stop();
                 MLApplication.MLInstance.OpenActiveTask();
             }
         }
