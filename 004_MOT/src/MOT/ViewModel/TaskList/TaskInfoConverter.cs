@@ -73,7 +73,7 @@ namespace MOT.ViewModel.TaskList
             if (task.FieldMap != null)
             {
                 object fieldValue = null;
-                taskInfo.FieldMap.Add("ProjectId", task.FieldMap.TryGetValue("ProjectId", out fieldValue) ? fieldValue?.ToString() : "aaa");
+                taskInfo.FieldMap.Add("ProjectId", task.FieldMap.TryGetValue("ProjectId", out fieldValue) ? fieldValue?.ToString() : null);
             }
             
             taskInfo.FieldMap.Add("TaskTemplateColor", task.TaskTemplateColor);
