@@ -312,7 +312,7 @@ namespace MOT.ViewModel
                 {
                     // Positions without their own execution fall back to the task's execution
                     // location, so they all share one entry.
-                    if (!values.TryGetValue(t.ExecutionLocation?.LocationName, out lI))
+                    if (!values.TryGetValue(MTaskPosExecution.CalculateLocationKey(t.ExecutionLocation), out lI))
                     {
                         MTaskPosExecution mTaskPosExecution = new MTaskPosExecution
                         {
