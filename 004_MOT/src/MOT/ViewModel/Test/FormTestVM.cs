@@ -130,11 +130,17 @@ namespace MOT.ViewModel.Test
         private void IsValidForm(object userdata)
         {
             // Needs a form shown first; until then uiFormModel is null.
+            if (uiFormModel == null) return;
             uiFormModel.IsValid(true);
         }
 
         private void OnSaveForm(object userdata)
         {
+            if (uiFormModel == null)
+            {
+                MLApplication.MLInstance.ShowMessage(this.Form.Form.FormLabel, "Cannot save the form", MessageType.Warn);
+                return;
+            }
             MForm form = uiFormModel.Submit();
             // If the form's save script fails, nothing is sent to the server.
             if (!uiFormModel.ExecJsSaveScript())
