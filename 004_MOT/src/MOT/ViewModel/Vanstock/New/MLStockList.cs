@@ -114,8 +114,8 @@ namespace MOT.ViewModel.Vanstock.New
                 {
                     sType.Returned = sType.Returned || destinationStockType.Returned;
                     sType.Defective = sType.Defective || destinationStockType.Defective;
-                    // Used is set from the destination's Defective flag, not from its Used flag.
-                    sType.Used = sType.Used || destinationStockType.Defective;
+                    // Used is set from the destination's Used flag and also from its Defective flag.
+                    sType.Used = sType.Used || destinationStockType.Used || destinationStockType.Defective;
                 }
 
                 // Collects the distinct effective stock types; the chooser derives direction and
