@@ -239,6 +239,11 @@ namespace MOT.ViewModel.Vanstock.Old
                 // The fetched list replaces the current contents rather than being appended.
                 Materials.Set(matlist);
             }
+            catch (Exception ex)
+            {
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"),
+                    ex.Message, MessageType.Error);
+            }
             finally
             {
                 MLApplication.Instance.Platform.HideActivityScreen();
@@ -298,13 +303,13 @@ namespace MOT.ViewModel.Vanstock.Old
             ReasonsList = MLApplication.MLInstance.LOVManager.GetLov("INVENTORY", "INVENTORY_ADJUSTMENT", true);
 
             MOT.Storage.OM.Vanstock mvanstock = VanstockManager.Instance.Vanstock;
-            BinLocationsList = mvanstock.BinLocations;
+            BinLocationsList = mvanstock?.BinLocations;
             // The first bin of the van is preselected. With no bins, nothing is selected.
-            SelectedBinLocation = mvanstock.BinLocations.FirstOrDefault();
+            SelectedBinLocation = mvanstock?.BinLocations.FirstOrDefault();
 
             // This must stay after _removeCmd is created, because the SelectedMaterial setter
-            // writes _removeCmd.Visible. The placeholder is non-null, so it passes the null check
-            // in OnOkPre and SelectedMaterialId reports -1 for it.
+            // writes _removeCmd.Visible. The placeholder is non-null, but OnOkPre rejects it by
+            // its id, and SelectedMaterialId reports -1 for it.
             SelectedMaterial = new MaterialMaster() { Id = -1 };
         }
 
@@ -329,7 +334,7 @@ namespace MOT.ViewModel.Vanstock.Old
         protected virtual EventResult OnOkPre(MEvent ev)
         {
 
-            if (_selectedMaterial == null)
+            if (_selectedMaterial == null || _selectedMaterial.Id == -1)
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("NewInventoryItem_MissingMaterialTitle", "Missing Material"),
                     MApplication.Translate("NewInventoryItem_MissingMaterialMsg", "A material must be selected"), MessageType.Error);
