@@ -250,7 +250,7 @@ namespace MOT.ViewModel.Vanstock.New
         MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("VanstockMovement_QuantityNotAvailable", "Quantity to be moved is greater than available quantity"));
         return EventResult.Canceled();
       }
-      if (this.QuantityToMove == 0)
+      if (this.QuantityToMove <= 0)
       {
         MApplication.Instance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("VanstockMovement_QuantityNull", "Please select quantity to be moved"));
         return EventResult.Canceled();

@@ -133,7 +133,7 @@ namespace MOT.ViewModel.Vanstock.Old
                 return EventResult.Canceled();
             }
 
-            if (QuantityToMove == 0)
+            if (QuantityToMove <= 0)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Warning"),
                                                   MApplication.Translate("VanstockMovement_QuantityNull", "Please select quantity to be moved"),
