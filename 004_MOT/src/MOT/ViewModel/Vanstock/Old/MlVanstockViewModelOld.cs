@@ -234,7 +234,7 @@ namespace MOT.ViewModel.Vanstock.Old
             _moveVanstockCmd.Visible = (_selectedInventory != null) && MLApplication.MLInstance.UserGrants.CanINVENTORY_MOVEMENT_TO_VANSTOCK(false);
             // This repeats the more-than-one-location rule from the constructor, because
             // visibility is recomputed on every selection change.
-            _inventoryMovementCmd.Visible = (SelectedInventory != null) && !MLApplication.MLInstance.UserGrants.CanDENY_STOCK_ADJUSTMENT(false) && VanstockManager.Instance.Vanstock.BinLocations.Count() > 1;
+            _inventoryMovementCmd.Visible = (SelectedInventory != null) && !MLApplication.MLInstance.UserGrants.CanDENY_STOCK_ADJUSTMENT(false) && VanstockManager.Instance.Vanstock != null && VanstockManager.Instance.Vanstock.BinLocations.Count() > 1;
         }
 
         public int SelectedInventoryId
