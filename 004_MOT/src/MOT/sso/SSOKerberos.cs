@@ -83,8 +83,9 @@ public class SSOKerberos : SSOAbstract
             var response = JsonConvert.DeserializeObject<KerberosLoginResponse>(html.Substring(startIndex, endIndex - startIndex + 1));
             SSOContext.Instance.InvokeSucessCallback(response.UserName, response.Profile, response.Token);
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            SSOContext.Instance.InvokeErrorCallback("Unexpected content: " + html + " (" + e.Message + ")");
         }
     }
 }
