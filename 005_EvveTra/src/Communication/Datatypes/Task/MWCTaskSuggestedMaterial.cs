@@ -29,7 +29,7 @@ namespace EvveTra.Communication.Datatypes.Task
         /// carries the reference as a plain number alongside it.
         /// </summary>
         private IMaterialMaster _MaterialMaster;
-        [XmlElement(ElementName = "MaterialMaster")]
+        [XmlIgnore]
         public IMaterialMaster MaterialMaster
         {
             get { return _MaterialMaster; }
