@@ -105,7 +105,11 @@ namespace EvveTra
         private Appbase.EventResult OnOkPre(Appbase.MEvent ev)
         {
 
-            // Assumes a selection exists. A quantity above the stock in the chosen bin is refused.
+            // Without a selection nothing is added. A quantity above the stock in the chosen bin is refused.
+            if (SelectedUnusedMaterial == null)
+            {
+                return Appbase.EventResult.Canceled();
+            }
             if (Quantity > SelectedUnusedMaterial.Quantity || Quantity < 0)
             {
                 MApplication.Instance.ShowMessage(Translate("Warning", "Warning"),
