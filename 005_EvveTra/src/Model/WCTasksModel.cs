@@ -54,7 +54,7 @@ namespace EvveTra.Model
             // still missing a location.
             foreach (MTask t in ScheduledTasks)
             {
-                if (t.ExecutionLocation.Location == null)
+                if (t.ExecutionLocation.Location == null && t.ExecutionLocation.CustomerInformation != null)
                 {
                     GeoAddress addr = new GeoAddress(
                         t.ExecutionLocation.CustomerInformation.Street,
@@ -81,8 +81,8 @@ namespace EvveTra.Model
 
             if (task == null)
             {
-                // Raised inside the geocoding callback, not to the code that asked for geocoding.
-                throw new ArgumentException($"Task ID {taskId} is not a valid MWCTask.");
+                // The task is gone or not an MWCTask, so the geocoding result is dropped.
+                return;
             }
 
             task.ExecutionLocation.Location = new MOT.Communication.Datatypes.MLocation
