@@ -58,8 +58,9 @@ namespace EvveTra.ViewModel.Utility
 
                     if (FilterSearchInCode)
                     {
-                        // An entry matching on both text and code is added twice.
-                        tmpFiltered.AddRange(ListLOV.FindAll(le => le.Code.ToUpper().StartsWith(value.ToUpper())));
+                        // An entry matching on both text and code is added only once.
+                        tmpFiltered.AddRange(ListLOV.FindAll(le => le.Code.ToUpper().StartsWith(value.ToUpper())
+                            && !(FilterSearchInText && le.Text.ToUpper().StartsWith(value.ToUpper()))));
                     }
                 }
 
