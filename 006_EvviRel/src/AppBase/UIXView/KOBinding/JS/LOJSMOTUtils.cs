@@ -258,9 +258,9 @@ namespace AppBase.UIXView.KOBinding.JS
         }
 
         /// <summary>
-        /// Joins the list with the operator and adds no surrounding parentheses, so ["a","b","c"]
-        /// with "&amp;&amp;" gives "a &amp;&amp; b &amp;&amp; c"; when nested, the caller's context
-        /// decides grouping.
+        /// Joins the list with the operator inside surrounding parentheses, so ["a","b","c"]
+        /// with "&amp;&amp;" gives "(a &amp;&amp; b &amp;&amp; c)"; when nested, the list keeps
+        /// its own grouping.
         /// </summary>
         public string ConcatOperands(String op)
         {
@@ -274,7 +274,7 @@ namespace AppBase.UIXView.KOBinding.JS
                     _operands += " " + op + " ";
                 }
             }
-            return _operands;
+            return "(" + _operands + ")";
         }
     }
 }
@@ -453,7 +453,7 @@ namespace AppBase.UIXView.KOBinding.JS
 
         public override string Evaluate()
         {
-            // With a list, the output chains the operator, e.g. "a == b == c"; in script that
+            // With a list, the output chains the operator, e.g. "(a == b == c)"; in script that
             // compares the first result with the next operand rather than testing all values for
             // equality.
             if (!this.Operands.IsNullOrEmpty())
@@ -498,7 +498,7 @@ namespace AppBase.UIXView.KOBinding.JS
 
         public override string Evaluate()
         {
-            // Same chaining as Equal: "a != b != c" compares a boolean with c.
+            // Same chaining as Equal: "(a != b != c)" compares a boolean with c.
             if (!this.Operands.IsNullOrEmpty())
             {
                 return ConcatOperands(NOT_EQUAL);
