@@ -33,7 +33,7 @@ namespace AppBase.UIXView.Renderers.uix
 			sb.AppendLine($"""<input type="{check.InputType}" {(check.Disabled ? "disabled" : "")} {AddCustomElementBinding(check)}>""");
 			sb.AppendLine("""<span class="checkmark">""");
 			sb.AppendLine("""
-				  <svg viewbox="8 0 14 14" width="22" height="22" fill="none" stroke="white" stroke-width="2" stroke-linejoin="round">
+				  <svg viewbox="0 0 14 14" width="22" height="22" fill="none" stroke="white" stroke-width="2" stroke-linejoin="round">
 				      <polyline points="6 12 4 9 4 11 7 14 11 8 9 6 "/>
 				  </svg>
 				""");
