@@ -44,9 +44,8 @@ namespace AppBase.X
 
 				LegacyView = isLegacyView;
 
-				// The notice names "LegacyUIXStyle", not LegacyView, so bindings to LegacyView get
-				// no update from this handler.
-				MApplication.Instance.PostponeExecuteInUI(() => { this.OnPropertyChanged("LegacyUIXStyle"); }, null);
+				// The value is set right away, but the change notice is posted to the UI thread.
+				MApplication.Instance.PostponeExecuteInUI(() => { this.OnPropertyChanged(nameof(LegacyView)); }, null);
 			};
 		}
 
