@@ -162,12 +162,14 @@ namespace EvviRel.AppBase
 
         if (delayedStartInterval > 0)
         {
+          cts?.Cancel();
           cts = new CancellationTokenSource();
-          Task.Delay(delayedStartInterval, cts.Token).ContinueWith(a =>
+          var token = cts.Token;
+          Task.Delay(delayedStartInterval, token).ContinueWith(a =>
           {
             // ContinueWith runs even when the delay is cancelled, so the token must be checked
             // before starting the repeat.
-            if (!cts.Token.IsCancellationRequested)
+            if (!token.IsCancellationRequested)
               repeatingAlarmContext = new RepeatingAlarmContext(this, interval, count, isLowTone);
           });
           return;
@@ -202,7 +204,12 @@ namespace EvviRel.AppBase
       resetAction   = action;
 
       var time = (awakeTime.Value - DateTime.Now);
-      Task.Delay((int)time.TotalMilliseconds, snoozeCts.Token).ContinueWith(a => resetSnooze());
+      var currentCts = snoozeCts;
+      Task.Delay((int)time.TotalMilliseconds, currentCts.Token).ContinueWith(a =>
+      {
+        if (snoozeCts == currentCts)
+          resetSnooze();
+      });
       // With an interval of 0 the deadline has already passed, so the snooze ends at once.
       if (time.TotalMilliseconds <= 0)
         resetSnooze();
