@@ -161,7 +161,11 @@ namespace EvviRel.AppBase.Communication
 
                 while (true)
                 {
-                    var node = dataStream.First;
+                    LinkedListNode<byte[]> node;
+                    lock (dataStream)
+                    {
+                        node = dataStream.First;
+                    }
                     if (node == null)
                     {
                         // Blocks until Body queues a chunk.
@@ -187,7 +191,10 @@ namespace EvviRel.AppBase.Communication
                     if (offset >= chunk.Length)
                     {
                         offset = 0;
-                        dataStream.RemoveFirst();
+                        lock (dataStream)
+                        {
+                            dataStream.RemoveFirst();
+                        }
                     }
 
                     // Thrown only after offset and the queue are updated, so consumed bytes are
@@ -264,7 +271,10 @@ namespace EvviRel.AppBase.Communication
                     // reads queue nothing.
                     var tmp = new byte[length];
                     Array.Copy(buffer, tmp, length);
-                    dataStream.AddLast(tmp);
+                    lock (dataStream)
+                    {
+                        dataStream.AddLast(tmp);
+                    }
                     resetEvent.Set();
                 }
             }
