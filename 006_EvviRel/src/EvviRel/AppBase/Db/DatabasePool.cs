@@ -95,7 +95,7 @@ namespace EvviRel.AppBase.Db
       string dbalias, 
       string dbpath)
     {
-      // Only the last error seen is rethrown; earlier ones are only logged.
+      // Errors before the second attempt are only logged; if it succeeds, nothing is thrown.
       System.Exception ex = null;
       try
       {
@@ -129,6 +129,7 @@ namespace EvviRel.AppBase.Db
         // Second attempt after detaching and removing the file; if it fails, that exception
         // escapes instead of ex.
         Attach(dbalias, dbpath);
+        ex = null;
       }
 
       if (ex != null)
