@@ -69,10 +69,11 @@ public class MCommand : BindableBase, ILoCommand, ICommand {
         isExecuting = false;
     }
     /// <summary>
-    /// Unhooks and stops the disarm timer, then sets Armed to true, so one tap executes. The
-    /// stopped timer stays referenced and can still be restarted by Execute.
+    /// Unhooks and stops the disarm timer, then sets Armed to true, so every tap executes;
+    /// Execute then no longer disarms the command.
     /// </summary>
     public void SetToSingleTap() {
+        singleTap = true;
         if (VoidOperation != null) {
             VoidOperation.Tick-=VoidOperation_Tick;
             VoidOperation.Stop();
@@ -98,6 +99,7 @@ public class MCommand : BindableBase, ILoCommand, ICommand {
     object? param;
     MEventHandler eventHandler = null!;
     bool isExecuting = false;
+    bool singleTap = false;
     bool defaultHided = false;
     ElementStatesEnum elementState;
 
@@ -290,9 +292,9 @@ public class MCommand : BindableBase, ILoCommand, ICommand {
             // over Param when not null.
             MApplication.Instance.Platform.ExecuteEvent(OnEvent, parameter ?? Param);
             
-            // After running, a confirmable command goes back to needing a fresh confirmation, and
-            // the pending disarm timer is stopped.
-            if (Armed!=null) {
+            // After running, a confirmable command not set to single tap goes back to needing a
+            // fresh confirmation, and the pending disarm timer is stopped.
+            if (Armed!=null && !singleTap) {
                 Armed=false;
                 if (VoidOperation != null) {
                     VoidOperation.Stop();
