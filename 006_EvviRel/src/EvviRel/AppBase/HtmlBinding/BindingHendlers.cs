@@ -144,7 +144,7 @@ namespace EvviRel.AppBase.HtmlBinding
                 else if (par.ParameterType == typeof(double) || par.ParameterType == typeof(double?))
                 {
                     JS2CSDoubleConverter descConverter = new JS2CSDoubleConverter();
-                    pars[i] = descConverter.Convert(paramz[i].ToString());
+                    pars[i] = paramz[i] == null ? null : (object)descConverter.Convert(paramz[i].ToString());
 
                 }
                 else if (par.ParameterType == typeof(int))
@@ -173,18 +173,18 @@ namespace EvviRel.AppBase.HtmlBinding
                 else if (par.ParameterType == typeof(DateTime?))
                 {
                     // An empty string becomes null instead of a parse error.
-                    pars[i] = string.IsNullOrEmpty(paramz[i].ToString())
+                    pars[i] = string.IsNullOrEmpty(paramz[i]?.ToString())
                         ? null
                         : new DateTime?(Convert.ToDateTime(paramz[i].ToString(), DateTimeFormatInfo.InvariantInfo));
                 }
                 else if (par.ParameterType == typeof(TimeSpan) || par.ParameterType == typeof(TimeSpan?))
                 {
                     // Only the time of day is kept; any date part of the text is dropped.
-                    pars[i] = Convert.ToDateTime(paramz[i].ToString(), DateTimeFormatInfo.InvariantInfo).TimeOfDay;
+                    pars[i] = paramz[i] == null ? null : (object)Convert.ToDateTime(paramz[i].ToString(), DateTimeFormatInfo.InvariantInfo).TimeOfDay;
                 }else if (par.ParameterType == typeof (decimal) || par.ParameterType == typeof (decimal?))
                 {
                     JS2CSDecimalConverter descConverter = new JS2CSDecimalConverter();
-                    pars[i] = descConverter.Convert(paramz[i].ToString());
+                    pars[i] = paramz[i] == null ? null : (object)descConverter.Convert(paramz[i].ToString());
                 } else if(par.ParameterType.IsArray)
                 {
                     // The argument is JSON text deserialized into an array of the parameter's
