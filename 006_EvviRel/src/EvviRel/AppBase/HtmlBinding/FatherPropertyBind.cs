@@ -150,13 +150,9 @@ namespace EvviRel.AppBase.HtmlBinding
 		{
 			if (childBind != null)
 			{
-				// Writes go to the leaf when it is a PropertyBind. Any other kind of child, such
-				// as a DictionaryBind, falls through and the write lands on this property.
-				if (childBind is PropertyBind pp)
-				{
-					pp.SetValue(newvalue);
-					return;
-				}
+				// Writes go to the leaf of the path, whatever kind of bind it is.
+				childBind.SetValue(newvalue);
+				return;
 			}
 
 			base.SetValue(newvalue);
