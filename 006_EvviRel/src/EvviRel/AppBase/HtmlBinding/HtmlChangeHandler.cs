@@ -105,7 +105,8 @@ namespace EvviRel.AppBase.HtmlBinding
                     // "*" adds every instance property of the type.
                     if (propitems[i].Trim() == "*")
                     {
-                        hs.UnionWith(type.GetInstanceProperties());
+                        foreach (var p in type.GetInstanceProperties())
+                            if (!hs.Contains(p, memeq)) hs.Add(p);
                         continue;
                     }
                     var prop = type.GetProperty(propitems[i].Trim());
@@ -116,9 +117,9 @@ namespace EvviRel.AppBase.HtmlBinding
                     if (type.GetTypeInfo().IsSubclassOf(prop.DeclaringType))
                     {
                         HashSet<MemberInfo> hss = null;
-                        if (!hsa.TryGetValue(type, out hss))
+                        if (!hsa.TryGetValue(prop.DeclaringType, out hss))
                         {
-                            hs = new HashSet<MemberInfo>();
+                            hss = new HashSet<MemberInfo>();
                             hsa.Add(prop.DeclaringType, hss);
                         }
                         if (!hss.Contains(prop, memeq))
