@@ -39,10 +39,12 @@ public abstract class BaseNls
         {
             checkNLS();
             
+            lock (dictLock)
+            {
             if (dict != null) dict.TryGetValue(key, out result);
 
             // A missing key is stored with its backup so later lookups hit the dictionary. If
-            // another thread added it first, Add throws and the exception is swallowed.
+            // the key is already present, Add throws and the exception is swallowed.
             if (result == null)
             { //não existe entrada no dicionario a ser utilizado
                 Log.Logger.info($"KEY NOT FOUND IN DICTIONARY : KEY:{key} BACKUP:{backup}");
@@ -57,6 +59,7 @@ public abstract class BaseNls
                 {
                     //key was added meanwhile
                 }
+            }
             }
         }
         if (args != null && args.Length>0)
@@ -115,6 +118,7 @@ public abstract class BaseNls
     }
 
     protected static Dictionary<string, string> dict = new Dictionary<string, string>();
+    private static readonly object dictLock = new object();
     private string language;
     private string country;
 
