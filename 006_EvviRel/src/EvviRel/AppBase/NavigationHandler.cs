@@ -64,20 +64,20 @@ namespace EvviRel.AppBase
         public void BackToPreviousMarker(string marker, bool notifyActivation = true, System.Action onBackCompleted = null, bool doValidation = true,
             bool skipCurrent = false, bool backRootIfNotFound = false)
         {
-            ScreenStack.BackToMarker(marker, true, onBackCompleted, doValidation, skipCurrent, backRootIfNotFound);
+            ScreenStack.BackToMarker(marker, notifyActivation, onBackCompleted, doValidation, skipCurrent, backRootIfNotFound);
             ScreenStack.DisposePendingScreens();
         }
 
         public void BackToPreviousMarkerAsync(string marker, bool notifyActivation = true, System.Action onBackCompleted = null, bool doValidation = true)
         {
-            ScreenStack.BackToMarker(marker, true, onBackCompleted, doValidation);
+            ScreenStack.BackToMarker(marker, notifyActivation, onBackCompleted, doValidation);
             ScreenStack.DisposePendingScreens();
         }
 
         public void BackToPreviousScreenModel(EvviRel.AppBase.X.XViewModel model, bool notifyActivation = true, System.Action onBackCompleted = null, bool doValidation = true, bool lastInstack = false,
             bool skipCurrent = false)
         {
-            ScreenStack.BackToScreenModel(model, true, onBackCompleted, doValidation, lastInstack, skipCurrent);
+            ScreenStack.BackToScreenModel(model, notifyActivation, onBackCompleted, doValidation, lastInstack, skipCurrent);
             ScreenStack.DisposePendingScreens();
         }
 

@@ -46,6 +46,7 @@ namespace EvviRel.AppBase {
         public void RemoveScreenStackListener(IScreenStackListener value) {
             var obj = _listeners.FirstOrDefault(a => a == value);
             if (obj != null) {
+                _listeners.Remove(obj);
                 obj.Detach(this);
             }
         }
@@ -77,15 +78,20 @@ namespace EvviRel.AppBase {
             var list = new List<XScreen>(_backStack);
             // Top-down order, so each screen is deactivated before the screen beneath it.
             list.Reverse(); //in Stackreihenfolge würde eine Überreferenz auf dem letzten Controller liegenbleiben
+            var removed = new List<XScreen>();
             foreach (var s in list)
                 if (s.Deactivating()) {
                     // The screen is only weakly referenced here. DisposePendingScreens disposes it
                     // later, if it is still alive.
                     _disposalVector.Add(new WeakReference(s));
+                    _backStack.Remove(s);
+                    removed.Add(s);
                     s.Deactivated();
                 }
-                else
+                else {
+                    NotifyScreenRemoved(removed);
                     return;
+                }
             _backStack.Clear();
             NotifyScreenRemoved(list);
             DoGC();
@@ -253,7 +259,7 @@ namespace EvviRel.AppBase {
                 try {
                     // Wait wraps failures, including the SilentException from a cancelled prompt.
                     // The inner exception is rethrown so that callers see the original type.
-                    BackToIndexAsync(i, true, null, true).Wait();
+                    BackToIndexAsync(i, notifyActivation, onBackCompleted, doValidation).Wait();
                 }
                 catch (AggregateException e) {
                     throw e.InnerException;
@@ -290,7 +296,7 @@ namespace EvviRel.AppBase {
             }
             if (i >= 0) {
                 try {
-                    BackToIndexAsync(i, true, null, true).Wait();
+                    BackToIndexAsync(i, notifyActivation, onBackCompleted, doValidation).Wait();
                 }
                 catch (AggregateException e) {
                     throw e.InnerException;
