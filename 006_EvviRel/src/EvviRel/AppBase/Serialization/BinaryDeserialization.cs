@@ -189,7 +189,7 @@ namespace EvviRel.AppBase.Serialization
             for (int i = 0; i < len; i++)
             {
                 int itemType = this.ReadInt();
-                object item = ReadValue(itemType, bean, pInfo);
+                object item = ReadValue(itemType, bean, null);
                 list.Add(item);
             }
             return list;
@@ -214,11 +214,11 @@ namespace EvviRel.AppBase.Serialization
                 Type ktype = String.IsNullOrEmpty(itemTypeName) ? BinarySerializationUtils.GetItemType(type) : CreateType(itemTypeName);
                 Type vtype = String.IsNullOrEmpty(mapValueTypeName) ? BinarySerializationUtils.GetItemType(mapValueType) : CreateType(mapValueTypeName);
 
-                if (vtype == null)
-                    return null;
-
-                Type[] typeArgs = {ktype, vtype};
-                map = (IDictionary) Activator.CreateInstance(dicType.MakeGenericType(typeArgs));
+                if (vtype != null)
+                {
+                    Type[] typeArgs = {ktype, vtype};
+                    map = (IDictionary) Activator.CreateInstance(dicType.MakeGenericType(typeArgs));
+                }
             }
 
             for (int i = 0; i < size; i++)
@@ -227,7 +227,8 @@ namespace EvviRel.AppBase.Serialization
                 object name = ReadValue(itemNameType, bean, null);
                 int memberType = ReadInt();
                 object value = ReadValue(memberType, bean, null);
-                map.Add(name, value);
+                if (map != null)
+                    map.Add(name, value);
             }
             return (map);
         }
