@@ -34,7 +34,7 @@ namespace EvviRel.AppBase.Serialization
         bool filter(PropertyInfo prop)
         {
 
-            if (!prop.CanWrite && !prop.CanRead)
+            if (!prop.CanRead)
                 return false;
             // Read-only static properties are excluded.
             if (!prop.CanWrite && prop.GetMethod is { IsStatic: true })
@@ -149,16 +149,15 @@ namespace EvviRel.AppBase.Serialization
             {
                 Write(100);
                 Write(len);
-                // t is already the element type here, so the mapping is looked up for that element
-                // type's own element type.
-                Write(BinarySerializationUtils.GetCollectionItemMapping(t.GetElementType()).Value);
+                // t is already the element type here, so the mapping is looked up for it directly.
+                Write(BinarySerializationUtils.GetCollectionItemMapping(t).Value);
                 Write(BinarySerializationUtils.ConvertTypeToString(t));
                 for (var i = 0;i < len;i++)
                 {
                     var o = a.GetValue(i); 
                     // Each element carries its own tag, so null or mixed-type elements decode
                     // separately from the declared element type.
-                    Write(o.GetType(), o, null);
+                    Write(o?.GetType(), o, null);
                 }
             }         
         }
