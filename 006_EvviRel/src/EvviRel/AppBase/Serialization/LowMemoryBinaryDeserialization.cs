@@ -22,12 +22,12 @@ namespace EvviRel.AppBase.Serialization
 
 		protected override object DeserializeObject(bool readItemType)
 		{
-			// Reaching result.GetType() means a null result would throw here.
+			// A null result is returned without notification.
 			object result = base.DeserializeObject(readItemType);
 			Type notifyType = null;
 			// Only exact runtime types trigger the callback. Subclasses of a registered type are
 			// not reported.
-			if(typeMap.TryGetValue(result.GetType(), out notifyType))
+			if(result != null && typeMap.TryGetValue(result.GetType(), out notifyType))
 			{
 				if(ObjectCreationCallback != null)
 				{
