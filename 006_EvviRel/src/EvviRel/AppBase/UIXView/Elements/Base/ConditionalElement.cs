@@ -19,7 +19,7 @@ namespace EvviRel.AppBase.UIXView.Elements.Base
         public ConditionalElement()
         {
             // Starts with an empty string so Set or And can build the condition; And on an empty
-            // condition gives a string that starts with " and ".
+            // condition uses the given condition alone.
             this.Condition = "";
         }
         public ConditionalElement Set(string condition)
@@ -33,7 +33,7 @@ namespace EvviRel.AppBase.UIXView.Elements.Base
         /// </summary>
         public ConditionalElement And(string condition)
         {
-            this.Condition += " and " + condition;
+            this.Condition = string.IsNullOrEmpty(this.Condition) ? condition : this.Condition + " and " + condition;
             return this;
         }
         public ConditionalElement AddChild(IElement element)
