@@ -43,9 +43,9 @@ namespace EvviRel.AppBase.UIXView.Elements.Base {
 			switch (HType) {
 				case HyperlinkType.tel:
 				case HyperlinkType.mailto: {
-					// Gives an href binding such as "tel:" or "mailto:" followed by the property,
-					// e.g. mailto with "Email" gives "mailto:Email".
-					return KOBuilder.Attr(HtmlAttribute.HtmlAttributeType.href.ToString(), $"{HType}:{HProp}");
+					// Gives an href binding such as "tel:" or "mailto:" followed by the property's value,
+					// e.g. mailto with "Email" gives "'mailto:' + ko.unwrap(Email)".
+					return KOBuilder.Attr(HtmlAttribute.HtmlAttributeType.href.ToString(), $"'{HType}:' + ko.unwrap({HProp})");
 				}
 				case HyperlinkType.url: {
 					// The property is passed quoted to the click binding.
