@@ -82,9 +82,8 @@ namespace EvviRel.AppBase.UIXView.Elements.Styles {
             }
 
             var length = _getLength();
-            // Decimal points are replaced with commas, so 0.5 rem renders as "0,5rem"; the output
-            // of ToString also depends on the current culture.
-            return length.ToString().Replace(".", ",") + unit;
+            // Formatted with the invariant culture, so 0.5 rem renders as "0.5rem".
+            return length.ToString(System.Globalization.CultureInfo.InvariantCulture) + unit;
         }
 
         public override string ToString() {
