@@ -140,11 +140,11 @@ public static class KOHelpers
     public static string JoinStrings(string property) => $"ko.unwrap({property}).join(' ')";
 
     /// <summary>
-    /// Several arguments are written into the same ko.unwrap call, separated by commas.
+    /// Each argument is placed in an array and unwrapped on its own before the values are joined.
     /// </summary>
-    public static string JoinStrings(params string[] strings) => $"ko.unwrap({string.Join(", ", strings)}).join(' ')";
+    public static string JoinStrings(params string[] strings) => $"[{string.Join(", ", strings)}].map(s => ko.unwrap(s)).join(' ')";
 
-    public static string JoinStrings(string separator, string[] strings) => $"ko.unwrap({string.Join(", ", strings)}).join('{separator}')";
+    public static string JoinStrings(string separator, string[] strings) => $"[{string.Join(", ", strings)}].map(s => ko.unwrap(s)).join('{separator}')";
 
     public static string TryJoin(string separator, params string[] strings)
     {
@@ -153,7 +153,7 @@ public static class KOHelpers
         // and binds an empty string instead of breaking the binding.
         return $"ko.pureComputed(function () {{ " +
                                         $@"try {{
-                                            return {joined}.join('{separator}'); 
+                                            return [{joined}].join('{separator}'); 
                                         }} catch(error) {{
                                         console.debug('Error in mapping!')
                                         console.debug(error); 
@@ -226,7 +226,7 @@ public static class KOHelpers
     /// prefix.
     /// </summary>
     public static string ToDateTimeStringWithCollapsedDateIfEquals(string property1, string property2) =>
-        $"((first, second) => String(ko.unwrap(first)).substring(0, 10) === String(ko.unwrap(second)).substring(0, 10) ? EvviRel.AppBase.UIXView.KOBinding.KO.kotoDateTimeString(first).substring(12, 0) : EvviRel.AppBase.UIXView.KOBinding.KO.kotoDateTimeString(first))({property1}, {property2})";
+        $"((first, second) => String(ko.unwrap(first)).substring(0, 10) === String(ko.unwrap(second)).substring(0, 10) ? EvviRel.AppBase.UIXView.KOBinding.KO.kotoDateTimeString(first).substring(12) : EvviRel.AppBase.UIXView.KOBinding.KO.kotoDateTimeString(first))({property1}, {property2})";
 
 
     public static string ToHourMinutesString(string property) =>
@@ -460,8 +460,8 @@ public static class KOHelpers
             return null;
         }
 
-        // When the operand's inner node is also a member, two levels are skipped at once. This
-        // matches ExtractPropertyName, which already reported that inner member's name.
+        // When the operand's inner node is also a member, the walk continues at that member. This
+        // matches ExtractPropertyName, which reported the wrapped member's own name.
         if (expression.NodeType == ExpressionType.TypeAs || expression.NodeType == ExpressionType.Convert)
         {
             MemberExpression memberExpression = ((UnaryExpression)expression).Operand as MemberExpression;
@@ -475,7 +475,7 @@ public static class KOHelpers
             {
                 if (memberExpression.Expression is MemberExpression innerExpression)
                 {
-                    return innerExpression.Expression;
+                    return innerExpression;
                 }
 
                 if (memberExpression.Expression.NodeType == ExpressionType.Parameter)
@@ -503,8 +503,8 @@ public static class KOHelpers
             return me.Member.Name;
         }
 
-        // Through a wrapper, the inner member's name wins over the outer one, in step with
-        // ExtractCallExpression skipping two levels.
+        // Through a wrapper, the wrapped member's own name is reported, in step with
+        // ExtractCallExpression moving one level at a time.
         if (expression.NodeType == ExpressionType.TypeAs || expression.NodeType == ExpressionType.Convert || expression.NodeType == ExpressionType.Quote)
         {
             MemberExpression memberExpression = ((UnaryExpression)expression).Operand as MemberExpression;
@@ -518,7 +518,7 @@ public static class KOHelpers
             {
                 if (memberExpression.Expression is MemberExpression innerExpression)
                 {
-                    return innerExpression.Member.Name;
+                    return memberExpression.Member.Name;
                 }
 
                 return memberExpression.Member.Name;
