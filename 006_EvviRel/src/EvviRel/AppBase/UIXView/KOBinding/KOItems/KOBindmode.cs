@@ -57,7 +57,7 @@ public class KOBindmode : KOItem
     {
         // An item of mode None renders as empty text but still takes a slot, which can leave an
         // empty entry between commas.
-        return "{" + string.Join(", ", Bindings) + "}";
+        return "[" + string.Join(", ", Bindings) + "]";
     }
 
     public class KOBindmodeItem
