@@ -54,7 +54,7 @@ public class KOClass : KOItem
     public override string? Renderer()
     {
         if (!Items.IsNullOrEmpty())
-            return $"{Key}{{{String.Join(", ", Items)}}}";
+            return $"{Key}: {{{String.Join(", ", Items)}}}";
         else
             return string.Empty;
     }
