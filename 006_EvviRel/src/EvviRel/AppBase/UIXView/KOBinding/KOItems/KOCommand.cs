@@ -26,7 +26,7 @@ namespace EvviRel.AppBase.UIXView.KOBinding.KOItems
                  || !string.IsNullOrEmpty(OnMenuCommandClickedPre))
             {
 
-                exp = $"{Key}: 'execute', {Value}";
+                exp = $"{Key}: {{ 'execute': {Value}";
                 // Pre is appended before Post, and each hook is added only when it is non-empty.
                 if (!string.IsNullOrEmpty(OnMenuCommandClickedPre))
                     exp += $", OnMenuCommandClickedPre : {OnMenuCommandClickedPre}";
