@@ -41,7 +41,7 @@ namespace Tests.MOT
             Assert.True(0 <= editable && editable < input && input < readOnly, textField);
             string inputTag = textField.Substring(input, textField.IndexOf('\n', input) - input);
             Assert.Contains("Value,", inputTag);
-            Assert.Contains("return ko.unwrap(ReadOnly)", inputTag);
+            Assert.Contains("'koDisable': ko.unwrap(ReadOnly)", inputTag);
 
             Assert.Contains("<!-- ko if: !['Title','TitleArea','Label','Text','Textbox','Combobox',", html.Substring(field));
         }

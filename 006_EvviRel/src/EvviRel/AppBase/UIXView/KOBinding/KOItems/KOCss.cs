@@ -34,7 +34,7 @@ public class KOCss : KOItem
             if(Condition.IsNullOrEmpty())
                 return this.CssClassName ?? "";
             else
-                return "if(" + this.CssClassName +") {return "+ Condition;
+                return "'" + this.CssClassName + "': " + Condition;
         }
     }
 
