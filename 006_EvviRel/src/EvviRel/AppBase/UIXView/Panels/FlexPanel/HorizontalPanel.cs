@@ -16,7 +16,7 @@ namespace EvviRel.AppBase.UIXView.Panels.FlexPanel
         /// <summary>
         /// Children are added as given, including nulls, since AddChild is not used here.
         /// </summary>
-        public HorizontalPanel(params IElement[] childrer)
+        public HorizontalPanel(params IElement[] childrer) : this()
         {
             this.Children.AddRange(childrer);
         }
