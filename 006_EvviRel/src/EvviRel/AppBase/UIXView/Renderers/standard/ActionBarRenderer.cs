@@ -64,7 +64,7 @@ public class ActionBarRenderer : ContainerRenderer
         // The overflow menu shows only in the tree mode given by this condition; the More button
         // and the overlay panel both call toggleMenuByKoToggle.
         hp.AddChild(new HorizontalPanel() { 
-            Condition = "root.treeMode()==1.A",
+            Condition = "root.treeMode()==1",
             Gap = Gap.None,
             Children = {
             new Button() { Icon = new (IconType.More), Padding = new (ElementLength.SpacingUnit.normal), Attributes = { new HtmlAttribute(HtmlAttribute.HtmlAttributeType.onclick, "toggleMenuByKoToggle") } },            
