@@ -22,8 +22,8 @@ public class BadgeRenderer : UIXLabelTextRenderer
     { 
         Tag = "span";
         // Appends to the inherited class rather than replacing it, so the result is the base value
-        // followed directly by this text with no separator.
-        LoElementClass += "lo-lbl-span";
+        // followed by this text, separated by a space.
+        LoElementClass += " lo-lbl-span";
     }
     #endregion
 
