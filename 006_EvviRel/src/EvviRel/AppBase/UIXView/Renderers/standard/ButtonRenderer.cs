@@ -36,9 +36,9 @@ public class ButtonRenderer : ElementRenderer
     #region Constructors
     public ButtonRenderer()
     {
-        // The element class defaults to the type name, so subclasses set their own class in their
-        // constructors.
-        LoElementClass = nameof(Button);
+        // The element class defaults to the button CSS class; subclasses may set their own class in
+        // their constructors.
+        LoElementClass = LoButtonClass;
         Tag = "button";
     }
 
