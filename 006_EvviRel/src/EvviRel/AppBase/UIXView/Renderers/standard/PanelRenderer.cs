@@ -39,9 +39,8 @@ namespace EvviRel.AppBase.UIXView.Renderers.standard
         }
         protected override void AddAttributes( BaseElement element)
         {
-            // This calls AddCSS, not AddAttributes, so the base CSS classes are added here a
-            // second time.
-            base.AddCSS( element);
+            // The base attributes are added first.
+            base.AddAttributes( element);
 
             var panel = element as Panel;
             if ( panel.Scrollable)

@@ -65,11 +65,11 @@ public class UIXCollapsablePanelRenderer : UIXVerticalPanelRenderer
     }
 
     /// <summary>
-    /// Adds CSS through the base instead of calling the base attribute step.
+    /// Runs the base attribute step first.
     /// </summary>
     protected override void AddAttributes(BaseElement element)
     {
-        base.AddCSS(element);
+        base.AddAttributes(element);
         var p = element as CollapsablePanel;
         // An empty value is enough, since open is a boolean HTML attribute.
         if (p.DefaultCollapsed){
