@@ -60,7 +60,6 @@ namespace EvviRel.AppBase.UIXView.Renderers.standard
             basePage = page;
             sb.AppendLine("<!DOCTYPE html>");
             sb.AppendLine("<html>");
-            sb.AppendLine("<head>");
             RenderHtmlHead(page, sb);
             page.Html.CustomTemplate.Generate(sb);
             RenderBody(sb, page.Html.Body);
