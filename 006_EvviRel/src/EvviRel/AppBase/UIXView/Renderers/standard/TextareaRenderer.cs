@@ -20,7 +20,7 @@ namespace EvviRel.AppBase.UIXView.Renderers.standard
             string readonlyString = temp.Editable ? "" : " readonly";
             // The placeholder attribute is left out entirely when PlaceHolder is null. The value
             // goes inside single quotes.
-            string placeholder = temp.PlaceHolder != null ? $" placeholder='{temp.PlaceHolder}'" : "";
+            string placeholder = temp.PlaceHolder != null ? $" placeholder='{System.Net.WebUtility.HtmlEncode(temp.PlaceHolder.ToString())}'" : "";
             string oninput = "";
             if (temp.Oninput != null )
                 oninput = " oninput=\"" + temp.Oninput + "\"";
