@@ -72,7 +72,7 @@ public class UIXCollapsablePanelRenderer : UIXVerticalPanelRenderer
         base.AddAttributes(element);
         var p = element as CollapsablePanel;
         // An empty value is enough, since open is a boolean HTML attribute.
-        if (p.DefaultCollapsed){
+        if (!p.DefaultCollapsed){
             element.Attributes.Add(new HtmlAttribute(HtmlAttribute.HtmlAttributeType.open, ""));
         }
     }
