@@ -87,17 +87,13 @@ public static class Cloner
             }
             else if (source.GetType().IsEnum)
             {
-                // An enum is boxed as int, so the copy is no longer of the enum type; callers
-                // receive an int in the object slot. The cast also assumes an int-backed enum.
-                result = (int)source;
+                // The enum value is boxed again with its own enum type and underlying type.
+                result = Enum.ToObject(t, source);
             }
             else if (t == typeof(DateTime))
             {
-                // The date is round-tripped through its string form, so precision below what
-                // ToString prints (such as milliseconds) is lost; a failed parse yields
-                // DateTime.MinValue.
-                DateTime.TryParse(source.ToString(), out var date);
-                result = date;
+                // The date is copied by value, keeping its full precision and Kind.
+                result = (DateTime)source;
             }
             else if (source is IBindableBaseClonable bindable)
             {
@@ -112,6 +108,11 @@ public static class Cloner
                 {
                     CloneProperties(source, result);
                 }
+            }
+            else if (t.IsValueType)
+            {
+                // Other structs are copied by value.
+                result = source;
             }
             else
             {
@@ -186,10 +187,10 @@ public static class Cloner
             {
                 // Массив
                 var src = (Array)value;
-                // An array already present on the target is reused as is. If it is shorter than
-                // the source array, SetValue in the element loop throws.
+                // An array already present on the target is reused only when its length matches
+                // the source array; otherwise a new array is created.
                 var dstList = (Array?)clnProperty.GetValue(target, null);
-                if (dstList == null)
+                if (dstList == null || dstList.Length != src.Length)
                 {
                     dstList = Array.CreateInstance(clnProperty.PropertyType.GetElementType()!, src.Length);
                 }
@@ -241,7 +242,7 @@ public static class Cloner
             }
             else if (value.GetType().IsEnum)
             {
-                value = (int)value;
+                value = Enum.ToObject(value.GetType(), value);
             }
 
             // Beans and ILoCloneable values that reached this point unchanged are deep-copied
@@ -360,12 +361,14 @@ public static class Cloner
             {
                 if (al is not null)
                 {
-                    ArrayList.Adapter(al).Sort(new ComparisonComparer());
+                    al = new ArrayList(al);
+                    ((ArrayList)al).Sort(new ComparisonComparer());
                 }
 
                 if (bl is not null)
                 {
-                    ArrayList.Adapter(bl).Sort(new ComparisonComparer());
+                    bl = new ArrayList(bl);
+                    ((ArrayList)bl).Sort(new ComparisonComparer());
                 }
 
                 spaces = spaces + "   ";
