@@ -601,7 +601,7 @@ namespace EvviRel.AppBase.Utilities
 			else
 				seconds = dt.Second.ToString();
 			var fullTime = hour + minutes + seconds;
-			return  year + month + fullTime;
+			return  year + month + dt.Day.ToString("00", CultureInfo.InvariantCulture) + fullTime;
 		}
 			
 		/// <summary>
@@ -620,8 +620,8 @@ namespace EvviRel.AppBase.Utilities
 		public static int GetMinutesForOffset(string offset) {
 			if (offset.StartsWith("GMT", StringComparison.CurrentCultureIgnoreCase))
 				offset = offset.Substring(3);
-			// Expects "hh:mm:ss" after an optional GMT prefix.
-			return (int) DateTimeOffset.ParseExact(offset, @"hh\:mm\:ss", CultureInfo.InvariantCulture).Offset.TotalMinutes;
+			// Expects a signed "hh:mm" offset after an optional GMT prefix.
+			return (int) DateTimeOffset.ParseExact(offset, "zzz", CultureInfo.InvariantCulture).Offset.TotalMinutes;
 		}
 
 		/// <summary>
@@ -662,7 +662,7 @@ namespace EvviRel.AppBase.Utilities
 			// The offset text is appended after the seconds, and parsing converts the time to
 			// local time, so the wall clock changes unless the offset matches the local one.
 			return DateTime.ParseExact(dt.ToString(format, CultureInfo.InvariantCulture) + offset,
-				format + @"\zzz",
+				format + "zzz",
 				CultureInfo.InvariantCulture);
 		}
 
