@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using EvviRel.AppBase.Log;
 using EvviRel.AppBase.Serialization;
 using EvviRel.AppBase.Utils;
@@ -12,6 +13,14 @@ namespace EvviRel.AppBase.Utilities
 {
     public static class ObjectCollector
     {
+        [ThreadStatic]
+        private static HashSet<object> visited;
+
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            public new bool Equals(object x, object y) { return ReferenceEquals(x, y); }
+            public int GetHashCode(object obj) { return RuntimeHelpers.GetHashCode(obj); }
+        }
         /// <summary>
         /// Walks the object graph depth first and returns every reachable object assignable to T,
         /// obj itself included, in visiting order.
@@ -19,13 +28,27 @@ namespace EvviRel.AppBase.Utilities
         public static List<T> CollectTypes<T>(object obj)
         {
             List<T> list = new List<T>();
-            collectTypes(obj, list);
+            HashSet<object> previous = visited;
+            visited = new HashSet<object>(new ReferenceComparer());
+            try
+            {
+                collectTypes(obj, list);
+            }
+            finally
+            {
+                visited = previous;
+            }
             return list;
         }
         private static void collectTypes<T>(object o, List<T> resultList)
         {
             // list is enumerable, array is enumerable & list
             if (o == null)
+            {
+                return;
+            }
+
+            if (visited != null && !(o is ValueType) && !(o is string) && !visited.Add(o))
             {
                 return;
             }
