@@ -108,11 +108,11 @@ namespace EvviRel.AppBase.Utilities
         public Set<TElement> Difference(Set<TElement> set)
         {
             Set<TElement> result = new Set<TElement>();
-            // The result holds elements of the argument that are absent from this set, that is set
-            // minus this.
-            foreach (TElement element in set)
+            // The result holds elements of this set that are absent from the argument, that is this
+            // minus set.
+            foreach (TElement element in this)
             {
-                if (!Contains(element))
+                if (!set.Contains(element))
                     result.Add(element);
             }
             return result;
