@@ -80,7 +80,7 @@ namespace EvviRel.AppBase.Utilities
 
                 // WaitOne returns true only when Stop has signalled; otherwise it times out after
                 // one interval.
-                if (timerCycle.WaitOne(TimeSpan.FromMilliseconds(milliseconds)))
+                if (timerCycle.WaitOne(TimeSpan.FromMilliseconds(milliseconds)) || Task.CurrentId != task.Id)
                     break;
 
                 if (!RaiseAtStartup)
