@@ -50,16 +50,16 @@ namespace EvviRel.AppBase.Utils
             // St+5+Town"; empty parts are skipped, so an empty street can leave a leading "+".
             var url = new StringBuilder(GetBaseUri(gmap_url, directionMode));
             if (!string.IsNullOrEmpty(street))
-                url.Append(street);
+                url.Append(Uri.EscapeDataString(street));
 
             if (!string.IsNullOrEmpty(houseNr))
-                url.Append("+" + houseNr);
+                url.Append("+" + Uri.EscapeDataString(houseNr));
 
             if (!string.IsNullOrEmpty(city))
-                url.Append("+" + city);
+                url.Append("+" + Uri.EscapeDataString(city));
 
             if (!string.IsNullOrEmpty(zip))
-                url.Append("+" + zip);
+                url.Append("+" + Uri.EscapeDataString(zip));
 
             var uri = url.ToString();
             Open(uri);
@@ -69,7 +69,7 @@ namespace EvviRel.AppBase.Utils
         {
             var url = new StringBuilder(GetBaseUri(gmap_url, directionMode));
             if (!string.IsNullOrEmpty(address))
-                url.Append(address);
+                url.Append(Uri.EscapeDataString(address));
 
             var uri = url.ToString();
             Open(uri);
