@@ -23,7 +23,7 @@ namespace EvviRel.AppBase.Utils
                 return (T)value;
             }
 
-            if (!source.IsArray && !typeof(IEnumerable).IsAssignableFrom(source))
+            if (source == typeof(string) || (!source.IsArray && !typeof(IEnumerable).IsAssignableFrom(source)))
             {
                 // ChangeType throws for values that cannot be converted, for example text that is
                 // not numeric when T is int.
