@@ -157,7 +157,7 @@ namespace EvviRel.AppBase.Utils
                 {
                     result = long.Parse(value, NumberStyles.Any, CultureInfo.InvariantCulture);
                 }
-                else if (typeof(long).IsAssignableFrom(target))
+                else if (typeof(long?).IsAssignableFrom(target))
                 {
                     result = long.Parse(value, NumberStyles.Any, CultureInfo.InvariantCulture);
                 }
@@ -165,7 +165,7 @@ namespace EvviRel.AppBase.Utils
                 {
                     result = double.Parse(value, NumberStyles.Any, CultureInfo.InvariantCulture);
                 }
-                else if (typeof(double).IsAssignableFrom(target))
+                else if (typeof(double?).IsAssignableFrom(target))
                 {
                     result = double.Parse(value, NumberStyles.Any, CultureInfo.InvariantCulture);
                 }
