@@ -38,6 +38,8 @@ namespace LordaTia.ViewModel
                 {
                     if (!t.IsCanceled)
                     {
+                        _tokenSource = null;
+                        IsRunning = false;
                         _act();
                     }
                 });

@@ -103,6 +103,7 @@ namespace EvviRel.AppBase.Utils
                 {
                     if (this.cts != null)
                     {
+                        this.cts.Cancel();
                         this.cts.Dispose();
 
                         this.cts = null;
@@ -123,6 +124,8 @@ namespace EvviRel.AppBase.Utils
             // The continuation runs whether the delay completed or was cancelled.
             if (!task.IsCanceled)
             {
+                this.cts = null;
+                IsRunning = false;
                 this.act();
             }
         }
