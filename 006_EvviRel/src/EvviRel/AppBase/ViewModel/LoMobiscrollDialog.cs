@@ -2,6 +2,7 @@ namespace EvviRel.AppBase.ViewModel
 {
     using System;
     using System.Linq;
+    using System.Globalization;
     using EvviRel.AppBase.Communication;
     using EvviRel.AppBase.Gui.Command;
     using EvviRel.AppBase.HtmlBinding;
@@ -53,8 +54,8 @@ namespace EvviRel.AppBase.ViewModel
                 {
                     // If a "D.HH:mm" value made the callback fail, it is retried as a
                     // total-minutes string, for example "1.02:30" becomes "1590".
-                    if (value.Contains("D.HH:mm"))
-                        OnEventCallBack?.Invoke(DateTimeUtils.TryParseDDHHmmTimespan(value).TotalMinutes.ToString());
+                    if (TimeSpan.TryParseExact(value, @"d\.hh\:mm", CultureInfo.InvariantCulture, out var span))
+                        OnEventCallBack?.Invoke(span.TotalMinutes.ToString(CultureInfo.InvariantCulture));
                 }
                 catch (Exception e2)
                 {
