@@ -33,12 +33,15 @@ public static class WebPageSynchronizationRegistry
     {
         // Several views can share one page name; each name keeps a list, and the same view is
         // added only once.
-        if (!_WebPages.TryGetValue(webview.PageName, out var syncobs))
+        lock (_webpage_dependencies)
         {
-            syncobs = new List<IWebPageSynchronized>();
-            _WebPages.Add(webview.PageName, syncobs);
+            if (!_WebPages.TryGetValue(webview.PageName, out var syncobs))
+            {
+                syncobs = new List<IWebPageSynchronized>();
+                _WebPages.Add(webview.PageName, syncobs);
+            }
+            if (!syncobs.Contains(webview)) syncobs.Add(webview);
         }
-        if (!syncobs.Contains(webview)) syncobs.Add(webview);
     }
     public static void Unregister(IWebPageSynchronized webview)
     {
@@ -74,7 +77,10 @@ public static class WebPageSynchronizationRegistry
         // a list of impacted routes.
         if (e is null || e.Names is null)
         {
-            foreach (var webview in _WebPages.Values) foreach (var webpage in webview) webpage.OnSynchronization(null);
+            lock (_webpage_dependencies)
+            {
+                foreach (var webview in _WebPages.Values) foreach (var webpage in webview) webpage.OnSynchronization(null);
+            }
             return;
         }
         lock (_webpage_dependencies)
@@ -90,8 +96,8 @@ public static class WebPageSynchronizationRegistry
                     // Retries with the leading slash added or removed, because a page may be
                     // registered under either form.
                     referencedPage = referencedPage.StartsWith("/") ? referencedPage.Substring(1) : "/" + referencedPage;
-                    // This stops the whole loop, so later dependencies get no notification.
-                    if (!_WebPages.TryGetValue(referencedPage, out pages)) break;
+                    // This skips only this dependency; later dependencies are still notified.
+                    if (!_WebPages.TryGetValue(referencedPage, out pages)) continue;
                 }
                 foreach (var webpage in pages) webpage.OnSynchronization(impacteds.AsEnumerable());
             }
