@@ -252,7 +252,7 @@ namespace EvviRel.AppBase.WebView
             {
                 // Keeps the loaded entry's caching and postprocessing flags on the rendered page.
                 IWebViewCacheEntry z = CreateCacheLine(resourceName, entry.CanBeCached, entry.Postprocessing);
-                UpdateCacheLine(ChangeToDirectoryName(resourceName), z);
+                if (z != null) UpdateCacheLine(ChangeToDirectoryName(resourceName), z);
                 return z;
             }
         }
