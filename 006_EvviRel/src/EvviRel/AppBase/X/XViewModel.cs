@@ -43,7 +43,7 @@ namespace EvviRel.AppBase.X
         /// <summary>
         /// Set once per instance from the platform: 2 on phones, 3 otherwise.
         /// </summary>
-        int _MaxMenusElement = MApplication.Instance.Platform.IsPhone() ? 2 : 3;
+        int _MaxMenusElement = MApplication.Instance.Platform != null && MApplication.Instance.Platform.IsPhone() ? 2 : 3;
         Action _OnKnockoutReady;
         protected bool _KnockoutReady;
         List<string> _queuedNotifications = [];
@@ -419,7 +419,10 @@ namespace EvviRel.AppBase.X
         {
             // Unsubscribing runs on every call, including from the finalizer, so it is not guarded
             // by _Disposed.
-            MApplication.Instance.Platform.NavigationHandler.ScreenStack.Changed -= OnScreenStackChanged;
+            if (MApplication.Instance.Platform != null)
+            {
+                MApplication.Instance.Platform.NavigationHandler.ScreenStack.Changed -= OnScreenStackChanged;
+            }
             if (!_Disposed)
             {
                 // Registrations are cleared only on an explicit Dispose, never from the finalizer.
