@@ -172,7 +172,7 @@ namespace EvviRel.AppBase.Xml
 
             if (type != null && "HashMap".Equals(type.Value))
             {
-                if (!"null".Equals(element.Attribute("nil").Value))
+                if (element.Attribute("nil") != null && !"null".Equals(element.Attribute("nil").Value))
                     return;
 
                 Dictionary<string, string> map = new Dictionary<string, string>();
@@ -293,7 +293,7 @@ namespace EvviRel.AppBase.Xml
                 pi.SetValue(bean, long.Parse(element.Value, NumberStyles.Any, CultureInfo.InvariantCulture), null);
                 return;
             }
-            else if (typeof(long).IsAssignableFrom(type0))
+            else if (typeof(long?).IsAssignableFrom(type0))
             {
                 pi.SetValue(bean, long.Parse(element.Value, NumberStyles.Any, CultureInfo.InvariantCulture), null);
                 return;
@@ -304,7 +304,7 @@ namespace EvviRel.AppBase.Xml
                     null);
                 return;
             }
-            else if (typeof(double).IsAssignableFrom(type0))
+            else if (typeof(double?).IsAssignableFrom(type0))
             {
                 pi.SetValue(bean, double.Parse(element.Value, NumberStyles.Any, CultureInfo.InvariantCulture),
                     null);
@@ -527,10 +527,19 @@ namespace EvviRel.AppBase.Xml
                     Logger.info("Creating list for " + bean.GetType().FullName + " property " + pi.Name);
                     if (lenAttr != null)
                         list = GetAutoList(pi, int.Parse(lenAttr.Value));
+                    else
+                        list = GetAutoList(pi);
                 }
                 object value = Read(item);
                 if (list != null)
                     list.Add(value);
+            }
+            if (list != null && pi.PropertyType.IsArray && !pi.PropertyType.IsInstanceOfType(list))
+            {
+                Array typedArray = Array.CreateInstance(pi.PropertyType.GetElementType(), list.Count);
+                list.CopyTo(typedArray, 0);
+                pi.SetValue(bean, typedArray, null);
+                return;
             }
             pi.SetValue(bean, list, null);
         }
@@ -565,7 +574,7 @@ namespace EvviRel.AppBase.Xml
             }
             catch (Exception)
             {
-                return new object[size];
+                return new List<object>(size);
             }
         }
     }
