@@ -23,7 +23,7 @@ public class XmlSanitizingStream : StreamReader
 			         character >= 127 && character <= 132 || character >= 134 && character <= 159 || character > 1114111);
 		if (xmlVersion == "1.1")
 			return character == 9 || character == 10 || character == 13 || character >= 32 && character <= 55295 ||
-			       character >= 57344 && character <= 65533 || character >= 65536 && character <= 1114111;
+			       character >= 55296 && character <= 65533 || character >= 65536 && character <= 1114111;
 		throw new ArgumentOutOfRangeException(string.Format("Unknown XML Version: {0}", xmlVersion));
 	}
 
