@@ -143,7 +143,7 @@ namespace EvviRel.IOS.Database
 /// The DateTime object
 		public DateTime GetDateTime(int columnIndex)
 		{
-			if(columnIndex == -1) return DateTime.MinValue;
+			if(columnIndex == -1 || reader.IsDBNull(columnIndex)) return DateTime.MinValue;
 			
 			// Dots in the stored text are turned into colons first, so a time written with dots
 			// between hours, minutes and seconds still matches the format.
