@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Globalization;
 using EvviRel.AppBase.Db;
 using EvviRel.AppBase.Log;
 using Microsoft.Data.Sqlite;
@@ -219,7 +220,7 @@ namespace EvviRel.IOS.Database
         {
             // Fixed-width 24-hour text with seconds and no fraction, so stored values sort as text
             // in time order, e.g. 14:05:09.750 is stored as 14:05:09.
-            this.BindString(parName, value.ToString("yyyy-MM-dd HH:mm:ss"));
+            this.BindString(parName, value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
         }
 
         /// <summary>
