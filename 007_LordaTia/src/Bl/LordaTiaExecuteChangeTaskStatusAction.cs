@@ -25,9 +25,9 @@ namespace LordaTia.Bl
 
             // Non-LordaTia tasks skip the whole status change, including the base logic.
             if (!(task is MWCTaskSe wcTask)) return;
-            // The report count is added before the base change, which may alter the task's
+            // The report count is set before the base change, which may alter the task's
             // reports.
-            wcTask.ReportsCount += wcTask.Reports.Count;
+            wcTask.ReportsCount = (wcTask.ClosedTaskReportInfo?.Count ?? 0) + wcTask.Reports.Count;
             base.Execute(task, destinationStatus, context, evt);
 
             // After InService to AcceptingB, the PEX and Sirias reports are reset to empty so they
