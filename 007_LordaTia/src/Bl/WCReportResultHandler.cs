@@ -26,6 +26,12 @@ namespace LordaTia.Bl
 
         public void AsyncResultHandler(MOT.Communication.Datatypes.MRpcMessage msg, MSendReportResultList result, Exception exception)
         {
+            if (exception != null)
+            {
+                MLApplication.MLInstance.ShowMessage(MLApplication.Translate("Error", "Error"), exception.Message, EvviRel.AppBase.MessageType.Error);
+                Logger.error(exception);
+                return;
+            }
             var menu = new EvveTraReportPDFPreviewViewModel(Task, Event, result);
             WebViewHandler handler = new WebViewHandler(menu);
             // Dialog creation is deferred to the UI thread because this callback may arrive on a
