@@ -74,6 +74,7 @@ namespace LordaTia.Storage
                 catch
                 {
                     db.RollbackTransaction();
+                    throw;
                 }
             }
         }
