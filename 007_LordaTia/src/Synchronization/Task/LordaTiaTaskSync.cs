@@ -296,17 +296,22 @@ namespace LordaTia.Synchronization.Task
                 // only when the stored one is null.
                 string houseNumber = dhl.HouseNumber != null ? dhl.HouseNumber : match?.Groups[2]?.ToString();
 
-                // The values are appended without URL encoding.
+                // The sender values are URL encoded before they are appended.
                 wcSeTask.DhlReturnUrl = dhl.StaticUrl + "&CustomerReference=Reparaturkunde-" + dhl.ExternalId2 + "&ShipmentReference=Verwerter-" + dhl.ExternalId2 
-                    + "&senderName1=" + dhl.CustomerName 
-                    + "&senderStreet=" + match?.Groups[1] + "&senderStreetNumber=" + houseNumber 
-                    + "&senderCity=" + dhl.City + "&senderZip=" + dhl.CustomerZip 
-                    + "&ADDR_SEND_EMAIL=" + dhl.Email;
+                    + "&senderName1=" + EncodeQueryValue(dhl.CustomerName) 
+                    + "&senderStreet=" + EncodeQueryValue(match?.Groups[1]) + "&senderStreetNumber=" + EncodeQueryValue(houseNumber) 
+                    + "&senderCity=" + EncodeQueryValue(dhl.City) + "&senderZip=" + EncodeQueryValue(dhl.CustomerZip) 
+                    + "&ADDR_SEND_EMAIL=" + EncodeQueryValue(dhl.Email);
             }
             catch (Exception)
             {
                 wcSeTask.DhlReturnUrl = null;
             }
+        }
+
+        private static string EncodeQueryValue(object value)
+        {
+            return value == null ? string.Empty : Uri.EscapeDataString(value.ToString());
         }
 
         /// <summary>
