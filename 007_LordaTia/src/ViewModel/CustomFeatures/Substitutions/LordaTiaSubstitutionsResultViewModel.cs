@@ -117,9 +117,9 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
 
         public void SelectMaterial(int matId)
         {
-            // SingleOrDefault throws if the same material id sits under two parents. An unknown id
+            // FirstOrDefault takes the first match if the same material id sits under two parents. An unknown id
             // clears the selection, and Ok then asks the user to pick one.
-            _selectedMaterial = SubstitutionMaterials.SelectMany(s => s.Materials).SingleOrDefault(master => master.Id == matId);
+            _selectedMaterial = SubstitutionMaterials.SelectMany(s => s.Materials).FirstOrDefault(master => master.Id == matId);
         }
 
         public override void AssignMenuCommands(XScreen xcs)
