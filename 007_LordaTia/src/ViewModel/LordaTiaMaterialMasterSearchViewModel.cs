@@ -116,10 +116,13 @@ namespace LordaTia.ViewModel
 
                 System.Threading.Tasks.Task.Run(() =>
                 {
-                    // A null result returns early, and this path never hides the activity screen.
+                    // A null result returns early after hiding the activity screen.
                     var materials = EvveTra.Communication.MonoServiceEvveTra.EvveTraInstance.GetInvetoryOnOtherVan(ct, matId);
                     if (materials == null)
+                    {
+                        MApplication.Instance.PostponeExecuteInUI(() => MApplication.Instance.Platform.HideActivityScreen());
                         return;
+                    }
 
                     LordaTiaViewModelFactory vmFactory = (LordaTiaViewModelFactory)EvveTra.EvveTraApplication.EvveTraInstance.EvveTraViewModelFactory;
                     LordaTia.ViewModel.CustomFeatures.LordaTiaarchInventoryOnOtherVansResultViewModel vm = vmFactory.CreateInventoryOnOtherVansViewModel(materialKey, materials);
@@ -133,7 +136,12 @@ namespace LordaTia.ViewModel
 
                         MApplication.Instance.Platform.HideActivityScreen(); //Stop activity screen
                     });
-                });
+                }).ContinueWith(t =>
+                {
+                    if (t.Exception != null)
+                        EvviRel.AppBase.Log.Logger.error(t.Exception);
+                    MApplication.Instance.PostponeExecuteInUI(() => MApplication.Instance.Platform.HideActivityScreen());
+                }, TaskContinuationOptions.NotOnRanToCompletion);
             }
             catch(TaskCanceledException e)
             {

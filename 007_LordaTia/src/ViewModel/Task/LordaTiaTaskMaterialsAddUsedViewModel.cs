@@ -53,17 +53,20 @@ namespace LordaTia.ViewModel.Task
         public void SearchOnOtherVans(int matId, string materialKey)
         {
             CancellationToken? ct;
-            // The catch covers only exceptions thrown while starting the work; exceptions inside
-            // Task.Run are not caught here.
+            // The catch covers only exceptions thrown while starting the work; a failed lookup
+            // inside Task.Run is logged by the continuation.
             try
             {
                 ct = EvviRel.AppBase.MApplication.Instance.Platform.ShowActivityScreen(true);
                 System.Threading.Tasks.Task.Run(() =>
                 {
                     var results = MonoServiceEvveTra.EvveTraInstance.GetInvetoryOnOtherVan(ct, materialId: matId);
-                    // With null results the method returns without hiding the activity screen.
+                    // A null result returns early after hiding the activity screen.
                     if (results == null)
+                    {
+                        MApplication.Instance.PostponeExecuteInUI(() => MApplication.Instance.Platform.HideActivityScreen());
                         return;
+                    }
                     var wcFactory = (LordaTiaViewModelFactory)EvveTra.EvveTraApplication.EvveTraInstance.EvveTraViewModelFactory;
                     var wcVM = wcFactory.CreateInventoryOnOtherVansViewModel(materialKey, results);
                     MLApplication.MLInstance.PostponeExecuteInUI(() =>
@@ -75,7 +78,12 @@ namespace LordaTia.ViewModel.Task
                         XApplication.Instance.NavigateTo(sc, NavigationType.Back);
                         EvviRel.AppBase.MApplication.Instance.Platform.HideActivityScreen();
                     });
-                });
+                }).ContinueWith(t =>
+                {
+                    if (t.Exception != null)
+                        EvviRel.AppBase.Log.Logger.error(t.Exception);
+                    MApplication.Instance.PostponeExecuteInUI(() => MApplication.Instance.Platform.HideActivityScreen());
+                }, TaskContinuationOptions.NotOnRanToCompletion);
             }
             catch (TaskCanceledException ex)
             {

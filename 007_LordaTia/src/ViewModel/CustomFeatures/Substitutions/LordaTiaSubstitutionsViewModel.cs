@@ -163,9 +163,10 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
                     
                     var response = MonoServiceEvveTra.EvveTraInstance.GetInvetoryOnOtherVan(ct, matId);
 
-                    // A null response returns without hiding the activity screen.
+                    // A null response returns early after hiding the activity screen.
                     if (response == null)
                     {
+                        MApplication.Instance.PostponeExecuteInUI(() => MApplication.Instance.Platform.HideActivityScreen());
                         return;
                     }
 
@@ -183,7 +184,12 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
                         MApplication.Instance.Platform.HideActivityScreen();
                     }
                 );
-                });
+                }).ContinueWith(t =>
+                {
+                    if (t.Exception != null)
+                        Logger.error(t.Exception);
+                    MApplication.Instance.PostponeExecuteInUI(() => MApplication.Instance.Platform.HideActivityScreen());
+                }, TaskContinuationOptions.NotOnRanToCompletion);
             }
             catch (TaskCanceledException ex)
             {
