@@ -11,9 +11,9 @@ class LineMessageParser : IMessageParser {
         var response = new MessageParserResponse();
         int i;
         for (i = 0; i < request.Count; i++) {
-            // Reads Buffer[i+1] even when i is the last index, so a lone trailing CR looks one
-            // byte past Count.
-            if (request.Buffer[i] == 13 && request.Buffer[i+1] == 10) {
+            // Buffer[i+1] is read only within Count. A CR that ends the data is kept as data, so
+            // a CR LF split across two chunks does not end the line.
+            if (request.Buffer[i] == 13 && i + 1 < request.Count && request.Buffer[i+1] == 10) {
                 break;
             }
         }
