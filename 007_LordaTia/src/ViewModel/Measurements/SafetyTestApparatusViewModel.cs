@@ -111,7 +111,13 @@ class SafetyTestApparatusViewModel : XViewModel, IXDialogMenuCommandProvider {
             return;
         }
 
-        _validMeasure = await SafetyTestApparatusMonitor.GetLastMeasurement(_driver);
+        try {
+            _validMeasure = await SafetyTestApparatusMonitor.GetLastMeasurement(_driver);
+        }
+        catch (Exception ex) {
+            EvviRel.AppBase.Log.Logger.error("Failed to read the last measurement from the apparatus: " + ex.Message);
+            _validMeasure = null;
+        }
         if (_validMeasure == null) {
             StatusError = true;
             StatusMessage = MApplication.Translate("SafetyTestApparatus_MeasurementFailed", "Cannot retrieve the last measurement (maybe has been deleted)");
