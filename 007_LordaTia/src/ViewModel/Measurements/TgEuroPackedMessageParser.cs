@@ -63,8 +63,8 @@ class TgEuroPackedMessageParser : IMessageParser {
 
         response.Offset = start;
         response.Count = end - start;
-        // Consumed includes the ETX. If no ETX is found, it runs one past Count.
-        response.Consumed = i + 1;
+        // Consumed includes the ETX when one is found.
+        response.Consumed = response.Completed ? i + 1 : i;
         return response;
     }
 }
