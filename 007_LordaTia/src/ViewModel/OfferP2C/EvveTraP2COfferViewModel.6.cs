@@ -45,10 +45,9 @@ namespace LordaTia.ViewModel.OfferP2C
                     int? sequence = entry.Sequence;
                     string codeInLOV = PullEntryValue(offer.OfferData, "EXCHANGE_USEDSPECIAL_CAT"+propNr, "USEDSPECIAL_CODE", sequence);
                     // The display text comes from the current LOV, not from the offer; a saved
-                    // code that is no longer in the list makes Find return null and the Text
-                    // access throws.
+                    // code that is no longer in the list gets no description.
                     string description = ExchangePropData[propNr]
-                        .SpecialSituationCombo.ListLOV.Find(x => x.Code == codeInLOV).Text;
+                        .SpecialSituationCombo.ListLOV.Find(x => x.Code == codeInLOV)?.Text;
                     // Restored rows start unchecked, so no row is preselected for removal after
                     // loading.
                     ExchangeSpecialCaseEntry specialCaseEntry = new ExchangeSpecialCaseEntry() {
@@ -69,7 +68,7 @@ namespace LordaTia.ViewModel.OfferP2C
                     int quantity = int.Parse(PullEntryValue(offer.OfferData, "EXCHANGE_USEDSERVICE_CAT"+propNr, "USEDSERVICE_QUANTITY", sequence), CultureInfo.InvariantCulture);
                     decimal price = decimal.Parse(PullEntryValue(offer.OfferData, "EXCHANGE_USEDSERVICE_CAT"+propNr, "USEDSERVICE_PRICE", sequence), CultureInfo.InvariantCulture);
                     string description = ExchangePropData[propNr]
-                        .ServicesCombo.ListLOV.Find(x => x.Code == codeInLOV).Text;
+                        .ServicesCombo.ListLOV.Find(x => x.Code == codeInLOV)?.Text;
                     ExchangeServicesEntry serviceEntry = new ExchangeServicesEntry() {
                         Checked = false,
                         CodeInLOV = codeInLOV,
