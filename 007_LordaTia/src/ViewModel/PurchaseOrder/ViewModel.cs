@@ -101,10 +101,11 @@ namespace LordaTia.ViewModel.PurchaseOrder
             {
                 return;
             }
-            // The list is cleared and refilled in place, without a property change notification
-            // for PreorderMaterialList.
+            // The list is cleared and refilled in place, so the change for PreorderMaterialList
+            // is announced by hand.
             PreorderMaterialList.Clear();
             PreorderMaterialList.AddRange(queryList);
+            OnPropertyChanged("PreorderMaterialList");
         }
 
         void OnConfirmPurchaseOrderPost(MEvent ev, EventResult backResult)
