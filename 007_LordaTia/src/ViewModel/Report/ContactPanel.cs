@@ -40,8 +40,8 @@ namespace LordaTia.ViewModel.Report
             {
                 SetProperty(ref _insertUpdateChoice, value, nameof(InsertUpdateChoice));
                 // "U" reloads a copy of the original contact and any other choice blanks the
-                // fields. If no original contact was given, choosing "U" dereferences null.
-                Contact.AssignContactValue(_insertUpdateChoice == "U" ? _originalContact.Clone() : new MTaskContact());
+                // fields. If no original contact was given, choosing "U" also blanks the fields.
+                Contact.AssignContactValue(_insertUpdateChoice == "U" && _originalContact != null ? _originalContact.Clone() : new MTaskContact());
             }
         }
 
