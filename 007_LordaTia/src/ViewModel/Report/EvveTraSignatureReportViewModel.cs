@@ -87,9 +87,9 @@ namespace LordaTia.ViewModel.Report
 
         private EventResult onOkBtnPre(MEvent ev)
         {
-            // The Swiss path passes no SignatureConfirmationTime, unlike the other confirm calls
-            // that pass SignatureTimerstamp.
-            SignatureConfirm(new ReportSignatureConfirmEventArgs { Signature = _signature, Signer = SignatorName });
+            // The Swiss path passes SignatureTimerstamp as SignatureConfirmationTime, like the
+            // other confirm calls.
+            SignatureConfirm(new ReportSignatureConfirmEventArgs { Signature = _signature, Signer = SignatorName, SignatureConfirmationTime = SignatureTimerstamp });
             return EventResult.OK(null);
         }
         private EventResult onCancelBtnPre(MEvent ev)
