@@ -283,7 +283,8 @@ namespace LordaTia.ViewModel.Report
             this.NewAppliance12NC = PullEntryValue(r, "PEX_REPORT", "NEW_APPLIANCE_12NC");
             this.NewApplianceCommercialCode = PullEntryValue(r, "PEX_REPORT", "NEW_APPLIANCE_COMMCODE");
             this.NewApplianceColor = PullEntryValue(r, "PEX_REPORT", "NEW_APPLIANCE_COLOR");
-            NewApplianceSurcharge = Convert.ToDecimal(PullEntryValue(r, "PEX_REPORT", "NEW_APPLIANCE_SURCHARGE"),
+            String surcharge = PullEntryValue(r, "PEX_REPORT", "NEW_APPLIANCE_SURCHARGE");
+            NewApplianceSurcharge = String.IsNullOrEmpty(surcharge) ? 0m : Convert.ToDecimal(surcharge,
                 CultureInfo.InvariantCulture);
             this.NewApplianceSerialNr = PullEntryValue(r, "PEX_REPORT", "NEW_APPLIANCE_SERIALNR");
             this.Delivery.InitSelectedEntry(PullEntryValue(r, "PEX_REPORT", "DELIVERY_TYPE"));
@@ -492,7 +493,7 @@ namespace LordaTia.ViewModel.Report
 
         private bool CheckReportPage1() 
         {
-            if (AuthorizedBy.Length == 0)
+            if (String.IsNullOrEmpty(AuthorizedBy))
             {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
@@ -515,7 +516,7 @@ namespace LordaTia.ViewModel.Report
                     MessageType.Error);
                 return false;
             }
-            if (DefectOnPart.Length == 0)
+            if (String.IsNullOrEmpty(DefectOnPart))
             {
                 MApplication.Instance.ShowMessage(
                     MApplication.Translate("Error", "Error"),
