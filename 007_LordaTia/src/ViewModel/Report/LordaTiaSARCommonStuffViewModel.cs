@@ -348,7 +348,7 @@ namespace LordaTia.ViewModel.Report
                     // The preventive report stores the discount as an amount, so it becomes a
                     // percentage of the unit net price, e.g. 5 off 20 gives 25; a zero net price
                     // gives 0 to avoid dividing by zero.
-                    material.UnitDiscountPercentage = material.UnitNetPrice == decimal.Zero ? decimal.Zero : decimal.Parse(discount.Fieldvalue, CultureInfo.InvariantCulture) / material.UnitNetPrice * 100;
+                    material.UnitDiscountPercentage = material.UnitNetPrice == decimal.Zero || discount == null ? decimal.Zero : decimal.Parse(discount.Fieldvalue, CultureInfo.InvariantCulture) / material.UnitNetPrice * 100;
                 }
             }
         }
