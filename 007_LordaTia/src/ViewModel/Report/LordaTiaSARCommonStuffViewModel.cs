@@ -365,13 +365,13 @@ namespace LordaTia.ViewModel.Report
                                                                         NoWork = tv.EnterField != null && tv.LeaveField != null &&  tv.StartWork == null }).ToList();
             
             // Below status 180 the current technician's visit is still running and is added as
-            // well; this needs WorkStarted to have a value, or .Value throws.
+            // well.
             if (Task.Status < 180)
             {
                 TaskVisits.Add(new LordaTiaSARViewModel.TaskVisit()
                 {
                     User = MOT.MLApplication.MLInstance.ResourceModel.FullName,
-                    Start = Task.TimeInfo.WorkStarted.Value,
+                    Start = Task.TimeInfo.WorkStarted,
                     End = DateTime.Now
                 });
             }

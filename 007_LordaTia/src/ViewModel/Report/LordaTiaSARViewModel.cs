@@ -397,7 +397,7 @@ public abstract class LordaTiaSARViewModel : LordaTiaSARCommonStuffViewModel
         {
             TaskVisits.Add(
                 new TaskVisit {User = MLApplication.MLInstance.ResourceModel.FullName,
-                    Start = Task.TimeInfo.WorkStarted.Value, End = DateTime.Now});
+                    Start = Task.TimeInfo.WorkStarted, End = DateTime.Now});
         }
 
         // This sends the stored purchase date to the server again and clears confirmation, with

@@ -70,7 +70,7 @@ namespace LordaTia.ViewModel.Report
                 TaskVisits.Add(new LordaTiaSARViewModel.TaskVisit
                     {
                         User = MLInstance.ResourceModel.FullName,
-                        Start = Task.TimeInfo.WorkStarted.Value,
+                        Start = Task.TimeInfo.WorkStarted,
                         End = DateTime.Now
                     });
 
