@@ -544,9 +544,9 @@ namespace LordaTia.ViewModel.Report
             this.ReadReportPage7(report);
             this._isComputePricesDisabled = false;
 
-            // The report type is always reset to the first entry after loading, whatever SAR_CAT
-            // held.
-            this.ReportType.InitSelectedEntry(this.ReportType.ListLOV.First().Code);
+            // The report type is set again from SAR_CAT after loading, or to the first entry when
+            // none was stored.
+            this.ReportType.InitSelectedEntry(PullEntryValue(report, "SAR_CAT", REPORT_TYPE, null, this.ReportType.ListLOV.First().Code));
 
             this.ComputePrices(false);
         }
@@ -649,17 +649,19 @@ namespace LordaTia.ViewModel.Report
 
             foreach (MReportEntry reportEntry in report.Entries.Where(r => r.Category == "COSTS_CAT" && r.Fieldname == "ADDITIONAL_COST_CODE").OrderBy(r => r.Sequence))
             {
-                this.AdditionalCosts.Add(new ComboInfo
+                ComboInfo loadedCost = new ComboInfo
                 {
                     ListLOV = this.GetAdditionalFlatratesLov(),
                     SelectedEntry = reportEntry.Fieldvalue
-                });
+                };
+                loadedCost.UpdateSelectedEntryEvent += this.OnAdditionalCostSelected;
+                this.AdditionalCosts.Add(loadedCost);
             }
         }
 
         private void ReadReportPage4(MReport report)
         {
-            this.MatListConfirmed = Boolean.Parse(PullEntryValue(report, "-", "MATERIALLIST_CONFIRMED", null, "false"));
+            this.MatListConfirmed = Boolean.Parse(PullEntryValue(report, "SPARE_PART", "MATERIALLIST_CONFIRMED", null, "false"));
 
             var consumedmaterials = report.Entries.Where(entry => entry.Category == "SPARE_PART" && entry.Fieldname == "MATERIALNR")
                                                .Select(entrySpareKey =>
@@ -675,16 +677,16 @@ namespace LordaTia.ViewModel.Report
 
                                                    bool isCurrentUsage = !string.IsNullOrEmpty(entrySpareIsCurrentVisit) && bool.Parse(entrySpareIsCurrentVisit);
                                                    int qty = int.Parse(entrySpareQuantity, CultureInfo.InvariantCulture);
-                                                   // A stored UNIT_PRICE is turned into a percentage of
+                                                   // A stored DISCOUNT is turned into a percentage of
                                                    // the undiscounted price. Example: 30.00 of 100.00
                                                    // gives 30. A zero base price gives 0% instead of
                                                    // dividing by zero.
-                                                   decimal discountPrice = decimal.Parse(entrySparePrice, CultureInfo.InvariantCulture);
+                                                   decimal discountPrice = decimal.Parse(entrySpareDiscount, CultureInfo.InvariantCulture);
                                                    decimal unitNetPriceNoDiscount = decimal.Parse(entrySparePriceNoDiscount, CultureInfo.InvariantCulture);
-                                                   // The DISCOUNT value is parsed only so that a
+                                                   // The UNIT_PRICE value is parsed only so that a
                                                    // malformed value throws, and the result is not
                                                    // used.
-                                                   _ = decimal.Parse(entrySpareDiscount, CultureInfo.InvariantCulture);
+                                                   _ = decimal.Parse(entrySparePrice, CultureInfo.InvariantCulture);
                                                    bool isDummy = EvveTraMaterialHelper.IsDummyMaterial(entrySpareMatNumber);
 
                                                    return new
@@ -769,15 +771,16 @@ namespace LordaTia.ViewModel.Report
             this.ReportPrices.TotalWithDiscountAndGross = EvveTra.ComputingUtility.reportConvertDecimalValue(PullEntryValue(report, "COSTS_CAT", "INCL", null, ""));
             this.ReportPrices.TotalVATValue = EvveTra.ComputingUtility.reportConvertDecimalValue(PullEntryValue(report, "COSTS_CAT", VAT, null, ""));
 
-            // Evaluated before the account fields below are read, so it reflects whatever account
-            // state existed before this load.
+            this.AccountFlatrates.InitSelectedEntry(PullEntryValue(report, "ACCOUNT", "CNTR_TYPE", null, ""));
+            this.AccountContractNumber = PullEntryValue(report, "ACCOUNT", "CNTR_NR", null, "");
+
+            // Evaluated after the account fields above are read, so it reflects the stored
+            // account state.
             this.ChooseAccount = !string.IsNullOrEmpty(this.AccountFlatrates.SelectedEntry) || !string.IsNullOrEmpty(this.AccountContractNumber);
 
             this.Reasons.InitSelectedEntry(PullEntryValue(report, "COSTS_CAT", "DISCOUNT_REASON", null, ""));
             this.MaxAmount.InitSelectedEntry(PullEntryValue(report, "CASH_BOOK_CAT", "AMOUNT", null, ""));
             this.PaymentMethod.InitSelectedEntry(PullEntryValue(report, "CASH_BOOK_CAT", PAYMENT_METHOD, null, ""));
-            this.AccountFlatrates.InitSelectedEntry(PullEntryValue(report, "ACCOUNT", "CNTR_TYPE", null, ""));
-            this.AccountContractNumber = PullEntryValue(report, "ACCOUNT", "CNTR_NR", null, "");
         }
 
         private void ReadReportPage7(MReport r)
@@ -1440,7 +1443,7 @@ namespace LordaTia.ViewModel.Report
             this.ReportPrices.TotalWithDiscountAndGross = ComputingUtility.DoApproximation(this.ReportPrices.TotalVATValue + this.ReportPrices.TotalWithDiscountAndNetto);
 
             // With a non-zero account flat rate the gross total is forced to that rate. The gap is
-            // turned back into net through VAT and added to the discounts as additional discount.
+            // turned back into net through VAT and, less the material discount, becomes the additional discount.
             // Example at 21% VAT: gross 242.00, account rate 121.00, no prior discounts, so the
             // additional discount is (242-121)*100/121 = 100.00 net and the net after discount is
             // 100.00.
@@ -1450,7 +1453,7 @@ namespace LordaTia.ViewModel.Report
                 decimal totalGrossAmount = decimal.Parse(this.AccountFlatrates.SelectedAdditionalInfo, CultureInfo.InvariantCulture);
 
                 // zero in net, and set as additional discount
-                decimal computedNetDifference = this.ReportPrices.TotalAdditionalDiscount + this.ReportPrices.TotalMaterialDiscountNetto + ((this.ReportPrices.TotalGrossPrice - totalGrossAmount) * 100 / (100 + this._vatPerc));
+                decimal computedNetDifference = ((this.ReportPrices.TotalGrossPrice - totalGrossAmount) * 100 / (100 + this._vatPerc)) - this.ReportPrices.TotalMaterialDiscountNetto;
                 this.ReportPrices.TotalAdditionalDiscount = computedNetDifference;
 
                 // Repeat calculations
