@@ -399,10 +399,11 @@ namespace LordaTia.ViewModel.Report
             BACode.InitSelectedEntry(
                 PullEntryValue(r, "-", "BACODE_LOV", null, ""));
             // Setting ContractNr runs validation and prefilling with the type combo still empty;
-            // the stored contract type is applied on the next line.
+            // the stored contract type is applied right after.
             ContractNr = PullEntryValue(r, "-", "CONTRACT_NR", null, "");
+            string contractTypeText = PullEntryValue(r, "-", "CONTRACT_TYPE", null, "");
             ContractNrType.InitSelectedEntry(
-                PullEntryValue(r, "-", "CONTRACT_TYPE", null, ""));
+                ContractNrType.ListLOV.Find(le => le.Text == contractTypeText)?.Code ?? contractTypeText);
             LayoutType.InitSelectedEntry(PullEntryValue(r, "SAR_CAT", LAYOUTTYPE, null, ""));
             SendPdfViaEmail = string.Equals(PullEntryValue(r, "-", "SEND_PDF_VIA_EMAIL", null, ""),
                 bool.TrueString, StringComparison.CurrentCultureIgnoreCase);
