@@ -184,7 +184,7 @@ namespace LordaTia.ViewModel.Report
 		private void OnNewMaterialAdded(object sender, MaterialAddUpdateArgs updateArgs)
 		{
 			SoldMaterials.ListMaterials.Add(new SaleMaterial {
-				BinLocationId = updateArgs.binLocationId, BinLocationName = updateArgs.binLocationName, Discount = updateArgs.discount, FinalPrice = _materialPriceIncludesVat ? EvveTra.ComputingUtility.GetGrossPrice(updateArgs.finalPrice, _vatPerc) : updateArgs.finalPrice, MaterialMaster = updateArgs.Material, Quantity = updateArgs.quantity
+				BinLocationId = updateArgs.binLocationId, BinLocationName = updateArgs.binLocationName, Discount = _materialPriceIncludesVat ? EvveTra.ComputingUtility.GetGrossPrice(updateArgs.discount, _vatPerc) : updateArgs.discount, FinalPrice = _materialPriceIncludesVat ? EvveTra.ComputingUtility.GetGrossPrice(updateArgs.finalPrice, _vatPerc) : updateArgs.finalPrice, MaterialMaster = updateArgs.Material, Quantity = updateArgs.quantity
 			});
 			ComputePrices();
 		}
