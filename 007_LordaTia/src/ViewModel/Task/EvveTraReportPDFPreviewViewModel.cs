@@ -26,6 +26,7 @@ namespace LordaTia.ViewModel.Task
         public MOT.Bl.TaskFSM.TaskFsmEvent Event {get; }
         private MSendReportResultList listReportsToCheck;
         private PCLTimer _timer; 
+        private int _openQueued;
 
         private MMenuCommand CancelCommand = new MMenuCommand(MApplication.GuiTranslate("Cancel"), null);
 
@@ -55,9 +56,10 @@ namespace LordaTia.ViewModel.Task
             List<Nullable<long>> lrlist = new List<Nullable<long>>();
             lrlist.AddRange(listReportsToCheck.ReportIds);
             
-            // Blocks the timer callback until the server answers. If the reports stay ready before
-            // the dialog closes, OpenPdfReport can be queued again on later ticks.
-            if (EvveTra.EvveTraApplication.EvveTraInstance.MonoServiceEvveTra.GetReportsReady(lrlist).Result)
+            // Blocks the timer callback until the server answers. OpenPdfReport is queued only once,
+            // even if the reports stay ready on later ticks before the dialog closes.
+            if (EvveTra.EvveTraApplication.EvveTraInstance.MonoServiceEvveTra.GetReportsReady(lrlist).Result
+                && System.Threading.Interlocked.CompareExchange(ref _openQueued, 1, 0) == 0)
             {
                 MApplication.Instance.PostponeExecuteInUI(OpenPdfReport);
             }
