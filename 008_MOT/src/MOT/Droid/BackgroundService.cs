@@ -149,7 +149,7 @@ namespace MOT.Droid
                   GetType().Name);
 
                 // A partial wake lock keeps the CPU running with the screen off; it is acquired
-                // here and not released in this class.
+                // here and released in OnDestroy.
                 wl.Acquire();
             }
             catch
@@ -172,6 +172,8 @@ namespace MOT.Droid
         {
             base.OnDestroy();
             destroyed = true;
+            if( wl != null && wl.IsHeld )
+                wl.Release();
         }
 
 
