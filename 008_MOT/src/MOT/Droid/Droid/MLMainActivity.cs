@@ -119,8 +119,8 @@ namespace MOT.Droid.Droid
             //initial call as APlatform does not respond if theres no UserSetSkin triggered
             AApplication.Instance.Skin.SetHeaderTitle();
 
-            // These handlers are added here and never removed in OnDestroy, so each created
-            // activity adds another subscription on the long-lived models.
+            // These handlers are added here and removed in OnDestroy, so each created
+            // activity holds only its own subscription on the long-lived models.
             MLApplication.MLInstance.Preferences.PropertyChanged += OnPreferencesPropertyChanged;
             MLApplication.MLInstance.MOTModel.TaskModel.StorageEventNotification += OnMotTaskModelPropertyChanged;
             MLApplication.MLInstance.ResourceModel.PropertyChanged += OnMotModelPropertyChanged;
@@ -247,6 +247,10 @@ namespace MOT.Droid.Droid
 
         protected override void OnDestroy()
         {
+            MLApplication.MLInstance.Preferences.PropertyChanged -= OnPreferencesPropertyChanged;
+            MLApplication.MLInstance.MOTModel.TaskModel.StorageEventNotification -= OnMotTaskModelPropertyChanged;
+            MLApplication.MLInstance.ResourceModel.PropertyChanged -= OnMotModelPropertyChanged;
+
             if (batteryBroadcastReceiver != null)
             {
                 UnregisterReceiver(batteryBroadcastReceiver);
