@@ -91,7 +91,7 @@ namespace EvviRel.PlatformAndroid
                 }
                 
                 // Download-finished handlers get Execute whatever the result code is.
-                if(listener is DownloadFinishedActivityResultHandler)
+                if(listener is DownloadFinishedActivityResultHandler && resultCode != Result.Ok)
                 {
                     listener.Execute(data);
                 }
