@@ -65,14 +65,16 @@ namespace EvviRel.PlatformAndroid
                 return;
             }
             var mediaPlayer = MediaPlayer.Create(MainActivity.Instance, this.defaultSoundResource);
+            var started = false;
             try
             {
                 mediaPlayer.Start();
                 mediaPlayer.Completion += Handle_Prepared;
+                started = true;
             }
             finally
             {
-                if (mediaPlayer != null)
+                if (mediaPlayer != null && !started)
                 {
                     mediaPlayer.Dispose();
                 }
@@ -88,6 +90,7 @@ namespace EvviRel.PlatformAndroid
                 return;
             }
             var mediaPlayer = MediaPlayer.Create(MainActivity.Instance, this.defaultAlarmResource);
+            var started = false;
             try
             {
 				var audioManager = (Android.Media.AudioManager)MainActivity.Instance.GetSystemService(Context.AudioService);
@@ -113,10 +116,11 @@ namespace EvviRel.PlatformAndroid
 
 				mediaPlayer.Start();
                 mediaPlayer.Completion += Handle_Prepared;
+                started = true;
             }
             finally
             {
-                if (mediaPlayer != null)
+                if (mediaPlayer != null && !started)
                 {
                     mediaPlayer.Dispose();
                 }
@@ -132,6 +136,7 @@ namespace EvviRel.PlatformAndroid
             }
 
            var mediaPlayer = MediaPlayer.Create(MainActivity.Instance, this.lowToneAlarmResource);
+            var started = false;
             try
             {
                 // Same ringer and volume steps as the normal alarm, so both alarm kinds play under
@@ -154,10 +159,11 @@ namespace EvviRel.PlatformAndroid
 
                 mediaPlayer.Start();
                 mediaPlayer.Completion += Handle_Prepared;
+                started = true;
             }
             finally
             {
-                if (mediaPlayer != null)
+                if (mediaPlayer != null && !started)
                 {
                     mediaPlayer.Dispose();
                 }
