@@ -46,7 +46,7 @@ namespace EvviRel.PlatformAndroid
         {
             try
             {
-                var outputFile = new File(NLogAppender.LogFileDir + @"\traceLogcat.log");
+                var outputFile = new File(NLogAppender.LogFileDir, @"traceLogcat.log");
                 Logger.info(@"write logcat to : " + outputFile.AbsolutePath);
                 if (outputFile.Exists())
                     outputFile.Delete();
