@@ -105,9 +105,9 @@ namespace EvviRel.PlatformAndroid {
                     dlgAlert.GetButton((int)DialogButtonType.Positive).Text = MApplication.Translate(StringLookup.a(24441), StringLookup.a(24384));
                 }
             });
-            // Blocks the calling thread until a button or cancel callback sets the result; the
-            // dialog runs on the UI thread, so calling this from the UI thread never returns.
-            while (result == -1) {Thread.Sleep(250);}
+            // Waits asynchronously until a button or cancel callback sets the result, so the UI
+            // thread stays free to show the dialog.
+            while (result == -1) {await Task.Delay(250);}
             return result == 0 ? MessageResult.cmrPositive : result == 2 ? MessageResult.cmrNegative : MessageResult.cmrCanceled;
         }
 
@@ -155,10 +155,9 @@ namespace EvviRel.PlatformAndroid {
             // stacking a new one.
             intent.AddFlags(ActivityFlags.SingleTop);
             intent.PutExtras(Utilities.Utils.ToBundle(notification.Extra));
-            // Request code 0 with UpdateCurrent means every notification shares one pending
-            // intent, so the extras of the newest notification replace those of earlier ones still
-            // shown.
-            var pendingIntent = PendingIntent.GetActivity(AApplication.Instance, 0, intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
+            // The notification id is used as request code, so each notification id keeps its own
+            // pending intent and extras.
+            var pendingIntent = PendingIntent.GetActivity(AApplication.Instance, notification.Id, intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
             var notificationManager = (NotificationManager)MainActivity.Context.GetSystemService(Context.NotificationService);
             // From Android 8 (API 26) sound, lights and importance belong to the channel, so a
             // channel named after the key is created before posting; recreating an existing
@@ -213,9 +212,9 @@ namespace EvviRel.PlatformAndroid {
                 notificationManager.Cancel(notification.Id);
                 notificationManager.DeleteNotificationChannel(notification.Key);
             } else {
-                // Before Android 8 the key is used as the tag, which matches only notifications
-                // posted with that tag; AddNotification posts with id only.
-                notificationManager.Cancel(notification.Key, notification.Id);
+                // Before Android 8 the notification is cancelled by id, matching AddNotification,
+                // which posts with id only.
+                notificationManager.Cancel(notification.Id);
             }
         }
 
@@ -226,7 +225,7 @@ namespace EvviRel.PlatformAndroid {
                 notificationManager.Cancel(id);
                 notificationManager.DeleteNotificationChannel(key);
             } else {
-                notificationManager.Cancel(key, id);
+                notificationManager.Cancel(id);
             }
         }
 
@@ -295,9 +294,9 @@ namespace EvviRel.PlatformAndroid {
             // used by the other chooser and save methods.
             MainActivity.Instance.RegisterActivityResultListener(handler);
             handler.StartActivity(false);
-            // Busy-waits without sleeping until the chooser callback runs, then always returns
-            // null; the chosen file reaches only the handler's callback.
-            while (result == -1) { }
+            // Waits asynchronously until the chooser callback runs, then always returns null; the
+            // chosen file reaches only the handler's callback.
+            while (result == -1) { await Task.Delay(250); }
             return null;
         }
 
