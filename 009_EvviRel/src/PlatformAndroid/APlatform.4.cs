@@ -87,9 +87,8 @@ namespace EvviRel.PlatformAndroid {
     }
 
     public void SetupClientCertificateFor(Uri address) {
-      // Only the path part of the address is passed on, so scheme and host are not part of the URL
-      // built here.
-      ClientCertificateHandler.Instance.Setup(new URL(address.AbsolutePath));
+      // The whole address is passed on, so scheme and host are part of the URL built here.
+      ClientCertificateHandler.Instance.Setup(new URL(address.AbsoluteUri));
 
     }
     public bool IsClientCertificateInitialized() {
