@@ -70,7 +70,7 @@ namespace EvviRel.PlatformAndroid
                         helper.builder = helper.builder.SetPositiveButton(MApplication.Translate("Mine.RETRY2", "Mine.RETRY2"), (Android.Content.IDialogInterfaceOnClickListener) new DialogClickListener(helper.CompleteDismissed, MApplication.Translate("Mine.RETRY2", "Mine.RETRY2")));
                         break;
                     case MessageButton.mbCancel:
-                        helper.builder = helper.builder.SetNegativeButton(MApplication.Translate("Mine.CANCEL2", "Mine.CANCEL2"), (Android.Content.IDialogInterfaceOnClickListener) new DialogClickListener(helper.CompleteYes, MApplication.Translate("Mine.CANCEL2", "Mine.CANCEL2")));
+                        helper.builder = helper.builder.SetNegativeButton(MApplication.Translate("Mine.CANCEL2", "Mine.CANCEL2"), (Android.Content.IDialogInterfaceOnClickListener) new DialogClickListener(helper.CompleteDismissed, MApplication.Translate("Mine.CANCEL2", "Mine.CANCEL2")));
                         break;
                     case MessageButton.mbNo:
                         helper.builder = helper.builder.SetNegativeButton(MApplication.Translate("Mine.NO2", "Mine.NO2"), (Android.Content.IDialogInterfaceOnClickListener) new DialogClickListener(helper.CompleteNo, MApplication.Translate("Mine.NO2", "Mine.NO2")));
