@@ -164,14 +164,14 @@ namespace EvviRel.PlatformAndroid
         private bool isEnabled;
 
         /// <summary>
-        /// Both orientation queries read from the platform held by the main activity; the private
+        /// Both orientation queries read the current configuration of the main activity; the private
         /// setters ignore any value.
         /// </summary>
         public bool IsLandscape
         {
             get
             {
-                return MainActivity.Instance.APlatform.IsLandscape;
+                return MainActivity.Instance.Resources.Configuration.Orientation == Android.Content.Res.Orientation.Landscape;
             }
             private set
             {
@@ -182,7 +182,7 @@ namespace EvviRel.PlatformAndroid
         {
             get
             {
-                return MainActivity.Instance.APlatform.IsPortrait;
+                return MainActivity.Instance.Resources.Configuration.Orientation == Android.Content.Res.Orientation.Portrait;
             }
             private set
             {
@@ -617,13 +617,13 @@ namespace EvviRel.PlatformAndroid
                 dialogBuilder.SetTitle(title).SetMessage(message);
                 EditText input = new EditText(MainActivity.Context);
                 dialogBuilder.SetView(input);
-                // The entered text is not passed to the handler; only the OK click is reported,
-                // with no extra data.
+                // The entered text is passed to the handler as the event's additional data when
+                // OK is clicked.
                 dialogBuilder.SetPositiveButton("OK", delegate(object sender, DialogClickEventArgs args)
                 {
                     if (okHnd!=null)
                     {
-                        ExecuteEvent(okHnd);
+                        ExecuteEvent(okHnd, input.Text);
                     }
                 });
                 dialogBuilder.Show();
