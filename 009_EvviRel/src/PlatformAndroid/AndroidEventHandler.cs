@@ -75,7 +75,7 @@ namespace EvviRel.PlatformAndroid
 						{
 							// Code in UI thread
 							var sw = System.Diagnostics.Stopwatch.StartNew();
-							_eventResult = Handler?.OnEventPre?.Invoke(EventData);
+							if (Handler?.OnEventPre is not null) _eventResult = Handler.OnEventPre(EventData);
 							sw.Stop();
 							var elapsed = sw.ElapsedMilliseconds;
 							// Only a warning: the result is still used, and the event continues
@@ -219,7 +219,8 @@ namespace EvviRel.PlatformAndroid
 							AppBase.Log.Logger.info("Show progress");
 							// The spinner returns the token the background step can observe;
 							// cancellation is offered only when the handler allows it.
-							EventData.CancellationToken = AApplication.Instance.Skin.SetWaitVisible(true, Handler.Cancellable);
+							var token = AApplication.Instance.Skin.SetWaitVisible(true, Handler.Cancellable);
+							if (EventData is not null) EventData.CancellationToken = token;
 						}
 					}
 				}
