@@ -69,7 +69,7 @@ namespace EvviRel.PlatformAndroid.Barcode
                 }
             }
             
-            var scan = data.Extras.GetString("SCAN_RESULT");
+            var scan = b?.GetString("SCAN_RESULT");
 
             Logger.info(string.Format("barcode result received: '{0}'", scan));
             Handle(Prefix + scan + Suffix);
