@@ -79,7 +79,7 @@ namespace EvviRel.PlatformAndroid.Connection
         public void Reset()
         {
             ISharedPreferencesEditor editor =
-                MainActivity.Instance.GetSharedPreferences(AliasParameter, FileCreationMode.Private).Edit();
+                MainActivity.Instance.GetSharedPreferences(KeyChainScheme, FileCreationMode.Private).Edit();
             // Removes every key in that preferences file. Commit writes synchronously.
             editor.Clear();
             editor.Commit();
