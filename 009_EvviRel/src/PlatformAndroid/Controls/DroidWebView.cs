@@ -163,10 +163,10 @@ namespace EvviRel.PlatformAndroid.Controls
 				return;
 			disposed = true;
 
-			// A non-null Handler means the WebView is still attached. Detach it and clear the
+			// The WebView is destroyed whether or not it is still attached. Detach it and clear the
 			// field before Destroy, so ExecuteScript and queued posts see null and skip instead of
 			// touching a destroyed view.
-			if (webView?.Handler != null)
+			if (webView != null)
 			{
 				this.RemoveAllViews();
 				_myWebViewClient.Dispose();
