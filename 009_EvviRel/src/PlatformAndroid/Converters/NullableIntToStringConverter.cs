@@ -28,8 +28,10 @@ namespace EvviRel.PlatformAndroid.Converters
                 // Empty text becomes null, so the bound nullable int can be cleared.
                 if (string.IsNullOrEmpty(input))
                     return null;
+                else if (int.TryParse(input, out int parsed))
+                    return parsed;
                 else
-                    return System.Convert.ToInt32(input);
+                    return null;
             }
             else
             {
