@@ -214,13 +214,14 @@ namespace EvviRel.PlatformAndroid
 					case CallState.Idle:
 						Statistic stat = Statistics.Get("PhoneServiceHoldTime");
 						// StartDt is only set on Offhook, so an Idle that follows no Offhook adds
-						// nothing. StartDt is not cleared here; a second Idle without a new
-						// Offhook adds the same span again.
+						// nothing. StartDt is cleared after the span is added, so a second Idle
+						// without a new Offhook adds nothing.
 						if (stat.StartDt.HasValue)
 						{
 							// The hold time accumulates in seconds, for example Offhook at
 							// 10:00:00 and Idle at 10:02:30 adds 150 to Val.
 							stat.Val = stat.Val + (DateTime.Now - stat.StartDt.Value).TotalSeconds;
+							stat.StartDt = null;
 						}
 						break;
 					case CallState.Offhook:
