@@ -201,6 +201,9 @@ namespace EvviRel.PlatformAndroid.Gui.Proxy
                     {
                         var buu = new ImageButton(MainActivity.Context);
 
+                        buu.Enabled = mi.IsEnabled;
+                        mi.IsEnabledChanged.Add(OnMenuStateChanged);
+
                         buu.SetOnClickListener(new CommandClickListener(buu, mi));
 
                         buu.SetImageResource(resourceIcon);
