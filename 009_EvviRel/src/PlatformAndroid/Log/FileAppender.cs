@@ -44,10 +44,8 @@ namespace EvviRel.PlatformAndroid.Log
                 File[] filesDir = new File(LogFileDir).ListFiles();
                 if(filesDir != null && filesDir.Any()){
                     List<File> fs = filesDir.ToList();
-                    // Names share a prefix followed by a date stamp, so this ordinal-ish compare
-                    // decides which file counts as the latest; the day-name part means it is not
-                    // strictly chronological.
-                    fs.Sort((a, b) => String.Compare(a.Name, b.Name));
+                    // The most recently modified file counts as the latest.
+                    fs.Sort((a, b) => a.LastModified().CompareTo(b.LastModified()));
 
                     _logFile = fs.Last();
                     // Appends to the last file instead of starting a new one on every launch.
@@ -95,7 +93,7 @@ namespace EvviRel.PlatformAndroid.Log
             if (filesDir == null || filesDir.Count() < RollDim) return;
 
             var fs = filesDir.ToList();
-            fs.Sort((a, b) => String.Compare(a.Name, b.Name));
+            fs.Sort((a, b) => a.LastModified().CompareTo(b.LastModified()));
 
             // With RollDim 5 and 7 files, deletes the first 3 and keeps 4, leaving room for the
             // file just created.
