@@ -207,6 +207,18 @@ namespace EvviRel.PlatformAndroid
 					this.rebuildScreen();
 				}
 
+				if ((int) Build.VERSION.SdkInt >= 21)
+				{
+					var recreateFilter = new IntentFilter();
+					recreateFilter.AddAction(ActionInstallComplete);
+					_BroadcastReceiver =
+						new EvviRel.PlatformAndroid.Utilities.ABroadcastReceiver(OnAppUpdated);
+					if ((int) Build.VERSION.SdkInt >= 26)
+						this.RegisterReceiver(this._BroadcastReceiver, recreateFilter, ReceiverFlags.NotExported);
+					else
+						this.RegisterReceiver(this._BroadcastReceiver, recreateFilter);
+				}
+
 				return;
 			}
 
@@ -270,7 +282,10 @@ namespace EvviRel.PlatformAndroid
 				filter.AddAction(ActionInstallComplete);
 				_BroadcastReceiver =
 					new EvviRel.PlatformAndroid.Utilities.ABroadcastReceiver(OnAppUpdated);
-				this.RegisterReceiver(this._BroadcastReceiver, filter, ReceiverFlags.NotExported);
+				if ((int) Build.VERSION.SdkInt >= 26)
+					this.RegisterReceiver(this._BroadcastReceiver, filter, ReceiverFlags.NotExported);
+				else
+					this.RegisterReceiver(this._BroadcastReceiver, filter);
 			}
 		}
 
