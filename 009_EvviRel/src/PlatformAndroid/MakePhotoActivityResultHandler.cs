@@ -165,8 +165,10 @@ namespace EvviRel.PlatformAndroid
                     {
                         throw new Exception( MApplication.Translate( "TX_ERROR_MISSING_GEOLOCATION", "Im Foto fehlen GPS-Informationen." ) );
                     }
-                    exif.SetAttribute( ExifInterface.TagGpsLatitude, pos.Latitude.ToString() );
-                    exif.SetAttribute( ExifInterface.TagGpsLongitude, pos.Longitude.ToString() );
+                    exif.SetAttribute( ExifInterface.TagGpsLatitude, ToExifDms( pos.Latitude ) );
+                    exif.SetAttribute( ExifInterface.TagGpsLatitudeRef, pos.Latitude < 0 ? "S" : "N" );
+                    exif.SetAttribute( ExifInterface.TagGpsLongitude, ToExifDms( pos.Longitude ) );
+                    exif.SetAttribute( ExifInterface.TagGpsLongitudeRef, pos.Longitude < 0 ? "W" : "E" );
                     // Writes the added tags back into the file on disk before it is decoded again
                     // below.
                     exif.SaveAttributes();
@@ -352,6 +354,14 @@ namespace EvviRel.PlatformAndroid
         /// 4000x3000 into 600x600 gives ratio 6.67 and 600x450. Square images take maxWidth x
         /// maxHeight.
         /// </summary>
+        // EXIF takes degrees, minutes and seconds as rationals; SetLatLong needs API 24.
+        private static string ToExifDms( double value )
+        {
+            value = Math.Abs( value );
+            int deg = (int)value, min = (int)( ( value - deg ) * 60 );
+            return $"{deg}/1,{min}/1,{(long)Math.Round( ( ( value - deg ) * 60 - min ) * 60000 )}/1000";
+        }
+
         private Bitmap ScaleBitmap( Bitmap source, int maxWidth, int maxHeight )
         {
             double width = (double)source.Width;
