@@ -20,7 +20,11 @@ namespace EvviRel.PlatformAndroid.Nfc {
         /// </summary>
         public void Dispose() {
             if (BroadcastReceiver != null) {
-                MainActivity.Instance.UnregisterReceiver(BroadcastReceiver);
+                try {
+                    MainActivity.Instance.UnregisterReceiver(BroadcastReceiver);
+                } catch (Java.Lang.IllegalArgumentException) {
+                    // The receiver was not registered with the activity; nothing to unregister.
+                }
                 BroadcastReceiver.Dispose();
                 BroadcastReceiver = null;
             }
