@@ -38,7 +38,7 @@ namespace EvviRel.PlatformAndroid.Skin
     private static object wait_sync = "";
     /// <summary>
     /// Static, so at most one wait dialog is tracked across all skin instances. Showing another
-    /// replaces the reference without dismissing the earlier one.
+    /// dismisses the earlier one and replaces the reference.
     /// </summary>
     private static IProgressDialog dialog;
 
@@ -91,6 +91,18 @@ namespace EvviRel.PlatformAndroid.Skin
         catch (System.Exception Ex)
         {
           AppBase.Log.Logger.error("Ошибка отображения диалогового окна ожидания: " + Ex);
+        }
+        if (dialog != null && dialog != progressDialog)
+        {
+          try
+          {
+            dialog.Hide();
+            dialog.Dismiss();
+          }
+          catch (System.Exception e)
+          {
+            AppBase.Log.Logger.error(e.ToString());
+          }
         }
         dialog = progressDialog;
         result = progressDialog.CancellationTokenSource.Token;
@@ -534,7 +546,7 @@ namespace EvviRel.PlatformAndroid.Skin
 
       }
 
-      XScreen sc = MainActivity.Instance.APlatform.NavigationHandler.ScreenStack.Last;
+      XScreen sc = screens != null ? screens.Last : null;
       if (sc != null)
       {
         AScreenProxy proxy = (AScreenProxy)sc.Proxy;
