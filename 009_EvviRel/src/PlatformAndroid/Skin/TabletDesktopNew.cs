@@ -283,6 +283,8 @@ namespace EvviRel.PlatformAndroid.Skin
 		{
 			AScreenProxy scrsc = (AScreenProxy)menu.Proxy;
 
+			if (scrsc.Content.Parent is ViewGroup oldParent)
+				oldParent.RemoveView(scrsc.Content);
 			var layout = new DividerLinearLayout(scrsc.Content, true);
 
 			layout.SetPadding(0, 0, 0, 0);
