@@ -18,7 +18,7 @@ public class AndroidCryptoStream : CryptoStream
     /// <returns>Returns a cryptostream to write crypto data to.</returns>
     public static AndroidCryptoStream CreateWrite(Stream source)
     {
-        var des = DES.Create();
+        var des = Aes.Create();
         des.Key = Encoding.ASCII.GetBytes("HR$2pIjHR$2pIj12");
         des.IV = Encoding.ASCII.GetBytes("HR$2pIjHR$2pIj12");
         return new AndroidCryptoStream(source, des.CreateEncryptor(), CryptoStreamMode.Write);
@@ -31,7 +31,7 @@ public class AndroidCryptoStream : CryptoStream
     /// <returns>Returns a cryptostream to read crypto data from.</returns>
     public static AndroidCryptoStream CreateRead(Stream source)
     {
-        var des = DES.Create();
+        var des = Aes.Create();
         des.Key = Encoding.ASCII.GetBytes("HR$2pIjHR$2pIj12");
         des.IV = Encoding.ASCII.GetBytes("HR$2pIjHR$2pIj12");
         return new AndroidCryptoStream(source, des.CreateDecryptor(), CryptoStreamMode.Read);
