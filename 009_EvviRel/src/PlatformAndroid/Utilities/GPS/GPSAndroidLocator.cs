@@ -140,11 +140,11 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
                 });
             };
 
-            // Thrown directly when the network provider is off, and passed as the failure callback
-            // when CheckAndEnable cannot enable location.
+            // Thrown directly when geolocation is not available on the device, and passed as the
+            // failure callback when CheckAndEnable cannot enable location.
             Action showAlert = () => throw new UnauthorizedAccessException("Location access is not available");
 
-            if (!_locationService.IsProviderEnabled(LocationManager.NetworkProvider))
+            if (!IsGeolocationAvailable)
                 showAlert();
             else
                 GPSAndroidUtil.Instance.CheckAndEnable(requestSingleUpdate, showAlert);
