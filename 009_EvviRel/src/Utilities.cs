@@ -19,6 +19,7 @@ internal class BlockingQueue<T> where T : class
 	public T Dequeue()
 	{
 		T result;
+		retry:
 		lock (queue.SyncRoot) {
 			if (Count == 0) @event.Signal.Reset();
 			else {
@@ -29,6 +30,7 @@ internal class BlockingQueue<T> where T : class
 		}
 		@event.Signal.WaitOne();
 		lock (queue.SyncRoot) {
+			if (Count == 0) goto retry;
 			var o = (T) queue[0];
 			queue.RemoveAt(0);
 			result = o;
