@@ -58,8 +58,8 @@ namespace Tests.WelveVik
 		// M17 add item and stock adjustment (the reasons come from the lists of values): a flue gas
 		// thermostat (MAT-1008) found in the van is added to bin A2, and 2 of the ignition
 		// electrodes (MAT-1003) are booked out as lost (inventoryAdjustment); the stand-in's stock
-		// changes and the van stock shows it. A quantity left empty, a missing reason and a
-		// decrease below the stock get the screens' own messages.
+		// changes and the van stock shows it. No material chosen, a quantity left empty, a missing
+		// reason and a decrease below the stock get the screens' own messages.
 		[Fact]
 		public void AddedItemAndAdjustmentChangeTheStock()
 		{
@@ -67,6 +67,7 @@ namespace Tests.WelveVik
 			var electrodes = Convert.ToInt64(store.Scalar("select sum(quantity) from stock where storage_location_id = 200 and material_id = 1003"));
 			Assert.Equal(new[]
 			{
+				"no material: A material must be selected",
 				"empty quantity: Invalid value for quantity",
 				"no reason: A reason must be selected",
 				"added: MAT-1008 A2 3",
@@ -85,6 +86,8 @@ namespace Tests.WelveVik
 			MenuCommand("Add");
 			var add = AddedScreen("/logistics/old/NewInventoryItem.html", shown + 1).Item1;
 			var addVm = (global::MOT.ViewModel.Vanstock.Old.MLNewInventoryItemViewModel)Stack.Last.Model;
+			MenuCommand("Ok");
+			Fact("no material: " + Message());
 			Set(add, "filter", "Filter", "MAT-1008");
 			Do(add, "ExecuteLocalSearch()");
 			WaitFor(() => addVm.Materials.Any(m => m.Id == 1008));

@@ -160,7 +160,8 @@ namespace Tests.WelveVik
 		// T8: the PDF preview of the hold's report list: the SAR report of Belgium (report type 175,
 		// of Sam Sar's service visit with SAR 2103, task type 6) filled (the appliance's data checked, the
 		// materials confirmed, costs, billing code, the technical part, compliance, payment) and
-		// confirmed; Preview PDF sends it (sendPreventiveReportWithIds), waits until the server has
+		// confirmed, and reopened with its report type and confirmed materials as stored; Preview
+		// PDF sends it (sendPreventiveReportWithIds), waits until the server has
 		// it (getReportsReady) and opens the PDF that the server makes of the stored report
 		// (retrievePDFforTaskReport).
 		[Fact]
@@ -174,6 +175,7 @@ namespace Tests.WelveVik
 				"appliance: ok ok ok ok",
 				"prices: net 105.00, gross 127.05",
 				"filled: 1",
+				"reopened: BI, materials confirmed True",
 				"page /task/ReportPDFPreview.html: MTask.Hid True",
 				"preview: %PDF-1.4, SOLUTION: Pump cleaned: True",
 			}, program.Run(GetType(), nameof(PreviewSarPdf)));
@@ -572,6 +574,12 @@ namespace Tests.WelveVik
 				Command("confirmMI");
 				WaitFor(() => Stack.Last.Model == list && list.ReportRows[0].Context.Report.Status == 1, 30);
 				Fact("filled: " + list.ReportRows[0].Context.Report.Status);
+				UI(() => list.OnReportRowSelectedByIndex(0));
+				WaitFor(() => Stack.Last.Model is global::LordaTia.ViewModel.Report.LordaTiaSAR_BeneluxViewModel, 30);
+				sar = (global::LordaTia.ViewModel.Report.LordaTiaSAR_BeneluxViewModel)Stack.Last.Model;
+				Fact("reopened: " + sar.ReportType.SelectedEntry + ", materials confirmed " + sar.MatListConfirmed);
+				UI(() => global::EvviRel.AppBase.X.XApplication.Instance.BackToPreviousScreen());
+				WaitFor(() => Stack.Last.Model == list, 30);
 				var since = DateTime.Now.AddSeconds(-1);
 				Command("PreviewPDFCmd");
 				WaitFor(() => global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel() is global::LordaTia.ViewModel.Task.EvveTraReportPDFPreviewViewModel, 30);
