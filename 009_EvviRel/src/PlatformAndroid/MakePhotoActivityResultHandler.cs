@@ -349,11 +349,6 @@ namespace EvviRel.PlatformAndroid
             cb();
         }
 
-        /// <summary>
-        /// Longer side becomes the maximum and the other is scaled by the same ratio; e.g.
-        /// 4000x3000 into 600x600 gives ratio 6.67 and 600x450. Square images take maxWidth x
-        /// maxHeight.
-        /// </summary>
         // EXIF takes degrees, minutes and seconds as rationals; SetLatLong needs API 24.
         private static string ToExifDms( double value )
         {
@@ -362,6 +357,11 @@ namespace EvviRel.PlatformAndroid
             return $"{deg}/1,{min}/1,{(long)Math.Round( ( ( value - deg ) * 60 - min ) * 60000 )}/1000";
         }
 
+        /// <summary>
+        /// Longer side becomes the maximum and the other is scaled by the same ratio; e.g.
+        /// 4000x3000 into 600x600 gives ratio 6.67 and 600x450. Square images take maxWidth x
+        /// maxHeight.
+        /// </summary>
         private Bitmap ScaleBitmap( Bitmap source, int maxWidth, int maxHeight )
         {
             double width = (double)source.Width;

@@ -60,7 +60,7 @@ namespace EvveTra.ViewModel.Utility
                     {
                         // An entry matching on both text and code is added only once.
                         tmpFiltered.AddRange(ListLOV.FindAll(le => le.Code.ToUpper().StartsWith(value.ToUpper())
-                            && !(FilterSearchInText && le.Text.ToUpper().StartsWith(value.ToUpper()))));
+                            && !tmpFiltered.Contains(le)));
                     }
                 }
 

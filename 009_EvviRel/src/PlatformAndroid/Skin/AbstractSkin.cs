@@ -92,18 +92,7 @@ namespace EvviRel.PlatformAndroid.Skin
         {
           AppBase.Log.Logger.error("Ошибка отображения диалогового окна ожидания: " + Ex);
         }
-        if (dialog != null && dialog != progressDialog)
-        {
-          try
-          {
-            dialog.Hide();
-            dialog.Dismiss();
-          }
-          catch (System.Exception e)
-          {
-            AppBase.Log.Logger.error(e.ToString());
-          }
-        }
+        HideProgressDialog();
         dialog = progressDialog;
         result = progressDialog.CancellationTokenSource.Token;
         ActivityScreenCancellationTokenCtx.CurrentCancellationToken = progressDialog.CancellationTokenSource.Token;

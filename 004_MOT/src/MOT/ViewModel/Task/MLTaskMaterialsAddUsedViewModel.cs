@@ -90,13 +90,13 @@ namespace MOT.ViewModel.Task
 
             _selectedSearchType = SearchTypes.ElementAt(0);
 
+            _configureFavourite = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterialsAddUsedViewModel.Configure", "Configure"), null)
+            {
+                OnEvent = { OnEventPre = configureFavourite }
+            };
+
             if (this.FavouriteEnabled)
             {
-                _configureFavourite = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterialsAddUsedViewModel.Configure", "Configure"), null)
-                {
-                    OnEvent = { OnEventPre = configureFavourite }
-                };
-
                 // Setting OnlyFavourite also runs a search, so UpdateFilteredResult runs twice
                 // during construction when favourites are enabled.
                 this.OnlyFavourite = true;
@@ -473,16 +473,7 @@ namespace MOT.ViewModel.Task
             xcs.AddMenuElement(_cancelCommand);
 
             if (FavouriteEnabled)
-            {
-                if (_configureFavourite == null)
-                {
-                    _configureFavourite = new MMenuCommand(MApplication.GuiTranslate("MLTaskMaterialsAddUsedViewModel.Configure", "Configure"), null)
-                    {
-                        OnEvent = { OnEventPre = configureFavourite }
-                    };
-                }
                 xcs.AddMenuElement(_configureFavourite);
-            }
         }
 
         protected virtual SubstitutionsResultViewModel CreateSubstitutionsResultViewModel(int matId, CancellationToken? ct)

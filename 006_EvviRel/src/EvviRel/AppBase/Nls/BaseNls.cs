@@ -41,25 +41,25 @@ public abstract class BaseNls
             
             lock (dictLock)
             {
-            if (dict != null) dict.TryGetValue(key, out result);
+                if (dict != null) dict.TryGetValue(key, out result);
 
-            // A missing key is stored with its backup so later lookups hit the dictionary. If
-            // the key is already present, Add throws and the exception is swallowed.
-            if (result == null)
-            { //não existe entrada no dicionario a ser utilizado
-                Log.Logger.info($"KEY NOT FOUND IN DICTIONARY : KEY:{key} BACKUP:{backup}");
-                result = backup;
-                try
-                {
-                    // This runs when dict is null too; the NullReferenceException is swallowed by
-                    // the same catch.
-                    dict.Add(key, result);
+                // A missing key is stored with its backup so later lookups hit the dictionary. If
+                // the key is already present, Add throws and the exception is swallowed.
+                if (result == null)
+                { //não existe entrada no dicionario a ser utilizado
+                    Log.Logger.info($"KEY NOT FOUND IN DICTIONARY : KEY:{key} BACKUP:{backup}");
+                    result = backup;
+                    try
+                    {
+                        // This runs when dict is null too; the NullReferenceException is swallowed by
+                        // the same catch.
+                        dict.Add(key, result);
+                    }
+                    catch
+                    {
+                        //key was added meanwhile
+                    }
                 }
-                catch
-                {
-                    //key was added meanwhile
-                }
-            }
             }
         }
         if (args != null && args.Length>0)

@@ -46,8 +46,9 @@ namespace EvviRel.AppBase.Utils
             string zip,
             bool directionMode = false)
         {
-            // Parts are joined with "+", e.g. street "Main St", house "5", city "Town" gives "Main
-            // St+5+Town"; empty parts are skipped, so an empty street can leave a leading "+".
+            // Parts are escaped and joined with "+", e.g. street "Main St", house "5", city "Town"
+            // gives "Main%20St+5+Town"; empty parts are skipped, so an empty street can leave a
+            // leading "+".
             var url = new StringBuilder(GetBaseUri(gmap_url, directionMode));
             if (!string.IsNullOrEmpty(street))
                 url.Append(Uri.EscapeDataString(street));

@@ -9,7 +9,6 @@ namespace EvviRel.AppBase.ViewModel
     using EvviRel.AppBase.X;
     using EvviRel.AppBase.Log;
     using Newtonsoft.Json;
-    using EvviRel.AppBase.Utilities;
 
     /// <summary>
     /// CSharp-Class shared by all Mobiscroll dialogs to maximize the reusability of the Html-Files.

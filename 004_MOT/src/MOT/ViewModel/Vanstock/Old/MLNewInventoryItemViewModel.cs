@@ -334,7 +334,7 @@ namespace MOT.ViewModel.Vanstock.Old
         protected virtual EventResult OnOkPre(MEvent ev)
         {
 
-            if (_selectedMaterial == null || _selectedMaterial.Id == -1)
+            if (SelectedMaterialId == -1)
             {
                 MLApplication.MLInstance.ShowMessage(MApplication.Translate("NewInventoryItem_MissingMaterialTitle", "Missing Material"),
                     MApplication.Translate("NewInventoryItem_MissingMaterialMsg", "A material must be selected"), MessageType.Error);

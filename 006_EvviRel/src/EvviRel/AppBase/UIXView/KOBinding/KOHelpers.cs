@@ -142,7 +142,7 @@ public static class KOHelpers
     /// <summary>
     /// Each argument is placed in an array and unwrapped on its own before the values are joined.
     /// </summary>
-    public static string JoinStrings(params string[] strings) => $"[{string.Join(", ", strings)}].map(s => ko.unwrap(s)).join(' ')";
+    public static string JoinStrings(params string[] strings) => JoinStrings(" ", strings);
 
     public static string JoinStrings(string separator, string[] strings) => $"[{string.Join(", ", strings)}].map(s => ko.unwrap(s)).join('{separator}')";
 
@@ -473,11 +473,6 @@ public static class KOHelpers
 
             if (memberExpression.NodeType == ExpressionType.MemberAccess)
             {
-                if (memberExpression.Expression is MemberExpression innerExpression)
-                {
-                    return innerExpression;
-                }
-
                 if (memberExpression.Expression.NodeType == ExpressionType.Parameter)
                 {
                     return null;
@@ -516,11 +511,6 @@ public static class KOHelpers
 
             if (memberExpression.NodeType == ExpressionType.MemberAccess)
             {
-                if (memberExpression.Expression is MemberExpression innerExpression)
-                {
-                    return memberExpression.Member.Name;
-                }
-
                 return memberExpression.Member.Name;
             }
         }
