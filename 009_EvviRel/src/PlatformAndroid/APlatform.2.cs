@@ -205,26 +205,21 @@ namespace EvviRel.PlatformAndroid {
                 StringLookup.a(16951) + Build.VERSION.SdkInt);
             var notificationManager = (NotificationManager)AApplication.Instance.GetSystemService(Context.NotificationService);
 
-            // From Android 8 the notification is cancelled by id alone and its channel is deleted,
-            // which also cancels other notifications posted on that channel.
+            // The notification is cancelled by id, matching AddNotification, which posts with id
+            // only. From Android 8 its channel is deleted too, which also cancels other
+            // notifications posted on that channel.
+            notificationManager.Cancel(notification.Id);
             if (Build.VERSION.SdkInt >= BuildVersionCodes.O) {
-                notificationManager.Cancel(notification.Id);
                 notificationManager.DeleteNotificationChannel(notification.Key);
-            } else {
-                // Before Android 8 the notification is cancelled by id, matching AddNotification,
-                // which posts with id only.
-                notificationManager.Cancel(notification.Id);
             }
         }
 
         public void RemoveNotification(string key, int id) {
             AppBase.Log.Logger.info("+++ REMOVED NOTIFICATION " + key + "," + id + StringLookup.a(23842) + Build.VERSION.SdkInt);
             var notificationManager = (NotificationManager)AApplication.Instance.GetSystemService(Context.NotificationService);
+            notificationManager.Cancel(id);
             if (Build.VERSION.SdkInt >= BuildVersionCodes.O) {
-                notificationManager.Cancel(id);
                 notificationManager.DeleteNotificationChannel(key);
-            } else {
-                notificationManager.Cancel(id);
             }
         }
 

@@ -85,16 +85,6 @@ public static class Cloner
             {
                 result = (decimal)source;
             }
-            else if (source.GetType().IsEnum)
-            {
-                // The enum value is boxed again with its own enum type and underlying type.
-                result = Enum.ToObject(t, source);
-            }
-            else if (t == typeof(DateTime))
-            {
-                // The date is copied by value, keeping its full precision and Kind.
-                result = (DateTime)source;
-            }
             else if (source is IBindableBaseClonable bindable)
             {
                 // CloneField supplies the new instance, and its contents are then filled either
@@ -111,7 +101,8 @@ public static class Cloner
             }
             else if (t.IsValueType)
             {
-                // Other structs are copied by value.
+                // Other structs, enums and dates among them, are copied by value, keeping their
+                // own type and a date's full precision and Kind.
                 result = source;
             }
             else
@@ -239,10 +230,6 @@ public static class Cloner
 
                 Clone((IDictionary)value, dstDictionary);
                 value = dstDictionary;
-            }
-            else if (value.GetType().IsEnum)
-            {
-                value = Enum.ToObject(value.GetType(), value);
             }
 
             // Beans and ILoCloneable values that reached this point unchanged are deep-copied

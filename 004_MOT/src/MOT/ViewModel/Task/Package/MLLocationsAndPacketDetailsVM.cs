@@ -163,7 +163,6 @@ namespace MOT.ViewModel.Task.Package
 
         protected override void Dispose(bool disposing)
         {
-            MTask.PropertyChanged -= OnTaskPropertyChanged;
             if (MTask.Positions != null)
             {
                 foreach (var p in MTask.Positions)
@@ -172,20 +171,7 @@ namespace MOT.ViewModel.Task.Package
                 }
             }
 
-            if (MTask.IsFather && MTask.Children != null)
-            {
-                foreach (var t in MTask.Children)
-                {
-                    t.PropertyChanged -= OnTaskPropertyChanged;
-                    if (t.Positions != null)
-                    {
-                        foreach (var p in t.Positions)
-                        {
-                            p.PropertyChanged -= OnTaskPropertyChanged;
-                        }
-                    }
-                }
-            }
+            UnsubscribeTask(MTask);
         }
         private void UnsubscribeTask(MTask task)
         {
