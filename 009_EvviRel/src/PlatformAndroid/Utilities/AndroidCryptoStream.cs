@@ -2,38 +2,49 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace EvviRel.PlatformAndroid.Utilities;
-
-public class AndroidCryptoStream : CryptoStream
+namespace EvviRel.PlatformAndroid.Utilities
 {
-    private AndroidCryptoStream(Stream stream, ICryptoTransform transform, CryptoStreamMode mode)
-        : base(stream, transform, mode)
+    public partial class AndroidCryptoStream : CryptoStream
     {
-    }
+        private AndroidCryptoStream(Stream stream, ICryptoTransform transform, CryptoStreamMode mode)
+            : base(stream, transform, mode)
+        {
+        }
 
-    /// <summary>
-    /// Creates a cryptostream suited to writing crypto data.
-    /// </summary>
-    /// <param name="source">The stream that receives the encrypted data.</param>
-    /// <returns>Returns a cryptostream to write crypto data to.</returns>
-    public static AndroidCryptoStream CreateWrite(Stream source)
-    {
-        var des = Aes.Create();
-        des.Key = Encoding.ASCII.GetBytes("HR$2pIjHR$2pIj12");
-        des.IV = Encoding.ASCII.GetBytes("HR$2pIjHR$2pIj12");
-        return new AndroidCryptoStream(source, des.CreateEncryptor(), CryptoStreamMode.Write);
-    }
+        public static AndroidCryptoStream CreateWrite(Stream source)
+        {
+            DES provider = DES.Create();
 
-    /// <summary>
-    /// Creates a cryptostream suited to reading crypto data.
-    /// </summary>
-    /// <param name="source">The stream to read the encrypted data from.</param>
-    /// <returns>Returns a cryptostream to read crypto data from.</returns>
-    public static AndroidCryptoStream CreateRead(Stream source)
-    {
-        var des = Aes.Create();
-        des.Key = Encoding.ASCII.GetBytes("HR$2pIjHR$2pIj12");
-        des.IV = Encoding.ASCII.GetBytes("HR$2pIjHR$2pIj12");
-        return new AndroidCryptoStream(source, des.CreateDecryptor(), CryptoStreamMode.Read);
+            provider.IV = ASCIIEncoding.ASCII.GetBytes("4@98xS$6");
+            provider.Key = ASCIIEncoding.ASCII.GetBytes("4@98xS$6");
+
+            try
+            {
+                var encryptor = provider.CreateEncryptor();
+                return new AndroidCryptoStream(source, encryptor, CryptoStreamMode.Write);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public static AndroidCryptoStream CreateRead(Stream source)
+        {
+            DES provider = DES.Create();
+
+            provider.Key = ASCIIEncoding.ASCII.GetBytes("4@98xS$6");
+            provider.IV = ASCIIEncoding.ASCII.GetBytes("4@98xS$6");
+
+            try
+            {
+                var decryptor = provider.CreateDecryptor();
+                return new AndroidCryptoStream(source, decryptor, CryptoStreamMode.Read);
+            }
+            catch
+            {
+                return null;
+            }
+        }
     }
 }
