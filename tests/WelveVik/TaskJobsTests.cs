@@ -11,7 +11,7 @@ using static Tests.WelveVik.Driver;
 
 namespace Tests.WelveVik
 {
-	// The task jobs (issue 18) on the Windows program against the server stand-in: the task lists
+	// The task jobs on the Windows program against the server stand-in: the task lists
 	// of the main menu and the jobs on a task. The seed (stubs/Server/Areas/tasks.sql) gives the
 	// technician the active task 1101, the planned tasks 1102-1104, the workbasket tasks 1201 and
 	// 1202, the closed task 1301, the project task 1401, the pullable tasks 1501 and 1502 and the

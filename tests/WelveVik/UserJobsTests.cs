@@ -21,7 +21,7 @@ using static Tests.WelveVik.Driver;
 
 namespace Tests.WelveVik
 {
-	// The jobs of the user area (issue 22) on the Windows program against the server stand-in:
+	// The jobs of the user area on the Windows program against the server stand-in:
 	// expenses, info alerts, personal texts, notifications, the menu's switches, the configuration
 	// menu, and the login screen's settings (clear cache, barcode scanner).
 	[Collection(WelveVikProgram.Collection)]

@@ -242,32 +242,32 @@ namespace Platform_Win.Controls
         /// </summary>
         private void RestoreWindowSize()
         {
-            int num = (int)SystemParameters.MaximizedPrimaryScreenWidth;
-            int num2 = (int)SystemParameters.MaximizedPrimaryScreenHeight;
-            num2 += (int)(SystemParameters.MaximizedPrimaryScreenHeight - SystemParameters.PrimaryScreenHeight) / 2;
-            int width = num;
-            int height = num2 - 1;
+            int screenWidth = (int)SystemParameters.MaximizedPrimaryScreenWidth;
+            int screenHeight = (int)SystemParameters.MaximizedPrimaryScreenHeight;
+            screenHeight += (int)(SystemParameters.MaximizedPrimaryScreenHeight - SystemParameters.PrimaryScreenHeight) / 2;
+            int width = screenWidth;
+            int height = screenHeight - 1;
             int x = 1;
             int y = 1;
 
             try
             {
-                string text = ConfigurationManager.AppSettings.Get("Width");
-                if (!string.IsNullOrEmpty(text))
+                string size = ConfigurationManager.AppSettings.Get("Width");
+                if (!string.IsNullOrEmpty(size))
                 {
-                    int num3 = Convert.ToInt32(text);
-                    if (num3 > 0)
+                    int storedWidth = Convert.ToInt32(size);
+                    if (storedWidth > 0)
                     {
-                        width = num3;
+                        width = storedWidth;
                     }
                 }
-                text = ConfigurationManager.AppSettings.Get("Height");
-                if (!string.IsNullOrEmpty(text))
+                size = ConfigurationManager.AppSettings.Get("Height");
+                if (!string.IsNullOrEmpty(size))
                 {
-                    int num4 = Convert.ToInt32(text);
-                    if (num4 > 0)
+                    int storedHeight = Convert.ToInt32(size);
+                    if (storedHeight > 0)
                     {
-                        height = num4;
+                        height = storedHeight;
                     }
                 }
             }
@@ -277,25 +277,25 @@ namespace Platform_Win.Controls
             Size = new Size(width, height);
             try
             {
-                string text2 = ConfigurationManager.AppSettings.Get("X");
-                if (!string.IsNullOrEmpty(text2))
+                string position = ConfigurationManager.AppSettings.Get("X");
+                if (!string.IsNullOrEmpty(position))
                 {
-                    int num5 = Convert.ToInt32(text2);
+                    int storedX = Convert.ToInt32(position);
                     // A stored X is accepted only if some part of the window would lie between the
                     // left edge and the screen width. For example, with width 1200, an X of -1300
                     // is rejected and the window falls back to 1.
-                    if (num5 + width > 0 && num5 < num)
+                    if (storedX + width > 0 && storedX < screenWidth)
                     {
-                        x = num5;
+                        x = storedX;
                     }
                 }
-                text2 = ConfigurationManager.AppSettings.Get("Y");
-                if (!string.IsNullOrEmpty(text2))
+                position = ConfigurationManager.AppSettings.Get("Y");
+                if (!string.IsNullOrEmpty(position))
                 {
-                    int num6 = Convert.ToInt32(text2);
-                    if (num6 + height > 0 && num6 < num2)
+                    int storedY = Convert.ToInt32(position);
+                    if (storedY + height > 0 && storedY < screenHeight)
                     {
-                        y = num6;
+                        y = storedY;
                     }
                 }
             }
@@ -305,9 +305,9 @@ namespace Platform_Win.Controls
             Location = new Point(x, y);
             try
             {
-                string text3 = ConfigurationManager.AppSettings.Get("WindowState");
+                string windowState = ConfigurationManager.AppSettings.Get("WindowState");
                 // A missing WindowState restores as 0, which is Normal.
-                WindowState = (FormWindowState)((!string.IsNullOrEmpty(text3)) ? Convert.ToInt32(text3) : 0);
+                WindowState = (FormWindowState)((!string.IsNullOrEmpty(windowState)) ? Convert.ToInt32(windowState) : 0);
             }
             catch
             {

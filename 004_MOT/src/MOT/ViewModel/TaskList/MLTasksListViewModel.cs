@@ -455,7 +455,6 @@ namespace MOT.ViewModel.TaskList
             if (!plannableTask.IsNullOrEmpty())
             {
 
-                // + issue#3: 7724
                 var tasksResult = MLApplication.MLInstance.MOTModel.TaskModel.TaskSync.GetTasks(
                     QrGetTasksByIds.GetQueryRequest(plannableTask.Select(x => x.Id).ToArray()),
                     null,
@@ -466,7 +465,6 @@ namespace MOT.ViewModel.TaskList
                 if (tasksResult?.SyncList != null)
                     return tasksResult.SyncList.Select(it => (it as MTaskListSyncObject)?.Value as MTask).ToList();
                 return new List<MTask>();
-                // - issue#3: 7724
             }
 
             // Reached only when the result is null or empty, so a null can be returned. The caller
@@ -987,7 +985,7 @@ namespace MOT.ViewModel.TaskList
 
         private void OnSelfDispatchDone(MTask task) {
             XApplication.Instance.BackToFirstScreenModel(this, true);
-            RebuildData();  // issue#88:8609, to update task list after a scheduling
+            RebuildData();  // to update task list after a scheduling
 
             // ==> makes the timer to check when the active task appears
             if (selfDispatchedActiveTaskTimer != null) {
