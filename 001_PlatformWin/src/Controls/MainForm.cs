@@ -172,7 +172,7 @@ namespace Platform_Win.Controls
             {
                 return;
             }
-            int num = (int)Convert.ToInt32(Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\ImmersiveShell", "TabletMode", 0));
+            int num = Convert.ToInt32(Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\ImmersiveShell", "TabletMode", 0));
             if (1 == num)
             {
                 IsTableWorkAroundEnabled = false;
@@ -391,7 +391,7 @@ namespace Platform_Win.Controls
         {
             try
             {
-                BeginInvoke((Action)(() =>
+                BeginInvoke(() =>
                {
                    StringBuilder sb = new StringBuilder();
                    sb.Append("    ");
@@ -413,7 +413,7 @@ namespace Platform_Win.Controls
                        sb.Append(" ").Append(char.ConvertFromUtf32(0x21C5));
                    }
                    Text = sb.ToString();
-               }));
+               });
             }
             catch
             {
@@ -467,7 +467,7 @@ namespace Platform_Win.Controls
             if (ss != null && ss.Last != null)
             {
                 Logger.info("Focus on " + ss.Last.Model);
-                ((WinFrmXScreen)((MAbstractScreen)ss.Last).Proxy).Content.Focus();
+                ((WinFrmXScreen)ss.Last.Proxy).Content.Focus();
             }
 
             this.ResumeLayout(true);
@@ -855,7 +855,7 @@ namespace Platform_Win.Controls
             this.NavBar.Controls.Add(this.LeftMenuPanel, 1, 0);
             this.NavBar.Controls.Add(this.RightMenuPanel, 2, 0);
             this.NavBar.Size = new System.Drawing.Size(0, Convert.ToInt32(48 / ScaleFactor()));
-            this.NavBar.Font = new System.Drawing.Font("Segoe UI", 11.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.NavBar.Font = new System.Drawing.Font("Segoe UI", 11.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
 
             // LeftMenuPanel
             this.LeftMenuPanel.AutoSize = true;

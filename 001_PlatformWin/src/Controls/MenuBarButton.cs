@@ -13,7 +13,7 @@ namespace Platform_Win.Controls
 
         private readonly System.Drawing.Color _defaultBackColor;
 
-        static readonly System.Drawing.Font _font = new System.Drawing.Font("Segoe UI", 11.25F, ((System.Drawing.FontStyle)((System.Drawing.FontStyle.Regular | System.Drawing.FontStyle.Bold))), System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+        static readonly System.Drawing.Font _font = new System.Drawing.Font("Segoe UI", 11.25F, (System.Drawing.FontStyle.Regular | System.Drawing.FontStyle.Bold), System.Drawing.GraphicsUnit.Point, 0);
         static double scaleFactor = MainForm.ScaleFactor();
         /// <summary>
         /// Minimum width is the width of fifteen bold "X" glyphs in the shared font, measured once
@@ -72,7 +72,7 @@ namespace Platform_Win.Controls
 
             UseVisualStyleBackColor = false;
             FlatStyle = FlatStyle.Flat;
-            FlatAppearance.MouseOverBackColor = System.Drawing.Color.FromArgb(((int)(((byte)(90)))), ((int)(((byte)(197)))), ((int)(((byte)(207)))), ((int)(((byte)(215)))));
+            FlatAppearance.MouseOverBackColor = System.Drawing.Color.FromArgb(((byte)(90)), ((byte)(197)), ((byte)(207)), ((byte)(215)));
             FlatAppearance.BorderColor = Color.LightGray;
             FlatAppearance.BorderSize = 2;
 
@@ -82,7 +82,7 @@ namespace Platform_Win.Controls
             // Overrides the TabStop = true set above; the button ends up out of the tab order.
             this.TabStop = false;
 
-	        _defaultBackColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(52)))), ((int)(((byte)(107)))), ((int)(((byte)(152)))));
+	        _defaultBackColor = System.Drawing.Color.FromArgb(((byte)(255)), ((byte)(52)), ((byte)(107)), ((byte)(152)));
 
             if (mi != null)
             {

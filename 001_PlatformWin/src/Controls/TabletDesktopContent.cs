@@ -90,7 +90,7 @@ namespace Platform_Win.Controls
 
             if(stack.MainMenu != null)
             {
-                MenuAdded((IXMenuScreen)stack.MainMenu);
+                MenuAdded(stack.MainMenu);
             }
 
             for (int i = 0; i < stack.Count; i++)

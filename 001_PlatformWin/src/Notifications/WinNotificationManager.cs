@@ -65,7 +65,7 @@ namespace Platform_Win.Notifications
                 OnPropertyChanged(nameof(HasNotifications));
             };
 
-            if (((WinPlatform)WinPlatform.Instance).IsUIThread())
+            if (WinPlatform.Instance.IsUIThread())
             {
                 action();
             }

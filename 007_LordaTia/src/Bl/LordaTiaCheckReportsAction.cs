@@ -41,7 +41,7 @@ namespace LordaTia.Bl
             var reportChooserViewModel = MOT.MLApplication.MLInstance.MLViewModelFactory.CreateChangeTaskStatusReportListViewModel(task, destinationStatus);
             reportChooserViewModel.IsSetAppointmentVisible = IsSetAppointment;
             reportChooserViewModel.IsSetAppointmentSlotVisible = IsSetAppointmentSlot;
-            var page =   MOT.MLApplication.MLInstance.XViewFatory.CreateChangeTaskStatusReportListView((ReportListViewModel)reportChooserViewModel);
+            var page =   MOT.MLApplication.MLInstance.XViewFatory.CreateChangeTaskStatusReportListView(reportChooserViewModel);
 
             XApplication.Instance.BackToPreviousMarker("TaskOverview", true);
             XApplication.Instance.NavigateTo(page, NavigationType.Back);
@@ -54,7 +54,7 @@ namespace LordaTia.Bl
             {
                 // Only rows of the LordaTia row type with PrintNeeded set are remembered for
                 // printing after the transition.
-                _repTempls = ((IEnumerable<ReportListViewModel.ReportInstanceRow>)reportChooserViewModel.ReportRows)
+                _repTempls = reportChooserViewModel.ReportRows
                     .Where(row => row is LordaTiaReportInstanceRow wr && wr.PrintNeeded)
                     .Select(row => row.Context.ReportTemplate).ToArray();
 

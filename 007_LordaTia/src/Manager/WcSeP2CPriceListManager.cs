@@ -68,7 +68,7 @@ namespace LordaTia.Manager
             {
                 var minid = (from so in value.SyncList
                              where so.Deleted && so.Key == "MIN_ID_INLIST"
-                             select (object)so.Value)
+                             select so.Value)
                         .Cast<long>().First();
 
                 _storage.RemoveOldId(minid);

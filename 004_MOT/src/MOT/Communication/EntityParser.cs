@@ -356,7 +356,7 @@ namespace MOT.Communication
                     strVal.Append("'");
                     // Only single quotes are escaped; backslashes pass through unchanged, so a
                     // value ending in a backslash reads as an escaped closing quote.
-                    foreach (char chr in ((String)str))
+                    foreach (char chr in str)
                     {
                         if (chr == '\'')
                         {

@@ -390,7 +390,7 @@ namespace MOT.Managers
 
       MApplication.Instance.PostponeExecuteInUI(() =>
       {
-        var xDialog = new XDialog(MLApplication.MLInstance.XViewFatory.CreateWebViewDialogProxy(UserAuthenticationViewModel.STACKMARK, vm), (IXDialogMenuCommandProvider)vm);
+        var xDialog = new XDialog(MLApplication.MLInstance.XViewFatory.CreateWebViewDialogProxy(UserAuthenticationViewModel.STACKMARK, vm), vm);
         XApplication.Instance.NavigateToDialog(xDialog, vm);
 
       });

@@ -617,7 +617,7 @@ namespace MOT.Managers
                             trvm.OnKnockoutReady = () =>
                             {
                                 Logger.warn(reportName + "  Is FullFilled : Knockout Ready -> Prepare to make Read Only!");
-                                ((MAbstractScreen)reportScreen).WebViewHandler?.ExecuteScript("makeReadOnly();");
+                                reportScreen.WebViewHandler?.ExecuteScript("makeReadOnly();");
                                 reportScreen.OnDeactivated += (snd, ea) =>
                                 {
                                     trvm.OnKnockoutReady = null;
@@ -1063,7 +1063,7 @@ namespace MOT.Managers
             // stored entry. The report's CreateDt must have a value, otherwise .Value throws.
             var query = $"select * from {"tbsentreportstorage"} " +
                         $"where {nameof(TBReportStorageEntry.CreateDt)} is not null " +
-                        $"  and {nameof(TBReportStorageEntry.CreateDt)} = {(long)sentRep.CreateDt.Value.ToJavaMillis()} ";
+                        $"  and {nameof(TBReportStorageEntry.CreateDt)} = {sentRep.CreateDt.Value.ToJavaMillis()} ";
             var res = mldb.ExecuteQuery<TBReportStorageEntry>(query);
             if (res != null && res.Any())
                 return res[0];

@@ -88,13 +88,13 @@ namespace MOT.Model
             bool trip_condition = false;
             // With an active task the worker must be out of task; with no active task, dispatched
             // or transited also count.
-            if (atask != null && MLApplication.MLInstance.ResourceModel.Status == (int)ResourceStatus.OutOfTask)
+            if (atask != null && MLApplication.MLInstance.ResourceModel.Status == ResourceStatus.OutOfTask)
             {
                 trip_condition = true;
             }
             else
             {
-                trip_condition = MLApplication.MLInstance.ResourceModel.Status == (int)ResourceStatus.Dispatched || MLApplication.MLInstance.ResourceModel.Status == (int)ResourceStatus.Transited;
+                trip_condition = MLApplication.MLInstance.ResourceModel.Status == ResourceStatus.Dispatched || MLApplication.MLInstance.ResourceModel.Status == ResourceStatus.Transited;
             }
              
             // The travel time checks repeat those in TripToHomeAllowed, so a task with recorded
@@ -146,14 +146,14 @@ namespace MOT.Model
         {
             MTask atask = MLApplication.MLInstance.MOTModel.TaskModel.ActiveTask;
             bool trip_condition = false;
-            if (atask != null && MLApplication.MLInstance.ResourceModel.Status == (int)ResourceStatus.OutOfTask)
+            if (atask != null && MLApplication.MLInstance.ResourceModel.Status == ResourceStatus.OutOfTask)
             {
                 trip_condition = true;
             }
             else
             {
-                trip_condition = MLApplication.MLInstance.ResourceModel.Status == (int)ResourceStatus.Dispatched 
-                    || MLApplication.MLInstance.ResourceModel.Status == (int)ResourceStatus.Transited;
+                trip_condition = MLApplication.MLInstance.ResourceModel.Status == ResourceStatus.Dispatched
+                    || MLApplication.MLInstance.ResourceModel.Status == ResourceStatus.Transited;
             }
 
             return trip_condition && MLApplication.MLInstance.ResourceModel.TripStatus == (int)ResourceTripStatusEnum.Back;

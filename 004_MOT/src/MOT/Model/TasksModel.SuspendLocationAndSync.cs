@@ -52,19 +52,19 @@ namespace MOT.Model
                 // check if time conditions are met
                 if (ti.EnterField != null && ((DateTime)time).Before((DateTime)ti.EnterField))
                 {
-                    Log.Logger.error("enter field: {0} / time:{1}", (object)ti.EnterField, (object)time);
+                    Log.Logger.error("enter field: {0} / time:{1}", ti.EnterField, time);
                     throw new IllegalStateException(MApplication.Translate("RecordTaskWork_FixMotTime", "Inconsistent time stamp, check the clock on your device.") + " " + MApplication.Translate("RecordTaskWork_StartWorkBeforeEnterField", "start work is before enter field"));
                 }
 
                 if (ti.FirstPreparationStart != null && ((DateTime)time).Before((DateTime)ti.FirstPreparationStart))
                 {
-                    Log.Logger.error("first preparation start: {0} / time:{1}", (object)ti.FirstPreparationStart, (object)time);
+                    Log.Logger.error("first preparation start: {0} / time:{1}", ti.FirstPreparationStart, time);
                     throw new IllegalStateException(MApplication.Translate("RecordTaskWork_FixMotTime", "Inconsistent time stamp, check the clock on your device.") + " " + MApplication.Translate("RecordTaskWork_StartWorkBeforePreparationStart", "start work is before preparation start"));
                 }
 
                 if (ti.FirstTripStart != null && ((DateTime)time).Before((DateTime)ti.FirstTripStart))
                 {
-                    Log.Logger.error("first trip start: {0} / time:{1}", (object)ti.FirstTripStart, (object)time);
+                    Log.Logger.error("first trip start: {0} / time:{1}", ti.FirstTripStart, time);
                     throw new IllegalStateException(MApplication.Translate("RecordTaskWork_FixMotTime", "Inconsistent time stamp, check the clock on your device.") + " " + MApplication.Translate("RecordTaskWork_StartWorkBeforeTripStart", "start work is before trip start"));
                 }
 
@@ -91,7 +91,7 @@ namespace MOT.Model
                 double durationmin = (time - (DateTime)ti.WorkStarted).TotalMinutes;
                 if (durationmin < 0)
                 {
-                    Log.Logger.error("work started: {0} / time:{1}", (object)ti.WorkStarted, (object)time);
+                    Log.Logger.error("work started: {0} / time:{1}", ti.WorkStarted, time);
                     throw new IllegalStateException(MApplication.Translate("RecordTaskWork_FixMotTime", "Inconsistent time stamp, check the clock on your device.") + " " + MApplication.Translate("RecordTaskWork_NegativeWorkDuration", "negative work duration. Task id: {0}", task.Id));
                 }
 

@@ -599,7 +599,7 @@ namespace MOT.Model
                         // becomes 20. Without PkgDuration the raw Duration is used as the factor,
                         // and without Duration the factor is 0, which zeroes both times.
                         var pkgDuration = task.Duration.HasValue ? (
-                                task.TimeInfo.PkgDuration.HasValue ? ((double)task.Duration.Value / (double)task.TimeInfo.PkgDuration.Value) : task.Duration.Value)
+                                task.TimeInfo.PkgDuration.HasValue ? (task.Duration.Value / (double)task.TimeInfo.PkgDuration.Value) : task.Duration.Value)
                             : 0;
 
                         // Adjust times based on child (task) duration vs package duration
@@ -612,7 +612,7 @@ namespace MOT.Model
                             // 0.333, so a WorkTime of 60 becomes 20. RestDuration must be set and
                             // must not be 0, which holds when UpdateRestDuration counted this task
                             // before it left.
-                            var restPkgDuration = (double)task.Duration.Value / (double)task.TimeInfo.RestDuration.Value;
+                            var restPkgDuration = task.Duration.Value / (double)task.TimeInfo.RestDuration.Value;
                             task.TimeInfo.WorkTime = (int)Math.Round(restPkgDuration * task.TimeInfo.WorkTime);
                             task.TimeInfo.OnsiteWorkTime = (int)Math.Round(restPkgDuration * task.TimeInfo.OnsiteWorkTime);
                             task.TimeInfo.RemoteWorkTime = (int)Math.Round(restPkgDuration * task.TimeInfo.RemoteWorkTime);

@@ -355,7 +355,7 @@ namespace MOT.Storage
 			if (!mm.Value.Managed || (mm.Value.StockOnly && ActiveInventoryTask != null && ActiveInventoryTask.SlVan)) {
 				throw new InventoryCountException (MApplication.Translate("Inventory_UnmanagedMaterial", "Unmanaged material {0} ", mm.Description));
 			}
-			int? binLocationId = binLocation == null ? (int?)null : binLocation.Id;
+			int? binLocationId = binLocation == null ? null : binLocation.Id;
 			var inv = InventoryStorage.Instance.FindInventory (mm.Id, null, binLocationId);
 			var invCount = new InventoryCountItem ();
 			invCount.Quantity = quantity;

@@ -166,9 +166,9 @@ namespace MOT.Storage
         private void InitPrivateVar()
         {
             // A hash of -1 and unknown statuses mean that nothing has been loaded or set yet.
-            _Status = (int)ResourceStatus.unknown;
-            _SubStatus = (int)ResourceSubStatus.unknown;
-            _TripStatus = (int)MOT.Communication.Datatypes.TripStatus.unknown;
+            _Status = ResourceStatus.unknown;
+            _SubStatus = ResourceSubStatus.unknown;
+            _TripStatus = Communication.Datatypes.TripStatus.unknown;
             _CurrentCalendarId = null;
             _FullName = null;
             _Credits = null;
@@ -236,7 +236,7 @@ namespace MOT.Storage
                     {
                         // Store writes a null calendar as 0, so 0 is read back as null. A calendar
                         // id of 0 therefore cannot survive a reload.
-                        _CurrentCalendarId = (c.GetInt("currentcalendar_id") == 0) ? null : (int?)c.GetInt("currentcalendar_id");
+                        _CurrentCalendarId = (c.GetInt("currentcalendar_id") == 0) ? null : c.GetInt("currentcalendar_id");
                     }
                     if (c.IsNull("credits"))
                     {
@@ -246,7 +246,7 @@ namespace MOT.Storage
                     {
                         // Credits follow the same rule: credits of 0 are stored and come back as
                         // null.
-                        _Credits = (c.GetInt("credits") == 0) ? null : (int?)c.GetInt("credits");
+                        _Credits = (c.GetInt("credits") == 0) ? null : c.GetInt("credits");
                     }
                     // With automatic login not allowed, the user blob is ignored and _UserInfo
                     // keeps its current value.

@@ -251,7 +251,7 @@ namespace MOT.Storage
                             // is not rethrown.
                             db.Replace("webpagesdb", motFileInfo.Path);
                             CreateDBAppVersionInfo(false);
-                            Log.Logger.info("WebPages local database created in " + ((TimeSpan)(DateTime.Now - tm)).TotalSeconds + " seconds");
+                            Log.Logger.info("WebPages local database created in " + (DateTime.Now - tm).TotalSeconds + " seconds");
                             MLApplication.MLInstance.MOTModel.SynchronizationManager.RefreshSynchronizationDate(GetKey(), value.LastSyncDate.Value);
                             //Notify webview
                             Load();
@@ -283,7 +283,7 @@ namespace MOT.Storage
 
             // Integer division truncates before the conversion: 50 of 300 bytes gives 16, not
             // 16.67.
-            decimal prog = (decimal)(progress * 100 / total);
+            decimal prog = progress * 100 / total;
             MApplication.Instance.SetProgressMessage(string.Format(MApplication.Translate("Synchronization.Info.DownloadWebPages", "Download WebPages") + " {0}%", Math.Round(prog, 0)), true);
         }
 

@@ -494,7 +494,7 @@ namespace MOT.Synchronization
                                 // Voice attachments never get a file extension. For others the
                                 // extension comes from the path, or from the name when the path is
                                 // empty, and is lower-cased, so "Report.PDF" gives ".pdf".
-                                if (!string.IsNullOrEmpty(s) && att.AttachmentType != (int)AttachmentType.Voice)
+                                if (!string.IsNullOrEmpty(s) && att.AttachmentType != AttachmentType.Voice)
                                 {
                                     att.FileExtension = Path.GetExtension(s).ToLowerInvariant();
                                 }

@@ -113,7 +113,7 @@ namespace MOT.Synchronization
             foreach (MTaskRequiredMaterial rm in t.RequiredMaterials)
                 foreach (var rma in qrTaskRequiredMaterialsAttachment.Where(p => p.master_id == t.Id && p.OwnerId == rm.Id && p.OwnerCid == 10151))
                 {
-                    var a = (MAttachment) rma.ToMAttachment <MAttachment>();
+                    var a = rma.ToMAttachment<MAttachment>();
                     // The first extension comes from PathURL and is kept only for Link attachments
                     // or when no filename is available. Every other attachment is overwritten
                     // below from PathURL or, failing that, Name.
@@ -124,7 +124,7 @@ namespace MOT.Synchronization
                         filename = a.Name;
 
                     if (!string.IsNullOrEmpty(filename))
-                        if (a.AttachmentType != (int) AttachmentType.URL)
+                        if (a.AttachmentType != AttachmentType.URL)
                         {
                             a.FileExtension = Path.GetExtension(filename).ToLowerInvariant();
                     }
@@ -240,7 +240,7 @@ namespace MOT.Synchronization
 
                         if (!string.IsNullOrEmpty(filename))
                         {
-                            if (aTMP.AttachmentType != (int) AttachmentType.URL)
+                            if (aTMP.AttachmentType != AttachmentType.URL)
                             {
                                 aTMP.FileExtension = Path.GetExtension(filename).ToLowerInvariant();
                             }
@@ -329,7 +329,7 @@ namespace MOT.Synchronization
 
                 if (!string.IsNullOrEmpty(filename))
                 {
-                    if (aTMP.AttachmentType != (int) AttachmentType.URL)
+                    if (aTMP.AttachmentType != AttachmentType.URL)
                     {
                         // Path.GetExtension returns an empty string when the name has no
                         // extension. Lower-casing makes comparisons case-insensitive.
@@ -380,7 +380,7 @@ namespace MOT.Synchronization
 
                 if (!string.IsNullOrEmpty(filename))
                 {
-                    if (aTMP.AttachmentType != (int) AttachmentType.URL)
+                    if (aTMP.AttachmentType != AttachmentType.URL)
                     {
                         aTMP.FileExtension = Path.GetExtension(filename).ToLowerInvariant();
                     }
@@ -431,7 +431,7 @@ namespace MOT.Synchronization
 
                 if (!string.IsNullOrEmpty(filename))
                 {
-                    if (aTMP.AttachmentType != (int) AttachmentType.URL)
+                    if (aTMP.AttachmentType != AttachmentType.URL)
                     {
                         aTMP.FileExtension = Path.GetExtension(filename).ToLowerInvariant();
                     }
@@ -479,7 +479,7 @@ namespace MOT.Synchronization
 
                 if (!string.IsNullOrEmpty(filename))
                 {
-                    if (aTMP.AttachmentType != (int) AttachmentType.URL)
+                    if (aTMP.AttachmentType != AttachmentType.URL)
                     {
                         aTMP.FileExtension = Path.GetExtension(filename).ToLowerInvariant();
                     }

@@ -336,7 +336,7 @@ namespace MOT
 
         public virtual XViewModel CreateVanstockViewModel()
         {
-            return MLApplication.MLInstance.MOTModel.NewLogistics ? (XViewModel)new MlVanstockViewModelNew() : new MlVanstockViewModelOld();
+            return MLApplication.MLInstance.MOTModel.NewLogistics ? new MlVanstockViewModelNew() : new MlVanstockViewModelOld();
         }
 
         public virtual MLChangeVanstockViewModel CreateChangeVanstockViewModel()

@@ -130,7 +130,7 @@ namespace MOT.ViewModel
             }
             set
             {
-                FieldSearchMaterialMaster.OnlyVanStock = value ? true : (bool?)null;
+                FieldSearchMaterialMaster.OnlyVanStock = value ? true : null;
 
                 RefreshMaterials();
 
@@ -156,7 +156,7 @@ namespace MOT.ViewModel
             set
             {
 
-                FieldSearchMaterialMaster.Purchasable = value ? true : (bool?)null;
+                FieldSearchMaterialMaster.Purchasable = value ? true : null;
 
                 RefreshMaterials();
 

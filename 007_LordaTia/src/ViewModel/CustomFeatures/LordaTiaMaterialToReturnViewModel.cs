@@ -143,7 +143,7 @@ namespace LordaTia.ViewModel.CustomFeatures
 			// it.
 			if (qrResult == null)
 				return;
-			var qry = MOT.Sql.BaseClass.ParseResultList<EvveTra.Sql.SE.QrListMaterialToReturn>((MOT.Query.QueryResult)qrResult);
+			var qry = MOT.Sql.BaseClass.ParseResultList<EvveTra.Sql.SE.QrListMaterialToReturn>(qrResult);
 			if (qry != null && qry.Count > 0)
 			{
 				_fullMaterialsList.Clear();

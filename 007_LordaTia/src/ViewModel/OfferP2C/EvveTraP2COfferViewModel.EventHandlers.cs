@@ -157,7 +157,7 @@ namespace LordaTia.ViewModel.OfferP2C
             // This command only validates the offer. It always returns null, so no further step
             // runs.
             if(this.CheckOffer()){
-                ((MApplication)MLApplication.MLInstance).ShowMessage(MApplication.Translate("Information", "Information"),MApplication.Translate("P2C_Offer_Validated_successfully", "The Offer is valid"), MessageType.Info);
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Information", "Information"),MApplication.Translate("P2C_Offer_Validated_successfully", "The Offer is valid"), MessageType.Info);
             }
             return null;
         }

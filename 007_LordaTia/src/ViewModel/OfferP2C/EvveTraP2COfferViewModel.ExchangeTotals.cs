@@ -38,11 +38,11 @@ namespace LordaTia.ViewModel.OfferP2C {
 
             {
                 // The sum of all the standard fields
-                totals.totalAppliancesWithoutInstallation = exData.ExchangeApplianceseEntries.Sum(entry => entry.FinalPriceAfterDiscount * (decimal)entry.Quantity);
+                totals.totalAppliancesWithoutInstallation = exData.ExchangeApplianceseEntries.Sum(entry => entry.FinalPriceAfterDiscount * entry.Quantity);
                 // Services and additional costs are taken at their plain price times quantity; no
                 // discount applies to them.
-                totals.totalServices = exData.ExchangeServicesEntries.Sum(entry => ((decimal)entry.Quantity) * entry.Price);
-                totals.totalAdditionalCost = exData.ExchangeAdditionalCostEntries.Sum(entry => ((decimal)entry.Quantity) * entry.Price);
+                totals.totalServices = exData.ExchangeServicesEntries.Sum(entry => entry.Quantity * entry.Price);
+                totals.totalAdditionalCost = exData.ExchangeAdditionalCostEntries.Sum(entry => entry.Quantity * entry.Price);
             }
 
             {
@@ -214,7 +214,7 @@ namespace LordaTia.ViewModel.OfferP2C {
 
             List<MLOVEntry> lov = MLApplication.MLInstance.LOVManager.GetLov(MT_OFFER_P2C, GT_TAX);
             if (lov == null || lov.Count != 1) {
-                ((MApplication)MLApplication.MLInstance).ShowMessage(MApplication.Translate("Error", "Error"), "Missing LOV: OFFER_P2C:TAX. Continuing with VAT = 0% but please contact EvviRel ");
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), "Missing LOV: OFFER_P2C:TAX. Continuing with VAT = 0% but please contact EvviRel ");
                 _vat = 0;
                 return 0;
             }

@@ -69,7 +69,7 @@ namespace LordaTia.ViewModel.Report
                 // The signature is kept in a field because the confirm dialog answers later
                 // through onOkBtnPre, which has no other way to reach it.
                 _signature = signature;
-                ((MApplication)MLApplication.MLInstance).Platform.ShowConfirmMessage(
+                MLApplication.MLInstance.Platform.ShowConfirmMessage(
                     MApplication.Translate("EvveTraSignatureReportViewModel_ConfirmTitle", "Confirm signature"),
                     MApplication.Translate("EvveTraSignatureReportViewModel_ConfirmMessage", "Please confirm the signature is entered correctly"),
                     new MEventHandler(new MEventHandler.EventDelegatePre(onOkBtnPre)),

@@ -272,9 +272,9 @@ namespace LordaTia.ViewModel.Report
             ApplianceInfoData.ApplianceModelStatus = ApplianceMasterUtility.CheckModel(WCSeTask.ApplianceCommercialCode, true) ? "ok" : "nok";
             ApplianceInfoData.ApplianceModelNumberStatus = ApplianceMasterUtility.CheckModelNumber(WCSeTask.ApplianceModelNumber, true) ? "ok" : "nok";
             ApplianceInfoData.ApplianceSerialNumberStatus =
-                ApplianceMasterUtility.CheckSerialNumber(WCSeTask.ApplianceSerialNumber, sarNeedChkSerAgDt ? WCSeTask.AppliancePurchaseDate : null, sarNeedChkSerAgDt ? ((MOT.Communication.Datatypes.Task.MTask)WCSeTask).CreateDt : null, true) ? "ok" : "nok";
+                ApplianceMasterUtility.CheckSerialNumber(WCSeTask.ApplianceSerialNumber, sarNeedChkSerAgDt ? WCSeTask.AppliancePurchaseDate : null, sarNeedChkSerAgDt ? WCSeTask.CreateDt : null, true) ? "ok" : "nok";
             // The status is "ok" whenever subclasses turn the purchase date check off.
-            ApplianceInfoData.AppliancePurchaseDateStatus = (isPurchaseDateCheckNeeded() && !ApplianceMasterUtility.CheckPurchaseDateWrtSerialNumber(WCSeTask.AppliancePurchaseDate, ((MOT.Communication.Datatypes.Task.MTask)WCSeTask).CreateDt)) ? "nok" : "ok";
+            ApplianceInfoData.AppliancePurchaseDateStatus = (isPurchaseDateCheckNeeded() && !ApplianceMasterUtility.CheckPurchaseDateWrtSerialNumber(WCSeTask.AppliancePurchaseDate, WCSeTask.CreateDt)) ? "nok" : "ok";
             ApplianceInfoData.ApplianceIndustrialCodeStatus = ApplianceMasterUtility.CheckIndustrialCode(WCSeTask.ApplianceIndustrialCode) ? "ok" : "nok";
             // Deferred to the UI thread, because this can run from the storage notification.
             MApplication.Instance.PostponeExecuteInUI(() => OnPropertyChanged("ApplianceInfoData"));

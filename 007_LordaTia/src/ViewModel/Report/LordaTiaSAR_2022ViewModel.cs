@@ -146,13 +146,13 @@ namespace LordaTia.ViewModel.Report
             ReportType = new ComboInfo();
             PaymentMethod = new ComboInfo();
 
-            ((ComboInfo)SiriasComponentCode).ListLOV = MLInstance.LOVManager.GetLov(
+            SiriasComponentCode.ListLOV = MLInstance.LOVManager.GetLov(
                 MasterTypeLov,
                 SIRIAS_COMPONENT, new LovParameters(false, null, null, int.MaxValue, true, null, false, true, true, false, null));
-            ((ComboInfo)SiriasDefectCode).ListLOV = MLInstance.LOVManager.GetLov(
+            SiriasDefectCode.ListLOV = MLInstance.LOVManager.GetLov(
                 MasterTypeLov,
                 SIRIAS_DEFECT, new LovParameters(false, null, null, int.MaxValue, true, null, false, true, true, false, null));
-            ((ComboInfo)SiriasReclamationCode).ListLOV = MLInstance.LOVManager.GetLov(
+            SiriasReclamationCode.ListLOV = MLInstance.LOVManager.GetLov(
                 MasterTypeLov,
                 SIRIAS_RECLAMATION, new LovParameters(false, null, null, int.MaxValue, true, null, false, true, true, false, null));
 
@@ -220,9 +220,9 @@ namespace LordaTia.ViewModel.Report
             ApplianceInfoData.ApplianceModelNumberStatus = ApplianceMasterUtility.CheckModelNumber(WCSeTask.ApplianceModelNumber, true) ? "ok" : "nok";
             // The serial number is checked against the purchase and creation dates only when
             // sarNeedCheckSerialNrAgainstDates is true. Otherwise null is passed for both.
-            ApplianceInfoData.ApplianceSerialNumberStatus = ApplianceMasterUtility.CheckSerialNumber(WCSeTask.ApplianceSerialNumber, isCheckSerialNrAgainstDateRequired ? WCSeTask.AppliancePurchaseDate : null, isCheckSerialNrAgainstDateRequired ? ((MTask) WCSeTask).CreateDt : null, true) ? "ok" : "nok";
+            ApplianceInfoData.ApplianceSerialNumberStatus = ApplianceMasterUtility.CheckSerialNumber(WCSeTask.ApplianceSerialNumber, isCheckSerialNrAgainstDateRequired ? WCSeTask.AppliancePurchaseDate : null, isCheckSerialNrAgainstDateRequired ? WCSeTask.CreateDt : null, true) ? "ok" : "nok";
             // Where a subclass turns the purchase date check off, the status is always "ok".
-            ApplianceInfoData.AppliancePurchaseDateStatus = !isPurchaseDateCheckNeeded() || ApplianceMasterUtility.CheckPurchaseDateWrtSerialNumber(WCSeTask.AppliancePurchaseDate, ((MTask) WCSeTask).CreateDt) ? "ok" : "nok";
+            ApplianceInfoData.AppliancePurchaseDateStatus = !isPurchaseDateCheckNeeded() || ApplianceMasterUtility.CheckPurchaseDateWrtSerialNumber(WCSeTask.AppliancePurchaseDate, WCSeTask.CreateDt) ? "ok" : "nok";
             ApplianceInfoData.ApplianceIndustrialCodeStatus = ApplianceMasterUtility.CheckIndustrialCode(WCSeTask.ApplianceIndustrialCode) ? "ok" : "nok";
         }
 

@@ -514,7 +514,7 @@ namespace LordaTia.ViewModel.Report
                 MLApplication.MLInstance.XViewFatory.CreateWebViewDialogProxy(
                     "/task/ChangeApplianceModelAndSerial.html",
                     vm, webViewHandler),
-                vm as IXDialogMenuCommandProvider);
+                vm);
 
             XApplication.Instance.NavigateToDialog(dialog, vm);
         }
@@ -1797,7 +1797,7 @@ namespace LordaTia.ViewModel.Report
                 // is dropped and nothing else changes.
                 if (taskContact == null)
                 {
-                    ((MApplication)MLApplication.MLInstance).ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SorNLReport_MissingMandatoryData", "Cannot retrieve Account Data (probably you are offline or the server is unreachable."), MessageType.Info);
+                    MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SorNLReport_MissingMandatoryData", "Cannot retrieve Account Data (probably you are offline or the server is unreachable."), MessageType.Info);
                     this.ChooseAccount = false;
                     return;
                 }
@@ -1820,7 +1820,7 @@ namespace LordaTia.ViewModel.Report
                         recalculatePrices = true;
                         break;
                     case ACCOUNT_2222222:
-                        ((MApplication)MLApplication.MLInstance).ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SorNLReport_Account2222222CheckDate", "Account selected need to check Date"), MessageType.Info);
+                        MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SorNLReport_Account2222222CheckDate", "Account selected need to check Date"), MessageType.Info);
                         break;
                     case ACCOUNT_BELGIUM_602825:
 

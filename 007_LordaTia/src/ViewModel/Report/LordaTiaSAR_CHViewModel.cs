@@ -417,7 +417,7 @@ namespace LordaTia.ViewModel.Report
       WorkTime = (int)TaskVisits.Where(tv => !tv.NoWork).Select(
         tv =>
         tv.Start == null
-          ? (TimeSpan?)null
+          ? null
           : (tv.End - tv.Start)).Sum(
             ts => ts == null ? 0d : ts.Value.TotalMinutes);
 
@@ -596,7 +596,7 @@ namespace LordaTia.ViewModel.Report
           return new TaskVisit
           {
             User = tv.SingleOrDefault(f => f.Fieldname == F_CH_TV_USER).Fieldvalue,
-            Start = noWork ? (DateTime?)null : new DateTime(Int64.Parse(startEntry.Fieldvalue)),
+            Start = noWork ? null : new DateTime(Int64.Parse(startEntry.Fieldvalue)),
             End = new DateTime(Int64.Parse(tv.SingleOrDefault(f => f.Fieldname == F_CH_TV_END).Fieldvalue ?? "0")),
             NoWork = noWork
           };

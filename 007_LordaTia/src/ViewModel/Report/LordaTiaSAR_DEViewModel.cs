@@ -249,19 +249,19 @@ namespace LordaTia.ViewModel.Report
             // event.
             this._isComputePricesDisabled = true;
             TravelCost.SelectedEntry = this.TravelCost.ListLOV
-                .First(x => System.Convert.ToDecimal(x.Additionalinfo, System.Globalization.CultureInfo.InvariantCulture) == (decimal)0)
+                .First(x => System.Convert.ToDecimal(x.Additionalinfo, System.Globalization.CultureInfo.InvariantCulture) == 0)
                 .Code;
             VehicleCost.SelectedEntry = this.VehicleCost.ListLOV
-                .First(x => System.Convert.ToDecimal(x.Additionalinfo, System.Globalization.CultureInfo.InvariantCulture) == (decimal)0)
+                .First(x => System.Convert.ToDecimal(x.Additionalinfo, System.Globalization.CultureInfo.InvariantCulture) == 0)
                 .Code;
             SpecialTravelCost.SelectedEntry = this.SpecialTravelCost.ListLOV
-                .First(x => System.Convert.ToDecimal(x.Additionalinfo, System.Globalization.CultureInfo.InvariantCulture) == (decimal)0)
+                .First(x => System.Convert.ToDecimal(x.Additionalinfo, System.Globalization.CultureInfo.InvariantCulture) == 0)
                 .Code;
             WorkUnits = 0;
             foreach (var ammount in MapListAdditionalCosts)
             {
                 ammount.SelectedEntry = ammount.ListLOV
-                    .First(x => System.Convert.ToDecimal(x.Additionalinfo, System.Globalization.CultureInfo.InvariantCulture) == (decimal)0).Code;
+                    .First(x => System.Convert.ToDecimal(x.Additionalinfo, System.Globalization.CultureInfo.InvariantCulture) == 0).Code;
             }
 
             this._isComputePricesDisabled = false;

@@ -177,7 +177,7 @@ namespace LordaTia.ViewModel.Report
 		{
 			EvveTra.EvveTraMaterialSearchViewModel controller = EvveTra.EvveTraApplication.EvveTraInstance.EvveTraViewModelFactory.CreateMaterialSearchViewModel();
 			controller.NewMaterialAdded += OnNewMaterialAdded;
-			XScreen xs = (((MOT.MLApplication)EvveTra.EvveTraApplication.EvveTraInstance).XViewFatory as EvveTra.EvveTraViewFactory).CreateMaterialSearchViewScreen(controller);
+			XScreen xs = (EvveTra.EvveTraApplication.EvveTraInstance.XViewFatory as EvveTra.EvveTraViewFactory).CreateMaterialSearchViewScreen(controller);
 			XApplication.Instance.BackToPreviousMarker(MLAbstractTaskMaterialsViewModel.StackMark, true);
 			XApplication.Instance.NavigateTo(xs, NavigationType.Back);
 		}

@@ -177,7 +177,7 @@ namespace LordaTia.ViewModel.Task
             // material master id and the current task.
             foreach (var returnMaterialRequest in TaskMaterialInfo.UsedList.Where(um => um.UsedMaterialInfo.PrintWhenReturn).Select(um => new MWCReturnMaterialRequest() { Action = 20, ReturningId = -1, TaskId = Task.Id, MaterialId = um.MaterialMasterId }))
             {
-                MonoServiceEvveTra.EvveTraInstance.GetReturnedMaterialDocument<LordaTiaGetReturnedMaterialDocumentAsyncHandler>(new LordaTiaGetReturnedMaterialDocumentAsyncHandler((MWCRerutnMaterialEntry)null), returnMaterialRequest);
+                MonoServiceEvveTra.EvveTraInstance.GetReturnedMaterialDocument<LordaTiaGetReturnedMaterialDocumentAsyncHandler>(new LordaTiaGetReturnedMaterialDocumentAsyncHandler(null), returnMaterialRequest);
             }
         }
 

@@ -57,7 +57,7 @@ namespace MOT.Bl.TaskFSM
             var decisionNode = context.Task.DecisionNode;
             // Three states: true when decisions exist, false for a node with none, and null when
             // there is no node.
-            bool? hasDecision = decisionNode?.Decisions.IsNullOrEmpty() == false ? true : (decisionNode == null ? (bool?)null : false);
+            bool? hasDecision = decisionNode?.Decisions.IsNullOrEmpty() == false ? true : (decisionNode == null ? null : false);
             // With pending decisions, the decision choice is opened for the task instead of
             // closing it.
             if (this.Fire && hasDecision == true && this.CheckDecision)

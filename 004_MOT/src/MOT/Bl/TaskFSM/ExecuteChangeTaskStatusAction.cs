@@ -141,7 +141,7 @@ namespace MOT.Bl.TaskFSM
         }
         public static void SendAttachmentBodyIfNeeded(MTaskReport report)
         {
-            foreach (var att in ((IEnumerable<MAttachment>)report.Attachments).OrEmptyIfNull())
+            foreach (var att in report.Attachments.OrEmptyIfNull())
             {
                 // Se This Attachemnt has no server Id but has Body Associated 
                 //   * Means that its upload didnt complete in time
@@ -536,7 +536,7 @@ namespace MOT.Bl.TaskFSM
             {
                 foreach (MTaskPosition pos in task.Positions)
                 {
-                    if (pos.State == (int)TaskPositionStatus.DONE)
+                    if (pos.State == TaskPositionStatus.DONE)
                     {
                         if (done != null)
                         {
@@ -560,7 +560,7 @@ namespace MOT.Bl.TaskFSM
                             pos.ReadOnly = true;
                         }
                     }
-                    else if (pos.State == (int)TaskPositionStatus.OPEN)
+                    else if (pos.State == TaskPositionStatus.OPEN)
                     {
                         if (notDone != null)
                         {

@@ -156,7 +156,7 @@ namespace MOT.Bl.TaskFSM
                 {
                     // The current state is derived from the task's stored Status code, so the task
                     // status must map to a registered state code.
-                    currentStateName = context.FSM.GetCorrespondingStateName((int)context.Task.Status);
+                    currentStateName = context.FSM.GetCorrespondingStateName(context.Task.Status);
                     currentState = GetState(fsmName, currentStateName);
                 }
                 catch (DoesNotExistException e)
@@ -285,7 +285,7 @@ namespace MOT.Bl.TaskFSM
             }
 
             var stringToSend = new StringBuilder();
-            stringToSend.Append("Doing transition <" + transition.Name + "> from <" + context.FSM.GetCorrespondingStateName((int)task.Status) + "> to <"
+            stringToSend.Append("Doing transition <" + transition.Name + "> from <" + context.FSM.GetCorrespondingStateName(task.Status) + "> to <"
                + transition.NextState.Name + "> by event <" + evt.Name + "> on: " + task.Id);
             Log.Logger.info(stringToSend.ToString());
 
@@ -315,7 +315,7 @@ namespace MOT.Bl.TaskFSM
                     if (a.SupportsEvent(evt))
                     {
                         stringToSend = new StringBuilder();
-                        stringToSend.Append("Executing action " + a.GetType().FullName + " from <" + context.FSM.GetCorrespondingStateName((int)task.Status) + "> to <"
+                        stringToSend.Append("Executing action " + a.GetType().FullName + " from <" + context.FSM.GetCorrespondingStateName(task.Status) + "> to <"
                             + transition.NextState.Name + "> by event <" + evt.Name + "> on: " + task.Id);
                         Log.Logger.info(stringToSend.ToString());
 

@@ -92,7 +92,7 @@ namespace MOT.Managers.Form
         public bool Equals(OutputContainerObjectId obj)
         {
             //Check for null and compare run-time types.
-            if (obj == (OutputContainerObjectId)null || base.GetType() != obj.GetType()) return false;
+            if (obj == null || base.GetType() != obj.GetType()) return false;
 
             return this.Identifier == obj.Identifier
                 && this.TaskId == obj.TaskId

@@ -70,13 +70,13 @@ namespace MOT.Messaging.Storage
         public DateTime? GetConversationMinUpdateDT()
         {
             var conversations = AllConversations();
-            return conversations.Count == 0 ? (DateTime?)null : conversations.Min(c => c.UPDATE_DT);
+            return conversations.Count == 0 ? null : conversations.Min(c => c.UPDATE_DT);
         }
 
         public DateTime? GetConversationItemMaxUpdateDT(long iD)
         {
             var items = AllItems().Where(i => i.master_id == iD && i.ID > 0).ToList();
-            return items.Count == 0 ? (DateTime?)null : items.Max(i => i.UPDATE_DT);
+            return items.Count == 0 ? null : items.Max(i => i.UPDATE_DT);
         }
 
         public List<IConversationItem> LoadItems(long conversationId, bool skipSyncItem = true, string addWhere = null, int? maxRes = null)

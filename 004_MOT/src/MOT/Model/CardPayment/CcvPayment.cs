@@ -66,7 +66,7 @@ namespace MOT.Model.CardPayment
             // id. Reprints and negative ids store it without a task.
             MonoService.Instance.StoreCardPayment(
                 new CcvPaymentResultHandler(),
-                !reprint && _taskId >= 0 ? (int?)_taskId : null, receipt);
+                !reprint && _taskId >= 0 ? _taskId : null, receipt);
 
             if (reprint)
             {

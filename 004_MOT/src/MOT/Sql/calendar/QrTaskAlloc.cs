@@ -71,7 +71,7 @@ public class QrTaskAlloc : BaseClass, ITaskCalendarItem
         request.AddParameter("endTime", (DateTime?) endTime);
         // The array goes in as given. No null or empty check is made here.
         request.AddParameter("notSchedGroupingRoles", notSchedGroupingRoles);
-        request.AddParameter("includePreassigned", (int?) includePreassigned);
+        request.AddParameter("includePreassigned", includePreassigned);
         request.RetrieveCount = retrieveCount;
 
         // Extra parameters are added after the fixed four, in dictionary order. A null dictionary
@@ -98,7 +98,7 @@ public class QrTaskAlloc : BaseClass, ITaskCalendarItem
         request.AddParameter("startTime", (DateTime?) startTime);
         request.AddParameter("endTime", (DateTime?) endTime);
         request.AddParameter("notSchedGroupingRoles", notSchedGroupingRoles);
-        request.AddParameter("includePreassigned", (int?) includePreassigned);
+        request.AddParameter("includePreassigned", includePreassigned);
 
         if(additionalParameter != null) foreach(KeyValuePair<String, Object> param in additionalParameter) request.AddParameter(param.Key, param.Value);
         // Two rows, not one, so a second match still reaches ParseSingleResult rather than being
@@ -118,7 +118,7 @@ public class QrTaskAlloc : BaseClass, ITaskCalendarItem
         request.AddParameter("startTime", (DateTime?) startTime);
         request.AddParameter("endTime", (DateTime?) endTime);
         request.AddParameter("notSchedGroupingRoles", notSchedGroupingRoles);
-        request.AddParameter("includePreassigned", (int?) includePreassigned);
+        request.AddParameter("includePreassigned", includePreassigned);
 
         if(additionalParameter != null) foreach(KeyValuePair<String, Object> param in additionalParameter) request.AddParameter(param.Key, param.Value);
         // A null maxRec falls back to the class-wide NumRecordFetch limit.
@@ -141,7 +141,7 @@ public class QrTaskAlloc : BaseClass, ITaskCalendarItem
         request.AddParameter("startTime", (DateTime?) startTime);
         request.AddParameter("endTime", (DateTime?) endTime);
         request.AddParameter("notSchedGroupingRoles", notSchedGroupingRoles);
-        request.AddParameter("includePreassigned", (int?) includePreassigned);
+        request.AddParameter("includePreassigned", includePreassigned);
 
         if(additionalParameter != null) foreach(KeyValuePair<String, Object> param in additionalParameter) request.AddParameter(param.Key, param.Value);
         request.MaxRecord = maxRec ?? NumRecordFetch;
@@ -168,7 +168,7 @@ public class QrTaskAlloc : BaseClass, ITaskCalendarItem
         request.AddParameter("startTime", (DateTime?) startTime);
         request.AddParameter("endTime", (DateTime?) endTime);
         request.AddParameter("notSchedGroupingRoles", notSchedGroupingRoles);
-        request.AddParameter("includePreassigned", (int?) includePreassigned);
+        request.AddParameter("includePreassigned", includePreassigned);
         
         if(additionalParameter != null) foreach(KeyValuePair<String, Object> param in additionalParameter) request.AddParameter(param.Key, param.Value);
         request.MaxRecord = maxRec ?? NumRecordFetch;
@@ -209,7 +209,7 @@ public class QrTaskAlloc : BaseClass, ITaskCalendarItem
         request.AddParameter("startTime", (DateTime?) startTime);
         request.AddParameter("endTime", (DateTime?) endTime);
         request.AddParameter("notSchedGroupingRoles", notSchedGroupingRoles);
-        request.AddParameter("includePreassigned", (int?) includePreassigned);
+        request.AddParameter("includePreassigned", includePreassigned);
 
         if(additionalParameter != null) foreach(KeyValuePair<String, Object> param in additionalParameter) request.AddParameter(param.Key, param.Value);
         request.MaxRecord = maxRec ?? NumRecordFetch;

@@ -114,7 +114,7 @@ namespace MOT.Sql.sync {
 					// are raised once afterwards, so bound views refresh a single time per load.
 					result.CollectionChangedActive = false;
 					while(qRes.getNext()) {
-						result.Add(ParseResult<T>(qRes) as T);
+						result.Add(ParseResult<T>(qRes));
 					}
 					result.CollectionChangedActive = true;
 					result.NotifyCollectionChanged();

@@ -108,7 +108,7 @@ namespace MOT.Sql.sync {
 					// change event, which avoids one UI update per row.
 					result.CollectionChangedActive = false;
 					while(qRes.getNext()) {
-						result.Add(ParseResult<T>(qRes) as T);
+						result.Add(ParseResult<T>(qRes));
 					}
 					result.CollectionChangedActive = true;
 					result.NotifyCollectionChanged();

@@ -115,7 +115,7 @@ namespace MOT.Sql.sync {
 				if(result.Init(qRes)) {
 					result.CollectionChangedActive = false;
 					while(qRes.getNext()) {
-						result.Add(ParseResult<T>(qRes) as T);
+						result.Add(ParseResult<T>(qRes));
 					}
 					// Notifications come back on before the single reset notification, so
 					// listeners see the full list at once.

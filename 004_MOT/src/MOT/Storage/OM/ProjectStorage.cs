@@ -474,7 +474,7 @@ namespace MOT.Storage.OM
             // SplitValue arrives as text. Text that is not a whole number, or null, is stored as
             // null, so "7" becomes 7 and "7a" becomes null. On the way back, 7 is sent as "7", so
             // "007" returns to the server as "7".
-            this.SplitValue = int.TryParse(mrm.SplitValue, out var split) ? split : (int?)null;
+            this.SplitValue = int.TryParse(mrm.SplitValue, out var split) ? split : null;
             this.BatchNumber = mrm.BatchNumber;
         }
 

@@ -213,7 +213,7 @@ namespace MOT.ViewModel.AbsenceRequest
             List<String> whereClauses = AddWhereClauseForAccepted();
             // Accepted absences are fetched from two days back up to two years ahead. Pending and
             // rejected requests below are fetched from two months back.
-            QueryList<QrAcceptedAbsenceRequest> qrAcceptedAbsenceRequestList = (QueryList<QrAcceptedAbsenceRequest>)QrAcceptedAbsenceRequest.GetListSynchrounous<QrAcceptedAbsenceRequest>(DateTime.Now.AddDays(-2), DateTime.Now.AddYears(2),
+            QueryList<QrAcceptedAbsenceRequest> qrAcceptedAbsenceRequestList = QrAcceptedAbsenceRequest.GetListSynchrounous<QrAcceptedAbsenceRequest>(DateTime.Now.AddDays(-2), DateTime.Now.AddYears(2),
                whereClauses, null, null, null);
 
             MergeConsecutiveAcceptedAbs(qrAcceptedAbsenceRequestList);
@@ -230,7 +230,7 @@ namespace MOT.ViewModel.AbsenceRequest
             var language = MLApplication.MLInstance.Preferences.Language;
             var country = MLApplication.MLInstance.Preferences.Country;
 
-            return (QueryList<QrAbsenceRequest>)QrAbsenceRequest.GetListSynchrounous<QrAbsenceRequest>(
+            return QrAbsenceRequest.GetListSynchrounous<QrAbsenceRequest>(
                 DateTime.Now.AddMonths(-2), DateTime.Now.AddYears(2), activeStatuses);
         }
 

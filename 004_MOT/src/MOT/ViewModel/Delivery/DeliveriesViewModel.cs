@@ -144,7 +144,7 @@ namespace MOT.ViewModel.Delivery
         {
             base.Dispose(disposing);
 
-            INotifyCollectionChanged del = MLApp.MLInstance.DeliveryManager.Deliveries as INotifyCollectionChanged;
+            INotifyCollectionChanged del = MLApp.MLInstance.DeliveryManager.Deliveries;
             del.CollectionChanged -= OnDeliveriesChanged;
         }
 

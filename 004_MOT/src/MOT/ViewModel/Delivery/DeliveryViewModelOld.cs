@@ -372,7 +372,7 @@ namespace MOT.ViewModel.Delivery
       // Stockonly is set to false when receiving into this van's own stock and left null for other
       // destinations.
       bool? stockOnly = (Delivery.DestinationId == VanstockManager.Instance.Vanstock.Id)
-                            ? (bool?) false
+                            ? false
                             : null;
 
       return EventResult.OK(new MaterialMasterSearchViewModel(new FieldSearchMaterialMaster

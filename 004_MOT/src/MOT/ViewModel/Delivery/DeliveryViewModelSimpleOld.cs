@@ -99,7 +99,7 @@ namespace MOT.ViewModel.Delivery
       this.Delivery.PropertyChanged += new EventHandler<PropertyChangedEventArgs>(this.OnDeliveryPropertyChanged);
       this.AttachToDeliveryLinesPropertyChanged();
       MLApplication.MLInstance.DeliveryManager.Deliveries.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(this.OnDeliveriesChanged);
-      this.FinishCmd.Set(MApplication.Translate("AreYouSure", "Are you sure?"), new MEventHandler.EventDelegatePre(this.OnFinishDeliveryPre), (MEventHandler.EventDelegateBack) null, (MEventHandler.EventDelegatePost) null);
+      this.FinishCmd.Set(MApplication.Translate("AreYouSure", "Are you sure?"), new MEventHandler.EventDelegatePre(this.OnFinishDeliveryPre), null, null);
       // Finishing a delivery into this van's own stock is blocked while a van inventory count is
       // running. Deliveries to any other destination stay enabled.
       this.FinishCmd.IsEnabled = delivery.DestinationId != VanstockManager.Instance.Vanstock.Id || !VanstockManager.Instance.VanInventoryCountStarted();
@@ -111,8 +111,8 @@ namespace MOT.ViewModel.Delivery
       this.AddNewLineCmd.IsVisible = !string.IsNullOrEmpty(str) && "1".Equals(str);
       // Reason codes are sorted by code. A default entry is placed at index 0 so the picker starts
       // with a blank choice.
-      this.ReasonsList = Enumerable.ToList<MLOVEntry>(Enumerable.OrderBy<MLOVEntry, string>((IEnumerable<MLOVEntry>) MLApplication.MLInstance.LOVManager.GetLov("RECEIVING_GOOD", "REASON_CODE"), (Func<MLOVEntry, string>) (l => l.Code)));
-      this.ReasonsList.Insert(0, (MLOVEntry) new DefaultMLOVEntry());
+      this.ReasonsList = Enumerable.ToList<MLOVEntry>(Enumerable.OrderBy<MLOVEntry, string>(MLApplication.MLInstance.LOVManager.GetLov("RECEIVING_GOOD", "REASON_CODE"), l => l.Code));
+      this.ReasonsList.Insert(0, new DefaultMLOVEntry());
       if (!InitializeQuentitiesToExpected)
         return;
       foreach (MDeliveryLine deliveryLine in (Collection<MDeliveryLine>) delivery.DeliveryLines)
@@ -135,7 +135,7 @@ namespace MOT.ViewModel.Delivery
     {
       // The scan result comes back on another callback, so it is posted to the UI thread before it
       // is assigned to Barcode, which starts barcode processing.
-      MApplication.Instance.Platform.ScanBarcode((Action<string>) (scan => MApplication.Instance.PostponeExecuteInUI((Action) (() => this.Barcode = scan), (string) null)), this._barcodeService.ScanPrefix, this._barcodeService.ScanSuffix);
+      MApplication.Instance.Platform.ScanBarcode(scan => MApplication.Instance.PostponeExecuteInUI(() => this.Barcode = scan, null), this._barcodeService.ScanPrefix, this._barcodeService.ScanSuffix);
       return EventResult.Canceled();
     }
 
@@ -148,19 +148,19 @@ namespace MOT.ViewModel.Delivery
           // adds one to the quantity. Example: three scans give key K with Quantity 2.
           if (string.IsNullOrEmpty(this._materialKey))
           {
-            MLApplication.MLInstance.PostponeExecuteInUI((Action) (() =>
+            MLApplication.MLInstance.PostponeExecuteInUI(() =>
             {
-              this.MaterialKey = e.Message;
-              this.Barcode = string.Empty;
-            }), (string) null);
+                this.MaterialKey = e.Message;
+                this.Barcode = string.Empty;
+            }, null);
             break;
           }
-          MLApplication.MLInstance.PostponeExecuteInUI((Action) (() =>
+          MLApplication.MLInstance.PostponeExecuteInUI(() =>
           {
-            int num = this._quantity + 1;
-            this.Quantity = num;
-            this.Barcode = string.Empty;
-          }), (string) null);
+              int num = this._quantity + 1;
+              this.Quantity = num;
+              this.Barcode = string.Empty;
+          }, null);
           break;
         case BarcodeEventType.Info:
         case BarcodeEventType.Error:
@@ -183,7 +183,7 @@ namespace MOT.ViewModel.Delivery
         if (this.SaveToServerDuringStore)
         {
           // Clones are sent, so the live line objects are not handed to the service call.
-          List<MDeliveryLine> deliveryLineList = Enumerable.ToList<MDeliveryLine>(Enumerable.Cast<MDeliveryLine>((IEnumerable) Enumerable.Select<MDeliveryLine, MDeliveryLine>((IEnumerable<MDeliveryLine>) this.Delivery.DeliveryLines, new Func<MDeliveryLine, MDeliveryLine>(Cloner.Clone<MDeliveryLine>))));
+          List<MDeliveryLine> deliveryLineList = Enumerable.ToList<MDeliveryLine>(Enumerable.Cast<MDeliveryLine>(Delivery.DeliveryLines.Select<MDeliveryLine, MDeliveryLine>(new Func<MDeliveryLine, MDeliveryLine>(Cloner.Clone<MDeliveryLine>))));
           MonoService.Instance.SaveDelivery<SaveDeliveryResultHandler>(new SaveDeliveryResultHandler(), new DateTime?(DateTime.Now), this.Delivery.Id, deliveryLineList);
         }
         this.HandleDelivery(true);
@@ -213,19 +213,19 @@ namespace MOT.ViewModel.Delivery
           MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("DeliveryView_ReasonCodeMissing", "Please insert reason code for difference in quantities"), MessageType.Error);
           return EventResult.Canceled();
         }
-        MLOVEntry mlovEntry = Enumerable.FirstOrDefault<MLOVEntry>((IEnumerable<MLOVEntry>) this.ReasonsList, (Func<MLOVEntry, bool>) (x => string.Equals(x.Code, deliveryLine.ReasonCode)));
+        MLOVEntry mlovEntry = Enumerable.FirstOrDefault<MLOVEntry>(ReasonsList, x => string.Equals(x.Code, deliveryLine.ReasonCode));
         // The difference (received minus expected) must satisfy the reason's restriction. Example:
         // received 8, expected 10 gives -2. Entries with a null code, such as the default, are not
         // checked.
-        if (mlovEntry != null && mlovEntry.Code != null && !mlovEntry.IsRestrictionConformant((object) (deliveryLine.TotalReceivedQuantity - deliveryLine.ExpectedQuantity)))
+        if (mlovEntry != null && mlovEntry.Code != null && !mlovEntry.IsRestrictionConformant(deliveryLine.TotalReceivedQuantity - deliveryLine.ExpectedQuantity))
         {
-          MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("DeliveryView_ReasonCodeWrong", "Received quantity for material {0} doesn't match reason '{1}' ", (object) deliveryLine.MaterialMaster.MaterialKey, (object) mlovEntry.Text), MessageType.Error);
+          MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("DeliveryView_ReasonCodeWrong", "Received quantity for material {0} doesn't match reason '{1}' ", deliveryLine.MaterialMaster.MaterialKey, mlovEntry.Text), MessageType.Error);
           return EventResult.Canceled();
         }
       }
       try
       {
-        List<MDeliveryLine> linesCopy = Enumerable.ToList<MDeliveryLine>(Enumerable.Cast<MDeliveryLine>((IEnumerable) Enumerable.Select<MDeliveryLine, MDeliveryLine>((IEnumerable<MDeliveryLine>) this.Delivery.DeliveryLines, new Func<MDeliveryLine, MDeliveryLine>(Cloner.Clone<MDeliveryLine>))));
+        List<MDeliveryLine> linesCopy = Enumerable.ToList<MDeliveryLine>(Enumerable.Cast<MDeliveryLine>(Delivery.DeliveryLines.Select<MDeliveryLine, MDeliveryLine>(new Func<MDeliveryLine, MDeliveryLine>(Cloner.Clone<MDeliveryLine>))));
         // Hook for subclasses to check serial numbers on the copied lines before they are sent.
         // The base class does nothing.
         this.CheckSerialForCopyLines(linesCopy);
@@ -235,7 +235,7 @@ namespace MOT.ViewModel.Delivery
         this.Delivery.OnPropertyChanged("");
         // Delivery is cleared after finishing so the later back validation finds null and does not
         // save again.
-        this.Delivery = (MDelivery) null;
+        this.Delivery = null;
         XApplication.Instance.BackToPreviousMarker("DELIVERIES");
       }
       catch (DeliveryException ex)
@@ -269,7 +269,7 @@ namespace MOT.ViewModel.Delivery
         Managed = new bool?(true),
         Stockonly = nullable2
       };
-      return EventResult.OK((object) new MaterialMasterSearchViewModel(search, false));
+      return EventResult.OK(new MaterialMasterSearchViewModel(search, false));
     }
 
     private void OnAddNewLinePost(MEvent ev, EventResult param)
@@ -290,7 +290,7 @@ namespace MOT.ViewModel.Delivery
       foreach (MOT.Communication.Datatypes.Warehousing.Materials.IMaterialMaster mat in list)
       {
         // A material that already has a line is skipped, so a material cannot be added twice.
-        if (Enumerable.SingleOrDefault<MDeliveryLine>((IEnumerable<MDeliveryLine>) this.Delivery.DeliveryLines, (Func<MDeliveryLine, bool>) (dl => dl.MaterialMaster.MaterialKey == mat.MaterialKey)) == null)
+        if (Enumerable.SingleOrDefault<MDeliveryLine>(Delivery.DeliveryLines, dl => dl.MaterialMaster.MaterialKey == mat.MaterialKey) == null)
         {
           MDeliveryLine mdeliveryLine1 = new MDeliveryLine()
           {
@@ -299,18 +299,18 @@ namespace MOT.ViewModel.Delivery
             MaterialMaster = mat,
             MaterialMasterId = mat.Id,
             Positions = new ObservableRangeCollection<MDeliveryLinePosition>(),
-            LineNumber = Enumerable.Max(Enumerable.DefaultIfEmpty(Enumerable.Select<MDeliveryLine, int>((IEnumerable<MDeliveryLine>) this.Delivery.DeliveryLines, (Func<MDeliveryLine, int>) (dl => dl.LineNumber)))) + 1
+            LineNumber = Enumerable.Max(Enumerable.DefaultIfEmpty(Enumerable.Select<MDeliveryLine, int>(Delivery.DeliveryLines, dl => dl.LineNumber))) + 1
           };
           ObservableRangeCollection<MDeliveryLine> deliveryLines = this.Delivery.DeliveryLines;
-          if (((Collection<MDeliveryLine>) deliveryLines).Count > 0)
-            mdeliveryLine1.Id = Math.Min(0, Enumerable.Min<MDeliveryLine>((IEnumerable<MDeliveryLine>) deliveryLines, (Func<MDeliveryLine, int>) (x => x.Id))) - 1;
-          ((Collection<MDeliveryLine>) deliveryLines).Add(mdeliveryLine1);
+          if (deliveryLines.Count > 0)
+            mdeliveryLine1.Id = Math.Min(0, Enumerable.Min<MDeliveryLine>(deliveryLines, x => x.Id)) - 1;
+                    deliveryLines.Add(mdeliveryLine1);
           MDeliveryLine mdeliveryLine2 = mdeliveryLine1;
           mdeliveryLine2.PropertyChanged += new EventHandler<PropertyChangedEventArgs>(this.OnDeliveryLinePropertyChanged);
           // Each added line is saved straight away, so it is kept even if the screen is left
           // without finishing.
           MLApplication.MLInstance.DeliveryManager.Update(Storage.OM.Delivery.fromMDelivery(this.Delivery));
-          Logger.info("DeliveryViewModel.OnMaterialMasterSelected Add new delivery line: mat: {0}, qty: {1}", (object) mdeliveryLine2.MaterialMaster.Id, (object) mdeliveryLine2.ReceivedQuantity);
+          Logger.info("DeliveryViewModel.OnMaterialMasterSelected Add new delivery line: mat: {0}, qty: {1}", mdeliveryLine2.MaterialMaster.Id, mdeliveryLine2.ReceivedQuantity);
         }
       }
       XApplication.Instance.BackToPreviousMarker("logistics/old/DeliveryView.html");
@@ -324,11 +324,11 @@ namespace MOT.ViewModel.Delivery
 
     public void AddDeliveryLinePosition()
     {
-      IEnumerable<MDeliveryLine> source = Enumerable.Where<MDeliveryLine>((IEnumerable<MDeliveryLine>) this.Delivery.DeliveryLines, (Func<MDeliveryLine, bool>) (l => l.MaterialMaster.MaterialKey == this.MaterialKey));
+      IEnumerable<MDeliveryLine> source = Enumerable.Where<MDeliveryLine>(Delivery.DeliveryLines, l => l.MaterialMaster.MaterialKey == this.MaterialKey);
       // An empty match list warns the user that the material is not on this delivery.
       if (source == null || !source.Any<MDeliveryLine>())
       {
-        MLApplication.MLInstance.PostponeExecuteInUI((Action) (() => MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("DeliveryView_NewLine", "Material not found"))), (string) null);
+        MLApplication.MLInstance.PostponeExecuteInUI(() => MLApplication.MLInstance.ShowMessage(MApplication.Translate("Warning", "Warning"), MApplication.Translate("DeliveryView_NewLine", "Material not found")), null);
       }
       else
       {
@@ -337,7 +337,7 @@ namespace MOT.ViewModel.Delivery
         // directly.
         if (list.Count > 1)
         {
-          XScreen xscreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/ChooseDeliveryLineView.html", (XViewModel) new ChooseDeliveryLineViewModel(list, new Action<MDeliveryLine>(this.ReceiveDeliveryLine)));
+          XScreen xscreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/ChooseDeliveryLineView.html", new ChooseDeliveryLineViewModel(list, new Action<MDeliveryLine>(this.ReceiveDeliveryLine)));
           XApplication.Instance.BackToPreviousMarker("logistics/old/DeliveryView.html");
           XApplication.Instance.NavigateTo(xscreen, NavigationType.Back);
         }
@@ -362,11 +362,11 @@ namespace MOT.ViewModel.Delivery
 
     public void ShowMaterialInfo(int dlId)
     {
-      MDeliveryLine mdeliveryLine = Enumerable.FirstOrDefault<MDeliveryLine>((IEnumerable<MDeliveryLine>) this.Delivery.DeliveryLines, (Func<MDeliveryLine, bool>) (dl => dl.Id == dlId));
+      MDeliveryLine mdeliveryLine = Enumerable.FirstOrDefault<MDeliveryLine>(Delivery.DeliveryLines, dl => dl.Id == dlId);
       if (mdeliveryLine == null)
         return;
       AdditionalMaterialInfosViewModel xmodel = MLApplication.MLInstance.MLViewModelFactory.CreateAdditionalMaterialInfosViewModel(mdeliveryLine.MaterialMaster);
-      XScreen xscreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/AdditionalMaterialInfo.html", (XViewModel) xmodel);
+      XScreen xscreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/AdditionalMaterialInfo.html", xmodel);
       XApplication.Instance.BackToPreviousMarker("logistics/old/DeliveryView.html");
       XApplication.Instance.NavigateTo(xscreen, NavigationType.Back);
     }
@@ -377,14 +377,14 @@ namespace MOT.ViewModel.Delivery
       Storage.OM.Delivery d = deliveryManager.FindDelivery(this.Delivery.Id);
       if (d == null)
         return;
-      Storage.OM.DeliveryLine l = Enumerable.SingleOrDefault<Storage.OM.DeliveryLine>((IEnumerable<Storage.OM.DeliveryLine>) d.DeliveryLines, (Func<Storage.OM.DeliveryLine, bool>) (dl => dl.Id == dlId));
+      Storage.OM.DeliveryLine l = Enumerable.SingleOrDefault<Storage.OM.DeliveryLine>(d.DeliveryLines, dl => dl.Id == dlId);
       if (l == null)
         return;
       deliveryManager.DeleteLine(d, l);
       DeliveryLinesLog.RemoveDeliveryLine(this.Delivery.Id, dlId);
       // Storage and the log are updated first. The bound collection is then changed on the UI
       // thread.
-      MLApplication.MLInstance.PostponeExecuteInUI((Action) (() => this.Delivery.DeliveryLines.RemoveAll((Func<MDeliveryLine, bool>) (dl => dl.Id == dlId))), (string) null);
+      MLApplication.MLInstance.PostponeExecuteInUI(() => this.Delivery.DeliveryLines.RemoveAll(dl => dl.Id == dlId), null);
     }
 
     private void OnDeliveriesChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
@@ -392,7 +392,7 @@ namespace MOT.ViewModel.Delivery
       ObservableRangeCollection<MDelivery> observableRangeCollection = sender as ObservableRangeCollection<MDelivery>;
       if (observableRangeCollection == null)
         return;
-      Enumerable.FirstOrDefault<MDelivery>((IEnumerable<MDelivery>) observableRangeCollection, (Func<MDelivery, bool>) (d => d.Id == this.Delivery.Id));
+      Enumerable.FirstOrDefault<MDelivery>(observableRangeCollection, d => d.Id == this.Delivery.Id);
     }
 
     private void AttachToDeliveryLinesPropertyChanged()
@@ -458,21 +458,21 @@ namespace MOT.ViewModel.Delivery
               {
                 // A line without positions books its total onto the default bin. A line with
                 // positions books each position onto its own bin.
-                if (!Enumerable.Any<MDeliveryLinePosition>((IEnumerable<MDeliveryLinePosition>) deliveryLine.Positions))
-                  InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, deliveryLine.TotalReceivedQuantity, (string) null, new int?(this.BinLocationId), false, new int?(), deliveryLine.ExpectedBatchNr);
+                if (!Enumerable.Any<MDeliveryLinePosition>(deliveryLine.Positions))
+                  InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, deliveryLine.TotalReceivedQuantity, null, new int?(this.BinLocationId), false, new int?(), deliveryLine.ExpectedBatchNr);
                 else
                 {
                   foreach (MDeliveryLinePosition position in (Collection<MDeliveryLinePosition>) deliveryLine.Positions)
-                    InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, position.Quantity, (string) null, new int?(position.BinLocationId), false, new int?(), deliveryLine.ExpectedBatchNr);
+                    InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, position.Quantity, null, new int?(position.BinLocationId), false, new int?(), deliveryLine.ExpectedBatchNr);
                 }
               }
             }
           }
-          foreach (MOT.Communication.Datatypes.Task.MTask mtask in MLApplication.MLInstance.MOTModel.TaskModel.WhereInCache((Func<MOT.Communication.Datatypes.Task.MTask, bool>) (x => x.MaterialDeliveries != null && Enumerable.Any<MDelivery>((IEnumerable<MDelivery>) x.MaterialDeliveries))))
+          foreach (MOT.Communication.Datatypes.Task.MTask mtask in MLApplication.MLInstance.MOTModel.TaskModel.WhereInCache(x => x.MaterialDeliveries != null && Enumerable.Any<MDelivery>(x.MaterialDeliveries)))
           {
             // A task is saved only when at least one of its delivery references was actually
             // removed.
-            if (mtask.MaterialDeliveries.RemoveAll((Predicate<MDelivery>) (x => x.Id == this.Delivery.Id)) > 0)
+            if (mtask.MaterialDeliveries.RemoveAll(x => x.Id == this.Delivery.Id) > 0)
               MLApplication.MLInstance.MOTModel.TaskModel.UpdateTask(mtask, new long?(0L), false);
           }
           // A failure while deleting is shown to the user but does not stop the commit of the

@@ -77,23 +77,23 @@ namespace MOT.ViewModel.InventoryCounting
 
    private EventResult barcodesingle(MEvent ev)
    {
-      MApplication.Instance.Platform.ScanBarcode(new Action<string>((Action<string>) (scan => MApplication.Instance.PostponeExecuteInUI((Action) (() =>
+      MApplication.Instance.Platform.ScanBarcode(new Action<string>(scan => MApplication.Instance.PostponeExecuteInUI(() =>
       {
-        MApplication.Instance.WebViewPlayAudio("/sound/scan.wav");
-        // The suffix is appended for display only when the scan does not already contain it.
-        MApplication.Instance.WebViewShowAlert("Info", "SCANNER:" + (scan.IndexOf(this.ScanSuffix) < 0 ? scan + this.ScanSuffix : scan), 2000);
-      }), (string) null))), this.ScanPrefix, this.ScanSuffix);
+          MApplication.Instance.WebViewPlayAudio("/sound/scan.wav");
+          // The suffix is appended for display only when the scan does not already contain it.
+          MApplication.Instance.WebViewShowAlert("Info", "SCANNER:" + (scan.IndexOf(this.ScanSuffix) < 0 ? scan + this.ScanSuffix : scan), 2000);
+      }, null)), this.ScanPrefix, this.ScanSuffix);
       return EventResult.Canceled();
    }
 
    private EventResult barcode(MEvent ev)
    {
-      MApplication.Instance.Platform.ContinuousBarcodeScan(new Action<string, IBarCodeFeedback>((Action<string, IBarCodeFeedback>) ((scan, feedback) => MApplication.Instance.PostponeExecuteInUI((Action) (() =>
+      MApplication.Instance.Platform.ContinuousBarcodeScan(new Action<string, IBarCodeFeedback>((scan, feedback) => MApplication.Instance.PostponeExecuteInUI(() =>
       {
-        Logger.info("SCANNER:" + (scan.IndexOf(this.ScanSuffix) < 0 ? scan + this.ScanSuffix : scan));
-        feedback.PlayFound();
-        feedback.ShowMessage("Read: " + scan);
-      }), (string) null))), 2000, this.ScanPrefix, this.ScanSuffix);
+          Logger.info("SCANNER:" + (scan.IndexOf(this.ScanSuffix) < 0 ? scan + this.ScanSuffix : scan));
+          feedback.PlayFound();
+          feedback.ShowMessage("Read: " + scan);
+      }, null)), 2000, this.ScanPrefix, this.ScanSuffix);
       return EventResult.Canceled();
    }
 

@@ -111,7 +111,7 @@ namespace MOT.ViewModel.InventoryCounting
       if (this._showAllInventories)
       {
         this._showAllInventories = false;
-        this._filteredInventories.Set((IEnumerable<InventoryCountItem>) this._rawInventories);
+        this._filteredInventories.Set(_rawInventories);
       }
       else
       {
@@ -141,7 +141,7 @@ namespace MOT.ViewModel.InventoryCounting
     public void SaveEditInventoryItem(object o)
     {
       // Assumes the selected Id exists; a missing item makes i null and the update fails.
-      InventoryCountItem i = this._rawInventories.FirstOrDefault<InventoryCountItem>((Func<InventoryCountItem, bool>) (x => x.Id == this.SelectedItem.Id));
+      InventoryCountItem i = this._rawInventories.FirstOrDefault<InventoryCountItem>(x => x.Id == this.SelectedItem.Id);
       // Removed and added again so the collection reports the change before resorting.
       this._rawInventories.Remove(i);
       i.Quantity = this.SelectedItem.Quantity;
@@ -161,20 +161,20 @@ namespace MOT.ViewModel.InventoryCounting
       if (this.SelectedItem != null)
         this.SelectedItem.PropertyChanged -= new EventHandler<PropertyChangedEventArgs>(this.OnSelectedItemPropertyChange);
       if (!useCurrent)
-        this.SelectedItem = this._rawInventories.FirstOrDefault<InventoryCountItem>((Func<InventoryCountItem, bool>) (x => x.Id == id));
+        this.SelectedItem = this._rawInventories.FirstOrDefault<InventoryCountItem>(x => x.Id == id);
       if (this.SelectedItem == null)
         return;
       // Removed before adding so one item never gets two handlers.
       this.SelectedItem.PropertyChanged -= new EventHandler<PropertyChangedEventArgs>(this.OnSelectedItemPropertyChange);
       this.SelectedItem.PropertyChanged += new EventHandler<PropertyChangedEventArgs>(this.OnSelectedItemPropertyChange);
-      MApplication.Instance.PostponeExecuteInUI((Action) (() =>
+      MApplication.Instance.PostponeExecuteInUI(() =>
       {
-        // Returns to this list's marker before opening the edit screen so screens do not stack.
-        XApplication.Instance.BackToPreviousMarker(this.Stackmark, true, (Action) null, true);
-        StockCountingEditViewModel itemViewModel = MLApplication.MLInstance.MLViewModelFactory.CreateStockCountingEditViewModel(this.InventoryTask, this.SelectedItem);
-        XScreen toScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/EditInventory.html", (XViewModel) itemViewModel);
-        XApplication.Instance.NavigateTo(toScreen, NavigationType.Back);
-      }), (string) null);
+          // Returns to this list's marker before opening the edit screen so screens do not stack.
+          XApplication.Instance.BackToPreviousMarker(this.Stackmark, true, null, true);
+          StockCountingEditViewModel itemViewModel = MLApplication.MLInstance.MLViewModelFactory.CreateStockCountingEditViewModel(this.InventoryTask, this.SelectedItem);
+          XScreen toScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/EditInventory.html", itemViewModel);
+          XApplication.Instance.NavigateTo(toScreen, NavigationType.Back);
+      }, null);
     }
 
     protected void OnSelectedItemPropertyChange(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
@@ -193,7 +193,7 @@ namespace MOT.ViewModel.InventoryCounting
       set
       {
         this.SetProperty<string>(ref this._selectedOrdering, value, "SelectedOrdering");
-        XApplication.Instance.BackToPreviousMarker(this.Stackmark, true, (Action) null, true);
+        XApplication.Instance.BackToPreviousMarker(this.Stackmark, true, null, true);
         // -1 matches no item, so the selection is cleared; the edit screen is not opened.
         if (this.SelectedItem != null)
           this.SetSelectedInventoryItem(-1);
@@ -209,50 +209,50 @@ namespace MOT.ViewModel.InventoryCounting
         {
           case "UpdateDt":
             // Newest first.
-            this._rawInventories.Sort((Comparison<InventoryCountItem>) ((i1, i2) => DateTime.Compare(i2.UpdateDt, i1.UpdateDt)));
+            this._rawInventories.Sort((i1, i2) => DateTime.Compare(i2.UpdateDt, i1.UpdateDt));
             break;
           case "MaterialKey":
-            this._rawInventories.Sort((Comparison<InventoryCountItem>) ((i1, i2) =>
+            this._rawInventories.Sort((i1, i2) =>
             {
-              int num1 = -1;
-              int num2 = -1;
-              string materialKey1 = i1.MaterialMaster.MaterialKey;
-              string materialKey2 = i2.MaterialMaster.MaterialKey;
-              try
-              {
-                num1 = Convert.ToInt32(materialKey1);
-              }
-              catch (Exception)
-              {
-              }
-              try
-              {
-                num2 = Convert.ToInt32(materialKey2);
-              }
-              catch (Exception)
-              {
-              }
-              int num3 = num1.CompareTo(num2);
-              if (num3 == 0)
-                num3 = string.Compare(materialKey1, materialKey2);
-              return num3;
-            }));
+                int num1 = -1;
+                int num2 = -1;
+                string materialKey1 = i1.MaterialMaster.MaterialKey;
+                string materialKey2 = i2.MaterialMaster.MaterialKey;
+                try
+                {
+                    num1 = Convert.ToInt32(materialKey1);
+                }
+                catch (Exception)
+                {
+                }
+                try
+                {
+                    num2 = Convert.ToInt32(materialKey2);
+                }
+                catch (Exception)
+                {
+                }
+                int num3 = num1.CompareTo(num2);
+                if (num3 == 0)
+                    num3 = string.Compare(materialKey1, materialKey2);
+                return num3;
+            });
             break;
           case "Description":
-            this._rawInventories.Sort((Comparison<InventoryCountItem>) ((i1, i2) => string.Compare(i1.MaterialMaster.Description, i2.MaterialMaster.Description)));
+            this._rawInventories.Sort((i1, i2) => string.Compare(i1.MaterialMaster.Description, i2.MaterialMaster.Description));
             break;
           case "FixedPlaceLayout":
-            this._rawInventories.Sort((Comparison<InventoryCountItem>) ((i1, i2) => string.Compare(i1.FixedPlaceLayout, i2.FixedPlaceLayout)));
+            this._rawInventories.Sort((i1, i2) => string.Compare(i1.FixedPlaceLayout, i2.FixedPlaceLayout));
             break;
           case "Quantity":
-            this._rawInventories.Sort((Comparison<InventoryCountItem>) ((i1, i2) =>
+            this._rawInventories.Sort((i1, i2) =>
             {
-              // Sorted by absolute difference between expected and counted, largest first; a null
-              // side counts as 0. Expected 10 and counted 7 gives 3.
-              int num1 = Math.Abs((i1.ExpectedQuantity - i1.Quantity).GetValueOrDefault());
-              int num2 = Math.Abs((i2.ExpectedQuantity - i2.Quantity).GetValueOrDefault());
-              return -num1.CompareTo(num2);
-            }));
+                // Sorted by absolute difference between expected and counted, largest first; a null
+                // side counts as 0. Expected 10 and counted 7 gives 3.
+                int num1 = Math.Abs((i1.ExpectedQuantity - i1.Quantity).GetValueOrDefault());
+                int num2 = Math.Abs((i2.ExpectedQuantity - i2.Quantity).GetValueOrDefault());
+                return -num1.CompareTo(num2);
+            });
             break;
         }
       }
@@ -276,8 +276,8 @@ namespace MOT.ViewModel.InventoryCounting
       MaterialMaster materialMaster = MLApplication.MLInstance.MaterialMasterManager.FindByMaterialId(id);
       // Throws when no material has the given id.
       AdditionalMaterialInfosViewModel dataContext = MLApplication.MLInstance.MLViewModelFactory.CreateAdditionalMaterialInfosViewModel(materialMaster.Value);
-      XScreen toScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/AdditionalMaterialInfo.html", (XViewModel) dataContext);
-      XApplication.Instance.BackToPreviousMarker(this.Stackmark, true, (Action) null, true);
+      XScreen toScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/logistics/new/AdditionalMaterialInfo.html", dataContext);
+      XApplication.Instance.BackToPreviousMarker(this.Stackmark, true, null, true);
       XApplication.Instance.NavigateTo(toScreen, NavigationType.Back);
     }
 

@@ -336,7 +336,7 @@ namespace MOT.ViewModel.InventoryCounting
         protected virtual FieldSearchMaterialMaster GetMaterialFilter()
         {
             // Van tasks pass false for stock-only; other tasks leave the filter unset.
-            var stockOnly = InventoryTask.SlVan ? (bool?)false : (bool?)null;
+            var stockOnly = InventoryTask.SlVan ? false : (bool?)null;
 
             return new FieldSearchMaterialMaster
             {

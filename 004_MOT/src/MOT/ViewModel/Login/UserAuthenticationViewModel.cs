@@ -83,7 +83,7 @@ namespace MOT.ViewModel.Login
       {
         OnEvent = new MEventHandler((MEvent e) =>
         {
-          this.OnLogin((object) null);
+          this.OnLogin(null);
           return EventResult.Canceled();
         }),
         Style = CommandStyle.Primary
@@ -92,7 +92,7 @@ namespace MOT.ViewModel.Login
       {
         OnEvent = new MEventHandler((MEvent e) =>
         {
-          this.OnLogout((object) null);
+          this.OnLogout(null);
           return EventResult.Canceled();
         }),
         IsVisible = this.LogoutAllowed && !this.PostponeAllowed
@@ -101,7 +101,7 @@ namespace MOT.ViewModel.Login
       {
         OnEvent = new MEventHandler((MEvent e) =>
         {
-          this.PostponeAuthentication((object) null);
+          this.PostponeAuthentication(null);
           return EventResult.Canceled();
         }),
         IsVisible = this.PostponeAllowed
@@ -111,7 +111,7 @@ namespace MOT.ViewModel.Login
     /// <summary>
     /// Enter in the page's password field ($root.onPressEnter): logs in as the Login command does.
     /// </summary>
-    public void onPressEnter() => this.OnLogin((object) null);
+    public void onPressEnter() => this.OnLogin(null);
 
     /// <summary>
     /// All work runs through PostponeExecuteBack, off the UI thread; the dialog is closed through
@@ -119,77 +119,77 @@ namespace MOT.ViewModel.Login
     /// </summary>
     public void OnLogin(object o)
     {
-      MLApplication.MLInstance.PostponeExecuteBack((Action) (() =>
+      MLApplication.MLInstance.PostponeExecuteBack(() =>
       {
-        if (string.IsNullOrEmpty(this.Password))
-        {
-          MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SessionExpired.EmptyPassword", "Password is empty"), MessageType.Error);
-        }
-        else
-        {
-          MUserInfo userInfo = MLApplication.MLInstance.ResourceModel.UserInfo;
-          // Credentials are set first so DoLogin can read them; the previous profile is kept.
-          MLApplication.MLInstance.ResourceModel.SetUserInfo(new MUserInfo()
+          if (string.IsNullOrEmpty(this.Password))
           {
-            Username = this.Username,
-            Password = this.Password,
-            Profile = userInfo == null ? (string) null : userInfo.Profile
-          }, false);
-          MApplicationInfo applicationInfo = MLApplication.MLInstance.GetApplicationInfo();
-          MDeviceInfo platformInfos = MLApplication.MLInstance.GetPlatformInfos();
-          try
-          {
-            MOT.Synchronization.NlsSynchronizationHandler.Enabled = true;
-            MLoginInfo mloginInfo = MLApplication.MLInstance.MonoService.DoLogin(applicationInfo, platformInfos);
-            MSessionInfo session = this.CreateSessionInfo(mloginInfo);
-            // After a successful login the password is dropped and only the session token is kept
-            // with the new session.
-            MLApplication.MLInstance.ResourceModel.SetUserInfo(new MUserInfo()
-            {
-              Username = this.Username,
-              SessionToken = mloginInfo.SessionToken,
-              Profile = userInfo == null ? (string) null : userInfo.Profile
-            }, true, session);
-            MLApplication.MLInstance.ResourceModel.User = mloginInfo.User;
-            if (mloginInfo.NewPasswordRequired)
-              MLApplication.MLInstance.ResourceModel.UpdateUserPasswordForced();
-            MLApplication.MLInstance.PostponeExecuteInUI((Action) (() =>
-            {
-              XApplication.Instance.CloseDialog((XViewModel) this, false);
-            }), (string) null);
-            // AfterLogin runs on the background path, after the close is queued, so the dialog may
-            // still be open when it executes.
-            Action afterLogin = this.AfterLogin;
-            if (afterLogin != null)
-              afterLogin();
+              MApplication.Instance.ShowMessage(MApplication.Translate("Error", "Error"), MApplication.Translate("SessionExpired.EmptyPassword", "Password is empty"), MessageType.Error);
           }
-          catch (CommunicationException ex)
+          else
           {
-            // Code 2009 means the server rejected the credentials; every other communication error
-            // is shown as no connection.
-            this.ErrorMsg = ex.Code != 2009 ? MApplication.Translate("No_connection_available", "No connection available!") : MApplication.Translate("AccessDenied", "Access denied");
-            // Restore the user info from before the attempt so the credentials just tried do not
-            // stay active.
-            MLApplication.MLInstance.ResourceModel.SetUserInfo(userInfo, false);
+              MUserInfo userInfo = MLApplication.MLInstance.ResourceModel.UserInfo;
+              // Credentials are set first so DoLogin can read them; the previous profile is kept.
+              MLApplication.MLInstance.ResourceModel.SetUserInfo(new MUserInfo()
+              {
+                  Username = this.Username,
+                  Password = this.Password,
+                  Profile = userInfo == null ? null : userInfo.Profile
+              }, false);
+              MApplicationInfo applicationInfo = MLApplication.MLInstance.GetApplicationInfo();
+              MDeviceInfo platformInfos = MLApplication.MLInstance.GetPlatformInfos();
+              try
+              {
+                  MOT.Synchronization.NlsSynchronizationHandler.Enabled = true;
+                  MLoginInfo mloginInfo = MLApplication.MLInstance.MonoService.DoLogin(applicationInfo, platformInfos);
+                  MSessionInfo session = this.CreateSessionInfo(mloginInfo);
+                  // After a successful login the password is dropped and only the session token is kept
+                  // with the new session.
+                  MLApplication.MLInstance.ResourceModel.SetUserInfo(new MUserInfo()
+                  {
+                      Username = this.Username,
+                      SessionToken = mloginInfo.SessionToken,
+                      Profile = userInfo == null ? null : userInfo.Profile
+                  }, true, session);
+                  MLApplication.MLInstance.ResourceModel.User = mloginInfo.User;
+                  if (mloginInfo.NewPasswordRequired)
+                      MLApplication.MLInstance.ResourceModel.UpdateUserPasswordForced();
+                  MLApplication.MLInstance.PostponeExecuteInUI(() =>
+                  {
+                      XApplication.Instance.CloseDialog(this, false);
+                  }, null);
+                  // AfterLogin runs on the background path, after the close is queued, so the dialog may
+                  // still be open when it executes.
+                  Action afterLogin = this.AfterLogin;
+                  if (afterLogin != null)
+                      afterLogin();
+              }
+              catch (CommunicationException ex)
+              {
+                  // Code 2009 means the server rejected the credentials; every other communication error
+                  // is shown as no connection.
+                  this.ErrorMsg = ex.Code != 2009 ? MApplication.Translate("No_connection_available", "No connection available!") : MApplication.Translate("AccessDenied", "Access denied");
+                  // Restore the user info from before the attempt so the credentials just tried do not
+                  // stay active.
+                  MLApplication.MLInstance.ResourceModel.SetUserInfo(userInfo, false);
+              }
+              catch (Exception)
+              {
+                  MLApplication.MLInstance.ResourceModel.SetUserInfo(userInfo, false);
+                  // Other errors also restore the previous user info, then propagate unchanged.
+                  throw;
+              }
+              finally
+              {
+                  // Runs after success and after failure alike.
+                  MLApplication.MLInstance.CheckStartupUserNotifications();
+              }
           }
-          catch (Exception)
-          {
-            MLApplication.MLInstance.ResourceModel.SetUserInfo(userInfo, false);
-            // Other errors also restore the previous user info, then propagate unchanged.
-            throw;
-          }
-          finally
-          {
-            // Runs after success and after failure alike.
-            MLApplication.MLInstance.CheckStartupUserNotifications();
-          }
-        }
-      }), true);
+      }, true);
     }
 
     protected virtual MSessionInfo CreateSessionInfo(MLoginInfo loginResult)
     {
-      return new MSessionInfo(loginResult.RefreshToken, loginResult.SessionToken, loginResult.SessionExpires, DateTime.Now, (string) null);
+      return new MSessionInfo(loginResult.RefreshToken, loginResult.SessionToken, loginResult.SessionExpires, DateTime.Now, null);
     }
 
     public bool LogoutAllowed
@@ -209,7 +209,7 @@ namespace MOT.ViewModel.Login
     {
       Logger.info("UserUatenticationViewModel.OnLogout");
       MLApplication.MLInstance.Logout();
-      XApplication.Instance.CloseDialog((XViewModel) this, false);
+      XApplication.Instance.CloseDialog(this, false);
     }
 
     /// <summary>
@@ -232,7 +232,7 @@ namespace MOT.ViewModel.Login
         return;
       if (MLApplication.MLInstance.MainCommunicationManager != null)
         MLApplication.MLInstance.MainCommunicationManager.PostponeAuthentication();
-      XApplication.Instance.CloseDialog((XViewModel) this, false);
+      XApplication.Instance.CloseDialog(this, false);
     }
 
     public void AssignMenuCommands(XDialog xcs)

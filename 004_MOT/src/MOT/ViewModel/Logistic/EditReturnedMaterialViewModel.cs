@@ -55,7 +55,7 @@ namespace MOT.ViewModel.Logistic
 
             // Any text that is not an integer clears the reason code, which CheckMaterial then
             // rejects.
-            set => this.Material.ReasonCode = int.TryParse(value, out var code) ? code : (int?)null;
+            set => this.Material.ReasonCode = int.TryParse(value, out var code) ? code : null;
         }
 
         private int _availableQuantity;
@@ -163,7 +163,7 @@ namespace MOT.ViewModel.Logistic
                                                                                 this.Material.SerialNr,
                                                                                 null,
                                                                                 null,
-                                                                                int.TryParse(this.Material.SplitValue, out var splitValue) ? splitValue : (int?)null,
+                                                                                int.TryParse(this.Material.SplitValue, out var splitValue) ? splitValue : null,
                                                                                 this.Material.BatchNumber);
             // This message overwrites any earlier error, so a missing inventory entry takes
             // precedence in what the user sees.

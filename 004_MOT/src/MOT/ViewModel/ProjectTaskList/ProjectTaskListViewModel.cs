@@ -288,10 +288,10 @@ namespace MOT.ViewModel.ProjectTaskList
 
         protected void SetMenuVisibilities()
         {
-            MiAccept.Visible = ((MCommand)MiAccept).IsEnabled = IsAcceptVisible(SelectedMProjectTaskAlloc);
+            MiAccept.Visible = MiAccept.IsEnabled = IsAcceptVisible(SelectedMProjectTaskAlloc);
             // MiStart uses IsStartEnabled and not IsStartVisible, so the command is hidden
             // whenever it cannot run.
-            MiStart.Visible = ((MCommand)MiStart).IsEnabled = IsStartEnabled(SelectedMProjectTaskAlloc);
+            MiStart.Visible = MiStart.IsEnabled = IsStartEnabled(SelectedMProjectTaskAlloc);
         }
 
         void OnProjectTasksChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)

@@ -87,9 +87,9 @@ namespace MOT.ViewModel.Report
 			{
 				Visible = IsPurchaseMaterialCmdVisible(dstStatus)
 			};
-            ((MCommand)purchaseMaterialCmd).OnEvent.OnEventPre = OnPurchaseMaterialPre;
-            ((MCommand)purchaseMaterialCmd).OnEvent.OnEventBackground = OnPurchaseMaterialBack;
-            ((MCommand)purchaseMaterialCmd).OnEvent.OnEventPost = OnPurchaseMaterialPost;
+            purchaseMaterialCmd.OnEvent.OnEventPre = OnPurchaseMaterialPre;
+            purchaseMaterialCmd.OnEvent.OnEventBackground = OnPurchaseMaterialBack;
+            purchaseMaterialCmd.OnEvent.OnEventPost = OnPurchaseMaterialPost;
 			PurchaseMaterialCmd = purchaseMaterialCmd;
 			// These setters call UpdateMenuVisibilities, so the trip commands must already exist
 			// (CreateCommandButtons above).
@@ -233,7 +233,7 @@ namespace MOT.ViewModel.Report
 		protected virtual void UpdateTripStatusValues()
 		{
 			StartTripToHomeCommand.Visible = IsStartTripToHomeVisible();
-			((MCommand)StartTripToHomeCommand).IsEnabled = IsStartTripToHomeEnabled();
+            StartTripToHomeCommand.IsEnabled = IsStartTripToHomeEnabled();
 			EndTripToHomeCommand.Visible = IsEndTripToHomeVisible();
 		}
 
@@ -351,7 +351,7 @@ namespace MOT.ViewModel.Report
 			// (TripStatus 0). Written out, this reduces to "ActiveTaskInTripStarted() or
 			// TripStatus == 0".
 			bool flag = ActiveTaskInTripStarted() || (!ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus == 0);
-			((MCommand)ProceedCommand).IsEnabled = !ReportRows.Any((ReportListViewModel.ReportInstanceRow row) => row != null && row.Context != null && row.Context.ReportTemplate != null && row.Mandatory && row.Context.Report != null && row.Context.Report.Status != 1) && (!IsSetAppointmentVisible || (AppointmentInterval.StartTime.HasValue && AppointmentInterval.EndTime.HasValue)) && (!IsSetAppointmentSlotVisible || (AppointmentSlot.StartDt.HasValue && AppointmentSlot.EndDt.HasValue)) && flag;
+            ProceedCommand.IsEnabled = !ReportRows.Any((ReportListViewModel.ReportInstanceRow row) => row != null && row.Context != null && row.Context.ReportTemplate != null && row.Mandatory && row.Context.Report != null && row.Context.Report.Status != 1) && (!IsSetAppointmentVisible || (AppointmentInterval.StartTime.HasValue && AppointmentInterval.EndTime.HasValue)) && (!IsSetAppointmentSlotVisible || (AppointmentSlot.StartDt.HasValue && AppointmentSlot.EndDt.HasValue)) && flag;
 		}
 
 		public void OnSetAppointment()
@@ -376,8 +376,8 @@ namespace MOT.ViewModel.Report
 			AppointmentBookingViewModel obj = MLApplication.MLInstance.MLViewModelFactory.CreateAppointmentBookingViewModel((MTask)Entity);
 			// Chains onto any callback already set, so earlier handlers still run. The booked slot
 			// then satisfies the slot check for Proceed.
-			obj.ConfirmCallBack = (Action<MTask, MAppointmentSlot>)Delegate.Combine(obj.ConfirmCallBack, (Action<MTask, MAppointmentSlot>)delegate(MTask t, MAppointmentSlot slot)
-			{
+			obj.ConfirmCallBack = (Action<MTask, MAppointmentSlot>)Delegate.Combine(obj.ConfirmCallBack, delegate (MTask t, MAppointmentSlot slot)
+            {
                 OnPropertyChanged("Entity");
                 AppointmentSlot = slot;
                 StatusColorAppointmentSlot = "#90EE90";

@@ -170,10 +170,10 @@ namespace MOT.ViewModel.Report
                 return;
             }
 
-            MApplication.Instance.PostponeExecuteInUI((Action)(() =>
+            MApplication.Instance.PostponeExecuteInUI(() =>
             {
                 OnAddReportRow(ReportRows[index]);
-            }), null);
+            }, null);
         }
 
         public void OnAddReportRow(ReportInstanceRow row)

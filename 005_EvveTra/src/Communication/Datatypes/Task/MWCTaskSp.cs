@@ -98,7 +98,7 @@ namespace EvveTra.Communication.Datatypes.Task
           return 0;
         // Ordinal string equality; a null SympthomCode matches a bulletin whose DefectCode is also
         // null.
-        return this.ServiceBulletins.FirstOrDefault<MApplianceServiceBulletin>((Func<MApplianceServiceBulletin, bool>) (t => t.DefectCode == this.SympthomCode)) == null ? 1 : 2;
+        return this.ServiceBulletins.FirstOrDefault<MApplianceServiceBulletin>(t => t.DefectCode == this.SympthomCode) == null ? 1 : 2;
       }
     }
 
@@ -112,7 +112,7 @@ namespace EvveTra.Communication.Datatypes.Task
       get
       {
         // Reads the field directly. Sorting the result leaves the stored list unchanged.
-        return this._ServiceBulletins == null ? (List<MApplianceServiceBulletin>) null : this._ServiceBulletins.OrderByDescending<MApplianceServiceBulletin, string>((Func<MApplianceServiceBulletin, string>) (item => item.ServiceBulletinNr)).ToList<MApplianceServiceBulletin>();
+        return this._ServiceBulletins == null ? null : this._ServiceBulletins.OrderByDescending<MApplianceServiceBulletin, string>(item => item.ServiceBulletinNr).ToList<MApplianceServiceBulletin>();
       }
     }
 
@@ -126,7 +126,7 @@ namespace EvveTra.Communication.Datatypes.Task
           return "";
         // Picks the first entry in category "-" with field name "WorkReport"; later duplicates are
         // ignored.
-        MReportEntry mreportEntry = this.OldReportInfoData.FirstOrDefault<MReportEntry>((Func<MReportEntry, bool>) (oldReportData => oldReportData.Category == "-" && oldReportData.Fieldname == "WorkReport"));
+        MReportEntry mreportEntry = this.OldReportInfoData.FirstOrDefault<MReportEntry>(oldReportData => oldReportData.Category == "-" && oldReportData.Fieldname == "WorkReport");
         // If no entry matches, the result is an empty string. A match returns its Fieldvalue,
         // which may be null.
         return mreportEntry == null ? "" : mreportEntry.Fieldvalue;

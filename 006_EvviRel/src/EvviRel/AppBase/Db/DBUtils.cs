@@ -618,7 +618,7 @@ namespace EvviRel.AppBase.Db
 			for(var i = 0; i != props.Length; i++)
 			{
 				System.Reflection.PropertyInfo pr = props[i];
-				TransientAttribute transientAttr = pr.GetCustomAttributesCommon(typeof(TransientAttribute), true)?.Cast<TransientAttribute>().FirstOrDefault() as TransientAttribute;
+				TransientAttribute transientAttr = pr.GetCustomAttributesCommon(typeof(TransientAttribute), true)?.Cast<TransientAttribute>().FirstOrDefault();
 				if (transientAttr != null && transientAttr.DBTransient)
 					transientmap.Add(new ColumnMapping(etm, pr));
 				else

@@ -144,7 +144,7 @@ namespace EvviRel.AppBase.HtmlBinding
                 else if (par.ParameterType == typeof(double) || par.ParameterType == typeof(double?))
                 {
                     JS2CSDoubleConverter descConverter = new JS2CSDoubleConverter();
-                    pars[i] = paramz[i] == null ? null : (object)descConverter.Convert(paramz[i].ToString());
+                    pars[i] = paramz[i] == null ? null : descConverter.Convert(paramz[i].ToString());
 
                 }
                 else if (par.ParameterType == typeof(int))
@@ -180,11 +180,11 @@ namespace EvviRel.AppBase.HtmlBinding
                 else if (par.ParameterType == typeof(TimeSpan) || par.ParameterType == typeof(TimeSpan?))
                 {
                     // Only the time of day is kept; any date part of the text is dropped.
-                    pars[i] = paramz[i] == null ? null : (object)Convert.ToDateTime(paramz[i].ToString(), DateTimeFormatInfo.InvariantInfo).TimeOfDay;
+                    pars[i] = paramz[i] == null ? null : Convert.ToDateTime(paramz[i].ToString(), DateTimeFormatInfo.InvariantInfo).TimeOfDay;
                 }else if (par.ParameterType == typeof (decimal) || par.ParameterType == typeof (decimal?))
                 {
                     JS2CSDecimalConverter descConverter = new JS2CSDecimalConverter();
-                    pars[i] = paramz[i] == null ? null : (object)descConverter.Convert(paramz[i].ToString());
+                    pars[i] = paramz[i] == null ? null : descConverter.Convert(paramz[i].ToString());
                 } else if(par.ParameterType.IsArray)
                 {
                     // The argument is JSON text deserialized into an array of the parameter's

@@ -124,11 +124,11 @@ namespace EvviRel.AppBase.Serialization
 
         private int[] ReadIntArray()
         {
-            int len = (int) ReadInt();
+            int len = ReadInt();
             int[] arr = new int[len];
             for (int i = 0; i < len; i++)
             {
-                arr[i] = (int) ReadInt();
+                arr[i] = ReadInt();
             }
             return arr;
         }

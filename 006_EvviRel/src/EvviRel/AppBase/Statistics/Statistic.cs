@@ -102,7 +102,7 @@ namespace EvviRel.AppBase.Statistics
         /// </summary>
         public void Initialize(bool set)
         {
-            this.StartDt = set ? DateTime.Now : (DateTime?)null;
+            this.StartDt = set ? DateTime.Now : null;
             this.Val = 0.0;
         }
         /// <summary>

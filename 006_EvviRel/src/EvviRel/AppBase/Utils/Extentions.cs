@@ -204,7 +204,7 @@ namespace EvviRel.AppBase.Utils
         /// </summary>
         public static T GetCustomAttribute<T>(this Type self) where T : Attribute, new()
         {
-            return ((MemberInfo)self.GetTypeInfo()).GetCustomAttributes(typeof(T), inherit: true).FirstOrDefault() as T;
+            return self.GetTypeInfo().GetCustomAttributes(typeof(T), inherit: true).FirstOrDefault() as T;
         }
 
         public static string Display(this string self, string displayIfNullString = "-")

@@ -113,11 +113,11 @@ namespace EvviRel.IOS.Database
             if (this.params_dict.TryGetValue(name, out pr)) // already exist
             {
                 // A null value becomes DBNull.Value, the ADO.NET marker for SQL NULL.
-                pr.Value = value == null ? (object)DBNull.Value : value;
+                pr.Value = value == null ? DBNull.Value : value;
             }
             else
             {   // not yet exist
-                pr = new SqliteParameter(name, value == null ? (object)DBNull.Value : value);
+                pr = new SqliteParameter(name, value == null ? DBNull.Value : value);
                 this.Command.Parameters.Add(pr);
                 this.params_dict.Add(name, pr);// remember the param
             }
@@ -198,7 +198,7 @@ namespace EvviRel.IOS.Database
         /// <param name="parName"></param>
         public void BindNull(string parName)
         {
-            this.LOSqliteParameterBind(parName, (object)null);
+            this.LOSqliteParameterBind(parName, null);
         }
 
         /// <summary>

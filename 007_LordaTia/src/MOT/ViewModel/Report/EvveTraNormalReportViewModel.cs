@@ -113,7 +113,7 @@ namespace MOT.ViewModel.Report
 			// may be null or empty if the user left it blank.
 			if (IsSpareNeededNoticeVisible)
 			{
-				((MOT.Communication.Datatypes.Report.MReport)TaskReport).Entries.Add(new MOT.Communication.Datatypes.Report.MReportEntry
+                TaskReport.Entries.Add(new MOT.Communication.Datatypes.Report.MReportEntry
 				{
 					Fieldname = "SPAREPART_NEEDED_NOTICE_TEXT",
 					Fieldvalue = SpareNeededNoticeText

@@ -73,7 +73,7 @@ namespace LordaTia.ViewModel.CustomFeatures.CashBook
         #region Event-handling
         private EventResult OnShowSNAMaterialsPre(MEvent ev)
         {
-            LoadSNAMaterials(((StorageLocation)VanstockManager.Instance.Vanstock).Id);
+            LoadSNAMaterials(VanstockManager.Instance.Vanstock.Id);
             // LoadSNAMaterials is async void and returns at its first await. The event is canceled
             // right after the load starts, not after it finishes.
             return EventResult.Canceled();
@@ -96,7 +96,7 @@ namespace LordaTia.ViewModel.CustomFeatures.CashBook
                 if (lSNAList != null && lSNAList.Count > 0)
                 {
                     LordaTiaSNAMaterialsViewModel vm = new LordaTiaSNAMaterialsViewModel(lSNAList);
-                    var view = ((LordaTiaViewFactory)((MLApplication)EvveTraApplication.EvveTraInstance).XViewFatory).CreateSNAMaterialsView(vm);
+                    var view = ((LordaTiaViewFactory)EvveTraApplication.EvveTraInstance.XViewFatory).CreateSNAMaterialsView(vm);
                     XApplication.Instance.NavigateTo(view, NavigationType.Back);
                 }
                 else

@@ -229,7 +229,7 @@ namespace LordaTia.ViewModel.Report.OfflinePrintReport
             if (function == FUNC_CUSTOMERNUMBER)
             {
                 // The customer may be absent, in which case the account cell stays empty.
-                return ((MWCTaskSe)wcSeTask).Customer != null ? ((MWCTaskSe)wcSeTask).Customer.CustNo : "";
+                return wcSeTask.Customer != null ? wcSeTask.Customer.CustNo : "";
             }
             if (function == FUNC_TASK_APPLIANCEMASTER_BRAND)
             {
@@ -269,7 +269,7 @@ namespace LordaTia.ViewModel.Report.OfflinePrintReport
             }
             if (function == FUNC_TASK_APPLIANCEMASTER_POSITIONS)
             {
-                return ((MWCTaskSe)wcSeTask).ExecutionLocation.LocationName + " " + ((MWCTaskSe)wcSeTask).ExecutionLocation.Description;
+                return wcSeTask.ExecutionLocation.LocationName + " " + wcSeTask.ExecutionLocation.Description;
             }
             if (function == FUNC_REPORTTYPE)
             {
@@ -316,14 +316,14 @@ namespace LordaTia.ViewModel.Report.OfflinePrintReport
             if (function == FUNC_COUNT_HISTORY)
             {
                 // The number of visits sets how many rows the visit loop produces.
-                return Convert.ToString(((MWCTaskSe)wcSeTask).TaskVisits.Count, CultureInfo.InvariantCulture);
+                return Convert.ToString(wcSeTask.TaskVisits.Count, CultureInfo.InvariantCulture);
             }
             if (function == FUNC_WORKSTART_DATE_ONLY)
             {
                 int seq = int.Parse(parameters[0]);
                 // seq indexes TaskVisits directly, so it must lie within 0..Count-1.
                 // StartWork.Value throws when the start time is not set.
-                return ((MWCTaskSe)wcSeTask).TaskVisits[seq].StartWork.Value.ToString("dd.MM.yyyy"); 
+                return wcSeTask.TaskVisits[seq].StartWork.Value.ToString("dd.MM.yyyy"); 
             }
             if (function == FUNC_SAR_REPAIR_CODE)
             {
@@ -333,12 +333,12 @@ namespace LordaTia.ViewModel.Report.OfflinePrintReport
             if (function == FUNC_WORKSTART_TIME_ONLY)
             {
                 int seq = int.Parse(parameters[0]);
-                return ((MWCTaskSe)wcSeTask).TaskVisits[seq].StartWork.Value.ToString("HH:mm:ss");
+                return wcSeTask.TaskVisits[seq].StartWork.Value.ToString("HH:mm:ss");
             }
             if (function == FUNC_WORKEND_TIME_ONLY)
             {
                 int seq = int.Parse(parameters[0]);
-                MTaskVisit visit = ((MWCTaskSe)wcSeTask).TaskVisits[seq];
+                MTaskVisit visit = wcSeTask.TaskVisits[seq];
                 // An open visit without an end time shows the current time instead.
                 if (visit.EndWork != null)
                 {
@@ -349,7 +349,7 @@ namespace LordaTia.ViewModel.Report.OfflinePrintReport
             if (function == FUNC_WT)
             {
                 int seq = int.Parse(parameters[0]);
-                MTaskVisit visit = ((MWCTaskSe)wcSeTask).TaskVisits[seq];
+                MTaskVisit visit = wcSeTask.TaskVisits[seq];
                 // The duration is measured up to now when the visit has not ended.
                 DateTime e = visit.EndWork ?? DateTime.Now;
                 if (visit.StartWork != null)
@@ -363,7 +363,7 @@ namespace LordaTia.ViewModel.Report.OfflinePrintReport
             if (function == FUNC_USENAME)
             {
                 int seq = int.Parse(parameters[0]);
-                return ((MWCTaskSe)wcSeTask).TaskVisits[seq].User;
+                return wcSeTask.TaskVisits[seq].User;
             }
             if (function == FUNC_PAYMENTMETHOD)
             {

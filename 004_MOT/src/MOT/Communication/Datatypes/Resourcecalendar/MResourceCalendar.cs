@@ -28,7 +28,7 @@ namespace MOT.Communication.Datatypes.Resourcecalendar
 			var rc = obj as MResourceCalendar;
 			// The object cast keeps the null check a plain reference test, so it never calls an
 			// overloaded == operator.
-			if ((object)rc == null)
+			if (rc == null)
 			{
 				return false;
 			}

@@ -15,25 +15,25 @@ namespace MOT.Sql.QrDocuments.sql
 
 		public virtual string AddInfo1
 		{
-			get	{ return (string)MOT.Query.Deserializer.String(this.GetField("AddInfo1")); }		
+			get	{ return MOT.Query.Deserializer.String(this.GetField("AddInfo1")); }		
 			set { this.SetField("AddInfo1", value); }
 		}
 
 		public virtual string Category
 		{
-			get	{ return (string)MOT.Query.Deserializer.String(this.GetField("Category")); }		
+			get	{ return MOT.Query.Deserializer.String(this.GetField("Category")); }		
 			set { this.SetField("Category", value); }
 		}
 
 		public virtual int Cid
 		{
-			get	{ return (int)MOT.Query.Deserializer.Int(this.GetField("Cid")); }		
+			get	{ return MOT.Query.Deserializer.Int(this.GetField("Cid")); }		
 			set { this.SetField("Cid", value); }
 		}
 
 		public virtual string Comments
 		{
-			get	{ return (string)MOT.Query.Deserializer.String(this.GetField("Comments")); }		
+			get	{ return MOT.Query.Deserializer.String(this.GetField("Comments")); }		
 			set { this.SetField("Comments", value); }
 		}
 
@@ -47,19 +47,19 @@ namespace MOT.Sql.QrDocuments.sql
 
 		public virtual string Description
 		{
-			get	{ return (string)MOT.Query.Deserializer.String(this.GetField("Description")); }		
+			get	{ return MOT.Query.Deserializer.String(this.GetField("Description")); }		
 			set { this.SetField("Description", value); }
 		}
 
 		public virtual int DocumentId
 		{
-			get	{ return (int)MOT.Query.Deserializer.Int(this.GetField("DocumentId")); }		
+			get	{ return MOT.Query.Deserializer.Int(this.GetField("DocumentId")); }		
 			set { this.SetField("DocumentId", value); }
 		}
 
 		public virtual string Filename
 		{
-			get	{ return (string)MOT.Query.Deserializer.String(this.GetField("Filename")); }		
+			get	{ return MOT.Query.Deserializer.String(this.GetField("Filename")); }		
 			set { this.SetField("Filename", value); }
 		}
 
@@ -68,19 +68,19 @@ namespace MOT.Sql.QrDocuments.sql
 		/// </summary>
 		public virtual int IsUrl
 		{
-			get	{ return (int)MOT.Query.Deserializer.Int(this.GetField("IsUrl")); }		
+			get	{ return MOT.Query.Deserializer.Int(this.GetField("IsUrl")); }		
 			set { this.SetField("IsUrl", value); }
 		}
 
 		public virtual string Name
 		{
-			get	{ return (string)MOT.Query.Deserializer.String(this.GetField("Name")); }		
+			get	{ return MOT.Query.Deserializer.String(this.GetField("Name")); }		
 			set { this.SetField("Name", value); }
 		}
 
 		public virtual string DOCHID
 		{
-			get	{ return (string)MOT.Query.Deserializer.String(this.GetField("DOCHID")); }		
+			get	{ return MOT.Query.Deserializer.String(this.GetField("DOCHID")); }		
 			set { this.SetField("DOCHID", value); }
 		}
 

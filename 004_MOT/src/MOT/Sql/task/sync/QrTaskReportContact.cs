@@ -151,7 +151,7 @@ namespace MOT.Sql.task.sync{
             Q.AdditionalOrder = orderByClause;
 
 
-            return (T)BaseClass.ParseSingleResult<T>(Q.executeSync());
+            return BaseClass.ParseSingleResult<T>(Q.executeSync());
         }
 
         public static QueryList<T> GetListSynchrounous<T>(List<String>  whereClause = null, List<String> orderByClause = null, Dictionary<String,object> additionalParameter = null, int? maxRec = null, bool retrieveCount = false) where T : BaseClass, new()
@@ -241,7 +241,7 @@ namespace MOT.Sql.task.sync{
                     result.CollectionChangedActive = false;
                     while (qRes.getNext())
                     {
-                        ((Collection<T>)result).Add(BaseClass.ParseResult<T>(qRes));
+                        result.Add(BaseClass.ParseResult<T>(qRes));
                     }
                     result.CollectionChangedActive = true;
                     result.NotifyCollectionChanged();

@@ -437,7 +437,7 @@ namespace MOT.Sql.task.sync {
 						// one notification for the whole batch instead of one per row.
 						result.CollectionChangedActive = false;
 						while(qRes.getNext())
-							((Collection<T>)result).Add(BaseClass.ParseResult<T>(qRes));
+                            result.Add(BaseClass.ParseResult<T>(qRes));
 						// Events are switched back on before the notification, otherwise
 						// NotifyCollectionChanged would be suppressed as well.
 						result.CollectionChangedActive = true;

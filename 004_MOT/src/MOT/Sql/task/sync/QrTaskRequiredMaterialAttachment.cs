@@ -336,7 +336,7 @@ namespace MOT.Sql.task.sync {
 						// the whole batch.
 						result.CollectionChangedActive = false;
 						while(qRes.getNext())
-							((Collection<T>)result).Add(BaseClass.ParseResult<T>(qRes));
+                            result.Add(BaseClass.ParseResult<T>(qRes));
 						// Events are turned back on first, or NotifyCollectionChanged would be
 						// swallowed.
 						result.CollectionChangedActive = true;

@@ -121,7 +121,7 @@ namespace MOT.ViewModel.Forms.Components
         /// </summary>
         private static DateTime? ValueFromString(string value)
         {
-            var result = _fromJavaMillis((string)value);
+            var result = _fromJavaMillis(value);
             if (result != null)
             {
                 return result;

@@ -16,7 +16,7 @@ namespace MOT.ViewModel.Forms.Components
                 var s = ValueStr?.Trim().Replace(',', '.');
                 if (string.IsNullOrEmpty(s))
                     return null;
-                return decimal.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out var d) ? d : (decimal?)null;
+                return decimal.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out var d) ? d : null;
             }
         }
 

@@ -40,7 +40,7 @@ namespace MOT.ViewModel.Forms.Script
                 }
                 else
                 {
-                    requests.Add(obj as JToken);
+                    requests.Add(obj);
                 }
 
                 foreach (JToken request in requests)
@@ -108,7 +108,7 @@ namespace MOT.ViewModel.Forms.Script
                 }
                 else
                 {
-                    requests.Add(obj as JToken);
+                    requests.Add(obj);
                 }
 
                 foreach (JToken request in requests)
@@ -180,7 +180,7 @@ namespace MOT.ViewModel.Forms.Script
                 }
                 else
                 {
-                    requests.Add(obj as JToken);
+                    requests.Add(obj);
                 }
 
                 foreach (JToken request in requests)

@@ -266,15 +266,15 @@ namespace MOT.ViewModel.Forms.Script
 
         public bool IsIOSPlatform()
         {
-            return MLApplication.MLInstance.Platform.ApplicationType == (int)EvviRel.AppBase.ApplicationType.AppTypeIOS;
+            return MLApplication.MLInstance.Platform.ApplicationType == EvviRel.AppBase.ApplicationType.AppTypeIOS;
         }
         public bool IsWinPlatform()
         {
-            return MLApplication.MLInstance.Platform.ApplicationType == (int)EvviRel.AppBase.ApplicationType.AppTypeWin;
+            return MLApplication.MLInstance.Platform.ApplicationType == EvviRel.AppBase.ApplicationType.AppTypeWin;
         }
         public bool IsAndroidPlatform()
         {
-            return MLApplication.MLInstance.Platform.ApplicationType == (int)EvviRel.AppBase.ApplicationType.AppTypeAndroid;
+            return MLApplication.MLInstance.Platform.ApplicationType == EvviRel.AppBase.ApplicationType.AppTypeAndroid;
         }
         public void CopyToClipboard(string text)
         {

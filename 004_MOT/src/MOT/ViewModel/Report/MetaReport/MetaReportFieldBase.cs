@@ -150,7 +150,7 @@ namespace MOT.ViewModel.Report.MetaReport
                 // only once.
                 dlg.OnReportDone -= dialog_OnReportDone;
                 dlg.OnReportDone += dialog_OnReportDone;
-                XViewModel _screen = (XViewModel)dlg;
+                XViewModel _screen = dlg;
 
                 String marker = dlg.GetStackmark();
 

@@ -172,19 +172,19 @@ namespace MOT.ViewModel.Vanstock.New
           this.ShowFilter = false;
           break;
         case 'C':
-          MLApplication.MLInstance.Platform.ExecuteEvent(new MEventHandler((MEventHandler.EventDelegateBack) ((ev, result) => EventResult.OK((object) this.GetVanStocks())), (MEventHandler.EventDelegatePost) ((ev, result) =>
+          MLApplication.MLInstance.Platform.ExecuteEvent(new MEventHandler((ev, result) => EventResult.OK(this.GetVanStocks()), (ev, result) =>
           {
-            // Clears the list when the lookup returns nothing or a non-matching result, so earlier
-            // choices do not remain.
-            if (!(((EventResult) result).ResultValue is IEnumerable<MOT.Storage.OM.Vanstock> resultValue) || !resultValue.Any<MOT.Storage.OM.Vanstock>())
-            {
-              this.AvailableStorageLocations.Clear();
-            }
-            else
-            {
-              this.AvailableStorageLocations.ReplaceRange((IEnumerable<StorageLocation>) resultValue);
-            }
-          })), (object) null);
+              // Clears the list when the lookup returns nothing or a non-matching result, so earlier
+              // choices do not remain.
+              if (!(result.ResultValue is IEnumerable<MOT.Storage.OM.Vanstock> resultValue) || !resultValue.Any<MOT.Storage.OM.Vanstock>())
+              {
+                  this.AvailableStorageLocations.Clear();
+              }
+              else
+              {
+                  this.AvailableStorageLocations.ReplaceRange(resultValue);
+              }
+          }), null);
           this.ShowFilter = true;
           break;
         case 'V':
@@ -193,11 +193,11 @@ namespace MOT.ViewModel.Vanstock.New
           this.ShowFilter = false;
           break;
         case 'W':
-          MLApplication.MLInstance.Platform.ExecuteEvent(new MEventHandler((MEventHandler.EventDelegateBack) ((ev, result) => EventResult.OK((object) this.GetStorageLocation())), (MEventHandler.EventDelegatePost) ((ev, result) =>
+          MLApplication.MLInstance.Platform.ExecuteEvent(new MEventHandler((ev, result) => EventResult.OK(this.GetStorageLocation()), (ev, result) =>
           {
-            IEnumerable<StorageLocation> resultValue = ((EventResult) result).ResultValue as IEnumerable<StorageLocation>;
-            this.AvailableStorageLocations.ReplaceRange(this.FilterStorageLocations(resultValue));
-          })), (object) null);
+              IEnumerable<StorageLocation> resultValue = result.ResultValue as IEnumerable<StorageLocation>;
+              this.AvailableStorageLocations.ReplaceRange(this.FilterStorageLocations(resultValue));
+          }), null);
           this.ShowFilter = true;
           break;
         default:
@@ -207,16 +207,16 @@ namespace MOT.ViewModel.Vanstock.New
 
     protected virtual ObservableRangeCollection<StorageLocation> GetStorageLocation() => MLApplication.MLInstance.LogisticsManager.GetStorageLocations(this._filter, false);
 
-    protected virtual IEnumerable<MOT.Storage.OM.Vanstock> GetVanStocks() => VanstockCacheStorage.Vanstocks(this._filter).Select<VanstockCache, MOT.Storage.OM.Vanstock>((Func<VanstockCache, MOT.Storage.OM.Vanstock>) (vs => new MOT.Storage.OM.Vanstock()
+    protected virtual IEnumerable<MOT.Storage.OM.Vanstock> GetVanStocks() => VanstockCacheStorage.Vanstocks(this._filter).Select<VanstockCache, MOT.Storage.OM.Vanstock>(vs => new MOT.Storage.OM.Vanstock()
     {
-      Id = vs.Id,
-      ExternalId = vs.ExternalId,
-      Description = vs.LicensePlateNr,
-      PvbNumber = vs.PvbNumber,
-      LicensePlateNr = vs.LicensePlateNr,
-      Name1 = vs.Name1,
-      AttachedResourceName = vs.AttachedResourceName
-    }));
+        Id = vs.Id,
+        ExternalId = vs.ExternalId,
+        Description = vs.LicensePlateNr,
+        PvbNumber = vs.PvbNumber,
+        LicensePlateNr = vs.LicensePlateNr,
+        Name1 = vs.Name1,
+        AttachedResourceName = vs.AttachedResourceName
+    });
 
     /// <summary>
     /// Hook for subclasses to narrow the warehouse list; here it returns the list unchanged.
@@ -279,7 +279,7 @@ namespace MOT.ViewModel.Vanstock.New
       IStockType destinationStockType = this.GetDestinationStockType();
       // A stock-type adjustment is sent only when the current type differs from the one the chosen
       // movement type maps to; otherwise the material keeps its type and only the move is sent.
-      if (!this.SelectedStock.StockType.Equals((object) destinationStockType))
+      if (!this.SelectedStock.StockType.Equals(destinationStockType))
       {
         MStockAdjustmentRequest changeRequest = new MStockAdjustmentRequest()
         {
@@ -300,7 +300,7 @@ namespace MOT.ViewModel.Vanstock.New
       if (this.SourceStorageLocation.Id != this._destinationStorageLocationId)
       {
         VanstockMovementResultHandler<MMovementRes> resultHandler = this.createResultHandler();
-        MLApplication.MLInstance.MonoService.MoveMaterial<VanstockMovementResultHandler<MMovementRes>>(resultHandler, SelectedStock.MaterialMaster.Id, SelectedStock.SerialNumber, QuantityToMove, this._sourceStorageLocation.Id, this._destinationStorageLocationId, (IStockType) MStockType.CopyFrom(destinationStockType));
+        MLApplication.MLInstance.MonoService.MoveMaterial<VanstockMovementResultHandler<MMovementRes>>(resultHandler, SelectedStock.MaterialMaster.Id, SelectedStock.SerialNumber, QuantityToMove, this._sourceStorageLocation.Id, this._destinationStorageLocationId, MStockType.CopyFrom(destinationStockType));
       }
       // The source quantity is reduced locally even when source and destination are the same
       // location, so a pure stock-type change on one location also lowers this record by
@@ -313,7 +313,7 @@ namespace MOT.ViewModel.Vanstock.New
       // the id match and HasValue are required, so a missing van, whose id defaults to 0, never
       // matches.
       if (id1 == valueOrDefault & id2.HasValue)
-        StockStorage.Instance.UpdateStock((IStock) this.SelectedStock);
+        StockStorage.Instance.UpdateStock(SelectedStock);
       int locationId = this._destinationStorageLocationId;
       id2 = VanstockManager.Instance?.Vanstock?.Id;
       int valueOrDefault1 = id2.GetValueOrDefault();

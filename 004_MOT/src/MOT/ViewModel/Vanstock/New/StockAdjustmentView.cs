@@ -30,56 +30,56 @@ namespace MOT.ViewModel.Vanstock.New
     {
       MainPanel mainPanel1 = mainPanel;
       EvviRel.AppBase.UIXView.Panels.List list1 = new EvviRel.AppBase.UIXView.Panels.List();
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_MaterialKey", "Material Key"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem(new LabelText(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_MaterialKey", "Material Key"), TypographyUtility.TypographyStyle.Paragraph), new TextField()
       {
-        Style = TypographyUtility.TypographyStyle.Paragraph,
-        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.MaterialKey))
+          Style = TypographyUtility.TypographyStyle.Paragraph,
+          KOBind = KOBuilder.Text<StockAdjustmentViewModel>(x => x.StockToAdjust.MaterialMaster.MaterialKey)
       }, LabelTextLayout.row)));
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Description", "Description"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem(new LabelText(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Description", "Description"), TypographyUtility.TypographyStyle.Paragraph), new TextField()
       {
-        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.Description))
+          KOBind = KOBuilder.Text<StockAdjustmentViewModel>(x => x.StockToAdjust.MaterialMaster.Description)
       }, LabelTextLayout.row)));
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentQuantity", "Current Quantity"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem(new LabelText(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentQuantity", "Current Quantity"), TypographyUtility.TypographyStyle.Paragraph), new TextField()
       {
-        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.Quantity))
+          KOBind = KOBuilder.Text<StockAdjustmentViewModel>(x => x.StockToAdjust.Quantity)
       }, LabelTextLayout.row))
       {
         // The current quantity row only shows when KOHelpers.Any holds for StockToAdjust.Quantity.
-        Condition = KOHelpers.Any<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.Quantity))
+        Condition = KOHelpers.Any<StockAdjustmentViewModel>(x => x.StockToAdjust.Quantity)
       });
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentSerialNumber", "Current Serial Number"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem(new LabelText(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_CurrentSerialNumber", "Current Serial Number"), TypographyUtility.TypographyStyle.Paragraph), new TextField()
       {
-        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.SerialNumber))
+          KOBind = KOBuilder.Text<StockAdjustmentViewModel>(x => x.StockToAdjust.SerialNumber)
       }, LabelTextLayout.row))
       {
         // The current serial number row only shows when StockToAdjust.SerialNumber passes
         // IsValidValue. The serial number row further down has the same guard on the view model's
         // own SerialNumber.
-        Condition = KOHelpers.IsValidValue<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.SerialNumber))
+        Condition = KOHelpers.IsValidValue<StockAdjustmentViewModel>(x => x.StockToAdjust.SerialNumber)
       });
       // The counted quantity is bound two-way by the literal name "AvailableQuantity", not by an
       // expression, so renaming that member leaves this binding broken with no compile error. The
       // badge shows the material's unit of measure.
-      list1.Children.Add(new ListItem((IElement) new LabelInput(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_AvailableQty", "Available Quantity"), TypographyUtility.TypographyStyle.Paragraph), new AppBase.UIXView.Elements.Base.InputField(KOBuilder.Input("AvailableQuantity", KOBindmodeType.twoway), false)
+      list1.Children.Add(new ListItem(new LabelInput(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_AvailableQty", "Available Quantity"), TypographyUtility.TypographyStyle.Paragraph), new AppBase.UIXView.Elements.Base.InputField(KOBuilder.Input("AvailableQuantity", KOBindmodeType.twoway), false)
       {
-        Badge = new Badge((ITextualElement) new TextField(KOHelpers.KoUnwrap<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.StockToAdjust.MaterialMaster.UnitOfMeasure)), TypographyUtility.TypographyStyle.Paragraph))
+          Badge = new Badge(new TextField(KOHelpers.KoUnwrap<StockAdjustmentViewModel>(x => x.StockToAdjust.MaterialMaster.UnitOfMeasure), TypographyUtility.TypographyStyle.Paragraph))
       })));
       // Difference is display-only here; this page does not compute it.
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Difference", "Difference"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem(new LabelText(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Difference", "Difference"), TypographyUtility.TypographyStyle.Paragraph), new TextField()
       {
-        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.Difference))
+          KOBind = KOBuilder.Text<StockAdjustmentViewModel>(x => x.Difference)
       }, LabelTextLayout.row)));
-      list1.Children.Add(new ListItem((IElement) new LabelText((ITextualElement) new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_SerialNumber", "Serial Number"), TypographyUtility.TypographyStyle.Paragraph), (ITextualElement) new TextField()
+      list1.Children.Add(new ListItem(new LabelText(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_SerialNumber", "Serial Number"), TypographyUtility.TypographyStyle.Paragraph), new TextField()
       {
-        KOBind = KOBuilder.Text<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SerialNumber))
+          KOBind = KOBuilder.Text<StockAdjustmentViewModel>(x => x.SerialNumber)
       }, LabelTextLayout.row))
       {
-        Condition = KOHelpers.IsValidValue<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SerialNumber))
+        Condition = KOHelpers.IsValidValue<StockAdjustmentViewModel>(x => x.SerialNumber)
       });
       // The reason dropdown writes SelectedReasonCode and takes its options from ReasonsList.
-      list1.Children.Add(new ListItem((IElement) new AppBase.UIXView.Elements.Composed.LabelSelect(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Reason", "Reason"), TypographyUtility.TypographyStyle.Paragraph), new EvviRel.AppBase.UIXView.Elements.Base.Select(KOBuilder.LOVSelect<StockAdjustmentViewModel>((System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.SelectedReasonCode), (System.Linq.Expressions.Expression<System.Func<StockAdjustmentViewModel, object>>) (x => x.ReasonsList))))));
+      list1.Children.Add(new ListItem(new AppBase.UIXView.Elements.Composed.LabelSelect(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Reason", "Reason"), TypographyUtility.TypographyStyle.Paragraph), new EvviRel.AppBase.UIXView.Elements.Base.Select(KOBuilder.LOVSelect<StockAdjustmentViewModel>(x => x.SelectedReasonCode, x => x.ReasonsList)))));
       // All rows sit in a single list, shown in the order they were added.
-      mainPanel1.AddChild((IElement) list1);
+      mainPanel1.AddChild(list1);
     }
   }
 }

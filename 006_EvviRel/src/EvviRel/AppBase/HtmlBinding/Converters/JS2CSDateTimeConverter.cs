@@ -30,7 +30,7 @@ namespace EvviRel.AppBase.HtmlBinding.Converters
         {
             if (String.IsNullOrEmpty(source))
             {
-                return Nullable ? (DateTime?) null: new DateTime?(new DateTime());
+                return Nullable ? null : new DateTime?(new DateTime());
             }
             else if (source.IsNullOrEmpty())
             {
@@ -94,7 +94,7 @@ namespace EvviRel.AppBase.HtmlBinding.Converters
             {
                 Log.Logger.error("Fail to parse date time " + source);
             }
-            return success ? result : (DateTime?) null;
+            return success ? result : null;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace EvviRel.AppBase.HtmlBinding.Converters
             }
             catch (Exception)
             {
-                result = (double) 0 ;
+                result = 0;
             }
 
             return result;

@@ -28,7 +28,7 @@ namespace EvviRel.AppBase.HtmlBinding.Converters
         {
             if (string.IsNullOrEmpty(source))
             {
-                return Nullable ? (TimeSpan?)null : new TimeSpan();
+                return Nullable ? null : new TimeSpan();
             }
 
             TimeSpan? result = null;

@@ -439,7 +439,7 @@ public static class KOHelpers
             body = ExtractCallExpression(body);
         }
 
-        properties.Push(((LambdaExpression)pathExpression).Parameters[0].Name);
+        properties.Push(pathExpression.Parameters[0].Name);
 
         return string.Join(".", properties);
     }

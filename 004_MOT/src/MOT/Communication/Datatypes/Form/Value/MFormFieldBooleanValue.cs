@@ -30,7 +30,7 @@ namespace MOT.Communication.Datatypes.Form.Value
 			}
 			if (o is bool)
 			{
-				return (bool?)(bool)o;
+				return (bool)o;
 			}
 			if (o is string)
 			{

@@ -31,7 +31,7 @@ namespace MOT.Communication.Datatypes.Form.Value
 			}
 			if (o is decimal)
 			{
-				return (decimal?)(decimal)o;
+				return (decimal)o;
 			}
 			if (o is string)
 			{
