@@ -9,7 +9,7 @@ using AppBase.Named;
 internal class HtmlEntityTokenizer
 {
   private readonly string _input;
-  private h _tokenKind;
+  private HtmlEntityTokenKind _tokenKind;
   private readonly StringBuilder _buffer = new StringBuilder();
   /// <summary>
   /// Starts at -1 so that Peek() with the default offset 1 reads the first character.
@@ -17,22 +17,22 @@ internal class HtmlEntityTokenizer
   private int _position = -1;
   public HtmlEntityTokenizer(string input) => this._input = input;
 
-  public g? NextToken()
+  public HtmlEntityToken? NextToken()
   {
     this._buffer.Clear();
     int start = this._position;
     if (!this.ReadToken())
-      return new g?();
-    g token = new g();
-    // Token bounds are offsets into the input: a is the first character, b one past the last
+      return null;
+    HtmlEntityToken token = new HtmlEntityToken();
+    // Token bounds are offsets into the input: Start is the first character, End one past the last
     // consumed, including the closing ';' of an entity.
-    token.a = start + 1;
-    token.b = this._position + 1;
-    token.d = this._tokenKind;
+    token.Start = start + 1;
+    token.End = this._position + 1;
+    token.Kind = this._tokenKind;
     // For entities the buffer holds only the body, because Advance and Accept skip '&', '#', 'x'
     // and ';' without appending them.
-    token.c = this._buffer.ToString();
-    return new g?(token);
+    token.Text = this._buffer.ToString();
+    return token;
   }
 
   private bool ReadToken()
@@ -51,7 +51,7 @@ internal class HtmlEntityTokenizer
     // The first character is consumed before the loop so an '&' that failed as an entity is taken
     // as text rather than looping forever.
     this.ReadWhile(ch => ch != '&');
-    this._tokenKind = h.a;
+    this._tokenKind = HtmlEntityTokenKind.Text;
     return true;
   }
 
@@ -73,7 +73,7 @@ internal class HtmlEntityTokenizer
   private void ReadNamedEntity()
   {
     this.ReadWhile(ch => ch != ';');
-    this._tokenKind = h.d;
+    this._tokenKind = HtmlEntityTokenKind.Named;
   }
 
   private bool ReadEntityBody() => this.ReadWhile(ch => !HtmlEntityTokenizer.IsDelimiter(ch));
@@ -92,14 +92,14 @@ internal class HtmlEntityTokenizer
     if (!this.Accept('x') && !this.Accept('X'))
       return false;
     this.ReadEntityBody();
-    this._tokenKind = h.c;
+    this._tokenKind = HtmlEntityTokenKind.HexNumeric;
     return true;
   }
 
   private void ReadDecimalEntity()
   {
     this.ReadEntityBody();
-    this._tokenKind = h.b;
+    this._tokenKind = HtmlEntityTokenKind.Numeric;
   }
 
   private int? FindEntityEnd()
@@ -111,9 +111,9 @@ internal class HtmlEntityTokenizer
     {
       char? ch = this.Peek(offset);
       if (!ch.HasValue || ch == '&')
-        return new int?();
+        return null;
       if (ch == ';')
-        return offset == 2 ? new int?() : new int?(this._position + offset);
+        return offset == 2 ? null : this._position + offset;
       ++offset;
     }
   }
@@ -132,7 +132,7 @@ internal class HtmlEntityTokenizer
     return true;
   }
 
-  private char? Peek(int offset = 1) => this._position + offset >= this._input.Length ? new char?() : new char?(this._input[this._position + offset]);
+  private char? Peek(int offset = 1) => this._position + offset >= this._input.Length ? null : this._input[this._position + offset];
 
   private bool Consume()
   {

@@ -33,16 +33,16 @@ internal sealed class EntityIterator
         if (token == null)
             return null;
         var t = token.Value;
-        return new Entity { Start = t.a, End = t.b, Text = t.c, Kind = ToKind(t.d) };
+        return new Entity { Start = t.Start, End = t.End, Text = t.Text, Kind = ToKind(t.Kind) };
     }
 
-    private static EntityKind ToKind(h kind)
+    private static EntityKind ToKind(HtmlEntityTokenKind kind)
     {
         switch (kind)
         {
-            case h.b: return EntityKind.Numeric;
-            case h.c: return EntityKind.HexNumeric;
-            case h.d: return EntityKind.Named;
+            case HtmlEntityTokenKind.Numeric: return EntityKind.Numeric;
+            case HtmlEntityTokenKind.HexNumeric: return EntityKind.HexNumeric;
+            case HtmlEntityTokenKind.Named: return EntityKind.Named;
             default: return EntityKind.Text;
         }
     }

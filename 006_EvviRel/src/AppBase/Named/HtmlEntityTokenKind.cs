@@ -5,10 +5,10 @@ namespace AppBase.Named;
 /// <summary>
 /// The values are fixed explicitly, so stored numbers stay stable if members are reordered.
 /// </summary>
-internal enum h
+internal enum HtmlEntityTokenKind
 {
-    a = 0,
-    b = 1,
-    c = 2,
-    d = 3,
+    Text = 0,
+    Numeric = 1,
+    HexNumeric = 2,
+    Named = 3,
 }

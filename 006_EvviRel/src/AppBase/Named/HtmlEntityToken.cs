@@ -5,13 +5,13 @@ namespace AppBase.Named;
 /// <summary>
 /// This is a value type, so assigning it copies every field, string reference included.
 /// </summary>
-internal struct g
+internal struct HtmlEntityToken
 {
-    public int a;
+    public int Start;
 
-    public int b;
+    public int End;
 
-    public string c;
+    public string Text;
 
-    public h d;
+    public HtmlEntityTokenKind Kind;
 }
