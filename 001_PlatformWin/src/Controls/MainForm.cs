@@ -172,8 +172,8 @@ namespace Platform_Win.Controls
             {
                 return;
             }
-            int num = Convert.ToInt32(Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\ImmersiveShell", "TabletMode", 0));
-            if (1 == num)
+            int tabletMode = Convert.ToInt32(Registry.GetValue("HKEY_CURRENT_USER\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\ImmersiveShell", "TabletMode", 0));
+            if (1 == tabletMode)
             {
                 IsTableWorkAroundEnabled = false;
                 Console.Write("Tablet mode is enabled");

@@ -2244,8 +2244,8 @@ namespace MOT
         /// </summary>
         public void SendStartupLogToServer(string strmsg, string strStkTrc)
         {
-            var flag = MLInstance.Preferences.GetStoredValue("StartupLogRequest", "false");
-            if (!"true".Equals(flag))
+            var startupLogRequest = MLInstance.Preferences.GetStoredValue("StartupLogRequest", "false");
+            if (!"true".Equals(startupLogRequest))
             {
                 return;
             }

@@ -327,8 +327,7 @@ namespace EvviRel.PlatformAndroid
             {
                 CleanupMarkedInputFields(webView, false);
             });
-            bool flag = !this.DoMultiSelectIntent();
-            if (flag)
+            if (!this.DoMultiSelectIntent())
             {
                 ScannerResultHandler hnd = new ScannerResultHandler(action, null, null);
                 this.CreateBarcodeScanner().ScanBarcode(hnd, false);

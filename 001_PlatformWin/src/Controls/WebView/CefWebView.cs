@@ -198,12 +198,12 @@ public class CefWebView : BaseCefWebView, IWebPageSynchronized
             Rectangle clientRectangle = ClientRectangle;
             // Left line x is half the pen width rounded, minus one, so a centered pen stays inside
             // the client area. Width 1 gives 0, width 4 gives 1.
-            int num = Convert.ToInt32(_borderWidth / 2.0 + 0.5) - 1;
+            int leftX = Convert.ToInt32(_borderWidth / 2.0 + 0.5) - 1;
             // Right line x is the right edge minus half the width rounded. A 200-wide client with
             // width 3 gives 198.
-            int num2 = clientRectangle.Right - Convert.ToInt32(_borderWidth / 2.0 + 0.5);
-            e.Graphics.DrawLine(pen, new Point(num, clientRectangle.Top), new Point(num, clientRectangle.Bottom));
-            e.Graphics.DrawLine(pen, new Point(num2, clientRectangle.Top), new Point(num2, clientRectangle.Bottom));
+            int rightX = clientRectangle.Right - Convert.ToInt32(_borderWidth / 2.0 + 0.5);
+            e.Graphics.DrawLine(pen, new Point(leftX, clientRectangle.Top), new Point(leftX, clientRectangle.Bottom));
+            e.Graphics.DrawLine(pen, new Point(rightX, clientRectangle.Top), new Point(rightX, clientRectangle.Bottom));
         }
     }
 

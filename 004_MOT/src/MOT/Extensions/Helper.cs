@@ -63,7 +63,7 @@ namespace MOT.Extensions
         public static int? ToNullableInt(this string s)
         {
             if (int.TryParse(s, out int value))
-                return new int?(value);
+                return value;
             else
                 return null;
         }
@@ -82,9 +82,9 @@ namespace MOT.Extensions
                                    NumberStyles.AllowTrailingWhite |
                                    NumberStyles.AllowLeadingSign |
                                    NumberStyles.AllowTrailingSign, CultureInfo.InvariantCulture, out double value))
-                return new double?(value);
+                return value;
             if (double.TryParse(s, out value))
-                return new double?(value);
+                return value;
 
             return null;
         }
@@ -120,7 +120,7 @@ namespace MOT.Extensions
         {
             // Only "1" and "0" count as booleans; "true" and other text give null.
             if (s == "1" || s == "0")
-                return new bool?("1" == s);
+                return "1" == s;
 
             return null;
         }

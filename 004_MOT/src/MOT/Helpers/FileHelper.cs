@@ -79,12 +79,12 @@ namespace MOT.Helpers
                 {
                     if (fn.Length == 4)
                     {
-                        var num = fn[3];
-                        if (num >= '0' && num <= '9')
+                        var digit = fn[3];
+                        if (digit >= '0' && digit <= '9')
                         {
                             // The digit is appended a second time, so "com1" becomes
                             // "_no_redirect_com11".
-                            sanitized = "_no_redirect_" + sanitized + num;
+                            sanitized = "_no_redirect_" + sanitized + digit;
                         }
                     }
                 }

@@ -163,7 +163,7 @@ namespace MOT.Managers {
                     List<int> ids = new List<int>(listMaterials.Count);
                     ids.AddRange(listMaterials.Select((MReturnedMaterial retMaterial) => { return retMaterial.MaterialMasterId; }));
 
-                    Dictionary<int, MaterialMaster> dictionaryMaterials = MLApplication.MLInstance.MaterialMasterManager.FindAsDictionary(ids.ToArray(), new int?(200));
+                    Dictionary<int, MaterialMaster> dictionaryMaterials = MLApplication.MLInstance.MaterialMasterManager.FindAsDictionary(ids.ToArray(), 200);
 
                     foreach (MReturnedMaterial current in listMaterials) {
                         ElementReturnMaterialList elem = new ElementReturnMaterialList();

@@ -78,8 +78,8 @@ namespace MOT.Synchronization
         public void Update(MResourceCalendar current, MResourceCalendar planned)
         {
             MLDatabase mLDatabase = MLApplication.MLInstance.DB;
-            bool flag = mLDatabase.InTransaction();
-            if (!flag)
+            bool inTransaction = mLDatabase.InTransaction();
+            if (!inTransaction)
             {
                 mLDatabase.StartTransaction();
             }
@@ -103,14 +103,14 @@ namespace MOT.Synchronization
                 // the table.
                 ResourceCalendars.Set(list);
 
-                if (!flag)
+                if (!inTransaction)
                 {
                     mLDatabase.CommitTransaction();
                 }
             }
             catch (System.Exception)
             {
-                if (!flag)
+                if (!inTransaction)
                 {
                     mLDatabase.RollbackTransaction();
                 }

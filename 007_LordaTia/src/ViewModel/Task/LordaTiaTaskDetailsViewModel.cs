@@ -280,8 +280,8 @@ namespace LordaTia.ViewModel.Task
             {
                 int? calendarId = MLApplication.MLInstance.ResourceModel.CurrentResourceCalendarId;
                 // -1 stands for a task without a schedule or calendar. It can only equal
-                // calendarId when that is also -1, and the HasValue check still rules out a
-                // missing resource calendar.
+                // calendarId when that is also -1, and a missing resource calendar (null) equals no
+                // task calendar.
                 int calendarIdTask = WCSeTask.ScheduleInfo?.ResourceCalendar?.Id ?? -1;
                 
                 // Early activate and early acknowledge are mutually exclusive for a RESERVED task
@@ -289,7 +289,7 @@ namespace LordaTia.ViewModel.Task
                 // acknowledge, any other gets activate. Example: current calendar 7 and task
                 // calendar 7 gives acknowledge; task calendar 9 gives activate.
                 MiEarlyActivateTask.Visible = (currentTask == null || currentTask.Id != WcTask.Id) &&
-                    !(calendarIdTask == calendarId.GetValueOrDefault() && calendarId.HasValue) &&
+                    !(calendarIdTask == calendarId) &&
                     WcTask.Status == TaskStatus.Assigned.ToInt();
                 // Both items are enabled only when no task is active or the active task is
                 // ACTIVATED, so another task in work blocks them.
@@ -297,7 +297,7 @@ namespace LordaTia.ViewModel.Task
                     (currentTask == null || currentTask.Status == TaskStatus.Accepted.ToInt());
 
                 MiEarlyAcknowledgeTask.Visible = (currentTask == null || currentTask.Id != WcTask.Id) &&
-                    (calendarIdTask == calendarId.GetValueOrDefault() && calendarId.HasValue) &&
+                    (calendarIdTask == calendarId) &&
                     WcTask.Status == TaskStatus.Assigned.ToInt();
                 MiEarlyAcknowledgeTask.IsEnabled = MiEarlyAcknowledgeTask.Visible 
                     && (currentTask == null || currentTask.Status == TaskStatus.Accepted.ToInt());

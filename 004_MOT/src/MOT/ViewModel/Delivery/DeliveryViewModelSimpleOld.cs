@@ -105,10 +105,10 @@ namespace MOT.ViewModel.Delivery
       this.FinishCmd.IsEnabled = delivery.DestinationId != VanstockManager.Instance.Vanstock.Id || !VanstockManager.Instance.VanInventoryCountStarted();
       this.AddNewLineCmd.OnEvent.OnEventBackground = new MEventHandler.EventDelegateBack(this.OnAddNewLineBack);
       this.AddNewLineCmd.OnEvent.OnEventPost = new MEventHandler.EventDelegatePost(this.OnAddNewLinePost);
-      string str = ParametersStorage.Instance.Get("ENABLE_DELIVERY_ADDPOSITION");
+      string addPositionParameter = ParametersStorage.Instance.Get("ENABLE_DELIVERY_ADDPOSITION");
       // The add-line command is shown only when the parameter is exactly "1". An empty or missing
       // parameter hides it.
-      this.AddNewLineCmd.IsVisible = !string.IsNullOrEmpty(str) && "1".Equals(str);
+      this.AddNewLineCmd.IsVisible = !string.IsNullOrEmpty(addPositionParameter) && "1".Equals(addPositionParameter);
       // Reason codes are sorted by code. A default entry is placed at index 0 so the picker starts
       // with a blank choice.
       this.ReasonsList = Enumerable.ToList<MLOVEntry>(Enumerable.OrderBy<MLOVEntry, string>(MLApplication.MLInstance.LOVManager.GetLov("RECEIVING_GOOD", "REASON_CODE"), l => l.Code));
@@ -117,17 +117,11 @@ namespace MOT.ViewModel.Delivery
         return;
       foreach (MDeliveryLine deliveryLine in (Collection<MDeliveryLine>) delivery.DeliveryLines)
       {
-        int? nullable = deliveryLine.ReceivedQuantity;
         // Only a null or zero received quantity is replaced. Any other value, including a negative
         // one, is left as it is.
-        if (nullable.HasValue)
-        {
-          nullable = deliveryLine.ReceivedQuantity;
-          int num = 0;
-          if (!(nullable.GetValueOrDefault() == num & nullable.HasValue))
-            continue;
-        }
-        deliveryLine.ReceivedQuantity = new int?(deliveryLine.ExpectedQuantity);
+        if (deliveryLine.ReceivedQuantity.HasValue && deliveryLine.ReceivedQuantity != 0)
+          continue;
+        deliveryLine.ReceivedQuantity = deliveryLine.ExpectedQuantity;
       }
     }
 
@@ -157,8 +151,7 @@ namespace MOT.ViewModel.Delivery
           }
           MLApplication.MLInstance.PostponeExecuteInUI(() =>
           {
-              int num = this._quantity + 1;
-              this.Quantity = num;
+              this.Quantity = this._quantity + 1;
               this.Barcode = string.Empty;
           }, null);
           break;
@@ -184,7 +177,7 @@ namespace MOT.ViewModel.Delivery
         {
           // Clones are sent, so the live line objects are not handed to the service call.
           List<MDeliveryLine> deliveryLineList = Enumerable.ToList<MDeliveryLine>(Enumerable.Cast<MDeliveryLine>(Delivery.DeliveryLines.Select<MDeliveryLine, MDeliveryLine>(new Func<MDeliveryLine, MDeliveryLine>(Cloner.Clone<MDeliveryLine>))));
-          MonoService.Instance.SaveDelivery<SaveDeliveryResultHandler>(new SaveDeliveryResultHandler(), new DateTime?(DateTime.Now), this.Delivery.Id, deliveryLineList);
+          MonoService.Instance.SaveDelivery<SaveDeliveryResultHandler>(new SaveDeliveryResultHandler(), DateTime.Now, this.Delivery.Id, deliveryLineList);
         }
         this.HandleDelivery(true);
         // An empty property name tells listeners that every property may have changed.
@@ -229,7 +222,7 @@ namespace MOT.ViewModel.Delivery
         // Hook for subclasses to check serial numbers on the copied lines before they are sent.
         // The base class does nothing.
         this.CheckSerialForCopyLines(linesCopy);
-        MonoService.Instance.FinishDelivery<FinishDeliveryResultHandler>(new FinishDeliveryResultHandler(), new DateTime?(DateTime.Now), this.Delivery.Id, linesCopy);
+        MonoService.Instance.FinishDelivery<FinishDeliveryResultHandler>(new FinishDeliveryResultHandler(), DateTime.Now, this.Delivery.Id, linesCopy);
         // Local stock is booked only after the finish call returns without a DeliveryException.
         this.HandleDelivery(false);
         this.Delivery.OnPropertyChanged("");
@@ -252,22 +245,17 @@ namespace MOT.ViewModel.Delivery
 
     private EventResult OnAddNewLineBack(MEvent ev, EventResult param)
     {
-      bool? nullable1;
-      bool? nullable2;
+      bool? stockonly;
       // For the own van only stock materials may be searched (Stockonly=false). For other
       // destinations the filter is left null.
       if (this.Delivery.DestinationId != VanstockManager.Instance.Vanstock.Id)
-      {
-        nullable2 = new bool?();
-        nullable1 = nullable2;
-      }
+        stockonly = null;
       else
-        nullable1 = new bool?(false);
-      nullable2 = nullable1;
+        stockonly = false;
       FieldSearchMaterialMaster search = new FieldSearchMaterialMaster()
       {
-        Managed = new bool?(true),
-        Stockonly = nullable2
+        Managed = true,
+        Stockonly = stockonly
       };
       return EventResult.OK(new MaterialMasterSearchViewModel(search, false));
     }
@@ -292,10 +280,10 @@ namespace MOT.ViewModel.Delivery
         // A material that already has a line is skipped, so a material cannot be added twice.
         if (Enumerable.SingleOrDefault<MDeliveryLine>(Delivery.DeliveryLines, dl => dl.MaterialMaster.MaterialKey == mat.MaterialKey) == null)
         {
-          MDeliveryLine mdeliveryLine1 = new MDeliveryLine()
+          MDeliveryLine newLine = new MDeliveryLine()
           {
             ExpectedQuantity = 0,
-            ReceivedQuantity = new int?(0),
+            ReceivedQuantity = 0,
             MaterialMaster = mat,
             MaterialMasterId = mat.Id,
             Positions = new ObservableRangeCollection<MDeliveryLinePosition>(),
@@ -303,14 +291,13 @@ namespace MOT.ViewModel.Delivery
           };
           ObservableRangeCollection<MDeliveryLine> deliveryLines = this.Delivery.DeliveryLines;
           if (deliveryLines.Count > 0)
-            mdeliveryLine1.Id = Math.Min(0, Enumerable.Min<MDeliveryLine>(deliveryLines, x => x.Id)) - 1;
-                    deliveryLines.Add(mdeliveryLine1);
-          MDeliveryLine mdeliveryLine2 = mdeliveryLine1;
-          mdeliveryLine2.PropertyChanged += new EventHandler<PropertyChangedEventArgs>(this.OnDeliveryLinePropertyChanged);
+            newLine.Id = Math.Min(0, Enumerable.Min<MDeliveryLine>(deliveryLines, x => x.Id)) - 1;
+                    deliveryLines.Add(newLine);
+          newLine.PropertyChanged += new EventHandler<PropertyChangedEventArgs>(this.OnDeliveryLinePropertyChanged);
           // Each added line is saved straight away, so it is kept even if the screen is left
           // without finishing.
           MLApplication.MLInstance.DeliveryManager.Update(Storage.OM.Delivery.fromMDelivery(this.Delivery));
-          Logger.info("DeliveryViewModel.OnMaterialMasterSelected Add new delivery line: mat: {0}, qty: {1}", mdeliveryLine2.MaterialMaster.Id, mdeliveryLine2.ReceivedQuantity);
+          Logger.info("DeliveryViewModel.OnMaterialMasterSelected Add new delivery line: mat: {0}, qty: {1}", newLine.MaterialMaster.Id, newLine.ReceivedQuantity);
         }
       }
       XApplication.Instance.BackToPreviousMarker("logistics/old/DeliveryView.html");
@@ -356,7 +343,7 @@ namespace MOT.ViewModel.Delivery
       else
       {
         // The line's quantity is overwritten, not added to.
-        dl.ReceivedQuantity = new int?(this._quantity);
+        dl.ReceivedQuantity = this._quantity;
       }
     }
 
@@ -459,11 +446,11 @@ namespace MOT.ViewModel.Delivery
                 // A line without positions books its total onto the default bin. A line with
                 // positions books each position onto its own bin.
                 if (!Enumerable.Any<MDeliveryLinePosition>(deliveryLine.Positions))
-                  InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, deliveryLine.TotalReceivedQuantity, null, new int?(this.BinLocationId), false, new int?(), deliveryLine.ExpectedBatchNr);
+                  InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, deliveryLine.TotalReceivedQuantity, null, this.BinLocationId, false, null, deliveryLine.ExpectedBatchNr);
                 else
                 {
                   foreach (MDeliveryLinePosition position in (Collection<MDeliveryLinePosition>) deliveryLine.Positions)
-                    InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, position.Quantity, null, new int?(position.BinLocationId), false, new int?(), deliveryLine.ExpectedBatchNr);
+                    InventoryStorage.Instance.UpdateQuantity(deliveryLine.MaterialMasterId, position.Quantity, null, position.BinLocationId, false, null, deliveryLine.ExpectedBatchNr);
                 }
               }
             }
@@ -473,7 +460,7 @@ namespace MOT.ViewModel.Delivery
             // A task is saved only when at least one of its delivery references was actually
             // removed.
             if (mtask.MaterialDeliveries.RemoveAll(x => x.Id == this.Delivery.Id) > 0)
-              MLApplication.MLInstance.MOTModel.TaskModel.UpdateTask(mtask, new long?(0L), false);
+              MLApplication.MLInstance.MOTModel.TaskModel.UpdateTask(mtask, 0L, false);
           }
           // A failure while deleting is shown to the user but does not stop the commit of the
           // stock updates made above.

@@ -122,7 +122,6 @@ namespace MOT.ViewModel.Delivery
 
 		protected override void Build(MainPanel mainPanel)
 		{
-			MainPanel mainPanel2 = mainPanel;
 			VerticalPanel verticalPanel = new VerticalPanel();
 			verticalPanel.Gap = Gap.Normal;
 			verticalPanel.Children.Add(getDeliveryInfosPanel());
@@ -183,7 +182,7 @@ namespace MOT.ViewModel.Delivery
 					}
 				}
 			});
-			mainPanel2.AddChild(verticalPanel);
+			mainPanel.AddChild(verticalPanel);
 		}
 	}
 }

@@ -40,7 +40,6 @@ namespace MOT.ViewModel.Delivery
 
 		protected override void Build(MainPanel mainPanel)
 		{
-			MainPanel mainPanel2 = mainPanel;
 			var v = new VerticalPanel
 			{
 				Gap = Gap.Normal
@@ -67,7 +66,7 @@ namespace MOT.ViewModel.Delivery
 			v.Children.Add(new LabelText(new Label(NlsStringUIX.Translate("AddAttachmentDetails_FileName", "File Name"), TypographyStyle.Label), new TextField(FillIfEmptyTxt<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.Attachment.Filename, "--"))));
 			v.Children.Add(new LabelText(new Label(NlsStringUIX.Translate("AddAttachmentDetails_FileSize", "Size"), TypographyStyle.Label), new TextField(ToReadableFileSize<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.Attachment.Size))));
 			v.Children.Add(new LabelInput(new Label(NlsStringUIX.Translate("AddAttachmentDetails_Comments", "Comments"), TypographyStyle.Label), Input(KoUnwrap<ViewModel.Attachment.MLAddAttachmentViewModel>(x => x.Attachment.Comments)), isTextArea: true));
-			mainPanel2.AddChild(v);
+			mainPanel.AddChild(v);
 		}
 	}
 }

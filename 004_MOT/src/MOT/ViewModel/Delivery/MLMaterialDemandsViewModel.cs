@@ -26,7 +26,7 @@ namespace MOT.ViewModel.Delivery
         /// </summary>
         public static int NumberOfDemandLines(MTask task)
         {
-            int num = 0;
+            int lineCount = 0;
 
             if (task == null || task.MaterialDemands == null)
             {
@@ -37,10 +37,10 @@ namespace MOT.ViewModel.Delivery
             {
                 if (demand.DemandLines != null)
                 {
-                    num += demand.DemandLines.Count;
+                    lineCount += demand.DemandLines.Count;
                 }
             }
-            return num;
+            return lineCount;
         }
 
         public MLMaterialDemandsViewModel(IEnumerable<IMaterialDemand> materialDemands)

@@ -214,28 +214,28 @@ namespace MOT.ViewModel.InventoryCounting
           case "MaterialKey":
             this._rawInventories.Sort((i1, i2) =>
             {
-                int num1 = -1;
-                int num2 = -1;
+                int keyNumber1 = -1;
+                int keyNumber2 = -1;
                 string materialKey1 = i1.MaterialMaster.MaterialKey;
                 string materialKey2 = i2.MaterialMaster.MaterialKey;
                 try
                 {
-                    num1 = Convert.ToInt32(materialKey1);
+                    keyNumber1 = Convert.ToInt32(materialKey1);
                 }
                 catch (Exception)
                 {
                 }
                 try
                 {
-                    num2 = Convert.ToInt32(materialKey2);
+                    keyNumber2 = Convert.ToInt32(materialKey2);
                 }
                 catch (Exception)
                 {
                 }
-                int num3 = num1.CompareTo(num2);
-                if (num3 == 0)
-                    num3 = string.Compare(materialKey1, materialKey2);
-                return num3;
+                int comparison = keyNumber1.CompareTo(keyNumber2);
+                if (comparison == 0)
+                    comparison = string.Compare(materialKey1, materialKey2);
+                return comparison;
             });
             break;
           case "Description":
@@ -249,9 +249,9 @@ namespace MOT.ViewModel.InventoryCounting
             {
                 // Sorted by absolute difference between expected and counted, largest first; a null
                 // side counts as 0. Expected 10 and counted 7 gives 3.
-                int num1 = Math.Abs((i1.ExpectedQuantity - i1.Quantity).GetValueOrDefault());
-                int num2 = Math.Abs((i2.ExpectedQuantity - i2.Quantity).GetValueOrDefault());
-                return -num1.CompareTo(num2);
+                int difference1 = Math.Abs((i1.ExpectedQuantity - i1.Quantity).GetValueOrDefault());
+                int difference2 = Math.Abs((i2.ExpectedQuantity - i2.Quantity).GetValueOrDefault());
+                return -difference1.CompareTo(difference2);
             });
             break;
         }

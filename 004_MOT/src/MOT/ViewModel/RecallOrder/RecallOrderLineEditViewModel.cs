@@ -205,7 +205,7 @@ namespace MOT.ViewModel.RecallOrder
                 int? pCs = this.newposition.Quantity;
                 // The barcode counter advances only when a positive quantity was entered. An empty
                 // or zero quantity leaves the same barcode for the next position.
-                if ((pCs.GetValueOrDefault() > 0) & (pCs != null))
+                if (pCs > 0)
                 {
                     UserBobbinBarcodeManager.Instance.IncrementBarcode();
                 }

@@ -159,7 +159,7 @@ namespace MOT.ViewModel.Report
 					// Nullable comparison: true when both timestamps are null or both hold the
 					// same value. A stored report whose timestamp matches one already listed is
 					// then shown as changed and not yet on the server.
-					if ((creationTimeStamp.HasValue == creationTimeStamp2.HasValue) ? ((!creationTimeStamp.HasValue) || creationTimeStamp.GetValueOrDefault() == creationTimeStamp2.GetValueOrDefault()) : false)
+					if (creationTimeStamp == creationTimeStamp2)
 					{
 						filledReport.StoredOnServer = false;
 						filledReport.Changed = true;
@@ -350,17 +350,17 @@ namespace MOT.ViewModel.Report
 			// Proceed needs the active task to be in a started trip, or no trip under way at all
 			// (TripStatus 0). Written out, this reduces to "ActiveTaskInTripStarted() or
 			// TripStatus == 0".
-			bool flag = ActiveTaskInTripStarted() || (!ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus == 0);
-            ProceedCommand.IsEnabled = !ReportRows.Any((ReportListViewModel.ReportInstanceRow row) => row != null && row.Context != null && row.Context.ReportTemplate != null && row.Mandatory && row.Context.Report != null && row.Context.Report.Status != 1) && (!IsSetAppointmentVisible || (AppointmentInterval.StartTime.HasValue && AppointmentInterval.EndTime.HasValue)) && (!IsSetAppointmentSlotVisible || (AppointmentSlot.StartDt.HasValue && AppointmentSlot.EndDt.HasValue)) && flag;
+			bool tripAllowsProceed = ActiveTaskInTripStarted() || (!ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus == 0);
+            ProceedCommand.IsEnabled = !ReportRows.Any((ReportListViewModel.ReportInstanceRow row) => row != null && row.Context != null && row.Context.ReportTemplate != null && row.Mandatory && row.Context.Report != null && row.Context.Report.Status != 1) && (!IsSetAppointmentVisible || (AppointmentInterval.StartTime.HasValue && AppointmentInterval.EndTime.HasValue)) && (!IsSetAppointmentSlotVisible || (AppointmentSlot.StartDt.HasValue && AppointmentSlot.EndDt.HasValue)) && tripAllowsProceed;
 		}
 
 		public void OnSetAppointment()
 		{
-			SetTaskAppointmentDateSearchViewModel obj = new SetTaskAppointmentDateSearchViewModel(base.Entity as MTask, true, false)
+			SetTaskAppointmentDateSearchViewModel searchViewModel = new SetTaskAppointmentDateSearchViewModel(base.Entity as MTask, true, false)
 			{
                 OnDateSelected = OnTaskAppointmentDateSelected
 			};
-			XScreen xScreen = MLApplication.MLInstance.XViewFatory.ResourceAgendaScreen(obj);
+			XScreen xScreen = MLApplication.MLInstance.XViewFatory.ResourceAgendaScreen(searchViewModel);
 			XApplication.Instance.BackToPreviousMarker(STACKMARK);
             XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
 		}
@@ -373,10 +373,10 @@ namespace MOT.ViewModel.Report
 
 		public void OnAppointmentBooking()
 		{
-			AppointmentBookingViewModel obj = MLApplication.MLInstance.MLViewModelFactory.CreateAppointmentBookingViewModel((MTask)Entity);
+			AppointmentBookingViewModel bookingViewModel = MLApplication.MLInstance.MLViewModelFactory.CreateAppointmentBookingViewModel((MTask)Entity);
 			// Chains onto any callback already set, so earlier handlers still run. The booked slot
 			// then satisfies the slot check for Proceed.
-			obj.ConfirmCallBack = (Action<MTask, MAppointmentSlot>)Delegate.Combine(obj.ConfirmCallBack, delegate (MTask t, MAppointmentSlot slot)
+			bookingViewModel.ConfirmCallBack = (Action<MTask, MAppointmentSlot>)Delegate.Combine(bookingViewModel.ConfirmCallBack, delegate (MTask t, MAppointmentSlot slot)
             {
                 OnPropertyChanged("Entity");
                 AppointmentSlot = slot;
@@ -386,7 +386,7 @@ namespace MOT.ViewModel.Report
                 UpdateMenuVisibilities();
             });
             XApplication.Instance.BackToPreviousMarker(STACKMARK);
-            XScreen xScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/AppointmentBooking.html", obj);
+            XScreen xScreen = MLApplication.MLInstance.XViewFatory.CreateWebViewScreen("/task/AppointmentBooking.html", bookingViewModel);
 			XApplication.Instance.NavigateTo(xScreen, NavigationType.Back);
 		}
 

@@ -89,32 +89,29 @@ public class WorkTimeSummaryView : BasePage
 	{
 		List list = new List(ListStyle.None);
 		list.KOBind = koBind;
-		List list2 = list;
-		List list3 = list2;
 		// In day view an ended entry's heading is its title, not a date range.
-		list3.AddChild(new TextField
+		list.AddChild(new TextField
 		{
 			Style = TypographyStyle.Meta,
 			Padding = StylesBuilder.PaddingTop(),
 			Condition = And.from(firstOrNotSameDateCondition("WorkTimes"), "isEndedPlanned( $data )").Evaluate(),
 			KOBind = KOBuilder.Text(KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.Title))
 		});
-		List list4 = list2;
-		list4.AddChild(new TextField
+		list.AddChild(new TextField
 		{
 			Style = TypographyStyle.Meta,
 			Padding = StylesBuilder.PaddingTop(),
 			Condition = And.from(firstOrNotSameDateCondition("WorkTimes"), "!(isEndedPlanned( $data ))").Evaluate(),
 			KOBind = KOBuilder.Text($"getDateString({KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.Begin)}, {KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.End)})")
 		});
-		list2.AddChild(new LeftAndRightText(new TextField
+		list.AddChild(new LeftAndRightText(new TextField
 		{
 			KOBind = KOBuilder.Text(KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.Title))
 		}, new TextField
 		{
 			KOBind = KOBuilder.Text($"getDurationString({KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.Begin)}, {KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.End)})")
 		}));
-		return list2;
+		return list;
 	}
 
 	/// <summary>
@@ -125,33 +122,30 @@ public class WorkTimeSummaryView : BasePage
 	{
 		List list = new List(ListStyle.None);
 		list.KOBind = koBind;
-		List list2 = list;
-		List list3 = list2;
 		// Ended entries take their heading from the first work start and last work end, not from
 		// the planned Begin/End.
-		list3.AddChild(new TextField
+		list.AddChild(new TextField
 		{
 			Style = TypographyStyle.Meta,
 			Padding = StylesBuilder.PaddingTop(),
 			Condition = And.from(firstOrNotSameDateCondition(nameOfList), "isEndedPlanned( $data )").Evaluate(),
 			KOBind = KOBuilder.Text($"getDateString({KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.FirstWorkStart)}, {KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.LastWorkEnd)})")
 		});
-		List list4 = list2;
-		list4.AddChild(new TextField
+		list.AddChild(new TextField
 		{
 			Style = TypographyStyle.Meta,
 			Padding = StylesBuilder.PaddingTop(),
 			Condition = And.from(firstOrNotSameDateCondition(nameOfList), "!(isEndedPlanned( $data ))").Evaluate(),
 			KOBind = KOBuilder.Text($"getDateString({KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.Begin)}, {KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.End)})")
 		});
-		list2.AddChild(new LeftAndRightText(new TextField
+		list.AddChild(new LeftAndRightText(new TextField
 		{
 			KOBind = KOBuilder.Text(KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.Title))
 		}, new TextField
 		{
 			KOBind = KOBuilder.Text($"{jsTimePrintF}({KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.Begin)}, {KOHelpers.KoUnwrap((QrPlannedCalendar x) => x.End)})")
 		}));
-		return list2;
+		return list;
 	}
 
 	private string firstOrNotSameDateCondition(string list, bool negate = false)

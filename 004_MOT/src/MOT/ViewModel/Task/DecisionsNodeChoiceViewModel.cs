@@ -102,15 +102,7 @@ namespace MOT.ViewModel.Task
             {
                 foreach (var report in decision.Reports.OrEmptyIfNull())
                 {
-                    ReportManager reportManager = MLApplication.MLInstance.ReportManager;
-                    int taskId = _task.Id;
-                    int? reportType = report.ReportType;
-                    int? num = null;
-                    int? num2 = null;
-                    int? num3 = null;
-                    int? num4 = null;
-
-                    reportManager.Remove(taskId, TBReportStorageEntry.EntityType.Task, reportType, num4, num3, num2, num, _task.TaskAllocId);
+                    MLApplication.MLInstance.ReportManager.Remove(_task.Id, TBReportStorageEntry.EntityType.Task, report.ReportType, taskAllocId: _task.TaskAllocId);
                 }
             }
 

@@ -57,7 +57,7 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
         // A parent counts as having open work if any child that is not closed, completed or
         // aborted still has a position outside state 1000; a standalone task is checked the same
         // way against itself.
-        bool flag = false;
+        bool hasOpenPositions = false;
         var closedStates = new Set<TaskStatus>(TaskStatus.Closed, TaskStatus.Completed, TaskStatus.Aborted);
         if (MTask.IsFather)
         {
@@ -66,16 +66,16 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
             {
                 if (!closedStates.Contains(t.Status.ToTaskStatus()))
                 {
-                    flag |= TaskHasOpenPositions(t);
+                    hasOpenPositions |= TaskHasOpenPositions(t);
                 }
             }
         }
         else if (!closedStates.Contains(MTask.Status.ToTaskStatus()))
         {
-            flag |= TaskHasOpenPositions(MTask);
+            hasOpenPositions |= TaskHasOpenPositions(MTask);
         }
 
-        if (flag == false)
+        if (hasOpenPositions == false)
         {
             return false;
         }

@@ -51,7 +51,6 @@ namespace Rallavan.ViewModel.ResourceCalendar
         /// </summary>
         protected override void Build(EvviRel.AppBase.UIXView.Panels.FlexPanel.MainPanel mainPanel)
         {
-            EvviRel.AppBase.UIXView.Panels.FlexPanel.MainPanel mainPanel2 = mainPanel;
             EvviRel.AppBase.UIXView.Panels.List list = new EvviRel.AppBase.UIXView.Panels.List(EvviRel.AppBase.UIXView.Panels.ListStyle.None, false);
             // ONCE binds the group list a single time. A later change to GroupedCalendarItems will
             // not re-render the list unless the view model rebuilds the page.
@@ -69,7 +68,7 @@ namespace Rallavan.ViewModel.ResourceCalendar
             list2.Children.Add(this.ListItemBuilder());
             children2.Add(list2);
             children.Add(new EvviRel.AppBase.UIXView.Elements.Base.ListItem(collapsablePanel));
-            mainPanel2.AddChild(list);
+            mainPanel.AddChild(list);
         }
         /// <summary>
         /// Template for a single calendar item. A click marks the item as the root's SelectedItem,
@@ -103,12 +102,12 @@ namespace Rallavan.ViewModel.ResourceCalendar
             System.Collections.Generic.List<EvviRel.AppBase.UIXView.Elements.Base.IElement> children2 = verticalPanel.Children;
             // TaskId is rendered only when it holds a valid value, so items without a task get no
             // empty line.
-            EvviRel.AppBase.UIXView.Elements.Base.TextField obj = new EvviRel.AppBase.UIXView.Elements.Base.TextField
+            EvviRel.AppBase.UIXView.Elements.Base.TextField taskIdField = new EvviRel.AppBase.UIXView.Elements.Base.TextField
             {
                 KOBind = EvviRel.AppBase.UIXView.KOBinding.KOBuilder.Text("TaskId", EvviRel.AppBase.UIXView.KOBinding.KOItems.KOBindmodeType.oneway, null),
                 Condition = EvviRel.AppBase.UIXView.KOBinding.KOHelpers.IsValidValue(EvviRel.AppBase.UIXView.KOBinding.KOHelpers.Data("TaskId"))
             };
-            children2.Add(obj);
+            children2.Add(taskIdField);
             System.Collections.Generic.List<EvviRel.AppBase.UIXView.Elements.Base.IElement> children3 = verticalPanel.Children;
             textField = new EvviRel.AppBase.UIXView.Elements.Base.TextField();
             // Begin and End are shown together. The date is collapsed when both fall on the same

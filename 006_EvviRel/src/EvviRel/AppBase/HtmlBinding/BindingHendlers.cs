@@ -175,7 +175,7 @@ namespace EvviRel.AppBase.HtmlBinding
                     // An empty string becomes null instead of a parse error.
                     pars[i] = string.IsNullOrEmpty(paramz[i]?.ToString())
                         ? null
-                        : new DateTime?(Convert.ToDateTime(paramz[i].ToString(), DateTimeFormatInfo.InvariantInfo));
+                        : Convert.ToDateTime(paramz[i].ToString(), DateTimeFormatInfo.InvariantInfo);
                 }
                 else if (par.ParameterType == typeof(TimeSpan) || par.ParameterType == typeof(TimeSpan?))
                 {

@@ -43,17 +43,17 @@ namespace EvviRel.AppBase.Utils
         public static string AggregateMessage(this Exception self)
         {
             string text = "";
-            WebException ex = self as WebException;
-            if (ex != null)
+            WebException webException = self as WebException;
+            if (webException != null)
             {
-                throw ex;
+                throw webException;
             }
-            AggregateException ex2 = self as AggregateException;
+            AggregateException aggregateException = self as AggregateException;
             // For an AggregateException only the inner exceptions are written, not its own
             // Message.
-            if (ex2 != null)
+            if (aggregateException != null)
             {
-                foreach (Exception innerException in ex2.InnerExceptions)
+                foreach (Exception innerException in aggregateException.InnerExceptions)
                 {
                     text = text + innerException.AggregateMessage() + ac.a(13802);
                 }
@@ -110,9 +110,9 @@ namespace EvviRel.AppBase.Utils
                 }
                 type = type.GetBaseType();
             }
-            foreach (FieldInfo item2 in list)
+            foreach (FieldInfo field in list)
             {
-                ClearDelegateField(item2, target);
+                ClearDelegateField(field, target);
             }
         }
 
@@ -127,12 +127,12 @@ namespace EvviRel.AppBase.Utils
                 return;
             }
             Delegate[] invocationList = multicastDelegate.GetInvocationList();
-            Delegate multicastDelegate2 = multicastDelegate;
+            Delegate remainingDelegate = multicastDelegate;
             for (int i = 0; i < invocationList.Length; i++)
             {
-                multicastDelegate2 = Delegate.Remove(multicastDelegate2, invocationList[i]);
+                remainingDelegate = Delegate.Remove(remainingDelegate, invocationList[i]);
             }
-            field.SetValue(target, multicastDelegate2);
+            field.SetValue(target, remainingDelegate);
             multicastDelegate = (MulticastDelegate)field.GetValue(target);
         }
 

@@ -306,31 +306,18 @@ namespace MOT.ViewModel.Vanstock.New
       // location, so a pure stock-type change on one location also lowers this record by
       // QuantityToMove.
       this.SelectedStock.Quantity -= this.QuantityToMove;
-      int id1 = this.SourceStorageLocation.Id;
-      int? id2 = VanstockManager.Instance?.Vanstock?.Id;
-      int valueOrDefault = id2.GetValueOrDefault();
-      // The source record is saved locally only when the source is the technician's own van. Both
-      // the id match and HasValue are required, so a missing van, whose id defaults to 0, never
-      // matches.
-      if (id1 == valueOrDefault & id2.HasValue)
+      // The source record is saved locally only when the source is the technician's own van. A
+      // missing van (a null id) never matches, not even a location whose id is 0.
+      if (this.SourceStorageLocation.Id == VanstockManager.Instance?.Vanstock?.Id)
         StockStorage.Instance.UpdateStock(SelectedStock);
-      int locationId = this._destinationStorageLocationId;
-      id2 = VanstockManager.Instance?.Vanstock?.Id;
-      int valueOrDefault1 = id2.GetValueOrDefault();
       // Stock arriving on the technician's own van is added locally unless the material is
       // StockOnly. An existing record of the same material, serial number and destination stock
       // type is increased; otherwise the selected stock object itself is reused and set to the
       // moved quantity and new type.
-      if (locationId == valueOrDefault1 & id2.HasValue && !this.SelectedStock.MaterialMaster.StockOnly)
+      if (this._destinationStorageLocationId == VanstockManager.Instance?.Vanstock?.Id && !this.SelectedStock.MaterialMaster.StockOnly)
       {
-        StockStorage instance = StockStorage.Instance;
-        int materialMasterId = this.SelectedStock.MaterialMaster.Id;
-        string serialNumber = this.SelectedStock.SerialNumber;
-        IStockType stockType = destinationStockType;
         // The location is passed as null to FindStock.
-        id2 = new int?();
-        int? locationIdTmp = id2;
-        IStock stock = instance.FindStock(materialMasterId, serialNumber, stockType, locationIdTmp);
+        IStock stock = StockStorage.Instance.FindStock(this.SelectedStock.MaterialMaster.Id, this.SelectedStock.SerialNumber, destinationStockType, null);
         if (stock != null)
         {
           stock.Quantity += this.QuantityToMove;

@@ -28,7 +28,6 @@ namespace MOT.ViewModel.Vanstock.New
 
     protected override void Build(MainPanel mainPanel)
     {
-      MainPanel mainPanel1 = mainPanel;
       EvviRel.AppBase.UIXView.Panels.List list1 = new EvviRel.AppBase.UIXView.Panels.List();
       list1.Children.Add(new ListItem(new LabelText(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_MaterialKey", "Material Key"), TypographyUtility.TypographyStyle.Paragraph), new TextField()
       {
@@ -79,7 +78,7 @@ namespace MOT.ViewModel.Vanstock.New
       // The reason dropdown writes SelectedReasonCode and takes its options from ReasonsList.
       list1.Children.Add(new ListItem(new AppBase.UIXView.Elements.Composed.LabelSelect(new EvviRel.AppBase.UIXView.Elements.Base.Label(NlsStringUIX.Translate("InventoryAdjustment_Reason", "Reason"), TypographyUtility.TypographyStyle.Paragraph), new EvviRel.AppBase.UIXView.Elements.Base.Select(KOBuilder.LOVSelect<StockAdjustmentViewModel>(x => x.SelectedReasonCode, x => x.ReasonsList)))));
       // All rows sit in a single list, shown in the order they were added.
-      mainPanel1.AddChild(list1);
+      mainPanel.AddChild(list1);
     }
   }
 }

@@ -30,7 +30,7 @@ namespace EvviRel.AppBase.HtmlBinding.Converters
         {
             if (String.IsNullOrEmpty(source))
             {
-                return Nullable ? null : new DateTime?(new DateTime());
+                return Nullable ? null : new DateTime();
             }
             else if (source.IsNullOrEmpty())
             {

@@ -29,8 +29,7 @@ public class KODataBind
 	{
 		// Items are keyed by KOItem.Key, so a second item with the same key replaces the first
 		// rather than adding a duplicate binding; the last call for a key wins.
-		bool flag = this.Items.ContainsKey(item.Key);
-		if (flag)
+		if (this.Items.ContainsKey(item.Key))
 		{
 			this.Items[item.Key] = item;
 		}
@@ -50,9 +49,8 @@ public class KODataBind
 
 	public string Renderer()
 	{
-		bool flag = !this.Items.Any<KeyValuePair<string, KOItem>>();
 		string result;
-		if (flag)
+		if (!this.Items.Any<KeyValuePair<string, KOItem>>())
 		{
 			// With no items the attribute is omitted entirely, so callers can append the result to
 			// markup unconditionally.
@@ -70,17 +68,15 @@ public class KODataBind
 
 	public string Render(Func<KOItem, bool> filter)
 	{
-		bool flag = !this.Items.Any<KeyValuePair<string, KOItem>>();
 		string result;
-		if (flag)
+		if (!this.Items.Any<KeyValuePair<string, KOItem>>())
 		{
 			result = "";
 		}
 		else
 		{
 			IEnumerable<KOItem> valuesFiltred = this.Items.Values.Where(filter);
-			bool flag2 = valuesFiltred.IsNullOrEmpty();
-			if (flag2)
+			if (valuesFiltred.IsNullOrEmpty())
 			{
 				result = "";
 			}
@@ -96,8 +92,7 @@ public class KODataBind
 	{
 		this.AddKoItem(new KOValue(property));
 		// A bind mode of none adds no bindmode item, so an earlier one stays in place.
-		bool flag = bindmode != KOBindmodeType.none;
-		if (flag)
+		if (bindmode != KOBindmodeType.none)
 		{
 			// A new KOBindmode replaces any bindmode item already present, including entries
 			// collected through AddBindmode, because it shares the same key.
@@ -131,8 +126,7 @@ public class KODataBind
 		// and registers one under its key, and later calls add entries to that same instance
 		// instead of replacing it.
 		KOStyle kostyle = this.GetKOItem("style") as KOStyle;
-		bool flag = kostyle == null;
-		if (flag)
+		if (kostyle == null)
 		{
 			kostyle = new KOStyle();
 			this.AddKoItem(kostyle);
@@ -144,8 +138,7 @@ public class KODataBind
 	public KODataBind AddCSS(string cssClassName, string value)
 	{
 		KOCss kocss = this.GetKOItem("css") as KOCss;
-		bool flag = kocss == null;
-		if (flag)
+		if (kocss == null)
 		{
 			kocss = new KOCss();
 			this.AddKoItem(kocss);
@@ -162,8 +155,7 @@ public class KODataBind
 	public KODataBind AddClass(string value)
 	{
 		KOClass koclass = this.GetKOItem("class") as KOClass;
-		bool flag = koclass == null;
-		if (flag)
+		if (koclass == null)
 		{
 			koclass = new KOClass();
 			this.AddKoItem(koclass);
@@ -175,8 +167,7 @@ public class KODataBind
 	public KODataBind AddAttr(string property, string value)
 	{
 		KOAttr koattr = this.GetKOItem("attr") as KOAttr;
-		bool flag = koattr == null;
-		if (flag)
+		if (koattr == null)
 		{
 			koattr = new KOAttr();
 			this.AddKoItem(koattr);
@@ -188,8 +179,7 @@ public class KODataBind
 	public KODataBind AddEvent(KOEventType property, string value)
 	{
 		KOEvent koevent = this.GetKOItem("event") as KOEvent;
-		bool flag = koevent == null;
-		if (flag)
+		if (koevent == null)
 		{
 			koevent = new KOEvent();
 			this.AddKoItem(koevent);
@@ -224,8 +214,7 @@ public class KODataBind
 	public KODataBind AddBindmode(string property, KOBindmodeType mode, bool valueAsUI = true)
 	{
 		KOBindmode kobindmode = this.GetKOItem("bindmode") as KOBindmode;
-		bool flag = kobindmode == null;
-		if (flag)
+		if (kobindmode == null)
 		{
 			kobindmode = new KOBindmode();
 			this.AddKoItem(kobindmode);
@@ -301,8 +290,7 @@ public class KODataBind
 	public KODataBind AddChecked(string property, KOBindmodeType bindmode = KOBindmodeType.none)
 	{
 		this.AddKoItem(new KOChecked(property));
-		bool flag = bindmode != KOBindmodeType.none;
-		if (flag)
+		if (bindmode != KOBindmodeType.none)
 		{
 			this.AddKoItem(new KOBindmode(bindmode));
 		}
@@ -312,8 +300,7 @@ public class KODataBind
 	public KODataBind AddOptions(string optionsProperty, string optionsValue, string optionsText, string optionsCaption = null, KOBindmodeType bindmode = KOBindmodeType.none)
 	{
 		this.AddKoItem(new KOOptions(optionsProperty, optionsValue, optionsText, optionsCaption));
-		bool flag = bindmode != KOBindmodeType.none;
-		if (flag)
+		if (bindmode != KOBindmodeType.none)
 		{
 			this.AddKoItem(new KOBindmode(bindmode));
 		}
