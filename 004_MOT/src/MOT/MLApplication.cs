@@ -844,39 +844,39 @@ namespace MOT
 
                 // Types 30, 40 and 10 all trigger a full asynchronous sync. ResynchOnAppResume
                 // gives 30 and 40 a narrower meaning.
-                if (pushType == 30)
+                if (pushType == (int)PushType.WorkbasketChanged)
                 {
                     MLInstance.MOTModel.SynchronizationManager.ForceNowAsyncAll();
                 }
-                else if (pushType == 40)
+                else if (pushType == (int)PushType.ResourceCalendarsChanged)
                 {
                     MLInstance.MOTModel.SynchronizationManager.ForceNowAsyncAll();
                 }
-                else if (pushType == 10)
+                else if (pushType == (int)PushType.GenericPoll)
                 {
                     Log.Logger.info("Received GenericPoll Push request");
                     MLInstance.MOTModel.SynchronizationManager.ForceNowAsyncAll();
                 }
-                else if (pushType == 20)
+                else if (pushType == (int)PushType.TaskStatusChange)
                 {
                     // For type 20, data.main is the task id and data.sub is the new status.
                     TaskStatusChangeByPush(data_main, data_sub);
                 }
-                else if (pushType == 50)
+                else if (pushType == (int)PushType.ResourcePositionAsked)
                 {
                     this.ResourcePositionAskedByPush();
                 }
-                else if (pushType == 70)
+                else if (pushType == (int)PushType.ResSubStatusChanged)
                 {
                     this.ResSubStatusChangedByPush(data_main);
                 }
-                else if (pushType == 60)
+                else if (pushType == (int)PushType.ResGroupAssignChanged)
                 {
                     // For type 60, data.main and data.sub are passed on as client id and checkout
                     // flag. The base handler ignores them.
                     this.ResGroupAssignChangedByPush(data_main, data_sub);
                 }
-                else if (pushType == 80)
+                else if (pushType == (int)PushType.TrackingStatusChanged)
                 {
                     // For type 80, a status of 1 starts tracking and any other value, including
                     // -1, stops it.
@@ -1027,11 +1027,11 @@ namespace MOT
 
                 switch (val)
                 {
-                    case 30:
+                    case (int)PushType.WorkbasketChanged:
                         pushTypes |= PushTypeFlag.WorkbasketChanged;
                         break;
 
-                    case 40:
+                    case (int)PushType.ResourceCalendarsChanged:
                         pushTypes |= PushTypeFlag.ResourceCalendarsChanged;
                         break;
                 }
@@ -2599,7 +2599,7 @@ namespace MOT
                     MTask tid = MLInstance.MOTModel.TaskModel.RetrieveCompleteTask(qtask.TID, qtask.THID, false, false);
 
                     // Status 150 is set on the loaded task before the view model is built from it.
-                    tid.Status = 150;
+                    tid.Status = MOT.ViewModel.TaskStatus.InWork.ToInt();
                     return EventResult.OK(tid);
                 },
                 OnEventPost = (ev, result) =>

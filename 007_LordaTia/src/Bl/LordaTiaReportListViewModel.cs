@@ -146,8 +146,8 @@ namespace LordaTia.Bl {
             // Of the rows with Status 1 and type 175 or 185, the last one in list order wins.
             foreach (ReportListViewModel.ReportInstanceRow row in this.ReportRows) {
                 MReport report = row.Context.Report;
-                if (report.Status == 1) {
-                    if ((report.Type == 175)|| (report.Type == 185)) {
+                if (report.Status == (int)MReport.ReportStatus.Fullfilled) {
+                    if ((report.Type == (int)ReportType.SARBE)|| (report.Type == (int)ReportType.SARNL)) {
                         reportToPreview = report;
                     }
                 }
@@ -220,8 +220,8 @@ namespace LordaTia.Bl {
                 MReport report = row.Context.Report;
                 // Same selection rule as the preview: the last row with Status 1 and type 175 or
                 // 185.
-                if (report.Status == 1) {
-                    if ((report.Type == 175)||(report.Type == 185)) {
+                if (report.Status == (int)MReport.ReportStatus.Fullfilled) {
+                    if ((report.Type == (int)ReportType.SARBE)||(report.Type == (int)ReportType.SARNL)) {
                         reportToPrint = report;
                     }
                 }
@@ -243,7 +243,7 @@ namespace LordaTia.Bl {
         protected override MReport CreateReport(ReportContext context, TBReportStorageEntry.EntityType type) {
             if (type == TBReportStorageEntry.EntityType.Task) {
                 // Type 10 reports are not carried over and always start as new reports.
-                if (context.ReportTemplate.ReportType == 10) {
+                if (context.ReportTemplate.ReportType == (int)ReportType.NORMALREPORT) {
                     Logger.info("Found NormalReport for Task: " + context.Entity.Id + " from sourcestate: " + context.SourceStatus + " to deststate: " + context.DestinationStatus);
                     Logger.info("Ignoring it so it is not copied o next transation");
                 }else {

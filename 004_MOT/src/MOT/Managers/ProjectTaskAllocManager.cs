@@ -67,7 +67,7 @@ namespace MOT.Managers
 		{
 			// Only storage events of type 50 reload the list; other task storage events are
 			// ignored.
-			if (e.StorageType.IntValue == 50)
+			if (e.StorageType.IntValue == (int)TaskStorageType.ST_PROJECT_TASKLIST)
 			{
 				Load();
 			}

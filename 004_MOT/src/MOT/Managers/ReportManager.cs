@@ -810,8 +810,8 @@ namespace MOT.Managers
 
             reports.AddRange(t.Reports.Where(
                 tr => tr != null && ((filter == null || filter.Contains(tr.ReportType))
-                                     && (tr.SourceStatus == -1 || tr.SourceStatus == (int)source) &&
-                                     (tr.DestinationStatus == -1 || tr.DestinationStatus == (int)destination))));
+                                     && (tr.SourceStatus == TaskStatus.Any.ToInt() || tr.SourceStatus == (int)source) &&
+                                     (tr.DestinationStatus == TaskStatus.Any.ToInt() || tr.DestinationStatus == (int)destination))));
             return reports;
         }
         

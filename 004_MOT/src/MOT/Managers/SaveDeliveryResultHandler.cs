@@ -40,7 +40,7 @@ namespace MOT.Managers
                 // locally, and a VANSTOCK synchronisation is forced.
                 if (delivery != null)
                 {
-                    delivery.StatusOnMOT = 100;
+                    delivery.StatusOnMOT = (int)MOT.Communication.Datatypes.Warehousing.Delivery.DeliveryStatus.UpdatedByPDA;
                     MLApplication.MLInstance.DeliveryManager.Update(delivery);
                 }
                 MLApplication.MLInstance.MOTModel.SynchronizationManager.ForceNowAsync(null, SynchSetParameter.FromKey("VANSTOCK"));
@@ -71,7 +71,7 @@ namespace MOT.Managers
             {
                 if (delivery != null)
                 {
-                    delivery.StatusOnMOT = 100;
+                    delivery.StatusOnMOT = (int)MOT.Communication.Datatypes.Warehousing.Delivery.DeliveryStatus.UpdatedByPDA;
                     MLApplication.MLInstance.DeliveryManager.Update(delivery);
                 }
                 Action action = delegate ()

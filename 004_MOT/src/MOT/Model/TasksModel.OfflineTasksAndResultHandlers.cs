@@ -80,7 +80,7 @@ namespace MOT.Model
 
             lock (TaskListHash)
             {
-                list.AddRange(TaskListHash.Where(x => x.Type == 60).Select(x => x.Value));
+                list.AddRange(TaskListHash.Where(x => x.Type == TBTaskStorageEntry.TT_PROCESSED_OFFLINE_TASK).Select(x => x.Value));
             }
 
             return list;

@@ -138,7 +138,7 @@ namespace MOT.Model
                 var entry = TaskListHash.FirstOrDefault(x => x.Id == t.Id);
                 if (entry == null)
                 {
-                    entry = new TBTaskStorageEntry() { Value = t, Id = t.Id, Hash = 0L, Type = 20 };
+                    entry = new TBTaskStorageEntry() { Value = t, Id = t.Id, Hash = 0L, Type = TBTaskStorageEntry.TT_WORK_BASKET_TASK };
                     UpdateTask(entry);
                 }
             }
@@ -353,7 +353,7 @@ namespace MOT.Model
             {
                 // The numeric statuses 240 and 200 are excluded from resuming. Child tasks without
                 // an open suspend return at the IsChild check above.
-                if (child.Status != 240 && child.Status != 200)
+                if (child.Status != TaskStatus.Parked.ToInt() && child.Status != TaskStatus.Closed.ToInt())
                 {
                     this.OnResumeTask(child, timestamp);
                 }
@@ -431,7 +431,7 @@ namespace MOT.Model
                             MForm form = pos?.FormInfo == null ? null : t.GetFormById(pos.FormInfo);
                             // pos is dereferenced here even though the form lookup above allowed
                             // it to be null.
-                            if (!pos.ReadOnly && pos.State == 1000)
+                            if (!pos.ReadOnly && pos.State == MTaskPositionStateConstants.CLOSED)
                             {
                                 // An unvalidated but unchanged form is dropped and the position is
                                 // closed without one. A changed, invalid form aborts the whole
@@ -464,7 +464,7 @@ namespace MOT.Model
                 {
                     foreach (MTaskPosition pos in t.Positions)
                     {
-                        if (!pos.ReadOnly && pos.State == 1000)
+                        if (!pos.ReadOnly && pos.State == MTaskPositionStateConstants.CLOSED)
                         {
 
                             MForm form = pos?.FormInfo == null ? null : t.GetFormById(pos.FormInfo);
@@ -506,9 +506,9 @@ namespace MOT.Model
             var ps = t.PositionsAtLocation(t.ActualPositionLocation);
             foreach (var p in ps)
             {
-                if (!p.ReadOnly && p.State != 1000)
+                if (!p.ReadOnly && p.State != MTaskPositionStateConstants.CLOSED)
                 {
-                    p.State = 1000;
+                    p.State = MTaskPositionStateConstants.CLOSED;
                 }
             }
 
@@ -704,7 +704,7 @@ namespace MOT.Model
                     {
                         // A local close overrides only a non-closed server state; a server close
                         // is never reopened.
-                        if (oldpos.State == 1000 && newpos.State != 1000)
+                        if (oldpos.State == MTaskPositionStateConstants.CLOSED && newpos.State != MTaskPositionStateConstants.CLOSED)
                         {
                             newpos.State = oldpos.State;
                         }
@@ -773,7 +773,7 @@ namespace MOT.Model
             }
 
             // Only entries of list type 10 are sent for the active task sync.
-            MSyncResult mSyncResult = this.TaskSync.SyncActiveTask(list.Where(x => x.TaskListSyncType == 10).ToList());
+            MSyncResult mSyncResult = this.TaskSync.SyncActiveTask(list.Where(x => x.TaskListSyncType == MTaskSyncRequestObject.ACTIVE_TASK).ToList());
 
             return mSyncResult?.SyncList.OrEmptyIfNull().ToList() ?? new List<MSyncObject>();
         }

@@ -137,7 +137,7 @@ namespace MOT.Storage
                     var delivery = db.FindById<Delivery>(syncObject.Id);
                     // A non-zero StatusOnMOT marks a delivery already changed on the device. The
                     // sync overwrites it and a warning is shown.
-                    if(delivery != null && delivery.StatusOnMOT != 0 )
+                    if(delivery != null && delivery.StatusOnMOT != (int)DeliveryStatus.PDA )
                     {
                         deliveryAlreadyUpdated = true;
                     }

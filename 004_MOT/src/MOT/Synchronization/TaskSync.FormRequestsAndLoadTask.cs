@@ -430,7 +430,7 @@ namespace MOT.Synchronization
             
             // Check for a non null printerDevice.
             if(resourceModel.ResourceDefPrintDevice == null 
-               || resourceModel.DispatchDestination != 10)
+               || resourceModel.DispatchDestination != MResource.DISPATCH_DESTINATION_RESOURCE)
             {
                 ManagePrintDeviceResult(t);
                 return;

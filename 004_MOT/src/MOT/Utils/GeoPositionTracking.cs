@@ -47,7 +47,7 @@ namespace MOT.Utils
         protected virtual void OnResourceStausChange(object sender, EventArgs eventArgs)
         {
             // Status 10 starts tracking and every other status stops it.
-            if (MLApplication.MLInstance.ResourceModel.Status == 10)
+            if (MLApplication.MLInstance.ResourceModel.Status == ResourceStatus.OutOfTask)
             {
                 StartContinuousTracking();
             }

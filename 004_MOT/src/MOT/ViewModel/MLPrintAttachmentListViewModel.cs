@@ -9,6 +9,7 @@ using MOT.Communication;
 using MOT.Communication.Datatypes;
 using MOT.Communication.Datatypes.Task;
 using MOT.ViewModel.Attachment;
+using MOT.ViewModel.Task;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -100,7 +101,7 @@ namespace MOT.ViewModel
         {
 
             // Fax and e-mail show "Send" on the menu; the print codes show "Print".
-            var elementTitle = code == 30 || code == 90 ?
+            var elementTitle = code == MLPrintAttachmentConstants.FAXEMAILATTACHMENT || code == MLPrintAttachmentConstants.EMAILATTACHMENT ?
             MApplication.GuiTranslate("MLPrintAttachmentList_Fax_Email_Send", "Send")
             : MApplication.GuiTranslate("MLPrintAttachmentList_Print_Send", "Print");
             MiPrint = new MMenuCommand(elementTitle);
@@ -254,7 +255,7 @@ namespace MOT.ViewModel
         private EventResult OnPrintPre(MEvent ev)
         {
             if (SelectedAttachments != null && SelectedAttachments.Count > 0
-                && Attachments.Count > 0 && Code != 90)//skip check for email job
+                && Attachments.Count > 0 && Code != MLPrintAttachmentConstants.EMAILATTACHMENT)//skip check for email job
             {
                 if (SelectedAttachments.Count == 1)
                 {
@@ -319,21 +320,21 @@ namespace MOT.ViewModel
             // Any selected generated report means data changes on the server, so a resync is
             // requested after the call.
             bool resynchNeeded = taskList.Any();
-            if (Code == 10)
+            if (Code == MLPrintAttachmentConstants.RESOURCEATTACHMENT)
             {
                 // int.Parse throws when Value is not a number; this only applies to the print
                 // codes.
                 MonoService.Instance.PrintTask<SendPrintAsyncHandler>(new SendPrintAsyncHandler() { reSynchNeeded = resynchNeeded }, Mtask.Id, int.Parse(Value), getAttachList(), taskList, getMaterialReportList());
             }
-            else if (Code == 20)
+            else if (Code == MLPrintAttachmentConstants.DEVICEATTACHMENT)
             {
                 MonoService.Instance.PrintTask<SendPrintAsyncHandler>(new SendPrintAsyncHandler() { reSynchNeeded = resynchNeeded }, Mtask.Id, int.Parse(Value), getAttachList(), taskList, getMaterialReportList());
             }
-            else if (Code == 30)
+            else if (Code == MLPrintAttachmentConstants.FAXEMAILATTACHMENT)
             {
                 MonoService.Instance.PrintOnFax<SendPrintAsyncHandler>(new SendPrintAsyncHandler() { reSynchNeeded = resynchNeeded }, Mtask.Id, Value, getAttachList(), taskList, getMaterialReportList());
             }
-            else if (Code == 90)
+            else if (Code == MLPrintAttachmentConstants.EMAILATTACHMENT)
             {
                 // E-mail sends no task id, only the selected items.
                 MonoService.Instance.SendEmailAttachment<SendPrintAsyncHandler>(new SendPrintAsyncHandler() { reSynchNeeded = resynchNeeded }, Value, getAttachList(), taskList, getMaterialReportList());
@@ -347,11 +348,11 @@ namespace MOT.ViewModel
         protected virtual void OnPrintPost(MEvent ev, EventResult param)
         {
             string sendMessage = MApplication.Translate("MLPrintAttachmentList_Print_Sent", "The print has been sent");
-            if (Code == 90)
+            if (Code == MLPrintAttachmentConstants.EMAILATTACHMENT)
             {
                 sendMessage = MApplication.Translate("MLPrintAttachmentList_Email_Sent", "The email has been sent");
             }
-            else if (Code == 30)
+            else if (Code == MLPrintAttachmentConstants.FAXEMAILATTACHMENT)
             {
                 sendMessage = MApplication.Translate("MLPrintAttachmentList_Fax_Sent", "The fax has been sent");
             }

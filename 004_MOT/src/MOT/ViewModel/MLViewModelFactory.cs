@@ -515,7 +515,7 @@ namespace MOT
         public virtual UIForm CreateSignatureForm(int signatureSubject, ReportContext ctx, MSignature signature)
         {
             var template = ctx.ReportTemplate;
-            var instance = signatureSubject == 10 ? template?.Signature2FormInstance : template?.SignatureFormInstance;
+            var instance = signatureSubject == ReportSignatureViewModel.SIGNATURE_SE ? template?.Signature2FormInstance : template?.SignatureFormInstance;
             var task = ctx.Entity as MTask;
             var form = instance == null ? null : task?.GetFormById(instance);
             return form == null ? null : new UIForm(FormContext.New(task), form);

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using EvveTra.Communication.Datatypes.Task;
+using EvveTra.Communication.Datatypes.OfferP2C;
 using LordaTia.Storage;
 using LordaTia.ViewModel.OfferP2C.Utility;
 using LordaTia.ViewModel.Report;
@@ -304,7 +305,7 @@ namespace LordaTia.ViewModel.OfferP2C {
             //Remove All Existing P2C Store
             LordaTiaApplication.LordaTiaInstance.OfferP2CManager.RemoveTaskOffers(WcTaskSE.Id);
             //Fill the BusinessData
-            offer.Status = -1;
+            offer.Status = MWCP2CConstants.OFFER_STATUS_NONE;
             // The offer is rebuilt from the view model on every save, after this task's stored
             // offers have been removed.
             offer.TaskId = WcTaskSE.Id;

@@ -11,6 +11,7 @@ using MOT.Communication.Datatypes.Task;
 using EvveTra;
 using EvveTra.Communication;
 using EvveTra.Communication.Datatypes.Task.OfferP2C;
+using EvveTra.Communication.Datatypes.OfferP2C;
 
 using LordaTia.Storage;
 using LordaTia.ViewModel.OfferP2C.Utility;
@@ -205,7 +206,7 @@ namespace LordaTia.ViewModel.OfferP2C
                 // Status 0 is what LogicForAcceptanceButton requires before it shows the accept
                 // and reject commands. It is set only after the server has returned a real
                 // document.
-                this.offer.Status = 0;
+                this.offer.Status = MWCP2CConstants.OFFER_STATUS_NEW;
                 LordaTiaApplication.LordaTiaInstance.OfferP2CManager.Store(this.offer);
 
                 string tempname = MApplication.Instance.Platform.FileSystemService.buildtempFilename(-1L, -1, this.offer.Id, OfferDocument.Filename, "." + OfferDocument.FileExtension, 0);
@@ -240,7 +241,7 @@ namespace LordaTia.ViewModel.OfferP2C
                 
                  // Status 40 is stored locally only after the server has accepted the rejection.
                  // IsOfferInFinalState treats 40 as final.
-                 this.offer.Status = 40;
+                 this.offer.Status = MWCP2CConstants.OFFER_STATUS_REJECT_OFFER;
                  LordaTiaApplication.LordaTiaInstance.OfferP2CManager.UpdateStatus(this.offer);
 
 
@@ -389,7 +390,7 @@ namespace LordaTia.ViewModel.OfferP2C
                     // The local status is changed only after the server call returns without an
                     // exception. Repair acceptance stores INSTALL_AND_DELIVERY_ACTION_ADD, and
                     // every other command stores 30.
-                    this.offer.Status = (command == INSTALL_AND_DELIVERY_ACTION_ADD)?INSTALL_AND_DELIVERY_ACTION_ADD:30;
+                    this.offer.Status = (command == INSTALL_AND_DELIVERY_ACTION_ADD)?INSTALL_AND_DELIVERY_ACTION_ADD:MWCP2CConstants.OFFER_STATUS_EXCHANGE_ACCEPTED;
                     LordaTiaApplication.LordaTiaInstance.OfferP2CManager.UpdateStatus(this.offer);
                     
                     LogicForAcceptanceButton();
@@ -413,13 +414,13 @@ namespace LordaTia.ViewModel.OfferP2C
             // Once the offer is final, saving and every accept or reject command are hidden.
             // Accept and reject also require status 0, which means a document has been created.
             this.SaveCommand.IsVisible = !this.IsOfferInFinalState(this.offer);
-            this.AcceptRepairCommand.IsVisible = !this.IsOfferInFinalState(this.offer) && this.offer.Status == 0 && this.EnableRepairProposal;
+            this.AcceptRepairCommand.IsVisible = !this.IsOfferInFinalState(this.offer) && this.offer.Status == MWCP2CConstants.OFFER_STATUS_NEW && this.EnableRepairProposal;
             // The bound of 3 must match the sizes of AcceptExchangeCommands and ExchangeProp, and
             // the exchange loops used when reading and computing totals.
             for(int i=0;i<3;i++){
-                this.AcceptExchangeCommands[i].IsVisible =!this.IsOfferInFinalState(this.offer) && this.offer.Status == 0 && this.ExchangeProp[i].EnableExchangeProposal;
+                this.AcceptExchangeCommands[i].IsVisible =!this.IsOfferInFinalState(this.offer) && this.offer.Status == MWCP2CConstants.OFFER_STATUS_NEW && this.ExchangeProp[i].EnableExchangeProposal;
             }
-            this.RejectOfferCommand.IsVisible = !this.IsOfferInFinalState(this.offer) && this.offer.Status == 0;
+            this.RejectOfferCommand.IsVisible = !this.IsOfferInFinalState(this.offer) && this.offer.Status == MWCP2CConstants.OFFER_STATUS_NEW;
             // The PDF command is visible for any status of 0 or more, even for final offers, or
             // when the offer can no longer be changed.
             this.PDFOfferCommand.IsVisible = this.offer.Status >= 0 || !this.SEcanChangeOffer;
@@ -437,9 +438,9 @@ namespace LordaTia.ViewModel.OfferP2C
                 ||
                 (offerP2C.Status == INSTALL_AND_DELIVERY_ACTION_ADD)
                 ||
-                (offerP2C.Status == 30)
+                (offerP2C.Status == MWCP2CConstants.OFFER_STATUS_EXCHANGE_ACCEPTED)
                 ||
-                (offerP2C.Status == 40);
+                (offerP2C.Status == MWCP2CConstants.OFFER_STATUS_REJECT_OFFER);
 
           
         }

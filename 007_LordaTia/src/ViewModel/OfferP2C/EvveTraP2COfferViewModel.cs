@@ -6,6 +6,7 @@ using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.Gui;
 using EvveTra.Communication.Datatypes.Task;
+using EvveTra.Communication.Datatypes.OfferP2C;
 using LordaTia.ViewModel.Task;
 using LordaTia.ViewModel.Report;
 using EvveTra.Storage;
@@ -127,7 +128,7 @@ namespace LordaTia.ViewModel.OfferP2C
         /// </summary>
         public bool MOThaveValidData
         {
-            get { return SEcanChangeOffer || offer.Status != -1; }
+            get { return SEcanChangeOffer || offer.Status != MWCP2CConstants.OFFER_STATUS_NONE; }
         }
 
 

@@ -136,7 +136,7 @@ namespace LordaTia.ViewModel.Report
             get
             {
                 // Report type 175 is the Belgian report. Every other type is treated as NL.
-                return (this.ReportTemplate.ReportType != 175) ? "SAR_NL" : "SAR_BE";
+                return (this.ReportTemplate.ReportType != EvveTra.Communication.Datatypes.Report.MWCReportConstant.SOR_BE) ? "SAR_NL" : "SAR_BE";
             }
         }
 
@@ -148,7 +148,7 @@ namespace LordaTia.ViewModel.Report
         {
             get
             {
-                return (this.ReportTemplate.ReportType != 175) ? "NL" : "BE";
+                return (this.ReportTemplate.ReportType != EvveTra.Communication.Datatypes.Report.MWCReportConstant.SOR_BE) ? "NL" : "BE";
             }
         }
 
@@ -157,7 +157,7 @@ namespace LordaTia.ViewModel.Report
             get
             {
                 // Fixed pricing is on only when the country parameter is exactly "1".
-                string paramKey = (this.ReportTemplate.ReportType == 175) ? "BE_FIXEDPRICE_ACTIVE" : "NL_FIXEDPRICE_ACTIVE";
+                string paramKey = (this.ReportTemplate.ReportType == EvveTra.Communication.Datatypes.Report.MWCReportConstant.SOR_BE) ? "BE_FIXEDPRICE_ACTIVE" : "NL_FIXEDPRICE_ACTIVE";
                 return "1".Equals(ParametersStorage.Instance.Get(paramKey));
             }
         }

@@ -71,7 +71,7 @@ namespace LordaTia.ViewModel.ResourceStatus
             EarlyStartWorkCalendarCommand.IsVisible =
                 MLUserGrants.hasGrant("MonoMOT.EARLY_START_WORK_ALLOWED") &&
                 !ResourceModel.CurrentResourceCalendarId.HasValue && 
-                ResourceModel.Status == 0;
+                ResourceModel.Status == (int)ResourceStatusEnum.Idle;
 
             // The command is enabled only when the normal start command is hidden and the valid
             // planned calendar starts today.

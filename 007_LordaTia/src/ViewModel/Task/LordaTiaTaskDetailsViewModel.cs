@@ -189,7 +189,7 @@ namespace LordaTia.ViewModel.Task
         private void OnServiceDocsPost(MEvent ev, EventResult param)
         {
             MWCServiceDocsInfoResponse resp = param.ResultValue as MWCServiceDocsInfoResponse;
-            if (resp.Status == 0)
+            if (resp.Status == MWCServiceDocsInfoResponse.STATUS_OK)
             {
                 urlServiceDoc = resp.LinkUrl.StartsWith("http:") || resp.LinkUrl.StartsWith("https:") ? resp.LinkUrl : "https://" + resp.LinkUrl;
                 // With the QR grant the user chooses: Yes shows a QR code dialog and No opens the

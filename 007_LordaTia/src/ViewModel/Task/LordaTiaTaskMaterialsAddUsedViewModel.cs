@@ -133,11 +133,11 @@ namespace LordaTia.ViewModel.Task
 
         private bool isEvveTraSOR(MTaskReport mReport, MReportTemplate template)
         {
-            return (template.ReportType == 195 ||
-                    template.ReportType == 110 ||
-                    template.ReportType == 185 ||
-                    template.ReportType == 175 ||
-                    template.ReportType == 205);
+            return (template.ReportType == (int)ReportType.SARDE ||
+                    template.ReportType == (int)ReportType.SARCH ||
+                    template.ReportType == (int)ReportType.SARNL ||
+                    template.ReportType == (int)ReportType.SARBE ||
+                    template.ReportType == (int)ReportType.SARFR);
         }
 
         protected override SubstitutionsResultViewModel CreateSubstitutionsResultViewModel(int matId, CancellationToken? ct)

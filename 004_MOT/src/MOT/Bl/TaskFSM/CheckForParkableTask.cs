@@ -29,7 +29,7 @@ namespace MOT.Bl.TaskFSM
 
             var tList = new MLTaskListType(0);
             // Status 240 is counted as parked among the scheduled tasks.
-            int parkedTask = MLApplication.MLInstance.MOTModel.TaskModel.ScheduledTasks.Count(t => t.Status == 240);
+            int parkedTask = MLApplication.MLInstance.MOTModel.TaskModel.ScheduledTasks.Count(t => t.Status == TaskStatus.Parked.ToInt());
 
             // The check uses >= because the task being parked is not yet counted. With a limit of
             // 3 and 3 already parked, the request is refused.

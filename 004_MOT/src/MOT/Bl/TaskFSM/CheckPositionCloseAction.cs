@@ -41,7 +41,7 @@ namespace MOT.Bl.TaskFSM
             // A task without a positions list counts as fully closed.
             if (task.Positions == null)
                 return true;
-            return task.Positions.All(pos => pos.State == 1000);
+            return task.Positions.All(pos => pos.State == MTaskPositionStateConstants.CLOSED);
         }
 
 

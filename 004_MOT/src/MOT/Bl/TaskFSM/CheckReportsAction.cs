@@ -194,7 +194,7 @@ namespace MOT.Bl.TaskFSM
                          (
                              tr.MultiCopies || tr.Mandatory == false))
                         ||
-                        (tmpReport != null && tmpReport.Status == 1) ||
+                        (tmpReport != null && tmpReport.Status == (int)MReport.ReportStatus.Fullfilled) ||
                         IsTripToHomeEnabled(task, (TaskStatus) destinationStatus) || IsSetAppointment ||
                         IsSetAppointmentSlot ||
                         AllowPurchaseMaterial)
@@ -317,7 +317,7 @@ namespace MOT.Bl.TaskFSM
                      (
                          tr.MultiCopies || tr.Mandatory == false))
                     ||
-                    (tmpReport != null && tmpReport.Status == 1) ||
+                    (tmpReport != null && tmpReport.Status == (int)MReport.ReportStatus.Fullfilled) ||
                     IsTripToHomeEnabled(task, (TaskStatus)destinationStatus) || IsSetAppointment || IsSetAppointmentSlot ||
                     AllowPurchaseMaterial)
                 {

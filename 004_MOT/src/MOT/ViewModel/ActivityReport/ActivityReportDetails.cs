@@ -63,7 +63,7 @@ namespace MOT.ViewModel.ActivityReport
             var currentReport = new MReport
             {
                 Name = ActivityReport.TASKREPORTDESCRIPTION,
-                Status = 1, // SAVED
+                Status = (int)MReport.ReportStatus.Fullfilled, // SAVED
                 EntityID = ActivityReport.TASKID,
                 Entries = reportDataList.Select(e => new MReportEntry
                 {

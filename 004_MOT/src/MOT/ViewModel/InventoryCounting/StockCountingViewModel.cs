@@ -197,7 +197,7 @@ namespace MOT.ViewModel.InventoryCounting
             var task2 = InventoryCountStorage.Instance.ActiveInventoryTask;
             // Status 10 is treated as not started; any other status on an existing task shows the
             // counting menus.
-            InventoryCountingStarted = task2 != null && (task2.Status != 10);
+            InventoryCountingStarted = task2 != null && (task2.Status != MInventoryTask.STATUS_NEW);
 
             // command for start inventory count
             StartInventoryTaskCommand.Set(MApplication.Translate("InventoryCountingView_StartMessage", "Are you sure you want start and inventory count?"),
@@ -289,7 +289,7 @@ namespace MOT.ViewModel.InventoryCounting
             {
                 VanstockManager.Instance.Vanstock.InventoryTaskId = InventoryTask.TaskId;
             }
-            InventoryTask.Status = 20;
+            InventoryTask.Status = MInventoryTask.STATUS_EXECUTING;
             InventoryCountStorage.Instance.ActiveInventoryTask = InventoryTask;
 
             // Clears items left over from an earlier count, so the new count starts empty.

@@ -150,7 +150,7 @@ namespace MOT.ViewModel.Login
             } catch( CommunicationException ex ) {
                 // Code 2009 is shown as access denied and cancels the switch; every other
                 // communication error is rethrown. On access denied the previous user info is restored.
-                if( ex.Code == 2009 ) {
+                if( ex.Code == ErrorCodes.LOGIN_INVALID_PASSWORD ) {
                     MLApplication.MLInstance.ResourceModel.SetUserInfo( previousUserInfo, false );
                     var headerMessage = MApplication.Translate( "Error", "Error" );
                     var textMessage = MApplication.Translate("AccessDenied", "Access denied");

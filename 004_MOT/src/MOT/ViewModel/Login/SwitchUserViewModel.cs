@@ -126,7 +126,7 @@ namespace MOT.ViewModel.Login
             {
                 // Only code 2009 is turned into an access-denied message and a cancel; any other
                 // communication error is rethrown unchanged.
-                if (ex.Code == 2009)
+                if (ex.Code == ErrorCodes.LOGIN_INVALID_PASSWORD)
                 {
                     var title = MApplication.Translate("Error", "Error");
                     var msg = MApplication.Translate("AccessDenied", "Access denied");

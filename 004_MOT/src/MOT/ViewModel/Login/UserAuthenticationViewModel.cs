@@ -167,7 +167,7 @@ namespace MOT.ViewModel.Login
               {
                   // Code 2009 means the server rejected the credentials; every other communication error
                   // is shown as no connection.
-                  this.ErrorMsg = ex.Code != 2009 ? MApplication.Translate("No_connection_available", "No connection available!") : MApplication.Translate("AccessDenied", "Access denied");
+                  this.ErrorMsg = ex.Code != MOT.Communication.ErrorCodes.LOGIN_INVALID_PASSWORD ? MApplication.Translate("No_connection_available", "No connection available!") : MApplication.Translate("AccessDenied", "Access denied");
                   // Restore the user info from before the attempt so the credentials just tried do not
                   // stay active.
                   MLApplication.MLInstance.ResourceModel.SetUserInfo(userInfo, false);

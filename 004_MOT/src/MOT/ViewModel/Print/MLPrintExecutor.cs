@@ -57,7 +57,7 @@ namespace MOT.ViewModel.Print
             // warning is shown.
             if(mres != null 
                 && mres.ResourceDefPrintDevice != null 
-                && mres.DispatchDestination == 10)
+                && mres.DispatchDestination == MResource.DISPATCH_DESTINATION_RESOURCE)
             {
                 // Id.ToString() gives a non-null string, so the ?? fallback never applies; "-1" is
                 // the invalid marker tested next.

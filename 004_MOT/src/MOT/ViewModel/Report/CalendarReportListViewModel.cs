@@ -366,7 +366,7 @@ namespace MOT.ViewModel.Report
         private IEnumerable<MReport> GetFulfilledReports(int sourceStatus, int destinationStatus)
         {
             // Status 1 marks a filled report; only those are sent or counted.
-            return MLApplication.MLInstance.ReportManager.FindAllEntityReports(ResourceCalendar.Id, TBReportStorageEntry.EntityType.Calendar, sourceStatus: sourceStatus, destinationStatus: destinationStatus).Where(x => x.Status == 1);
+            return MLApplication.MLInstance.ReportManager.FindAllEntityReports(ResourceCalendar.Id, TBReportStorageEntry.EntityType.Calendar, sourceStatus: sourceStatus, destinationStatus: destinationStatus).Where(x => x.Status == (int)MReport.ReportStatus.Fullfilled);
         }
     }
 }

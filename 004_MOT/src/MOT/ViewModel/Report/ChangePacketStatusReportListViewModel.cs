@@ -329,7 +329,7 @@ namespace MOT.ViewModel.Report
             UpdateTripStatusValues();
             // Proceeding is allowed either while the active task is in TripStarted or when no
             // resource trip is running (TripStatus 0).
-            bool statusAllowsProceeding = ActiveTaskInTripStarted() || (!ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus == 0);
+            bool statusAllowsProceeding = ActiveTaskInTripStarted() || (!ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus == (int)MOT.Model.ResourceTripStatusEnum.None);
 
             bool canProceed = true;
             lock (ChildInfos)
@@ -387,7 +387,7 @@ namespace MOT.ViewModel.Report
         {
             // Reports are locked while the resource is on a trip that does not belong to the
             // active task in TripStarted.
-            if (!ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus != 0)
+            if (!ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus != (int)MOT.Model.ResourceTripStatusEnum.None)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Info", "Info"), MApplication.Translate("ReportList_CantEditReportWhileTravelling", "Reports can't be opened while travelling"), MessageType.Info);
                 return;
@@ -407,7 +407,7 @@ namespace MOT.ViewModel.Report
 
         public void OnReportRowSelectedMultipleReports(TaskReports row)
         {
-            if (!ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus != 0)
+            if (!ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus != (int)MOT.Model.ResourceTripStatusEnum.None)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Info", "Info"), MApplication.Translate("ReportList_CantEditReportWhileTravelling", "Reports can't be opened while travelling"), MessageType.Info);
                 return;

@@ -350,8 +350,8 @@ namespace MOT.ViewModel.Report
 			// Proceed needs the active task to be in a started trip, or no trip under way at all
 			// (TripStatus 0). Written out, this reduces to "ActiveTaskInTripStarted() or
 			// TripStatus == 0".
-			bool tripAllowsProceed = ActiveTaskInTripStarted() || (!ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus == 0);
-            ProceedCommand.IsEnabled = !ReportRows.Any((ReportListViewModel.ReportInstanceRow row) => row != null && row.Context != null && row.Context.ReportTemplate != null && row.Mandatory && row.Context.Report != null && row.Context.Report.Status != 1) && (!IsSetAppointmentVisible || (AppointmentInterval.StartTime.HasValue && AppointmentInterval.EndTime.HasValue)) && (!IsSetAppointmentSlotVisible || (AppointmentSlot.StartDt.HasValue && AppointmentSlot.EndDt.HasValue)) && tripAllowsProceed;
+			bool tripAllowsProceed = ActiveTaskInTripStarted() || (!ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus == (int)ResourceTripStatusEnum.None);
+            ProceedCommand.IsEnabled = !ReportRows.Any((ReportListViewModel.ReportInstanceRow row) => row != null && row.Context != null && row.Context.ReportTemplate != null && row.Mandatory && row.Context.Report != null && row.Context.Report.Status != (int)MReport.ReportStatus.Fullfilled) && (!IsSetAppointmentVisible || (AppointmentInterval.StartTime.HasValue && AppointmentInterval.EndTime.HasValue)) && (!IsSetAppointmentSlotVisible || (AppointmentSlot.StartDt.HasValue && AppointmentSlot.EndDt.HasValue)) && tripAllowsProceed;
 		}
 
 		public void OnSetAppointment()
@@ -436,7 +436,7 @@ namespace MOT.ViewModel.Report
 						report.EntityTemplReportTemplId = report2.EntityTemplReportTemplId;
 						// Status 1 is the value that UpdateMenuVisibilities treats as complete for
 						// mandatory reports.
-						report.Status = 1;
+						report.Status = (int)MReport.ReportStatus.Fullfilled;
 						ReportContext context = new ReportContext(mTask, report2, report, 0, report2.SourceStatus, report2.DestinationStatus, mTask.TaskAllocId);
 						BaseReportViewModel summaryReportViewModel = MLApplication.MLInstance.MLViewModelFactory.CreateReportViewModel(context, true);
 						if (summaryReportViewModel.IsSummaryVisible())

@@ -335,7 +335,7 @@ namespace MOT.ViewModel.Report
         protected virtual void UpdateMenuVisibilities()
         {
             // Disable the proceed button, if a mandatory report is not fulfilled
-            this.ProceedCommand.IsEnabled = !this.ReportRows.Any((row) => row.Mandatory && row.Context.Report.Status != 1);
+            this.ProceedCommand.IsEnabled = !this.ReportRows.Any((row) => row.Mandatory && row.Context.Report.Status != (int)MReport.ReportStatus.Fullfilled);
         }
 
         public void OnAddReportRowByIndex(int index)
@@ -376,7 +376,7 @@ namespace MOT.ViewModel.Report
         {
             // Reports are blocked while a trip is in progress, unless the active task itself is in
             // the trip-started state.
-            if (!this.ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus != 0)
+            if (!this.ActiveTaskInTripStarted() && MLApplication.MLInstance.ResourceModel.TripStatus != (int)MOT.Model.ResourceTripStatusEnum.None)
             {
                 MApplication.Instance.ShowMessage(MApplication.Translate("Info", "Info"), MApplication.Translate("ReportList_CantEditReportWhileTravelling", "Reports can't be opened while travelling"));
                 return;

@@ -100,11 +100,11 @@ namespace MOT.ViewModel.Report
             ClearMi.Visible = true;
             ClearMi.IsEnabled = true;
             // Skip and Pending stay unavailable while the server status is 8.
-            SkipMi.IsEnabled = _report.ServerStatus != 8;
+            SkipMi.IsEnabled = _report.ServerStatus != MReport.ServerStatuses.InReportList;
             // Skip is shown when signing is optional, or when it is mandatory but skipping with a
             // reason is allowed.
             SkipMi.Visible = !SignatureMandatory || CanSkipWithReason;
-            PendingMi.Visible = _report.ServerStatus != 8 && MLApplication.MLInstance.UserGrants.CanPENDING_REPORT();
+            PendingMi.Visible = _report.ServerStatus != MReport.ServerStatuses.InReportList && MLApplication.MLInstance.UserGrants.CanPENDING_REPORT();
 			// Its result is discarded here; only the plugin's IsPendingEnabled below decides
 			// whether Pending is enabled.
 			IntoWorkbasket();

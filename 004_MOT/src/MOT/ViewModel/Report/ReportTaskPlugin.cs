@@ -65,12 +65,12 @@ namespace MOT.ViewModel.Report
 			if (!IsEditableReport(vm)) return;
 
 			// Partial confirm is never offered when the destination status is 180 or 200.
-			vm.PartialConfirmMI.Visible = Context != null && Context.ReportTemplate.AllowPartialFill && Context.ReportTemplate.DestinationStatus != 180 &&
-					!(Context.ReportTemplate.DestinationStatus == 200);
+			vm.PartialConfirmMI.Visible = Context != null && Context.ReportTemplate.AllowPartialFill && Context.ReportTemplate.DestinationStatus != TaskStatus.Completed.ToInt() &&
+					!(Context.ReportTemplate.DestinationStatus == TaskStatus.Closed.ToInt());
 
 			if (summaryView && internalSummaryView) EvviRel.AppBase.Log.Logger.error("Unespected configuration in basetaskreport UpdateMenuVisibility");
 
-			else if (!summaryView && (Context == null || TaskReport?.Status != 1))
+			else if (!summaryView && (Context == null || TaskReport?.Status != (int)MReport.ReportStatus.Fullfilled))
 			{
                 vm.confirmMI.Visible = true;
 				vm.cancelMI.Visible = !vm.IsPending();
@@ -82,11 +82,11 @@ namespace MOT.ViewModel.Report
 
 				vm.PendingMi.IsEnabled = IsPendingEnabled();
 			}
-			else if (!vm.HistoryReport && (summaryView || Context == null || TaskReport?.Status == 1)) 
+			else if (!vm.HistoryReport && (summaryView || Context == null || TaskReport?.Status == (int)MReport.ReportStatus.Fullfilled)) 
             {
-				vm.summaryConfirmMI.Visible = TaskReport.Status != 1;
+				vm.summaryConfirmMI.Visible = TaskReport.Status != (int)MReport.ReportStatus.Fullfilled;
 				vm.summaryEditMI.Visible = true;
-				vm.cancelMI.Visible = TaskReport.Status == 1 && !vm.IsPending();
+				vm.cancelMI.Visible = TaskReport.Status == (int)MReport.ReportStatus.Fullfilled && !vm.IsPending();
 			}
 		}
 
@@ -97,7 +97,7 @@ namespace MOT.ViewModel.Report
             // Pending needs a visible Pending action and template permission; destination 160 also
             // requires that the report is not routed into the workbasket.
             if (IsPendingVisible() && Context != null && Context.ReportTemplate.AllowPendingOnMot)
-				enabled = Context.ReportTemplate.DestinationStatus == 180 || Context.ReportTemplate.DestinationStatus == 200 || (Context.ReportTemplate.DestinationStatus == 160 && !IntoWorkbasket());
+				enabled = Context.ReportTemplate.DestinationStatus == TaskStatus.Completed.ToInt() || Context.ReportTemplate.DestinationStatus == TaskStatus.Closed.ToInt() || (Context.ReportTemplate.DestinationStatus == TaskStatus.OnHold.ToInt() && !IntoWorkbasket());
 			return enabled;
 		}
 

@@ -471,7 +471,7 @@ namespace MOT.ViewModel.ResourceCalendar
         protected List<MReport> GetReports(int destinationStatus, int calendarId)
         {
             // Only reports with status 1 count as filled when checking the mandatory templates.
-            List<MReport> reports = new List<MReport>(MLApplication.MLInstance.ReportManager.FindAllEntityReports(calendarId, TBReportStorageEntry.EntityType.Calendar, sourceStatus: 0, destinationStatus: destinationStatus).Where(x => x.Status == 1));
+            List<MReport> reports = new List<MReport>(MLApplication.MLInstance.ReportManager.FindAllEntityReports(calendarId, TBReportStorageEntry.EntityType.Calendar, sourceStatus: 0, destinationStatus: destinationStatus).Where(x => x.Status == (int)MReport.ReportStatus.Fullfilled));
             // Hidden entries should not be displayed
             foreach (var x in reports)
             {

@@ -1,6 +1,7 @@
 using EvviRel.AppBase.Utils;
 using EvviRel.AppBase.Utilities;
 using EvviRel.AppBase.X;
+using MOT.Communication.Datatypes.Resourcecalendar;
 using MOT.Sql.calendar;
 using System;
 using System.Collections.Generic;
@@ -156,7 +157,7 @@ namespace MOT.ViewModel.ResourceCalendar
 						        var StartEndsTimes = qrWorkActivityIdLists.Where(x => x.CalendarId == elem.Id).ToList();
 						        // With exactly one start (status 10) followed by one end (status
 						        // 20), the item already spans the work, so it is kept unchanged.
-						        if (StartEndsTimes.Count == 2 && StartEndsTimes[0].Status == 10 && StartEndsTimes[1].Status == 20)
+						        if (StartEndsTimes.Count == 2 && StartEndsTimes[0].Status == EMCalendarWorkActivityStatus.Started && StartEndsTimes[1].Status == EMCalendarWorkActivityStatus.Stopped)
 						        {
 							        // exist two qrWorkActivity with same calendarid, time oldest must be work start, latest must be work end
                                     workTimesTmp.Add(elem);
@@ -171,8 +172,8 @@ namespace MOT.ViewModel.ResourceCalendar
 								        // 40 closes an interval. The clone gets its end and
 								        // rounded minutes, for example a start at 08:00 and an end
 								        // at 10:29:40 gives 150 minutes.
-								        if (previousStatus == 10 && (val.Status == 20 || val.Status == 30) || //start and end
-								            previousStatus == 40 && (val.Status == 20 || val.Status == 30) // pause start
+								        if (previousStatus == EMCalendarWorkActivityStatus.Started && (val.Status == EMCalendarWorkActivityStatus.Stopped || val.Status == EMCalendarWorkActivityStatus.InPause) || //start and end
+								            previousStatus == EMCalendarWorkActivityStatus.Finished && (val.Status == EMCalendarWorkActivityStatus.Stopped || val.Status == EMCalendarWorkActivityStatus.InPause) // pause start
 
 								        )
 								        {

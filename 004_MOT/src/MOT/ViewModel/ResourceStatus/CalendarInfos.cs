@@ -56,7 +56,7 @@ namespace MOT.ViewModel.ResourceStatus
             var wa = (cal.WorkActivities != null && cal.WorkActivities.Any()) ? cal.WorkActivities.Last() : null;
             // Only the newest work activity counts: a break shows as ongoing only while that last
             // entry has status 30, and any later entry clears it.
-            BreakStart = (wa != null && wa.Status == 30) ? wa.Time : null;
+            BreakStart = (wa != null && wa.Status == EMCalendarWorkActivityStatus.InPause) ? wa.Time : null;
 
             // Credits are set only when the activity exists and OfficeHour is exactly false; a
             // missing activity or a null OfficeHour also clears them.

@@ -416,7 +416,7 @@ namespace MOT.ViewModel.Task
             {
                 switch (status)
                 {
-                    case 10: //Untouched
+                    case MTaskPositionStateConstants.NEW: //Untouched
                         f.Reset();
                         break;
                     default:

@@ -247,7 +247,7 @@ namespace MOT.ViewModel.Task
                         // the package stays consistent before the sync catches up.
                         if (MTask.IsFather){
                         	foreach(MTask child in MTask.Children.OrEmptyIfNull()){
-                        		child.Status = 110;
+                        		child.Status = TaskStatus.Acknowledged.ToInt();
                         	}
                         }
                         // -1 is the hash used throughout this file to mark the local copy as
@@ -258,7 +258,7 @@ namespace MOT.ViewModel.Task
             }
             // Status is set whether or not the server returned a result, so the details screen
             // reflects the start even when atr is null.
-            MTask.Status = 110;
+            MTask.Status = TaskStatus.Acknowledged.ToInt();
             return EventResult.OK(atr);
         }
 
@@ -270,7 +270,7 @@ namespace MOT.ViewModel.Task
             {
                 // This sets the status on MTask, not on the task argument; the two are the same
                 // object only when called with MTask.
-                MTask.Status = 130;
+                MTask.Status = TaskStatus.Accepted.ToInt();
                 MLApplication.MLInstance.MOTModel.TaskModel.RecordTaskWorkInternal(task, DateTime.Now,true, true, null, null, null, null, false);
                 return new AcknowledgeTaskResult()
                 {

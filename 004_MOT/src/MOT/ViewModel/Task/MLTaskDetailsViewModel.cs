@@ -1042,7 +1042,7 @@ namespace MOT.ViewModel.Task
                 MiPutInWb.Visible = grants.CanWB_RETURN_DISPO(false) && ContainsTransition(TaskStatus.OnHold.ToInt());
                 bool tripToHome = grants.CanTRIP_TO_HOME_ENABLED(false);
                 int tripStatus = MLApplication.MLInstance.ResourceModel.TripStatus;
-                StartTripToHomeCommand.Visible = tripToHome && tripStatus == 0;
+                StartTripToHomeCommand.Visible = tripToHome && tripStatus == (int)ResourceTripStatusEnum.None;
                 EndTripToHomeCommand.Visible = tripToHome && tripStatus == BackTripToHomeTripStatus;
             }
 

@@ -23,7 +23,7 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
     {
         // Any trip status other than 0 hides location completion, so it cannot be offered while
         // travelling.
-        if (MLApplication.MLInstance.ResourceModel.TripStatus != 0)
+        if (MLApplication.MLInstance.ResourceModel.TripStatus != (int)MOT.Model.ResourceTripStatusEnum.None)
         {
             return false;
         }
@@ -48,7 +48,7 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
         // At least one position at the current location must be editable or not yet in state 1000,
         // otherwise there is nothing left to complete there.
         if (!(from x in MTask.PositionsAtLocation(MTask.ActualPositionLocation)
-              where !x.ReadOnly || x.State != 1000
+              where !x.ReadOnly || x.State != MTaskPositionStateConstants.CLOSED
               select x).Any())
         {
             return false;
@@ -93,7 +93,7 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
         {
             // State 1000 is the only position state treated as done; any other value keeps the
             // task open.
-            if (pos.State != 1000)
+            if (pos.State != MTaskPositionStateConstants.CLOSED)
                 return true;
         }
         return false;
@@ -113,7 +113,7 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
                    MTask.Status, TaskStatus.Closed.ToInt(), "CloseTask").Active &&
             !MTask.TaskType.IsParameterTrue("WORK_BASKET_ONLY", false) &&
             MLApplication.MLInstance.MOTModel.TaskModel.TaskFSM.ContainsTransition(MTask.Status,
-                TaskStatus.Closed.ToInt()) && MLApplication.MLInstance.ResourceModel.TripStatus == 0;
+                TaskStatus.Closed.ToInt()) && MLApplication.MLInstance.ResourceModel.TripStatus == (int)MOT.Model.ResourceTripStatusEnum.None;
     }
 
     protected virtual bool IsTaskStartedFromWorkBasket()
@@ -173,7 +173,7 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
                MLApplication.MLInstance.ResourceModel.User != null &&
                MLApplication.MLInstance.ResourceModel.User.Resource != null &&
                MLApplication.MLInstance.ResourceModel.User.Resource.CanParkTask &&
-               MLApplication.MLInstance.ResourceModel.TripStatus != 20 &&
+               MLApplication.MLInstance.ResourceModel.TripStatus != (int)MOT.Model.ResourceTripStatusEnum.Back &&
                MLApplication.MLInstance.MOTModel.TaskModel.TaskFSM.ContainsTransition(t.Status,
                    TaskStatus.Parked.ToInt()) && IsNetworkProcessed();
     }
@@ -332,7 +332,7 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
         if (MLApplication.MLInstance.UserGrants.CanTASKLIST_PULLED_ENABLED(false))
         {
             // With pulled task lists enabled, self-dispatch is offered only for status 230.
-            return MTask.Status.Equals(230);
+            return MTask.Status.Equals(TaskStatus.Pull.ToInt());
         }
 
         return false;
@@ -356,15 +356,15 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
     protected virtual bool CheckChangeTaskDurationStatus()
     {
         return
-            MTask.Status == 40 ||
-            MTask.Status == 50 ||
-            MTask.Status == 30 ||
-            MTask.Status == 60 ||
-            MTask.Status == 220 ||
-            MTask.Status == 70 ||
-            MTask.Status == 80 ||
-            MTask.Status == 160 ||
-            MTask.Status == 120;
+            MTask.Status == TaskStatus.ReadyToClean.ToInt() ||
+            MTask.Status == TaskStatus.Clean.ToInt() ||
+            MTask.Status == TaskStatus.CustomerPending.ToInt() ||
+            MTask.Status == TaskStatus.Ready.ToInt() ||
+            MTask.Status == TaskStatus.PreAssigned.ToInt() ||
+            MTask.Status == TaskStatus.Forwarded.ToInt() ||
+            MTask.Status == TaskStatus.Assigned.ToInt() ||
+            MTask.Status == TaskStatus.OnHold.ToInt() ||
+            MTask.Status == TaskStatus.Rejected.ToInt();
     }
 
     public override void AssignMenuCommands(XScreen screen)
@@ -427,7 +427,7 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
         // command is shown.
         switch (MTask.Status)
         {
-            case 110:
+            case (int)TaskStatus.Acknowledged:
                 if (MiAccept.IsEnabled && MiAccept.IsVisible)
                 { 
                     MiAccept.Style = CommandStyle.Primary;
@@ -441,7 +441,7 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
                     MiStartWork.Style = CommandStyle.Primary;
                 }
                 break;
-            case 130:
+            case (int)TaskStatus.Accepted:
                 if (MiStartTrip.IsEnabled && MiStartTrip.IsVisible)
                 {
                     MiStartTrip.Style = CommandStyle.Primary;
@@ -451,16 +451,16 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
                     MiStartWork.Style = CommandStyle.Primary;
                 }
                 break;
-            case 140:
+            case (int)TaskStatus.TripStarted:
                 if (MiStartWork.IsEnabled && MiStartWork.IsVisible)
                 {
                     MiStartWork.Style = CommandStyle.Primary;
                 }
                 break;
-            case 150:
+            case (int)TaskStatus.InWork:
                 MiComplete.Style = CommandStyle.Primary;
                 break;
-            case 180:
+            case (int)TaskStatus.Completed:
                 MiClose.Style = CommandStyle.Primary;
                 break;
             default:
@@ -644,16 +644,16 @@ public partial class MLTaskDetailsViewModel : XViewModel, IDebugReport
         // only statuses unparking supports.
         switch (MTask.PreviousStatus)
         {
-            case 130:
+            case (int)TaskStatus.Accepted:
                 taskEvent = new UnParkToAcceptedEvent();
                 break;
-            case 140:
+            case (int)TaskStatus.TripStarted:
                 taskEvent = new UnParkToTripStartedEvent();
                 break;
-            case 150:
+            case (int)TaskStatus.InWork:
                 taskEvent = new UnParkToInWorkEvent();
                 break;
-            case 170:
+            case (int)TaskStatus.Restored:
                 taskEvent = new UnParkToRestoredEvent();
                 break;
             default:

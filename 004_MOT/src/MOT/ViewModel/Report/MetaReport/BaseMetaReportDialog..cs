@@ -58,7 +58,7 @@ using Newtonsoft.Json;
 		protected BaseMetaReportDialog(ReportContext context) : base(context)
 		{
 			Name = Context.Report.Name;
-			FulFilled = Context.Report.Status == 1;
+			FulFilled = Context.Report.Status == (int)MReport.ReportStatus.Fullfilled;
 		}
 
 		/// <summary>

@@ -97,7 +97,7 @@ namespace MOT.ViewModel.Report.MetaReport
         public override bool IsEmpty()
         {
             // -1 is the visual state that means not set; any other state counts as answered.
-            return VisualState == -1;
+            return VisualState == (int)VisualStateStates.Undefined;
         }
 
         public override void SaveReportEntries(MReport report)

@@ -91,7 +91,7 @@ namespace MOT.ViewModel.Report.MetaReport
 
         public override bool IsEmpty()
         {
-            return VisualState == -1;
+            return VisualState == (int)VisualStateStates.Undefined;
         }
 
         private string[] ExtractRangeValues(string s)
@@ -129,7 +129,7 @@ namespace MOT.ViewModel.Report.MetaReport
         public override bool IsValidFormat()
         {
             // Visual state 0 requires the text to be filled in.
-            if (VisualState == 0 && String.IsNullOrWhiteSpace(TextValue))
+            if (VisualState == (int)VisualStateStates.Unchecked && String.IsNullOrWhiteSpace(TextValue))
             {
                 return false;
             }

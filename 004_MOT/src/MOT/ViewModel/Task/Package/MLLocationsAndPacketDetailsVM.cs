@@ -616,7 +616,7 @@ namespace MOT.ViewModel.Task.Package
                 // A state of 0 is treated like an available position, so positions with no state
                 // set still count as pending.
                 return task.Positions.Count(p => (p.State == MTaskPositionStateConstants.NEW
-                                        || p.State == 0));
+                                        || p.State == MTaskPositionStateConstants.NONE));
             }
 
             return 0;
