@@ -19,7 +19,7 @@ namespace EvviRel.PlatformAndroid
 		/// Denial of the video capture's camera and storage permissions. It does nothing: the
 		/// capture request stays open, as it does while the permission dialog is shown.
 		/// </summary>
-		internal static readonly Action h = () => { };
+		internal static readonly Action OnVideoPermissionDenied = () => { };
 
 		/// <summary>
 		/// After a scan started from the context menu, the long-pressed field of the page loses

@@ -354,7 +354,7 @@ namespace EvviRel.PlatformAndroid {
                         new string[] { Android.Manifest.Permission.Camera, Android.Manifest.Permission.ReadExternalStorage },
                         new string[] { MApplication.Translate("", "") },
                         OpenCameraScreen,
-                        APlatform.h,
+                        APlatform.OnVideoPermissionDenied,
                         null);
                     // Returning here stops the camera screen from opening before the permission
                     // answer arrives.

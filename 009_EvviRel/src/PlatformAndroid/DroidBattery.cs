@@ -17,7 +17,7 @@ namespace EvviRel.PlatformAndroid
     {
         private bool                 _disposed;
         private int                  LastValue;
-        private BatteryBroadcastReceiver jr;
+        private BatteryBroadcastReceiver _batteryReceiver;
 
         /// <summary>
         /// Pool of named statistics; the constructor and Init fill it and OnBatteryChanged keeps it
@@ -208,11 +208,11 @@ namespace EvviRel.PlatformAndroid
                 if (disposing)
                 {
                     // Only a receiver registered by Start is unregistered; before Start, or after
-                    // a previous dispose, jr is null and this is skipped.
-                    if (jr != null)
+                    // a previous dispose, _batteryReceiver is null and this is skipped.
+                    if (_batteryReceiver != null)
                     {
-                        AndroidApp.Context.UnregisterReceiver(jr);
-                        jr = null;
+                        AndroidApp.Context.UnregisterReceiver(_batteryReceiver);
+                        _batteryReceiver = null;
                     }
                 }
                 // Marked disposed even when disposing is false, so a later explicit call will not
@@ -228,13 +228,13 @@ namespace EvviRel.PlatformAndroid
         {
             try
             {
-                // Each call creates and registers a new receiver and replaces jr; only the last
-                // one is unregistered in Dispose.
-                jr = new BatteryBroadcastReceiver();
+                // Each call creates and registers a new receiver and replaces _batteryReceiver; only
+                // the last one is unregistered in Dispose.
+                _batteryReceiver = new BatteryBroadcastReceiver();
                 // The callback is static, so it is shared by every receiver instance and the last
                 // Start decides which battery object receives events.
                 BatteryBroadcastReceiver.BatteryLevelChanged = OnBatteryChanged;
-                AndroidApp.Context.RegisterReceiver(jr, new IntentFilter(StringLookup.a(22909)));
+                AndroidApp.Context.RegisterReceiver(_batteryReceiver, new IntentFilter(StringLookup.a(22909)));
             }
             catch
             {

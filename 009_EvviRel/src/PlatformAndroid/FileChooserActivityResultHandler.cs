@@ -13,7 +13,7 @@ namespace EvviRel.PlatformAndroid
     public class FileChooserActivityResultHandler : IActivityResultListener
     {
         public List<PlatformFile> Files { get; private set; }
-        private MEventHandler js;
+        private MEventHandler eventHandler;
         private TaskCompletionSource<PlatformFile> result = new TaskCompletionSource<PlatformFile>();
 
         private Action<string> callbackAction;
@@ -27,7 +27,7 @@ namespace EvviRel.PlatformAndroid
         {
             Files = new List<PlatformFile>();
 
-            js = hnd;
+            eventHandler = hnd;
         }
 
         public FileChooserActivityResultHandler(Action<string> callbackAction)
@@ -75,7 +75,7 @@ namespace EvviRel.PlatformAndroid
 
                 // With no MEventHandler the caller reads the result through WaitResult or Files
                 // instead, so there is no event to send.
-                if (js == null)
+                if (eventHandler == null)
                     return;
 
                 object content;
@@ -86,7 +86,7 @@ namespace EvviRel.PlatformAndroid
 
                 var evt = new MEvent(content);
 
-                MainActivity.Instance.APlatform.EventHandler.ExecuteEvent(js, evt);
+                MainActivity.Instance.APlatform.EventHandler.ExecuteEvent(eventHandler, evt);
             }
         }
 

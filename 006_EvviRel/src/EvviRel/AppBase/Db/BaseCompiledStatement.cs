@@ -4,19 +4,19 @@ namespace EvviRel.AppBase.Db;
 
 public class BaseCompiledStatement : IDisposable
 {
-    private IMCompiledStatement a;
-    private global::EvviRel.AppBase.Db.EntityTableMetadata b;
+    private IMCompiledStatement _nativeCs;
+    private global::EvviRel.AppBase.Db.EntityTableMetadata _tableMetadata;
 
     public IMCompiledStatement NativeCs
     {
-        get{ return this.a; }
-        set{ this.a = value; }
+        get{ return this._nativeCs; }
+        set{ this._nativeCs = value; }
     }
 
     public global::EvviRel.AppBase.Db.EntityTableMetadata TableMetadata
     {
-        get{ return this.b; }
-        set{ this.b = value; }
+        get{ return this._tableMetadata; }
+        set{ this._tableMetadata = value; }
     }
 
     /// <summary>

@@ -8,39 +8,39 @@ namespace EvviRel.AppBase.Db;
 /// </summary>
 public class ForeignKeyInfo
 {
-    private string vw;
-    private string b;
-    private string c;
-    private PropertyInfo d;
-    private bool e;
+    private string _referencedTableName;
+    private string _referencedField;
+    private string _extendedReference;
+    private PropertyInfo _storageProp;
+    private bool _deleteCascade;
 
     public string ReferencedTableName
     {
-        get{ return vw; }
-        set{ vw = value; }
+        get{ return _referencedTableName; }
+        set{ _referencedTableName = value; }
     }
 
     public string ReferencedField
     {
-        get{ return this.b; }
-        set{ this.b = value; }
+        get{ return this._referencedField; }
+        set{ this._referencedField = value; }
     }
 
     public string ExtendedReference
     {
-        get{ return this.c; }
-        set{ this.c = value; }
+        get{ return this._extendedReference; }
+        set{ this._extendedReference = value; }
     }
 
     public PropertyInfo StorageProp
     {
-        get{ return this.d; }
-        set{ this.d = value; }
+        get{ return this._storageProp; }
+        set{ this._storageProp = value; }
     }
 
     public bool DeleteCascade
     {
-        get{ return this.e; }
-        set{ this.e = value; }
+        get{ return this._deleteCascade; }
+        set{ this._deleteCascade = value; }
     }
 }

@@ -218,19 +218,19 @@ namespace EvviRel.AppBase.HtmlBinding
 		/// <summary>
 		/// Disposes the deepest child first, then each parent up to the root.
 		/// </summary>
-		private static void Dispose(Bind a)
+		private static void Dispose(Bind bind)
 		{
-			if (a == null)
+			if (bind == null)
 			{
 				return;
 			}
 
-			if (a is FatherPropertyBind fb)
+			if (bind is FatherPropertyBind fb)
 			{
 				Dispose(fb.ChildBind);
 			}
 
-			a.Dispose();
+			bind.Dispose();
 		}
 
 		/// <summary>
@@ -304,7 +304,7 @@ namespace EvviRel.AppBase.HtmlBinding
 			}
 		}
 
-		private static BindingManager ur;
+		private static BindingManager instance;
 		/// <summary>
 		/// Lazily created without a lock, so two threads on first access can each build an
 		/// instance.
@@ -313,12 +313,12 @@ namespace EvviRel.AppBase.HtmlBinding
 		{
 			get
 			{
-				if (ur == null)
+				if (instance == null)
 				{
-					ur = new BindingManager();
+					instance = new BindingManager();
 				}
 
-				return ur;
+				return instance;
 			}
 		}
 	}

@@ -13,7 +13,7 @@ namespace EvviRel.AppBase.Utils
 
         private Action<object> callBackTickTask;
         private object state;
-        private q timer;
+        private CallbackTimer timer;
         private bool disposed = false;
 
 
@@ -27,7 +27,7 @@ namespace EvviRel.AppBase.Utils
         private void InitTimer(int dueTime, int period)
         {
             if (dueTime == Timeout.Infinite) return;
-            timer = new q(this.callBackTickTask, this.state, dueTime, period);
+            timer = new CallbackTimer(this.callBackTickTask, this.state, dueTime, period);
         }
 
         public void Change(int dueTime, int period)

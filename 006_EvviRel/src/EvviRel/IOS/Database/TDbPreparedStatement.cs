@@ -30,15 +30,15 @@ namespace EvviRel.IOS.Database
         /// <summary>
         /// Query SQL.
         /// </summary>
-        private string q;
+        private string _query;
 
         /// <summary>
         /// Query SQL.
         /// </summary>
         public string Query
         {
-            get { return q; }
-            set { q = value; }
+            get { return _query; }
+            set { _query = value; }
         }
 
         /// <summary>
@@ -54,14 +54,14 @@ namespace EvviRel.IOS.Database
         public TDbPreparedStatement(LOSqliteConnection connection, string query, bool prepare, SqliteTransaction transaction = null) 
         {
             Connection = connection;
-            q = query;
+            _query = query;
             if (Command != null)
             {
                 Command.Dispose();
             }
             Command = Connection.CreateCommand();
             Command.CommandType = System.Data.CommandType.Text;
-            Command.CommandText = q;
+            Command.CommandText = _query;
             // Preparing is optional; without it the command is compiled when it first executes.
             if (prepare) { Command.Prepare(); }
         }

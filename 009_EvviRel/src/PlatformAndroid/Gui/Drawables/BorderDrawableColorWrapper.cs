@@ -5,16 +5,16 @@ namespace EvviRel.PlatformAndroid.Gui.Drawables
     /// </summary>
     internal class BorderColorOverlay : IBorderDrawableColorProvider, IColorDrawableProvider
     {
-        private uint bg;
+        private uint _borderColor;
         private IBorderDrawableColorProvider _orig;
 
         public uint BorderColor
         {
-            get => bg;
+            get => _borderColor;
             set
             {
                 // Setting the border colour changes only this overlay, never the wrapped provider.
-                bg = value;
+                _borderColor = value;
             }
         }
 
@@ -51,17 +51,17 @@ namespace EvviRel.PlatformAndroid.Gui.Drawables
     /// </summary>
     internal class BackgroundColorOverlay : IBorderDrawableColorProvider, IColorDrawableProvider
     {
-        private uint r;
+        private uint _backgroundColor;
         private IBorderDrawableColorProvider _orig;
 
         public uint BackgroundColor
         {
-            get => r;
+            get => _backgroundColor;
             set
             {
                 // Only the overlay keeps this colour; the wrapped provider's background is left
                 // unchanged.
-                r = value;
+                _backgroundColor = value;
             }
         }
 

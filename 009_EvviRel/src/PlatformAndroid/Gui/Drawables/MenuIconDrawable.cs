@@ -12,14 +12,14 @@ namespace EvviRel.PlatformAndroid.Gui.Drawables
     public class MenuIconDrawable : Drawable
     {
         private Paint mPaint = new Paint();
-        private Drawable d;
+        private Drawable _iconDrawable;
         private string title;
         private Rect mBounds = new Rect();
         private Bitmap _bitmap;
 
         public MenuIconDrawable(Drawable d, string title)
         {
-            this.d = d;
+            this._iconDrawable = d;
 
             mPaint.TextSize = 24f;
             mPaint.Dither = true;

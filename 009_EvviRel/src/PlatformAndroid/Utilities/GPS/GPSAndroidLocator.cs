@@ -72,7 +72,7 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
                 {
                     // The listener already exists and is subscribed, so only the time interval is
                     // updated here.
-                    _locListener.a(TimeSpan.FromMilliseconds(minTime * 1000));
+                    _locListener.SetTimePeriod(TimeSpan.FromMilliseconds(minTime * 1000));
                 }
                 _locListener.Mandatory = this.GPSMandatory;
 

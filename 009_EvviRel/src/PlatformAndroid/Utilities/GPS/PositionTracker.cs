@@ -34,7 +34,7 @@ namespace EvviRel.PlatformAndroid.Utilities.GPS
 		}
 
 		/// <summary>Sets the time period after which a less accurate fix replaces the last one.</summary>
-		public void a(TimeSpan timePeriod)
+		public void SetTimePeriod(TimeSpan timePeriod)
 		{
 			this.timePeriod = timePeriod;
 		}

@@ -15,20 +15,19 @@ namespace EvviRel.AppBase.Gui.Command;
 public class RelayCommand : BindableBase, ILoCommand, ICommand
 {
     /// <summary>
-    /// Backing fields: co is IsActive, cp is UserData, ch is IsVisible, ci is IsEnabled, cn is
-    /// Handler, ab is Uid. New commands start visible and enabled.
+    /// Backing fields of the properties below. New commands start visible and enabled.
     /// </summary>
-    private bool co;
-    private object cp;
-    private bool ch = true;
-    private bool ci = true;
-    private HandlerDelegate cn;
-    private string ab;
+    private bool _isActive;
+    private object _userData;
+    private bool _isVisible = true;
+    private bool _isEnabled = true;
+    private HandlerDelegate _handler;
+    private string _uid;
 
     protected internal HandlerDelegate Handler
     {
-        get { return cn; }
-        set { cn = value; }
+        get { return _handler; }
+        set { _handler = value; }
     }
 
     /// <summary>
@@ -38,7 +37,7 @@ public class RelayCommand : BindableBase, ILoCommand, ICommand
     public RelayCommand(HandlerDelegate handler)
     {
         Handler = handler;
-        ci = true;
+        _isEnabled = true;
     }
 
     /// <summary>
@@ -50,20 +49,20 @@ public class RelayCommand : BindableBase, ILoCommand, ICommand
 
     public string Uid
     {
-        get { return ab; }
-        set { ab = value; }
+        get { return _uid; }
+        set { _uid = value; }
     }
 
     public bool IsActive
     {
-        get { return co; }
-        set { SetProperty(ref co, value); }
+        get { return _isActive; }
+        set { SetProperty(ref _isActive, value); }
     }
 
     public bool IsVisible
     {
-        get { return ch; }
-        set { SetProperty(ref ch, value); }
+        get { return _isVisible; }
+        set { SetProperty(ref _isVisible, value); }
     }
 
     /// <summary>
@@ -71,10 +70,10 @@ public class RelayCommand : BindableBase, ILoCommand, ICommand
     /// </summary>
     public bool IsEnabled
     {
-        get { return ci; }
+        get { return _isEnabled; }
         set
         {
-            SetProperty(ref ci, value);
+            SetProperty(ref _isEnabled, value);
             // Raised on every assignment, even an unchanged value, so bound controls re-query
             // CanExecute.
             CanExecuteChanged?.Invoke(this, EventArgs.Empty);
@@ -86,8 +85,8 @@ public class RelayCommand : BindableBase, ILoCommand, ICommand
     /// </summary>
     public object UserData
     {
-        get { return cp; }
-        set { cp = value; }
+        get { return _userData; }
+        set { _userData = value; }
     }
 
     /// <summary>

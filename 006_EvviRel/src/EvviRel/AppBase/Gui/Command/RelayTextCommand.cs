@@ -5,7 +5,7 @@ namespace EvviRel.AppBase.Gui.Command;
 
 public class RelayTextCommand : RelayCommand
 {
-    private string ah;
+    private string _text;
 
     /// <summary>
     /// Item1 becomes Uid and Item2 the display text; text must not be null.
@@ -28,7 +28,7 @@ public class RelayTextCommand : RelayCommand
     /// </summary>
     public string Text
     {
-        get { return ah; }
-        private set { ah = value; }
+        get { return _text; }
+        private set { _text = value; }
     }
 }

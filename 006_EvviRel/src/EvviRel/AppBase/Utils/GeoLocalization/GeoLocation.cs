@@ -22,12 +22,12 @@ namespace EvviRel.AppBase.Utils.GeoLocalization
             GPSMicrosoft
         }
 
-        private GPSProviderName pv;
+        private GPSProviderName _provider;
 
         public GPSProviderName provider
         {
-            set { pv = value; }
-            get { return pv; }
+            set { _provider = value; }
+            get { return _provider; }
         }
 
         /// <summary>

@@ -6,11 +6,11 @@ namespace EvviRel.AppBase.Utils
 	/// The timer behind PCLTimer: calls the callback with the state after dueTime milliseconds,
 	/// then every period milliseconds (Timeout.Infinite: only once), until disposed.
 	/// </summary>
-	internal sealed class q : IDisposable
+	internal sealed class CallbackTimer : IDisposable
 	{
 		private readonly System.Threading.Timer timer;
 
-		public q(Action<object> callback, object state, int dueTime, int period)
+		public CallbackTimer(Action<object> callback, object state, int dueTime, int period)
 		{
 			timer = new System.Threading.Timer(s => callback(s), state, dueTime, period);
 		}
