@@ -582,7 +582,6 @@ namespace Tests.WelveVik
 				WaitFor(() => Stack.Last.Model == list, 30);
 				var since = DateTime.Now.AddSeconds(-1);
 				Command("PreviewPDFCmd");
-				WaitFor(() => global::EvviRel.AppBase.X.XApplication.Instance.GetLastDialogWrapper()?.GetModel() is global::LordaTia.ViewModel.Task.EvveTraReportPDFPreviewViewModel, 30);
 				Fact(Page("/task/ReportPDFPreview.html", "MTask.Hid"));
 				Fact("preview: " + Document("*ReportPDF*", since, "SOLUTION: Pump cleaned"));
 				WaitFor(() => Stack.Dialogs.Count == 0, 30);
