@@ -555,6 +555,8 @@ namespace Tests.WelveVik
 		private static void MenuCommand(string page, string text)
 		{
 			var index = Stack.Last.Model.Menus.FindIndex(m => m.Text == text);
+			// A command takes no second press within 200 ms of the last (MCommand.Execute).
+			System.Threading.Thread.Sleep(250);
 			Click(page, "menu" + Guid.NewGuid(), "Menus[" + index + "]");
 		}
 
