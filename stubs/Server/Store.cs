@@ -45,9 +45,11 @@ namespace Server
 			}
 		}
 
+		/// <summary>Waits for a statement that a request is running on another thread, which shares the connection.</summary>
 		public void Dispose()
 		{
-			db.Dispose();
+			lock (db)
+				db.Dispose();
 		}
 
 		/// <summary>Runs a statement with the named values of <paramref name="values"/> (an anonymous object or a dictionary).</summary>
