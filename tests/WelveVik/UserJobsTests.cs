@@ -40,12 +40,14 @@ namespace Tests.WelveVik
 		private const int Slow = 60;
 
 		// M27: the overview shows the expenses of the month from the EXPENSES sync with the total per
-		// unit; the month before holds the approved hotel night.
+		// unit; the month before holds the approved hotel night, which is listed with only its delete
+		// button held back.
 		[Fact]
 		public void ExpensesOverviewShowsTheMonthsExpensesFromTheSync()
 		{
 			Assert.Equal(new[]
 			{
+				"approval check guards: fab",
 				"this month: MEAL 18.50 GBP Lunch at the customer, MILEAGE 42 km Trip to the warehouse",
 				"month before: HOTEL 120 GBP approved 10 editable False",
 				"back: True",
@@ -80,14 +82,15 @@ namespace Tests.WelveVik
 			Assert.NotNull(Stored("select removed from expense_attachments where expense_id = " + id));
 		}
 
-		// M33: the info alerts of the small-data sync; reading one is confirmed and marked in the
-		// store; its attachment is fetched from the server (getMLogisticsAlertsAttachById) and opened.
+		// M33: the info alerts of the small-data sync; reading one (its button passes the alert's id) is
+		// confirmed and marked in the store; its attachment is fetched from the server (getMLogisticsAlertsAttachById) and opened.
 		[Fact]
 		public void InfoAlertIsMarkedReadAndItsAttachmentOpened()
 		{
 			Assert.Equal(new[]
 			{
 				"alerts: Van inspection (1 attachment), New safety rules (1 attachment)",
+				"button passes: ko.unwrap(Id)",
 				"confirm: Do you want to mark alert as read?",
 				"read: True",
 				"open: Open attachment?",
@@ -233,6 +236,7 @@ namespace Tests.WelveVik
 		private static void ExpensesOverview()
 		{
 			var vm = OpenExpenses(out var page);
+			Fact("approval check guards: " + System.Text.RegularExpressions.Regex.Match(Page("/resource/ExpensesOverview.html"), @"<!-- ko if: [^\n]*isExpenseApproved[^\n]*-->\s*<(\w+)").Groups[1].Value);
 			Fact("this month: " + Describe(Expenses(vm).Where(e => e.Id == 5001 || e.Id == 5002)));
 			var month = vm.CurrentMonth;
 			Call(page, "bindKoObservable", "previous" + Guid.NewGuid(), "PreviousExpense()");
@@ -290,6 +294,7 @@ namespace Tests.WelveVik
 			var vm = (MLogisticsAlertViewModel)Stack.Last.Model;
 			Fact("alerts: " + string.Join(", ", OnUi(() => vm.MlogisticsAlerts.ToList()).Select(a => a.AlertName + " (" + a.MlogisticsAlertAttachments.Count + " attachment)")));
 			var alert = OnUi(() => vm.MlogisticsAlerts.ToList()).First(a => a.Id == 7001);
+			Fact("button passes: " + System.Text.RegularExpressions.Regex.Match(Page("/resource/MlogisticsAlert.html"), @"MarkAlertAsRead\((.*?)\)\(event\)").Groups[1].Value);
 			Fact("confirm: " + Answer(() => Call(page, "bindKoObservable", "read" + Guid.NewGuid(), "MarkAlertAsRead(7001)"), "YesCommand"));
 			WaitFor(() => !OnUi(() => MlogisticsAlertsStorage.Instance.MlogisticsAlertsNotReaded.Contains(alert)), Slow);
 			Fact("read: " + alert.Read);

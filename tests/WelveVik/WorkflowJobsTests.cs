@@ -49,11 +49,11 @@ namespace Tests.WelveVik
 
 		// T5: the active service visit goes accept, start trip (after a new login: the accepted
 		// task's field entry comes with the sync), in work (2 gasket sets from the van, the service
-		// report form filled and signed by the customer), complete and close (the LordaTia workflow
-		// closes a completed task by itself); the stand-in keeps each status change, the report
-		// with its values and signature, the used material (out of the van) and the visit. The
-		// workshop repair, whose geolocation is not relevant, is accepted and started at once (in
-		// work after a new login too), then completed.
+		// report form filled, saved on a suspend back from its summary too, and signed by the
+		// customer), complete and close (the LordaTia workflow closes a completed task by itself); the
+		// stand-in keeps each status change, the report with its values and signature, the used
+		// material (out of the van) and the visit. The workshop repair, whose geolocation is not
+		// relevant, is accepted and started at once (in work after a new login too), then completed.
 		[Fact]
 		public void StatusChangesAcceptTripWorkCompleteClose()
 		{
@@ -70,6 +70,7 @@ namespace Tests.WelveVik
 				"page /task/report/FormReport.html: FormReadOnly True",
 				"summary: Sign, Edit",
 				"page /report/FormReportSummary.html: ValueStr True",
+				"back at the form, saved on suspend: True",
 				"signature: Anna Berger",
 				"closed: 200",
 			}, program.Run(GetType(), nameof(StatusChanges)));
@@ -390,6 +391,16 @@ namespace Tests.WelveVik
 				BackToTask();
 				Command("MiComplete");
 				var report = FillServiceReport();
+				// Back from the summary to the form, which saves the report on a suspend (on Windows
+				// the application's exit) as it did before the summary.
+				UI(() => global::EvviRel.AppBase.X.XApplication.Instance.BackToPreviousScreen());
+				WaitFor(() => !report.summaryConfirmMI.Visible, 30);
+				var suspend = (EventHandler)typeof(Application).GetField("ApplicationExit", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				Fact("back at the form, saved on suspend: " + (suspend?.GetInvocationList().Any(h => h.Target == report) == true));
+				// Confirm again after its 200 ms lockout of a second press (MCommand.Execute ignores it).
+				System.Threading.Thread.Sleep(250);
+				Command("confirmMI");
+				WaitFor(() => report.summaryConfirmMI.Visible, 30);
 				Command("summaryConfirmMI");
 				Sign("Anna Berger");
 				// Closing follows by itself; where the trip home may start then, the close's report

@@ -204,10 +204,9 @@ namespace MOT.Model
                 {
                     var taskStorageAppend = new TBTaskStorageEntry();
                     // The negative id keeps the clone apart from server ids, which are taken to be
-                    // positive. It is derived from the cache size, so with 12 entries the clone
-                    // gets id -12; that value is reused when the count is the same on a later
-                    // call.
-                    taskStorageAppend.Id = -TaskListHash.Count;
+                    // positive. It is taken from the fake alloc id sequence, so each clone gets its
+                    // own.
+                    taskStorageAppend.Id = -MLApplication.MLInstance.DB.NextValOfSequence(FAKE_TASKALLOCID);
                     taskStorageAppend.Value = Cloner.Clone(taskStorage.Value);
                     taskStorageAppend.Value.TaskAllocId = taskStorageAppend.Id;
                     /*replace linked reports with new id*/

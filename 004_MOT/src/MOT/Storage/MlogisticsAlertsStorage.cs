@@ -114,7 +114,7 @@ namespace MOT.Storage
 			}, null), null);
 		}
 
-		public void Set(List<MlogisticsAlertsStorage> values)
+		public void Set(List<MMlogisticsAlert> values)
 		{
 			SmallStuffStorage.Instance.Store("MLOGISTICS_ALERT", values.GetHashCode(), values);
 		}

@@ -22,7 +22,7 @@ namespace MOT.ViewModel
         private MMenuCommand MiCancel = new MMenuCommand(MApplication.GuiTranslate("Cancel", "Cancel"));
 
         /// <summary>
-        /// A missing id passes null both to the callback and to the recent list.
+        /// A missing id passes null to the callback and leaves the recent list unchanged.
         /// </summary>
         public void SelectedEntry(int id)
         {
@@ -33,7 +33,10 @@ namespace MOT.ViewModel
                 OnCallBackEntrySelected(entry);
             }
 
-            UpdateListWithLastSelectedOnTop(entry, id);
+            if (entry != null)
+            {
+                UpdateListWithLastSelectedOnTop(entry, id);
+            }
             XApplication.Instance.CloseDialog(this, false);
         }
 

@@ -40,9 +40,7 @@ namespace MOT.Bl.SubStateFSM
         public List<SubstateTransition> GetSubstateTransitions(MTask t)
         {
             TaskStatusSubStateFSM fsm = null; 
-            // Only the sub-state machine for task status 50 is consulted, whatever the task's own
-            // status is.
-            if(!TaskStatusSubStateFSMDictionary.TryGetValue(50, out fsm))
+            if(!TaskStatusSubStateFSMDictionary.TryGetValue(t.Status, out fsm))
                 return null;
             return fsm.GetSubstateTransitions(t); 
                 

@@ -82,7 +82,7 @@ namespace MOT.ViewModel.AvailabilityCheck
 							Condition = "(SelectedWarehouse.Id() < 0)"
 						},
 					new ListItem(	new LabelText(	new Label(NlsStringUIX.Translate("AvailabilityCheckResponseView_Warehouse", "Warehouse"), TypographyStyle.Paragraph),
-													new TextField("SearchInVanstock()", TypographyStyle.Paragraph), LabelTextLayout.row, null)) {
+													new TextField("SelectedWarehouse.Name1()", TypographyStyle.Paragraph), LabelTextLayout.row, null)) {
 							// Exact negation of the condition above, so only one warehouse row is
 							// visible at a time.
 							Condition = "!(SelectedWarehouse.Id() < 0)"

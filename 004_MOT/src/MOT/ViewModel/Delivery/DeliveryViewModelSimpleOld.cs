@@ -493,7 +493,7 @@ namespace MOT.ViewModel.Delivery
     {
       // No save happens on back while an inventory count runs for this van's own deliveries, or
       // when Delivery is null because it was just finished.
-      return this.Delivery != null && this.Delivery.DestinationId == VanstockManager.Instance.Vanstock.Id && VanstockManager.Instance.VanInventoryCountStarted() ? new ValidationResult() { ValidationAction = ValidationActionType.Valid } : this.OnSaveDelivery();
+      return this.Delivery == null || this.Delivery.DestinationId == VanstockManager.Instance.Vanstock.Id && VanstockManager.Instance.VanInventoryCountStarted() ? new ValidationResult() { ValidationAction = ValidationActionType.Valid } : this.OnSaveDelivery();
     }
   }
 }

@@ -112,7 +112,8 @@ namespace MOT.ViewModel.Expenses
                                 Styles = { new HtmlStyle(HtmlStyle.HtmlStyleType.fontSize, "1.1rem") },
                                 Icon = new Icon(IconType.Trash),
                                 KOBind = KOBuilder.Click(KOHelpers.Root("DeleteExpense")).AddStopBubble(true),
-                                Condition = new PValue(KOHelpers.KoUnwrap(KOHelpers.Root<ExpenseViewModel>(x => x.ReadOnly))).Negate().Evaluate(),
+                                Condition = And.@from(new PValue(KOHelpers.KoUnwrap(KOHelpers.Root<ExpenseViewModel>(x => x.ReadOnly))).Negate().Evaluate(),
+                                    And.@from(new PValue(KOHelpers.KoUnwrap<MExpense>(x => x.Editable)).Evaluate(), new PValue("isExpenseApproved($data)").Negate().Evaluate()).Evaluate()).Evaluate(),
                             },
                             UIXBuilder.LeftRightInfoPanel(new List<IElement>()
                             {
@@ -152,8 +153,7 @@ namespace MOT.ViewModel.Expenses
                             Styles = listItemStyle,
                             Padding = new ElementPadding(ElementLength.SpacingUnit.normal),
                             KOBind = KOBuilder.MarkingClick(KOHelpers.Root("SelectExpense"))
-                                .AddStyle(KOStyleProperty.background, "getStatusCol($data)"),
-                            Condition = And.@from(new PValue(KOHelpers.KoUnwrap<MExpense>(x => x.Editable)).Evaluate(), new PValue("isExpenseApproved($data)").Negate().Evaluate()).Evaluate()
+                                .AddStyle(KOStyleProperty.background, "getStatusCol($data)")
                         }
                     }
                 }

@@ -64,7 +64,7 @@ namespace MOT.ViewModel.MlogisticsAlerts
                                                 { KOBind = KOBuilder.Click(KOHelpers.Root($"OpenAttachment({KOHelpers.KoUnwrap<MMlogisticsAlertAttach>(x => x.Id)}, {KOHelpers.ParentContext("$index")})")).AddStopBubble(true) }
                                             }
                                         },
-                                        new Button(NlsStringUIX.Translate("MlogisticsAlert_MarkAlertAsRead", "Mark as read"), TypographyStyle.Paragraph) { Width = ElementLength.FitContent(), Condition = new PValue( KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.Read)).Negate().Evaluate(), KOBind = KOBuilder.MarkingClick(KOHelpers.Root("MarkAlertAsRead()")), Icon = new Icon(IconType.CircleOK) }
+                                        new Button(NlsStringUIX.Translate("MlogisticsAlert_MarkAlertAsRead", "Mark as read"), TypographyStyle.Paragraph) { Width = ElementLength.FitContent(), Condition = new PValue( KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.Read)).Negate().Evaluate(), KOBind = KOBuilder.MarkingClick(KOHelpers.Root($"MarkAlertAsRead({KOHelpers.KoUnwrap<MMlogisticsAlert>(x => x.Id)})")), Icon = new Icon(IconType.CircleOK) }
                                     }
                                 }
                             }

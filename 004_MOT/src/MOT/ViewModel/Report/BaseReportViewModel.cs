@@ -596,10 +596,10 @@ namespace MOT.ViewModel.Report
             if (ActivationDirection.Forward == direction && !initialized)
             {
                 Initialize();
-
-                MApplication.Instance.Platform.OnSuspendAppEvents -= OnSuspendAppEvents;
-                MApplication.Instance.Platform.OnSuspendAppEvents += OnSuspendAppEvents;
             }
+
+            MApplication.Instance.Platform.OnSuspendAppEvents -= OnSuspendAppEvents;
+            MApplication.Instance.Platform.OnSuspendAppEvents += OnSuspendAppEvents;
         }
 
         public override void Deactivated(XScreen screen)

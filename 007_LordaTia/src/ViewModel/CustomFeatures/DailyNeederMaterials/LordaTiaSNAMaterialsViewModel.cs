@@ -45,11 +45,9 @@ namespace LordaTia.ViewModel.CustomFeatures.DailyNeederMaterials
         {
             CancellationToken? ct = MApplication.Instance.Platform.ShowActivityScreen(true);
             MGetSNAListDocumentResponse lResponse = null;
-            // Reads the current van stock id before the request, so a missing van stock throws
-            // here, outside the try.
-            MGetSNAListDocumentRequest request = new MGetSNAListDocumentRequest { VanstockID = VanstockManager.Instance.Vanstock.Id };
             try
             {
+                MGetSNAListDocumentRequest request = new MGetSNAListDocumentRequest { VanstockID = VanstockManager.Instance.Vanstock.Id };
                 // The request runs off the UI thread. A null response just closes the activity
                 // screen without a message.
                 lResponse = await System.Threading.Tasks.Task.Run(() => { return MonoServiceEvveTra.EvveTraInstance.RetrieveSNAListDocument(ct, request); });

@@ -117,10 +117,9 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
                         list = QrMultiSubstitution.GetListSynchrounous<QrMultiSubstitution>(matId);
                     }
 
-                    // The early return leaves the activity screen showing, because only the UI
-                    // continuation hides it.
                     if (response == null && list == null)
                     {
+                        MApplication.Instance.PostponeExecuteInUI(() => MApplication.Instance.Platform.HideActivityScreen());
                         return;
                     }
 

@@ -51,7 +51,7 @@ namespace MOT.ViewModel.Report.MetaReport
             string reportName = ReportName;
 
             string lovName = null;
-            string[] parts = MMetaReportField.Range.Split('.');
+            string[] parts = MMetaReportField.Range.Split(',')[0].Split('.');
             if (parts.Length == 2)
             {
                 reportName = parts[0];

@@ -50,6 +50,7 @@ public class MLSearchStorageLocation : XViewModel
         this.slDirection = storageLocationDirection;
         this.vanStockDirection = vanStockDirection;
         this._autoClose = autoClose;
+        this.useStockRestriction = useStockRestriction;
         // Must run after slDirection and vanStockDirection are assigned, because InitMovementTypes
         // overwrites them when they are null.
         _movementTypes = InitMovementTypes(stockTypes);
@@ -58,9 +59,6 @@ public class MLSearchStorageLocation : XViewModel
         // override must supply at least one.
         SelectedMovementType = _movementTypes.First().Code;
         this.StorageLocationSelected = StorageLocationSelected;
-        // useStockRestriction is still false while InitMovementTypes runs from this constructor,
-        // so that call always sets stockRestriction to null here.
-        this.useStockRestriction = useStockRestriction;
     }
 
     protected virtual ObservableRangeCollection<MLOVEntry> InitMovementTypes(List<IStockType> stockTypes)

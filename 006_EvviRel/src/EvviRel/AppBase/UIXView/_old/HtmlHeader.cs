@@ -49,23 +49,21 @@ public class HtmlHeader(BasePage bp)
 
     public StringBuilder Generate(StringBuilder sb)
     {
-        // The title is appended as given, without HTML encoding, and comes before the doctype and
-        // the html element.
-        sb.AppendLine("<title>" + Title + "</title>");
-
         sb.AppendLine("<!DOCTYPE html>");
-
-        Scripts(sb);
 
         sb.AppendLine("<html>");
 
         sb.AppendLine("<head>");
+        // The title is appended as given, without HTML encoding.
+        sb.AppendLine("<title>" + Title + "</title>");
         sb.AppendLine("<meta charset=\"utf-8\">");
         sb.AppendLine("<meta name=\"viewport\" content=\"width=device-width, initial-scale=1\">");
         sb.AppendLine("<meta name=\"theme-color\" content=\"rgb(250, 250, 250)\">");
         sb.AppendLine("<link rel=\"icon\" href=\"data:;base64,iVBORw0KGgo=\">");
 
         sb.AppendLine("<link href=\"https://fonts.googleapis.com/css?family=Abel|Roboto|Orbitron|Bree+Serif|Dosis|Montserrat|Electrolize|Magra|Lato|Lobster|Oswald|Ropa+Sans|Titillium+Web|Archivo+Narrow|Dancing+Script|Rammetto+One|Russo+One|Exo|Rajdhani|ArchivoBlack|Teko|Share+Tech+Mono|Audiowide|Mouse+Memoirs|Saira+Extra+Condensed|Saira+Semi+Condensed|Orbitron|Bai+Jamjuree|Noto+Sans&amp;display=swap\" rel=\"stylesheet\">");
+
+        Scripts(sb);
 
         sb.AppendLine("</head>");
 
