@@ -82,8 +82,9 @@ namespace Tests.WelveVik
 			Assert.NotNull(Stored("select removed from expense_attachments where expense_id = " + id));
 		}
 
-		// M33: the info alerts of the small-data sync; reading one (its button passes the alert's id) is
-		// confirmed and marked in the store; its attachment is fetched from the server (getMLogisticsAlertsAttachById) and opened.
+		// M33: the info alerts of the small-data sync; reading one (its button passes the alert's id)
+		// is confirmed and marked in the store; its attachment is fetched from the server
+		// (getMLogisticsAlertsAttachById) and opened.
 		[Fact]
 		public void InfoAlertIsMarkedReadAndItsAttachmentOpened()
 		{
