@@ -113,9 +113,10 @@ namespace Platform_Win
 
         public void WriteTpmFile(string name, byte[] body, string path = null)
         {
-            // The default temp folder is not created here. A custom path is created when missing.
+            // The temp folder, or a custom path, is created when missing.
             if (path == null)
             {
+                Directory.CreateDirectory(_tempFolderPath);
                 path = GetFullTempPath(name);
             }
             else

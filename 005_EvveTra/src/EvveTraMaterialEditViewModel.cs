@@ -107,8 +107,10 @@ namespace EvveTra
             // price of 12.50 with 20 gives a final price of 10.00.
             set
             {
-                // decimal.Parse throws on empty or malformed text.
-                _discount = decimal.Parse(value, CultureInfo.InvariantCulture);
+                // Empty or malformed text (a cleared field, a lone sign) keeps the discount.
+                if (!decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out var discount))
+                    return;
+                _discount = discount;
 
                 decimal totalPrice = _includeVat
                     ? ComputingUtility.GetGrossPrice(Material.Material.UnitPriceAsDecimal ?? 0, _vat)
@@ -128,7 +130,10 @@ namespace EvveTra
             get => Math.Round(_finalPrice, 2).ToString("F", CultureInfo.InvariantCulture);
             set
             {
-                _finalPrice = decimal.Parse(value, CultureInfo.InvariantCulture);
+                // Empty or malformed text keeps the final price, as in the Discount setter.
+                if (!decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out var finalPrice))
+                    return;
+                _finalPrice = finalPrice;
 
                 decimal totalPrice = _includeVat
                     ? ComputingUtility.GetGrossPrice(Material.Material.UnitPriceAsDecimal ?? 0, _vat)

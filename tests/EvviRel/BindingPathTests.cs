@@ -7,11 +7,16 @@ namespace Tests.EvviRel
     public class BindingPathTests
     {
         public class Line { public decimal Qty { get; set; } }
-        public class Order { public List<Line> Lines { get; } = new List<Line> { new Line(), new Line() }; }
+        public class Order
+        {
+            public List<Line> Lines { get; } = new List<Line> { new Line(), new Line() };
+            public List<decimal> Prices { get; } = new List<decimal> { 0m, 0m };
+        }
         public class Vm { public Order Order { get; set; } = new Order(); }
 
         // The page writes a value back through a property path of the view model: the path is
-        // resolved member by member (index included) and the text is converted to the property type.
+        // resolved member by member (index included) and the text is converted to the property type,
+        // for a list element to the element type.
         [Fact]
         public void PageValueIsWrittenThroughPropertyPath()
         {
@@ -22,6 +27,8 @@ namespace Tests.EvviRel
             Assert.Equal(12.5m, vm.Order.Lines[1].Qty);
             Assert.Equal(0m, vm.Order.Lines[0].Qty);
             Assert.Equal(12.5m, bind.Value);
+            SyntaxResolver.ResolveBindings("Order.Prices[1]", vm).SetValue("7.25");
+            Assert.Equal(new[] { 0m, 7.25m }, vm.Order.Prices);
         }
     }
 }

@@ -11,8 +11,8 @@ namespace Tests.EvviRel
     public class UIXRendererTests
     {
         // A screen's element tree goes through the UIX page renderer: each element gets the renderer
-        // registered for its type, its classes, its Knockout binding and its condition, and the
-        // children are written inside it.
+        // registered for its type, its classes, its styles (a text's nowrap and ellipsis), its
+        // Knockout binding and its condition, and the children are written inside it.
         [Fact]
         public void RendersElementTreeWithBindingsAndCondition()
         {
@@ -21,7 +21,7 @@ namespace Tests.EvviRel
             renderer.RegisterElements();
 
             var row = new HorizontalPanel { Condition = "hasItems", KOBind = KOBuilder.Click("Save") };
-            row.AddChild(new TextField(NlsStringUIX.Translate("Save", "Save now"), TypographyUtility.TypographyStyle.Heading1));
+            row.AddChild(new TextField(NlsStringUIX.Translate("Save", "Save now"), TypographyUtility.TypographyStyle.Heading1) { NoWrap = true });
 
             var sb = new StringBuilder();
             renderer.Render(row, sb);
@@ -35,6 +35,7 @@ namespace Tests.EvviRel
             Assert.Contains("lo-flex-row", html.Substring(open, text - open));
             Assert.Contains(" data-bind=\"click:Save\">", html.Substring(open, text - open));
             Assert.Contains("lo-typography header-1", html.Substring(text, close - text));
+            Assert.Contains(" style=\"white-space: nowrap; text-overflow: ellipsis; \"", html.Substring(text, close - text));
             Assert.Contains("nls(\"Save\",\"Save now\")", html.Substring(text, close - text));
         }
     }

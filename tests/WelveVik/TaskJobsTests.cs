@@ -174,7 +174,8 @@ namespace Tests.WelveVik
 		// T2: the active task's attachments page lists the attachments of the task and of its
 		// customer and appliance; one is viewed (downloaded through pub/queryStream after the
 		// user confirms), a file is added to the task (uploaded through pub/queryStream, attached
-		// by storeAttachment) and shows after the sync with its server id, and is deleted again
+		// by storeAttachment, and kept in the temporary folder even where that is missing) and shows
+		// after the sync with its server id, and is deleted again
 		// (deleteAttachment) and gone after the next sync.
 		[Fact]
 		public void AttachmentsAreViewedAddedAndDeleted()
@@ -183,7 +184,7 @@ namespace Tests.WelveVik
 			{
 				"owners: task 1101 checklist.txt | customer 2001 access.txt | appliance 3001 -",
 				"viewed checklist.txt: 1. Check the filter",
-				"added: note, synced with server id True",
+				"added: note, synced with server id True, kept True",
 				"deleted: note gone False",
 			}, Run(nameof(Attachments)));
 			Assert.Equal(1L, program.Server.Store.Scalar("select count(*) from attachments where name = 'note' and deleted = 1 and cast(content as text) = 'Fuse replaced'"));
@@ -767,6 +768,9 @@ namespace Tests.WelveVik
 			Fact("viewed checklist.txt: " + TempFile("checklist", start).Split('\n')[0]);
 
 			var added = Script("addScreen(").Count(s => s.Contains("/task/AddAttachmentDetails.html"));
+			// The added file is kept in the temporary folder, which a fresh profile does not have yet.
+			var folder = System.IO.Path.GetDirectoryName(MLApplication.MLInstance.Platform.FileSystemService.GetFullTempPath("x"));
+			System.IO.Directory.Delete(folder, true);
 			vm.AddCreatedAttachments(new System.Collections.Generic.List<MAttachment> { AttachmentHelper.Instance.CreateAttachment("note.txt", System.Text.Encoding.UTF8.GetBytes("Fuse replaced")) });
 			AddedScreen("/task/AddAttachmentDetails.html", added + 1);
 			WaitFor(() => Stack.Last?.Model is global::MOT.ViewModel.Attachment.MLAddAttachmentViewModel);
@@ -781,7 +785,8 @@ namespace Tests.WelveVik
 				note = MLApplication.MLInstance.MOTModel.TaskModel.FindTaskById(1101).Attachments.FirstOrDefault(a => a.Name == "note" && a.Id > 0 && a.ClientQueryStreamCid > 0);
 				return note != null;
 			}, 90);
-			Fact("added: " + note.Name + ", synced with server id " + (note.CLIENTQUERYSTREAMHID == "A" + note.Id));
+			Fact("added: " + note.Name + ", synced with server id " + (note.CLIENTQUERYSTREAMHID == "A" + note.Id)
+				+ ", kept " + (System.IO.Directory.Exists(folder) && System.IO.Directory.GetFiles(folder).Any(f => f.Contains("note") && System.IO.File.ReadAllText(f) == "Fuse replaced")));
 			vm = Open<global::MOT.ViewModel.Attachment.MLAttachmentsViewModel>(OpenActiveTask(), "OpenAttachmentsCommand", "/task/Attachments.html");
 			vm.DeleteAttachmentById(note.Id, 10007);
 			Confirm();

@@ -266,13 +266,14 @@ namespace Tests.WelveVik
 		// stored (CAL: the work days and the additional calendar of yesterday to a week ahead), a day
 		// with its one filled report counted once; the details of a day come from that local copy,
 		// with its report template, on a page whose Info IDC binding keeps its line breaks as script
-		// escapes. A week four weeks ahead, with no planned day, lists none of them.
+		// escapes. A week four weeks ahead, with no planned day, lists none of them. Once left, the
+		// agenda takes no more calendar updates.
 		[Fact]
 		public void SynchronizedAgendaShowsTheStoredCalendar()
 		{
 			var facts = program.Run(GetType(), nameof(SynchronizedAgenda));
 			Assert.Equal(new[] { "agenda: 500 Field service, 501 Field service, 502 Field service, 503 Training, 504 On-call duty", "filled reports of 500: 1", "details of 500: 10,30,40,20, fill report: True",
-				"details page: Info IDC line breaks as escapes: True", "four weeks ahead: " }, facts);
+				"details page: Info IDC line breaks as escapes: True", "four weeks ahead: ", "left: still updated False" }, facts);
 		}
 
 		private static void SynchronizedAgenda()
@@ -292,6 +293,18 @@ namespace Tests.WelveVik
 			Call(page, "bindKoObservable", "view", "OnViewChanged(week," + later.ToString("yyyy-MM-dd") + ")");
 			WaitFor(() => vm.CurrentCalendarInterval.EndTime > later);
 			Fact("four weeks ahead: " + string.Join(", ", vm.CalendarItems.Select(c => c.Id)));
+			AtLoginScreen();
+			Fact("left: still updated " + (Listens(MLApplication.MLInstance.CalendarManager, "PlannedCalendarListUpdateEvt", vm)
+				|| Listens(global::MOT.Storage.PlannedCalendarStorage.Instance, "PlannedCalendarCounterUpdateEvt", vm)));
+		}
+
+		/// <summary>Whether the view model is among the live handlers of the object's weak event.</summary>
+		private static bool Listens(object source, string eventField, object model)
+		{
+			var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+			var weakEvent = source.GetType().GetField(eventField, flags).GetValue(source);
+			var entries = (System.Collections.IEnumerable)weakEvent.GetType().GetField("_delegates", flags).GetValue(weakEvent);
+			return entries.Cast<object>().Any(e => ((System.WeakReference)e.GetType().GetField("InstanceReference").GetValue(e))?.Target == model);
 		}
 
 		// M30: a new absence request whose end comes before its begin gets the program's own answer

@@ -33,7 +33,7 @@ namespace Tests.WelveVik
 
 		// The sync after login brings the form templates that carry the "Mot template" flag
 		// (FORM_TEMPLATES, with their screens and fields) and the active rows of the P2C price list
-		// (WC-SE-P2CPRICELIST) into the program's local store.
+		// (WC-SE-P2CPRICELIST) into the program's local store, which prices an exchange offer's rows.
 		[Fact]
 		public void LoginSyncBringsFormTemplatesAndPriceList()
 		{
@@ -44,6 +44,7 @@ namespace Tests.WelveVik
 				"template 7001: missing",
 				"price list: 8101 8102 8103 8104 8105",
 				"families: Dishwasher, Dryer, Washing machine",
+				"exchange row of 8101 with 10% loyalty: 537.89, with installation 721.89",
 			}, program.Run(GetType(), nameof(TemplatesAndPriceList)));
 		}
 
@@ -357,6 +358,12 @@ namespace Tests.WelveVik
 			var manager = LordaTiaApplication.LordaTiaInstance.P2CPriceListManager;
 			Fact("price list: " + string.Join(" ", manager.GetP2CPriceList().Select(e => e.Id).OrderBy(i => i)));
 			Fact("families: " + string.Join(", ", manager.GetP2CProductFamilyList().Select(e => e.Text).OrderBy(t => t)));
+			// An exchange proposal's row as the offer adds it (the list's basic and action
+			// discounts), with a loyalty discount; its add-ons (recycling, two men, installation)
+			// come on top of the price after all discounts.
+			var row = new global::LordaTia.ViewModel.OfferP2C.Utility.ExchangeApplianceEntry { Id = 8101, Quantity = 1, BasicDiscount = 5, ActionDiscount = 10, LoyaltyDiscount = 10 };
+			Fact("exchange row of 8101 with 10% loyalty: " + row.PriceAfterLoyaltyDiscount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)
+				+ ", with installation " + row.FinalPriceAfterDiscountWithInstallation.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		private static void StatusChanges()

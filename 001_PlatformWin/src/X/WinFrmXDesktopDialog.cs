@@ -64,6 +64,7 @@ namespace Platform_Win.X
 				handler();
 				return;
 			}
+			OnDeactivating( this, new DeactivatingEventArgs { BackConfirmed = handler } );
 		}
 
 		public event EventHandler< DeactivatingEventArgs > OnDeactivating;

@@ -145,9 +145,13 @@ namespace LordaTia.Bl
             {
                 return;
             }
-            // Reads the repair code from the filled PEX report; no check follows that the entry
-            // exists.
-            var siriasReportRepairCode = repairCodeReport.Entries.FirstOrDefault(e => e.Fieldname == "REPAIR_CODE" && e.Category == "-").Fieldvalue;
+            // Reads the repair code from the filled PEX report; a report without one is left as it
+            // is, as is a task without such a report.
+            var siriasReportRepairCode = repairCodeReport.Entries.FirstOrDefault(e => e.Fieldname == "REPAIR_CODE" && e.Category == "-")?.Fieldvalue;
+            if (siriasReportRepairCode == null)
+            {
+                return;
+            }
 
             var siriasReclamationCodeCodeValue = GetSiriasReclamationCodeCodeFromRepairCode(siriasReportRepairCode);
             WcSeOfferP2C offerP2C = LordaTiaApplication.LordaTiaInstance.OfferP2CManager.Read(context.Task.Id);

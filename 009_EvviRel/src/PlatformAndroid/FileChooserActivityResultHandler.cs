@@ -73,6 +73,10 @@ namespace EvviRel.PlatformAndroid
                     CopyToCache(data.Data);
                 }
 
+                // A caller with a callback learns here that the pick is done, with the name of
+                // the first file.
+                callbackAction?.Invoke(Files.FirstOrDefault()?.Name);
+
                 // With no MEventHandler the caller reads the result through WaitResult or Files
                 // instead, so there is no event to send.
                 if (eventHandler == null)
@@ -92,6 +96,7 @@ namespace EvviRel.PlatformAndroid
 
         public void Canceled()
         {
+            callbackAction?.Invoke(null);
         }
 
         void CopyToCache(Android.Net.Uri uri, bool multiple = false)

@@ -130,6 +130,21 @@ namespace EvviRel.PlatformAndroid
             if  (System.IO.File.Exists(msFilePath)==false)  
                 return;
 
+            // A video from StartCaptureVideo is no image: its path and bytes are handed on as
+            // recorded, with no preview.
+            if ( msFilePath.EndsWith( ".mp4" ) )
+            {
+                this.mbyContent = System.IO.File.ReadAllBytes( msFilePath );
+                Dictionary<string, object> confirmActionVideo = new Dictionary<string, object>();
+                confirmActionVideo.Add( "Evt.File.FilePath", this.msFilePath );
+                confirmActionVideo.Add( "Evt.SourceBuffer", this.mbyContent );
+                if ( this.mhHandler != null )
+                    MainActivity.Instance.APlatform.EventHandler.ExecuteEvent( this.mhHandler, new MEvent(confirmActionVideo) );
+                if ( mhActionSuccessfulCompleted != null )
+                    mhActionSuccessfulCompleted(confirmActionVideo);
+                return;
+            }
+
             ExifInterface exif = new ExifInterface( msFilePath );
 
             

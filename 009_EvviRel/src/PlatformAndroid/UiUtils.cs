@@ -36,6 +36,7 @@ namespace EvviRel.PlatformAndroid
 
             var cancelButtonDescription = MApplication.Translate("Verify:Cancel", "Global:Cancel");
 
+            RequestWindowFeature(WindowFeatures.NoTitle);
             SetContentView(Resource.Layout.waitdialog);
 
             // Created for every instance, even non-cancellable ones, so callers can always pass
@@ -43,7 +44,6 @@ namespace EvviRel.PlatformAndroid
             CancellationTokenSource = new CancellationTokenSource();
 
             Window.SetBackgroundDrawable(new ColorDrawable(Color.Transparent));
-            RequestWindowFeature(WindowFeatures.NoTitle);
             
             _messageView = FindViewById<TextView>(Resource.Id.messageView);
 

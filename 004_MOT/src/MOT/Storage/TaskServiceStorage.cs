@@ -292,7 +292,8 @@ namespace MOT.Storage
       }
     }
     public IEnumerable<ServiceMaster> GetNotPerformedServices(int taskid, String filter, int maxResultSize) {
-      return Managers.ServiceMasterManager.Instance.Search(filter, null, null, null, maxResultSize);
+      return Managers.ServiceMasterManager.Instance.Search(filter, null, null, null, maxResultSize,
+        forbiddenIds: FindByTaskId(taskid).Select(s => s.ServiceMasterId).ToArray());
     }
   }
 

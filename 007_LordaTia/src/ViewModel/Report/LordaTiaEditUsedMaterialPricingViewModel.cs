@@ -27,6 +27,7 @@ namespace LordaTia.ViewModel.Report
         public string Description { get; set; }
 
         private decimal _price;
+        private decimal? _dummyUnitPrice;
         public string Price
         {
             // Shown and parsed with the invariant culture, so the decimal point is always ".".
@@ -34,14 +35,15 @@ namespace LordaTia.ViewModel.Report
             get => Math.Round(_price, 2).ToString("F", CultureInfo.InvariantCulture);
             set
             {
-                // Throws on text that is not an invariant-culture number.
-                decimal inPrice = decimal.Parse(value, CultureInfo.InvariantCulture);
+                // Text that is not an invariant-culture number (a cleared field) keeps the price.
+                if (!decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal inPrice))
+                    return;
 
-                // A dummy material with an editable quantity takes any price. It also writes the
-                // unit price straight onto the line and leaves the discount unchanged.
+                // A dummy material with an editable quantity takes any price. OK writes it onto
+                // the line as its unit price; the discount stays unchanged.
                 if (IsDummy && QuantityEditable)
                 {
-                    _sarMaterial.UnitNetPrice = inPrice;
+                    _dummyUnitPrice = inPrice;
                     _price = inPrice;
                     OnPropertyChanged(nameof(Price));
 
@@ -77,8 +79,10 @@ namespace LordaTia.ViewModel.Report
             {
                 // The discount is kept as a fraction. Example: "25" gives 0.25, and on a list
                 // price of 80 the price becomes 60. No upper limit is applied here, so values over
-                // 100 give a negative price.
-                _discount = decimal.Parse(value, CultureInfo.InvariantCulture) / 100;
+                // 100 give a negative price. Text that is no number keeps the discount.
+                if (!decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal inDiscount))
+                    return;
+                _discount = inDiscount / 100;
                 _price = MaterialPrice * (1 - _discount);
                 OnPropertyChanged(nameof(Price));
                 OnPropertyChanged(nameof(Discount));
@@ -127,9 +131,11 @@ namespace LordaTia.ViewModel.Report
 
         private EventResult OnOkPre(MEvent ev)
         {
-            // Only the description is copied straight onto the line. The price and quantity reach
-            // it through the callback handler.
+            // The description, and a dummy's unit price, are copied straight onto the line. The
+            // discount and quantity reach it through the callback handler.
             _sarMaterial.Description = Description;
+            if (_dummyUnitPrice.HasValue)
+                _sarMaterial.UnitNetPrice = _dummyUnitPrice.Value;
             OnOnUpdatePriceCallBack();
 
             XApplication.Instance.BackToPreviousScreen();

@@ -72,9 +72,7 @@ namespace EvviRel.PlatformAndroid.Barcode
             var scan = b?.GetString("SCAN_RESULT");
 
             Logger.info(string.Format("barcode result received: '{0}'", scan));
-            Handle(Prefix + scan + Suffix);
-            if (Callback != null)
-                Callback(Prefix + scan + Suffix);
+            Handle(scan);
 
             // Closes the selection mode only after the code has been handed on; it is optional and
             // may be null.

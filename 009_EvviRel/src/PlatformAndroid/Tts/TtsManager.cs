@@ -15,8 +15,9 @@ namespace EvviRel.PlatformAndroid.Tts
         private static readonly TtsManager instance = new TtsManager();
         private TtsManager()
         {
-            textToSpeech = new TextToSpeech(MainActivity.Context, this);
+            // Set first: a failing engine calls OnInit from within the TextToSpeech constructor.
             tts= new System.Threading.Tasks.TaskCompletionSource<bool>();
+            textToSpeech = new TextToSpeech(MainActivity.Context, this);
         }
         public void OnInit([GeneratedEnum] OperationResult status)
         {

@@ -29,10 +29,19 @@ namespace MOT.ViewModel.ResourceCalendar
         public SynchronizedResourceAgendaViewModel(bool suppressDataLoading = false) : base(suppressDataLoading)
         {
             groupCalendarsOnEachDay = false;
-            // Both handlers are subscribed on a shared instance and never unsubscribed here, so
-            // the instance stays reachable from those events.
+            // Both handlers are subscribed on a shared instance; Dispose unsubscribes them.
             MLApplication.MLInstance.CalendarManager.PlannedCalendarListUpdate += OnPlannedCalendarListUpdate;
             Storage.PlannedCalendarStorage.Instance.PlannedCalendarCounterUpdate += OnPlannedCalendarCounterUpdate;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            if (MLApplication.MLInstance?.CalendarManager != null)
+            {
+                MLApplication.MLInstance.CalendarManager.PlannedCalendarListUpdate -= OnPlannedCalendarListUpdate;
+                Storage.PlannedCalendarStorage.Instance.PlannedCalendarCounterUpdate -= OnPlannedCalendarCounterUpdate;
+            }
         }
 
         /// <summary>

@@ -40,6 +40,15 @@ namespace MOT.ViewModel.ResourceCalendar
             MLApplication.MLInstance.MOTModel.TaskModel.StorageEventNotification += OnStorageEventNotification;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            if (MLApplication.MLInstance?.MOTModel?.TaskModel != null)
+            {
+                MLApplication.MLInstance.MOTModel.TaskModel.StorageEventNotification -= OnStorageEventNotification;
+            }
+        }
+
         private void OnStorageEventNotification(object sender, TaskStorageEvent e)
         {
             // Only events that name this task trigger a reload. For a closed task, the reload

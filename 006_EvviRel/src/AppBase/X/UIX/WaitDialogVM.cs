@@ -43,6 +43,19 @@ namespace AppBase.X.UIX
 
 		public WaitDialogVM(bool cancellable)
 		{
+			miCancel.Set(null, OnCancelPre);
+		}
+
+		/// <summary>
+		/// Cancels the source whose token the running work was handed.
+		/// </summary>
+		private EventResult OnCancelPre(MEvent ev)
+		{
+			lock (_l)
+			{
+				this.CancellationTokenSource?.Cancel();
+			}
+			return EventResult.Canceled();
 		}
 
 		public void SetCancellable(bool value)

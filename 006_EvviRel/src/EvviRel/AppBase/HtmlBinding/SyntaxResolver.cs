@@ -314,7 +314,9 @@ namespace EvviRel.AppBase.HtmlBinding
                 if (index.HasValue)
                 {
                     var strIndex = $"Item[{index.Value}]";
-                    return new IndexedPropertyInfo(strIndex, obj.GetType(), index.Value);
+                    // The property type is the element type, which the page's text is converted to.
+                    var itemType = obj.GetType().IsArray ? obj.GetType().GetElementType() : obj.GetType().GetGenericArguments().FirstOrDefault();
+                    return new IndexedPropertyInfo(strIndex, itemType ?? typeof(object), index.Value);
                 }
             }
 

@@ -124,9 +124,9 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
                     }
 
                     LordaTiaViewModelFactory vmFactory = (LordaTiaViewModelFactory)EvveTraApplication.EvveTraInstance.EvveTraViewModelFactory;
-                    // list.ToList() needs a non-null list, so only a null response with a non-null
-                    // list gets past the check above.
-                    SubstitutionsResultViewModel vm = vmFactory.CreateSubstitutionsResultViewModel(requestMaster, response, list.ToList(), false, true);
+                    // Either the response or the list may be null past the check above; a null list
+                    // is passed on empty.
+                    SubstitutionsResultViewModel vm = vmFactory.CreateSubstitutionsResultViewModel(requestMaster, response, list.OrEmptyIfNull().ToList(), false, true);
 
                     // Navigation has to happen on the UI thread. The work runs inside Task.Run, so
                     // the catch below does not see exceptions or cancellation thrown there.

@@ -139,12 +139,12 @@ namespace LordaTia.ViewModel.OfferP2C.Utility {
         }
 
         /// <summary>
-        /// Uses the stepwise price up to the repurchase discount, so the loyalty discount is not
-        /// part of it, and the add-on prices count once regardless of Quantity.
+        /// Uses the stepwise price after all discounts, the loyalty discount last, and the add-on
+        /// prices count once regardless of Quantity.
         /// </summary>
         public decimal FinalPriceAfterDiscountWithInstallation {
             get {
-                return PriceAfterRepurchaseDiscount +
+                return PriceAfterLoyaltyDiscount +
                     (decimal.Parse(this.AppliancePriceListElement.P2CPriceListEntry.RecyclePrice, CultureInfo.InvariantCulture)) +
                     (decimal.Parse(this.AppliancePriceListElement.P2CPriceListEntry.TwoManPrice, CultureInfo.InvariantCulture)) +
                     (decimal.Parse(this.AppliancePriceListElement.P2CPriceListEntry.InstallPrice, CultureInfo.InvariantCulture));

@@ -55,22 +55,16 @@ namespace MOT.Communication.Datatypes.Form
             return false;
         }
         /// <summary>
-        /// The hash uses FormId when it is set, which can differ from the hash of a composite-equal
-        /// instance that has no FormId. Such pairs do not behave as one key in hashed collections.
+        /// The hash uses only the configuration and the form type. Instances equal by their
+        /// composite fields share them, and so do two copies of one form, with or without its
+        /// FormId, so such pairs behave as one key in hashed collections.
         /// </summary>
         public override int GetHashCode()
         {
-            if (FormId != null)
-            {
-                return FormId.GetHashCode();
-            }
-            // Each component is weighted by a distinct multiplier so that swapped values give
-            // different sums. Overflow wraps silently in the default unchecked context.
+            // The type is weighted by a multiplier so that swapped values give different sums.
+            // Overflow wraps silently in the default unchecked context.
             return (ConfigId ?? 0).GetHashCode()
-                + (FormType ?? "").GetHashCode() * 59
-                + (OwnerId ?? 0).GetHashCode() * 1001
-                + (TaskId ?? 0).GetHashCode() * 1059
-                + (ExtraParam ?? "").GetHashCode() * 4999;
+                + (FormType ?? "").GetHashCode() * 59;
         }
 
         #region Properties

@@ -179,9 +179,10 @@ namespace MOT.ViewModel.Report.MetaReport
         {
             var v = GetFieldValue();
 
-            // Empty counts as valid here; requiredness is left to other checks.
+            // Empty text counts as valid here, requiredness is left to other checks; text that gives
+            // no minutes is not.
             if (string.IsNullOrEmpty(v))
-                return true;
+                return string.IsNullOrWhiteSpace(TextValue);
 
             if (!base.IsValidFormat()) return false;
 

@@ -69,6 +69,14 @@ namespace MOT.ViewModel.Vanstock.Old
                 return null;
             }
 
+            if (_selectedBinLocation == null)
+            {
+                MLApplication.MLInstance.ShowMessage(MApplication.Translate("Error", "Error"),
+                    MApplication.Translate("InventoryCountingView_MissingBinLocationSelection", "No Binlocation is selected"),
+                    MessageType.Info);
+                return null;
+            }
+
             // The source bin must hold the quantity moved out of it.
             if (InventoryToAdjust.Quantity - Difference < 0)
             {

@@ -67,9 +67,10 @@ namespace EvviRel.AppBase.UIXView.Elements.Base
         /// </summary>
         public string CSSToString => string.Join(" ", CSS);
         /// <summary>
-        /// Null or empty Styles give an empty string; otherwise entries join with "; ".
+        /// Null or empty Styles give an empty string; otherwise entries join with "; " and the last
+        /// ends with ";", so the declarations the renderer appends stay apart.
         /// </summary>
-        public string StylesToString => (!Styles.IsNullOrEmpty()) ? string.Join("; ", Styles) : string.Empty;
+        public string StylesToString => (!Styles.IsNullOrEmpty()) ? string.Join("; ", Styles) + ";" : string.Empty;
         [System.Obsolete("Use Condition with combination of operators")]
         public List<string> Conditions { get => _conditions; set => _conditions = value; }
         /// <summary>

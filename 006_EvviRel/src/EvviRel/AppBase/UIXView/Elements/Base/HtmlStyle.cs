@@ -20,7 +20,8 @@ namespace EvviRel.AppBase.UIXView.Elements.Base {
 			right,
 			top,
 			zIndex,
-			whiteSpace
+			whiteSpace,
+			textOverflow
 		}
 
 		private HtmlStyleType key;
@@ -56,6 +57,7 @@ namespace EvviRel.AppBase.UIXView.Elements.Base {
 				case HtmlStyleType.top: return "top: " + Value;
 				case HtmlStyleType.zIndex: return "z-index: " + Value;
 				case HtmlStyleType.whiteSpace: return "white-space: " + Value;
+				case HtmlStyleType.textOverflow: return "text-overflow: " + Value;
 				default: return "";
 			}
 		}

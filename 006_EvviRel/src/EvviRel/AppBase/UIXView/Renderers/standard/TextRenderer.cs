@@ -14,7 +14,8 @@ namespace EvviRel.AppBase.UIXView.Renderers.standard
         }
 
         /// <summary>
-        /// Base CSS is added first, then typography, then the optional nowrap and ellipsis rules.
+        /// Base CSS is added first, then typography; the optional nowrap and ellipsis rules are
+        /// styles of the element.
         /// </summary>
         protected override void AddCSS(IGraphicElement element)
         {
@@ -29,13 +30,13 @@ namespace EvviRel.AppBase.UIXView.Renderers.standard
                 textItem = element as IText;
             }
 
-            if (textItem is not null)
+            if (textItem is not null && element is BaseElement styled)
             {
                 if (textItem.NoWrap)
-                    element.CSS.Add("white-space: nowrap;");
+                    styled.AddStyle(new HtmlStyle(HtmlStyle.HtmlStyleType.whiteSpace, "nowrap"));
 
                 if (textItem.Ellipses)
-                    element.CSS.Add("text-overflow: ellipsis;");
+                    styled.AddStyle(new HtmlStyle(HtmlStyle.HtmlStyleType.textOverflow, "ellipsis"));
             }
             
         }
