@@ -174,9 +174,9 @@ namespace Tests.WelveVik
 		// T2: the active task's attachments page lists the attachments of the task and of its
 		// customer and appliance; one is viewed (downloaded through pub/queryStream after the
 		// user confirms), a file is added to the task (uploaded through pub/queryStream, attached
-		// by storeAttachment, and kept in the temporary folder even where that is missing) and shows
-		// after the sync with its server id, and is deleted again
-		// (deleteAttachment) and gone after the next sync.
+		// by storeAttachment, and kept in the temporary folder even where that is missing) and
+		// shows after the sync with its server id, and is deleted again (deleteAttachment) and gone
+		// after the next sync.
 		[Fact]
 		public void AttachmentsAreViewedAddedAndDeleted()
 		{
