@@ -16,7 +16,7 @@ namespace Tests.EvviRel
 
         // The page writes a value back through a property path of the view model: the path is
         // resolved member by member (index included) and the text is converted to the property type,
-        // for a list element to the element type.
+        // for a list element to the element type. A form binds without case, in every segment.
         [Fact]
         public void PageValueIsWrittenThroughPropertyPath()
         {
@@ -29,6 +29,8 @@ namespace Tests.EvviRel
             Assert.Equal(12.5m, bind.Value);
             SyntaxResolver.ResolveBindings("Order.Prices[1]", vm).SetValue("7.25");
             Assert.Equal(new[] { 0m, 7.25m }, vm.Order.Prices);
+            SyntaxResolver.ResolveBindings("order.lines[0].qty", vm, null, true).SetValue("3");
+            Assert.Equal(3m, vm.Order.Lines[0].Qty);
         }
     }
 }

@@ -313,18 +313,27 @@ namespace Tests.WelveVik
 			Fact("renamed: " + bins());
 		}
 
-		// M20 change van stock: the technician chooses the spare van VAN-201 (setCurrentVanStock);
-		// after the re-sync the program works from that van and lists its stock; back to VAN-200.
+		// M20 change van stock: the technician chooses the spare van VAN-201, which has no known
+		// position (setCurrentVanStock); after the re-sync the program works from that van and lists
+		// its stock; back to VAN-200.
 		[Fact]
 		public void ChangeVanStockWorksFromTheChosenVan()
 		{
-			Assert.Equal(new[]
+			program.Server.Store.Execute("update storage_locations set latitude = null, longitude = null where id = 201");
+			try
 			{
-				"van 201: SV21 BBB, attached to nobody; own van listed: False",
-				"confirm: Is the selected vanstock the new assigned?",
-				"van: VAN-201, stock: MAT-1001 1, MAT-1006 2",
-				"back: VAN-200",
-			}, Facts(nameof(ChangeVanStock)));
+				Assert.Equal(new[]
+				{
+					"van 201: SV21 BBB, attached to nobody; own van listed: False",
+					"confirm: Is the selected vanstock the new assigned?",
+					"van: VAN-201, stock: MAT-1001 1, MAT-1006 2",
+					"back: VAN-200",
+				}, Facts(nameof(ChangeVanStock)));
+			}
+			finally
+			{
+				program.Server.Store.Execute("update storage_locations set latitude = 57.14, longitude = -2.09 where id = 201");
+			}
 			Assert.Equal(200L, program.Server.Store.Scalar("select van_id from current_vans where username = 'tech'"));
 			Assert.Equal("Tom Tech", program.Server.Store.Scalar("select attached_resource_name from storage_locations where id = 200"));
 		}

@@ -118,13 +118,14 @@ namespace Tests.WelveVik
 
 		// M3: the work time agenda lists today's entries (the work day, the additional calendar, the
 		// allocated tasks); shown for yesterday, its work summary takes the day's time clock stamps
-		// (QrWorkActivityIdList) and splits the worked time at the pause, beside the task worked on;
-		// switched back to today, the summary takes today's work day and additional calendar.
+		// (QrWorkActivityIdList) and splits the worked time at the pause, beside the task worked on,
+		// whose total the ended panel shows; switched back to today, the summary takes today's work
+		// day and additional calendar.
 		[Fact]
 		public void WorkTimeAgendaAndSummary()
 		{
 			var facts = program.Run(GetType(), nameof(WorkTimeAgenda));
-			Assert.Equal(new[] { "today: Field service, On-call duty, allocated tasks: True", "work: 235+260 min, total 08:15", "planned: No drain, total 00:45", "summary of today: Field service, On-call duty" }, facts);
+			Assert.Equal(new[] { "today: Field service, On-call duty, allocated tasks: True", "work: 235+260 min, total 08:15", "ended total: TotalWorkTime", "planned: No drain, total 00:45", "summary of today: Field service, On-call duty" }, facts);
 		}
 
 		private static void WorkTimeAgenda()
@@ -143,6 +144,8 @@ namespace Tests.WelveVik
 			var summary = (global::MOT.ViewModel.ResourceCalendar.WorkTimeSummaryViewModel)Stack.Last.Model;
 			WaitFor(() => summary.WorkTimes.Count == 2);
 			Fact("work: " + string.Join("+", summary.WorkTimes.Cast<global::MOT.Sql.calendar.QrPlannedCalendar>().Select(w => w.WorkTime)) + " min, total " + summary.TotalWorkTime.ToString(@"hh\:mm"));
+			Fact("ended total: " + System.Text.RegularExpressions.Regex.Match(System.Text.Encoding.UTF8.GetString(
+				global::EvviRel.AppBase.WebView.WebViewCacheManager.Instance.Get("/resource/WorkTimeSummary.html", false)), @"koToReadableHourMinutes\((\w+)").Groups[1].Value);
 			Fact("planned: " + string.Join(", ", summary.PlannedTimes.Select(c => c.Title)) + ", total " + summary.TotalPlannedTime.ToString(@"hh\:mm"));
 
 			// Back at the agenda, today is chosen; the summary asked for again shows the same view model.

@@ -42,8 +42,8 @@ namespace LordaTia.Storage
             }
         }
         /// <summary>
-        /// Saves all entries in one transaction. Any failure rolls back the whole batch and is not
-        /// reported.
+        /// Saves all entries in one transaction. Any failure rolls back the whole batch and is
+        /// thrown on to the caller.
         /// </summary>
         public void Store(IEnumerable<WcSeP2CPriceListElement> ple)
         {
@@ -59,6 +59,7 @@ namespace LordaTia.Storage
             catch (Exception)
             {
                 ml.RollbackTransaction();
+                throw;
             }
         }
 

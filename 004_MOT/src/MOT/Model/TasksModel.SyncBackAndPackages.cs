@@ -284,8 +284,9 @@ namespace MOT.Model
                                 if (father != null)
                                 {
                                     father.Value.Children.RemoveAll(x => x.Id == mTask.Id);
-                                    // changed refresh
-                                    occurred.Add(father.Id, new Tuple<TBTaskStorageEntry?, TBTaskStorageEntry>(father, father));
+                                    // changed refresh; a package already changed in this sync
+                                    // keeps its first before-state
+                                    occurred[father.Id] = new Tuple<TBTaskStorageEntry?, TBTaskStorageEntry>(occurred.TryGetValue(father.Id, out var fatherFirst) ? fatherFirst.Item1 : father, father);
                                 }
                             }
 
@@ -334,13 +335,14 @@ namespace MOT.Model
 
                         // Final check, made after the updates are written but before the commit. A
                         // status change that landed while the merge was running rolls back a
-                        // transaction this method opened itself; the in-memory task list has
-                        // already been changed at this point.
+                        // transaction this method opened itself, and the task list snapshot is
+                        // put back, as on a failure below.
                         if (LastChangeTaskStatusActionStart != null || LastChangeTaskStatusActionEnd != null && LastChangeTaskStatusActionEnd.Value.After(preSyncStart))
                         {
                             if (!inTransaction)
                             {
                                 db.RollbackTransaction();
+                                TaskListHash = backup;
                             }
                             return null;
                         }

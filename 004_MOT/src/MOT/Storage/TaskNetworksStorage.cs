@@ -336,13 +336,13 @@ namespace MOT.Storage
       MLDatabase db = MLApplication.MLInstance.DB;
 
       try {
-        // A null status becomes 1=1, which drops that filter. Only the first branch below uses
-        // these filters. The other branch always filters on both values.
+        // A null status becomes 1=1, which drops that filter, in both branches below. In the
+        // other branch a null source state also matches no destination of its own.
         string whereSourceState = srcStatus.HasValue ? $"SourceState={srcStatus}":"1=1";
         string whereDestinationState = dstStatus.HasValue ? $"DestinationState={dstStatus}" : "1=1";
          
         String sql = onlyTransactionStatusNetwork ? $"Select * from {TaskNetworkStorageEntry.TableName} where TaskId={taskId}  and {whereSourceState} and {whereDestinationState} order by sequence, networkname"
-          : $"Select * from {TaskNetworkStorageEntry.TableName} where TaskId={taskId}  and SourceState={srcStatus} and (DestinationState= {dstStatus} or DestinationState= {srcStatus} or DestinationState= -1 ) order by sequence, networkname";
+          : $"Select * from {TaskNetworkStorageEntry.TableName} where TaskId={taskId}  and {whereSourceState} and ({whereDestinationState} or DestinationState= {srcStatus ?? -1} or DestinationState= -1 ) order by sequence, networkname";
         List<TaskNetworkStorageEntry> l = db.ExecuteQuery<TaskNetworkStorageEntry> (sql);
         if (l != null) {
           foreach (TaskNetworkStorageEntry storageEntry in l) {

@@ -68,7 +68,7 @@ namespace MOT.Synchronization
 				if (reqForms.SyncList != null && reqForms.SyncList.Any())
 				{
 					// curTask is declared outside the loop and keeps the task of the last matched
-					// response; the custom value lists below are stored only under that task.
+					// response; the custom value lists below are stored under every requested task.
 					MTask curTask = null;
 
 					var src = MonoService.Instance.SynchronizeForms(reqForms);
@@ -251,16 +251,19 @@ namespace MOT.Synchronization
 					}
 
 					var srcForms = src as MSyncFormResult;
-					if (srcForms != null && curTask != null && !srcForms.CustomLovList.IsNullOrEmpty())
+					if (srcForms != null && !srcForms.CustomLovList.IsNullOrEmpty())
 					{
 						// Stored value lists are replaced only if at least one group has entries;
 						// a response of only empty groups leaves the stored lists as they are.
 						if (srcForms.CustomLovList.Any(x => !x.LovEntries.IsNullOrEmpty())) // can contains empty groups
 						{
-							CustomLovStorage.Instance.RemoveAll(curTask.Id);
-							foreach (var lovGroup in srcForms.CustomLovList)
+							foreach (var lovTask in formTaskDict.Values.Concat(tplTaskDict.Values).Distinct())
 							{
-								CustomLovStorage.Instance.StoreGroupForTask(curTask.Id, lovGroup, true);
+								CustomLovStorage.Instance.RemoveAll(lovTask.Id);
+								foreach (var lovGroup in srcForms.CustomLovList)
+								{
+									CustomLovStorage.Instance.StoreGroupForTask(lovTask.Id, lovGroup, true);
+								}
 							}
 						}
 					}

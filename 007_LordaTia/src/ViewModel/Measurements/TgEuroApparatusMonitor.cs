@@ -89,10 +89,10 @@ namespace LordaTia.ViewModel.Measurements
                     return null;
                 }
                 var str = System.Text.Encoding.UTF8.GetString(resBuf, 0, resBuf.Length);
-                // Assumes the reply bytes are the full framed text of the language command, so the
-                // two characters at offset 9 are the language code. The code does not check the
-                // length, so a reply shorter than 11 characters throws.
-                return str.Substring(9, 2);
+                // Assumes the reply bytes are the text of the language command, so the two
+                // characters at offset 9 are the language code. A shorter reply, such as the
+                // malformed status (DC4 8), gives null as no reply does.
+                return str.Length < 11 ? null : str.Substring(9, 2);
             }, cancel ?? CancellationToken.None);
         }
 

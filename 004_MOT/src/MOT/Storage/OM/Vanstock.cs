@@ -81,10 +81,9 @@ public class Vanstock
         ReplenishmentList = vanstock.ReplenishmentList;
         this.Id = vanstock.Id;
         this.BoLogisticsProvider = vanstock.BoLogisticsProvider;
-        // The source must carry both coordinates, because .Value on a null nullable throws
-        // InvalidOperationException.
-        Latitude = vanstock.Latitude.Value;
-        Longitude = vanstock.Longitude.Value;
+        // A van with no known position keeps null coordinates.
+        Latitude = vanstock.Latitude;
+        Longitude = vanstock.Longitude;
         ReturnStorageLocationId = vanstock.ReturnStorageLocationId;
         LayoutVersion = vanstock.LayoutVersion;
         VehicleCategory = vanstock.VehicleCategory;

@@ -47,7 +47,7 @@ public class WorkTimeSummaryView : BasePage
 			.. _workTimeSummaryCategoryDayBuilder(),
 			new LabelText(new Label(NlsStringUIX.Translate("ResourceWorktimeSummary_TotalHours", "Total Hours")), new TextField
 			{
-				KOBind = KOBuilder.Text(KOHelpers.ToReadableHourMinutes((WorkTimeSummaryViewModel x) => x.TotalAbsenceTime))
+				KOBind = KOBuilder.Text(KOHelpers.ToReadableHourMinutes((WorkTimeSummaryViewModel x) => x.TotalWorkTime))
 			})
 		];
 		mainPanel.AddChild(endedPanel);

@@ -207,9 +207,12 @@ namespace EvviRel.AppBase.Communication {
                 Logger.error("Error: " + ce.Message + " at " + ce.Source);
                 throw;
             }
-            catch (TaskCanceledException) {
+            catch (OperationCanceledException oce) {
+                // The deserialization wait cancels with a plain OperationCanceledException, which
+                // goes on as the TaskCanceledException that callers catch.
                 if (cancellationtoken != null && cancellationtoken.Value.IsCancellationRequested) {
-                    throw;
+                    if (oce is TaskCanceledException) throw;
+                    throw new TaskCanceledException(oce.Message, oce);
                 }
                 throw new CommunicationException(-1, timeOutSecs.ToString() + " seconds timeout");
             }

@@ -507,10 +507,12 @@ namespace EvviRel.AppBase.Db
             {
                 this.HandlePossibleDatabaseIOException(exception);
                 db.RollbackTransaction();
+                throw;
             }
             catch (Exception)
             {
                 db.RollbackTransaction();
+                throw;
             }
             finally
             {

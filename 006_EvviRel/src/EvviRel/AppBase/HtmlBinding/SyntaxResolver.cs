@@ -171,7 +171,7 @@ namespace EvviRel.AppBase.HtmlBinding
                     object v = bind.Value;
                     Bind childBind = null;
                     if (v != null)
-                        childBind = ResolveBindingsCore(last, v, vh, false);
+                        childBind = ResolveBindingsCore(last, v, vh, ignoreCase);
                     if (childBind != null)
                     {
                         bind.SetChildBind(last, childBind);

@@ -91,11 +91,12 @@ namespace EvviRel.AppBase.UIXView
         public string Generate(StringBuilder sb, bool prettyfied)
         {
             // Only the executing assembly is searched, unlike page view models. A missing resource
-            // leaves the stream null, and the StreamReader constructor then throws.
+            // leaves the stream null, and the StreamReader constructor then throws. The script is
+            // appended to the shared builder, whose text is returned, as BasePage does.
             var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(_resource);
             try
             {
-                return new StreamReader(stream).ReadToEnd();
+                return sb.Append(new StreamReader(stream).ReadToEnd()).ToString();
             }
             finally
             {

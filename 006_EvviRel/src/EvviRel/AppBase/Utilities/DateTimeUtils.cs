@@ -106,9 +106,9 @@ namespace EvviRel.AppBase.Utilities
 				return default(TimeSpan);
 			}
 
-			// Reached for anything that is not three fields with a first field above 23; this call
-			// throws on bad input, because it is outside the try block.
-			return TimeSpan.ParseExact(source, "hh\\:mm\\:ss", CultureInfo.InvariantCulture);
+			// Reached for anything that is not three fields with a first field above 23; bad input
+			// gives zero, as above.
+			return TimeSpan.TryParseExact(source, "hh\\:mm\\:ss", CultureInfo.InvariantCulture, out ret) ? ret : default(TimeSpan);
 		}
 			
 		public static DateTime ToBeginOfMonth(this DateTime datetime) {

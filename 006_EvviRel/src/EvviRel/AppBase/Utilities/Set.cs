@@ -8,20 +8,20 @@ namespace EvviRel.AppBase.Utilities
 {
     /// <summary>
     /// A Set is a collection that does not permits duplicated objects. This implementation is based
-    /// in a Dictionary to allow as key the hashcode of the element added, what it's possible to find
+    /// in a Dictionary to allow as key the element added, what it's possible to find
     /// an element inside the Set with order name.
     /// </summary>
     /// <typeparam name="TElement"></typeparam>
     public class Set<TElement> : ICollection<TElement>
     {
         /// <summary>
-        /// Elements are keyed by GetHashCode, not by Equals: two elements with the same hash code
-        /// count as one, and the first added is kept. An element whose hash code changes after
-        /// adding stays under its old key, so Contains and Remove no longer find it. A null element
-        /// throws on Add, Contains and Remove. Enumeration follows the dictionary's value order,
-        /// which is not specified.
+        /// Elements are keyed by themselves, so two elements are one only when they are equal; two
+        /// unequal elements with the same hash code are both kept. An element whose hash code
+        /// changes after adding stays under its old key, so Contains and Remove no longer find it.
+        /// A null element throws on Add, Contains and Remove. Enumeration follows the dictionary's
+        /// value order, which is not specified.
         /// </summary>
-        private readonly Dictionary<int, TElement> dictionaryHash = new Dictionary<int, TElement>();
+        private readonly Dictionary<TElement, TElement> dictionaryHash = new Dictionary<TElement, TElement>();
 
         #region Construction and acquisition
 
@@ -73,7 +73,7 @@ namespace EvviRel.AppBase.Utilities
         public Set<TElement> Union(Set<TElement> set)
         {
             Set<TElement> result = new Set<TElement>();
-            // This set's elements go in first, so when hash codes match the instance from this set
+            // This set's elements go in first, so when elements are equal the instance from this set
             // is kept.
             result.AddRange(this);
             result.AddRange(set);
@@ -89,8 +89,8 @@ namespace EvviRel.AppBase.Utilities
         public Set<TElement> Intersect(Set<TElement> set)
         {
             Set<TElement> result = new Set<TElement>();
-            // Loops over the argument, so the result holds the argument's instances whose hash
-            // code is also in this set.
+            // Loops over the argument, so the result holds the argument's instances that are also
+            // in this set.
             foreach (TElement element in set)
             {
                 if (Contains(element))
@@ -141,7 +141,7 @@ namespace EvviRel.AppBase.Utilities
             // The check comes first because Dictionary.Add throws ArgumentException on a duplicate
             // key.
             if (!Contains(item))
-                dictionaryHash.Add(item.GetHashCode(), item);
+                dictionaryHash.Add(item, item);
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace EvviRel.AppBase.Utilities
         /// <returns></returns>
         public bool Contains(TElement item)
         {
-            return dictionaryHash.ContainsKey(item.GetHashCode());
+            return dictionaryHash.ContainsKey(item);
         }
 
         /// <summary>
@@ -179,9 +179,7 @@ namespace EvviRel.AppBase.Utilities
         /// <returns></returns>
         public bool Remove(TElement item)
         {
-            // Removes whichever element holds item's hash code, even one that is not equal to
-            // item.
-            return dictionaryHash.Remove(item.GetHashCode());
+            return dictionaryHash.Remove(item);
         }
 
         /// <summary>

@@ -129,7 +129,8 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
                     SubstitutionsResultViewModel vm = vmFactory.CreateSubstitutionsResultViewModel(requestMaster, response, list.OrEmptyIfNull().ToList(), false, true);
 
                     // Navigation has to happen on the UI thread. The work runs inside Task.Run, so
-                    // the catch below does not see exceptions or cancellation thrown there.
+                    // the catch below does not see exceptions or cancellation thrown there; the
+                    // continuation logs them and hides the activity screen.
                     MLApplication.MLInstance.PostponeExecuteInUI(() =>
                     {
                         var mViewFac = EvveTraApplication.EvveTraInstance.EvveTraViewFactory;
@@ -141,7 +142,12 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
                         MApplication.Instance.Platform.HideActivityScreen();
                     }
                 );
-                });
+                }).ContinueWith(t =>
+                {
+                    if (t.Exception != null)
+                        Logger.error(t.Exception);
+                    MApplication.Instance.PostponeExecuteInUI(() => MApplication.Instance.Platform.HideActivityScreen());
+                }, TaskContinuationOptions.NotOnRanToCompletion);
             }
             catch (TaskCanceledException ex)
             {

@@ -40,8 +40,7 @@ public class UIXButtonRendererOld : ButtonRenderer
     }
 
     /// <summary>
-    /// Opens an anchor and a span but never closes them here, so the closing tags must come from
-    /// the caller or the base renderer.
+    /// Wraps the icon and the label in an anchor and a span.
     /// </summary>
     protected override void RenderCustomElement(HtmlPageRenderer pageRenderer, IBindableElement element, StringBuilder sb)
     {
@@ -62,6 +61,8 @@ public class UIXButtonRendererOld : ButtonRenderer
             b.Label.CSS.Add("button-label");
             LabelRendering(pageRenderer, sb, b);
         }
+        sb.AppendLine("</span>");
+        sb.AppendLine("</a>");
     }
 
     protected virtual void LabelRendering(HtmlPageRenderer pageRenderer, StringBuilder sb, Button b)
