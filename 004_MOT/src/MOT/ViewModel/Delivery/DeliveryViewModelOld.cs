@@ -157,10 +157,10 @@ namespace MOT.ViewModel.Delivery
       FinishCmd.Set(MApplication.Translate("AreYouSure", "Are you sure?", new object[0]), OnFinishDeliveryPre, OnFinishDeliveryBack, OnFinishDeliveryPost);
       // Finishing is blocked while a van inventory count is running and the delivery goes into
       // this van's own stock; deliveries to other destinations stay enabled.
-      FinishCmd.IsEnabled = (delivery.DestinationId != VanstockManager.Instance.Vanstock.Id || !VanstockManager.Instance.VanInventoryCountStarted());
+      FinishCmd.IsEnabled = (delivery.DestinationId != VanstockManager.Instance.Vanstock?.Id || !VanstockManager.Instance.VanInventoryCountStarted());
 
       SaveCmd.Set(MApplication.Translate("AreYouSure", "Are you sure?", new object[0]), OnSaveDeliveryPre, null, null);
-      SaveCmd.IsEnabled = (delivery.DestinationId != VanstockManager.Instance.Vanstock.Id || !VanstockManager.Instance.VanInventoryCountStarted());
+      SaveCmd.IsEnabled = (delivery.DestinationId != VanstockManager.Instance.Vanstock?.Id || !VanstockManager.Instance.VanInventoryCountStarted());
       // Save is shown as a menu command only for UseMenuCommand; otherwise the delivery is saved
       // when the screen is left, in Deactivating.
       SaveCmd.IsVisible = savePolicy == SaveDeliveryPolicy.UseMenuCommand;
@@ -209,7 +209,7 @@ namespace MOT.ViewModel.Delivery
     private void RefreshBinlocations()
     {
       Inventory[] invs = InventoryStorage.Instance.FindByMaterialKey(MaterialKey).OrderBy(i => i.Quantity).ToArray();
-      BinLocations = new List<IBinLocation>(VanstockStorage.Instance.Vanstock.BinLocations);
+      BinLocations = new List<IBinLocation>((VanstockStorage.Instance.Vanstock?.BinLocations).OrEmptyIfNull());
       // Orders bins by current stock of this material, highest first, with ties broken by ordinal
       // name; a bin with no inventory record counts as 0. Example: stocks 5 and 2 give q3 = 2 - 5
       // = -3, so the bin holding 5 sorts first.
@@ -371,7 +371,7 @@ namespace MOT.ViewModel.Delivery
     {
       // Stockonly is set to false when receiving into this van's own stock and left null for other
       // destinations.
-      bool? stockOnly = (Delivery.DestinationId == VanstockManager.Instance.Vanstock.Id)
+      bool? stockOnly = (Delivery.DestinationId == VanstockManager.Instance.Vanstock?.Id)
                             ? false
                             : null;
 
@@ -597,7 +597,7 @@ namespace MOT.ViewModel.Delivery
 
       // While a van inventory count runs, receipts into the van are dropped on leave rather than
       // saved.
-      if (Delivery.DestinationId == VanstockManager.Instance.Vanstock.Id &&
+      if (Delivery.DestinationId == VanstockManager.Instance.Vanstock?.Id &&
           VanstockManager.Instance.VanInventoryCountStarted())
       {
         foreach (MDeliveryLine dl in Delivery.DeliveryLines)

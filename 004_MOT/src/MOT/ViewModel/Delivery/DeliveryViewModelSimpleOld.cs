@@ -102,7 +102,7 @@ namespace MOT.ViewModel.Delivery
       this.FinishCmd.Set(MApplication.Translate("AreYouSure", "Are you sure?"), new MEventHandler.EventDelegatePre(this.OnFinishDeliveryPre), null, null);
       // Finishing a delivery into this van's own stock is blocked while a van inventory count is
       // running. Deliveries to any other destination stay enabled.
-      this.FinishCmd.IsEnabled = delivery.DestinationId != VanstockManager.Instance.Vanstock.Id || !VanstockManager.Instance.VanInventoryCountStarted();
+      this.FinishCmd.IsEnabled = delivery.DestinationId != VanstockManager.Instance.Vanstock?.Id || !VanstockManager.Instance.VanInventoryCountStarted();
       this.AddNewLineCmd.OnEvent.OnEventBackground = new MEventHandler.EventDelegateBack(this.OnAddNewLineBack);
       this.AddNewLineCmd.OnEvent.OnEventPost = new MEventHandler.EventDelegatePost(this.OnAddNewLinePost);
       string addPositionParameter = ParametersStorage.Instance.Get("ENABLE_DELIVERY_ADDPOSITION");
@@ -248,7 +248,7 @@ namespace MOT.ViewModel.Delivery
       bool? stockonly;
       // For the own van only stock materials may be searched (Stockonly=false). For other
       // destinations the filter is left null.
-      if (this.Delivery.DestinationId != VanstockManager.Instance.Vanstock.Id)
+      if (this.Delivery.DestinationId != VanstockManager.Instance.Vanstock?.Id)
         stockonly = null;
       else
         stockonly = false;
@@ -493,7 +493,7 @@ namespace MOT.ViewModel.Delivery
     {
       // No save happens on back while an inventory count runs for this van's own deliveries, or
       // when Delivery is null because it was just finished.
-      return this.Delivery == null || this.Delivery.DestinationId == VanstockManager.Instance.Vanstock.Id && VanstockManager.Instance.VanInventoryCountStarted() ? new ValidationResult() { ValidationAction = ValidationActionType.Valid } : this.OnSaveDelivery();
+      return this.Delivery == null || this.Delivery.DestinationId == VanstockManager.Instance.Vanstock?.Id && VanstockManager.Instance.VanInventoryCountStarted() ? new ValidationResult() { ValidationAction = ValidationActionType.Valid } : this.OnSaveDelivery();
     }
   }
 }

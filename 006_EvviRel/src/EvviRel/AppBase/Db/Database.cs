@@ -126,8 +126,8 @@ namespace EvviRel.AppBase.Db
                 int pos = tablename.LastIndexOf('.');
                 if (pos >= 0)
                 {
-                    // Only the bare table name is compared against the exclusions and used in the
-                    // delete, so "otherdb.product" is checked and cleared as "product".
+                    // Only the bare table name is compared against the exclusions; the delete
+                    // uses the qualified name, so "otherdb.product" is cleared in otherdb.
                     tablename = tablename.Substring(pos + 1);
                 }
 
@@ -135,7 +135,7 @@ namespace EvviRel.AppBase.Db
                 {
                     try
                     {
-                        db.ExecSql("delete from " + tablename);
+                        db.ExecSql("delete from " + tablenames[0]);
                         tablenames.RemoveAt(0);
                         lastcount = -1;
                     }
@@ -146,8 +146,8 @@ namespace EvviRel.AppBase.Db
                         if (lastcount != tablenames.Count)
                         {
                             lastcount = tablenames.Count;
+                            tablenames.Add(tablenames[0]);
                             tablenames.RemoveAt(0);
-                            tablenames.Add(tablename);
                         }
                         else
                         {

@@ -72,8 +72,8 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
         }
 
         /// <summary>
-        /// The list is cleared on the background thread while the post step refills it, so a second
-        /// search started before the first finishes can leave results from both.
+        /// The post step clears and refills the list on the UI thread, so the last search to finish
+        /// shows its results alone.
         /// </summary>
         private void LoadData(bool localSearc = true)
         {
@@ -81,7 +81,6 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
             {
                 OnEventBackground = (ev, result) =>
                 {
-                    _filteredListMaterials.Clear();
                     // At most 50 materials per search; the flag picks a local or server lookup.
                     var l = MLApplication.MLInstance.MaterialMasterManager.GetMaterials(new FieldSearchMaterialMaster() { Filter = _filter }, 50, localSearc, true);
                     // Ordinal compare gives an order that does not depend on culture.
@@ -91,6 +90,7 @@ namespace LordaTia.ViewModel.CustomFeatures.Substitutions
 
                 OnEventPost = (ev, result) =>
                 {
+                    FilteredListMaterials.Clear();
                     FilteredListMaterials.AddRange(result.ResultValue as System.Collections.Generic.IEnumerable<MaterialMaster>);
                     return;
                 }
